@@ -1,0 +1,12 @@
+using Bass.Interfaces.Services;
+
+namespace Helium.App.Classes;
+
+/// <summary>
+/// Holds hover state only. The position is stored as a string, with no parsing or checks.
+/// </summary>
+public class NewWaveformHelper : INewWaveformHelper
+{
+    public bool MouseOverWaveForm { get; set; }
+    public string MouseOverWaveformPosition { get; set; }
+}

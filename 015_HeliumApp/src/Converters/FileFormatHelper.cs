@@ -1,0 +1,30 @@
+using ZalreLia.Abstractions.Types;
+
+namespace Helium.App.Converters
+{
+    public static class FileFormatHelper
+    {
+        /// <summary>
+        /// True only for the six formats listed below; every other format, including any added
+        /// later, falls to false.
+        /// </summary>
+        public static bool IsSpecialFormat(AudioFileTypes format)
+        {
+            switch (format)
+            {
+                case AudioFileTypes.Dsf:
+                case AudioFileTypes.Dsdiff:
+                case AudioFileTypes.TrueAudio:
+                case AudioFileTypes.OggOpus:
+                case AudioFileTypes.Ogg:
+                case AudioFileTypes.OggFlac:
+                    {
+                        return true;
+                    }
+                default:
+                    return false;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+namespace Helium.App.Dialogs;
+
+/// <summary>
+/// Rename edits an existing item. New creates one.
+/// </summary>
+public enum RenameMode
+{
+    Rename,
+    
+    New
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Text;
+using Helium.Abstractions.Annotations;
+using Helium.Abstractions.Types;
+
+namespace Helium.App.Features.ActionManager
+{
+	/// <summary>
+	/// Action that replaces text in one field. Prefix is the search text and Suffix the
+	/// replacement; both go through TagToString on each track first.
+	/// </summary>
+	public class ReplaceTextInFieldHolder : IActionManagerHolder
+	{
+		public bool Cancelled { get; set; }
+		public ActionManagerActionType ActionType { get; set; }
+		public string Content { get; set; }
+		public string Prefix { get; set; }
+		public string Suffix { get; set; }
+		public ActionManagerFieldType FieldType { get; set; }
+		public ActionManagerFieldType FieldTypeTo { get; set; }
+		public ActionDeleteTagTypes DeleteTagType { get; set; }
+
+		public string ResultingText
+		{
+			get
+			{
+				StringBuilder sb = new StringBuilder();
+				// Prefix is pasted between quotes with no escaping. A quote or backslash in it
+				// changes the generated script.
+				sb.Append("var prefix = host.RemoteCalls.TagToString(track,");
+				sb.Append("\"");
+				sb.Append(Prefix);
+				sb.Append("\");");
+				// Both lines are built in the same builder, which is cleared in between, so the
+				// final text holds them in order: prefix line, then suffix line.
+				var prefixLine = sb.ToString();
+				sb.Clear();
+				sb.Append("var suffix = host.RemoteCalls.TagToString(track,");
+				sb.Append("\"");
+				sb.Append(Suffix);
+				sb.Append("\");");
+				var suffixLine = sb.ToString();
+				sb.Clear();
+				sb.AppendLine(prefixLine);
+				sb.AppendLine(suffixLine);
+				// CaseSensitive picks which of the two replace calls is emitted.
+				if (CaseSensitive)
+				{
+					sb.AppendLine(
+						$"{FieldType.ToScriptName()}=host.RemoteCalls.StringReplaceCaseInsensitive({FieldType.ToScriptName()}, prefix, suffix);");
+				}
+				else
+				{
+					// This branch passes prefix to Regex.Replace as a pattern, so regex
+					// metacharacters in it are interpreted. Example: "." matches any character.
+					sb.AppendLine(
+						$"{FieldType.ToScriptName()}=System.Text.RegularExpressions.Regex.Replace({FieldType.ToScriptName()}, prefix, suffix, System.Text.RegularExpressions.RegexOptions.IgnoreCase);");
+				}
+
+				return sb.ToString();
+			}
+		}
+
+		public string DisplayName => $"Replace {Prefix} with {Suffix} in {FieldType.ToDisplayName()}";
+		public bool CaseSensitive { get; set; }
+		public CapitalizationType CapitalizationType { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace Helium.App.Features.AdvancedTagEditor;
+
+/// <summary>
+/// UpdateInitialKey accepts null.
+/// </summary>
+public interface IAdvancedTagEditor
+{
+    void UpdateBpm(float bpm);
+
+    void UpdateInitialKey(string? key);
+}

@@ -1,0 +1,12 @@
+using Helium.App.Models.Types;
+
+namespace Helium.App.Features.ReRipper.Models;
+
+/// <summary>
+/// Pairs a library album with a match score.
+/// </summary>
+public class ScoredHeliumAlbum(int score, HeliumAlbum album)
+{
+    public int Score { get; set; } = score;
+    public HeliumAlbum Album { get; set; } = album;
+}

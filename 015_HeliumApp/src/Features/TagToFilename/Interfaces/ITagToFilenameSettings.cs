@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using Helium.App.Features.TagToFilename.Models;
+using Helium.Abstractions.Interfaces;
+
+namespace Helium.App.Features.TagToFilename.Interfaces
+{
+    /// <summary>
+    /// Settings for renaming files from tags, persisted through IFileSettingsAware.
+    /// </summary>
+    public interface ITagToFilenameSettings: IFileSettingsAware
+    {
+        IList<string> Templates { get; set; }
+        RenameMode RenameMode { get; set; }
+    }
+}

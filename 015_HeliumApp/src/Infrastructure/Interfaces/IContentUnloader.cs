@@ -1,0 +1,6 @@
+namespace Helium.App.Infrastructure.Interfaces;
+
+public interface IContentUnloader
+{
+    void UnloadContent();
+}

@@ -1,0 +1,6 @@
+namespace Helium.App.Infrastructure.Interfaces;
+
+public interface IMusicExplorerTrackList
+{
+    void UpdateItemSource(object newSource);
+}

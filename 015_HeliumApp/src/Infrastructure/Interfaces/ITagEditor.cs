@@ -1,0 +1,9 @@
+namespace Helium.App.Infrastructure.Interfaces;
+
+public interface ITagEditor
+{
+    /// <summary>
+    /// Stops a BPM calculation that is running.
+    /// </summary>
+    void CancelBpmCalculation();
+}

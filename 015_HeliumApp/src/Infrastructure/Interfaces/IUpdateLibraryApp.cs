@@ -1,0 +1,5 @@
+namespace Helium.App.Infrastructure.Interfaces;
+public interface IUpdateLibraryApp
+{
+    void StartUpdateOperation();
+}

@@ -1,0 +1,6 @@
+namespace Helium.App.Infrastructure.Startup;
+
+public interface IFileArguments
+{
+    void Init(string[] arguments);
+}

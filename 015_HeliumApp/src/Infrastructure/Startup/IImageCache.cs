@@ -1,0 +1,6 @@
+namespace Helium.App.Infrastructure.Startup;
+
+public interface IImageCache
+{
+    void Init();
+}

@@ -1,0 +1,6 @@
+namespace Helium.App.Infrastructure.Startup;
+
+public interface IValidateDatabase
+{
+    void Init();
+}

@@ -1,0 +1,13 @@
+namespace Helium.App.Interfaces
+{
+	/// <summary>
+	/// Visualization Content
+	/// </summary>
+	public interface IVisualizations
+	{
+		/// <summary>
+		/// Rebind Visualizations
+		/// </summary>
+		void RebindVisualizations();
+	}
+}

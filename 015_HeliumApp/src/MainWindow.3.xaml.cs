@@ -1,0 +1,442 @@
+using Bass.Net;
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
+using System.Runtime.Versioning;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows;
+using Helium.App.Behavior.Sidebar;
+using Helium.App.Converters;
+using Helium.App.Dal.Services;
+using Helium.App.Helpers;
+using Helium.App.Helpers.Alerts;
+using Helium.App.Helpers.Gui;
+using Helium.App.Helpers.View;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Enums;
+using Helium.App.Infrastructure.Helpers;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Infrastructure.Services;
+using Helium.App.Infrastructure.Startup;
+using Helium.App.Infrastructure.ViewModelMessaging;
+using Helium.App.Infrastructure.ViewModelMessaging.Messages;
+using Helium.App.Models;
+using Helium.App.Models.CommandLine;
+using Helium.App.Models.Post;
+using Helium.App.Models.ResourceFiles;
+using Helium.App.MpcServer;
+using Helium.App.UserControls;
+using Helium.App.UserControls.PlaybackHistory;
+using Helium.App.Utils;
+using Helium.App.ViewModels;
+using Helium.App.Windows;
+using Helium.Audio;
+using Helium.Audio.Analysis;
+using Helium.Audio.Bass.MultiInstance;
+using Helium.BpmCheck.BassMulti;
+using Helium.Business;
+using Helium.Business.Contracts.Business;
+using Helium.Business.Contracts.Json;
+using Helium.Core.Utils;
+using Helium.Core.Utils.SortIndex;
+using Helium.Dal;
+using Helium.Dal.Core.Enums;
+using Helium.Dal.Core.Serialization;
+using Helium.Dal.Helpers.LogDataUtils;
+using Helium.Dal.Model;
+using Helium.Downloading.Common.Models;
+using Helium.Downloading.Interfaces;
+using Helium.Downloading.YoutubeDl;
+using Helium.FilenameToTag;
+using Helium.PluginEngine.GeneralEngine;
+using ImWPF.LyricsVisualizer;
+using ImWPF.Services;
+using ImWPF.UserControls;
+using ImWPF.UserControls.Behaviors;
+using ImWPF.UserControls.DockControl.Enums;
+using ImWPF.UserControls.DockControl.Events;
+using ImWPF.UserControls.Favourites;
+using ImWPF.UserControls.FolderPreview;
+using ImWPF.UserControls.Ftp;
+using ImWPF.UserControls.IpodContent;
+using ImWPF.UserControls.Online;
+using ImWPF.UserControls.Online.Spotify;
+using ImWPF.UserControls.PlaylistPreview;
+using ImWPF.UserControls.Playlists;
+using ImWPF.UserControls.Podcast;
+using ImWPF.UserControls.RadioStation;
+using ImWPF.UserControls.RemoteStream;
+using ImWPF.UserControls.StreamDownload;
+using ImWPF.UserControls.StreamDownload.Models;
+using ImWPF.UserControls.Upnp;
+using ImWPF.Windows;
+using ImWPF.RadioStationImporter;
+using WeltaVan;
+using ZalreLia;
+using MahApps.Metro.IconPacks;
+using NeonScripting;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Phonix;
+using Telerik.Windows;
+using Telerik.Windows.Controls;
+using Telerik.Windows.Data;
+using Telerik.Windows.Persistence.Services;
+using Color = System.Windows.Media.Color;
+using ComboBox = System.Windows.Controls.ComboBox;
+using ContextMenu = System.Windows.Controls.ContextMenu;
+using DataFormats = System.Windows.DataFormats;
+using DataObject = System.Windows.DataObject;
+using DragDrop = System.Windows.DragDrop;
+using DragDropEffects = System.Windows.DragDropEffects;
+using DragEventArgs = System.Windows.DragEventArgs;
+using Image = System.Windows.Controls.Image;
+using InputLanguageManager = Telerik.Windows.Controls.Input.InputLanguageManager;
+using KeyEventArgs = System.Windows.Input.KeyEventArgs;
+using Line = System.Windows.Shapes.Line;
+using ListBox = System.Windows.Controls.ListBox;
+using ListView = System.Windows.Controls.ListView;
+using MediaPlayer = Phonix.MediaPlayer;
+using MenuItem = System.Windows.Controls.MenuItem;
+using MessageBox = System.Windows.MessageBox;
+using MouseEventArgs = System.Windows.Input.MouseEventArgs;
+using Point = System.Windows.Point;
+using Size = System.Windows.Size;
+using TabControl = System.Windows.Controls.TabControl;
+using TextBox = System.Windows.Controls.TextBox;
+using ToolBar = System.Windows.Controls.ToolBar;
+using ToolTip = System.Windows.Controls.ToolTip;
+using Window = System.Windows.Window;
+using Helium.App.Helpers.Extensions;
+using Helium.App.Helpers.Previews;
+using Helium.App.Helpers.View.Tabstrip;
+using Helium.App.Helpers.View.TabstripHelpers;
+using Helium.App.Models.Settings;
+using Helium.App.UserControls.TrackPreview;
+using Helium.Backup;
+using Helium.Dal.Model.DTO;
+using Helium.Downloading.Downloaders;
+using Helium.Downloading.Downloaders.Common.UserSettings;
+using Helium.Downloading.Downloaders.YouTubeMusic.Common;
+using Helium.Downloading.Downloaders.YouTubeMusic.QwatchSearch.Serializer;
+using Helium.Downloading.Interfaces.Authentication;
+using Helium.Downloading.Services;
+using Helium.ErrorReporting;
+using Helium.App.Infrastructure.Bootstrapper.ServiceLocator;
+using Helium.App.Infrastructure.ViewModelMessaging.ViewModelMessageParams;
+using Helium.App.Messages.ViewModelMessaging.ViewModelMessageParams;
+using Helium.App.UserControls.MoreInfo;
+using Helium.App.UserControls.NowPlaying;
+using Helium.App.UserControls.SearchPlaylistPreview;
+
+namespace Helium.App
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : RadWindow, IMainWindow
+    {
+        /// <summary>
+        /// This is an async void event handler, so nothing awaits it. Every exception must be
+        /// caught by the try/catch here, because one that escaped would go straight to the
+        /// dispatcher.
+        /// </summary>
+        private async void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Without a view model, no initialization runs and the window stays in its pre-load
+            // state.
+            if (ViewModel == null)
+            {
+                return;
+            }
+
+            _log.Info("Window_Loaded");
+            // Each step assigns initPhase before it runs, so the catch block logs the last value
+            // reached when something throws. A failure in the factory call or the UI reset below
+            // is reported as phase 0.
+            var initPhase = 0;
+            try
+            {
+                var generalBusiness = GeneralBusiness.GeneralBusinessFactory(ConnectionProps, _log, FromGenerator);
+                _log.Debug("ElapsedLoaded: " + GlobalTimer.Instance.ElapsedMilliseconds);
+                ClearPlayerUi();
+                OnWaveFormVisibility(HeliumGlobal.Instance.ShowWaveForm);
+                ViewModel.IsPlaying = false;
+
+                initPhase = 1;
+                GetWindowAndInitBass(sender);
+
+                initPhase = 2;
+                GeneralToolHelpers.AssignFolders();
+
+                initPhase = 3;
+                MainViewHelpers.CheckDiskSpace();
+
+
+                initPhase = 4;
+                generalBusiness.FixPostgreIterator();
+
+                initPhase = 5;
+                // ConfigureAwait(true) resumes on the UI thread. The steps that follow touch
+                // controls and view-model properties, which must be changed on that thread.
+                await generalBusiness.PopulateUserManagerAsync(UserManager).ConfigureAwait(true);
+
+                initPhase = 6;
+                var loginSuccess = await this.LoginIfNeeded().ConfigureAwait(true);
+                // A failed or cancelled login returns without shutting down. None of the later
+                // steps run, so the content grid stays hidden and AppLoaded stays false.
+                if (!loginSuccess)
+                {
+                    return;
+                }
+
+                initPhase = 7;
+                generalBusiness.LoadCustomReleaseTypes();
+                generalBusiness.LoadCustomFieldNames();
+                CustomColumnNamesVm.Instance.UpdateCustomNames();
+                ColumnNames.UpdateCustomNames();
+                StyleHelper.GenerateBrushes();
+
+
+                initPhase = 8;
+                ViewModel.ToolbarDock = HeliumGlobal.Instance.ToolbarDock;
+                ViewModel.PropertyChanged += OnViewModelPropertyChanged;
+                ViewModel.ActiveUserVisualName = HeliumGlobal.Instance.ActiveUserVisualName;
+                await AlbumViewBusiness.PopulateAlbumCollectionsAsync().ConfigureAwait(true);
+                await TrackViewBusiness.PopulateVolumeCollectionsAsync().ConfigureAwait(true);
+
+
+                initPhase = 9;
+                HeliumGlobal.Instance.SetAutoCalculateBpmOnPlay(CommonSettings.CalcBpmOnPlay);
+                HeliumGlobal.Instance.SetCalculateTemperatureOnPlay(CommonSettings.CalcTemperatureOnPlay);
+                HeliumGlobal.Instance.SetCalculateKeyOnPlay(CommonSettings.CalcKeyOnPlay);
+                HeliumGlobal.Instance.SetAutoAudioAnalysis(CommonSettings.AutoAudioAnalysis);
+                await MainViewHelpers.RepairAbums(generalBusiness).ConfigureAwait(true);
+
+
+                initPhase = 10;
+                double fontScale;
+                try
+                {
+                    var source = PresentationSource.FromVisual(this);
+                    // M11 is the horizontal device scale. At 144 DPI it is 144 / 96 = 1.5. A null
+                    // presentation source or composition target gives 1.
+                    fontScale = source?.CompositionTarget?.TransformToDevice.M11 ?? 1d;
+                    HeliumGlobal.Instance.FontScaleFactor = fontScale;
+                }
+                catch (Exception e1)
+                {
+                    _log.Warning("Error setting font scale factor: " + e1.Message);
+                    // A failure here only logs a warning and falls back to 1, so startup continues
+                    // instead of reaching the outer catch.
+                    HeliumGlobal.Instance.FontScaleFactor = 1d; // fallback
+                }
+
+
+                initPhase = 11;
+                UpdateWebServerStrings();
+                initPhase = 12;
+
+                SetLeftSidebar();
+
+                initPhase = 13;
+                // Ensure we have a default play queue before populating data views.
+                await MainWindowUtils.EnsureDefaultPlayQueueAsync().ConfigureAwait(true);
+
+                initPhase = 14;
+                ExtendedLoggingImage.Visibility = HeliumGlobal.Instance.ExtendedLogging
+                                                      ? Visibility.Visible
+                                                      : Visibility.Collapsed;
+
+                ViewModel.ShowWaveFormMenuItem = HeliumGlobal.Instance.ShowWaveForm;
+
+                initPhase = 15;
+
+                SplashScreenHelper.ShowText(TranslationHelper.GetString("CachingTracks"));
+                
+                await MainViewHelpers.OptimizeDatabaseOnStartup().ConfigureAwait(true);
+
+                initPhase = 16;
+                // perform cache which is used when reading playlist data.
+                var perf = new Stopwatch();
+                perf.Start();
+                await MainViewHelpers.PreloadCacheData().ConfigureAwait(true);
+                initPhase = 17;
+                _log.Debug("Cache tracks took: " + perf.ElapsedMilliseconds);
+                perf.Restart();
+                await TrackViewBusiness.MapArtistsToTracksAsync();
+                // The flag is set only after the artist mapping has been awaited to completion.
+                TrackViewBusiness.MarkStartupMappingsComplete();
+                initPhase = 18;
+                _log.Debug("MapTracks: " + perf.ElapsedMilliseconds);
+                perf.Restart();
+
+                // The orchestrator call is not awaited. Play queue loading below starts without
+                // waiting for audio analysis.
+                if (HeliumGlobal.Instance.AutoAudioAnalysis) 
+                    MainWindow.StartAudioAnalysisOrchestratorAsync();
+                
+                SplashScreenHelper.ShowText(TranslationHelper.GetString("ReadingPlayQueue"));
+
+                await ViewModel.InitPlayQueueAsync().ConfigureAwait(true);
+                
+                initPhase = 19;
+
+                SubscribeToEvents();
+
+                // Do this AFTER the playlist has been restored.
+                initPhase = 20;
+                PerformRestoreLastView();
+
+                initPhase = 21;
+                // The active play queue index is applied after the play queues are loaded and the
+                // last view is restored.
+                PlayQueueBusiness.SetActivePlayQueueIndex(HeliumGlobal.Instance.ActivePlayQueueIndex);
+               
+                initPhase = 22;
+                perf.Restart();
+                SetupBassEvents();
+                initPhase = 23;
+                _log.Debug("SetupBassEvents: " + perf.ElapsedMilliseconds);
+                perf.Restart();
+
+
+                SetupResizeTimer();
+                UpdateStatusBar("");
+                initPhase = 24;
+
+                SplashScreenHelper.Hide();
+                await MainViewHelpers.CheckDirtyItemsAsync().ConfigureAwait(true);
+                initPhase = 25;
+                if (HeliumGlobal.Instance.UseGlobalHotkeys)
+                {
+                    MainViewHelpers.RegisterHotkeys(ViewModel);
+                }
+
+
+                initPhase = 26;
+                ServiceLocator.Instance.ExternalApplicationsService.Load();
+
+                initPhase = 27;
+                perf.Restart();
+                MainPlayer.InitiateMainPlayer();
+
+                perf.Restart();
+
+                initPhase = 28;
+                _log.Debug("PluginMenues: " + perf.ElapsedMilliseconds);
+                perf.Restart();
+
+                initPhase = 29;
+                await MainViewHelpers.CheckForUpdates(false).ConfigureAwait(true);
+
+                initPhase = 30;
+                ViewModel.ClearPlayQueueAction = ClearPlayQueue;
+                MainNavBar.UpdateNavigationBarLayout();
+                ViewModel.IsVisPluginActive = false;
+                ViewModel.IsBusy = false;
+
+                // The main content is only made visible once every earlier step has succeeded. On
+                // failure the window never shows it.
+                ContentGrid.Visibility = Visibility.Visible;
+                HandlePlayQueueEmbedding(false);
+
+                initPhase = 31;
+
+                initPhase = 32;
+                _log.Debug("HandlePlayQueueEmbedding: " + perf.ElapsedMilliseconds);
+                perf.Restart();
+
+                // Determine premium status
+                ViewModel.IsPremium = GeneralAppHelpers.IsPremiumVersion;
+
+                // The toolbar is built after IsPremium has been set above.
+                MainToolbar.BuildToolbar(ViewModel, ButtonStyle);
+                ApplyToolbarDock(ViewModel.ToolbarDock);
+              
+
+                // These elements may not exist, so each one is updated only when present.
+                // Premium-only items are collapsed for non-premium users.
+                if (_remoteMenuItem != null)
+                    _remoteMenuItem.Visibility = ViewModel.IsPremium ? Visibility.Visible : Visibility.Collapsed;
+
+                if (_backupSeparator != null)
+                    _backupSeparator.Visibility = ViewModel.IsPremium ? Visibility.Visible : Visibility.Collapsed;
+
+                if (_remoteSeparator != null)
+                    _remoteSeparator.Visibility = ViewModel.IsPremium ? Visibility.Visible : Visibility.Collapsed;
+
+                ViewModel.ForceUpdatePlayerImageAction += ForceUpdatePlayerImageAction;
+                initPhase = 32;
+
+                await MainPlayer.SetupDefaultPlaylist().ConfigureAwait(true);
+
+
+                initPhase = 33;
+                var startupTime = GlobalTimer.Instance.ElapsedMilliseconds;
+                _log.Debug("StartupTime: " + startupTime);
+
+                BringToFront();
+                PerformHelium17Migration();
+
+
+                initPhase = 34;
+
+                ShowStartupGuideIfNeeded();
+
+                // Start the pending job timer once the UI and DB are ready.
+                if (!_pendingJobTimer.IsEnabled)
+                    _pendingJobTimer.Start();
+
+                MainRsbControl.InitControlOnWindowLoad();
+
+                HandleQueuedFiles();
+
+                initPhase = 35;
+
+                // The server starts only when it is enabled in settings and the user is premium.
+                // StartAsync is not awaited.
+                if (HeliumGlobal.Instance.McpServerEnabled && ViewModel.IsPremium)
+                    McpServerHost.StartAsync();
+
+                // This cast assumes Application.Current is the App type. The stopwatch is stopped
+                // after logging, so the total covers everything up to this point.
+                _log.Info($"Total app start took: {((App)Application.Current).MainStopWatch.ElapsedMilliseconds}ms");
+                ((App)Application.Current).MainStopWatch.Stop();
+                if (_searchControl != null)
+                    _searchControl.Visibility =Visibility.Visible;
+
+                // AppLoaded becomes true only when the whole sequence completes. An early return
+                // or an exception leaves it false.
+                ViewModel.AppLoaded = true;
+
+                if (_lsbPaneButton != null)
+                    _lsbPaneButton.Visibility = Visibility.Visible;
+                if (_rsbPaneButton != null)
+                    _rsbPaneButton.Visibility = Visibility.Visible;
+
+                _avatarUserControl.Init(ViewModel);
+
+               
+            }
+
+
+            catch (Exception exc)
+            {
+                // Only one level of inner exception is included. When there is none, the message
+                // ends with an empty line.
+                var message = exc.InnerException == null ? string.Empty : exc.InnerException.Message;
+                MessageBox.Show("Helium failed to show the main window. Please contact support for assistance.\n\nInternal message:\n " + exc.Message + "\n" + message);
+                _log.Error("Failed to show main window. Phase:" + initPhase.ToString() + ".\nM:" + exc.Message, exc);
+                // MessageBox.Show blocks until the user dismisses it, so shutdown happens only
+                // after the error has been acknowledged.
+                Application.Current.Shutdown();
+            }
+        }
+    }
+}

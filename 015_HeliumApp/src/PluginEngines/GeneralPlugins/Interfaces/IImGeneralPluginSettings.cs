@@ -1,0 +1,7 @@
+namespace Helium.App.PluginEngines.GeneralPlugins.Interfaces;
+
+public interface IImGeneralPluginSettings
+{
+    string PluginsPath { get; }
+
+}

@@ -1,0 +1,11 @@
+namespace Helium.App.Types;
+
+/// <summary>
+/// Blank is the default value, which is not the same as Keep.
+/// </summary>
+public enum QuickTagChangeType
+{
+    Blank,
+    Keep,
+    Change
+}

@@ -1,0 +1,499 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Threading.Tasks;
+using Helium.App.Dal.Repositories;
+using Helium.App.Helpers;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Models.Types;
+using Helium.Business.Interfaces;
+using Telerik.Windows.Controls;
+
+namespace Helium.App.UserControls.Views;
+
+/// <summary>
+/// Holds one chart at a time; only the list matching SelectedEntityType is refreshed, the other two
+/// keep their last contents.
+/// </summary>
+public class NewChartsViewModel : ViewModelBase
+{
+    /// <summary>
+    /// The thumbnail loops stop once the count exceeds this, so up to 44 thumbnails can be
+    /// collected.
+    /// </summary>
+    private const int ThumbnailCount = 43;
+
+    private DateTime _selectedDate = DateTime.Today;
+    private ChartEntityType _selectedEntityType;
+    private ChartRangeType _selectedRange;
+    private string _title = string.Empty;
+    private bool _isLoading;
+    private string _totalLine1 = string.Empty;
+    private string _totalLine2 = string.Empty;
+    private string _totalLine3 = string.Empty;
+    private bool _hasTotals;
+    private bool _hasLoaded;
+
+    private ObservableCollection<HeliumAlbum> _albumThumbnails = new();
+    private ObservableCollection<AlbumChartItem> _albums = new();
+    private ObservableCollection<HeliumArtist> _artistThumbnails = new();
+    private ObservableCollection<ArtistChartItem> _artists = new();
+    private ObservableCollection<HeliumArtist> _trackThumbnails = new();
+    private ObservableCollection<TrackChartItem> _tracks = new();
+
+    public ChartEntityType SelectedEntityType
+    {
+        get => _selectedEntityType;
+        set
+        {
+            if (_selectedEntityType == value) return;
+            _selectedEntityType = value;
+            OnPropertyChanged(nameof(SelectedEntityType));
+            OnPropertyChanged(nameof(IsAlbumsVisible));
+            OnPropertyChanged(nameof(IsArtistsVisible));
+            OnPropertyChanged(nameof(IsTracksVisible));
+            // Fire-and-forget: errors from the load are not observed here, and a load already
+            // running makes this call return at once.
+            _ = LoadCurrentChartAsync();
+        }
+    }
+
+    public ChartRangeType SelectedRange
+    {
+        get => _selectedRange;
+        set
+        {
+            if (_selectedRange == value) return;
+            _selectedRange = value;
+            OnPropertyChanged(nameof(SelectedRange));
+            // The view reads IsDatePickerVisible straight from code-behind, so this notification
+            // only matters to bindings.
+            OnPropertyChanged(nameof(IsDatePickerVisible));
+            _ = LoadCurrentChartAsync();
+        }
+    }
+
+    public bool IsDatePickerVisible => _selectedRange is
+        ChartRangeType.Daily or ChartRangeType.Weekly or ChartRangeType.Monthly or ChartRangeType.Yearly;
+
+    public DateTime SelectedDate
+    {
+        get => _selectedDate;
+        set
+        {
+            if (_selectedDate == value) return;
+            _selectedDate = value;
+            OnPropertyChanged(nameof(SelectedDate));
+            // Rolling and overall charts ignore the date, so changing it there does not reload.
+            if (IsDatePickerVisible)
+            {
+                _ = LoadCurrentChartAsync();
+            }
+        }
+    }
+
+    public bool IsLoading
+    {
+        get => _isLoading;
+        set
+        {
+            _isLoading = value;
+            OnPropertyChanged(nameof(IsLoading));
+        }
+    }
+
+    public string Title
+    {
+        get => _title;
+        set
+        {
+            _title = value;
+            OnPropertyChanged(nameof(Title));
+        }
+    }
+
+    public bool HasTotals
+    {
+        get => _hasTotals;
+        set
+        {
+            _hasTotals = value;
+            OnPropertyChanged(nameof(HasTotals));
+        }
+    }
+
+    public string TotalLine1
+    {
+        get => _totalLine1;
+        set
+        {
+            _totalLine1 = value;
+            OnPropertyChanged(nameof(TotalLine1));
+        }
+    }
+
+    public string TotalLine2
+    {
+        get => _totalLine2;
+        set
+        {
+            _totalLine2 = value;
+            OnPropertyChanged(nameof(TotalLine2));
+        }
+    }
+
+    public string TotalLine3
+    {
+        get => _totalLine3;
+        set
+        {
+            _totalLine3 = value;
+            OnPropertyChanged(nameof(TotalLine3));
+        }
+    }
+
+    public ObservableCollection<HeliumAlbum> AlbumThumbnails
+    {
+        get => _albumThumbnails;
+        set
+        {
+            _albumThumbnails = value;
+            OnPropertyChanged(nameof(AlbumThumbnails));
+        }
+    }
+
+    public ObservableCollection<AlbumChartItem> Albums
+    {
+        get => _albums;
+        set
+        {
+            _albums = value;
+            OnPropertyChanged(nameof(Albums));
+        }
+    }
+
+    public ObservableCollection<HeliumArtist> ArtistThumbnails
+    {
+        get => _artistThumbnails;
+        set
+        {
+            _artistThumbnails = value;
+            OnPropertyChanged(nameof(ArtistThumbnails));
+        }
+    }
+
+    public ObservableCollection<ArtistChartItem> Artists
+    {
+        get => _artists;
+        set
+        {
+            _artists = value;
+            OnPropertyChanged(nameof(Artists));
+        }
+    }
+
+    public ObservableCollection<HeliumArtist> TrackThumbnails
+    {
+        get => _trackThumbnails;
+        set
+        {
+            _trackThumbnails = value;
+            OnPropertyChanged(nameof(TrackThumbnails));
+        }
+    }
+
+    public ObservableCollection<TrackChartItem> Tracks
+    {
+        get => _tracks;
+        set
+        {
+            _tracks = value;
+            OnPropertyChanged(nameof(Tracks));
+        }
+    }
+
+    public bool IsAlbumsVisible => _selectedEntityType == ChartEntityType.Albums;
+    public bool IsArtistsVisible => _selectedEntityType == ChartEntityType.Artists;
+    public bool IsTracksVisible => _selectedEntityType == ChartEntityType.Tracks;
+
+    public RelayCommand BrowseAlbumCommand { get; }
+    public RelayCommand BrowseArtistCommand { get; }
+    public RelayCommand BrowseTitleCommand { get; }
+
+    public NewChartsViewModel()
+    {
+        BrowseAlbumCommand = new RelayCommand(x => GeneralAppHelpers.GetMainWindow.ShowAlbumsDetails((int)x, true));
+        BrowseArtistCommand = new RelayCommand(x =>
+        {
+            var artist = ServiceLocator.Instance.ArtistViewBusiness.GetArtistByNameFromCache((string)x);
+            if (artist != null)
+                GeneralAppHelpers.GetMainWindow.ShowArtistDetails(artist.ArtistId, true);
+        });
+        BrowseTitleCommand = new RelayCommand(x => GeneralAppHelpers.GetMainWindow.ShowTrackDetails((int)x, true));
+    }
+
+    public async Task EnsureLoadedAsync()
+    {
+        // Only the first successful load is skipped; a failed load leaves _hasLoaded false so the
+        // next call retries.
+        if (_hasLoaded) return;
+        await LoadCurrentChartAsync();
+    }
+
+    private async Task LoadCurrentChartAsync()
+    {
+        // Selection changes during a load are dropped, not queued, so the chart can lag behind the
+        // selected tab or date until the next change.
+        if (IsLoading) return;
+
+        IsLoading = true;
+        // Cleared before loading so a load that throws is retried by EnsureLoadedAsync.
+        _hasLoaded = false;
+
+        try
+        {
+            // Entity, range and date are read from fields now and again inside the loaders, so
+            // each load uses the values current when it reaches them.
+            var chartType = BuildChartType(_selectedEntityType, _selectedRange);
+            switch (_selectedEntityType)
+            {
+                case ChartEntityType.Albums:
+                    await LoadAlbumChartAsync(chartType, _selectedDate);
+                    break;
+                case ChartEntityType.Artists:
+                    await LoadArtistChartAsync(chartType, _selectedDate);
+                    break;
+                case ChartEntityType.Tracks:
+                    await LoadTrackChartAsync(chartType, _selectedDate);
+                    break;
+            }
+
+            _hasLoaded = true;
+        }
+        finally
+        {
+            IsLoading = false;
+        }
+    }
+
+    private async Task LoadAlbumChartAsync(ChartTypes chartType, DateTime date)
+    {
+        var sb = ServiceLocator.Instance.StatisticsBusiness;
+
+        var res = await sb.GetAlbumCharts(chartType, date);
+
+        foreach (var item in res)
+        {
+            // Names are filled in before the thumbnail pass and before binding, so blank names
+            // show a translated placeholder.
+            if (string.IsNullOrEmpty(item.Name))
+                item.Name = TranslationHelper.GetString("UntitledAlbum");
+        }
+
+        var thumbnails = new List<HeliumAlbum>();
+        foreach (var item in res)
+        {
+            var album = ServiceLocator.Instance.AlbumCache.GetById(item.Id);
+            if (album != null)
+            {
+                thumbnails.Add(album);
+            }
+            // Albums missing from the cache are skipped and do not count toward the limit.
+            if (thumbnails.Count > ThumbnailCount) break;
+        }
+
+        // All three loaders ask for the artist totals, whatever entity is shown.
+        var totals = await sb.GetArtistTotals(chartType, date);
+        UpdateTotals(totals, chartType);
+
+        // The collections are replaced last, so the title and totals change just before the rows.
+        Title = ComposeTitle(_selectedEntityType, _selectedRange, date);
+
+        Albums = new ObservableCollection<AlbumChartItem>(res);
+        AlbumThumbnails = new ObservableCollection<HeliumAlbum>(thumbnails);
+    }
+
+    private async Task LoadArtistChartAsync(ChartTypes chartType, DateTime date)
+    {
+        var sb = ServiceLocator.Instance.StatisticsBusiness;
+
+        var res = await sb.GetArtistCharts(chartType, date);
+
+        foreach (var item in res)
+        {
+            if (string.IsNullOrEmpty(item.Name))
+                item.Name = TranslationHelper.GetString("UntitledArtist");
+        }
+
+        var thumbnails = new List<HeliumArtist>();
+        foreach (var item in res)
+        {
+            // Duplicate artist names, compared case-insensitively in the current culture, produce
+            // one thumbnail; the limit check runs only for names not seen before.
+            if (thumbnails.Find(x => x.ArtistName.Equals(item.Name, StringComparison.CurrentCultureIgnoreCase)) == null)
+            {
+                var artist = ServiceLocator.Instance.ArtistViewBusiness.GetArtistByNameFromCache(item.Name);
+                if (artist != null)
+                    thumbnails.Add(artist);
+                // With 43, the loop breaks after the 44th artist is added.
+                if (thumbnails.Count > ThumbnailCount) break;
+            }
+        }
+
+        var totals = await sb.GetArtistTotals(chartType, date);
+        UpdateTotals(totals, chartType);
+
+        Title = ComposeTitle(_selectedEntityType, _selectedRange, date);
+
+        Artists = new ObservableCollection<ArtistChartItem>(res);
+        ArtistThumbnails = new ObservableCollection<HeliumArtist>(thumbnails);
+    }
+
+    private async Task LoadTrackChartAsync(ChartTypes chartType, DateTime date)
+    {
+        var sb = ServiceLocator.Instance.StatisticsBusiness;
+
+        var res = await sb.GetTrackCharts(chartType, date);
+
+        foreach (var item in res)
+        {
+            if (string.IsNullOrEmpty(item.Title))
+                item.Title = TranslationHelper.GetString("UntitledTrack");
+        }
+
+        var thumbnails = new List<HeliumArtist>();
+        foreach (var item in res)
+        {
+            // Track thumbnails are the artists of the charted tracks, one per distinct artist
+            // name.
+            if (thumbnails.Find(x => x.ArtistName.Equals(item.Artist, StringComparison.CurrentCultureIgnoreCase)) == null)
+            {
+                var artist = ServiceLocator.Instance.ArtistViewBusiness.GetArtistByNameFromCache(item.Artist);
+                if (artist != null)
+                    thumbnails.Add(artist);
+                if (thumbnails.Count > ThumbnailCount) break;
+            }
+        }
+
+        var totals = await sb.GetArtistTotals(chartType, date);
+        UpdateTotals(totals, chartType);
+
+        Title = ComposeTitle(_selectedEntityType, _selectedRange, date);
+
+        Tracks = new ObservableCollection<TrackChartItem>(res);
+        TrackThumbnails = new ObservableCollection<HeliumArtist>(thumbnails);
+    }
+
+    private void UpdateTotals(ChartTotals totals, ChartTypes chartType)
+    {
+        // The lines are always filled; HasTotals alone decides whether they are shown.
+        TotalLine1 = $"{TranslationHelper.GetString("UniqueArtists")}: {totals.UniqueArtists}";
+        TotalLine2 = $"{TranslationHelper.GetString("TotalPlays")}: {totals.TotalPlays}";
+        TotalLine3 = $"{TranslationHelper.GetString("TotalTracks")}: {totals.TotalTracks}";
+        // Totals apply only to calendar periods (daily, weekly, monthly, yearly); rolling and
+        // all-time charts hide them.
+        HasTotals = chartType is ChartTypes.DailyArtists or ChartTypes.MonthlyArtists or
+            ChartTypes.WeeklyArtists or ChartTypes.YearlyArtists or ChartTypes.DailyTracks or
+            ChartTypes.MonthlyTracks or ChartTypes.WeeklyTracks or ChartTypes.YearlyTracks or
+            ChartTypes.DailyAlbums or ChartTypes.MonthlyAlbums or ChartTypes.WeeklyAlbums or
+            ChartTypes.YearlyAlbums;
+    }
+
+    /// <summary>
+    /// Every entity/range pair maps to its own chart type; any unknown value falls back to rolling
+    /// three-month albums.
+    /// </summary>
+    internal static ChartTypes BuildChartType(ChartEntityType entity, ChartRangeType range)
+    {
+        return (entity, range) switch
+        {
+            (ChartEntityType.Albums, ChartRangeType.Rolling3Months) => ChartTypes.Rolling3MonthAlbums,
+            (ChartEntityType.Albums, ChartRangeType.Rolling6Months) => ChartTypes.Rolling6MonthAlbums,
+            (ChartEntityType.Albums, ChartRangeType.RollingYearly) => ChartTypes.RollingYearlyAlbums,
+            (ChartEntityType.Albums, ChartRangeType.Overall) => ChartTypes.AllTimeAlbums,
+            (ChartEntityType.Albums, ChartRangeType.Daily) => ChartTypes.DailyAlbums,
+            (ChartEntityType.Albums, ChartRangeType.Weekly) => ChartTypes.WeeklyAlbums,
+            (ChartEntityType.Albums, ChartRangeType.Monthly) => ChartTypes.MonthlyAlbums,
+            (ChartEntityType.Albums, ChartRangeType.Yearly) => ChartTypes.YearlyAlbums,
+            (ChartEntityType.Artists, ChartRangeType.Rolling3Months) => ChartTypes.Rolling3MonthArtists,
+            (ChartEntityType.Artists, ChartRangeType.Rolling6Months) => ChartTypes.Rolling6MonthArtists,
+            (ChartEntityType.Artists, ChartRangeType.RollingYearly) => ChartTypes.RollingYearlyArtists,
+            (ChartEntityType.Artists, ChartRangeType.Overall) => ChartTypes.AllTimeArtists,
+            (ChartEntityType.Artists, ChartRangeType.Daily) => ChartTypes.DailyArtists,
+            (ChartEntityType.Artists, ChartRangeType.Weekly) => ChartTypes.WeeklyArtists,
+            (ChartEntityType.Artists, ChartRangeType.Monthly) => ChartTypes.MonthlyArtists,
+            (ChartEntityType.Artists, ChartRangeType.Yearly) => ChartTypes.YearlyArtists,
+            (ChartEntityType.Tracks, ChartRangeType.Rolling3Months) => ChartTypes.Rolling3MonthTracks,
+            (ChartEntityType.Tracks, ChartRangeType.Rolling6Months) => ChartTypes.Rolling6MonthTracks,
+            (ChartEntityType.Tracks, ChartRangeType.RollingYearly) => ChartTypes.RollingYearlyTracks,
+            (ChartEntityType.Tracks, ChartRangeType.Overall) => ChartTypes.AllTimeTracks,
+            (ChartEntityType.Tracks, ChartRangeType.Daily) => ChartTypes.DailyTracks,
+            (ChartEntityType.Tracks, ChartRangeType.Weekly) => ChartTypes.WeeklyTracks,
+            (ChartEntityType.Tracks, ChartRangeType.Monthly) => ChartTypes.MonthlyTracks,
+            (ChartEntityType.Tracks, ChartRangeType.Yearly) => ChartTypes.YearlyTracks,
+            _ => ChartTypes.Rolling3MonthAlbums
+        };
+    }
+
+    private static int GetWeekNumber(DateTime date)
+    {
+        // Week numbering follows the first-four-day rule with Monday first, as in ISO 8601, e.g.
+        // Thursday 1 January gives week 1 for that week, but the calendar itself comes from the
+        // current culture.
+        return CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(date, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
+    }
+
+    private static string ComposeTitle(ChartEntityType entity, ChartRangeType range, DateTime date)
+    {
+        var entityKey = entity switch
+        {
+            ChartEntityType.Albums => "Albums",
+            ChartEntityType.Artists => "Artists",
+            ChartEntityType.Tracks => "Tracks",
+            _ => "Albums"
+        };
+
+        var topKey = entity switch
+        {
+            ChartEntityType.Albums => "TopAlbumsFor",
+            ChartEntityType.Artists => "TopArtistsFor",
+            ChartEntityType.Tracks => "TopTracksFor",
+            _ => "TopAlbumsFor"
+        };
+
+        // Rolling and overall titles use the entity name; calendar ranges use the "top ... for"
+        // key plus the date part.
+        return range switch
+        {
+            ChartRangeType.Rolling3Months => $"{TranslationHelper.GetString(entityKey)}: {TranslationHelper.GetString("RollingThreeMonths")}",
+            ChartRangeType.Rolling6Months => $"{TranslationHelper.GetString(entityKey)}: {TranslationHelper.GetString("RollingSixMonths")}",
+            ChartRangeType.RollingYearly => $"{TranslationHelper.GetString(entityKey)}: {TranslationHelper.GetString("RollingYearly")}",
+            ChartRangeType.Overall => $"{TranslationHelper.GetString(entityKey)}: {TranslationHelper.GetString("Overall")}",
+            ChartRangeType.Daily => $"{TranslationHelper.GetString(topKey)}: {date.ToShortDateString()}",
+            ChartRangeType.Weekly => ComposeTitleWeekly(topKey, date),
+            ChartRangeType.Monthly => ComposeTitleMonthly(topKey, date),
+            ChartRangeType.Yearly => $"{TranslationHelper.GetString(topKey)}: {date.Year}",
+            _ => string.Empty
+        };
+    }
+
+    private static string ComposeTitleWeekly(string topKey, DateTime date)
+    {
+        var weekNumber = GetWeekNumber(date);
+        var weekStart = date.FirstDateInWeek();
+        // The end date is seven days after the start, so a week starting Monday 5 shows 5 to 12.
+        var weekEnd = weekStart.AddDays(7);
+        return $"{TranslationHelper.GetString(topKey)} {TranslationHelper.GetString("week")} {weekNumber}, {weekStart.ToShortDateString()}-{weekEnd.ToShortDateString()}";
+    }
+
+    private static string ComposeTitleMonthly(string topKey, DateTime date)
+    {
+        var monthName = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(date.Month);
+        // Capitalises the first letter only, e.g. "mars" becomes "Mars"; the rest of the culture's
+        // month name is kept as is.
+        var properMonthName = char.ToUpper(monthName[0]) + monthName[1..];
+        return $"{TranslationHelper.GetString(topKey)}: {properMonthName}, {date.Year}";
+    }
+}

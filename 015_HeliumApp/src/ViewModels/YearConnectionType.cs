@@ -1,0 +1,11 @@
+namespace Helium.App.ViewModels;
+
+/// <summary>
+/// default(YearConnectionType) is Artist.
+/// </summary>
+public enum YearConnectionType
+{
+    Artist,
+    Genre,
+    Label
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Data;
+using System.Data.SqlServerCe;
+using System.Data.SqlClient;
+
+using MySql.Data.MySqlClient;
+
+using Helium.Abstractions.Types;
+using Helium.Abstractions.Interfaces;
+
+namespace Helium.Dal.Core
+{
+    /// <summary>
+    /// Container class for connection value objects, with actual database connection and connection methods
+    /// </summary>
+    public class Connection : IConnection
+    {
+        /// <summary>
+        /// The MySQL string names a database; the _CREATE variant below omits it so the server can
+        /// be reached before the library database exists.
+        /// </summary>
+        private const string CONNECTION_STRING_MYSQL = "SERVER={0};DATABASE={1};USER ID={2};PASSWORD={3};PORT={4};charset=utf8;";
+        private const string CONNECTION_STRING_MYSQL_CREATE = "SERVER={0};USER ID={1};PASSWORD={2};PORT={3};charset=utf8;";
+        /// <summary>
+        /// Max Database Size and Max Buffer Size are fixed here for every embedded database file
+        /// this class opens.
+        /// </summary>
+        private const string CONNECTION_STRING_SQLSERVER_CE = "Data Source={0};Persist Security Info=False;Max Database Size=2048;Max Buffer Size=4096";
+        /// <summary>
+        /// Integrated Security is used only when no user name is given; the SQL_AUTH variant below
+        /// is chosen otherwise.
+        /// </summary>
+        private const string CONNECTION_STRING_SQLSERVER = "Data Source={0};Initial Catalog={1};Integrated Security=True;Connection Timeout=10";
+        /// <summary>
+        /// User name and password are wrapped in double quotes inside the connection string, so
+        /// values containing semicolons stay in one keyword.
+        /// </summary>
+        private const string CONNECTION_STRING_SQLSERVER_SQL_AUTH = "Data Source={0};Initial Catalog={1};User ID=\"{2}\";Password=\"{3}\";Connection Timeout=10";
+
+        private IConnectionData _connectionData;
+        
+        public int UserId { get; set; }
+        
+        public Connection(IConnectionData connectionData)
+        {
+            DatabaseType = connectionData.DatabaseType;
+            UserId = connectionData.UserId;
+            
+            // The connection object is created but never opened here; callers open it themselves.
+            createConnection(connectionData);
+        }
+
+        public IConnectionData ConnectionData => _connectionData;
+
+        public void Reconnect()
+        {
+            // Reconnect builds a new connection object from the stored data and replaces the old
+            // one without closing it.
+            createConnection(_connectionData);
+        }
+
+        private void createConnection(IConnectionData connectionData)
+        {
+            // Stored first so Reconnect and ConnectionData see the same data even if the switch
+            // below creates nothing.
+            _connectionData = connectionData;
+            var connectionString = string.Empty;
+
+            switch (connectionData.DatabaseType)
+            {
+                case DatabaseTypes.SqlServerCe:
+                    connectionString = string.Format(CONNECTION_STRING_SQLSERVER_CE, connectionData.Filename);
+                    DatabaseConnection = new SqlCeConnection(connectionString);
+                    break;
+                case DatabaseTypes.SqlServer2008:
+                    // An empty or null user name selects Windows authentication; any other value
+                    // switches to SQL Server authentication.
+                    if(string.IsNullOrEmpty(connectionData.Username))
+                        connectionString = string.Format(CONNECTION_STRING_SQLSERVER, connectionData.Server, connectionData.Database);
+                    else
+                    {
+                        connectionString = string.Format(CONNECTION_STRING_SQLSERVER_SQL_AUTH, 
+                            connectionData.Server, connectionData.Database, connectionData.Username, connectionData.Password);
+                    }
+                    DatabaseConnection = new SqlConnection(connectionString);
+                    break;
+                case DatabaseTypes.MySql:
+                    // Without a database name, MySQL connects to the server only, which is what
+                    // creating the database requires.
+                    if (!string.IsNullOrEmpty(connectionData.Database))
+                        connectionString = string.Format(CONNECTION_STRING_MYSQL, connectionData.Server, connectionData.Database, connectionData.Username, connectionData.Password, connectionData.Port);
+                    else
+                        connectionString = string.Format(CONNECTION_STRING_MYSQL_CREATE, connectionData.Server, connectionData.Username, connectionData.Password, connectionData.Port);
+
+                    DatabaseConnection = new MySqlConnection(connectionString);
+                    break;
+                // For any other database type DatabaseConnection keeps its previous value, which
+                // is null on first construction.
+                default:
+                    break;
+            }
+        }
+
+        public DatabaseTypes DatabaseType { get; set; }
+        public IDbConnection DatabaseConnection { get; set; }
+
+        /// <summary>
+        /// Dispose only closes the connection; it does not dispose the underlying connection
+        /// object.
+        /// </summary>
+        public void Dispose()
+        {
+            // MySQL throws an error if we try to close when not open, so only close a connection that is not closed.
+            if (DatabaseConnection != null)
+            {
+                if(DatabaseConnection.State != ConnectionState.Closed)
+                {
+                    DatabaseConnection.Close();
+                }
+            }
+        }
+    }
+}

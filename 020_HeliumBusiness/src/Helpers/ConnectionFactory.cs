@@ -1,0 +1,20 @@
+using Helium.Abstractions.Interfaces;
+using Helium.App.Dal.Helpers;
+using Helium.Dal.Core;
+
+namespace Helium.Business.Helpers
+{
+    public static class ConnectionFactory
+    {
+        /// <summary>
+        /// Each call returns a new Connection built from the connection data held by
+        /// ConnectionDataManager at that moment.
+        /// </summary>
+        public static IConnection CreateConnection()
+        {
+            var connectionData = ConnectionDataManager.Instance.ConnectionData;
+            var connection = new Connection(connectionData);
+            return connection;
+        }
+    }
+}

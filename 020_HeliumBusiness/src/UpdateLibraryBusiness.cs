@@ -1,0 +1,157 @@
+using Helium.Abstractions.Interfaces;
+using Helium.Abstractions.Interfaces.Dal;
+using Helium.Abstractions.Models;
+using Helium.Abstractions.Types;
+using Helium.App.Interfaces;
+using Helium.App.Models.Types;
+using Helium.Business.Caches;
+using Helium.Models;
+using Helium.Models.Types;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Helium.Business
+{
+    public class UpdateLibraryBusiness : IUpdateLibraryBusiness
+    {
+        private readonly IUpdateLibrary _dal = null;
+        private readonly ILog _log = null;
+        public List<string> PathToUpdate { get; set; }
+        public IProgressUpdater ProgressUpdater { get; set; }
+        public ICancellation Cancellation { get; set; }
+        public HashSet<int> AffectedAlbumIds { get;  private set; }
+        public List<int> AffectedTrackIds { get; private set; }
+        public UpdateLibraryBusiness(ILog log, IUpdateLibrary dal)
+        {
+            _log = log;
+            _dal = dal;
+        }
+
+        public List<AddToDbFolder> GetSyncFolders()
+        {
+            return _dal.GetSyncFolders();
+        }
+
+        public int DeletedFiles { get; private set; }
+        public async Task<List<string>> PerformUpdate(List<string> paths, List<string> filters)
+        {
+            // Bind progress and cancellation before the update so the data layer can report and
+            // stop during the scan.
+            _dal.BindInterfaces(Cancellation, ProgressUpdater);
+
+            var res = new List<string>();
+            try
+            {
+                res = await _dal.PerformUpdate(paths, filters);
+
+                if (_dal.DeletedArtists != null)
+                {
+                    foreach (var artist in _dal.DeletedArtists)
+                    {
+                        // The data layer reports deleted artists by name, but the cache is keyed
+                        // by artist id, so look up the id first.
+                        var itemToRemove = ArtistCache.Artists.FirstOrDefault(x => x.Value.ArtistName.Equals(artist));
+                        ArtistCache.Artists.Remove(itemToRemove.Value.ArtistId);
+                    }
+                }
+
+                if (_dal.DeletedTracks != null)
+                {
+                    foreach (var detailId in _dal.DeletedTracks)
+                    {
+                        TracksCache.Tracks.Remove(detailId);
+                    }
+
+                    // Counts deleted tracks only; removed sub-tracks are not included.
+                    DeletedFiles = _dal.DeletedTracks.Count;
+                }
+                else
+                {
+                    DeletedFiles = 0;
+                }
+
+                if (_dal.DeletedSubtracks != null)
+                {
+                    foreach (var detailId in _dal.DeletedSubtracks)
+                    {
+                        // Materialize the matches before removing them, so the dictionary is not
+                        // changed while it is being enumerated.
+                        var subtracks = TracksCache.Tracks.Where(x => x.Value.ParentDetailId == detailId).ToList();
+                        foreach (var item in subtracks)
+                            TracksCache.Tracks.Remove(item.Key);
+                    }
+                }
+
+
+                if (_dal.DeletedAlbums != null)
+                {
+                    foreach (var albumId in _dal.DeletedAlbums)
+                    {
+                        AlbumCache.Albums.Remove(albumId);
+                    }
+                }
+
+                // Only set on success; after a failure the values from the previous run stay.
+                AffectedAlbumIds = _dal.AffectedAlbumIds;
+                AffectedTrackIds = _dal.AffectedTrackIds;
+            }
+            catch (Exception ex)
+            {
+                // Errors are logged, not thrown. The caller gets an empty list if the data layer
+                // call failed.
+                _log.Error($"Error updating library: {ex.Message} st:{ex.StackTrace}", false);
+            }
+
+            return res;
+        }
+
+        public IEnumerable<int> RenameFiles(IEnumerable<RenamedFile> files)
+        {
+            // Entries with an Id of zero or less are neither renamed nor used to find albums.
+            var realRenamedFiles = files.Where(x => x.Id > 0).ToList();
+
+            // Rename
+            _dal.RenameFiles(realRenamedFiles);
+            var ids = new List<int>();
+
+            // Get Album IDs
+            foreach (var item in realRenamedFiles)
+            {
+                var track = TracksCache.Tracks[item.Id];
+                // Each album id is kept once, in first-seen order. For example, tracks in albums
+                // 3, 3 and 5 give [3, 5].
+                if (ids.IndexOf(track.AlbumId) == -1)
+                    ids.Add(track.AlbumId);
+            }
+
+            // Get new album paths.
+            var newPaths = new List<string>();
+            var oldPicPaths = new List<string>();
+
+            foreach (var id in ids)
+            {
+                try
+                {
+                    var album = AlbumCache.Albums[id];
+                    oldPicPaths.Add(album.AlbumPicturePath);
+                    newPaths.Add(album.AlbumPath);
+                }
+                catch
+                {
+                }
+            }
+
+            _dal.UpdateAlbumPicturePathsAfterRename(realRenamedFiles, oldPicPaths, newPaths, ids);
+            return ids;
+        }
+
+        public List<string> GetRootPaths => _dal.GetRootPaths;
+
+        public List<string> GetChildPaths(string path)
+        {
+            return _dal.GetChildPaths(path);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Threading;
+using System.Threading.Tasks;
+using BrateRix.Types;
+
+namespace BrateRix.Abstractions.Interfaces
+{
+    public interface IArtistPicture
+    {
+        /// <summary>
+        /// Each found picture goes to updateAction; the task carries no result.
+        /// </summary>
+        Task GetArtistPicture(PluginArtist artist, CancellationToken ct, System.Action<PluginImage> updateAction);
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrateRix.Abstractions.Interfaces
+{
+    /// <summary>
+    /// Where plugins are loaded from.
+    /// </summary>
+    public interface IPluginEngineSettings
+    {
+        string PluginsPath { get; }
+    }
+}

@@ -1,0 +1,57 @@
+namespace Helium.App.Models.Types
+{
+	/// <summary>
+	/// list of available keyboard commands
+	/// </summary>
+	public enum AvailableKeyCommands
+	{
+		None,
+		TagEditor,
+		AdvancedTagEditor,
+		DefaultTagEditor,
+		Splitter,
+		Converter,
+		PlayNow,
+		QueueNext,
+		QueueLast,
+		NowPlaying,
+		PlayQueue,
+		AdvancedSearch,
+		LibraryManagement,
+		AddToLibrary,
+		TagToFilename,
+		RunScript,
+		AddToPlaylist,
+		ToggleEditMode,
+		Properties,
+		Options,
+		CdRipper,
+		UpdateLibrary,
+		MusicExplorer,
+		ReleasesView,
+		ArtistsView,
+		LabelsView,
+		TracksView,
+		PlaylistsView,
+		GenresView,
+		YearsView,
+		StatisticsView,
+		SearchResults,
+		ToggleNavigationPaneWidth,
+		ToggleGraphicPositionBar,
+		EditSubtracks,
+		AnalyseFiles,
+		DownloadAlbumPictures,
+		DownloadArtistPictures,
+		EqOptions,
+		ToggleEq,
+		CalculateTrackGain,
+		CalculateAlbumGain,
+		ExecuteDefaultScript,
+		EditArtist,
+		QuickTagEditor,
+		MyComputerView,
+		DownloadPicture,
+		ChangePicture
+	}
+}

@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using Helium.Models.Helpers;
+using Newtonsoft.Json;
+using System.IO;
+
+namespace Helium.App.Models.Types
+{
+    public class EqItem
+    {
+        public string Name { get; set; }
+        /// <summary>
+        /// Eleven band values per preset. The file stores them with the opposite sign to the one
+        /// used in memory.
+        /// </summary>
+        public int[] EqData = new int[11];
+
+    }
+
+    public class EqManager : IEqManager
+    {
+        public List<EqItem> Presets
+        {
+            get;
+            private set;
+        }
+
+        /// <summary>
+        /// Negates each value on load. When the file is missing, Presets stays null and AddPreset
+        /// fails silently.
+        /// </summary>
+        private void LoadPresets()
+        {
+            string filename = TalrofenHelpers.EqPresetsFile;
+            if (File.Exists(filename))
+            {
+                string json = File.ReadAllText(filename);
+                List<EqItem> presets = JsonConvert.DeserializeObject<List<EqItem>>(json);
+                Presets = presets;
+                foreach (EqItem item in Presets)
+                {
+                    for (int i = 0; i < item.EqData.Length; i++)
+                    {
+                       item.EqData[i] = -item.EqData[i];
+                    }
+                }
+            }
+        }
+
+        public EqManager()
+        {
+            LoadPresets();
+        }
+
+        public void AddPreset(EqItem item)
+        {
+            if (item == null)
+                return;
+
+            try
+            {
+                Presets.Add(item);
+                // Negates every preset back to file sign before saving. The reload that follows
+                // restores the in-memory sign.
+                foreach(EqItem _item in Presets)
+                {
+                    for (int i = 0; i < _item.EqData.Length; i++)
+                    {
+                        _item.EqData[i] = -_item.EqData[i];
+                    }
+                }
+                string json = JsonConvert.SerializeObject(Presets, Formatting.Indented);
+                File.WriteAllText(TalrofenHelpers.EqPresetsFile, json);
+               
+                LoadPresets();
+            }
+            catch { }
+        }
+    
+    }
+}

@@ -1,0 +1,15 @@
+namespace Helium.Models
+{
+	/// <summary>
+	/// Field Types for managing template
+	/// </summary>
+	public enum ArtistTemplateFieldTypes
+	{
+		/// <summary>
+		/// Text is 0, the default field type.
+		/// </summary>
+		Text,
+		YearLink,
+		Url,
+	}
+}

@@ -1,0 +1,13 @@
+using Helium.Abstractions.Types;
+
+namespace Helium.App.Classes
+{
+    /// <summary>
+    /// Pairs a conversion mode with the text shown for it in a selection list.
+    /// </summary>
+    public class ConversionComboItem
+    {
+        public ConversionModes Mode { get; set; }
+        public string DisplayName { get; set; }
+    }
+}

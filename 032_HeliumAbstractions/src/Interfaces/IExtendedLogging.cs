@@ -1,0 +1,11 @@
+namespace Helium.Abstractions.Interfaces
+{
+    // on top of normal logging
+    public interface IExtendedLogging
+    {
+        /// <summary>
+        /// The sql statement currently running, kept so it can be logged.
+        /// </summary>
+        string ActiveSql { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Helium.Abstractions.Interfaces
+{
+    public interface IPluginEngineSettings
+    {
+        #region Properties
+
+        /// <summary>
+        /// Folder searched for plugins.
+        /// </summary>
+        string PluginsPath { get; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+namespace Helium.Abstractions.Interfaces
+{
+    public interface IProgressUpdater
+    {
+        void UpdateUi(int value);
+        /// <summary>
+        /// Reports progress within one step of a multi step operation.
+        /// </summary>
+        void UpdateUiMultipleSteps(int value, int totalSteps, int currentStep);
+    }
+}

@@ -1,0 +1,16 @@
+using ZalreLia.Abstractions.Interfaces;
+
+using NeonScripting;
+
+namespace Helium.Abstractions.Interfaces.TagToFilename
+{
+    public interface IAudioFileTemplateParser
+    {
+        // Pass an IIMAudioFile and populate the relevant fields 
+        // used to get more info when moving a file based on the template
+        void Process(ref IIMAudioFile audioFile);
+
+        // used when parsing a file from the database
+        void Process(ref INeonTrack neonTrack);
+    }
+}

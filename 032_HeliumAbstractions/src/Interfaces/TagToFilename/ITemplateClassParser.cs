@@ -1,0 +1,14 @@
+using NeonScripting;
+
+using TagToFilename.Models;
+
+namespace Helium.Abstractions.Interfaces.TagToFilename
+{
+    public interface ITemplateClassParser
+    {
+        /// <summary>
+        /// Resolves the template against one track's values.
+        /// </summary>
+        global::TagToFilename.Models.IParsedTemplate Parse(ITemplate template, INeonTrack audioFile);
+    }
+}

@@ -1,0 +1,13 @@
+namespace Helium.Abstractions.Types; 
+
+/// <summary>
+/// IsEmpty and IsNotEmpty take no comparison value.
+/// </summary>
+public enum TemperatureOperators {
+    Is,
+    IsNot,
+    IsAtLeast,
+    IsAtMost,
+    IsEmpty,
+    IsNotEmpty
+}

@@ -1,0 +1,12 @@
+using WeltaVan;
+
+namespace Helium.Api.Utils.Helpers;
+
+public class DatabaseHelper {
+  #region Methods
+
+  public static bool IsFileBasedDatabase(DatabaseTypes databaseType) =>
+    databaseType == DatabaseTypes.FLAT;
+
+  #endregion
+}

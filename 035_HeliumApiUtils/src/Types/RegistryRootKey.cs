@@ -1,0 +1,5 @@
+namespace Helium.Api.Utils.Types;
+
+public enum RegistryRootKey {
+  HKEY_CURRENT_USER,
+}

@@ -1,0 +1,3 @@
+using System.Reflection;
+
+[assembly: AssemblyVersion("12.4.14760.0")]

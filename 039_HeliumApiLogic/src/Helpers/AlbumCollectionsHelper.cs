@@ -1,0 +1,15 @@
+using Helium.Abstractions.Interfaces.Helpers;
+
+namespace Helium.Api.Logic.Helpers
+{
+    public class AlbumCollectionsHelper : IAlbumCollectionsHelper
+    {
+        /// <summary>
+        /// Always returns an empty string, whatever the album id.
+        /// </summary>
+        public string GetContainedAlbumCollections(int albumId)
+        {
+            return string.Empty;
+        }
+    }
+}

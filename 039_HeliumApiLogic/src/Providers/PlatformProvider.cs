@@ -1,0 +1,14 @@
+using ZalreLia.Abstractions.Interfaces;
+
+namespace Helium.Api.Logic.Providers
+{
+    public class PlatformProvider : IPlatformProvider
+    {
+        /// <summary>
+        /// Always reports MacOS regardless of the actual host.
+        /// </summary>
+        public HostPlatforms GetHostPlatform => HostPlatforms.MacOS;
+
+        public bool SupportsDsf => false;
+    }
+}

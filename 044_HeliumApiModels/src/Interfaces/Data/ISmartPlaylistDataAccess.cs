@@ -1,0 +1,20 @@
+using Helium.Api.Models.Entities;
+using System.Collections.Generic;
+
+namespace Helium.Api.Models.Interfaces.Data;
+
+/// <summary>
+/// Read-only access to smart playlists and their folders.
+/// </summary>
+public interface ISmartPlaylistDataAccess
+{
+	IEnumerable<SmartPlaylist> GetByFolder(int? folderId = null);
+
+	IEnumerable<PlaylistFolder> GetFoldersByParent(int? parentId = null);
+
+	PlaylistFolder GetFolder(int folderId);
+
+	IEnumerable<SmartPlaylist> GetAll();
+
+	SmartPlaylist Get(int id);
+}

@@ -1,0 +1,14 @@
+using Helium.Api.Models.Entities;
+using Helium.Api.Models.Entities.Request;
+using Helium.Api.Models.ViewModels;
+
+namespace Helium.Api.Models.Interfaces.Services;
+
+/// <summary>
+/// Browses folders on disk below the configured root folders.
+/// </summary>
+public interface IFolderService
+{
+    FolderViewModel GetFolderResponse(FolderRequest request);
+    List<Folder> GetRootFolders();
+}

@@ -1,0 +1,12 @@
+namespace Helium.Api.Models.Types;
+
+/// <summary>
+/// Other is 99, which leaves room for new kinds without renumbering.
+/// </summary>
+public enum ImageType
+{
+    Artist = 0,
+    Album = 1,
+    Label = 2,
+    Other = 99
+}

@@ -1,0 +1,49 @@
+using System.IO;
+using Helium.Api.Common.Hubs;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Utils;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.FileProviders;
+using Serilog;
+
+namespace Helium.Api.Common.Infrastructure.Composition
+{
+	public static class MiddlewareComposition
+	{
+		public static void ComposeMiddleware(this WebApplication app, IApiConfiguration apiConfiguration)
+		{
+			// Only serve static web files for the Streamer product
+			if (ApiGlobals.ApiProduct == ApiProduct.Streamer)
+			{
+				app.UseFileServer(new FileServerOptions
+				{
+					FileProvider = new PhysicalFileProvider(Path.Combine(apiConfiguration.WwwPath)),
+					EnableDefaultFiles = true,
+					DefaultFilesOptions = { DefaultFileNames = new List<string> { "index.html", "favicon.ico" } }
+				});
+			}
+
+			app.UseSerilogRequestLogging();
+			app.UseCors("AllowAllOrigins");
+			app.UseAuthentication();
+			app.UseAuthorization();
+			app.MapControllers();
+
+			// Only register SignalR hubs and the SPA fallback for the Streamer product
+			if (ApiGlobals.ApiProduct == ApiProduct.Streamer)
+			{
+				app.MapHub<AddToDatabaseHub>("/hubs/db");
+				app.MapFallbackToFile("index.html", new StaticFileOptions
+				{
+					FileProvider = new PhysicalFileProvider(Path.Combine(apiConfiguration.WwwPath))
+				});
+			}
+
+			// Only register the remote hub for the Remote product
+			if (ApiGlobals.ApiProduct == ApiProduct.Remote)
+			{
+				app.MapHub<RemoteHub>("/hubs/remote");
+			}
+		}
+	}
+}

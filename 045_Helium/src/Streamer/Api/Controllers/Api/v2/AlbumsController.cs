@@ -1,0 +1,228 @@
+using System;
+using Helium.Abstractions.Interfaces;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Streamer.Api.Controllers.Api.v2.Base;
+using Streamer.Models.Entities.Filters;
+using Streamer.Models.Entities.Request;
+using Streamer.Models.Interfaces;
+using Streamer.Models.Interfaces.Services;
+using Streamer.Models.ViewModels;
+
+namespace Streamer.Api.Controllers.Api.v2
+{
+    /// <summary>
+    /// Every action catches all exceptions, logs them and answers with a bare 500, so clients never
+    /// see the exception text.
+    /// </summary>
+    public class AlbumsController : ApiV2ControllerBase
+    {
+        private readonly IAlbumService _albumService;
+        private readonly IExceptionLess _exceptionLess;
+        private readonly ILog _log;
+
+        public AlbumsController(IAlbumService albumService, IExceptionLess exceptionLess, ILog log)
+        {
+            _albumService = albumService;
+            _exceptionLess = exceptionLess;
+            _log = log;
+        }
+
+        /// <summary>
+        /// An empty route binds to the controller's base path; the filter is bound from the query
+        /// string by model binding.
+        /// </summary>
+        [Route("")]
+        public IActionResult Get(AlbumFilter albumFilter)
+        {
+            try
+            {
+                var albumsViewModel = _albumService.GetAll(albumFilter);
+
+                return Ok(albumsViewModel);
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Unable to get albums.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        /// <summary>
+        /// The id segment must parse as an int; a non-numeric id fails binding and the action still
+        /// runs with id zero unless model state is checked.
+        /// </summary>
+        [Route("{id}")]
+        public IActionResult GetById(int id)
+        {
+            try
+            {
+                var album = _albumService.Get(id);
+
+                return Ok(album);
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Unable to get albums.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        [Route("artist/{artistId}")]
+        public IActionResult GetByArtist(int artistId)
+        {
+            try
+            {
+                var albumsViewModel = _albumService.GetReleasesByArtistId(artistId);
+
+                return Ok(albumsViewModel);
+            }
+            catch (Exception ex)
+            {
+                _log.Error($"Unable to get albums by artistid: {artistId}.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        [Route("bylabel/{labelId}")]
+        public IActionResult GetByLabel(int labelId)
+        {
+            try
+            {
+                var albumsViewModel = _albumService.GetByLabel(labelId);
+
+                return Ok(albumsViewModel);
+            }
+            catch (Exception ex)
+            {
+                _log.Error($"Unable to get albums by labelId: {labelId}.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        /// <summary>
+        /// Year comes from the route while the rest of the filter comes from the query, so both
+        /// narrow the same result.
+        /// </summary>
+        [Route("byyear/{year}")]
+        public IActionResult GetByYear(int year, AlbumFilter albumFilter)
+        {
+            try
+            {
+                var albumsViewModel = _albumService.GetByYear(year, albumFilter);
+
+                return Ok(albumsViewModel);
+            }
+            catch (Exception ex)
+            {
+                _log.Error($"Unable to get albums by year: {year}.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        [Route("appearances/artist/{artistId}")]
+        public IActionResult GetAppearancesByArtist(int artistId)
+        {
+            try
+            {
+                var albumsViewModel = _albumService.GetAppearancesByArtistId(artistId);
+
+                return Ok(albumsViewModel);
+            }
+            catch (Exception ex)
+            {
+                _log.Error($"Unable to get appearances by artist: {artistId}.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        [Route("bygenre/{genreId}")]
+        public IActionResult GetByGenre(int genreId, AlbumFilter albumFilter)
+        {
+            try
+            {
+                var albumsViewModel = _albumService.GetByGenre(genreId, albumFilter);
+
+                return Ok(albumsViewModel);
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Unable to get albums.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        /// <summary>
+        /// The artist name is matched by name rather than id, so spelling and case decide what is
+        /// found.
+        /// </summary>
+        [Route("albumartist")]
+        public IActionResult GetByAlbumArtist([FromQuery]string artistName)
+        {
+            try
+            {
+                var albumsViewModel = _albumService.GetReleasesByArtistName(artistName);
+
+                return Ok(albumsViewModel);
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Unable to get albums.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        [Route("similar/{albumId}")]
+        public IActionResult GetSimilar(int albumId, AlbumFilter albumFilter)
+        {
+            try
+            {
+                var similarAlbumsViewModel = _albumService.GetSimilar(albumId, albumFilter);
+
+                return Ok(similarAlbumsViewModel);
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Unable to get albums.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        /// <summary>
+        /// Accepted is returned once the service call finishes; the usage event is only recorded
+        /// after the favourite has been stored.
+        /// </summary>
+        [Route("setfavourite")]
+        [HttpPost]
+        public IActionResult SetFavourite([FromBody]FavouriteRequest favouriteRequest)
+        {
+            try
+            {
+                // A missing or unparsable body leaves favouriteRequest null, which throws here and
+                // ends as a 500.
+                _albumService.SetFavourite(favouriteRequest.Id, favouriteRequest.IsFavourite);
+
+                // If recording feature usage throws, the favourite is already stored but the
+                // caller still gets a 500.
+                _exceptionLess.CreateFeatureUsage("Set album favourite", new [] {"Album", "Favourite"});
+
+                return Accepted();
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Unable to set album favourite.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using System;
+using Helium.Abstractions.Interfaces;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Streamer.Api.Controllers.Api.v2.Base;
+using Streamer.Models.Entities.Filters;
+using Streamer.Models.Entities.Request;
+using Streamer.Models.Interfaces;
+using Streamer.Models.Interfaces.Services;
+using Streamer.Models.ViewModels;
+
+namespace Streamer.Api.Controllers.Api.v2
+{
+    /// <summary>
+    /// Same pattern as the album endpoints: any failure is logged and returned as a plain 500.
+    /// </summary>
+    public class ArtistsController : ApiV2ControllerBase
+    {
+        private readonly IArtistService _artistService;
+        private readonly ILog _logger;
+        private readonly IExceptionLess _exceptionLess;
+
+        public ArtistsController(IArtistService artistService, ILog logger, IExceptionLess exceptionLess)
+        {
+            _artistService = artistService;
+            _logger = logger;
+            _exceptionLess = exceptionLess;
+        }
+
+        [Route("")]
+        public IActionResult Get(ArtistFilter artistFilter)
+        {
+            try
+            {
+                var artistsViewModel = _artistService.GetAll(artistFilter);
+
+                return Ok(artistsViewModel);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("Error while getting artists.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        /// <summary>
+        /// artistName has no binding attribute, so it is read from the query string; a missing
+        /// value arrives as null.
+        /// </summary>
+        [Route("byname")]
+        public IActionResult GetByName(string artistName)
+        {
+            try
+            {
+                var artistsViewModel = _artistService.Get(artistName);
+
+                return Ok(artistsViewModel);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("Error while getting artists.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        [Route("relations")]
+        public IActionResult GetRelations(ArtistRelationFilter artistRelationFilter)
+        {
+            try
+            {
+                var artists = _artistService.GetByRelation(artistRelationFilter);
+
+                return Ok(artists);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("Error while getting artists.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        [Route("bygenre/{genreId}")]
+        public IActionResult GetByGenre(int genreId, ArtistFilter artistFilter)
+        {
+            try
+            {
+                var artistsViewModel = _artistService.GetByGenre(genreId, artistFilter);
+
+                return Ok(artistsViewModel);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("Error while getting artists.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+
+        /// <summary>
+        /// Accepted means the service call returned; the usage event follows the change and can
+        /// fail after it has been saved.
+        /// </summary>
+        [HttpPost]
+        [Route("setfavourite")]
+        public IActionResult SetFavourite([FromBody]FavouriteRequest favouriteRequest)
+        {
+            try
+            {
+                _artistService.SetFavourite(favouriteRequest.Id, favouriteRequest.IsFavourite);
+
+                _exceptionLess.CreateFeatureUsage("Set artist favourite", new [] {"Artist", "Favourite"});
+
+                return Accepted();
+            }
+            catch (Exception ex)
+            {
+                // The log text here reads as a read failure even though this action writes a
+                // favourite.
+                _logger.Error("Error while getting artists.", ex);
+
+                return StatusCode(StatusCodes.Status500InternalServerError);
+            }
+        }
+    }
+}

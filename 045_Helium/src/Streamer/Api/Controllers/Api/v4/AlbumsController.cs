@@ -1,0 +1,258 @@
+using System;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Streamer.Models.Entities;
+using Streamer.Api.Controllers.Api.v4.Base;
+using Streamer.Models.Entities.Filters;
+using Streamer.Models.Entities.Filters.Base;
+using Streamer.Models.Interfaces;
+using Streamer.Models.Interfaces.Services;
+using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Abstractions.Interfaces;
+
+namespace Streamer.Api.Controllers.Api.v4 {
+    /// <summary>
+    /// Controller for albums 
+    /// </summary>
+    public class AlbumsController : ApiV4ControllerBase {
+        private readonly ILabelService _labelService;
+        private readonly IAlbumService _albumService;
+        private readonly IExceptionLess _exceptionLess;
+        private readonly ILog _log;
+        private readonly IHeliumRemoteUser _heliumRemoteUser;
+
+        public AlbumsController(IAlbumService albumService, IExceptionLess exceptionLess, ILog log,
+            IHeliumRemoteUser heliumRemoteUser, ILabelService labelService, IStreamerConfiguration config) : base(config) {
+            _albumService = albumService;
+            _exceptionLess = exceptionLess;
+            _log = log;
+            _heliumRemoteUser = heliumRemoteUser;
+            _labelService = labelService;
+            Category = "Albums";
+        }
+
+        #region Albums
+
+        [Route("")]
+        public IActionResult Get(AlbumFilter albumFilter) {
+            try {
+                AddToLog("Get");
+                var albums = _albumService.GetAll(albumFilter);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error("Unable to get albums.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("{id}")]
+        public IActionResult GetById(int id) {
+            try {
+                AddToLog($"GetById: {id}");
+                var album = _albumService.Get(id);
+                return Ok(album);
+            } catch (Exception e) {
+                _log.Error("Unable to get albums.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("bylabel/{labelId}")]
+        public IActionResult GetByLabel(int labelId) {
+            try {
+                AddToLog($"GetByLabel: {labelId}");
+                var albums = _albumService.GetByLabel(labelId);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error($"Unable to get albums by labelId: {labelId}.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("byartist/{artistId}")]
+        public IActionResult GetByArtist(int artistId) {
+            try {
+                AddToLog($"GetByArtist: {artistId}");
+                var albums = _albumService.GetReleasesByArtistId(artistId);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error($"Unable to get albums by artistid: {artistId}.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("appearances/byartist/{artistId}")]
+        public IActionResult GetAppearancesByArtist(int artistId) {
+            try {
+                AddToLog($"GetAppearancesByArtist: {artistId}");
+                var albums = _albumService.GetAppearancesByArtistId(artistId);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error($"Unable to get appearances by artist: {artistId}.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("bygenre/{genreId}")]
+        public IActionResult GetByGenre(int genreId, AlbumFilter albumFilter) {
+            try {
+                AddToLog($"GetByGenre: {genreId}");
+                var albums = _albumService.GetByGenre(genreId, albumFilter);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error("Unable to get albums.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("byyear/{year}")]
+        public IActionResult GetByYear(int year, AlbumFilter albumFilter) {
+            try {
+                AddToLog($"GetByYear: {year}");
+                var albums = _albumService.GetByYear(year, albumFilter);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error($"Unable to get albums by year: {year}.", e);
+                return StatusCode(500);
+            }
+        }
+
+        #endregion
+
+        [Route("/api/v4/year/albums/{year}")]
+        public IActionResult GetByYearApi(int year, int userId) {
+            try {
+                AddToLog($"GetByYearApi: {year}, {userId}");
+                _heliumRemoteUser.UserId = userId;
+                var albums = _albumService.GetByYear(year, new AlbumFilter());
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error($"Unable to get albums by year: {year}.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("/api/v4/label/albums/{label}")]
+        public IActionResult GetByLabelApi(string label, int userId) {
+            try {
+                AddToLog($"GetByLabelApi: {label}, {userId}");
+                var decodedLabel = System.Web.HttpUtility.UrlDecode(label);
+                var labelId = _labelService.GetLabelIdByName(decodedLabel);
+                _heliumRemoteUser.UserId = userId;
+                var albums = _albumService.GetByLabel(labelId);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error("Unable to get albums by labelId: " + label + ".", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("/api/v4/artist/albums/{artistId}")]
+        public IActionResult GetByArtistApi(int artistId, int userId) {
+            try {
+                AddToLog($"GetByArtistApi: {artistId}, {userId}");
+                _heliumRemoteUser.UserId = userId;
+                var albums = _albumService.GetReleasesByArtistId(artistId);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error($"Unable to get albums by artistid: {artistId}.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("letter/{letter}")]
+        public IActionResult GetByLetterApi(string letter, int userId) {
+            try {
+                AddToLog($"GetByLetterApi: {letter}, {userId}");
+                _heliumRemoteUser.UserId = userId;
+                var albums = _albumService.GetByLetter(letter, userId);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error("Unable to get albums by letter: " + letter + ".", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("favourites")]
+        public IActionResult GetByFavouriteApi(int userId) {
+            try {
+                AddToLog($"GetByFavouriteApi: {userId}");
+                _heliumRemoteUser.UserId = userId;
+                var albums = _albumService.GetByFavourite(userId);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error("Unable to get favourite albums.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("/api/v4/collections/albums/{collectionId}")]
+        public IActionResult GetByCollectionApi(int collectionId, int userId) {
+            try {
+                AddToLog($"GetByCollectionApi: {collectionId}, {userId}");
+                _heliumRemoteUser.UserId = userId;
+                var albums = _albumService.GetAlbumsByCollection(collectionId, userId);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error($"Unable to get albums by collection: {collectionId}.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("/api/v4/albums/added/{date}")]
+        public IActionResult GetByAddedDateApi(string date, int userId) {
+            try {
+                AddToLog($"GetByAddedDateApi: {date}, {userId}");
+                _heliumRemoteUser.UserId = userId;
+                var albums = _albumService.GetAlbumsByAddedDate(date, userId);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error("Unable to get albums by date: " + date + ".", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("/api/v4/albums/search/{expr}")]
+        public IActionResult GetBySearchApi(string expr, int userId) {
+            try {
+                AddToLog($"GetBySearchApi: {expr}, {userId}");
+                _heliumRemoteUser.UserId = userId;
+                var albums = _albumService.GetBySearch(expr, userId);
+                return Ok(albums);
+            } catch (Exception e) {
+                _log.Error("Unable to get albums by search: " + expr + ".", e);
+                return StatusCode(500);
+            }
+        }
+
+        #region Favourites
+
+        [Route("/api/v4/albums/setfavourite/{albumId}")]
+        public IActionResult GetSetFavouriteApi(int albumId, int userId) {
+            try {
+                AddToLog($"GetSetFavouriteApi: {albumId}, {userId}");
+                _heliumRemoteUser.UserId = userId;
+                _albumService.SetFavourite(albumId, true);
+                return Ok();
+            } catch (Exception e) {
+                _log.Error("A fatal error occurred when setting album favourite.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("/api/v4/albums/unsetfavourite/{albumId}")]
+        public IActionResult GetUnsetFavouriteApi(int albumId, int userId) {
+            try {
+                AddToLog($"GetUnsetFavouriteApi: {albumId}, {userId}");
+                _heliumRemoteUser.UserId = userId;
+                _albumService.SetFavourite(albumId, false);
+                return Ok();
+            } catch (Exception e) {
+                _log.Error("A fatal error occurred when setting album favourite.", e);
+                return StatusCode(500);
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,66 @@
+using Streamer.Api.Controllers.Api.v4.Base;
+using Streamer.Api.Infrastructure;
+using Streamer.Models.Entities;
+using Streamer.Models.Interfaces.Services;
+using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Abstractions.Interfaces;
+using Streamer.Api.Models.Request;
+using Streamer.Api.Models.Response;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+
+namespace Streamer.Api.Controllers.Api.v4
+{
+    public class AuthController : ApiV4ControllerBase
+    {
+        private readonly IAuthService _authService;
+        private readonly IUserService _userService;
+
+        public AuthController(IAuthService authService, IUserService userService, IStreamerConfiguration config) : base(config)
+        {
+            _authService = authService;
+            _userService = userService;
+            Category = "Auth";
+        }
+        
+        [HttpPost]
+        [Route("login")]
+        [AllowAnonymous]
+        public IActionResult Login([FromBody] AuthRequest authRequest)
+        {
+            AddToLog("Login");
+            
+            var user = _authService.Authenticate(authRequest.Username, authRequest.Password);
+            if (user == null)
+            {
+                AddToLog("Forbid");
+                return Forbid();
+            }
+            
+            var authUserPermissions = _userService.GetUserPermissions(user.Id);
+            var token = TokenAuthentication.Instance.GenerateTokenForUser(user);
+
+            var authResponse = new AuthResponse()
+            {
+                User = new AuthUserResponse()
+                {
+                    Id = user.Id,
+                    Username = user.Username,
+                    DisplayName = user.DisplayName,
+                    Permissions = authUserPermissions
+                },
+                Token = token
+            };
+
+            AddToLog($"OK result, uid:{user.Id}");
+            return Ok(authResponse);
+        }
+
+        [Route("verify")]
+        public IActionResult Verify()
+        {
+            AddToLog("Verify");
+            return Ok();
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using Streamer.Api.Controllers.Api.v4.Base;
+using Streamer.Models.Interfaces.Services;
+using Streamer.Models.Interfaces.StreamerConfiguration;
+using Streamer.Models.Types;
+using Helium.Abstractions.Interfaces;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+
+namespace Streamer.Api.Controllers.Api.v4
+{
+    public class ImagesController : ApiV4ControllerBase
+    {
+        private const int DEFAULT_IMAGE_SIZE = 400;
+        
+        private readonly IImageService _imageService;
+        private readonly ILog _log;
+        
+        public ImagesController(IImageService imageService, ILog log, IStreamerConfiguration config) : base(config)
+        {
+            _imageService = imageService;
+            _log = log;
+            Category = "Images";
+        }
+        
+        [Route("album/{id}")]
+        public IActionResult Album(int id)
+        {
+            try
+            {
+                AddToLog($"Album: {id}");
+                
+                var path = _imageService.EnsureCachedImage(id, ImageType.Album, DEFAULT_IMAGE_SIZE);
+                var img = System.IO.File.OpenRead(path);
+
+                return File(img, "image/jpeg");
+            }
+            catch (Exception e)
+            {
+                _log.Error($"Unable to load album image with id: {id}.", e);
+                return StatusCode(500);
+            }
+        }
+        
+        [AllowAnonymous]
+        [Route("album/{id}/{width}/{height}")]
+        public IActionResult AlbumWithSize(int id, int width, int height)
+        {
+            try
+            {
+
+                AddToLog($"AlbumWithSize: {id},{width},{height}");
+                
+                var path = _imageService.EnsureCachedImage(id, ImageType.Album, width);
+                var img = System.IO.File.OpenRead(path);
+
+                return File(img, "image/jpeg");
+            }
+            catch (Exception e)
+            {
+                _log.Error($"Unable to load album image with id: {id}.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("artist/{id}")]
+        public IActionResult Artist(int id)
+        {
+            try
+            {
+                AddToLog($"Artist: {id}");
+                
+                var path = _imageService.EnsureCachedImage(id, ImageType.Artist, DEFAULT_IMAGE_SIZE);
+                var img = System.IO.File.OpenRead(path);
+
+                return File(img, "image/jpeg");
+            }
+            catch (Exception e)
+            {
+                _log.Error($"Unable to load artist image with id: {id}.", e);
+                return StatusCode(500);
+            }
+        }
+        
+        [AllowAnonymous]
+        [Route("artist/{id}/{width}/{height}")]
+        public IActionResult ArtistWithSize(int id, int width, int height)
+        {
+            try
+            {
+                AddToLog($"ArtistWithSize: {id},{width},{height}");
+                
+                var path = _imageService.EnsureCachedImage(id, ImageType.Artist, width);
+                var img = System.IO.File.OpenRead(path);
+
+                return File(img, "image/jpeg");
+            }
+            catch (Exception e)
+            {
+                _log.Error($"Unable to load artist image with id: {id}.", e);
+                return StatusCode(500);
+            }
+        }
+
+        [Route("label/{id}")]
+        public IActionResult Label(int id)
+        {
+            try
+            {
+                AddToLog($"Label: {id}");
+                
+                var path = _imageService.EnsureCachedImage(id, ImageType.Label, DEFAULT_IMAGE_SIZE);
+                var img = System.IO.File.OpenRead(path);
+
+                return File(img, "image/jpeg");
+            }
+            catch (Exception e)
+            {
+                _log.Error($"Unable to load label image with id: {id}.", e);
+                return StatusCode(500);
+            }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Helium.Api.Configuration.Encryption;
+
+		/// <summary>
+		/// AES-CBC with a key derived from a pass phrase and salt; output and input are Base64.
+		/// </summary>
+		public class RijndaelSimple {
+
+        public static string Encrypt(
+          string plainText,
+          string passPhrase,
+          string saltValue,
+          string hashAlgorithm,
+          int passwordIterations,
+          string initVector,
+          int keySize)
+    {
+      var bytes1 = Encoding.ASCII.GetBytes(initVector);
+      var bytes2 = Encoding.ASCII.GetBytes(saltValue);
+      var bytes3 = Encoding.UTF8.GetBytes(plainText);
+      // keySize is in bits, so 128 gives 16 key bytes; the IV must be ASCII of the AES block size,
+      // 16 bytes.
+      var rgbKey = new PasswordDeriveBytes(passPhrase, bytes2, hashAlgorithm, passwordIterations).GetBytes(keySize / 8);
+      var aes = Aes.Create();
+      aes.Mode = CipherMode.CBC;
+      var transform = aes.CreateEncryptor(rgbKey, bytes1);
+      var memoryStream = new MemoryStream();
+      var cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write);
+      cryptoStream.Write(bytes3, 0, bytes3.Length);
+      // Flushing the final block writes the padding; without it the last block is lost.
+      cryptoStream.FlushFinalBlock();
+      var array = memoryStream.ToArray();
+      memoryStream.Close();
+      cryptoStream.Close();
+      return Convert.ToBase64String(array);
+    }
+
+    public static string Decrypt(
+      string cipherText,
+      string passPhrase,
+      string saltValue,
+      string hashAlgorithm,
+      int passwordIterations,
+      string initVector,
+      int keySize)
+    {
+      var bytes1 = Encoding.ASCII.GetBytes(initVector);
+      var bytes2 = Encoding.ASCII.GetBytes(saltValue);
+      // Throws FormatException on text that is not Base64.
+      var buffer = Convert.FromBase64String(cipherText);
+      var rgbKey = new PasswordDeriveBytes(passPhrase, bytes2, hashAlgorithm, passwordIterations).GetBytes(keySize / 8);
+      var aes = Aes.Create();
+      aes.Mode = CipherMode.CBC;
+      var transform = aes.CreateDecryptor(rgbKey, bytes1);
+      var memoryStream = new MemoryStream(buffer);
+      var cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Read);
+      // The plaintext is never longer than the ciphertext, so this buffer is big enough.
+      var data = new byte[buffer.Length];
+      // A single Read call is used; count gives the bytes actually decrypted.
+      var count = cryptoStream.Read(data, 0, data.Length);
+      memoryStream.Close();
+      cryptoStream.Close();
+      return Encoding.UTF8.GetString(data, 0, count);
+    }
+}

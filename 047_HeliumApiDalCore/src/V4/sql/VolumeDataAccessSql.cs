@@ -1,0 +1,18 @@
+using JetBrains.Annotations;
+
+namespace Helium.Api.Dal.Core.V4.sql
+{
+    [PublicAPI]
+    public static class VolumeDataAccessSql
+    {
+        public static string GetRootVolumes()
+        {
+            return "SELECT collection_id, name FROM tblVolumes WHERE parent_id IS NOT NULL ORDER BY name";
+        }
+
+        public static string GetVolumesInVolume()
+        {
+            return "SELECT collection_id, name FROM tblVolumes WHERE parent_id = @volumeid ORDER BY name";
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Helium.App.Models.Types;
+
+namespace Helium.App.Dal.Interfaces
+{
+    public interface IYearViewDal
+    {
+        /// <summary>
+        /// Years present in the library, exposed as a property.
+        /// </summary>
+        IEnumerable<HeliumYear> GetYears { get; }
+    }
+}

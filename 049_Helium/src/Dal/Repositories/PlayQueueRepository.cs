@@ -1,0 +1,85 @@
+using Helium.Abstractions.Interfaces;
+using Helium.App.Models.Types;
+using Helium.Dal.Core.Repositories.Base;
+using Helium.Dal.Interfaces;
+using Helium.Models;
+using Helium.Models.Types;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.Data.SqlServerCe;
+
+namespace Helium.Dal.Repositories
+{
+    public class PlayQueueRepository : RepositoryBase, IPlayQueueDal
+    {
+        public PlayQueueRepository(IConnection connection, ILog log, IExtendedLogging extendedLogging)
+          : base(connection, log, extendedLogging)
+        {
+            this.Log.SetClassName(nameof(PlayQueueRepository));
+        }
+
+        public List<PlayQueueItem> GetPlayQueue()
+        {
+            List<PlayQueueItem> playQueueItemList = new List<PlayQueueItem>();
+            string sql = string.Format("SELECT {0}.{1}, {2}.{3} FROM {0} INNER JOIN {2} ON {0}.{1} = {2}.{1} WHERE ({2}.{4} = {5}) ORDER BY {2}.Order_ID", (object)"tblDetail", (object)"Detail_ID", (object)"tblEntries", (object)"Manual", (object)"Playlist_ID", (object)HeliumGlobal.Instance.PlayQueueId);
+            using (DbDataReader dbDataReader = this.ExecuteReader(sql))
+            {
+                while (dbDataReader.Read())
+                {
+                    PlayQueueItem playQueueItem = new PlayQueueItem();
+                    int dbInt = DbHelpers.GetDbInt((IDataReader)dbDataReader, 0);
+                    bool flag = DbHelpers.GetDbInt((IDataReader)dbDataReader, 1) == 1;
+                    playQueueItem.Id = dbInt;
+                    playQueueItem.Manual = flag;
+                    playQueueItemList.Add(playQueueItem);
+                }
+            }
+            return playQueueItemList;
+        }
+
+        public int GetPlayQueueId()
+        {
+            int num = -1;
+            string sql = string.Format("SELECT {0} FROM {1} WHERE {2}=1 AND {3}={4}", (object)"Playlist_ID", (object)"tblPlaylists", (object)"System", (object)"User_ID", (object)HeliumGlobal.Instance.ActiveUserId);
+            using (DbDataReader reader = this.ExecuteReader(sql))
+            {
+                while (reader.Read())
+                {
+                    if (!reader.IsDBNull(0))
+                        num = DbHelpers.GetDbInt((IDataReader)reader, 0);
+                }
+            }
+            return num;
+        }
+
+        public void CreatePlayQueue()
+        {
+            string sql = string.Format("INSERT INTO {0} ({1}, {2}, {3}, {4}) VALUES ({5}, {6}, 1, {7})", (object)"tblPlaylists", (object)"Name", (object)"Comment", (object)"System", (object)"User_Id", (object)DbHelpers.QuotedArg("Now playing"), (object)DbHelpers.QuotedArg("Default PlayQueue"), (object)HeliumGlobal.Instance.ActiveUserId);
+            this.ExecuteNonQuery(sql);
+        }
+
+        public void SavePlayQueue(List<Helium.App.Models.Types.HeliumTrack> tracks)
+        {
+            string sql = string.Format("DELETE FROM {0} WHERE {1}={2}", (object)"tblEntries", (object)"Playlist_ID", (object)HeliumGlobal.Instance.PlayQueueId);
+            this.ExecuteNonQuery(sql);
+            int num1 = 0;
+            foreach (Helium.App.Models.Types.HeliumTrack track in tracks)
+            {
+                int num2 = 0;
+                if (track.ManuallyEnqueued)
+                    num2 = 1;
+                sql = string.Format("INSERT INTO {0} ({1}, {2}, {3}, {4}) VALUES ({5}, {6}, {7}, {8})", (object)"tblEntries", (object)"Playlist_ID", (object)"Detail_ID", (object)"Order_ID", (object)"Manual", (object)HeliumGlobal.Instance.PlayQueueId, (object)track.DetailId, (object)num1, (object)num2);
+                try
+                {
+                    this.ExecuteNonQuery(sql);
+                }
+                catch (SqlCeException)
+                {
+                }
+                checked { ++num1; }
+            }
+        }
+    }
+}

@@ -1,0 +1,498 @@
+using System;
+using System.Collections.Generic;
+using ZalreLia.Abstractions.Structs;
+using ZalreLia.Abstractions.Types;
+using WeltaVan.Extensions;
+
+namespace ZalreLia.Helpers
+{
+    /// <summary>
+    /// Chooses which stored tag value to report for a field by file type, falling back from one
+    /// metadata format to the next until a value counts as present. Each Weigthened method repeats
+    /// the same order per type, so a change to one order should be copied to the others.
+    /// </summary>
+    public class IMTagFieldHelper
+    {
+        /// <summary>
+        /// Preference decides only the first two candidates (APE or ID3v2); later fallbacks are
+        /// fixed. Null arguments throw, since every candidate that is reached gets trimmed without
+        /// a null check.
+        /// </summary>
+        public string WeigthenedString(AudioFileTypes fileType, bool giveApePriority, string id3v2, string ape,
+            string vorbis, string wma, string m4A, string wav, string lyrics3 = "", string id3V1 ="")
+        {
+            // Trailing spaces and NUL characters both count as padding, so a value made only of
+            // them is treated as empty and the next format is tried.
+            var empty = new Char[] {' ', '\0'};
+
+            string result;
+            switch (fileType)
+            {
+                case AudioFileTypes.Wav:
+                    // NULs inside the value become spaces before trimming, so "AB\0\0" comes back
+                    // as "AB" and "A\0B" as "A B".
+                    return wav.Replace('\0', ' ').TrimEnd(empty);
+                case AudioFileTypes.M4a:
+                    return m4A.Replace('\0', ' ').TrimEnd(empty);
+                case AudioFileTypes.Ogg:
+                case AudioFileTypes.Oga:
+                    // Vorbis is tried first and ID3v1 only when the Vorbis value trims to empty.
+                    result = vorbis.TrimEnd(empty);
+                    if (string.IsNullOrEmpty(result))
+                    {
+                        result = id3V1.TrimEnd(empty);
+                    }
+
+                    break;
+                case AudioFileTypes.Lyrics:
+                    return lyrics3.Replace('\0', ' ').TrimEnd(empty);
+
+                case AudioFileTypes.Flac:
+                    if (giveApePriority)
+                    {
+                        result = ape.TrimEnd(empty);
+                        if (string.IsNullOrEmpty(result))
+                            result = id3v2.TrimEnd(empty);
+                    }
+                    else
+                    {
+                        result = id3v2.TrimEnd(empty);
+                        if (string.IsNullOrEmpty(result))
+                            result = ape.TrimEnd(empty);
+                    }
+
+                    // Once the preferred pair is empty, FLAC also falls back to Lyrics3, ID3v1,
+                    // Vorbis and M4A, in that order.
+                    if (string.IsNullOrEmpty(result))
+                        result = lyrics3.TrimEnd(empty);
+
+                    if (string.IsNullOrEmpty(result))
+                        result = id3V1.TrimEnd(empty);
+
+                    if (string.IsNullOrEmpty(result))
+                        result = vorbis.TrimEnd(empty);
+
+                    if (string.IsNullOrEmpty(result))
+                        result = m4A.TrimEnd(empty);
+
+                    break;
+
+                case AudioFileTypes.Mpeg:
+                case AudioFileTypes.Ac3:
+                case AudioFileTypes.Dsd:
+                case AudioFileTypes.MkA:
+                    if (giveApePriority)
+                    {
+                        result = ape.TrimEnd(empty);
+                        if (string.IsNullOrEmpty(result))
+                            result = id3v2.TrimEnd(empty);
+                    }
+                    else
+                    {
+                        result = id3v2.TrimEnd(empty);
+                        if (string.IsNullOrEmpty(result))
+                            result = ape.TrimEnd(empty);
+                    }
+
+                    if (string.IsNullOrEmpty(result))
+                        result = lyrics3.TrimEnd(empty);
+
+                    if (string.IsNullOrEmpty(result))
+                        result = id3V1.TrimEnd(empty);
+
+                    break;
+
+                case AudioFileTypes.Mpc:
+                    result = ape.TrimEnd(empty);
+                    if (string.IsNullOrEmpty(result))
+                        result = id3V1.TrimEnd(empty);
+
+                    break;
+
+                case AudioFileTypes.Wma:
+                    result = wma.TrimEnd(empty);
+                    if (string.IsNullOrEmpty(result))
+                        result = id3V1.TrimEnd(empty);
+
+                    break;
+
+                default:
+                    // Unlisted file types give an empty string, not null.
+                    return string.Empty;
+            }
+            // Inner NULs are replaced only here, after trimming, so fallback values keep any NUL
+            // found before their trailing padding until this point.
+            return result.Replace('\0', ' ');
+        }
+
+        /// <summary>
+        /// Any value of zero or below counts as missing and triggers the fallback, so a stored 0
+        /// can never be returned unless every candidate is zero or below. Unlisted file types give
+        /// -1.
+        /// </summary>
+        public int WeigthenedInt(AudioFileTypes fileType, bool giveApePriority, int id3v2, int ape,
+                                          int vorbis, int wma, int m4A, int wav, int lyrics3, int id3V1)
+        {
+            switch (fileType)
+            {
+                case AudioFileTypes.Wav:
+                    return wav;
+                case AudioFileTypes.M4a:
+                    return m4A;
+                case AudioFileTypes.Ogg:
+                case AudioFileTypes.Oga:
+                    int res = vorbis;
+                    // A zero Vorbis value also falls back to ID3v1.
+                    if (res <= 0)
+                        res = id3V1;
+
+                    return res;
+                case AudioFileTypes.Lyrics:
+                    return lyrics3;
+                case AudioFileTypes.Flac:
+                    int res0;
+                    if (giveApePriority)
+                    {
+                        res0 = ape;
+                        if (res0 <= 0)
+                            res0 = id3v2;
+                    }
+                    else
+                    {
+                        res0 = id3v2;
+                        if (res0 <= 0)
+                            res0 = ape;
+                    }
+
+                    // FLAC continues past the preferred pair with Lyrics3, ID3v1, Vorbis and M4A,
+                    // in that order.
+                    if (res0 <= 0)
+                        res0 = lyrics3;
+
+                    if (res0 <= 0)
+                        res0 = id3V1;
+
+                    if (res0 <= 0)
+                        res0 = vorbis;
+
+                    if (res0 <= 0)
+                        res0 = m4A;
+
+                    return res0;
+                case AudioFileTypes.Mpeg:
+                case AudioFileTypes.Ac3:
+                case AudioFileTypes.Dsd:
+                case AudioFileTypes.MkA:
+                    // Unlike FLAC, these types never fall back to Vorbis or M4A.
+                    if (giveApePriority)
+                    {
+                        int res1 = ape;
+                        if (res1 <= 0)
+                            res1 = id3v2;
+
+                        if (res1 <= 0)
+                            res1 = lyrics3;
+
+                        if (res1 <= 0)
+                            res1 = id3V1;
+
+                        return res1;
+                    }
+                    else
+                    {
+                        int res1 = id3v2;
+                        if (res1 <= 0)
+                            res1 = ape;
+
+                        if (res1 <= 0)
+                            res1 = lyrics3;
+
+                        if (res1 <= 0)
+                            res1 = id3V1;
+
+                        return res1;
+                    }
+                case AudioFileTypes.Mpc:
+                    int res2 = ape;
+                    if (res2 <= 0)
+                        res2 = id3V1;
+
+                    return res2;
+                case AudioFileTypes.Wma:
+                    int res3 = wma;
+                    if (res3 <= 0)
+                        res3 = id3V1;
+
+                    return res3;
+                default:
+                    return -1;
+            }
+        }
+
+        /// <summary>
+        /// Same order as WeigthenedInt, but only negative values count as missing, so a stored 0 is
+        /// kept. Example: id3v2 = 0, ape = 5 without APE priority returns 0 here but 5 from
+        /// WeigthenedInt.
+        /// </summary>
+        public int WeigthenedIntEx(AudioFileTypes fileType, bool giveApePriority, int id3v2, int ape,
+          int vorbis, int wma, int m4A, int wav, int lyrics3, int id3V1)
+        {
+            switch (fileType)
+            {
+                case AudioFileTypes.Wav:
+                    return wav;
+                case AudioFileTypes.M4a:
+                    return m4A;
+                case AudioFileTypes.Ogg:
+                case AudioFileTypes.Oga:
+                    int res = vorbis;
+                    if (res < 0)
+                        res = id3V1;
+
+                    return res;
+                case AudioFileTypes.Lyrics:
+                    return lyrics3;
+                case AudioFileTypes.Flac:
+                    int res0;
+                    if (giveApePriority)
+                    {
+                        res0 = ape;
+                        if (res0 < 0)
+                            res0 = id3v2;
+                    }
+                    else
+                    {
+                        res0 = id3v2;
+                        if (res0 < 0)
+                            res0 = ape;
+                    }
+
+                    if (res0 < 0)
+                        res0 = lyrics3;
+
+                    if (res0 < 0)
+                        res0 = id3V1;
+
+                    if (res0 < 0)
+                        res0 = vorbis;
+
+                    if (res0 < 0)
+                        res0 = m4A;
+
+                    return res0;
+                case AudioFileTypes.Mpeg:
+                case AudioFileTypes.Ac3:
+                case AudioFileTypes.Dsd:
+                case AudioFileTypes.MkA:
+                    if (giveApePriority)
+                    {
+                        int res1 = ape;
+                        if (res1 < 0)
+                            res1 = id3v2;
+
+                        if (res1 < 0)
+                            res1 = lyrics3;
+
+                        if (res1 < 0)
+                            res1 = id3V1;
+
+                        return res1;
+                    }
+                    else
+                    {
+                        int res1 = id3v2;
+                        if (res1 < 0)
+                            res1 = ape;
+
+                        if (res1 < 0)
+                            res1 = lyrics3;
+
+                        if (res1 < 0)
+                            res1 = id3V1;
+
+                        return res1;
+                    }
+                case AudioFileTypes.Mpc:
+                    int res2 = ape;
+                    if (res2 < 0)
+                        res2 = id3V1;
+
+                    return res2;
+                case AudioFileTypes.Wma:
+                    int res3 = wma;
+                    if (res3 < 0)
+                        res3 = id3V1;
+
+                    return res3;
+                default:
+                    return -1;
+            }
+        }
+
+        /// <summary>
+        /// A date counts as missing when IsEmpty is true; the fallback order matches the integer
+        /// methods. Unlisted file types return a default IMDate.
+        /// </summary>
+        public IMDate WeigthenedDate(AudioFileTypes fileType, bool giveApePriority, IMDate id3v2, IMDate ape,
+          IMDate vorbis, IMDate wma, IMDate m4A, IMDate wav, IMDate lyrics3, IMDate id3V1)
+        {
+            switch (fileType)
+            {
+                case AudioFileTypes.Wav:
+                    return wav;
+                case AudioFileTypes.M4a:
+                    return m4A;
+                case AudioFileTypes.Ogg:
+                case AudioFileTypes.Oga:
+                    IMDate res = vorbis;
+                    if (res.IsEmpty)
+                        res = id3V1;
+
+                    return res;
+                case AudioFileTypes.Lyrics:
+                    return lyrics3;
+                case AudioFileTypes.Flac:
+                    IMDate res0;
+                    if (giveApePriority)
+                    {
+                        res0 = ape;
+                        if (res0.IsEmpty)
+                            res0 = id3v2;
+                    }
+                    else
+                    {
+                        res0 = id3v2;
+                        if (res0.IsEmpty)
+                            res0 = ape;
+                    }
+
+                    if (res0.IsEmpty)
+                        res0 = lyrics3;
+
+                    if (res0.IsEmpty)
+                        res0 = id3V1;
+
+                    if (res0.IsEmpty)
+                        res0 = vorbis;
+
+                    if (res0.IsEmpty)
+                        res0 = m4A;
+
+                    return res0;
+                case AudioFileTypes.Mpeg:
+                case AudioFileTypes.Ac3:
+                case AudioFileTypes.Dsd:
+                case AudioFileTypes.MkA:
+                    if (giveApePriority)
+                    {
+                        IMDate res1 = ape;
+                        if (res1.IsEmpty)
+                            res1 = id3v2;
+
+                        if (res1.IsEmpty)
+                            res1 = lyrics3;
+
+                        if (res1.IsEmpty)
+                            res1 = id3V1;
+
+                        return res1;
+                    }
+                    else
+                    {
+                        IMDate res1 = id3v2;
+                        if (res1.IsEmpty)
+                            res1 = ape;
+
+                        if (res1.IsEmpty)
+                            res1 = lyrics3;
+
+                        if (res1.IsEmpty)
+                            res1 = id3V1;
+
+                        return res1;
+                    }
+                case AudioFileTypes.Mpc:
+                    IMDate res2 = ape;
+                    if (res2.IsEmpty)
+                        res2 = id3V1;
+
+                    return res2;
+                case AudioFileTypes.Wma:
+                    IMDate res3 = wma;
+                    if (res3.IsEmpty)
+                        res3 = id3V1;
+
+                    return res3;
+                default:
+                    return new IMDate();
+            }
+        }
+
+        /// <summary>
+        /// A list counts as missing when it is null or has no items. No pictures are read from
+        /// Lyrics3 or ID3v1.
+        /// </summary>
+        public List<IMPictureFrame> WeigthenedPics(AudioFileTypes fileType, bool giveApePriority, List<IMPictureFrame> id3v2, List<IMPictureFrame> ape,
+             List<IMPictureFrame> vorbis, List<IMPictureFrame> wma, List<IMPictureFrame> m4A, List<IMPictureFrame> wav)
+        {
+            switch (fileType)
+            {
+                case AudioFileTypes.Wav:
+                    return wav;
+                case AudioFileTypes.M4a:
+                    return m4A;
+                case AudioFileTypes.Ogg:
+                case AudioFileTypes.Oga:
+                    // Ogg returns the Vorbis list as is, even when it is null or empty.
+                    return vorbis;
+                case AudioFileTypes.Flac:
+                    {
+                        // For FLAC, the format that is not preferred is skipped; an empty first
+                        // choice falls back to Vorbis, then M4A.
+                        var res1 = giveApePriority ? ape : id3v2;
+
+                        if (res1 == null || res1.Count == 0)
+                            res1 = vorbis;
+
+                        if (res1 == null || res1.Count == 0)
+                            res1 = m4A;
+
+                        return res1;
+                    }
+
+                case AudioFileTypes.Mpeg:
+                case AudioFileTypes.Ac3:
+                case AudioFileTypes.Dsd:
+                case AudioFileTypes.MkA:
+                    if (giveApePriority)
+                    {
+                        var res1 = ape;
+                        if (res1 == null || res1.Count == 0)
+                            res1 = id3v2;
+
+                        return res1;
+                    }
+                    else
+                    {
+                        var res1 = id3v2;
+                        if (res1 == null || res1.Count == 0)
+                            res1 = ape;
+
+                        return res1;
+                    }
+                case AudioFileTypes.Mpc:
+                    // MPC and WMA have a single source and return it unchanged, including null.
+                    var res2 = ape;
+
+                    return res2;
+                case AudioFileTypes.Wma:
+                    var res3 = wma;
+
+                    return res3;
+                default:
+                    // Unlisted file types return null rather than an empty list.
+                    return null;
+            }
+        }
+    }
+}

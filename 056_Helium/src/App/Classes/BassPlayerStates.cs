@@ -1,0 +1,8 @@
+namespace Helium.App.Classes;
+
+public enum BassPlayerStates
+{
+    Stopped,
+    Playing,
+    Paused
+}

@@ -1,0 +1,215 @@
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Models;
+using Helium.App.Models.Types;
+using Microsoft.Win32;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Threading;
+using Application = System.Windows.Application;
+using File = System.IO.File;
+using WindowState = Helium.App.Models.Types.WindowState;
+
+namespace Helium.App.Helpers;
+
+public static class GeneralAppHelpers
+{
+    /// <summary>
+    /// Runs the action synchronously and blocks a background caller until it is done. When there is
+    /// no application, or the dispatcher is shutting down, the action is dropped without notice.
+    /// </summary>
+    public static void InvokeOnUiThread(Action action)
+    {
+        var app = Application.Current;
+        if (app is null)
+            return;
+
+        var dispatcher = app.Dispatcher;
+        if (dispatcher is null || dispatcher.HasShutdownStarted)
+            return;
+
+        if (dispatcher.CheckAccess())
+            action();
+        else
+            dispatcher.Invoke(action);
+    }
+
+    /// <summary>
+    /// Any offset of 0 or less, including the default -1, plays from 0.
+    /// </summary>
+    public static void PlayFileInMainPlayer(string filename, int ofs = -1)
+    {
+        ServiceLocator.Instance!.BassPlayer.PlayFileByFilename(filename, ofs > 0 ? ofs : 0);
+    }
+
+    public static void PauseFileInMainPlayer()
+    {
+        ServiceLocator.Instance!.BassPlayer.PauseSole(false);
+    }
+
+    public static void StopFileInMainPlayer()
+    {
+        ServiceLocator.Instance!.BassPlayer.StopSole();
+    }
+
+    /// <summary>
+    /// Values are corrected in the stored entry itself: height below 64 becomes 300, Left beyond
+    /// the primary screen becomes 0, and width wider than it becomes 800. The bounds are applied
+    /// only when all four are positive, so a Left just reset to 0 centres the window on its parent.
+    /// </summary>
+    public static void RestoreWindowState(Telerik.Windows.Controls.RadWindow window, string className = "")
+    {
+        var curClassName = string.IsNullOrEmpty(className) ? window.GetType().Name : className;
+        var windowState = HeliumGlobal.Instance.WindowStates.TryGetValue(curClassName, out var value)
+            ? value
+            : null;
+
+        var screenWidth = SystemParameters.PrimaryScreenWidth;
+        if (windowState is not null)
+        {
+            if (windowState.Height < 64)
+                windowState.Height = 300;
+
+            if (windowState.Left > screenWidth)
+                windowState.Left = 0;
+
+            if (windowState.Width > screenWidth)
+                windowState.Width = 800;
+
+            if (windowState.Width > 0 && windowState.Height > 0 && windowState.Left > 0 && windowState.Top > 0)
+            {
+                window.Left = windowState.Left;
+                window.Top = windowState.Top;
+                window.Width = windowState.Width;
+                window.Height = windowState.Height;
+            }
+            else
+            {
+                window.WindowStartupLocation = WindowStartupLocation.CenterParent;
+            }
+
+            if (windowState.CurrentState == WindowState.Maximized)
+                window.WindowState = System.Windows.WindowState.Maximized;
+        }
+        else
+        {
+            window.WindowStartupLocation = WindowStartupLocation.CenterParent;
+        }
+    }
+
+    /// <summary>
+    /// While maximized only the state is stored, and the last normal bounds are kept. A first save
+    /// while maximized stores the bounds of a new WindowState.
+    /// </summary>
+    public static void SaveWindowState(Telerik.Windows.Controls.RadWindow window, string className = "")
+    {
+        var curClassName = string.IsNullOrEmpty(className) ? window.GetType().Name : className;
+        var windowState = HeliumGlobal.Instance.WindowStates.TryGetValue(curClassName, out var value) ? value : null;
+
+        if (windowState is null)
+            windowState = new();
+
+        if (window.WindowState == System.Windows.WindowState.Maximized)
+        {
+            windowState.CurrentState = WindowState.Maximized;
+        }
+        else
+        {
+            windowState.Width = window.Width;
+            windowState.Height = window.Height;
+            windowState.Left = window.Left;
+            windowState.Top = window.Top;
+            windowState.CurrentState = WindowState.Normal;
+        }
+
+        HeliumGlobal.Instance.WindowStates[curClassName] = windowState;
+    }
+
+    /// <summary>
+    /// Start failures are swallowed.
+    /// </summary>
+    public static void OpenUrl(string url)
+    {
+        try
+        {
+            Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+        }
+        catch
+        {
+        }
+    }
+
+    /// <summary>
+    /// duration is in seconds, and negatives count as 0. Without hours, 3725 gives "62:05"; with
+    /// hours it gives "01:02:05".
+    /// </summary>
+    public static string FormatTime(long duration, bool includeHour = false)
+    {
+        if (duration < 0)
+            duration = 0;
+
+        if (includeHour)
+        {
+            var hours = duration / 3600;
+            duration -= hours * 3600;
+            var minutes = duration / 60;
+            duration -= minutes * 60;
+
+            return $"{hours:00}:{minutes:00}:{duration:00}";
+        }
+
+        var mins = duration / 60;
+        duration -= mins * 60;
+
+        return $"{mins:00}:{duration:00}";
+    }
+
+    /// <summary>
+    /// Does nothing when the path is missing. Quotes keep paths with spaces as one argument. Start
+    /// failures reach the caller.
+    /// </summary>
+    public static void OpenWindowsExplorer(string path, bool isFolder)
+    {
+        if (isFolder)
+        {
+            if (!Directory.Exists(path))
+                return;
+        }
+        else
+        {
+            if (!File.Exists(path))
+                return;
+        }
+
+        Process.Start(new ProcessStartInfo
+        {
+            FileName = "explorer.exe",
+            Arguments = "\"" + path + "\""
+        });
+    }
+
+    /// <summary>
+    /// Does nothing for missing files, and start failures are swallowed.
+    /// </summary>
+    public static void OpenDefaultApp(string path)
+    {
+        try
+        {
+            if (File.Exists(path))
+                Process.Start(new ProcessStartInfo(path)
+                {
+                    UseShellExecute = true
+                });
+        }
+        catch
+        {
+        }
+    }
+
+    public static class AudioFileFactory
+    {
+        public static ZalreLia.IMAudioFile GetInstance(bool fastDecoding = false)
+        {
+            return Helium.App.Helpers.AudioFileFactory.GetInstance(fastDecoding);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Helium.App.Types;
+
+public interface IEncoderSettingsPage
+{
+    void SaveSettings();
+}

@@ -1,0 +1,72 @@
+namespace Helium.App.UserControls;
+
+public enum GlyphTypes
+{
+    /// <summary>
+    /// None is 0 and the default, meaning no glyph.
+    /// </summary>
+    None,
+    Capitalizer,
+    AutoSortOrder,
+    Reload,
+    /// <summary>
+    /// Members have implicit sequential values, so insert new glyphs at the end to keep any stored
+    /// or bound numbers stable.
+    /// </summary>
+    LSB,
+    RSB,
+    Grid,
+    Cards,
+    Flow,
+    Split,
+    Tracklist,
+    Edit,
+    Clock,
+    ZoomIn,
+    ZoomOut,
+    TotalTracks,
+    AutoIncTrack,
+    Folder,
+    Web,
+    Playlist,
+    View,
+    Delete,
+    Paste,
+    ChevronUp,
+    ChevronDown,
+    FolderOpen,
+    Gear,
+    Picture,
+    Circle,
+    Up,
+    Down,
+    Plus,
+    Minus,
+    Bold,
+    Italic,
+    Underline,
+    ClearFormatting,
+    Link,
+    Unlink,
+    SmartPlay,
+    Details,
+    Templates,
+    Codes,
+    ArrowDown,
+    AlbumDetailsView,
+    Fullscreen,
+    FullscreenRestore,
+    Checkmark,
+    GlyphFileHorizontal,
+    GlyphInformation,
+    Artist,
+    Close,
+    Fn2tGuess,
+    Fn2tReplace,
+    More,
+    H1,
+    H2,
+    H3,
+    Preview,
+    ReloadSmall
+}

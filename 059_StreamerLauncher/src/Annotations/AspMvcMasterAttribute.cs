@@ -1,0 +1,10 @@
+using System;
+
+namespace Streamer.Launcher.Annotations;
+
+/// <summary>
+/// ASP.NET MVC attribute. Indicates that a parameter is an MVC master.
+/// Use this attribute for custom wrappers similar to <c>System.Web.Mvc.Controller.View(String, String)</c>.
+/// </summary>
+[AttributeUsage(AttributeTargets.Parameter)]
+public sealed class AspMvcMasterAttribute : Attribute { }
