@@ -1,19 +1,22 @@
 using System;
 using System.Data;
 using System.Data.SqlServerCe;
-using System.Data.SqlClient;
-
-using MySql.Data.MySqlClient;
+using System.Threading.Tasks;
+using Microsoft.Data.SqlClient;
+using Microsoft.Data.Sqlite;
+using MySqlConnector;
+using Npgsql;
 
 using Helium.Abstractions.Types;
 using Helium.Abstractions.Interfaces;
+using Helium.Dal.Core.Abstractions.Interfaces;
 
 namespace Helium.Dal.Core
 {
     /// <summary>
     /// Container class for connection value objects, with actual database connection and connection methods
     /// </summary>
-    public class Connection : IConnection
+    public class Connection : Helium.Dal.Core.Abstractions.Interfaces.IConnection, IAsyncDisposable
     {
         /// <summary>
         /// The MySQL string names a database; the _CREATE variant below omits it so the server can
@@ -30,14 +33,16 @@ namespace Helium.Dal.Core
         /// Integrated Security is used only when no user name is given; the SQL_AUTH variant below
         /// is chosen otherwise.
         /// </summary>
-        private const string CONNECTION_STRING_SQLSERVER = "Data Source={0};Initial Catalog={1};Integrated Security=True;Connection Timeout=10";
+        private const string CONNECTION_STRING_SQLSERVER = "Data Source={0};Initial Catalog={1};Integrated Security=True;Connection Timeout=10;TrustServerCertificate=True";
         /// <summary>
         /// User name and password are wrapped in double quotes inside the connection string, so
         /// values containing semicolons stay in one keyword.
         /// </summary>
-        private const string CONNECTION_STRING_SQLSERVER_SQL_AUTH = "Data Source={0};Initial Catalog={1};User ID=\"{2}\";Password=\"{3}\";Connection Timeout=10";
+        private const string CONNECTION_STRING_SQLSERVER_SQL_AUTH = "Data Source={0};Initial Catalog={1};User ID=\"{2}\";Password=\"{3}\";Connection Timeout=10;TrustServerCertificate=True";
 
         private IConnectionData _connectionData;
+        private readonly IConnectionProps _connectionProps;
+        private readonly IImLog _log;
         
         public int UserId { get; set; }
         
@@ -50,7 +55,55 @@ namespace Helium.Dal.Core
             createConnection(connectionData);
         }
 
+        /// <summary>
+        /// With connect the connection is opened right away; otherwise callers open it, e.g. with
+        /// ConnectToDatabase.
+        /// </summary>
+        public Connection(IConnectionData connectionData, IConnectionProps connectionProps, IImLog log = null, bool connect = false)
+        {
+            _connectionProps = connectionProps;
+            _log = log;
+            DatabaseType = connectionData.DatabaseType;
+            UserId = connectionData.UserId;
+
+            createConnection(connectionData);
+
+            if (connect)
+            {
+                ConnectToDatabase();
+            }
+        }
+
         public IConnectionData ConnectionData => _connectionData;
+
+        /// <summary>
+        /// The server database name; for SQLite the database file.
+        /// </summary>
+        public string DatabaseName => DatabaseType == DatabaseTypes.SQLite ? _connectionData.Filename : _connectionData.Database;
+
+        public string ActiveConnectionString { get; private set; }
+
+        /// <summary>
+        /// Opens the connection unless it is open already.
+        /// </summary>
+        public void ConnectToDatabase()
+        {
+            if (DatabaseConnection.State != ConnectionState.Open)
+            {
+                DatabaseConnection.Open();
+            }
+        }
+
+        /// <summary>
+        /// Empties the connection pools of every engine, so the next open gets a fresh connection.
+        /// </summary>
+        public static void ClearConnectionPool()
+        {
+            SqliteConnection.ClearAllPools();
+            MySqlConnection.ClearAllPools();
+            NpgsqlConnection.ClearAllPools();
+            SqlConnection.ClearAllPools();
+        }
 
         public void Reconnect()
         {
@@ -68,11 +121,21 @@ namespace Helium.Dal.Core
 
             switch (connectionData.DatabaseType)
             {
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServerCompact:
                     connectionString = string.Format(CONNECTION_STRING_SQLSERVER_CE, connectionData.Filename);
                     DatabaseConnection = new SqlCeConnection(connectionString);
                     break;
-                case DatabaseTypes.SqlServer2008:
+                case DatabaseTypes.SQLite:
+                    var sqlite = new SqliteConnectionStringBuilder { DataSource = connectionData.Filename };
+                    if (_connectionProps != null)
+                    {
+                        sqlite.Pooling = !_connectionProps.SQLiteDisablePooling;
+                        if (_connectionProps.SQLiteTimeout > 0) sqlite.DefaultTimeout = _connectionProps.SQLiteTimeout;
+                    }
+                    connectionString = sqlite.ConnectionString;
+                    DatabaseConnection = new SqliteConnection(connectionString);
+                    break;
+                case DatabaseTypes.SQLServer:
                     // An empty or null user name selects Windows authentication; any other value
                     // switches to SQL Server authentication.
                     if(string.IsNullOrEmpty(connectionData.Username))
@@ -84,7 +147,7 @@ namespace Helium.Dal.Core
                     }
                     DatabaseConnection = new SqlConnection(connectionString);
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     // Without a database name, MySQL connects to the server only, which is what
                     // creating the database requires.
                     if (!string.IsNullOrEmpty(connectionData.Database))
@@ -92,13 +155,45 @@ namespace Helium.Dal.Core
                     else
                         connectionString = string.Format(CONNECTION_STRING_MYSQL_CREATE, connectionData.Server, connectionData.Username, connectionData.Password, connectionData.Port);
 
+                    var mySql = new MySqlConnectionStringBuilder(connectionString);
+                    MySqlSslSettings.Apply(mySql, connectionData);
+                    if (_connectionProps != null)
+                    {
+                        mySql.Pooling = !_connectionProps.MySqlDisablePooling;
+                        mySql.UseCompression = _connectionProps.CompressMySqlData;
+                        if (_connectionProps.MySqlMaxPools > 0) mySql.MaximumPoolSize = (uint)_connectionProps.MySqlMaxPools;
+                        if (_connectionProps.MySqlTimeout > 0) mySql.DefaultCommandTimeout = (uint)_connectionProps.MySqlTimeout;
+                    }
+                    connectionString = mySql.ConnectionString;
                     DatabaseConnection = new MySqlConnection(connectionString);
+                    break;
+                case DatabaseTypes.PostgreSQL:
+                    var postgre = new NpgsqlConnectionStringBuilder
+                    {
+                        Host = connectionData.Server,
+                        Username = connectionData.Username,
+                        Password = connectionData.Password,
+                    };
+                    if (connectionData.Port > 0) postgre.Port = connectionData.Port;
+                    // Without a database name Npgsql connects to the user's default database.
+                    if (!string.IsNullOrEmpty(connectionData.Database)) postgre.Database = connectionData.Database;
+                    PostgreSslSettings.Apply(postgre, connectionData);
+                    if (_connectionProps != null)
+                    {
+                        postgre.Pooling = !_connectionProps.PostgreDisablePooling;
+                        if (_connectionProps.PostgreMaxPools > 0) postgre.MaxPoolSize = _connectionProps.PostgreMaxPools;
+                        if (_connectionProps.PostgreTimeout > 0) postgre.CommandTimeout = _connectionProps.PostgreTimeout;
+                    }
+                    connectionString = postgre.ConnectionString;
+                    DatabaseConnection = new NpgsqlConnection(connectionString);
                     break;
                 // For any other database type DatabaseConnection keeps its previous value, which
                 // is null on first construction.
                 default:
                     break;
             }
+
+            ActiveConnectionString = connectionString;
         }
 
         public DatabaseTypes DatabaseType { get; set; }
@@ -118,6 +213,12 @@ namespace Helium.Dal.Core
                     DatabaseConnection.Close();
                 }
             }
+        }
+
+        public ValueTask DisposeAsync()
+        {
+            Dispose();
+            return ValueTask.CompletedTask;
         }
     }
 }

@@ -25,4 +25,9 @@ public sealed record ExceptionReportContext
     /// Null and empty are treated alike: no tags are stored.
     /// </summary>
     public IReadOnlyDictionary<string, string>? Tags { get; init; }
+
+    /// <summary>
+    /// Optional tail of the application's recent log lines; the payload keeps its last 30000 characters.
+    /// </summary>
+    public string? LogTail { get; init; }
 }

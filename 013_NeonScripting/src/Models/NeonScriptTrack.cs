@@ -184,7 +184,7 @@ public class NeonScriptTrack
     /// Uses the ReleaseTypes enum from the tag library, while NeonScriptAlbum stores its release
     /// type as a byte.
     /// </summary>
-    public ReleaseTypes ReleaseType { get; set; } = ReleaseTypes.None;
+    public ReleaseTypes ReleaseType { get; set; } = ReleaseTypes.Undefined;
 
     public float Temperature { get; set; } = 0.0f;
     public int BitsPerSample { get; set; } = 0;

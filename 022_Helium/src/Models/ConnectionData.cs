@@ -1,5 +1,5 @@
 using Helium.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Newtonsoft.Json;
 using System;
 using System.IO;

@@ -1,6 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
-using BrateRix.Types;
+using BrateRix.Abstractions.Entities;
 
 namespace BrateRix.Abstractions.Interfaces
 {

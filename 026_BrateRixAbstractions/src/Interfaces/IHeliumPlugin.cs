@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using BrateRix.Abstractions.Entities;
-using BrateRix.Types;
 
 namespace BrateRix.Abstractions.Interfaces
 {

@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using BrateRix.Abstractions.Entities;
-using BrateRix.Types;
 
 namespace BrateRix.Abstractions.Interfaces
 {

@@ -34,4 +34,9 @@ public static class HeliumDbConstants
 	/// Points at the newest listed version; add each new constant above and move this alias to it.
 	/// </summary>
 	public const string DB_CURRENT_VERSION = DB_VERSION_12_12;
+
+	/// <summary>
+	/// The schema version a library database must have to be opened.
+	/// </summary>
+	public static string CurrentDatabaseVersion() => DB_CURRENT_VERSION;
 }

@@ -44,5 +44,7 @@ namespace Helium.Abstractions.Models
         /// Get-only with no initialiser or setter in this class, so it always returns null.
         /// </summary>
         public string RatingText { get; }
+        public string AlbumNameWithArtist => $"{AlbumArtist} - {AlbumName}";
+        public string ItemTypeString { get; set; }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using WeltaVan;
 
 namespace Helium.Abstractions.Types
 {
@@ -96,7 +95,7 @@ namespace Helium.Abstractions.Types
 
                 // GROUPING is a reserved word in MySQL, so that column name is quoted with
                 // backticks there.
-                if (dbType == DatabaseTypes.MySql && cleanedKey.Equals("grouping", StringComparison.InvariantCultureIgnoreCase))
+                if (dbType == DatabaseTypes.MySQL && cleanedKey.Equals("grouping", StringComparison.InvariantCultureIgnoreCase))
                 {
                     cleanedKey = cleanedKey.Replace("grouping", "`grouping`");
                 }
@@ -140,7 +139,7 @@ namespace Helium.Abstractions.Types
                 
                 var cleanedKey = v.Key.Replace("@", "");
 
-                if (dbType == DatabaseTypes.MySql && cleanedKey.Equals("grouping", StringComparison.InvariantCultureIgnoreCase))
+                if (dbType == DatabaseTypes.MySQL && cleanedKey.Equals("grouping", StringComparison.InvariantCultureIgnoreCase))
                 {
                     cleanedKey = cleanedKey.Replace("grouping", "`grouping`");
                 }

@@ -18,6 +18,8 @@ namespace Helium.Abstractions.Types
     SQLServerCompact,
     SQLServer,
     MySQL,
+    SQLite = 3,
+    PostgreSQL = 4,
     /// <summary>
     /// Undefined sits at 255, apart from the real kinds, so adding a database kind after MySQL
     /// never collides with it.

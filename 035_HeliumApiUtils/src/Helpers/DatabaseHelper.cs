@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.Api.Utils.Helpers;
 
@@ -6,7 +6,7 @@ public class DatabaseHelper {
   #region Methods
 
   public static bool IsFileBasedDatabase(DatabaseTypes databaseType) =>
-    databaseType == DatabaseTypes.FLAT;
+    databaseType == DatabaseTypes.SQLite;
 
   #endregion
 }

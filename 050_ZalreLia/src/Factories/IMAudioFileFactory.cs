@@ -1,9 +1,6 @@
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Factories;
 using ZalreLia.TagFormats;
-using WeltaVan.Configuration.Environment;
-using WeltaVan.Enums;
-using ZalreLia.Tags.Metadata.IDv2;
 
 namespace ZalreLia.Factories
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ZalreLia.Abstractions.Structs;
 using ZalreLia.Abstractions.Types;
-using WeltaVan.Extensions;
 
 namespace ZalreLia.Helpers
 {
@@ -331,10 +330,10 @@ namespace ZalreLia.Helpers
 
         /// <summary>
         /// A date counts as missing when IsEmpty is true; the fallback order matches the integer
-        /// methods. Unlisted file types return a default IMDate.
+        /// methods. Unlisted file types return a default ImDate.
         /// </summary>
-        public IMDate WeigthenedDate(AudioFileTypes fileType, bool giveApePriority, IMDate id3v2, IMDate ape,
-          IMDate vorbis, IMDate wma, IMDate m4A, IMDate wav, IMDate lyrics3, IMDate id3V1)
+        public ImDate WeigthenedDate(AudioFileTypes fileType, bool giveApePriority, ImDate id3v2, ImDate ape,
+          ImDate vorbis, ImDate wma, ImDate m4A, ImDate wav, ImDate lyrics3, ImDate id3V1)
         {
             switch (fileType)
             {
@@ -344,7 +343,7 @@ namespace ZalreLia.Helpers
                     return m4A;
                 case AudioFileTypes.Ogg:
                 case AudioFileTypes.Oga:
-                    IMDate res = vorbis;
+                    ImDate res = vorbis;
                     if (res.IsEmpty)
                         res = id3V1;
 
@@ -352,7 +351,7 @@ namespace ZalreLia.Helpers
                 case AudioFileTypes.Lyrics:
                     return lyrics3;
                 case AudioFileTypes.Flac:
-                    IMDate res0;
+                    ImDate res0;
                     if (giveApePriority)
                     {
                         res0 = ape;
@@ -385,7 +384,7 @@ namespace ZalreLia.Helpers
                 case AudioFileTypes.MkA:
                     if (giveApePriority)
                     {
-                        IMDate res1 = ape;
+                        ImDate res1 = ape;
                         if (res1.IsEmpty)
                             res1 = id3v2;
 
@@ -399,7 +398,7 @@ namespace ZalreLia.Helpers
                     }
                     else
                     {
-                        IMDate res1 = id3v2;
+                        ImDate res1 = id3v2;
                         if (res1.IsEmpty)
                             res1 = ape;
 
@@ -412,19 +411,19 @@ namespace ZalreLia.Helpers
                         return res1;
                     }
                 case AudioFileTypes.Mpc:
-                    IMDate res2 = ape;
+                    ImDate res2 = ape;
                     if (res2.IsEmpty)
                         res2 = id3V1;
 
                     return res2;
                 case AudioFileTypes.Wma:
-                    IMDate res3 = wma;
+                    ImDate res3 = wma;
                     if (res3.IsEmpty)
                         res3 = id3V1;
 
                     return res3;
                 default:
-                    return new IMDate();
+                    return new ImDate();
             }
         }
 
@@ -432,8 +431,8 @@ namespace ZalreLia.Helpers
         /// A list counts as missing when it is null or has no items. No pictures are read from
         /// Lyrics3 or ID3v1.
         /// </summary>
-        public List<IMPictureFrame> WeigthenedPics(AudioFileTypes fileType, bool giveApePriority, List<IMPictureFrame> id3v2, List<IMPictureFrame> ape,
-             List<IMPictureFrame> vorbis, List<IMPictureFrame> wma, List<IMPictureFrame> m4A, List<IMPictureFrame> wav)
+        public List<ImPictureFrame> WeigthenedPics(AudioFileTypes fileType, bool giveApePriority, List<ImPictureFrame> id3v2, List<ImPictureFrame> ape,
+             List<ImPictureFrame> vorbis, List<ImPictureFrame> wma, List<ImPictureFrame> m4A, List<ImPictureFrame> wav)
         {
             switch (fileType)
             {

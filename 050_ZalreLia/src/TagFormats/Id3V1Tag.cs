@@ -724,33 +724,33 @@ namespace ZalreLia.TagFormats
             get { return TrackQuality.Normal; }
         }
 
-        public List<IMPictureFrame> Pictures
+        public List<ImPictureFrame> Pictures
         {
             // Returns null rather than an empty list, so callers must check for null.
             get { return null; }
         }
 
 
-        public IMDate OriginalRecordingDate
+        public ImDate OriginalRecordingDate
         {
-            get { return new IMDate(); }
+            get { return new ImDate(); }
         }
 
-        public IMDate RecordingDate
+        public ImDate RecordingDate
         {
-            get { return new IMDate(); }
+            get { return new ImDate(); }
         }
 
-        public IMDate TaggingTime
+        public ImDate TaggingTime
         {
-            get { return new IMDate(); }
+            get { return new ImDate(); }
         }
 
-        public IMDate ReleaseDate
+        public ImDate ReleaseDate
         {
             // Only the year is stored, so this date carries the year alone; the year is -1 when it
             // is unset.
-            get { return new IMDate() { Year = yearFrame.Content }; }
+            get { return new ImDate() { Year = yearFrame.Content }; }
         }
 
         public void SetArtist(string artist)
@@ -780,13 +780,13 @@ namespace ZalreLia.TagFormats
         {
         }
 
-        public void SetTrack(IMTrackNumber track)
+        public void SetTrack(ImTrackNumber track)
         {
               // Only the current number is kept, because the format has no total-tracks field.
               trackFrame.Content = track.Current;
         }
 
-        public void SetCD(IMTrackNumber cd)
+        public void SetCD(ImTrackNumber cd)
         {
             throw new NotSupportedException();
         }
@@ -1101,24 +1101,24 @@ namespace ZalreLia.TagFormats
             throw new NotSupportedException();
         }
 
-        public void SetOriginalRecordingDate(IMDate originalRecordingDate)
+        public void SetOriginalRecordingDate(ImDate originalRecordingDate)
         {
             throw new NotSupportedException();
         }
 
-        public void SetRecordingDate(IMDate recordingDate)
+        public void SetRecordingDate(ImDate recordingDate)
         {
               // The recording date sets the stored year, and it comes back through ReleaseDate and
               // the Year frame.
               yearFrame.Content = recordingDate.Year;
         }
 
-        public void SetTaggingTime(IMDate taggingTime)
+        public void SetTaggingTime(ImDate taggingTime)
         {
             throw new NotSupportedException();
         }
 
-        public void SetReleaseDate(IMDate releaseDate)
+        public void SetReleaseDate(ImDate releaseDate)
         {
             throw new NotSupportedException();
         }
@@ -1158,7 +1158,7 @@ namespace ZalreLia.TagFormats
             throw new NotSupportedException();
         }
 
-        public void SetPictures(List<IMPictureFrame> pictures)
+        public void SetPictures(List<ImPictureFrame> pictures)
         {
             throw new NotSupportedException();
         }

@@ -23,7 +23,7 @@ namespace ZalreLia.TagFormats
 
         public string Description { get; private set; }
 
-        public IMPictureTypes PictureType { get; private set; }
+        public ImPictureTypes PictureType { get; private set; }
 
         public bool IncorrectMime { get; set; }
 
@@ -122,7 +122,7 @@ namespace ZalreLia.TagFormats
             }
 
             data = stream.ReadByte();
-            PictureType = (IMPictureTypes)((byte)data);
+            PictureType = (ImPictureTypes)((byte)data);
 
             // Picture type bytes above 20 are not accepted and fall back to 0.
             if (((int)PictureType) > 20) PictureType = 0;
@@ -347,14 +347,14 @@ namespace ZalreLia.TagFormats
         {
             _textEncoding = Id3V2TextEncoding.Undefined;
             _mimeType = string.Empty;
-            PictureType = IMPictureTypes.Unsupported;
+            PictureType = ImPictureTypes.Unsupported;
             Description = string.Empty;
             _data = null;
         }
 
-        public IMPictureFrame MapToImPictureFrame()
+        public ImPictureFrame MapToImPictureFrame()
         {
-            var fr = new IMPictureFrame
+            var fr = new ImPictureFrame
                          {
                              Data = _data,
                              Description = this.Description,
@@ -365,7 +365,7 @@ namespace ZalreLia.TagFormats
             return fr;
         }
 
-        public void MapFromImPicture(IMPictureFrame pic)
+        public void MapFromImPicture(ImPictureFrame pic)
         {
             if (pic.Data == null && !string.IsNullOrEmpty(pic.LocalFile))
             {

@@ -1196,17 +1196,17 @@ namespace ZalreLia.TagFormats
 
         #region IITagAccess Members
 
-        private ZalreLia.Abstractions.Structs.IMDate getDate(string key)
+        private ZalreLia.Abstractions.Structs.ImDate getDate(string key)
         {
             string content = getTextFrameContent(key);
-            ZalreLia.Abstractions.Structs.IMDate result = new ZalreLia.Abstractions.Structs.IMDate();
+            ZalreLia.Abstractions.Structs.ImDate result = new ZalreLia.Abstractions.Structs.ImDate();
             result.Populate( content);
             return result;
         }
 
-        private ZalreLia.Abstractions.Structs.IMTrackNumber getTrackNumber(string key)
+        private ZalreLia.Abstractions.Structs.ImTrackNumber getTrackNumber(string key)
         {
-            ZalreLia.Abstractions.Structs.IMTrackNumber trackNumber = new ZalreLia.Abstractions.Structs.IMTrackNumber();
+            ZalreLia.Abstractions.Structs.ImTrackNumber trackNumber = new ZalreLia.Abstractions.Structs.ImTrackNumber();
             Id3V2BaseTagFrame frame = frameList.FirstOrDefault(k => k.Key == key);
             if (frame != null)
             { trackNumber.Populate( ((Id3V2TextFrame) frame).Content); }
@@ -1945,55 +1945,55 @@ namespace ZalreLia.TagFormats
         }
         #endregion
 
-        public List<ZalreLia.Abstractions.Types.IMPictureFrame> Pictures
+        public List<ZalreLia.Abstractions.Types.ImPictureFrame> Pictures
         {
             get
             {
-                List<ZalreLia.Abstractions.Types.IMPictureFrame> pictureS = new List<ZalreLia.Abstractions.Types.IMPictureFrame>();
+                List<ZalreLia.Abstractions.Types.ImPictureFrame> pictureS = new List<ZalreLia.Abstractions.Types.ImPictureFrame>();
                 IEnumerable<Id3V2BaseTagFrame> picture = frameList.Where(k => k.Key == "APIC");
                 foreach (Id3V2BaseTagFrame basePicture in picture)
                 {
-                    ZalreLia.Abstractions.Types.IMPictureFrame imPictureFrame = ((Id3V2APICFrame) basePicture).MapToImPictureFrame();
+                    ZalreLia.Abstractions.Types.ImPictureFrame imPictureFrame = ((Id3V2APICFrame) basePicture).MapToImPictureFrame();
                     pictureS.Add(imPictureFrame);
                 }
                 return pictureS;
             }
         }
 
-        public ZalreLia.Abstractions.Structs.IMDate OriginalRecordingDate
+        public ZalreLia.Abstractions.Structs.ImDate OriginalRecordingDate
         {
             get { return getDate("TDOR"); }
         }
 
-        public ZalreLia.Abstractions.Structs.IMDate RecordingDate
+        public ZalreLia.Abstractions.Structs.ImDate RecordingDate
         {
             get
             {
                 string recordingDate = getTextFrameContent("TDRC");
                 if (string.IsNullOrEmpty(recordingDate))
                     recordingDate =  getTextFrameContent("TYER");
-                ZalreLia.Abstractions.Structs.IMDate result = new ZalreLia.Abstractions.Structs.IMDate();
+                ZalreLia.Abstractions.Structs.ImDate result = new ZalreLia.Abstractions.Structs.ImDate();
                 result.Populate(recordingDate);
                 return result;
             }
         }
 
-        public ZalreLia.Abstractions.Structs.IMDate TaggingTime
+        public ZalreLia.Abstractions.Structs.ImDate TaggingTime
         {
             get { return getDate("TDTG"); }
         }
 
-        public ZalreLia.Abstractions.Structs.IMDate ReleaseDate
+        public ZalreLia.Abstractions.Structs.ImDate ReleaseDate
         {
             get
             {
-                ZalreLia.Abstractions.Structs.IMDate imDate = getDate("TDRL");
+                ZalreLia.Abstractions.Structs.ImDate imDate = getDate("TDRL");
                 if (imDate.Year <= 0)
                 {
                     Id3V2TXXXWXXXFrame txxxFrame = FindTxxxFrame("release date");
                     if (txxxFrame != null)
                     {
-                        ZalreLia.Abstractions.Structs.IMDate txxxDate = new ZalreLia.Abstractions.Structs.IMDate();
+                        ZalreLia.Abstractions.Structs.ImDate txxxDate = new ZalreLia.Abstractions.Structs.ImDate();
                         txxxDate.Populate(txxxFrame.Content);
                         if (txxxDate.Year > 0)
                             return txxxDate;
@@ -2272,12 +2272,12 @@ namespace ZalreLia.TagFormats
             setTxxxContent("#Helium2 MixTag", subtracks);
         }
 
-        public void SetTrack(ZalreLia.Abstractions.Structs.IMTrackNumber track)
+        public void SetTrack(ZalreLia.Abstractions.Structs.ImTrackNumber track)
         {
             setTextContent("TRCK", track.ContentAsString(iimTagSettings));
         }
 
-        public void SetCD(ZalreLia.Abstractions.Structs.IMTrackNumber cd)
+        public void SetCD(ZalreLia.Abstractions.Structs.ImTrackNumber cd)
         {
             setTextContent("TPOS", cd.ContentAsString(iimTagSettings));
         }
@@ -2583,22 +2583,22 @@ namespace ZalreLia.TagFormats
             setTxxxContent("#Helium Multiple Artists", multipleArtists);
         }
 
-        public void SetOriginalRecordingDate(ZalreLia.Abstractions.Structs.IMDate originalRecordingDate)
+        public void SetOriginalRecordingDate(ZalreLia.Abstractions.Structs.ImDate originalRecordingDate)
         {
             setTextContent("TDOR", IMTagHelpers.GetDateTimeStringForSave(originalRecordingDate,false));
         }
 
-        public void SetRecordingDate(ZalreLia.Abstractions.Structs.IMDate recordingDate)
+        public void SetRecordingDate(ZalreLia.Abstractions.Structs.ImDate recordingDate)
         {
             setTextContent("TDRC", IMTagHelpers.GetDateTimeStringForSave(recordingDate,false));
         }
 
-        public void SetTaggingTime(ZalreLia.Abstractions.Structs.IMDate taggingTime)
+        public void SetTaggingTime(ZalreLia.Abstractions.Structs.ImDate taggingTime)
         {
             setTextContent( "TDTG", IMTagHelpers.GetDateTimeStringForSave(taggingTime,false));
         }
 
-        public void SetReleaseDate(ZalreLia.Abstractions.Structs.IMDate releaseDate)
+        public void SetReleaseDate(ZalreLia.Abstractions.Structs.ImDate releaseDate)
         {
             setTextContent("TDRL", IMTagHelpers.GetDateTimeStringForSave(releaseDate,false));
         }
@@ -2639,11 +2639,11 @@ namespace ZalreLia.TagFormats
         }
         #endregion
 
-        public void SetPictures(List<ZalreLia.Abstractions.Types.IMPictureFrame> pictures)
+        public void SetPictures(List<ZalreLia.Abstractions.Types.ImPictureFrame> pictures)
         {
             frameList.RemoveAll(k => k.Key == "APIC");
             if (pictures == null) return;
-            foreach (ZalreLia.Abstractions.Types.IMPictureFrame imPictureFrame in pictures)
+            foreach (ZalreLia.Abstractions.Types.ImPictureFrame imPictureFrame in pictures)
             {
                 Id3V2APICFrame newPicture = new Id3V2APICFrame("APIC");
                 newPicture.MapFromImPicture(imPictureFrame);

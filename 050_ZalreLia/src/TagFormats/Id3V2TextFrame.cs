@@ -1,6 +1,4 @@
 using ZalreLia.Abstractions.Interfaces;
-using ZalreLia.LibHelper;
-using ZalreLia.LibHelpers;
 using System;
 using System.IO;
 using System.Linq;

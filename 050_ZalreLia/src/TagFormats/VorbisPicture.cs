@@ -17,7 +17,7 @@ namespace ZalreLia.TagFormats
         private int colorsUsed;
         private int pictureSize;
         private byte[] pictureData;
-        public IMPictureTypes PictureType { get; private set; }
+        public ImPictureTypes PictureType { get; private set; }
 
         /// <summary>
         /// Fields are read in picture-block order. Each length is clamped to the bytes left, so a
@@ -27,7 +27,7 @@ namespace ZalreLia.TagFormats
         {
             this.offset = offset;
             stream.Position = offset;
-            PictureType = (IMPictureTypes)Id3V2Helpers.GetId3V2SizeFromStream(stream);
+            PictureType = (ImPictureTypes)Id3V2Helpers.GetId3V2SizeFromStream(stream);
             mimeSize = LimitToRemaining(stream, Id3V2Helpers.GetId3V2SizeFromStream(stream));
             mime = IMTagHelpers.GetFixedSizeString(stream, mimeSize);
             descriptionSize = LimitToRemaining(stream, Id3V2Helpers.GetId3V2SizeFromStream(stream));
@@ -98,12 +98,12 @@ namespace ZalreLia.TagFormats
         }
 
         /// <summary>
-        /// Converts <see cref="VorbisPicture"/> to <see cref="IMPictureFrame"/>
+        /// Converts <see cref="VorbisPicture"/> to <see cref="ImPictureFrame"/>
         /// </summary>
-        /// <returns>Converted instance of <see cref="IMPictureFrame"/>.</returns>
-        public IMPictureFrame MapToImPictureFrame()
+        /// <returns>Converted instance of <see cref="ImPictureFrame"/>.</returns>
+        public ImPictureFrame MapToImPictureFrame()
         {
-            var pic = new IMPictureFrame
+            var pic = new ImPictureFrame
             {
                 Data = pictureData,
                 Description = Description,
@@ -117,7 +117,7 @@ namespace ZalreLia.TagFormats
         /// Width, height, colour depth and colours used keep their old values. On a new instance
         /// they are written as 0.
         /// </summary>
-        public void MapFromIMPictureFrame(IMPictureFrame pic)
+        public void MapFromIMPictureFrame(ImPictureFrame pic)
         {
             pictureData = pic.Data;
             Description = pic.Description;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using ZalreLia.Abstractions.SimpleInterfaces;
 using ZalreLia.Abstractions.Models;
 using ZalreLia.Abstractions.Structs;
 using ZalreLia.Abstractions.Types;
@@ -421,9 +420,9 @@ namespace ZalreLia.TagFormats
         /// <summary>
         /// Current and Total start at -1 so callers can tell an absent field from a parsed 0.
         /// </summary>
-        private IMTrackNumber getTrackContent(IEnumerable<string> list)
+        private ImTrackNumber getTrackContent(IEnumerable<string> list)
         {
-            IMTrackNumber track = new IMTrackNumber {Current = -1, Total = -1};
+            ImTrackNumber track = new ImTrackNumber {Current = -1, Total = -1};
             string content = getContent(list);
             if (string.IsNullOrEmpty(content))
                 return track;
@@ -448,14 +447,14 @@ namespace ZalreLia.TagFormats
         }
 
         /// <summary>
-        /// An absent field gives a default IMDate rather than null.
+        /// An absent field gives a default ImDate rather than null.
         /// </summary>
-        private IMDate getIMDate(IEnumerable<string> list)
+        private ImDate getIMDate(IEnumerable<string> list)
         {
             string content = getContent(list);
             if (string.IsNullOrEmpty(content))
-                return new IMDate();
-            IMDate imDate = new IMDate();
+                return new ImDate();
+            ImDate imDate = new ImDate();
             imDate.Populate(content);
             return imDate;
         }
@@ -786,27 +785,27 @@ namespace ZalreLia.TagFormats
         /// Builds a new list on every read, so changes to the returned list do not reach the tag.
         /// Use SetPictures to change them.
         /// </summary>
-        public List<IMPictureFrame> Pictures
+        public List<ImPictureFrame> Pictures
         {
             get
             {
-                List<IMPictureFrame> imPictures = new List<IMPictureFrame>();
+                List<ImPictureFrame> imPictures = new List<ImPictureFrame>();
                 foreach (VorbisPicture vorbisPicture in _pictureList)
                 {
-                    IMPictureFrame imPict = vorbisPicture.MapToImPictureFrame();
+                    ImPictureFrame imPict = vorbisPicture.MapToImPictureFrame();
                     imPictures.Add(imPict);
                 }
                 return imPictures;
             }
         }
 
-        public IMDate OriginalRecordingDate => getIMDate(VorbisFrameConverter.OriginalRecordingDateList);
+        public ImDate OriginalRecordingDate => getIMDate(VorbisFrameConverter.OriginalRecordingDateList);
 
-        public IMDate RecordingDate => getIMDate(VorbisFrameConverter.RecordingDateList);
+        public ImDate RecordingDate => getIMDate(VorbisFrameConverter.RecordingDateList);
 
-        public IMDate TaggingTime => getIMDate(VorbisFrameConverter.TaggingTimeList);
+        public ImDate TaggingTime => getIMDate(VorbisFrameConverter.TaggingTimeList);
 
-        public IMDate ReleaseDate => getIMDate(VorbisFrameConverter.ReleaseDateList);
+        public ImDate ReleaseDate => getIMDate(VorbisFrameConverter.ReleaseDateList);
 
         #endregion
 
@@ -837,7 +836,7 @@ namespace ZalreLia.TagFormats
             setString(key, content.ToString());
         }
 
-        private void setDate(string key, IMDate date)
+        private void setDate(string key, ImDate date)
         {
             setString(key, IMTagHelpers.GetDateTimeStringForSave(date, false));
         }
@@ -1026,7 +1025,7 @@ namespace ZalreLia.TagFormats
             setString("H2_SUBTRACKS", subtracks);
         }
 
-        public void SetTrack(IMTrackNumber track)
+        public void SetTrack(ImTrackNumber track)
         {
             setString("TRACKNUMBER", track.ContentAsString(_iimTagSettings));
         }
@@ -1035,7 +1034,7 @@ namespace ZalreLia.TagFormats
         /// DISCTOTAL is written only for a positive total. Otherwise any DISCTOTAL already present
         /// keeps its old value.
         /// </summary>
-        public void SetCD(IMTrackNumber cd)
+        public void SetCD(ImTrackNumber cd)
         {
             setString("DISCNUMBER", cd.ContentAsString(_iimTagSettings));
             if (cd.Total > 0)
@@ -1282,22 +1281,22 @@ namespace ZalreLia.TagFormats
             setString("H2_MULTIPLE_ARTISTS", multipleArtists);
         }
 
-        public void SetOriginalRecordingDate(IMDate originalRecordingDate)
+        public void SetOriginalRecordingDate(ImDate originalRecordingDate)
         {
             setDate("ORIGYEAR", originalRecordingDate);
         }
 
-        public void SetRecordingDate(IMDate recordingDate)
+        public void SetRecordingDate(ImDate recordingDate)
         {
             setDate("DATE", recordingDate);
         }
 
-        public void SetTaggingTime(IMDate taggingTime)
+        public void SetTaggingTime(ImDate taggingTime)
         {
             setDate("TAGGING_TIME", taggingTime);
         }
 
-        public void SetReleaseDate(IMDate releaseDate)
+        public void SetReleaseDate(ImDate releaseDate)
         {
             setDate("RELEASEYEAR", releaseDate);
         }
@@ -1340,10 +1339,10 @@ namespace ZalreLia.TagFormats
         /// <summary>
         /// Replaces all pictures. An empty list removes them.
         /// </summary>
-        public void SetPictures(List<IMPictureFrame> pictures)
+        public void SetPictures(List<ImPictureFrame> pictures)
         {
             _pictureList.Clear();
-            foreach (IMPictureFrame picture in pictures)
+            foreach (ImPictureFrame picture in pictures)
             {
                 VorbisPicture vp = new VorbisPicture();
                 vp.MapFromIMPictureFrame(picture);

@@ -1,17 +1,16 @@
 using Helium.Abstractions.Exceptions;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
-using MySql.Data.MySqlClient;
+using Helium.Core.Utils;
+using Helium.Dal.Core.Helpers;
+using MySqlConnector;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
-using System.Data.SqlServerCe;
 using System.Threading.Tasks;
-using SqlCommand = System.Data.SqlClient.SqlCommand;
-using SqlConnection = System.Data.SqlClient.SqlConnection;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.Dal.Core.Repositories.Base
 {
@@ -19,7 +18,7 @@ namespace Helium.Dal.Core.Repositories.Base
     /// Repository base that can run on the shared Connection property or on a new Connection per
     /// call; timeouts here are far longer than in RepositoryBaseNew.
     /// </summary>
-    public class RepositoryBase
+    public partial class RepositoryBase
     {
         /// <summary>
         /// Seconds for SQL Server commands; the MySQL value below is applied the same way.
@@ -38,7 +37,7 @@ namespace Helium.Dal.Core.Repositories.Base
         public ICancellation Cancellation { get; set; }
         public IExtendedLogging ExtendedLogging { get; set; }
         public IProgressUpdater ProgressUpdater { get; set; }
-        public ILog Log { get; set; }
+        public IImLog Log { get; set; }
 
         public RepositoryBase(IConnection connection, IExtendedLogging extendedLogging)
         {
@@ -46,7 +45,7 @@ namespace Helium.Dal.Core.Repositories.Base
             ExtendedLogging = extendedLogging;
         }
 
-        public RepositoryBase(IConnection connection, ILog log, IExtendedLogging extendedLogging)
+        public RepositoryBase(IConnection connection, IImLog log, IExtendedLogging extendedLogging)
         {
             this.Connection = connection;
             Log = log;
@@ -54,7 +53,7 @@ namespace Helium.Dal.Core.Repositories.Base
         }
 
         public RepositoryBase(IConnection connection, ICancellation cancellation,
-            IProgressUpdater progressUpdater, ILog log, IExtendedLogging extendedLogging)
+            IProgressUpdater progressUpdater, IImLog log, IExtendedLogging extendedLogging)
         {
             this.Connection = connection;
             Cancellation = cancellation;
@@ -66,12 +65,12 @@ namespace Helium.Dal.Core.Repositories.Base
         /// <summary>
         /// A property that builds a new Connection on every read; the caller must dispose each one.
         /// </summary>
-        public Connection GetConnection => new Connection(this.Connection.ConnectionData);
+        public Connection GetConnection => new Connection(this.Connection.ConnectionData, ConnectionProps, Log);
 
         /// <summary>
         /// Opens con if closed but never closes it; the caller owns both con and the reader.
         /// </summary>
-        public DbDataReader ExecuteReader(string query, Connection con)
+        public DbDataReader ExecuteReader(string query, IConnection con)
         {
             if (ExtendedLogging != null) ExtendedLogging.ActiveSql = query;
 
@@ -172,8 +171,7 @@ namespace Helium.Dal.Core.Repositories.Base
                     }
                     catch (Exception e)
                     {
-                        Log?.Error("ExecuteNonQuery: " + e.Message + " sql:" + query + " st: " + e.StackTrace,
-                            false);
+                        Log?.Error("ExecuteNonQuery: " + e.Message + " sql:" + query + " st: " + e.StackTrace);
                     }
                 }
 
@@ -208,8 +206,7 @@ namespace Helium.Dal.Core.Repositories.Base
                 }
                 catch (Exception e)
                 {
-                    Log?.Error("ExecuteNonQuery: " + e.Message + " sql:" + query + " st: " + e.StackTrace,
-                        false);
+                    Log?.Error("ExecuteNonQuery: " + e.Message + " sql:" + query + " st: " + e.StackTrace);
                 }
             }
 
@@ -322,8 +319,7 @@ namespace Helium.Dal.Core.Repositories.Base
                     }
                     catch (Exception e)
                     {
-                        Log?.Error("ExecuteNonQuery: " + e.Message + " sql:" + query + " st: " + e.StackTrace,
-                            false);
+                        Log?.Error("ExecuteNonQuery: " + e.Message + " sql:" + query + " st: " + e.StackTrace);
                     }
                 }
 
@@ -366,8 +362,7 @@ namespace Helium.Dal.Core.Repositories.Base
                 }
                 catch (Exception e)
                 {
-                    Log?.Error("ExecuteNonQuery: " + e.Message + " sql:" + query + " st: " + e.StackTrace,
-                        false);
+                    Log?.Error("ExecuteNonQuery: " + e.Message + " sql:" + query + " st: " + e.StackTrace);
                     throw;
                 }
             }
@@ -417,34 +412,8 @@ namespace Helium.Dal.Core.Repositories.Base
 
             DbCommand sql = GetDbCommand(query);
 
-            switch (Connection.DatabaseType)
-            {
-                case DatabaseTypes.SQLLite:
-                    foreach (var dbParameter in dbParameters)
-                    {
-                        (sql as SqlCeCommand).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value);
-                    }
-
-                    break;
-
-                case DatabaseTypes.SQLServer:
-
-                    foreach (var dbParameter in dbParameters)
-                    {
-                        (sql as SqlCommand).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value);
-                    }
-
-                    break;
-
-                case DatabaseTypes.MySQL:
-
-                    foreach (var dbParameter in dbParameters)
-                    {
-                        (sql as MySqlCommand).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value);
-                    }
-
-                    break;
-            }
+            // Parameters go through the command's own provider, so every engine binds them the same way.
+            sql.AddParameters(dbParameters);
 
             if (sql != null)
             {
@@ -477,7 +446,7 @@ namespace Helium.Dal.Core.Repositories.Base
         {
             if (Connection == null || Connection.DatabaseConnection == null)
             {
-                Log?.Error("There is no valid database connection open.", false);
+                Log?.Error("There is no valid database connection open.");
                 throw new InvalidConnectionException("There is no valid database connection open.");
             }
 
@@ -531,37 +500,12 @@ namespace Helium.Dal.Core.Repositories.Base
         {
             DbCommand sql2 = null;
 
-            switch (con.DatabaseType)
+            // Every provider's connection makes its own command, so no engine needs its own branch.
+            if (con.DatabaseConnection is DbConnection dbConnection)
             {
-                case DatabaseTypes.SQLLite:
-                    var conSqlLite = con.DatabaseConnection as SqlCeConnection;
-
-                    if (conSqlLite != null)
-                    {
-                        sql2 = new SqlCeCommand(sql, conSqlLite);
-                    }
-
-                    break;
-
-                case DatabaseTypes.SQLServer:
-                    var conSqlServer = con.DatabaseConnection as SqlConnection;
-                    if (conSqlServer != null)
-                    {
-                        sql2 = new SqlCommand(sql, conSqlServer);
-                        sql2.CommandTimeout = TIMEOUT_VALUE;
-                    }
-
-                    break;
-
-                case DatabaseTypes.MySQL:
-                    var conMysql = con.DatabaseConnection as MySqlConnection;
-                    if (conMysql != null)
-                    {
-                        sql2 = new MySqlCommand(sql, conMysql);
-                        sql2.CommandTimeout = TIMEOUT_VALUE_MYSQL;
-                    }
-
-                    break;
+                sql2 = dbConnection.CreateCommand();
+                sql2.CommandText = sql;
+                sql2.CommandTimeout = con.DatabaseType == DatabaseTypes.MySQL ? TIMEOUT_VALUE_MYSQL : TIMEOUT_VALUE;
             }
 
             return sql2;
@@ -571,50 +515,15 @@ namespace Helium.Dal.Core.Repositories.Base
         /// The switch uses the shared Connection's type even when a different connection is passed,
         /// so both must be of the same database type.
         /// </summary>
-        private DbCommand GetDbCommand(string query, Connection connection = null)
+        private DbCommand GetDbCommand(string query, IConnection connection = null)
         {
             DbCommand sql = null;
             var con = connection ?? Connection;
 
-            switch (Connection.DatabaseType)
+            sql = GetCommandByConnection(con, query);
+            if (sql != null && _transaction != null)
             {
-                case DatabaseTypes.SQLLite:
-                    var conSqlLite = con.DatabaseConnection as SqlCeConnection;
-
-                    if (conSqlLite != null)
-                    {
-                        sql = new SqlCeCommand(query, conSqlLite);
-                    }
-
-                    break;
-
-                case DatabaseTypes.SQLServer:
-                    var conSqlServer = con.DatabaseConnection as SqlConnection;
-                    if (conSqlServer != null)
-                    {
-                        if (_transaction != null)
-                        {
-                            sql = new SqlCommand(query, conSqlServer, (SqlTransaction)_transaction);
-                        }
-                        else
-                        {
-                            sql = new SqlCommand(query, conSqlServer);
-                        }
-
-                        sql.CommandTimeout = TIMEOUT_VALUE;
-                    }
-
-                    break;
-
-                case DatabaseTypes.MySQL:
-                    var conMysql = con.DatabaseConnection as MySqlConnection;
-                    if (conMysql != null)
-                    {
-                        sql = new MySqlCommand(query, conMysql);
-                        sql.CommandTimeout = TIMEOUT_VALUE_MYSQL;
-                    }
-
-                    break;
+                sql.Transaction = (DbTransaction)_transaction;
             }
 
             return sql;

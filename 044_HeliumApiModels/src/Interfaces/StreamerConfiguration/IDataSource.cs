@@ -1,5 +1,5 @@
 using Helium.Api.Models.Types;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.Api.Models.Interfaces.StreamerConfiguration;
 

@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Api.Models.Types;
 
 namespace Helium.Api.Models.Interfaces.StreamerConfiguration;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Types;
 
 namespace Helium.Api.Models.V4.Entities

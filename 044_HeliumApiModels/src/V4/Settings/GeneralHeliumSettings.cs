@@ -37,6 +37,8 @@ namespace Helium.Api.Models.V4.Settings
         public bool PictureSupportMode { get; }
 
         public string ImageCacheRootFolder { get; set; }
+
+        public string ImageCacheFolder => ImageCacheRootFolder;
         
         /// <summary>
         /// The getter always returns "Various Artists", whatever was last assigned.

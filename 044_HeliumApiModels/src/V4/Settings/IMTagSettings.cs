@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Types;
-using WeltaVan;
 using Streamer.Models.Api;
 
 namespace Helium.Api.Models.V4.Settings

@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Interfaces;
 
 namespace Helium.Api.Models.V4.Types
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 
 namespace Helium.Api.Models.V4.ViewModels

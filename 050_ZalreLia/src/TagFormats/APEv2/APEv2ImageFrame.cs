@@ -11,7 +11,7 @@ namespace ZalreLia.TagFormats.APEv2
     {
         public string Description { get; private set; }
         public byte[] PictureData { get; private set; }
-        public IMPictureTypes PictureType { get; private set; }
+        public ImPictureTypes PictureType { get; private set; }
 
 
         string getFileExtension()
@@ -78,9 +78,9 @@ namespace ZalreLia.TagFormats.APEv2
             }
         }
 
-        public IMPictureFrame MapToImPictureFrame()
+        public ImPictureFrame MapToImPictureFrame()
         {
-            var pic = new IMPictureFrame()
+            var pic = new ImPictureFrame()
             {
                 Data = PictureData,
                 Description = Description,
@@ -90,7 +90,7 @@ namespace ZalreLia.TagFormats.APEv2
             return pic;
         }
 
-        public void MapFromIMPictureFrame(IMPictureFrame pic)
+        public void MapFromIMPictureFrame(ImPictureFrame pic)
         {
             PictureData = pic.Data;
             Description = pic.Description;

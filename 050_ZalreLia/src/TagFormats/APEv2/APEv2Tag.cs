@@ -345,44 +345,44 @@ namespace ZalreLia.TagFormats.APEv2
 		}
 
 		/// <summary>
-		/// Return an IMDate for the supplied key, otherwise
-		/// returns an empty IMDate if the tag does not exists.
+		/// Return an ImDate for the supplied key, otherwise
+		/// returns an empty ImDate if the tag does not exists.
 		/// </summary>
 		/// <param name="key">The APEv2 tag key</param>
-		/// <returns>An IMDate object</returns>
-		private IMDate GetIMDateOrDefault(string key)
+		/// <returns>An ImDate object</returns>
+		private ImDate GetIMDateOrDefault(string key)
 		{
 			var val = GetStringOrDefault(key);
 			if (!string.IsNullOrEmpty(val))
 			{
-				IMDate imDate = new IMDate();
+				ImDate imDate = new ImDate();
 				imDate.Populate(val);
 				return imDate;
 			}
 
-			return new IMDate();
+			return new ImDate();
 		}
 
 		/// <summary>
-		/// Return an IMTrackNumber structure for the supplied key,
+		/// Return an ImTrackNumber structure for the supplied key,
 		/// otherwise returns an empty structure if the tag does not exists.
 		/// </summary>
 		/// <param name="key">The APEv2 tag key</param>
-		/// <returns>An IMTrackNumber structure</returns>
-		private IMTrackNumber GetIMTrackNumberOrDefault(string key)
+		/// <returns>An ImTrackNumber structure</returns>
+		private ImTrackNumber GetIMTrackNumberOrDefault(string key)
 		{
 			var val = GetStringOrDefault(key);
 
 			if (!string.IsNullOrEmpty(val))
 			{
-				IMTrackNumber imTrackNumber = new IMTrackNumber();
+				ImTrackNumber imTrackNumber = new ImTrackNumber();
 				imTrackNumber.Populate(val);
 
 				return imTrackNumber;
 			}
 			// -1 in both parts marks a missing key; CurrentCd and TotalCds test Current or Total
 			// for it to fall back.
-			return new IMTrackNumber { Current = -1, Total = -1 };
+			return new ImTrackNumber { Current = -1, Total = -1 };
 		}
 
 		/// <summary>
@@ -1453,12 +1453,12 @@ namespace ZalreLia.TagFormats.APEv2
 		/// A new list is built on every access from frames keyed IMAGE. Changing it does not change
 		/// the tag; use SetPictures for that.
 		/// </summary>
-		public List<IMPictureFrame> Pictures
+		public List<ImPictureFrame> Pictures
 		{
 			get
 			{
 				var res = _frameList.Where(k => k.Key == "IMAGE");
-				List<IMPictureFrame> rlist = new List<IMPictureFrame>();
+				List<ImPictureFrame> rlist = new List<ImPictureFrame>();
 				foreach (var tag in res)
 				{
 					var newpic = ((APEv2ImageFrame)tag).MapToImPictureFrame();
@@ -1471,20 +1471,20 @@ namespace ZalreLia.TagFormats.APEv2
 		/// <summary>
 		/// Only an integer year is read; any other content gives Year -1.
 		/// </summary>
-		public IMDate OriginalRecordingDate
+		public ImDate OriginalRecordingDate
 		{
 			get
 			{
-				IMDate ret = new IMDate { Year = GetIntOrDefault("OriginalRecordingDate") };
+				ImDate ret = new ImDate { Year = GetIntOrDefault("OriginalRecordingDate") };
 				return ret;
 			}
 		}
 
-		public IMDate RecordingDate
+		public ImDate RecordingDate
 		{
 			get
 			{
-				IMDate ret = new IMDate { Year = GetIntOrDefault("Record Date") };
+				ImDate ret = new ImDate { Year = GetIntOrDefault("Record Date") };
 				return ret;
 			}
 		}
@@ -1493,11 +1493,11 @@ namespace ZalreLia.TagFormats.APEv2
 		/// Only an integer stored under H2_TaggingTime is read, taken as the year; anything else
 		/// gives Year -1.
 		/// </summary>
-		public IMDate TaggingTime
+		public ImDate TaggingTime
 		{
 			get
 			{
-				IMDate ret = new IMDate { Year = GetIntOrDefault("H2_TaggingTime") };
+				ImDate ret = new ImDate { Year = GetIntOrDefault("H2_TaggingTime") };
 				return ret;
 			}
 		}
@@ -1505,7 +1505,7 @@ namespace ZalreLia.TagFormats.APEv2
 		/// <summary>
 		/// The full stored string is parsed here, while SetReleaseDate writes only the year.
 		/// </summary>
-		public IMDate ReleaseDate
+		public ImDate ReleaseDate
 		{
 			get
 			{
@@ -1726,12 +1726,12 @@ namespace ZalreLia.TagFormats.APEv2
 			setString("H2_Subtracks", subtracks);
 		}
 
-		public void SetTrack(IMTrackNumber track)
+		public void SetTrack(ImTrackNumber track)
 		{
 			setString("Track", track.ContentAsString(iimTagSettings));
 		}
 
-		public void SetCD(IMTrackNumber cd)
+		public void SetCD(ImTrackNumber cd)
 		{
 			setString("CD", cd.ContentAsString(iimTagSettings));
 		}
@@ -1947,22 +1947,22 @@ namespace ZalreLia.TagFormats.APEv2
 		/// <summary>
 		/// Only the year is stored.
 		/// </summary>
-		public void SetOriginalRecordingDate(IMDate originalRecordingDate)
+		public void SetOriginalRecordingDate(ImDate originalRecordingDate)
 		{
 			setInt("OriginalRecordingDate", originalRecordingDate.Year);
 		}
 
-		public void SetRecordingDate(IMDate recordingDate)
+		public void SetRecordingDate(ImDate recordingDate)
 		{
 			setInt("Record Date", recordingDate.Year);
 		}
 
-		public void SetTaggingTime(IMDate taggingTime)
+		public void SetTaggingTime(ImDate taggingTime)
 		{
 			setString("H2_TaggingTime", IMTagHelpers.GetDateTimeStringForSave(taggingTime, false));
 		}
 
-		public void SetReleaseDate(IMDate releaseDate)
+		public void SetReleaseDate(ImDate releaseDate)
 		{
 			setInt("ReleaseYear", releaseDate.Year);
 		}
@@ -2006,7 +2006,7 @@ namespace ZalreLia.TagFormats.APEv2
 		/// <summary>
 		/// Replaces every picture, so an empty list removes them all.
 		/// </summary>
-		public void SetPictures(List<IMPictureFrame> pictures)
+		public void SetPictures(List<ImPictureFrame> pictures)
 		{
 			_frameList.RemoveAll(k => k.Key == "IMAGE");
 			foreach (var picture in pictures)

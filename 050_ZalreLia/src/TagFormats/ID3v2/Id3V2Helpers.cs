@@ -1,5 +1,4 @@
 using System.Text;
-using ZalreLia.TagFormats.ID3v1;
 using ZalreLia.Abstractions.Types;
 using ZalreLia.Helpers;
 

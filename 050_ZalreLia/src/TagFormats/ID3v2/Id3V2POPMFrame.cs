@@ -1,6 +1,5 @@
 using System.IO;
 using System.Text;
-using ZalreLia.Abstractions.Attributes;
 using ZalreLia.Abstractions.Interfaces;
 
 namespace ZalreLia.TagFormats.ID3v2

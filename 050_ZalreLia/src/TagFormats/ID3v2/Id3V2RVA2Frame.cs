@@ -1,6 +1,5 @@
 using System.IO;
 using System.Text;
-using WeltaVan.Types.Interfaces;
 using ZalreLia.Abstractions.Interfaces;
 
 namespace ZalreLia.TagFormats.ID3v2

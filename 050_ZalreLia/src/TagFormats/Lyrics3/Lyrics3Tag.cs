@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Linq;
-using WeltaVan.Types.Interfaces;
-using ZalreLia.Abstractions.Enums;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Models;
 using ZalreLia.Abstractions.Structs;
@@ -639,27 +637,27 @@ namespace ZalreLia.TagFormats.Lyrics3
         }
 
 
-        public IMDate OriginalRecordingDate
+        public ImDate OriginalRecordingDate
         {
-            get { return new IMDate(); }
+            get { return new ImDate(); }
         }
 
 
-        public IMDate RecordingDate
+        public ImDate RecordingDate
         {
-            get { return new IMDate(); }
+            get { return new ImDate(); }
         }
 
 
-        public IMDate TaggingTime
+        public ImDate TaggingTime
         {
-            get { return new IMDate(); }
+            get { return new ImDate(); }
         }
 
 
-        public IMDate ReleaseDate
+        public ImDate ReleaseDate
         {
-            get { return new IMDate(); }
+            get { return new ImDate(); }
         }
 
 
@@ -705,7 +703,7 @@ namespace ZalreLia.TagFormats.Lyrics3
         }
 
 
-        public List<IMPictureFrame> Pictures
+        public List<ImPictureFrame> Pictures
         {
             get { return null; }
         }
@@ -913,12 +911,12 @@ namespace ZalreLia.TagFormats.Lyrics3
         }
 
 
-        public void SetTrack(IMTrackNumber track)
+        public void SetTrack(ImTrackNumber track)
         {
         }
 
 
-        public void SetCD(IMTrackNumber cd)
+        public void SetCD(ImTrackNumber cd)
         {
         }
 
@@ -1073,22 +1071,22 @@ namespace ZalreLia.TagFormats.Lyrics3
         }
 
 
-        public void SetOriginalRecordingDate(IMDate originalRecordingDate)
+        public void SetOriginalRecordingDate(ImDate originalRecordingDate)
         {
         }
 
 
-        public void SetRecordingDate(IMDate recordingDate)
+        public void SetRecordingDate(ImDate recordingDate)
         {
         }
 
 
-        public void SetTaggingTime(IMDate taggingTime)
+        public void SetTaggingTime(ImDate taggingTime)
         {
         }
 
 
-        public void SetReleaseDate(IMDate releaseDate)
+        public void SetReleaseDate(ImDate releaseDate)
         {
         }
 
@@ -1128,7 +1126,7 @@ namespace ZalreLia.TagFormats.Lyrics3
         }
 
 
-        public void SetPictures(List<IMPictureFrame> pictures)
+        public void SetPictures(List<ImPictureFrame> pictures)
         {
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using ZalreLia.Abstractions.Interfaces;
-using ZalreLia.AudioFormats.M4A;
 
 namespace ZalreLia.TagFormats.M4A
 {
@@ -291,20 +290,20 @@ namespace ZalreLia.TagFormats.M4A
             }
         }
 
-        public Abstractions.Types.IMPictureFrame MapToImPictureFrame()
+        public Abstractions.Types.ImPictureFrame MapToImPictureFrame()
         {
-            Abstractions.Types.IMPictureFrame pic = new Abstractions.Types.IMPictureFrame
+            Abstractions.Types.ImPictureFrame pic = new Abstractions.Types.ImPictureFrame
                                            {
                                                Data = PictureData,
                                                Description = String.Empty,
                                                MIMEType = "image/" + getFileExtension,
-                                               PictureType = Abstractions.Types.IMPictureTypes.Other
+                                               PictureType = Abstractions.Types.ImPictureTypes.Other
                                            };
 
             return pic;
         }
 
-        public void MapFromIMPictureFrame(Abstractions.Types.IMPictureFrame pic)
+        public void MapFromIMPictureFrame(Abstractions.Types.ImPictureFrame pic)
         {
             string format = pic.MIMEType.ToLower();
             string ext = String.Empty;

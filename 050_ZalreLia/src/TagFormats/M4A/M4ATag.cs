@@ -520,12 +520,12 @@ namespace ZalreLia.TagFormats.M4A
         }
 
         /// <summary>
-        /// An absent atom gives an empty string, which is passed to IMDate.Populate as is.
+        /// An absent atom gives an empty string, which is passed to ImDate.Populate as is.
         /// </summary>
-        private IMDate getDate(string key)
+        private ImDate getDate(string key)
         {
             string date = getString(key);
-            IMDate result = new IMDate();
+            ImDate result = new ImDate();
             result.Populate(date);
             return result;
         }
@@ -552,20 +552,20 @@ namespace ZalreLia.TagFormats.M4A
         /// identifier of the track atom.
         /// </param>
         /// <returns>
-        /// current and total track numbers as an IMTrackNumber struct.
+        /// current and total track numbers as an ImTrackNumber struct.
         /// </returns>
-        private IMTrackNumber getTrack(string key)
+        private ImTrackNumber getTrack(string key)
         {
             M4ABaseTagAtom m4ABaseTagAtom = atomList.FirstOrDefault(k => k.Key == key);
             if (m4ABaseTagAtom == null)
             {
                 // -1 for both numbers marks an absent track or disc atom. This is distinct from a
                 // stored 0.
-                return new IMTrackNumber { Current = -1, Total = -1 };
+                return new ImTrackNumber { Current = -1, Total = -1 };
             }
             else
             {
-                IMTrackNumber track = new IMTrackNumber();
+                ImTrackNumber track = new ImTrackNumber();
                 // The key must belong to a track atom, otherwise the cast throws.
                 M4ATrackTagAtom m4ATrackTagAtom = (M4ATrackTagAtom)m4ABaseTagAtom;
                 track.Current = m4ATrackTagAtom.Current;
@@ -1288,7 +1288,7 @@ namespace ZalreLia.TagFormats.M4A
             }
         }
 
-        public IMDate OriginalRecordingDate
+        public ImDate OriginalRecordingDate
         {
             get
             {
@@ -1296,7 +1296,7 @@ namespace ZalreLia.TagFormats.M4A
             }
         }
 
-        public IMDate RecordingDate
+        public ImDate RecordingDate
         {
             get
             {
@@ -1304,16 +1304,16 @@ namespace ZalreLia.TagFormats.M4A
             }
         }
 
-        public IMDate TaggingTime
+        public ImDate TaggingTime
         {
             get
             {
                 // Tagging time is not stored in this format, so an empty date is always returned.
-                return new IMDate();
+                return new ImDate();
             }
         }
 
-        public IMDate ReleaseDate
+        public ImDate ReleaseDate
         {
             get
             {
@@ -1361,20 +1361,20 @@ namespace ZalreLia.TagFormats.M4A
             get { return string.Empty; }
         }
 
-        public List<IMPictureFrame> Pictures
+        public List<ImPictureFrame> Pictures
         {
             get
             {
                 // Each "covr" container may hold several pictures. All of them are flattened into
                 // one list, in atom order.
                 IEnumerable<M4ABaseTagAtom> pictureAtoms = atomList.Where(k => k.Key == "covr");
-                List<IMPictureFrame> pictures = new List<IMPictureFrame>();
+                List<ImPictureFrame> pictures = new List<ImPictureFrame>();
                 foreach (M4ABaseTagAtom m4ABaseTagAtom in pictureAtoms)
                 {
                     M4APictureContainerAtom m4APictureContainerAtom = (M4APictureContainerAtom)m4ABaseTagAtom;
                     foreach (M4APictureAtom m4APictureAtom in m4APictureContainerAtom.AtomList)
                     {
-                        IMPictureFrame frame = m4APictureAtom.MapToImPictureFrame();
+                        ImPictureFrame frame = m4APictureAtom.MapToImPictureFrame();
                         pictures.Add(frame);
                     }
                 }
@@ -1444,7 +1444,7 @@ namespace ZalreLia.TagFormats.M4A
         /// <summary>
         /// Both numbers are truncated to 16 bits. Passing -1 stores -1.
         /// </summary>
-        private void setTrack(string key, IMTrackNumber track)
+        private void setTrack(string key, ImTrackNumber track)
         {
             M4ABaseTagAtom m4ABaseTagAtom = atomList.FirstOrDefault(k => k.Key == key);
             if (m4ABaseTagAtom != null)
@@ -1645,12 +1645,12 @@ namespace ZalreLia.TagFormats.M4A
             setString("sutr", subtracks);
         }
 
-        public void SetTrack(IMTrackNumber track)
+        public void SetTrack(ImTrackNumber track)
         {
             setTrack("trkn", track);
         }
 
-        public void SetCD(IMTrackNumber cd)
+        public void SetCD(ImTrackNumber cd)
         {
             setTrack("disk", cd);
         }
@@ -1848,12 +1848,12 @@ namespace ZalreLia.TagFormats.M4A
             setString("muar", multipleArtists);
         }
 
-        public void SetOriginalRecordingDate(IMDate originalRecordingDate)
+        public void SetOriginalRecordingDate(ImDate originalRecordingDate)
         {
             setString("oyer", IMTagHelpers.GetDateTimeStringForSave(originalRecordingDate));
         }
 
-        public void SetRecordingDate(IMDate recordingDate)
+        public void SetRecordingDate(ImDate recordingDate)
         {
             setString("©day", IMTagHelpers.GetDateTimeStringForSave(recordingDate));
         }
@@ -1861,11 +1861,11 @@ namespace ZalreLia.TagFormats.M4A
         /// <summary>
         /// Tagging time is not stored in this format, so the value is ignored.
         /// </summary>
-        public void SetTaggingTime(IMDate taggingTime)
+        public void SetTaggingTime(ImDate taggingTime)
         {
         }
 
-        public void SetReleaseDate(IMDate releaseDate)
+        public void SetReleaseDate(ImDate releaseDate)
         {
             setString("rely", IMTagHelpers.GetDateTimeStringForSave(releaseDate));
         }
@@ -1903,12 +1903,12 @@ namespace ZalreLia.TagFormats.M4A
         {
         }
 
-        public void SetPictures(List<IMPictureFrame> pictures)
+        public void SetPictures(List<ImPictureFrame> pictures)
         {
             // All existing "covr" atoms are replaced. Each picture gets its own container holding
             // a single "data" atom, so an empty list removes all cover art.
             atomList.RemoveAll(k => k.Key == "covr");
-            foreach (IMPictureFrame p in pictures)
+            foreach (ImPictureFrame p in pictures)
             {
                 M4APictureContainerAtom m4APictureContainerAtom = new M4APictureContainerAtom("covr");
                 M4APictureAtom atom = new M4APictureAtom("data");

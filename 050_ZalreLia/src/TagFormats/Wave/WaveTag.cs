@@ -273,30 +273,30 @@ namespace ZalreLia.TagFormats.Wave
 			return val;
 		}
 
-		IMTrackNumber getTrack(string key)
+		ImTrackNumber getTrack(string key)
 		{
 			WaveCommentField waveCommentField = this.fields.FirstOrDefault(k => k.Key == key);
 			if (waveCommentField != null)
 			{
-				IMTrackNumber val = new IMTrackNumber();
+				ImTrackNumber val = new ImTrackNumber();
 				val.Populate(waveCommentField.Content);
 				return val;
 			}
 			// Uses -1/-1 so the track properties can tell a missing field apart from one that
 			// parsed to zero.
-			return new IMTrackNumber{Current=-1, Total=-1};
+			return new ImTrackNumber{Current=-1, Total=-1};
 		}
 
-		IMDate getDate(string key)
+		ImDate getDate(string key)
 		{
 			WaveCommentField waveCommentField = this.fields.FirstOrDefault(k => k.Key == key);
 			if (waveCommentField != null)
 			{
-				IMDate val = new IMDate();
+				ImDate val = new ImDate();
 				val.Populate(waveCommentField.Content);
 				return val;
 			}
-			return new IMDate();
+			return new ImDate();
 		}
 
 #region Properties
@@ -735,22 +735,22 @@ namespace ZalreLia.TagFormats.Wave
 			get { return this.getString("MART"); }
 		}
 
-		public IMDate OriginalRecordingDate
+		public ImDate OriginalRecordingDate
 		{
 			get { return this.getDate("ORGY"); }
 		}
 
-		public IMDate RecordingDate
+		public ImDate RecordingDate
 		{
 			get { return this.getDate("RECY"); }
 		}
 
-		public IMDate TaggingTime
+		public ImDate TaggingTime
 		{
 			get { return this.getDate("TDTG"); }
 		}
 
-		public IMDate ReleaseDate
+		public ImDate ReleaseDate
 		{
 			get { return this.getDate("ICRD"); }
 		}
@@ -790,9 +790,9 @@ namespace ZalreLia.TagFormats.Wave
 			get { return string.Empty; }
 		}
 		
-		public List<IMPictureFrame> Pictures
+		public List<ImPictureFrame> Pictures
 		{
-			get { return new List<IMPictureFrame>(); }
+			get { return new List<ImPictureFrame>(); }
 		}
 
 #endregion
@@ -1010,12 +1010,12 @@ namespace ZalreLia.TagFormats.Wave
 			this.setStringContent("SBTR", subtracks);
 		}
 
-		public void SetTrack(IMTrackNumber track)
+		public void SetTrack(ImTrackNumber track)
 		{
 			this.setStringContent("TRKN", track.ContentAsString(this.iimTagSettings));
 		}
 
-		public void SetCD(IMTrackNumber cd)
+		public void SetCD(ImTrackNumber cd)
 		{
 			this.setStringContent("DISC", cd.ContentAsString(this.iimTagSettings));
 		}
@@ -1217,17 +1217,17 @@ namespace ZalreLia.TagFormats.Wave
 		/// <summary>
 		/// Only the year is kept, so a 0 year is written as "0000" rather than removing the field.
 		/// </summary>
-		public void SetOriginalRecordingDate(IMDate originalRecordingDate)
+		public void SetOriginalRecordingDate(ImDate originalRecordingDate)
 		{
 			this.setIntContent("ORGY", originalRecordingDate.Year);
 		}
 
-		public void SetRecordingDate(IMDate recordingDate)
+		public void SetRecordingDate(ImDate recordingDate)
 		{
 			this.setIntContent("RECY", recordingDate.Year);
 		}
 
-		public void SetTaggingTime(IMDate taggingTime)
+		public void SetTaggingTime(ImDate taggingTime)
 		{
 			// Both branches write the same value, so the setting has no effect on the result.
 			if (this.iimTagSettings != null && this.iimTagSettings.SaveTaggingTime)
@@ -1236,7 +1236,7 @@ namespace ZalreLia.TagFormats.Wave
 				this.setStringContent("TDTG", IMTagHelpers.GetDateTimeStringForSave(taggingTime));
 		}
 
-		public void SetReleaseDate(IMDate releaseDate)
+		public void SetReleaseDate(ImDate releaseDate)
 		{
 			this.setIntContent("ICRD", releaseDate.Year);
 		}
@@ -1269,7 +1269,7 @@ namespace ZalreLia.TagFormats.Wave
 		{
 		}
 		
-		public void SetPictures(List<IMPictureFrame> pictures)
+		public void SetPictures(List<ImPictureFrame> pictures)
 		{
 		}
 

@@ -236,17 +236,17 @@ namespace ZalreLia.TagFormats.Wma
 
         /// <summary>
         /// A missing attribute yields -1 for both parts, so callers can tell "absent" from zero. A
-        /// string value is parsed with IMTrackNumber.Populate. A numeric value fills only Current,
+        /// string value is parsed with ImTrackNumber.Populate. A numeric value fills only Current,
         /// leaving Total at its default.
         /// </summary>
-        private IMTrackNumber GetTrackField(string key)
+        private ImTrackNumber GetTrackField(string key)
         {
             var trackNumber = _attributeList.FirstOrDefault(k => k.AttributeName == key);
             if (trackNumber == null)
-                return new IMTrackNumber { Current = -1, Total = -1 };
+                return new ImTrackNumber { Current = -1, Total = -1 };
             else
             {
-                var content = new IMTrackNumber();
+                var content = new ImTrackNumber();
                 if (trackNumber.AttributeType == WMT_ATTR_DATATYPE.WMT_TYPE_STRING)
                 {
                     content.Populate(trackNumber.StringContent);
@@ -767,49 +767,49 @@ namespace ZalreLia.TagFormats.Wma
         }
 
         /// <summary>
-        /// Read from WM/OriginalReleaseYear. IMDate.Populate decides how a partial or empty string
+        /// Read from WM/OriginalReleaseYear. ImDate.Populate decides how a partial or empty string
         /// is interpreted.
         /// </summary>
-        public IMDate OriginalRecordingDate
+        public ImDate OriginalRecordingDate
         {
             get
             {
                 var originalRecordingDate =
                     WmaHelpers.StringValue(_attributeList, "WM/OriginalReleaseYear");
-                var returner = new IMDate();
+                var returner = new ImDate();
                 returner.Populate(originalRecordingDate);
                 return returner;
             }
         }
 
-        public IMDate RecordingDate
+        public ImDate RecordingDate
         {
             get
             {
                 var recordingDate = WmaHelpers.StringValue(_attributeList, "H2/RecordingYear");
-                var returner = new IMDate();
+                var returner = new ImDate();
                 returner.Populate(recordingDate);
                 return returner;
             }
         }
 
-        public IMDate TaggingTime
+        public ImDate TaggingTime
         {
             get
             {
                 var taggingTime = WmaHelpers.StringValue(_attributeList, "H2/TaggingTime");
-                var returner = new IMDate();
+                var returner = new ImDate();
                 returner.Populate(taggingTime);
                 return returner;
             }
         }
 
-        public IMDate ReleaseDate
+        public ImDate ReleaseDate
         {
             get
             {
                 var releaseDate = WmaHelpers.StringValue(_attributeList, "H2/ReleaseYear");
-                var returner = new IMDate();
+                var returner = new ImDate();
                 returner.Populate(releaseDate);
                 return returner;
             }
@@ -854,11 +854,11 @@ namespace ZalreLia.TagFormats.Wma
         /// Builds a new list on each call, so changes to it do not reach this tag. Use SetPictures
         /// to replace the pictures.
         /// </summary>
-        public List<IMPictureFrame> Pictures
+        public List<ImPictureFrame> Pictures
         {
             get
             {
-                var returner = new List<IMPictureFrame>();
+                var returner = new List<ImPictureFrame>();
                 var pictures = _attributeList.Where(k => k.AttributeName == "WM/Picture");
                 foreach (var pic in pictures)
                 {
@@ -1084,12 +1084,12 @@ namespace ZalreLia.TagFormats.Wma
             SetString("H2/Subtracks", subtracks);
         }
 
-        public void SetTrack(IMTrackNumber track)
+        public void SetTrack(ImTrackNumber track)
         {
             SetString("WM/TrackNumber", track.ContentAsString(_iimTagSettings));
         }
 
-        public void SetCD(IMTrackNumber cd)
+        public void SetCD(ImTrackNumber cd)
         {
             SetString("WM/PartOfSet", cd.ContentAsString(_iimTagSettings));
         }
@@ -1309,25 +1309,25 @@ namespace ZalreLia.TagFormats.Wma
         /// Dates are saved through the shared helper with the false flag, so all four date fields
         /// use the same format.
         /// </summary>
-        public void SetOriginalRecordingDate(IMDate originalRecordingDate)
+        public void SetOriginalRecordingDate(ImDate originalRecordingDate)
         {
             var content = IMTagHelpers.GetDateTimeStringForSave(originalRecordingDate, false);
             SetString("WM/OriginalReleaseYear", content);
         }
 
-        public void SetRecordingDate(IMDate recordingDate)
+        public void SetRecordingDate(ImDate recordingDate)
         {
             var content = IMTagHelpers.GetDateTimeStringForSave(recordingDate, false);
             SetString("H2/RecordingYear", content);
         }
 
-        public void SetTaggingTime(IMDate taggingTime)
+        public void SetTaggingTime(ImDate taggingTime)
         {
             var content = IMTagHelpers.GetDateTimeStringForSave(taggingTime, false);
             SetString("H2/TaggingTime", content);
         }
 
-        public void SetReleaseDate(IMDate releaseDate)
+        public void SetReleaseDate(ImDate releaseDate)
         {
             var content = IMTagHelpers.GetDateTimeStringForSave(releaseDate, false);
             SetString("H2/ReleaseYear", content);
@@ -1372,7 +1372,7 @@ namespace ZalreLia.TagFormats.Wma
         /// Replaces all pictures in the list. The new ones are written as binary attributes by
         /// SaveTag, which first deletes every WM/Picture in the file.
         /// </summary>
-        public void SetPictures(List<IMPictureFrame> pictures)
+        public void SetPictures(List<ImPictureFrame> pictures)
         {
             _attributeList.RemoveAll(k => k.AttributeName == "WM/Picture");
             foreach (var pic in pictures)

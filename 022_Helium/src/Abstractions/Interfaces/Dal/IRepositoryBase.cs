@@ -1,5 +1,4 @@
 using Helium.Abstractions.Types;
-using WeltaVan;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

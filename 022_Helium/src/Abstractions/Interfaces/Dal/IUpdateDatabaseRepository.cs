@@ -1,5 +1,7 @@
 using Helium.Abstractions.Models;
 using System.Collections.Generic;
+using System.Data;
+using ZalreLia.Abstractions.Interfaces;
 
 namespace Helium.Abstractions.Interfaces.Dal
 {
@@ -24,5 +26,10 @@ namespace Helium.Abstractions.Interfaces.Dal
         /// adding them.
         /// </summary>
         void AddIdsGeneric(Dictionary<int, string> dict, int idType, int step, bool delete = false);
+
+        /// <summary>
+        /// Fills one DataRow from a subtrack; parentFile is the file that holds the subtrack.
+        /// </summary>
+        void SetGenericSubtrackData(DataRow row, IIMAudioFile audioFile, ISubtrack track, int iterator, DataTable dataTable, int totalTracks, int detailId, int totalArtists, string album, int offset, int albumId, IIMAudioFile parentFile);
     }
 }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Threading.Tasks;
 using Helium.Abstractions.Types;
-using WeltaVan;
 
 namespace Helium.Abstractions.Interfaces.Dal
 {

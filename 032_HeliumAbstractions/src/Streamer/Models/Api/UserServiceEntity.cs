@@ -1,4 +1,3 @@
-using WeltaVan;
 
 namespace Streamer.Models.Api;
 

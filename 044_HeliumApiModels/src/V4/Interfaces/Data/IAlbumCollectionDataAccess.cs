@@ -20,7 +20,7 @@ public interface IAlbumCollectionDataAccess
 
     void AddByAlbum(int albumId, int albumCollectionId);
 
-    void Update(Api.Models.V4.Entities.Request.AlbumCollectionRequest albumCollectionRequest);
+    void Update(Api.Models.Entities.Request.AlbumCollectionRequest albumCollectionRequest);
 
     void Add(string name);
 

@@ -38,7 +38,7 @@ public interface IArtistDataAccess
 
     IEnumerable<int> GetByLetter(string letter);
 
-    ArtistDetails GetDetails(int id);
+    Models.Entities.ArtistDetails GetDetails(int id);
 
     IEnumerable<string> GetAlbumArtistLetters();
 

@@ -1,4 +1,5 @@
-using Helium.Api.Models.V4.Dto;
+using Helium.Api.Models.Dto;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.ViewModels;
 using ZalreLia.Abstractions.Models;

@@ -1,5 +1,6 @@
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Entities.Filters;
+using Helium.Api.Models.Entities.Filters;
 using Helium.Api.Models.V4.Types;
 
 namespace Helium.Api.Models.V4.Interfaces.Data;

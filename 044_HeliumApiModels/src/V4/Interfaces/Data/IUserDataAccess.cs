@@ -1,6 +1,7 @@
-using Helium.Api.Models.V4.Dto;
+using Helium.Api.Models.Dto;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Entities.Request;
+using Helium.Api.Models.Entities.Request;
 using Streamer.Models.Api;
 
 namespace Helium.Api.Models.V4.Interfaces.Data;

@@ -1,4 +1,5 @@
 using Helium.Api.Models.Types.Progress;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 
 namespace Helium.Api.Models.V4.Interfaces.Services;

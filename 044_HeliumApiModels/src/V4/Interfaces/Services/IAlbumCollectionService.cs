@@ -1,5 +1,5 @@
 using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Entities.Request;
+using Helium.Api.Models.Entities.Request;
 
 namespace Helium.Api.Models.V4.Interfaces.Services;
 
@@ -11,7 +11,7 @@ public interface IAlbumCollectionService
 {
     IEnumerable<AlbumCollection> GetAll();
 
-    IEnumerable<SelectableAlbumCollection> GetByAlbum(int id);
+    IEnumerable<Models.Entities.SelectableAlbumCollection> GetByAlbum(int id);
 
     /// <summary>
     /// Sets the album's collection links from the request.

@@ -1,5 +1,5 @@
-using Helium.Api.Models.V4.Entities.Request;
-using Helium.Api.Models.V4.Entities.Response;
+using Helium.Api.Models.Entities.Request;
+using Helium.Api.Models.Entities.Response;
 
 namespace Helium.Api.Models.V4.Interfaces.Services;
 

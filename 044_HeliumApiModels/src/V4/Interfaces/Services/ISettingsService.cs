@@ -1,4 +1,4 @@
-using Helium.Api.Models.V4.Entities.Request;
+using Helium.Api.Models.Entities.Request;
 using Helium.Api.Models.V4.ViewModels;
 
 namespace Helium.Api.Models.V4.Interfaces.Services;

@@ -1,8 +1,8 @@
 using System.Security.Claims;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Entities.Request;
+using Helium.Api.Models.Entities.Request;
 using Helium.Api.Models.V4.ViewModels;
-using WeltaVan.Entities;
 using Streamer.Models.Api;
 
 namespace Helium.Api.Models.V4.Interfaces.Services;

@@ -1,7 +1,7 @@
 namespace Helium.Dal.Core.Abstractions.Extensions;
 
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 /// <summary>
 /// Extension methods for database connections.
@@ -44,9 +44,9 @@ public static class IConnectionDataExtensions
         // changing it keeps the hash.
         var s = connectionData.DatabaseType switch
         {
-            DatabaseTypes.SqlServer => $"{connectionData.DatabaseType}{connectionData.Database}{connectionData.Username}{connectionData.Server}",
-            DatabaseTypes.Mysql or DatabaseTypes.MariaDb => $"{connectionData.DatabaseType}{connectionData.Database}{connectionData.Username}{connectionData.Server}{connectionData.Port}",
-            DatabaseTypes.Sqlite3 => $"{connectionData.DatabaseType}{connectionData.Filename}",
+            DatabaseTypes.SQLServer => $"{connectionData.DatabaseType}{connectionData.Database}{connectionData.Username}{connectionData.Server}",
+            DatabaseTypes.MySQL => $"{connectionData.DatabaseType}{connectionData.Database}{connectionData.Username}{connectionData.Server}{connectionData.Port}",
+            DatabaseTypes.SQLite => $"{connectionData.DatabaseType}{connectionData.Filename}",
             _ => string.Empty
         };
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
-using WeltaVan;
 
 /// <summary>
 /// Adds files found under the given root folders to the library for one volume.

@@ -3,7 +3,7 @@ namespace Helium.Dal.Core.Abstractions.Interfaces;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Helium.Abstractions.Types;
-using WeltaVan;
+using Helium.Abstractions.Interfaces;
 
 /// <summary>
 /// Updates artist summary rows after tracks change, and reports the artists it deleted or updated.

@@ -2,7 +2,7 @@ namespace Helium.Dal.Core.Abstractions.Interfaces;
 
 using System;
 using System.Data;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 /// <summary>
 /// Owns a database connection. Dispose releases it.

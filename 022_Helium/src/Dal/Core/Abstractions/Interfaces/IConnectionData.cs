@@ -1,6 +1,6 @@
 namespace Helium.Dal.Core.Abstractions.Interfaces;
 
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 /// <summary>
 /// Settings that identify and open one database. Which fields apply depends on DatabaseType.
@@ -15,6 +15,8 @@ public interface IConnectionData
     int Port { get; set; }
     int UserId { get; set; }
     bool SecureConnection { get; set; }
+    bool VerifyServerCertificate { get; set; }
+    string SslRootCertificate { get; set; }
     DatabaseTypes DatabaseType { get; set; }
 
     void LoadDatabaseSettings();

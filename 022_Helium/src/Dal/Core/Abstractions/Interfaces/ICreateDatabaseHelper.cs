@@ -1,6 +1,6 @@
 namespace Helium.Dal.Core.Abstractions.Interfaces;
 
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 /// <summary>
 /// Builds the SQL text for creating the schema in the dialect of DatabaseType, so set DatabaseType

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Models;
-using WeltaVan;
 
 /// <summary>
 /// Writes genre, label and rating links for many tracks in batches.

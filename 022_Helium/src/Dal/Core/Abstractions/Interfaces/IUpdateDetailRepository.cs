@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Threading.Tasks;
 using Helium.Abstractions.Types;
-using WeltaVan;
 
 /// <summary>
 /// Updates one track and remembers which albums, artists and ids were affected, for the follow-up

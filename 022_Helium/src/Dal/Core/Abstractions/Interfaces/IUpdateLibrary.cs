@@ -10,7 +10,7 @@ using Helium.Abstractions.Models;
 /// </summary>
 public interface IUpdateLibrary
 {
-    void BindInterfaces(WeltaVan.ICancellation cancellation, Helium.Abstractions.Interfaces.IProgressUpdater progressUpdater);
+    void BindInterfaces(Helium.Abstractions.Interfaces.ICancellation cancellation, Helium.Abstractions.Interfaces.IProgressUpdater progressUpdater);
 
     Task<List<AddToDbFolder>> GetSyncFoldersAsync();
 
