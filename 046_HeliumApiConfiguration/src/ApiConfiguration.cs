@@ -44,7 +44,7 @@ public class ApiConfiguration : IApiConfiguration, IConnectionData, IApiConfigur
         get => ConfigurationParams.Host.UseSsl;
         set => ConfigurationParams.Host.UseSsl = value;
     }
-    public WeltaVan.CertificateSourceType HostCertificateSource {
+    public CertificateSourceType HostCertificateSource {
         get => ConfigurationParams.Host.CertificateSource;
         set => ConfigurationParams.Host.CertificateSource = value;
     }
@@ -130,7 +130,7 @@ public class ApiConfiguration : IApiConfiguration, IConnectionData, IApiConfigur
     public string Password {
         get {
             try {
-                return ConfigurationParams.DataSource.PasswordFormat == PasswordFormat.Open
+                return ConfigurationParams.DataSource.PasswordFormat == PasswordFormat.Plain
                     ? ConfigurationParams.DataSource.Password
                     : SimpleEncryptDecrypt.Decrypt(ConfigurationParams.DataSource.Password);
             }catch(Exception) {
@@ -159,7 +159,9 @@ public class ApiConfiguration : IApiConfiguration, IConnectionData, IApiConfigur
         get => ConfigurationParams.DataSource.SecureConnection;
         set => ConfigurationParams.DataSource.SecureConnection = value;
     }
-    public WeltaVan.DatabaseTypes DatabaseType {
+    public bool VerifyServerCertificate { get; set; }
+    public string SslRootCertificate { get; set; }
+    public Helium.Abstractions.Types.DatabaseTypes DatabaseType {
         get => ConfigurationParams.DataSource.DatabaseType;
         set => ConfigurationParams.DataSource.DatabaseType = value;
     }

@@ -4,7 +4,7 @@ using System.IO;
 using Helium.Api.Configuration.Encryption;
 using Helium.Api.Configuration.Params;
 using Helium.Api.Models.Types;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Newtonsoft.Json;
 
 namespace Helium.Api.Configuration
@@ -106,7 +106,7 @@ namespace Helium.Api.Configuration
                 // failed decrypt from an empty password.
                 try
                 {
-                    return ConfigurationParams.DataSource.PasswordFormat == PasswordFormat.None
+                    return ConfigurationParams.DataSource.PasswordFormat == PasswordFormat.Plain
                         ? ConfigurationParams.DataSource.Password
                         : SimpleEncryptDecrypt.Decrypt(ConfigurationParams.DataSource.Password);
                 }
@@ -143,6 +143,8 @@ namespace Helium.Api.Configuration
             get { return ConfigurationParams.DataSource.SecureConnection; }
             set { ConfigurationParams.DataSource.SecureConnection = value; }
         }
+        public bool VerifyServerCertificate { get; set; }
+        public string SslRootCertificate { get; set; }
         public DatabaseTypes DatabaseType
         {
             get { return ConfigurationParams.DataSource.DatabaseType; }

@@ -101,7 +101,10 @@ namespace Un4seen.Bass
     {
         public int freq;
         public int chans;
+        public int origres;
         public BASSChannelType ctype;
+        public bool Is8bit { get; }
+        public bool Is32bit { get; }
     }
 
     public sealed class BASS_DEVICEINFO
@@ -119,5 +122,8 @@ namespace Un4seen.Bass
 
     public sealed class BASS_DX8_PARAMEQ
     {
+        public float fCenter;
+        public float fBandwidth;
+        public float fGain;
     }
 }

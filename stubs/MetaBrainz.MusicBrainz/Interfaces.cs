@@ -37,7 +37,6 @@ namespace MetaBrainz.MusicBrainz.Interfaces.Entities
     public interface IRecording
     {
         Guid Id { get; }
-        string Title { get; }
         IReadOnlyList<string> Isrcs { get; }
         IReadOnlyList<IGenre> Genres { get; }
         IReadOnlyList<INameCredit> ArtistCredit { get; }
@@ -114,7 +113,6 @@ namespace MetaBrainz.MusicBrainz.Interfaces.Entities
     /// <summary>A CD stub: a disc the database holds only as artist, title and track list.</summary>
     public interface ICdStub
     {
-        string Id { get; }
         string Artist { get; }
         string Title { get; }
         IReadOnlyList<ISimpleTrack> Tracks { get; }
@@ -145,8 +143,6 @@ namespace MetaBrainz.MusicBrainz.Interfaces.Searches
     public interface ISearchResults<out TItem>
     {
         IReadOnlyList<TItem> Results { get; }
-        int TotalResults { get; }
-        int Offset { get; }
     }
 
     public interface ISearchResult<out TItem>

@@ -1,6 +1,6 @@
 using System;
-using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Types;
+using Helium.Dal.Core.Abstractions.Interfaces;
 
 namespace Helium.Dal.Core.Helpers
 {
@@ -22,6 +22,11 @@ namespace Helium.Dal.Core.Helpers
         public DatabaseTypes DatabaseType { get; set; }
 
         private readonly IDatabaseHelpers _databaseHelpers;
+
+        /// <summary>
+        /// The auto-numbered key column. SQLite numbers an INTEGER PRIMARY KEY column itself.
+        /// </summary>
+        private string IdentityColumn => DatabaseType == DatabaseTypes.SQLite ? "INTEGER NOT NULL" : "INT IDENTITY (1, 1) NOT NULL";
 
         /// <summary>
         /// mySql table properties
@@ -53,11 +58,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblUser ( User_ID {0} PRIMARY KEY, VisualName NVARCHAR(128) NOT NULL, UserName NVARCHAR(128) NOT NULL, UserPassword NVARCHAR(128) NULL, DefaultUser {1}, Avatar {2} NULL )",
-                        "INT IDENTITY (1, 1) NOT NULL", "TINYINT", "IMAGE");
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "TINYINT", "IMAGE");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblUser ( User_ID {0} PRIMARY KEY, VisualName NVARCHAR(128) NOT NULL, UserName NVARCHAR(128) NOT NULL, UserPassword NVARCHAR(128) NULL, DefaultUser {1}, Avatar {2} NULL ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TINYINT UNSIGNED", "LONGBLOB");                
                 default:
@@ -74,9 +80,10 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                case DatabaseTypes.MySQL:
                     if(setDefaultPassword)
                     {
                         //If defaultpassword we add the default admin password.
@@ -103,9 +110,10 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                case DatabaseTypes.MySQL:
                     return "INSERT INTO tblPlaylists (Name, System, User_ID) VALUES ('Now Playing', 1, 1)";
                 default:
                     return string.Empty;
@@ -119,11 +127,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblGroup ( Group_ID {0} PRIMARY KEY, GroupName NVARCHAR(255) NOT NULL )",
-                        "INT IDENTITY (1, 1) NOT NULL");
-                case DatabaseTypes.MySql:
+                        IdentityColumn);
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblGroup ( Group_ID {0} PRIMARY KEY, GroupName NVARCHAR(255) NOT NULL ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
                 default:
@@ -139,11 +148,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblGroupRole ( GroupRole_ID {0} PRIMARY KEY, Group_ID INT NOT NULL, Role_ID INT NOT NULL, CONSTRAINT FK_tblGR_Group FOREIGN KEY (Group_ID) REFERENCES tblGroup (Group_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL");
-                case DatabaseTypes.MySql:
+                        IdentityColumn);
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblGroupRole ( GroupRole_ID {0} PRIMARY KEY, Group_ID INT NOT NULL, Role_ID INT NOT NULL, CONSTRAINT FK_tblGR_Group FOREIGN KEY (Group_ID) REFERENCES tblGroup (Group_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                          "INT AUTO_INCREMENT NOT NULL");
                 default:
@@ -159,11 +169,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblUserGroup ( UserGroup_ID {0} PRIMARY KEY, User_ID INT NOT NULL, Group_ID INT NOT NULL, CONSTRAINT FK_tblUG_Group FOREIGN KEY (Group_ID) REFERENCES tblGroup (Group_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblUG_User FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL "); //important the space!
-                case DatabaseTypes.MySql:
+                        IdentityColumn); //important the space!
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblUserGroup ( UserGroup_ID {0} PRIMARY KEY, User_ID INT NOT NULL, Group_ID INT NOT NULL, CONSTRAINT FK_tblUG_Group FOREIGN KEY (Group_ID) REFERENCES tblGroup (Group_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblUG_User FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL "); //important the space!
                 default:
@@ -180,9 +191,10 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"SELECT User_ID FROM tblUser WHERE DefaultUser=1");
                     default:
                     return "";
@@ -196,9 +208,10 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"INSERT INTO tblGroup (GroupName) VALUES ('Administrator')");
                 default:
                     return "";
@@ -214,10 +227,11 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format("SELECT TOP 1 Group_ID FROM tblGroup");
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.MySQL:
                     return string.Format("SELECT Group_ID FROM tblGroup LIMIT 0,1");
                 default:
                     return "";
@@ -232,9 +246,10 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"INSERT INTO tblGroupRole (Group_ID, Role_ID) VALUES({0}, {1})", groupID, roleID);
                 default:
                     return "";
@@ -250,9 +265,10 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"INSERT INTO tblUserGroup (User_ID, Group_ID) VALUES({0}, {1})", userID, groupID);
                 default:
                     return "";
@@ -267,9 +283,10 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"SELECT Group_ID FROM tblGroup WHERE GroupName={0}", _databaseHelpers.QuotedStr(groupName));
                 default:
                     return "";
@@ -283,10 +300,11 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                    return string.Format(@"CREATE TABLE tblCountries ( Country_ID {0} PRIMARY KEY, CountryName NVARCHAR(128)  NULL )", "INT IDENTITY (1, 1) NOT NULL");
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return string.Format(@"CREATE TABLE tblCountries ( Country_ID {0} PRIMARY KEY, CountryName NVARCHAR(128)  NULL )", IdentityColumn);
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblCountries ( Country_ID {0} PRIMARY KEY, CountryName NVARCHAR(128)  NULL ) ENGINE=INNODB DEFAULT CHARSET = utf8", "INT AUTO_INCREMENT NOT NULL");
                 default:
                     return "";
@@ -302,12 +320,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblGenreStyles (  genre_style_id {0} PRIMARY KEY,   genre_style_name NVARCHAR(255) NULL,   genre_style_definition {1} NULL,   genre_style_parent_id INT  NULL,    CONSTRAINT FK_tblGenreStyles_tblGenreStyles FOREIGN KEY(genre_style_parent_id) REFERENCES tblGenreStyles(genre_style_id) )",
-                        "INT IDENTITY (1, 1) NOT NULL",
+                        IdentityColumn,
                         "NTEXT");
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblGenreStyles (  genre_style_id {0} PRIMARY KEY,   genre_style_name NVARCHAR(255) NULL,   genre_style_definition {1} NULL,   genre_style_parent_id INT  NULL,    CONSTRAINT FK_tblGenreStyles_tblGenreStyles FOREIGN KEY(genre_style_parent_id) REFERENCES tblGenreStyles(genre_style_id) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TEXT");
                 default:
@@ -323,10 +342,11 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return "CREATE TABLE tblGenreStyleMap (  genre_name NVARCHAR(255) NULL,   genre_style_id INT NULL )";
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return "CREATE TABLE tblGenreStyleMap (  genre_name NVARCHAR(255) NULL,   genre_style_id INT NULL ) ENGINE=INNODB DEFAULT CHARSET = utf8";
                 default:
                     return "";
@@ -341,12 +361,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     // The identity column is declared without PRIMARY KEY here; the key is added
                     // as a separate statement.
-                    return string.Format(@"ALTER TABLE tblGenreStyleMap ADD {0} GenreStyleMapPK {1} ","", "INT IDENTITY (1, 1) NOT NULL");
-                case DatabaseTypes.MySql:
+                    return string.Format(@"ALTER TABLE tblGenreStyleMap ADD {0} GenreStyleMapPK {1} ","", IdentityColumn);
+                case DatabaseTypes.MySQL:
                     return string.Format(@"ALTER TABLE tblGenreStyleMap ADD {0} GenreStyleMapPK {1} ", "", "INT AUTO_INCREMENT NOT NULL");
                 default:
                     return "";
@@ -372,12 +393,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblGenres ( Genre_ID {0} PRIMARY KEY, GenreName NVARCHAR(255)  NULL, GenreDefinition {1}  NULL, genre_style_id INT NULL, CONSTRAINT FK_tblGenres_tblGenreStyles FOREIGN KEY (genre_style_id) REFERENCES tblGenreStyles (genre_style_id) )",
-                        "INT IDENTITY (1, 1) NOT NULL", 
+                        IdentityColumn, 
                         "NTEXT");
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblGenres ( Genre_ID {0} PRIMARY KEY, GenreName NVARCHAR(255)  NULL, GenreDefinition {1}  NULL, genre_style_id INT NULL, CONSTRAINT FK_tblGenres_tblGenreStyles FOREIGN KEY (genre_style_id) REFERENCES tblGenreStyles (genre_style_id) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL",
                         "TEXT");
@@ -395,11 +417,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblPlaylistFolders (  folder_id {0} PRIMARY KEY,   folder_name NVARCHAR(128) NOT NULL,   folder_parent_id INT NULL,   User_ID INT NOT NULL, CONSTRAINT FK_tblPlsf_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL");
-                case DatabaseTypes.MySql:
+                        IdentityColumn);
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblPlaylistFolders (  folder_id {0} PRIMARY KEY,   folder_name NVARCHAR(128) NOT NULL,   folder_parent_id INT NULL,   User_ID INT NOT NULL, CONSTRAINT FK_tblPlsf_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
                 default:
@@ -417,12 +440,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     // System is TINYINT with default 0; the seeded play queue stores 1 in it.
                     return string.Format(@"CREATE TABLE tblPlaylists ( Playlist_ID {0} PRIMARY KEY, Name NVARCHAR(128)  NULL, Comment NVARCHAR(255)  NULL, System {1} NULL DEFAULT 0, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, Sync INT NULL, CONSTRAINT FK_tblPlaylists_tblPlaylistsFolder FOREIGN KEY (folder_id) REFERENCES tblPlaylistFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblPls_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) )",
-                        "INT IDENTITY (1, 1) NOT NULL", "TINYINT");
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "TINYINT");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblPlaylists ( Playlist_ID {0} PRIMARY KEY, Name NVARCHAR(128)  NULL, Comment NVARCHAR(255)  NULL, System {1} NULL DEFAULT 0, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, Sync INT NULL, CONSTRAINT FK_tblPlaylists_tblPlaylistsFolder FOREIGN KEY (folder_id) REFERENCES tblPlaylistFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblPls_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TINYINT UNSIGNED");
                 default:
@@ -438,11 +462,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblWebradioFolders (  folder_id {0} PRIMARY KEY,   folder_name NVARCHAR(128) NOT NULL,   folder_parent_id INT NULL,   User_ID INT NOT NULL, CONSTRAINT FK_tblwrf_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL");
-                case DatabaseTypes.MySql:
+                        IdentityColumn);
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblWebradioFolders (  folder_id {0} PRIMARY KEY,   folder_name NVARCHAR(128) NOT NULL,   folder_parent_id INT NULL,   User_ID INT NOT NULL, CONSTRAINT FK_tblwrf_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
                 default:
@@ -459,11 +484,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblWebradio ( webradio_id {0} PRIMARY KEY, Address NVARCHAR(255)  NULL, Title NVARCHAR(255)  NULL, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, CONSTRAINT FK_tblWebradio_tblWebradioFolder FOREIGN KEY (folder_id) REFERENCES tblWebradioFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblWr_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) )",
-                        "INT IDENTITY (1, 1) NOT NULL", "TINYINT");
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "TINYINT");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblWebradio ( webradio_id {0} PRIMARY KEY, Address NVARCHAR(255)  NULL, Title NVARCHAR(255)  NULL, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, CONSTRAINT FK_tblWebradio_tblWebradioFolder FOREIGN KEY (folder_id) REFERENCES tblWebradioFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblWr_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TINYINT UNSIGNED");
                 default:
@@ -480,11 +506,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblLabels ( Label_ID {0} PRIMARY KEY, Country_ID INT  NULL, LabelName NVARCHAR(64)  NULL, Profile {1}  NULL, LabelURL NVARCHAR(255)  NULL, LabelPicturePath NVARCHAR({2}) NULL, ContactInfo NVARCHAR(255) NULL, ParentLabel INT NULL, Formed INT NULL, Disbanded INT NULL, CONSTRAINT FK_tblLabels_tblCountries FOREIGN KEY(Country_ID) REFERENCES tblCountries(Country_ID) )",
-                        "INT IDENTITY (1, 1) NOT NULL", "NTEXT", FIELD_MAX_LENGTH);
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "NTEXT", FIELD_MAX_LENGTH);
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblLabels ( Label_ID {0} PRIMARY KEY, Country_ID INT  NULL, LabelName NVARCHAR(64)  NULL, Profile {1}  NULL, LabelURL NVARCHAR(255)  NULL, LabelPicturePath NVARCHAR({2}) NULL, ContactInfo NVARCHAR(255) NULL, ParentLabel INT NULL, Formed INT NULL, Disbanded INT NULL, CONSTRAINT FK_tblLabels_tblCountries FOREIGN KEY(Country_ID) REFERENCES tblCountries(Country_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TEXT", FIELD_MAX_LENGTH);
                 default:
@@ -503,11 +530,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblArtists ( Artist_ID {0} PRIMARY KEY, Country_ID INT  NULL, ArtistName NVARCHAR(255)  NULL, ArtistSortorder NVARCHAR(255)  NULL, ArtistPicturePath NVARCHAR({6})  NULL, Biography {1}  NULL, Formed INT  NULL, Disbanded INT  NULL, FormedDate NVARCHAR(4)  NULL, DisbandedDate NVARCHAR(4)  NULL, ArtistURL NVARCHAR(255)  NULL, BornName NVARCHAR(128)  NULL, IsArtist {2} NOT NULL DEFAULT 1, HasPicture {3} NULL, HasBiography {4} NULL, TotalItems INT NULL DEFAULT 0, IsNew INT NULL, PictureSettings {5} NULL, CONSTRAINT FK_tblArtists_tblCountries FOREIGN KEY(Country_ID) REFERENCES tblCountries(Country_ID) )",
-                        "INT IDENTITY (1, 1) NOT NULL", "NTEXT", "TINYINT", "TINYINT", "TINYINT", "NTEXT", FIELD_MAX_LENGTH );
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "NTEXT", "TINYINT", "TINYINT", "TINYINT", "NTEXT", FIELD_MAX_LENGTH );
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblArtists ( Artist_ID {0} PRIMARY KEY, Country_ID INT  NULL, ArtistName NVARCHAR(255)  NULL, ArtistSortorder NVARCHAR(255)  NULL, ArtistPicturePath NVARCHAR({6})  NULL, Biography {1}  NULL, Formed INT  NULL, Disbanded INT  NULL, FormedDate NVARCHAR(4)  NULL, DisbandedDate NVARCHAR(4)  NULL, ArtistURL NVARCHAR(255)  NULL, BornName NVARCHAR(128)  NULL, IsArtist {2} NOT NULL DEFAULT 1, HasPicture {3} NULL, HasBiography {4} NULL, TotalItems INT NULL DEFAULT 0, IsNew INT NULL, PictureSettings {5} NULL, CONSTRAINT FK_tblArtists_tblCountries FOREIGN KEY(Country_ID) REFERENCES tblCountries(Country_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TEXT", "TINYINT UNSIGNED", "TINYINT UNSIGNED", "TINYINT UNSIGNED", "TEXT", FIELD_MAX_LENGTH);
                 default:
@@ -524,11 +552,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblAlbums ( Album_ID {0} PRIMARY KEY, AlbumName NVARCHAR(128)  NOT NULL, AlbumSortorder NVARCHAR(128)  NULL, AlbumSubtitle NVARCHAR(128)  NULL, AlbumArtist NVARCHAR(255)  NULL, AlbumPicturePath NVARCHAR({3})  NULL, AlbumLabel NVARCHAR(64)  NULL, TotalItems INT  NULL, TotalLength INT  NULL, TotalSize INT  NULL, Releasetype {1} NULL, ReleaseYear INT NULL, PartOfSeries NVARCHAR(64)  NULL, TotalCDs INT NULL, ArtistSortOrder NVARCHAR(255) NULL, AlbumPath NVARCHAR({3}) NULL, AddedDate {2} NULL, AlbumVersion NVARCHAR(255) NULL,RecYear INT NULL, IsVA INT NULL,IsNew INT NULL, PictureSettings {4} NULL )",
-                        "INT IDENTITY (1, 1) NOT NULL", "TINYINT", "DateTime", FIELD_MAX_LENGTH, "NTEXT");
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "TINYINT", "DateTime", FIELD_MAX_LENGTH, "NTEXT");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblAlbums ( Album_ID {0} PRIMARY KEY, AlbumName NVARCHAR(128)  NOT NULL, AlbumSortorder NVARCHAR(128)  NULL, AlbumSubtitle NVARCHAR(128)  NULL, AlbumArtist NVARCHAR(255)  NULL, AlbumPicturePath NVARCHAR({3})  NULL, AlbumLabel NVARCHAR(64)  NULL, TotalItems INT  NULL, TotalLength INT  NULL, TotalSize INT  NULL, Releasetype {1} NULL, ReleaseYear INT NULL, PartOfSeries NVARCHAR(64)  NULL, TotalCDs INT NULL, ArtistSortOrder NVARCHAR(255) NULL, AlbumPath NVARCHAR({3}) NULL, AddedDate {2} NULL, AlbumVersion NVARCHAR(255) NULL,RecYear INT NULL, IsVA INT NULL,IsNew INT NULL, PictureSettings {4} NULL ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TINYINT UNSIGNED", "DateTime", FIELD_MAX_LENGTH, "TEXT");
                 default:
@@ -544,11 +573,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblArtistRelations ( ArtistRelation_ID {0} PRIMARY KEY, Artist_ID INT  NULL, RelatedArtist_ID INT  NULL, RelationType {1} NULL, CONSTRAINT FK_tblArtistRelations_tblArtists FOREIGN KEY(Artist_ID) REFERENCES tblArtists(Artist_ID), CONSTRAINT FK_tblArtistRelations_tblArtists1 FOREIGN KEY(RelatedArtist_ID) REFERENCES tblArtists(Artist_ID) )",
-                        "INT IDENTITY (1, 1) NOT NULL", "TINYINT");
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "TINYINT");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblArtistRelations ( ArtistRelation_ID {0} PRIMARY KEY, Artist_ID INT  NULL, RelatedArtist_ID INT  NULL, RelationType {1} NULL, CONSTRAINT FK_tblArtistRelations_tblArtists FOREIGN KEY(Artist_ID) REFERENCES tblArtists(Artist_ID), CONSTRAINT FK_tblArtistRelations_tblArtists1 FOREIGN KEY(RelatedArtist_ID) REFERENCES tblArtists(Artist_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TINYINT UNSIGNED");
                 default:
@@ -568,16 +598,17 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return
                         string.Format(
                             @"CREATE TABLE tblDetail ( Detail_ID {0} PRIMARY KEY, Album_ID INT  NULL, Parent_Detail_ID INT  NULL DEFAULT NULL, songoffset {1} NULL, path NVARCHAR({15})  NULL, filename NVARCHAR(255)  NULL, artist NVARCHAR(255)  NULL, title NVARCHAR(128)  NULL, subtitle NVARCHAR(128)  NULL, album NVARCHAR(128)  NULL, remix NVARCHAR(128)  NULL, recyear SMALLINT  NULL, songlength INT  NULL, filesize INT  NULL, bpm INT NULL, genre NVARCHAR(255)  NULL, tags {2} NULL, current_track INT  NULL, total_tracks INT  NULL, current_cd INT  NULL, total_cds INT  NULL, vbr_cbr {3} NULL, bitrate SMALLINT  NULL, frequency INT  NULL, tempo NVARCHAR(64)  NULL, mood NVARCHAR(64)  NULL, preference NVARCHAR(64)  NULL, situation NVARCHAR(64)  NULL, artistsortorder NVARCHAR(128)  NULL, titlesortorder NVARCHAR(128)  NULL, albumsortorder NVARCHAR(128)  NULL, ItemType {4} NULL, comment NVARCHAR(255)  NULL, composer NVARCHAR(128)  NULL, copyright NVARCHAR(64)  NULL, encoded_by NVARCHAR(64)  NULL, media NVARCHAR(64)  NULL, produced NVARCHAR(64)  NULL, publisher NVARCHAR(64)  NULL, relyear SMALLINT  NULL, software_settings NVARCHAR(64)  NULL, lyricist NVARCHAR(64)  NULL, AlbumSubtitle NVARCHAR(128)  NULL, lang NVARCHAR(64)  NULL, org_artist NVARCHAR(64)  NULL, org_title NVARCHAR(64)  NULL, org_lyricist NVARCHAR(64)  NULL, orgyear SMALLINT  NULL, pics {5} NULL, band_orch NVARCHAR(64)  NULL, conductor NVARCHAR(64)  NULL, mixmaster {6} NULL, HasMultipleComments {7} NULL, releasetype {8} NULL, Quality {9} NULL, PartOfSeries NVARCHAR(64)  NULL, AlbumArtist NVARCHAR(128)  NULL, grouping NVARCHAR(255)  NULL, catalog_id NVARCHAR(64)  NULL, AddedDate {10} NULL, isrc NVARCHAR(12)  NULL, PlayCounter INT NULL, LastPlayed {11} NULL, TotalArtists INT NULL DEFAULT 0, FileOwner NVARCHAR(64) NULL, Obscure INT NULL, AlbumArtistSortOrder NVARCHAR(128) NULL, track_gain float NULL, album_gain float NULL, custom1 NVARCHAR(255) NULL, custom2 NVARCHAR(255) NULL, custom3 NVARCHAR(255) NULL, custom4 NVARCHAR(255) NULL, custom5 NVARCHAR(255) NULL, custom6 NVARCHAR(255) NULL, custom7 NVARCHAR(255) NULL, custom8 NVARCHAR(255) NULL, custom9 NVARCHAR(255) NULL, custom10 NVARCHAR(255) NULL, haslyrics {12} NULL, tkey NVARCHAR(24) NULL, isdirty INT NULL, ModifiedDate {13} NULL, AlbumVersion NVARCHAR(255) NULL, LastModified {14} NULL, ParentCurrentTrack INT NULL, CONSTRAINT FK_tblDetail_tblAlbums FOREIGN KEY(Album_ID) REFERENCES tblAlbums(Album_ID) )",
-                            "INT IDENTITY (1, 1) NOT NULL", "INT",
+                            IdentityColumn, "INT",
                             "TINYINT", "TINYINT", "TINYINT", "TINYINT", "TINYINT", "TINYINT", "TINYINT", "TINYINT",
                             "DateTime", "DateTime", "TINYINT", "DateTime", "DateTime", FIELD_MAX_LENGTH);
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return
                         string.Format(
                             @"CREATE TABLE tblDetail ( Detail_ID {0} PRIMARY KEY, Album_ID INT  NULL, Parent_Detail_ID INT  NULL DEFAULT NULL, songoffset {1} NULL, path NVARCHAR({15})  NULL, filename NVARCHAR(255)  NULL, artist NVARCHAR(255)  NULL, title NVARCHAR(128)  NULL, subtitle NVARCHAR(128)  NULL, album NVARCHAR(128)  NULL, remix NVARCHAR(128)  NULL, recyear SMALLINT  NULL, songlength INT  NULL, filesize INT  NULL, bpm INT NULL, genre NVARCHAR(255)  NULL, tags {2} NULL, current_track INT  NULL, total_tracks INT  NULL, current_cd INT  NULL, total_cds INT  NULL, vbr_cbr {3} NULL, bitrate SMALLINT  NULL, frequency INT  NULL, tempo NVARCHAR(64)  NULL, mood NVARCHAR(64)  NULL, preference NVARCHAR(64)  NULL, situation NVARCHAR(64)  NULL, artistsortorder NVARCHAR(128)  NULL, titlesortorder NVARCHAR(128)  NULL, albumsortorder NVARCHAR(128)  NULL, ItemType {4} NULL, comment NVARCHAR(255)  NULL, composer NVARCHAR(128)  NULL, copyright NVARCHAR(64)  NULL, encoded_by NVARCHAR(64)  NULL, media NVARCHAR(64)  NULL, produced NVARCHAR(64)  NULL, publisher NVARCHAR(64)  NULL, relyear SMALLINT  NULL, software_settings NVARCHAR(64)  NULL, lyricist NVARCHAR(64)  NULL, AlbumSubtitle NVARCHAR(128)  NULL, lang NVARCHAR(64)  NULL, org_artist NVARCHAR(64)  NULL, org_title NVARCHAR(64)  NULL, org_lyricist NVARCHAR(64)  NULL, orgyear SMALLINT  NULL, pics {5} NULL, band_orch NVARCHAR(64)  NULL, conductor NVARCHAR(64)  NULL, mixmaster {6} NULL, HasMultipleComments {7} NULL, releasetype {8} NULL, Quality {9} NULL, PartOfSeries NVARCHAR(64)  NULL, AlbumArtist NVARCHAR(128)  NULL, grouping NVARCHAR(255)  NULL, catalog_id NVARCHAR(64)  NULL, AddedDate {10} NULL, isrc NVARCHAR(12)  NULL, PlayCounter INT NULL, LastPlayed {11} NULL, TotalArtists INT NULL DEFAULT 0, FileOwner NVARCHAR(64) NULL, Obscure INT NULL, AlbumArtistSortOrder NVARCHAR(128) NULL, track_gain float NULL, album_gain float NULL, custom1 NVARCHAR(255) NULL, custom2 NVARCHAR(255) NULL, custom3 NVARCHAR(255) NULL, custom4 NVARCHAR(255) NULL, custom5 NVARCHAR(255) NULL, custom6 NVARCHAR(255) NULL, custom7 NVARCHAR(255) NULL, custom8 NVARCHAR(255) NULL, custom9 NVARCHAR(255) NULL, custom10 NVARCHAR(255) NULL, haslyrics {12} NULL, tkey NVARCHAR(24) NULL, isdirty INT NULL, ModifiedDate {13} NULL, AlbumVersion NVARCHAR(255) NULL, LastModified {14} NULL, ParentCurrentTrack INT NULL, CONSTRAINT FK_tblDetail_tblAlbums FOREIGN KEY(Album_ID) REFERENCES tblAlbums(Album_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
@@ -598,12 +629,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblComments ( Comment_ID {0} PRIMARY KEY, Detail_ID INT  NOT NULL, CommentName NVARCHAR(128)  NULL, CommentContent {1}  NULL, CONSTRAINT FK_tblComments_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                            "INT IDENTITY (1, 1) NOT NULL", "NTEXT");
+                            IdentityColumn, "NTEXT");
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblComments ( Comment_ID {0} PRIMARY KEY, Detail_ID INT  NOT NULL, CommentName NVARCHAR(128)  NULL, CommentContent {1}  NULL, CONSTRAINT FK_tblComments_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TEXT");
                 
@@ -621,11 +653,12 @@ namespace Helium.Dal.Core.Helpers
 
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                    return string.Format(@"CREATE TABLE tblLyrics ( Lyrics_ID {0} PRIMARY KEY, Detail_ID INT  NOT NULL, lyrics {1} NULL, CONSTRAINT FK_tblDetail_tblLyrics FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE )", "INT IDENTITY (1, 1) NOT NULL", "NTEXT");
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return string.Format(@"CREATE TABLE tblLyrics ( Lyrics_ID {0} PRIMARY KEY, Detail_ID INT  NOT NULL, lyrics {1} NULL, CONSTRAINT FK_tblDetail_tblLyrics FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE )", IdentityColumn, "NTEXT");
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblLyrics ( Lyrics_ID {0} PRIMARY KEY, Detail_ID INT  NOT NULL, lyrics {1} NULL, CONSTRAINT FK_tblDetail_tblLyrics FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TEXT");
                 
@@ -642,13 +675,14 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return
                         string.Format(
                             @"CREATE TABLE tblHistory ( History_ID {0} PRIMARY KEY, Detail_ID INT  NOT NULL, PlayedDate {1} NULL, User_ID INT NOT NULL, CONSTRAINT FK_tblHistory_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblHistory_tblUser FOREIGN KEY(User_ID) REFERENCES tblUser(User_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                            "INT IDENTITY (1, 1) NOT NULL", "DateTime");
-                case DatabaseTypes.MySql:
+                            IdentityColumn, "DateTime");
+                case DatabaseTypes.MySQL:
                     return
                         string.Format(
                             @"CREATE TABLE tblHistory ( History_ID {0} PRIMARY KEY, Detail_ID INT  NOT NULL, PlayedDate {1} NULL, User_ID INT NOT NULL, CONSTRAINT FK_tblHistory_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblHistory_tblUser FOREIGN KEY(User_ID) REFERENCES tblUser(User_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
@@ -667,12 +701,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblEntries ( Entry_ID {0} PRIMARY KEY, Playlist_ID INT  NOT NULL, Detail_ID INT  NOT NULL, Order_ID INT  NOT NULL, Manual INT NULL, CONSTRAINT FK_tblEntries_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblEntries_tblPlaylists FOREIGN KEY(Playlist_ID) REFERENCES tblPlaylists(Playlist_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                            "INT IDENTITY (1, 1) NOT NULL");
+                            IdentityColumn);
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblEntries ( Entry_ID {0} PRIMARY KEY, Playlist_ID INT  NOT NULL, Detail_ID INT  NOT NULL, Order_ID INT  NOT NULL, Manual INT NULL, CONSTRAINT FK_tblEntries_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblEntries_tblPlaylists FOREIGN KEY(Playlist_ID) REFERENCES tblPlaylists(Playlist_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
                 
@@ -691,11 +726,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblCategories ( Category_ID {0} PRIMARY KEY, Category_parent_ID INT  NOT NULL, Category_name NVARCHAR(255)  NULL, Category_icon {1} NULL, User_ID INT NOT NULL, CONSTRAINT FK_tblCategories_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) )",
-                        "INT IDENTITY (1, 1) NOT NULL", "TINYINT");
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "TINYINT");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblCategories ( Category_ID {0} PRIMARY KEY, Category_parent_ID INT  NOT NULL, Category_name NVARCHAR(255)  NULL, Category_icon {1} NULL, User_ID INT NOT NULL, CONSTRAINT FK_tblCategories_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TINYINT UNSIGNED");
                 default:
@@ -710,11 +746,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblCategory_x_Detail ( CategoryXDetailPK {0} PRIMARY KEY, Category_ID INT NOT NULL, Detail_ID INT  NOT NULL, CONSTRAINT FK_tblCategories_x_Detail_tblCategories FOREIGN KEY(Category_ID) REFERENCES tblCategories(Category_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblCategories_x_Detail_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL");
-                case DatabaseTypes.MySql:
+                        IdentityColumn);
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblCategory_x_Detail ( CategoryXDetailPK {0} PRIMARY KEY, Category_ID INT NOT NULL, Detail_ID INT  NOT NULL, CONSTRAINT FK_tblCategories_x_Detail_tblCategories FOREIGN KEY(Category_ID) REFERENCES tblCategories(Category_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblCategories_x_Detail_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
                 
@@ -731,12 +768,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblLabels_x_Detail ( LabelXDetailPK {0} PRIMARY KEY, Label_ID INT NULL, Detail_ID INT  NOT NULL, CONSTRAINT FK_tblLabels_x_Detail_tblLabels FOREIGN KEY(Label_ID) REFERENCES tblLabels(Label_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblLabels_x_Detail_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL");
+                        IdentityColumn);
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblLabels_x_Detail ( LabelXDetailPK {0} PRIMARY KEY, Label_ID INT NULL, Detail_ID INT  NOT NULL, CONSTRAINT FK_tblLabels_x_Detail_tblLabels FOREIGN KEY(Label_ID) REFERENCES tblLabels(Label_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblLabels_x_Detail_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");                
                     default:
@@ -752,12 +790,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblGenre_x_Detail ( GenreXDetailPK {0} PRIMARY KEY, Genre_ID INT NULL, Detail_ID INT  NOT NULL, CONSTRAINT FK_tblGenre_x_Detail_tblGenre FOREIGN KEY(Genre_ID) REFERENCES tblGenres(Genre_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblGenre_x_Detail_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL");
+                        IdentityColumn);
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblGenre_x_Detail ( GenreXDetailPK {0} PRIMARY KEY, Genre_ID INT NULL, Detail_ID INT  NOT NULL, CONSTRAINT FK_tblGenre_x_Detail_tblGenre FOREIGN KEY(Genre_ID) REFERENCES tblGenres(Genre_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblGenre_x_Detail_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
                 
@@ -774,12 +813,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblArtist_x_Detail ( ArtistXDetailPK {0} PRIMARY KEY, Artist_ID INT NULL, Detail_ID INT  NOT NULL, artist NVARCHAR(255) NULL, ArtistFunction NVARCHAR(64) NULL, OrderNumber INT  NOT NULL, ArtistSortOrder NVARCHAR(255) NULL, CONSTRAINT FK_tblArtist_x_Detail_tblArtists FOREIGN KEY(Artist_ID) REFERENCES tblArtists(Artist_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblArtist_x_Detail_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL");
+                        IdentityColumn);
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblArtist_x_Detail ( ArtistXDetailPK {0} PRIMARY KEY, Artist_ID INT NULL, Detail_ID INT  NOT NULL, artist NVARCHAR(255) NULL, ArtistFunction NVARCHAR(64) NULL, OrderNumber INT  NOT NULL, ArtistSortOrder NVARCHAR(255) NULL, CONSTRAINT FK_tblArtist_x_Detail_tblArtists FOREIGN KEY(Artist_ID) REFERENCES tblArtists(Artist_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblArtist_x_Detail_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
                 
@@ -796,11 +836,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblAlbumReview ( Album_ID INT NOT NULL PRIMARY KEY, AlbumReview {0} NULL, CONSTRAINT FK_tblAlbums_tblAlbumReview FOREIGN KEY(Album_ID) REFERENCES tblAlbums(Album_ID) ON DELETE CASCADE ON UPDATE CASCADE )", "NTEXT");                                        
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblAlbumReview ( Album_ID INT NOT NULL PRIMARY KEY, AlbumReview {0} NULL, CONSTRAINT FK_tblAlbums_tblAlbumReview FOREIGN KEY(Album_ID) REFERENCES tblAlbums(Album_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8", "TEXT");                                      
                 
                     default:
@@ -816,10 +857,11 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                    return string.Format(@"CREATE TABLE tblVersion ( ID {0} PRIMARY KEY, version NVARCHAR(8)  NULL )", "INT IDENTITY (1, 1) NOT NULL");
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return string.Format(@"CREATE TABLE tblVersion ( ID {0} PRIMARY KEY, version NVARCHAR(8)  NULL )", IdentityColumn);
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblVersion ( ID {0} PRIMARY KEY, version NVARCHAR(8)  NULL ) ENGINE=INNODB DEFAULT CHARSET = utf8", "INT AUTO_INCREMENT NOT NULL");
                 default:
                     return "";
@@ -833,10 +875,11 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                    return string.Format(@"CREATE TABLE tmp(   id {0} PRIMARY KEY,   dfield {1} NULL )", "INT IDENTITY (1, 1) NOT NULL", "DateTime");
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return string.Format(@"CREATE TABLE tmp(   id {0} PRIMARY KEY,   dfield {1} NULL )", IdentityColumn, "DateTime");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tmp(   id {0} PRIMARY KEY,   dfield {1} NULL ) ENGINE=INNODB DEFAULT CHARSET = utf8", "INT AUTO_INCREMENT NOT NULL", "DATETIME");
                 default:
                     return "";
@@ -851,13 +894,14 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return
                         string.Format(
                             @"CREATE TABLE tblSmpFolders (  folder_id {0} PRIMARY KEY,   folder_name NVARCHAR(128) NOT NULL,   folder_parent_id INT NULL,   User_ID INT NOT NULL,   CONSTRAINT FK_tblSmpFolders_tblUser   FOREIGN KEY (User_ID) REFERENCES   tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                            "INT IDENTITY (1, 1) NOT NULL");
-                case DatabaseTypes.MySql:
+                            IdentityColumn);
+                case DatabaseTypes.MySQL:
                     return
                         string.Format(
                             @"CREATE TABLE tblSmpFolders (  folder_id {0} PRIMARY KEY,   folder_name NVARCHAR(128) NOT NULL,   folder_parent_id INT NULL,   User_ID INT NOT NULL,   CONSTRAINT FK_tblSmpFolders_tblUser   FOREIGN KEY (User_ID) REFERENCES   tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
@@ -876,13 +920,14 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return
                         string.Format(
                             @"CREATE TABLE tblSmps ( SMP_ID {0} PRIMARY KEY, Name NVARCHAR(128)  NULL, Comment NVARCHAR(255)  NULL, Definition {1} NOT NULL, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, CONSTRAINT FK_tblSmps_tblSpmFolders FOREIGN KEY (folder_id) REFERENCES tblSmpFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblSmps_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) )",
-                            "INT IDENTITY (1, 1) NOT NULL", "NTEXT");
-                case DatabaseTypes.MySql:
+                            IdentityColumn, "NTEXT");
+                case DatabaseTypes.MySQL:
                     return
                         string.Format(
                             @"CREATE TABLE tblSmps ( SMP_ID {0} PRIMARY KEY, Name NVARCHAR(128)  NULL, Comment NVARCHAR(255)  NULL, Definition {1} NOT NULL, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, CONSTRAINT FK_tblSmps_tblSpmFolders FOREIGN KEY (folder_id) REFERENCES tblSmpFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblSmps_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
@@ -902,11 +947,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblArtistRating ( ArtistRating_ID {0} PRIMARY KEY, Artist_ID INT NOT NULL, User_ID INT NOT NULL, Rating {1} NULL, isfavourite INT NULL, CONSTRAINT FK_tblARTR_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblARTR_tblArtist FOREIGN KEY (Artist_ID) REFERENCES tblArtists (Artist_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL", "TINYINT");
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "TINYINT");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblArtistRating ( ArtistRating_ID {0} PRIMARY KEY, Artist_ID INT NOT NULL, User_ID INT NOT NULL, Rating {1} NULL, isfavourite INT NULL, CONSTRAINT FK_tblARTR_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblARTR_tblArtist FOREIGN KEY (Artist_ID) REFERENCES tblArtists (Artist_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TINYINT UNSIGNED");
                 
@@ -922,11 +968,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblAlbumRating ( AlbumRating_ID {0} PRIMARY KEY, Album_ID INT NOT NULL, User_ID INT NOT NULL, Rating {1} NULL, isfavourite INT NULL, CONSTRAINT FK_tblALBR_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblALBR_tblAlbums FOREIGN KEY (Album_ID) REFERENCES tblAlbums (Album_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL", "TINYINT");
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "TINYINT");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblAlbumRating ( AlbumRating_ID {0} PRIMARY KEY, Album_ID INT NOT NULL, User_ID INT NOT NULL, Rating {1} NULL, isfavourite INT NULL, CONSTRAINT FK_tblALBR_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblALBR_tblAlbums FOREIGN KEY (Album_ID) REFERENCES tblAlbums (Album_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TINYINT UNSIGNED");
                     
@@ -943,11 +990,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblRating ( Rating_ID {0} PRIMARY KEY, Detail_ID INT NOT NULL, User_ID INT NOT NULL, Rating {1} NULL, isfavourite INT NULL, isdirty INT NULL, CONSTRAINT FK_tblRating_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblRating_tblDetail FOREIGN KEY (Detail_ID) REFERENCES tblDetail (Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL", "TINYINT");
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "TINYINT");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblRating ( Rating_ID {0} PRIMARY KEY, Detail_ID INT NOT NULL, User_ID INT NOT NULL, Rating {1} NULL, isfavourite INT NULL, isdirty INT NULL, CONSTRAINT FK_tblRating_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblRating_tblDetail FOREIGN KEY (Detail_ID) REFERENCES tblDetail (Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TINYINT UNSIGNED");
                 
@@ -963,12 +1011,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:       
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:       
+                case DatabaseTypes.SQLServerCompact:       
                     return string.Format(@"CREATE TABLE tblPodcastFolders (  folder_id {0} PRIMARY KEY,   folder_name NVARCHAR(128) NOT NULL,   folder_parent_id INT NULL,   User_ID INT NOT NULL,   CONSTRAINT FK_tblPodcFolders_tblUser   FOREIGN KEY (User_ID) REFERENCES   tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL");
+                        IdentityColumn);
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblPodcastFolders (  folder_id {0} PRIMARY KEY,   folder_name NVARCHAR(128) NOT NULL,   folder_parent_id INT NULL,   User_ID INT NOT NULL,   CONSTRAINT FK_tblPodcFolders_tblUser   FOREIGN KEY (User_ID) REFERENCES   tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
 
@@ -986,12 +1035,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:       
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:       
+                case DatabaseTypes.SQLServerCompact:       
                     return string.Format(@"CREATE TABLE tblPodcast ( Podcast_ID {0} PRIMARY KEY, Name NVARCHAR(128)  NULL, Comment NVARCHAR(255)  NULL, URL NVARCHAR(255) NOT NULL, PodcastImage {1} NULL, Created {2} NULL, LastScan {3} NULL, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, CONSTRAINT FK_tblPodc_tblPodcastFolders FOREIGN KEY (folder_id) REFERENCES tblPodcastFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblPodc_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) )",
-                        "INT IDENTITY (1, 1) NOT NULL", "IMAGE", "DateTime", "DateTime");
+                        IdentityColumn, "IMAGE", "DateTime", "DateTime");
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblPodcast ( Podcast_ID {0} PRIMARY KEY, Name NVARCHAR(128)  NULL, Comment NVARCHAR(255)  NULL, URL NVARCHAR(255) NOT NULL, PodcastImage {1} NULL, Created {2} NULL, LastScan {3} NULL, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, CONSTRAINT FK_tblPodc_tblPodcastFolders FOREIGN KEY (folder_id) REFERENCES tblPodcastFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblPodc_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "LONGBLOB", "DateTime", "DateTime");
                 
@@ -1008,12 +1058,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblPodcastItem ( PodcastItem_ID {0} PRIMARY KEY, Description NVARCHAR(255)  NULL, Title NVARCHAR(255)  NULL, Created {1} NULL, Duration NVARCHAR(32) NULL, URL NVARCHAR(255) NOT NULL, Podcast_ID INT NOT NULL, Detail_ID INT NULL, CONSTRAINT FK_tblPci_tblPodcast FOREIGN KEY (Podcast_ID) REFERENCES tblPodcast (Podcast_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblPci_tblDetail FOREIGN KEY (Detail_ID) REFERENCES tblDetail (Detail_ID) )",
-                        "INT IDENTITY (1, 1) NOT NULL", "DateTime");
+                        IdentityColumn, "DateTime");
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblPodcastItem ( PodcastItem_ID {0} PRIMARY KEY, Description NVARCHAR(255)  NULL, Title NVARCHAR(255)  NULL, Created {1} NULL, Duration NVARCHAR(32) NULL, URL NVARCHAR(255) NOT NULL, Podcast_ID INT NOT NULL, Detail_ID INT NULL, CONSTRAINT FK_tblPci_tblPodcast FOREIGN KEY (Podcast_ID) REFERENCES tblPodcast (Podcast_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblPci_tblDetail FOREIGN KEY (Detail_ID) REFERENCES tblDetail (Detail_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "DateTime");
                         
@@ -1031,11 +1082,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblServices ( Services_ID {0} PRIMARY KEY, Service_ID {1} NOT NULL, UserLogin NVARCHAR(255) NULL, UserPassword NVARCHAR(255) NULL, UserEmail NVARCHAR(255) NULL, InUse INT NOT NULL, ExtraOption INT NULL, User_ID INT NOT NULL, ServiceOptions {2} NULL, CONSTRAINT FK_tblSvc_tblDetail FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL ", " INT ", "NTEXT");
-                case DatabaseTypes.MySql:
+                        IdentityColumn, " INT ", "NTEXT");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblServices ( Services_ID {0} PRIMARY KEY, Service_ID {1} NOT NULL, UserLogin NVARCHAR(255) NULL, UserPassword NVARCHAR(255) NULL, UserEmail NVARCHAR(255) NULL, InUse INT NOT NULL, ExtraOption INT NULL, User_ID INT NOT NULL, ServiceOptions {2} NULL, CONSTRAINT FK_tblSvc_tblDetail FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL ", " INT ", "TEXT");
                 
@@ -1052,11 +1104,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblTemplates ( Template_ID {0} PRIMARY KEY, User_ID INT NOT NULL, Serial NVARCHAR(255) NULL, TemplateType NVARCHAR(128) NULL, Description NVARCHAR(255) NULL, TemplateData {1} NULL, FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL ", "NTEXT");
-                case DatabaseTypes.MySql:
+                        IdentityColumn, "NTEXT");
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblTemplates ( Template_ID {0} PRIMARY KEY, User_ID INT NOT NULL, Serial NVARCHAR(255) NULL, TemplateType NVARCHAR(128) NULL, Description NVARCHAR(255) NULL, TemplateData {1} NULL, FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL ", "TEXT");
                 
@@ -1073,11 +1126,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                    return string.Format(@"CREATE TABLE tblID ( Master_ID {0} PRIMARY KEY, IDType INT NOT NULL, ID {1} NOT NULL, ReferenceID INT NOT NULL )", "INT IDENTITY (1, 1) NOT NULL ", "NTEXT");
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return string.Format(@"CREATE TABLE tblID ( Master_ID {0} PRIMARY KEY, IDType INT NOT NULL, ID {1} NOT NULL, ReferenceID INT NOT NULL )", IdentityColumn, "NTEXT");
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblID ( Master_ID {0} PRIMARY KEY, IDType INT NOT NULL, ID {1} NOT NULL, ReferenceID INT NOT NULL ) ENGINE=INNODB DEFAULT CHARSET = utf8", "INT AUTO_INCREMENT NOT NULL ", "TEXT");
                 
                 default:
@@ -1093,12 +1147,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblUserTexts ( Text_ID {0} PRIMARY KEY, User_ID INT NOT NULL, TextType INT NOT NULL, TextIndex INT NOT NULL, TextContent NVARCHAR(255) NULL, FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL ");
+                        IdentityColumn);
                                     
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblUserTexts ( Text_ID {0} PRIMARY KEY, User_ID INT NOT NULL, TextType INT NOT NULL, TextIndex INT NOT NULL, TextContent NVARCHAR(255) NULL, FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL ");
                                     
@@ -1114,12 +1169,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblUserMap ( UserMap_ID {0} PRIMARY KEY, Alias NVARCHAR(255) NULL, User_ID INT NOT NULL, CONSTRAINT FK_tblUM_tblDetail FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL");
+                        IdentityColumn);
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblUserMap ( UserMap_ID {0} PRIMARY KEY, Alias NVARCHAR(255) NULL, User_ID INT NOT NULL, CONSTRAINT FK_tblUM_tblDetail FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
                 
@@ -1136,12 +1192,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblFavPaths ( FavPath_ID {0} PRIMARY KEY, User_ID INT NOT NULL, Path {1} NOT NULL, isfilepath INT NULL, CONSTRAINT FK_tblFavPath_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL ", "NTEXT");
+                        IdentityColumn, "NTEXT");
                 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblFavPaths ( FavPath_ID {0} PRIMARY KEY, User_ID INT NOT NULL, Path {1} NOT NULL, isfilepath INT NULL, CONSTRAINT FK_tblFavPath_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL ", "TEXT");
                 
@@ -1158,11 +1215,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:       
-                    return string.Format(@"CREATE TABLE tblBulk ( Bulk_ID {0} PRIMARY KEY, path NVARCHAR({1})  NULL, filename NVARCHAR(255) NULL, BulkData {2}  NULL, Detail_ID INT NULL, ApplyChange INT ) ", "INT IDENTITY (1, 1) NOT NULL", FIELD_MAX_LENGTH, "IMAGE");
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:       
+                case DatabaseTypes.SQLServerCompact:       
+                    return string.Format(@"CREATE TABLE tblBulk ( Bulk_ID {0} PRIMARY KEY, path NVARCHAR({1})  NULL, filename NVARCHAR(255) NULL, BulkData {2}  NULL, Detail_ID INT NULL, ApplyChange INT ) ", IdentityColumn, FIELD_MAX_LENGTH, "IMAGE");
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblBulk ( Bulk_ID {0} PRIMARY KEY, path NVARCHAR({1})  NULL, filename NVARCHAR(255) NULL, BulkData {2}  NULL, Detail_ID INT NULL, ApplyChange INT )  ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", FIELD_MAX_LENGTH, "LONGBLOB");                                        
                 
@@ -1184,11 +1242,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                    return string.Format(@"CREATE TABLE tblAddPaths ( AddPath_ID {0} PRIMARY KEY, Path NVARCHAR({1})  NULL, AutoSync INT NULL )", "INT IDENTITY (1, 1) NOT NULL", FIELD_MAX_LENGTH);
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return string.Format(@"CREATE TABLE tblAddPaths ( AddPath_ID {0} PRIMARY KEY, Path NVARCHAR({1})  NULL, AutoSync INT NULL )", IdentityColumn, FIELD_MAX_LENGTH);
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblAddPaths ( AddPath_ID {0} PRIMARY KEY, Path NVARCHAR({1})  NULL, AutoSync INT NULL ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", FIELD_MAX_LENGTH);                                        
 
@@ -1201,12 +1260,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblBlacklist ( Blacklist_ID {0} PRIMARY KEY, User_ID INT NOT NULL, Detail_ID INT NOT NULL, RelatedDetail_Id INT NULL, CONSTRAINT FK_tblBlacklist_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblBlacklist_DetailId FOREIGN KEY (Detail_id) REFERENCES tblDetail (Detail_id) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL");
+                        IdentityColumn);
                  
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblBlacklist ( Blacklist_ID {0} PRIMARY KEY, User_ID INT NOT NULL, Detail_ID INT NOT NULL, RelatedDetail_Id INT NULL, CONSTRAINT FK_tblBlacklist_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblBlacklist_DetailId FOREIGN KEY (Detail_id) REFERENCES tblDetail (Detail_id) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
                 
@@ -1241,11 +1301,12 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (activeType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
-                    return string.Format(@"CREATE TABLE tblAlbumCollections ( AlbumCollection_ID {0} PRIMARY KEY, CollectionName NVARCHAR({1}) )", "INT IDENTITY (1, 1) NOT NULL", "255");
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return string.Format(@"CREATE TABLE tblAlbumCollections ( AlbumCollection_ID {0} PRIMARY KEY, CollectionName NVARCHAR({1}) )", IdentityColumn, "255");
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblAlbumCollections ( AlbumCollection_ID {0} PRIMARY KEY, CollectionName NVARCHAR({1}) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "255");
                         
@@ -1262,12 +1323,13 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (activeType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return string.Format(@"CREATE TABLE tblAlbumCollections_x_Albums ( AlbCXAlbumPK {0} PRIMARY KEY, Album_ID INT NOT NULL, AlbumCollection_ID INT NOT NULL, CONSTRAINT FK_tblAlbC_x_album_albc FOREIGN KEY(AlbumCollection_ID) REFERENCES tblAlbumCollections(AlbumCollection_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblAlbC_x_album_albums FOREIGN KEY(Album_ID) REFERENCES tblAlbums(Album_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
-                        "INT IDENTITY (1, 1) NOT NULL");
+                        IdentityColumn);
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return string.Format(@"CREATE TABLE tblAlbumCollections_x_Albums ( AlbCXAlbumPK {0} PRIMARY KEY, Album_ID INT NOT NULL, AlbumCollection_ID INT NOT NULL, CONSTRAINT FK_tblAlbC_x_album_albc FOREIGN KEY(AlbumCollection_ID) REFERENCES tblAlbumCollections(AlbumCollection_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblAlbC_x_album_albums FOREIGN KEY(Album_ID) REFERENCES tblAlbums(Album_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
                 
@@ -1285,16 +1347,111 @@ namespace Helium.Dal.Core.Helpers
         {
             switch(activeType)
             {
-                case DatabaseTypes.SqlServer:
-                case DatabaseTypes.SqlServerCe:
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
                     return "";
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     return "ALTER TABLE `tblalbums` ADD INDEX `AlbumArtist` (`AlbumArtist`); ";
                 
                 default:
                     return "";
             }                            
+        }
+            public string GetCreateTblAlbumCollections() => GetCreateTblAlbumCollections(DatabaseType);
+
+        public string GetCreateTblAlbumCollections_x_Albums() => GetCreateTblAlbumCollections_x_Albums(DatabaseType);
+
+        public string GetAddTblAlbums_AlbumArtistIndex() => GetAddTblAlbums_AlbumArtistIndex(DatabaseType);
+
+        /// <summary>
+        /// The artists credited on an album, in OrderNumber order; Command is the separator text
+        /// that precedes the artist (see MultipleAlbumArtistHolder).
+        /// </summary>
+        public string GetCreateTblArtists_x_album()
+        {
+            switch (DatabaseType)
+            {
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return "CREATE TABLE tblArtists_x_album ( Artist_ID INT NOT NULL, Album_ID INT NOT NULL, Command NVARCHAR(64) NULL, OrderNumber INT NULL )";
+                case DatabaseTypes.MySQL:
+                    return "CREATE TABLE tblArtists_x_album ( Artist_ID INT NOT NULL, Album_ID INT NOT NULL, Command NVARCHAR(64) NULL, OrderNumber INT NULL )" + MYSQL_TABLEPROPERTIES;
+                default:
+                    return "";
+            }
+        }
+
+        /// <summary>
+        /// Volumes form a tree: a row with a NULL parent_id is a collection, the others are volumes
+        /// in it. path is the volume's root folder.
+        /// </summary>
+        public string GetCreateTblVolumes()
+        {
+            switch (DatabaseType)
+            {
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return string.Format("CREATE TABLE tblVolumes ( collection_id {0} PRIMARY KEY, name NVARCHAR(255) NULL, parent_id INT NULL, path NVARCHAR({1}) NULL )", IdentityColumn, FIELD_MAX_LENGTH);
+                case DatabaseTypes.MySQL:
+                    return string.Format("CREATE TABLE tblVolumes ( collection_id {0} PRIMARY KEY, name NVARCHAR(255) NULL, parent_id INT NULL, path NVARCHAR({1}) NULL )", "INT AUTO_INCREMENT NOT NULL", FIELD_MAX_LENGTH) + MYSQL_TABLEPROPERTIES;
+                default:
+                    return "";
+            }
+        }
+
+        public string GetCreateTblVolume_x_detail()
+        {
+            switch (DatabaseType)
+            {
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return "CREATE TABLE tblVolume_x_detail ( detail_id INT NOT NULL, volume_id INT NOT NULL )";
+                case DatabaseTypes.MySQL:
+                    return "CREATE TABLE tblVolume_x_detail ( detail_id INT NOT NULL, volume_id INT NOT NULL )" + MYSQL_TABLEPROPERTIES;
+                default:
+                    return "";
+            }
+        }
+
+        /// <summary>
+        /// Database-wide key/value settings.
+        /// </summary>
+        public string GetCreateTblSettings()
+        {
+            switch (DatabaseType)
+            {
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return "CREATE TABLE tblSettings ( setting_key NVARCHAR(255) NULL, value NTEXT NULL )";
+                case DatabaseTypes.MySQL:
+                    return "CREATE TABLE tblSettings ( setting_key NVARCHAR(255) NULL, value TEXT NULL )" + MYSQL_TABLEPROPERTIES;
+                default:
+                    return "";
+            }
+        }
+
+        /// <summary>
+        /// One row per change to an entity (SyncJournalHelper); readers page through it by ID.
+        /// </summary>
+        public string GetCreateTblSyncJournal()
+        {
+            switch (DatabaseType)
+            {
+                case DatabaseTypes.SQLServer:
+                case DatabaseTypes.SQLite:
+                case DatabaseTypes.SQLServerCompact:
+                    return string.Format("CREATE TABLE tblSyncJournal ( ID {0} PRIMARY KEY, EntityType NVARCHAR(64) NOT NULL, EntityId INT NOT NULL, ChangeType NVARCHAR(64) NOT NULL, ChangedAtUtc DATETIME NOT NULL, Origin NVARCHAR(64) NULL )", IdentityColumn);
+                case DatabaseTypes.MySQL:
+                    return "CREATE TABLE tblSyncJournal ( ID INT AUTO_INCREMENT NOT NULL PRIMARY KEY, EntityType NVARCHAR(64) NOT NULL, EntityId INT NOT NULL, ChangeType NVARCHAR(64) NOT NULL, ChangedAtUtc DATETIME NOT NULL, Origin NVARCHAR(64) NULL )" + MYSQL_TABLEPROPERTIES;
+                default:
+                    return "";
+            }
         }
     }
 }

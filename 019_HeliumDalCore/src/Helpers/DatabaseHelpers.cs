@@ -1,7 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.Data.Common;
-using Helium.Abstractions.Interfaces;
-using Helium.Abstractions.Interfaces.Dal;
+using System.Linq;
 using Helium.Abstractions.Types;
+using Helium.Dal.Core.Abstractions.Interfaces;
 
 namespace Helium.Dal.Core.Helpers
 {
@@ -21,7 +23,7 @@ namespace Helium.Dal.Core.Helpers
             var inData = (string) data;
 
             var len = length;
-            if (_connectionData.DatabaseType == DatabaseTypes.MySql && len == 0)
+            if (_connectionData.DatabaseType == DatabaseTypes.MySQL && len == 0)
                 len = 1024;
 
             if (len <= 0) return data; // no limit
@@ -37,7 +39,7 @@ namespace Helium.Dal.Core.Helpers
         public string FixedString(string data, int length)
         {
             var len = length;
-            if (_connectionData.DatabaseType == DatabaseTypes.MySql && len == 0)
+            if (_connectionData.DatabaseType == DatabaseTypes.MySQL && len == 0)
                 len = 8192;
 
             if (len <= 0) return data; // no limit
@@ -72,7 +74,7 @@ namespace Helium.Dal.Core.Helpers
 
         public string FixBackslashForMySql(string data, bool isLikeQuery = false)
         {
-            if (_connectionData.DatabaseType == DatabaseTypes.MySql)
+            if (_connectionData.DatabaseType == DatabaseTypes.MySQL)
             {
                 var result = string.Empty;
                 if (!isLikeQuery)
@@ -88,7 +90,7 @@ namespace Helium.Dal.Core.Helpers
         public string FixBackslashForMySqlEx(string data,
             bool isLikeQuery = false)
         {
-            if (_connectionData.DatabaseType == DatabaseTypes.MySql)
+            if (_connectionData.DatabaseType == DatabaseTypes.MySQL)
             {
                 var result = string.Empty;
                 if (!isLikeQuery)
@@ -128,11 +130,82 @@ namespace Helium.Dal.Core.Helpers
             return reader.IsDBNull(index) ? string.Empty : reader.GetString(index);
         }
 
+        /// <summary>
+        /// PostgreSQL's LIKE is case-sensitive, so it gets ILIKE; every other engine gets LIKE.
+        /// </summary>
+        public string LikeCommand => _connectionData != null && _connectionData.DatabaseType == DatabaseTypes.PostgreSQL ? "ILIKE" : "LIKE";
+
+        /// <summary>
+        /// True when every character is a letter, e.g. "A" or "Ä"; an empty text is not alpha.
+        /// </summary>
+        public static bool IsAlpha(string s)
+        {
+            return !string.IsNullOrEmpty(s) && s.All(char.IsLetter);
+        }
+
+        /// <summary>
+        /// True when every character is a digit; an empty text is not numeric.
+        /// </summary>
+        public static bool IsNumeric(string s)
+        {
+            return !string.IsNullOrEmpty(s) && s.All(char.IsDigit);
+        }
+
+        /// <summary>
+        /// Doubles single quotes and, unless surroundWithQuotes is false, wraps the text in them; null
+        /// gives an empty literal.
+        /// </summary>
+        public static string QuotedString(string input, bool surroundWithQuotes = true)
+        {
+            var text = (input ?? string.Empty).Replace("'", "''");
+            return surroundWithQuotes ? "'" + text + "'" : text;
+        }
+
+        public byte GetDbByte(DbDataReader reader, int index)
+        {
+            return reader.IsDBNull(index) ? (byte)0 : Convert.ToByte(reader.GetValue(index));
+        }
+
+        public int? GetDbNullableInt(DbDataReader reader, int index)
+        {
+            if (reader.IsDBNull(index)) return null;
+            return GetDbInt(reader, index);
+        }
+
+        /// <summary>
+        /// Album artists are kept as one text separated by semicolons; customFunc replaces that
+        /// splitting when given.
+        /// </summary>
+        public HashSet<string> SplitAlbumArtist(string data, Func<string, HashSet<string>> customFunc)
+        {
+            if (customFunc != null) return customFunc(data);
+            var result = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
+            if (string.IsNullOrEmpty(data)) return result;
+            foreach (var artist in data.Split(';'))
+            {
+                if (artist.Trim() != string.Empty) result.Add(artist.Trim());
+            }
+            return result;
+        }
+
+        public string AlbumArtistVisualText(HashSet<string> artists)
+        {
+            return string.Join("; ", artists);
+        }
+
+        /// <summary>
+        /// Each artist is preceded by its separator command, e.g. "A", " & B" gives "A & B".
+        /// </summary>
+        public string AlbumArtistVisualText(List<MultipleAlbumArtistHolder> artists)
+        {
+            return string.Concat(artists.Select(a => (a.Command ?? string.Empty) + a.Artist));
+        }
+
         private string DbPrefix
         {
             get
             {
-                if (_connectionData.DatabaseType == DatabaseTypes.Mssql)
+                if (_connectionData.DatabaseType == DatabaseTypes.SQLServer)
                     return "N";
 
                 return string.Empty;

@@ -1,6 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Data.Common;
 using Helium.Abstractions.Types;
-using WeltaVan;
 using ZalreLia.Abstractions.Types;
 using MySqlConnector;
 using Microsoft.Data.SqlClient;
@@ -25,7 +26,7 @@ public static class ParameterHelper
 
 		switch (dbType)
 		{
-			case DatabaseTypes.MSSQL:
+			case DatabaseTypes.SQLServer:
 				var sqlCommand = command as SqlCommand;
 
 				if (sqlCommand == null)
@@ -47,7 +48,7 @@ public static class ParameterHelper
 					mySqlCommand.Parameters.AddWithValue(param.Key, param.Value);
 				}
 				break;
-			case DatabaseTypes.Sqlite:
+			case DatabaseTypes.SQLite:
 				var sqliteCommand = command as SqliteCommand;
 
 				if (sqliteCommand == null)
@@ -55,10 +56,10 @@ public static class ParameterHelper
 
 				foreach (var param in dbParameters)
 				{
-					sqliteCommand.Parameters.AddWithValue(param.Key, param.Value);
+					sqliteCommand.Parameters.AddWithValue(param.Key, param.Value ?? DBNull.Value);
 				}
 				break;
-			case DatabaseTypes.Postgres:
+			case DatabaseTypes.PostgreSQL:
 				var npgCommand = command as NpgsqlCommand;
 
 				if (npgCommand == null)
@@ -81,7 +82,7 @@ public static class ParameterHelper
 
 		switch (dbType)
 		{
-			case DatabaseTypes.MSSQL:
+			case DatabaseTypes.SQLServer:
 				var sqlCommand = command as SqlCommand;
 
 				if (sqlCommand == null)
@@ -114,7 +115,7 @@ public static class ParameterHelper
 					mySqlCommand.Parameters.AddWithValue(param.Key, param.Value);
 				}
 				break;
-			case DatabaseTypes.Sqlite:
+			case DatabaseTypes.SQLite:
 				var sqliteCommand = command as SqliteCommand;
 
 				if (sqliteCommand == null)
@@ -130,10 +131,10 @@ public static class ParameterHelper
 						name = "@IsVA";
 					}
 
-					sqliteCommand.Parameters.AddWithValue(name, param.Value);
+					sqliteCommand.Parameters.AddWithValue(name, param.Value ?? DBNull.Value);
 				}
 				break;
-			case DatabaseTypes.Postgres:
+			case DatabaseTypes.PostgreSQL:
 				var npgCommand = command as NpgsqlCommand;
 
 				if (npgCommand == null)
@@ -156,7 +157,7 @@ public static class ParameterHelper
 	{
 		switch (dbType)
 		{
-			case DatabaseTypes.MSSQL:
+			case DatabaseTypes.SQLServer:
 				var sqlCommand = command as SqlCommand;
 
 				if (sqlCommand != null)
@@ -184,7 +185,7 @@ public static class ParameterHelper
 					}
 				}
 				break;
-			case DatabaseTypes.Sqlite:
+			case DatabaseTypes.SQLite:
 				var sqliteCommand = command as SqliteCommand;
 
 				if (sqliteCommand != null)
@@ -198,7 +199,7 @@ public static class ParameterHelper
 					}
 				}
 				break;
-			case DatabaseTypes.Postgres:
+			case DatabaseTypes.PostgreSQL:
 				var npgCommand = command as NpgsqlCommand;
 
 				if (npgCommand != null)

@@ -10,7 +10,7 @@ namespace Helium.Models
     /// Settings for one database connection; serialized with Newtonsoft.Json, so the two display
     /// properties are excluded from the output.
     /// </summary>
-    public class ConnectionData : IConnectionData
+    public class ConnectionData : IConnectionData, Helium.Dal.Core.Abstractions.Interfaces.IConnectionData
     {
         public string Filename { get; set; }
         public string Server { get; set; }
@@ -20,6 +20,8 @@ namespace Helium.Models
         public int Port { get; set; }
         public int UserId { get; set; }
         public bool SecureConnection { get; set; }
+        public bool VerifyServerCertificate { get; set; }
+        public string SslRootCertificate { get; set; }
         public DatabaseTypes DatabaseType { get; set; }
         public void LoadDatabaseSettings()
         {

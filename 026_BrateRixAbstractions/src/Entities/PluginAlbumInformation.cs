@@ -106,6 +106,15 @@ namespace BrateRix.Abstractions.Entities
         public string ASIN { get; set; }
         public PluginReleaseTypes ReleaseType { get; set; }
         public string Version { get; set; }
+        public Dictionary<BrateRix.Abstractions.Entities.Enums.PluginExternalIds, string> ExternalIds { get; set; }
+        public int CurrentCD { get; set; }
+        public string Series { get; set; }
+        public string Genre { get; set; }
+        public string Style { get; set; }
+        public string Barcode { get; set; }
+        public string ResourceUrl { get; set; }
+        public PluginArtist ArtistInformation { get; set; }
+        public PluginLabelInformation LabelInformation { get; set; }
 
         /// <summary>
         /// Only title and the two release IDs are printed, for a short identifying summary rather

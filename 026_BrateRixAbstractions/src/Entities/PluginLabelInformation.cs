@@ -22,6 +22,7 @@ namespace BrateRix.Abstractions.Entities
         public string LabelCode { get; set; }
         public string Country { get; set; }
         public List<string> Sublabels { get; set; }
+        public string DiscogsUrl { get; set; }
         public int Id { get; set; }
 
         public PluginLabelInformation()

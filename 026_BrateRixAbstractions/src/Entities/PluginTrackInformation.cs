@@ -86,6 +86,9 @@ namespace BrateRix.Abstractions.Entities
         public string Mood { get; set; }
         public string Situation { get; set; }
         public string CatalogNumber { get; set; }
+        public Dictionary<BrateRix.Abstractions.Entities.Enums.PluginExternalIds, string> ExternalIds { get; set; }
+        public List<PluginMultipleArtist> MultipleArtists { get; set; }
+        public PluginReleaseTypes ReleaseType { get; set; }
         public List<PluginInvolvedPerson> Musicians
         {
             get { return mclList; }

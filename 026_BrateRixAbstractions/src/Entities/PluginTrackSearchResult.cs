@@ -17,5 +17,13 @@ namespace BrateRix.Abstractions.Entities
         /// Flags whether this entry marks the search as finished.
         /// </summary>
         public bool IsCompleted { get; set; }
+        public int Score { get; set; }
+        public bool Exact { get; set; }
+        public string Country { get; set; }
+        public string Genre { get; set; }
+        public string Style { get; set; }
+        public string Barcode { get; set; }
+        public string ThumbnailUrl { get; set; }
+        public string ResourceUrl { get; set; }
     }
 }

@@ -51,6 +51,22 @@ namespace Helium.Abstractions.Models
             _items.Add(multipleArtistItem);
         } // end method AddItem
 
+        /// <summary>
+        /// The form with a fourth value, which the callers always pass empty; it is not kept.
+        /// </summary>
+        public void AddItem(string command, string artist, string artistSortOrder, string extra)
+        {
+            AddItem(command, artist, artistSortOrder);
+        } // end method AddItem
+
+        /// <summary>
+        /// The items in order, the main artist first.
+        /// </summary>
+        public List<MultipleArtistItem> Items
+        {
+            get { return _items; }
+        } // end property Items
+
         public void RenameArtist(string oldName, string newName)
         {
             foreach (var item in _items)

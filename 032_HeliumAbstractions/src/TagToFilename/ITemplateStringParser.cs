@@ -1,4 +1,5 @@
 using NeonScripting;
+using Helium.Abstractions.Interfaces.Models;
 using ZalreLia.Abstractions.Interfaces;
 
 namespace TagToFilename

@@ -11,7 +11,7 @@ public enum AudioFileTypes
     /// </summary>
     Unknown = 0,
     /// <summary>
-    /// Sits outside the 1..16 run so that adding new single formats never collides with it.
+    /// Sits outside the 1..19 run so that adding new single formats never collides with it.
     /// </summary>
     Mixed = 255,
     MPEG = 1,
@@ -29,7 +29,10 @@ public enum AudioFileTypes
     WAVE = 13,
     WavePack = 14,
     AIFF = 15,
-    DSF = 16
+    DSF = 16,
+    Oga = 17,
+    Ac3 = 18,
+    MkA = 19
 }
 
 public static class AudioFileTypesExtensions
@@ -45,7 +48,7 @@ public static class AudioFileTypesExtensions
         /// </summary>
         public AudioFileTypes ToAudioFileType()
         {
-            // Mapping is explicit rather than a cast so that codes with no member, such as 17 or
+            // Mapping is explicit rather than a cast so that codes with no member, such as 20 or
             // -1, come back as Unknown instead of an undefined enum value.
             switch (i)
             {
@@ -112,6 +115,18 @@ public static class AudioFileTypesExtensions
                 case 16:
                     {
                         return AudioFileTypes.DSF;
+                    }
+                case 17:
+                    {
+                        return AudioFileTypes.Oga;
+                    }
+                case 18:
+                    {
+                        return AudioFileTypes.Ac3;
+                    }
+                case 19:
+                    {
+                        return AudioFileTypes.MkA;
                     }
                 // 255 must match the Mixed member value; changing one without the other breaks
                 // round trips.

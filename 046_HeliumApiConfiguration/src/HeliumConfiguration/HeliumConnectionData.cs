@@ -1,5 +1,5 @@
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.Api.Configuration.HeliumConfiguration;
 
@@ -19,6 +19,8 @@ internal class HeliumConnectionData : IConnectionData
     public int Port { get; set; }
     public int UserId { get; set; }
     public bool SecureConnection { get; set; }
+    public bool VerifyServerCertificate { get; set; }
+    public string SslRootCertificate { get; set; }
     public DatabaseTypes DatabaseType { get; set; }
     /// <summary>
     /// Does nothing; values come only from deserialization.

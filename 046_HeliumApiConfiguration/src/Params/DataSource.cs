@@ -1,7 +1,7 @@
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Api.Models.Types;
 using Helium.Api.Utils.Helpers;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.Api.Configuration.Params;
 
@@ -57,7 +57,7 @@ public class DataSource : IDataSource
     public int Port {
         get {
             // Only MySql and PostgreSql report a port; every other type reads 0.
-            return (DatabaseType != DatabaseTypes.MySql && DatabaseType != DatabaseTypes.PostgreSql) ? 0 : _port;
+            return (DatabaseType != DatabaseTypes.MySQL && DatabaseType != DatabaseTypes.PostgreSQL) ? 0 : _port;
         }
         set => _port = value;
     }

@@ -1,5 +1,5 @@
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
-using WeltaVan;
+using Helium.Api.Models.Types;
 
 namespace Helium.Api.Configuration.Params;
 

@@ -27,13 +27,13 @@ namespace ZalreLia.Helpers
             string result;
             switch (fileType)
             {
-                case AudioFileTypes.Wav:
+                case AudioFileTypes.WAVE:
                     // NULs inside the value become spaces before trimming, so "AB\0\0" comes back
                     // as "AB" and "A\0B" as "A B".
                     return wav.Replace('\0', ' ').TrimEnd(empty);
-                case AudioFileTypes.M4a:
+                case AudioFileTypes.M4A:
                     return m4A.Replace('\0', ' ').TrimEnd(empty);
-                case AudioFileTypes.Ogg:
+                case AudioFileTypes.OGG:
                 case AudioFileTypes.Oga:
                     // Vorbis is tried first and ID3v1 only when the Vorbis value trims to empty.
                     result = vorbis.TrimEnd(empty);
@@ -43,10 +43,10 @@ namespace ZalreLia.Helpers
                     }
 
                     break;
-                case AudioFileTypes.Lyrics:
+                case AudioFileTypes.Lyrics3Cache:
                     return lyrics3.Replace('\0', ' ').TrimEnd(empty);
 
-                case AudioFileTypes.Flac:
+                case AudioFileTypes.FLAC:
                     if (giveApePriority)
                     {
                         result = ape.TrimEnd(empty);
@@ -76,9 +76,9 @@ namespace ZalreLia.Helpers
 
                     break;
 
-                case AudioFileTypes.Mpeg:
+                case AudioFileTypes.MPEG:
                 case AudioFileTypes.Ac3:
-                case AudioFileTypes.Dsd:
+                case AudioFileTypes.DSF:
                 case AudioFileTypes.MkA:
                     if (giveApePriority)
                     {
@@ -101,14 +101,14 @@ namespace ZalreLia.Helpers
 
                     break;
 
-                case AudioFileTypes.Mpc:
+                case AudioFileTypes.MPEGPlus:
                     result = ape.TrimEnd(empty);
                     if (string.IsNullOrEmpty(result))
                         result = id3V1.TrimEnd(empty);
 
                     break;
 
-                case AudioFileTypes.Wma:
+                case AudioFileTypes.WMA:
                     result = wma.TrimEnd(empty);
                     if (string.IsNullOrEmpty(result))
                         result = id3V1.TrimEnd(empty);
@@ -134,11 +134,11 @@ namespace ZalreLia.Helpers
         {
             switch (fileType)
             {
-                case AudioFileTypes.Wav:
+                case AudioFileTypes.WAVE:
                     return wav;
-                case AudioFileTypes.M4a:
+                case AudioFileTypes.M4A:
                     return m4A;
-                case AudioFileTypes.Ogg:
+                case AudioFileTypes.OGG:
                 case AudioFileTypes.Oga:
                     int res = vorbis;
                     // A zero Vorbis value also falls back to ID3v1.
@@ -146,9 +146,9 @@ namespace ZalreLia.Helpers
                         res = id3V1;
 
                     return res;
-                case AudioFileTypes.Lyrics:
+                case AudioFileTypes.Lyrics3Cache:
                     return lyrics3;
-                case AudioFileTypes.Flac:
+                case AudioFileTypes.FLAC:
                     int res0;
                     if (giveApePriority)
                     {
@@ -178,9 +178,9 @@ namespace ZalreLia.Helpers
                         res0 = m4A;
 
                     return res0;
-                case AudioFileTypes.Mpeg:
+                case AudioFileTypes.MPEG:
                 case AudioFileTypes.Ac3:
-                case AudioFileTypes.Dsd:
+                case AudioFileTypes.DSF:
                 case AudioFileTypes.MkA:
                     // Unlike FLAC, these types never fall back to Vorbis or M4A.
                     if (giveApePriority)
@@ -211,13 +211,13 @@ namespace ZalreLia.Helpers
 
                         return res1;
                     }
-                case AudioFileTypes.Mpc:
+                case AudioFileTypes.MPEGPlus:
                     int res2 = ape;
                     if (res2 <= 0)
                         res2 = id3V1;
 
                     return res2;
-                case AudioFileTypes.Wma:
+                case AudioFileTypes.WMA:
                     int res3 = wma;
                     if (res3 <= 0)
                         res3 = id3V1;
@@ -238,20 +238,20 @@ namespace ZalreLia.Helpers
         {
             switch (fileType)
             {
-                case AudioFileTypes.Wav:
+                case AudioFileTypes.WAVE:
                     return wav;
-                case AudioFileTypes.M4a:
+                case AudioFileTypes.M4A:
                     return m4A;
-                case AudioFileTypes.Ogg:
+                case AudioFileTypes.OGG:
                 case AudioFileTypes.Oga:
                     int res = vorbis;
                     if (res < 0)
                         res = id3V1;
 
                     return res;
-                case AudioFileTypes.Lyrics:
+                case AudioFileTypes.Lyrics3Cache:
                     return lyrics3;
-                case AudioFileTypes.Flac:
+                case AudioFileTypes.FLAC:
                     int res0;
                     if (giveApePriority)
                     {
@@ -279,9 +279,9 @@ namespace ZalreLia.Helpers
                         res0 = m4A;
 
                     return res0;
-                case AudioFileTypes.Mpeg:
+                case AudioFileTypes.MPEG:
                 case AudioFileTypes.Ac3:
-                case AudioFileTypes.Dsd:
+                case AudioFileTypes.DSF:
                 case AudioFileTypes.MkA:
                     if (giveApePriority)
                     {
@@ -311,13 +311,13 @@ namespace ZalreLia.Helpers
 
                         return res1;
                     }
-                case AudioFileTypes.Mpc:
+                case AudioFileTypes.MPEGPlus:
                     int res2 = ape;
                     if (res2 < 0)
                         res2 = id3V1;
 
                     return res2;
-                case AudioFileTypes.Wma:
+                case AudioFileTypes.WMA:
                     int res3 = wma;
                     if (res3 < 0)
                         res3 = id3V1;
@@ -337,20 +337,20 @@ namespace ZalreLia.Helpers
         {
             switch (fileType)
             {
-                case AudioFileTypes.Wav:
+                case AudioFileTypes.WAVE:
                     return wav;
-                case AudioFileTypes.M4a:
+                case AudioFileTypes.M4A:
                     return m4A;
-                case AudioFileTypes.Ogg:
+                case AudioFileTypes.OGG:
                 case AudioFileTypes.Oga:
                     ImDate res = vorbis;
                     if (res.IsEmpty)
                         res = id3V1;
 
                     return res;
-                case AudioFileTypes.Lyrics:
+                case AudioFileTypes.Lyrics3Cache:
                     return lyrics3;
-                case AudioFileTypes.Flac:
+                case AudioFileTypes.FLAC:
                     ImDate res0;
                     if (giveApePriority)
                     {
@@ -378,9 +378,9 @@ namespace ZalreLia.Helpers
                         res0 = m4A;
 
                     return res0;
-                case AudioFileTypes.Mpeg:
+                case AudioFileTypes.MPEG:
                 case AudioFileTypes.Ac3:
-                case AudioFileTypes.Dsd:
+                case AudioFileTypes.DSF:
                 case AudioFileTypes.MkA:
                     if (giveApePriority)
                     {
@@ -410,13 +410,13 @@ namespace ZalreLia.Helpers
 
                         return res1;
                     }
-                case AudioFileTypes.Mpc:
+                case AudioFileTypes.MPEGPlus:
                     ImDate res2 = ape;
                     if (res2.IsEmpty)
                         res2 = id3V1;
 
                     return res2;
-                case AudioFileTypes.Wma:
+                case AudioFileTypes.WMA:
                     ImDate res3 = wma;
                     if (res3.IsEmpty)
                         res3 = id3V1;
@@ -436,15 +436,15 @@ namespace ZalreLia.Helpers
         {
             switch (fileType)
             {
-                case AudioFileTypes.Wav:
+                case AudioFileTypes.WAVE:
                     return wav;
-                case AudioFileTypes.M4a:
+                case AudioFileTypes.M4A:
                     return m4A;
-                case AudioFileTypes.Ogg:
+                case AudioFileTypes.OGG:
                 case AudioFileTypes.Oga:
                     // Ogg returns the Vorbis list as is, even when it is null or empty.
                     return vorbis;
-                case AudioFileTypes.Flac:
+                case AudioFileTypes.FLAC:
                     {
                         // For FLAC, the format that is not preferred is skipped; an empty first
                         // choice falls back to Vorbis, then M4A.
@@ -459,9 +459,9 @@ namespace ZalreLia.Helpers
                         return res1;
                     }
 
-                case AudioFileTypes.Mpeg:
+                case AudioFileTypes.MPEG:
                 case AudioFileTypes.Ac3:
-                case AudioFileTypes.Dsd:
+                case AudioFileTypes.DSF:
                 case AudioFileTypes.MkA:
                     if (giveApePriority)
                     {
@@ -479,12 +479,12 @@ namespace ZalreLia.Helpers
 
                         return res1;
                     }
-                case AudioFileTypes.Mpc:
+                case AudioFileTypes.MPEGPlus:
                     // MPC and WMA have a single source and return it unchanged, including null.
                     var res2 = ape;
 
                     return res2;
-                case AudioFileTypes.Wma:
+                case AudioFileTypes.WMA:
                     var res3 = wma;
 
                     return res3;

@@ -9,6 +9,7 @@ using ZalreLia.Abstractions.Structs;
 using ZalreLia.Abstractions.Types;
 using ZalreLia.Interfaces;
 using ZalreLia.TagFormats.ID3v2;
+using ZalreLia.TagFormats.Vorbis;
 
 namespace ZalreLia.TagFormats
 {

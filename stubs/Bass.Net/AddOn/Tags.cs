@@ -7,6 +7,8 @@ namespace Un4seen.Bass.AddOn.Tags
         public string filename;
         public string artist = string.Empty;
         public string title = string.Empty;
+        public string album = string.Empty;
+        public string genre = string.Empty;
         public string year = string.Empty;
         public int bitrate;
         public BASS_CHANNELINFO channelinfo = new BASS_CHANNELINFO();

@@ -399,8 +399,7 @@ namespace Helium.Dal.Core.Repositories.Base
         }
 
         /// <summary>
-        /// Runs on the shared Connection with parameters. A null command gives
-        /// NullReferenceException in the switch, and execution errors propagate.
+        /// Runs on the shared Connection with parameters. Execution errors propagate.
         /// </summary>
         public int ExecuteNonQuery(string query, IEnumerable<DatabaseParameter> dbParameters)
         {
@@ -413,7 +412,7 @@ namespace Helium.Dal.Core.Repositories.Base
             DbCommand sql = GetDbCommand(query);
 
             // Parameters go through the command's own provider, so every engine binds them the same way.
-            sql.AddParameters(dbParameters);
+            sql.AddParametersWithSizeCheck(dbParameters, Connection.DatabaseType);
 
             if (sql != null)
             {
@@ -512,8 +511,7 @@ namespace Helium.Dal.Core.Repositories.Base
         }
 
         /// <summary>
-        /// The switch uses the shared Connection's type even when a different connection is passed,
-        /// so both must be of the same database type.
+        /// Runs on the given connection, or on the shared Connection when none is passed.
         /// </summary>
         private DbCommand GetDbCommand(string query, IConnection connection = null)
         {

@@ -1,6 +1,7 @@
 using ZalreLia.Abstractions.Interfaces;
 
 using NeonScripting;
+using Helium.Abstractions.Interfaces.Models;
 
 namespace Helium.Abstractions.Interfaces.TagToFilename
 {

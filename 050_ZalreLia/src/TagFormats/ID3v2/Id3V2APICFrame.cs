@@ -418,7 +418,7 @@ public class Id3V2APICFrame : Id3V2BaseTagFrame
         stream.Write(_data, 0, _data.Length);
     }
 
-    protected override void UpdateTagSize(Id3V2TagModes modes)
+    protected override void updateTagSize(Id3V2TagModes modes)
     {
         if (string.IsNullOrEmpty(_mimeType))
         {
@@ -505,7 +505,7 @@ public class Id3V2APICFrame : Id3V2BaseTagFrame
     /// </summary>
     private bool FrameIsValid => _mimeType != string.Empty && (_data.Length > 64);
 
-    protected override bool GetExists()
+    protected override bool getExists()
     {
         if (_data == null) return false;
         return FrameIsValid;

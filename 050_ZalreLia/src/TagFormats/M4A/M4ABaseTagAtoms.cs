@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using ZalreLia.Abstractions.Interfaces;
+using ZalreLia.AudioFormats.M4A;
 
 namespace ZalreLia.TagFormats.M4A
 {

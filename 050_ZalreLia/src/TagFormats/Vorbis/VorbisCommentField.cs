@@ -174,7 +174,7 @@ public class VorbisCommentField : BaseTextFrame
 
     public bool IsKnownField => _knownFields.Contains(Key);
 
-    protected override bool GetExists()
+    protected override bool getExists()
     {
         if (IsIntegerField)
         {
@@ -185,7 +185,7 @@ public class VorbisCommentField : BaseTextFrame
         return !string.IsNullOrEmpty(Content);
     }
 
-    protected override long GetFrameSize()
+    protected override long getFrameSize()
     {
         var valueBytes = Encoding.UTF8.GetBytes(Content);
         var keyStr = Key + "=";

@@ -1,7 +1,5 @@
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
-using Helium.Dal.Core.Attributes;
-using Helium.Dal.Core.Interfaces;
 using System.Data.Common;
 
 namespace Helium.Dal.Core.Abstractions.Interfaces

@@ -16,6 +16,7 @@ public interface ICreateDatabaseHelper
     string GetCreateTblUserGroup();
     string GetReturnDefaultUserID();
     string GetReturnDefaultGroupID();
+    string GetCreateDefaultGroup();
     /// <summary>
     /// The ids come from running GetReturnDefaultGroupID and GetReturnDefaultUserID, so those rows
     /// must exist first.
@@ -84,4 +85,5 @@ public interface ICreateDatabaseHelper
     string GetCreateTblVolumes();
     string GetCreateTblVolume_x_detail();
     string GetCreateTblArtists_x_album();
+    string GetCreateTblSyncJournal();
 }
