@@ -182,5 +182,45 @@ namespace DiscogsPlugin
             }
             return new DiscogsSettings();
         }
+
+        /// <summary>
+        /// Lists every image with its size; primaryIndex is the index of the image typed "primary"
+        /// (the last one if several), or -1. No images give an empty list.
+        /// </summary>
+        public static List<IntermediaImageMatchInfoClass> GetImageResult(Types.Image[] images, string resourceUrl, out int primaryIndex)
+        {
+            List<IntermediaImageMatchInfoClass> result = new List<IntermediaImageMatchInfoClass>();
+            primaryIndex = -1;
+            if (images == null)
+            {
+                return result;
+            }
+            foreach (Types.Image image in images)
+            {
+                if (string.Equals(image.type, DiscogsConstants.DISCOGS_PRIMARY, StringComparison.CurrentCultureIgnoreCase))
+                {
+                    primaryIndex = result.Count;
+                }
+                result.Add(new IntermediaImageMatchInfoClass
+                {
+                    FullSizeURL = image.uri,
+                    Width = image.width,
+                    Height = image.height,
+                    ResourceUrl = resourceUrl
+                });
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The disc number a track-list heading names, e.g. "CD 2", "Disc 3: Live" or "CD2" give 2
+        /// and 3; a heading without a disc word and number gives 0.
+        /// </summary>
+        public static int ParseCdFromHeading(string heading)
+        {
+            System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(heading ?? string.Empty,
+                @"\b(?:cd|disc|disk|dvd)\s*[-#:.]?\s*(\d+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            return match.Success ? TypeConverter.StrToIntDef(match.Groups[1].Value, 0) : 0;
+        }
     }
 }

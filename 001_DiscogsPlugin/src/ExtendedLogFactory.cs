@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Interfaces;
 
 namespace DiscogsPlugin
 {

@@ -119,7 +119,7 @@ namespace DiscogsPlugin
             {
                 ReleaseYear = item.year,
                 Title = item.title,
-                ExternalIds = new Dictionary<BrateRix.Abstractions.Entities.Enums.PluginExternalIds, string> { { BrateRix.Abstractions.Entities.Enums.PluginExternalIds.AlbumDiscogsId, item.id.ToString() } }
+                ExternalIds = new Dictionary<BrateRix.Abstractions.Entities.Enums.PluginExternalIds, string> { { BrateRix.Abstractions.Entities.Enums.PluginExternalIds.DiscogsReleaseId, item.id.ToString() } }
             };
 
             //artist name
@@ -146,7 +146,7 @@ namespace DiscogsPlugin
                     if (!string.IsNullOrEmpty(artistName))
                     {
                         // The role is passed through FixArtist the same way as the name.
-                        retVal.InvolvedPeople.Add(new PluginInvolvedPerson(DiscogsHelper.FixArtist(artistRole), artistName));
+                        retVal.InvolvedPersons.Add(new PluginInvolvedPerson(DiscogsHelper.FixArtist(artistRole), artistName));
                     }
                 }
             }
@@ -216,8 +216,8 @@ namespace DiscogsPlugin
             {
                 var externalIds = new Dictionary<BrateRix.Abstractions.Entities.Enums.PluginExternalIds, string>
                 {
-                    { BrateRix.Abstractions.Entities.Enums.PluginExternalIds.AlbumDiscogsId, releaseId },
-                    { BrateRix.Abstractions.Entities.Enums.PluginExternalIds.ArtistDiscogsId, artistId }
+                    { BrateRix.Abstractions.Entities.Enums.PluginExternalIds.DiscogsReleaseId, releaseId },
+                    { BrateRix.Abstractions.Entities.Enums.PluginExternalIds.DiscogsArtistId, artistId }
                 };
 
                 var duration = tl.duration;

@@ -1,6 +1,6 @@
 using Helium.Abstractions.Interfaces.TagToFilename;
 using ZalreLia.Abstractions.Interfaces;
-using NeonScripting;
+using Helium.Abstractions.Interfaces.Models;
 
 using System;
 

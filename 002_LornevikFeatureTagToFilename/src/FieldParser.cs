@@ -4,7 +4,7 @@ using System;
 using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
-using NeonScripting;
+using Helium.Abstractions.Interfaces.Models;
 
 namespace Lornevik.Feature.TagToFilename
 {
@@ -62,7 +62,7 @@ namespace Lornevik.Feature.TagToFilename
 				case "BITRATE":
 					return BuildField(field, track.Bitrate, false);
 				case "BPM":
-					return BuildField(field, track.Bpm, false);
+					return BuildField(field, (int)track.Bpm, false);
 				case "COMMENT":
 					return BuildField(field, track.Comment);
 				case "COMPOSER":

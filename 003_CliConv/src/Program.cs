@@ -72,7 +72,7 @@ namespace CliConv
         private static bool Is64Bit => (IntPtr.Size == 8);
     }
 
-    public class DebugLog : ILog
+    public class DebugLog : IImLog
     {
         public void Trace(string message) {
             Console.WriteLine("[TRACE] " + message);
@@ -97,7 +97,7 @@ namespace CliConv
         /// <summary>
         /// The exception and properties are dropped; only the message reaches the console.
         /// </summary>
-        public void Error(string message, Exception exception) {
+        public void Error(string message, Exception exception, bool report = false) {
             Console.WriteLine("[ERROR] " + message);
         }
 

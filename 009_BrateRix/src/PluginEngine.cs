@@ -51,10 +51,14 @@ namespace BrateRix
 
         /// <summary>
         /// Plug-ins load during construction. A missing or unreadable PluginsPath throws from here.
+        /// The plug-ins read their temp and settings folders from PluginPathHelper, so the host's
+        /// folders are set there first; a host may set other folders after construction.
         /// </summary>
         public PluginEngine(IPluginEngineSettings settings)
         {
             _settings = settings;
+            BrateRix.Abstractions.Helpers.PluginPathHelper.TempPath = PluginConstants.TempPath;
+            BrateRix.Abstractions.Helpers.PluginPathHelper.SettingsPath = PluginConstants.SettingsPath;
             LoadAvailablePlugins();
 
         }

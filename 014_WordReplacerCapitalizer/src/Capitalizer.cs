@@ -26,19 +26,19 @@ namespace WordReplacerCapitalizer
             // unchanged.
             switch (capitalizationType)
             {
-                case CapitalizationType.AllUpper:
+                case CapitalizationType.Uppercase:
                     input = input.ToUpperInvariant();
                     break;
-                case CapitalizationType.AllLower:
+                case CapitalizationType.Lowercase:
                     input = input.ToLowerInvariant();
                     break;
-                case CapitalizationType.CustomCapitalize:
+                case CapitalizationType.UserDefined:
                     input = CapitalizeUserDefined(input);
                     break;
                 case CapitalizationType.Sentence:
                     input = SentenceCapitalization(input);
                     break;
-                case CapitalizationType.Words:
+                case CapitalizationType.Word:
                     input = WordCapitalization(input);
                     break;
             }

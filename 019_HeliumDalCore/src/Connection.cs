@@ -10,6 +10,7 @@ using Npgsql;
 using Helium.Abstractions.Types;
 using Helium.Abstractions.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.Dal.Core
 {

@@ -121,7 +121,7 @@ namespace MusicBrainzPlugin
             {
                 // Only disc ids are handled. Other id types end in the catch and return empty
                 // information.
-                if (idType != PluginExternalIds.DiscId)
+                if (idType != PluginExternalIds.MusicBrainzDiscId)
                 {
                     throw new Exception("ID not supported");
                 }
@@ -181,7 +181,7 @@ namespace MusicBrainzPlugin
                 result.ReleaseYear = release.Date.Year.Value;
             }
 
-            result.ExternalIds[PluginExternalIds.MusicBrainzReleaseId] = release.Id.ToString();
+            result.ExternalIds[PluginExternalIds.MusicBrainzAlbumId] = release.Id.ToString();
 
             if (release.CoverArtArchive != null)
             {
@@ -355,8 +355,8 @@ namespace MusicBrainzPlugin
 
                 var ids = new Dictionary<PluginExternalIds, string>();
 
-                // The track id is stored under the MusicBrainzWorkId key.
-                ids[PluginExternalIds.MusicBrainzWorkId] = track.Id.ToString();
+                // The track id is stored under the MusicBrainzTrackId key.
+                ids[PluginExternalIds.MusicBrainzTrackId] = track.Id.ToString();
 
                 var pluginTrackInformation = new PluginTrackInformation
                 {

@@ -26,6 +26,11 @@ namespace ApiSeedsLyricsPlugin
             }
         }
 
+        /// <summary>
+        /// Root of the lyrics service; HELIUM_APISEEDS_URL points it elsewhere (e.g. a local stand-in server).
+        /// </summary>
+        public static string BaseUrl { get; set; } = Environment.GetEnvironmentVariable("HELIUM_APISEEDS_URL") ?? "https://orion.apiseeds.com";
+
 
 
         public async Task GetLyrics(PluginLyricsInput input, CancellationToken ct, Action<PluginLyricsResult> updateAction)
@@ -45,7 +50,7 @@ namespace ApiSeedsLyricsPlugin
             string artist = Uri.EscapeDataString(input.Artist);
             string title = Uri.EscapeDataString(input.Title);
 
-            string url = $"https://orion.apiseeds.com/api/music/lyric/{artist}/{title}?apikey={settings.ApiKey}";
+            string url = $"{BaseUrl.TrimEnd('/')}/api/music/lyric/{artist}/{title}?apikey={settings.ApiKey}";
 
             // Any failure, including network errors, bad JSON or a response without result.track,
             // ends silently with no result.

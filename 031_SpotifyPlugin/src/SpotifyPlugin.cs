@@ -5,8 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using BrateRix.Abstractions.Interfaces;
 using BrateRix.Helpers;
-using BrateRix.Types;
-using System.Windows.Media.Imaging;
+using BrateRix.Abstractions.Entities;
 using SpotifyWebAPI;
 
 namespace SpotifyPlugin
@@ -39,6 +38,7 @@ namespace SpotifyPlugin
 					// Starting at -1 lets the first image win even when its width is 0. Ties keep
 					// the earlier image, so search order decides.
 					var maxW = -1;
+					var maxH = 0;
 					var url = string.Empty;
 					foreach (var item in res.Items)
 					{
@@ -47,6 +47,7 @@ namespace SpotifyPlugin
 							if (image.Width > maxW)
 							{
 								maxW = image.Width;
+								maxH = image.Height;
 								url = image.Url;
 							}
 						}
@@ -63,15 +64,10 @@ namespace SpotifyPlugin
 						File.WriteAllBytes(pFile, new WebClient().DownloadData(imageUrl));
 						pluginImage.Filename = pFile;
 						pluginImage.FoundByPlugin = Name;
-						using (var stream = new FileStream(pluginImage.Filename, FileMode.Open, FileAccess.Read, FileShare.Read))
-						{
-							// DelayCreation reads only the header for the pixel size, and the
-							// stream is disposed after the using, so width and height must be read
-							// inside it.
-							var frame = BitmapFrame.Create(stream, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
-							pluginImage.Width = frame.PixelWidth;
-							pluginImage.Height = frame.PixelHeight;
-						}
+						// The pixel size is the one the search result gives for the chosen image
+						// (reading it from the file took WPF imaging, which runs on Windows only).
+						pluginImage.Width = maxW;
+						pluginImage.Height = maxH;
 						pluginImage.Id = artist.Id;
 						updateAction.Invoke(pluginImage);
 					}
@@ -86,7 +82,7 @@ namespace SpotifyPlugin
 
 		#region Implementation of IAlbumPicture
 
-		public async Task GetAlbumPicture(PluginAlbum album, CancellationToken ct, Action<PluginImage> updateAction)
+		public async Task GetAlbumPicture(PluginAlbum album, CancellationToken ct, Action<PluginImage> updateAction, string extraData)
 		{
 			try
 			{
@@ -99,6 +95,7 @@ namespace SpotifyPlugin
 					{
 						// Same widest-image choice as for artist pictures.
 						var maxW = -1;
+						var maxH = 0;
 						var url = string.Empty;
 						foreach (var item in res.Items)
 						{
@@ -107,6 +104,7 @@ namespace SpotifyPlugin
 								if (image.Width > maxW)
 								{
 									maxW = image.Width;
+									maxH = image.Height;
 									url = image.Url;
 								}
 							}
@@ -121,12 +119,8 @@ namespace SpotifyPlugin
 							File.WriteAllBytes(pFile, new WebClient().DownloadData(imageUrl));
 							pluginImage.Filename = pFile;
 							pluginImage.FoundByPlugin = Name;
-							using (var stream = new FileStream(pluginImage.Filename, FileMode.Open, FileAccess.Read, FileShare.Read))
-							{
-								var frame = BitmapFrame.Create(stream, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
-								pluginImage.Width = frame.PixelWidth;
-								pluginImage.Height = frame.PixelHeight;
-							}
+							pluginImage.Width = maxW;
+							pluginImage.Height = maxH;
 							pluginImage.Id = album.Id;
 							updateAction.Invoke(pluginImage);
 						}

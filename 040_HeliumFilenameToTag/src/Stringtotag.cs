@@ -170,7 +170,7 @@ namespace Helium.FilenameToTag
         {
             switch (_stringToTagSettings.ParseMode)
             {
-                case ParseMode.FileName:
+                case ParseMode.Normal:
                     try
                     {
                         // FileName mode parses only the last path segment. If Path.GetFileName
@@ -182,7 +182,7 @@ namespace Helium.FilenameToTag
                         return StringToTagFilenameResolver.StripFilename(filename, _stringToTagSettings);
                     }
                 case ParseMode.FullPath:
-                case ParseMode.Directory:
+                case ParseMode.Custom:
                     return StringToTagFilenameResolver.StripFilename(filename, _stringToTagSettings);
                 default:
                     break;

@@ -14,7 +14,7 @@ namespace FromGenerator {
     private readonly List<string> _knownTables;
     private readonly Dictionary<string, List<string>> _mandatoryTables;
     private readonly Dictionary<string, string> _bindFields;
-    private readonly ILog _log;
+    private readonly IImLog _log;
 
     /// <summary>
     /// Orders tables by ascending weight for List.Sort. Unknown names log an error and compare as
@@ -24,11 +24,11 @@ namespace FromGenerator {
     /// </summary>
     public int CompareTableEntries(string t1, string t2) {
       if (!_tableWeight.ContainsKey(t1)) {
-        _log.Error("IllegalTable: " + t1, false);
+        _log.Error("IllegalTable: " + t1);
         return 0;
       }
       if (!_tableWeight.ContainsKey(t2)) {
-        _log.Error("IllegalTable: " + t2, false);
+        _log.Error("IllegalTable: " + t2);
         return 0;
       }
 
@@ -44,7 +44,7 @@ namespace FromGenerator {
       }
     }
 
-    public FromGenerator(ILog log, bool ignoreTblDetail = false) {
+    public FromGenerator(IImLog log, bool ignoreTblDetail = false) {
       _log = log;
 
       _knownTables = new List<string>() {

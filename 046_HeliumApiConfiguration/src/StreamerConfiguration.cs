@@ -238,7 +238,7 @@ namespace Helium.Api.Configuration
             isHostChanged = ConfigurationParams.Host.Port != host.Port;
             // The given object replaces the host section, so later writes through this class's
             // properties change that same object.
-            ConfigurationParams.Host = host;
+            ConfigurationParams.Host = (Params.Host) host;
         }
 
         /// <summary>
@@ -246,7 +246,7 @@ namespace Helium.Api.Configuration
         /// </summary>
         public void SetDataSource(Models.Interfaces.StreamerConfiguration.IDataSource dataSource)
         {
-            ConfigurationParams.DataSource = dataSource;
+            ConfigurationParams.DataSource = (Params.DataSource) dataSource;
         }
     }
 }

@@ -935,14 +935,14 @@ public sealed class BassNetAudioAnalyzer (
         return new AudioFeatures(
             LoudnessDb: loudness,
             Centroid: centroid,
-            CentroidSigma: centroidSigma,
-            FluxMean: fluxMeanOut,
+            CentroidStd: centroidSigma,
+            Flux: fluxMeanOut,
             OnsetsPerSecond: onsets,
             Bpm: bpm,
-            CrestRatio: crestRatio,
-            SubFraction: subSum,
-            BassFraction: bassSum,
-            KickFraction: kickSum);
+            CrestFactor: crestRatio,
+            SubRatio: subSum,
+            BassRatio: bassSum,
+            KickRatio: kickSum);
     }
 
     private void LoadPlugins()

@@ -37,6 +37,34 @@ public class BassNetTranscoder : IAudioTranscoder
         _logger = logger;
     }
 
+    /// <summary>
+    /// For callers outside the API (CliConv): the engine folder serves as both the DLL path and the
+    /// BASS binaries root, next to the LAME encoder path.
+    /// </summary>
+    public BassNetTranscoder(string dllPath, string lameExePath, IImLog logger)
+        : this(new TranscoderPaths { ApplicationBinPath = dllPath, BassBinariesRootPath = dllPath, LameExePath = lameExePath }, null, logger)
+    {
+    }
+
+    private sealed class TranscoderPaths : IApiConfiguration
+    {
+        public bool ExtendedLogging { get; set; }
+        public bool DebugMode { get; set; }
+        public int HostPort { get; set; }
+        public bool HostUseSsl { get; set; }
+        public Helium.Api.Models.Types.CertificateSourceType HostCertificateSource { get; set; }
+        public string HostCertificatePfxPath { get; set; }
+        public string HostCertificatePassword { get; set; }
+        public string HostCertificateThumbprint { get; set; }
+        public string ApplicationRootPath { get; set; }
+        public string ApplicationBinPath { get; set; }
+        public string WwwPath { get; set; }
+        public string ImageCacheRootPath { get; set; }
+        public string BassBinariesRootPath { get; set; }
+        public string LameExePath { get; set; }
+        public Dictionary<string, string> PathRedirects { get; set; }
+    }
+
     public void TranscodeFile(string sourceFileName, string destinationFileName, int quality)
     {
         CheckDependencies();

@@ -13,6 +13,11 @@ namespace LyricsWikiaPlugin
         public string Name { get { return "LyricsWikia Plugin"; } }
         public string Version { get { return "1.0"; } }
 
+        /// <summary>
+        /// Root of the lyrics site; HELIUM_LYRICWIKI_URL points it elsewhere (e.g. a local stand-in server).
+        /// </summary>
+        public static string BaseUrl { get; set; } = Environment.GetEnvironmentVariable("HELIUM_LYRICWIKI_URL") ?? "http://lyrics.wikia.com";
+
         static string ParseLine(string data)
         {
             var res = new StringBuilder();
@@ -43,7 +48,7 @@ namespace LyricsWikiaPlugin
             var artist = EscapeArg(input.Artist);
             var track = EscapeArg(input.Title);
 
-            var url = "http://lyrics.wikia.com/wiki/" + artist + ":" + track;
+            var url = BaseUrl.TrimEnd('/') + "/wiki/" + artist + ":" + track;
             var wc = new WebClient();
             string data = string.Empty;
             await Task.Run(() =>

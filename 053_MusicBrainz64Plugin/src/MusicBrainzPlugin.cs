@@ -130,7 +130,7 @@ namespace MusicBrainz64Plugin
             {
                 // Only disc ids can be looked up. Any other id type ends in the catch and returns
                 // an empty album.
-                if (idType != PluginExternalIds.DiscId)
+                if (idType != PluginExternalIds.MusicBrainzDiscId)
                 {
                     throw new Exception(@"ID not supported");
                 }
@@ -222,7 +222,7 @@ namespace MusicBrainz64Plugin
         {
             Dictionary<PluginExternalIds, string> externalIds = new Dictionary<PluginExternalIds, string>
             {
-                { PluginExternalIds.MusicBrainz, $@"{release.Id}" }
+                { PluginExternalIds.MusicBrainzAlbumId, $@"{release.Id}" }
             };
 
             Console.WriteLine(@"country: " + release.Country);
@@ -419,7 +419,7 @@ namespace MusicBrainz64Plugin
                 {
                     ExternalIds = new Dictionary<PluginExternalIds, string>
                     {
-                        { PluginExternalIds.MusicBrainzTrack, $@"{item.Id}" }
+                        { PluginExternalIds.MusicBrainzTrackId, $@"{item.Id}" }
                     },
                     Label = release.LabelInfo?.First()?.Label?.Name,
                     Artist = item.ArtistCredit?.First()?.Name,

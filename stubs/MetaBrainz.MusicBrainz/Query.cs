@@ -74,7 +74,7 @@ namespace MetaBrainz.MusicBrainz
         }
 
         /// <summary>The web service root, e.g. https://musicbrainz.org/ws/2/.</summary>
-        public static string BaseUrl => $"{DefaultUrlScheme}://{DefaultServer}:{DefaultPort}/ws/2/";
+        private static string BaseUrl => $"{DefaultUrlScheme}://{DefaultServer}:{DefaultPort}/ws/2/";
 
         public async Task<ISearchResults<ISearchResult<IRelease>>> FindReleasesAsync(string query, int? limit = null, int? offset = null, bool simple = false, CancellationToken cancellationToken = default)
         {

@@ -33,7 +33,7 @@ namespace DiscogsPlugin.Types
         public User_Data Userdata { get; set; }
 
         [JsonPropertyName("master_id")]
-        public int MasterId { get; set; }
+        public int? MasterId { get; set; }
 
         [JsonPropertyName("master_url")]
         public string MasterUrl { get; set; }

@@ -35,5 +35,6 @@ namespace DiscogsPlugin.Types
     {
         public string type { get; set; }
         public string value { get; set; }
+        public string description { get; set; }
     }
 }

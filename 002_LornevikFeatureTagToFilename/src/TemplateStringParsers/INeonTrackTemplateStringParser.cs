@@ -1,4 +1,4 @@
-using NeonScripting;
+using Helium.Abstractions.Interfaces.Models;
 
 namespace Lornevik.Feature.TagToFilename.TemplateStringParsers
 {

@@ -66,7 +66,7 @@ namespace BrateRix.Types
                 var plugin = LoaderHelper.GetPluginInstance<IAlbumPicture>(Filename);
                 if (plugin != null)
                 {
-                    await plugin.GetAlbumPicture(album, ct, updateAction);
+                    await plugin.GetAlbumPicture(album, ct, updateAction, string.Empty);
                 }
             }
             catch

@@ -16,8 +16,8 @@ using Helium.Dal.Core.Repositories.Base;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Structs;
 using ZalreLia.Abstractions.Models;
-using WeltaVan;
-using WeltaVan.Constants;
+using Helium.Abstractions.Types;
+using Helium.Abstractions.Constants;
 using Helium.Dal.Core.Abstractions.Interfaces;
 
 namespace Helium.Dal.Core.Helpers;
@@ -758,7 +758,7 @@ public static class AddingHelpers
         }
         // Only MP4 files read with iTunes tags enabled can carry the band in another field; every
         // other file uses the plain album artist tags.
-        if (audioFile.ActiveFileType == AudioFileTypes.Mp4 && tagSettings.StoreITunesTags)
+        if (audioFile.ActiveFileType == AudioFileTypes.M4A && tagSettings.StoreITunesTags)
         {
             // In Apple the band can be in the albumsortorder
             if (string.IsNullOrEmpty(audioFile.BandOrchestra))
@@ -779,13 +779,13 @@ public static class AddingHelpers
                 if (string.IsNullOrEmpty(audioFile.AlbumArtistSortOrder))
                 {
                     // Field 'Artist' has no 'SortName'
-                    if (string.IsNullOrEmpty(audioFile.ITunesTso2))
+                    if (string.IsNullOrEmpty(audioFile.ITunesTSO2))
                     {
                         parameters.SetStringByKey("@AlbumArtistSortOrder", albumartistSortOrder, true);
                     }
                     else
                     {
-                        parameters.SetStringByKey("@AlbumArtistSortOrder", audioFile.ITunesTso2, true);
+                        parameters.SetStringByKey("@AlbumArtistSortOrder", audioFile.ITunesTSO2, true);
                     }
                 }
                 else
@@ -1179,7 +1179,7 @@ public static class AddingHelpers
         parameters.SetStringByKey("@AlbumArtist", realSourceFile.AlbumArtist);
         // For WV files the audio values are not set here, so whatever the parameter list already
         // holds is kept.
-        if (realSourceFile.ActiveFileType != AudioFileTypes.Wv)
+        if (realSourceFile.ActiveFileType != AudioFileTypes.WavePack)
         {
             parameters.SetIntByKey("@vbr_cbr", realSourceFile.GetAudioProperties.IsVbr ? 1 : 0);
             parameters.SetIntByKey("@bitrate", realSourceFile.GetAudioProperties.Bitrate);
@@ -1238,7 +1238,7 @@ public static class AddingHelpers
 
         // WV files skip the audio values, so file size, bitrate, gain and write date keep their
         // defaults; only bits per sample is taken from the argument when it is positive.
-        if (af.ActiveFileType != AudioFileTypes.Wv)
+        if (af.ActiveFileType != AudioFileTypes.WavePack)
         {
             parameters.SetIntByKey("@tags", af.PresentTagsAsByte, true);
             // Unlike the add path, the size is cast directly, with no cap at int.MaxValue.

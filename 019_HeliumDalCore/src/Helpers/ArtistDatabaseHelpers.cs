@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Data.SqlServerCe;
 using System.Linq;
 
@@ -9,7 +9,7 @@ using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Models;
 using Helium.Abstractions.Types;
 
-using MySql.Data.MySqlClient;
+using MySqlConnector;
 
 namespace Helium.Dal.Core.Helpers
 {
@@ -93,6 +93,7 @@ namespace Helium.Dal.Core.Helpers
             NewArtists.Clear();
             NewArtistSortOrders.Clear();
             Biographies.Clear();
+            MultipleArtistHolder.Clear();
         }
 
         /// <summary>
@@ -100,7 +101,7 @@ namespace Helium.Dal.Core.Helpers
         /// the detail row. Artists not yet in the database are written with a null artist_id and
         /// queued in NewArtists.
         /// </summary>
-        public void AddMultipleArtistsToDatabase( int detailId, MultipleArtists multipleArtists, IConnection con )
+        public void AddMultipleArtistsToDatabase( int detailId, MultipleArtists multipleArtists, Helium.Dal.Core.Abstractions.Interfaces.IConnection con )
         {
             var sql = "INSERT INTO tblArtist_x_Detail (detail_id, artist_id, ArtistFunction, OrderNumber, Artist, ArtistSortOrder ) VALUES (@detailId,@artistId,@artistFunction,@orderNumber,@artist,@artistSortOrder)";
 
@@ -144,7 +145,7 @@ namespace Helium.Dal.Core.Helpers
                 // DatabaseType adds none, and the insert then fails.
                 switch( con.DatabaseType )
                 {
-                    case DatabaseTypes.SQLCE:
+                    case DatabaseTypes.SQLServerCompact:
                         ( cmd as SqlCeCommand ).Parameters.AddWithValue( "@detailId", detailId );
 
                         if( artistId == -1 )
@@ -158,7 +159,7 @@ namespace Helium.Dal.Core.Helpers
                         ( cmd as SqlCeCommand ).Parameters.AddWithValue( "@artistSortOrder", artistSortOrder );
                     break;
 
-                    case DatabaseTypes.SQLSERVER:
+                    case DatabaseTypes.SQLServer:
                         ( cmd as SqlCommand ).Parameters.AddWithValue( "@detailId", detailId );
 
                         if( artistId == -1 )
@@ -172,7 +173,7 @@ namespace Helium.Dal.Core.Helpers
                         ( cmd as SqlCommand ).Parameters.AddWithValue( "@artistSortOrder", artistSortOrder );
                     break;
 
-                    case DatabaseTypes.MYSQL:
+                    case DatabaseTypes.MySQL:
                         ( cmd as MySqlCommand ).Parameters.AddWithValue( "@detailId", detailId );
 
                         if( artistId == -1 )
@@ -185,10 +186,86 @@ namespace Helium.Dal.Core.Helpers
                         ( cmd as MySqlCommand ).Parameters.AddWithValue( "@artist", artist );
                         ( cmd as MySqlCommand ).Parameters.AddWithValue( "@artistSortOrder", artistSortOrder );
                     break;
+
+                    default:
+                        cmd.AddParameters( new List<DatabaseParameter>
+                        {
+                            new DatabaseParameter( "@detailId", detailId ),
+                            new DatabaseParameter( "@artistId", artistId == -1 ? System.DBNull.Value : artistId ),
+                            new DatabaseParameter( "@artistFunction", item.Command ),
+                            new DatabaseParameter( "@orderNumber", i + 1 ),
+                            new DatabaseParameter( "@artist", artist ),
+                            new DatabaseParameter( "@artistSortOrder", artistSortOrder )
+                        }, con.DatabaseType );
+                    break;
                 }
 
                 cmd.ExecuteNonQuery();
             }
+        }
+
+        /// <summary>
+        /// Artist links of added tracks, written by CommitChanges.
+        /// </summary>
+        public List<MultipleArtistHolder> MultipleArtistHolder { get; set; } = new List<MultipleArtistHolder>();
+
+        /// <summary>
+        /// Like AddMultipleArtistsToDatabase, but the links are only queued in MultipleArtistHolder.
+        /// </summary>
+        public void AddMultipleArtistsToDatabaseFromAdd( int detailId, MultipleArtists multipleArtists )
+        {
+            for( var i = 0 ; i < multipleArtists.Count ; i++ )
+            {
+                var item = multipleArtists.GetItem( i );
+
+                if( !AffectedArtistsList.Contains( item.Artist, System.StringComparer.InvariantCultureIgnoreCase ) )
+                    AffectedArtistsList.Add( item.Artist );
+
+                var artist = AffectedArtistsList.FirstOrDefault( x => x.Equals( item.Artist, System.StringComparison.InvariantCultureIgnoreCase ) );
+                artist = _databaseHelpers.FixedString( artist, 255 );
+                var artistSortOrder = _databaseHelpers.FixedString( item.ArtistSortOrder, 255 );
+
+                var artistId = -1;
+                if( ExistingArtistsList.ContainsKey( artist ) )
+                    artistId = ExistingArtistsList[ artist ];
+
+                if( artistId == -1 && !NewArtists.Contains( artist, System.StringComparer.InvariantCultureIgnoreCase ) )
+                {
+                    NewArtists.Add( artist );
+                    NewArtistSortOrders.Add( artistSortOrder );
+                }
+
+                MultipleArtistHolder.Add( new MultipleArtistHolder
+                {
+                    DetailId = detailId,
+                    ArtistId = artistId,
+                    ArtistFunction = item.Command,
+                    OrderNumber = i + 1,
+                    Artist = artist,
+                    ArtistSortOrder = artistSortOrder
+                } );
+            }
+        }
+
+        /// <summary>
+        /// Writes the queued links; an artist with no known id is written with a null artist_id.
+        /// </summary>
+        public void CommitChanges( System.Action<string, List<DatabaseParameter>> execAction )
+        {
+            foreach( var holder in MultipleArtistHolder )
+            {
+                execAction( Helium.Dal.Core.Repositories.Sql.UpdateDetailSqlRepository.GetInsertMultipleArtists(), new List<DatabaseParameter>
+                {
+                    new DatabaseParameter( "@detail_Id", holder.DetailId ),
+                    new DatabaseParameter( "@artist_Id", holder.ArtistId == -1 ? System.DBNull.Value : holder.ArtistId ),
+                    new DatabaseParameter( "@artistFunction", holder.ArtistFunction ?? string.Empty ),
+                    new DatabaseParameter( "@orderNumber", holder.OrderNumber ),
+                    new DatabaseParameter( "@artist", holder.Artist ),
+                    new DatabaseParameter( "@artistSortOrder", holder.ArtistSortOrder ?? string.Empty )
+                } );
+            }
+
+            MultipleArtistHolder.Clear();
         }
 
         #endregion Public Methods
@@ -199,23 +276,28 @@ namespace Helium.Dal.Core.Helpers
         /// Builds a command for the provider in use and opens the connection if it is closed. An
         /// unlisted DatabaseType returns null.
         /// </summary>
-        private static DbCommand SqlCommand( IConnection con, string sql )
+        private static DbCommand SqlCommand( Helium.Dal.Core.Abstractions.Interfaces.IConnection con, string sql )
         {
             DbCommand cmd = null;
 
             switch( con.DatabaseType )
             {
-                case DatabaseTypes.SQLCE:
+                case DatabaseTypes.SQLServerCompact:
                     cmd = new SqlCeCommand( sql, con.DatabaseConnection as SqlCeConnection );
                 break;
 
-                case DatabaseTypes.SQLSERVER:
+                case DatabaseTypes.SQLServer:
                     cmd = new SqlCommand( sql, con.DatabaseConnection as SqlConnection );
                     ( cmd as SqlCommand ).CommandTimeout = 9999;
                 break;
 
-                case DatabaseTypes.MYSQL:
+                case DatabaseTypes.MySQL:
                     cmd = new MySqlCommand( sql, con.DatabaseConnection as MySqlConnection );
+                break;
+
+                default:
+                    cmd = ( ( DbConnection )con.DatabaseConnection ).CreateCommand();
+                    cmd.CommandText = sql;
                 break;
             }
 

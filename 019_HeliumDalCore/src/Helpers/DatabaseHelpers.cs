@@ -7,7 +7,7 @@ using Helium.Dal.Core.Abstractions.Interfaces;
 
 namespace Helium.Dal.Core.Helpers
 {
-    public class DatabaseHelpers : IDatabaseHelpers
+    public class DatabaseHelpers : IDatabaseHelpers, Helium.Abstractions.Interfaces.Dal.IDatabaseHelpers
     {
         private readonly IConnectionData _connectionData;
 

@@ -49,7 +49,7 @@ public static class GeneralDbHelpers
 		}
 		else
 		{
-			result = (byte)AudioFileTypes.Unsupported;
+			result = (byte)AudioFileTypes.Unknown;
 		}
 
 		return result;

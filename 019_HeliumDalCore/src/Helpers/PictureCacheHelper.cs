@@ -3,17 +3,18 @@ using System.IO;
 using Helium.Abstractions.Interfaces;
 using Helium.Utils;
 
+using FileSystemHelper = Helium.Core.Utils.FileSystemHelper;
 namespace Helium.Dal.Core.Helpers
 {
     public class PictureCacheHelper : IPictureCacheHelper
     {
         private readonly IGeneralSettings _generalSettings;
         private readonly IImageResizer _imageResizer;
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
         public PictureCacheHelper(IGeneralSettings generalSettings,
             IImageResizer imageResizer,
-            ILog log)
+            IImLog log)
         {
             _generalSettings = generalSettings;
             _imageResizer = imageResizer;
@@ -94,15 +95,15 @@ namespace Helium.Dal.Core.Helpers
                     }
 
                     if (_generalSettings.CropThumbnails)
-                        _imageResizer.ResizeImageCropped(originalPath, localFilename, cachedWidth,
-                                                                   cachedHeight, fallbackImage);
+                        _imageResizer.ResizeImage(originalPath, localFilename, cachedWidth,
+                                                                   cachedHeight, fallbackImage, true);
                     else
                         _imageResizer.ResizeImage(originalPath, localFilename, cachedWidth,
-                                                            cachedHeight, fallbackImage);
+                                                            cachedHeight, fallbackImage, false);
                 }
                 catch (Exception ex)
                 {
-                    _log.Error("CreateImageCache: " + ex.Message + " st:" + ex.StackTrace, false);
+                    _log.Error("CreateImageCache: " + ex.Message + " st:" + ex.StackTrace);
                 }
             }
         }

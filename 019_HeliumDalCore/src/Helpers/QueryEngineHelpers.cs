@@ -1,7 +1,7 @@
 using System;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using ZalreLia.Abstractions.Types;
 
 namespace Helium.Dal.Core.Helpers
@@ -349,10 +349,10 @@ namespace Helium.Dal.Core.Helpers
                 // HandleDateTypeArgument already carry the column name.
                 return connectionData.DatabaseType switch
                 {
-                    DatabaseTypes.MYSQL => "DATE(" + dbField + ")",
-                    DatabaseTypes.POSTGRESQL => "DATE(" + dbField + ")",
-                    DatabaseTypes.SQLITE => "DATE(" + dbField + ")",
-                    DatabaseTypes.SQLSERVER => $"ltrim(str(DATEPART(year, {dbField}))) + '-' + REPLACE(STR(DATEPART(month, {dbField}), 2), SPACE(1), '0') + '-' + REPLACE(STR(DATEPART(day, {dbField}), 2), SPACE(1), '0')",
+                    DatabaseTypes.MySQL => "DATE(" + dbField + ")",
+                    DatabaseTypes.PostgreSQL => "DATE(" + dbField + ")",
+                    DatabaseTypes.SQLite => "DATE(" + dbField + ")",
+                    DatabaseTypes.SQLServer => $"ltrim(str(DATEPART(year, {dbField}))) + '-' + REPLACE(STR(DATEPART(month, {dbField}), 2), SPACE(1), '0') + '-' + REPLACE(STR(DATEPART(day, {dbField}), 2), SPACE(1), '0')",
                     _ => string.Empty,
                 };
             }

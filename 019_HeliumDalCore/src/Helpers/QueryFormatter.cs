@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.Dal.Core.Helpers;
 
@@ -11,7 +11,7 @@ public class QueryFormatter
     
     public static string FormatQuery(string sql, DatabaseTypes database)
     {
-        if (database == DatabaseTypes.MySql)
+        if (database == DatabaseTypes.MySQL)
         {
             var output = sql;
             

@@ -1,6 +1,6 @@
 using System;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.Dal.Core.Helpers
 {
@@ -35,7 +35,7 @@ namespace Helium.Dal.Core.Helpers
         {
             switch (databaseType)
             {
-                case DatabaseTypes.MSSQL:
+                case DatabaseTypes.SQLServer:
                     return "SELECT COUNT(1) FROM sys.tables WHERE name = '" + TableName + "'";
                 case DatabaseTypes.MySQL:
                     return "SELECT COUNT(1) FROM information_schema.tables WHERE table_schema = DATABASE() AND table_name = '" + TableName + "'";

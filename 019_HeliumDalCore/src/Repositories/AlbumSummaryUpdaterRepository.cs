@@ -8,6 +8,8 @@ using Helium.Dal.Core.Helpers;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Utils;
 
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
+using FileSystemHelper = Helium.Core.Utils.FileSystemHelper;
 namespace Helium.Dal.Core.Repositories
 {
     /// <summary>
@@ -52,7 +54,7 @@ namespace Helium.Dal.Core.Repositories
                                 IDatabaseHelpers databaseHelpers,
                                 ICurrentUser currentUser,
                                 IGeneralSettings generalSettings,
-                                ILog log,
+                                IImLog log,
                                 IExtendedLogging extendedLogging)
             : base(connection, log, extendedLogging)
         {
@@ -111,25 +113,25 @@ namespace Helium.Dal.Core.Repositories
             var sql = string.Format("SELECT COUNT(detail_id) FROM tblDetail WHERE album_id={0} and Parent_Detail_ID IS NOT NULL", albumId);
             // MySQL returns COUNT as a 64-bit value, so it has to be unboxed as long before
             // narrowing. A direct (int) cast on the boxed value would throw.
-            if (_connection.DatabaseType == DatabaseTypes.MySql)
+            if (_connection.DatabaseType == DatabaseTypes.MySQL)
             {
                 var testObj = ExecuteScalar(sql);
                 var l = (long) testObj;
                 vals = (int) l;
             }
             else
-                vals = (int) ExecuteScalar(sql);
+                vals = Convert.ToInt32(ExecuteScalar(sql));
 
             var vals2 = 0;
             sql = string.Format("SELECT COUNT(detail_id) FROM tblDetail WHERE album_id={0} and MixMaster<>1", albumId);
-            if (_connection.DatabaseType == DatabaseTypes.MySql)
+            if (_connection.DatabaseType == DatabaseTypes.MySQL)
             {
                 var testObj = ExecuteScalar(sql);
                 var l = (long) testObj;
                 vals2 = (int) l;
             }
             else
-                vals2 = (int) ExecuteScalar(sql);
+                vals2 = Convert.ToInt32(ExecuteScalar(sql));
 
             return vals + vals2;
         }
@@ -315,6 +317,16 @@ namespace Helium.Dal.Core.Repositories
         /// the tracks. With fromAdd true, isVariousArtists and addedDate are used as given.
         /// Otherwise both the various flag and the album name are derived from the stored data.
         /// </summary>
+        /// <summary>
+        /// The form the current interface names; runs the summary on this repository's connection
+        /// whatever the item type and connection passed.
+        /// </summary>
+        public void UpdateAlbumSummaryById(int albumId, DateTime? addedDate, bool fromAdd, byte itemType, System.Data.IDbConnection con, string defAlbumArtist = "",
+            string defAlbumSortOrder = "", bool isVariousArtists = false, string defAlbumSubtitle = "")
+        {
+            UpdateAlbumSummaryById(albumId, addedDate, fromAdd, defAlbumArtist, defAlbumSortOrder, isVariousArtists, defAlbumSubtitle);
+        }
+
         public void UpdateAlbumSummaryById(int albumId, DateTime? addedDate, bool fromAdd, string defAlbumArtist = "", 
             string defAlbumSortOrder = "", bool isVariousArtists = false, string defAlbumSubtitle = "")
         {
@@ -524,7 +536,7 @@ namespace Helium.Dal.Core.Repositories
                     {
                         // A failed summary update is logged only, and the rating update below
                         // still runs.
-                        Log.Error("Error updating album: " + sSql, false);
+                        Log.Error("Error updating album: " + sSql);
                     }
                     // This only changes an existing rating row for the user and never inserts one.
                     // It is not inside a try, so a failure here propagates to the caller.

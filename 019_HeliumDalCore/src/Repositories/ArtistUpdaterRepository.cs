@@ -11,6 +11,7 @@ using Helium.Abstractions.Types;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Core.Helpers;
 using ZalreLia.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 namespace Helium.Dal.Core.Repositories
 {
 	/// <summary>
@@ -116,9 +117,9 @@ namespace Helium.Dal.Core.Repositories
 			return string.Join(",", ids);
 		}
 
-		public List<int> UpdatedArtistIds { get; } = new List<int>();
+		public HashSet<int> UpdatedArtistIds { get; } = new HashSet<int>();
 		private readonly List<RatingHelper> _artistRatingList = new List<RatingHelper>();
-		public ArtistUpdaterRepository(IConnection connection,ILog log, IPictureCacheHelper pictureCacheHelper, IArtistDatabaseHelpers artistDatabaseHelpers, IUserManager userManager, IGeneralSettings generalSettings, ICurrentUser currentUser, IDatabaseHelpers databaseHelpers, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
+		public ArtistUpdaterRepository(IConnection connection,IImLog log, IPictureCacheHelper pictureCacheHelper, IArtistDatabaseHelpers artistDatabaseHelpers, IUserManager userManager, IGeneralSettings generalSettings, ICurrentUser currentUser, IDatabaseHelpers databaseHelpers, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
 		{
 			_pictureCacheHelper = pictureCacheHelper;
 			_artistDatabaseHelpers = artistDatabaseHelpers;
@@ -128,8 +129,8 @@ namespace Helium.Dal.Core.Repositories
 			_databaseHelpers = databaseHelpers;
 		}
 
-		private readonly List<string> _deletedArtists = new List<string>();
-		public List<string> DeletedArtists => _deletedArtists;
+		private readonly HashSet<string> _deletedArtists = new HashSet<string>();
+		public HashSet<string> DeletedArtists => _deletedArtists;
 
 		/// <summary>
 		///     Test if item is in a case-insensitive list
@@ -156,14 +157,14 @@ namespace Helium.Dal.Core.Repositories
 			// Cleared on every call, including the early returns, so callers only see ids touched
 			// by the latest run.
 			UpdatedArtistIds.Clear();
-			if (updateMode == ArtistSummaryUpdateModes.UpdateAffectedArtists)
+			if (updateMode == ArtistSummaryUpdateModes.Default)
 			{
 				if (_artistDatabaseHelpers.AffectedArtistsList.Count == 0)
 					return;
 			}
 			var pictures = new Dictionary<int, string>();
 			var affectedArtistsList = _artistDatabaseHelpers.AffectedArtistsList;
-			if (updateMode == ArtistSummaryUpdateModes.UpdateKnowArtists)
+			if (updateMode == ArtistSummaryUpdateModes.Single)
 			{
 				// In this mode the shared AffectedArtistsList itself is replaced by
 				// specificArtists, which other users of that helper will then see.
@@ -192,7 +193,7 @@ namespace Helium.Dal.Core.Repositories
 			if (forceAvoidIn == false && affectedArtistsList.Count < MaxArtistsCount)
 			{
 				AddToLog("Art 2.2");
-				if (updateMode == ArtistSummaryUpdateModes.UpdateKnowArtists)
+				if (updateMode == ArtistSummaryUpdateModes.Single)
 					inString = GetAffectedInString(affectedArtistsList);
 				else
 					inString = GetAffectedInString();
@@ -412,7 +413,7 @@ namespace Helium.Dal.Core.Repositories
 
 							// MySQL treats backslashes in string literals as escapes, so path
 							// backslashes are converted first.
-							if (Connection.DatabaseType == DatabaseTypes.Mysql)
+							if (Connection.DatabaseType == DatabaseTypes.MySQL)
 								p = _databaseHelpers.QuotedStr(_databaseHelpers.FixBackslashForMySql(pictures[artistIdList[i]], false));
 							sql = string.Format(
 								"UPDATE tblArtists SET ArtistName={0}, ArtistSortorder={1}, TotalItems={2}, ArtistPicturePath={3}{4} WHERE Artist_ID={5}",
@@ -442,7 +443,7 @@ namespace Helium.Dal.Core.Repositories
 					}
 					catch (Exception ex)
 					{
-						Log.Error("Updating artist error: " + sql + " msg:" + ex.Message, false);
+						Log.Error("Updating artist error: " + sql + " msg:" + ex.Message);
 					}
 					// update picture
 					if (changedPictures.Contains(artistId))
@@ -458,7 +459,7 @@ namespace Helium.Dal.Core.Repositories
 						}
 						catch (Exception ex)
 						{
-							Log.Error("picture: " + ex.Message, false);
+							Log.Error("picture: " + ex.Message);
 						}
 					}
 
@@ -473,7 +474,7 @@ namespace Helium.Dal.Core.Repositories
 					}
 					catch
 					{
-						Log.Error("Unable to update rating: " + sql, false);
+						Log.Error("Unable to update rating: " + sql);
 					}
 
 				}
@@ -500,7 +501,7 @@ namespace Helium.Dal.Core.Repositories
 							}
 							catch
 							{
-								Log.Error("Unable to create rating: " + sql, false);
+								Log.Error("Unable to create rating: " + sql);
 							}
 						}
 						else
@@ -612,7 +613,7 @@ namespace Helium.Dal.Core.Repositories
 				var sql = string.Format("UPDATE tblArtist_x_Detail SET Artist_ID = {0} WHERE artist = {1}", id,
 						_databaseHelpers.QuotedArg(artist));
 
-				if (Connection.DatabaseType == DatabaseTypes.Mysql)
+				if (Connection.DatabaseType == DatabaseTypes.MySQL)
 				{
 
 					// utf8_bin makes the MySQL match exact and case-sensitive, so artists that
@@ -629,7 +630,7 @@ namespace Helium.Dal.Core.Repositories
 			ExecuteNonQuery(sql2);
 			Log.Debug("Created artists");
 
-			await UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.UpdateAffectedArtists, null, forceAvoidIn);
+			await UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Default, null, forceAvoidIn);
 		}
 	}
 }

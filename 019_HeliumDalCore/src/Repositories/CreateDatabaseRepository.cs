@@ -8,17 +8,22 @@ using System.Reflection;
 
 using Helium.Abstractions;
 using Helium.Abstractions.Interfaces;
-using Helium.Abstractions.Interfaces.Dal;
+using Helium.Core.Utils;
+using Helium.Dal.Core.Abstractions.Interfaces;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 using Helium.Dal.Core.Repositories.Base;
 
 
 using Helium.Abstractions.Types;
 
 namespace Helium.Dal.Core.Repositories {
- public class CreateDatabaseRepository : ICreateDatabaseRepository {
+ public class CreateDatabaseRepository : ICreateDatabaseRepository, IDisposable {
   private readonly ICreateDatabaseHelper _createDatabaseHelper;
   private readonly IDatabaseHelpers _databaseHelpers;
   private readonly IExtendedLogging _extendedLogging;
+  private readonly IConnectionProps _connectionProps;
+  private readonly IImLog _log;
+  private readonly IFromGenerator _fromGenerator;
   private Connection connection;
   private RepositoryBase rep;
   private DatabaseTypes _databaseType;
@@ -41,10 +46,30 @@ namespace Helium.Dal.Core.Repositories {
     "INSERT INTO tblSmps(Name, Comment, Definition, folder_id, User_ID) VALUES ({0}, {1}, {2}, NULL, {3});";
   }
 
-  public CreateDatabaseRepository(ICreateDatabaseHelper createDatabaseHelper, IDatabaseHelpers databaseHelpers, IExtendedLogging extendedLogging) {
+  public CreateDatabaseRepository(ICreateDatabaseHelper createDatabaseHelper, IDatabaseHelpers databaseHelpers, IExtendedLogging extendedLogging)
+   : this(createDatabaseHelper, databaseHelpers, extendedLogging, null, null, null) {
+  }
+
+  public CreateDatabaseRepository(ICreateDatabaseHelper createDatabaseHelper, IDatabaseHelpers databaseHelpers, IExtendedLogging extendedLogging,
+   IConnectionProps connectionProps, IImLog log, IFromGenerator fromGenerator) {
    _createDatabaseHelper = createDatabaseHelper;
    _databaseHelpers = databaseHelpers;
    _extendedLogging = extendedLogging;
+   _connectionProps = connectionProps;
+   _log = log;
+   _fromGenerator = fromGenerator;
+  }
+
+  private Connection NewConnection(IConnectionData cd) {
+   return new Connection(cd, _connectionProps, _log);
+  }
+
+  private RepositoryBase NewRepository(Connection con) {
+   return new RepositoryBase(con, _log, _extendedLogging, _connectionProps, _fromGenerator);
+  }
+
+  public void Dispose() {
+   connection?.Dispose();
   }
 
   /// <summary>
@@ -184,7 +209,7 @@ namespace Helium.Dal.Core.Repositories {
    // MySQL treats a backslash as an escape character inside string literals, so each one is
    // doubled, for example C:\img becomes C:\\img. Other database types get the text back
    // unchanged.
-   if (rep.Connection.DatabaseType != DatabaseTypes.MySql) return data;
+   if (rep.Connection.DatabaseType != DatabaseTypes.MySQL) return data;
 
    string s = string.Empty;
    if (!isLikeQuery)
@@ -264,8 +289,9 @@ namespace Helium.Dal.Core.Repositories {
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateGenreStyle());
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateGenreStyleMap());
 
-   // The primary key and constraint on the genre style map are added only on non-MySQL types.
-   if (connection.DatabaseType != DatabaseTypes.MySql) {
+   // The primary key and constraint on the genre style map are added only on SQL Server types;
+   // SQLite cannot add a key to an existing table.
+   if (connection.DatabaseType != DatabaseTypes.MySQL && connection.DatabaseType != DatabaseTypes.SQLite) {
     rep.ExecuteNonQuery(_createDatabaseHelper.Get324AlterTblGenreStyleMap_AddGenreStyleMapPK());
     rep.ExecuteNonQuery(_createDatabaseHelper.Get324AlterTblGenreStyleMap_AddGenreStyleMapConstraint());
    }
@@ -279,6 +305,8 @@ namespace Helium.Dal.Core.Repositories {
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblArtists());
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblAlbums());
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblArtistRelations());
+   rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblArtists_x_album());
+   rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblVolumes());
 
    val2 = _createDatabaseHelper.GetCreateTblDetail();
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblDetail());
@@ -311,20 +339,24 @@ namespace Helium.Dal.Core.Repositories {
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblFavPaths());
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblBulk());
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblTexts());
-   // Stamps the new schema with version 12.00. This runs only after tblVersion is created.
-   rep.ExecuteNonQuery(_createDatabaseHelper.GetInsertVersionSQL("12.00"));
+   rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblVolume_x_detail());
+   rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblSettings());
+   rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblSyncJournal());
+   // Stamps the new schema with the version the readers check. This runs only after tblVersion is
+   // created.
+   rep.ExecuteNonQuery(_createDatabaseHelper.GetInsertVersionSQL(Helium.Abstractions.Constants.HeliumDbConstants.CurrentDatabaseVersion()));
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateDefaultPlayQueue());
-   rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblAlbumCollections(rep.Connection.DatabaseType));
-   rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblAlbumCollections_x_Albums(rep.Connection.DatabaseType));
+   rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblAlbumCollections());
+   rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblAlbumCollections_x_Albums());
 
    // The helper may return an empty statement for some database types, in which case no index is
    // created.
-   string track3 = _createDatabaseHelper.GetAddTblAlbums_AlbumArtistIndex(rep.Connection.DatabaseType);
+   string track3 = _createDatabaseHelper.GetAddTblAlbums_AlbumArtistIndex();
    if (!String.IsNullOrEmpty(track3)) {
     rep.ExecuteNonQuery(track3);
    }
 
-   if (connection.DatabaseType != DatabaseTypes.MySql) {
+   if (connection.DatabaseType != DatabaseTypes.MySQL) {
     rep.ExecuteNonQuery("CREATE INDEX idx_FK_tblDetail_tblAlbums on tblDetail(album_id)");
     rep.ExecuteNonQuery("CREATE INDEX idx_FK_tblArtistRelations_tblArtists on tblArtistRelations(Artist_ID)");
     rep.ExecuteNonQuery("CREATE INDEX idx_FK_tblArtistRelations_tblArtists1 on tblArtistRelations(RelatedArtist_ID)");
@@ -338,7 +370,7 @@ namespace Helium.Dal.Core.Repositories {
    rep.ExecuteNonQuery("CREATE INDEX IDX_tblDetail_album_id_detail_id on tblDetail(album_id, detail_id)");
 
    // The remaining indexes are created only on non-MySQL types.
-   if (connection.DatabaseType != DatabaseTypes.MySql) {
+   if (connection.DatabaseType != DatabaseTypes.MySQL) {
     // path is fairly long, mysql cannot handle this
     rep.ExecuteNonQuery("CREATE INDEX IDX_tblDetail_path on tblDetail(path)");
     // Used in searches
@@ -417,13 +449,13 @@ namespace Helium.Dal.Core.Repositories {
   public bool CreateDatabase(IConnectionData connectionData, String imageCachePath) {
    _createDatabaseHelper.DatabaseType = connectionData.DatabaseType;
    switch (connectionData.DatabaseType) {
-    case DatabaseTypes.SqlCe:
+    case DatabaseTypes.SQLServerCompact:
      return CreateSqlServerCompactDb(connectionData);
 
-    case DatabaseTypes.SqlServer:
+    case DatabaseTypes.SQLServer:
      return CreateSqlServerDb(connectionData, imageCachePath);
 
-    case DatabaseTypes.MySql:
+    case DatabaseTypes.MySQL:
      return CreateMySqldb(connectionData, imageCachePath);
 
     default:
@@ -431,8 +463,66 @@ namespace Helium.Dal.Core.Repositories {
    }
   }
 
+  /// <summary>
+  /// Creates the database on the connection's engine with no image cache path. SQLite creates
+  /// the file; the other engines create the named database on the server.
+  /// </summary>
+  public void CreateDatabase(IConnectionData connectionData, bool setDefaultPassword) {
+   _createDatabaseHelper.DatabaseType = connectionData.DatabaseType;
+   switch (connectionData.DatabaseType) {
+    case DatabaseTypes.SQLite:
+     CreateSqliteDb(connectionData, setDefaultPassword);
+     break;
+    case DatabaseTypes.SQLServerCompact:
+     CreateSqlServerCompactDb(connectionData, setDefaultPassword);
+     break;
+    case DatabaseTypes.SQLServer:
+     CreateSqlServerDb(connectionData, string.Empty, setDefaultPassword);
+     break;
+    case DatabaseTypes.MySQL:
+     CreateMySqldb(connectionData, string.Empty, setDefaultPassword);
+     break;
+   }
+  }
+
+  /// <summary>
+  /// Like SQL Server Compact, creation only proceeds when the file is absent; opening the
+  /// connection creates it.
+  /// </summary>
+  public bool CreateSqliteDb(IConnectionData cd, bool setDefaultPassword = false) {
+   DatabaseType = DatabaseTypes.SQLite;
+
+   if (File.Exists(cd.Filename)) {
+    return false;
+   }
+
+   connection = NewConnection(cd);
+   rep = NewRepository(connection);
+
+   CreateTables(String.Empty, setDefaultPassword);
+
+   return true;
+  }
+
+  /// <summary>
+  /// Creates only the PostgreSQL database, without tables, reaching the server through its
+  /// postgres maintenance database.
+  /// </summary>
+  public void CreateEmptyPostgreDatabase(IConnectionData cd) {
+   DatabaseType = DatabaseTypes.PostgreSQL;
+
+   string dbName = cd.Database;
+   cd.Database = "postgres";
+   connection = NewConnection(cd);
+   rep = NewRepository(connection);
+   cd.Database = dbName;
+
+   rep.ExecuteNonQueryUsingSameCon(String.Format("CREATE DATABASE \"{0}\"", dbName.Replace("\"", "\"\"")));
+   connection.Dispose();
+  }
+
   public bool CreateSqlServerCompactDb(IConnectionData cd, bool setDefaultPassword=false) {
-   DatabaseType = DatabaseTypes.SqlCe;
+   DatabaseType = DatabaseTypes.SQLServerCompact;
 
    // Creation only proceeds when the file is absent. An existing file, or any failure while
    // creating the engine or the database, returns false without touching tables.
@@ -450,8 +540,8 @@ namespace Helium.Dal.Core.Repositories {
    }
 
    // Create a connection and create all tables
-   connection = new Connection(cd);
-   rep = new RepositoryBase(connection, _extendedLogging);
+   connection = NewConnection(cd);
+   rep = NewRepository(connection);
 
    // No image cache path is passed for this type, so no IMAGECACHE entry is written.
    CreateTables(String.Empty, setDefaultPassword);
@@ -460,15 +550,15 @@ namespace Helium.Dal.Core.Repositories {
   }
 
   public bool CreateMySqldb(IConnectionData cd, string imageCachePath, bool setDefaultPassword=false) {
-   DatabaseType = DatabaseTypes.MySql;
+   DatabaseType = DatabaseTypes.MySQL;
 
    string dbName = cd.Database;
    // The connection is opened without a database name because the target database does not exist
    // yet. The name is put back right after the connection is built, so the second connection opens
    // the new database.
    cd.Database = String.Empty;
-   connection = new Connection(cd);
-   rep = new RepositoryBase(connection, _extendedLogging);
+   connection = NewConnection(cd);
+   rep = NewRepository(connection);
    cd.Database = dbName;
 
    // The name is lower-cased and any backtick is doubled so it stays inside the quoted identifier.
@@ -479,8 +569,8 @@ namespace Helium.Dal.Core.Repositories {
    // statements run against it.
    connection.Dispose();
 
-   connection = new Connection(cd);
-   rep = new RepositoryBase(connection, _extendedLogging);
+   connection = NewConnection(cd);
+   rep = NewRepository(connection);
 
    CreateTables(imageCachePath, setDefaultPassword);
 
@@ -488,12 +578,12 @@ namespace Helium.Dal.Core.Repositories {
   }
 
   public bool CreateSqlServerDb(IConnectionData cd, String imageCachePath, bool setDefaultPassword = false) {
-   DatabaseType = DatabaseTypes.SqlServer;
+   DatabaseType = DatabaseTypes.SQLServer;
 
    string dbName = cd.Database;
    cd.Database = string.Empty;
-   connection = new Connection(cd);
-   rep = new RepositoryBase(connection, _extendedLogging);
+   connection = NewConnection(cd);
+   rep = NewRepository(connection);
    cd.Database = dbName;
 
    // Same two-step connect as for MySQL. A closing bracket is doubled so the name stays inside
@@ -502,8 +592,8 @@ namespace Helium.Dal.Core.Repositories {
    rep.ExecuteNonQueryUsingSameCon(checkCreateDatabase);
    connection.Dispose();
 
-   connection = new Connection(cd);
-   rep = new RepositoryBase(connection, _extendedLogging);
+   connection = NewConnection(cd);
+   rep = NewRepository(connection);
 
    CreateTables(imageCachePath, setDefaultPassword);
 

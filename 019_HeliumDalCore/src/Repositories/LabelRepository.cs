@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using Helium.Abstractions;
-using Helium.Abstractions.Interfaces.Dal;
+using Helium.Abstractions.Interfaces;
+using Helium.Dal.Core.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Abstractions.Types;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Core.Sql;
@@ -13,13 +15,13 @@ namespace Helium.Dal.Core.Repositories
     /// Holds every label in memory and resolves names case-insensitively, creating rows in
     /// tblLabels on a miss.
     /// </summary>
-    public class LabelRepository : RepositoryBase, ILabelRepository
+    public partial class LabelRepository : RepositoryBase, ILabelRepository, Helium.Abstractions.Interfaces.Dal.ILabelRepository
     {
         private readonly IDatabaseHelpers _databaseHelpers;
         public const string SQL_GET_ORPHANED_LABELS = "SELECT t1.Label_ID FROM tblLabels t1 LEFT JOIN tblLabels_x_Detail t2 ON t2.Label_ID = t1.Label_ID WHERE t2.Label_ID IS NULL";
         public const string SQL_DELETE_LABEL = "DELETE FROM tblLabels WHERE Label_ID={0}";
 
-        public LabelRepository(IConnection connection, ILog log, IDatabaseHelpers databaseHelpers, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
+        public LabelRepository(IConnection connection, IImLog log, IDatabaseHelpers databaseHelpers, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
         {
             _databaseHelpers = databaseHelpers;
             // The cache is filled once here; rows added to tblLabels by other code are not seen
@@ -46,6 +48,7 @@ namespace Helium.Dal.Core.Repositories
                     labelCacheItems.Add(item);
                 }
             }
+            IsPopulated = true;
         }
 
         public void AddToCache(string label, int id)
@@ -109,7 +112,7 @@ namespace Helium.Dal.Core.Repositories
             {
                 // On failure the label is written as "Unknown" instead; if that insert also
                 // throws, the exception reaches the caller.
-                Log.Error(@"Unable to create label: *" + label + "*", false);
+                Log?.Error(@"Unable to create label: *" + label + "*");
 
                 // this should never happen, but incase it does, use "Unknown" instead.
                 executeSql = string.Format(AddUpdateDatabaseSql.SQL_CREATE_LABEL, _databaseHelpers.QuotedArg(@"Unknown"));

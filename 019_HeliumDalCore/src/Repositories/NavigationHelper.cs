@@ -3,6 +3,7 @@ using Helium.Abstractions;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Dal.Core.Repositories.Base;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 namespace Helium.Dal.Core.Repositories
 {
 	/// <summary>
@@ -14,11 +15,11 @@ namespace Helium.Dal.Core.Repositories
 		{
 		}
 
-		public NavigationHelper(IConnection connection, ILog log, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
+		public NavigationHelper(IConnection connection, IImLog log, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
 		{
 		}
 
-		public NavigationHelper(IConnection connection, ICancellation cancellation, IProgressUpdater progressUpdater, ILog log, IExtendedLogging extendedLogging) : base(connection, cancellation, progressUpdater, log, extendedLogging)
+		public NavigationHelper(IConnection connection, ICancellation cancellation, IProgressUpdater progressUpdater, IImLog log, IExtendedLogging extendedLogging) : base(connection, cancellation, progressUpdater, log, extendedLogging)
 		{
 		}
 

@@ -2,8 +2,9 @@ namespace Helium.Dal.Core.Repositories
 {
     using System.Collections.Generic;
     using System.Data.Common;
-    using Abstractions.Interfaces;
-    using Abstractions.Interfaces.Dal;
+    using Helium.Abstractions.Interfaces;
+    using Helium.Dal.Core.Abstractions.Interfaces;
+    using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
     using Base;
 
     public class ServiceSettingsRepository : RepositoryBase, IServiceSettings
@@ -14,7 +15,7 @@ namespace Helium.Dal.Core.Repositories
         private readonly Dictionary<ServiceTypes, ServiceItem> serviceDataDictionary =
             new Dictionary<ServiceTypes, ServiceItem>();
 
-        public ServiceSettingsRepository(IConnection connection, ILog log, ICurrentUser currentUser, IDatabaseHelpers databaseHelpers, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
+        public ServiceSettingsRepository(IConnection connection, IImLog log, ICurrentUser currentUser, IDatabaseHelpers databaseHelpers, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
         {
             this.currentUser = currentUser;
             this.databaseHelpers = databaseHelpers;

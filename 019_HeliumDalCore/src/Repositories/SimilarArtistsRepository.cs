@@ -1,8 +1,9 @@
 namespace Helium.Dal.Core.Repositories
 {
     using System.Collections.Generic;
-    using Abstractions.Interfaces;
-    using Abstractions.Interfaces.Dal;
+    using Helium.Abstractions.Interfaces;
+    using Helium.Dal.Core.Abstractions.Interfaces;
+    using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
     using Base;
 
     public class SimilarArtistsRepository : RepositoryBase, ISimilarArtists

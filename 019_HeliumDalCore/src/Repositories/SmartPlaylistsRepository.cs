@@ -3,9 +3,10 @@ namespace Helium.Dal.Core.Repositories
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
-    using Abstractions.Interfaces;
-    using Abstractions.Interfaces.Dal;
-    using Abstractions.Types;
+    using Helium.Abstractions.Interfaces;
+    using Helium.Dal.Core.Abstractions.Interfaces;
+    using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
+    using Helium.Abstractions.Types;
     using Base;
     using FromGenerator;
     using Newtonsoft.Json;
@@ -24,7 +25,7 @@ namespace Helium.Dal.Core.Repositories
         private string getActualQuery(string qry, string customSort)
         {
             var generatingSql = "SELECT DISTINCT tbldetail.detail_id, tbldetail.filesize, tbldetail.songlength ";
-            if ((Connection.DatabaseType != DatabaseTypes.SqlServer) && (!string.IsNullOrEmpty(customSort)))
+            if ((Connection.DatabaseType != DatabaseTypes.SQLServer) && (!string.IsNullOrEmpty(customSort)))
                 generatingSql = generatingSql + ", " + customSort.Replace("ASC", "").Replace("DESC", "") + " ";
             var fromGenerator = new FromGenerator(Log, false);
             var additionalTables = fromGenerator.GenerateFrom(generatingSql, qry);
@@ -100,19 +101,19 @@ namespace Helium.Dal.Core.Repositories
                 var theLimitor = smp.Limiter;
                 switch (theLimitor.LimitToType)
                 {
-                    case LimitToType.NoOfMinutes:
+                    case LimitToType.Minutes:
                         maxValueToUse = theLimitor.Number * 60;
                         break;
-                    case LimitToType.NoOfHours:
+                    case LimitToType.Hours:
                         maxValueToUse = theLimitor.Number * 3600;
                         break;
-                    case LimitToType.NoOfMB:
+                    case LimitToType.MB:
                         maxValueToUse = theLimitor.Number;
                         break;
-                    case LimitToType.NoOfGB:
+                    case LimitToType.GB:
                         maxValueToUse = theLimitor.Number*gigabyte;
                         break;
-                    case LimitToType.NoOfTracks:
+                    case LimitToType.Songs:
                         maxValueToUse = theLimitor.Number;
                         break;
                 }
@@ -175,24 +176,24 @@ namespace Helium.Dal.Core.Repositories
                                 var smpDataHelper = sourceTracks[randomIndex];
                                 switch (theLimitor.LimitToType)
                                 {
-                                    case LimitToType.All:
+                                    case LimitToType.None:
                                         shouldAdd = true;
                                         break;
-                                    case LimitToType.NoOfMinutes:
-                                    case LimitToType.NoOfHours:
-                                    case LimitToType.NoOfMB:
-                                    case LimitToType.NoOfGB:
+                                    case LimitToType.Minutes:
+                                    case LimitToType.Hours:
+                                    case LimitToType.MB:
+                                    case LimitToType.GB:
                                         var ggg = smpDataHelper.Filesize;
-                                        if (theLimitor.LimitToType == LimitToType.NoOfHours || theLimitor.LimitToType == LimitToType.NoOfMinutes)
+                                        if (theLimitor.LimitToType == LimitToType.Hours || theLimitor.LimitToType == LimitToType.Minutes)
                                             ggg = smpDataHelper.Songlength;
 
                                         double tmp = 0;
                                         switch (theLimitor.LimitToType)
                                         {
-                                            case LimitToType.NoOfMB:
+                                            case LimitToType.MB:
                                                 tmp = ggg/MEGABYTE;
                                                 break;
-                                            case LimitToType.NoOfGB:
+                                            case LimitToType.GB:
                                                 tmp = ggg;
                                                 break;
                                             default:
@@ -210,7 +211,7 @@ namespace Helium.Dal.Core.Repositories
                                             shouldAdd = false;
                                         }
                                         break;
-                                    case LimitToType.NoOfTracks:
+                                    case LimitToType.Songs:
                                         if (runningTotal < maxValueToUse || maxValueToUse == 0)
                                             shouldAdd = true;
                                         else

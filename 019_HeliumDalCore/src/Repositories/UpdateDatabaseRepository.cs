@@ -2,6 +2,7 @@ using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Models;
 using Helium.Abstractions.Types;
+using Helium.Dal.Core.Helpers;
 using Helium.Dal.Core.Repositories.Base;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Types;
@@ -9,27 +10,27 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
 
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 namespace Helium.Dal.Core.Repositories
 {
     public class UpdateDatabaseRepository : RepositoryBase, IUpdateDatabaseRepository
     {
         private readonly IDatabaseHelpers _databaseHelpers;
-        private readonly IGenreRepository _genreRepository;
+        private readonly Helium.Dal.Core.Abstractions.Interfaces.IGenreRepository _genreRepository;
         private readonly ILabelRepository _labelRepository;
 
-        public UpdateDatabaseRepository(IConnection connection, ILog log, IDatabaseHelpers databaseHelpers,
-            IGenreRepository genreRepository, ILabelRepository labelRepository, IExtendedLogging extendedLogging)
+        public UpdateDatabaseRepository(IConnection connection, IImLog log, IDatabaseHelpers databaseHelpers,
+            Helium.Dal.Core.Abstractions.Interfaces.IGenreRepository genreRepository, ILabelRepository labelRepository, IExtendedLogging extendedLogging)
             : base(connection, log, extendedLogging)
         {
             _databaseHelpers = databaseHelpers;
             _genreRepository = genreRepository;
             _labelRepository = labelRepository;
-            log.SetClassName("UpdateDatabaseRepository");
 
             // Opens the shared connection if it is closed, because the methods below execute
             // commands without opening it themselves.
@@ -58,17 +59,23 @@ namespace Helium.Dal.Core.Repositories
 
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.SQLCE:
+                case DatabaseTypes.SQLServerCompact:
                     cmd = new SqlCeCommand(sql, (SqlCeConnection)Connection.DatabaseConnection);
                     break;
 
-                case DatabaseTypes.MSSQL:
+                case DatabaseTypes.SQLServer:
                     cmd = new SqlCommand(sql, (SqlConnection)Connection.DatabaseConnection);
                     cmd.CommandTimeout = TIMEOUT_VALUE;
                     break;
 
                 case DatabaseTypes.MySQL:
-                    cmd = new MySql.Data.MySqlClient.MySqlCommand(sql, (MySql.Data.MySqlClient.MySqlConnection)Connection.DatabaseConnection);
+                    cmd = new MySqlConnector.MySqlCommand(sql, (MySqlConnector.MySqlConnection)Connection.DatabaseConnection);
+                    break;
+
+                default:
+                    // SQLite and PostgreSQL: the provider's own command on the shared connection.
+                    cmd = ((DbConnection)Connection.DatabaseConnection).CreateCommand();
+                    cmd.CommandText = sql;
                     break;
             }
 
@@ -80,7 +87,7 @@ namespace Helium.Dal.Core.Repositories
 
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.SQLCE:
+                    case DatabaseTypes.SQLServerCompact:
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@detailId", objectItem.DetailId);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@userId", objectItem.UserId);
                         // A rating of zero or less is stored as NULL rather than as a value.
@@ -90,7 +97,7 @@ namespace Helium.Dal.Core.Repositories
                             ((SqlCeCommand)cmd).Parameters.AddWithValue("@rating", objectItem.Rating);
                         break;
 
-                    case DatabaseTypes.MSSQL:
+                    case DatabaseTypes.SQLServer:
                         ((SqlCommand)cmd).Parameters.AddWithValue("@detailId", objectItem.DetailId);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@userId", objectItem.UserId);
                         if (objectItem.Rating <= 0)
@@ -100,12 +107,21 @@ namespace Helium.Dal.Core.Repositories
                         break;
 
                     case DatabaseTypes.MySQL:
-                        ((MySql.Data.MySqlClient.MySqlCommand)cmd).Parameters.AddWithValue("@detailId", objectItem.DetailId);
-                        ((MySql.Data.MySqlClient.MySqlCommand)cmd).Parameters.AddWithValue("@userId", objectItem.UserId);
+                        ((MySqlConnector.MySqlCommand)cmd).Parameters.AddWithValue("@detailId", objectItem.DetailId);
+                        ((MySqlConnector.MySqlCommand)cmd).Parameters.AddWithValue("@userId", objectItem.UserId);
                         if (objectItem.Rating <= 0)
-                            ((MySql.Data.MySqlClient.MySqlCommand)cmd).Parameters.AddWithValue("@rating", DBNull.Value);
+                            ((MySqlConnector.MySqlCommand)cmd).Parameters.AddWithValue("@rating", DBNull.Value);
                         else
-                            ((MySql.Data.MySqlClient.MySqlCommand)cmd).Parameters.AddWithValue("@rating", objectItem.Rating);
+                            ((MySqlConnector.MySqlCommand)cmd).Parameters.AddWithValue("@rating", objectItem.Rating);
+                        break;
+
+                    default:
+                        cmd.AddParameters(new List<DatabaseParameter>
+                        {
+                            new DatabaseParameter("@detailId", objectItem.DetailId),
+                            new DatabaseParameter("@userId", objectItem.UserId),
+                            new DatabaseParameter("@rating", objectItem.Rating <= 0 ? DBNull.Value : objectItem.Rating)
+                        }, Connection.DatabaseType);
                         break;
                 }
 
@@ -119,6 +135,37 @@ namespace Helium.Dal.Core.Repositories
                 {
                     // Possibly does not have rights to record a rating.
                 }
+            }
+        }
+
+        /// <summary>
+        /// Stores external ids (tblID) for references: dict maps reference id to id. With delete,
+        /// the stored ids of that type are dropped first, step references per statement.
+        /// </summary>
+        public void AddIdsGeneric(Dictionary<int, string> dict, int idType, int step, bool delete = false)
+        {
+            var references = dict.Keys.ToList();
+            if (delete)
+            {
+                for (var i = 0; i < references.Count; i += step)
+                {
+                    var batch = references.Skip(i).Take(step);
+                    ExecNonQuery(Helium.Dal.Core.Repositories.Sql.UpdateDatabaseSqlRepository.DropIds(string.Join(",", batch)),
+                        new List<DatabaseParameter> { new DatabaseParameter("@idtype", idType) });
+                }
+            }
+
+            foreach (var reference in references)
+            {
+                if (string.IsNullOrEmpty(dict[reference]))
+                    continue;
+
+                ExecNonQuery(Helium.Dal.Core.Repositories.Sql.UpdateDatabaseSqlRepository.CreateId(), new List<DatabaseParameter>
+                {
+                    new DatabaseParameter("@idtype", idType),
+                    new DatabaseParameter("@id", dict[reference]),
+                    new DatabaseParameter("@referenceid", reference)
+                });
             }
         }
 
@@ -181,7 +228,7 @@ namespace Helium.Dal.Core.Repositories
                 if (genre.Length > 255)
                     genre = genre.Substring(0, 255); // Shorten to fit size in database.
 
-                int genreId = _genreRepository.CreateGenre(genre);
+                int genreId = _genreRepository.CreateGenre(genre, Connection.DatabaseConnection);
                 // The new id is cached so that the GetGenreId lookups in the next loop can resolve
                 // genres created just now.
                 _genreRepository.AddToCache(genre, genreId);
@@ -200,7 +247,7 @@ namespace Helium.Dal.Core.Repositories
                     List<string> genreValues = genreString.Split(';').ToList();
                     foreach (string genreValue in genreValues)
                     {
-                        int currentGenreId = _genreRepository.GetGenreId(genreValue.Trim());
+                        int currentGenreId = _genreRepository.GetGenreId(genreValue.Trim(), Connection.DatabaseConnection);
                         var doubleIntItem = new DoubleIntItem
                         {
                             Value1 = currentGenreId,
@@ -211,7 +258,7 @@ namespace Helium.Dal.Core.Repositories
                 }
                 else
                 {
-                    int currentGenreId = _genreRepository.GetGenreId(genreString.Trim());
+                    int currentGenreId = _genreRepository.GetGenreId(genreString.Trim(), Connection.DatabaseConnection);
                     var doubleIntItem = new DoubleIntItem
                     {
                         Value1 = currentGenreId,
@@ -241,7 +288,7 @@ namespace Helium.Dal.Core.Repositories
                 }
                 catch
                 {
-                    Log.Error("Error creating genre: " + item.Value1 + " i2: " + item.Value2, false);
+                    Log.Error("Error creating genre: " + item.Value1 + " i2: " + item.Value2);
                 }
                 iterator++;
             }
@@ -259,7 +306,7 @@ namespace Helium.Dal.Core.Repositories
             }
             catch
             {
-                Log.Error("Error: addToLabelXDetail: " + sql, false);
+                Log.Error("Error: addToLabelXDetail: " + sql);
             }
         }
 
@@ -311,7 +358,7 @@ namespace Helium.Dal.Core.Repositories
                 if (label.Length > 255)
                     label = label.Substring(0, 255); // Shorten to fit size in database.
 
-                int labelId = _labelRepository.CreateLabel(label);
+                int labelId = _labelRepository.CreateLabel(label, Connection.DatabaseConnection);
                 // The cache is keyed by name as read, not by the shortened label.
                 _labelRepository.AddToCache(name, labelId);
             }
@@ -329,7 +376,7 @@ namespace Helium.Dal.Core.Repositories
                     List<string> labelValues = labelString.Split(';').ToList();
                     foreach (string labelvalue in labelValues)
                     {
-                        int currentLabelId = _labelRepository.GetLabelId(labelvalue.Trim());
+                        int currentLabelId = _labelRepository.GetLabelId(labelvalue.Trim(), Connection.DatabaseConnection);
                         var doubleIntItem = new DoubleIntItem
                         {
                             Value1 = currentLabelId,
@@ -340,7 +387,7 @@ namespace Helium.Dal.Core.Repositories
                 }
                 else
                 {
-                    int currentLabelId = _labelRepository.GetLabelId(labelString.Trim());
+                    int currentLabelId = _labelRepository.GetLabelId(labelString.Trim(), Connection.DatabaseConnection);
                     var doubleIntItem = new DoubleIntItem
                     {
                         Value1 = currentLabelId,

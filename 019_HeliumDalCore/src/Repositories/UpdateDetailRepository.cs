@@ -1,30 +1,30 @@
-using Helium.Abstractions.Data;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Models;
 using Helium.Abstractions.Types;
 using Helium.Core.Utils;
-using Helium.Dal.Core.Constants;
+using static Helium.Dal.Core.Constants;
 using Helium.Dal.Core.Helpers;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Core.Types;
 using Helium.Utils;
-using ZalreLia.Abstractions.Extensions;
 using ZalreLia.Abstractions.Factories;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Types;
-using MySql.Data.MySqlClient;
+using MySqlConnector;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
+using FileSystemHelper = Helium.Core.Utils.FileSystemHelper;
 namespace Helium.Dal.Core.Repositories
 {
     public class UpdateDetailRepository : RepositoryBase, IUpdateDetailRepository
@@ -57,7 +57,7 @@ namespace Helium.Dal.Core.Repositories
         private readonly List<int> _affectedSubtrackIds = new List<int>();
         private List<AddAlbumItem> _foundPicturesFromTags = new List<AddAlbumItem>();
         public List<AddAlbumItem> FoundPicturesFromTags => _foundPicturesFromTags;
-        public List<string> DeletedArtists => _artistUpdater.DeletedArtists;
+        public HashSet<string> DeletedArtists => _artistUpdater.DeletedArtists;
 
         public List<int> AffectedSubtrackIds
         {
@@ -132,7 +132,7 @@ namespace Helium.Dal.Core.Repositories
         public HashSet<int> AffectedAlbumIds => new HashSet<int>(_affectedAlbums);
 
         public UpdateDetailRepository(IConnection connection,
-            ILog log, IUpdateDatabaseRepository updateDatabaseRepository,
+            IImLog log, IUpdateDatabaseRepository updateDatabaseRepository,
             IAlbumSummaryUpdaterRepository albumSummaryUpdater, IIMTagSettings tagSettings,
             IGeneralSettings generalSettings, IDatabaseHelpers databaseHelpers,
             IArtistUpdaterRepository _artistUpdater, IUserManager userManager,
@@ -153,7 +153,6 @@ namespace Helium.Dal.Core.Repositories
             _audioFileFactory = audioFileFactory;
             _artistDatabaseHelpers = artistDatabaseHelpers;
             _currentUser = currentUser;
-            log.SetClassName("UpdateDetailRepository");
         }
 
         /// <summary>
@@ -285,7 +284,7 @@ namespace Helium.Dal.Core.Repositories
         {
             foreach (var aa in albumIds)
             {
-                _albumSummaryUpdater.UpdateAlbumSummaryById(aa, null, false, string.Empty, string.Empty, false, string.Empty);
+                _albumSummaryUpdater.UpdateAlbumSummaryById(aa, null, false, 0, null, string.Empty, string.Empty, false, string.Empty);
             }
         }
 
@@ -338,7 +337,7 @@ namespace Helium.Dal.Core.Repositories
             _affectedSubtrackIds.Clear();
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.SqlCe:
+                case DatabaseTypes.SQLServerCompact:
                     // This identity query is run from RowUpdated, right after each insert on the
                     // same connection. That way it returns the id of the row just added.
                     cmdInsert = new SqlCeCommand("SELECT CAST(@@IDENTITY AS INT)", (SqlCeConnection)Connection.DatabaseConnection);
@@ -358,7 +357,7 @@ namespace Helium.Dal.Core.Repositories
                     };
 
                     break;
-                case DatabaseTypes.MSSql:
+                case DatabaseTypes.SQLServer:
                     cmdInsert = new SqlCommand("SELECT CAST(@@IDENTITY AS INT)", (SqlConnection)Connection.DatabaseConnection);
                     cmdInsert.CommandTimeout = TIMEOUT_VALUE;
                     daSqlServer = new SqlDataAdapter("SELECT current_track, total_tracks, artist, title, remix, subtitle, relyear, bpm, songlength, genre, mood, preference, situation, tempo, lyricist, composer, band_orch, conductor, current_cd, total_cds, obscure, parent_detail_id, recyear, TotalArtists, Album_ID, Album, Path, Filename, songoffset, ParentCurrentTrack, AlbumArtist, Vbr_Cbr, Bitrate, Frequency, PlayCounter, Copyright, Media, Produced, Publisher, AlbumSubtitle, Catalog_id, Albumversion, encoded_by, software_settings, addeddate, titlesortorder, artistsortorder, albumartistsortorder, albumsortorder, track_gain, album_gain FROM tblDetail WHERE Detail_id=-1",
@@ -375,7 +374,7 @@ namespace Helium.Dal.Core.Repositories
                         }
                     };
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     daMySql = new MySqlDataAdapter(
                         "SELECT current_track, total_tracks, artist, title, remix, subtitle, relyear, bpm, songlength, genre, mood, preference, situation, tempo, lyricist, composer, band_orch, conductor, current_cd, total_cds, obscure, parent_detail_id, recyear, TotalArtists, Album_ID, Album, Path, Filename, songoffset, ParentCurrentTrack, AlbumArtist, Vbr_Cbr, Bitrate, Frequency, PlayCounter, Copyright, Media, Produced, Publisher, AlbumSubtitle, Catalog_id, Albumversion, encoded_by, software_settings, addeddate, titlesortorder, artistsortorder, albumartistsortorder, albumsortorder, track_gain, album_gain FROM tblDetail WHERE Detail_id=-1",
                         (MySqlConnection)Connection.DatabaseConnection);
@@ -421,13 +420,13 @@ namespace Helium.Dal.Core.Repositories
                     // that row's id.
                     switch (Connection.DatabaseType)
                     {
-                        case DatabaseTypes.SqlCe:
+                        case DatabaseTypes.SQLServerCompact:
                             daSqlCe.Update(dt);
                             break;
-                        case DatabaseTypes.MSSql:
+                        case DatabaseTypes.SQLServer:
                             daSqlServer.Update(dt);
                             break;
-                        case DatabaseTypes.MySql:
+                        case DatabaseTypes.MySQL:
                             daMySql.Update(dt);
                             break;
                     }
@@ -536,7 +535,7 @@ namespace Helium.Dal.Core.Repositories
             }
             catch (Exception ex)
             {
-                Log.Error("RemoveTracksDalEx: " + ex.Message + " st: " + ex.StackTrace, false);
+                Log.Error("RemoveTracksDalEx: " + ex.Message + " st: " + ex.StackTrace);
             }
         }
 
@@ -574,7 +573,7 @@ namespace Helium.Dal.Core.Repositories
 
             // On MySQL the id is written back as an int. A byte read from the reader then goes
             // into the row with the type the update command expects.
-            if (_connection.DatabaseType == DatabaseTypes.MySql)
+            if (_connection.DatabaseType == DatabaseTypes.MySQL)
                 row[0] = detailId;
 
             row[1] = albumId;
@@ -694,7 +693,7 @@ namespace Helium.Dal.Core.Repositories
 
             var bo = af.AlbumArtist;
             // if we have an itunes file and our parameter for using itunes tags is set then:
-            if (af.ActiveFileType == AudioFileTypes.Mp3 && _tagSettings.StoreITunesTags)
+            if (af.ActiveFileType == AudioFileTypes.MPEG && _tagSettings.StoreITunesTags)
             {
                 // bo: if our id3 band_orchestra is null or empty:
                 if (string.IsNullOrEmpty(af.BandOrchestra))
@@ -929,7 +928,7 @@ namespace Helium.Dal.Core.Repositories
                         // Path.Combine builds the full cache path, and string.Format leaves it
                         // unchanged unless it contains braces.
                         imagename = string.Format(Path.Combine(imageCache, imagename));
-                        _pictureCacheHelper.CreateImageCache(newPathFilename, imagename, "no-album.jpg", ImageCacheTypes.AlbumArt);
+                        _pictureCacheHelper.CreateImageCache(newPathFilename, imagename, "no-album.jpg", ImageCacheTypes.Album);
                     }
                 }
             }
@@ -1023,20 +1022,27 @@ namespace Helium.Dal.Core.Repositories
         {
             var filename = Path.GetFileName(fullFilename);
             var path = Path.GetDirectoryName(fullFilename);
+            // SQLite and PostgreSQL have no data adapter here: the row is written with a
+            // parameterised update instead.
+            if (Connection.DatabaseType == DatabaseTypes.SQLite || Connection.DatabaseType == DatabaseTypes.PostgreSQL)
+            {
+                UpdateItemByParameters(fullFilename, true);
+                return;
+            }
             SqlCeDataAdapter daSqlCe = null;
             SqlDataAdapter daSqlServer = null;
             MySqlDataAdapter daMySql = null;
             var sql = string.Empty;
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.SqlCe:
+                case DatabaseTypes.SQLServerCompact:
                     sql = string.Format("SELECT Detail_ID, Album_ID, Parent_Detail_ID, songoffset, path, filename, artist, title, subtitle, album, remix, recyear, songlength, filesize, bpm, genre, tags, current_track, total_tracks, current_cd, total_cds, vbr_cbr, bitrate, frequency, tempo, mood, preference, situation, artistsortorder, titlesortorder, albumsortorder, ItemType, comment, composer, copyright, encoded_by, media, produced, publisher, relyear, software_settings, lyricist, AlbumSubtitle, lang, org_artist, org_title, org_lyricist, orgyear, pics, band_orch, conductor, mixmaster, HasMultipleComments, releasetype, Quality, PartOfSeries, AlbumArtist, grouping, catalog_id, AddedDate, isrc, PlayCounter, LastPlayed, TotalArtists, FileOwner, Obscure, AlbumArtistSortOrder, track_gain, album_gain, custom1, custom2, custom3, custom4, custom5, custom6, custom7, custom8, custom9, custom10, haslyrics, tkey, isdirty, ModifiedDate, AlbumVersion, LastModified, ParentCurrentTrack  FROM tblDetail WHERE Path={0} AND Filename={1}",
                         _databaseHelpers.QuotedArg(path), _databaseHelpers.QuotedArg(filename));
                     daSqlCe = new SqlCeDataAdapter(sql, (SqlCeConnection)Connection.DatabaseConnection);
                     var cbSqlCe = new SqlCeCommandBuilder(daSqlCe);
                     daSqlCe.UpdateCommand = cbSqlCe.GetUpdateCommand();
                     break;
-                case DatabaseTypes.MSSql:
+                case DatabaseTypes.SQLServer:
                     sql = string.Format("SELECT Detail_ID, Album_ID, Parent_Detail_ID, songoffset, path, filename, artist, title, subtitle, album, remix, recyear, songlength, filesize, bpm, genre, tags, current_track, total_tracks, current_cd, total_cds, vbr_cbr, bitrate, frequency, tempo, mood, preference, situation, artistsortorder, titlesortorder, albumsortorder, ItemType, comment, composer, copyright, encoded_by, media, produced, publisher, relyear, software_settings, lyricist, AlbumSubtitle, lang, org_artist, org_title, org_lyricist, orgyear, pics, band_orch, conductor, mixmaster, HasMultipleComments, releasetype, Quality, PartOfSeries, AlbumArtist, grouping, catalog_id, AddedDate, isrc, PlayCounter, LastPlayed, TotalArtists, FileOwner, Obscure, AlbumArtistSortOrder, track_gain, album_gain, custom1, custom2, custom3, custom4, custom5, custom6, custom7, custom8, custom9, custom10, haslyrics, tkey, isdirty, ModifiedDate, AlbumVersion, LastModified, ParentCurrentTrack  FROM tblDetail WHERE Path={0} AND Filename={1}",
                         _databaseHelpers.QuotedArg(path), _databaseHelpers.QuotedArg(filename));
                     daSqlServer = new SqlDataAdapter("SELECT Detail_ID, Album_ID, Parent_Detail_ID, songoffset, path, filename, artist, title, subtitle, album, remix, recyear, songlength, filesize, bpm, genre, tags, current_track, total_tracks, current_cd, total_cds, vbr_cbr, bitrate, frequency, tempo, mood, preference, situation, artistsortorder, titlesortorder, albumsortorder, ItemType, comment, composer, copyright, encoded_by, media, produced, publisher, relyear, software_settings, lyricist, AlbumSubtitle, lang, org_artist, org_title, org_lyricist, orgyear, pics, band_orch, conductor, mixmaster, HasMultipleComments, releasetype, Quality, PartOfSeries, AlbumArtist, grouping, catalog_id, AddedDate, isrc, PlayCounter, LastPlayed, TotalArtists, FileOwner, Obscure, AlbumArtistSortOrder, track_gain, album_gain, custom1, custom2, custom3, custom4, custom5, custom6, custom7, custom8, custom9, custom10, haslyrics, tkey, isdirty, ModifiedDate, AlbumVersion, LastModified, ParentCurrentTrack  FROM tblDetail WHERE Detail_ID=-1",
@@ -1046,7 +1052,7 @@ namespace Helium.Dal.Core.Repositories
                     daSqlServer.UpdateCommand.CommandTimeout = TIMEOUT_VALUE;
                     break;
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     sql = string.Format("SELECT Detail_ID, Album_ID, Parent_Detail_ID, songoffset, path, filename, artist, title, subtitle, album, remix, recyear, songlength, filesize, bpm, genre, tags, current_track, total_tracks, current_cd, total_cds, vbr_cbr, bitrate, frequency, tempo, mood, preference, situation, artistsortorder, titlesortorder, albumsortorder, ItemType, comment, composer, copyright, encoded_by, media, produced, publisher, relyear, software_settings, lyricist, AlbumSubtitle, lang, org_artist, org_title, org_lyricist, orgyear, pics, band_orch, conductor, mixmaster, HasMultipleComments, releasetype, Quality, PartOfSeries, AlbumArtist, grouping, catalog_id, AddedDate, isrc, PlayCounter, LastPlayed, TotalArtists, FileOwner, Obscure, AlbumArtistSortOrder, track_gain, album_gain, custom1, custom2, custom3, custom4, custom5, custom6, custom7, custom8, custom9, custom10, haslyrics, tkey, isdirty, ModifiedDate, AlbumVersion, LastModified, ParentCurrentTrack  FROM tblDetail WHERE Path={0} AND Filename={1}",
                         _databaseHelpers.QuotedArg(path), _databaseHelpers.QuotedArg(filename));
                     daMySql = new MySqlDataAdapter("SELECT Detail_ID, Album_ID, Parent_Detail_ID, songoffset, path, filename, artist, title, subtitle, album, remix, recyear, songlength, filesize, bpm, genre, tags, current_track, total_tracks, current_cd, total_cds, vbr_cbr, bitrate, frequency, tempo, mood, preference, situation, artistsortorder, titlesortorder, albumsortorder, ItemType, comment, composer, copyright, encoded_by, media, produced, publisher, relyear, software_settings, lyricist, AlbumSubtitle, lang, org_artist, org_title, org_lyricist, orgyear, pics, band_orch, conductor, mixmaster, HasMultipleComments, releasetype, Quality, PartOfSeries, AlbumArtist, grouping, catalog_id, AddedDate, isrc, PlayCounter, LastPlayed, TotalArtists, FileOwner, Obscure, AlbumArtistSortOrder, track_gain, album_gain, custom1, custom2, custom3, custom4, custom5, custom6, custom7, custom8, custom9, custom10, haslyrics, tkey, isdirty, ModifiedDate, AlbumVersion, LastModified, ParentCurrentTrack  FROM tblDetail WHERE Detail_ID=-1",
@@ -1076,23 +1082,110 @@ namespace Helium.Dal.Core.Repositories
                 }
                 catch (Exception ex)
                 {
-                    Log.Error("Unable to update track: " + ex.Message + " st: " + ex.StackTrace, false);
+                    Log.Error("Unable to update track: " + ex.Message + " st: " + ex.StackTrace);
                 }
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.SqlCe:
+                    case DatabaseTypes.SQLServerCompact:
                         daSqlCe.Update(dt);
                         break;
 
-                    case DatabaseTypes.MSSql:
+                    case DatabaseTypes.SQLServer:
                         daSqlServer.Update(dt);
                         break;
 
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         daMySql.Update(dt);
                         break;
                 }
             }
+        }
+
+        /// <summary>
+        /// The parameterised form of UpdateItemByFilename/UpdateRow: refreshes the top-level row of
+        /// the file from its tags and queues the same artist, genre, label, picture and album work.
+        /// </summary>
+        private void UpdateItemByParameters(string fullFilename, bool updateArtists)
+        {
+            var detailId = -1;
+            var albumId = -1;
+            var hasSubTracks = 0;
+            var bitsPerSample = 0;
+            using (var con = GetConnection)
+            {
+                using (var reader = ExecuteReader(Sql.UpdateDetailSqlRepository.GetBasicTrackInformation(), con, new List<DatabaseParameter>
+                       {
+                           new DatabaseParameter("@path", Path.GetDirectoryName(fullFilename)),
+                           new DatabaseParameter("@filename", Path.GetFileName(fullFilename))
+                       }))
+                {
+                    if (reader.Read())
+                    {
+                        detailId = GetDbInteger(reader, 0, -1);
+                        albumId = GetDbInteger(reader, 1, -1);
+                        hasSubTracks = GetDbInteger(reader, 2, 0);
+                        bitsPerSample = GetDbInteger(reader, 3, 0);
+                    }
+                }
+            }
+
+            // No matching row: nothing to update.
+            if (detailId == -1) return;
+
+            var af = _audioFileFactory.Create();
+            af.LoadFile(fullFilename, false);
+            // An unreadable file leaves the row untouched.
+            if (!af.IsValid) return;
+
+            if (!_affectedAlbums.Contains(albumId))
+                _affectedAlbums.Add(albumId);
+
+            var subtrackManager = new SubtrackManager();
+            var (parameters, holder) = AddingHelpers.FillDetailFieldsForUpdate(af, _multipleArtists, bitsPerSample, _tagSettings, fullFilename, subtrackManager);
+            ExecNonQuery(parameters.GetUpdateStatement(detailId, Connection.DatabaseType), parameters.Where(x => x.Include));
+
+            if (!string.IsNullOrEmpty(af.Biography) && !_artistDatabaseHelpers.Biographies.ContainsKey(holder.Artist))
+                _artistDatabaseHelpers.Biographies.Add(holder.Artist, af.Biography);
+
+            if (updateArtists)
+            {
+                UpdateAffectedArtists(detailId);
+                _artistDatabaseHelpers.AddMultipleArtistsToDatabase(detailId, _multipleArtists, Connection);
+            }
+
+            if (hasSubTracks == 1)
+                DeleteSubtracksForTrack(detailId);
+            if (holder.HasSubtracks && subtrackManager.SubtracksHaveLength)
+                AddSubtracks(detailId, af.Subtracks, holder.Album, af, null, albumId);
+
+            _labelDetailList.Add(new DetailLabelItem { DetailId = detailId, Label = holder.AddedLabel });
+            _genreDetailList.Add(new DetailGenreItem { DetailId = detailId, Genre = af.Genre });
+
+            HandlePictures(af, albumId);
+
+            var fi = new AddFileItem()
+            {
+                DetailId = detailId,
+                AlbumId = -1,
+                Album = holder.Album,
+                Filename = fullFilename,
+                Artist = holder.Artist,
+                AlbumVersion = holder.AlbumVersion,
+                AlbumLabel = holder.AddedLabel,
+                AlbumArtist = holder.AlbumArtist,
+                ArtistSortOrder = holder.ArtistSortOrder,
+                AlbumArtistSortOrder = holder.AlbumArtistSortOrder,
+                AlbumSubtitle = holder.AlbumSubtitle,
+                Path = Path.GetDirectoryName(fullFilename)
+            };
+            fi.IsCdPath = FileSystemHelper.IsCDPath(fi.Path);
+            if (fi.IsCdPath)
+            {
+                fi.OriginalPath = fi.Path;
+                fi.Path = FileSystemHelper.GetShortenedCdPath(fi.Path);
+            }
+
+            _addedFiles.Add(fi);
         }
 
         /// <summary>
@@ -1139,14 +1232,14 @@ namespace Helium.Dal.Core.Repositories
             DbCommand cmd = null;
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.SqlCe:
+                case DatabaseTypes.SQLServerCompact:
                     cmd = new SqlCeCommand(sql, (SqlCeConnection)Connection.DatabaseConnection);
                     break;
-                case DatabaseTypes.MSSql:
+                case DatabaseTypes.SQLServer:
                     cmd = new SqlCommand(sql, (SqlConnection)Connection.DatabaseConnection);
                     cmd.CommandTimeout = TIMEOUT_VALUE;
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     cmd = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                     break;
             }
@@ -1155,15 +1248,15 @@ namespace Helium.Dal.Core.Repositories
 
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.SqlCe:
+                case DatabaseTypes.SQLServerCompact:
                     ((SqlCeCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                     ((SqlCeCommand)cmd).Parameters.AddWithValue("@lyrics", lyrics);
                     break;
-                case DatabaseTypes.MSSql:
+                case DatabaseTypes.SQLServer:
                     ((SqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                     ((SqlCommand)cmd).Parameters.AddWithValue("@lyrics", lyrics);
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     ((MySqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                     ((MySqlCommand)cmd).Parameters.AddWithValue("@lyrics", lyrics);
                     break;
@@ -1231,7 +1324,7 @@ namespace Helium.Dal.Core.Repositories
             }
             catch (Exception ex)
             {
-                Log.Error("Unable to read file: " + cacheFile + " msg: " + ex.Message, false);
+                Log.Error("Unable to read file: " + cacheFile + " msg: " + ex.Message);
                 return;
             }
 
@@ -1249,20 +1342,20 @@ namespace Helium.Dal.Core.Repositories
                     var sql = string.Empty;
                     switch (Connection.DatabaseType)
                     {
-                        case DatabaseTypes.SqlCe:
+                        case DatabaseTypes.SQLServerCompact:
                             sql = string.Format("SELECT Detail_ID, Album_ID, Parent_Detail_ID, songoffset, path, filename, artist, title, subtitle, album, remix, recyear, songlength, filesize, bpm, genre, tags, current_track, total_tracks, current_cd, total_cds, vbr_cbr, bitrate, frequency, tempo, mood, preference, situation, artistsortorder, titlesortorder, albumsortorder, ItemType, comment, composer, copyright, encoded_by, media, produced, publisher, relyear, software_settings, lyricist, AlbumSubtitle, lang, org_artist, org_title, org_lyricist, orgyear, pics, band_orch, conductor, mixmaster, HasMultipleComments, releasetype, Quality, PartOfSeries, AlbumArtist, grouping, catalog_id, AddedDate, isrc, PlayCounter, LastPlayed, TotalArtists, FileOwner, Obscure, AlbumArtistSortOrder, track_gain, album_gain, custom1, custom2, custom3, custom4, custom5, custom6, custom7, custom8, custom9, custom10, haslyrics, tkey, isdirty, ModifiedDate, AlbumVersion, LastModified, ParentCurrentTrack  FROM tblDetail WHERE Detail_ID={0}", detailId);
                             daSqlCE = new SqlCeDataAdapter(sql, (SqlCeConnection)conSql.DatabaseConnection);
                             var cbSqlCE = new SqlCeCommandBuilder(daSqlCE);
                             daSqlCE.UpdateCommand = cbSqlCE.GetUpdateCommand();
                             break;
-                        case DatabaseTypes.MSSql:
+                        case DatabaseTypes.SQLServer:
                             sql = string.Format("SELECT Detail_ID, Album_ID, Parent_Detail_ID, songoffset, path, filename, artist, title, subtitle, album, remix, recyear, songlength, filesize, bpm, genre, tags, current_track, total_tracks, current_cd, total_cds, vbr_cbr, bitrate, frequency, tempo, mood, preference, situation, artistsortorder, titlesortorder, albumsortorder, ItemType, comment, composer, copyright, encoded_by, media, produced, publisher, relyear, software_settings, lyricist, AlbumSubtitle, lang, org_artist, org_title, org_lyricist, orgyear, pics, band_orch, conductor, mixmaster, HasMultipleComments, releasetype, Quality, PartOfSeries, AlbumArtist, grouping, catalog_id, AddedDate, isrc, PlayCounter, LastPlayed, TotalArtists, FileOwner, Obscure, AlbumArtistSortOrder, track_gain, album_gain, custom1, custom2, custom3, custom4, custom5, custom6, custom7, custom8, custom9, custom10, haslyrics, tkey, isdirty, ModifiedDate, AlbumVersion, LastModified, ParentCurrentTrack  FROM tblDetail WHERE Detail_ID={0}", detailId);
                             daSqlServer = new SqlDataAdapter(sql, (SqlConnection)conSql.DatabaseConnection);
                             var cbSqlServer = new SqlCommandBuilder(daSqlServer);
                             daSqlServer.UpdateCommand = cbSqlServer.GetUpdateCommand();
                             break;
 
-                        case DatabaseTypes.MySql:
+                        case DatabaseTypes.MySQL:
                             sql = string.Format("SELECT Detail_ID, Album_ID, Parent_Detail_ID, songoffset, path, filename, artist, title, subtitle, album, remix, recyear, songlength, filesize, bpm, genre, tags, current_track, total_tracks, current_cd, total_cds, vbr_cbr, bitrate, frequency, tempo, mood, preference, situation, artistsortorder, titlesortorder, albumsortorder, ItemType, comment, composer, copyright, encoded_by, media, produced, publisher, relyear, software_settings, lyricist, AlbumSubtitle, lang, org_artist, org_title, org_lyricist, orgyear, pics, band_orch, conductor, mixmaster, HasMultipleComments, releasetype, Quality, PartOfSeries, AlbumArtist, grouping, catalog_id, AddedDate, isrc, PlayCounter, LastPlayed, TotalArtists, FileOwner, Obscure, AlbumArtistSortOrder, track_gain, album_gain, custom1, custom2, custom3, custom4, custom5, custom6, custom7, custom8, custom9, custom10, haslyrics, tkey, isdirty, ModifiedDate, AlbumVersion, LastModified, ParentCurrentTrack  FROM tblDetail WHERE Detail_ID={0}", detailId);
                             daMySql = new MySqlDataAdapter(sql, (MySqlConnection)conSql.DatabaseConnection);
                             var cbMySql = new MySqlCommandBuilder(daMySql)
@@ -1282,22 +1375,22 @@ namespace Helium.Dal.Core.Repositories
                             UpdateRow(dt.Rows[0], audioFile, dt, fullFilename, updateArtists);
                             switch (Connection.DatabaseType)
                             {
-                                case DatabaseTypes.SqlCe:
+                                case DatabaseTypes.SQLServerCompact:
                                     daSqlCE.Update(dt);
                                     break;
 
-                                case DatabaseTypes.MSSql:
+                                case DatabaseTypes.SQLServer:
                                     daSqlServer.Update(dt);
                                     break;
 
-                                case DatabaseTypes.MySql:
+                                case DatabaseTypes.MySQL:
                                     daMySql.Update(dt);
                                     break;
                             }
                         }
                         catch (Exception ex)
                         {
-                            Log.Error("UpdateItemByCache: " + ex.Message + " st:" + ex.StackTrace, false);
+                            Log.Error("UpdateItemByCache: " + ex.Message + " st:" + ex.StackTrace);
                         }
                     }
                 }
@@ -1327,6 +1420,79 @@ namespace Helium.Dal.Core.Repositories
             _artistUpdater.Cancellation = Cancellation;
             await _artistUpdater.PopulateArtistRatings();
             await _artistUpdater.UpdateArtistTable(null, false);
+        }
+
+        /// <summary>
+        /// The form the current interface names; artist names are bound to ids later by the
+        /// artist updater, so getArtistIdFunc is not needed here.
+        /// </summary>
+        public void UpdateItemByCache(string cacheFile, string fullFilename, int detailId, Func<string, int> getArtistIdFunc, bool updateArtists = true)
+        {
+            UpdateItemByCache(cacheFile, fullFilename, detailId, updateArtists);
+        }
+
+        public void AddAffectedAlbumid(int albumId)
+        {
+            _affectedAlbums.Add(albumId);
+        }
+
+        /// <summary>
+        /// This repository collects no external id references, so there is nothing to write.
+        /// </summary>
+        public Task AddAllIdRefs()
+        {
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Rebuilds the album artist links of the affected albums.
+        /// </summary>
+        public void EnsureAlbumArtists()
+        {
+            foreach (var albumId in _affectedAlbums.ToList())
+                ExecNonQuery(Sql.UpdateDetailSqlRepository.DeleteFromArtistXAlbums(), new List<DatabaseParameter> { new DatabaseParameter("@albumid", albumId) });
+
+            AddAlbumsCrossArtists();
+        }
+
+        /// <summary>
+        /// Links each affected album to the artists of its tracks' album artist, in order.
+        /// </summary>
+        public void AddAlbumsCrossArtists()
+        {
+            var (parameters, sql) = AddingHelpers.AddAlbumsCrossArtistsParameters();
+            foreach (var albumId in _affectedAlbums.ToList())
+            {
+                var albumArtist = ExecuteScalarAsString(Sql.UpdateDetailSqlRepository.GetAlbumArtist(), new List<DatabaseParameter> { new DatabaseParameter("@albumid", albumId) });
+                var artists = new MultipleArtists();
+                artists.Populate(albumArtist, string.Empty, string.Empty);
+                for (var i = 0; i < artists.Count; i++)
+                {
+                    var item = artists.GetItem(i);
+                    var artistId = ExecuteScalarAsInt("SELECT Artist_ID FROM tblArtists WHERE ArtistName=@name", new List<DatabaseParameter> { new DatabaseParameter("@name", item.Artist) });
+                    if (artistId == -1) continue;
+                    AddingHelpers.FillAlbumsCrossArtists(parameters, artistId, albumId, item.Command ?? string.Empty, i);
+                    ExecNonQuery(sql, parameters);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The artist of the album's tracks; several different artists give the various artists
+        /// text, none an empty string.
+        /// </summary>
+        public string GetAlbumArtistFromDetail(int albumId, IDbConnection con, DatabaseTypes databaseType)
+        {
+            var artists = new List<string>();
+            using (var conn = GetConnection)
+            using (var reader = ExecuteReader(Sql.UpdateDetailSqlRepository.GetAlbumArtistFromDetailByAlbumId(), conn, new List<DatabaseParameter> { new DatabaseParameter("@albumid", albumId) }))
+            {
+                while (reader.Read())
+                    artists.Add(GetDbString(reader, 0, ""));
+            }
+
+            if (artists.Count == 0) return string.Empty;
+            return artists.Count == 1 ? artists[0] : _generalSettings.VariousArtists;
         }
 
         /// <summary>

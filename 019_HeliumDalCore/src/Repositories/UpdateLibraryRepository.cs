@@ -16,6 +16,8 @@ using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Core.Types;
 using Helium.Utils;
 
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
+using FileSystemHelper = Helium.Core.Utils.FileSystemHelper;
 namespace Helium.Dal.Core.Repositories
 {
     public class UpdateLibraryRepository : RepositoryBase, IUpdateLibrary
@@ -26,7 +28,7 @@ namespace Helium.Dal.Core.Repositories
         private readonly IArtistDatabaseHelpers _artistDatabaseHelpers;
         private readonly IGeneralSettings _generalSettings;
         private readonly IAlbumSummaryUpdaterRepository _albumSummaryUpdater;
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
         #region valiables
 
@@ -40,7 +42,7 @@ namespace Helium.Dal.Core.Repositories
         private const int FLD_ALBUM_ID = 7;
         private const int FLD_MIXMASTER = 8;
 
-        public List<string> DeletedArtists
+        public HashSet<string> DeletedArtists
         {
             get { return _updateDetailRepository.DeletedArtists; }
         }
@@ -75,12 +77,13 @@ namespace Helium.Dal.Core.Repositories
         private readonly List<SynchronizeItem> _newFilesList = new List<SynchronizeItem>();
         private readonly List<string> _existingFilesList = new List<string>();
         private readonly List<int> _affectedTrackIds = new List<int>();
+        private Func<string, bool> _isInQueue;
 
         #endregion
 
         public UpdateLibraryRepository(
             IConnection connection,
-            ILog log,
+            IImLog log,
             IUpdateDetailRepository updateDetailRepository,
             IUpdateDatabaseRepository updateDatabaseRepository,
             IDatabaseHelpers databaseHelpers,
@@ -97,7 +100,6 @@ namespace Helium.Dal.Core.Repositories
             _log = log;
             // The genre and label managers are reset so that each repository instance starts from
             // an empty cache.
-            _log.SetClassName("UpdateLibraryRepository");
 
             DeletedAlbums = new List<int>();
             DeletedTracks = new List<int>();
@@ -156,8 +158,18 @@ namespace Helium.Dal.Core.Repositories
         /// the paths of new files so the caller can import them, and it does not insert them. The
         /// per-run lists are cleared at the start, so one instance can be reused.
         /// </summary>
-        public async Task<List<string>> PerformUpdate(List<string> paths, List<string> filters)
+        public Task<List<string>> PerformUpdate(List<string> paths, List<string> filters)
         {
+            return PerformUpdate(paths, filters, null);
+        }
+
+        /// <summary>
+        /// As PerformUpdate; files for which isInQueue returns true (already queued elsewhere) are
+        /// neither refreshed nor reported as new.
+        /// </summary>
+        public async Task<List<string>> PerformUpdate(List<string> paths, List<string> filters, Func<string, bool> isInQueue)
+        {
+            _isInQueue = isInQueue;
             _updateDetailRepository.ClearStaticData();
             _artistDatabaseHelpers.ClearData();
 
@@ -179,7 +191,7 @@ namespace Helium.Dal.Core.Repositories
             }
             catch (Exception ex)
             {
-                Log.Error("Excption: " + ex + " st:" + ex.StackTrace, false);
+                Log.Error("Excption: " + ex + " st:" + ex.StackTrace);
             }
 
             Log.Info("Update(4)");
@@ -199,6 +211,72 @@ namespace Helium.Dal.Core.Repositories
                 res.Add(item.Filename);
 
             return res;
+        }
+
+        /// <summary>
+        /// Refreshes the given files only: files with a track are re-read when changed on disk
+        /// (or always with forced sync), files of the given types without a track are returned as
+        /// new. Missing files are not removed here.
+        /// </summary>
+        public async Task<List<string>> PerformUpdateFiles(List<string> files, List<string> filters, Func<string, bool> isInQueue)
+        {
+            _updateDetailRepository.ClearStaticData();
+            _artistDatabaseHelpers.ClearData();
+            _isInQueue = isInQueue;
+
+            _newFilesList.Clear();
+            _deleteList.Clear();
+            _updateList.Clear();
+            _existingFilesList.Clear();
+            DeletedTracks.Clear();
+
+            PopulateExistingArtists();
+
+            foreach (var file in files)
+            {
+                if (!File.Exists(file)) continue;
+
+                var detailId = -1;
+                var lastModified = DateTime.MinValue;
+                using (var conn = GetConnection)
+                {
+                    using (var reader = ExecuteReader(Sql.UpdateLibrarySqlRepository.GetSpecificFile(), conn, new List<DatabaseParameter>
+                           {
+                               new DatabaseParameter("@path", Path.GetDirectoryName(file)),
+                               new DatabaseParameter("@filename", Path.GetFileName(file))
+                           }))
+                    {
+                        if (reader.Read())
+                        {
+                            lastModified = GetDbDateTime(reader, 1);
+                            detailId = GetDbInteger(reader, 4, 0, -1);
+                        }
+                    }
+                }
+
+                if (detailId == -1)
+                {
+                    if (filters == null || filters.Contains(Path.GetExtension(file), StringComparer.OrdinalIgnoreCase))
+                    {
+                        if (isInQueue == null || !isInQueue(file))
+                            _newFilesList.Add(new SynchronizeItem { Filename = file, LastModified = File.GetLastWriteTime(file), FileSize = new FileInfo(file).Length, DetailId = -1 });
+                    }
+                    continue;
+                }
+
+                _updateList.Add(new SynchronizeItem
+                {
+                    Filename = file,
+                    DetailId = detailId,
+                    LastModified = lastModified,
+                    NeedsUpdate = (File.GetLastWriteTime(file) - lastModified).TotalSeconds > 1
+                });
+            }
+
+            UpdateFiles();
+            await _updateDetailRepository.UpdateArtistInformation();
+
+            return _newFilesList.Select(x => x.Filename).ToList();
         }
 
         private void FindAllExistingFiles(IReadOnlyCollection<string> paths)
@@ -230,7 +308,7 @@ namespace Helium.Dal.Core.Repositories
             path += "%";
 
             string qpath = _databaseHelpers.QuotedStr(path);
-            if (_connection.DatabaseType == DatabaseTypes.MySql)
+            if (_connection.DatabaseType == DatabaseTypes.MySQL)
                 qpath = _databaseHelpers.QuotedStr(path).Replace(@"\", @"\\\\");
 
             string sql = string.Format("SELECT filename, LastModified, filesize, path, detail_id, totalartists, artist, album_id, mixmaster FROM tblDetail WHERE path LIKE {0} AND Parent_Detail_ID IS NULL ",
@@ -295,7 +373,7 @@ namespace Helium.Dal.Core.Repositories
                             }
                             catch (Exception e)
                             {
-                                Log.Error("CannotRemoveItem: " + e.Message, false);
+                                Log.Error("CannotRemoveItem: " + e.Message);
                             }
                         }
                         // Every database row under the root is recorded here, whether its file was
@@ -328,6 +406,8 @@ namespace Helium.Dal.Core.Repositories
                 }
 
                 count++;
+
+                if (_isInQueue != null && _isInQueue(item.Filename)) continue;
 
                 bool needsUpdate = item.NeedsUpdate;
                 // With forced sync on, every existing file is re-read, whatever its timestamp.
@@ -396,6 +476,7 @@ namespace Helium.Dal.Core.Repositories
                         // a file whose name differs from the database only in case is not added
                         // again.
                         if (newpaths.Contains(file, StringComparer.OrdinalIgnoreCase)) continue;
+                        if (_isInQueue != null && _isInQueue(file)) continue;
                         try
                         {
                             var fls = new FileInfo(file).Length;
@@ -426,7 +507,7 @@ namespace Helium.Dal.Core.Repositories
                         wPath += "%";
 
                         string qpath = _databaseHelpers.QuotedStr(wPath);
-                        if (_connection.DatabaseType == DatabaseTypes.MySql)
+                        if (_connection.DatabaseType == DatabaseTypes.MySQL)
                             qpath = _databaseHelpers.QuotedStr(wPath).Replace(@"\", @"\\\\");
 
                         string sql =
@@ -641,7 +722,7 @@ namespace Helium.Dal.Core.Repositories
         public void UpdateAlbumSummaryForRenamedFiles(IEnumerable<RenamedFile> files, HashSet<int> affectedAlbums)
         {
             foreach (var albumId in affectedAlbums)
-                _albumSummaryUpdater.UpdateAlbumSummaryById(albumId, null);
+                _albumSummaryUpdater.UpdateAlbumSummaryById(albumId, null, false, 0, null);
         }
 
         public List<string> GetRootPaths

@@ -199,7 +199,7 @@ namespace Helium.Dal.Core.Types
         /// because it is inserted without further change.
         /// </summary>
         public static string GetSqlFromSimpleSearchFields(List<SimpleSearchField> fields, string quotedArg, string arg, bool exactMatches,
-            WeltaVan.DatabaseTypes databaseType)
+            Helium.Abstractions.Types.DatabaseTypes databaseType)
         {
             //using quotedArg to enable escaping and invisibility to injection 
             //    e.g. important when arg contains single quote/escape character
@@ -246,7 +246,7 @@ namespace Helium.Dal.Core.Types
                             // PostgreSQL gets ILIKE and every other database type gets LIKE.
                             // Partial matching relies on the wildcards already present in
                             // quotedArg.
-                            string sLike = databaseType == WeltaVan.DatabaseTypes.DBPostgreSQL ? "ILIKE" : "LIKE";
+                            string sLike = databaseType == Helium.Abstractions.Types.DatabaseTypes.PostgreSQL ? "ILIKE" : "LIKE";
                             sLine = $"lower({sField}) {sLike} {quotedArg} ";
                         }
                         lines.Add(sLine);

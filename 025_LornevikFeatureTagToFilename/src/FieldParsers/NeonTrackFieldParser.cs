@@ -1,7 +1,7 @@
 using System.Globalization;
 using Helium.Abstractions.Interfaces.TagToFilename;
 using Lornevik.Feature.TagToFilename.FieldParsers.Base;
-using NeonScripting;
+using Helium.Abstractions.Interfaces.Models;
 
 namespace Lornevik.Feature.TagToFilename.FieldParsers;
 
@@ -91,7 +91,7 @@ public class NeonTrackFieldParser : FieldParserBase
                 // the placeholder text, if any, is used.
                 return BuildField(field, track.Bitrate, false);
             case "BPM":
-                return BuildField(field, track.Bpm, false);
+                return BuildField(field, (int)track.Bpm, false);
             case "COMMENT":
                 return BuildField(field, track.Comment);
             case "COMPOSER":

@@ -2,7 +2,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Lornevik.Feature.TagToFilename.FieldParsers;
 using Lornevik.Feature.TagToFilename.TemplateStringParsers.Base;
-using NeonScripting;
+using Helium.Abstractions.Interfaces.Models;
 
 namespace Lornevik.Feature.TagToFilename.TemplateStringParsers
 {

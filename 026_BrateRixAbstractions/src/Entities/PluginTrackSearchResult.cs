@@ -25,5 +25,7 @@ namespace BrateRix.Abstractions.Entities
         public string Barcode { get; set; }
         public string ThumbnailUrl { get; set; }
         public string ResourceUrl { get; set; }
+        public string Artist { get; set; }
+        public string Album { get; set; }
     }
 }

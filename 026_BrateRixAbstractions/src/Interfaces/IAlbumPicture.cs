@@ -8,8 +8,8 @@ namespace BrateRix.Abstractions.Interfaces
     {
         /// <summary>
         /// Images are reported through updateAction as they are found; the task itself returns
-        /// nothing.
+        /// nothing. extraData is passed through from the host as is; a plug-in may ignore it.
         /// </summary>
-        Task GetAlbumPicture(PluginAlbum album, CancellationToken ct, System.Action<PluginImage> updateAction);
+        Task GetAlbumPicture(PluginAlbum album, CancellationToken ct, System.Action<PluginImage> updateAction, string extraData);
     }
 }

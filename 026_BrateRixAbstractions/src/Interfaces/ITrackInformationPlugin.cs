@@ -1,6 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 using BrateRix.Abstractions.Entities;
+using BrateRix.Abstractions.Entities.Enums;
 
 namespace BrateRix.Abstractions.Interfaces
 {
@@ -15,5 +16,11 @@ namespace BrateRix.Abstractions.Interfaces
         Task GetTrackInformationSearch(string title, string artist, string extraData, int page, ITrackCallback callback);
 
         Task<PluginAlbumInformation> GetTrackInformationResult(string id, string data, CancellationToken ct);
+
+        /// <summary>
+        /// Album and tracks for an external id (e.g. a CD's disc id); idType says which id system
+        /// the id belongs to.
+        /// </summary>
+        Task<PluginAlbumInformation> GetAlbumInformation(string id, PluginExternalIds idType, CancellationToken ct);
     }
 }

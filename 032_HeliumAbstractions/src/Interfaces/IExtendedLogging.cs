@@ -7,5 +7,10 @@ namespace Helium.Abstractions.Interfaces
         /// The sql statement currently running, kept so it can be logged.
         /// </summary>
         string ActiveSql { get; set; }
+
+        /// <summary>
+        /// The address currently being downloaded, kept so it can be logged.
+        /// </summary>
+        string ActiveUrl { get; set; }
     }
 }

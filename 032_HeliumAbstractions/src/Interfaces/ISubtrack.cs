@@ -55,5 +55,16 @@ namespace Helium.Abstractions.Interfaces
         string ArtistSortOrder { get; set; }
         string AlbumArtistSortOrder { get; set; }
         string AlbumSortOrder { get; set; }
+        string Language { get; set; }
+        string Custom1 { get; set; }
+        string Custom2 { get; set; }
+        string Custom3 { get; set; }
+        string Custom4 { get; set; }
+        string Custom5 { get; set; }
+        string Custom6 { get; set; }
+        string Custom7 { get; set; }
+        string Custom8 { get; set; }
+        string Custom9 { get; set; }
+        string Custom10 { get; set; }
     }
 }

@@ -8,5 +8,6 @@ namespace Helium.Abstractions.Models
         public string Command { get; set; }
         public string Artist { get; set; }
         public string ArtistSortOrder { get; set; }
+        public string DiscogsArtistId { get; set; }
     }
 }

@@ -52,11 +52,13 @@ namespace Helium.Abstractions.Models
         } // end method AddItem
 
         /// <summary>
-        /// The form with a fourth value, which the callers always pass empty; it is not kept.
+        /// The form with a fourth value, the Discogs artist id, kept on the added item.
         /// </summary>
         public void AddItem(string command, string artist, string artistSortOrder, string extra)
         {
+            int count = _items.Count;
             AddItem(command, artist, artistSortOrder);
+            if (_items.Count > count) _items[count].DiscogsArtistId = extra;
         } // end method AddItem
 
         /// <summary>

@@ -1,5 +1,6 @@
 using Helium.Abstractions.Constants;
 using System;
+using System.Collections.Generic;
 
 namespace Helium.Abstractions.Types
 {
@@ -27,6 +28,8 @@ namespace Helium.Abstractions.Types
         public string AlbumLabel { get; set; }
         public int AlbumYear { get; set; }
         public bool PictureIsUpdated { get; set; }
+        public string AlbumArtistText { get; set; }
+        public List<MultipleAlbumArtistHolder> AlbumArtists { get; set; }
 
         public AddAlbumItem()
         {

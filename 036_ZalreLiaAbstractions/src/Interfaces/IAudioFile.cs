@@ -96,5 +96,10 @@ namespace ZalreLia.Abstractions.Interfaces
         /// <param name="stream">A <see cref="Stream" /> object.</param>
         /// <param name="filename">The filename.</param>
         void LoadFromStream(Stream stream, string filename, int offset = 0);
+
+        /// <summary>
+        /// Recomputes the bitrate from the audio part of the file, leaving out the given tag sizes.
+        /// </summary>
+        void RecalculateBitrate(int id3V2Size, int apeSize, int id3V1Size);
     }
 }

@@ -5,7 +5,7 @@ namespace ZalreLia.Abstractions.Models
     /// </summary>
     public class PlainTagFrame
     {
-        public PlainTagFrame(string key, string value, bool isHeader)
+        public PlainTagFrame(string key, string value, bool isHeader = false)
         {
             Key = key;
             Value = value;

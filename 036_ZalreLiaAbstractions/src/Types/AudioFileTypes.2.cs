@@ -32,7 +32,8 @@ public enum AudioFileTypes
     DSF = 16,
     Oga = 17,
     Ac3 = 18,
-    MkA = 19
+    MkA = 19,
+    Tak = 20
 }
 
 public static class AudioFileTypesExtensions

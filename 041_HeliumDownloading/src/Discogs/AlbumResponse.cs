@@ -1,3 +1,5 @@
+using DiscogsPlugin.Types;
+
 namespace Helium.Downloading.Discogs;
 
 /// <summary>

@@ -6,14 +6,24 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Helium.Downloading.Discogs;
+using DiscogsPlugin;
+using DiscogsPlugin.Types;
+using Helium.Abstractions.Interfaces;
 
 namespace Helium.Downloading.Discogs
 {
     /// <summary>
     /// Searches Discogs artists and loads one artist's details and picture.
     /// </summary>
-    public class ArtistService
+    public class DiscogsArtistService
     {
+        private readonly IImLog _log;
+
+        public DiscogsArtistService(IImLog log)
+        {
+            _log = log;
+        }
+
         public async Task<List<PluginTrackSearchResult>> Search(string artist, int page)
         {
             List<PluginTrackSearchResult> searchInformationList = new List<PluginTrackSearchResult>();
@@ -179,7 +189,7 @@ namespace Helium.Downloading.Discogs
             List<string> results = new List<string>();
             if (response.groups != null)
             {
-                foreach (Group memberGroup in response.groups)
+                foreach (DiscogsPlugin.Types.Group memberGroup in response.groups)
                 {
                     string artist = DiscogsHelper.FixArtist(memberGroup.name);
                     if (!string.IsNullOrEmpty(artist))

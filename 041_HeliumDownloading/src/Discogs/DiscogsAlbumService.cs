@@ -1,6 +1,9 @@
 using System.Net;
 using System.Text.Json;
 using BrateRix.Abstractions.Entities;
+using DiscogsPlugin;
+using DiscogsPlugin.Types;
+using Helium.Abstractions.Interfaces;
 
 namespace Helium.Downloading.Discogs;
 
@@ -25,8 +28,15 @@ public class DiscogsAlbumService
     /// </summary>
     private string OriginalCatNo { get; set; }
     
-    public List<BradevexImageMatchInfoClass> ExactMatches = new List<BradevexImageMatchInfoClass>();
+    public List<IntermediaImageMatchInfoClass> ExactMatches = new List<IntermediaImageMatchInfoClass>();
     public PluginAlbum ExactAlbumResponse;
+
+    private readonly IImLog _log;
+
+    public DiscogsAlbumService(IImLog log)
+    {
+        _log = log;
+    }
     
     /// <summary>
     /// Prefixes on artist switch the mode. "id:" fetches a release directly, "bc:" searches by

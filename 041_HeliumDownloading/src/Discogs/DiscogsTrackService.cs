@@ -2,11 +2,12 @@ using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Helium.Abstractions.Models;
-using Helium.Downloading.Abstractions;
 using BrateRix.Abstractions.Entities;
 using BrateRix.Abstractions.Entities.Enums;
 using BrateRix.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Interfaces;
+using DiscogsPlugin;
+using DiscogsPlugin.Types;
 
 namespace Helium.Downloading.Discogs;
 
@@ -192,23 +193,23 @@ public class DiscogsTrackService
 
     /// <summary>
     /// Maps one format description, ignoring case, to a release type. Null or unknown text gives
-    /// Undefined, which callers treat as "no match".
+    /// Unknown, which callers treat as "no match".
     /// </summary>
     private static PluginReleaseTypes GetReleaseType(string? data)
     {
         return data?.ToLowerInvariant() switch
         {
-            "maxi-single" => PluginReleaseTypes.Single,
-            "single" => PluginReleaseTypes.Single,
+            "maxi-single" => PluginReleaseTypes.SingleMaxi,
+            "single" => PluginReleaseTypes.SingleMaxi,
             "compilation" => PluginReleaseTypes.Compilation,
-            "sampler" => PluginReleaseTypes.CompilationDj,
+            "sampler" => PluginReleaseTypes.Sampler,
             "album" => PluginReleaseTypes.Album,
-            "ep" => PluginReleaseTypes.Ep,
+            "ep" => PluginReleaseTypes.EP,
             "mp3" => PluginReleaseTypes.Digital,
             "flac" => PluginReleaseTypes.Digital,
             "wav" => PluginReleaseTypes.Digital,
             "wave" => PluginReleaseTypes.Digital,
-            _ => PluginReleaseTypes.Undefined
+            _ => PluginReleaseTypes.Unknown
         };
     }
 
@@ -225,7 +226,7 @@ public class DiscogsTrackService
             Title = item.title,
             ExternalIds = new Dictionary<PluginExternalIds, string>()
             {
-                { PluginExternalIds.Discogs, item.id.ToString() }
+                { PluginExternalIds.DiscogsReleaseId, item.id.ToString() }
             }
         };
 
@@ -255,7 +256,7 @@ public class DiscogsTrackService
                 // release type wins.
                 foreach (string? desc in front.Descriptions)
                 {
-                    if (GetReleaseType(desc) != PluginReleaseTypes.Undefined)
+                    if (GetReleaseType(desc) != PluginReleaseTypes.Unknown)
                     {
                         albumInformation.ReleaseType = GetReleaseType(desc);
                         break;
@@ -287,7 +288,7 @@ public class DiscogsTrackService
                 var role = art.role;
                 if (!string.IsNullOrEmpty(invInvName))
                 {
-                    albumInformation.InvolvedPeople.Add(new PluginInvolvedPerson(DiscogsHelper.FixArtist(role), invInvName));
+                    albumInformation.InvolvedPersons.Add(new PluginInvolvedPerson(DiscogsHelper.FixArtist(role), invInvName));
                 }
             }
         }
@@ -615,20 +616,20 @@ public class DiscogsTrackService
             Dictionary<PluginExternalIds, string> extIds = new()
             {
                 //SOME Base stuff
-                { PluginExternalIds.Discogs, releaseId }
+                { PluginExternalIds.DiscogsReleaseId, releaseId }
             };
 
             // The artist id falls back to the release's first artist when the track has no
             // artists.
             if (track.artists?.FirstOrDefault() is { } firstArtist)
             {
-                extIds[PluginExternalIds.DiscogsArtist] = firstArtist.id.ToString() == artistId
+                extIds[PluginExternalIds.DiscogsArtistId] = firstArtist.id.ToString() == artistId
                     ? artistId
                     : firstArtist.id.ToString();
             }
             else
             {
-                extIds[PluginExternalIds.DiscogsArtist] = artistId;
+                extIds[PluginExternalIds.DiscogsArtistId] = artistId;
             }
 
             var duration = track.duration;

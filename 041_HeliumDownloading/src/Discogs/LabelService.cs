@@ -3,13 +3,15 @@ using System.IO;
 using System.Text.Json;
 using System.Threading.Tasks;
 using BrateRix.Abstractions.Entities;
+using DiscogsPlugin;
+using DiscogsPlugin.Types;
 
 namespace Helium.Downloading.Discogs
 {
     /// <summary>
     /// Searches Discogs labels and loads one label's details and image.
     /// </summary>
-    public class LabelService
+    public class DiscogsLabelService
     {
         private PluginTrackSearchResult DiscogsSearchResultToSearchInformation(DiscogsSearchResult item)
         {

@@ -15,7 +15,12 @@ namespace Helium.Downloading.ListenBrainz;
 /// </remarks>
 public class ListenBrainzClient
 {
-    private const string BaseUrl = "https://api.listenbrainz.org/1/";
+    /// <summary>
+    /// The service address; HELIUM_LISTENBRAINZ_URL sets it at start (e.g. a local stand-in server).
+    /// </summary>
+    public static string ServiceUrl { get; set; } = Environment.GetEnvironmentVariable("HELIUM_LISTENBRAINZ_URL") ?? "https://api.listenbrainz.org";
+
+    private static string BaseUrl => ServiceUrl.TrimEnd('/') + "/1/";
     private const string ClientName = "Helium";
 
     private static readonly HttpClient SharedHttpClient = new();

@@ -10,7 +10,12 @@ namespace Helium.Downloading.ListenBrainz;
 /// <remarks>See <see href="https://labs.api.listenbrainz.org/similar-artists">labs similar-artists API docs</see>.</remarks>
 public class ListenBrainzSimilarArtistsClient
 {
-    private const string BaseUrl = "https://labs.api.listenbrainz.org/similar-artists/json";
+    /// <summary>
+    /// The labs service address; HELIUM_LISTENBRAINZ_LABS_URL sets it at start (e.g. a local stand-in server).
+    /// </summary>
+    public static string ServiceUrl { get; set; } = Environment.GetEnvironmentVariable("HELIUM_LISTENBRAINZ_LABS_URL") ?? "https://labs.api.listenbrainz.org";
+
+    private static string BaseUrl => ServiceUrl.TrimEnd('/') + "/similar-artists/json";
     /// <summary>
     /// This is appended to the query string without escaping, so it must contain only URL-safe
     /// characters.

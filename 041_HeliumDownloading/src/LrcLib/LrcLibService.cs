@@ -25,6 +25,11 @@ public record LrcLibResponse(
 /// </summary>
 public class LrcLibService
 {
+    /// <summary>
+    /// The service address; HELIUM_LRCLIB_URL sets it at start (e.g. a local stand-in server).
+    /// </summary>
+    public static string BaseUrl { get; set; } = Environment.GetEnvironmentVariable("HELIUM_LRCLIB_URL") ?? "https://lrclib.net";
+
     private static readonly JsonSerializerOptions _serializerOptions = new JsonSerializerOptions
     {
         PropertyNamingPolicy = JsonNamingPolicy.CamelCase,
@@ -59,7 +64,7 @@ public class LrcLibService
     {
         string? url = await LrcLibUrlHelper.ToApiGetUrlAsync(request);
         // The URL helper returns only the path and query, so the host is prepended here.
-        url = $"https://lrclib.net{url}";
+        url = $"{BaseUrl}{url}";
         
         try
         {
@@ -89,7 +94,7 @@ public class LrcLibService
     private static async Task<(bool, LrcLibResponse)> FetchSearchLyrics(LrcLibRequest request)
     {
         string? url = await LrcLibUrlHelper.ToApiSearchUrlAsync(request);
-        url = $"https://lrclib.net{url}";
+        url = $"{BaseUrl}{url}";
 
         try
         {

@@ -1,9 +1,8 @@
-using Helium.Downloading.Payloads;
+using Helium.Downloading;
 using BrateRix.Abstractions.Entities;
 using BrateRix.Abstractions.Helpers;
 using MetaBrainz.MusicBrainz;
 using MetaBrainz.MusicBrainz.CoverArt;
-using MetaBrainz.MusicBrainz.CoverArt.Interfaces;
 using MetaBrainz.MusicBrainz.Interfaces.Entities;
 using MetaBrainz.MusicBrainz.Interfaces.Searches;
 using System.Linq;
@@ -270,7 +269,7 @@ public class MusicBrainzAlbumService
         bool needs_filtering = true;
         switch (payload.Mode)
         {
-            case TrackDownloadMode.AlbumArtist:
+            case TrackDownloadMode.ArtistAlbum:
                 // Search by Album name and artist name
                 sb.Append(album);
                 // With no artist, the search is by album alone, and results are filtered by artist

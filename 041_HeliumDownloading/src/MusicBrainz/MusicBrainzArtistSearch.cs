@@ -29,7 +29,7 @@ public class MusicBrainzArtistSearch
     private static DateTime _lastRequestUtc = DateTime.MinValue;
 
     // https://musicbrainz.org/doc/Development/XML_Web_Service/Version_2#Searching
-    private const string SearchUrl = "https://musicbrainz.org/ws/2/artist";
+    private static string SearchUrl => $"{MetaBrainz.MusicBrainz.Query.DefaultUrlScheme}://{MetaBrainz.MusicBrainz.Query.DefaultServer}:{MetaBrainz.MusicBrainz.Query.DefaultPort}/ws/2/artist";
     /// <summary>
     /// This score is paired with an exact name check below, so a high score alone never accepts a
     /// result.

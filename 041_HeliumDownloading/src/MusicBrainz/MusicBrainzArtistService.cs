@@ -2,7 +2,6 @@ using BrateRix.Abstractions.Entities;
 using MetaBrainz.MusicBrainz;
 using MetaBrainz.MusicBrainz.CoverArt;
 using MetaBrainz.MusicBrainz.CoverArt.Interfaces;
-using MetaBrainz.MusicBrainz.CoverArt.Json;
 using MetaBrainz.MusicBrainz.Interfaces.Entities;
 using System;
 using System.Linq;

@@ -114,7 +114,7 @@ public class MusicBrainzTrackService
     {
         var externalIds = new Dictionary<PluginExternalIds, string>
         {
-            [PluginExternalIds.MusicBrainzId] = release.Id.ToString()
+            [PluginExternalIds.MusicBrainzAlbumId] = release.Id.ToString()
         };
 
         Console.WriteLine($"country: {release.Country}");
@@ -252,7 +252,7 @@ public class MusicBrainzTrackService
 
             var dict = new Dictionary<PluginExternalIds, string>
             {
-                [PluginExternalIds.MBTrackId] = track.Id.ToString()
+                [PluginExternalIds.MusicBrainzTrackId] = track.Id.ToString()
             };
 
             var trackInformation = new PluginTrackInformation

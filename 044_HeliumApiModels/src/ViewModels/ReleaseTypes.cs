@@ -29,8 +29,8 @@ namespace Helium.Api.Models.ViewModels
             ReleaseTypes = new List<ReleaseTypeModel>();
             foreach (var f in releaseTypes)
             {
-                // None is left out of the list.
-                if (f != ReleaseType.None)
+                // Unknown is left out of the list.
+                if (f != ReleaseType.Unknown)
                 {
                     // Id is the enum's numeric value, so the client can post it back directly.
                     ReleaseTypes.Add(new ReleaseTypeModel()

@@ -1,6 +1,6 @@
 using Helium.Api.Dal.Core.V4.sql;
 using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Entities.Request;
+using Helium.Api.Models.Entities.Request;
 using Helium.Api.Models.V4.Interfaces.Data;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using System;

@@ -6,6 +6,7 @@ using Helium.Api.Models.V4.Interfaces.Data;
 using Helium.Api.Models.V4.Types;
 using Helium.Api.Utils.Helpers;
 using Helium.Dal.Core.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Dal.Core.Helpers;
 using Streamer.Models.Api;
 using System.Data;
@@ -70,7 +71,7 @@ namespace Helium.Api.Dal.Core.V4
                 {
                     while (dataReader.Read())
                     {
-                        yield return (ReleaseType)_databaseHelpers.GetDbByte(dataReader, ORDINAL_INDEX_0, 0);
+                        yield return (ReleaseType)_databaseHelpers.GetDbByte(dataReader, ORDINAL_INDEX_0);
                     }
                 }
             }
@@ -268,7 +269,8 @@ namespace Helium.Api.Dal.Core.V4
                 .Replace("@userid", _heliumUser.Id.ToString());
 
             using IConnection conn = _rb.GetConnection();
-            using DbCommand cmd = DbCommandFactory.Create(conn.DatabaseConnection, conn.DatabaseType, query);
+            using DbCommand cmd = conn.DatabaseConnection.CreateCommand();
+            cmd.CommandText = query;
             using DbDataReader dataReader = cmd.ExecuteReader();
 
             while (dataReader.Read())
@@ -624,7 +626,7 @@ namespace Helium.Api.Dal.Core.V4
         /// </summary>
         public int UpdateAlbumRating(int albumId)
         {
-            List<Track> trackList = _trackRepository.GetByAlbum(albumId).ToList();
+            List<Models.Entities.Track> trackList = _trackRepository.GetByAlbum(albumId).ToList();
 
             int numRated = trackList.Count(t => t.Rating > 0);
             int total = trackList.Sum(z => z.Rating);

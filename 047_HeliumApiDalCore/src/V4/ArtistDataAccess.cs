@@ -1,11 +1,9 @@
 #nullable disable
 using Helium.Abstractions.Types;
-using Helium.Api.Dal.Core.Sql.SqlQueries;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.Interfaces.Data;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Helpers;
-using WeltaVan;
 using MySqlConnector;
 using Streamer.Models.Api;
 using System;
@@ -333,14 +331,14 @@ public class ArtistDataAccess : IArtistDataAccess
         if (nUseArtistSortOrder != 0)
         {
             // SQLite has no Left function, so substr is used to take the first character.
-            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.Sqlite)
+            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.SQLite)
                 sql = SqlConstants.SQL_ARTISTLETTER_SQLITE_SO;
             else
                 sql = SqlConstants.SQL_ARTISTLETTER_SO;
         }
         else
         {
-            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.Sqlite)
+            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.SQLite)
                 sql = SqlConstants.SQL_ARTISTLETTER_SQLITE;
             else
                 sql = SqlConstants.SQL_ARTISTLETTER;
@@ -415,7 +413,7 @@ public class ArtistDataAccess : IArtistDataAccess
             letters = letters.Replace(",", "','");
             letters = letters.Replace(")", "')");
 
-            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.Sqlite)
+            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.SQLite)
                 sqlFilter = $" substr({sqlField}, 1, 1) NOT IN {letters} ";
             else
                 sqlFilter = $" Left({sqlField}, 1) NOT IN {letters} ";
@@ -427,7 +425,7 @@ public class ArtistDataAccess : IArtistDataAccess
             letters = letters.Replace(",", "','");
             letters = letters.Replace(")", "')");
 
-            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.Sqlite)
+            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.SQLite)
                 sqlFilter = $" substr({sqlField}, 1, 1) IN {letters} ";
             else
                 sqlFilter = $" Left({sqlField}, 1) IN {letters} ";
@@ -467,9 +465,9 @@ public class ArtistDataAccess : IArtistDataAccess
     /// </summary>
     /// <param name="artistId">Artist Id</param>
     /// <returns></returns>
-    public ArtistDetails GetDetails(int artistId)
+    public Models.Entities.ArtistDetails GetDetails(int artistId)
     {
-        var details = new ArtistDetails();
+        var details = new Models.Entities.ArtistDetails();
         details.Id = artistId;
 
         // First() throws when the id is not found, so this method requires an existing artist id.
@@ -482,7 +480,7 @@ public class ArtistDataAccess : IArtistDataAccess
 
         // SQLite gets the same query written as a LEFT JOIN, because it did not accept RIGHT JOIN
         // in older versions; both forms keep the artist row when it has no country.
-        if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.Sqlite)
+        if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.SQLite)
             sql = string.Format(
                 "SELECT tblCountries.CountryName, tblArtists.formed, tblArtists.disbanded, tblArtists.formeddate, tblArtists.disbandeddate, tblArtists.biography, tblArtists.ArtistUrl, tblArtists.BornName, tblArtists.IsArtist, tblArtists.ArtistSortorder, tblArtists.TotalItems, tblArtists.ArtistPicturePath FROM tblArtists LEFT JOIN tblCountries ON tblCountries.Country_ID = tblArtists.Country_ID WHERE (tblArtists.artist_id={0});",
                 artistId);
@@ -535,7 +533,7 @@ public class ArtistDataAccess : IArtistDataAccess
         {
             while (reader.Read())
             {
-                var album = new Album
+                var album = new Models.Entities.Album
                 {
                     Id = _databaseHelpers.GetDbInt(reader, 0),
                     Title = _databaseHelpers.GetDbString(reader, 1),
@@ -566,7 +564,7 @@ public class ArtistDataAccess : IArtistDataAccess
         {
             while (reader.Read())
             {
-                var album = new Album
+                var album = new Models.Entities.Album
                 {
                     Id = _databaseHelpers.GetDbInt(reader, 0),
                     Title = _databaseHelpers.GetDbString(reader, 1),
@@ -604,14 +602,14 @@ public class ArtistDataAccess : IArtistDataAccess
 
         if (useArtistSortOrder != 0)
         {
-            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.Sqlite)
+            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.SQLite)
                 sql = SqlConstants.SQL_ALBARTISTLETTER_SQLITE_SO;
             else
                 sql = SqlConstants.SQL_ALBARTISTLETTER_SO;
         }
         else
         {
-            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.Sqlite)
+            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.SQLite)
                 sql = SqlConstants.SQL_ALBARTISTLETTER_SQLITE;
             else
                 sql = SqlConstants.SQL_ALBARTISTLETTER;
@@ -685,7 +683,7 @@ public class ArtistDataAccess : IArtistDataAccess
             letters = letters.Replace(",", "','");
             letters = letters.Replace(")", "')");
 
-            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.Sqlite)
+            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.SQLite)
                 sqlFilter = $" substr({sqlField}, 1, 1) NOT IN {letters} ";
             else
                 sqlFilter = $" Left({sqlField}, 1) NOT IN {letters} ";
@@ -697,7 +695,7 @@ public class ArtistDataAccess : IArtistDataAccess
             letters = letters.Replace(",", "','");
             letters = letters.Replace(")", "')");
 
-            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.Sqlite)
+            if (_repositoryBase.ConnectionData.DatabaseType == DatabaseTypes.SQLite)
                 sqlFilter = $" substr({sqlField}, 1, 1) IN {letters} ";
             else
                 sqlFilter = $" Left({sqlField}, 1) IN {letters} ";

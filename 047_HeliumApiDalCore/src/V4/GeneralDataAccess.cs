@@ -1,12 +1,13 @@
 using Helium.Abstractions.Types;
 using Helium.Api.Dal.Core.V4.Base;
 using Helium.Api.Models.Exceptions;
-using Helium.Api.Models.V4.Dto;
+using Helium.Api.Models.Dto;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.ViewModels;
 using Helium.Dal.Core.Abstractions.Interfaces;
+using Helium.Abstractions.Constants;
 using Helium.Dal.Core.Helpers;
-using WeltaVan;
 using ZalreLia.Abstractions.Models;
 using Microsoft.Data.SqlClient;
 using Microsoft.Data.Sqlite;
@@ -186,17 +187,17 @@ namespace Helium.Api.Dal.Core.V4
                     case SQL_SERVER_ERROR_CODE_ACCESS_DENIED:
                         return new HeliumDbException("Access to the database was denied.", DbErrorType.AccessDenied, sqlException.Number, sqlException);
                     case SQL_SERVER_ERROR_CODE_TABLE_NOT_FOUND:
-                        return new HeliumDbException("Could not find one of the needed database tables.", DbErrorType.TableNotFound, sqlException.Number, sqlException);
+                        return new HeliumDbException("Could not find one of the needed database tables.", DbErrorType.NoHeliumDatabase, sqlException.Number, sqlException);
                     // Instance-not-found is matched on -1, the number SqlClient gives when it
                     // cannot reach a named instance.
                     case SQL_SERVER_ERROR_CODE_INSTANCE_NOT_FOUND:
                         return new HeliumDbException("Instance not found.", DbErrorType.InstanceNotFound, sqlException.Number, sqlException);
                     case SQL_SERVER_ERROR_CODE_SERVER_NOT_FOUND:
-                        return new HeliumDbException("Server not found.", DbErrorType.HostNotFound, sqlException.Number, sqlException);
+                        return new HeliumDbException("Server not found.", DbErrorType.ServerNotFound, sqlException.Number, sqlException);
                     case SQL_SERVER_ERROR_CODE_INVALID_LOGIN:
                         return new HeliumDbException("Invalid login.", DbErrorType.AccessDenied, sqlException.Number, sqlException);
                     default:
-                        return new HeliumDbException("An unknown SQL Server exception occurred.", DbErrorType.UnknownError, sqlException.Number, sqlException);
+                        return new HeliumDbException("An unknown SQL Server exception occurred.", DbErrorType.UnknownWithErrorCode, sqlException.Number, sqlException);
                 }
             }
 
@@ -207,7 +208,7 @@ namespace Helium.Api.Dal.Core.V4
                     case MY_SQL_ERROR_CODE_UNKNOWN_HOST:
                         return new HeliumDbException("Unknown host was provided.", DbErrorType.InstanceNotFound, mySqlException.Number, mySqlException);
                     case MY_SQL_ERROR_CODE_TABLE_NOT_FOUND:
-                        return new HeliumDbException("Could not find one of the needed database tables.", DbErrorType.TableNotFound, mySqlException.Number, mySqlException);
+                        return new HeliumDbException("Could not find one of the needed database tables.", DbErrorType.NoHeliumDatabase, mySqlException.Number, mySqlException);
                     default:
                         // MySqlConnector can wrap the real server error in an inner
                         // MySqlException. The inner number picks the category, but the outer
@@ -219,10 +220,10 @@ namespace Helium.Api.Dal.Core.V4
                                 case MY_SQL_ERROR_CODE_ACCESS_DENIED:
                                     return new HeliumDbException("Access was denied.", DbErrorType.AccessDenied, mySqlException.Number, mySqlException);
                                 case MY_SQL_ERROR_CODE_TABLE_NOT_FOUND:
-                                    return new HeliumDbException("Could not find one of the needed database tables.", DbErrorType.TableNotFound, mySqlException.Number, mySqlException);
+                                    return new HeliumDbException("Could not find one of the needed database tables.", DbErrorType.NoHeliumDatabase, mySqlException.Number, mySqlException);
                             }
                         }
-                        return new HeliumDbException("An unknown MySql exception occurred.", DbErrorType.UnknownError, mySqlException.Number, exception);
+                        return new HeliumDbException("An unknown MySql exception occurred.", DbErrorType.UnknownWithErrorCode, mySqlException.Number, exception);
                 }
             }
 
@@ -233,15 +234,15 @@ namespace Helium.Api.Dal.Core.V4
                 // no server error number.
                 if (exception.InnerException is FileNotFoundException)
                 {
-                    return new HeliumDbException("Database file not found.", DbErrorType.DatabaseFileNotFound, sqliteException.HResult, sqliteException);
+                    return new HeliumDbException("Database file not found.", DbErrorType.DatabaseNotFound, sqliteException.HResult, sqliteException);
                 }
 
-                return new HeliumDbException("Unknown SQLite exception.", DbErrorType.UnknownError, sqliteException.HResult, sqliteException);
+                return new HeliumDbException("Unknown SQLite exception.", DbErrorType.UnknownWithErrorCode, sqliteException.HResult, sqliteException);
             }
 
             // This is reached for driver exceptions none of the blocks above recognise. It carries
             // no error number.
-            return new HeliumDbException("An unknown database exception occurred.", DbErrorType.General, exception);
+            return new HeliumDbException("An unknown database exception occurred.", DbErrorType.Unknown, exception);
         }
 
         public string? LastErrorMessage { get; set; }
@@ -376,13 +377,13 @@ namespace Helium.Api.Dal.Core.V4
             // before a connection is opened.
             switch (_dataAccessBase.ConnectionData.DatabaseType)
             {
-                case DatabaseTypes.SqlServer:
+                case DatabaseTypes.SQLServer:
                     sqlQuery = SQL_GET_ALL_FILES_SQLSERVER;
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     sqlQuery = SQL_GET_ALL_FILES_MYSQL;
                     break;
-                case DatabaseTypes.Sqlite:
+                case DatabaseTypes.SQLite:
                     sqlQuery = SQL_GET_ALL_FILES_SQLITE;
                     break;
                 default:

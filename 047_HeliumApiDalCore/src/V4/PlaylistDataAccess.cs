@@ -7,6 +7,7 @@ using System.Linq;
 using Streamer.Models.Api;
 using Helium.Abstractions.Types;
 using Helium.Api.Dal.Core.V4.Base;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.Interfaces.Data;
 using IPlaylistDataAccess = Helium.Api.Models.V4.Interfaces.Data.IPlaylistDataAccess;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Helium.Abstractions.Types;
 using Helium.Api.Dal.Core.V4.sql;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.Interfaces.Data;
 using Helium.Dal.Core.Abstractions.Interfaces;

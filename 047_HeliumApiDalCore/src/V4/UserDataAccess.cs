@@ -6,8 +6,8 @@ using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Api.Dal.Core.V4.Base;
 using Helium.Api.Dal.Core.V4.sql;
-using Helium.Api.Models.V4.Dto;
-using Helium.Api.Models.V4.Entities.Request;
+using Helium.Api.Models.Dto;
+using Helium.Api.Models.Entities.Request;
 using Helium.Api.Models.V4.Interfaces.Data;
 using Streamer.Models.Api;
 
@@ -55,7 +55,7 @@ namespace Helium.Api.Dal.Core.V4
         /// implementation of <see cref="IUserDataAccess.GetAll"/>
         /// </summary>
         /// <returns></returns>
-        public IEnumerable<Models.V4.Entities.User> GetAll()
+        public IEnumerable<Models.Entities.User> GetAll()
         {
             var query = UserDataAccessSql.GetAll();
             return GetUsersByQuery(query, new List<DatabaseParameter>());
@@ -66,7 +66,7 @@ namespace Helium.Api.Dal.Core.V4
         /// </summary>
         /// <param name="id"></param>
         /// <returns></returns>
-        public Models.V4.Entities.User GetById(int id)
+        public Models.Entities.User GetById(int id)
         {
             // One user row per id is expected; FirstOrDefault returns null when the id does not
             // exist.
@@ -86,7 +86,7 @@ namespace Helium.Api.Dal.Core.V4
         /// <param name="username"></param>
         /// <param name="password"></param>
         /// <returns></returns>
-        public Models.V4.Entities.User Validate(string username, string password)
+        public Models.Entities.User Validate(string username, string password)
         {
             // A null or empty username or password never reaches the database; the caller gets
             // null, the same as a failed login.
@@ -113,13 +113,13 @@ namespace Helium.Api.Dal.Core.V4
         /// Shared reader for every user query; each query must return User_ID, VisualName, UserName
         /// and DefaultUser, or GetOrdinal throws.
         /// </summary>
-        private List<Models.V4.Entities.User> GetUsersByQuery(string query, List<DatabaseParameter> dbParams)
+        private List<Models.Entities.User> GetUsersByQuery(string query, List<DatabaseParameter> dbParams)
         {
             using (var connection = _dataAccess.GetConnection())
             {
                 var rdr = _dataAccess.ExecuteReader(query, dbParams, connection);
 
-                var list = new List<Models.V4.Entities.User>();
+                var list = new List<Models.Entities.User>();
 
                 // A null reader yields an empty list rather than an exception.
                 if (rdr != null)
@@ -134,7 +134,7 @@ namespace Helium.Api.Dal.Core.V4
                             int colDefaultUser = rdr.GetOrdinal("DefaultUser");
 
                             var item =
-                                new Models.V4.Entities.User
+                                new Models.Entities.User
                                 {
                                     Id = _dataAccess.GetDbInteger(rdr, colId),
                                     DisplayName = _dataAccess.GetDbString(rdr, colVisualName),

@@ -716,12 +716,12 @@ namespace ZalreLia.TagFormats
 
         public ReleaseTypes ReleaseType
         {
-            get { return ReleaseTypes.Normal; }
+            get { return ReleaseTypes.Undefined; }
         }
 
         public TrackQuality Quality
         {
-            get { return TrackQuality.Normal; }
+            get { return TrackQuality.Undefined; }
         }
 
         public List<ImPictureFrame> Pictures

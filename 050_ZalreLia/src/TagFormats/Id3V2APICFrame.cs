@@ -250,19 +250,19 @@ namespace ZalreLia.TagFormats
                 {
                     if (_data[0] == 66 && _data[1] == 77 && _data[2] == 80)
                     {
-                        _mimeType = IMTagHelpers.GetMIMETypeFromExtension("bmp");
+                        _mimeType = ImTagHelpers.GetMimeTypeFromExtension("bmp");
                     }
                     else
                     {
                         if (_data[0] == 71 && _data[1] == 73 && _data[2] == 70)
                         {
-                            _mimeType = IMTagHelpers.GetMIMETypeFromExtension("gif");
+                            _mimeType = ImTagHelpers.GetMimeTypeFromExtension("gif");
                         }
                     }
                 }
                 else if (checkExtension == "bmp")
                 {
-                    if (_data.Length > 9 && _data[6] == 74 && _data[7] == 70 && _data[8] == 73 && _data[9] == 70) _mimeType = IMTagHelpers.GetMIMETypeFromExtension("jpg");
+                    if (_data.Length > 9 && _data[6] == 74 && _data[7] == 70 && _data[8] == 73 && _data[9] == 70) _mimeType = ImTagHelpers.GetMimeTypeFromExtension("jpg");
                 }
 
                 // With AvoidLoadingPictureData the bytes go to a fresh uniquely named file under
@@ -300,7 +300,7 @@ namespace ZalreLia.TagFormats
             }
             else _textEncoding = Id3V2TextEncoding.ASCII;
 
-            if (IMTagHelpers.ContainsUnicodeCharacter(Description)) _textEncoding = Id3V2TextEncoding.Unicode;
+            if (ImTagHelpers.ContainsUnicodeCharacter(Description)) _textEncoding = Id3V2TextEncoding.Unicode;
 
 
             // id3v2.4
@@ -327,7 +327,7 @@ namespace ZalreLia.TagFormats
             if (modes.SaveInUnicode)
             {
                 bool useDescUnic = Session != null && Session.SaveAPICDescInUnicode;
-                if (IMTagHelpers.ContainsUnicodeCharacter(Description)) useDescUnic = true;
+                if (ImTagHelpers.ContainsUnicodeCharacter(Description)) useDescUnic = true;
                 if (useDescUnic)
                 {
                     frameSize += Description.GetLengthOfUnicodeBOMString(true);

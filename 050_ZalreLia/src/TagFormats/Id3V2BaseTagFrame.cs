@@ -40,9 +40,9 @@ namespace ZalreLia.TagFormats
 
             // v2.4 writes a sync-safe size; v2.3 writes a plain size.
             if (modes.SaveId3V24)
-                ValviDexHelpers.WriteSyncSafeInteger(stream, (int)this.frameSize);
+                ImTagHelpers.WriteSyncSafeInteger(stream, (int)this.frameSize);
             else
-                ValviDexHelpers.WriteSize(stream, (int)this.frameSize);
+                ImTagHelpers.WriteSize(stream, (int)this.frameSize);
 
             // Both flag bytes are always written as zero.
             stream.WriteByte(flags);

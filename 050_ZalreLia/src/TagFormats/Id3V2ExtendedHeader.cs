@@ -1,4 +1,5 @@
 using System.IO;
+using ZalreLia.TagFormats.ID3v2;
 
 namespace ZalreLia.TagFormats
 {

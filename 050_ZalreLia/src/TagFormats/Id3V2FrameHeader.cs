@@ -1,4 +1,5 @@
 using System.IO;
+using ZalreLia.TagFormats.ID3v2;
 
 namespace ZalreLia.TagFormats
 {
@@ -58,18 +59,18 @@ namespace ZalreLia.TagFormats
                 this.size = Id3V2Helpers.GetId3V2SizeFromStream(reader.BaseStream, out this.firstFourBytesAsString);
 
             byte statusFlags = reader.ReadByte();
-            this.tagAlterPreservation = ValviDexHelpers.GetBit(statusFlags, 7);
-            this.fileAlterPreservation = ValviDexHelpers.GetBit(statusFlags, 6);
-            this.readOnly = ValviDexHelpers.GetBit(statusFlags, 5);
+            this.tagAlterPreservation = ImTagHelpers.GetBit(statusFlags, 7);
+            this.fileAlterPreservation = ImTagHelpers.GetBit(statusFlags, 6);
+            this.readOnly = ImTagHelpers.GetBit(statusFlags, 5);
 
 
             byte formatFlags = reader.ReadByte();
-            this.groupingIdentity = ValviDexHelpers.GetBit(formatFlags, 6);
-            this.compression = ValviDexHelpers.GetBit(formatFlags, 3);
-            this.encryption = ValviDexHelpers.GetBit(formatFlags, 2);
+            this.groupingIdentity = ImTagHelpers.GetBit(formatFlags, 6);
+            this.compression = ImTagHelpers.GetBit(formatFlags, 3);
+            this.encryption = ImTagHelpers.GetBit(formatFlags, 2);
 
-            this.unsynchronization = ValviDexHelpers.GetBit(formatFlags, 1);
-            this.dataLengthIndicator = ValviDexHelpers.GetBit(formatFlags, 0);
+            this.unsynchronization = ImTagHelpers.GetBit(formatFlags, 1);
+            this.dataLengthIndicator = ImTagHelpers.GetBit(formatFlags, 0);
         }
 
         public bool IsPadding

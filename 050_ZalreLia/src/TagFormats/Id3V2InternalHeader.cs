@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using ZalreLia.TagFormats.ID3v2;
 
 namespace ZalreLia.TagFormats
 {
@@ -74,11 +75,11 @@ namespace ZalreLia.TagFormats
                     this.minorVersion = reader.ReadByte();
 
                     byte flags = reader.ReadByte();
-                    this.unsynchronization = ValviDexHelpers.GetBit(flags, 7);
-                    this.extendedHeader = ValviDexHelpers.GetBit(flags, 6);
-                    this.experimental = ValviDexHelpers.GetBit(flags, 5);
+                    this.unsynchronization = ImTagHelpers.GetBit(flags, 7);
+                    this.extendedHeader = ImTagHelpers.GetBit(flags, 6);
+                    this.experimental = ImTagHelpers.GetBit(flags, 5);
                     // footerPresent is set only when bits 4, 3, 2 and 0 are all set.
-                    this.footerPresent = ValviDexHelpers.GetBit(flags, 4) && ValviDexHelpers.GetBit(flags, 3) && ValviDexHelpers.GetBit(flags, 2) && ValviDexHelpers.GetBit(flags, 0);
+                    this.footerPresent = ImTagHelpers.GetBit(flags, 4) && ImTagHelpers.GetBit(flags, 3) && ImTagHelpers.GetBit(flags, 2) && ImTagHelpers.GetBit(flags, 0);
 
                     byte[] tagSizeAsBytes = new byte[4];
                     tagSizeAsBytes = reader.ReadBytes(4);
@@ -117,7 +118,7 @@ namespace ZalreLia.TagFormats
             stream.WriteByte(flags);
 
             // Only the four flags above are written; other bits read from disk are not kept.
-            ValviDexHelpers.WriteSyncSafeInteger(stream, this.tagSize);
+            ImTagHelpers.WriteSyncSafeInteger(stream, this.tagSize);
         }
 
         public int SizeOnDisc

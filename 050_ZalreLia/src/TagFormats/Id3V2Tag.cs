@@ -273,7 +273,7 @@ namespace ZalreLia.TagFormats
             if (txxxFrame != null)
             {
                 int intValue;
-                ReleaseTypes releaseType = ReleaseTypes.None;
+                ReleaseTypes releaseType = ReleaseTypes.Undefined;
                 if (Int32.TryParse(txxxFrame.Content, out intValue))
                 {
                     releaseType = (ReleaseTypes) ((byte) intValue);
@@ -726,7 +726,7 @@ namespace ZalreLia.TagFormats
                         unpackedFrame.LoadFromStream(reader.BaseStream, false);
 
                         testPosition = reader.BaseStream.Position;
-                        testString = IMTagHelpers.GetFixedSizeString(reader.BaseStream, 4);
+                        testString = ImTagHelpers.GetFixedSizeString(reader.BaseStream, 4);
                         reader.BaseStream.Position = testPosition;
                         if (!ValidId3V2Frames.IsValid(testString))
                         {
@@ -818,7 +818,7 @@ namespace ZalreLia.TagFormats
 
                         //*********************** END ***************************
                         testPosition = reader.BaseStream.Position;
-                        testString = IMTagHelpers.GetFixedSizeString(reader.BaseStream, 4);
+                        testString = ImTagHelpers.GetFixedSizeString(reader.BaseStream, 4);
                         reader.BaseStream.Position = testPosition;
                         if (!ValidId3V2Frames.IsValid(testString))
                         {
@@ -886,7 +886,7 @@ namespace ZalreLia.TagFormats
                                         if (txxxFrame.Description == "#Helium2 Rating")
                                         {
                                             txxxFrame.Description = "#Helium Rating";
-                                            txxxFrame.Content = IMTagHelpers.UpsizeSmallRating(txxxFrame.Content);
+                                            txxxFrame.Content = ImTagHelpers.UpsizeSmallRating(txxxFrame.Content);
                                         }
 
                                         else if (txxxFrame.Description == "MOOD")
@@ -1621,7 +1621,7 @@ namespace ZalreLia.TagFormats
 
         public int Rating
         {
-            get { return IMTagHelpers.GetRatingFromList(iimTagSettings, ratingList()); }
+            get { return ImTagHelpers.GetRatingFromList(iimTagSettings, ratingList()); }
         }
 
         public IEnumerable<IId3V2POPMFrame> Ratings
@@ -1681,7 +1681,7 @@ namespace ZalreLia.TagFormats
                     return (ReleaseTypes) ((byte)releaseIndex);
                 }
 
-                return ReleaseTypes.None;
+                return ReleaseTypes.Undefined;
             }
         }
 
@@ -1694,7 +1694,7 @@ namespace ZalreLia.TagFormats
                 {
                     return Id3V2Helpers.MapQuality(commFrame.Content);
                 }
-                return TrackQuality.None;
+                return TrackQuality.Undefined;
             }
         }
 
@@ -2416,7 +2416,7 @@ namespace ZalreLia.TagFormats
 
         public void SetQuality(TrackQuality quality)
         {
-            setCommContent("Songs-DB_Preference", IMTagHelpers.RemapQuality(quality));
+            setCommContent("Songs-DB_Preference", ImTagHelpers.RemapQuality(quality));
         }
 
         public void SetAlbumSubtitle(string albumSubtitle)
@@ -2585,22 +2585,22 @@ namespace ZalreLia.TagFormats
 
         public void SetOriginalRecordingDate(ZalreLia.Abstractions.Structs.ImDate originalRecordingDate)
         {
-            setTextContent("TDOR", IMTagHelpers.GetDateTimeStringForSave(originalRecordingDate,false));
+            setTextContent("TDOR", ImTagHelpers.GetDateTimeStringForSave(originalRecordingDate,false));
         }
 
         public void SetRecordingDate(ZalreLia.Abstractions.Structs.ImDate recordingDate)
         {
-            setTextContent("TDRC", IMTagHelpers.GetDateTimeStringForSave(recordingDate,false));
+            setTextContent("TDRC", ImTagHelpers.GetDateTimeStringForSave(recordingDate,false));
         }
 
         public void SetTaggingTime(ZalreLia.Abstractions.Structs.ImDate taggingTime)
         {
-            setTextContent( "TDTG", IMTagHelpers.GetDateTimeStringForSave(taggingTime,false));
+            setTextContent( "TDTG", ImTagHelpers.GetDateTimeStringForSave(taggingTime,false));
         }
 
         public void SetReleaseDate(ZalreLia.Abstractions.Structs.ImDate releaseDate)
         {
-            setTextContent("TDRL", IMTagHelpers.GetDateTimeStringForSave(releaseDate,false));
+            setTextContent("TDRL", ImTagHelpers.GetDateTimeStringForSave(releaseDate,false));
         }
 
         public void SetPuid(string puid)

@@ -2,6 +2,7 @@ using ZalreLia.Abstractions.Interfaces;
 using System;
 using System.IO;
 using System.Linq;
+using ZalreLia.TagFormats.ID3v2;
 
 namespace ZalreLia.TagFormats
 {
@@ -107,9 +108,9 @@ namespace ZalreLia.TagFormats
                 case Id3V2TextEncoding.UTF8:
                     //Same as reading from a byte
                     if (this.textEncoding == Id3V2TextEncoding.UTF8)
-                        this.Content = ValviDexHelpers.GetFixedSizeStringUtf8(stream, (int)this.frameSize - 1);
+                        this.Content = ImTagHelpers.GetFixedSizeStringUtf8(stream, (int)this.frameSize - 1);
                     else
-                        this.Content = ValviDexHelpers.GetFixedSizeString(stream, (int)this.frameSize - 1);
+                        this.Content = ImTagHelpers.GetFixedSizeString(stream, (int)this.frameSize - 1);
                     this.Content = this.Content.Trim('\0', ' ');
 
                     //Speed ODJ writes the frame as UTF 8/Unicode yet marks it as ASCII, so
@@ -135,7 +136,7 @@ namespace ZalreLia.TagFormats
                                 MemoryStream memoryStreamII = new MemoryStream();
                                 memoryStreamII.Write(unsynchedBody, 0, (int)unsynchroSize);
                                 memoryStreamII.Position = 0;
-                                this.Content = ValviDexHelpers.GetFixedSizeStringUnicode(memoryStreamII, (int)unsynchroSize);
+                                this.Content = ImTagHelpers.GetFixedSizeStringUnicode(memoryStreamII, (int)unsynchroSize);
 
                             }
 
@@ -167,16 +168,16 @@ namespace ZalreLia.TagFormats
                         if (iTextEncoding == 0xff)
                         {
                             //Yep, this is UTF16
-                            this.Content = ValviDexHelpers.GetFixedSizeStringUnicode(stream, (int)this.frameSize - 1);
+                            this.Content = ImTagHelpers.GetFixedSizeStringUnicode(stream, (int)this.frameSize - 1);
                         }
                         else
                         {
-                            this.Content = ValviDexHelpers.GetFixedSizeString(stream, (int)this.frameSize - 1);
+                            this.Content = ImTagHelpers.GetFixedSizeString(stream, (int)this.frameSize - 1);
                             //Now we have seen instances of tags that have been retagged with mp3tag that use UTF16
                             //(UCS-2 much like ogg vorbis). This is a nightmare as it fools the tagger so it appears them
                             //parse the string wrongly. Example value 74-0-0-101-0-0-115 (t.e.s). If we encounter this then handle the unicode extended
                             //replacements
-                            this.Content = ValviDexHelpers.ExtendedNullReplace(this.Content);
+                            this.Content = ImTagHelpers.ExtendedNullReplace(this.Content);
                         }
                     }
                     this.Content = this.Content.Trim('\0', ' ');
@@ -311,7 +312,7 @@ namespace ZalreLia.TagFormats
                 //Big or little endian? who cares its unicode ;-)
                 //the extra 2 bytes is for the Byte Order Mark sequence
                 //first byte is textencoding
-                this.frameSize = 1 + ValviDexHelpers.GetLengthOfUnicodeBOMString(this.Content, false);
+                this.frameSize = 1 + ImTagHelpers.GetLengthOfUnicodeBOMString(this.Content, false);
             else
             {
                 this.frameSize = 1 + Id3V2Helpers.LengthOfASCIIString(this.Content);

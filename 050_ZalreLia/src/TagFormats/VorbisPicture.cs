@@ -29,9 +29,9 @@ namespace ZalreLia.TagFormats
             stream.Position = offset;
             PictureType = (ImPictureTypes)Id3V2Helpers.GetId3V2SizeFromStream(stream);
             mimeSize = LimitToRemaining(stream, Id3V2Helpers.GetId3V2SizeFromStream(stream));
-            mime = IMTagHelpers.GetFixedSizeString(stream, mimeSize);
+            mime = ImTagHelpers.GetFixedSizeString(stream, mimeSize);
             descriptionSize = LimitToRemaining(stream, Id3V2Helpers.GetId3V2SizeFromStream(stream));
-            Description = descriptionSize > 0 ? IMTagHelpers.GetFixedSizeStringUtf8(stream, descriptionSize) : string.Empty;
+            Description = descriptionSize > 0 ? ImTagHelpers.GetFixedSizeStringUtf8(stream, descriptionSize) : string.Empty;
             width = Id3V2Helpers.GetId3V2SizeFromStream(stream);
             height = Id3V2Helpers.GetId3V2SizeFromStream(stream);
             colorDepth = Id3V2Helpers.GetId3V2SizeFromStream(stream);
@@ -68,20 +68,20 @@ namespace ZalreLia.TagFormats
             // the last one.
             var headerBytes = new[] { (byte)0x06, (byte)size2, (byte)size3, size4 };
             if (writeMarker) stream.Write(headerBytes, 0, headerBytes.Length);
-            IMTagHelpers.WriteSize(stream, (int)PictureType);
+            ImTagHelpers.WriteSize(stream, (int)PictureType);
             // ASCII encoding gives one byte per character, so this length matches the bytes
             // written after it.
-            IMTagHelpers.WriteSize(stream, mime.Length);
+            ImTagHelpers.WriteSize(stream, mime.Length);
             byte[] bytes = Encoding.ASCII.GetBytes(mime);
             stream.Write(bytes, 0, bytes.Length);
             bytes = Encoding.UTF8.GetBytes(Description);
-            IMTagHelpers.WriteSize(stream, bytes.Length);
+            ImTagHelpers.WriteSize(stream, bytes.Length);
             stream.Write(bytes, 0, bytes.Length);
-            IMTagHelpers.WriteSize(stream, width);
-            IMTagHelpers.WriteSize(stream, height);
-            IMTagHelpers.WriteSize(stream, colorDepth);
-            IMTagHelpers.WriteSize(stream, colorsUsed);
-            IMTagHelpers.WriteSize(stream, pictureSize);
+            ImTagHelpers.WriteSize(stream, width);
+            ImTagHelpers.WriteSize(stream, height);
+            ImTagHelpers.WriteSize(stream, colorDepth);
+            ImTagHelpers.WriteSize(stream, colorsUsed);
+            ImTagHelpers.WriteSize(stream, pictureSize);
             stream.Write(pictureData, 0, pictureData.Length);
         }
 

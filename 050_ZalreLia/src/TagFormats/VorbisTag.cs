@@ -324,6 +324,35 @@ namespace ZalreLia.TagFormats
         }
 
         /// <summary>
+        /// Writes the comment block without any prefix and with the vendor name as loaded: vendor,
+        /// field count, every field that Exists, then the extra fields (such as encoded pictures).
+        /// </summary>
+        public void SaveCommentsToStream(Stream stream, List<VorbisCommentField> extraFields)
+        {
+            List<VorbisCommentField> fields = _commentFields.Where(k => k.Exists).ToList();
+            fields.AddRange(extraFields);
+            using (BinaryWriter bw = new BinaryWriter(stream, Encoding.UTF8, true))
+            {
+                byte[] vendorNameBytes = Encoding.UTF8.GetBytes(VendorName ?? string.Empty);
+                bw.Write(vendorNameBytes.Length);
+                bw.Write(vendorNameBytes);
+                bw.Write(fields.Count);
+            }
+            foreach (VorbisCommentField field in fields)
+            {
+                field.SaveToStream(stream);
+            }
+        }
+
+        /// <summary>
+        /// Removes every field with this key, compared case-insensitively.
+        /// </summary>
+        public void RemoveField(string key)
+        {
+            _commentFields.RemoveAll(k => k.Key.Equals(key, StringComparison.InvariantCultureIgnoreCase));
+        }
+
+        /// <summary>
         /// Each picture is written in list order. The true argument is passed to every picture
         /// alike.
         /// </summary>
@@ -477,77 +506,77 @@ namespace ZalreLia.TagFormats
 
         #region ITagPropertyGetter
 
-        public string Artist => getContent(VorbisFrameConverter.ArtistList);
+        public string Artist => getContent(VorbisFrameMapper.FrameConverter.ArtistList);
 
-        public string Title => getContent(VorbisFrameConverter.TitleList);
+        public string Title => getContent(VorbisFrameMapper.FrameConverter.TitleList);
 
-        public string Album => getContent(VorbisFrameConverter.AlbumList);
+        public string Album => getContent(VorbisFrameMapper.FrameConverter.AlbumList);
 
-        public string Comment => getContent(VorbisFrameConverter.CommentList);
+        public string Comment => getContent(VorbisFrameMapper.FrameConverter.CommentList);
 
-        public string Genre => getContent(VorbisFrameConverter.GenreList);
+        public string Genre => getContent(VorbisFrameMapper.FrameConverter.GenreList);
 
-        public string ISRC => getContent(VorbisFrameConverter.IsrcList);
+        public string ISRC => getContent(VorbisFrameMapper.FrameConverter.IsrcList);
 
-        public string Lyrics => getContent(VorbisFrameConverter.LyricsList);
+        public string Lyrics => getContent(VorbisFrameMapper.FrameConverter.LyricsList);
 
-        public string Subtitle => getContent(VorbisFrameConverter.SubtitleList);
+        public string Subtitle => getContent(VorbisFrameMapper.FrameConverter.SubtitleList);
 
-        public string AlbumArtist => getContent(VorbisFrameConverter.AlbumArtistList);
+        public string AlbumArtist => getContent(VorbisFrameMapper.FrameConverter.AlbumArtistList);
 
-        public string Remix => getContent(VorbisFrameConverter.RemixList);
+        public string Remix => getContent(VorbisFrameMapper.FrameConverter.RemixList);
 
-        public string ArtistSortOrder => getContent(VorbisFrameConverter.ArtistSortOrderList);
+        public string ArtistSortOrder => getContent(VorbisFrameMapper.FrameConverter.ArtistSortOrderList);
 
-        public string AlbumSortOrder => getContent(VorbisFrameConverter.AlbumSortOrderList);
+        public string AlbumSortOrder => getContent(VorbisFrameMapper.FrameConverter.AlbumSortOrderList);
 
-        public string TitleSortOrder => getContent(VorbisFrameConverter.TitleSortOrderList);
+        public string TitleSortOrder => getContent(VorbisFrameMapper.FrameConverter.TitleSortOrderList);
 
-        public string BandOrchestra => getContent(VorbisFrameConverter.BandOrchestraList);
+        public string BandOrchestra => getContent(VorbisFrameMapper.FrameConverter.BandOrchestraList);
 
-        public string Biography => getContent(VorbisFrameConverter.BiographyList);
+        public string Biography => getContent(VorbisFrameMapper.FrameConverter.BiographyList);
 
-        public string Bpm => getContent(VorbisFrameConverter.BpmList);
+        public string Bpm => getContent(VorbisFrameMapper.FrameConverter.BpmList);
 
-        public string Composer => getContent(VorbisFrameConverter.ComposerList);
+        public string Composer => getContent(VorbisFrameMapper.FrameConverter.ComposerList);
 
-        public string Conductor => getContent(VorbisFrameConverter.ConductorList);
+        public string Conductor => getContent(VorbisFrameMapper.FrameConverter.ConductorList);
 
-        public string Copyright => getContent(VorbisFrameConverter.CopyrightList);
+        public string Copyright => getContent(VorbisFrameMapper.FrameConverter.CopyrightList);
 
-        public string EncodedBy => getContent(VorbisFrameConverter.EncodedByList);
+        public string EncodedBy => getContent(VorbisFrameMapper.FrameConverter.EncodedByList);
 
-        public string Lyricist => getContent(VorbisFrameConverter.LyricistList);
+        public string Lyricist => getContent(VorbisFrameMapper.FrameConverter.LyricistList);
 
-        public string Mood => getContent(VorbisFrameConverter.MoodList);
+        public string Mood => getContent(VorbisFrameMapper.FrameConverter.MoodList);
 
-        public string OriginalFilename => getContent(VorbisFrameConverter.OriginalFilenameList);
+        public string OriginalFilename => getContent(VorbisFrameMapper.FrameConverter.OriginalFilenameList);
 
-        public string Preference => getContent(VorbisFrameConverter.PreferenceList);
+        public string Preference => getContent(VorbisFrameMapper.FrameConverter.PreferenceList);
 
-        public string Publisher => getContent(VorbisFrameConverter.PublisherList);
+        public string Publisher => getContent(VorbisFrameMapper.FrameConverter.PublisherList);
 
-        public string Situation => getContent(VorbisFrameConverter.SituationList);
+        public string Situation => getContent(VorbisFrameMapper.FrameConverter.SituationList);
 
-        public string Studio => getContent(VorbisFrameConverter.StudioList);
+        public string Studio => getContent(VorbisFrameMapper.FrameConverter.StudioList);
 
-        public string Tempo => getContent(VorbisFrameConverter.TempoList);
+        public string Tempo => getContent(VorbisFrameMapper.FrameConverter.TempoList);
 
-        public string OriginalTitle => getContent(VorbisFrameConverter.OriginalTitleList);
+        public string OriginalTitle => getContent(VorbisFrameMapper.FrameConverter.OriginalTitleList);
 
-        public string OriginalArtist => getContent(VorbisFrameConverter.OriginalArtistList);
+        public string OriginalArtist => getContent(VorbisFrameMapper.FrameConverter.OriginalArtistList);
 
-        public string ArtistUrl => getContent(VorbisFrameConverter.ArtistUrlList);
+        public string ArtistUrl => getContent(VorbisFrameMapper.FrameConverter.ArtistUrlList);
 
-        public string AudioFileUrl => getContent(VorbisFrameConverter.AudioFileUrlList);
+        public string AudioFileUrl => getContent(VorbisFrameMapper.FrameConverter.AudioFileUrlList);
 
-        public string OriginalLyricist => getContent(VorbisFrameConverter.OriginalLyricistList);
+        public string OriginalLyricist => getContent(VorbisFrameMapper.FrameConverter.OriginalLyricistList);
 
-        public string Language => getContent(VorbisFrameConverter.LanguageList);
+        public string Language => getContent(VorbisFrameMapper.FrameConverter.LanguageList);
 
-        public string PartOfSeries => getContent(VorbisFrameConverter.PartOfSeriesList);
+        public string PartOfSeries => getContent(VorbisFrameMapper.FrameConverter.PartOfSeriesList);
 
-        public string Subtracks => getContent(VorbisFrameConverter.SubtracksList);
+        public string Subtracks => getContent(VorbisFrameMapper.FrameConverter.SubtracksList);
 
         /// <summary>
         /// Tries the track lists first and falls back to a plain TRACKNUMBER integer only when that
@@ -557,7 +586,7 @@ namespace ZalreLia.TagFormats
         {
             get
             {
-                int current = getTrackContent(VorbisFrameConverter.TrackNumberList).Current;
+                int current = getTrackContent(VorbisFrameMapper.FrameConverter.TrackNumberList).Current;
                 if (current <= 0)
                 {
                     string trackString = getTextContent("TRACKNUMBER");
@@ -579,7 +608,7 @@ namespace ZalreLia.TagFormats
         {
             get
             {
-                int total = getTrackContent(VorbisFrameConverter.TrackNumberList).Total;
+                int total = getTrackContent(VorbisFrameMapper.FrameConverter.TrackNumberList).Total;
                 if (total <= 0)
                 {
                     string trackString = getTextContent("TRACKTOTAL");
@@ -600,7 +629,7 @@ namespace ZalreLia.TagFormats
         {
             get
             {
-                int current = getTrackContent(VorbisFrameConverter.CdList).Current;
+                int current = getTrackContent(VorbisFrameMapper.FrameConverter.CdList).Current;
                 if (current <= 0)
                 {
                     string trackString = getTextContent("CDNUMBER");
@@ -622,7 +651,7 @@ namespace ZalreLia.TagFormats
         {
             get
             {
-                int total = getTrackContent(VorbisFrameConverter.CdList).Total;
+                int total = getTrackContent(VorbisFrameMapper.FrameConverter.CdList).Total;
                 if (total <= 0)
                 {
                     string trackString = getTextContent("DISCTOTAL");
@@ -648,19 +677,19 @@ namespace ZalreLia.TagFormats
             }
         }
 
-        public int Rating => IMTagHelpers.GetRatingFromList(_iimTagSettings, _ratingsList);
+        public int Rating => ImTagHelpers.GetRatingFromList(_iimTagSettings, _ratingsList);
 
         public IEnumerable<IId3V2POPMFrame> Ratings => _ratingsList;
 
-        public int Obscure => getValue(VorbisFrameConverter.ObscureList);
+        public int Obscure => getValue(VorbisFrameMapper.FrameConverter.ObscureList);
 
-        public string AlbumSubtitle => getContent(VorbisFrameConverter.AlbumSubtitleList);
+        public string AlbumSubtitle => getContent(VorbisFrameMapper.FrameConverter.AlbumSubtitleList);
 
-        public string Media => getContent(VorbisFrameConverter.MediaList);
+        public string Media => getContent(VorbisFrameMapper.FrameConverter.MediaList);
 
-        public string SoftwareSettings => getContent(VorbisFrameConverter.SoftwareSettingsList);
+        public string SoftwareSettings => getContent(VorbisFrameMapper.FrameConverter.SoftwareSettingsList);
 
-        public string AlbumArtistSortOrder => getContent(VorbisFrameConverter.AlbumArtistSortOrderList);
+        public string AlbumArtistSortOrder => getContent(VorbisFrameMapper.FrameConverter.AlbumArtistSortOrderList);
 
 
         /// <summary>
@@ -669,92 +698,92 @@ namespace ZalreLia.TagFormats
         /// </summary>
         public string CustomTagField1
             => _customFieldMapper != null
-                ? getCustomFrame(VorbisFrameConverter.Custom1List, _customFieldMapper.CustomFieldMap1)
-                : getContent(VorbisFrameConverter.Custom1List);
+                ? getCustomFrame(VorbisFrameMapper.FrameConverter.Custom1List, _customFieldMapper.CustomFieldMap1)
+                : getContent(VorbisFrameMapper.FrameConverter.Custom1List);
 
         public string CustomTagField2
             => _customFieldMapper != null
-                ? getCustomFrame(VorbisFrameConverter.Custom2List, _customFieldMapper.CustomFieldMap2)
-                : getContent(VorbisFrameConverter.Custom2List);
+                ? getCustomFrame(VorbisFrameMapper.FrameConverter.Custom2List, _customFieldMapper.CustomFieldMap2)
+                : getContent(VorbisFrameMapper.FrameConverter.Custom2List);
 
         public string CustomTagField3
             => _customFieldMapper != null
-                ? getCustomFrame(VorbisFrameConverter.Custom3List, _customFieldMapper.CustomFieldMap3)
-                : getContent(VorbisFrameConverter.Custom3List);
+                ? getCustomFrame(VorbisFrameMapper.FrameConverter.Custom3List, _customFieldMapper.CustomFieldMap3)
+                : getContent(VorbisFrameMapper.FrameConverter.Custom3List);
 
         public string CustomTagField4
             => _customFieldMapper != null
-                ? getCustomFrame(VorbisFrameConverter.Custom4List, _customFieldMapper.CustomFieldMap4)
-                : getContent(VorbisFrameConverter.Custom4List);
+                ? getCustomFrame(VorbisFrameMapper.FrameConverter.Custom4List, _customFieldMapper.CustomFieldMap4)
+                : getContent(VorbisFrameMapper.FrameConverter.Custom4List);
 
         public string CustomTagField5
             => _customFieldMapper != null
-                ? getCustomFrame(VorbisFrameConverter.Custom5List, _customFieldMapper.CustomFieldMap5)
-                : getContent(VorbisFrameConverter.Custom5List);
+                ? getCustomFrame(VorbisFrameMapper.FrameConverter.Custom5List, _customFieldMapper.CustomFieldMap5)
+                : getContent(VorbisFrameMapper.FrameConverter.Custom5List);
 
         public string CustomTagField6
             => _customFieldMapper != null
-                ? getCustomFrame(VorbisFrameConverter.Custom6List, _customFieldMapper.CustomFieldMap6)
-                : getContent(VorbisFrameConverter.Custom6List);
+                ? getCustomFrame(VorbisFrameMapper.FrameConverter.Custom6List, _customFieldMapper.CustomFieldMap6)
+                : getContent(VorbisFrameMapper.FrameConverter.Custom6List);
 
         public string CustomTagField7
             => _customFieldMapper != null
-                ? getCustomFrame(VorbisFrameConverter.Custom7List, _customFieldMapper.CustomFieldMap7)
-                : getContent(VorbisFrameConverter.Custom7List);
+                ? getCustomFrame(VorbisFrameMapper.FrameConverter.Custom7List, _customFieldMapper.CustomFieldMap7)
+                : getContent(VorbisFrameMapper.FrameConverter.Custom7List);
 
         public string CustomTagField8
             => _customFieldMapper != null
-                ? getCustomFrame(VorbisFrameConverter.Custom8List, _customFieldMapper.CustomFieldMap8)
-                : getContent(VorbisFrameConverter.Custom8List);
+                ? getCustomFrame(VorbisFrameMapper.FrameConverter.Custom8List, _customFieldMapper.CustomFieldMap8)
+                : getContent(VorbisFrameMapper.FrameConverter.Custom8List);
 
 
         public string CustomTagField9
             => _customFieldMapper != null
-                ? getCustomFrame(VorbisFrameConverter.Custom9List, _customFieldMapper.CustomFieldMap9)
-                : getContent(VorbisFrameConverter.Custom9List);
+                ? getCustomFrame(VorbisFrameMapper.FrameConverter.Custom9List, _customFieldMapper.CustomFieldMap9)
+                : getContent(VorbisFrameMapper.FrameConverter.Custom9List);
 
         public string CustomTagField10
             => _customFieldMapper != null
-                ? getCustomFrame(VorbisFrameConverter.Custom10List, _customFieldMapper.CustomFieldMap10)
-                : getContent(VorbisFrameConverter.Custom10List);
+                ? getCustomFrame(VorbisFrameMapper.FrameConverter.Custom10List, _customFieldMapper.CustomFieldMap10)
+                : getContent(VorbisFrameMapper.FrameConverter.Custom10List);
 
-        public string InitialKey => getContent(VorbisFrameConverter.InitialKeyList);
+        public string InitialKey => getContent(VorbisFrameMapper.FrameConverter.InitialKeyList);
 
-        public string Albumversion => getContent(VorbisFrameConverter.AlbumVersionList);
+        public string Albumversion => getContent(VorbisFrameMapper.FrameConverter.AlbumVersionList);
 
-        public string ContentGroupDescription => getContent(VorbisFrameConverter.ContentGroupDescriptionList);
+        public string ContentGroupDescription => getContent(VorbisFrameMapper.FrameConverter.ContentGroupDescriptionList);
 
-        public string CommercialUrl => getContent(VorbisFrameConverter.CommercialUrlList);
+        public string CommercialUrl => getContent(VorbisFrameMapper.FrameConverter.CommercialUrlList);
 
-        public string RadioStationUrl => getContent(VorbisFrameConverter.RadioStationUrlList);
+        public string RadioStationUrl => getContent(VorbisFrameMapper.FrameConverter.RadioStationUrlList);
 
-        public string PublisherUrl => getContent(VorbisFrameConverter.PublisherUrlList);
+        public string PublisherUrl => getContent(VorbisFrameMapper.FrameConverter.PublisherUrlList);
 
-        public string InvolvedPeoples => getContent(VorbisFrameConverter.InvolvedPeoplesList);
+        public string InvolvedPeoples => getContent(VorbisFrameMapper.FrameConverter.InvolvedPeoplesList);
 
-        public string MusicianCreditsList => getContent(VorbisFrameConverter.MusicianCreditsList);
+        public string MusicianCreditsList => getContent(VorbisFrameMapper.FrameConverter.MusicianCreditsList);
 
-        public string Owner => getContent(VorbisFrameConverter.OwnerList);
+        public string Owner => getContent(VorbisFrameMapper.FrameConverter.OwnerList);
 
-        public string ProducedNotice => getContent(VorbisFrameConverter.ProducedNoticeList);
+        public string ProducedNotice => getContent(VorbisFrameMapper.FrameConverter.ProducedNoticeList);
 
-        public string CatalogNumber => getContent(VorbisFrameConverter.CatalogNumberList);
+        public string CatalogNumber => getContent(VorbisFrameMapper.FrameConverter.CatalogNumberList);
 
-        public string MultipleArtists => getContent(VorbisFrameConverter.MultipleArtistList);
+        public string MultipleArtists => getContent(VorbisFrameMapper.FrameConverter.MultipleArtistList);
 
-        public string Puid => getContent(VorbisFrameConverter.PuidList);
+        public string Puid => getContent(VorbisFrameMapper.FrameConverter.PuidList);
 
-        public string MusicBrainzArtistId => getContent(VorbisFrameConverter.MbArtistIdList);
+        public string MusicBrainzArtistId => getContent(VorbisFrameMapper.FrameConverter.MbArtistIdList);
 
-        public string MusicBrainzAlbumId => getContent(VorbisFrameConverter.MbAlbumIdList);
+        public string MusicBrainzAlbumId => getContent(VorbisFrameMapper.FrameConverter.MbAlbumIdList);
 
-        public string MusicBrainzRecordingId => getContent(VorbisFrameConverter.MbRecordingIdList);
+        public string MusicBrainzRecordingId => getContent(VorbisFrameMapper.FrameConverter.MbRecordingIdList);
 
-        public string AcoustIdFingerprint => getContent(VorbisFrameConverter.AcoustIdFingerprintList);
+        public string AcoustIdFingerprint => getContent(VorbisFrameMapper.FrameConverter.AcoustIdFingerprintList);
 
-        public string AcoustId => getContent(VorbisFrameConverter.AcoustIdList);
+        public string AcoustId => getContent(VorbisFrameMapper.FrameConverter.AcoustIdList);
 
-        public string AccurateRipId => getContent(VorbisFrameConverter.AccurateRipIdList);
+        public string AccurateRipId => getContent(VorbisFrameMapper.FrameConverter.AccurateRipIdList);
 
 
         /// <summary>
@@ -765,7 +794,7 @@ namespace ZalreLia.TagFormats
         {
             get
             {
-                int retVal = getValue(VorbisFrameConverter.ReleaseTypeList);
+                int retVal = getValue(VorbisFrameMapper.FrameConverter.ReleaseTypeList);
                 return (ReleaseTypes) (byte) retVal;
             }
         }
@@ -777,7 +806,7 @@ namespace ZalreLia.TagFormats
         {
             get
             {
-                int retVal = getValue(VorbisFrameConverter.QualityList);
+                int retVal = getValue(VorbisFrameMapper.FrameConverter.QualityList);
                 return (TrackQuality) (byte) retVal;
             }
         }
@@ -800,13 +829,13 @@ namespace ZalreLia.TagFormats
             }
         }
 
-        public ImDate OriginalRecordingDate => getIMDate(VorbisFrameConverter.OriginalRecordingDateList);
+        public ImDate OriginalRecordingDate => getIMDate(VorbisFrameMapper.FrameConverter.OriginalRecordingDateList);
 
-        public ImDate RecordingDate => getIMDate(VorbisFrameConverter.RecordingDateList);
+        public ImDate RecordingDate => getIMDate(VorbisFrameMapper.FrameConverter.RecordingDateList);
 
-        public ImDate TaggingTime => getIMDate(VorbisFrameConverter.TaggingTimeList);
+        public ImDate TaggingTime => getIMDate(VorbisFrameMapper.FrameConverter.TaggingTimeList);
 
-        public ImDate ReleaseDate => getIMDate(VorbisFrameConverter.ReleaseDateList);
+        public ImDate ReleaseDate => getIMDate(VorbisFrameMapper.FrameConverter.ReleaseDateList);
 
         #endregion
 
@@ -839,7 +868,7 @@ namespace ZalreLia.TagFormats
 
         private void setDate(string key, ImDate date)
         {
-            setString(key, IMTagHelpers.GetDateTimeStringForSave(date, false));
+            setString(key, ImTagHelpers.GetDateTimeStringForSave(date, false));
         }
 
         public void SetArtist(string artist)
@@ -1346,7 +1375,7 @@ namespace ZalreLia.TagFormats
             foreach (ImPictureFrame picture in pictures)
             {
                 VorbisPicture vp = new VorbisPicture();
-                vp.MapFromIMPictureFrame(picture);
+                vp.MapFromImPictureFrame(picture);
                 _pictureList.Add(vp);
             }
         }

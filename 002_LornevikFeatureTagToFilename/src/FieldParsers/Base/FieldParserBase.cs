@@ -1,5 +1,5 @@
 using Helium.Abstractions.Interfaces.TagToFilename;
-using NeonScripting;
+using Helium.Abstractions.Interfaces.Models;
 using System.Text.RegularExpressions;
 
 namespace Lornevik.Feature.TagToFilename.FieldParsers.Base

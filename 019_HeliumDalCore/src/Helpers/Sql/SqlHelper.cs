@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -46,7 +46,7 @@ namespace Helium.Dal.Core.Helpers.Sql
 
             sb.AppendLine(")");
 
-            if (DatabaseType == DatabaseTypes.MySql)
+            if (DatabaseType == DatabaseTypes.MySQL)
             {
                 // Only MySQL gets an engine and charset clause, since the other three engines
                 // would reject it.
@@ -69,7 +69,7 @@ namespace Helium.Dal.Core.Helpers.Sql
 
             if (limit > 0)
             {
-                if (DatabaseType == DatabaseTypes.SqlServer || DatabaseType == DatabaseTypes.SqlServerCompact)
+                if (DatabaseType == DatabaseTypes.SQLServer || DatabaseType == DatabaseTypes.SQLServerCompact)
                 {
                     sb.Append($" TOP {limit}");
                 }
@@ -78,7 +78,7 @@ namespace Helium.Dal.Core.Helpers.Sql
             sb.Append($" {query}");
 
 
-            if (limit > 0 && (DatabaseType == DatabaseTypes.MySql || DatabaseType == DatabaseTypes.SQLite))
+            if (limit > 0 && (DatabaseType == DatabaseTypes.MySQL || DatabaseType == DatabaseTypes.SQLite))
             {
                 sb.Append($" LIMIT 0,{limit}");
             }
@@ -123,7 +123,7 @@ namespace Helium.Dal.Core.Helpers.Sql
         {
             var sb = new StringBuilder();
 
-            if (DatabaseType == DatabaseTypes.MySql)
+            if (DatabaseType == DatabaseTypes.MySQL)
             {
                 if (IsBacktickField(tableField.Name))
                 {
@@ -157,13 +157,13 @@ namespace Helium.Dal.Core.Helpers.Sql
             {
                 if (tableField.AutoIncrement)
                 {
-                    if (DatabaseType == DatabaseTypes.SqlServer || DatabaseType == DatabaseTypes.SqlServerCompact)
+                    if (DatabaseType == DatabaseTypes.SQLServer || DatabaseType == DatabaseTypes.SQLServerCompact)
                     {
                         sb.Append(" IDENTITY (1,1)");
                     }                    
                 }
 
-                if (tableField.AutoIncrement && DatabaseType == DatabaseTypes.MySql)
+                if (tableField.AutoIncrement && DatabaseType == DatabaseTypes.MySQL)
                 {
                     sb.Append(" AUTO_INCREMENT");
                 }
@@ -229,7 +229,7 @@ namespace Helium.Dal.Core.Helpers.Sql
 
             if (fieldType == FieldType.TinyInt)
             {
-                if (DatabaseType == DatabaseTypes.MySql)
+                if (DatabaseType == DatabaseTypes.MySQL)
                 {
                     return " TINYINT UNSIGNED";
                 }
@@ -246,7 +246,7 @@ namespace Helium.Dal.Core.Helpers.Sql
 
             if (fieldType == FieldType.Image)
             {
-                if (DatabaseType == DatabaseTypes.MySql)
+                if (DatabaseType == DatabaseTypes.MySQL)
                 {
                     return " LONGBLOB";
                 }
@@ -265,7 +265,7 @@ namespace Helium.Dal.Core.Helpers.Sql
 
             if (fieldType == FieldType.NText)
             {
-                if (DatabaseType == DatabaseTypes.MySql)
+                if (DatabaseType == DatabaseTypes.MySQL)
                 {
                     return " TEXT";
                 }

@@ -1,5 +1,5 @@
 using System.Linq;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.Dal.Core.Repositories.Sql
 {
@@ -97,7 +97,7 @@ namespace Helium.Dal.Core.Repositories.Sql
         {
             string query;
 
-            if (database == DatabaseTypes.Mysql)
+            if (database == DatabaseTypes.MySQL)
             {
                 // On MySQL, utf8mb4_bin forces a binary comparison. Names that differ only in case
                 // or accents are then not treated as the same artist.
@@ -126,7 +126,7 @@ namespace Helium.Dal.Core.Repositories.Sql
 
             // SQL Server cannot group by a text/ntext column, so biography is cast to
             // NVARCHAR(MAX) both in the select list and in GROUP BY.
-            if (database == DatabaseTypes.MsSql)
+            if (database == DatabaseTypes.SQLServer)
             {
                 query = "SELECT " +
                     "tblArtists.Artist_ID, " +
@@ -184,7 +184,7 @@ namespace Helium.Dal.Core.Repositories.Sql
         {
             string query;
 
-            if (database == DatabaseTypes.MsSql)
+            if (database == DatabaseTypes.SQLServer)
             {
                 query = "SELECT " +
                 "tblArtists.Artist_ID, " +

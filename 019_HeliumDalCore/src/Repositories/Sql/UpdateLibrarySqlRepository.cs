@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.Dal.Core.Repositories.Sql
 {
@@ -21,7 +21,7 @@ namespace Helium.Dal.Core.Repositories.Sql
         {
             switch (database)
             {
-                case DatabaseTypes.Sqlite:
+                case DatabaseTypes.SQLite:
                     return "SELECT filename, ModifiedDate, filesize, path, detail_id, totalartists, artist, Album_ID, mixmaster, bps" +
                            " FROM tblDetail" +
                            " WHERE `path` LIKE @path" +

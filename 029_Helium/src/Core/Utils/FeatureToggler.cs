@@ -52,4 +52,9 @@ public static class FeatureToggler
     }
 
     static FeatureTogglerValues _activeValues = Default_Values();
+
+    /// <summary>
+    /// The feature set the last GetFeatures call chose; the default set before any call.
+    /// </summary>
+    public static FeatureTogglerValues ActiveValues => _activeValues;
 }

@@ -12,4 +12,14 @@ public record FeatureTogglerValues
     /// Not technically a feature of 17 or lower.
     /// </summary>
     public bool UpnpCastEnabled { get; init; }
+
+    /// <summary>
+    /// The AI assistant tab and its options.
+    /// </summary>
+    public bool AiEnabled { get; init; }
+
+    /// <summary>
+    /// Artist credits on the artist details view and their import while adding files.
+    /// </summary>
+    public bool ArtistCreditsEnabled { get; init; }
 }

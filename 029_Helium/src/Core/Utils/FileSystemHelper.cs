@@ -38,9 +38,9 @@ namespace Helium.Core.Utils
             return string.Empty;
         }
 
-        public static string IncludeTrailingBackslash(string path) => path is null ? string.Empty : path.EndsWith("\\") ? path : path + "\\";
+        public static string IncludeTrailingBackslash(string path) => path is null ? string.Empty : path.EndsWith(Path.DirectorySeparatorChar) ? path : path + Path.DirectorySeparatorChar;
 
-        public static string ExcludeTrailingBackslash(string path) => path.TrimEnd('\\');
+        public static string ExcludeTrailingBackslash(string path) => path.TrimEnd(Path.DirectorySeparatorChar);
 
         private static bool CheckCdPath(string path)
         {

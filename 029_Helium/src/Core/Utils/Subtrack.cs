@@ -45,6 +45,17 @@ namespace Helium.Core.Utils
         public string ArtistSortOrder { get; set; }
         public string AlbumArtistSortOrder { get; set; }
         public string AlbumSortOrder { get; set; }
+        public string Language { get; set; }
+        public string Custom1 { get; set; }
+        public string Custom2 { get; set; }
+        public string Custom3 { get; set; }
+        public string Custom4 { get; set; }
+        public string Custom5 { get; set; }
+        public string Custom6 { get; set; }
+        public string Custom7 { get; set; }
+        public string Custom8 { get; set; }
+        public string Custom9 { get; set; }
+        public string Custom10 { get; set; }
 
         private const string MID_ARTIST = "Artist";
         private const string MID_TITLE = "Title";

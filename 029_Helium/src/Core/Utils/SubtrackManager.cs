@@ -150,6 +150,8 @@ namespace Helium.Core.Utils
         /// <summary>
         /// True if at least one track has a positive length. Missing lengths are read as -1.
         /// </summary>
+        public bool SubtracksExists => Subtracks.Count > 0;
+
         public bool SubtracksHaveLength
         {
             get

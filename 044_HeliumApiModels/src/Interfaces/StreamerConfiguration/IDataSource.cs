@@ -20,7 +20,7 @@ public interface IDataSource
 
     /// <summary>
     ///     Gets or sets the filename which the current database is located in.
-    ///     Only applicable when the <see cref="DatabaseType" /> is set to <see cref="DatabaseTypes.Sqlite" />.
+    ///     Only applicable when the <see cref="DatabaseType" /> is set to <see cref="DatabaseTypes.SQLite" />.
     /// </summary>
     string Filename { get; set; }
 

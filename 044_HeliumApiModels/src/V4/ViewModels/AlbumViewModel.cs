@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Helium.Api.Models.Comparers;
+using Helium.Api.Models.V4.Comparers;
 using Helium.Api.Models.V4.Types;
 using Newtonsoft.Json;
 

@@ -9,9 +9,9 @@ using MySqlConnector;
 using Npgsql;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
-using Helium.Api.Models.Shared.Types;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 using Helium.Dal.Core;
 
 namespace Helium.Api.Dal.Core.V4.Base
@@ -162,7 +162,7 @@ namespace Helium.Api.Dal.Core.V4.Base
             DbCommand cmd = null;
             switch (connection.DatabaseType)
             {
-                case DatabaseTypes.MSSQL:
+                case DatabaseTypes.SQLServer:
                     if (connection.DatabaseConnection is SqlConnection sqlConnection)
                     {
                         cmd = new SqlCommand(query, sqlConnection) { CommandTimeout = TIMEOUT_VALUE };
@@ -173,7 +173,7 @@ namespace Helium.Api.Dal.Core.V4.Base
                         }
                     }
                     break;
-                case DatabaseTypes.MYSQL:
+                case DatabaseTypes.MySQL:
                     if (connection.DatabaseConnection is MySqlConnection mySqlConnection)
                     {
                         cmd = new MySqlCommand(query, mySqlConnection) { CommandTimeout = TIMEOUT_VALUE_MYSQL };
@@ -202,7 +202,7 @@ namespace Helium.Api.Dal.Core.V4.Base
                         }
                     }
                     break;
-                case DatabaseTypes.Postgres:
+                case DatabaseTypes.PostgreSQL:
                     if (connection.DatabaseConnection is NpgsqlConnection postgreConnection)
                     {
                         // No CommandTimeout is set for Postgres, so the Npgsql default applies.
@@ -385,7 +385,7 @@ namespace Helium.Api.Dal.Core.V4.Base
             // On SQL Server, SET DATEFORMAT is sent through ExecuteNonQuery, which opens its own
             // connection. ExecuteScalarEx then runs the query on another connection from
             // GetConnection.
-            if (_connectionData.DatabaseType == DatabaseTypes.MSSQL)
+            if (_connectionData.DatabaseType == DatabaseTypes.SQLServer)
             {
                 var formatLocaleQuery = "SET DATEFORMAT mdy;";
                 ExecuteNonQuery(formatLocaleQuery);
@@ -472,7 +472,7 @@ namespace Helium.Api.Dal.Core.V4.Base
 
         public int ExecuteQueryWithRowIdResult(string query, List<DatabaseParameter> dbParams)
         {
-            if (ConnectionData.DatabaseType == DatabaseTypes.Postgres)
+            if (ConnectionData.DatabaseType == DatabaseTypes.PostgreSQL)
             {
                 // Postgres gets no appended statement. The insert and lastval() run as two
                 // commands on the same open connection, because lastval() reads the current
@@ -497,10 +497,10 @@ namespace Helium.Api.Dal.Core.V4.Base
             var result = "";
             switch (ConnectionData.DatabaseType)
             {
-                case DatabaseTypes.MYSQL:
+                case DatabaseTypes.MySQL:
                     result = "; SELECT last_insert_id()";
                     break;
-                case DatabaseTypes.MSSQL:
+                case DatabaseTypes.SQLServer:
                     result = "; SELECT SCOPE_IDENTITY()";
                     break;
                 case DatabaseTypes.SQLite:

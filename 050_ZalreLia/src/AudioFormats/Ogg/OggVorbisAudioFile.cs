@@ -476,7 +476,7 @@ namespace ZalreLia.AudioFormats.Ogg
                 Data = data,
                 MIMEType = mimeType,
                 Description = extension is null ? null : "cover" + extension,
-                PictureType = extension is null ? ImPictureTypes.Unknown : ImPictureTypes.FrontCover,
+                PictureType = extension is null ? ImPictureTypes.Undefined : ImPictureTypes.CoverArtFront,
             };
         }
 

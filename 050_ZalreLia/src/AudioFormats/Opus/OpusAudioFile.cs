@@ -1,5 +1,6 @@
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Helpers;
+using ZalreLia.TagFormats;
 using ZalreLia.TagFormats.Vorbis;
 using System;
 using System.Buffers.Binary;

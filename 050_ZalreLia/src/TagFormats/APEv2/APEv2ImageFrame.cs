@@ -36,14 +36,14 @@ namespace ZalreLia.TagFormats.APEv2
             {
                 var size = reader.ReadInt32();
                 var flags = reader.ReadInt32();
-                var typeStr = IMTagHelpers.GetNullTerminatedString(stream);
+                var typeStr = ImTagHelpers.GetNullTerminatedString(stream);
                 if (typeStr.Length == 1)
                 {
                     typeStr = string.Empty;
                     return;
                 }
                 PictureType = TagHelpers.GetPictureTypeFromString(typeStr);
-                Description = IMTagHelpers.GetNullTerminatedString(stream);
+                Description = ImTagHelpers.GetNullTerminatedString(stream);
 
                 var picSize = size - (1 + Description.Length);
                 if (picSize < 0 || picSize > stream.Length - stream.Position)
@@ -70,10 +70,10 @@ namespace ZalreLia.TagFormats.APEv2
                 var data = TagHelpers.PictureTypeDisplayName(PictureType);
                 var dataBytes = Encoding.UTF8.GetBytes(data);
                 writer.Write(dataBytes, 0, dataBytes.Length);
-                IMTagHelpers.WriteNullTermination(stream);
+                ImTagHelpers.WriteNullTermination(stream);
                 dataBytes = Encoding.UTF8.GetBytes(Description);
                 writer.Write(dataBytes, 0, dataBytes.Length);
-                IMTagHelpers.WriteNullTermination(stream);
+                ImTagHelpers.WriteNullTermination(stream);
                 writer.Write(PictureData, 0, PictureData.Length);
             }
         }

@@ -1013,7 +1013,7 @@ namespace ZalreLia.TagFormats.APEv2
 		{
 			get
 			{
-				return IMTagHelpers.GetRatingFromList(iimTagSettings, ratingsList);
+				return ImTagHelpers.GetRatingFromList(iimTagSettings, ratingsList);
 			}
 		}
 
@@ -1443,7 +1443,7 @@ namespace ZalreLia.TagFormats.APEv2
 			get
 			{
 				var name = GetStringOrDefault("Quality");
-				var quality = IMTagHelpers.GetTrackQuality(name);
+				var quality = ImTagHelpers.GetTrackQuality(name);
 
 				return quality;
 			}
@@ -1959,7 +1959,7 @@ namespace ZalreLia.TagFormats.APEv2
 
 		public void SetTaggingTime(ImDate taggingTime)
 		{
-			setString("H2_TaggingTime", IMTagHelpers.GetDateTimeStringForSave(taggingTime, false));
+			setString("H2_TaggingTime", ImTagHelpers.GetDateTimeStringForSave(taggingTime, false));
 		}
 
 		public void SetReleaseDate(ImDate releaseDate)

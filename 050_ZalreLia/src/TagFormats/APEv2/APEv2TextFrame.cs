@@ -46,13 +46,13 @@ namespace ZalreLia.TagFormats.APEv2
                     return;
                 }
                 this._tagFlags = (UInt32)reader.ReadInt32();
-                this.Key = IMTagHelpers.GetNullTerminatedString(reader.BaseStream);
+                this.Key = ImTagHelpers.GetNullTerminatedString(reader.BaseStream);
             }
             // For pictures the value bytes are not read, so the stream stays at the start of the
             // value.
             if (!this.IsPicture)
             {
-                String content = IMTagHelpers.GetFixedSizeStringUtf8(stream, this._tagLength);
+                String content = ImTagHelpers.GetFixedSizeStringUtf8(stream, this._tagLength);
                 this.SetContent(content);
             }
         }
@@ -93,7 +93,7 @@ namespace ZalreLia.TagFormats.APEv2
                 writer.Write(byteLength);
                 Byte[] bytes = Encoding.UTF8.GetBytes(this.Key);
                 writer.Write(bytes, 0, bytes.Length);
-                IMTagHelpers.WriteNullTermination(stream);
+                ImTagHelpers.WriteNullTermination(stream);
                 bytes = Encoding.UTF8.GetBytes(this.Content);
                 writer.Write(bytes, 0, bytes.Length);
             }
@@ -104,7 +104,7 @@ namespace ZalreLia.TagFormats.APEv2
             get
             {
                 // A picture needs both a picture key and nonzero flags.
-                return IMTagHelpers.IsPicture(this.Key) && (this._tagFlags != 0);
+                return ImTagHelpers.IsPicture(this.Key) && (this._tagFlags != 0);
             }
         }
     }

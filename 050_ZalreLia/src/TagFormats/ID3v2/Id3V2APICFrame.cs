@@ -144,9 +144,9 @@ public class Id3V2APICFrame : Id3V2BaseTagFrame
 
             PictureType = (ImPictureTypes)(byte)encoding;
 
-            // Type bytes above PublisherLogotype are folded into Other, so a stored value never
+            // Type bytes above PublisherStudioLogotype are folded into Other, so a stored value never
             // lies outside the known picture types.
-            if (PictureType > ImPictureTypes.PublisherLogotype)
+            if (PictureType > ImPictureTypes.PublisherStudioLogotype)
             {
                 PictureType = ImPictureTypes.Other;
             }
@@ -437,7 +437,7 @@ public class Id3V2APICFrame : Id3V2BaseTagFrame
             // written bytes.
             if ((Session is { SaveAPICDescInUnicode: true }) || ImTagHelpers.ContainsUnicodeCharacter(Description))
             {
-                frameSize += ImTagHelpers.GetLengthOfUnicodeBomString(Description, true);
+                frameSize += ImTagHelpers.GetLengthOfUnicodeBOMString(Description, true);
             }
             else
             {

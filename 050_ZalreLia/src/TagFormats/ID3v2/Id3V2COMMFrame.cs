@@ -132,7 +132,7 @@ namespace ZalreLia.TagFormats.ID3v2
             if (hasLanguage > 0)
             {
                 stream.Position -= 1;
-                Language = IMTagHelpers.GetFixedSizeString(stream, 3);
+                Language = ImTagHelpers.GetFixedSizeString(stream, 3);
             }
             else
             {
@@ -146,15 +146,15 @@ namespace ZalreLia.TagFormats.ID3v2
             {
                 case Id3V2TextEncoding.ASCII:
                 case Id3V2TextEncoding.UTF8:
-                    Description = cleanCommentString(IMTagHelpers.GetNullTerminatedString(stream));
+                    Description = cleanCommentString(ImTagHelpers.GetNullTerminatedString(stream));
 
                     if (hasLanguage != 0)
                     {
-                        descriptionSize = frameSize - 3 - IMTagHelpers.GetZeroStringLength(Description);
+                        descriptionSize = frameSize - 3 - ImTagHelpers.GetZeroStringLength(Description);
 
                         if ((descriptionSize > 0) && (descriptionSize < frameSize - 4 + 1) &&
                             (descriptionSize - 1 <= stream.Length - stream.Position))
-                            Content = IMTagHelpers.GetFixedSizeString(stream, (int) (descriptionSize - 1));
+                            Content = ImTagHelpers.GetFixedSizeString(stream, (int) (descriptionSize - 1));
                         else
                         {
                             stream.Position = currentPosition;
@@ -194,9 +194,9 @@ namespace ZalreLia.TagFormats.ID3v2
                         {
                             reader.BaseStream.Position -= 2;
 
-                            Description = IMTagHelpers.GetNullTerminatedStringUnicode(reader.BaseStream);
+                            Description = ImTagHelpers.GetNullTerminatedStringUnicode(reader.BaseStream);
                             zeroStringLength = ((2 + (Description.Length*2)) + 2);
-                            Description = IMTagHelpers.ValidateString(Description);
+                            Description = ImTagHelpers.ValidateString(Description);
                         }
 
                         if (shouldSetZero)
@@ -208,7 +208,7 @@ namespace ZalreLia.TagFormats.ID3v2
                         if (descriptionSize < 0) descriptionSize = 0;
                         if (descriptionSize > remainingUnicodeBytes) descriptionSize = remainingUnicodeBytes;
 
-                        Content = IMTagHelpers.GetFixedSizeUnicodeStringWithEndianCheck(reader.BaseStream, (int) descriptionSize);
+                        Content = ImTagHelpers.GetFixedSizeUnicodeStringWithEndianCheck(reader.BaseStream, (int) descriptionSize);
                         Content = Content.Trim();
                     }
 
@@ -252,11 +252,11 @@ namespace ZalreLia.TagFormats.ID3v2
             frameSize = 4;
 
             if (modes.SaveInUnicode)
-                frameSize += IMTagHelpers.GetLengthOfUnicodeBOMString(description, true) +
-                             IMTagHelpers.GetLengthOfUnicodeBOMString(Content, false);
+                frameSize += ImTagHelpers.GetLengthOfUnicodeBOMString(description, true) +
+                             ImTagHelpers.GetLengthOfUnicodeBOMString(Content, false);
             else
             {
-                frameSize += IMTagHelpers.GetZeroStringLength(description) + Id3V2Helpers.LengthOfASCIIString(Content);
+                frameSize += ImTagHelpers.GetZeroStringLength(description) + Id3V2Helpers.LengthOfASCIIString(Content);
             }
         }
 

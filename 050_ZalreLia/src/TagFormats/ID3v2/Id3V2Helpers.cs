@@ -148,7 +148,7 @@ public static class Id3V2Helpers
     {
         if (string.Equals(data, "Excellent copy"))
         {
-            return TrackQuality.CDDuplicate;
+            return TrackQuality.Excellent;
         }
 
         if (string.Equals(data, "Very good copy"))
@@ -168,7 +168,7 @@ public static class Id3V2Helpers
 
         if (string.Equals(data, "Poor copy"))
         {
-            return TrackQuality.Bad;
+            return TrackQuality.Poor;
         }
 
         return TrackQuality.Undefined;

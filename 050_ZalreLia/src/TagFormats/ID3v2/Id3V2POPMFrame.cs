@@ -25,7 +25,7 @@ namespace ZalreLia.TagFormats.ID3v2
         {
             base.LoadFromStream(stream, unsynchroization);
 
-            EMail = IMTagHelpers.GetNullTerminatedString(stream);
+            EMail = ImTagHelpers.GetNullTerminatedString(stream);
             var stringToUse = EMail;
 
             int extraOffset = 0;
@@ -73,7 +73,7 @@ namespace ZalreLia.TagFormats.ID3v2
 
             var asciiBytes = Encoding.ASCII.GetBytes(EMail);
             stream.Write(asciiBytes, 0, asciiBytes.Length);
-            IMTagHelpers.WriteNullTermination(stream);
+            ImTagHelpers.WriteNullTermination(stream);
 
             stream.WriteByte(Rating);
             if (counter != null) stream.Write(counter, 0, counter.Length);
@@ -81,7 +81,7 @@ namespace ZalreLia.TagFormats.ID3v2
 
         protected override void updateTagSize(Id3V2TagModes modes)
         {
-            frameSize = IMTagHelpers.GetZeroStringLength(EMail) + 1;
+            frameSize = ImTagHelpers.GetZeroStringLength(EMail) + 1;
             if (counter != null) frameSize += counter.Length;
         }
 

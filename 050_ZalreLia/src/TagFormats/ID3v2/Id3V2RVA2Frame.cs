@@ -21,7 +21,7 @@ namespace ZalreLia.TagFormats.ID3v2
 
             using (new BinaryReader(stream, System.Text.Encoding.ASCII, true))
             {
-                Identification = IMTagHelpers.GetNullTerminatedString(stream);
+                Identification = ImTagHelpers.GetNullTerminatedString(stream);
             }
         }
 

@@ -84,17 +84,17 @@ namespace ZalreLia.TagFormats.ID3v2
                 case Id3V2TextEncoding.UTF8:
                     if(this.frameSize > 1)
                     {
-                        this.Description = IMTagHelpers.GetNullTerminatedString(stream);
+                        this.Description = ImTagHelpers.GetNullTerminatedString(stream);
 
-                        long lengthOfData = this.frameSize - IMTagHelpers.GetZeroStringLength(this.Description) ;
+                        long lengthOfData = this.frameSize - ImTagHelpers.GetZeroStringLength(this.Description) ;
 
                         if (lengthOfData > 0)
                         {
                             lengthOfData--;
                             if (textEncoding == Id3V2TextEncoding.UTF8)
-                                this.Content = IMTagHelpers.GetFixedSizeStringUtf8(stream, (int)lengthOfData);
+                                this.Content = ImTagHelpers.GetFixedSizeStringUtf8(stream, (int)lengthOfData);
                             else
-                                this.Content = IMTagHelpers.GetFixedSizeString(stream, (int)lengthOfData);
+                                this.Content = ImTagHelpers.GetFixedSizeString(stream, (int)lengthOfData);
                         }
                     }
                     else
@@ -122,12 +122,12 @@ namespace ZalreLia.TagFormats.ID3v2
 
                         if (start == 0xFF)
                         {
-                            this.Description = IMTagHelpers.GetNullTerminatedStringUnicode(stream);
-                            lengthOfString = (int)this.frameSize - IMTagHelpers.GetLengthOfUnicodeBOMString(Description, true);
+                            this.Description = ImTagHelpers.GetNullTerminatedStringUnicode(stream);
+                            lengthOfString = (int)this.frameSize - ImTagHelpers.GetLengthOfUnicodeBOMString(Description, true);
                         }
                         else
                         {
-                            this.Description = IMTagHelpers.GetNullTerminatedString(stream);
+                            this.Description = ImTagHelpers.GetNullTerminatedString(stream);
                             lengthOfString = (int)this.frameSize - Description.Length + 1;
                         }
 
@@ -136,10 +136,10 @@ namespace ZalreLia.TagFormats.ID3v2
                         stream.Position = stream.Position - 1;
                         if (start == 0xFF)
                         {
-                            this.Content = IMTagHelpers.GetFixedSizeUnicodeStringWithEndianCheck(stream, lengthOfString);
+                            this.Content = ImTagHelpers.GetFixedSizeUnicodeStringWithEndianCheck(stream, lengthOfString);
                         } else
                         {
-                            this.Content = IMTagHelpers.GetFixedSizeString(stream, lengthOfString - 1);
+                            this.Content = ImTagHelpers.GetFixedSizeString(stream, lengthOfString - 1);
                         }
                     }
 
@@ -178,13 +178,13 @@ namespace ZalreLia.TagFormats.ID3v2
 
             if(modes.SaveInUnicode)
             {
-                if (Key == "WXXX") this.frameSize += IMTagHelpers.GetLengthOfUnicodeBOMString(Description, true) + Content.Length;
-                else this.frameSize += IMTagHelpers.GetLengthOfUnicodeBOMString(Description, true) +
-            IMTagHelpers.GetLengthOfUnicodeBOMString(Content, false);
+                if (Key == "WXXX") this.frameSize += ImTagHelpers.GetLengthOfUnicodeBOMString(Description, true) + Content.Length;
+                else this.frameSize += ImTagHelpers.GetLengthOfUnicodeBOMString(Description, true) +
+            ImTagHelpers.GetLengthOfUnicodeBOMString(Content, false);
             }
             else
             {
-                this.frameSize += IMTagHelpers.GetZeroStringLength(Description) + Id3V2Helpers.LengthOfASCIIString(Content);
+                this.frameSize += ImTagHelpers.GetZeroStringLength(Description) + Id3V2Helpers.LengthOfASCIIString(Content);
             }
         }
 

@@ -73,18 +73,18 @@ namespace ZalreLia.TagFormats.ID3v2
             var lengthOfString = 0;
 
             this.textEncoding = Id3V2Helpers.GetTextEncoding((byte)start);
-            this.Language = IMTagHelpers.GetFixedSizeString(stream, 3);
+            this.Language = ImTagHelpers.GetFixedSizeString(stream, 3);
             switch (textEncoding)
             {
                 case Id3V2TextEncoding.ASCII:
                 case Id3V2TextEncoding.UTF8:
-                    this.Description = IMTagHelpers.GetNullTerminatedString(stream);
+                    this.Description = ImTagHelpers.GetNullTerminatedString(stream);
 
 
-                    lengthOfString = (int)this.frameSize - 1 - 3 - IMTagHelpers.GetZeroStringLength(this.Description);
+                    lengthOfString = (int)this.frameSize - 1 - 3 - ImTagHelpers.GetZeroStringLength(this.Description);
                     if (lengthOfString > 0 && lengthOfString < frameSize - 4)
                     {
-                        this.Content = IMTagHelpers.GetFixedSizeString(stream, lengthOfString);
+                        this.Content = ImTagHelpers.GetFixedSizeString(stream, lengthOfString);
                     }
                     else
                     {
@@ -105,7 +105,7 @@ namespace ZalreLia.TagFormats.ID3v2
                         else
                         {
                             reader.BaseStream.Position -= 2;
-                            this.Description = IMTagHelpers.GetNullTerminatedStringUnicode(reader.BaseStream);
+                            this.Description = ImTagHelpers.GetNullTerminatedStringUnicode(reader.BaseStream);
                         }
 
                         if (noDescription) lengthOfString = (int)this.frameSize - 1 - 3 - 2;
@@ -115,7 +115,7 @@ namespace ZalreLia.TagFormats.ID3v2
                             if (strStart == 1) endPos--;
                             lengthOfString = (int)this.frameSize - 1 - 3 - endPos;
                         }
-                        this.Content = IMTagHelpers.GetFixedSizeUnicodeStringWithEndianCheck(reader.BaseStream, lengthOfString);
+                        this.Content = ImTagHelpers.GetFixedSizeUnicodeStringWithEndianCheck(reader.BaseStream, lengthOfString);
                         this.Content = Content.Trim();
                     }
                     break;
@@ -153,10 +153,10 @@ namespace ZalreLia.TagFormats.ID3v2
             frameSize = 4; // for the Language and Encoding Flags
 
             if(modes.SaveInUnicode)
-                this.frameSize += IMTagHelpers.GetLengthOfUnicodeBOMString(this.Description, true) + IMTagHelpers.GetLengthOfUnicodeBOMString(this.Content, false);
+                this.frameSize += ImTagHelpers.GetLengthOfUnicodeBOMString(this.Description, true) + ImTagHelpers.GetLengthOfUnicodeBOMString(this.Content, false);
             else
             {
-                this.frameSize += IMTagHelpers.GetZeroStringLength(this.Description) + Id3V2Helpers.LengthOfASCIIString(this.Content);
+                this.frameSize += ImTagHelpers.GetZeroStringLength(this.Description) + Id3V2Helpers.LengthOfASCIIString(this.Content);
             }
         }
 

@@ -40,7 +40,7 @@ namespace ZalreLia.TagFormats.ID3v2
         public override void LoadFromStream(Stream stream, bool unsynchroization = false)
         {
             base.LoadFromStream(stream, unsynchroization);
-            URL = IMTagHelpers.GetFixedSizeString(stream, (int)frameSize);
+            URL = ImTagHelpers.GetFixedSizeString(stream, (int)frameSize);
             URL = URL.Trim(new[] { ' ', '\0' });
         }
 

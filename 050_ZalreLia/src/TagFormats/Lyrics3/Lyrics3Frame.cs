@@ -24,7 +24,7 @@ namespace ZalreLia.TagFormats.Lyrics3
 
             if (dataBytes.Length != 0 && dataBytes[0] == '?') character = 1;
 
-            string sizeString = IMTagHelpers.ZeroPadString(dataToUse.Length - character, 5);
+            string sizeString = ImTagHelpers.ZeroPadString(dataToUse.Length - character, 5);
             var sizeBytes = Encoding.ASCII.GetBytes(sizeString);
 
             stream.Write(sizeBytes, 0, sizeBytes.Length);

@@ -154,7 +154,7 @@ namespace ZalreLia.TagFormats.Lyrics3
                 }
             }
 
-            string sizeString = IMTagHelpers.ZeroPadString((int) mem.Length, 6);
+            string sizeString = ImTagHelpers.ZeroPadString((int) mem.Length, 6);
             buffer = Encoding.ASCII.GetBytes(sizeString);
 
             mem.Write(buffer, 0, buffer.Length);
@@ -471,13 +471,13 @@ namespace ZalreLia.TagFormats.Lyrics3
 
         public ReleaseTypes ReleaseType
         {
-            get { return ReleaseTypes.None; }
+            get { return ReleaseTypes.Undefined; }
         }
 
 
         public TrackQuality Quality
         {
-            get { return TrackQuality.None; }
+            get { return TrackQuality.Undefined; }
         }
 
 

@@ -1,6 +1,5 @@
 namespace ZalreLia.TagFormats.M4A
 {
-    using Abstractions.Enums;
     using Abstractions.Interfaces;
     using Abstractions.Models;
     using Abstractions.Structs;
@@ -1014,7 +1013,7 @@ namespace ZalreLia.TagFormats.M4A
             {
                 // Rating entries take precedence. The "rati" atom is used only when they give 0 or
                 // less.
-                int value = IMTagHelpers.GetRatingFromList(iimTagSettings, ratingsList);
+                int value = ImTagHelpers.GetRatingFromList(iimTagSettings, ratingsList);
                 if (value <= 0)
                 {
                     value = getInteger("rati");
@@ -1850,12 +1849,12 @@ namespace ZalreLia.TagFormats.M4A
 
         public void SetOriginalRecordingDate(ImDate originalRecordingDate)
         {
-            setString("oyer", IMTagHelpers.GetDateTimeStringForSave(originalRecordingDate));
+            setString("oyer", ImTagHelpers.GetDateTimeStringForSave(originalRecordingDate));
         }
 
         public void SetRecordingDate(ImDate recordingDate)
         {
-            setString("©day", IMTagHelpers.GetDateTimeStringForSave(recordingDate));
+            setString("©day", ImTagHelpers.GetDateTimeStringForSave(recordingDate));
         }
 
         /// <summary>
@@ -1867,7 +1866,7 @@ namespace ZalreLia.TagFormats.M4A
 
         public void SetReleaseDate(ImDate releaseDate)
         {
-            setString("rely", IMTagHelpers.GetDateTimeStringForSave(releaseDate));
+            setString("rely", ImTagHelpers.GetDateTimeStringForSave(releaseDate));
         }
 
         public void SetPuid(string puid)

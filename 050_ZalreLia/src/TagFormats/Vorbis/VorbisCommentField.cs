@@ -150,7 +150,7 @@ public class VorbisCommentField : BaseTextFrame
         // output.
         using var bw = new BinaryWriter(stream, Encoding.Default, true);
 
-        // The length excludes the 4-byte prefix itself; GetFrameSize adds it.
+        // The length excludes the 4-byte prefix itself; getFrameSize adds it.
         bw.Write(totalLength);
         bw.Write(keyBytes, 0, keyBytes.Length);
         bw.Write(valueBytes, 0, valueBytes.Length);

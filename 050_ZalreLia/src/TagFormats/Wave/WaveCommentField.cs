@@ -57,7 +57,7 @@ namespace ZalreLia.TagFormats.Wave
 				}
 				try
 				{
-					string data = IMTagHelpers.GetFixedSizeStringUtf8(stream, frameSize);
+					string data = ImTagHelpers.GetFixedSizeStringUtf8(stream, frameSize);
 					// Trailing null padding and spaces are stripped from both ends.
 					Content = data.Trim('\0', ' ');
 					Error = false;

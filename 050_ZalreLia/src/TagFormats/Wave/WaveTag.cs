@@ -1231,9 +1231,9 @@ namespace ZalreLia.TagFormats.Wave
 		{
 			// Both branches write the same value, so the setting has no effect on the result.
 			if (this.iimTagSettings != null && this.iimTagSettings.SaveTaggingTime)
-				this.setStringContent("TDTG", IMTagHelpers.GetDateTimeStringForSave(taggingTime));
+				this.setStringContent("TDTG", ImTagHelpers.GetDateTimeStringForSave(taggingTime));
 			else
-				this.setStringContent("TDTG", IMTagHelpers.GetDateTimeStringForSave(taggingTime));
+				this.setStringContent("TDTG", ImTagHelpers.GetDateTimeStringForSave(taggingTime));
 		}
 
 		public void SetReleaseDate(ImDate releaseDate)

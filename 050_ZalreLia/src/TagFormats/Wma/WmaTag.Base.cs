@@ -15,7 +15,7 @@ namespace ZalreLia.TagFormats.Wma
 	/// Keeps descriptors as an ordered list that may hold several entries with the same name. All
 	/// lookups go to the first match, compared case-insensitively.
 	/// </summary>
-	public abstract class WmaTagBase : IBaseTag
+	public abstract class WmaTagBase : IBaseTag, IAudioFile
 	{
 		/// <summary>
 		/// The tag settings

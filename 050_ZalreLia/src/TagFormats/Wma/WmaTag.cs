@@ -71,19 +71,27 @@ namespace ZalreLia.TagFormats.Wma
         }
 
         /// <summary>
+        /// WMA tags are written into the file's header by SaveTag, never to a stream.
+        /// </summary>
+        public void SaveToStream(Stream stream)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
         /// Writes the values supplied by the getter into the file's header. If the file is
         /// read-only, the attribute is lifted only when the settings allow it. Otherwise an
         /// IOException is thrown before anything is opened.
         /// </summary>
         public void SaveTag(string filename, ITagPropertyGetter getter)
         {
-            var readOnlyOnFile = IMTagHelpers.FileIsReadOnly(filename);
+            var readOnlyOnFile = ImTagHelpers.FileIsReadOnly(filename);
             var readOnlyOff = false;
             if (readOnlyOnFile)
             {
                 if (_iimTagSettings != null && _iimTagSettings.OverrideReadOnlyAttributeOnSave)
                 {
-                    readOnlyOff = IMTagHelpers.RemoveReadOnlyAttribute(filename);
+                    readOnlyOff = ImTagHelpers.RemoveReadOnlyAttribute(filename);
                 }
                 // Also throws when the settings allowed an override but removing the read-only
                 // attribute failed.
@@ -117,7 +125,7 @@ namespace ZalreLia.TagFormats.Wma
             // The getter's values are copied into this tag through the setters. This must happen
             // after the reload, so that fields the getter does not set keep the values read from
             // the file.
-            IMTagHelpers.SetTagFieldsFromGetter(getter, this);
+            ImTagHelpers.SetTagFieldsFromGetter(getter, this);
 
             // Only string attributes that pass the write filter are replaced. Other types in the
             // list are left as they are in the file, except pictures.
@@ -151,7 +159,7 @@ namespace ZalreLia.TagFormats.Wma
             // already writable stays writable.
             if (readOnlyOff)
                 //Turn read only back on.
-                IMTagHelpers.AddReadOnlyAttribute(filename);
+                ImTagHelpers.AddReadOnlyAttribute(filename);
         }
         #endregion
 
@@ -1311,25 +1319,25 @@ namespace ZalreLia.TagFormats.Wma
         /// </summary>
         public void SetOriginalRecordingDate(ImDate originalRecordingDate)
         {
-            var content = IMTagHelpers.GetDateTimeStringForSave(originalRecordingDate, false);
+            var content = ImTagHelpers.GetDateTimeStringForSave(originalRecordingDate, false);
             SetString("WM/OriginalReleaseYear", content);
         }
 
         public void SetRecordingDate(ImDate recordingDate)
         {
-            var content = IMTagHelpers.GetDateTimeStringForSave(recordingDate, false);
+            var content = ImTagHelpers.GetDateTimeStringForSave(recordingDate, false);
             SetString("H2/RecordingYear", content);
         }
 
         public void SetTaggingTime(ImDate taggingTime)
         {
-            var content = IMTagHelpers.GetDateTimeStringForSave(taggingTime, false);
+            var content = ImTagHelpers.GetDateTimeStringForSave(taggingTime, false);
             SetString("H2/TaggingTime", content);
         }
 
         public void SetReleaseDate(ImDate releaseDate)
         {
-            var content = IMTagHelpers.GetDateTimeStringForSave(releaseDate, false);
+            var content = ImTagHelpers.GetDateTimeStringForSave(releaseDate, false);
             SetString("H2/ReleaseYear", content);
         }
 

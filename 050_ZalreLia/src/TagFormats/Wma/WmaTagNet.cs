@@ -48,7 +48,7 @@ public class WmaTagNet : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         Exists = false;
         // Reads the timestamp and size before TagLib opens the file. Both throw if the path does
         // not exist.
-        Filetime = File.GetLastWriteTime(filename).ToFileTime();
+        Filetime = System.IO.File.GetLastWriteTime(filename).ToFileTime();
         FileSize = new FileInfo(filename).Length;
         using TagLib.File file = TagLib.File.Create(filename);
         // The cast assumes TagLib resolved the file to its ASF handler; any other file type throws
@@ -1012,7 +1012,7 @@ public class WmaTagNet : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         AddTextField("WM/Genre", genre);
     }
 
-    public void SetIsrc(string isrc)
+    public void SetISRC(string isrc)
     {
         AddTextField("WM/ISRC", isrc);
     }
@@ -1174,7 +1174,7 @@ public class WmaTagNet : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         AddTextField("WM/TrackNumber", track.ContentAsString(bt));
     }
 
-    public void SetCd(ImTrackNumber cd)
+    public void SetCD(ImTrackNumber cd)
     {
         AddTextField("WM/PartOfSet", cd.ContentAsString(bt));
     }

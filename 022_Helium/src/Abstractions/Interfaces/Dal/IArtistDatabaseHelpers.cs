@@ -25,7 +25,7 @@ namespace Helium.Abstractions.Interfaces.Dal
         /// Call between runs so names from a previous add are not committed again.
         /// </summary>
         void ClearData();
-        void AddMultipleArtistsToDatabase(int detailId, MultipleArtists multipleArtists, IConnection con);
+        void AddMultipleArtistsToDatabase(int detailId, MultipleArtists multipleArtists, Helium.Dal.Core.Abstractions.Interfaces.IConnection con);
         void AddMultipleArtistsToDatabaseFromAdd(int detailId, MultipleArtists multipleArtists);
         List<MultipleArtistHolder> MultipleArtistHolder { get; set; }
         /// <summary>

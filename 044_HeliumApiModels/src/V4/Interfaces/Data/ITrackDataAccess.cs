@@ -101,7 +101,7 @@ public interface ITrackDataAccess
     /// </summary>
     bool IsSubtrack(int detailId);
 
-    (int, int) GetSubtrackOffsets(int trackId);
+    (int startPosition, int endPosition) GetSubtrackOffsets(int trackId);
 
     /// <summary>
     /// The field name is passed as a string.
