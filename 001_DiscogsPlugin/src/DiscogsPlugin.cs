@@ -2,6 +2,7 @@ using BrateRix.Abstractions.Entities;
 using BrateRix.Abstractions.Entities.Enums;
 using BrateRix.Abstractions.Helpers;
 using BrateRix.Abstractions.Interfaces;
+using Helium.Downloading.Discogs;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,10 +14,10 @@ namespace DiscogsPlugin
 {
     /// <summary>
     /// The plug-in the engine finds by interface name and the host asks for by name ("Discogs
-    /// plug-in"): release search and track information, album and artist pictures and artist
-    /// information, on the Discogs services of this assembly.
+    /// plug-in"): release search and track information, album and artist pictures, artist and
+    /// label information, on the Discogs services of this assembly.
     /// </summary>
-    public class DiscogsPlugin : IPlugin, ITrackInformationPlugin, IAlbumPicture, IArtistPlugin, IArtistPicture
+    public class DiscogsPlugin : IPlugin, ITrackInformationPlugin, IAlbumPicture, IArtistPlugin, IArtistPicture, ILabelPlugin
     {
         private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions
         {
@@ -97,6 +98,14 @@ namespace DiscogsPlugin
             }
 
             return await artistService.GetArtist(artist.Name, 0);
+        }
+
+        /// <summary>
+        /// The first label the name search finds; an empty label when there is none.
+        /// </summary>
+        public Task<PluginLabelInformation> GetLabelData(PluginLabelInformation label, CancellationToken ct)
+        {
+            return new DiscogsLabelService().GetLabel(label.Name, 0);
         }
 
         /// <summary>

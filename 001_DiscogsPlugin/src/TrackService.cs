@@ -126,7 +126,7 @@ namespace DiscogsPlugin
             if (item.artists.Any())
             {
                 // Album artist is the first credited artist only. The whole list goes into
-                // InvolvedPeople below.
+                // InvolvedPersons below.
                 retVal.Artist = DiscogsHelper.FixArtist(item.artists.First().name);
             }
 

@@ -47,7 +47,7 @@ namespace Helium.TagToString
             propertyFile.SetAlbum(iMAudioFileTemplateStringParser.Parse(audioFile.Album, audioFile));
             propertyFile.SetComment(iMAudioFileTemplateStringParser.Parse(audioFile.Comment, audioFile));
             propertyFile.SetGenre(iMAudioFileTemplateStringParser.Parse(audioFile.Genre, audioFile));
-            propertyFile.SetIsrc(iMAudioFileTemplateStringParser.Parse(audioFile.ISRC, audioFile));
+            propertyFile.SetISRC(iMAudioFileTemplateStringParser.Parse(audioFile.ISRC, audioFile));
             propertyFile.SetLyrics(iMAudioFileTemplateStringParser.Parse(audioFile.Lyrics, audioFile));
             propertyFile.SetSubtitle(iMAudioFileTemplateStringParser.Parse(audioFile.Subtitle, audioFile));
             propertyFile.SetAlbumArtist(iMAudioFileTemplateStringParser.Parse(audioFile.AlbumArtist, audioFile));

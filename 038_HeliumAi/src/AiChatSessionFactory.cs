@@ -46,7 +46,7 @@ public sealed class AiChatSessionFactory : IAiChatSessionFactory
         options.ConnectionMode switch
         {
             AiConnectionMode.ApiKey => CreateApiKeySessionAsync(options, cancellationToken),
-            AiConnectionMode.LocalCliRouter => Task.FromResult<IAiChatSession>(CreateLocalCliSession(options)),
+            AiConnectionMode.LocalCli => Task.FromResult<IAiChatSession>(CreateLocalCliSession(options)),
             _ => throw new ArgumentOutOfRangeException(nameof(options), options.ConnectionMode, null)
         };
 
@@ -91,13 +91,13 @@ public sealed class AiChatSessionFactory : IAiChatSessionFactory
         // No MCP config: the only effect is an answer, so a plain OK/not-OK is the whole result.
         var (command, parser) = provider switch
         {
-            AiProvider.Codex => (CodexCli.ResolveExecutable(executable).CreateCommand(CodexCli.TestArguments(model), workingDirectory, TestPrompt), (ICliEventParser)new CodexEventParser()),
+            AiProvider.OpenAI => (CodexCli.ResolveExecutable(executable).CreateCommand(CodexCli.TestArguments(model), workingDirectory, TestPrompt), (ICliEventParser)new CodexEventParser()),
             _ => (new CliCommand(executable, ClaudeCodeCli.TestArguments(model), workingDirectory, TestPrompt), (ICliEventParser)new ClaudeCodeEventParser(false))
         };
 
         // Draining the stream runs the whole turn; the events are discarded, and any failure
         // surfaces as an exception from the enumeration.
-        await foreach (_ in CliTurn.RunAsync(cliRunner, command, parser, cancellationToken))
+        await foreach (var _ in CliTurn.RunAsync(cliRunner, command, parser, cancellationToken))
         {
         }
     }
@@ -108,8 +108,8 @@ public sealed class AiChatSessionFactory : IAiChatSessionFactory
     /// <param name="provider">The provider to locate.</param>
     public string? LocateCli(AiProvider provider) => provider switch
     {
-        AiProvider.Claude => ClaudeCodeCli.Locate(),
-        AiProvider.Codex => CodexCli.Locate(),
+        AiProvider.Anthropic => ClaudeCodeCli.Locate(),
+        AiProvider.OpenAI => CodexCli.Locate(),
         _ => null
     };
 
@@ -169,7 +169,7 @@ public sealed class AiChatSessionFactory : IAiChatSessionFactory
         // Claude.
         return options.Provider switch
         {
-            AiProvider.Codex => new CodexSession(cliRunner, CodexCli.ResolveExecutable(executable), options.CliWorkingDirectory,
+            AiProvider.OpenAI => new CodexSession(cliRunner, CodexCli.ResolveExecutable(executable), options.CliWorkingDirectory,
                 options.Model, options.McpEndpoint, options.McpToken, options.SystemPrompt, options.ResumeState),
             _ => new ClaudeCodeSession(cliRunner, executable, options.CliWorkingDirectory,
                 options.Model, options.McpEndpoint, options.McpToken, options.SystemPrompt, options.ResumeState)
@@ -182,8 +182,8 @@ public sealed class AiChatSessionFactory : IAiChatSessionFactory
         // without a CLI throw here instead.
         string displayName = provider switch
         {
-            AiProvider.Claude => "Claude Code",
-            AiProvider.Codex => "Codex",
+            AiProvider.Anthropic => "Claude Code",
+            AiProvider.OpenAI => "Codex",
             _ => throw new NotSupportedException($"No local CLI is supported for {provider}.")
         };
 

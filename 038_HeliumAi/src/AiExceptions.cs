@@ -39,4 +39,14 @@ public sealed class AiCliNotFoundException : Exception
 {
     /// <summary>Gets the name of the missing CLI executable.</summary>
     public string CliName { get; }
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="AiCliNotFoundException"/> class.
+    /// </summary>
+    /// <param name="cliName">The name of the missing CLI.</param>
+    public AiCliNotFoundException(string cliName)
+        : base($"{cliName} could not be found. Install it or add it to the PATH.")
+    {
+        CliName = cliName;
+    }
 }

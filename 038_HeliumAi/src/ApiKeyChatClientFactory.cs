@@ -25,10 +25,22 @@ internal static class ApiKeyChatClientFactory
         {
             AiProvider.Anthropic => new AnthropicClient { ApiKey = apiKey }.AsIChatClient(
                 model,
-                maxOutputTokens: AnthropicMaxOutputTokens),
-            AiProvider.OpenAI => new OpenAIClient(apiKey).GetChatClient(model).AsIChatClient(),
-            AiProvider.Gemini => new Google.GenAI.Client(apiKey: apiKey).AsIChatClient(model: model),
+                defaultMaxOutputTokens: AnthropicMaxOutputTokens),
+            AiProvider.OpenAI => CreateOpenAIClient(apiKey).GetChatClient(model).AsIChatClient(),
+            AiProvider.Gemini => new Google.GenAI.Client(apiKey: apiKey).AsIChatClient(defaultModelId: model),
             _ => throw new ArgumentOutOfRangeException(nameof(provider), provider, null),
         };
+    }
+
+    /// <summary>
+    /// HELIUM_OPENAI_URL, when set, points the OpenAI client at another OpenAI-compatible endpoint
+    /// (e.g. a local stand-in at http://127.0.0.1:5598/v1).
+    /// </summary>
+    private static OpenAIClient CreateOpenAIClient(string apiKey)
+    {
+        string? endpoint = Environment.GetEnvironmentVariable("HELIUM_OPENAI_URL");
+        return string.IsNullOrWhiteSpace(endpoint)
+            ? new OpenAIClient(apiKey)
+            : new OpenAIClient(new System.ClientModel.ApiKeyCredential(apiKey), new OpenAIClientOptions { Endpoint = new Uri(endpoint) });
     }
 }

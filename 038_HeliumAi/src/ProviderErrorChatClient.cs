@@ -1,6 +1,5 @@
 using System.ClientModel;
 using Anthropic.Exceptions;
-using Google.GenAI;
 using Microsoft.Extensions.AI;
 
 namespace Helium.Ai;
@@ -22,7 +21,7 @@ internal sealed class ProviderErrorChatClient(IChatClient innerClient) : Delegat
         }
         catch (AnthropicException ex) { throw Wrap(ex); }
         catch (ClientResultException ex) { throw Wrap(ex); }
-        catch (ApiException ex) { throw Wrap(ex); }
+        // Google.GenAI's ClientError and ServerError are HttpRequestExceptions, caught below.
         catch (HttpRequestException ex) { throw Wrap(ex); }
         catch (OperationCanceledException ex) when (!cancellationToken.IsCancellationRequested) { throw Wrap(ex); }
     }
@@ -48,7 +47,6 @@ internal sealed class ProviderErrorChatClient(IChatClient innerClient) : Delegat
             }
             catch (AnthropicException ex) { throw Wrap(ex); }
             catch (ClientResultException ex) { throw Wrap(ex); }
-            catch (ApiException ex) { throw Wrap(ex); }
             catch (HttpRequestException ex) { throw Wrap(ex); }
             catch (OperationCanceledException ex) when (!cancellationToken.IsCancellationRequested) { throw Wrap(ex); }
 

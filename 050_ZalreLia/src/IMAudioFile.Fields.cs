@@ -86,8 +86,8 @@ namespace ZalreLia
         public string AcoustIdFingerprint => Text(t => t.AcoustIdFingerprint);
         public string AcoustId => Text(t => t.AcoustId);
         public string AccurateRipId => Text(t => t.AccurateRipId);
-        public ReleaseTypes ReleaseType => (ReleaseTypes)NumberEx(t => (int)t.ReleaseType);
-        public TrackQuality Quality => (TrackQuality)NumberEx(t => (int)t.Quality);
+        public ReleaseTypes ReleaseType => (ReleaseTypes)Math.Max(0, NumberEx(t => (int)t.ReleaseType));
+        public TrackQuality Quality => (TrackQuality)Math.Max(0, NumberEx(t => (int)t.Quality));
         public List<ImPictureFrame> Pictures => PictureList();
         public ImDate OriginalRecordingDate => Date(t => t.OriginalRecordingDate);
         public ImDate RecordingDate => Date(t => t.RecordingDate);

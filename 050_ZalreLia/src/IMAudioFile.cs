@@ -273,11 +273,30 @@ namespace ZalreLia
             }
         }
 
+        /// <summary>
+        /// The ID3v2 reader expects the tag at the start of its stream, so a tag inside a chunk
+        /// (WAV, AIFF, DSF) is read from a copy of its bytes.
+        /// </summary>
         private void LoadId3V2(Stream stream, string filename, long offset)
         {
             if (stream.Length - offset < 10)
                 return;
-            TryLoad(() => Id3V2Tag.LoadFromStream(stream, filename, SeekOrigin.Begin, (int)offset));
+            if (offset > 0)
+            {
+                var header = new byte[10];
+                stream.Position = offset;
+                stream.ReadExactly(header, 0, 10);
+                long size = 10 + ((header[6] & 0x7F) << 21) + ((header[7] & 0x7F) << 14) + ((header[8] & 0x7F) << 7) + (header[9] & 0x7F);
+                if ((header[5] & 0x10) != 0)
+                    size += 10;
+                var data = new byte[Math.Min(size, stream.Length - offset)];
+                stream.Position = offset;
+                stream.ReadExactly(data, 0, data.Length);
+                stream = new MemoryStream(data);
+                offset = 0;
+            }
+            var tagStream = stream;
+            TryLoad(() => Id3V2Tag.LoadFromStream(tagStream, filename, SeekOrigin.Begin, 0));
             if (!Id3V2Tag.Exists)
                 Id3V2Tag.Clear();
         }
@@ -497,7 +516,7 @@ namespace ZalreLia
             {
                 Id3V2 = Id3V2Tag.Exists,
                 Id3V1 = Id3V1Tag.Exists,
-                Vorbis = VorbisTag.Exists || OggTag.Exists,
+                Vorbis = VorbisTag.Exists || OggTag.Frames.Count > 0,
                 ApeV2 = APEv2Tag.Exists,
                 Lyrics3V2 = Lyrics3Tag.Exists,
                 WMA = WmaTag.Exists,

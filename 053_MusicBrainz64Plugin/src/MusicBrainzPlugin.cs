@@ -213,7 +213,7 @@ namespace MusicBrainz64Plugin
             {
                 Artist = track.Artist,
                 Title = track.Title,
-                Duration = track.Length.Seconds,
+                Duration = (int)track.Length.TotalSeconds,
                 CurrentTrack = _currentTrack
             };
         }

@@ -8,6 +8,7 @@ using BrateRix.Abstractions.Entities;
 using BrateRix.Abstractions.Entities.Enums;
 using BrateRix.Abstractions.Helpers;
 using BrateRix.Abstractions.Interfaces;
+using LoaderHelper = BrateRix.Helpers.LoaderHelper;
 
 namespace BrateRix.Tests
 {
@@ -87,6 +88,44 @@ namespace BrateRix.Tests
             Assert.Empty(info.TrackList);
         }
 
+        [Fact]
+        public async Task MusicBrainzDiscIdLookup_GivesTheMediumOfThatDisc()
+        {
+            ITrackInformationPlugin plugin = LoadMusicBrainzPlugin();
+
+            PluginAlbumInformation info = await plugin.GetAlbumInformation("LanternSessionsDisc2bbbbbbb-", PluginExternalIds.MusicBrainzDiscId, CancellationToken.None);
+
+            Assert.Equal(("Lantern Sessions", 2, 2), (info.Title, info.CurrentCD, info.TotalCDs));
+            Assert.Equal(new[] { "Evening Set", "Last Call" }, info.TrackList.Select(x => x.Title));
+            Assert.All(info.TrackList, x => Assert.Equal(2, x.CurrentCd));
+            Assert.Equal(new[] { ("Mira Vale", " feat. ", 0), ("Tomas Reed", "", 1) }, info.TrackList[1].MultipleArtists.Select(x => (x.Artist, x.ArtistFunction, x.OrderNumber)));
+            Assert.Equal("5d0c1f2e-7a3b-4e5f-8a9b-0c1d2e3f4a02", info.ExternalIds[PluginExternalIds.MusicBrainzAlbumId]);
+        }
+
+        [Fact]
+        public async Task MusicBrainzDiscIdLookup_OfADiscWithOnlyACdStub_GivesTheStubTracks()
+        {
+            ITrackInformationPlugin plugin = LoadMusicBrainzPlugin();
+
+            PluginAlbumInformation info = await plugin.GetAlbumInformation("StubDemoTapecccccccccccccc-", PluginExternalIds.MusicBrainzDiscId, CancellationToken.None);
+
+            Assert.Equal(("Demo Tape", "Mira Vale"), (info.Title, info.AlbumArtist));
+            Assert.Equal(new[] { ("Sketch One", 1, 185), ("Sketch Two", 2, 61) }, info.TrackList.Select(x => (x.Title, x.CurrentTrack, x.Duration)));
+        }
+
+        [Theory]
+        [InlineData("NoSuchDiscIdddddddddddddddd-", PluginExternalIds.MusicBrainzDiscId)]
+        [InlineData("LanternSessionsDisc2bbbbbbb-", PluginExternalIds.DiscogsReleaseId)]
+        public async Task MusicBrainzAlbumInformation_ForAnUnknownDiscOrAnotherIdType_IsEmpty(string id, PluginExternalIds idType)
+        {
+            ITrackInformationPlugin plugin = LoadMusicBrainzPlugin();
+
+            PluginAlbumInformation info = await plugin.GetAlbumInformation(id, idType, CancellationToken.None);
+
+            Assert.Null(info.Title);
+            Assert.Empty(info.TrackList);
+        }
+
         [Theory]
         [InlineData("Discogs plug-in", "Quiet Lanterns", "lanterns-front.png")]
         [InlineData("MusicBrainz plugin", "Night Harbour", "harbour-front.png")]
@@ -155,6 +194,18 @@ namespace BrateRix.Tests
             PluginImage image = Assert.Single(images);
             Assert.Equal((640, 640, 9, "Spotify"), (image.Width, image.Height, image.Id, image.FoundByPlugin));
             Assert.Equal(File.ReadAllBytes(Path.Combine(_host.DataPath, "images", "mira-large.png")), File.ReadAllBytes(image.Filename));
+            // This plug-in saves to the engine's own temp folder (BrateRix.Helpers.PluginConstants.TempPath).
+            File.Delete(image.Filename);
+        }
+
+        /// <summary>
+        /// The CD lookup by id is not one of the engine's requests: the plug-in is created from its
+        /// file by the engine's loader, as the engine does for every request.
+        /// </summary>
+        private ITrackInformationPlugin LoadMusicBrainzPlugin()
+        {
+            string file = _host.Engine.AllTrackInfoPlugins.Single(x => x.PluginName == "MusicBrainz plugin").Filename;
+            return LoaderHelper.GetPluginInstance<ITrackInformationPlugin>(file);
         }
 
         private static async Task<List<PluginLyricsResult>> DownloadLyrics(IHeliumPlugin plugin)

@@ -25,7 +25,7 @@ namespace Helium.Dal.Core.Tests
         }
     }
 
-    internal sealed class TestConnectionProps : IConnectionProps
+    public sealed class TestConnectionProps : IConnectionProps
     {
         public bool UseLicense => false;
         public bool ValidateConnections { get; set; }
@@ -54,7 +54,7 @@ namespace Helium.Dal.Core.Tests
     /// A new, empty library location per test: a SQLite file in a temp folder, or a MariaDB
     /// database named helium_test_*, dropped again on Dispose.
     /// </summary>
-    internal sealed class TestDatabase : IDisposable
+    public sealed class TestDatabase : IDisposable
     {
         public ConnectionData ConnectionData { get; }
         public TestConnectionProps Props { get; } = new TestConnectionProps();

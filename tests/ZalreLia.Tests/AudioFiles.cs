@@ -129,9 +129,10 @@ public static class AudioFiles
 
     /// <summary>
     /// An AAC track of one second; the audio data (mdat) follows the moov atom, whose stco points
-    /// at the first audio byte, which is AudioMarker.
+    /// at the first audio byte, which is AudioMarker. With items, moov/udta/meta/ilst holds a
+    /// title, an item the tag library does not know ("stik") and an iTunes "----" item.
     /// </summary>
-    public static byte[] M4A()
+    public static byte[] M4A(bool withItems = false)
     {
         byte[] mdatPayload = new byte[4000];
         mdatPayload[0] = AudioMarker;
@@ -167,7 +168,18 @@ public static class AudioFiles
             byte[] minf = Atom("minf", [.. smhd, .. dinf, .. stbl]);
             byte[] mdia = Atom("mdia", [.. mdhd, .. hdlr, .. minf]);
             byte[] trak = Atom("trak", [.. tkhd, .. mdia]);
-            return Atom("moov", [.. mvhd, .. trak]);
+            if (!withItems)
+                return Atom("moov", [.. mvhd, .. trak]);
+            byte[] ilst = Atom("ilst", [
+                .. Atom("©nam", Atom("data", [.. Be32(1), .. Be32(0), .. "Old title"u8])),
+                .. Atom("stik", Atom("data", [.. Be32(21), .. Be32(0), 1])),
+                .. Atom("----", [
+                    .. Atom("mean", [.. Be32(0), .. "com.apple.iTunes"u8]),
+                    .. Atom("name", [.. Be32(0), .. "iTunSMPB"u8]),
+                    .. Atom("data", [.. Be32(1), .. Be32(0), .. "smpb value"u8])])]);
+            byte[] metaHdlr = Atom("hdlr", [.. Be32(0), .. Be32(0), .. "mdirappl"u8, .. Be32(0), .. Be32(0), 0, 0]);
+            byte[] udta = Atom("udta", Atom("meta", [.. Be32(0), .. metaHdlr, .. ilst]));
+            return Atom("moov", [.. mvhd, .. trak, .. udta]);
         }
 
         int moovLength = Moov(0).Length;
@@ -199,9 +211,16 @@ public static class AudioFiles
     }
 
     /// <summary>
-    /// A tiny PNG image (only the signature and a few bytes are needed by the tags).
+    /// A small PNG image (97 bytes; the ID3v2 tag keeps pictures of more than 64 bytes only). Only
+    /// its signature is looked at by the tags.
     /// </summary>
-    public static byte[] Png() => [0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, .. "IHDR"u8, 0, 0, 0, 1, 0, 0, 0, 1, 8, 2, 0, 0, 0, 0x90, 0x77, 0x53, 0xDE];
+    public static byte[] Png() =>
+    [
+        0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A,
+        0, 0, 0, 13, .. "IHDR"u8, 0, 0, 0, 1, 0, 0, 0, 1, 8, 2, 0, 0, 0, 0x90, 0x77, 0x53, 0xDE,
+        0, 0, 0, 40, .. "IDAT"u8, .. Enumerable.Range(1, 40).Select(i => (byte)i), 0, 0, 0, 0,
+        0, 0, 0, 0, .. "IEND"u8, 0xAE, 0x42, 0x60, 0x82
+    ];
 
     private static byte[] Matrix() => [.. Be32(0x00010000), .. Be32(0), .. Be32(0), .. Be32(0), .. Be32(0x00010000), .. Be32(0), .. Be32(0), .. Be32(0), .. Be32(0x40000000)];
 

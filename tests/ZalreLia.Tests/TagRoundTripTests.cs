@@ -81,13 +81,16 @@ public class TagRoundTripTests : IDisposable
         ]);
     }
 
+    /// <summary>
+    /// M4A cover atoms carry no picture type, so a cover reads back as Other.
+    /// </summary>
     [Theory]
-    [InlineData(".mp3")]
-    [InlineData(".flac")]
-    [InlineData(".ogg")]
-    [InlineData(".m4a")]
-    [InlineData(".wav")]
-    public void Tags_written_through_the_cache_read_back_from_the_file(string extension)
+    [InlineData(".mp3", ImPictureTypes.CoverArtFront)]
+    [InlineData(".flac", ImPictureTypes.CoverArtFront)]
+    [InlineData(".ogg", ImPictureTypes.CoverArtFront)]
+    [InlineData(".m4a", ImPictureTypes.Other)]
+    [InlineData(".wav", ImPictureTypes.CoverArtFront)]
+    public void Tags_written_through_the_cache_read_back_from_the_file(string extension, ImPictureTypes pictureType)
     {
         var path = MakeFile(extension);
 
@@ -103,7 +106,198 @@ public class TagRoundTripTests : IDisposable
         Assert.Equal("custom value", read.CustomTagField1);
         var picture = Assert.Single(read.Pictures);
         Assert.Equal(AudioFiles.Png(), picture.Data);
-        Assert.Equal(ImPictureTypes.CoverArtFront, picture.PictureType);
+        Assert.Equal(pictureType, picture.PictureType);
+        Assert.True(read.IsValid);
+    }
+
+    [Fact]
+    public void Id3V1_is_written_from_the_cache_and_read_when_it_is_the_only_tag()
+    {
+        var path = MakeFile(".mp3");
+        var audioFile = (IMAudioFile)_factory.Load(path);
+        audioFile.CopyActiveTagTypeToId3V2();
+        audioFile.SetTitle("A title that is longer than thirty characters");
+        audioFile.SetArtist("Artist");
+        audioFile.SetTrack(ImTrackNumber.Create(7, 9));
+        audioFile.SetRecordingDate(new ImDate(2004));
+        audioFile.SetGenre("Rock");
+        audioFile.CopyToId3V1();
+        var id31 = Path.Combine(_folder, "only.id31");
+        audioFile.SaveId3V1CacheAsFile(id31, true);
+
+        // No ID3v2 cache: the file keeps no ID3v2 tag and gets the ID3v1 tag.
+        ((IMAudioFile)_factory.Load(path)).WriteTagsToFile(path, string.Empty, id31, string.Empty, false);
+
+        var read = (IMAudioFile)_factory.Load(path);
+        Assert.False(read.Id3V2Tag.Exists);
+        Assert.True(read.Id3V1Tag.Exists);
+        Assert.Equal("A title that is longer than th", read.Title);
+        Assert.Equal("Artist", read.Artist);
+        Assert.Equal(7, read.CurrentTrack);
+        // ID3v1 has one year, which reads back as the release date.
+        Assert.Equal(2004, read.ReleaseDate.Year);
+        Assert.Equal("Rock", read.Genre);
+        Assert.Equal(AudioFiles.Mp3(), File.ReadAllBytes(path)[..^128]);
+    }
+
+    [Fact]
+    public void Writing_an_mp3_replaces_the_id3v2_tag_and_keeps_the_audio_and_id3v1()
+    {
+        var path = MakeFile(".mp3");
+        WriteTags(path, a => a.SetTitle("First"), writeId3V1: true);
+        WriteTags(path, a => a.SetTitle("Second"));
+
+        var read = (IMAudioFile)_factory.Load(path);
+        Assert.Equal("Second", read.Title);
+        Assert.Equal("First", read.Id3V1Tag.Title);
+        Assert.False(read.HasDoubleId3v2Tags);
+        var bytes = File.ReadAllBytes(path);
+        Assert.Equal(AudioFiles.Mp3(), bytes[(int)read.AudioStartPosition..(int)read.AudioEndPosition]);
+    }
+
+    [Fact]
+    public void Writing_an_m4a_moves_the_chunk_offsets_to_the_audio_after_the_grown_moov()
+    {
+        var path = MakeFile(".m4a");
+        int before = ChunkOffset(File.ReadAllBytes(path));
+
+        WriteTags(path, a => a.SetTitle("A title"));
+
+        var bytes = File.ReadAllBytes(path);
+        int after = ChunkOffset(bytes);
+        Assert.True(after > before);
+        Assert.Equal(AudioFiles.AudioMarker, bytes[after]);
+        Assert.Equal(1, _factory.Load(path).GetAudioProperties.Duration);
+    }
+
+    private static int ChunkOffset(byte[] file)
+    {
+        int stco = file.AsSpan().IndexOf("stco"u8);
+        return System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(file.AsSpan(stco + 12));
+    }
+
+    [Theory]
+    [InlineData(".mp3", 128, 0)]
+    [InlineData(".flac", -1, 2)]
+    [InlineData(".ogg", -1, 2)]
+    [InlineData(".m4a", 128, 2)]
+    [InlineData(".wav", 1411, 2)]
+    public void Audio_properties_are_read_for_each_format(string extension, int bitrate, int channels)
+    {
+        var path = MakeFile(extension);
+
+        var properties = _factory.Load(path).GetAudioProperties;
+
+        Assert.True(properties.IsValid);
+        Assert.Equal(1, properties.Duration);
+        Assert.Equal(AudioFiles.SampleRate, properties.SampleRate);
+        // MPEG reports the channel mode; 0 is stereo.
+        Assert.Equal(channels, properties.Channels);
+        if (bitrate > 0)
+            Assert.Equal(bitrate, properties.Bitrate);
+        else
+            Assert.True(properties.Bitrate > 0);
+        Assert.Equal(new FileInfo(path).Length, properties.FileSize);
+    }
+
+    [Theory]
+    [InlineData(".mp3")]
+    [InlineData(".flac")]
+    [InlineData(".ogg")]
+    [InlineData(".m4a")]
+    [InlineData(".wav")]
+    public void A_file_without_tags_reads_empty_fields(string extension)
+    {
+        var path = MakeFile(extension);
+
+        var read = _factory.Load(path);
+
+        Assert.Equal(0, read.PresentTagsAsByte);
+        Assert.Equal(string.Empty, read.Title);
+        Assert.Equal(string.Empty, read.Artist);
+        Assert.True(read.CurrentTrack <= 0);
+        Assert.Empty(read.Pictures);
+        Assert.True(read.IsValid);
+    }
+
+    /// <summary>
+    /// A damaged file loads without tags and is not valid; writing to it is refused and leaves it
+    /// as it was.
+    /// </summary>
+    [Theory]
+    [InlineData(".flac", typeof(InvalidDataException))]
+    [InlineData(".ogg", typeof(IOException))]
+    [InlineData(".m4a", typeof(InvalidDataException))]
+    [InlineData(".wav", typeof(InvalidDataException))]
+    public void A_damaged_file_loads_without_tags_and_is_not_written(string extension, Type exception)
+    {
+        var path = Path.Combine(_folder, "damaged" + extension);
+        var data = new byte[600];
+        data[0] = 0x42;
+        File.WriteAllBytes(path, data);
+        var id32 = Path.Combine(_folder, "title.id32");
+        var cache = (IMAudioFile)_factory.Create();
+        cache.SetTitle("Title");
+        cache.SaveId3V2CacheAsFile(id32, true);
+
+        var read = _factory.Load(path);
+        Assert.False(read.IsValid);
+        Assert.Equal(0, read.PresentTagsAsByte);
+        Assert.Equal(string.Empty, read.Title);
+
+        Assert.Throws(exception, () => ((IMAudioFile)read).WriteTagsToFile(path, id32, string.Empty, string.Empty, false));
+        Assert.Equal(data, File.ReadAllBytes(path));
+    }
+
+    [Fact]
+    public void An_id3v2_header_claiming_more_than_the_file_holds_loads_without_tags()
+    {
+        var path = Path.Combine(_folder, "damaged.mp3");
+        byte[] header = [.. "ID3"u8, 3, 0, 0, 0x7F, 0x7F, 0x7F, 0x7F, .. "TIT2"u8, 0, 0, 0, 0x7F, 0, 0];
+        File.WriteAllBytes(path, [.. header, .. AudioFiles.Mp3()]);
+
+        var read = _factory.Load(path);
+
+        Assert.Equal(string.Empty, read.Title);
+        Assert.False(read.IsValid);
+    }
+
+    [Fact]
+    public void A_read_only_file_is_not_written_unless_the_settings_allow_it()
+    {
+        var path = MakeFile(".mp3");
+        var id32 = Path.Combine(_folder, "title.id32");
+        var cache = (IMAudioFile)_factory.Create();
+        cache.SetTitle("Title");
+        cache.SaveId3V2CacheAsFile(id32, true);
+        new FileInfo(path).IsReadOnly = true;
+
+        Assert.Throws<IOException>(() => ((IMAudioFile)_factory.Load(path)).WriteTagsToFile(path, id32, string.Empty, string.Empty, false));
+        Assert.Equal(AudioFiles.Mp3(), File.ReadAllBytes(path));
+
+        var allowing = new IMAudioFileFactory(new TestTagSettings { OverrideReadOnlyAttributeOnSave = true }, new CustomFieldMapper(), null);
+        ((IMAudioFile)allowing.Load(path)).WriteTagsToFile(path, id32, string.Empty, string.Empty, false);
+        Assert.Equal("Title", allowing.Load(path).Title);
+    }
+
+    [Fact]
+    public void Writing_an_m4a_keeps_the_items_it_does_not_map_and_adds_itunes_items()
+    {
+        var path = Path.Combine(_folder, "items.m4a");
+        File.WriteAllBytes(path, AudioFiles.M4A(withItems: true));
+        Assert.Equal("Old title", _factory.Load(path).Title);
+
+        WriteTags(path, a =>
+        {
+            a.SetTitle("New title");
+            a.SetMusicBrainzArtistId("artist-id");
+        });
+
+        var read = (IMAudioFile)_factory.Load(path);
+        Assert.Equal("New title", read.Title);
+        Assert.Equal("artist-id", read.MusicBrainzArtistId);
+        Assert.Contains(read.M4ATag.Frames, f => f.Key == "stik");
+        Assert.Contains(read.M4ATag.Frames, f => f.Key == "----" && f.Value == "smpb value");
         Assert.True(read.IsValid);
     }
 }

@@ -1,5 +1,5 @@
 using Helium.Abstractions.Interfaces.TagToFilename;
-using Helium.TagToString.FieldParsers.Base;
+using Lornevik.Feature.TagToFilename.FieldParsers.Base;
 using ZalreLia.Abstractions.Interfaces;
 
 namespace Helium.TagToString.FieldParsers

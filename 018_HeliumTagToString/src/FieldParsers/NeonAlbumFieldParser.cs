@@ -1,8 +1,8 @@
 using System.Globalization;
-using Helium.Abstractions.Interfaces.Helpers;
+using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Interfaces.TagToFilename;
-using Helium.TagToString.FieldParsers.Base;
+using Lornevik.Feature.TagToFilename.FieldParsers.Base;
 
 namespace Helium.TagToString.FieldParsers
 {

@@ -1,6 +1,6 @@
 using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Interfaces.TagToFilename;
-using Helium.TagToString.FieldParsers.Base;
+using Lornevik.Feature.TagToFilename.FieldParsers.Base;
 
 namespace Helium.TagToString.FieldParsers
 {

@@ -1,6 +1,6 @@
 using System.Text;
 using System.Text.RegularExpressions;
-using Helium.Abstractions.Interfaces.Helpers;
+using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Interfaces.TagToFilename;
 using Helium.TagToString.FieldParsers;

@@ -14,7 +14,7 @@ namespace Helium.TagToString.TemplateStringParsers
         /// </summary>
         public string Parse(string templateString, INeonTrack track, bool replaceFilenameChars = true)
         {
-            NeonTrackFieldParser fieldParser = new NeonTrackFieldParser();
+            FieldParser fieldParser = new FieldParser();
             
             var basicParsedTemplateString = Regex.Replace(templateString, TEMPLATE_REGEX, match =>
             {

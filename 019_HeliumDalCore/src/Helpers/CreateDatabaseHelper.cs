@@ -1367,7 +1367,7 @@ namespace Helium.Dal.Core.Helpers
 
         /// <summary>
         /// The artists credited on an album, in OrderNumber order; Command is the separator text
-        /// that precedes the artist (see MultipleAlbumArtistHolder).
+        /// that precedes the artist (see MultipleAlbumArtistHolder). Key name as in 016 TableSchema.
         /// </summary>
         public string GetCreateTblArtists_x_album()
         {
@@ -1376,9 +1376,9 @@ namespace Helium.Dal.Core.Helpers
                 case DatabaseTypes.SQLServer:
                 case DatabaseTypes.SQLite:
                 case DatabaseTypes.SQLServerCompact:
-                    return "CREATE TABLE tblArtists_x_album ( Artist_ID INT NOT NULL, Album_ID INT NOT NULL, Command NVARCHAR(64) NULL, OrderNumber INT NULL )";
+                    return string.Format("CREATE TABLE tblArtists_x_album ( ArtistXAlbumPK {0} PRIMARY KEY, Artist_ID INT NOT NULL, Album_ID INT NOT NULL, Command NVARCHAR(64) NULL, OrderNumber INT NULL )", IdentityColumn);
                 case DatabaseTypes.MySQL:
-                    return "CREATE TABLE tblArtists_x_album ( Artist_ID INT NOT NULL, Album_ID INT NOT NULL, Command NVARCHAR(64) NULL, OrderNumber INT NULL )" + MYSQL_TABLEPROPERTIES;
+                    return "CREATE TABLE tblArtists_x_album ( ArtistXAlbumPK INT AUTO_INCREMENT NOT NULL PRIMARY KEY, Artist_ID INT NOT NULL, Album_ID INT NOT NULL, Command NVARCHAR(64) NULL, OrderNumber INT NULL )" + MYSQL_TABLEPROPERTIES;
                 default:
                     return "";
             }
@@ -1410,9 +1410,9 @@ namespace Helium.Dal.Core.Helpers
                 case DatabaseTypes.SQLServer:
                 case DatabaseTypes.SQLite:
                 case DatabaseTypes.SQLServerCompact:
-                    return "CREATE TABLE tblVolume_x_detail ( detail_id INT NOT NULL, volume_id INT NOT NULL )";
+                    return string.Format("CREATE TABLE tblVolume_x_detail ( CollVol_ID {0} PRIMARY KEY, detail_id INT NOT NULL, volume_id INT NOT NULL )", IdentityColumn);
                 case DatabaseTypes.MySQL:
-                    return "CREATE TABLE tblVolume_x_detail ( detail_id INT NOT NULL, volume_id INT NOT NULL )" + MYSQL_TABLEPROPERTIES;
+                    return "CREATE TABLE tblVolume_x_detail ( CollVol_ID INT AUTO_INCREMENT NOT NULL PRIMARY KEY, detail_id INT NOT NULL, volume_id INT NOT NULL )" + MYSQL_TABLEPROPERTIES;
                 default:
                     return "";
             }

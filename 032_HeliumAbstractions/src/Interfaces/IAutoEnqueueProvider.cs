@@ -21,7 +21,7 @@ namespace Helium.Abstractions.Interfaces
             int currentId,
             int userId,
             AdvancedSearchFieldHolder filter,
-            HashSet<int> filteredTracks
+            HashSet<int> filteredTracks = null
         );   
     }
 }

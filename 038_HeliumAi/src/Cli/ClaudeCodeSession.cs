@@ -61,7 +61,7 @@ public sealed class ClaudeCodeSession : IAiChatSession
     {
         // The parser is created per turn, so Completed and SessionId reflect only this turn's
         // stream.
-        var parser = new ClaudeCodeEventParser(resultIsTerminal: true);
+        var parser = new ClaudeCodeEventParser(requireHeliumMcp: true);
         var command = new CliCommand(
             _executablePath,
             ClaudeCodeCli.TurnArguments(_model, _mcpConfigPath, _systemPromptPath, _sessionId),

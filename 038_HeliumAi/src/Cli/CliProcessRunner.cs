@@ -10,6 +10,12 @@ namespace Helium.Ai.Cli;
 public sealed class CliProcessException : Exception
 {
     public int ExitCode { get; }
+
+    public CliProcessException(int exitCode, string standardError)
+        : base(string.IsNullOrWhiteSpace(standardError) ? $"The CLI exited with code {exitCode}." : standardError.Trim())
+    {
+        ExitCode = exitCode;
+    }
 }
 
 /// <summary>Runs CLIs as child processes, streaming their standard output line by line.</summary>

@@ -1,4 +1,4 @@
-using Helium.Abstractions.Interfaces.Helpers;
+using Helium.Abstractions.Interfaces;
 
 namespace Helium.Api.Logic.Helpers
 {

@@ -1,6 +1,6 @@
 using Helium.Api.Models.Exceptions;
 using Helium.Api.Models.Interfaces.Services;
-using ImLicenseManager.Interfaces;
+using Helium.Abstractions.Interfaces;
 
 namespace Helium.Api.Logic.Helpers
 {

@@ -4,7 +4,6 @@ using Helium.Api.Models.Interfaces.Services;
 using Helium.Downloading;
 using Helium.Downloading.Discogs;
 using Helium.Downloading.MusicBrainz;
-using WeltaVan;
 using BrateRix.Abstractions.Entities.Enums;
 using Microsoft.Extensions.Caching.Memory;
 using Helium.Abstractions.Interfaces;

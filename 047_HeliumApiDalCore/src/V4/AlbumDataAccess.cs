@@ -269,7 +269,7 @@ namespace Helium.Api.Dal.Core.V4
                 .Replace("@userid", _heliumUser.Id.ToString());
 
             using IConnection conn = _rb.GetConnection();
-            using DbCommand cmd = conn.DatabaseConnection.CreateCommand();
+            using DbCommand cmd = (DbCommand)conn.DatabaseConnection.CreateCommand();
             cmd.CommandText = query;
             using DbDataReader dataReader = cmd.ExecuteReader();
 
@@ -421,7 +421,7 @@ namespace Helium.Api.Dal.Core.V4
 
             using (IConnection conn = _rb.GetConnection())
             {
-                using (DbDataReader dataReader = _rb.ExecuteReaderWithParams(query, conn))
+                using (DbDataReader dataReader = _rb.ExecuteReader(query, conn))
                 {
                     while (dataReader.Read())
                     {
@@ -460,7 +460,7 @@ namespace Helium.Api.Dal.Core.V4
 
             using (IConnection conn = _rb.GetConnection())
             {
-                using (DbDataReader dataReader = _rb.ExecuteReaderWithParams(query, conn))
+                using (DbDataReader dataReader = _rb.ExecuteReader(query, conn))
                 {
                     while (dataReader.Read())
                     {
@@ -504,7 +504,7 @@ namespace Helium.Api.Dal.Core.V4
 
             using (IConnection conn = _rb.GetConnection())
             {
-                using (DbDataReader dataReader = _rb.ExecuteReaderWithParams(query, conn))
+                using (DbDataReader dataReader = _rb.ExecuteReader(query, conn))
                 {
                     while (dataReader.Read())
                     {
@@ -726,7 +726,7 @@ namespace Helium.Api.Dal.Core.V4
 
             using (IConnection conn = _rb.GetConnection())
             {
-                DbDataReader dataReader = _rb.ExecuteReaderWithParams(query, conn);
+                DbDataReader dataReader = _rb.ExecuteReader(query, conn);
                 if (dataReader != null)
                 {
                     try

@@ -294,7 +294,7 @@ namespace Helium.Api.Dal.Core.V4
         
         public async Task<ICollection<int>> SimilarAsync(int detailId)
         {
-            return (await _similarTracksProvider.GetSimilarTracksAsync(detailId, _heliumUser.Id)).ToList();
+            return _similarTracksProvider.GetSimilarTracks(detailId, _heliumUser.Id, new HashSet<int>()).ToList();
         }
         
         /// <summary>

@@ -4,7 +4,9 @@ using System.Data.Common;
 using System.Linq;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
-using Helium.Abstractions.Interfaces.Dal;
+using Helium.Core.Utils;
+using Helium.Dal.Core.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Abstractions.Types;
 using Helium.Dal.Core.Repositories.Base;
 using Newtonsoft.Json;
@@ -37,6 +39,23 @@ namespace Helium.Dal.Core.Repositories.AutoEnqueue
         {
             this.connection = connection;
             this.databaseHelpers = databaseHelpers;
+            this.queryEngine = queryEngine;
+            this.smartPlaylist = smartPlaylist;
+        }
+
+        /// <summary>
+        /// The AutoEnqueueRepository form: no database helpers.
+        /// </summary>
+        public AddFromSmartPlaylistRepository( IConnection connection,
+                                               IQueryEngine queryEngine,
+                                               ISmartPlaylist smartPlaylist,
+                                               IExtendedLogging extendedLogging,
+                                               IConnectionProps connectionProps,
+                                               IImLog log,
+                                               IFromGenerator fromGenerator )
+            : base( connection, log, extendedLogging, connectionProps, fromGenerator )
+        {
+            this.connection = connection;
             this.queryEngine = queryEngine;
             this.smartPlaylist = smartPlaylist;
         }

@@ -4,7 +4,7 @@ using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Core.Repositories.Sql;
-using WeltaVan;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -38,13 +38,14 @@ namespace Helium.Dal.Core.Repositories.AutoEnqueue
 
         public AutoEnqueueModes Key
         {
-            get { return AutoEnqueueModes.AdGenre; }
+            get { return AutoEnqueueModes.AddRandomTracksFromSameGenre; }
         }
 
         public async Task<IEnumerable<int>> AquireTracks(IAutoEnqueueSettings settings,
                                                          int currentId,
                                                          int userId,
-                                                         AdvancedSearchFieldHolder filter)
+                                                         AdvancedSearchFieldHolder filter,
+                                                         HashSet<int> filteredTracks = null)
         {
             var res = new List<int>();
 

@@ -4,7 +4,7 @@ using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Core.Repositories.Sql;
-using WeltaVan;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -36,13 +36,14 @@ namespace Helium.Dal.Core.Repositories.AutoEnqueue
         public AutoEnqueueModes Key
         {
             // This returns the same key as the genre provider.
-            get { return AutoEnqueueModes.AdGenre; }
+            get { return AutoEnqueueModes.AddRandomTracksFromSameReleaseYear; }
         }
 
         public async Task<IEnumerable<int>> AquireTracks(IAutoEnqueueSettings settings,
                                                          int currentId,
                                                          int userId,
-                                                         AdvancedSearchFieldHolder filter)
+                                                         AdvancedSearchFieldHolder filter,
+                                                         HashSet<int> filteredTracks = null)
         {
             var res = new List<int>();
 

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
-using Helium.Abstractions.Interfaces.Dal;
+using Helium.Core.Utils;
+using Helium.Dal.Core.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Abstractions.Types;
 using Helium.Dal.Core.Repositories.Base;
 
@@ -37,6 +39,21 @@ namespace Helium.Dal.Core.Repositories.AutoEnqueue
             this.databaseHelpers = databaseHelpers;
             this.similarTracks = similarTracks;
             this.queryEngine = queryEngine;
+        }
+
+        /// <summary>
+        /// The AutoEnqueueRepository form: no database helpers or query engine.
+        /// </summary>
+        public AddSimilarTracksRepository( IConnection connection,
+                                           ISimilarTracks similarTracks,
+                                           IExtendedLogging extendedLogging,
+                                           IConnectionProps connectionProps,
+                                           IImLog log,
+                                           IFromGenerator fromGenerator )
+            : base( connection, log, extendedLogging, connectionProps, fromGenerator )
+        {
+            this.connection = connection;
+            this.similarTracks = similarTracks;
         }
 
         #endregion Constructor

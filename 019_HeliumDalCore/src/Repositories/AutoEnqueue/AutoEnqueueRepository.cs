@@ -3,7 +3,7 @@ using Helium.Abstractions.Types;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Repositories.Base;
-using WeltaVan;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.Dal.Core.Repositories.AutoEnqueue;
 
@@ -35,7 +35,7 @@ public class AutoEnqueueRepository : RepositoryBase, IAutoEnqueue
             : base(connection, log, extendedLogging, connectionProps, fromGenerator)
     {
         // Dictionary.Add throws on a duplicate key, so each mode may be registered only once.
-        _providers.Add(AutoEnqueueModes.RandomTracks,
+        _providers.Add(AutoEnqueueModes.AddRandomTracks,
                        new AddRandomTracksRepository(connection,
                                                      databaseHelpers,
                                                      queryEngine,
@@ -44,7 +44,7 @@ public class AutoEnqueueRepository : RepositoryBase, IAutoEnqueue
                                                      log,
                                                      fromGenerator));
 
-        _providers.Add(AutoEnqueueModes.RandomAlbum,
+        _providers.Add(AutoEnqueueModes.AddRandomAlbum,
                        new AddRandomAlbumRepository(connection,
                                                     databaseHelpers,
                                                     queryEngine,
@@ -53,7 +53,7 @@ public class AutoEnqueueRepository : RepositoryBase, IAutoEnqueue
                                                     log,
                                                     fromGenerator));
 
-        _providers.Add(AutoEnqueueModes.RandomTracksFromSameArtist,
+        _providers.Add(AutoEnqueueModes.AddRandomTracksFromSameArtist,
                        new AddRandomTracksFromSameArtistRepository(connection,
                                                                    databaseHelpers,
                                                                    queryEngine,
@@ -62,7 +62,7 @@ public class AutoEnqueueRepository : RepositoryBase, IAutoEnqueue
                                                                    log,
                                                                    fromGenerator));
 
-        _providers.Add(AutoEnqueueModes.RandomTracksFromSameGenre,
+        _providers.Add(AutoEnqueueModes.AddRandomTracksFromSameGenre,
                        new AddRandomTracksFromSameGenre(connection,
                                                         databaseHelpers,
                                                         queryEngine,
@@ -71,7 +71,7 @@ public class AutoEnqueueRepository : RepositoryBase, IAutoEnqueue
                                                         log,
                                                         fromGenerator));
 
-        _providers.Add(AutoEnqueueModes.RandomTracksFromSameYear,
+        _providers.Add(AutoEnqueueModes.AddRandomTracksFromSameReleaseYear,
                        new AddRandomTracksFromSameYear(connection,
                                                        databaseHelpers,
                                                        queryEngine,
@@ -82,7 +82,7 @@ public class AutoEnqueueRepository : RepositoryBase, IAutoEnqueue
         
         // This provider is built without query engine or database helpers and gets no filter, as
         // the switch below maps SimilarTracks to null.
-        _providers.Add(AutoEnqueueModes.SimilarTracks,
+        _providers.Add(AutoEnqueueModes.AddSimilarTracks,
                        new AddSimilarTracksRepository(connection,
                                                       similarTracks,
                                                       extendedLogging,
@@ -123,11 +123,11 @@ public class AutoEnqueueRepository : RepositoryBase, IAutoEnqueue
         // providers must accept a null filter.
         var filter = settings.AutoEnqueueMode switch
         {
-            AutoEnqueueModes.RandomAlbum               => settings.RandomAlbumsFilter,
-            AutoEnqueueModes.RandomTracksFromSameArtist => settings.RandomTracksSameArtistFilter,
-            AutoEnqueueModes.RandomTracksFromSameGenre  => settings.RandomTracksSameGenreFilter,
-            AutoEnqueueModes.RandomTracksFromSameYear   => settings.RandomTracksSameYearFilter,
-            AutoEnqueueModes.RandomTracks               => settings.RandomTracksFilter,
+            AutoEnqueueModes.AddRandomAlbum               => settings.RandomAlbumsFilter,
+            AutoEnqueueModes.AddRandomTracksFromSameArtist => settings.RandomTracksSameArtistFilter,
+            AutoEnqueueModes.AddRandomTracksFromSameGenre  => settings.RandomTracksSameGenreFilter,
+            AutoEnqueueModes.AddRandomTracksFromSameReleaseYear   => settings.RandomTracksSameYearFilter,
+            AutoEnqueueModes.AddRandomTracks               => settings.RandomTracksFilter,
             _                                           => null
         };
 

@@ -1,4 +1,5 @@
 using Helium.Abstractions.Interfaces;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.Interfaces;
 

@@ -1,5 +1,6 @@
 using System.Text;
 using Helium.Abstractions.Interfaces;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.Interfaces;
 using IF.Lastfm.Core.Api;

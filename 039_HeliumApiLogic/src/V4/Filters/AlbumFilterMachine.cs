@@ -1,4 +1,4 @@
-using Helium.Api.Models.V4.Entities.Filters;
+using Helium.Api.Models.Entities.Filters;
 using Helium.Api.Models.V4.ViewModels;
 using System.Linq.Expressions;
 

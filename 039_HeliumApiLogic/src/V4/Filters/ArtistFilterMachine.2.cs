@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Helium.Api.Models.V4.Entities.Filters;
+using Helium.Api.Models.Entities.Filters;
 using Helium.Api.Models.V4.ViewModels;
 
 namespace Helium.Api.Logic.V4.Filters;

@@ -1,5 +1,5 @@
 using Helium.Api.Models.V4.Interfaces.Services;
-using ImLicenseManager.Interfaces;
+using Helium.Abstractions.Interfaces;
 
 namespace Helium.Api.Logic.V4.Helpers;
 

@@ -6,6 +6,7 @@ using Helium.Api.Logic.Helpers;
 using Helium.Api.Logic.V4.Extensions;
 using Helium.Api.Logic.V4.Helpers;
 using Helium.Api.Models.Types.Progress;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.Interfaces.Cache;
 using Helium.Api.Models.V4.Interfaces.Data;

@@ -1,7 +1,8 @@
 #nullable enable
 using Helium.Api.Models.V4;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Entities.Request;
+using Helium.Api.Models.Entities.Request;
 using Helium.Api.Models.V4.Interfaces.Data;
 using Helium.Api.Models.V4.Interfaces.Services;
 using System.Linq;

@@ -1,8 +1,9 @@
 #nullable enable
 using Helium.Api.Logic.V4.Filters;
 using Helium.Api.Models.V4;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Entities.Filters;
+using Helium.Api.Models.Entities.Filters;
 using Helium.Api.Models.V4.Interfaces.Cache;
 using Helium.Api.Models.V4.Interfaces.Data;
 using Helium.Api.Models.V4.Interfaces.Services;

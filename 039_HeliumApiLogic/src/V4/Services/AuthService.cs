@@ -2,8 +2,6 @@ using System;
 using Helium.Abstractions.Types;
 using Helium.Api.Common.Models.Response;
 using Helium.Api.Models;
-using Helium.Api.Models.Extensions;
-using Helium.Api.Models.Messages;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.Interfaces;
 using Helium.Api.Models.V4.Interfaces.Data;

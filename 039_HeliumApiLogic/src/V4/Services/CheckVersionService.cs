@@ -2,8 +2,8 @@ using System;
 using Helium.Abstractions.Interfaces;
 using Helium.Api.Logic.V4.Helpers;
 using Helium.Api.Models;
-using Helium.Api.Models.V4.Entities.Request;
-using Helium.Api.Models.V4.Entities.Response;
+using Helium.Api.Models.Entities.Request;
+using Helium.Api.Models.Entities.Response;
 using Helium.Api.Models.V4.Interfaces.Services;
 
 namespace Helium.Api.Logic.V4.Services;

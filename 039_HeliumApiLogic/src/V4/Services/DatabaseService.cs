@@ -6,17 +6,16 @@ using System.Collections.Generic;
 using System.Linq;
 using Helium.Abstractions.Interfaces;
 using Helium.Api.Models.Constants;
-using Helium.Api.Models.Messages;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.Interfaces;
 using Helium.Api.Models.V4.Interfaces.Cache;
 using Helium.Api.Models.V4.Interfaces.Services;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using ImLicenseManager.Interfaces;
+using Helium.Abstractions.Interfaces;
 using System.Threading.Tasks;
 using Helium.Abstractions.Types;
 using Helium.Api.Models;
-using Helium.Api.Models.Extensions;
 
 namespace Helium.Api.Logic.V4.Services;
 

@@ -1,5 +1,6 @@
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Entities.Request;
+using Helium.Api.Models.Entities.Request;
 using Helium.Api.Models.V4.Interfaces.Data;
 using Helium.Api.Models.V4.Interfaces.Services;
 using Helium.Api.Models.V4.ViewModels;

@@ -1,3 +1,4 @@
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.Interfaces.Data;
 using Helium.Api.Models.V4.Interfaces.Services;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.V4.Interfaces.Cache;
 using Helium.Api.Models.V4.Interfaces.Data;

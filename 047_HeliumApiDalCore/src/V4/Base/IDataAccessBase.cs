@@ -36,6 +36,8 @@ namespace Helium.Api.Dal.Core.V4.Base
 
         int ExecuteScalarAsInt(string query, IEnumerable<DatabaseParameter> dbParameters);
 
+        string ExecuteScalarAsString(string query, IEnumerable<DatabaseParameter> dbParameters);
+
         void ExecuteNonQuery(string query);
 
         void ExecuteNonQuery(string query, IEnumerable<DatabaseParameter> dbParameters);

@@ -483,5 +483,11 @@ namespace ZalreLia.TagFormats.M4A
             Data = new Byte[Size - 8];
             stream.Read(Data, 0, Data.Length);
         }
+
+        public override void SaveToStream(Stream stream, IIMTagSettings session)
+        {
+            M4AHelpers.WriteAtomHeader(stream, Key, (int)FrameSize);
+            stream.Write(Data, 0, Data.Length);
+        }
     }
 }

@@ -1414,13 +1414,13 @@ namespace ZalreLia.TagFormats.M4A
                         break;
                     }
                 }
+            }
 
-                if (m4ACustomTagAtom == null)
-                {
-                    m4ACustomTagAtom = new M4ACustomTagAtom("----");
-                    m4ACustomTagAtom.Content = content;
-                    atomList.Add(m4ACustomTagAtom);
-                }
+            if (m4ACustomTagAtom == null && !string.IsNullOrEmpty(content))
+            {
+                m4ACustomTagAtom = new M4ACustomTagAtom("----") { Namespace = "com.apple.iTunes", Description = key };
+                m4ACustomTagAtom.Content = content;
+                atomList.Add(m4ACustomTagAtom);
             }
         }
 

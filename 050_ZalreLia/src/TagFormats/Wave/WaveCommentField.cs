@@ -77,10 +77,8 @@ namespace ZalreLia.TagFormats.Wave
 			stream.Write(key, 0, key.Length);
 			using(BinaryWriter binaryWriter = new BinaryWriter(stream, Encoding.UTF8, true))
 			{
-				// The size is counted in characters, not UTF-8 bytes, so non-ASCII content
-				// declares fewer bytes than are written. It includes the terminator but not the
-				// padding byte.
-				int size = this.Content.Length + 1;
+				// The size counts the UTF-8 bytes and the terminator but not the padding byte.
+				int size = System.Text.Encoding.UTF8.GetByteCount(this.Content) + 1;
 				binaryWriter.Write(size);
 			}
 			key = System.Text.Encoding.UTF8.GetBytes(this.Content);
@@ -107,10 +105,7 @@ namespace ZalreLia.TagFormats.Wave
 		/// </summary>
 		protected override long getFrameSize()
 		{
-			byte[] bytearray = System.Text.Encoding.Default.GetBytes(this.Content);
-			string content = System.Text.Encoding.UTF8.GetString(bytearray);
-
-			int size = this.Key.Length + 4 + content.Length + 1;
+			int size = this.Key.Length + 4 + System.Text.Encoding.UTF8.GetByteCount(this.Content) + 1;
 			if (isTwoByteField())
 			{
 				size = size + 1;
@@ -124,7 +119,7 @@ namespace ZalreLia.TagFormats.Wave
 		/// </summary>
 		private bool isTwoByteField()
 		{
-            bool returnVal = ((Content.Length & 1) == 1);
+            bool returnVal = ((System.Text.Encoding.UTF8.GetByteCount(Content) & 1) == 1);
 			return !returnVal;
 		}
 
