@@ -485,7 +485,7 @@ namespace Lornevik.Feature.TagToFilename
 
 			// Zero pad the value
 			if (field.NumberPadding > 0)
-				strValue = ZeroPadInteger(value, field.NumberPadding);
+				strValue = ZeroPadInteger(value < 0 ? 0 : value, field.NumberPadding);
 
 			return BuildFieldInternal(field, strValue);
 		}

@@ -112,8 +112,6 @@ namespace WordReplacerCapitalizer
                         while (IsDelimiter(specialCharacter))
                         {
                             i++;
-                            // If the run of delimiters reaches the end of the input, the loop
-                            // stops and the last delimiter is appended once more below.
                             if (i >= input.Length) break;
 
                             specialCharacter = input[i];
@@ -121,7 +119,7 @@ namespace WordReplacerCapitalizer
                         }
 
                         //Uppercase the letter after special character
-                        builder.Append(StringHelpers.ToUpper(specialCharacter));
+                        if (i < input.Length) builder.Append(StringHelpers.ToUpper(specialCharacter));
                         // Skips past the character just upper-cased so it is not lowered again as
                         // a default character.
                         i++;

@@ -692,7 +692,7 @@ public class FieldParser
         }
 
         string s = value.ToString();
-        // When zero is accepted, a negative value renders as "0" unless padding is applied.
+        // When zero is accepted, a negative value renders as "0".
         if (value < 0)
         {
             s = "0";
@@ -701,7 +701,7 @@ public class FieldParser
         // 1234 stays "1234".
         if (fieldProperties.NumberPadding > 0)
         {
-            s = ZeroPadInteger(value, fieldProperties.NumberPadding);
+            s = ZeroPadInteger(value < 0 ? 0 : value, fieldProperties.NumberPadding);
         }
         return BuildFieldInternal(fieldProperties, s);
     }

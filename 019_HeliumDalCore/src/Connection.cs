@@ -17,7 +17,7 @@ namespace Helium.Dal.Core
     /// <summary>
     /// Container class for connection value objects, with actual database connection and connection methods
     /// </summary>
-    public class Connection : Helium.Dal.Core.Abstractions.Interfaces.IConnection, IAsyncDisposable
+    public class Connection : Helium.Dal.Core.Abstractions.Interfaces.IConnection, Helium.Abstractions.Interfaces.IConnection, IAsyncDisposable
     {
         /// <summary>
         /// The MySQL string names a database; the _CREATE variant below omits it so the server can
@@ -76,6 +76,13 @@ namespace Helium.Dal.Core
         }
 
         public IConnectionData ConnectionData => _connectionData;
+
+        /// <summary>
+        /// For callers of the older IConnection; the settings object (e.g. Helium.Models.ConnectionData)
+        /// implements both IConnectionData interfaces.
+        /// </summary>
+        Helium.Abstractions.Interfaces.IConnectionData Helium.Abstractions.Interfaces.IConnection.ConnectionData =>
+            _connectionData as Helium.Abstractions.Interfaces.IConnectionData;
 
         /// <summary>
         /// The server database name; for SQLite the database file.

@@ -141,7 +141,7 @@ namespace Helium.FilenameToTag
                 var value = (string)property.GetValue(obj);
                 if (!string.IsNullOrEmpty(value))
                 {
-                    property.SetValue(obj, capitalizer.Process(value, Abstractions.Types.CapitalizationType.Sentence));
+                    property.SetValue(obj, capitalizer.Process(value, Abstractions.Types.CapitalizationType.Word));
                 }
             }
         }

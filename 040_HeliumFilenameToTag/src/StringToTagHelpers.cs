@@ -320,7 +320,7 @@ public class StringToTagHelpers
             res.Remix = res.Remix.Substring(0, res.Remix.IndexOf(')', StringComparison.Ordinal)).Trim();
 
         // Remove extranious parentheses
-        if (!string.IsNullOrEmpty(res.Title) && res.Title.EndsWith(')'))
+        if (!string.IsNullOrEmpty(res.Title) && res.Title.EndsWith(')') && !res.Title.Contains('('))
             res.Title = res.Title.Trim(')').Trim();
 
         // If there is a 3 character current track and no disc, the first character becomes the

@@ -25,8 +25,10 @@ namespace ZalreLia
                 return;
             if (!(Id3V2Tag.Exists && WeightType == AudioFileTypes.MPEG))
             {
+                // A file without any tag starts with an empty cache.
                 var cache = new Id3V2Tag(_tagSettings, _customFieldMapper) { TagModes = TagModes, FastDecoding = _fastDecoding };
-                ImTagHelpers.SetTagFieldsFromGetter(this, cache);
+                if (PresentTagsAsByte != 0)
+                    ImTagHelpers.SetTagFieldsFromGetter(this, cache);
                 Id3V2Tag = cache;
             }
             _cacheMode = true;

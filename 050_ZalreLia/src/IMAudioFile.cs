@@ -52,7 +52,7 @@ namespace ZalreLia
         }
 
         /// <param name="fastDecoding">True when only things like the length are needed: huge frames
-        /// such as pictures are skipped and the length is not refined.</param>
+        /// such as pictures are skipped.</param>
         public IMAudioFile(Id3V2TagModes tagModes, IIMTagSettings iimTagSettings, ICustomFieldMapper customFieldMapper,
             bool fastDecoding = false, IImTagLogger logger = null)
         {
@@ -135,8 +135,8 @@ namespace ZalreLia
             M4ATag.BindInterfaces(_tagSettings, _customFieldMapper);
             WaveTag = new WaveTag(_tagSettings, _customFieldMapper);
             WmaTag = new WmaTagNet(_tagSettings);
-            MpegAudioFile = new MpegAudioFile { FastDecoding = _fastDecoding };
-            _audioProperties = new TagLibAudioFile { FastDecoding = _fastDecoding };
+            MpegAudioFile = new MpegAudioFile();
+            _audioProperties = new TagLibAudioFile();
             _opusFile = null;
             _flacStart = -1;
             _riffChunks.Clear();
@@ -266,8 +266,8 @@ namespace ZalreLia
                 load();
             }
             catch (Exception ex) when (ex is IOException or InvalidDataException or ArgumentException
-                                           or IndexOutOfRangeException or OverflowException or InvalidCastException
-                                           or NullReferenceException or TagLib.CorruptFileException or TagLib.UnsupportedFormatException)
+                                           or IndexOutOfRangeException or OverflowException
+                                           or TagLib.CorruptFileException or TagLib.UnsupportedFormatException)
             {
                 _logger?.Error("Could not read tag of " + ActiveFileName, ex);
             }

@@ -24,7 +24,7 @@ public class ConversationStoreTests
         AiConversationStore store = new(dir);
         Assert.Empty(store.List());
 
-        DateTimeOffset start = DateTimeOffset.UtcNow;
+        DateTimeOffset start = DateTimeOffset.UtcNow.AddHours(-2);
         List<Guid> ids = new();
         for (int i = 0; i < AiConversationStore.MaxConversations + 2; i++)
         {

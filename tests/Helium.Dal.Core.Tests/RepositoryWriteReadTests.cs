@@ -60,6 +60,12 @@ namespace Helium.Dal.Core.Tests
             });
             Assert.Equal(@"C:\Music\It's here", repository.ExecuteScalar<string>("SELECT value FROM tblSettings WHERE setting_key = @key",
                 new List<DatabaseParameter> { new DatabaseParameter("@key", "LastFolder") }));
+            // The web API reads through RepositoryBaseNew (IRepositoryBase).
+            var apiRepository = new Helium.Dal.Core.Repositories.Base.RepositoryBaseNew(db.ConnectionData, null);
+            Assert.Equal(@"C:\Music\It's here", apiRepository.ExecuteScalarWithParams("SELECT value FROM tblSettings WHERE setting_key = @key",
+                new List<DatabaseParameter> { new DatabaseParameter("@key", "LastFolder") }));
+            Assert.Equal(new[] { genreId }, apiRepository.GetIdListByQueryAsync("SELECT Genre_ID FROM tblGenres WHERE GenreName = @genre",
+                new List<DatabaseParameter> { new DatabaseParameter("@genre", genre) }).Result);
 
             // A null password is stored as NULL.
             repository.ExecNonQueryUsingNewConnection("INSERT INTO tblUser (VisualName, UserName, UserPassword, DefaultUser) VALUES (@visualname, @username, @password, @isdefault)",

@@ -244,6 +244,7 @@ public static class AddingHelpers
         var con = repository.GetConnection;
         using (con)
         {
+            con.ConnectToDatabase();
             var trans = DbTransactionHelper.BeginTransactionCompat(con.DatabaseConnection);
             using (trans)
             {

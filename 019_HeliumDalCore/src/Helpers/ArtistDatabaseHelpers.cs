@@ -17,7 +17,7 @@ namespace Helium.Dal.Core.Helpers
     /// Collects artist data across a batch of tracks: names seen, known ids, and artists still to
     /// be created.
     /// </summary>
-    public class ArtistDatabaseHelpers : IArtistDatabaseHelpers
+    public class ArtistDatabaseHelpers : IArtistDatabaseHelpers, Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers
     {
         #region Private Members
 
@@ -202,6 +202,55 @@ namespace Helium.Dal.Core.Helpers
 
                 cmd.ExecuteNonQuery();
             }
+        }
+
+        /// <summary>
+        /// Sort order per artist name (ignoring case), from PopulateExistingArtistsFromCache.
+        /// </summary>
+        public Dictionary<string, string> ExistingArtistsSortList { get; set; } = new Dictionary<string, string>( System.StringComparer.OrdinalIgnoreCase );
+
+        /// <summary>
+        /// The current interface's name of ArtistMBIDDict; both are the same dictionary.
+        /// </summary>
+        public Dictionary<string, string> ArtistMbidDict
+        {
+            get => ArtistMBIDDict;
+            set => ArtistMBIDDict = value;
+        }
+
+        public System.Threading.Tasks.Task PopulateExistingArtistsAsync( DbDataReader reader )
+        {
+            PopulateExistingArtists( reader );
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Rebuilds the name-to-id and name-to-sort-order maps from cached artists; the first of
+        /// names equal ignoring case wins.
+        /// </summary>
+        public void PopulateExistingArtistsFromCache( IEnumerable<(string Name, int Id, string SortOrder)> artists )
+        {
+            ClearArtistLookupData();
+            foreach( var artist in artists )
+            {
+                if( artist.Name == null || ExistingArtistsList.ContainsKey( artist.Name ) ) continue;
+                ExistingArtistsList.Add( artist.Name, artist.Id );
+                ExistingArtistsSortList[ artist.Name ] = artist.SortOrder;
+            }
+        }
+
+        public void ClearArtistLookupData()
+        {
+            ExistingArtistsList.Clear();
+            ExistingArtistsSortList.Clear();
+        }
+
+        public async System.Threading.Tasks.Task CommitChangesAsync( System.Func<string, List<DatabaseParameter>, System.Threading.Tasks.Task> execAction )
+        {
+            var pending = new List<(string Sql, List<DatabaseParameter> Parameters)>();
+            CommitChanges( ( sql, parameters ) => pending.Add( ( sql, parameters ) ) );
+            foreach( var item in pending )
+                await execAction( item.Sql, item.Parameters );
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace Helium.Dal.Core.Helpers
     /// reference: tblUser, tblGroup, tblCountries, tblGenreStyles, the folder tables, tblAlbums and
     /// tblDetail come before their dependents.
     /// </summary>
-    public class CreateDatabaseHelper : ICreateDatabaseHelper
+    public class CreateDatabaseHelper : ICreateDatabaseHelper, Helium.Abstractions.Interfaces.Dal.ICreateDatabaseHelper
     {
         /// <summary>
         /// Selects the dialect for every method except the ones that take an activeType argument.

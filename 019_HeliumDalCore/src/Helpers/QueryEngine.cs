@@ -40,7 +40,7 @@ namespace Helium.Dal.Core.Helpers
             var query = new StringBuilder();
             var isTrack = field.AdvancedSearchField.DbField.Equals("tblid.idtype=1", StringComparison.CurrentCultureIgnoreCase);
 
-            if (field.AdvancedSearchField.FieldType != AdvancedSearchType.DateTime && !isTrack)
+            if (field.AdvancedSearchField.FieldType != AdvancedSearchType.Date && !isTrack)
                 query.Append(field.AdvancedSearchField.DbField);
 
             switch (field.AdvancedSearchField.FieldType)
@@ -54,7 +54,7 @@ namespace Helium.Dal.Core.Helpers
                         case TextOperators.Contains:
                             query.AppendFormat(" LIKE {0}", _databaseHelpers.QuotedArg("%" + textVal + "%"));
                             break;
-                        case TextOperators.DoesntContain:
+                        case TextOperators.DoesNotContain:
                             query.AppendFormat(" NOT LIKE {0}", _databaseHelpers.QuotedArg("%" + textVal + "%"));
                             break;
                         case TextOperators.Is:
@@ -115,7 +115,7 @@ namespace Helium.Dal.Core.Helpers
 
                     switch (field.BoolOperator.Operator)
                     {
-                        case BoolOperators.IsTrue:
+                        case BoolOperators.True:
                             if (isAlbumReview)
                                 query.Append(" IS NOT NULL ");
                             else if (isTrack)
@@ -125,7 +125,7 @@ namespace Helium.Dal.Core.Helpers
                             else
                                 query.Append(" = 1");
                             break;
-                        case BoolOperators.IsFalse:
+                        case BoolOperators.False:
                             if (isAlbumReview)
                                 query.Append(" IS NULL ");
                             else if (isTrack)
@@ -221,7 +221,7 @@ namespace Helium.Dal.Core.Helpers
                     }
 
                     break;
-                case AdvancedSearchType.Length:
+                case AdvancedSearchType.SongLength:
 
                     var length1 = field.LengthParam1;
                     var length1Int = LengthStringToInt(length1);
@@ -279,10 +279,10 @@ namespace Helium.Dal.Core.Helpers
                     }
 
                     break;
-                case AdvancedSearchType.BracketOpen:
+                case AdvancedSearchType.OpenPara:
                     query.Append("(");
                     break;
-                case AdvancedSearchType.BracketClose:
+                case AdvancedSearchType.ClosePara:
                     query.Append(")");
                     break;
                 case AdvancedSearchType.FileType:
@@ -300,7 +300,7 @@ namespace Helium.Dal.Core.Helpers
                     }
 
                     break;
-                case AdvancedSearchType.DateTime:
+                case AdvancedSearchType.Date:
 
                     if (field.AdvancedSearchField.DbField == "tblhistory.playeddate")
                     {
@@ -324,7 +324,7 @@ namespace Helium.Dal.Core.Helpers
                     {
                         if ((field.DateOperator.Operator != DateOperators.IsEmpty) && (field.DateOperator.Operator != DateOperators.IsNotEmpty))
                         {
-                            if (_connectionData.DatabaseType == DatabaseTypes.MySql)
+                            if (_connectionData.DatabaseType == DatabaseTypes.MySQL)
                                 query.AppendFormat(@"DATE({0})", field.AdvancedSearchField.DbField);
                             else
                             {
@@ -361,8 +361,8 @@ namespace Helium.Dal.Core.Helpers
                             if (!ahtf)
                                 query.AppendFormat(" {0} IS NOT NULL ", field.AdvancedSearchField.DbField);
                             break;
-                        case DateOperators.IsInTheLast:
-                        case DateOperators.IsNotInTheLast:
+                        case DateOperators.InTheLast:
+                        case DateOperators.NotInTheLast:
 
                             var resultDate = DateTime.Now;
 
@@ -382,7 +382,7 @@ namespace Helium.Dal.Core.Helpers
                                     break;
                             }
 
-                            if (field.DateOperator.Operator == DateOperators.IsInTheLast)
+                            if (field.DateOperator.Operator == DateOperators.InTheLast)
                                 query.AppendFormat(" >= '{0}'", resultDate.ToString("yyyy-MM-dd"));
                             else
                                 query.AppendFormat(" <= '{0}'", resultDate.ToString("yyyy-MM-dd"));
@@ -416,7 +416,7 @@ namespace Helium.Dal.Core.Helpers
                         case TextOperators.Contains:
                             sbText.AppendFormat("contains {0}", textVal);
                             break;
-                        case TextOperators.DoesntContain:
+                        case TextOperators.DoesNotContain:
                             sbText.AppendFormat("does not contain {0}", textVal);
                             break;
                         case TextOperators.Is:
@@ -475,10 +475,10 @@ namespace Helium.Dal.Core.Helpers
 
                     switch (field.BoolOperator.Operator)
                     {
-                        case BoolOperators.IsTrue:
+                        case BoolOperators.True:
                             sbText.Append("is true");
                             break;
-                        case BoolOperators.IsFalse:
+                        case BoolOperators.False:
                             sbText.Append("is false");
                             break;
                     }
@@ -561,7 +561,7 @@ namespace Helium.Dal.Core.Helpers
                     }
 
                     break;
-                case AdvancedSearchType.Length:
+                case AdvancedSearchType.SongLength:
 
                     var length1 = field.LengthParam1;
                     var length1Int = LengthStringToInt(length1);
@@ -620,10 +620,10 @@ namespace Helium.Dal.Core.Helpers
                     }
 
                     break;
-                case AdvancedSearchType.BracketOpen:
+                case AdvancedSearchType.OpenPara:
                     sbText.Append("(");
                     break;
-                case AdvancedSearchType.BracketClose:
+                case AdvancedSearchType.ClosePara:
                     sbText.Append(")");
                     break;
                 case AdvancedSearchType.FileType:
@@ -633,34 +633,34 @@ namespace Helium.Dal.Core.Helpers
 
                     switch ((AudioFileTypes)audioType.Value)
                     {
-                        case AudioFileTypes.aac:
+                        case AudioFileTypes.AAC:
                             audioTypeStr = "AAC";
                             break;
-                        case AudioFileTypes.flac:
+                        case AudioFileTypes.FLAC:
                             audioTypeStr = "FLAC";
                             break;
-                        case AudioFileTypes.mpeg:
+                        case AudioFileTypes.MPEG:
                             audioTypeStr = "MPEG";
                             break;
-                        case AudioFileTypes.mpegplus:
+                        case AudioFileTypes.MPEGPlus:
                             audioTypeStr = "MPEG Plus";
                             break;
-                        case AudioFileTypes.monkey:
+                        case AudioFileTypes.Monkey:
                             audioTypeStr = "Monkey Audio";
                             break;
-                        case AudioFileTypes.ogg:
+                        case AudioFileTypes.OGG:
                             audioTypeStr = "Ogg Vorbis";
                             break;
-                        case AudioFileTypes.waveleft:
+                        case AudioFileTypes.WAVE:
                             audioTypeStr = "WAVE";
                             break;
-                        case AudioFileTypes.wma:
+                        case AudioFileTypes.WMA:
                             audioTypeStr = "WMA";
                             break;
-                        case AudioFileTypes.wavpack:
+                        case AudioFileTypes.WavePack:
                             audioTypeStr = "WavPack";
                             break;
-                        case AudioFileTypes.m4a:
+                        case AudioFileTypes.M4A:
                             audioTypeStr = "M4A";
                             break;
                     }
@@ -676,7 +676,7 @@ namespace Helium.Dal.Core.Helpers
                     }
 
                     break;
-                case AdvancedSearchType.DateTime:
+                case AdvancedSearchType.Date:
 
                     DateTime date1 = field.DateParam1.Value;
                     DateTime date2 = field.DateParam2.Value;
@@ -704,8 +704,8 @@ namespace Helium.Dal.Core.Helpers
                         case DateOperators.IsNotEmpty:
                             sbText.Append("is not empty");
                             break;
-                        case DateOperators.IsInTheLast:
-                        case DateOperators.IsNotInTheLast:
+                        case DateOperators.InTheLast:
+                        case DateOperators.NotInTheLast:
 
                             var txt = "days";
 
@@ -722,7 +722,7 @@ namespace Helium.Dal.Core.Helpers
                                     break;
                             }
 
-                            if (field.DateOperator.Operator == DateOperators.IsInTheLast)
+                            if (field.DateOperator.Operator == DateOperators.InTheLast)
                                 sbText.AppendFormat("in the last {0} {1}", field.DynamicDateParam.Value, txt);
                             else
                                 sbText.AppendFormat("not in the last {0} {1}", field.DynamicDateParam.Value, txt);
@@ -745,8 +745,8 @@ namespace Helium.Dal.Core.Helpers
             {
                 var holder = QueryData[i];
 
-                var skipParen = holder.AdvancedSearchField.FieldType == AdvancedSearchType.BracketOpen ||
-                                holder.AdvancedSearchField.FieldType == AdvancedSearchType.BracketClose;
+                var skipParen = holder.AdvancedSearchField.FieldType == AdvancedSearchType.OpenPara ||
+                                holder.AdvancedSearchField.FieldType == AdvancedSearchType.ClosePara;
 
                 if (!skipParen)
                     result.Append("(");
@@ -756,7 +756,7 @@ namespace Helium.Dal.Core.Helpers
                 if (!skipParen)
                     result.Append(")");
 
-                var addCombo = holder.AdvancedSearchField.FieldType != AdvancedSearchType.BracketOpen;
+                var addCombo = holder.AdvancedSearchField.FieldType != AdvancedSearchType.OpenPara;
 
                 if ((count < (QueryData.Count - 1)) && addCombo)
                 {
@@ -766,7 +766,7 @@ namespace Helium.Dal.Core.Helpers
                     {
                         var next = QueryData[i + 1];
 
-                        if (next.AdvancedSearchField.FieldType == AdvancedSearchType.BracketClose)
+                        if (next.AdvancedSearchField.FieldType == AdvancedSearchType.ClosePara)
                         {
                             doAdd = false;
                         }

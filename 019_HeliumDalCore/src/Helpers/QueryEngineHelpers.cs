@@ -46,7 +46,7 @@ namespace Helium.Dal.Core.Helpers
                 case TextOperators.Contains:
                     return " " + likeCommand + " " + databaseHelpers.QuotedArg("%" + escaped + "%");
 
-                case TextOperators.DoesNot:
+                case TextOperators.DoesNotContain:
                     return " NOT " + likeCommand + " " + databaseHelpers.QuotedArg("%" + escaped + "%");
 
                 case TextOperators.Is:
@@ -94,9 +94,9 @@ namespace Helium.Dal.Core.Helpers
             {
                 ValueOperators.Is => $" = {val1}",
                 ValueOperators.IsNot => $" <> {val1}",
-                ValueOperators.AtMost => $" <= {val1}",
-                ValueOperators.AtLeast => $" >= {val1}",
-                ValueOperators.IsRange => $" >= {val1} AND {field.AdvancedSearchField.DbField} <= {val2}",
+                ValueOperators.IsAtMost => $" <= {val1}",
+                ValueOperators.IsAtLeast => $" >= {val1}",
+                ValueOperators.IsInTheRange => $" >= {val1} AND {field.AdvancedSearchField.DbField} <= {val2}",
                 ValueOperators.IsEmpty => " <= 0 ",
                 ValueOperators.IsNotEmpty => " > 0 ",
                 _ => string.Empty,
@@ -168,9 +168,9 @@ namespace Helium.Dal.Core.Helpers
             {
                 RatingOperators.Is => $" = {v}",
                 RatingOperators.IsNot => $" <> {v}",
-                RatingOperators.AtMost => $" <= {v}",
-                RatingOperators.AtLeast => $" >= {v}",
-                RatingOperators.IsRange => $" >= {v} AND {field.AdvancedSearchField.DbField} <= {v2}",
+                RatingOperators.IsAtMost => $" <= {v}",
+                RatingOperators.IsAtLeast => $" >= {v}",
+                RatingOperators.IsInTheRange => $" >= {v} AND {field.AdvancedSearchField.DbField} <= {v2}",
                 RatingOperators.IsEmpty => " <= 0 OR " + field.AdvancedSearchField.DbField + " IS NULL ",
                 RatingOperators.IsNotEmpty => " > 0 ",
                 _ => string.Empty,
@@ -218,8 +218,8 @@ namespace Helium.Dal.Core.Helpers
                 {
                     TemperatureOperators.Is => " = 0",
                     TemperatureOperators.IsNot => " > 0",
-                    TemperatureOperators.AtLeast => " >= 0",
-                    TemperatureOperators.AtMost => " = 0",
+                    TemperatureOperators.IsAtLeast => " >= 0",
+                    TemperatureOperators.IsAtMost => " = 0",
                     _ => string.Empty,
                 };
             }
@@ -242,10 +242,10 @@ namespace Helium.Dal.Core.Helpers
                 upperBound != null
                     ? $" <= {lowerBound} OR {dbField} >= {upperBound}"
                     : " <= " + lowerBound,
-                TemperatureOperators.AtLeast =>
+                TemperatureOperators.IsAtLeast =>
                 // e.g. " >= 1.5"
                 " " + lowerOp + " " + lowerBound,
-                TemperatureOperators.AtMost =>
+                TemperatureOperators.IsAtMost =>
                 // e.g. " < 1.5"
                 upperBound != null
                     ? " < " + upperBound
@@ -264,9 +264,9 @@ namespace Helium.Dal.Core.Helpers
             {
                 QualityOperators.Is => $" = {v1}",
                 QualityOperators.IsNot => $" <> {v1}",
-                QualityOperators.AtMost => $" <= {v1}",
-                QualityOperators.AtLeast => $" >= {v1}",
-                QualityOperators.IsRange => $" >= {v1} AND {field.AdvancedSearchField.DbField} <= {v2}",
+                QualityOperators.IsAtMost => $" <= {v1}",
+                QualityOperators.IsAtLeast => $" >= {v1}",
+                QualityOperators.IsInTheRange => $" >= {v1} AND {field.AdvancedSearchField.DbField} <= {v2}",
                 QualityOperators.IsEmpty => " <= 0 ",
                 QualityOperators.IsNotEmpty => " > 0 ",
                 _ => string.Empty,
@@ -287,9 +287,9 @@ namespace Helium.Dal.Core.Helpers
             {
                 LengthOperators.Is => $" = {val1}",
                 LengthOperators.IsNot => $" <> {val1}",
-                LengthOperators.AtMost => $" <= {val1}",
-                LengthOperators.AtLeast => $" >= {val1}",
-                LengthOperators.IsRange => $" >= {val1} AND {field.AdvancedSearchField.DbField} <= {val2}",
+                LengthOperators.IsAtMost => $" <= {val1}",
+                LengthOperators.IsAtLeast => $" >= {val1}",
+                LengthOperators.IsInTheRange => $" >= {val1} AND {field.AdvancedSearchField.DbField} <= {val2}",
                 _ => string.Empty,
             };
         }
@@ -312,9 +312,9 @@ namespace Helium.Dal.Core.Helpers
             {
                 PopularityOperators.Is => $" = {val1}",
                 PopularityOperators.IsNot => $" <> {val1}",
-                PopularityOperators.AtMost => $" <= {val1}",
-                PopularityOperators.AtLeast => $" >= {val1}",
-                PopularityOperators.IsRange => $" >= {val1} AND {field.AdvancedSearchField.DbField} <= {val2}",
+                PopularityOperators.IsAtMost => $" <= {val1}",
+                PopularityOperators.IsAtLeast => $" >= {val1}",
+                PopularityOperators.IsInTheRange => $" >= {val1} AND {field.AdvancedSearchField.DbField} <= {val2}",
                 PopularityOperators.IsEmpty => " <= 0 ",
                 PopularityOperators.IsNotEmpty => " > 0 ",
                 _ => string.Empty,
@@ -374,12 +374,12 @@ namespace Helium.Dal.Core.Helpers
             {
                 DateOperators.Is => $" = '{val1}'",
                 DateOperators.IsNot => $" <> '{val1}'",
-                DateOperators.AtMost => $" <= '{val1}'",
-                DateOperators.AtLeast => $" >= '{val1}'",
-                DateOperators.IsRange => $" >= '{val1}' AND {dbField} <= '{val2}'",
+                DateOperators.IsAtMost => $" <= '{val1}'",
+                DateOperators.IsAtLeast => $" >= '{val1}'",
+                DateOperators.IsInTheRange => $" >= '{val1}' AND {dbField} <= '{val2}'",
                 DateOperators.IsEmpty => !isHistory ? " " + dbField + " IS NULL " : string.Empty,
                 DateOperators.IsNotEmpty => !isHistory ? " " + dbField + " IS NOT NULL " : string.Empty,
-                DateOperators.IsInLast or DateOperators.IsNotInLast => GetDateIntervalArg(field),
+                DateOperators.InTheLast or DateOperators.NotInTheLast => GetDateIntervalArg(field),
                 _ => string.Empty,
             };
         }
@@ -405,7 +405,7 @@ namespace Helium.Dal.Core.Helpers
                 _ => dateTime,
             };
 
-            if (field.DateOperator.Operator != DateOperators.IsInLast)
+            if (field.DateOperator.Operator != DateOperators.InTheLast)
                 return $" <= '{dateTime:yyyy-MM-dd}'"; // for IsNotInLast
             return $" >= '{dateTime:yyyy-MM-dd}'";
         }
@@ -444,7 +444,7 @@ namespace Helium.Dal.Core.Helpers
             return field.TextualOperator.Operator switch
             {
                 TextOperators.Contains => "contains " + textParam,
-                TextOperators.DoesNot => "does not contain " + textParam,
+                TextOperators.DoesNotContain => "does not contain " + textParam,
                 TextOperators.Is => "is " + textParam,
                 TextOperators.IsNot => "is not " + textParam,
                 TextOperators.StartsWith => "starts with " + textParam,
@@ -470,9 +470,9 @@ namespace Helium.Dal.Core.Helpers
             {
                 ValueOperators.Is => $"is {val}",
                 ValueOperators.IsNot => $"is not {val}",
-                ValueOperators.AtMost => $"is at most {val}",
-                ValueOperators.AtLeast => $"is at least {val}",
-                ValueOperators.IsRange => $"is in the range {val}-{val2}",
+                ValueOperators.IsAtMost => $"is at most {val}",
+                ValueOperators.IsAtLeast => $"is at least {val}",
+                ValueOperators.IsInTheRange => $"is in the range {val}-{val2}",
                 ValueOperators.IsEmpty => "is empty",
                 ValueOperators.IsNotEmpty => "is not empty",
                 _ => string.Empty,
@@ -500,9 +500,9 @@ namespace Helium.Dal.Core.Helpers
             {
                 RatingOperators.Is => $"is {field.RatingParam1}",
                 RatingOperators.IsNot => $"is not {field.RatingParam1}",
-                RatingOperators.AtMost => $"is at most {field.RatingParam1}",
-                RatingOperators.AtLeast => $"is at least {field.RatingParam1}",
-                RatingOperators.IsRange => $"is in the range {field.RatingParam1}-{v2}",
+                RatingOperators.IsAtMost => $"is at most {field.RatingParam1}",
+                RatingOperators.IsAtLeast => $"is at least {field.RatingParam1}",
+                RatingOperators.IsInTheRange => $"is in the range {field.RatingParam1}-{v2}",
                 RatingOperators.IsEmpty => "is empty",
                 RatingOperators.IsNotEmpty => "is not empty",
                 _ => string.Empty,
@@ -533,8 +533,8 @@ namespace Helium.Dal.Core.Helpers
             {
                 TemperatureOperators.Is => $"is {val.Value}",
                 TemperatureOperators.IsNot => $"is not {val.Value}",
-                TemperatureOperators.AtLeast => $"is at least {val.Value}",
-                TemperatureOperators.AtMost => $"is at most {val.Value}",
+                TemperatureOperators.IsAtLeast => $"is at least {val.Value}",
+                TemperatureOperators.IsAtMost => $"is at most {val.Value}",
                 TemperatureOperators.IsEmpty => "is empty",
                 TemperatureOperators.IsNotEmpty => "is not empty",
                 _ => string.Empty,
@@ -550,9 +550,9 @@ namespace Helium.Dal.Core.Helpers
             {
                 QualityOperators.Is => $"is {v1}",
                 QualityOperators.IsNot => $"is not {v1}",
-                QualityOperators.AtMost => $"is at most {v1}",
-                QualityOperators.AtLeast => $"is at least {v1}",
-                QualityOperators.IsRange => $"is in the range {v1}-{v2}",
+                QualityOperators.IsAtMost => $"is at most {v1}",
+                QualityOperators.IsAtLeast => $"is at least {v1}",
+                QualityOperators.IsInTheRange => $"is in the range {v1}-{v2}",
                 QualityOperators.IsEmpty => "is empty",
                 QualityOperators.IsNotEmpty => "is not empty",
                 _ => string.Empty,
@@ -571,9 +571,9 @@ namespace Helium.Dal.Core.Helpers
             {
                 LengthOperators.Is => $"is {val1}",
                 LengthOperators.IsNot => $"is not {val1}",
-                LengthOperators.AtMost => $"is at most {val1}",
-                LengthOperators.AtLeast => $"is at least {val1}",
-                LengthOperators.IsRange => $"is in the range {val1}-{val2}",
+                LengthOperators.IsAtMost => $"is at most {val1}",
+                LengthOperators.IsAtLeast => $"is at least {val1}",
+                LengthOperators.IsInTheRange => $"is in the range {val1}-{val2}",
                 _ => string.Empty,
             };
         }
@@ -592,9 +592,9 @@ namespace Helium.Dal.Core.Helpers
             {
                 PopularityOperators.Is => $"is {val1}",
                 PopularityOperators.IsNot => $"is not {val1}",
-                PopularityOperators.AtMost => $"is at most {val1}",
-                PopularityOperators.AtLeast => $"is at least {val1}",
-                PopularityOperators.IsRange => $"is in the range {val1}-{val2}",
+                PopularityOperators.IsAtMost => $"is at most {val1}",
+                PopularityOperators.IsAtLeast => $"is at least {val1}",
+                PopularityOperators.IsInTheRange => $"is in the range {val1}-{val2}",
                 PopularityOperators.IsEmpty => "is empty",
                 PopularityOperators.IsNotEmpty => "is not empty",
                 _ => string.Empty,
@@ -616,12 +616,12 @@ namespace Helium.Dal.Core.Helpers
                 AudioFileTypes.AAC => "AAC",
                 AudioFileTypes.FLAC => "FLAC",
                 AudioFileTypes.MPEG => "MPEG",
-                AudioFileTypes.MPEGPLUS => "MPEG Plus",
-                AudioFileTypes.MONKEYAUDIO => "Monkey Audio",
+                AudioFileTypes.MPEGPlus => "MPEG Plus",
+                AudioFileTypes.Monkey => "Monkey Audio",
                 AudioFileTypes.OGG => "Ogg Vorbis",
                 AudioFileTypes.WAVE => "WAVE",
                 AudioFileTypes.WMA => "WMA",
-                AudioFileTypes.WAVPACK => "WavPack",
+                AudioFileTypes.WavePack => "WavPack",
                 AudioFileTypes.M4A => "M4A",
                 _ => value,
             };
@@ -653,12 +653,12 @@ namespace Helium.Dal.Core.Helpers
             {
                 DateOperators.Is => $"is {val}",
                 DateOperators.IsNot => $"is not {val}",
-                DateOperators.AtMost => $"is at most {val}",
-                DateOperators.AtLeast => $"is at least {val}",
-                DateOperators.IsRange => $"is in the range {val}-{val2}",
+                DateOperators.IsAtMost => $"is at most {val}",
+                DateOperators.IsAtLeast => $"is at least {val}",
+                DateOperators.IsInTheRange => $"is in the range {val}-{val2}",
                 DateOperators.IsEmpty => "is empty",
                 DateOperators.IsNotEmpty => "is not empty",
-                DateOperators.IsInLast or DateOperators.IsNotInLast => GetDynamicDateArgText(field),
+                DateOperators.InTheLast or DateOperators.NotInTheLast => GetDynamicDateArgText(field),
                 _ => string.Empty,
             };
         }
@@ -670,7 +670,7 @@ namespace Helium.Dal.Core.Helpers
         private static string GetDynamicDateArgText(AdvancedSearchFieldHolder field)
         {
             string text = ((field.DynamicDateType != DynamicDateTypes.Weeks) ? ((field.DynamicDateType != DynamicDateTypes.Months) ? ((field.DynamicDateType == DynamicDateTypes.Years) ? "years" : "days") : "months") : "weeks");
-            if (field.DateOperator.Operator != DateOperators.IsInLast)
+            if (field.DateOperator.Operator != DateOperators.InTheLast)
             {
                 return $"not in the last {field.DynamicDateParam.Value} {text}";
             }

@@ -204,6 +204,14 @@ namespace Helium.Dal.Core.Repositories
 
             ProgressUpdater?.UpdateUiMultipleSteps(1, 1, 1);
 
+            // Ratings first: the artist summary reads the tracks through the current user's rating rows.
+            _updateDatabaseRepository.AddRatings(ratings);
+            _updateDatabaseRepository.ResetGenreManager();
+            _updateDatabaseRepository.ResetLabelManager();
+            _updateDatabaseRepository.CreateGenreEntries(genres);
+            _updateDatabaseRepository.CreateLabelEntries(labels);
+            AddCommentsAndLyrics(comments, lyrics);
+
             // Artist links, then the artists themselves (created and bound by the artist updater).
             _artistDatabaseHelpers.CommitChanges((sql, parameters) => ExecuteNonQueryUsingSpecificCon(sql, Connection, parameters, null));
             _artistUpdater.Cancellation = Cancellation;
@@ -218,13 +226,6 @@ namespace Helium.Dal.Core.Repositories
 
             var newAlbums = albums.Where(x => x.AlbumState == AlbumState.New).ToList();
             await AddingHelpers.AddAlbumsCrossArtists(newAlbums, _artistDatabaseHelpers.ExistingArtistsList, this, null);
-
-            _updateDatabaseRepository.AddRatings(ratings);
-            _updateDatabaseRepository.ResetGenreManager();
-            _updateDatabaseRepository.ResetLabelManager();
-            _updateDatabaseRepository.CreateGenreEntries(genres);
-            _updateDatabaseRepository.CreateLabelEntries(labels);
-            AddCommentsAndLyrics(comments, lyrics);
 
             AddAlbumPictures(newAlbums, albumPicturesFromTags, pictures?.ToList() ?? new List<string>());
             CreateAlbumRatings();

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -16,7 +17,7 @@ namespace Helium.Dal.Core.Repositories
     /// Rewrites an album's stored summary row in tblAlbums from its tracks in tblDetail, and
     /// deletes the album when the summary query returns no row.
     /// </summary>
-    public class AlbumSummaryUpdaterRepository : RepositoryBase, IAlbumSummaryUpdaterRepository
+    public class AlbumSummaryUpdaterRepository : RepositoryBase, IAlbumSummaryUpdaterRepository, Helium.Dal.Core.Abstractions.Interfaces.IAlbumSummaryUpdaterRepository
     {
         private readonly IConnection _connection;
         private readonly IDatabaseHelpers _databaseHelpers;
@@ -318,6 +319,17 @@ namespace Helium.Dal.Core.Repositories
         /// Otherwise both the various flag and the album name are derived from the stored data.
         /// </summary>
         /// <summary>
+        /// The async form of the current interface; runs the summary on this repository's
+        /// connection.
+        /// </summary>
+        public Task UpdateAlbumSummaryByIdAsync(int albumId, DateTime? addedDate, bool fromAdd, byte itemType, IConnection con, string defAlbumArtist = "",
+            string defAlbumSortOrder = "", bool isVariousArtists = false, string defAlbumSubtitle = "")
+        {
+            UpdateAlbumSummaryById(albumId, addedDate, fromAdd, defAlbumArtist, defAlbumSortOrder, isVariousArtists, defAlbumSubtitle);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
         /// The form the current interface names; runs the summary on this repository's connection
         /// whatever the item type and connection passed.
         /// </summary>
@@ -527,6 +539,10 @@ namespace Helium.Dal.Core.Repositories
                                             _databaseHelpers.QuotedArg(albs.Albumversion), albs.RecordingYear,
                                             albs.AddedDate, albs.IsVarious, _databaseHelpers.QuotedArg(albs.AlbumName),
                                             albumId);
+
+                    // SQLite and PostgreSQL take no table name before the columns set.
+                    if (_connection.DatabaseType == DatabaseTypes.SQLite || _connection.DatabaseType == DatabaseTypes.PostgreSQL)
+                        sSql = sSql.Replace("SET   tblAlbums.", "SET   ").Replace(",   tblAlbums.", ",   ");
 
                     try
                     {

@@ -18,7 +18,7 @@ namespace Helium.Dal.Core.Repositories
 	/// Maintains tblArtists: creates new artists, binds them to tracks, recomputes summary fields
 	/// and ratings, and deletes artists nothing refers to.
 	/// </summary>
-	public class ArtistUpdaterRepository : RepositoryBase, IArtistUpdaterRepository
+	public class ArtistUpdaterRepository : RepositoryBase, IArtistUpdaterRepository, Helium.Dal.Core.Abstractions.Interfaces.IArtistUpdaterRepository
 	{
 		private readonly IPictureCacheHelper _pictureCacheHelper;
 		private readonly IArtistDatabaseHelpers _artistDatabaseHelpers;

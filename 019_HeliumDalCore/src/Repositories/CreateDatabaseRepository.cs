@@ -342,6 +342,7 @@ namespace Helium.Dal.Core.Repositories {
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblVolume_x_detail());
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblSettings());
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblSyncJournal());
+   rep.ExecuteNonQuery("CREATE INDEX IDX_tblSyncJournal_ChangedAtUtc on tblSyncJournal(ChangedAtUtc)");
    // Stamps the new schema with the version the readers check. This runs only after tblVersion is
    // created.
    rep.ExecuteNonQuery(_createDatabaseHelper.GetInsertVersionSQL(Helium.Abstractions.Constants.HeliumDbConstants.CurrentDatabaseVersion()));

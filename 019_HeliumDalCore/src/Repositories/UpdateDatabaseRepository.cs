@@ -14,11 +14,12 @@ using Microsoft.Data.SqlClient;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 
 using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 namespace Helium.Dal.Core.Repositories
 {
-    public class UpdateDatabaseRepository : RepositoryBase, IUpdateDatabaseRepository
+    public class UpdateDatabaseRepository : RepositoryBase, IUpdateDatabaseRepository, Helium.Dal.Core.Abstractions.Interfaces.IUpdateDatabaseRepository
     {
         private readonly IDatabaseHelpers _databaseHelpers;
         private readonly Helium.Dal.Core.Abstractions.Interfaces.IGenreRepository _genreRepository;
@@ -46,6 +47,42 @@ namespace Helium.Dal.Core.Repositories
         public void ResetLabelManager()
         {
             _labelRepository.Populate();
+        }
+
+        public Task ResetGenreManagerAsync()
+        {
+            ResetGenreManager();
+            return Task.CompletedTask;
+        }
+
+        public Task ResetLabelManagerAsync()
+        {
+            ResetLabelManager();
+            return Task.CompletedTask;
+        }
+
+        public Task AddRatingsAsync(List<DetailRatingItem> detailRatingList)
+        {
+            AddRatings(detailRatingList);
+            return Task.CompletedTask;
+        }
+
+        public Task CreateGenreEntriesAsync(List<DetailGenreItem> genreDetailList)
+        {
+            CreateGenreEntries(genreDetailList);
+            return Task.CompletedTask;
+        }
+
+        public Task CreateLabelEntriesAsync(List<DetailLabelItem> labelDetailList)
+        {
+            CreateLabelEntries(labelDetailList);
+            return Task.CompletedTask;
+        }
+
+        public Task AddIdsGenericAsync(Dictionary<int, string> dict, int idType, int step, bool delete = false)
+        {
+            AddIdsGeneric(dict, idType, step, delete);
+            return Task.CompletedTask;
         }
 
         /// <summary>

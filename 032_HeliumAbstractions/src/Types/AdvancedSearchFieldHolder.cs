@@ -153,5 +153,17 @@ namespace Helium.Abstractions.Types
         /// </summary>
         public int? DynamicDateParam { get; set; }
         public DynamicDateTypes DynamicDateType { get; set; }
+
+        // Temperature argument
+        public TemperatureArgumentField TemperatureOperator { get; set; }
+        public int? TemperatureParam { get; set; }
+
+        // Volume argument
+        public VolumeArgumentField VolumeOperator { get; set; }
+        public int? VolumeParam { get; set; }
+
+        // Playlist argument
+        public PlaylistArgumentField PlaylistOperator { get; set; }
+        public int? PlaylistParam { get; set; }
     }
 }

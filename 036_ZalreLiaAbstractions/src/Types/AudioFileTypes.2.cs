@@ -11,7 +11,7 @@ public enum AudioFileTypes
     /// </summary>
     Unknown = 0,
     /// <summary>
-    /// Sits outside the 1..19 run so that adding new single formats never collides with it.
+    /// Sits outside the 1..20 run so that adding new single formats never collides with it.
     /// </summary>
     Mixed = 255,
     MPEG = 1,
@@ -49,7 +49,7 @@ public static class AudioFileTypesExtensions
         /// </summary>
         public AudioFileTypes ToAudioFileType()
         {
-            // Mapping is explicit rather than a cast so that codes with no member, such as 20 or
+            // Mapping is explicit rather than a cast so that codes with no member, such as 21 or
             // -1, come back as Unknown instead of an undefined enum value.
             switch (i)
             {
@@ -128,6 +128,10 @@ public static class AudioFileTypesExtensions
                 case 19:
                     {
                         return AudioFileTypes.MkA;
+                    }
+                case 20:
+                    {
+                        return AudioFileTypes.Tak;
                     }
                 // 255 must match the Mixed member value; changing one without the other breaks
                 // round trips.

@@ -30,6 +30,17 @@ public class FoldersCache : IFoldersCache
     private string SubFoldersCacheKey(string path) => $"V5_FOLDERS_SUB_{_heliumUser.Id}_{path.ToLowerInvariant()}";
 
     /// <summary>
+    /// The root folders are cached per user for two hours.
+    /// </summary>
+    public List<Folder> GetRootFolders()
+    {
+        return _cacheProvider.Get(
+            RootCacheKey,
+            CacheProvider.CacheExpiry,
+            () => _folderDataAccess.GetRootFolders());
+    }
+
+    /// <summary>
     /// Results are cached per user and path for two hours.
     /// </summary>
     public List<Folder> GetSubFolders(string path)

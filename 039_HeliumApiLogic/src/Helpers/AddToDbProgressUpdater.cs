@@ -23,6 +23,11 @@ namespace Helium.Api.Logic.Helpers
             });
         }
 
+        public void UpdateUiMultipleSteps(int currentProgress, int currentMax, int step)
+        {
+            UpdateUiMultipleSteps(currentProgress, currentMax, step, 0, 0);
+        }
+
         /// <summary>
         /// subValue and subTotal are not passed on. TotalProgress is step plus one out of a fixed
         /// 15, so step 0 reports 1 of 15.

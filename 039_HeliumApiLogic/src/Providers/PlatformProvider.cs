@@ -7,7 +7,7 @@ namespace Helium.Api.Logic.Providers
         /// <summary>
         /// Always reports MacOS regardless of the actual host.
         /// </summary>
-        public HostPlatforms GetHostPlatform => HostPlatforms.MacOS;
+        public HostPlatforms GetHostPlatform => HostPlatforms.MacOs;
 
         public bool SupportsDsf => false;
     }

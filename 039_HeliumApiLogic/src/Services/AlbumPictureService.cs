@@ -126,14 +126,14 @@ namespace Helium.Api.Logic.Services
             // overwrite the user's cover with an unusable file.
             await using (MemoryStream validationStream = new(imageBytes))
             {
-                using Image validationImage = await Image.LoadAsync(validationStream);
+                using SixLabors.ImageSharp.Image validationImage = await SixLabors.ImageSharp.Image.LoadAsync(validationStream);
             }
 
             string ext = string.IsNullOrWhiteSpace(extension) ? ".jpg" : extension;
             if (!ext.StartsWith('.'))
                 ext = "." + ext;
 
-            string destinationFolder = this.imagePathHelper.GetImageBasePath(ImageType.album);
+            string destinationFolder = this.imagePathHelper.GetImageBasePath(ImageType.Album);
             Directory.CreateDirectory(destinationFolder);
 
             DeleteExistingSourceFiles(destinationFolder, albumId);
@@ -149,7 +149,7 @@ namespace Helium.Api.Logic.Services
 
         public Task ClearPicture(int albumId)
         {
-            string destinationFolder = this.imagePathHelper.GetImageBasePath(ImageType.album);
+            string destinationFolder = this.imagePathHelper.GetImageBasePath(ImageType.Album);
             DeleteExistingSourceFiles(destinationFolder, albumId);
             DeleteCachedResizedImages(destinationFolder, albumId);
             this.imageDataAccess.SetAlbumImagePath(albumId, null);

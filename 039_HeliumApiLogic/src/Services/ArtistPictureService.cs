@@ -47,7 +47,7 @@ public class ArtistPictureService : IArtistPictureService
         // The image is decoded only as a check and then discarded; the original bytes, not a
         // re-encoded image, are what get saved.
         await using (var stream = new MemoryStream(imageBytes))
-        using (Image image = await Image.LoadAsync(stream))
+        using (SixLabors.ImageSharp.Image image = await SixLabors.ImageSharp.Image.LoadAsync(stream))
         {
             // Loading validates that the bytes are a real image; corrupt uploads throw here.
         }

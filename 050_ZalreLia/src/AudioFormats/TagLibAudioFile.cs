@@ -9,11 +9,6 @@ namespace ZalreLia.AudioFormats
     /// </summary>
     public class TagLibAudioFile : IAudioFile
     {
-        /// <summary>
-        /// With fastDecoding TagLib# does not scan the stream to refine the length.
-        /// </summary>
-        public bool FastDecoding { get; set; }
-
         public string Version { get; protected set; } = string.Empty;
         public bool IsVbr { get; protected set; }
         public byte Channels { get; protected set; }
@@ -57,8 +52,7 @@ namespace ZalreLia.AudioFormats
             Filetime = info.LastWriteTime.ToFileTime();
             try
             {
-                var style = FastDecoding ? TagLib.ReadStyle.Average : TagLib.ReadStyle.Average | TagLib.ReadStyle.PictureLazy;
-                using var file = TagLib.File.Create(filename, style);
+                using var file = TagLib.File.Create(filename, TagLib.ReadStyle.Average | TagLib.ReadStyle.PictureLazy);
                 var properties = file.Properties;
                 if (properties == null)
                     return;

@@ -209,9 +209,7 @@ namespace Lornevik.Feature.TagToFilename.FieldParsers.Base
             // Pad with leading zeroes if the NumberPadding value is greater than 0.
             if (field.NumberPadding > 0)
             {
-                // Padding formats the original value, so a negative value set to "0" above comes
-                // back negative, for example -2 with padding 2 gives "-02".
-                returnValue = ZeroPadInteger(value, field.NumberPadding);
+                returnValue = ZeroPadInteger(value < 0 ? 0 : value, field.NumberPadding);
             }
 
             // Prefix, suffix, placeholder and stripping are applied to the number text the same

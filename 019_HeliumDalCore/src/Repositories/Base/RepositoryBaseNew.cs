@@ -1,17 +1,15 @@
-using Helium.Abstractions.Dto.Base;
 using Helium.Abstractions.Interfaces;
-using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Types;
-using MySql.Data.MySqlClient;
+using Helium.Dal.Core.Abstractions.Interfaces;
+using Helium.Dal.Core.Helpers;
+using MySqlConnector;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
-using System.Data.SqlServerCe;
-using SqlCommand = System.Data.SqlClient.SqlCommand;
-using SqlConnection = System.Data.SqlClient.SqlConnection;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.Dal.Core.Repositories.Base
 {
@@ -19,10 +17,10 @@ namespace Helium.Dal.Core.Repositories.Base
     /// Runs SQL text on a fresh connection per call; the engine is chosen by
     /// IConnectionData.DatabaseType, and only SQL Server and MySQL commands get a timeout.
     /// </summary>
-    public sealed class RepositoryBaseNew : IRepositoryBase
+    public sealed partial class RepositoryBaseNew : IRepositoryBase
     {
         private readonly IConnectionData _connectionData;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
 
         /// <summary>
         /// Seconds, applied as DbCommand.CommandTimeout to SQL Server commands; the Compact command
@@ -39,7 +37,7 @@ namespace Helium.Dal.Core.Repositories.Base
 
         public RepositoryBaseNew(
             IConnectionData connectionData,
-            ILog logger)
+            IImLog logger)
         {
             _connectionData = connectionData;
             _logger = logger;
@@ -116,16 +114,16 @@ namespace Helium.Dal.Core.Repositories.Base
                 {
                     // Only MySqlExceptions with this error code are logged as timeouts; all
                     // exceptions are rethrown either way.
-                    if (e.ErrorCode == -2147467259)
+                    if (((DbException)e).ErrorCode == -2147467259)
                     {
-                        var ld = new List<KeyValuePair<string, string>>
+                        var ld = new Dictionary<string, string>
                         {
-                            new KeyValuePair<string, string>(
+                            {
                                 "Database query",
                                 query
-                            )
+                            }
                         };
-                        _logger.Error("Timeout occurred on query.", e, ld);
+                        _logger?.Error("Timeout occurred on query.", e, ld);
                     }
 
                     throw;
@@ -136,44 +134,18 @@ namespace Helium.Dal.Core.Repositories.Base
         }
 
         /// <summary>
-        /// Yields null when the type is not one of the three handled, or when DatabaseConnection is
-        /// not the provider class that type expects.
+        /// Yields null when DatabaseConnection is not an ADO.NET DbConnection.
         /// </summary>
         private DbCommand GetDbCommand(string query, IConnection connection)
         {
             DbCommand sql = null;
 
-            switch (connection.DatabaseType)
+            // Every provider's connection makes its own command, so no engine needs its own branch.
+            if (connection.DatabaseConnection is DbConnection dbConnection)
             {
-                case DatabaseTypes.SQLLite:
-                    var conSqlLite = connection.DatabaseConnection as SqlCeConnection;
-
-                    if (conSqlLite != null)
-                    {
-                        sql = new SqlCeCommand(query, conSqlLite);
-                    }
-
-                    break;
-
-                case DatabaseTypes.SQLServer:
-                    var conSqlServer = connection.DatabaseConnection as SqlConnection;
-                    if (conSqlServer != null)
-                    {
-                        sql = new SqlCommand(query, conSqlServer);
-                        sql.CommandTimeout = TIMEOUT_VALUE;
-                    }
-
-                    break;
-
-                case DatabaseTypes.MySQL:
-                    var conMysql = connection.DatabaseConnection as MySqlConnection;
-                    if (conMysql != null)
-                    {
-                        sql = new MySqlCommand(query, conMysql);
-                        sql.CommandTimeout = TIMEOUT_VALUE_MYSQL;
-                    }
-
-                    break;
+                sql = dbConnection.CreateCommand();
+                sql.CommandText = query;
+                sql.CommandTimeout = connection.DatabaseType == DatabaseTypes.MySQL ? TIMEOUT_VALUE_MYSQL : TIMEOUT_VALUE;
             }
 
             return sql;
@@ -426,37 +398,8 @@ namespace Helium.Dal.Core.Repositories.Base
             {
                 var sql = GetDbCommand(query, connection);
 
-                // Parameters are added only when sql is the expected provider command; if sql is
-                // null the cast yields null and AddWithValue throws NullReferenceException. A null
-                // dbParameters also throws once a case matches.
-                switch (_connectionData.DatabaseType)
-                {
-                    case DatabaseTypes.SQLLite:
-                        foreach (var dbParameter in dbParameters)
-                        {
-                            (sql as SqlCeCommand).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value);
-                        }
-
-                        break;
-
-                    case DatabaseTypes.SQLServer:
-
-                        foreach (var dbParameter in dbParameters)
-                        {
-                            (sql as SqlCommand).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value);
-                        }
-
-                        break;
-
-                    case DatabaseTypes.MySQL:
-
-                        foreach (var dbParameter in dbParameters)
-                        {
-                            (sql as MySqlCommand).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value);
-                        }
-
-                        break;
-                }
+                // A null dbParameters adds nothing.
+                sql.AddParametersWithSizeCheck(dbParameters, _connectionData.DatabaseType);
 
                 if (sql != null)
                 {

@@ -24,6 +24,13 @@ namespace Helium.Api.Logic.Services.Logging
             Log.Debug(message);
         }
 
+        /// <summary>
+        /// The lines go to the shared Serilog logger, which carries no class name.
+        /// </summary>
+        public void SetClassName(string className)
+        {
+        }
+
         public void Debug(string message)
         {
             Log.Debug(message);

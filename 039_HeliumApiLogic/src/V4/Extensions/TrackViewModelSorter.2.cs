@@ -16,28 +16,28 @@ public static class TrackViewModelSorter
     {
         if (sortField.ToLower() == "artist")
         {
-            return sortOrder != SortOrder.Desc ? tracks.OrderBy(t => t.Artist) : tracks.OrderByDescending(t => t.Artist);
+            return sortOrder != SortOrder.Descending ? tracks.OrderBy(t => t.Artist) : tracks.OrderByDescending(t => t.Artist);
         }
 
         if (sortField.ToLower() == "title")
         {
-            return sortOrder != SortOrder.Desc ? tracks.OrderBy(t => t.Title) : tracks.OrderByDescending(t => t.Title);
+            return sortOrder != SortOrder.Descending ? tracks.OrderBy(t => t.Title) : tracks.OrderByDescending(t => t.Title);
         }
 
         if (sortField.ToLower() == "album")
         {
-            return sortOrder != SortOrder.Desc ? tracks.OrderBy(t => t.AlbumName) : tracks.OrderByDescending(t => t.AlbumName);
+            return sortOrder != SortOrder.Descending ? tracks.OrderBy(t => t.AlbumName) : tracks.OrderByDescending(t => t.AlbumName);
         }
 
         if (sortField.ToLower() == "rating")
         {
-            return sortOrder != SortOrder.Desc ? tracks.OrderBy(t => t.Rating) : tracks.OrderByDescending(t => t.Rating);
+            return sortOrder != SortOrder.Descending ? tracks.OrderBy(t => t.Rating) : tracks.OrderByDescending(t => t.Rating);
         }
 
         if (sortField.ToLower() == "bpm")
         {
             // BPM is compared with natural number order, so "90" sorts before "120".
-            return sortOrder != SortOrder.Desc ? tracks.OrderBy(t => t.Bpm, new NumericComparer()) : tracks.OrderByDescending(t => t.Bpm, new NumericComparer());
+            return sortOrder != SortOrder.Descending ? tracks.OrderBy(t => t.Bpm, new NumericComparer()) : tracks.OrderByDescending(t => t.Bpm, new NumericComparer());
         }
 
         return tracks;

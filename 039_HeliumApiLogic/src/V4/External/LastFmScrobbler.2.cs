@@ -77,7 +77,7 @@ public class LastFmScrobbler : ILastFmScrobbler
     /// </summary>
     private void DebugLogFailedLastFmReporting(string action)
     {
-        var lastfmConfig = _heliumUser.Services?.FirstOrDefault(s => s.Type == UserServiceType.lastfm);
+        var lastfmConfig = _heliumUser.Services?.FirstOrDefault(s => s.Type == UserServiceType.LastFm);
         var lastfmConfigured = lastfmConfig is not null;
         var lastfmActive = lastfmConfig?.Active == true;
 
@@ -108,7 +108,7 @@ public class LastFmScrobbler : ILastFmScrobbler
     /// </summary>
     private LastfmClient? GetClient()
     {
-        var lastfmConf = _heliumUser.Services?.FirstOrDefault(s => s.Type == UserServiceType.lastfm);
+        var lastfmConf = _heliumUser.Services?.FirstOrDefault(s => s.Type == UserServiceType.LastFm);
         if (lastfmConf is null || lastfmConf.Active == false)
             return null;
 

@@ -53,7 +53,15 @@ public class AddToDatabaseService : IAddToDatabaseService
         _scanLock = scanLock;
     }
 
-    public bool IsScanning => _scanLock.IsScanning;
+    public bool IsScanning
+    {
+        get => _scanLock.IsScanning;
+        set
+        {
+            if (value) _scanLock.TryStart();
+            else _scanLock.Stop();
+        }
+    }
     public bool TryStartScan() => _scanLock.TryStart();
     public void StopScan() => _scanLock.Stop();
 

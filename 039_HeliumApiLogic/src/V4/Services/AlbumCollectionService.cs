@@ -21,7 +21,7 @@ namespace Helium.Api.Logic.V4.Services
             _albumCollectionDataAccess = albumCollectionDataAccess;
         }
 
-        public IEnumerable<AlbumCollection> GetAll()
+        public IEnumerable<Models.V4.Entities.AlbumCollection> GetAll()
         {
             return _albumCollectionDataAccess.GetAll();
         }

@@ -275,7 +275,7 @@ namespace Helium.Api.Logic.V4.Services
 
             switch (albumFilter.SortField)
             {
-                case AlbumSortField.Name:
+                case AlbumSortField.Album:
                     albumsViewModel.Albums = albumFilter.SortOrder == SortOrder.Ascending
                         ? albumsViewModel.Albums.OrderBy(a => a.Name)
                         : albumsViewModel.Albums.OrderByDescending(a => a.Name);
@@ -290,7 +290,7 @@ namespace Helium.Api.Logic.V4.Services
                         ? albumsViewModel.Albums.OrderBy(a => a.ReleaseYear)
                         : albumsViewModel.Albums.OrderByDescending(a => a.ReleaseYear);
                     break;
-                case AlbumSortField.Added:
+                case AlbumSortField.AddedDate:
                     albumsViewModel.Albums = albumFilter.SortOrder == SortOrder.Ascending
                         ? albumsViewModel.Albums.OrderBy(a => a.AddedDate)
                         : albumsViewModel.Albums.OrderByDescending(a => a.AddedDate);

@@ -4,6 +4,7 @@ using Helium.Api.Logic.V4.Helpers;
 using Helium.Api.Models;
 using Helium.Api.Models.Entities.Request;
 using Helium.Api.Models.Entities.Response;
+using Helium.Api.Logic.Services;
 using Helium.Api.Models.V4.Interfaces.Services;
 
 namespace Helium.Api.Logic.V4.Services;

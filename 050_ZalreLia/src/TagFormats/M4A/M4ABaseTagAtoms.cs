@@ -397,7 +397,7 @@ namespace ZalreLia.TagFormats.M4A
 
         protected override long getFrameSize()
         {
-            frameSize = 4 + 4 + 4 + Namespace.Length + 4 + 4 + 4 + Description.Length + 4 + 4 + 8 + 4 + Content.Length;
+            frameSize = 4 + 4 + 4 + 4 + 4 + Namespace.Length + 4 + 4 + 4 + Description.Length + 4 + 4 + 8 + Content.Length;
             return frameSize;
         }
 

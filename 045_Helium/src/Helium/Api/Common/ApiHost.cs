@@ -1,3 +1,4 @@
+using Helium.Api.Common.Ai;
 using Helium.Api.Common.Infrastructure.Composition;
 using Helium.Api.Common.Infrastructure.Telemetry;
 using Microsoft.AspNetCore.Builder;
@@ -45,13 +46,20 @@ namespace Helium.Api.Common
 					{
 						listenOptions.UseHttps(certificate);
 					});
+					options.ListenForAiAssistant();
 				});
 				_listenUrl = $"https://*:{_apiConfiguration.HostPort}";
 			}
 			else
 			{
 				_listenUrl = $"http://*:{_apiConfiguration.HostPort}";
-				builder.WebHost.UseUrls(_listenUrl);
+				// Explicit listeners replace UseUrls, so the host port is listened on here beside the
+				// AI assistant's loopback MCP listener.
+				builder.WebHost.ConfigureKestrel(options =>
+				{
+					options.ListenAnyIP(_apiConfiguration.HostPort);
+					options.ListenForAiAssistant();
+				});
 			}
 
 			// Register services using IoC
@@ -67,12 +75,12 @@ namespace Helium.Api.Common
 		{
 			switch (_apiConfiguration!.HostCertificateSource)
 			{
-				case WeltaVan.CertificateSourceType.Pfx:
+				case Helium.Api.Models.Types.CertificateSourceType.PfxFile:
 					return System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadPkcs12FromFile(
 						_apiConfiguration.HostCertificatePfxPath!,
 						_apiConfiguration.HostCertificatePassword,
 						System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable);
-				case WeltaVan.CertificateSourceType.Windows:
+				case Helium.Api.Models.Types.CertificateSourceType.CertificateStore:
 					{
 						using var store = new System.Security.Cryptography.X509Certificates.X509Store(
 							System.Security.Cryptography.X509Certificates.StoreName.My,

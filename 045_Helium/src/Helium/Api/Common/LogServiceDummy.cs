@@ -6,10 +6,10 @@ using ZalreLia.Abstractions.Interfaces;
 namespace Helium.Api.Common
 {
     /// <summary>
-    /// Implements both ILog and IImTagLogger with empty bodies, so any component given this
+    /// Implements both IImLog and IImTagLogger with empty bodies, so any component given this
     /// instance logs nothing and never throws from a logging call.
     /// </summary>
-    public class LogServiceDummy : ILog, IImTagLogger
+    public class LogServiceDummy : IImLog, IImTagLogger
     {
         
         public void Debug(string message)
@@ -34,6 +34,9 @@ namespace Helium.Api.Common
         public void Error(string message, Exception exception)
         {
            
+        }
+        public void Error(string message, Exception exception, bool report)
+        {
         }
         public void Error(string message, Exception exception, Dictionary<string, string> props)
         {

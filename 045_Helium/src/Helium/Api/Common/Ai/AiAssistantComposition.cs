@@ -3,7 +3,6 @@ using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Ai;
 using Helium.Api.Common.Ai.Tools;
-using Helium.Api.Dal.Core.Interfaces;
 using Helium.Api.Models.Interfaces.Services;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.DataProtection;
@@ -157,6 +156,16 @@ public sealed class AiAssistantNotReadyException : Exception
     /// Gets the <see cref="AiNotReadyReason"/> explaining why the assistant is unavailable.
     /// </summary>
     public AiNotReadyReason Reason { get; }
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="AiAssistantNotReadyException"/> class.
+    /// </summary>
+    /// <param name="reason">Why the assistant is unavailable.</param>
+    public AiAssistantNotReadyException(AiNotReadyReason reason)
+        : base($"The assistant is not ready: {reason}.")
+    {
+        Reason = reason;
+    }
 }
 
 /// <summary>

@@ -1,7 +1,6 @@
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Ai;
-using Helium.Api.Models.Cache;
 using Helium.Api.Models.Exceptions;
 using Helium.Api.Models.Interfaces.Cache;
 using Helium.Api.Models.Interfaces.Services;
@@ -169,7 +168,7 @@ public sealed class AiChatService : IAiChatService
                 persistence = persistence with
                 {
                     ContextLost = saved?.ResumeState != null && resumeState == null,
-                    StartWithoutContext = resumeState != null && settings.ConnectionMode == AiConnectionMode.Cli
+                    StartWithoutContext = resumeState != null && settings.ConnectionMode == AiConnectionMode.LocalCli
                         ? ct => this.sessionFactory.CreateAsync(this.CreateOptions(settings, conversation, null), ct)
                         : null
                 };
@@ -179,7 +178,7 @@ public sealed class AiChatService : IAiChatService
             // before this point, including thrown exceptions, releases it in the finally block
             // below.
             started = true;
-            return new AiTurn(conversation, this.log, settings.ConnectionMode == AiConnectionMode.Cli, persistence);
+            return new AiTurn(conversation, this.log, settings.ConnectionMode == AiConnectionMode.LocalCli, persistence);
         }
         finally
         {
@@ -239,6 +238,27 @@ public sealed class AiChatService : IAiChatService
     }
 
     /// <inheritdoc />
+    public AiSettingsViewModel GetSettings()
+    {
+        var settings = this.settingsStore.Get();
+        var providers = Enum.GetValues<AiProvider>();
+
+        // Keys are never returned, only whether one is stored; providers are keyed by their wire
+        // (enum member) name.
+        return new AiSettingsViewModel
+        {
+            Provider = settings.Provider,
+            ConnectionMode = settings.ConnectionMode,
+            Model = settings.Model ?? string.Empty,
+            DailyMessageLimit = settings.DailyMessageLimit,
+            HasApiKey = providers.ToDictionary(p => p.ToString(), p => settings.ProtectedApiKeys.ContainsKey(p)),
+            CliRunsAs = CliAccount.Current,
+            CliPaths = providers.ToDictionary(p => p.ToString(), p => this.sessionFactory.LocateCli(p) ?? string.Empty),
+            SuggestedModels = providers.ToDictionary(p => p.ToString(), AiModels.Suggested)
+        };
+    }
+
+    /// <inheritdoc />
     public void UpdateSettings(AiSettingsRequest request)
     {
         var updated = this.settingsStore.Get() with
@@ -270,7 +290,7 @@ public sealed class AiChatService : IAiChatService
     {
         var model = ResolveModel(request.Provider, request.ConnectionMode, request.Model);
 
-        if (request.ConnectionMode == AiConnectionMode.Cli)
+        if (request.ConnectionMode == AiConnectionMode.LocalCli)
         {
             // Opens a real, short-lived Helium session rather than only checking that the binary
             // answers, so usable sign-in means ready for a first message rather than only valid
@@ -313,7 +333,7 @@ public sealed class AiChatService : IAiChatService
 
     private static bool IsLimited(AiSettings settings, bool isAdmin)
     {
-        return settings.ConnectionMode == AiConnectionMode.Api && settings.DailyMessageLimit > 0 && !isAdmin;
+        return settings.ConnectionMode == AiConnectionMode.ApiKey && settings.DailyMessageLimit > 0 && !isAdmin;
     }
 
     /// <inheritdoc />
@@ -392,7 +412,7 @@ public sealed class AiChatService : IAiChatService
             return AiNotReadyReason.NotPremium;
         }
 
-        if (settings.ConnectionMode == AiConnectionMode.Cli)
+        if (settings.ConnectionMode == AiConnectionMode.LocalCli)
         {
             if (!isAdmin)
             {
@@ -418,11 +438,11 @@ public sealed class AiChatService : IAiChatService
     {
         // These checks repeat the readiness gate because settings can change between the gate and
         // the creation of the session.
-        var apiKey = settings.ConnectionMode == AiConnectionMode.Api ? this.settingsStore.GetApiKey(settings.Provider) : null;
+        var apiKey = settings.ConnectionMode == AiConnectionMode.ApiKey ? this.settingsStore.GetApiKey(settings.Provider) : null;
 
         // CLI providers carry their own authentication, so usability is decided by looking for
         // the executable rather than by reading its session.
-        if (settings.ConnectionMode == AiConnectionMode.Api && string.IsNullOrEmpty(apiKey))
+        if (settings.ConnectionMode == AiConnectionMode.ApiKey && string.IsNullOrEmpty(apiKey))
         {
             throw new AiAssistantNotReadyException(AiNotReadyReason.MissingApiKey);
         }
@@ -451,7 +471,7 @@ public sealed class AiChatService : IAiChatService
         if (string.IsNullOrWhiteSpace(model))
         {
             // The CLI connection mode defers its default to the CLI's configured model.
-            return mode == AiConnectionMode.Api ? AiModels.Default(provider) : string.Empty;
+            return mode == AiConnectionMode.ApiKey ? AiModels.Default(provider) : string.Empty;
         }
 
         // Whitespace is trimmed so that a padded name selects the same model.

@@ -15,7 +15,7 @@ public sealed record AiSettings
 {
     public AiProvider Provider { get; init; } = AiProvider.Anthropic;
 
-    public AiConnectionMode ConnectionMode { get; init; } = AiConnectionMode.ExternalApi;
+    public AiConnectionMode ConnectionMode { get; init; } = AiConnectionMode.ApiKey;
 
     public string? Model { get; init; }
 

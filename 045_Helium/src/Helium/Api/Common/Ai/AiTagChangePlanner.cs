@@ -10,7 +10,7 @@ public sealed record AiTagChangeRequest
     [Description("Track id from search_tracks / get_track_metadata.")]
     public int TrackId { get; init; }
 
-    [Description("Tag field to change. One of: " + AiTagFields.NamesText)]
+    [Description("Tag field to change. One of: " + AiTagFields.FieldNameList)]
     public string Field { get; init; } = string.Empty;
 
     [Description("New value. Empty string clears the field; 0 also clears numeric fields. " +
@@ -56,7 +56,7 @@ public static class AiTagChangePlanner
             // Any bad request throws and rejects the whole batch; no partial plan is returned.
             var field = AiTagFields.Find(request.Field) ??
                 throw new ArgumentException($"Unknown field \"{request.Field}\". Use one of: " +
-                    AiTagFields.NamesText + ".");
+                    AiTagFields.FieldNameList + ".");
 
             var newValue = request.Value.Trim();
             var validation = field.Validate(newValue);

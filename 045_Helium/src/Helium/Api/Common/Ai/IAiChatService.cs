@@ -1,8 +1,5 @@
-using Helium.Abstractions.Dal.Entity;
 using Helium.Ai;
 using Helium.Api.Common.Ai.Tools;
-using Helium.Api.Common.Models.Filter;
-using Helium.Api.Common.Models.Sorting;
 
 namespace Helium.Api.Common.Ai;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Helium.Api.Dal.Core.Ai;
 using Helium.Api.Models.ViewModels;
 
 namespace Helium.Api.Common.Ai;

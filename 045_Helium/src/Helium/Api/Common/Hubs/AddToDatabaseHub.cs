@@ -42,7 +42,7 @@ namespace Helium.Api.Common.Hubs
                 var rootFolders = new List<string>();
 
 
-                IProgress<Models.Types.Progress.UpdateDbProgress> updateDbProgress = new Progress<Models.Types.Progress.UpdateDbProgress>(async progress =>
+                IProgress<Api.Models.Types.Progress.UpdateDbProgress> updateDbProgress = new Progress<Api.Models.Types.Progress.UpdateDbProgress>(async progress =>
                 {
                     await Clients.All.SendAsync(method: "ProgressChanged", progress);
                     _log.Info($"Updating progress. Description: {progress.Description}, TotalProgress: {progress.TotalProgress}");
@@ -66,7 +66,7 @@ namespace Helium.Api.Common.Hubs
                 _log.Info("Resolved root folders for scan: " + string.Join(", ", rootFolders));
                 _log.Info("Calling ScanAndAddFiles");
                 await _addToDatabaseService.ScanAndAddFiles(rootFolders, default, updateDbProgress);
-                updateDbProgress.Report(new Models.Types.Progress.UpdateDbProgress { Finished = true });
+                updateDbProgress.Report(new Api.Models.Types.Progress.UpdateDbProgress { Finished = true });
 
                 var dbInfo = _databaseRepository.GetDbInfo();
 

@@ -27,10 +27,19 @@ namespace Helium.Api.Common.Models
 			}
 		}
 
-		public string Username { get; }
+		public string Username { get; private set; }
 		public string DisplayName { get; }
 		public IEnumerable<string> Claims => _userService.GetUserPermissionsAsClaims(Id);
 		public IEnumerable<UserServiceEntity> Services => _userService.GetServices(Id);
 		public bool ApplyRatingToAllUsers { get; set; }
+
+		/// <summary>
+		/// The id keeps coming from the request's token claims; name and rating flag are replaced.
+		/// </summary>
+		public void Update(int userId, string name, bool applyRatingToAllUsers)
+		{
+			Username = name;
+			ApplyRatingToAllUsers = applyRatingToAllUsers;
+		}
 	}
 }

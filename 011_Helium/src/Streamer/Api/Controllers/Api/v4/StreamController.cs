@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Helium.Abstractions.Interfaces;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v4
 {
@@ -12,9 +12,9 @@ namespace Streamer.Api.Controllers.Api.v4
     public class StreamController : Controller
     {
         private readonly ITranscodingService _transcodingService;
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
-        public StreamController(ITranscodingService transcodingService, ILog log)
+        public StreamController(ITranscodingService transcodingService, IImLog log)
         {
             _transcodingService = transcodingService;
             _log = log;

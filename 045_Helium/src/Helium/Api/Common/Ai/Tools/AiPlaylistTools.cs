@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Helium.Abstractions.Types;
 using Helium.Api.Models.Entities.Filters;
-using Helium.Api.Models.Enums;
 using Helium.Api.Models.Entities;
 using Helium.Api.Models.Entities.Request;
 using Helium.Api.Models.Interfaces.Services;

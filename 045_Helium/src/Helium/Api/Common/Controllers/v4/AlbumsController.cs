@@ -3,11 +3,9 @@ using System.Security.Claims;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
 using Helium.Api.Common.Controllers.v4.Base;
-using Helium.Api.Extensions;
 using Helium.Api.Models.Entities.Filters;
 using Helium.Api.Models.Interfaces.Services;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
-using Helium.Api.Models.Services;
 using Helium.Api.Models.ViewModels;
 using Microsoft.AspNetCore.Cors;
 using Microsoft.AspNetCore.Mvc;
@@ -32,7 +30,7 @@ namespace Helium.Api.Common.Controllers.v4
         private readonly ILabelService _labelService;
         private readonly IAlbumService _albumService;
 
-        public AlbumsController(IAlbumService albumService, ILog log, ILabelService labelService, IStreamerConfiguration config) : base(config, log)
+        public AlbumsController(IAlbumService albumService, IImLog log, ILabelService labelService, IApiConfiguration config) : base(config, log)
         {
             _albumService = albumService;
             _labelService = labelService;

@@ -1,4 +1,5 @@
 using System.IO;
+using Helium.Api.Common.Ai;
 using Helium.Api.Common.Hubs;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Api.Utils;
@@ -25,9 +26,11 @@ namespace Helium.Api.Common.Infrastructure.Composition
 
 			app.UseSerilogRequestLogging();
 			app.UseCors("AllowAllOrigins");
+			app.UseAiAssistantGuard();
 			app.UseAuthentication();
 			app.UseAuthorization();
 			app.MapControllers();
+			app.MapAiAssistant();
 
 			// Only register SignalR hubs and the SPA fallback for the Streamer product
 			if (ApiGlobals.ApiProduct == ApiProduct.Streamer)
@@ -39,8 +42,9 @@ namespace Helium.Api.Common.Infrastructure.Composition
 				});
 			}
 
-			// Only register the remote hub for the Remote product
-			if (ApiGlobals.ApiProduct == ApiProduct.Remote)
+			// Only register the remote hub for the Remote product and for the desktop program (Helium),
+			// whose in-process host the remote app controls the player through
+			if (ApiGlobals.ApiProduct == ApiProduct.Remote || ApiGlobals.ApiProduct == ApiProduct.Helium)
 			{
 				app.MapHub<RemoteHub>("/hubs/remote");
 			}

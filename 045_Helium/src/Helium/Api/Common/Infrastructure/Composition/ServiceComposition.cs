@@ -1,3 +1,4 @@
+using Helium.Api.Common.Ai;
 using Helium.Api.Common.Infrastructure.Composition.Components;
 using Helium.Api.Common.Infrastructure.Filters;
 using Helium.Api.Configuration;
@@ -123,5 +124,8 @@ public static class ServiceComposition
         
         // Add SignalR
         services.AddSignalR();
+
+        // AI assistant: its services and the MCP server, with files in the configuration directory
+        services.AddAiAssistant(apiConfiguration.ConfigurationDirectory);
     }
 }

@@ -13,18 +13,17 @@ public static class ExceptionReportContextFactory
 		var context = new ExceptionReportContext
 		{
 			ApplicationName = ApiGlobals.ApiProduct.ToString(),
-			ApplicationVersion = typeof(ApiHost).Assembly.GetName().Version?.ToString() ?? "unknown",
+			ApplicationVersion = typeof(ExceptionReportContextFactory).Assembly.GetName().Version?.ToString() ?? "unknown",
 			Environment = System.Environment.GetEnvironmentVariable("ASPNETCORE_ENVIRONMENT") ?? "Production",
-			UserId = TryGetUserId(httpContext)
+			UserId = TryGetUserId(httpContext),
+			Tags = httpContext == null
+				? null
+				: new Dictionary<string, string>
+				{
+					["requestPath"] = httpContext.Request.Path,
+					["requestMethod"] = httpContext.Request.Method
+				}
 		};
-
-		context.Tags = httpContext == null
-			? null
-			: new Dictionary<string, string>
-			{
-				["requestPath"] = httpContext.Request.Path,
-				["requestMethod"] = httpContext.Request.Method
-			};
 
 		return context;
 	}

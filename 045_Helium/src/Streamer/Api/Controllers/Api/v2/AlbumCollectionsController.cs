@@ -1,6 +1,6 @@
 using System;
-using Streamer.Models.Entities;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Entities;
+using Helium.Api.Models.Interfaces.Services;
 using Streamer.Api.Controllers.Api.v2.Base;
 using Microsoft.AspNetCore.Mvc;
 using Helium.Abstractions.Interfaces;
@@ -10,11 +10,11 @@ namespace Streamer.Api.Controllers.Api.v2
     public class AlbumCollectionsController : ApiV2ControllerBase
     {
         private readonly IAlbumCollectionService _albumCollectionService;
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
         public AlbumCollectionsController(
             IAlbumCollectionService albumCollectionService,
-            ILog log)
+            IImLog log)
         {
             _albumCollectionService = albumCollectionService;
             _log = log;

@@ -3,11 +3,11 @@ using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Streamer.Api.Controllers.Api.v2.Base;
-using Streamer.Models.Entities.Filters;
-using Streamer.Models.Entities.Request;
-using Streamer.Models.Interfaces;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.ViewModels;
+using Helium.Api.Models.Entities.Filters;
+using Helium.Api.Models.Entities.Request;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.ViewModels;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -19,9 +19,9 @@ namespace Streamer.Api.Controllers.Api.v2
     {
         private readonly IAlbumService _albumService;
         private readonly IExceptionLess _exceptionLess;
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
-        public AlbumsController(IAlbumService albumService, IExceptionLess exceptionLess, ILog log)
+        public AlbumsController(IAlbumService albumService, IExceptionLess exceptionLess, IImLog log)
         {
             _albumService = albumService;
             _exceptionLess = exceptionLess;

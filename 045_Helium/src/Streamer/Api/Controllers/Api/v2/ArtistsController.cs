@@ -3,11 +3,11 @@ using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Streamer.Api.Controllers.Api.v2.Base;
-using Streamer.Models.Entities.Filters;
-using Streamer.Models.Entities.Request;
-using Streamer.Models.Interfaces;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.ViewModels;
+using Helium.Api.Models.Entities.Filters;
+using Helium.Api.Models.Entities.Request;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.ViewModels;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -17,10 +17,10 @@ namespace Streamer.Api.Controllers.Api.v2
     public class ArtistsController : ApiV2ControllerBase
     {
         private readonly IArtistService _artistService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
         private readonly IExceptionLess _exceptionLess;
 
-        public ArtistsController(IArtistService artistService, ILog logger, IExceptionLess exceptionLess)
+        public ArtistsController(IArtistService artistService, IImLog logger, IExceptionLess exceptionLess)
         {
             _artistService = artistService;
             _logger = logger;

@@ -5,7 +5,7 @@ using Streamer.Api.Controllers.Api.v2.Base;
 using Streamer.Api.Infrastructure;
 using Streamer.Api.Models.Request;
 using Streamer.Api.Models.Response;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v2
 {

@@ -1,19 +1,19 @@
 using System;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
-using ImLicenseManager.Interfaces;
+using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Streamer.Api.Controllers.Api.v2.Base;
-using Streamer.Models.Entities;
-using Streamer.Models.Entities.Filters;
-using Streamer.Models.Exceptions;
-using Streamer.Models.Interfaces.Data;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Types.Progress;
-using Streamer.Models.ViewModels;
-using Streamer.Models.Constants;
+using Helium.Api.Models.Entities;
+using Helium.Api.Models.Entities.Filters;
+using Helium.Api.Models.Exceptions;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Types.Progress;
+using Helium.Api.Models.ViewModels;
+using Helium.Api.Models.Constants;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -30,7 +30,7 @@ namespace Streamer.Api.Controllers.Api.v2
         private readonly IDatabaseService _databaseService;
         private readonly IAddToDatabaseService _addToDatabaseService;
         private readonly IPremiumVersionValidator _premiumVersionValidator;
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
         public DbController(
             IGeneralDataAccess generalDataAccess,
@@ -40,7 +40,7 @@ namespace Streamer.Api.Controllers.Api.v2
             IDatabaseService databaseService,
             IAddToDatabaseService addToDatabaseService,
             IPremiumVersionValidator premiumVersionValidator,
-            ILog log)
+            IImLog log)
         {
             _generalDataAccess = generalDataAccess;
             _imLicenseManager = imLicenseManager;

@@ -3,10 +3,10 @@ using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Streamer.Api.Controllers.Api.v2.Base;
-using Streamer.Models.Entities.Request;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.ViewModels;
-using Streamer.Utils.Helpers;
+using Helium.Api.Models.Entities.Request;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.ViewModels;
+using Helium.Api.Utils.Helpers;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -17,9 +17,9 @@ namespace Streamer.Api.Controllers.Api.v2
     {
         private readonly IFolderService _folderService;
         private readonly ITrackService _trackService;
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
-        public FoldersController(IFolderService folderService, ITrackService trackService, ILog log)
+        public FoldersController(IFolderService folderService, ITrackService trackService, IImLog log)
         {
             _folderService = folderService;
             _trackService = trackService;

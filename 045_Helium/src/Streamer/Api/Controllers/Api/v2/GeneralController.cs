@@ -2,7 +2,7 @@ using System;
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -14,9 +14,9 @@ namespace Streamer.Api.Controllers.Api.v2
     public class GeneralController : Controller
     {
         private readonly IAlbumService _albumService;
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
-        public GeneralController(IAlbumService albumService, ILog log)
+        public GeneralController(IAlbumService albumService, IImLog log)
         {
             _albumService = albumService;
             _log = log;

@@ -3,7 +3,7 @@ using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Streamer.Api.Controllers.Api.v2.Base;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -14,9 +14,9 @@ namespace Streamer.Api.Controllers.Api.v2
     {
         private readonly IGenreService _genreService;
         private readonly IPremiumVersionValidator _premiumVersionValidator;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
 
-        public GenresController(IGenreService genreService, IPremiumVersionValidator premiumVersionValidator, ILog logger)
+        public GenresController(IGenreService genreService, IPremiumVersionValidator premiumVersionValidator, IImLog logger)
         {
             _genreService = genreService;
             _premiumVersionValidator = premiumVersionValidator;

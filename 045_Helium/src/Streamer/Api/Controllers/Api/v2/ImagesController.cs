@@ -4,8 +4,8 @@ using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Types;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Types;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -22,9 +22,9 @@ namespace Streamer.Api.Controllers.Api.v2
         private const int DEFAULT_IMAGE_SIZE = 400;
 
         private readonly IImageService _imageService;
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
-        public ImagesController(IImageService imageService, ILog log)
+        public ImagesController(IImageService imageService, IImLog log)
         {
             _imageService = imageService;
             _log = log;

@@ -3,8 +3,8 @@ using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Streamer.Api.Controllers.Api.v2.Base;
-using Streamer.Models.Entities.Filters;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Entities.Filters;
+using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -15,9 +15,9 @@ namespace Streamer.Api.Controllers.Api.v2
     public class LabelsController : ApiV2ControllerBase
     {
         private readonly ILabelService _labelService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
 
-        public LabelsController(ILabelService labelService, IPremiumVersionValidator premiumVersionValidator, ILog logger)
+        public LabelsController(ILabelService labelService, IPremiumVersionValidator premiumVersionValidator, IImLog logger)
         {
             _labelService = labelService;
             _logger = logger;

@@ -1,10 +1,10 @@
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Authorization;
 using Streamer.Api.Controllers.Api.v2.Base;
-using Streamer.Models.ViewModels;
+using Helium.Api.Models.ViewModels;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Interfaces;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -13,12 +13,12 @@ namespace Streamer.Api.Controllers.Api.v2
         #region Private fields
 
         private readonly IPlaylistService _playlistService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
         private readonly IExceptionLess _exceptionLess;
 
         #endregion
 
-        public PlayQueueController(IPlaylistService playlistService, ILog logger, IExceptionLess exceptionLess)
+        public PlayQueueController(IPlaylistService playlistService, IImLog logger, IExceptionLess exceptionLess)
         {
             _playlistService = playlistService;
             _logger = logger;

@@ -1,9 +1,9 @@
 using Streamer.Api.Controllers.Api.v2.Base;
-using Streamer.Models.Entities.Request;
+using Helium.Api.Models.Entities.Request;
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Interfaces;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -12,14 +12,14 @@ namespace Streamer.Api.Controllers.Api.v2
         #region Private fields
 
         private readonly IPlaylistService _playlistService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
         private readonly IExceptionLess _exceptionLess;
 
         private const int SHARED_WITH_ME_PLAYLIST = -1;
 
         #endregion
 
-        public PlaylistsController(IPlaylistService playlistService, ILog logger, IExceptionLess exceptionLess)
+        public PlaylistsController(IPlaylistService playlistService, IImLog logger, IExceptionLess exceptionLess)
         {
             _playlistService = playlistService;
             _logger = logger;

@@ -1,10 +1,10 @@
 using Streamer.Api.Controllers.Api.v2.Base;
-using Streamer.Models.Constants;
-using Streamer.Models.Entities.Request;
+using Helium.Api.Models.Constants;
+using Helium.Api.Models.Entities.Request;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Interfaces;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v2
 {

@@ -1,7 +1,7 @@
 using Helium.Abstractions.Interfaces;
 using Streamer.Api.Controllers.Api.v2.Base;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -10,11 +10,11 @@ namespace Streamer.Api.Controllers.Api.v2
         #region Private fields
 
         private readonly ISmartPlaylistService _smartPlaylistService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
 
         #endregion
 
-        public SmartPlaylistsController(ISmartPlaylistService smartPlaylistService, ILog logger)
+        public SmartPlaylistsController(ISmartPlaylistService smartPlaylistService, IImLog logger)
         {
             _smartPlaylistService = smartPlaylistService;
             _logger = logger;

@@ -1,6 +1,6 @@
 using Streamer.Api.Controllers.Api.v2.Base;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v2
 {

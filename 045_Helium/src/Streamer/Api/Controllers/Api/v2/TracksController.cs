@@ -1,12 +1,12 @@
 using Streamer.Api.Controllers.Api.v2.Base;
-using Streamer.Models.Entities.Filters;
-using Streamer.Models.Entities.Request;
+using Helium.Api.Models.Entities.Filters;
+using Helium.Api.Models.Entities.Request;
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Threading.Tasks;
-using Streamer.Models.Interfaces;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v2
 {
@@ -15,13 +15,13 @@ namespace Streamer.Api.Controllers.Api.v2
         #region Private fields
 
         private readonly ITrackService _trackService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
         private readonly IExceptionLess _exceptionLess;
         private readonly IBpmCalculator _bpmCalculator;
 
         #endregion
 
-        public TracksController(ITrackService trackService, ILog logger, IExceptionLess exceptionLess, IBpmCalculator bpmCalculator)
+        public TracksController(ITrackService trackService, IImLog logger, IExceptionLess exceptionLess, IBpmCalculator bpmCalculator)
         {
             _trackService = trackService;
             _logger = logger;

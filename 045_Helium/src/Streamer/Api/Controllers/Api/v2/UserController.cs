@@ -1,4 +1,4 @@
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 

@@ -1,13 +1,13 @@
 using System;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Entities;
+using Helium.Api.Models.Entities;
 using Streamer.Api.Controllers.Api.v4.Base;
-using Streamer.Models.Entities.Filters;
-using Streamer.Models.Entities.Filters.Base;
-using Streamer.Models.Interfaces;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Entities.Filters;
+using Helium.Api.Models.Entities.Filters.Base;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Abstractions.Interfaces;
 
 namespace Streamer.Api.Controllers.Api.v4 {
@@ -18,10 +18,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         private readonly ILabelService _labelService;
         private readonly IAlbumService _albumService;
         private readonly IExceptionLess _exceptionLess;
-        private readonly ILog _log;
+        private readonly IImLog _log;
         private readonly IHeliumRemoteUser _heliumRemoteUser;
 
-        public AlbumsController(IAlbumService albumService, IExceptionLess exceptionLess, ILog log,
+        public AlbumsController(IAlbumService albumService, IExceptionLess exceptionLess, IImLog log,
             IHeliumRemoteUser heliumRemoteUser, ILabelService labelService, IStreamerConfiguration config) : base(config) {
             _albumService = albumService;
             _exceptionLess = exceptionLess;

@@ -1,12 +1,12 @@
 using System;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Entities;
-using Streamer.Models.Entities.Filters;
+using Helium.Api.Models.Entities;
+using Helium.Api.Models.Entities.Filters;
 using Streamer.Api.Controllers.Api.v4.Base;
-using Streamer.Models.Interfaces;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Abstractions.Interfaces;
 
 namespace Streamer.Api.Controllers.Api.v4 {
@@ -15,11 +15,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
     /// </summary>
     public class ArtistsController : ApiV4ControllerBase {
         private readonly IArtistService _artistService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
         private readonly IExceptionLess _exceptionLess;
         private readonly IHeliumRemoteUser _heliumRemoteUser;
 
-        public ArtistsController(IArtistService artistService, ILog logger, IExceptionLess exceptionLess,
+        public ArtistsController(IArtistService artistService, IImLog logger, IExceptionLess exceptionLess,
             IHeliumRemoteUser heliumRemoteUser, IStreamerConfiguration config) : base(config) {
             _artistService = artistService;
             _logger = logger;

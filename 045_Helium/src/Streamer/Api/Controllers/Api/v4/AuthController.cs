@@ -1,8 +1,8 @@
 using Streamer.Api.Controllers.Api.v4.Base;
 using Streamer.Api.Infrastructure;
-using Streamer.Models.Entities;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Entities;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Abstractions.Interfaces;
 using Streamer.Api.Models.Request;
 using Streamer.Api.Models.Response;

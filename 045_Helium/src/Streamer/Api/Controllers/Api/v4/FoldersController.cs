@@ -1,10 +1,10 @@
 using System;
 using Streamer.Api.Controllers.Api.v4.Base;
-using Streamer.Models.Entities.Request;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Interfaces.StreamerConfiguration;
-using Streamer.Models.ViewModels;
-using Streamer.Utils.Helpers;
+using Helium.Api.Models.Entities.Request;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.ViewModels;
+using Helium.Api.Utils.Helpers;
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Mvc;
 
@@ -14,9 +14,9 @@ namespace Streamer.Api.Controllers.Api.v4
     {
         private readonly IFolderService _folderService;
         private readonly ITrackService _trackService;
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
-        public FoldersController(IFolderService folderService, ITrackService trackService, ILog log, IStreamerConfiguration config) : base(config)
+        public FoldersController(IFolderService folderService, ITrackService trackService, IImLog log, IStreamerConfiguration config) : base(config)
         {
             _folderService = folderService;
             _trackService = trackService;

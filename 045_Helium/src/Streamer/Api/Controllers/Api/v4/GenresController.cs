@@ -1,8 +1,8 @@
 using System;
 using Streamer.Api.Controllers.Api.v4.Base;
-using Streamer.Models.Entities;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Entities;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Mvc;
 
@@ -12,9 +12,9 @@ namespace Streamer.Api.Controllers.Api.v4
     {
         private readonly IGenreService _genreService;
         private readonly IPremiumVersionValidator _premiumVersionValidator;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
 
-        public GenresController(IGenreService genreService, IPremiumVersionValidator premiumVersionValidator, ILog logger, IStreamerConfiguration config) : base(config)
+        public GenresController(IGenreService genreService, IPremiumVersionValidator premiumVersionValidator, IImLog logger, IStreamerConfiguration config) : base(config)
         {
             _genreService = genreService;
             _premiumVersionValidator = premiumVersionValidator;

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using Streamer.Api.Controllers.Api.v4.Base;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Interfaces.StreamerConfiguration;
-using Streamer.Models.Types;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Types;
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -15,9 +15,9 @@ namespace Streamer.Api.Controllers.Api.v4
         private const int DEFAULT_IMAGE_SIZE = 400;
         
         private readonly IImageService _imageService;
-        private readonly ILog _log;
+        private readonly IImLog _log;
         
-        public ImagesController(IImageService imageService, ILog log, IStreamerConfiguration config) : base(config)
+        public ImagesController(IImageService imageService, IImLog log, IStreamerConfiguration config) : base(config)
         {
             _imageService = imageService;
             _log = log;

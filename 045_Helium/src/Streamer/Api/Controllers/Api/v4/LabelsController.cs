@@ -1,8 +1,8 @@
 using System;
 using Streamer.Api.Controllers.Api.v4.Base;
-using Streamer.Models.Entities.Filters;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Entities.Filters;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Mvc;
 
@@ -11,9 +11,9 @@ namespace Streamer.Api.Controllers.Api.v4
     public class LabelsController : ApiV4ControllerBase
     {
         private readonly ILabelService _labelService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
 
-        public LabelsController(ILabelService labelService, IPremiumVersionValidator premiumVersionValidator, ILog logger, IStreamerConfiguration config) : base(config)
+        public LabelsController(ILabelService labelService, IPremiumVersionValidator premiumVersionValidator, IImLog logger, IStreamerConfiguration config) : base(config)
         {
             _labelService = labelService;
             _logger = logger;

@@ -1,8 +1,8 @@
 using System;
 using Streamer.Api.Controllers.Api.v4.Base;
-using Streamer.Models.Interfaces;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Mvc;
 
@@ -12,9 +12,9 @@ namespace Streamer.Api.Controllers.Api.v4
     {
         private readonly IHeliumRemoteUser _heliumRemoteUser;
         private readonly ILetterService _letterService;
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
-        public LetterController(ILetterService letterService, ILog log, IHeliumRemoteUser heliumRemoteUser, IStreamerConfiguration config) : base(config)
+        public LetterController(ILetterService letterService, IImLog log, IHeliumRemoteUser heliumRemoteUser, IStreamerConfiguration config) : base(config)
         {
             _heliumRemoteUser = heliumRemoteUser;
             _letterService = letterService;

@@ -1,9 +1,9 @@
 using System;
 using Streamer.Api.Controllers.Api.v4.Base;
-using Streamer.Models.Interfaces;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Interfaces.StreamerConfiguration;
-using Streamer.Models.ViewModels;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.ViewModels;
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Mvc;
 
@@ -13,11 +13,11 @@ namespace Streamer.Api.Controllers.Api.v4
     public class PlaylistsController : ApiV4ControllerBase
     {
         private readonly IPlaylistService _playlistService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
         private readonly ICurrentUser _currentUser;
         private readonly IExceptionLess _exceptionLess;
 
-        public PlaylistsController(IPlaylistService playlistService, ILog logger, ICurrentUser currentUser, IExceptionLess exceptionLess, IStreamerConfiguration config) : base(config)
+        public PlaylistsController(IPlaylistService playlistService, IImLog logger, ICurrentUser currentUser, IExceptionLess exceptionLess, IStreamerConfiguration config) : base(config)
         {
             _playlistService = playlistService;
             _logger = logger;

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Streamer.Api.Controllers.Api.v4.Base;
 using Streamer.Api.Hubs;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Dal.Core;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;

@@ -1,7 +1,7 @@
 using System;
 using Streamer.Api.Controllers.Api.v4.Base;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -12,9 +12,9 @@ namespace Streamer.Api.Controllers.Api.v4
     {
         private readonly ISettingsService _settingsService;
         private readonly ILanguage _language;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
 
-        public SettingsController(ISettingsService settingsService, ILanguage language, ILog logger, IStreamerConfiguration config) : base(config)
+        public SettingsController(ISettingsService settingsService, ILanguage language, IImLog logger, IStreamerConfiguration config) : base(config)
         {
             _settingsService = settingsService;
             _language = language;

@@ -1,7 +1,7 @@
 using System;
 using Streamer.Api.Controllers.Api.v4.Base;
-using Streamer.Models.Interfaces.Services;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Abstractions.Interfaces;
 using Microsoft.AspNetCore.Mvc;
 
@@ -10,9 +10,9 @@ namespace Streamer.Api.Controllers.Api.v4
     public class SmartPlaylistsController : ApiV4ControllerBase
     {
         private readonly ISmartPlaylistService _smartPlaylistService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
 
-        public SmartPlaylistsController(ISmartPlaylistService smartPlaylistService, ILog logger, IStreamerConfiguration config) : base(config)
+        public SmartPlaylistsController(ISmartPlaylistService smartPlaylistService, IImLog logger, IStreamerConfiguration config) : base(config)
         {
             _smartPlaylistService = smartPlaylistService;
             _logger = logger;

@@ -1,11 +1,11 @@
 using System;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 using Helium.Abstractions.Interfaces;
-using Streamer.Models.Interfaces;
+using Helium.Api.Models.Interfaces;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Entities.Filters;
-using Streamer.Models.Entities.Request;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Entities.Filters;
+using Helium.Api.Models.Entities.Request;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 
 namespace Streamer.Api.Controllers.Api.v4
 {
@@ -13,7 +13,7 @@ namespace Streamer.Api.Controllers.Api.v4
     public class TracksController : Base.ApiV4ControllerBase
     {
         private readonly ITrackService _trackService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
         private readonly IExceptionLess _exceptionLess;
         private readonly IBpmCalculator _bpmCalculator;
         private readonly IHeliumRemoteUser _heliumRemoteUser;
@@ -21,7 +21,7 @@ namespace Streamer.Api.Controllers.Api.v4
 
         public TracksController(
             ITrackService trackService,
-            ILog logger,
+            IImLog logger,
             IExceptionLess exceptionLess,
             IBpmCalculator bpmCalculator,
             IHeliumRemoteUser heliumRemoteUser,

@@ -1,4 +1,4 @@
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 using Streamer.Api.Models.Request;
 using System;
 using System.Linq;
@@ -6,7 +6,7 @@ using Streamer.Api.Infrastructure;
 using Streamer.Api.Models.Response;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 
 namespace Streamer.Api.Controllers.Api.v4
 {

@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Helium.Abstractions.Interfaces;
 using Helium.Api.Models;
 using ImLicenseManager;
-using Streamer.Models.Interfaces;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 
 namespace Streamer.Api.Controllers.Api.v4
 {
@@ -52,9 +52,9 @@ namespace Streamer.Api.Controllers.Api.v4
 
         private readonly IPremiumVersionValidator _premiumVersionValidator;
         private readonly IStreamerVersionHelper _versionHelper;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
 
-        public VersionController(IPremiumVersionValidator premiumVersionValidator, IStreamerVersionHelper versionHelper, ILog logger, IStreamerConfiguration config)
+        public VersionController(IPremiumVersionValidator premiumVersionValidator, IStreamerVersionHelper versionHelper, IImLog logger, IStreamerConfiguration config)
             : base(config)
         {
             _premiumVersionValidator = premiumVersionValidator;

@@ -1,17 +1,17 @@
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 using System;
 using Microsoft.AspNetCore.Mvc;
 using Helium.Abstractions.Interfaces;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 
 namespace Streamer.Api.Controllers.Api.v4
 {
     public class VolumesController : Base.ApiV4ControllerBase
     {
         private IVolumeService _volumeService;
-        private ILog _log;
+        private IImLog _log;
 
-        public VolumesController(IVolumeService volumeService, ILog log, IStreamerConfiguration config) : base(config)
+        public VolumesController(IVolumeService volumeService, IImLog log, IStreamerConfiguration config) : base(config)
         {
             _volumeService = volumeService;
             _log = log;

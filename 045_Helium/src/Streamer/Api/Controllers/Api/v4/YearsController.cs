@@ -1,18 +1,18 @@
-using Streamer.Models.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Services;
 
 using System;
 using Microsoft.AspNetCore.Mvc;
 using Helium.Abstractions.Interfaces;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 
 namespace Streamer.Api.Controllers.Api.v4
 {
     public class YearsController : Base.ApiV4ControllerBase
     {
         private readonly IYearsService _yearsService;
-        private readonly ILog _logger;
+        private readonly IImLog _logger;
 
-        public YearsController(IYearsService yearsService, ILog logger, IStreamerConfiguration config) : base(config)
+        public YearsController(IYearsService yearsService, IImLog logger, IStreamerConfiguration config) : base(config)
         {
             _yearsService = yearsService;
             _logger = logger;

@@ -1,6 +1,6 @@
 using System;
 using Microsoft.AspNetCore.Mvc;
-using Streamer.Models.Interfaces.StreamerConfiguration;
+using Helium.Api.Models.Interfaces.StreamerConfiguration;
 
 namespace Streamer.Api.Controllers.Api.v4.Base
 {

@@ -1,0 +1,81 @@
+using System.Reflection;
+using Helium.Abstractions.Interfaces.Models;
+using ZalreLia.Abstractions.Interfaces;
+
+namespace Helium.TagTools.Tests;
+
+/// <summary>
+/// The template rules tag to filename and tag to string rest on: {prefix{FIELD(n)|placeholder}suffix}.
+/// </summary>
+public class TagTemplateRuleTests
+{
+    private static FileTrack Track() => new()
+    {
+        Artist = "Moby", Title = "Porcelain", Album = "Play", CurrentTrack = 4, TotalTracks = 18,
+        Comment = "live: at/the \"Roxy\"?", FullFilename = "/music/a.mp3"
+    };
+
+    [Theory]
+    [InlineData("{{TITLE(3)}}", "Por")]
+    [InlineData("{{TRACK(3)}}/{{TOTALTRACKS}}", "004/18")]
+    [InlineData("{[{REMIX}] }{{TITLE}}", "Porcelain")]
+    [InlineData("{[{ARTIST}] }{{TITLE}}", "[Moby] Porcelain")]
+    [InlineData("{({REMIX|Original Mix})}", "(Original Mix)")]
+    [InlineData("{{ALBUMARTIST,ARTIST}}", "Moby")]
+    [InlineData("{{COMMENT}}", "live atthe Roxy")]
+    [InlineData("{{NOSUCHFIELD}}x", "x")]
+    public void FieldsExpandByTheirSettings(string template, string expected)
+    {
+        Assert.Equal(expected, Tools.TagToString().ApplyStringTemplate(Track(), template));
+    }
+
+    [Fact]
+    public void CharactersIllegalInFileNamesAreKeptForPlainText()
+    {
+        Assert.Equal("live: at/the \"Roxy\"?", Tools.TagToString().ApplyStringTemplate(Track(), "{{COMMENT}}", false));
+    }
+
+    [Fact]
+    public void SubtrackNumbersCarryTheParentNumber()
+    {
+        var track = Track();
+        track.ParentDetailId = 9;
+        track.ParentCurrentTrack = 2;
+        Assert.Equal("02-04", Tools.TagToString().ApplyStringTemplate(track, "{{TRACK(2)}}"));
+    }
+
+    [Fact]
+    public void AnUntaggedTrackNumberIsPaddedAsZero()
+    {
+        // The tag library reports a missing track number as -1.
+        var track = Track();
+        track.CurrentTrack = -1;
+        Assert.Equal("00 Porcelain", Tools.TagToString().ApplyStringTemplate(track, "{{TRACK(2)}} {{TITLE}}"));
+        Assert.Equal("00 Porcelain", Tools.TagToFilename().ApplyStringTemplate(track, "{{TRACK(2)} }{{TITLE}}"));
+    }
+
+    [Fact]
+    public void MissingTrackOrTemplateIsRejected()
+    {
+        var tagToString = Tools.TagToString();
+        Assert.Throws<ArgumentException>(() => tagToString.ApplyStringTemplate((INeonTrack)null, "{{TITLE}}"));
+        Assert.Throws<ArgumentException>(() => tagToString.ApplyStringTemplate(Track(), ""));
+        Assert.Throws<ArgumentException>(() => Tools.TagToFilename().ApplyStringTemplate(Track(), null));
+    }
+
+    [Fact]
+    public void AFileWithoutTagSettersIsRefusedBeforeAnyChange()
+    {
+        IIMAudioFile readOnly = DispatchProxy.Create<IIMAudioFile, ReadOnlyAudioFile>();
+        Assert.Throws<ArgumentException>(() => Tools.TagToString().ProcessAudioFile(ref readOnly));
+        Assert.Throws<ArgumentException>(() => Tools.TagToFilename().ProcessAudioFile(ref readOnly));
+    }
+
+    /// <summary>
+    /// An audio file that can only be read (no ITagPropertySetter).
+    /// </summary>
+    public class ReadOnlyAudioFile : DispatchProxy
+    {
+        protected override object Invoke(MethodInfo targetMethod, object[] args) => null;
+    }
+}
