@@ -125,7 +125,7 @@ namespace Helium.FilenameToTag
             }
         }
         /// <summary>
-        /// Applies FirstLetterOnly to every non-empty string field, track numbers and years
+        /// Applies Word capitalization to every non-empty string field, track numbers and years
         /// included.
         /// </summary>
         public static void CapitalizeData(this ResultSet obj, IWordReplacerCapitalizer capitalizer)

@@ -57,7 +57,6 @@ namespace Helium.Library.Tests
 
             Assert.True(result.OkResult, string.Join("\n", library.Log.Errors));
             Assert.Equal(4, result.FilesAdded);
-            Assert.Empty(library.Log.Errors); // TEMP-DEBUG
             var repository = library.Repository();
             Assert.Equal(new[] { "Duet|Artist B|Album Two", "First|Artist A|Album One", "Second|Artist A|Album One", "Third|Artist B|Album Two" },
                 Column(repository, "SELECT d.title, d.artist, a.AlbumName FROM tblDetail d INNER JOIN tblAlbums a ON a.Album_ID = d.Album_ID ORDER BY d.title"));
@@ -116,9 +115,7 @@ namespace Helium.Library.Tests
                 "WHERE d.path = '" + Path.Combine(library.MusicFolder, "Album One") + "' ORDER BY g.GenreName"));
             Assert.Equal(new[] { "Album Two|2" }, Column(repository,
                 "SELECT a.AlbumName, COUNT(d.Detail_ID) FROM tblAlbums a INNER JOIN tblDetail d ON d.Album_ID = a.Album_ID WHERE a.AlbumName = 'Album Two' GROUP BY a.AlbumName"));
-            Assert.Empty(library.Log.Errors); // TEMP-DEBUG
             Assert.Contains("Artist D", Column(repository, "SELECT ArtistName FROM tblArtists"));
-            Assert.Empty(library.Log.Errors); // TEMP-DEBUG
         }
 
         /// <summary>

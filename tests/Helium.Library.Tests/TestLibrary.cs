@@ -55,8 +55,8 @@ namespace Helium.Library.Tests
         public void Debug(string message) { }
         public void Info(string message) { }
         public void Warning(string message) { }
-        public void Error(string message) { Errors.Add(message); File.AppendAllText("/tmp/scan/testlog.txt", message + "\n"); } // TEMP-DEBUG
-        public void Error(string message, Exception exception, bool report = false) { Errors.Add(message + " " + exception); File.AppendAllText("/tmp/scan/testlog.txt", message + "\n"); } // TEMP-DEBUG
+        public void Error(string message) => Errors.Add(message);
+        public void Error(string message, Exception exception, bool report = false) => Errors.Add(message + " " + exception);
         public void Error(string message, Exception exception, Dictionary<string, string> props) => Errors.Add(message + " " + exception);
     }
 
@@ -156,9 +156,6 @@ namespace Helium.Library.Tests
                 repository.CreateDatabase(ConnectionData, false);
             }
 
-            // TEMP-DEBUG
-            foreach (var c in new[] { "rely_mmdd NVARCHAR(5)", "recy_mmdd NVARCHAR(5)", "orgy_mmdd NVARCHAR(5)", "bps INT", "cdsubtitle NVARCHAR(128)", "temperature float" })
-                try { Repository().ExecNonQuery("ALTER TABLE tblDetail ADD COLUMN " + c); } catch { }
             var users = new List<TagUser>();
             using (var reader = Repository().ExecuteReader("SELECT User_ID, UserName, VisualName, DefaultUser FROM tblUser", NewConnection(), null))
             {

@@ -1,116 +1,20 @@
-using Helium.Abstractions.Interfaces.Models;
+using Helium.App.Models.Types;
 using ZalreLia.Abstractions.Interfaces;
-using ZalreLia.Abstractions.Types;
 
 namespace Helium.TagTools.Tests;
 
 /// <summary>
-/// A library track (INeonTrack) filled from a tagged file, as the program's track model is when a
-/// file is read: the tag fields plus the file's name and folder.
+/// The program's track model (HeliumTrack) filled from a tagged file, as the library holds it
+/// after a scan: the tag fields plus the file's folder and name.
 /// </summary>
-public class FileTrack : INeonTrack
+public static class FileTrack
 {
-    public string orgy_mmdd { get; set; }
-    public string recy_mmdd { get; set; }
-    public string rely_mmdd { get; set; }
-    public int Rating { get; set; }
-    public bool IsFavourite { get; set; }
-    public int DetailId { get; set; }
-    public int AlbumId { get; set; }
-    public string Artist { get; set; }
-    public string Album { get; set; }
-    public string Title { get; set; }
-    public string Genre { get; set; }
-    public string Filename { get; set; }
-    public string Path { get; set; }
-    public string Subtitle { get; set; }
-    public string Remix { get; set; }
-    public int RecordingYear { get; set; }
-    public int Songlength { get; set; }
-    public int Filesize { get; set; }
-    public float Bpm { get; set; }
-    public int Tags { get; set; }
-    public int CurrentTrack { get; set; }
-    public int TotalTracks { get; set; }
-    public int CurrentCd { get; set; }
-    public int TotalCds { get; set; }
-    public int VbrCbr { get; set; }
-    public int Bitrate { get; set; }
-    public int Frequency { get; set; }
-    public string Tempo { get; set; }
-    public string Mood { get; set; }
-    public string Preference { get; set; }
-    public string Situation { get; set; }
-    public string ArtistSortOrder { get; set; }
-    public string TitleSortOrder { get; set; }
-    public string AlbumSortOrder { get; set; }
-    public int ItemType { get; set; }
-    public string Comment { get; set; }
-    public string Composer { get; set; }
-    public string Copyright { get; set; }
-    public string EncodedBy { get; set; }
-    public string Media { get; set; }
-    public string Produced { get; set; }
-    public string Publisher { get; set; }
-    public int ReleaseYear { get; set; }
-    public string SoftwareSettings { get; set; }
-    public string Lyricist { get; set; }
-    public string AlbumSubtitle { get; set; }
-    public string Language { get; set; }
-    public string OrgArtist { get; set; }
-    public string OrgTitle { get; set; }
-    public string OrgLyricist { get; set; }
-    public int OrgYear { get; set; }
-    public int Pics { get; set; }
-    public string BandOrchestra { get; set; }
-    public string Conductor { get; set; }
-    public int ParentDetailId { get; set; }
-    public bool MixMaster { get; set; }
-    public int SongOffset { get; set; }
-    public int ParentCurrentTrack { get; set; }
-    public string AlbumArtist { get; set; }
-    public string Custom1 { get; set; }
-    public string Custom2 { get; set; }
-    public string Custom3 { get; set; }
-    public string Custom4 { get; set; }
-    public string Custom5 { get; set; }
-    public string Custom6 { get; set; }
-    public string Custom7 { get; set; }
-    public string Custom8 { get; set; }
-    public string Custom9 { get; set; }
-    public string Custom10 { get; set; }
-    public int Obscure { get; set; }
-    public string Isrc { get; set; }
-    public string InitialKey { get; set; }
-    public int PlayCounter { get; set; }
-    public ReleaseTypes ReleaseType { get; set; }
-    public float Temperature { get; set; }
-    public string FullFilename { get; set; }
-    public string AcoustId { get; set; }
-    public bool IgnoreChanges { get; set; }
-    public string AlbumArtistSortOrder { get; set; }
-    public double AlbumGain { get; set; }
-    public double TrackGain { get; set; }
-    public string AlbumVersion { get; set; }
-    public string ReleaseTypeString { get; set; }
-    public string FileTypeString { get; set; }
-    public string Owner { get; set; }
-    public string PartOfSeries { get; set; }
-    public string Grouping { get; set; }
-    public string CatalogNumber { get; set; }
-    public string Lyrics { get; set; }
-    public int Quality { get; set; }
-    public string Biography { get; set; }
-    public string GetMultipleArtistString { get; set; }
-    public int Iterator { get; set; }
-
-    public static FileTrack FromFile(IIMAudioFile file)
+    public static HeliumTrack FromFile(IIMAudioFile file)
     {
-        return new FileTrack
+        return new HeliumTrack
         {
-            FullFilename = file.ActiveFileName,
-            Filename = System.IO.Path.GetFileName(file.ActiveFileName),
-            Path = System.IO.Path.GetDirectoryName(file.ActiveFileName),
+            Filename = Path.GetFileName(file.ActiveFileName),
+            Path = Path.GetDirectoryName(file.ActiveFileName),
             Artist = file.Artist,
             AlbumArtist = file.AlbumArtist,
             Album = file.Album,

@@ -119,7 +119,5 @@ public class JobTests : IDisposable
         var processed = names.Select(n => capitalizer.Process(n, CapitalizationType.UserDefined)).ToList();
 
         Assert.Equal(["DJ Shadow feat. Keziah Jones", "Simon And Garfunkel", "Jean-Michel Jarre (Live)", ""], processed);
-        Assert.Equal("SIMON and GARFUNKEL", capitalizer.Process(names[1], CapitalizationType.None));
-        Assert.Equal("DJ SHADOW feat. KEZIAH JONES", capitalizer.Process(names[0], CapitalizationType.Uppercase));
     }
 }

@@ -1,5 +1,8 @@
 using System.Reflection;
 using Helium.Abstractions.Interfaces.Models;
+using Helium.Abstractions.Interfaces.TagToFilename;
+using Helium.Abstractions.Models;
+using Helium.App.Models.Types;
 using ZalreLia.Abstractions.Interfaces;
 
 namespace Helium.TagTools.Tests;
@@ -9,10 +12,10 @@ namespace Helium.TagTools.Tests;
 /// </summary>
 public class TagTemplateRuleTests
 {
-    private static FileTrack Track() => new()
+    private static HeliumTrack Track() => new()
     {
         Artist = "Moby", Title = "Porcelain", Album = "Play", CurrentTrack = 4, TotalTracks = 18,
-        Comment = "live: at/the \"Roxy\"?", FullFilename = "/music/a.mp3"
+        Comment = "live: at/the \"Roxy\"?", Path = "/music", Filename = "a.mp3"
     };
 
     [Theory]
@@ -61,6 +64,15 @@ public class TagTemplateRuleTests
         Assert.Throws<ArgumentException>(() => tagToString.ApplyStringTemplate((INeonTrack)null, "{{TITLE}}"));
         Assert.Throws<ArgumentException>(() => tagToString.ApplyStringTemplate(Track(), ""));
         Assert.Throws<ArgumentException>(() => Tools.TagToFilename().ApplyStringTemplate(Track(), null));
+    }
+
+    [Fact]
+    public void AlbumTemplatesUseTheAlbumAndTheAudioDetails()
+    {
+        var album = new HelperAlbum { AlbumArtist = "Moby", AlbumName = "Play: Deluxe", ReleaseYear = 1999, TotalLength = 3725 };
+        var extra = new TagToStringExtraData { Bitrate = 320 };
+        Assert.Equal("Moby - Play: Deluxe (1999) [01:02:05, 320 kbps]",
+            Tools.TagToString().ApplyStringTemplate(album, "{{ALBUMARTIST}} - {{ALBUM}}{ ({YEAR})}{ [{RECORDINGYEAR}]} [{{TOTALLENGTH}}, {{BITRATE}} kbps]", extra));
     }
 
     [Fact]

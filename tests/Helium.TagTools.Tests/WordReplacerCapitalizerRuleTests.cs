@@ -17,7 +17,7 @@ public class WordReplacerCapitalizerRuleTests
     };
 
     [Theory]
-    [InlineData(CapitalizationType.None, "the DJ-mix feat jAy")]
+    [InlineData(CapitalizationType.None, "the DJ-mix ft. jAy")]
     [InlineData(CapitalizationType.Uppercase, "THE DJ-MIX FT. JAY")]
     [InlineData(CapitalizationType.Lowercase, "the dj-mix ft. jay")]
     [InlineData(CapitalizationType.Sentence, "The dj-mix ft. jay")]
@@ -25,8 +25,7 @@ public class WordReplacerCapitalizerRuleTests
     public void EachStyleCapitalizesAsItSays(CapitalizationType type, string expected)
     {
         var capitalizer = Tools.Capitalizer(Settings());
-        var input = "the DJ-mix feat jAy";
-        Assert.Equal(type == CapitalizationType.None ? "the DJ-mix ft. jAy" : expected, capitalizer.Process(input, type));
+        Assert.Equal(expected, capitalizer.Process("the DJ-mix feat jAy", type));
     }
 
     [Fact]

@@ -259,6 +259,21 @@ namespace Helium.Dal.Core.Helpers
         public List<MultipleArtistHolder> MultipleArtistHolder { get; set; } = new List<MultipleArtistHolder>();
 
         /// <summary>
+        /// The same queued links as the current interface's holder type (a copy).
+        /// </summary>
+        List<Helium.Dal.Core.Abstractions.Interfaces.MultipleArtistHolder> Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers.MultipleArtistHolder
+        {
+            get => MultipleArtistHolder.Select( x => new Helium.Dal.Core.Abstractions.Interfaces.MultipleArtistHolder
+            {
+                DetailId = x.DetailId, ArtistId = x.ArtistId, ArtistFunction = x.ArtistFunction, OrderNumber = x.OrderNumber, Artist = x.Artist, ArtistSortOrder = x.ArtistSortOrder
+            } ).ToList();
+            set => MultipleArtistHolder = value.Select( x => new MultipleArtistHolder
+            {
+                DetailId = x.DetailId, ArtistId = x.ArtistId, ArtistFunction = x.ArtistFunction, OrderNumber = x.OrderNumber, Artist = x.Artist, ArtistSortOrder = x.ArtistSortOrder
+            } ).ToList();
+        }
+
+        /// <summary>
         /// Like AddMultipleArtistsToDatabase, but the links are only queued in MultipleArtistHolder.
         /// </summary>
         public void AddMultipleArtistsToDatabaseFromAdd( int detailId, MultipleArtists multipleArtists )

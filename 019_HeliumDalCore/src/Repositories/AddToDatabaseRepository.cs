@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
-using Helium.Abstractions.Interfaces.Dal;
+using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Abstractions.Models;
 using Helium.Abstractions.Types;
 using Helium.Core.Utils;
@@ -22,9 +22,9 @@ namespace Helium.Dal.Core.Repositories
     /// album, artists, genres, labels, ratings, comments, lyrics and album picture. Files that the
     /// tag library cannot read as audio are skipped and noted in the error log.
     /// </summary>
-    public class AddToDatabaseRepository : RepositoryBase, Helium.Dal.Core.Abstractions.Interfaces.IAddToDb, IAddToDb
+    public class AddToDatabaseRepository : RepositoryBase, IAddToDb, Helium.Abstractions.Interfaces.Dal.IAddToDb
     {
-        private readonly Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers _databaseHelpers;
+        private readonly IDatabaseHelpers _databaseHelpers;
         private readonly IArtistDatabaseHelpers _artistDatabaseHelpers;
         private readonly IUpdateDatabaseRepository _updateDatabaseRepository;
         private readonly IArtistUpdaterRepository _artistUpdater;
@@ -39,7 +39,7 @@ namespace Helium.Dal.Core.Repositories
         private bool _cancelRequested;
 
         public AddToDatabaseRepository(IConnection connection, IImLog log, IExtendedLogging extendedLogging,
-            Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers databaseHelpers, IArtistDatabaseHelpers artistDatabaseHelpers,
+            IDatabaseHelpers databaseHelpers, IArtistDatabaseHelpers artistDatabaseHelpers,
             IUpdateDatabaseRepository updateDatabaseRepository, IArtistUpdaterRepository artistUpdater,
             IAlbumSummaryUpdaterRepository albumSummaryUpdater, IIMAudioFileFactory audioFileFactory,
             IIMTagSettings tagSettings, IGeneralSettings generalSettings, IUserManager userManager,
@@ -99,7 +99,7 @@ namespace Helium.Dal.Core.Repositories
 
             using (var con = GetConnection)
             {
-                _artistDatabaseHelpers.PopulateExistingArtists(ExecuteReader(AddToDatabaseSqlRepository.GetExistingArtists(), con, null));
+                await _artistDatabaseHelpers.PopulateExistingArtistsAsync(ExecuteReader(AddToDatabaseSqlRepository.GetExistingArtists(), con, null));
             }
 
             AddRootFolders(rootFolders ?? Enumerable.Empty<string>());
@@ -205,15 +205,15 @@ namespace Helium.Dal.Core.Repositories
             ProgressUpdater?.UpdateUiMultipleSteps(1, 1, 1);
 
             // Ratings first: the artist summary reads the tracks through the current user's rating rows.
-            _updateDatabaseRepository.AddRatings(ratings);
-            _updateDatabaseRepository.ResetGenreManager();
-            _updateDatabaseRepository.ResetLabelManager();
-            _updateDatabaseRepository.CreateGenreEntries(genres);
-            _updateDatabaseRepository.CreateLabelEntries(labels);
+            await _updateDatabaseRepository.AddRatingsAsync(ratings);
+            await _updateDatabaseRepository.ResetGenreManagerAsync();
+            await _updateDatabaseRepository.ResetLabelManagerAsync();
+            await _updateDatabaseRepository.CreateGenreEntriesAsync(genres);
+            await _updateDatabaseRepository.CreateLabelEntriesAsync(labels);
             AddCommentsAndLyrics(comments, lyrics);
 
             // Artist links, then the artists themselves (created and bound by the artist updater).
-            _artistDatabaseHelpers.CommitChanges((sql, parameters) => ExecuteNonQueryUsingSpecificCon(sql, Connection, parameters, null));
+            await _artistDatabaseHelpers.CommitChangesAsync((sql, parameters) => ExecuteNonQueryUsingSpecificConAsync(sql, Connection, parameters));
             _artistUpdater.Cancellation = Cancellation;
             _artistUpdater.ProgressUpdater = ProgressUpdater;
             await _artistUpdater.UpdateArtistTable(artistPicturesFromTags);
@@ -221,7 +221,7 @@ namespace Helium.Dal.Core.Repositories
 
             using (var con = GetConnection)
             {
-                _artistDatabaseHelpers.PopulateExistingArtists(ExecuteReader(AddToDatabaseSqlRepository.GetExistingArtists(), con, null));
+                await _artistDatabaseHelpers.PopulateExistingArtistsAsync(ExecuteReader(AddToDatabaseSqlRepository.GetExistingArtists(), con, null));
             }
 
             var newAlbums = albums.Where(x => x.AlbumState == AlbumState.New).ToList();
@@ -240,11 +240,11 @@ namespace Helium.Dal.Core.Repositories
                     var albumArtist = AddToDatabaseRepositoryShared.GetAlbumArtistOpt(album.AlbumId, album.AlbumName, albums, _generalSettings, addedAlbumArtists, out var isVariousArtists);
                     var albumArtistSortOrder = AddToDatabaseRepositoryShared.GetAlbumArtistSortOrderOpt(album.AlbumId, albums, _databaseHelpers, addedFiles, _generalSettings);
                     var albumSubtitle = AddToDatabaseRepositoryShared.GetAlbumSubtitle(album.AlbumId, addedFiles);
-                    _albumSummaryUpdater.UpdateAlbumSummaryById(album.AlbumId, album.AddedDate, true, 0, Connection.DatabaseConnection, albumArtist, albumArtistSortOrder, isVariousArtists, albumSubtitle);
+                    await _albumSummaryUpdater.UpdateAlbumSummaryByIdAsync(album.AlbumId, album.AddedDate, true, 0, Connection, albumArtist, albumArtistSortOrder, isVariousArtists, albumSubtitle);
                 }
                 else
                 {
-                    _albumSummaryUpdater.UpdateAlbumSummaryById(album.AlbumId, null, false, 0, Connection.DatabaseConnection);
+                    await _albumSummaryUpdater.UpdateAlbumSummaryByIdAsync(album.AlbumId, null, false, 0, Connection);
                 }
             }
 

@@ -27,7 +27,7 @@ using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using FileSystemHelper = Helium.Core.Utils.FileSystemHelper;
 namespace Helium.Dal.Core.Repositories
 {
-    public class UpdateDetailRepository : RepositoryBase, IUpdateDetailRepository
+    public class UpdateDetailRepository : RepositoryBase, IUpdateDetailRepository, Helium.Dal.Core.Abstractions.Interfaces.IUpdateDetailRepository
     {
         #region class variables
         // common
@@ -1421,6 +1421,125 @@ namespace Helium.Dal.Core.Repositories
             await _artistUpdater.PopulateArtistRatings();
             await _artistUpdater.UpdateArtistTable(null, false);
         }
+
+        #region async forms (Helium.Dal.Core.Abstractions.Interfaces.IUpdateDetailRepository)
+
+        public Task CreateGenreEntriesAsync()
+        {
+            CreateGenreEntries();
+            return Task.CompletedTask;
+        }
+
+        public Task CreateLabelEntriesAsync()
+        {
+            CreateLabelEntries();
+            return Task.CompletedTask;
+        }
+
+        public Task AddRatingsAsync()
+        {
+            AddRatings();
+            return Task.CompletedTask;
+        }
+
+        public Task UpdateAlbumNamesForAffectedAlbumsAsync()
+        {
+            UpdateAlbumNamesForAffectedAlbums();
+            return Task.CompletedTask;
+        }
+
+        public Task UpdateAffectedAlbumsAsync()
+        {
+            UpdateAffectedAlbums();
+            return Task.CompletedTask;
+        }
+
+        public Task UpdateAffectedArtistsAsync(int detailId)
+        {
+            UpdateAffectedArtists(detailId);
+            return Task.CompletedTask;
+        }
+
+        public Task UpdateAffectedArtistsFromSubtrackAsync(int detailId)
+        {
+            UpdateAffectedArtistsFromSubtrack(detailId);
+            return Task.CompletedTask;
+        }
+
+        public Task UpdateItemByFilenameAsync(string fullFilename)
+        {
+            UpdateItemByFilename(fullFilename);
+            return Task.CompletedTask;
+        }
+
+        public Task AddFoundPicturesAsync()
+        {
+            AddFoundPictures();
+            return Task.CompletedTask;
+        }
+
+        public Task DeleteBoundGenresAndLabelsAsync()
+        {
+            DeleteBoundGenresAndLabels();
+            return Task.CompletedTask;
+        }
+
+        public Task HousekeepGenresAndLabelsAsync()
+        {
+            HousekeepGenresAndLabels();
+            return Task.CompletedTask;
+        }
+
+        public Task RemoveTracksInBatchAsync(List<int> idList)
+        {
+            RemoveTracksInBatch(idList);
+            return Task.CompletedTask;
+        }
+
+        public Task DeleteMultipleArtistsAsync(int detailId)
+        {
+            DeleteMultipleArtists(detailId);
+            return Task.CompletedTask;
+        }
+
+        public Task UpdateAffectedAlbumsAsync(IEnumerable<int> albumIds)
+        {
+            UpdateAffectedAlbums(albumIds);
+            return Task.CompletedTask;
+        }
+
+        public Task EnsureAlbumArtistsAsync()
+        {
+            EnsureAlbumArtists();
+            return Task.CompletedTask;
+        }
+
+        public Task AddAlbumsCrossArtistsAsync()
+        {
+            AddAlbumsCrossArtists();
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// bitsPerSample and tags are read from the cached file itself here.
+        /// </summary>
+        public Task UpdateItemByCacheAsync(string cacheFile, string fullFilename, int detailId, Func<string, int> getArtistIdFunc, int bitsPerSample, byte tags, bool updateArtists = true)
+        {
+            UpdateItemByCache(cacheFile, fullFilename, detailId, updateArtists);
+            return Task.CompletedTask;
+        }
+
+        public Task<HashSet<string>> GetAffectedArtistsAsync(int detailId)
+        {
+            return Task.FromResult(GetAffectedArtists(detailId));
+        }
+
+        public Task<string> GetAlbumArtistFromDetailAsync(int albumId, IDbConnection con, DatabaseTypes databaseType)
+        {
+            return Task.FromResult(GetAlbumArtistFromDetail(albumId, con, databaseType));
+        }
+
+        #endregion
 
         /// <summary>
         /// The form the current interface names; artist names are bound to ids later by the

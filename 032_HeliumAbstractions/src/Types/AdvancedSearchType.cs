@@ -20,5 +20,6 @@ namespace Helium.Abstractions.Types
         ClosePara,
         FileType,
         Date,
+        Temperature,
     }
 }

@@ -22,6 +22,10 @@ public class NetworkUtils {
         if (ip.Address.AddressFamily != AddressFamily.InterNetwork ||
             IPAddress.IsLoopback(ip.Address))
           continue;
+        // DNS eligibility and prefix origin are Windows-only facts; elsewhere the first address
+        // found is used
+        if (!OperatingSystem.IsWindows())
+          return ip.Address.ToString();
         // DnsEligible network addresses are preferred
         if (!ip.IsDnsEligible) {
           if (adapterAddress == null) {

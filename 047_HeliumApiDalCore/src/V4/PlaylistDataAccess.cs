@@ -14,7 +14,7 @@ using IPlaylistDataAccess = Helium.Api.Models.V4.Interfaces.Data.IPlaylistDataAc
 
 namespace Helium.Api.Dal.Core.V4
 {
-    public class PlaylistDataAccess : IPlaylistDataAccess
+    public class PlaylistDataAccess : IPlaylistDataAccess, Models.Interfaces.Data.IPlaylistDataAccess
     {
         private IDataAccessBase dataAccessBase;
         private IHeliumUser heliumUser;

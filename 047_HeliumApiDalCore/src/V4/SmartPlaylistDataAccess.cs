@@ -12,7 +12,7 @@ using Streamer.Models.Api;
 namespace Helium.Api.Dal.Core.V4
 {
 	/// <inheritdoc/>
-	public class SmartPlaylistDataAccess : ISmartPlaylistDataAccess
+	public class SmartPlaylistDataAccess : ISmartPlaylistDataAccess, Models.Interfaces.Data.ISmartPlaylistDataAccess
 	{
 		private readonly IRepositoryBase _dataAccess;
 		private readonly IHeliumUser _heliumUser;

@@ -17,7 +17,7 @@ namespace Helium.Api.Dal.Core.V4
     /// Data access for user accounts; every query text comes from UserDataAccessSql and runs
     /// through the injected IDataAccessBase.
     /// </summary>
-    public class UserDataAccess : IUserDataAccess
+    public class UserDataAccess : IUserDataAccess, Models.Interfaces.Data.IUserDataAccess
     {
         #region private Properties
 

@@ -14,7 +14,7 @@ namespace Remote.Api
             Console.WriteLine($@"Address: http://{NetworkUtils.GetLocalIpAddress()}");
             // ProductScope is assigned before the host builder is created, so it is already set
             // when CreateDefault runs.
-            ApiGlobals.ProductScope = ProductScope.HeliumRemote;
+            ApiGlobals.ProductScope = ProductScope.Remote;
             var builder = StreamerHostBuilder.CreateDefault(args);
             // The port is printed only after CreateDefault, keeping this order of steps.
             Console.WriteLine($"Port: {ApiGlobals.Port}");

@@ -17,8 +17,16 @@ namespace Helium.Dal.Core.Repositories.Base
     /// The members the current repositories (049 App/Dal, 047, 045) call: async and parameterised
     /// execution on the shared, a new or a given connection, and the static reader helpers.
     /// </summary>
-    public partial class RepositoryBase
+    public partial class RepositoryBase : IDisposable
     {
+        /// <summary>
+        /// Releases the shared Connection; callers hold repositories in using blocks.
+        /// </summary>
+        public virtual void Dispose()
+        {
+            Connection?.Dispose();
+        }
+
         public RepositoryBase(IConnection connection, IImLog log, IExtendedLogging extendedLogging,
             IConnectionProps connectionProps, IFromGenerator fromGenerator)
         {
@@ -105,6 +113,24 @@ namespace Helium.Dal.Core.Repositories.Base
         {
             var command = CreateCommand(query, con.DatabaseConnection, con.DatabaseType, dbParameters, null);
             return command.ExecuteReader();
+        }
+
+        /// <summary>
+        /// Runs on the given provider connection, which is opened if closed.
+        /// </summary>
+        public DbDataReader ExecuteReaderUsingParams(string query, IDbConnection con, IEnumerable<DatabaseParameter> dbParameters, DatabaseTypes type)
+        {
+            var command = CreateCommand(query, con, type, dbParameters, null);
+            return command.ExecuteReader();
+        }
+
+        /// <summary>
+        /// A command with its parameters bound, for callers that run it repeatedly with new values
+        /// (ParameterHelper.UpdateCommandParameters).
+        /// </summary>
+        public Task<DbCommand> GetDbCommandAsync(string query, IConnection con, IEnumerable<DatabaseParameter> dbParameters, IDbTransaction transaction)
+        {
+            return Task.FromResult(CreateCommand(query, con.DatabaseConnection, con.DatabaseType, dbParameters, transaction));
         }
 
         public async Task<DbDataReader> ExecuteReaderAsync(string query, IConnection con,

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.Linq;
 using Helium.Api.Models.Entities.Request;
+using Helium.Api.Common.Ai.Tools;
 using Helium.Api.Models.Interfaces.Services;
 
 namespace Helium.Api.Common.Ai;

@@ -4,7 +4,8 @@ using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Helpers;
 using Helium.Api.Configuration;
 using Helium.Api.Dal.Core;
-using Helium.Api.Dal.Core.Base;
+using Helium.Api.Dal.Core.V4;
+using Helium.Api.Dal.Core.V4.Base;
 using Helium.Api.Logic.Cache;
 using Helium.Api.Logic.Image;
 using Helium.Api.Logic.Services;
@@ -13,12 +14,11 @@ using Helium.Api.Models.Interfaces.Cache;
 using Helium.Api.Models.Interfaces.Data;
 using Helium.Api.Models.Interfaces.Services;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
-using Helium.Api.Models.Settings;
+using Helium.Api.Models.V4.Settings;
 using Helium.Api.Models.Types;
 using Helium.Dal.Core.Abstractions.Interfaces;
 
 using ImLicenseManager;
-using ImLicenseManager.Interfaces;
 
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;

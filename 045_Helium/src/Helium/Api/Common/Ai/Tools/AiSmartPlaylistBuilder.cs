@@ -66,12 +66,12 @@ public static class AiSmartPlaylistBuilder
     private static readonly AdvancedSearchField BpmField = Numeric("BPM", "tbldetail.bpm");
     private static readonly AdvancedSearchField RatingField = new()
     {
-        Name = "Rating", DbField = "tblrating.rating", FieldType = AdvancedSearchType.rating,
+        Name = "Rating", DbField = "tblrating.rating", FieldType = AdvancedSearchType.Rating,
     };
 
     private static readonly AdvancedSearchField TemperatureField = new()
     {
-        Name = "Temperature", DbField = "tbldetail.temperature", FieldType = AdvancedSearchType.temperature,
+        Name = "Temperature", DbField = "tbldetail.temperature", FieldType = AdvancedSearchType.Temperature,
     };
     private static readonly AdvancedSearchField FavouriteTrackField = Boolean("Is favourite track", "tblrating.isfavourite");
     private static readonly AdvancedSearchField FavouriteArtistField = Boolean("Is favourite artist", "tblartistrating.isfavourite");
@@ -101,7 +101,7 @@ public static class AiSmartPlaylistBuilder
             {
                 AdvancedSearchField = RatingField,
                 ExpressionCombineField = And(),
-                RatingOperator = new RatingArgumentField { Operator = RatingOperators.Between },
+                RatingOperator = new RatingArgumentField { Operator = RatingOperators.IsInTheRange },
                 RatingParam1 = exact,
                 RatingParam2 = exact,
             });
@@ -110,12 +110,12 @@ public static class AiSmartPlaylistBuilder
         // Temperature is a 0-10 integer; each supplied bound becomes its own clause.
         if (criteria.TemperatureMin.HasValue)
         {
-            holders.Add(TemperatureHolder(TemperatureOperators.GreaterThanOrEqual, criteria.TemperatureMin.Value));
+            holders.Add(TemperatureHolder(TemperatureOperators.IsAtLeast, criteria.TemperatureMin.Value));
         }
 
         if (criteria.TemperatureMax.HasValue)
         {
-            holders.Add(TemperatureHolder(TemperatureOperators.LessThanOrEqual, criteria.TemperatureMax.Value));
+            holders.Add(TemperatureHolder(TemperatureOperators.IsAtMost, criteria.TemperatureMax.Value));
         }
 
         AddIsTrue(holders, FavouriteTrackField, criteria.FavouriteTracks);
@@ -156,7 +156,7 @@ public static class AiSmartPlaylistBuilder
         {
             UseLimitor = maxTracks.HasValue,
             Number = maxTracks ?? DefaultLimitNumber,
-            LimitToType = LimitToType.Tracks,
+            LimitToType = LimitToType.Songs,
             LimitToSelectedByType = sel
         };
 
@@ -199,12 +199,12 @@ public static class AiSmartPlaylistBuilder
             return;
         }
 
-        // No value is set here; the clause relies on the Equal operator alone to mean "is true".
+        // No value is set here; the clause relies on the True operator alone to mean "is true".
         holders.Add(new AdvancedSearchFieldHolder
         {
             AdvancedSearchField = field,
             ExpressionCombineField = And(),
-            BoolOperator = new BoolArgumentField { Operator = BoolOperators.Equal },
+            BoolOperator = new BoolArgumentField { Operator = BoolOperators.True },
         });
     }
 
@@ -224,10 +224,10 @@ public static class AiSmartPlaylistBuilder
         var (op, a, b) = (from, to) switch
         {
             (var f, var t) when f is not null && t is not null =>
-            (ValueOperators.Between, Math.Min(f.Value, t.Value), Math.Max(f.Value, t.Value)),
+            (ValueOperators.IsInTheRange, Math.Min(f.Value, t.Value), Math.Max(f.Value, t.Value)),
 
-            (var f, null) => (ValueOperators.GreaterThanOrEqual, f!.Value, f.Value),
-            (null, var t) => (ValueOperators.LessThanOrEqual, t!.Value, t.Value),
+            (var f, null) => (ValueOperators.IsAtLeast, f!.Value, f.Value),
+            (null, var t) => (ValueOperators.IsAtMost, t!.Value, t.Value),
 
             _ => throw new InvalidOperationException(),
         };
@@ -249,11 +249,11 @@ public static class AiSmartPlaylistBuilder
         new() { Name = "AND", CombineType = ExpressionCombineType.And };
 
     private static AdvancedSearchField Textual(string name, string dbField) =>
-        new() { Name = name, DbField = dbField, FieldType = AdvancedSearchType.textual };
+        new() { Name = name, DbField = dbField, FieldType = AdvancedSearchType.Textual };
 
     private static AdvancedSearchField Boolean(string name, string dbField) =>
-        new() { Name = name, DbField = dbField, FieldType = AdvancedSearchType.boolean };
+        new() { Name = name, DbField = dbField, FieldType = AdvancedSearchType.Boolean };
 
     private static AdvancedSearchField Numeric(string name, string dbField) =>
-        new() { Name = name, DbField = dbField, FieldType = AdvancedSearchType.numerical };
+        new() { Name = name, DbField = dbField, FieldType = AdvancedSearchType.Numeric };
 }

@@ -78,12 +78,12 @@ public sealed record AiTrackCriteria
     /// <summary>Only tracks featuring any of these artist ids (from a previous lookup in this chat).</summary>
     public IReadOnlySet<int>? ArtistIds
     {
-        get; init;
+        get; set;
     }
     /// <summary>Only these track ids (e.g. to filter the tracks shown on the active view).</summary>
     public IReadOnlySet<int>? AddedTrackIds
     {
-        get; init;
+        get; set;
     }
     /// <summary>Exact User Temperature level (0 = unset).</summary>
     public int? TemperatureLevel

@@ -74,7 +74,7 @@ public class AiController(
             // A second message while a reply is still in progress yields 409 rather than queuing.
             return Conflict(ex.Message);
         }
-        catch (Models.Exceptions.NotFoundException)
+        catch (Helium.Api.Models.Exceptions.NotFoundException)
         {
             return NotFound();
         }

@@ -120,7 +120,8 @@ public static class ServiceComposition
         services.AddHttpContextAccessor();
 
         // Add controllers, including those of the api host assembly
-        services.AddControllers().AddApplicationPart(typeof(ApiHost).Assembly);
+        services.AddControllers().AddApplicationPart(typeof(ApiHost).Assembly)
+            .ConfigureApplicationPartManager(manager => manager.FeatureProviders.Add(new ApiHostControllerFeatureProvider()));
         
         // Add SignalR
         services.AddSignalR();

@@ -2,9 +2,9 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Streamer.Api.Controllers.Api.v2.Base;
-using Streamer.Api.Infrastructure;
-using Streamer.Api.Models.Request;
-using Streamer.Api.Models.Response;
+using Helium.Api.Common.Infrastructure;
+using Helium.Api.Common.Models.Request;
+using Helium.Api.Common.Models.Response;
 using Helium.Api.Models.Interfaces.Services;
 
 namespace Streamer.Api.Controllers.Api.v2

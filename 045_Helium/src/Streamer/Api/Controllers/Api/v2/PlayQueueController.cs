@@ -43,7 +43,7 @@ namespace Streamer.Api.Controllers.Api.v2
 
         [Route("update")]
         [HttpPost]
-        public IActionResult Update([FromBody] System.Collections.Generic.List<Streamer.Models.Entities.PlayQueueEntry> entries)
+        public IActionResult Update([FromBody] System.Collections.Generic.List<Helium.Api.Models.Entities.PlayQueueEntry> entries)
         {
             try
             {

@@ -1,11 +1,11 @@
 using Streamer.Api.Controllers.Api.v4.Base;
-using Streamer.Api.Infrastructure;
+using Helium.Api.Common.Infrastructure;
 using Helium.Api.Models.Entities;
 using Helium.Api.Models.Interfaces.Services;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Abstractions.Interfaces;
-using Streamer.Api.Models.Request;
-using Streamer.Api.Models.Response;
+using Helium.Api.Common.Models.Request;
+using Helium.Api.Common.Models.Response;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 

@@ -1,9 +1,9 @@
 using Helium.Api.Models.Interfaces.Services;
-using Streamer.Api.Models.Request;
+using Helium.Api.Common.Models.Request;
 using System;
 using System.Linq;
-using Streamer.Api.Infrastructure;
-using Streamer.Api.Models.Response;
+using Helium.Api.Common.Infrastructure;
+using Helium.Api.Common.Models.Response;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
@@ -101,10 +101,10 @@ namespace Streamer.Api.Controllers.Api.v4
             AddToLog("RemoteToken");
             if (ValidKey(authKey))
             {
-                var user = new Streamer.Models.Entities.User
+                var user = new Helium.Api.Models.Entities.User
                 {
-                    Id = Helium.Api.Models.ApiGlobals.RemoteUserId,
-                    Username = Helium.Api.Models.ApiGlobals.RemoteUserName
+                    Id = Helium.Api.Utils.ApiGlobals.RemoteUserId,
+                    Username = Helium.Api.Utils.ApiGlobals.RemoteUserName
                 };
 
                 var token = TokenAuthentication.Instance.GenerateTokenForUser(user);

@@ -43,8 +43,8 @@ namespace Helium.Api.Common.Controllers.v5.Base
         }
 
         /// <summary>
-        /// Premium-only features answer 402 (as the AI status does), missing items 404 and actions
-        /// the user may not take 403; anything else goes on to the exception filter.
+        /// Premium-only features answer 402 (as the AI status does), missing items 404 and refused credentials or
+        /// actions the user may not take 401; anything else goes on to the exception filter.
         /// </summary>
         private IActionResult? Refusal(Exception ex)
         {
@@ -55,7 +55,7 @@ namespace Helium.Api.Common.Controllers.v5.Base
                 case NotFoundException:
                     return NotFound(ex.Message);
                 case UnauthorizedAccessException:
-                    return StatusCode(StatusCodes.Status403Forbidden, ex.Message);
+                    return StatusCode(StatusCodes.Status401Unauthorized, ex.Message);
                 default:
                     return null;
             }

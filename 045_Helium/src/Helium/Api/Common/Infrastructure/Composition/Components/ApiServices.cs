@@ -3,7 +3,6 @@ using Helium.Abstractions.Interfaces.Helpers;
 using Helium.Api.Common.Hubs;
 using Helium.Api.Configuration;
 using Helium.Api.Dal.Core;
-using Helium.Api.Dal.Core.Base;
 using Helium.Api.Logic.Audio;
 using Helium.Api.Logic.Cache;
 using Helium.Api.Logic.External;
@@ -17,18 +16,15 @@ using Helium.Api.Models.Interfaces.Cache;
 using Helium.Api.Models.Interfaces.Data;
 using Helium.Api.Models.Interfaces.Services;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
-using Helium.Api.Models.Settings;
 using Helium.Api.Models.Types;
 using Helium.Api.Models.ViewModels;
 using Helium.Api.Utils.Helpers;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Repositories.AutoEnqueue;
 using Helium.Api.Common.Models;
-using WeltaVan;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Helpers;
 using ImLicenseManager;
-using ImLicenseManager.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 using Streamer.Models.Api;
 
@@ -45,7 +41,7 @@ public static class ApiServices
     public static void RegisterApiServices(this IServiceCollection services, ApiConfiguration apiConfiguration)
     {
         services.AddSingleton<IConnectionProps, ApiConnectionProps>();
-        services.AddTransient<IConnectionData>(c => apiConfiguration);
+        services.AddTransient<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>(c => apiConfiguration);
         services.AddTransient<IApiConfiguration>(c => apiConfiguration);
         
         //Helpers
@@ -80,7 +76,7 @@ public static class ApiServices
         services.AddTransient<IExtendedLogging, ExtendedLogging>();
 
         // Data Access Layer
-        services.AddTransient<IConnection, Connection>();
+        services.AddTransient<Helium.Dal.Core.Abstractions.Interfaces.IConnection, Connection>();
         services.AddScoped<IDataAccessBase, DataAccessBase>();
         services.AddScoped<IGeneralDataAccess, GeneralDataAccess>();
         services.AddScoped<ISettingsDataAccess, SettingsDataAccess>();
@@ -159,6 +155,7 @@ public static class ApiServices
         services.AddSingleton<IExtractArtistSettings, ExtractArtistSettings>();
         services.AddSingleton<IPlatformProvider, PlatformProvider>();
         
+        services.AddTransient<IVfxShaderService, VfxShaderService>();
         services.AddTransient<ILetterService, LetterService>();
         services.AddTransient<IVolumeService, VolumeService>();
 

@@ -9,8 +9,6 @@ using Helium.Api.Models.V4.ViewModels;
 using Helium.Api.Logic.V4.Cache;
 using Helium.Api.Logic.V4.External;
 using Helium.Api.Logic.V4.Helpers;
-using Helium.Api.Logic.V4.Image;
-using Helium.Api.Logic.V4.Infrastructure;
 using Helium.Api.Logic.V4.Services;
 using Helium.Api.Logic.V4.Audio;
 
@@ -52,7 +50,7 @@ namespace Helium.Api.Common.Infrastructure.Composition.Components
             services.AddTransient<IAlbumsCache, AlbumsCache>();
             services.AddTransient<ILanguage, Logic.V4.Services.Language>();
             services.AddTransient<IAlbumCollectionService, AlbumCollectionService>();
-            services.AddTransient<Models.V4.Interfaces.Services.IImageService, Logic.V4.Image.ImageService>();
+            services.AddTransient<Helium.Api.Models.V4.Interfaces.Services.IImageService, Logic.V4.Image.ImageService>();
             services.AddTransient<IFolderService, FolderService>();
             services.AddTransient<IGenreService, GenreService>();
             services.AddTransient<IExceptionLess, ExceptionLess>();

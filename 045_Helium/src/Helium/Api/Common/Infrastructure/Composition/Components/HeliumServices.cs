@@ -45,10 +45,10 @@ namespace Helium.Api.Common.Infrastructure.Composition.Components
             services.AddTransient<IImagePathHelper, ImagePathHelper>();
             services.AddTransient<IAlbumHandlingHelpers, AlbumHandlingHelpers>();
             services.AddSingleton<IUserManager, UserManager>();
-            services.AddSingleton<IPasswordProvider, PasswordProvider>();
+            services.AddSingleton<IPasswordProvider, Helium.Core.Utils.PasswordProvider>();
             services.AddSingleton<IExtractArtistHelper, ExtractArtistHelper>();
             services.AddSingleton<IExtractArtistListHandler, ExtractArtistListHandler>();
-            services.AddSingleton<IFromGenerator, FromGenerator>();
+            services.AddSingleton<IFromGenerator, Helium.Core.Utils.FromGenerator>();
             services.AddTransient<ITagToString, Helium.TagToString.TagToString>();
             services.AddSingleton<INeonTrackTemplateStringParser, NeonTrackTemplateStringParser>();
             services.AddSingleton<INeonAlbumTemplateStringParser, NeonAlbumTemplateStringParser>();
