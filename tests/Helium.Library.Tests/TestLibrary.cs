@@ -150,7 +150,7 @@ namespace Helium.Library.Tests
 
             var databaseHelpers = new DatabaseHelpers(null);
             using (var repository = new CreateDatabaseRepository(
-                       new CreateDatabaseHelper(databaseHelpers) { DatabaseType = DatabaseTypes.SQLite },
+                       new CreateDatabaseHelper(databaseHelpers) { DatabaseType = ConnectionData.DatabaseType },
                        databaseHelpers, new TestLogging(), Props, null, null))
             {
                 repository.CreateDatabase(ConnectionData, false);
@@ -190,7 +190,7 @@ namespace Helium.Library.Tests
             var add = new AddToDatabaseRepository(connection, Log, extendedLogging, databaseHelpers, artistDatabaseHelpers, updateDatabase,
                 artistUpdater, albumSummary, Factory, TagSettings, Settings, UserManager, pictureManager);
             var updateDetail = new UpdateDetailRepository(connection, Log, updateDatabase, albumSummary, TagSettings, Settings, databaseHelpers,
-                artistUpdater, UserManager, pictureManager, pictureCacheHelper, Factory, artistDatabaseHelpers, currentUser, extendedLogging);
+                artistUpdater, UserManager, pictureManager, pictureCacheHelper, Factory, artistDatabaseHelpers, currentUser, updateDatabase, extendedLogging);
             var update = new UpdateLibraryRepository(connection, Log, updateDetail, updateDatabase, databaseHelpers, artistDatabaseHelpers,
                 Settings, albumSummary, extendedLogging);
             return (add, update);

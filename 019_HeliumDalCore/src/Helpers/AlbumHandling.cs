@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
-using Helium.Utils;
+using Helium.Core.Utils;
 
 namespace Helium.Dal.Core.Helpers
 {
@@ -13,11 +13,11 @@ namespace Helium.Dal.Core.Helpers
     /// </summary>
     public class AlbumHandling
     {
-        private readonly ILog _log;
+        private readonly IImLog _log;
 
         private readonly IAlbumHandlingHelpers _albumHandlingHelpers;
 
-        public AlbumHandling(ILog log, IAlbumHandlingHelpers albumHandlingHelpers)
+        public AlbumHandling(IImLog log, IAlbumHandlingHelpers albumHandlingHelpers)
         {
             _log = log;
             _albumHandlingHelpers = albumHandlingHelpers;
@@ -466,7 +466,7 @@ namespace Helium.Dal.Core.Helpers
                 // path, or at the original path, become Updated and take over the existing album
                 // id. The existing item is then dropped.
                 var trailAlbums =
-                    albums.Select(x => x).Where(x => ((x.AlbumState == AlbumState.Existing))).ToList();
+                    albums.Select(x => x).Where(x => ((x.AlbumState == AlbumState.Unchanged))).ToList();
 
                 foreach (var album in newAlbums)
                 {

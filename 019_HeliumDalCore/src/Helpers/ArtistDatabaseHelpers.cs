@@ -21,7 +21,7 @@ namespace Helium.Dal.Core.Helpers
     {
         #region Private Members
 
-        private readonly IDatabaseHelpers _databaseHelpers;
+        private readonly Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers _databaseHelpers;
 
         #endregion Private Members
 
@@ -43,7 +43,7 @@ namespace Helium.Dal.Core.Helpers
 
         #region Constructor
 
-        public ArtistDatabaseHelpers( IDatabaseHelpers databaseHelpers )
+        public ArtistDatabaseHelpers( Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers databaseHelpers )
         {
             _databaseHelpers = databaseHelpers;
 

@@ -20,7 +20,7 @@ namespace Helium.Dal.Core.Repositories
     public class AlbumSummaryUpdaterRepository : RepositoryBase, IAlbumSummaryUpdaterRepository, Helium.Dal.Core.Abstractions.Interfaces.IAlbumSummaryUpdaterRepository
     {
         private readonly IConnection _connection;
-        private readonly IDatabaseHelpers _databaseHelpers;
+        private readonly Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers _databaseHelpers;
         private readonly ICurrentUser _currentUser;
         private readonly IGeneralSettings _generalSettings;
 
@@ -52,7 +52,7 @@ namespace Helium.Dal.Core.Repositories
         private const int SDBID_ALBUM_VERSION = 20;
 
         public AlbumSummaryUpdaterRepository(IConnection connection,
-                                IDatabaseHelpers databaseHelpers,
+                                Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers databaseHelpers,
                                 ICurrentUser currentUser,
                                 IGeneralSettings generalSettings,
                                 IImLog log,

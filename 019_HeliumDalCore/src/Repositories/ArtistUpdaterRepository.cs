@@ -21,11 +21,11 @@ namespace Helium.Dal.Core.Repositories
 	public class ArtistUpdaterRepository : RepositoryBase, IArtistUpdaterRepository, Helium.Dal.Core.Abstractions.Interfaces.IArtistUpdaterRepository
 	{
 		private readonly IPictureCacheHelper _pictureCacheHelper;
-		private readonly IArtistDatabaseHelpers _artistDatabaseHelpers;
+		private readonly Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers _artistDatabaseHelpers;
 		private readonly IUserManager _userManager;
 		private readonly IGeneralSettings _generalSettings;
 		private readonly ICurrentUser _currentUser;
-		private readonly IDatabaseHelpers _databaseHelpers;
+		private readonly Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers _databaseHelpers;
 		private const int MaxArtistsCount = 500;
 		/// <summary>
 		/// Name to picture path map handed to UpdateArtistTable; stays null until that runs, and
@@ -119,7 +119,7 @@ namespace Helium.Dal.Core.Repositories
 
 		public HashSet<int> UpdatedArtistIds { get; } = new HashSet<int>();
 		private readonly List<RatingHelper> _artistRatingList = new List<RatingHelper>();
-		public ArtistUpdaterRepository(IConnection connection,IImLog log, IPictureCacheHelper pictureCacheHelper, IArtistDatabaseHelpers artistDatabaseHelpers, IUserManager userManager, IGeneralSettings generalSettings, ICurrentUser currentUser, IDatabaseHelpers databaseHelpers, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
+		public ArtistUpdaterRepository(IConnection connection,IImLog log, IPictureCacheHelper pictureCacheHelper, Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers artistDatabaseHelpers, IUserManager userManager, IGeneralSettings generalSettings, ICurrentUser currentUser, Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers databaseHelpers, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
 		{
 			_pictureCacheHelper = pictureCacheHelper;
 			_artistDatabaseHelpers = artistDatabaseHelpers;

@@ -19,14 +19,14 @@ using System.Threading.Tasks;
 using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 namespace Helium.Dal.Core.Repositories
 {
-    public class UpdateDatabaseRepository : RepositoryBase, IUpdateDatabaseRepository, Helium.Dal.Core.Abstractions.Interfaces.IUpdateDatabaseRepository
+    public class UpdateDatabaseRepository : RepositoryBase, IUpdateDatabaseRepository, Helium.Dal.Core.Abstractions.Interfaces.IUpdateDatabaseRepository, Helium.Dal.Core.Types.IGenericSubtrackDataSetter
     {
-        private readonly IDatabaseHelpers _databaseHelpers;
+        private readonly Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers _databaseHelpers;
         private readonly Helium.Dal.Core.Abstractions.Interfaces.IGenreRepository _genreRepository;
-        private readonly ILabelRepository _labelRepository;
+        private readonly Helium.Dal.Core.Abstractions.Interfaces.ILabelRepository _labelRepository;
 
-        public UpdateDatabaseRepository(IConnection connection, IImLog log, IDatabaseHelpers databaseHelpers,
-            Helium.Dal.Core.Abstractions.Interfaces.IGenreRepository genreRepository, ILabelRepository labelRepository, IExtendedLogging extendedLogging)
+        public UpdateDatabaseRepository(IConnection connection, IImLog log, Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers databaseHelpers,
+            Helium.Dal.Core.Abstractions.Interfaces.IGenreRepository genreRepository, Helium.Dal.Core.Abstractions.Interfaces.ILabelRepository labelRepository, IExtendedLogging extendedLogging)
             : base(connection, log, extendedLogging)
         {
             _databaseHelpers = databaseHelpers;
@@ -46,7 +46,7 @@ namespace Helium.Dal.Core.Repositories
 
         public void ResetLabelManager()
         {
-            _labelRepository.Populate();
+            _labelRepository.PopulateAsync().GetAwaiter().GetResult();
         }
 
         public Task ResetGenreManagerAsync()

@@ -32,17 +32,18 @@ namespace Helium.Dal.Core.Repositories
         #region class variables
         // common
         private readonly IConnection _connection;
-        private readonly IUpdateDatabaseRepository _updateDatabaseRepository;
-        private readonly IAlbumSummaryUpdaterRepository _albumSummaryUpdater;
+        private readonly Helium.Dal.Core.Abstractions.Interfaces.IUpdateDatabaseRepository _updateDatabaseRepository;
+        private readonly Helium.Dal.Core.Types.IGenericSubtrackDataSetter _genericSubtrackDataSetter;
+        private readonly Helium.Dal.Core.Abstractions.Interfaces.IAlbumSummaryUpdaterRepository _albumSummaryUpdater;
         private readonly IIMTagSettings _tagSettings;
         private readonly IGeneralSettings _generalSettings;
-        private readonly IDatabaseHelpers _databaseHelpers;
-        private readonly IArtistUpdaterRepository _artistUpdater;
+        private readonly Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers _databaseHelpers;
+        private readonly Helium.Dal.Core.Abstractions.Interfaces.IArtistUpdaterRepository _artistUpdater;
         private readonly IUserManager _userManager;
         private readonly IPictureManager _pictureManager;
         private readonly IPictureCacheHelper _pictureCacheHelper;
         private readonly IIMAudioFileFactory _audioFileFactory;
-        private readonly IArtistDatabaseHelpers _artistDatabaseHelpers;
+        private readonly Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers _artistDatabaseHelpers;
         private readonly List<AddFileItem> _addedFiles = new List<AddFileItem>();
         private readonly ICurrentUser _currentUser;
         public List<AddFileItem> AddedFileItems => _addedFiles;
@@ -132,13 +133,13 @@ namespace Helium.Dal.Core.Repositories
         public HashSet<int> AffectedAlbumIds => new HashSet<int>(_affectedAlbums);
 
         public UpdateDetailRepository(IConnection connection,
-            IImLog log, IUpdateDatabaseRepository updateDatabaseRepository,
-            IAlbumSummaryUpdaterRepository albumSummaryUpdater, IIMTagSettings tagSettings,
-            IGeneralSettings generalSettings, IDatabaseHelpers databaseHelpers,
-            IArtistUpdaterRepository _artistUpdater, IUserManager userManager,
+            IImLog log, Helium.Dal.Core.Abstractions.Interfaces.IUpdateDatabaseRepository updateDatabaseRepository,
+            Helium.Dal.Core.Abstractions.Interfaces.IAlbumSummaryUpdaterRepository albumSummaryUpdater, IIMTagSettings tagSettings,
+            IGeneralSettings generalSettings, Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers databaseHelpers,
+            Helium.Dal.Core.Abstractions.Interfaces.IArtistUpdaterRepository _artistUpdater, IUserManager userManager,
             IPictureManager pictureManager, IPictureCacheHelper pictureCacheHelper,
-            IIMAudioFileFactory audioFileFactory, IArtistDatabaseHelpers artistDatabaseHelpers,
-            ICurrentUser currentUser, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
+            IIMAudioFileFactory audioFileFactory, Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers artistDatabaseHelpers,
+            ICurrentUser currentUser, Helium.Dal.Core.Types.IGenericSubtrackDataSetter genericSubtrackDataSetter, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
         {
             _connection = connection;
             _updateDatabaseRepository = updateDatabaseRepository;
@@ -153,6 +154,7 @@ namespace Helium.Dal.Core.Repositories
             _audioFileFactory = audioFileFactory;
             _artistDatabaseHelpers = artistDatabaseHelpers;
             _currentUser = currentUser;
+            _genericSubtrackDataSetter = genericSubtrackDataSetter;
         }
 
         /// <summary>
@@ -166,17 +168,17 @@ namespace Helium.Dal.Core.Repositories
 
         public void CreateGenreEntries()
         {
-            _updateDatabaseRepository.CreateGenreEntries(_genreDetailList);
+            _updateDatabaseRepository.CreateGenreEntriesAsync(_genreDetailList).GetAwaiter().GetResult();
         }
 
         public void CreateLabelEntries()
         {
-            _updateDatabaseRepository.CreateLabelEntries(_labelDetailList);
+            _updateDatabaseRepository.CreateLabelEntriesAsync(_labelDetailList).GetAwaiter().GetResult();
         }
 
         public void AddRatings()
         {
-            _updateDatabaseRepository.AddRatings(_detailRatingList);
+            _updateDatabaseRepository.AddRatingsAsync(_detailRatingList).GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -284,7 +286,7 @@ namespace Helium.Dal.Core.Repositories
         {
             foreach (var aa in albumIds)
             {
-                _albumSummaryUpdater.UpdateAlbumSummaryById(aa, null, false, 0, null, string.Empty, string.Empty, false, string.Empty);
+                _albumSummaryUpdater.UpdateAlbumSummaryByIdAsync(aa, null, false, 0, Connection, string.Empty, string.Empty, false, string.Empty).GetAwaiter().GetResult();
             }
         }
 
@@ -407,7 +409,7 @@ namespace Helium.Dal.Core.Repositories
                     _multipleArtists.Populate(subtrack.Artist, subtrack.Artist, subtrack.MultipleArtists);
                     var row = dt.NewRow();
 
-                    _updateDatabaseRepository.SetGenericSubtrackData(row, audioFile, subtrack, trackIndex, dt,
+                    _genericSubtrackDataSetter.SetGenericSubtrackData(row, audioFile, subtrack, trackIndex, dt,
                             sm.Subtracks.Count, detailId, _multipleArtists.Count, album, offsetIndex, albumId, parentFile);
 
                     // The offset grows by each subtrack's length, so every subtrack starts where
@@ -455,7 +457,7 @@ namespace Helium.Dal.Core.Repositories
                     }
 
                     // will add multiple artist for detail track
-                    _artistDatabaseHelpers.AddMultipleArtistsToDatabase(addedDetailId, _multipleArtists, Connection);
+                    AddMultipleArtistsToDatabase(addedDetailId);
 
                     _affectedSubtrackIds.Add(addedDetailId);
 
@@ -500,6 +502,16 @@ namespace Helium.Dal.Core.Repositories
             }
 
             return artists;
+        }
+
+        /// <summary>
+        /// Writes the artist links of _multipleArtists for the track now; artists not yet in
+        /// tblArtists get a null id, bound later by the artist updater.
+        /// </summary>
+        private void AddMultipleArtistsToDatabase(int detailId)
+        {
+            _artistDatabaseHelpers.AddMultipleArtistsToDatabaseFromAdd(detailId, _multipleArtists);
+            _artistDatabaseHelpers.CommitChangesAsync((sql, parameters) => ExecNonQueryAsync(sql, parameters)).GetAwaiter().GetResult();
         }
 
         public void DeleteMultipleArtists(int detailId)
@@ -775,7 +787,7 @@ namespace Helium.Dal.Core.Repositories
                 UpdateAffectedArtists(detailId);
 
                 // will add multiple artist for detail track
-                _artistDatabaseHelpers.AddMultipleArtistsToDatabase(detailId, _multipleArtists, Connection);
+                AddMultipleArtistsToDatabase(detailId);
             }
 
             row[64] = _databaseHelpers.FixedString(af.Owner, dt.Columns[64].MaxLength);
@@ -1150,7 +1162,7 @@ namespace Helium.Dal.Core.Repositories
             if (updateArtists)
             {
                 UpdateAffectedArtists(detailId);
-                _artistDatabaseHelpers.AddMultipleArtistsToDatabase(detailId, _multipleArtists, Connection);
+                AddMultipleArtistsToDatabase(detailId);
             }
 
             if (hasSubTracks == 1)

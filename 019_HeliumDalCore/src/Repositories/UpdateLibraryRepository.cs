@@ -24,7 +24,7 @@ namespace Helium.Dal.Core.Repositories
     {
         private readonly IConnection _connection;
         private readonly IUpdateDetailRepository _updateDetailRepository;
-        private readonly IDatabaseHelpers _databaseHelpers;
+        private readonly Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers _databaseHelpers;
         private readonly IArtistDatabaseHelpers _artistDatabaseHelpers;
         private readonly IGeneralSettings _generalSettings;
         private readonly IAlbumSummaryUpdaterRepository _albumSummaryUpdater;
@@ -86,7 +86,7 @@ namespace Helium.Dal.Core.Repositories
             IImLog log,
             IUpdateDetailRepository updateDetailRepository,
             IUpdateDatabaseRepository updateDatabaseRepository,
-            IDatabaseHelpers databaseHelpers,
+            Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers databaseHelpers,
             IArtistDatabaseHelpers artistDatabaseHelpers,
             IGeneralSettings generalSettings,
             IAlbumSummaryUpdaterRepository albumSummaryUpdater,

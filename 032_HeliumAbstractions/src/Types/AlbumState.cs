@@ -8,6 +8,14 @@ namespace Helium.Abstractions.Types
         Unchanged,
         New,
         Modified,
-        Renamed
+        Renamed,
+        /// <summary>
+        /// An album already in the library that files of this add join.
+        /// </summary>
+        Trailing,
+        /// <summary>
+        /// A new album of this add that turned out to be one already in the library (same path).
+        /// </summary>
+        Updated
     }
 }

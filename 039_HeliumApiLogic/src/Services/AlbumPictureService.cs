@@ -7,6 +7,8 @@ using Helium.Api.Models.Interfaces.Data;
 using Helium.Api.Models.Interfaces.Services;
 using Helium.Api.Models.Types;
 using Helium.Downloading.Discogs;
+using DiscogsPlugin;
+using DiscogsPlugin.Types;
 using BrateRix.Abstractions.Entities;
 using SixLabors.ImageSharp;
 using System.Text.Json;

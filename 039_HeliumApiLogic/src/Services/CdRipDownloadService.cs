@@ -307,7 +307,7 @@ namespace Helium.Api.Logic.Services
 
         private static Models.Entities.Response.CdRipReleaseDetail MapReleaseDetail(string source, string releaseId, BrateRix.Abstractions.Entities.PluginAlbumInformation albumInformation, bool hasCoverArt)
         {
-            string discogsAlbumId = GetExternalId(albumInformation.ExternalIds, PluginExternalIds.DiscogsFullAlbumId);
+            string discogsAlbumId = GetExternalId(albumInformation.ExternalIds, PluginExternalIds.DiscogsReleaseId);
             string musicBrainzAlbumId = GetExternalId(albumInformation.ExternalIds, PluginExternalIds.MusicBrainzAlbumId);
 
             List<Models.Entities.Response.CdRipTrackItem> tracks = new();
@@ -315,7 +315,7 @@ namespace Helium.Api.Logic.Services
             // A null track list gives a release with no tracks.
             foreach (BrateRix.Abstractions.Entities.PluginTrackInformation track in albumInformation.TrackList ?? new())
             {
-                string trackDiscogsAlbumId = GetExternalId(track.ExternalIds, PluginExternalIds.DiscogsFullAlbumId);
+                string trackDiscogsAlbumId = GetExternalId(track.ExternalIds, PluginExternalIds.DiscogsReleaseId);
 
                 tracks.Add(new Models.Entities.Response.CdRipTrackItem
                 {

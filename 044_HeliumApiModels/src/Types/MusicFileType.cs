@@ -16,5 +16,6 @@ public enum MusicFileType
     Mpc,
     Wv,
     Wave,
-    WavePack
+    WavePack,
+    Aac
 }

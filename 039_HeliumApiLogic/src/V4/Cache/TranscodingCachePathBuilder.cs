@@ -1,8 +1,8 @@
 using System;
 using System.IO;
-using Helium.Api.Models.V4.Interfaces;
-using Helium.Api.Models.V4.Interfaces.Services;
-using Helium.Api.Models.V4.Types;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Types;
 
 namespace Helium.Api.Logic.V4.Cache
 {

@@ -1,10 +1,10 @@
 #nullable enable
 using Helium.Api.Models.V4;
 using Helium.Api.Models.Entities;
-using Helium.Api.Models.V4.Entities;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.Entities.Request;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Services;
 using System.Linq;
 
 namespace Helium.Api.Logic.V4.Services
@@ -21,7 +21,7 @@ namespace Helium.Api.Logic.V4.Services
             _albumCollectionDataAccess = albumCollectionDataAccess;
         }
 
-        public IEnumerable<Models.V4.Entities.AlbumCollection> GetAll()
+        public IEnumerable<Models.Entities.AlbumCollection> GetAll()
         {
             return _albumCollectionDataAccess.GetAll();
         }

@@ -1,6 +1,6 @@
 using Helium.Api.Models.Entities.Filters;
-using Helium.Api.Models.V4.Interfaces.Services;
-using Helium.Api.Models.V4.ViewModels;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.ViewModels;
 using System.Threading.Tasks;
 
 namespace Helium.Api.Logic.V4.Services
@@ -34,7 +34,7 @@ namespace Helium.Api.Logic.V4.Services
                 PageSize = searchFilter.PageSize
             });
             
-            ArtistsViewModel artistResults = _artistsService.GetAll(new ArtistFilter
+            ArtistsViewModel artistResults = await _artistsService.GetAll(new ArtistFilter
             {
                 FreeText = searchFilter.SearchText,
                 PageSize = searchFilter.PageSize

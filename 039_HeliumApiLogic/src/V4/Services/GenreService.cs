@@ -1,7 +1,7 @@
 using Helium.Api.Models.Entities;
-using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Interfaces.Services;
+using Helium.Api.Models.Entities;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

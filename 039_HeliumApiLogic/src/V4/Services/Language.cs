@@ -1,6 +1,6 @@
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Interfaces.Services;
-using Helium.Api.Models.V4.ViewModels;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.ViewModels;
 using Helium.Api.Utils.Helpers;
 using Newtonsoft.Json;
 using System;

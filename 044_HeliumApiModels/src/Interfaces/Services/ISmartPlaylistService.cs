@@ -11,4 +11,9 @@ public interface ISmartPlaylistService
     SmartPlaylistFolderViewModel GetByFolder(int? folderId = default);
     IEnumerable<SmartPlaylist> GetAll();
     Task<SmartPlaylist> Get(int id);
+
+    /// <summary>
+    /// Stores a new smart playlist with the given rules and returns it with its id.
+    /// </summary>
+    SmartPlaylist Create(string name, Helium.Abstractions.Types.SmartPlaylistContainer filter);
 }

@@ -86,4 +86,9 @@ public interface ITrackService
     /// Updates the stored tags; writing them to the file goes through ITagFileWriteService.
     /// </summary>
     void UpdateTags(UpdateTrackTagsRequest request);
+
+    /// <summary>
+    /// Ids of the tracks added to the library between the two dates, both inclusive.
+    /// </summary>
+    IEnumerable<int> GetIdListByAddedRange(DateOnly from, DateOnly to);
 }

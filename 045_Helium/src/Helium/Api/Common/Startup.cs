@@ -60,7 +60,8 @@ public class Startup
             options.Filters.Add(typeof(DefaultExceptionFilterAttribute));
         });
 
-        services.AddControllers();
+        services.AddControllers()
+                .ConfigureApplicationPartManager(manager => manager.FeatureProviders.Add(new StreamerControllerFeatureProvider()));
         services.AddHttpContextAccessor();
 
         services.AddCors(options =>

@@ -58,9 +58,9 @@ namespace Helium.Api.Common
             // A timestamp in the name gives each run its own log file, for example
             // log-20240131_093000.txt.
             var dateString    = DateTime.Now.ToString("yyyyMMdd_HHmmss");
-            // Path.Combine throws if ProgramData or appName is null, so both must be set before
-            // logging can start.
-            var commonAppData = Environment.GetEnvironmentVariable("ProgramData");
+            // Path.Combine throws if appName is null, so it must be set before logging can start.
+            // The common application data folder is %ProgramData% on Windows, /usr/share elsewhere.
+            var commonAppData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             var logsFilename  = Path.Combine(commonAppData, "Contoso Studio", appName, "logs", $"log-{dateString}.txt");
             
             Log.Logger = new LoggerConfiguration()

@@ -47,13 +47,13 @@ public class StreamerServiceRegistration
 
         services.AddTransient<IHeliumUser, Helium.Api.Common.Models.HeliumUser>();
 
-        services.AddTransient<ILog, Logic.Services.Logging.LogService>();
+        services.AddTransient<IImLog, Logic.Services.Logging.LogService>();
         services.AddTransient<ZalreLia.Abstractions.Interfaces.IImTagLogger, Logic.Services.Logging.LogService>();
 
         services.AddTransient<IBpmCalculator, Logic.Audio.DummyBpmCalculator>();
 
         services.AddSingleton<ITokenAuthentication, TokenAuthentication>();
-        services.AddTransient<WeltaVan.IExtendedLogging, Helium.Api.Models.Types.ExtendedLogging>();
+        services.AddTransient<IExtendedLogging, Helium.Api.Models.V4.Types.ExtendedLogging>();
 
         // Register all Dal services
         services.AddTransient<IConnection, Connection>();

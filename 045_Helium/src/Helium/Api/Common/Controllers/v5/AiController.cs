@@ -3,6 +3,7 @@ using Helium.Api.Common.Ai;
 using Helium.Api.Models;
 using Helium.Api.Models.Interfaces.Services;
 using Helium.Ai;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Streamer.Models.Api;
 

@@ -5,8 +5,8 @@ namespace Helium.Api.Common.Infrastructure.Composition;
 
 /// <summary>
 /// Keeps <see cref="ApiHost"/> to the Helium.Api.Common controllers. The Streamer.Api controllers
-/// compiled into the same assembly claim the same routes and are served by the Remote.Api host
-/// (Startup) only.
+/// claim the same routes and are served by the Remote.Api host (Startup) only; this keeps them out
+/// wherever their assembly is also found as an application part.
 /// </summary>
 public sealed class ApiHostControllerFeatureProvider : IApplicationFeatureProvider<ControllerFeature>
 {

@@ -11,12 +11,17 @@ using Helium.Api.Logic.Image;
 using Helium.Api.Logic.Providers;
 using Helium.Api.Logic.Services;
 using Helium.Api.Logic.Services.Logging;
+using Helium.Api.Logic.V4.Cache;
+using Helium.Api.Logic.V4.Services;
+using Helium.Api.Dal.Core.V4;
+using Helium.Api.Dal.Core.V4.Base;
 using Helium.Api.Models.Interfaces;
 using Helium.Api.Models.Interfaces.Cache;
 using Helium.Api.Models.Interfaces.Data;
 using Helium.Api.Models.Interfaces.Services;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Api.Models.Types;
+using Helium.Api.Models.V4.Settings;
 using Helium.Api.Models.ViewModels;
 using Helium.Api.Utils.Helpers;
 using Helium.Dal.Core.Abstractions.Interfaces;
@@ -73,10 +78,10 @@ public static class ApiServices
         }
 
         services.AddSingleton<ITokenAuthentication, TokenAuthentication>();
-        services.AddTransient<IExtendedLogging, ExtendedLogging>();
+        services.AddTransient<IExtendedLogging, Helium.Api.Models.V4.Types.ExtendedLogging>();
 
         // Data Access Layer
-        services.AddTransient<Helium.Dal.Core.Abstractions.Interfaces.IConnection, Connection>();
+        services.AddTransient<Helium.Dal.Core.Abstractions.Interfaces.IConnection, Helium.Dal.Core.Connection>();
         services.AddScoped<IDataAccessBase, DataAccessBase>();
         services.AddScoped<IGeneralDataAccess, GeneralDataAccess>();
         services.AddScoped<ISettingsDataAccess, SettingsDataAccess>();
@@ -103,7 +108,7 @@ public static class ApiServices
         services.AddTransient<ITagFileWriteService, TagFileWriteService>();
         
         // Logic services
-        services.AddTransient<ICacheProvider, CacheProvider>();
+        services.AddTransient<ICacheProvider, Helium.Api.Logic.Cache.CacheProvider>();
         services.AddTransient<IGenericDataService, GenericDataService>();
         services.AddTransient<IDatabaseService, DatabaseService>();
         services.AddTransient<IYearsService, YearsService>();
@@ -124,7 +129,7 @@ public static class ApiServices
         services.AddTransient<ICountryInsightService, CountryInsightService>();
         services.AddTransient<IExceptionLess, ExceptionLess>();
         services.AddTransient<ISmartPlaylistService, SmartPlaylistService>();
-        services.AddTransient<IStatisticsService, StatisticsService>();
+        services.AddTransient<IStatisticsService, Helium.Api.Logic.Services.StatisticsService>();
         services.AddTransient<ITranscodingService, TranscodingService>();
         services.AddTransient<IAddToDatabaseService, AddToDatabaseService>();
         services.AddTransient<ITranscodingCachePathBuilder, TranscodingCachePathBuilder>();
@@ -171,7 +176,7 @@ public static class ApiServices
         services.AddScoped<IAutoEnqueue, AutoEnqueueRepository>();
         
         // ZalreLia Abstractions
-        services.AddSingleton<ICustomFieldMapper, CustomFieldMapper>();
+        services.AddSingleton<ICustomFieldMapper, ZalreLia.Mocks.CustomFieldMapper>();
         
         
         // Module settings

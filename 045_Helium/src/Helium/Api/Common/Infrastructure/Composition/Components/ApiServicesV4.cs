@@ -11,6 +11,7 @@ using Helium.Api.Logic.V4.External;
 using Helium.Api.Logic.V4.Helpers;
 using Helium.Api.Logic.V4.Services;
 using Helium.Api.Logic.V4.Audio;
+using Helium.Api.Logic.V4.Infrastructure;
 
 namespace Helium.Api.Common.Infrastructure.Composition.Components
 {

@@ -1,0 +1,130 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+using Microsoft.AspNetCore.SignalR.Client;
+
+namespace Helium.ApiHost.Tests;
+
+/// <summary>
+/// Jobs against the API host started as the desktop's RemoteApi starts it (ApiProduct.Helium) on a
+/// new library database: log in, album routes v4 and v5, settings, statistics, handshake, the
+/// remote hub, AI status, /mcp guard and the premium refusals of the refusing licence.
+/// </summary>
+public class DesktopHostTests : IClassFixture<DesktopApiHost>
+{
+    private readonly DesktopApiHost _host;
+
+    public DesktopHostTests(DesktopApiHost host) => _host = host;
+
+    [Fact]
+    public async Task Default_user_logs_in_and_a_wrong_password_is_refused()
+    {
+        string token = await _host.LoginAsync();
+        Assert.False(string.IsNullOrEmpty(token));
+        Assert.Equal(HttpStatusCode.OK, (await _host.GetAsync("api/v2/auth/verify", token)).StatusCode);
+
+        var wrong = await _host.Client.PostAsJsonAsync("api/v2/auth/login", new { username = "Default", password = "wrong" });
+        Assert.Equal(HttpStatusCode.Unauthorized, wrong.StatusCode);
+    }
+
+    [Theory]
+    [InlineData("api/v4/albums")]
+    [InlineData("api/v4/albums/artist/1")]
+    [InlineData("api/v4/artist/albums/1")]
+    [InlineData("api/v4/albums/genre/1")]
+    [InlineData("api/v4/albums/year/2001")]
+    [InlineData("api/v4/albums/label/1")]
+    [InlineData("api/v4/albums/letter/A")]
+    [InlineData("api/v4/albums/collection/1")]
+    [InlineData("api/v4/albums/added/2024-01-01")]
+    [InlineData("api/v4/albums/search/abba")]
+    [InlineData("api/v4/albums/favourites")]
+    [InlineData("api/v5/albums")]
+    [InlineData("api/v5/albums/artist/1")]
+    [InlineData("api/v5/albums/genre/1")]
+    [InlineData("api/v5/albums/year/2001")]
+    [InlineData("api/v5/albums/label/1")]
+    [InlineData("api/v5/albums/letter/A")]
+    [InlineData("api/v5/albums/collection/1")]
+    [InlineData("api/v5/albums/added/2024-01-01")]
+    [InlineData("api/v5/albums/search/abba")]
+    [InlineData("api/v5/albums/favourites")]
+    [InlineData("api/v5/settings/general")]
+    [InlineData("api/v5/settings/library")]
+    [InlineData("api/v5/statistics/all")]
+    public async Task Library_routes_answer_a_logged_in_user_and_refuse_anyone_else(string path)
+    {
+        string token = await _host.LoginAsync();
+
+        var answer = await _host.GetAsync(path, token);
+        Assert.True(answer.IsSuccessStatusCode, $"{path}: {(int)answer.StatusCode} {await answer.Content.ReadAsStringAsync()}");
+        Assert.Equal(HttpStatusCode.Unauthorized, (await _host.GetAsync(path)).StatusCode);
+    }
+
+    [Fact]
+    public async Task Handshake_and_startup_settings_answer_without_login()
+    {
+        var handshake = await _host.GetAsync("api/v5/handshake");
+        handshake.EnsureSuccessStatusCode();
+        using var body = JsonDocument.Parse(await handshake.Content.ReadAsStringAsync());
+        Assert.False(string.IsNullOrEmpty(body.RootElement.GetProperty("authKey").GetString()));
+
+        Assert.True((await _host.GetAsync("api/v5/settings/startup")).IsSuccessStatusCode);
+    }
+
+    [Fact]
+    public async Task Remote_hub_relays_a_remote_command_to_the_desktop_player()
+    {
+        string token = await _host.LoginAsync();
+        HubConnection Connect() => new HubConnectionBuilder()
+            .WithUrl(new Uri(_host.BaseUri, "hubs/remote"), options => options.AccessTokenProvider = () => Task.FromResult(token))
+            .Build();
+
+        await using var desktop = Connect();
+        var played = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+        desktop.On("Play", () => played.TrySetResult(true));
+        await desktop.StartAsync();
+
+        await using var remote = Connect();
+        await remote.StartAsync();
+        await remote.InvokeAsync("Play");
+
+        Assert.True(await played.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+
+        // The library-scan hub belongs to the Streamer product only.
+        Assert.Equal(HttpStatusCode.NotFound, (await _host.Client.PostAsync("hubs/db/negotiate?negotiateVersion=1", null)).StatusCode);
+    }
+
+    [Fact]
+    public async Task Ai_status_reports_not_premium_and_premium_routes_refuse()
+    {
+        string token = await _host.LoginAsync();
+
+        var status = await _host.GetAsync("api/v5/ai/status", token);
+        status.EnsureSuccessStatusCode();
+        using (var body = JsonDocument.Parse(await status.Content.ReadAsStringAsync()))
+        {
+            Assert.False(body.RootElement.GetProperty("isReady").GetBoolean());
+            Assert.Equal("NotPremium", body.RootElement.GetProperty("notReadyReason").GetString());
+        }
+
+        Assert.Equal(HttpStatusCode.PaymentRequired, (await _host.GetAsync("api/v5/initialkeys", token)).StatusCode);
+        Assert.Equal(HttpStatusCode.PaymentRequired, (await _host.GetAsync("api/v5/ai/history", token)).StatusCode);
+
+        var chat = new HttpRequestMessage(HttpMethod.Post, "api/v5/ai/chat") { Content = JsonContent.Create(new { message = "hello" }) };
+        chat.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+        Assert.Equal(HttpStatusCode.PaymentRequired, (await _host.Client.SendAsync(chat)).StatusCode);
+    }
+
+    [Fact]
+    public async Task Mcp_is_refused_on_the_public_port()
+    {
+        var request = new HttpRequestMessage(HttpMethod.Post, "mcp")
+        {
+            Content = JsonContent.Create(new { jsonrpc = "2.0", id = 1, method = "tools/list" })
+        };
+        request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", "not-a-conversation");
+
+        Assert.Equal(HttpStatusCode.Forbidden, (await _host.Client.SendAsync(request)).StatusCode);
+    }
+}
