@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
-using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Interfaces.Cache;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Types;
-using Helium.Api.Models.V4.ViewModels;
+using Helium.Api.Models.Entities;
+using Helium.Api.Models.Interfaces.Cache;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Types;
+using Helium.Api.Models.ViewModels;
 using Streamer.Models.Api;
 
 namespace Helium.Api.Logic.V4.Cache

@@ -2,13 +2,12 @@
 using Helium.Api.Logic.V4.Filters;
 using Helium.Api.Models.V4;
 using Helium.Api.Models.Entities;
-using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.Entities.Filters;
-using Helium.Api.Models.V4.Interfaces.Cache;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Interfaces.Services;
-using Helium.Api.Models.V4.Types;
-using Helium.Api.Models.V4.ViewModels;
+using Helium.Api.Models.Interfaces.Cache;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.Types;
+using Helium.Api.Models.ViewModels;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,9 +1,8 @@
 using Helium.Api.Models.Entities;
-using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.Entities.Request;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Interfaces.Services;
-using Helium.Api.Models.V4.ViewModels;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.ViewModels;
 using Helium.Api.Utils.Helpers;
 using System.Collections.Generic;
 
@@ -26,7 +25,7 @@ namespace Helium.Api.Logic.V4.Services
             List<Folder> folders = _folderDataAccess.GetFoldersByPath(request.Path);
             // Only the Tracks of the returned track list are passed on; any other data it carries
             // is dropped here.
-            TrackListViewModel tracks = _trackService.GetByFolder(request.Path);
+            TrackListViewModel tracks = _trackService.GetByFolder(request.Path, request);
 
             return new FolderViewModel
             {

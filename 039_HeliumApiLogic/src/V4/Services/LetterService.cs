@@ -1,7 +1,8 @@
-using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Interfaces.Services;
+using Helium.Api.Models.Entities;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Services;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Helium.Api.Logic.V4.Services
 {
@@ -25,9 +26,9 @@ namespace Helium.Api.Logic.V4.Services
             _albumCollectionDataAccess = albumCollectionDataAccess;
         }
 
-        public IEnumerable<string> AlbumLetters()
+        public async Task<IEnumerable<string>> AlbumLetters()
         {
-            return _albumDataAccess.GetLetters();
+            return await _albumDataAccess.GetLetters();
         }
 
         public IEnumerable<string> ArtistLetters()
@@ -45,6 +46,14 @@ namespace Helium.Api.Logic.V4.Services
             return _labelDataAccess.GetLetters();
         }
 
+        /// <summary>
+        /// The first letters of the album titles (the album letters).
+        /// </summary>
+        public IEnumerable<string> TitleLetters()
+        {
+            return _albumDataAccess.GetLetters().GetAwaiter().GetResult();
+        }
+
         public IEnumerable<AlbumCollection> GetCollections()
         {
             return _albumCollectionDataAccess.GetAll();
@@ -59,34 +68,34 @@ namespace Helium.Api.Logic.V4.Services
         /// Added and played dates narrow from year to month to day, each level taking the choices
         /// above it.
         /// </summary>
-        public IEnumerable<string> AddedYears()
+        public async Task<IEnumerable<string>> AddedYears()
         {
-            return _albumDataAccess.AddedYears();
+            return await _albumDataAccess.AddedYears();
         }
 
-        public IEnumerable<string> AddedYearsMonths(int year)
+        public async Task<IEnumerable<string>> AddedYearsMonths(int year)
         {
-            return _albumDataAccess.AddedYearsMonths(year);
+            return await _albumDataAccess.AddedYearsMonths(year);
         }
 
-        public IEnumerable<string> AddedYearsMonthsDays(int year, int month)
+        public async Task<IEnumerable<string>> AddedYearsMonthsDays(int year, int month)
         {
-            return _albumDataAccess.AddedYearsMonthsDays(year, month);
+            return await _albumDataAccess.AddedYearsMonthsDays(year, month);
         }
 
-        public IEnumerable<string> PlayedYears()
+        public async Task<IEnumerable<string>> PlayedYears()
         {
-            return _albumDataAccess.PlayedYears();
+            return await _albumDataAccess.PlayedYears();
         }
 
-        public IEnumerable<string> PlayedYearsMonths(int year)
+        public async Task<IEnumerable<string>> PlayedYearsMonths(int year)
         {
-            return _albumDataAccess.PlayedYearsMonths(year);
+            return await _albumDataAccess.PlayedYearsMonths(year);
         }
 
-        public IEnumerable<string> PlayedYearsMonthsDays(int year, int month)
+        public async Task<IEnumerable<string>> PlayedYearsMonthsDays(int year, int month)
         {
-            return _albumDataAccess.PlayedYearsMonthsDays(year, month);
+            return await _albumDataAccess.PlayedYearsMonthsDays(year, month);
         }
 
         private IAlbumDataAccess _albumDataAccess;

@@ -1,10 +1,9 @@
 using Helium.Api.Models.Entities;
-using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.Entities.Request;
-using Helium.Api.Models.V4.Interfaces;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Interfaces.Services;
-using Helium.Api.Models.V4.ViewModels;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,11 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Helium.Api.Models.Entities;
-using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Interfaces.Cache;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Interfaces.Services;
-using Helium.Api.Models.V4.ViewModels;
+using Helium.Api.Models.Interfaces.Cache;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Services;
+using Helium.Api.Models.ViewModels;
 
 namespace Helium.Api.Logic.V4.Services
 {
