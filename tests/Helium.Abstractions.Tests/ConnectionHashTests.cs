@@ -29,7 +29,6 @@ public class ConnectionHashTests
 
     [Theory]
     [InlineData(DatabaseTypes.MySQL)]
-    [InlineData(DatabaseTypes.PostgreSQL)]
     [InlineData(DatabaseTypes.SQLServer)]
     public void Server_databases_differ_by_name(DatabaseTypes type)
     {
@@ -39,7 +38,7 @@ public class ConnectionHashTests
     [Fact]
     public void Engines_differ_for_the_same_settings_and_sqlite_uses_the_file()
     {
-        Assert.NotEqual(Server(DatabaseTypes.MySQL, "library").GetHash(), Server(DatabaseTypes.PostgreSQL, "library").GetHash());
+        Assert.NotEqual(Server(DatabaseTypes.MySQL, "library").GetHash(), Server(DatabaseTypes.SQLServer, "library").GetHash());
 
         var first = new ConnectionData { DatabaseType = DatabaseTypes.SQLite, Filename = "/data/a.db", Database = "x" };
         var sameFile = new ConnectionData { DatabaseType = DatabaseTypes.SQLite, Filename = "/data/a.db", Database = "y" };

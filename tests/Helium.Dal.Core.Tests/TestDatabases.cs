@@ -1,10 +1,7 @@
 using System;
 using System.IO;
-using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Dal.Core;
-using Helium.Dal.Core.Helpers;
-using Helium.Dal.Core.Repositories;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Models;
 
@@ -23,31 +20,6 @@ namespace Helium.Dal.Core.Tests
                 Skip = "MariaDB not configured: run .ci/setup-mariadb.sh and set HELIUM_TEST_MARIADB_SERVER/_PORT/_USER/_PASSWORD.";
             }
         }
-    }
-
-    public sealed class TestConnectionProps : IConnectionProps
-    {
-        public bool UseLicense => false;
-        public bool ValidateConnections { get; set; }
-        public bool CompressMySqlData { get; set; }
-        public bool LocalFailover { get; set; }
-        public int PingInterval { get; set; }
-        public bool MySqlDisablePooling { get; set; }
-        public bool SQLiteDisablePooling { get; set; } = true;
-        public int SQLiteMaxPools { get; set; }
-        public int MySqlMaxPools { get; set; }
-        public int SQLiteTimeout { get; set; } = 30;
-        public int MySqlTimeout { get; set; } = 30;
-        public bool IsCreate { get; set; }
-        public bool PostgreDisablePooling { get; set; }
-        public int PostgreMaxPools { get; set; }
-        public int PostgreTimeout { get; set; }
-    }
-
-    internal sealed class TestLogging : IExtendedLogging
-    {
-        public string ActiveSql { get; set; }
-        public string ActiveUrl { get; set; }
     }
 
     /// <summary>
@@ -95,11 +67,7 @@ namespace Helium.Dal.Core.Tests
         /// </summary>
         public void Create()
         {
-            var databaseHelpers = new DatabaseHelpers(null);
-            using var repository = new CreateDatabaseRepository(
-                new CreateDatabaseHelper(databaseHelpers) { DatabaseType = ConnectionData.DatabaseType },
-                databaseHelpers, new TestLogging(), Props, null, null);
-            repository.CreateDatabase(ConnectionData, false);
+            TestLibraryDatabase.Create(ConnectionData, Props);
         }
 
         public RepositoryBase Repository()

@@ -20,31 +20,6 @@ using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.Library.Tests
 {
-    public sealed class TestConnectionProps : IConnectionProps
-    {
-        public bool UseLicense => false;
-        public bool ValidateConnections { get; set; }
-        public bool CompressMySqlData { get; set; }
-        public bool LocalFailover { get; set; }
-        public int PingInterval { get; set; }
-        public bool MySqlDisablePooling { get; set; }
-        public bool SQLiteDisablePooling { get; set; } = true;
-        public int SQLiteMaxPools { get; set; }
-        public int MySqlMaxPools { get; set; }
-        public int SQLiteTimeout { get; set; } = 30;
-        public int MySqlTimeout { get; set; } = 30;
-        public bool IsCreate { get; set; }
-        public bool PostgreDisablePooling { get; set; }
-        public int PostgreMaxPools { get; set; }
-        public int PostgreTimeout { get; set; }
-    }
-
-    public sealed class TestLogging : IExtendedLogging
-    {
-        public string ActiveSql { get; set; }
-        public string ActiveUrl { get; set; }
-    }
-
     /// <summary>
     /// Keeps what the code logs, so a failing test can show it.
     /// </summary>
@@ -82,23 +57,6 @@ namespace Helium.Library.Tests
         public bool UpdateLibraryRemoveUnavailableRoots { get; set; }
         public bool UseLightTheme { get; set; }
         public bool DisableTrackTelemetry { get; set; }
-    }
-
-    public sealed class TestTagSettings : IIMTagSettings
-    {
-        public IUserManager UserManager { get; set; }
-        public int ForceRatingUserId { get; set; } = -1;
-        public string ActiveUserName { get; set; } = "Default";
-        public bool IsDefaultUser { get; set; } = true;
-        public bool ApplyUnmatchedRating { get; set; }
-        public string TempPath { get; set; } = Path.GetTempPath();
-        public bool PadTrackNumbersWithZeros { get; set; }
-        public bool StoreITunesTags { get; set; }
-        public bool SaveAPICDescInUnicode { get; set; }
-        public string WmaArtistSeparator { get; set; } = ";";
-        public bool SaveTaggingTime { get; set; }
-        public bool OverrideReadOnlyAttributeOnSave { get; set; }
-        public bool AvoidLoadingPictureData { get; set; }
     }
 
     public sealed class TestCurrentUser : ICurrentUser
@@ -148,13 +106,7 @@ namespace Helium.Library.Tests
             TagSettings.UserManager = UserManager;
             Factory = new IMAudioFileFactory(TagSettings, new CustomFieldMapper(), null);
 
-            var databaseHelpers = new DatabaseHelpers(null);
-            using (var repository = new CreateDatabaseRepository(
-                       new CreateDatabaseHelper(databaseHelpers) { DatabaseType = ConnectionData.DatabaseType },
-                       databaseHelpers, new TestLogging(), Props, null, null))
-            {
-                repository.CreateDatabase(ConnectionData, false);
-            }
+            TestLibraryDatabase.Create(ConnectionData, Props);
 
             var users = new List<TagUser>();
             using (var reader = Repository().ExecuteReader("SELECT User_ID, UserName, VisualName, DefaultUser FROM tblUser", NewConnection(), null))

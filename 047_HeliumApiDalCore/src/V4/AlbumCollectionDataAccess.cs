@@ -1,7 +1,7 @@
 using Helium.Api.Dal.Core.V4.sql;
-using Helium.Api.Models.V4.Entities;
+using Helium.Api.Models.Entities;
 using Helium.Api.Models.Entities.Request;
-using Helium.Api.Models.V4.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Data;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using System;
 using System.Collections.Generic;

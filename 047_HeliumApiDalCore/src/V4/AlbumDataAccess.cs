@@ -1,9 +1,9 @@
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Api.Dal.Core.V4.sql;
-using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Types;
+using Helium.Api.Models.Entities;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Types;
 using Helium.Api.Utils.Helpers;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
@@ -61,7 +61,7 @@ namespace Helium.Api.Dal.Core.V4
         /// This is an iterator, so the connection opens on the first MoveNext and closes when
         /// enumeration finishes or is abandoned. A null byte becomes release type 0.
         /// </summary>
-        public IEnumerable<ReleaseType> GetReleaseTypes()
+        private IEnumerable<ReleaseType> ReadGetReleaseTypes()
         {
             string query = AlbumDataAccessSql.ReleaseTypes();
 
@@ -81,7 +81,7 @@ namespace Helium.Api.Dal.Core.V4
         /// This is an iterator, so the connection and reader stay open while the caller enumerates.
         /// If the reader is null, the sequence is empty.
         /// </summary>
-        public IEnumerable<int> GetReleaseYears()
+        private IEnumerable<int> ReadGetReleaseYears()
         {
             string query = AlbumDataAccessSql.ReleaseYears();
 
@@ -107,7 +107,7 @@ namespace Helium.Api.Dal.Core.V4
             }
         }
 
-        public ICollection<int> GetReleasesByArtistId(int artistId)
+        public async Task<ICollection<int>> GetReleasesByArtistId(int artistId)
         {
             string query = AlbumDataAccessSql.ReleasesByArtist()
                 .Replace("@artistid", artistId.ToString())
@@ -116,7 +116,7 @@ namespace Helium.Api.Dal.Core.V4
             return _rb.GetIdListByQuery(query);
         }
 
-        public ICollection<int> GetAlbumArtistReleaseByArtistId(int artistId)
+        public async Task<ICollection<int>> GetAlbumArtistReleaseByArtistId(int artistId)
         {
             string query = AlbumDataAccessSql.AlbumArtistReleasesForArtistId();
 
@@ -134,7 +134,7 @@ namespace Helium.Api.Dal.Core.V4
         /// share one "@" entry, and these two always come last. GetIdListByLetter relies on these
         /// exact strings.
         /// </summary>
-        public IEnumerable<string> GetLetters()
+        public async Task<IEnumerable<string>> GetLetters()
         {
             bool includeNumbers = false;
             bool includeSymbols = false;
@@ -239,7 +239,7 @@ namespace Helium.Api.Dal.Core.V4
             return Task.FromResult(_rb.GetIdListByQuery(query, dbParams));
         }
 
-        public ICollection<int> GetIdListByFavourite()
+        public async Task<ICollection<int>> GetIdListByFavourite()
         {
             string query = AlbumDataAccessSql.Favourites();
 
@@ -255,7 +255,7 @@ namespace Helium.Api.Dal.Core.V4
         /// FormatException. The window runs from the parsed time to 24 hours later. For example,
         /// "2020-05-03" covers 2020-05-03 00:00:00 up to 2020-05-04 00:00:00.
         /// </summary>
-        public ICollection<int> GetAlbumsByAddedDate(string addedDate)
+        public async Task<ICollection<int>> GetAlbumsByAddedDate(string addedDate)
         {
             DateTime date = DateTime.Parse(addedDate);
             DateTime nextDay = date.AddDays(1);
@@ -285,7 +285,7 @@ namespace Helium.Api.Dal.Core.V4
         /// Years are returned once each, but a HashSet gives no guaranteed order, so callers should
         /// not assume they are sorted. Null dates are skipped.
         /// </summary>
-        public IEnumerable<string> AddedYears()
+        private IEnumerable<string> ReadAddedYears()
         {
             var years = new HashSet<int>();
 
@@ -317,7 +317,7 @@ namespace Helium.Api.Dal.Core.V4
         /// Returns distinct month numbers from 1 to 12 as strings in ascending order, for example
         /// "1", "5", "12". The end bound is 31 December at 00:00.
         /// </summary>
-        public IEnumerable<string> AddedYearsMonths(int year)
+        public async Task<IEnumerable<string>> AddedYearsMonths(int year)
         {
             var list = new List<int>();
             var items = new List<string>();
@@ -339,9 +339,8 @@ namespace Helium.Api.Dal.Core.V4
                 {
                     while (dataReader.Read())
                     {
-                        // A direct cast, so a null or non-DateTime value in the first column
-                        // throws InvalidCastException.
-                        DateTime date = (DateTime)dataReader[0];
+                        // A null value in the first column throws InvalidCastException.
+                        DateTime date = Convert.ToDateTime(dataReader[0]);
                         int value = date.Month;
 
                         if (list.IndexOf(value) == -1)
@@ -369,7 +368,7 @@ namespace Helium.Api.Dal.Core.V4
         /// ends on 1 January of the next year. A month outside 1 to 12 throws
         /// ArgumentOutOfRangeException.
         /// </summary>
-        public IEnumerable<string> AddedYearsMonthsDays(int year, int month)
+        public async Task<IEnumerable<string>> AddedYearsMonthsDays(int year, int month)
         {
             var list = new List<DateTime>();
             var items = new List<string>();
@@ -391,7 +390,7 @@ namespace Helium.Api.Dal.Core.V4
                 {
                     while (dataReader.Read())
                     {
-                        DateTime date = (DateTime)dataReader[0];
+                        DateTime date = Convert.ToDateTime(dataReader[0]);
                         // Cutting off the time makes several rows on the same day count as one
                         // entry.
                         var value = new DateTime(date.Year, date.Month, date.Day);
@@ -412,7 +411,7 @@ namespace Helium.Api.Dal.Core.V4
         /// This matches AddedYears but is limited to the current user's plays. Its output is also
         /// unordered.
         /// </summary>
-        public IEnumerable<string> PlayedYears()
+        private IEnumerable<string> ReadPlayedYears()
         {
             var years = new HashSet<int>();
 
@@ -445,7 +444,7 @@ namespace Helium.Api.Dal.Core.V4
         /// Returns distinct played months as strings in ascending order. Here the bounds are
         /// written into the SQL as quoted text rather than bound like the Added version.
         /// </summary>
-        public IEnumerable<string> PlayedYearsMonths(int year)
+        public async Task<IEnumerable<string>> PlayedYearsMonths(int year)
         {
             var list = new List<int>();
             var items = new List<string>();
@@ -464,7 +463,7 @@ namespace Helium.Api.Dal.Core.V4
                 {
                     while (dataReader.Read())
                     {
-                        DateTime date = (DateTime)dataReader[0];
+                        DateTime date = Convert.ToDateTime(dataReader[0]);
                         int value = date.Month;
 
                         if (list.IndexOf(value) == -1)
@@ -489,7 +488,7 @@ namespace Helium.Api.Dal.Core.V4
         /// This matches AddedYearsMonthsDays but uses play dates for the current user, with the
         /// bounds quoted into the SQL.
         /// </summary>
-        public IEnumerable<string> PlayedYearsMonthsDays(int year, int month)
+        public async Task<IEnumerable<string>> PlayedYearsMonthsDays(int year, int month)
         {
             var list = new List<DateTime>();
             var items = new List<string>();
@@ -508,7 +507,7 @@ namespace Helium.Api.Dal.Core.V4
                 {
                     while (dataReader.Read())
                     {
-                        DateTime date = (DateTime)dataReader[0];
+                        DateTime date = Convert.ToDateTime(dataReader[0]);
                         var value = new DateTime(date.Year, date.Month, date.Day);
 
                         if (list.IndexOf(value) == -1)
@@ -527,7 +526,7 @@ namespace Helium.Api.Dal.Core.V4
         /// The search is a prefix match, because the expression gets a trailing % before it is
         /// bound.
         /// </summary>
-        public ICollection<int> GetIdListBySearch(string expr)
+        public async Task<ICollection<int>> GetIdListBySearch(string expr)
         {
             string query = AlbumDataAccessSql.GetIdListFromSearch(UseSortOrder)
                 .Replace("@userid", _heliumUser.Id.ToString());
@@ -540,7 +539,7 @@ namespace Helium.Api.Dal.Core.V4
             return _rb.GetIdListByQuery(query, dbParams);
         }
 
-        public ICollection<int> GetAppearancesByArtistId(int artistId)
+        public async Task<ICollection<int>> GetAppearancesByArtistId(int artistId)
         {
             string query = AlbumDataAccessSql.Appearances()
                 .Replace("@artistid", artistId.ToString())
@@ -577,7 +576,7 @@ namespace Helium.Api.Dal.Core.V4
         /// The results are streamed, so the connection stays open until the caller finishes
         /// enumerating.
         /// </summary>
-        public IEnumerable<Album> GetReleasesByArtistName(string artistName)
+        public async Task<IEnumerable<Album>> GetReleasesByArtistName(string artistName)
         {
             string query = AlbumDataAccessSql.ReleasesByArtistName()
                 .Replace("@userid", _heliumUser.Id.ToString());
@@ -587,7 +586,7 @@ namespace Helium.Api.Dal.Core.V4
                 new DatabaseParameter("@artist", artistName)
             };
 
-            return GetAlbumsByQuery(query, dbParams);
+            return GetAlbumsByQuery(query, dbParams).ToList();
         }
 
         /// <summary>
@@ -624,7 +623,7 @@ namespace Helium.Api.Dal.Core.V4
         /// down. For example, ratings 0, 60 and 80 sum to 140 over 2 rated tracks, giving 70 before
         /// snapping. The return value is the stored rating, or 0 when none is stored.
         /// </summary>
-        public int UpdateAlbumRating(int albumId)
+        public async Task<int> UpdateAlbumRating(int albumId)
         {
             List<Models.Entities.Track> trackList = _trackRepository.GetByAlbum(albumId).ToList();
 
@@ -718,7 +717,7 @@ namespace Helium.Api.Dal.Core.V4
         /// The genre id and user id are written into the SQL text. This is an iterator, so the
         /// reader stays open during enumeration.
         /// </summary>
-        public IEnumerable<int> GetByGenre(int id)
+        private IEnumerable<int> ReadGetByGenre(int id)
         {
             string query = AlbumDataAccessSql.AlbumsFromGenre()
                 .Replace("@genreid", id.ToString())
@@ -748,7 +747,7 @@ namespace Helium.Api.Dal.Core.V4
         /// The year is bound as a parameter. The reader is closed in the finally block when
         /// enumeration ends or is abandoned.
         /// </summary>
-        public IEnumerable<int> GetByYear(int year)
+        private IEnumerable<int> ReadGetByYear(int year)
         {
             string query = AlbumDataAccessSql.AlbumsFromYear();
 
@@ -816,7 +815,7 @@ namespace Helium.Api.Dal.Core.V4
                             item.Rating = dataReader.IsDBNull(ratingIndex) ? (byte)0 : dataReader.GetByte(ratingIndex);
                             // A NULL release type maps to 0. Otherwise the stored byte is looked
                             // up through ReleaseTypeHelper.
-                            item.ReleaseType = dataReader.IsDBNull(releaseTypeIndex) ? 0 : ReleaseTypeHelper.GetById(dataReader.GetByte(releaseTypeIndex));
+                            item.ReleaseType = dataReader.IsDBNull(releaseTypeIndex) ? 0 : (ReleaseType)Models.V4.Types.ReleaseTypeHelper.GetById(dataReader.GetByte(releaseTypeIndex));
                             item.ReleaseYear = _rb.GetDbInteger(dataReader, releaseYearIndex, 0);
                             item.AddedDate = _rb.GetDbDateTime(dataReader, addedDateIndex);
 
@@ -869,7 +868,7 @@ namespace Helium.Api.Dal.Core.V4
                             item.AlbumPicturePath = _rb.GetDbString(dataReader, albumPicturePathIndex, "");
                             item.IsFavourite = _rb.GetDbInteger(dataReader, isFavouriteIndex, 0) == 1;
                             item.Rating = dataReader.IsDBNull(ratingIndex) ? (byte)0 : dataReader.GetByte(ratingIndex);
-                            item.ReleaseType = dataReader.IsDBNull(releaseTypeIndex) ? 0 : ReleaseTypeHelper.GetById(dataReader.GetByte(releaseTypeIndex));
+                            item.ReleaseType = dataReader.IsDBNull(releaseTypeIndex) ? 0 : (ReleaseType)Models.V4.Types.ReleaseTypeHelper.GetById(dataReader.GetByte(releaseTypeIndex));
                             item.ReleaseYear = _rb.GetDbInteger(dataReader, releaseYearIndex, 0);
                             item.AddedDate = _rb.GetDbDateTime(dataReader, addedDateIndex);
 
@@ -884,6 +883,122 @@ namespace Helium.Api.Dal.Core.V4
 
                 return result;
             }
+        }
+
+        public Task<IEnumerable<ReleaseType>> GetReleaseTypes()
+        {
+            return Task.FromResult<IEnumerable<ReleaseType>>(ReadGetReleaseTypes().ToList());
+        }
+
+        public Task<IEnumerable<int>> GetReleaseYears()
+        {
+            return Task.FromResult<IEnumerable<int>>(ReadGetReleaseYears().ToList());
+        }
+
+        public Task<IEnumerable<string>> AddedYears()
+        {
+            return Task.FromResult<IEnumerable<string>>(ReadAddedYears().ToList());
+        }
+
+        public Task<IEnumerable<string>> PlayedYears()
+        {
+            return Task.FromResult<IEnumerable<string>>(ReadPlayedYears().ToList());
+        }
+
+        public Task<IEnumerable<int>> GetByGenre(int id)
+        {
+            return Task.FromResult<IEnumerable<int>>(ReadGetByGenre(id).ToList());
+        }
+
+        public Task<IEnumerable<int>> GetByYear(int year)
+        {
+            return Task.FromResult<IEnumerable<int>>(ReadGetByYear(year).ToList());
+        }
+
+        public async Task<string> GetAlbumReview(int albumId)
+        {
+            return Convert.ToString(_rb.ExecuteScalarWithParams(AlbumDataAccessSql.GetAlbumReview(), [new DatabaseParameter("@albumid", albumId)])) ?? string.Empty;
+        }
+
+        public async Task<IEnumerable<int>> GetBySeries(string series)
+        {
+            return _rb.GetIdListByQuery(AlbumDataAccessSql.GetIdListBySeries(), [new DatabaseParameter("@series", series)]);
+        }
+
+        public async Task<IEnumerable<int>> GetByReleaseType(int releaseType)
+        {
+            return _rb.GetIdListByQuery(AlbumDataAccessSql.GetIdListByReleaseType(), [new DatabaseParameter("@releasetype", releaseType)]);
+        }
+
+        public Task<ICollection<int>> GetAlbumsByAddedYear(int year)
+        {
+            var start = new DateTime(year, 1, 1);
+            return GetByRange(AlbumDataAccessSql.GetIdListByAddedRange(), start, start.AddYears(1));
+        }
+
+        public Task<ICollection<int>> GetAlbumsByAddedYearMonth(int year, int month)
+        {
+            var start = new DateTime(year, month, 1);
+            return GetByRange(AlbumDataAccessSql.GetIdListByAddedRange(), start, start.AddMonths(1));
+        }
+
+        /// <summary>
+        /// Albums with a track the current user played in the year, in the order first played.
+        /// </summary>
+        public Task<ICollection<int>> GetAlbumsByPlayedYear(int year)
+        {
+            var start = new DateTime(year, 1, 1);
+            return GetByRange(AlbumDataAccessSql.GetIdListByPlayedRange(), start, start.AddYears(1));
+        }
+
+        public Task<ICollection<int>> GetAlbumsByPlayedYearMonth(int year, int month)
+        {
+            var start = new DateTime(year, month, 1);
+            return GetByRange(AlbumDataAccessSql.GetIdListByPlayedRange(), start, start.AddMonths(1));
+        }
+
+        /// <summary>
+        /// From the start (inclusive) to the end (exclusive).
+        /// </summary>
+        private async Task<ICollection<int>> GetByRange(string query, DateTime start, DateTime end)
+        {
+            return _rb.GetIdListByQuery(query,
+            [
+                new DatabaseParameter("@userid", _heliumUser.Id),
+                new DatabaseParameter("@startdate", start),
+                new DatabaseParameter("@enddate", end)
+            ]);
+        }
+
+        public async Task<ICollection<int>> GetAlbumsByArtistLetter(string letter)
+        {
+            return _rb.GetIdListByQuery(AlbumDataAccessSql.GetIdListByArtistLetter(), [new DatabaseParameter("@letter", letter + "%")]);
+        }
+
+        /// <summary>
+        /// The album title's first letter, the same index GetIdListByLetter serves.
+        /// </summary>
+        public Task<ICollection<int>> GetAlbumsByTitleLetter(string letter)
+        {
+            return GetIdListByLetter(letter);
+        }
+
+        /// <summary>
+        /// Albums with a track of the whole temperature (stored values from t up to t + 1).
+        /// </summary>
+        public async Task<ICollection<int>> GetAlbumsByTemperature(int temperature)
+        {
+            return _rb.GetIdListByQuery(AlbumDataAccessSql.GetIdListByTemperature(),
+                [new DatabaseParameter("@from", temperature), new DatabaseParameter("@to", temperature + 1)]);
+        }
+
+        /// <summary>
+        /// The album rows themselves are already the light form (no tracks), so this reads them the
+        /// way GetByIdListAsync does.
+        /// </summary>
+        public Task<IEnumerable<Album>> GetSimpleByIdListAsync(IEnumerable<int> idList)
+        {
+            return GetByIdListAsync(idList);
         }
     }
 }

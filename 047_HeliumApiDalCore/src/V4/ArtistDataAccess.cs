@@ -1,7 +1,10 @@
 #nullable disable
 using Helium.Abstractions.Types;
-using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Interfaces.Data;
+using Helium.Api.Dal.Core.V4.sql;
+using Helium.Api.Models.Entities;
+using Helium.Api.Models.Entities.Request;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.ViewModels;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Helpers;
 using MySqlConnector;
@@ -156,10 +159,10 @@ public class ArtistDataAccess : IArtistDataAccess
     /// Return a list of all artist in the database
     /// </summary>
     /// <returns></returns>
-    public IEnumerable<Artist> GetAll()
+    public async Task<IEnumerable<Artist>> GetAll()
     {
         var sql = string.Format(BASE_SQL, _heliumUser.Id, string.Empty);
-        return GetArtistsByQuery(sql);
+        return GetArtistsByQuery(sql).ToList();
     }
 
     /// <summary>
@@ -471,7 +474,7 @@ public class ArtistDataAccess : IArtistDataAccess
         details.Id = artistId;
 
         // First() throws when the id is not found, so this method requires an existing artist id.
-        var artist = GetByIdList(new List<int> { artistId }).First();
+        var artist = ReadByIdList(new List<int> { artistId }).First();
         details.ArtistName = artist.Name;
 
         var sql = string.Format(
@@ -797,7 +800,7 @@ public class ArtistDataAccess : IArtistDataAccess
     /// </summary>
     /// <param name="idList">List of Artist Id</param>
     /// <returns></returns>
-    public IEnumerable<Artist> GetByIdList(IEnumerable<int> idList)
+    private IEnumerable<Artist> ReadByIdList(IEnumerable<int> idList)
     {
         // An empty idList gives "IN ()", which the engines reject as invalid SQL, so callers must
         // pass at least one id.
@@ -805,6 +808,220 @@ public class ArtistDataAccess : IArtistDataAccess
 
         var sql = string.Format(BASE_SQL, _heliumUser.Id, " AND (tblArtists.Artist_id IN (" + idArray + "))");
         return GetArtistsByQuery(sql);
+    }
+
+    #endregion
+
+    #region Current interface members
+
+    public async Task<IEnumerable<Artist>> GetByIdList(IEnumerable<int> idList)
+    {
+        return ReadByIdList(idList).ToList();
+    }
+
+    /// <summary>
+    /// The artist rows are already the light form; no ids give no artists.
+    /// </summary>
+    public async Task<IEnumerable<Artist>> GetSimpleByIdList(IEnumerable<int> idList)
+    {
+        var ids = idList.ToList();
+        return ids.Count == 0 ? new List<Artist>() : ReadByIdList(ids).ToList();
+    }
+
+    /// <summary>
+    /// Null when no artist has the id.
+    /// </summary>
+    public async Task<ArtistDetails> GetDetailsAsync(int id)
+    {
+        return ReadByIdList(new List<int> { id }).Any() ? GetDetails(id) : null;
+    }
+
+    public IEnumerable<int> GetByCountry(string country)
+    {
+        return _repositoryBase.GetIdListByQuery(ArtistDataAccessSql.GetIdListByCountry(), [new DatabaseParameter("@country", country)]);
+    }
+
+    public IEnumerable<string> GetAllCountryNames()
+    {
+        var names = new List<string>();
+        using (var conn = _repositoryBase.GetConnection())
+        using (var reader = _repositoryBase.ExecuteReader(ArtistDataAccessSql.GetAllCountryNames(), conn))
+        {
+            while (reader.Read())
+                names.Add(_repositoryBase.GetDbString(reader, 0));
+        }
+        return names;
+    }
+
+    public string GetBiography(int id)
+    {
+        return Convert.ToString(_repositoryBase.ExecuteScalarWithParams(ArtistDataAccessSql.GetBiography(), [new DatabaseParameter("@artistid", id)])) ?? string.Empty;
+    }
+
+    public int? GetArtistIdByName(string name)
+    {
+        var ids = _repositoryBase.GetIdListByQuery(ArtistDataAccessSql.GetArtistIdByName(), [new DatabaseParameter("@name", name)]);
+        return ids.Count > 0 ? ids.First() : null;
+    }
+
+    /// <summary>
+    /// Null when the artist does not exist or its HasBiography flag was never set.
+    /// </summary>
+    public bool? GetHasBiography(int id)
+    {
+        var value = _repositoryBase.ExecuteScalarWithParams(ArtistDataAccessSql.GetHasBiography(), [new DatabaseParameter("@artistid", id)]);
+        return value == null || value is DBNull ? null : Convert.ToInt32(value) == 1;
+    }
+
+    public void SetBiography(int id, string biography)
+    {
+        _repositoryBase.ExecuteNonQuery(ArtistDataAccessSql.SetBiography(),
+        [
+            new DatabaseParameter("@biography", biography ?? string.Empty),
+            new DatabaseParameter("@hasbiography", string.IsNullOrEmpty(biography) ? 0 : 1),
+            new DatabaseParameter("@artistid", id)
+        ]);
+    }
+
+    /// <summary>
+    /// Links the artist to the country of that name, adding the country when it is new; an empty
+    /// name clears the artist's country.
+    /// </summary>
+    public void SetCountry(int id, string country)
+    {
+        object countryId = DBNull.Value;
+        if (!string.IsNullOrWhiteSpace(country))
+        {
+            List<DatabaseParameter> countryParams = [new DatabaseParameter("@country", country.Trim())];
+            var ids = _repositoryBase.GetIdListByQuery(ArtistDataAccessSql.GetCountryId(), countryParams);
+            if (ids.Count == 0)
+            {
+                _repositoryBase.ExecuteNonQuery(ArtistDataAccessSql.InsertCountry(), countryParams);
+                ids = _repositoryBase.GetIdListByQuery(ArtistDataAccessSql.GetCountryId(), countryParams);
+            }
+            countryId = ids.First();
+        }
+        _repositoryBase.ExecuteNonQuery(ArtistDataAccessSql.SetCountry(),
+            [new DatabaseParameter("@countryid", countryId), new DatabaseParameter("@artistid", id)]);
+    }
+
+    public void SetIsArtist(int id, bool isArtist)
+    {
+        _repositoryBase.ExecuteNonQuery(ArtistDataAccessSql.SetIsArtist(),
+            [new DatabaseParameter("@isartist", isArtist ? 1 : 0), new DatabaseParameter("@artistid", id)]);
+    }
+
+    /// <summary>
+    /// IsArtist is always written; the other fields only when the request sets them.
+    /// </summary>
+    public void UpdateArtistDetails(int id, ArtistUpdateRequest request)
+    {
+        SetIsArtist(id, request.IsArtist);
+        if (request.Country != null)
+            SetCountry(id, request.Country);
+        if (request.Formed.HasValue)
+            _repositoryBase.ExecuteNonQuery(ArtistDataAccessSql.SetFormed(),
+                [new DatabaseParameter("@formed", request.Formed.Value), new DatabaseParameter("@artistid", id)]);
+        if (request.Disbanded.HasValue)
+            _repositoryBase.ExecuteNonQuery(ArtistDataAccessSql.SetDisbanded(),
+                [new DatabaseParameter("@disbanded", request.Disbanded.Value), new DatabaseParameter("@artistid", id)]);
+        if (request.Biography != null)
+            SetBiography(id, request.Biography);
+        if (request.BornName != null)
+            _repositoryBase.ExecuteNonQuery(ArtistDataAccessSql.SetBornName(),
+                [new DatabaseParameter("@bornname", request.BornName), new DatabaseParameter("@artistid", id)]);
+    }
+
+    /// <summary>
+    /// Each relation field the request sets replaces the artist's relations of that kind with the
+    /// names it lists, one per line.
+    /// </summary>
+    public void UpdateArtistRelations(int id, ArtistRelationsUpdateRequest request)
+    {
+        var fields = new (string Names, HeliumRelationTypes Type)[]
+        {
+            (request.Aka, HeliumRelationTypes.Aka), (request.Similar, HeliumRelationTypes.Similar),
+            (request.InfluencedBy, HeliumRelationTypes.InfluencedBy), (request.Followers, HeliumRelationTypes.Followers),
+            (request.SeeAlso, HeliumRelationTypes.SeeAlso), (request.PerformedSongsBy, HeliumRelationTypes.PerformedSongsBy),
+            (request.GroupMembers, HeliumRelationTypes.GroupMembers), (request.MemberOf, HeliumRelationTypes.MemberOf)
+        };
+        foreach (var (names, type) in fields)
+        {
+            if (names == null)
+                continue;
+            _repositoryBase.ExecuteNonQuery(ArtistDataAccessSql.DeleteRelations(),
+                [new DatabaseParameter("@artistid", id), new DatabaseParameter("@relationtype", (int)type)]);
+            AddRelations(id, names, type);
+        }
+    }
+
+    /// <summary>
+    /// Adds the relations found on Discogs (names one per line, null for none) to those the
+    /// artist has.
+    /// </summary>
+    public void AddDiscogsRelations(int artistId, string groupMembers, string memberOf, string aka, string similar)
+    {
+        AddRelations(artistId, groupMembers, HeliumRelationTypes.GroupMembers);
+        AddRelations(artistId, memberOf, HeliumRelationTypes.MemberOf);
+        AddRelations(artistId, aka, HeliumRelationTypes.Aka);
+        AddRelations(artistId, similar, HeliumRelationTypes.Similar);
+    }
+
+    /// <summary>
+    /// Relates the artist to each named artist (added to tblArtists when unknown), once per kind.
+    /// </summary>
+    private void AddRelations(int artistId, string names, HeliumRelationTypes type)
+    {
+        if (string.IsNullOrEmpty(names))
+            return;
+        foreach (var name in names.Split('\n').Select(n => n.Trim()).Where(n => n.Length > 0).Distinct())
+        {
+            var relatedId = GetArtistIdByName(name);
+            if (relatedId == null)
+            {
+                _repositoryBase.ExecuteNonQuery(ArtistDataAccessSql.InsertArtist(), [new DatabaseParameter("@name", name)]);
+                relatedId = GetArtistIdByName(name);
+            }
+            if (relatedId == null || relatedId == artistId)
+                continue;
+            List<DatabaseParameter> dbParams =
+            [
+                new DatabaseParameter("@artistid", artistId),
+                new DatabaseParameter("@relatedid", relatedId.Value),
+                new DatabaseParameter("@relationtype", (int)type)
+            ];
+            if (_repositoryBase.GetIdListByQuery(ArtistDataAccessSql.GetRelation(), dbParams).Count == 0)
+                _repositoryBase.ExecuteNonQuery(ArtistDataAccessSql.InsertRelation(), dbParams);
+        }
+    }
+
+    /// <summary>
+    /// The related artists, each with the kind of relation, ordered by kind and name.
+    /// </summary>
+    public async Task<IEnumerable<ArtistViewModel>> GetArtistRelations(int artistId)
+    {
+        var artists = new List<ArtistViewModel>();
+        using (var conn = _repositoryBase.GetConnection())
+        using (var reader = _repositoryBase.ExecuteReaderWithParams(ArtistDataAccessSql.GetArtistRelations(), conn,
+                   [new DatabaseParameter("@artistid", artistId)]))
+        {
+            while (reader.Read())
+            {
+                artists.Add(new ArtistViewModel
+                {
+                    Id = _repositoryBase.GetDbInteger(reader, 0),
+                    Name = _repositoryBase.GetDbString(reader, 1),
+                    Country = _repositoryBase.GetDbString(reader, 2),
+                    IsArtist = _repositoryBase.GetDbInteger(reader, 3) == 1,
+                    ArtistPicturePath = _repositoryBase.GetDbString(reader, 4),
+                    Formed = _databaseHelpers.GetDbNullableInt(reader, 5),
+                    Disbanded = _databaseHelpers.GetDbNullableInt(reader, 6),
+                    TotalItems = _repositoryBase.GetDbInteger(reader, 7),
+                    RelationType = _repositoryBase.GetDbInteger(reader, 8)
+                });
+            }
+        }
+        return artists;
     }
 
     #endregion
@@ -842,6 +1059,8 @@ public class ArtistDataAccess : IArtistDataAccess
                         // Only a stored value of exactly 1 counts as a favourite; null or any
                         // other value reads as false.
                         artist.IsFavourite = _repositoryBase.GetDbInteger(reader, favouritePos) == 1;
+                        artist.Country = _repositoryBase.GetDbString(reader, reader.GetOrdinal("CountryName"), "");
+                        artist.TotalItems = _repositoryBase.GetDbInteger(reader, reader.GetOrdinal("TotalItems"));
 
                         // A null Rating comes from the LEFT JOIN when the artist has no rating row
                         // for this user, and is shown as 0.

@@ -3,8 +3,7 @@ using Helium.Api.Dal.Core.V4.Base;
 using Helium.Api.Models.Exceptions;
 using Helium.Api.Models.Dto;
 using Helium.Api.Models.Entities;
-using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.ViewModels;
+using Helium.Api.Models.ViewModels;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Abstractions.Constants;
 using Helium.Dal.Core.Helpers;
@@ -17,7 +16,7 @@ using System.Data.Common;
 
 namespace Helium.Api.Dal.Core.V4
 {
-    public class GeneralDataAccess : Models.V4.Interfaces.Data.IGeneralDataAccess
+    public class GeneralDataAccess : Models.Interfaces.Data.IGeneralDataAccess
     {
         #region queries constants
 
@@ -539,5 +538,104 @@ namespace Helium.Api.Dal.Core.V4
             
             return results;
         }
+
+        #region Metadata lists
+
+        private const string RELEASE_TYPES_SQL = "SELECT DISTINCT Releasetype FROM tblAlbums WHERE Releasetype IS NOT NULL ORDER BY Releasetype";
+        private const string SERIES_SQL = "SELECT DISTINCT PartOfSeries FROM tblAlbums WHERE PartOfSeries IS NOT NULL AND PartOfSeries <> '' ORDER BY PartOfSeries";
+        private const string INITIAL_KEYS_SQL = "SELECT DISTINCT tkey FROM tblDetail WHERE tkey IS NOT NULL AND tkey <> '' ORDER BY tkey";
+        private const string TEMPERATURES_SQL = "SELECT DISTINCT temperature FROM tblDetail WHERE temperature IS NOT NULL";
+        private const string YEARS_FOR_TEMPERATURE_SQL = "SELECT DISTINCT relyear FROM tblDetail WHERE temperature >= @from AND temperature < @to AND relyear > 0 ORDER BY relyear";
+
+        private List<int> _releaseTypes;
+        private List<string> _series;
+        private List<string> _initialKeys;
+        private List<int> _temperatures;
+
+        public IEnumerable<int> GetReleaseTypes()
+        {
+            if (_releaseTypes == null)
+                PopulateMetaDataConstraints();
+            return _releaseTypes;
+        }
+
+        public IEnumerable<string> GetSeries()
+        {
+            if (_series == null)
+                PopulateMetaDataConstraints();
+            return _series;
+        }
+
+        public IEnumerable<string> GetInitialKeys()
+        {
+            if (_initialKeys == null)
+                PopulateMetaDataConstraints();
+            return _initialKeys;
+        }
+
+        /// <summary>
+        /// The whole temperatures the tracks have: a stored 6.5 counts as 6.
+        /// </summary>
+        public IEnumerable<int> GetTemperatures()
+        {
+            if (_temperatures == null)
+                PopulateMetaDataConstraints();
+            return _temperatures;
+        }
+
+        /// <summary>
+        /// The release years of the tracks with the whole temperature (stored values from t up to
+        /// t + 1), ascending.
+        /// </summary>
+        public IEnumerable<int> GetYearsForTemperature(int temperature)
+        {
+            var results = new List<int>();
+            using var conn = _dataAccessBase.GetConnection();
+            using var dataReader = _dataAccessBase.ExecuteReader(YEARS_FOR_TEMPERATURE_SQL,
+                [new DatabaseParameter("@from", temperature), new DatabaseParameter("@to", temperature + 1)], conn);
+            while (dataReader.Read())
+            {
+                results.Add(_dataAccessBase.GetDbInteger(dataReader, 0));
+            }
+            return results;
+        }
+
+        /// <summary>
+        /// Reads the release types, series, initial keys and temperatures the getters above return.
+        /// </summary>
+        public void PopulateMetaDataConstraints()
+        {
+            _releaseTypes = ReadColumn(RELEASE_TYPES_SQL, (reader) => _dataAccessBase.GetDbInteger(reader, 0));
+            _series = ReadColumn(SERIES_SQL, (reader) => _dataAccessBase.GetDbString(reader, 0));
+            _initialKeys = ReadColumn(INITIAL_KEYS_SQL, (reader) => _dataAccessBase.GetDbString(reader, 0));
+            _temperatures = ReadColumn(TEMPERATURES_SQL, (reader) => (int)Math.Floor(Convert.ToDouble(reader.GetValue(0))))
+                .Distinct().OrderBy(t => t).ToList();
+        }
+
+        private List<T> ReadColumn<T>(string sqlQuery, Func<DbDataReader, T> read)
+        {
+            var results = new List<T>();
+            using var conn = _dataAccessBase.GetConnection();
+            using var dataReader = _dataAccessBase.ExecuteReader(sqlQuery, conn);
+            while (dataReader.Read())
+            {
+                results.Add(read(dataReader));
+            }
+            return results;
+        }
+
+        /// <summary>
+        /// Creates tblSyncJournal (and its index) when the library database has none, with the data
+        /// layer's DDL for the engine.
+        /// </summary>
+        public void EnsureSyncJournalTable()
+        {
+            SyncJournalHelper.EnsureSyncJournalTable(_dataAccessBase.ConnectionData.DatabaseType,
+                new CreateDatabaseHelper(new DatabaseHelpers(_dataAccessBase.ConnectionData)),
+                sql => _dataAccessBase.ExecuteScalarAsInt(sql), sql => _dataAccessBase.ExecuteNonQuery(sql));
+        }
+
+
+        #endregion
     }
 }

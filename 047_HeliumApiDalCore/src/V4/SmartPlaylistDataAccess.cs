@@ -42,6 +42,21 @@ namespace Helium.Api.Dal.Core.V4
 		}
 
 		/// <inheritdoc/>
+		public int Add(string name, string definition)
+		{
+			var dbParameters = new List<DatabaseParameter>
+			{
+				new DatabaseParameter("@name", name),
+				new DatabaseParameter("@definition", definition),
+				new DatabaseParameter("@userid", _heliumUser.Id),
+			};
+
+			_dataAccess.ExecuteNonQuery("INSERT INTO tblSmps(Name, Comment, Definition, folder_id, User_ID) VALUES (@name, '', @definition, NULL, @userid)", dbParameters);
+
+			return Convert.ToInt32(_dataAccess.ExecuteScalarWithParams("SELECT MAX(SMP_ID) FROM tblSmps WHERE Name = @name AND User_ID = @userid", dbParameters));
+		}
+
+		/// <inheritdoc/>
 		public IEnumerable<PlaylistFolder> GetFoldersByParent(int? parentId = null)
 		{
 			var query = SmartPlaylistDataAccessSql.GetFoldersByParent(parentId == null);

@@ -1,5 +1,5 @@
 using Helium.Api.Dal.Core.V4.sql;
-using Helium.Api.Models.V4.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Data;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -97,6 +97,31 @@ namespace Helium.Api.Dal.Core.V4
 		}
 
 
+
+		/// <summary>
+		/// When the current user played anything between the two dates, one entry per play.
+		/// </summary>
+		public IEnumerable<DateTime> GetPlayedLast30Days(DateTime startDate, DateTime endDate)
+		{
+			var query = Helium.Api.Dal.Core.sql.StatisticsDataAccessSql.GetPlayedLast30Days();
+			var dbParameters = new List<DatabaseParameter>
+			{
+				new DatabaseParameter("@userid", _heliumUser.Id),
+				new DatabaseParameter("@startdate", startDate),
+				new DatabaseParameter("@enddate", endDate)
+			};
+			var dates = new List<DateTime>();
+			using (IConnection conn = _dataAccess.GetConnection())
+			using (var reader = _dataAccess.ExecuteReaderWithParams(query, conn, dbParameters))
+			{
+				while (reader.Read())
+				{
+					if (!reader.IsDBNull(0))
+						dates.Add(Convert.ToDateTime(reader.GetValue(0)));
+				}
+			}
+			return dates;
+		}
 
 		/// <summary>
 		/// Each row must have a label in column 0 and an integer count in column 1, for example

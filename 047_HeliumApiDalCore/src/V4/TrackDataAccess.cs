@@ -8,11 +8,11 @@ using System.Threading.Tasks;
 using Helium.Api.Dal.Core.V4.Base;
 using Helium.Api.Dal.Core.V4.sql;
 using Helium.Api.Models.Entities;
-using Helium.Api.Models.V4.Entities;
 using Helium.Api.Models.Entities.Filters;
-using Helium.Api.Models.V4.Interfaces;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Types;
+using Helium.Api.Models.Entities.Request;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Types;
 using Helium.Api.Utils.Helpers;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
@@ -88,7 +88,7 @@ namespace Helium.Api.Dal.Core.V4
             string sql = TrackDataAccessSql.GetByRootPath();
             var dbParams = new List<DatabaseParameter>()
             {
-                new DatabaseParameter("@rootpath", rootPath.Path + "%")
+                new DatabaseParameter("@path", rootPath.Path + "%")
             };
             return GetTracks<Track>(sql, dbParams);
         }
@@ -523,7 +523,7 @@ namespace Helium.Api.Dal.Core.V4
         /// example, offset 1000 and length 250 give (1000, 1250). If there is no row, the result is
         /// (0, 0).
         /// </summary>
-        public (int startPosition, int endPosition) GetSubtrackOffsets(int trackId)
+        public (int cueStart, int cueEnd) GetSubtrackOffsets(int trackId)
         {
             var sql = TrackDataAccessSql.GetSubtrackOffsets();
             var dbParams = new List<DatabaseParameter>
@@ -869,6 +869,330 @@ namespace Helium.Api.Dal.Core.V4
             };
             _db.ExecuteNonQuery(sql, dbParams);
             return upsizedRating;
+        }
+
+        public ICollection<int> GetArtistIdsForTrack(int trackId)
+        {
+            return _db.GetIdListByQuery(TrackDataAccessSql.GetArtistIdsForTrack(),
+                [new DatabaseParameter("@detailid", trackId)]);
+        }
+
+        /// <summary>
+        /// Tracks the current user played in the year, each once, in the order first played.
+        /// </summary>
+        public ICollection<int> GetByPlayedYear(int year)
+        {
+            var start = new DateTime(year, 1, 1);
+            return GetByRange(TrackDataAccessSql.GetByPlayedRange(), start, start.AddYears(1));
+        }
+
+        public ICollection<int> GetByPlayedYearMonth(int year, int month)
+        {
+            var start = new DateTime(year, month, 1);
+            return GetByRange(TrackDataAccessSql.GetByPlayedRange(), start, start.AddMonths(1));
+        }
+
+        /// <summary>
+        /// Tracks whose album was added in the year, like GetByAddedDate for a day.
+        /// </summary>
+        public ICollection<int> GetByAddedYear(int year)
+        {
+            var start = new DateTime(year, 1, 1);
+            return GetByRange(TrackDataAccessSql.GetByAddedRange(), start, start.AddYears(1));
+        }
+
+        public ICollection<int> GetByAddedYearMonth(int year, int month)
+        {
+            var start = new DateTime(year, month, 1);
+            return GetByRange(TrackDataAccessSql.GetByAddedRange(), start, start.AddMonths(1));
+        }
+
+        /// <summary>
+        /// From the start (inclusive) to the end (exclusive).
+        /// </summary>
+        private ICollection<int> GetByRange(string sql, DateTime start, DateTime end)
+        {
+            return _db.GetIdListByQuery(sql,
+            [
+                new DatabaseParameter("@userid", _heliumUser.Id),
+                new DatabaseParameter("@startdate", start),
+                new DatabaseParameter("@enddate", end)
+            ]);
+        }
+
+        public ICollection<int> GetIdListByAlbumLetter(string letter)
+        {
+            return _db.GetIdListByQuery(TrackDataAccessSql.GetIdListByAlbumLetter(), [new DatabaseParameter("@letter", letter + "%")]);
+        }
+
+        public ICollection<int> GetIdListByArtistLetter(string letter)
+        {
+            return _db.GetIdListByQuery(TrackDataAccessSql.GetIdListByArtistLetter(), [new DatabaseParameter("@letter", letter + "%")]);
+        }
+
+        /// <summary>
+        /// The upper-cased first letters of the track titles, each once, in title order.
+        /// </summary>
+        public IEnumerable<string> GetTitleLetters()
+        {
+            var letters = new List<string>();
+            using (var connection = _db.GetConnection())
+            using (var reader = _db.ExecuteReader(TrackDataAccessSql.GetTitles(), connection))
+            {
+                while (reader.Read())
+                {
+                    var title = _db.GetDbString(reader, 0).Trim();
+                    if (title.Length == 0)
+                        continue;
+                    var letter = title.Substring(0, 1).ToUpperInvariant();
+                    if (!letters.Contains(letter))
+                        letters.Add(letter);
+                }
+            }
+            return letters;
+        }
+
+        public IEnumerable<string> GetDistinctTitlesByLetter(string letter)
+        {
+            var titles = new List<string>();
+            using (var connection = _db.GetConnection())
+            using (var reader = _db.ExecuteReader(TrackDataAccessSql.GetDistinctTitlesByLetter(), [new DatabaseParameter("@letter", letter + "%")], connection))
+            {
+                while (reader.Read())
+                    titles.Add(_db.GetDbString(reader, 0));
+            }
+            return titles;
+        }
+
+        public ICollection<int> GetIdListByTitleLetter(string letter)
+        {
+            return _db.GetIdListByQuery(TrackDataAccessSql.GetIdListByTitleLetter(), [new DatabaseParameter("@letter", letter + "%")]);
+        }
+
+        public ICollection<int> GetIdListByTitle(string title)
+        {
+            return _db.GetIdListByQuery(TrackDataAccessSql.GetIdListByTitle(), [new DatabaseParameter("@title", title)]);
+        }
+
+        public ICollection<int> GetIdListByReleaseType(int releaseType)
+        {
+            return _db.GetIdListByQuery(TrackDataAccessSql.GetIdListByReleaseType(), [new DatabaseParameter("@releasetype", releaseType)]);
+        }
+
+        public ICollection<int> GetIdListBySeries(string series)
+        {
+            return _db.GetIdListByQuery(TrackDataAccessSql.GetIdListBySeries(), [new DatabaseParameter("@series", series)]);
+        }
+
+        public ICollection<int> GetIdListByInitialKey(string initialKey)
+        {
+            return _db.GetIdListByQuery(TrackDataAccessSql.GetIdListByInitialKey(), [new DatabaseParameter("@initialkey", initialKey)]);
+        }
+
+        /// <summary>
+        /// The stored temperature is a float; a whole temperature t takes the values from t up to
+        /// (not including) t + 1.
+        /// </summary>
+        public ICollection<int> GetIdListByTemperature(int temperature)
+        {
+            return _db.GetIdListByQuery(TrackDataAccessSql.GetIdListByTemperature(),
+                [new DatabaseParameter("@from", temperature), new DatabaseParameter("@to", temperature + 1)]);
+        }
+
+        public ICollection<int> GetIdListByTemperatureAndYear(int temperature, int year)
+        {
+            return _db.GetIdListByQuery(TrackDataAccessSql.GetIdListByTemperatureAndYear(),
+                [new DatabaseParameter("@from", temperature), new DatabaseParameter("@to", temperature + 1), new DatabaseParameter("@year", year)]);
+        }
+
+        public IEnumerable<TrackGenre> GetMultipleGenres()
+        {
+            var genres = new List<TrackGenre>();
+            using (var connection = _db.GetConnection())
+            using (var reader = _db.ExecuteReader(TrackDataAccessSql.GetMultipleGenres(), connection))
+            {
+                while (reader.Read())
+                {
+                    genres.Add(new TrackGenre
+                    {
+                        DetailId = _db.GetDbInteger(reader, 0),
+                        Id = _db.GetDbInteger(reader, 1),
+                        Name = _db.GetDbString(reader, 2)
+                    });
+                }
+            }
+            return genres;
+        }
+
+        /// <summary>
+        /// The genres of each track, keyed by track id, in the order they were linked.
+        /// </summary>
+        public IDictionary<int, List<TrackGenre>> GetMultipleGenres2()
+        {
+            return GetMultipleGenres().GroupBy(g => g.DetailId).ToDictionary(g => g.Key, g => g.ToList());
+        }
+
+        public void SetTemperature(int trackId, float temperature)
+        {
+            _db.ExecuteNonQuery(TrackDataAccessSql.SetTemperature(),
+                [new DatabaseParameter("@temperature", temperature), new DatabaseParameter("@detailid", trackId)]);
+        }
+
+        public void SetInitialKey(int trackId, string initialKey)
+        {
+            _db.ExecuteNonQuery(TrackDataAccessSql.SetInitialKey(),
+                [new DatabaseParameter("@initialkey", initialKey), new DatabaseParameter("@detailid", trackId)]);
+        }
+
+        /// <summary>
+        /// Updates the lyrics row of the track, or adds one, and sets the track's haslyrics flag.
+        /// </summary>
+        public void UpdateLyrics(int detailId, string lyrics)
+        {
+            List<DatabaseParameter> dbParams =
+            [
+                new DatabaseParameter("@detailid", detailId),
+                new DatabaseParameter("@lyrics", lyrics ?? string.Empty)
+            ];
+            var exists = _db.GetIdListByQuery(TrackDataAccessSql.GetLyricsId(), [new DatabaseParameter("@detailid", detailId)]).Count > 0;
+            _db.ExecuteNonQuery(exists ? TrackDataAccessSql.UpdateLyrics() : TrackDataAccessSql.InsertLyrics(), dbParams);
+            _db.ExecuteNonQuery(TrackDataAccessSql.SetHasLyrics(),
+                [new DatabaseParameter("@haslyrics", string.IsNullOrEmpty(lyrics) ? 0 : 1), new DatabaseParameter("@detailid", detailId)]);
+        }
+
+        /// <summary>
+        /// How often the current user played each track of the album, by track id.
+        /// </summary>
+        public Dictionary<int, int> GetHistoryForAlbumTracks(int albumId)
+        {
+            var history = new Dictionary<int, int>();
+            using (var connection = _db.GetConnection())
+            using (var reader = _db.ExecuteReader(TrackDataAccessSql.GetHistoryForAlbumTracks(),
+                       [new DatabaseParameter("@albumid", albumId), new DatabaseParameter("@userid", _heliumUser.Id)], connection))
+            {
+                while (reader.Read())
+                    history[_db.GetDbInteger(reader, 0)] = _db.GetDbInteger(reader, 1);
+            }
+            return history;
+        }
+
+        /// <summary>
+        /// Writes the fields the request sets (text fields that are not null, numbers that have a
+        /// value) into the track's row; a rating goes to the current user's rating row.
+        /// </summary>
+        public void UpdateTags(int trackId, UpdateTrackTagsRequest request)
+        {
+            var values = new List<(string Column, object Value)>();
+            void Text(string column, string value) { if (value != null) values.Add((column, value)); }
+            void Number(string column, object value) { if (value != null) values.Add((column, value)); }
+            Text("title", request.Title);
+            Text("artist", request.Artist);
+            Text("remix", request.Remix);
+            Text("subtitle", request.Subtitle);
+            Text("album", request.Album);
+            Text("genre", request.Genre);
+            Number("relyear", request.Year);
+            Number("bpm", request.Bpm);
+            Number("current_track", request.TrackNumber);
+            Number("total_tracks", request.TotalTracks);
+            Number("current_cd", request.CdNumber);
+            Number("total_cds", request.TotalCds);
+            Number("releasetype", request.ReleaseType);
+            Text("comment", request.Comment);
+            Text("AlbumArtist", request.AlbumArtist);
+            Text("publisher", request.Publisher);
+            Text("catalog_id", request.CatalogNumber);
+            Text("AlbumSubtitle", request.AlbumSubtitle);
+            Text("copyright", request.Copyright);
+            Text("isrc", request.Isrc);
+            Text("PartOfSeries", request.PartOfSeries);
+            Number("temperature", request.Temperature);
+            Text("tkey", request.InitialKey);
+
+            if (values.Count > 0)
+            {
+                var dbParams = values.Select(v => new DatabaseParameter("@" + v.Column, v.Value)).ToList();
+                dbParams.Add(new DatabaseParameter("@detailid", trackId));
+                _db.ExecuteNonQuery(TrackDataAccessSql.UpdateDetailColumns(values.Select(v => v.Column)), dbParams);
+            }
+
+            if (request.Rating.HasValue)
+            {
+                SetRating(trackId, request.Rating.Value);
+            }
+        }
+
+        /// <summary>
+        /// The library database has no column for Discogs or MusicBrainz ids (they are kept in the
+        /// file's tags), so there is nothing to write here.
+        /// </summary>
+        public void UpdateExternalIds(int trackId, int albumId, UpdateTrackTagsRequest request)
+        {
+        }
+
+        public void MarkDirty(int trackId)
+        {
+            _db.ExecuteNonQuery(TrackDataAccessSql.MarkDirty(), [new DatabaseParameter("@detailid", trackId)]);
+        }
+
+        public void MarkRatingDirty(int trackId)
+        {
+            _db.ExecuteNonQuery(TrackDataAccessSql.MarkRatingDirty(),
+                [new DatabaseParameter("@detailid", trackId), new DatabaseParameter("@userid", _heliumUser.Id)]);
+        }
+
+        public void UpdateAlbumName(int albumId, string albumName)
+        {
+            UpdateAlbumColumns(albumId, "album", "AlbumName", albumName);
+        }
+
+        public void UpdateAlbumArtist(int albumId, string albumArtist)
+        {
+            UpdateAlbumColumns(albumId, "AlbumArtist", "AlbumArtist", albumArtist);
+        }
+
+        /// <summary>
+        /// The album artist becomes the one artist of the album's tracks, or the desktop's
+        /// "Various Artists" when the tracks have several.
+        /// </summary>
+        public void RecalculateAlbumArtist(int albumId)
+        {
+            var artists = new List<string>();
+            using (var connection = _db.GetConnection())
+            using (var reader = _db.ExecuteReader(TrackDataAccessSql.RecalculateAlbumArtist(), [new DatabaseParameter("@albumid", albumId)], connection))
+            {
+                while (reader.Read())
+                    artists.Add(_db.GetDbString(reader, 0));
+            }
+            if (artists.Count > 0)
+            {
+                UpdateAlbumArtist(albumId, artists.Count == 1 ? artists[0] : "Various Artists");
+            }
+        }
+
+        public void UpdateAlbumYear(int albumId, int year)
+        {
+            UpdateAlbumColumns(albumId, "relyear", "ReleaseYear", year);
+        }
+
+        public void UpdateAlbumReleaseType(int albumId, int releaseType)
+        {
+            UpdateAlbumColumns(albumId, "releasetype", "Releasetype", releaseType);
+        }
+
+        public void UpdateAlbumLabel(int albumId, string albumLabel)
+        {
+            UpdateAlbumColumns(albumId, "publisher", "AlbumLabel", albumLabel);
+        }
+
+        /// <summary>
+        /// Sets the value on every track of the album and on the album's summary row.
+        /// </summary>
+        private void UpdateAlbumColumns(int albumId, string detailColumn, string albumColumn, object value)
+        {
+            List<DatabaseParameter> dbParams = [new DatabaseParameter("@value", value), new DatabaseParameter("@albumid", albumId)];
+            _db.ExecuteNonQuery(TrackDataAccessSql.UpdateAlbumTracksColumn(detailColumn), dbParams);
+            _db.ExecuteNonQuery(TrackDataAccessSql.UpdateAlbumColumn(albumColumn), dbParams);
         }
     }
 }

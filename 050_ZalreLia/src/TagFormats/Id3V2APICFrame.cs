@@ -23,7 +23,7 @@ namespace ZalreLia.TagFormats
 
         public string Description { get; private set; }
 
-        public ImPictureTypes PictureType { get; private set; }
+        public IMPictureTypes PictureType { get; private set; }
 
         public bool IncorrectMime { get; set; }
 
@@ -122,7 +122,7 @@ namespace ZalreLia.TagFormats
             }
 
             data = stream.ReadByte();
-            PictureType = (ImPictureTypes)((byte)data);
+            PictureType = (IMPictureTypes)((byte)data);
 
             // Picture type bytes above 20 are not accepted and fall back to 0.
             if (((int)PictureType) > 20) PictureType = 0;
@@ -250,19 +250,19 @@ namespace ZalreLia.TagFormats
                 {
                     if (_data[0] == 66 && _data[1] == 77 && _data[2] == 80)
                     {
-                        _mimeType = ImTagHelpers.GetMimeTypeFromExtension("bmp");
+                        _mimeType = IMTagHelpers.GetMIMETypeFromExtension("bmp");
                     }
                     else
                     {
                         if (_data[0] == 71 && _data[1] == 73 && _data[2] == 70)
                         {
-                            _mimeType = ImTagHelpers.GetMimeTypeFromExtension("gif");
+                            _mimeType = IMTagHelpers.GetMIMETypeFromExtension("gif");
                         }
                     }
                 }
                 else if (checkExtension == "bmp")
                 {
-                    if (_data.Length > 9 && _data[6] == 74 && _data[7] == 70 && _data[8] == 73 && _data[9] == 70) _mimeType = ImTagHelpers.GetMimeTypeFromExtension("jpg");
+                    if (_data.Length > 9 && _data[6] == 74 && _data[7] == 70 && _data[8] == 73 && _data[9] == 70) _mimeType = IMTagHelpers.GetMIMETypeFromExtension("jpg");
                 }
 
                 // With AvoidLoadingPictureData the bytes go to a fresh uniquely named file under
@@ -300,7 +300,7 @@ namespace ZalreLia.TagFormats
             }
             else _textEncoding = Id3V2TextEncoding.ASCII;
 
-            if (ImTagHelpers.ContainsUnicodeCharacter(Description)) _textEncoding = Id3V2TextEncoding.Unicode;
+            if (IMTagHelpers.ContainsUnicodeCharacter(Description)) _textEncoding = Id3V2TextEncoding.Unicode;
 
 
             // id3v2.4
@@ -327,7 +327,7 @@ namespace ZalreLia.TagFormats
             if (modes.SaveInUnicode)
             {
                 bool useDescUnic = Session != null && Session.SaveAPICDescInUnicode;
-                if (ImTagHelpers.ContainsUnicodeCharacter(Description)) useDescUnic = true;
+                if (IMTagHelpers.ContainsUnicodeCharacter(Description)) useDescUnic = true;
                 if (useDescUnic)
                 {
                     frameSize += Description.GetLengthOfUnicodeBOMString(true);
@@ -347,14 +347,14 @@ namespace ZalreLia.TagFormats
         {
             _textEncoding = Id3V2TextEncoding.Undefined;
             _mimeType = string.Empty;
-            PictureType = ImPictureTypes.Unsupported;
+            PictureType = IMPictureTypes.Unsupported;
             Description = string.Empty;
             _data = null;
         }
 
-        public ImPictureFrame MapToImPictureFrame()
+        public IMPictureFrame MapToImPictureFrame()
         {
-            var fr = new ImPictureFrame
+            var fr = new IMPictureFrame
                          {
                              Data = _data,
                              Description = this.Description,
@@ -365,7 +365,7 @@ namespace ZalreLia.TagFormats
             return fr;
         }
 
-        public void MapFromImPicture(ImPictureFrame pic)
+        public void MapFromImPicture(IMPictureFrame pic)
         {
             if (pic.Data == null && !string.IsNullOrEmpty(pic.LocalFile))
             {

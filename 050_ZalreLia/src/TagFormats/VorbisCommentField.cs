@@ -35,7 +35,7 @@ namespace ZalreLia.TagFormats
                 if (tagLength + stream.Position > stream.Length) return;
 
                 var pos = stream.Position;
-                var text = ImTagHelpers.GetFixedSizeStringUtf8(stream, tagLength);
+                var text = IMTagHelpers.GetFixedSizeStringUtf8(stream, tagLength);
 
                 var pos3 = text.IndexOf('=');
                 // Without '=', neither Key nor Content is set. Keys are trimmed and upper-cased,
@@ -52,7 +52,7 @@ namespace ZalreLia.TagFormats
                 if (Key == "H2_RATING")
                 {
                     if (int.TryParse(Content, out _))
-                        SetContent(ImTagHelpers.UpsizeSmallRating(Content));
+                        SetContent(IMTagHelpers.UpsizeSmallRating(Content));
                 }
             }
         }

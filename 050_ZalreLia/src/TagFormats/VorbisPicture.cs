@@ -17,7 +17,7 @@ namespace ZalreLia.TagFormats
         private int colorsUsed;
         private int pictureSize;
         private byte[] pictureData;
-        public ImPictureTypes PictureType { get; private set; }
+        public IMPictureTypes PictureType { get; private set; }
 
         /// <summary>
         /// Fields are read in picture-block order. Each length is clamped to the bytes left, so a
@@ -27,11 +27,11 @@ namespace ZalreLia.TagFormats
         {
             this.offset = offset;
             stream.Position = offset;
-            PictureType = (ImPictureTypes)Id3V2Helpers.GetId3V2SizeFromStream(stream);
+            PictureType = (IMPictureTypes)Id3V2Helpers.GetId3V2SizeFromStream(stream);
             mimeSize = LimitToRemaining(stream, Id3V2Helpers.GetId3V2SizeFromStream(stream));
-            mime = ImTagHelpers.GetFixedSizeString(stream, mimeSize);
+            mime = IMTagHelpers.GetFixedSizeString(stream, mimeSize);
             descriptionSize = LimitToRemaining(stream, Id3V2Helpers.GetId3V2SizeFromStream(stream));
-            Description = descriptionSize > 0 ? ImTagHelpers.GetFixedSizeStringUtf8(stream, descriptionSize) : string.Empty;
+            Description = descriptionSize > 0 ? IMTagHelpers.GetFixedSizeStringUtf8(stream, descriptionSize) : string.Empty;
             width = Id3V2Helpers.GetId3V2SizeFromStream(stream);
             height = Id3V2Helpers.GetId3V2SizeFromStream(stream);
             colorDepth = Id3V2Helpers.GetId3V2SizeFromStream(stream);
@@ -68,20 +68,20 @@ namespace ZalreLia.TagFormats
             // the last one.
             var headerBytes = new[] { (byte)0x06, (byte)size2, (byte)size3, size4 };
             if (writeMarker) stream.Write(headerBytes, 0, headerBytes.Length);
-            ImTagHelpers.WriteSize(stream, (int)PictureType);
+            IMTagHelpers.WriteSize(stream, (int)PictureType);
             // ASCII encoding gives one byte per character, so this length matches the bytes
             // written after it.
-            ImTagHelpers.WriteSize(stream, mime.Length);
+            IMTagHelpers.WriteSize(stream, mime.Length);
             byte[] bytes = Encoding.ASCII.GetBytes(mime);
             stream.Write(bytes, 0, bytes.Length);
             bytes = Encoding.UTF8.GetBytes(Description);
-            ImTagHelpers.WriteSize(stream, bytes.Length);
+            IMTagHelpers.WriteSize(stream, bytes.Length);
             stream.Write(bytes, 0, bytes.Length);
-            ImTagHelpers.WriteSize(stream, width);
-            ImTagHelpers.WriteSize(stream, height);
-            ImTagHelpers.WriteSize(stream, colorDepth);
-            ImTagHelpers.WriteSize(stream, colorsUsed);
-            ImTagHelpers.WriteSize(stream, pictureSize);
+            IMTagHelpers.WriteSize(stream, width);
+            IMTagHelpers.WriteSize(stream, height);
+            IMTagHelpers.WriteSize(stream, colorDepth);
+            IMTagHelpers.WriteSize(stream, colorsUsed);
+            IMTagHelpers.WriteSize(stream, pictureSize);
             stream.Write(pictureData, 0, pictureData.Length);
         }
 
@@ -98,12 +98,12 @@ namespace ZalreLia.TagFormats
         }
 
         /// <summary>
-        /// Converts <see cref="VorbisPicture"/> to <see cref="ImPictureFrame"/>
+        /// Converts <see cref="VorbisPicture"/> to <see cref="IMPictureFrame"/>
         /// </summary>
-        /// <returns>Converted instance of <see cref="ImPictureFrame"/>.</returns>
-        public ImPictureFrame MapToImPictureFrame()
+        /// <returns>Converted instance of <see cref="IMPictureFrame"/>.</returns>
+        public IMPictureFrame MapToImPictureFrame()
         {
-            var pic = new ImPictureFrame
+            var pic = new IMPictureFrame
             {
                 Data = pictureData,
                 Description = Description,
@@ -117,7 +117,7 @@ namespace ZalreLia.TagFormats
         /// Width, height, colour depth and colours used keep their old values. On a new instance
         /// they are written as 0.
         /// </summary>
-        public void MapFromIMPictureFrame(ImPictureFrame pic)
+        public void MapFromIMPictureFrame(IMPictureFrame pic)
         {
             pictureData = pic.Data;
             Description = pic.Description;

@@ -1,7 +1,6 @@
 using Helium.Abstractions.Interfaces;
 using Helium.Api.Models.Entities;
-using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Interfaces;
+using Helium.Api.Models.Interfaces;
 using Helium.Downloading.ListenBrainz;
 using Streamer.Models.Api;
 

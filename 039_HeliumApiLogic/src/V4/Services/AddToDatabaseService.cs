@@ -7,10 +7,9 @@ using Helium.Api.Logic.V4.Extensions;
 using Helium.Api.Logic.V4.Helpers;
 using Helium.Api.Models.Types.Progress;
 using Helium.Api.Models.Entities;
-using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Interfaces.Cache;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.Interfaces.Services;
+using Helium.Api.Models.Interfaces.Cache;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.Interfaces.Services;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Interfaces;
 

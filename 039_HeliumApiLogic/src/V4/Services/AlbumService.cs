@@ -1,5 +1,5 @@
 #nullable enable
-using Helium.Api.Logic.V4.Filters;
+using Helium.Api.Logic.Filters;
 using Helium.Api.Models.V4;
 using Helium.Api.Models.Entities;
 using Helium.Api.Models.Entities.Filters;
@@ -36,11 +36,11 @@ namespace Helium.Api.Logic.V4.Services
             if (albumFilter.AlbumCollectionId.HasValue)
             {
                 ICollection<int> ids = await _albumDataAccess.GetIdListByAlbumCollection(albumFilter.AlbumCollectionId.Value);
-                result = await _albumsCache.GetByIdList(ids);
+                result = (await _albumsCache.GetByIdList(ids)).ToValueTuple();
             }
             else
             {
-                result = await _albumsCache.GetAll();
+                result = (await _albumsCache.GetAll()).ToValueTuple();
             }
 
             return FilterList(albumFilter, result.Albums);
@@ -54,8 +54,8 @@ namespace Helium.Api.Logic.V4.Services
         {
             var albumsViewModel = new AlbumsViewModel();
 
-            ICollection<int> releaseIds = _albumDataAccess.GetReleasesByArtistId(artistId);
-            ICollection<int> albumArtistIds = _albumDataAccess.GetAlbumArtistReleaseByArtistId(artistId);
+            ICollection<int> releaseIds = await _albumDataAccess.GetReleasesByArtistId(artistId);
+            ICollection<int> albumArtistIds = await _albumDataAccess.GetAlbumArtistReleaseByArtistId(artistId);
 
             (IEnumerable<AlbumViewModel>? albumsByArtist, int _) = await _albumsCache.GetByIdList(
                 releaseIds.Union(albumArtistIds)
@@ -72,7 +72,7 @@ namespace Helium.Api.Logic.V4.Services
         {
             var albumsViewModel = new AlbumsViewModel();
 
-            ICollection<int> ids = _albumDataAccess.GetAppearancesByArtistId(artistId);
+            ICollection<int> ids = await _albumDataAccess.GetAppearancesByArtistId(artistId);
             (IEnumerable<AlbumViewModel>? albums, int _) = await _albumsCache.GetByIdList(ids);
             albumsViewModel.Albums = albums;
 
@@ -107,12 +107,12 @@ namespace Helium.Api.Logic.V4.Services
             return similarAlbumsViewModel;
         }
 
-        public AlbumsViewModel GetReleasesByArtistName(string artistName)
+        public async Task<AlbumsViewModel> GetReleasesByArtistName(string artistName)
         {
             var albumsViewModel = new AlbumsViewModel();
 
             // Reads straight from the data layer, bypassing the albums cache.
-            IEnumerable<Album> releaseListByArtist = _albumDataAccess.GetReleasesByArtistName(artistName);
+            IEnumerable<Album> releaseListByArtist = await _albumDataAccess.GetReleasesByArtistName(artistName);
             albumsViewModel.Albums = releaseListByArtist.ToViewModels();
 
             return albumsViewModel;
@@ -132,7 +132,7 @@ namespace Helium.Api.Logic.V4.Services
         /// </summary>
         public async Task<AlbumsViewModel> GetByGenre(int id, AlbumFilter albumFilter)
         {
-            IEnumerable<int> albumIdList = _albumDataAccess.GetByGenre(id);
+            IEnumerable<int> albumIdList = await _albumDataAccess.GetByGenre(id);
             IEnumerable<Album> albumList = await _albumDataAccess.GetByIdListAsync(albumIdList);
             return FilterList(albumFilter, albumList.ToViewModels());
         }
@@ -170,7 +170,7 @@ namespace Helium.Api.Logic.V4.Services
         public async Task<AlbumsViewModel> GetByFavourite()
         {
             var albumsViewModel = new AlbumsViewModel();
-            ICollection<int> albumIdList = _albumDataAccess.GetIdListByFavourite();
+            ICollection<int> albumIdList = await _albumDataAccess.GetIdListByFavourite();
 
             if (albumIdList.Count > 0)
             {
@@ -198,7 +198,7 @@ namespace Helium.Api.Logic.V4.Services
         public async Task<AlbumsViewModel> GetAlbumsByAddedDate(string date)
         {
             var albumsViewModel = new AlbumsViewModel();
-            ICollection<int> albumIdList = _albumDataAccess.GetAlbumsByAddedDate(date);
+            ICollection<int> albumIdList = await _albumDataAccess.GetAlbumsByAddedDate(date);
 
             if (albumIdList.Count > 0)
             {
@@ -211,7 +211,7 @@ namespace Helium.Api.Logic.V4.Services
 
         public async Task<AlbumsViewModel> GetByYear(int year, AlbumFilter albumFilter)
         {
-            IEnumerable<int> albumIdList = _albumDataAccess.GetByYear(year);
+            IEnumerable<int> albumIdList = await _albumDataAccess.GetByYear(year);
             IEnumerable<Album> albumList = await _albumDataAccess.GetByIdListAsync(albumIdList);
             return FilterList(albumFilter, albumList.ToViewModels());
         }
@@ -228,9 +228,9 @@ namespace Helium.Api.Logic.V4.Services
             return albumViewModel;
         }
 
-        public ReleaseTypeViewModel GetReleaseTypes()
+        public async Task<ReleaseTypeViewModel> GetReleaseTypes()
         {
-            IEnumerable<ReleaseType> rtList = _albumDataAccess.GetReleaseTypes();
+            IEnumerable<ReleaseType> rtList = await _albumDataAccess.GetReleaseTypes();
             // Fills and returns the injected instance, so every caller gets that same object with
             // its contents replaced.
             _releaseTypeViewModel.PopulateFromReleaseTypeList(rtList);
@@ -238,9 +238,9 @@ namespace Helium.Api.Logic.V4.Services
             return _releaseTypeViewModel;
         }
 
-        public IEnumerable<int> GetReleaseYears()
+        public async Task<IEnumerable<int>> GetReleaseYears()
         {
-            return _albumDataAccess.GetReleaseYears();
+            return await _albumDataAccess.GetReleaseYears();
         }
 
         public async Task<AlbumsViewModel> GetBySearch(string expr)
@@ -248,7 +248,78 @@ namespace Helium.Api.Logic.V4.Services
             var albumsViewModel = new AlbumsViewModel();
             // The expression is wrapped in % on both sides, so it matches anywhere in the searched
             // text, as a SQL LIKE pattern would.
-            ICollection<int> albumIdList = _albumDataAccess.GetIdListBySearch("%" + expr + "%");
+            ICollection<int> albumIdList = await _albumDataAccess.GetIdListBySearch("%" + expr + "%");
+
+            if (albumIdList.Count > 0)
+            {
+                IEnumerable<Album> albumList = await _albumDataAccess.GetByIdListAsync(albumIdList);
+                albumsViewModel.Albums = albumList.OrderByDescending(x => x.ReleaseYear).ToViewModels();
+            }
+
+            return albumsViewModel;
+        }
+
+        public async Task<AlbumsViewModel> GetByIdList(IEnumerable<int> ids)
+        {
+            (IEnumerable<AlbumViewModel> albums, int _) = await _albumsCache.GetByIdList(ids.ToList());
+            return new AlbumsViewModel { Albums = albums };
+        }
+
+        public async Task<AlbumsViewModel> GetBySeries(string series, AlbumFilter albumFilter)
+        {
+            IEnumerable<int> albumIdList = await _albumDataAccess.GetBySeries(series);
+            IEnumerable<Album> albumList = await _albumDataAccess.GetByIdListAsync(albumIdList);
+            return FilterList(albumFilter, albumList.ToViewModels());
+        }
+
+        public async Task<AlbumsViewModel> GetByReleaseType(int releaseType, AlbumFilter albumFilter)
+        {
+            IEnumerable<int> albumIdList = await _albumDataAccess.GetByReleaseType(releaseType);
+            IEnumerable<Album> albumList = await _albumDataAccess.GetByIdListAsync(albumIdList);
+            return FilterList(albumFilter, albumList.ToViewModels());
+        }
+
+        public async Task<AlbumsViewModel> GetAlbumsByAddedYear(int year)
+        {
+            return await ByIdList(await _albumDataAccess.GetAlbumsByAddedYear(year));
+        }
+
+        public async Task<AlbumsViewModel> GetAlbumsByAddedYearMonth(int year, int month)
+        {
+            return await ByIdList(await _albumDataAccess.GetAlbumsByAddedYearMonth(year, month));
+        }
+
+        public async Task<AlbumsViewModel> GetAlbumsByArtistLetter(string letter)
+        {
+            return await ByIdList(await _albumDataAccess.GetAlbumsByArtistLetter(letter));
+        }
+
+        public async Task<AlbumsViewModel> GetAlbumsByTitleLetter(string letter)
+        {
+            return await ByIdList(await _albumDataAccess.GetAlbumsByTitleLetter(letter));
+        }
+
+        public async Task<AlbumsViewModel> GetAlbumsByPlayedYear(int year)
+        {
+            return await ByIdList(await _albumDataAccess.GetAlbumsByPlayedYear(year));
+        }
+
+        public async Task<AlbumsViewModel> GetAlbumsByPlayedYearMonth(int year, int month)
+        {
+            return await ByIdList(await _albumDataAccess.GetAlbumsByPlayedYearMonth(year, month));
+        }
+
+        public async Task<AlbumsViewModel> GetAlbumsByTemperature(int temperature)
+        {
+            return await ByIdList(await _albumDataAccess.GetAlbumsByTemperature(temperature));
+        }
+
+        /// <summary>
+        /// Like the label and letter lookups: newest release year first, no paging.
+        /// </summary>
+        private async Task<AlbumsViewModel> ByIdList(ICollection<int> albumIdList)
+        {
+            var albumsViewModel = new AlbumsViewModel();
 
             if (albumIdList.Count > 0)
             {

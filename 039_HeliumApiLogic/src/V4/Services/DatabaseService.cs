@@ -1,18 +1,16 @@
 using System;
-using Helium.Api.Models.V4.Interfaces.Data;
-using Helium.Api.Models.V4.ViewModels;
+using Helium.Api.Models.Interfaces.Data;
+using Helium.Api.Models.ViewModels;
 using ZalreLia.Abstractions.Models;
 using System.Collections.Generic;
 using System.Linq;
 using Helium.Abstractions.Interfaces;
 using Helium.Api.Models.Constants;
 using Helium.Api.Models.Entities;
-using Helium.Api.Models.V4.Entities;
-using Helium.Api.Models.V4.Interfaces;
-using Helium.Api.Models.V4.Interfaces.Cache;
-using Helium.Api.Models.V4.Interfaces.Services;
+using Helium.Api.Models.Interfaces;
+using Helium.Api.Models.Interfaces.Cache;
+using Helium.Api.Models.Interfaces.Services;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using Helium.Abstractions.Interfaces;
 using System.Threading.Tasks;
 using Helium.Abstractions.Types;
 using Helium.Api.Models;
@@ -160,7 +158,7 @@ public class DatabaseService(
 			await _updateDetailRepository.UpdateAffectedAlbumsAsync(affectedAlbums.ToArray());
 			// Summaries are recalculated only for albums and artists touched by the removed
 			// tracks; an empty folder passes empty lists.
-			await _artistUpdaterRepository.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Any, affectedArtists.ToList(), false);
+			await _artistUpdaterRepository.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Single, affectedArtists.ToList(), false);
 
             // Invalidate caches
             _cacheProvider.Invalidate(null);

@@ -35,6 +35,11 @@ namespace Helium.Api.Logic.V4.Services
             };
         }
 
+        public List<Folder> GetFoldersByPath(string path)
+        {
+            return _folderDataAccess.GetFoldersByPath(path);
+        }
+
         public List<Folder> GetRootFolders()
         {
             return _folderDataAccess.GetRootFolders();

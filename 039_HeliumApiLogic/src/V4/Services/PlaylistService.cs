@@ -1,4 +1,5 @@
 using Helium.Api.Models.Entities;
+using Helium.Api.Models.Entities.Filters;
 using Helium.Api.Models.Entities.Request;
 using Helium.Api.Models.Interfaces;
 using Helium.Api.Models.Interfaces.Data;
@@ -183,7 +184,7 @@ namespace Helium.Api.Logic.V4.Services
         public PlaylistViewModel Get(int id)
         {
             Playlist playlist = _playlistDataAccess.Get(id) ?? throw new Exception("Playlist not found.");
-            TrackListViewModel tracksViewModel = _trackService.GetByPlaylist(playlist.Id);
+            TrackListViewModel tracksViewModel = _trackService.GetByPlaylist(playlist.Id, new TrackFilter { PageSize = int.MaxValue });
 
             return new PlaylistViewModel
             {
@@ -200,7 +201,7 @@ namespace Helium.Api.Logic.V4.Services
         public PlaylistViewModel GetPlayQueue()
         {
             Playlist playlist = _playlistDataAccess.GetPlayQueue() ?? throw new Exception("No play queue was found.");
-            TrackListViewModel tracksViewModel = _trackService.GetByPlaylist(playlist.Id);
+            TrackListViewModel tracksViewModel = _trackService.GetByPlaylist(playlist.Id, new TrackFilter { PageSize = int.MaxValue });
 
             return new PlaylistViewModel
             {

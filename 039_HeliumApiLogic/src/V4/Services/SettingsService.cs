@@ -205,6 +205,49 @@ namespace Helium.Api.Logic.V4.Services
             return this.settingsRepository.GetBoolSetting("AUTO_CALCULATE_BPM");
         }
 
+        public bool GetAutoCalculateTemperature()
+        {
+            return this.settingsRepository.GetBoolSetting("AUTO_CALCULATE_TEMPERATURE");
+        }
+
+        public bool GetAutoCalculateKey()
+        {
+            return this.settingsRepository.GetBoolSetting("AUTO_CALCULATE_KEY");
+        }
+
+        public bool GetAutoDownloadArtistInfo()
+        {
+            return this.settingsRepository.GetBoolSetting("AUTO_DOWNLOAD_ARTIST_INFO");
+        }
+
+        public bool GetAutoDownloadLyrics()
+        {
+            return this.settingsRepository.GetBoolSetting("AUTO_DOWNLOAD_LYRICS");
+        }
+
+        /// <summary>
+        /// The themes offered in GetSettingsGeneral (light and dark), with the ThemeDto colours.
+        /// </summary>
+        public List<ThemeDto> GetAllThemeDtos()
+        {
+            return new List<ThemeDto>
+            {
+                new ThemeDto { Key = LightThemeKey, Title = this.language.Translate("themeLight"), IsLight = true },
+                new ThemeDto { Key = DarkThemeKey, Title = this.language.Translate("themeDark") }
+            };
+        }
+
+        /// <summary>
+        /// The stored theme; an unknown key gives the dark theme, as GetTheme does for an empty one.
+        /// </summary>
+        public ThemeDto GetSelectedThemeDto()
+        {
+            var theme = this.GetTheme();
+            List<ThemeDto> themes = this.GetAllThemeDtos();
+
+            return themes.FirstOrDefault(t => t.Key == theme) ?? themes.First(t => t.Key == DarkThemeKey);
+        }
+
         /// <summary>
         /// Each selected option must be non-null, since its Key is read without a check; a null one
         /// throws before later settings are written, leaving earlier ones already saved.
@@ -219,7 +262,7 @@ namespace Helium.Api.Logic.V4.Services
             // Translations are reloaded after the language key is stored, so the new language
             // takes effect without a restart.
             this.language.ReadTranslations();
-            this.exceptionLess.CreateFeatureUsage("Save settings", new[] {nameof(Translations.Settings)});
+            this.exceptionLess.CreateFeatureUsage("Save settings", new[] {"Settings"});
         }
     }
 }

@@ -6,6 +6,7 @@ using Helium.Api.Models.Interfaces.Cache;
 using Helium.Api.Models.Interfaces.Data;
 using Helium.Api.Models.Interfaces.Services;
 using Helium.Api.Models.ViewModels;
+using Newtonsoft.Json;
 
 namespace Helium.Api.Logic.V4.Services
 {
@@ -49,6 +50,21 @@ namespace Helium.Api.Logic.V4.Services
             };
 
             return viewModel;
+        }
+
+        /// <summary>
+        /// Stores the filter as the playlist's JSON definition (as the desktop reads it back) and
+        /// returns the new playlist without tracks.
+        /// </summary>
+        public SmartPlaylist Create(string name, Helium.Abstractions.Types.SmartPlaylistContainer filter)
+        {
+            int id = this.smartPlaylistDataAccess.Add(name, JsonConvert.SerializeObject(filter));
+
+            return new SmartPlaylist
+            {
+                Id = id,
+                Name = name
+            };
         }
 
         public IEnumerable<SmartPlaylist> GetAll()

@@ -74,4 +74,9 @@ public interface IGeneralDataAccess
 	/// Fills the metadata lists that the getters above read.
 	/// </summary>
 	void PopulateMetaDataConstraints();
+
+	/// <summary>
+	/// Creates the sync journal table when the database lacks it.
+	/// </summary>
+	void EnsureSyncJournalTable();
 }

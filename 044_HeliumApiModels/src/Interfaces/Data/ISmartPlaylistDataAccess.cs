@@ -17,4 +17,10 @@ public interface ISmartPlaylistDataAccess
 	IEnumerable<SmartPlaylist> GetAll();
 
 	SmartPlaylist Get(int id);
+
+	/// <summary>
+	/// Stores a new smart playlist of the current user (Definition holds the JSON of its
+	/// SmartPlaylistContainer) and returns its id.
+	/// </summary>
+	int Add(string name, string definition);
 }

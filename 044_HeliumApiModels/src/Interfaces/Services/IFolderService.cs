@@ -11,4 +11,9 @@ public interface IFolderService
 {
     FolderViewModel GetFolderResponse(FolderRequest request);
     List<Folder> GetRootFolders();
+
+    /// <summary>
+    /// The subfolders of a path (the folder list of GetFolderResponse).
+    /// </summary>
+    List<Folder> GetFoldersByPath(string path);
 }

@@ -313,4 +313,41 @@ public static class AlbumDataAccessSql
             AND (tblAlbumRating.User_ID = @userid)  
             ORDER BY tblAlbums.ReleaseYear DESC, tblAlbums.AlbumName ";
     }
+
+    // Queries of the current IAlbumDataAccess members; values are passed as parameters.
+
+    public static string GetAlbumReview()
+    {
+        return "SELECT AlbumReview FROM tblAlbumReview WHERE Album_ID = @albumid";
+    }
+
+    public static string GetIdListBySeries()
+    {
+        return "SELECT Album_ID FROM tblAlbums WHERE PartOfSeries = @series ORDER BY ReleaseYear, AlbumName";
+    }
+
+    public static string GetIdListByReleaseType()
+    {
+        return "SELECT Album_ID FROM tblAlbums WHERE Releasetype = @releasetype ORDER BY AlbumArtist, AlbumName";
+    }
+
+    public static string GetIdListByAddedRange()
+    {
+        return "SELECT Album_ID FROM tblAlbums WHERE AddedDate >= @startdate AND AddedDate < @enddate ORDER BY AddedDate DESC, AlbumName";
+    }
+
+    public static string GetIdListByPlayedRange()
+    {
+        return "SELECT tblDetail.Album_ID FROM tblHistory INNER JOIN tblDetail ON tblDetail.Detail_ID = tblHistory.Detail_ID WHERE tblHistory.User_ID = @userid AND tblHistory.PlayedDate >= @startdate AND tblHistory.PlayedDate < @enddate AND tblDetail.Album_ID IS NOT NULL GROUP BY tblDetail.Album_ID ORDER BY MIN(tblHistory.PlayedDate)";
+    }
+
+    public static string GetIdListByArtistLetter()
+    {
+        return "SELECT Album_ID FROM tblAlbums WHERE AlbumArtist LIKE @letter ORDER BY AlbumArtist, AlbumName";
+    }
+
+    public static string GetIdListByTemperature()
+    {
+        return "SELECT Album_ID FROM tblDetail WHERE temperature >= @from AND temperature < @to AND Album_ID IS NOT NULL GROUP BY Album_ID ORDER BY Album_ID";
+    }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using JetBrains.Annotations;
 
@@ -227,6 +229,151 @@ namespace Helium.Api.Dal.Core.V4.sql
         public static string ComplexSearch(string whereClause)
         {
             return "\r\n                SELECT tblDetail.Detail_ID \r\n                FROM tblArtist_x_Detail \r\n                INNER JOIN tblDetail ON tblArtist_x_Detail.Detail_ID = tblDetail.Detail_ID \r\n                INNER JOIN tblGenre_x_Detail ON tblDetail.Detail_ID = tblGenre_x_Detail.Detail_ID \r\n                INNER JOIN tblGenres ON tblGenre_x_Detail.Genre_ID = tblGenres.Genre_ID \r\n                INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID \r\n                WHERE tblRating.User_ID = @userid  AND (" + whereClause + ") ORDER BY tblDetail.title, tblDetail.artist ";
+        }
+
+        // Queries of the current ITrackDataAccess members; values are passed as parameters.
+
+        public static string GetArtistIdsForTrack()
+        {
+            return "SELECT Artist_ID FROM tblArtist_x_Detail WHERE Detail_ID = @detailid AND Artist_ID IS NOT NULL ORDER BY OrderNumber";
+        }
+
+        public static string GetByPlayedRange()
+        {
+            return "SELECT tblHistory.Detail_ID FROM tblHistory WHERE tblHistory.User_ID = @userid AND tblHistory.PlayedDate >= @startdate AND tblHistory.PlayedDate < @enddate GROUP BY tblHistory.Detail_ID ORDER BY MIN(tblHistory.PlayedDate)";
+        }
+
+        public static string GetByAddedRange()
+        {
+            return "SELECT tblDetail.Detail_ID FROM tblDetail INNER JOIN tblAlbums ON tblDetail.Album_ID = tblAlbums.Album_ID WHERE tblDetail.Parent_Detail_ID IS NULL AND tblAlbums.AddedDate >= @startdate AND tblAlbums.AddedDate < @enddate ORDER BY tblAlbums.AddedDate, tblDetail.Album_ID, tblDetail.current_cd, tblDetail.current_track";
+        }
+
+        public static string GetIdListByAlbumLetter()
+        {
+            return "SELECT Detail_ID FROM tblDetail WHERE album LIKE @letter ORDER BY album, current_cd, current_track";
+        }
+
+        public static string GetIdListByArtistLetter()
+        {
+            return "SELECT Detail_ID FROM tblDetail WHERE artist LIKE @letter ORDER BY artist, title";
+        }
+
+        public static string GetTitles()
+        {
+            return "SELECT title FROM tblDetail WHERE title IS NOT NULL ORDER BY title";
+        }
+
+        public static string GetDistinctTitlesByLetter()
+        {
+            return "SELECT DISTINCT title FROM tblDetail WHERE title LIKE @letter ORDER BY title";
+        }
+
+        public static string GetIdListByTitleLetter()
+        {
+            return "SELECT Detail_ID FROM tblDetail WHERE title LIKE @letter ORDER BY title, artist";
+        }
+
+        public static string GetIdListByTitle()
+        {
+            return "SELECT Detail_ID FROM tblDetail WHERE title = @title ORDER BY artist";
+        }
+
+        public static string GetIdListByReleaseType()
+        {
+            return "SELECT Detail_ID FROM tblDetail WHERE releasetype = @releasetype ORDER BY Album_ID, current_cd, current_track";
+        }
+
+        public static string GetIdListBySeries()
+        {
+            return "SELECT Detail_ID FROM tblDetail WHERE PartOfSeries = @series ORDER BY Album_ID, current_cd, current_track";
+        }
+
+        public static string GetIdListByInitialKey()
+        {
+            return "SELECT Detail_ID FROM tblDetail WHERE tkey = @initialkey ORDER BY artist, title";
+        }
+
+        public static string GetIdListByTemperature()
+        {
+            return "SELECT Detail_ID FROM tblDetail WHERE temperature >= @from AND temperature < @to ORDER BY artist, title";
+        }
+
+        public static string GetIdListByTemperatureAndYear()
+        {
+            return "SELECT Detail_ID FROM tblDetail WHERE temperature >= @from AND temperature < @to AND relyear = @year ORDER BY artist, title";
+        }
+
+        public static string GetMultipleGenres()
+        {
+            return "SELECT tblGenre_x_Detail.Detail_ID, tblGenres.Genre_ID, tblGenres.GenreName FROM tblGenre_x_Detail INNER JOIN tblGenres ON tblGenres.Genre_ID = tblGenre_x_Detail.Genre_ID ORDER BY tblGenre_x_Detail.Detail_ID, tblGenre_x_Detail.GenreXDetailPK";
+        }
+
+        public static string SetTemperature()
+        {
+            return "UPDATE tblDetail SET temperature = @temperature, isdirty = 1 WHERE Detail_ID = @detailid";
+        }
+
+        public static string SetInitialKey()
+        {
+            return "UPDATE tblDetail SET tkey = @initialkey, isdirty = 1 WHERE Detail_ID = @detailid";
+        }
+
+        public static string GetLyricsId()
+        {
+            return "SELECT Lyrics_ID FROM tblLyrics WHERE Detail_ID = @detailid";
+        }
+
+        public static string UpdateLyrics()
+        {
+            return "UPDATE tblLyrics SET lyrics = @lyrics WHERE Detail_ID = @detailid";
+        }
+
+        public static string InsertLyrics()
+        {
+            return "INSERT INTO tblLyrics (Detail_ID, lyrics) VALUES (@detailid, @lyrics)";
+        }
+
+        public static string SetHasLyrics()
+        {
+            return "UPDATE tblDetail SET haslyrics = @haslyrics WHERE Detail_ID = @detailid";
+        }
+
+        public static string GetHistoryForAlbumTracks()
+        {
+            return "SELECT tblHistory.Detail_ID, COUNT(tblHistory.History_ID) FROM tblHistory INNER JOIN tblDetail ON tblDetail.Detail_ID = tblHistory.Detail_ID WHERE tblDetail.Album_ID = @albumid AND tblHistory.User_ID = @userid GROUP BY tblHistory.Detail_ID";
+        }
+
+        /// <summary>
+        /// An UPDATE of tblDetail setting each given column from the parameter of the same name.
+        /// </summary>
+        public static string UpdateDetailColumns(IEnumerable<string> columns)
+        {
+            return "UPDATE tblDetail SET " + string.Join(", ", columns.Select(c => $"{c} = @{c}")) + ", isdirty = 1 WHERE Detail_ID = @detailid";
+        }
+
+        public static string MarkDirty()
+        {
+            return "UPDATE tblDetail SET isdirty = 1 WHERE Detail_ID = @detailid";
+        }
+
+        public static string MarkRatingDirty()
+        {
+            return "UPDATE tblRating SET isdirty = 1 WHERE Detail_ID = @detailid AND User_ID = @userid";
+        }
+
+        public static string UpdateAlbumTracksColumn(string detailColumn)
+        {
+            return $"UPDATE tblDetail SET {detailColumn} = @value, isdirty = 1 WHERE Album_ID = @albumid";
+        }
+
+        public static string UpdateAlbumColumn(string albumColumn)
+        {
+            return $"UPDATE tblAlbums SET {albumColumn} = @value WHERE Album_ID = @albumid";
+        }
+
+        public static string RecalculateAlbumArtist()
+        {
+            return "SELECT DISTINCT artist FROM tblDetail WHERE Album_ID = @albumid AND Parent_Detail_ID IS NULL";
         }
     }
 }

@@ -6,5 +6,6 @@ namespace Streamer.Models.Api;
 public enum UserServiceType {
     LastFm = 1,
     Twitter = 4,
-    Facebook = 5
+    Facebook = 5,
+    ListenBrainz = 6
 }

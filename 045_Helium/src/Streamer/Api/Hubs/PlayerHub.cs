@@ -5,6 +5,8 @@ using Newtonsoft.Json;
 using Helium.Api.Models;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Dal.Core;
+using Helium.Api.Common.Hubs;
+using Helium.Api.Utils;
 
 namespace Streamer.Api.Hubs {
     /// <summary>

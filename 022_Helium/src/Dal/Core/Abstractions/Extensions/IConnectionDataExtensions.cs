@@ -45,7 +45,7 @@ public static class IConnectionDataExtensions
         var s = connectionData.DatabaseType switch
         {
             DatabaseTypes.SQLServer => $"{connectionData.DatabaseType}{connectionData.Database}{connectionData.Username}{connectionData.Server}",
-            DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL => $"{connectionData.DatabaseType}{connectionData.Database}{connectionData.Username}{connectionData.Server}{connectionData.Port}",
+            DatabaseTypes.MySQL => $"{connectionData.DatabaseType}{connectionData.Database}{connectionData.Username}{connectionData.Server}{connectionData.Port}",
             DatabaseTypes.SQLite => $"{connectionData.DatabaseType}{connectionData.Filename}",
             _ => string.Empty
         };

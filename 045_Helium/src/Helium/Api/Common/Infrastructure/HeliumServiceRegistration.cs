@@ -1,6 +1,5 @@
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Helpers;
-using Helium.Api.Common.Infrastructure.Installers;
 using Helium.Api.Logic.Image;
 using Helium.Api.Models.Interfaces;
 using Helium.Core.Utils;
@@ -12,7 +11,6 @@ using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Core.Types;
 using ZalreLia.Abstractions.Interfaces;
 using Helium.TagToString;
-using Helium.Abstractions.Interfaces.Backup;
 using Helium.Abstractions.Interfaces.TagToFilename;
 using Helium.TagToString.TemplateStringParsers;
 using ZalreLia.Abstractions.Factories;
@@ -85,7 +83,7 @@ namespace Helium.Api.Common.Infrastructure
             #region ZalreLia
             
             services.AddSingleton<IUserManager, UserManager>();
-            services.AddSingleton<IPasswordProvider, PasswordProvider>();
+            services.AddSingleton<IPasswordProvider, Helium.Core.Utils.PasswordProvider>();
             services.AddSingleton<IExtractArtistHelper, ExtractArtistHelper>();
             services.AddSingleton<IExtractArtistListHandler, ExtractArtistListHandler>();
             

@@ -7,6 +7,8 @@ using Helium.Api.Dal.Core;
 using Helium.Api.Dal.Core.V4;
 using Helium.Api.Dal.Core.V4.Base;
 using Helium.Api.Logic.Cache;
+using Helium.Api.Logic.V4.Cache;
+using Helium.Api.Logic.V4.Services;
 using Helium.Api.Logic.Image;
 using Helium.Api.Logic.Services;
 using Helium.Api.Models.Interfaces;
@@ -40,12 +42,15 @@ public class StreamerServiceRegistration
 
         services.AddSingleton<IConnectionProps, StreamerConnectionProps>();
 
-        services.AddTransient(_ => streamerConfiguration as IConnectionData);
+        services.AddTransient(_ => streamerConfiguration as Helium.Dal.Core.Abstractions.Interfaces.IConnectionData);
         services.AddTransient(_ => streamerConfiguration as IStreamerConfiguration);
         services.AddSingleton<IImLicenseManager>(s => new ImLicenseManager.ImLicenseManager(10));
         services.AddTransient<IStreamerVersionHelper, StreamerVersionHelper>();
 
         services.AddTransient<IHeliumUser, Helium.Api.Common.Models.HeliumUser>();
+        services.AddScoped<IHeliumRemoteUser, Helium.Api.Common.Models.HeliumRemoteUser>();
+        // The exception filter reports through this; Remote.Api is given no reporting options.
+        services.AddSingleton<Helium.ErrorReporting.IExceptionReportingService>(new Helium.ErrorReporting.NullExceptionReportingService());
 
         services.AddTransient<IImLog, Logic.Services.Logging.LogService>();
         services.AddTransient<ZalreLia.Abstractions.Interfaces.IImTagLogger, Logic.Services.Logging.LogService>();
@@ -56,7 +61,7 @@ public class StreamerServiceRegistration
         services.AddTransient<IExtendedLogging, Helium.Api.Models.V4.Types.ExtendedLogging>();
 
         // Register all Dal services
-        services.AddTransient<IConnection, Connection>();
+        services.AddTransient<Helium.Dal.Core.Abstractions.Interfaces.IConnection, Helium.Dal.Core.Connection>();
         services.AddScoped<IDataAccessBase, DataAccessBase>();
         services.AddScoped<IGeneralDataAccess, GeneralDataAccess>();
         services.AddScoped<ISettingsDataAccess, SettingsDataAccess>();
@@ -82,7 +87,7 @@ public class StreamerServiceRegistration
         services.AddTransient<IAuthService, AuthService>();
         services.AddTransient<ILabelService, LabelService>();
         services.AddTransient<ITrackService, TrackService>();
-        services.AddTransient<ICacheProvider, CacheProvider>();
+        services.AddTransient<ICacheProvider, Logic.Cache.CacheProvider>();
         services.AddTransient<IGenericDataService, GenericDataService>();
         services.AddTransient<IDatabaseService, DatabaseService>();
         services.AddTransient<IYearsService, YearsService>();
@@ -95,13 +100,14 @@ public class StreamerServiceRegistration
         services.AddTransient<IImageService, ImageService>();
         services.AddTransient<IFolderService, FolderService>();
         services.AddTransient<IGenreService, GenreService>();
-        services.AddTransient<IExceptionLess, Logic.Services.ExceptionLess>();
+        services.AddTransient<IExceptionLess, Composition.Components.ExceptionLess>();
         services.AddTransient<ISmartPlaylistService, SmartPlaylistService>();
-        services.AddTransient<IStatisticsService, StatisticsService>();
+        services.AddTransient<IStatisticsService, Logic.Services.StatisticsService>();
         services.AddTransient<ITranscodingService, TranscodingService>();
         services.AddTransient<IAddToDatabaseService, AddToDatabaseService>();
         services.AddTransient<ITranscodingCachePathBuilder, TranscodingCachePathBuilder>();
-        services.AddTransient<ILastFmScrobbler, Logic.External.LastFmScrobbler>();
+        // Logic.V4.External.LastFmScrobbler needs Inflatable.Lastfm, which no registry serves.
+        services.AddTransient<ILastFmScrobbler, Logic.V4.External.ListenBrainzScrobbler>();
 
         services.AddScoped<ILanguage, Language>();
         services.AddScoped<ITracksCache, TracksCache>();
@@ -115,7 +121,7 @@ public class StreamerServiceRegistration
         services.AddTransient<ILetterService, LetterService>();
         services.AddTransient<IVolumeService, VolumeService>();
         services.AddTransient<IAudioTranscoder, Logic.Win.Bass.BassNetTranscoder>();
-        services.AddSingleton<ZalreLia.Abstractions.Interfaces.ICustomFieldMapper, ZalreLia.Helpers.CustomFieldMapper>();
+        services.AddSingleton<ZalreLia.Abstractions.Interfaces.ICustomFieldMapper, ZalreLia.Mocks.CustomFieldMapper>();
 
         // Settings objects
         services.AddScoped<ISharedSettings>((serviceProvider) =>

@@ -26,7 +26,7 @@ namespace Streamer.Api.Controllers.Api.v4
         {
             try
             {
-                var filename = _transcodingService.GetStreamableFilename(id);
+                var filename = await _transcodingService.GetStreamableFilename(id);
                 var filenameOnly = Path.GetFileName(filename);
 
                 var memory = new MemoryStream();

@@ -52,7 +52,8 @@ public static class ServiceComposition
         #endregion
         
         services.RegisterApiServices(apiConfiguration);
-        services.RegisterApiV4Services();
+        // The V4 classes now implement the current interfaces and are registered by RegisterApiServices;
+        // ApiServicesV4 (V4 interfaces, which nothing consumes any more) is left out of the build.
 
         // Register exception reporting service (with null implementation check)
         if (args.ExceptionReporting is not null)

@@ -33,11 +33,11 @@ namespace Streamer.Api.Controllers.Api.v2
         /// string by model binding.
         /// </summary>
         [Route("")]
-        public IActionResult Get(AlbumFilter albumFilter)
+        public async Task<IActionResult> Get(AlbumFilter albumFilter)
         {
             try
             {
-                var albumsViewModel = _albumService.GetAll(albumFilter);
+                var albumsViewModel = await _albumService.Get(albumFilter);
 
                 return Ok(albumsViewModel);
             }
@@ -54,11 +54,11 @@ namespace Streamer.Api.Controllers.Api.v2
         /// runs with id zero unless model state is checked.
         /// </summary>
         [Route("{id}")]
-        public IActionResult GetById(int id)
+        public async Task<IActionResult> GetById(int id)
         {
             try
             {
-                var album = _albumService.Get(id);
+                var album = await _albumService.GetById(id);
 
                 return Ok(album);
             }
@@ -71,11 +71,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("artist/{artistId}")]
-        public IActionResult GetByArtist(int artistId)
+        public async Task<IActionResult> GetByArtist(int artistId)
         {
             try
             {
-                var albumsViewModel = _albumService.GetReleasesByArtistId(artistId);
+                var albumsViewModel = await _albumService.GetByArtist(artistId);
 
                 return Ok(albumsViewModel);
             }
@@ -88,11 +88,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("bylabel/{labelId}")]
-        public IActionResult GetByLabel(int labelId)
+        public async Task<IActionResult> GetByLabel(int labelId)
         {
             try
             {
-                var albumsViewModel = _albumService.GetByLabel(labelId);
+                var albumsViewModel = await _albumService.GetByLabel(labelId);
 
                 return Ok(albumsViewModel);
             }
@@ -109,11 +109,11 @@ namespace Streamer.Api.Controllers.Api.v2
         /// narrow the same result.
         /// </summary>
         [Route("byyear/{year}")]
-        public IActionResult GetByYear(int year, AlbumFilter albumFilter)
+        public async Task<IActionResult> GetByYear(int year, AlbumFilter albumFilter)
         {
             try
             {
-                var albumsViewModel = _albumService.GetByYear(year, albumFilter);
+                var albumsViewModel = await _albumService.GetByYear(year, albumFilter);
 
                 return Ok(albumsViewModel);
             }
@@ -126,11 +126,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("appearances/artist/{artistId}")]
-        public IActionResult GetAppearancesByArtist(int artistId)
+        public async Task<IActionResult> GetAppearancesByArtist(int artistId)
         {
             try
             {
-                var albumsViewModel = _albumService.GetAppearancesByArtistId(artistId);
+                var albumsViewModel = await _albumService.GetAppearancesByArtist(artistId);
 
                 return Ok(albumsViewModel);
             }
@@ -143,11 +143,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("bygenre/{genreId}")]
-        public IActionResult GetByGenre(int genreId, AlbumFilter albumFilter)
+        public async Task<IActionResult> GetByGenre(int genreId, AlbumFilter albumFilter)
         {
             try
             {
-                var albumsViewModel = _albumService.GetByGenre(genreId, albumFilter);
+                var albumsViewModel = await _albumService.GetByGenre(genreId, albumFilter);
 
                 return Ok(albumsViewModel);
             }
@@ -164,11 +164,11 @@ namespace Streamer.Api.Controllers.Api.v2
         /// found.
         /// </summary>
         [Route("albumartist")]
-        public IActionResult GetByAlbumArtist([FromQuery]string artistName)
+        public async Task<IActionResult> GetByAlbumArtist([FromQuery]string artistName)
         {
             try
             {
-                var albumsViewModel = _albumService.GetReleasesByArtistName(artistName);
+                var albumsViewModel = await _albumService.GetReleasesByArtistName(artistName);
 
                 return Ok(albumsViewModel);
             }
@@ -181,11 +181,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("similar/{albumId}")]
-        public IActionResult GetSimilar(int albumId, AlbumFilter albumFilter)
+        public async Task<IActionResult> GetSimilar(int albumId, AlbumFilter albumFilter)
         {
             try
             {
-                var similarAlbumsViewModel = _albumService.GetSimilar(albumId, albumFilter);
+                var similarAlbumsViewModel = await _albumService.GetSimilar(albumId, albumFilter);
 
                 return Ok(similarAlbumsViewModel);
             }
@@ -203,13 +203,13 @@ namespace Streamer.Api.Controllers.Api.v2
         /// </summary>
         [Route("setfavourite")]
         [HttpPost]
-        public IActionResult SetFavourite([FromBody]FavouriteRequest favouriteRequest)
+        public async Task<IActionResult> SetFavourite([FromBody]FavouriteRequest favouriteRequest)
         {
             try
             {
                 // A missing or unparsable body leaves favouriteRequest null, which throws here and
                 // ends as a 500.
-                _albumService.SetFavourite(favouriteRequest.Id, favouriteRequest.IsFavourite);
+                await _albumService.SetFavourite(favouriteRequest.Id, favouriteRequest.IsFavourite);
 
                 // If recording feature usage throws, the favourite is already stored but the
                 // caller still gets a 500.

@@ -28,11 +28,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("")]
-        public IActionResult Get(ArtistFilter artistFilter)
+        public async Task<IActionResult> Get(ArtistFilter artistFilter)
         {
             try
             {
-                var artistsViewModel = _artistService.GetAll(artistFilter);
+                var artistsViewModel = await _artistService.GetAll(artistFilter);
 
                 return Ok(artistsViewModel);
             }
@@ -66,11 +66,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("relations")]
-        public IActionResult GetRelations(ArtistRelationFilter artistRelationFilter)
+        public async Task<IActionResult> GetRelations(ArtistRelationFilter artistRelationFilter)
         {
             try
             {
-                var artists = _artistService.GetByRelation(artistRelationFilter);
+                var artists = await _artistService.GetByRelation(artistRelationFilter);
 
                 return Ok(artists);
             }
@@ -83,11 +83,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("bygenre/{genreId}")]
-        public IActionResult GetByGenre(int genreId, ArtistFilter artistFilter)
+        public async Task<IActionResult> GetByGenre(int genreId, ArtistFilter artistFilter)
         {
             try
             {
-                var artistsViewModel = _artistService.GetByGenre(genreId, artistFilter);
+                var artistsViewModel = await _artistService.GetByGenre(genreId, artistFilter);
 
                 return Ok(artistsViewModel);
             }

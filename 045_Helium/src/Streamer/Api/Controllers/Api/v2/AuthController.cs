@@ -29,9 +29,11 @@ namespace Streamer.Api.Controllers.Api.v2
         [AllowAnonymous]
         public IActionResult Login([FromBody] AuthRequest authRequest)
         {
-            // Authenticate returns null for bad credentials, which is the only failure case
-            // handled here.
-            var user = _authService.Authenticate(authRequest.Username, authRequest.Password);
+            // The service throws for bad credentials; that case is the null user below.
+            AuthResponse authResult = null;
+            try { authResult = _authService.Authenticate(authRequest.Username, authRequest.Password); }
+            catch (UnauthorizedAccessException) { }
+            var user = authResult?.User;
 
             if (user == null)
             {
@@ -44,7 +46,7 @@ namespace Streamer.Api.Controllers.Api.v2
             // client need not ask again.
             var permissions = _userService.GetUserPermissions(user.Id);
 
-            var token = TokenAuthentication.Instance.GenerateTokenForUser(user);
+            var token = authResult.Token;
 
             var authResponse = new AuthResponse
             {

@@ -160,11 +160,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("search")]
-        public IActionResult Search(SearchFilter searchFilter)
+        public async Task<IActionResult> Search(SearchFilter searchFilter)
         {
             try
             {
-                var searchResultViewModel = _genericDataService.GetSearchResult(searchFilter);
+                var searchResultViewModel = await _genericDataService.GetSearchResult(searchFilter);
 
                 return Ok(searchResultViewModel);
             }
@@ -186,7 +186,7 @@ namespace Streamer.Api.Controllers.Api.v2
         {
             try
             {
-                var rootPathId = _databaseService.AddRootPath(rootPath);
+                var rootPathId = await _addToDatabaseService.AddRootPath(rootPath);
 
                 // IsScanning is set before the scan starts; nothing here sets it back.
                 _addToDatabaseService.IsScanning = true;
@@ -229,11 +229,11 @@ namespace Streamer.Api.Controllers.Api.v2
 
         [Route("rootpath/delete")]
         [HttpPost]
-        public IActionResult DeleteRootPath([FromBody]int folderId)
+        public async Task<IActionResult> DeleteRootPath([FromBody]int folderId)
         {
             try
             {
-                _databaseService.DeleteRootPath(folderId);
+                await _databaseService.DeleteRootPathAsync(folderId);
 
                 return Ok();
             }

@@ -55,7 +55,7 @@ namespace Streamer.Api.Controllers.Api.v2
                 var folders = _folderService.GetFoldersByPath(folderRequest.Path);
 
                 // Only the Tracks list of the track view model is passed on.
-                var tracksViewModel = _trackService.GetByFolder(folderRequest.Path);
+                var tracksViewModel = _trackService.GetByFolder(folderRequest.Path, folderRequest);
 
                 var folderViewModel = new FolderViewModel
                 {

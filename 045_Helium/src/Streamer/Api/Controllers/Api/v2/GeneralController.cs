@@ -23,11 +23,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("releasetypes")]
-        public IActionResult ReleaseTypes()
+        public async Task<IActionResult> ReleaseTypes()
         {
             try
             {
-                var releaseTypeViewModel = _albumService.GetReleaseTypes();
+                var releaseTypeViewModel = await _albumService.GetReleaseTypes();
 
                 return Ok(releaseTypeViewModel);
             }
@@ -43,11 +43,11 @@ namespace Streamer.Api.Controllers.Api.v2
         /// The log message names release types though this action loads release years.
         /// </summary>
         [Route("releaseyears")]
-        public IActionResult ReleaseYears()
+        public async Task<IActionResult> ReleaseYears()
         {
             try
             {
-                var releaseYears = _albumService.GetReleaseYears();
+                var releaseYears = await _albumService.GetReleaseYears();
 
                 return Ok(releaseYears);
             }

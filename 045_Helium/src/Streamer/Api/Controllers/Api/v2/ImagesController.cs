@@ -31,13 +31,13 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("artist/{id}")]
-        public IActionResult Artist(int id)
+        public async Task<IActionResult> Artist(int id)
         {
             try
             {
-                // EnsureCachedImage returns a file path that is opened here; the stream is handed
+                // EnsureCachedImage returns the cached file opened for reading; the stream is handed
                 // to FileStreamResult, which disposes it after writing.
-                var file = System.IO.File.OpenRead(_imageService.EnsureCachedImage(id, ImageType.Artist, DEFAULT_IMAGE_SIZE));
+                var file = await _imageService.EnsureCachedImage(id, ImageType.Artist, DEFAULT_IMAGE_SIZE);
 
                 // Always labelled JPEG, whatever the cached file holds.
                 return File(file, "image/jpeg");
@@ -51,11 +51,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("album/{id}")]
-        public IActionResult Album(int id)
+        public async Task<IActionResult> Album(int id)
         {
             try
             {
-                var file = System.IO.File.OpenRead(_imageService.EnsureCachedImage(id, ImageType.Album, DEFAULT_IMAGE_SIZE));
+                var file = await _imageService.EnsureCachedImage(id, ImageType.Album, DEFAULT_IMAGE_SIZE);
 
                 return File(file, "image/jpeg");
             }
@@ -68,11 +68,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("label/{id}")]
-        public IActionResult Label(int id)
+        public async Task<IActionResult> Label(int id)
         {
             try
             {
-                var file = System.IO.File.OpenRead(_imageService.EnsureCachedImage(id, ImageType.Label, DEFAULT_IMAGE_SIZE));
+                var file = await _imageService.EnsureCachedImage(id, ImageType.Label, DEFAULT_IMAGE_SIZE);
 
                 return File(file, "image/jpeg");
             }

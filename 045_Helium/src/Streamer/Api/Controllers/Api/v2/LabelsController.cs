@@ -49,7 +49,7 @@ namespace Streamer.Api.Controllers.Api.v2
         {
             try
             {
-                var label = _labelService.Get(id);
+                var label = _labelService.GetById(id);
 
                 return Ok(label);
             }

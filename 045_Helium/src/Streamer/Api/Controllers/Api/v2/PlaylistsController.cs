@@ -156,7 +156,7 @@ namespace Streamer.Api.Controllers.Api.v2
         {
             try
             {
-                _playlistService.AddTrack(trackId, playlistId);
+                _playlistService.AddTracks(new List<int> { trackId }, playlistId);
                 _exceptionLess.CreateFeatureUsage("Add track(s) to playlist", "Playlist", "Track");
 
                 return Accepted();

@@ -49,7 +49,7 @@ namespace Streamer.Api.Controllers.Api.v2
         {
             try
             {
-                var result = _trackService.GetByPlaylist(id, trackFilter, false);
+                var result = _trackService.GetByPlaylist(id, trackFilter);
                 return Ok(result);
             }
             catch (Exception e)
@@ -106,11 +106,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("byartist/{artistId}")]
-        public IActionResult GetByArtist(int artistId, TrackFilter trackFilter)
+        public async Task<IActionResult> GetByArtist(int artistId, TrackFilter trackFilter)
         {
             try
             {
-                var result = _trackService.GetByArtist(artistId, trackFilter);
+                var result = await _trackService.GetByArtist(artistId, trackFilter);
                 return Ok(result);
             }
             catch (Exception e)
@@ -121,11 +121,11 @@ namespace Streamer.Api.Controllers.Api.v2
         }
 
         [Route("bysmartplaylist/{id}")]
-        public IActionResult GetBySmartPlaylist(int id, TrackFilter trackFilter)
+        public async Task<IActionResult> GetBySmartPlaylist(int id, TrackFilter trackFilter)
         {
             try
             {
-                var result = _trackService.GetBySmartPlaylist(id, trackFilter);
+                var result = await _trackService.GetBySmartPlaylist(id, trackFilter);
                 return Ok(result);
             }
             catch (Exception e)
@@ -201,11 +201,11 @@ namespace Streamer.Api.Controllers.Api.v2
 
         [Route("rate")]
         [HttpPost]
-        public IActionResult Rate([FromBody] TrackRateRequest trackRateRequest)
+        public async Task<IActionResult> Rate([FromBody] TrackRateRequest trackRateRequest)
         {
             try
             {
-                _trackService.SetRating(trackRateRequest.TrackId, trackRateRequest.Rating);
+                await _trackService.SetRating(trackRateRequest.TrackId, trackRateRequest.Rating);
                 _exceptionLess.CreateFeatureUsage("Rate track", "Track", "Rating");
 
                 return Accepted();

@@ -34,10 +34,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         #region Albums
 
         [Route("")]
-        public IActionResult Get(AlbumFilter albumFilter) {
+        public async Task<IActionResult> Get(AlbumFilter albumFilter) {
             try {
                 AddToLog("Get");
-                var albums = _albumService.GetAll(albumFilter);
+                var albums = await _albumService.Get(albumFilter);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error("Unable to get albums.", e);
@@ -46,10 +46,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("{id}")]
-        public IActionResult GetById(int id) {
+        public async Task<IActionResult> GetById(int id) {
             try {
                 AddToLog($"GetById: {id}");
-                var album = _albumService.Get(id);
+                var album = await _albumService.GetById(id);
                 return Ok(album);
             } catch (Exception e) {
                 _log.Error("Unable to get albums.", e);
@@ -58,10 +58,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("bylabel/{labelId}")]
-        public IActionResult GetByLabel(int labelId) {
+        public async Task<IActionResult> GetByLabel(int labelId) {
             try {
                 AddToLog($"GetByLabel: {labelId}");
-                var albums = _albumService.GetByLabel(labelId);
+                var albums = await _albumService.GetByLabel(labelId);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error($"Unable to get albums by labelId: {labelId}.", e);
@@ -70,10 +70,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("byartist/{artistId}")]
-        public IActionResult GetByArtist(int artistId) {
+        public async Task<IActionResult> GetByArtist(int artistId) {
             try {
                 AddToLog($"GetByArtist: {artistId}");
-                var albums = _albumService.GetReleasesByArtistId(artistId);
+                var albums = await _albumService.GetByArtist(artistId);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error($"Unable to get albums by artistid: {artistId}.", e);
@@ -82,10 +82,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("appearances/byartist/{artistId}")]
-        public IActionResult GetAppearancesByArtist(int artistId) {
+        public async Task<IActionResult> GetAppearancesByArtist(int artistId) {
             try {
                 AddToLog($"GetAppearancesByArtist: {artistId}");
-                var albums = _albumService.GetAppearancesByArtistId(artistId);
+                var albums = await _albumService.GetAppearancesByArtist(artistId);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error($"Unable to get appearances by artist: {artistId}.", e);
@@ -94,10 +94,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("bygenre/{genreId}")]
-        public IActionResult GetByGenre(int genreId, AlbumFilter albumFilter) {
+        public async Task<IActionResult> GetByGenre(int genreId, AlbumFilter albumFilter) {
             try {
                 AddToLog($"GetByGenre: {genreId}");
-                var albums = _albumService.GetByGenre(genreId, albumFilter);
+                var albums = await _albumService.GetByGenre(genreId, albumFilter);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error("Unable to get albums.", e);
@@ -106,10 +106,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("byyear/{year}")]
-        public IActionResult GetByYear(int year, AlbumFilter albumFilter) {
+        public async Task<IActionResult> GetByYear(int year, AlbumFilter albumFilter) {
             try {
                 AddToLog($"GetByYear: {year}");
-                var albums = _albumService.GetByYear(year, albumFilter);
+                var albums = await _albumService.GetByYear(year, albumFilter);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error($"Unable to get albums by year: {year}.", e);
@@ -120,11 +120,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
         #endregion
 
         [Route("/api/v4/year/albums/{year}")]
-        public IActionResult GetByYearApi(int year, int userId) {
+        public async Task<IActionResult> GetByYearApi(int year, int userId) {
             try {
                 AddToLog($"GetByYearApi: {year}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var albums = _albumService.GetByYear(year, new AlbumFilter());
+                var albums = await _albumService.GetByYear(year, new AlbumFilter());
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error($"Unable to get albums by year: {year}.", e);
@@ -133,13 +133,13 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("/api/v4/label/albums/{label}")]
-        public IActionResult GetByLabelApi(string label, int userId) {
+        public async Task<IActionResult> GetByLabelApi(string label, int userId) {
             try {
                 AddToLog($"GetByLabelApi: {label}, {userId}");
                 var decodedLabel = System.Web.HttpUtility.UrlDecode(label);
                 var labelId = _labelService.GetLabelIdByName(decodedLabel);
                 _heliumRemoteUser.UserId = userId;
-                var albums = _albumService.GetByLabel(labelId);
+                var albums = await _albumService.GetByLabel(labelId);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error("Unable to get albums by labelId: " + label + ".", e);
@@ -148,11 +148,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("/api/v4/artist/albums/{artistId}")]
-        public IActionResult GetByArtistApi(int artistId, int userId) {
+        public async Task<IActionResult> GetByArtistApi(int artistId, int userId) {
             try {
                 AddToLog($"GetByArtistApi: {artistId}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var albums = _albumService.GetReleasesByArtistId(artistId);
+                var albums = await _albumService.GetByArtist(artistId);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error($"Unable to get albums by artistid: {artistId}.", e);
@@ -161,11 +161,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("letter/{letter}")]
-        public IActionResult GetByLetterApi(string letter, int userId) {
+        public async Task<IActionResult> GetByLetterApi(string letter, int userId) {
             try {
                 AddToLog($"GetByLetterApi: {letter}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var albums = _albumService.GetByLetter(letter, userId);
+                var albums = await _albumService.GetByLetter(letter);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error("Unable to get albums by letter: " + letter + ".", e);
@@ -174,11 +174,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("favourites")]
-        public IActionResult GetByFavouriteApi(int userId) {
+        public async Task<IActionResult> GetByFavouriteApi(int userId) {
             try {
                 AddToLog($"GetByFavouriteApi: {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var albums = _albumService.GetByFavourite(userId);
+                var albums = await _albumService.GetByFavourite();
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error("Unable to get favourite albums.", e);
@@ -187,11 +187,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("/api/v4/collections/albums/{collectionId}")]
-        public IActionResult GetByCollectionApi(int collectionId, int userId) {
+        public async Task<IActionResult> GetByCollectionApi(int collectionId, int userId) {
             try {
                 AddToLog($"GetByCollectionApi: {collectionId}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var albums = _albumService.GetAlbumsByCollection(collectionId, userId);
+                var albums = await _albumService.GetByCollection(collectionId);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error($"Unable to get albums by collection: {collectionId}.", e);
@@ -200,11 +200,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("/api/v4/albums/added/{date}")]
-        public IActionResult GetByAddedDateApi(string date, int userId) {
+        public async Task<IActionResult> GetByAddedDateApi(string date, int userId) {
             try {
                 AddToLog($"GetByAddedDateApi: {date}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var albums = _albumService.GetAlbumsByAddedDate(date, userId);
+                var albums = await _albumService.GetAlbumsByAddedDate(date);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error("Unable to get albums by date: " + date + ".", e);
@@ -213,11 +213,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("/api/v4/albums/search/{expr}")]
-        public IActionResult GetBySearchApi(string expr, int userId) {
+        public async Task<IActionResult> GetBySearchApi(string expr, int userId) {
             try {
                 AddToLog($"GetBySearchApi: {expr}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var albums = _albumService.GetBySearch(expr, userId);
+                var albums = await _albumService.GetBySearch(expr);
                 return Ok(albums);
             } catch (Exception e) {
                 _log.Error("Unable to get albums by search: " + expr + ".", e);
@@ -228,11 +228,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
         #region Favourites
 
         [Route("/api/v4/albums/setfavourite/{albumId}")]
-        public IActionResult GetSetFavouriteApi(int albumId, int userId) {
+        public async Task<IActionResult> GetSetFavouriteApi(int albumId, int userId) {
             try {
                 AddToLog($"GetSetFavouriteApi: {albumId}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                _albumService.SetFavourite(albumId, true);
+                await _albumService.SetFavourite(albumId, true);
                 return Ok();
             } catch (Exception e) {
                 _log.Error("A fatal error occurred when setting album favourite.", e);
@@ -241,11 +241,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("/api/v4/albums/unsetfavourite/{albumId}")]
-        public IActionResult GetUnsetFavouriteApi(int albumId, int userId) {
+        public async Task<IActionResult> GetUnsetFavouriteApi(int albumId, int userId) {
             try {
                 AddToLog($"GetUnsetFavouriteApi: {albumId}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                _albumService.SetFavourite(albumId, false);
+                await _albumService.SetFavourite(albumId, false);
                 return Ok();
             } catch (Exception e) {
                 _log.Error("A fatal error occurred when setting album favourite.", e);

@@ -29,10 +29,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("")]
-        public IActionResult Get(ArtistFilter artistFilter) {
+        public async Task<IActionResult> Get(ArtistFilter artistFilter) {
             try {
                 AddToLog("Get");
-                var artists = _artistService.GetAll(artistFilter);
+                var artists = await _artistService.GetAll(artistFilter);
                 return Ok(artists);
             } catch (Exception e) {
                 _logger.Error("Error while getting artists.", e);
@@ -41,10 +41,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("{id}")]
-        public IActionResult Get(int id) {
+        public async Task<IActionResult> Get(int id) {
             try {
                 AddToLog($"Get: {id}");
-                var artist = _artistService.Get(id);
+                var artist = await _artistService.Get(id);
                 return Ok(artist);
             } catch (Exception e) {
                 _logger.Error("Error while getting artists.", e);
@@ -53,10 +53,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("bygenre/{genreId}")]
-        public IActionResult GetByGenre(int genreId, ArtistFilter artistFilter) {
+        public async Task<IActionResult> GetByGenre(int genreId, ArtistFilter artistFilter) {
             try {
                 AddToLog($"GetByGenre: {genreId}");
-                var artists = _artistService.GetByGenre(genreId, artistFilter);
+                var artists = await _artistService.GetByGenre(genreId, artistFilter);
                 return Ok(artists);
             } catch (Exception e) {
                 _logger.Error("Error while getting artists.", e);
@@ -65,10 +65,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("letter/{letter}")]
-        public IActionResult GetByLetter(string letter, int userId) {
+        public async Task<IActionResult> GetByLetter(string letter, int userId) {
             try {
                 AddToLog($"GetByLetter: {letter}, {userId}");
-                var artists = _artistService.GetByLetter(letter, userId);
+                var artists = await _artistService.GetByLetter(letter);
                 return Ok(artists);
             } catch (Exception e) {
                 _logger.Error("Unable to get artists by letter: " + letter + ".", e);
@@ -77,10 +77,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("details/{id}")]
-        public IActionResult GetArtistDetails(int id, int userId) {
+        public async Task<IActionResult> GetArtistDetails(int id, int userId) {
             try {
                 AddToLog($"GetArtistDetails: {id}, {userId}");
-                var artistDetails = _artistService.GetDetails(id, userId);
+                var artistDetails = await _artistService.GetDetailsAsync(id);
                 return Ok(artistDetails);
             } catch (Exception e) {
                 _logger.Error($"Error while getting artists details: {id}.", e);
@@ -90,10 +90,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
 
         #region API controllers
         [Route("/api/v4/albumartists/letter/{letter}")]
-        public IActionResult GetAlbumArtistsByLetterApi(string letter, int userId) {
+        public async Task<IActionResult> GetAlbumArtistsByLetterApi(string letter, int userId) {
             try {
                 AddToLog($"GetAlbumArtistsByLetterApi: {letter}, {userId}");
-                var artists = _artistService.GetAlbumArtistsByLetter(letter, userId);
+                var artists = await _artistService.GetAlbumArtistsByLetter(letter);
                 return Ok(artists);
             } catch (Exception e) {
                 _logger.Error("Unable to get artists by letter: " + letter + ".", e);
@@ -102,11 +102,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("/api/v4/artists/favourites")]
-        public IActionResult GetFavouriteArtistsApi(int userId) {
+        public async Task<IActionResult> GetFavouriteArtistsApi(int userId) {
             try {
                 AddToLog($"GetFavouriteArtistsApi: {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var artists = _artistService.GetFavouriteArtists(userId);
+                var artists = await _artistService.GetFavouriteArtists();
                 return Ok(artists);
             } catch (Exception e) {
                 _logger.Error("Unable to get favourite artists.", e);
@@ -115,10 +115,10 @@ namespace Streamer.Api.Controllers.Api.v4 {
         }
 
         [Route("/api/v4/artists/search/{expr}")]
-        public IActionResult GetBySearchApi(string expr, int userId) {
+        public async Task<IActionResult> GetBySearchApi(string expr, int userId) {
             try {
                 AddToLog($"GetBySearchApi: {expr}, {userId}");
-                var artists = _artistService.GetBySearch(expr, userId);
+                var artists = await _artistService.GetBySearch(expr);
                 return Ok(artists);
             } catch (Exception e) {
                 _logger.Error("Unable to get artists by search: " + expr + ".", e);
@@ -158,11 +158,11 @@ namespace Streamer.Api.Controllers.Api.v4 {
         #endregion
 
         [Route("/api/v4/artists/byid/{artistid}")]
-        public IActionResult GetByArtistIdApi(int artistid, int userId) {
+        public async Task<IActionResult> GetByArtistIdApi(int artistid, int userId) {
             try {
                 AddToLog($"GetByArtistIdApi: {artistid}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var artists = _artistService.GetArtistById(artistid);
+                var artists = await _artistService.GetArtistById(artistid);
                 return Ok(artists);
             } catch (Exception e) {
                 _logger.Error($"Unable to get artists by id: {artistid}.", e);

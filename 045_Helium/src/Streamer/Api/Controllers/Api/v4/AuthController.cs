@@ -30,7 +30,11 @@ namespace Streamer.Api.Controllers.Api.v4
         {
             AddToLog("Login");
             
-            var user = _authService.Authenticate(authRequest.Username, authRequest.Password);
+            // The service throws for bad credentials; that case is the null user below.
+            AuthResponse authResult = null;
+            try { authResult = _authService.Authenticate(authRequest.Username, authRequest.Password); }
+            catch (UnauthorizedAccessException) { }
+            var user = authResult?.User;
             if (user == null)
             {
                 AddToLog("Forbid");
@@ -38,7 +42,7 @@ namespace Streamer.Api.Controllers.Api.v4
             }
             
             var authUserPermissions = _userService.GetUserPermissions(user.Id);
-            var token = TokenAuthentication.Instance.GenerateTokenForUser(user);
+            var token = authResult.Token;
 
             var authResponse = new AuthResponse()
             {

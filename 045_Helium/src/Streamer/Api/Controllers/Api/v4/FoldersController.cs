@@ -49,7 +49,7 @@ namespace Streamer.Api.Controllers.Api.v4
                 AddToLog($"GetByPath {folderRequest.Path}");
                 
                 var folders = _folderService.GetFoldersByPath(folderRequest.Path);
-                var tracks = _trackService.GetByFolder(folderRequest.Path);
+                var tracks = _trackService.GetByFolder(folderRequest.Path, folderRequest);
 
                 var viewModel = new FolderViewModel
                 {

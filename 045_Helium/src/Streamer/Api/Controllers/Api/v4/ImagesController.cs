@@ -25,14 +25,13 @@ namespace Streamer.Api.Controllers.Api.v4
         }
         
         [Route("album/{id}")]
-        public IActionResult Album(int id)
+        public async Task<IActionResult> Album(int id)
         {
             try
             {
                 AddToLog($"Album: {id}");
                 
-                var path = _imageService.EnsureCachedImage(id, ImageType.Album, DEFAULT_IMAGE_SIZE);
-                var img = System.IO.File.OpenRead(path);
+                var img = await _imageService.EnsureCachedImage(id, ImageType.Album, DEFAULT_IMAGE_SIZE);
 
                 return File(img, "image/jpeg");
             }
@@ -45,15 +44,14 @@ namespace Streamer.Api.Controllers.Api.v4
         
         [AllowAnonymous]
         [Route("album/{id}/{width}/{height}")]
-        public IActionResult AlbumWithSize(int id, int width, int height)
+        public async Task<IActionResult> AlbumWithSize(int id, int width, int height)
         {
             try
             {
 
                 AddToLog($"AlbumWithSize: {id},{width},{height}");
                 
-                var path = _imageService.EnsureCachedImage(id, ImageType.Album, width);
-                var img = System.IO.File.OpenRead(path);
+                var img = await _imageService.EnsureCachedImage(id, ImageType.Album, width);
 
                 return File(img, "image/jpeg");
             }
@@ -65,14 +63,13 @@ namespace Streamer.Api.Controllers.Api.v4
         }
 
         [Route("artist/{id}")]
-        public IActionResult Artist(int id)
+        public async Task<IActionResult> Artist(int id)
         {
             try
             {
                 AddToLog($"Artist: {id}");
                 
-                var path = _imageService.EnsureCachedImage(id, ImageType.Artist, DEFAULT_IMAGE_SIZE);
-                var img = System.IO.File.OpenRead(path);
+                var img = await _imageService.EnsureCachedImage(id, ImageType.Artist, DEFAULT_IMAGE_SIZE);
 
                 return File(img, "image/jpeg");
             }
@@ -85,14 +82,13 @@ namespace Streamer.Api.Controllers.Api.v4
         
         [AllowAnonymous]
         [Route("artist/{id}/{width}/{height}")]
-        public IActionResult ArtistWithSize(int id, int width, int height)
+        public async Task<IActionResult> ArtistWithSize(int id, int width, int height)
         {
             try
             {
                 AddToLog($"ArtistWithSize: {id},{width},{height}");
                 
-                var path = _imageService.EnsureCachedImage(id, ImageType.Artist, width);
-                var img = System.IO.File.OpenRead(path);
+                var img = await _imageService.EnsureCachedImage(id, ImageType.Artist, width);
 
                 return File(img, "image/jpeg");
             }
@@ -104,14 +100,13 @@ namespace Streamer.Api.Controllers.Api.v4
         }
 
         [Route("label/{id}")]
-        public IActionResult Label(int id)
+        public async Task<IActionResult> Label(int id)
         {
             try
             {
                 AddToLog($"Label: {id}");
                 
-                var path = _imageService.EnsureCachedImage(id, ImageType.Label, DEFAULT_IMAGE_SIZE);
-                var img = System.IO.File.OpenRead(path);
+                var img = await _imageService.EnsureCachedImage(id, ImageType.Label, DEFAULT_IMAGE_SIZE);
 
                 return File(img, "image/jpeg");
             }

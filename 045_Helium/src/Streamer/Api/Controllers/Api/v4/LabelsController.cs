@@ -44,7 +44,7 @@ namespace Streamer.Api.Controllers.Api.v4
             {
                 AddToLog($"Get: {id}");
                 
-                var viewModel = _labelService.Get(id);
+                var viewModel = _labelService.GetById(id);
                 return Ok(viewModel);
             }
             catch (Exception e)

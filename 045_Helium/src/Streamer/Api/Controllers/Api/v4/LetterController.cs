@@ -23,13 +23,13 @@ namespace Streamer.Api.Controllers.Api.v4
         }
         
         [Route("/api/v4/albums/letters")]
-        public IActionResult GetAlbumLettersApi()
+        public async Task<IActionResult> GetAlbumLettersApi()
         {
             try
             {
                 AddToLog("GetAlbumLettersApi");
                 
-                var letters = _letterService.AlbumLetters();
+                var letters = await _letterService.AlbumLetters();
                 return Ok(letters);
             }
             catch (Exception e)
@@ -97,7 +97,7 @@ namespace Streamer.Api.Controllers.Api.v4
             {
                 AddToLog($"GetCollectionsApi: {userId}");
                 
-                var collections = _letterService.GetCollections(userId);
+                var collections = _letterService.GetCollections();
                 return Ok(collections);
             }
             catch (Exception e)
@@ -114,7 +114,7 @@ namespace Streamer.Api.Controllers.Api.v4
             {
                 AddToLog($"GetRatingsApi: {userId}");
 
-                var ratings = _letterService.GetRatings(userId);
+                var ratings = _letterService.GetRatings();
                 return Ok(ratings);
             }
             catch (Exception e)
@@ -125,13 +125,13 @@ namespace Streamer.Api.Controllers.Api.v4
         }
         
         [Route("/api/v4/years/added")]
-        public IActionResult GetAddedYearsApi()
+        public async Task<IActionResult> GetAddedYearsApi()
         {
             try
             {
                 AddToLog("GetAddedYearsApi");
                 
-                var years = _letterService.AddedYears();
+                var years = await _letterService.AddedYears();
                 return Ok(years);
             }
             catch (Exception e)
@@ -142,13 +142,13 @@ namespace Streamer.Api.Controllers.Api.v4
         }
         
         [Route("/api/v4/years/added/months/{year}")]
-        public IActionResult GetAddedYearsApi(int year)
+        public async Task<IActionResult> GetAddedYearsApi(int year)
         {
             try
             {
                 AddToLog($"GetAddedYearsApi: {year}");
                 
-                var months = _letterService.AddedYearsMonths(year);
+                var months = await _letterService.AddedYearsMonths(year);
                 return Ok(months);
             }
             catch (Exception e)
@@ -159,13 +159,13 @@ namespace Streamer.Api.Controllers.Api.v4
         }
         
         [Route("/api/v4/years/added/day/{year}/{month}")]
-        public IActionResult GetAddedDaysApi(int year, int month)
+        public async Task<IActionResult> GetAddedDaysApi(int year, int month)
         {
             try
             {
                 AddToLog($"GetAddedDaysApi: {year}, {month}");
                 
-                var days = _letterService.AddedYearsMonthsDays(year, month);
+                var days = await _letterService.AddedYearsMonthsDays(year, month);
                 return Ok(days);
             }
             catch (Exception e)
@@ -176,7 +176,7 @@ namespace Streamer.Api.Controllers.Api.v4
         }
 
         [Route("/api/v4/years/played")]
-        public IActionResult GetPlayedYearsApi(int userId)
+        public async Task<IActionResult> GetPlayedYearsApi(int userId)
         {
             try
             {
@@ -184,7 +184,7 @@ namespace Streamer.Api.Controllers.Api.v4
                 _heliumRemoteUser.UserId = userId;
                 
                 
-                var years = _letterService.PlayedYears();
+                var years = await _letterService.PlayedYears();
                 return Ok(years);
             }
             catch (Exception e)
@@ -195,14 +195,14 @@ namespace Streamer.Api.Controllers.Api.v4
         }
         
         [Route("/api/v4/years/played/months/{year}")]
-        public IActionResult GetPlayedYearsApi(int year, int userId)
+        public async Task<IActionResult> GetPlayedYearsApi(int year, int userId)
         {
             try
             {
                 AddToLog($"GetPlayedYearsApi: {year}, {userId}");
                 _heliumRemoteUser.UserId = userId;
                 
-                var months = _letterService.PlayedYearsMonths(year);
+                var months = await _letterService.PlayedYearsMonths(year);
                 return Ok(months);
             }
             catch (Exception e)
@@ -213,14 +213,14 @@ namespace Streamer.Api.Controllers.Api.v4
         }
         
         [Route("/api/v4/years/played/day/{year}/{month}")]
-        public IActionResult GetPlayedDaysApi(int year, int month, int userId)
+        public async Task<IActionResult> GetPlayedDaysApi(int year, int month, int userId)
         {
             try
             {
                 AddToLog($"GetPlayedDaysApi: {year}, {month}, {userId}");
                 _heliumRemoteUser.UserId = userId;
                 
-                var days = _letterService.PlayedYearsMonthsDays(year, month);
+                var days = await _letterService.PlayedYearsMonthsDays(year, month);
                 return Ok(days);
             }
             catch (Exception e)

@@ -33,7 +33,7 @@ namespace Streamer.Api.Controllers.Api.v4
             {
                 AddToLog("Get");
                 
-                var playlists = _playlistService.GetAll(_currentUser.UserId);
+                var playlists = _playlistService.GetAll();
                 return Ok(playlists);
             }
             catch (Exception e)

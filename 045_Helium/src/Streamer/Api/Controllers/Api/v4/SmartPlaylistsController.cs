@@ -43,7 +43,7 @@ namespace Streamer.Api.Controllers.Api.v4
             {
                 AddToLog($"GetAllApi: {userId}");
 
-                var playlists = _smartPlaylistService.GetAll(userId);
+                var playlists = _smartPlaylistService.GetAll();
                 return Ok(playlists);
             }
             catch (Exception e)

@@ -87,12 +87,12 @@ namespace Streamer.Api.Controllers.Api.v4
         }
 
         [Route("byartist/{artistId}")]
-        public IActionResult GetByArtist(int artistId, TrackFilter trackFilter)
+        public async Task<IActionResult> GetByArtist(int artistId, TrackFilter trackFilter)
         {
             try
             {
                 AddToLog($"GetByArtist: {artistId}");
-                var result = _trackService.GetByArtist(artistId, null);
+                var result = await _trackService.GetByArtist(artistId, null);
                 return Ok(result);
             }
             catch (Exception ex)
@@ -108,7 +108,7 @@ namespace Streamer.Api.Controllers.Api.v4
             try
             {
                 AddToLog($"GetByPlaylist: {id}");
-                var result = _trackService.GetByPlaylist(id, null, false);
+                var result = _trackService.GetByPlaylist(id, new TrackFilter { PageSize = int.MaxValue });
                 return Ok(result);
             }
             catch (Exception ex)
@@ -119,12 +119,12 @@ namespace Streamer.Api.Controllers.Api.v4
         }
 
         [Route("bysmartplaylist/{id}")]
-        public IActionResult GetBySmartPlaylist(int id, TrackFilter trackFilter)
+        public async Task<IActionResult> GetBySmartPlaylist(int id, TrackFilter trackFilter)
         {
             try
             {
                 AddToLog($"GetBySmartPlaylist: {id}");
-                var result = _trackService.GetBySmartPlaylist(id, null);
+                var result = await _trackService.GetBySmartPlaylist(id, null);
                 return Ok(result);
             }
             catch (Exception ex)
@@ -241,7 +241,7 @@ namespace Streamer.Api.Controllers.Api.v4
             {
                 AddToLog($"GetByPlayedDateApi: {date}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var result = _trackService.GetByPlayedDateApi(date);
+                var result = _trackService.GetByPlayedDate(date);
                 return Ok(result);
             }
             catch (Exception ex)
@@ -258,7 +258,7 @@ namespace Streamer.Api.Controllers.Api.v4
             {
                 AddToLog($"GetByPlaylistApi: {id}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var result = _trackService.GetByPlaylist(id, null, false);
+                var result = _trackService.GetByPlaylist(id, new TrackFilter { PageSize = int.MaxValue });
                 return Ok(result);
             }
             catch (Exception ex)
@@ -269,13 +269,13 @@ namespace Streamer.Api.Controllers.Api.v4
         }
 
         [Route("smartplaylists/{id}")]
-        public IActionResult GetBySmartPlaylistApi(int id, int userId)
+        public async Task<IActionResult> GetBySmartPlaylistApi(int id, int userId)
         {
             try
             {
                 AddToLog($"GetBySmartPlaylistApi: {id}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var result = _trackService.GetBySmartPlaylist(id, null);
+                var result = await _trackService.GetBySmartPlaylist(id, null);
                 return Ok(result);
             }
             catch (Exception ex)
@@ -286,12 +286,12 @@ namespace Streamer.Api.Controllers.Api.v4
         }
 
         [Route("search/{expression}")]
-        public IActionResult GetBySearchApi(SearchTrackFilter trackFilter)
+        public IActionResult GetBySearchApi(string expression, SearchTrackFilter trackFilter)
         {
             try
             {
                 AddToLog($"GetBySearchApi: {trackFilter}");
-                var result = _trackService.GetByExpression(trackFilter);
+                var result = _trackService.GetByExpression(expression, trackFilter);
                 return Ok(result);
             }
             catch (Exception ex)
@@ -323,7 +323,7 @@ namespace Streamer.Api.Controllers.Api.v4
             try
             {
                 AddToLog($"GetLyricsApi: {detailId}");
-                var lyrics = Newtonsoft.Json.JsonConvert.SerializeObject(_trackService.GetLyrics(detailId).Trim());
+                var lyrics = Newtonsoft.Json.JsonConvert.SerializeObject(_trackService.GetLyrics(detailId).Lyrics.Trim());
                 return Ok(lyrics);
             }
             catch (Exception ex)
@@ -368,13 +368,13 @@ namespace Streamer.Api.Controllers.Api.v4
         }
 
         [Route("setrating/{detailId}/{rating}")]
-        public IActionResult GetUnsetFavouriteApi(int detailId, int rating, int userId)
+        public async Task<IActionResult> GetUnsetFavouriteApi(int detailId, int rating, int userId)
         {
             try
             {
                 AddToLog($"GetUnsetFavouriteApi: {detailId}, {rating}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                _trackService.SetRating(detailId, rating);
+                await _trackService.SetRating(detailId, rating);
                 return Ok();
             }
             catch (Exception ex)
@@ -385,13 +385,13 @@ namespace Streamer.Api.Controllers.Api.v4
         }
 
         [Route("similar/{detailId}")]
-        public IActionResult GetSimilarApi(int detailId, int userId)
+        public async Task<IActionResult> GetSimilarApi(int detailId, int userId)
         {
             try
             {
                 AddToLog($"GetSimilarApi: {detailId}, {userId}");
                 _heliumRemoteUser.UserId = userId;
-                var result = _trackService.Similar(detailId);
+                var result = await _trackService.SimilarAsync(detailId);
                 return Ok(result);
             }
             catch (Exception ex)
@@ -402,7 +402,7 @@ namespace Streamer.Api.Controllers.Api.v4
         }
 
         [Route("album/{albumId}")]
-        public IActionResult GetByAlbumApi(int albumid, int userId)
+        public async Task<IActionResult> GetByAlbumApi(int albumid, int userId)
         {
             try
             {

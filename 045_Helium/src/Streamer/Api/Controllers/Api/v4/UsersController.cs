@@ -51,7 +51,11 @@ namespace Streamer.Api.Controllers.Api.v4
         public IActionResult Login([FromBody]AuthRequest authRequest)
         {
             AddToLog($"Login: {authRequest.Username}");
-            var user = _authService.Authenticate(authRequest.Username, authRequest.Password);
+            // The service throws for bad credentials; that case is the null user below.
+            AuthResponse authResult = null;
+            try { authResult = _authService.Authenticate(authRequest.Username, authRequest.Password); }
+            catch (UnauthorizedAccessException) { }
+            var user = authResult?.User;
 
             if (user == null)
             {
@@ -61,7 +65,7 @@ namespace Streamer.Api.Controllers.Api.v4
 
             var permissions = _userService.GetUserPermissions(user.Id);
 
-            var token = TokenAuthentication.Instance.GenerateTokenForUser(user);
+            var token = authResult.Token;
 
             var authResponse = new AuthResponse
             {

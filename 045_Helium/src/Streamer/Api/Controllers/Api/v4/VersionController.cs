@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Helium.Abstractions.Interfaces;
 using Helium.Api.Models;
+using Helium.Api.Utils;
 using ImLicenseManager;
 using Helium.Api.Models.Interfaces;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;

@@ -26,7 +26,7 @@ namespace Streamer.Api.Controllers.Api.v4
             try
             {
                 AddToLog($"GetRootVolumes: {userId}");
-                var result = _volumeService.GetRootVolumes(userId);
+                var result = _volumeService.GetRootVolumes();
                 return Ok(result);
             }
             catch (Exception e)
@@ -42,7 +42,7 @@ namespace Streamer.Api.Controllers.Api.v4
             try
             {
                 AddToLog($"GetVolumesInVolume: {volumeId}, {userId}");
-                var result = _volumeService.GetVolumesInVolume(volumeId, userId);
+                var result = _volumeService.GetVolumesInVolume(volumeId);
                 return Ok(result);
             }
             catch (Exception e)
