@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 
 namespace Helium.Api.Configuration
 {
-    public class StreamerConfiguration : Models.Interfaces.StreamerConfiguration.IStreamerConfiguration, Helium.Dal.Core.Abstractions.Interfaces.IConnectionData, Models.Interfaces.StreamerConfiguration.IStreamerConfigurationPersistence
+    public class StreamerConfiguration : Models.Interfaces.StreamerConfiguration.IStreamerConfiguration, Helium.Dal.Core.Abstractions.Interfaces.IConnectionData, Helium.Abstractions.Interfaces.IConnectionData, Models.Interfaces.StreamerConfiguration.IStreamerConfigurationPersistence
     {
         private readonly string _configurationFileName;
         public bool DebugMode

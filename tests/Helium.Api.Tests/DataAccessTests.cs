@@ -14,22 +14,25 @@ using Streamer.Models.Api;
 namespace Helium.Api.Tests
 {
     /// <summary>
+    /// The signed-in user the data-access classes read their id from.
+    /// </summary>
+    internal sealed class TestHeliumUser : IHeliumUser
+    {
+        public bool ApplyRatingToAllUsers { get; set; }
+        public int Id { get; set; }
+        public string Username => "Default";
+        public string DisplayName => "Default";
+        public IEnumerable<string> Claims => Array.Empty<string>();
+        public IEnumerable<UserServiceEntity> Services => Array.Empty<UserServiceEntity>();
+        public void Update(int userId, string name, bool applyRatingToAllUsers) => Id = userId;
+    }
+
+    /// <summary>
     /// The data-access classes the services call through the current interfaces, on a SQLite
     /// library database made by the data layer's create code, rows inserted with parameters.
     /// </summary>
     public class DataAccessTests
     {
-        private sealed class User : IHeliumUser
-        {
-            public bool ApplyRatingToAllUsers { get; set; }
-            public int Id { get; set; }
-            public string Username => "Default";
-            public string DisplayName => "Default";
-            public IEnumerable<string> Claims => Array.Empty<string>();
-            public IEnumerable<UserServiceEntity> Services => Array.Empty<UserServiceEntity>();
-            public void Update(int userId, string name, bool applyRatingToAllUsers) => Id = userId;
-        }
-
         /// <summary>
         /// The library with its default user, the data-access bases and the helpers the classes take.
         /// </summary>
@@ -39,14 +42,14 @@ namespace Helium.Api.Tests
             public DataAccessBase Base { get; }
             public RepositoryBaseNew Repository { get; }
             public DatabaseHelpers Helpers { get; }
-            public User User { get; }
+            public TestHeliumUser User { get; }
 
             public Library()
             {
                 Base = new DataAccessBase(Db.ConnectionData, Db.Props);
                 Repository = new RepositoryBaseNew(Db.ConnectionData, null);
                 Helpers = new DatabaseHelpers(Db.ConnectionData);
-                User = new User { Id = Base.ExecuteScalarAsInt("SELECT MIN(User_ID) FROM tblUser") };
+                User = new TestHeliumUser { Id = Base.ExecuteScalarAsInt("SELECT MIN(User_ID) FROM tblUser") };
             }
 
             public void Sql(string sql, params (string Key, object Value)[] parameters)
@@ -224,6 +227,23 @@ namespace Helium.Api.Tests
         }
 
         [Fact]
+        public void NewLibraryPassesTheConnectionTestAndRootPathsAreAddedUpdatedAndDeleted()
+        {
+            using var library = new Library();
+            var general = new GeneralDataAccess(library.Base);
+
+            Assert.True(general.TestConnection());
+            Assert.Equal(library.User.Id, general.GetDefaultUserId());
+            var id = general.AddRootPath(new Helium.Api.Models.Entities.RootPath { Path = "/music", AutoSync = true });
+            general.UpdateRootPath(new Helium.Api.Models.Entities.RootPath { Id = id, Path = "/music2", AutoSync = false });
+
+            var rootPath = general.GetRootPaths().Single();
+            Assert.Equal((id, "/music2", false), (rootPath.Id, rootPath.Path, rootPath.AutoSync));
+            general.DeleteRootPath(id);
+            Assert.Empty(general.GetRootPaths());
+        }
+
+        [Fact]
         public void GeneralListsTemperaturesSeriesKeysAndYearsForATemperature()
         {
             using var library = new Library();
@@ -238,6 +258,7 @@ namespace Helium.Api.Tests
             Assert.Equal(new[] { "Series" }, general.GetSeries());
             Assert.Equal(new[] { "1B", "8A" }, general.GetInitialKeys());
             Assert.Equal(new[] { 2 }, general.GetReleaseTypes());
+            Assert.Contains(System.IO.Path.Combine("/music/a", "10.mp3"), general.GetAllFiles());
             var info = general.GetDbInfo();
             Assert.Equal(3, info.TracksCount);
             Assert.Equal(1, info.AlbumsCount);
@@ -298,6 +319,51 @@ namespace Helium.Api.Tests
             Assert.Equal(new[] { "Sub" }, labels.GetSubLabels(1).Select(l => l.Name));
             Assert.Equal(1, labels.GetLabelIdByName("Warp"));
             Assert.Equal(-1, labels.GetLabelIdByName("None"));
+        }
+
+        [Fact]
+        public void AddedUserLogsInAndIsUpdatedWithANewPasswordAndPermissions()
+        {
+            using var library = new Library();
+            library.Album(1, "Album", "Artist", new DateTime(2020, 1, 1));
+            library.Track(10, 1, "a", "Artist");
+            var users = new UserDataAccess(library.Base, new PasswordProvider());
+
+            var id = users.Add(new NewUserRequest { DisplayName = "Guest", Username = "guest", Password = "one" });
+            Assert.Equal(id, users.Validate("guest", "one").Id);
+            Assert.Equal(1, library.Base.ExecuteScalarAsInt("SELECT COUNT(*) FROM tblRating WHERE User_ID = " + id));
+
+            users.Update(new Helium.Api.Models.Dto.UserDto { Id = id, DisplayName = "Guest 2", Username = "guest", Password = "two" });
+            users.AddUserPermissions(id, "{\"a\":1}");
+            users.UpdateUserPermissions(id, "{\"a\":2}");
+
+            Assert.Null(users.Validate("guest", "one"));
+            Assert.Equal("Guest 2", users.Validate("guest", "two").DisplayName);
+            Assert.Equal("{\"a\":2}", users.GetUserPermissions(id));
+        }
+
+        [Fact]
+        public void PlaylistIsCreatedFilledMovedAndDeleted()
+        {
+            using var library = new Library();
+            library.Album(1, "Album", "Artist", new DateTime(2020, 1, 1));
+            library.Sql("INSERT INTO tblArtists (Artist_ID, ArtistName) VALUES (1, 'Artist')");
+            library.Track(10, 1, "a", "Artist");
+            library.Track(11, 1, "b", "Artist");
+            library.Sql("INSERT INTO tblArtist_x_Detail (Artist_ID, Detail_ID, artist, OrderNumber) VALUES (1, 10, 'Artist', 1), (1, 11, 'Artist', 1)");
+            var playlists = new PlaylistDataAccess(library.Base, library.User);
+
+            var folderId = playlists.AddFolder("Folder", null);
+            var playlistId = playlists.AddPlaylist("List", null, string.Empty, false);
+            playlists.AddTracksByIds(new[] { 11 }, playlistId);
+            playlists.AddTracksByIds(new[] { 10 }, playlistId);
+            playlists.Move(playlistId, folderId);
+
+            Assert.Equal(new[] { 11, 10 }, library.Tracks().GetByPlaylist(playlistId).Select(t => t.Id));
+            Assert.Equal(new[] { "List" }, playlists.GetByFolder(folderId).Select(p => p.Name));
+            playlists.Delete(playlistId);
+            Assert.Null(playlists.Get(playlistId));
+            Assert.Empty(library.Tracks().GetByPlaylist(playlistId));
         }
 
         [Theory]

@@ -16,7 +16,8 @@ namespace Helium.Abstractions.Interfaces
         AddRandomTracksFromSameReleaseYear,
         AddRandomTracks,
         AddSimilarTracks,
-        AddFromSmartPlaylist
+        AddFromSmartPlaylist,
+        Shuffle_Complete_Database
     }
 
     public interface IAutoEnqueue

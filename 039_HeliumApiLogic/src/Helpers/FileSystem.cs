@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Helium.Api.Models.Interfaces;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
@@ -12,11 +13,23 @@ namespace Helium.Api.Logic.Helpers
     public class FileSystem : IFileSystem, Helium.Api.Models.V4.Interfaces.IFileSystem
     {
         private readonly IApiConfiguration _configuration;
+        private readonly IStreamerConfiguration _streamerConfiguration;
 
         public FileSystem(IApiConfiguration configuration)
         {
             _configuration = configuration;
         }
+
+        /// <summary>
+        /// The Remote.Api host (StreamerHostBuilder) has the streamer configuration, with the same
+        /// redirects, instead of the ApiHost's configuration.
+        /// </summary>
+        public FileSystem(IStreamerConfiguration streamerConfiguration)
+        {
+            _streamerConfiguration = streamerConfiguration;
+        }
+
+        private Dictionary<string, string> PathRedirects => _configuration != null ? _configuration.PathRedirects : _streamerConfiguration.PathRedirects;
 
         public bool FileExists(string fileName) => File.Exists(fileName);
 
@@ -28,12 +41,12 @@ namespace Helium.Api.Logic.Helpers
 
         public string ApplyPathRedirects(string path)
         {
-            if (string.IsNullOrEmpty(path) || _configuration.PathRedirects == null)
+            if (string.IsNullOrEmpty(path) || PathRedirects == null)
             {
                 return path;
             }
 
-            foreach (var redirect in _configuration.PathRedirects)
+            foreach (var redirect in PathRedirects)
             {
                 if (!string.IsNullOrEmpty(redirect.Key) && path.StartsWith(redirect.Key, StringComparison.OrdinalIgnoreCase))
                 {

@@ -11,6 +11,7 @@ using Helium.Api.Models.Interfaces;
 using Helium.Api.Models.Interfaces.Data;
 using Helium.Api.Models.Interfaces.Services;
 using Helium.Api.Models.Types;
+using Helium.App.Classes;
 using Helium.Core.Utils;
 using Helium.Downloading.Discogs;
 

@@ -1,9 +1,8 @@
 using Helium.Abstractions.Interfaces;
 using Helium.Api.Models.Entities;
 using Helium.Api.Models.Entities.Request;
-using Helium.Api.Models.Interfaces.Caching;
 using Helium.Api.Models.Interfaces.Services;
-using Helium.Api.Models.Settings;
+using Helium.Api.Models.V4.Settings;
 using Helium.Api.Models.ViewModels;
 using Helium.Api.Utils;
 

@@ -33,7 +33,7 @@ public class LyricsDownloadService : ILyricsDownloadService
                 return;
 
             var request = new LrcLibRequest(artist, albumName, title, songLengthSeconds);
-            var response = await LrcLibService.FetchLyrics(request, includeRecentlyUpdated: false);
+            var response = await LrcLibService.FetchLyrics(request, false);
 
             if (response == null)
                 return;

@@ -102,7 +102,7 @@ public class TagFileWriteService : ITagFileWriteService
             audioFile.SaveId3V2CacheAsFile(id32Path, deleteExisting: true);
 
             // An ID3v1 tag is saved again only for MPEG files that already have one.
-            if (audioFile.ActiveFileType == ZalreLia.Abstractions.Types.AudioFileTypes.Mpeg && audioFile.Id3V1Tag.Exists)
+            if (audioFile.ActiveFileType == ZalreLia.Abstractions.Types.AudioFileTypes.MPEG && audioFile.Id3V1Tag.Exists)
             {
                 id31Path = System.IO.Path.Combine(tempPath, basePath + ".id31");
                 audioFile.SaveId3V1CacheAsFile(id31Path, deleteExisting: true);

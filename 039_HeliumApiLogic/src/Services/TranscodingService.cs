@@ -20,7 +20,7 @@ public class TranscodingService : ITranscodingService
     private readonly IFileSystem _fileSystem;
     private readonly ITranscodingCachePathBuilder _cachePathBuilder;
     private readonly IAudioTranscoder _audioTranscoder;
-    private readonly IApiConfiguration _configuration;
+    private readonly string _applicationRootPath;
 
     public TranscodingService(ITrackDataAccess trackDataAccess, IFileSystem fileSystem, ITranscodingCachePathBuilder cachePathBuilder,
         IAudioTranscoder audioTranscoder, IApiConfiguration configuration)
@@ -29,7 +29,21 @@ public class TranscodingService : ITranscodingService
         _fileSystem = fileSystem;
         _cachePathBuilder = cachePathBuilder;
         _audioTranscoder = audioTranscoder;
-        _configuration = configuration;
+        _applicationRootPath = configuration.ApplicationRootPath;
+    }
+
+    /// <summary>
+    /// The Remote.Api host (StreamerHostBuilder) has the streamer configuration instead of the
+    /// ApiHost's; both name the application root.
+    /// </summary>
+    public TranscodingService(ITrackDataAccess trackDataAccess, IFileSystem fileSystem, ITranscodingCachePathBuilder cachePathBuilder,
+        IAudioTranscoder audioTranscoder, IStreamerConfiguration configuration)
+    {
+        _trackDataAccess = trackDataAccess;
+        _fileSystem = fileSystem;
+        _cachePathBuilder = cachePathBuilder;
+        _audioTranscoder = audioTranscoder;
+        _applicationRootPath = configuration.ApplicationRootPath;
     }
 
     public async Task<string> GetStreamableFilename(int trackId, bool transcode = true)
@@ -45,7 +59,7 @@ public class TranscodingService : ITranscodingService
             return path;
         }
 
-        var transcoded = _cachePathBuilder.GetTranscodedFileName(trackId, _configuration.ApplicationRootPath);
+        var transcoded = _cachePathBuilder.GetTranscodedFileName(trackId, _applicationRootPath);
         if (!_fileSystem.FileExists(transcoded))
         {
             Directory.CreateDirectory(Path.GetDirectoryName(transcoded));

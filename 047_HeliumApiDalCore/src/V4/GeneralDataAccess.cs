@@ -28,6 +28,7 @@ namespace Helium.Api.Dal.Core.V4
         /// </summary>
         public const string SQL_GET_ALL_FILES_CE = "select tblDetail.Path + '\\' + tblDetail.Filename FROM tblDetail";
         public const string SQL_GET_ALL_FILES_SQLITE = "select tblDetail.Path + '\\' + tblDetail.Filename FROM tblDetail";
+        public const string SQL_GET_ALL_FILES_SQLITE_PARTS = "SELECT tblDetail.Path, tblDetail.Filename FROM tblDetail";
         public const string SQL_GET_ALL_FILES_SQLSERVER = "select CONCAT(tblDetail.Path, '\\', tblDetail.Filename) FROM tblDetail";
         /// <summary>
         /// Inside this C# literal, '\\\\' becomes '\\' in the SQL. MySQL unescapes that to a single
@@ -383,7 +384,9 @@ namespace Helium.Api.Dal.Core.V4
                     sqlQuery = SQL_GET_ALL_FILES_MYSQL;
                     break;
                 case DatabaseTypes.SQLite:
-                    sqlQuery = SQL_GET_ALL_FILES_SQLITE;
+                    // SQLite's + adds numbers (SQL_GET_ALL_FILES_SQLITE gives 0 for every row), so
+                    // path and file name are read apart and joined with the platform's separator.
+                    sqlQuery = SQL_GET_ALL_FILES_SQLITE_PARTS;
                     break;
                 default:
                     throw new Exception("Unknown database.");
@@ -394,7 +397,9 @@ namespace Helium.Api.Dal.Core.V4
             
             while (dataReader.Read())
             {
-                result.Add(_dataAccessBase.GetDbString(dataReader, 0));
+                result.Add(dataReader.FieldCount > 1
+                    ? System.IO.Path.Combine(_dataAccessBase.GetDbString(dataReader, 0), _dataAccessBase.GetDbString(dataReader, 1))
+                    : _dataAccessBase.GetDbString(dataReader, 0));
             }
 
             dataReader.Close();
@@ -456,7 +461,7 @@ namespace Helium.Api.Dal.Core.V4
             {
                 new("@path", rootPath.Path),
                 new("@autosync", autosync),
-                new("@rootPathId", rootPath.Id)
+                new("@rootpathid", rootPath.Id)
             };
             _dataAccessBase.ExecuteNonQuery("UPDATE tblAddPaths SET Path = @path, AutoSync = @autosync WHERE AddPath_ID = @rootpathid", parameters);
         }

@@ -272,9 +272,9 @@ namespace Helium.Api.Dal.Core.V4
 
             var dictionary = new List<DatabaseParameter>
             {
-                new DatabaseParameter("@VisualName", user.DisplayName),
-                new DatabaseParameter("@UserName", user.Username),
-                new DatabaseParameter("@UserPassword", _passwordProvider.Encrypt(user.Password))
+                new DatabaseParameter("@visualname", user.DisplayName),
+                new DatabaseParameter("@username", user.Username),
+                new DatabaseParameter("@userpassword", _passwordProvider.Encrypt(user.Password))
             };
 
             //insert user
@@ -323,9 +323,9 @@ namespace Helium.Api.Dal.Core.V4
 
             var dictionary = new List<DatabaseParameter>
             {
-                new DatabaseParameter("@VisualName", user.DisplayName),
-                new DatabaseParameter("@UserName", user.Username),
-                new DatabaseParameter("@UserId", user.Id)
+                new DatabaseParameter("@visualname", user.DisplayName),
+                new DatabaseParameter("@username", user.Username),
+                new DatabaseParameter("@userid", user.Id)
             };
 
             // An empty or null password means keep the current one, so only the display name and
@@ -338,7 +338,7 @@ namespace Helium.Api.Dal.Core.V4
             }
 
             // The password is encrypted before storage, as in Add and SetPassword.
-            dictionary.Add(new DatabaseParameter("UserPassword", _passwordProvider.Encrypt(user.Password)));
+            dictionary.Add(new DatabaseParameter("@userpassword", _passwordProvider.Encrypt(user.Password)));
 
             _dataAccess.ExecuteNonQuery(queryWithPassword, dictionary);
         }
@@ -406,8 +406,8 @@ namespace Helium.Api.Dal.Core.V4
 
             var dictionary = new List<DatabaseParameter>
             {
-                new DatabaseParameter("@TemplateData", userPermissions),
-                new DatabaseParameter("@UserId", userId)
+                new DatabaseParameter("@templatedata", userPermissions),
+                new DatabaseParameter("@userid", userId)
             };
 
             _dataAccess.ExecuteNonQuery(query, dictionary);
@@ -422,8 +422,8 @@ namespace Helium.Api.Dal.Core.V4
 
             var dictionary = new List<DatabaseParameter>
             {
-                new DatabaseParameter("@TemplateData", userPermissionsJson),
-                new DatabaseParameter("@UserId", userId)
+                new DatabaseParameter("@templatedata", userPermissionsJson),
+                new DatabaseParameter("@userid", userId)
             };
 
             _dataAccess.ExecuteNonQuery(query, dictionary);

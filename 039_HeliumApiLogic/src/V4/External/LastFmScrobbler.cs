@@ -13,7 +13,7 @@ namespace Helium.Api.Logic.V4.External;
 /// Reports to Last.fm only when an active LastFm entry and a LastFmApi entry with Username and Data
 /// both exist. Otherwise it logs the reason at debug level.
 /// </summary>
-public class LastFmScrobbler : ILastFmScrobbler
+public class LastFmScrobbler : ILastFmScrobbler, Helium.Api.Models.Interfaces.ILastFmScrobbler
 {
     private readonly IHeliumUser _heliumUser;
     private readonly IImLog _logger;

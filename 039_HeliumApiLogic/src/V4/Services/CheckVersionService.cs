@@ -9,8 +9,14 @@ using Helium.Api.Models.V4.Interfaces.Services;
 
 namespace Helium.Api.Logic.V4.Services;
 
-public class CheckVersionService(IImLog logger) : ICheckVersionService
+public class CheckVersionService(IImLog logger) : ICheckVersionService, Helium.Api.Models.Interfaces.Services.ICheckVersionService
 {
+    /// <summary>
+    /// The current interface is asynchronous; the check itself is the same.
+    /// </summary>
+    Task<VersionResponse> Helium.Api.Models.Interfaces.Services.ICheckVersionService.CheckForNewVersion(VersionRequest versionRequest)
+        => Task.FromResult(CheckForNewVersion(versionRequest));
+
     #region Fields
 
     private readonly IImLog _logger = logger;

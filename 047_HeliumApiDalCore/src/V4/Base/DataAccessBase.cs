@@ -169,7 +169,7 @@ namespace Helium.Api.Dal.Core.V4.Base
                         var parameters = dbParameters ?? new List<DatabaseParameter>();
                         foreach (var dbParameter in parameters)
                         {
-                            ((SqlCommand)cmd).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value);;
+                            ((SqlCommand)cmd).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value ?? DBNull.Value);;
                         }
                     }
                     break;
@@ -180,7 +180,7 @@ namespace Helium.Api.Dal.Core.V4.Base
                         var parameters = dbParameters ?? new List<DatabaseParameter>();
                         foreach (var dbParameter in parameters)
                         {
-                            ((MySqlCommand)cmd).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value); ;
+                            ((MySqlCommand)cmd).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value ?? DBNull.Value); ;
                         }
                     }
                     break;
@@ -198,7 +198,7 @@ namespace Helium.Api.Dal.Core.V4.Base
                         var parameters = dbParameters ?? new List<DatabaseParameter>();
                         foreach (var dbParameter in parameters)
                         {
-                            ((SqliteCommand)cmd).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value);;
+                            ((SqliteCommand)cmd).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value ?? DBNull.Value);;
                         }
                     }
                     break;
@@ -210,7 +210,7 @@ namespace Helium.Api.Dal.Core.V4.Base
                         var parameters = dbParameters ?? new List<DatabaseParameter>();
                         foreach (var dbParameter in parameters)
                         {
-                            ((NpgsqlCommand)cmd).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value); ;
+                            ((NpgsqlCommand)cmd).Parameters.AddWithValue(dbParameter.Key, dbParameter.Value ?? DBNull.Value); ;
                         }
                     }
                     break;

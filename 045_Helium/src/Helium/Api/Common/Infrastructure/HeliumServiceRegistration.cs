@@ -34,6 +34,7 @@ namespace Helium.Api.Common.Infrastructure
 
             services.AddTransient<IUserVariables, UserVariables>();
             services.AddTransient<IDatabaseHelpers, DatabaseHelpers>();
+            services.AddTransient<Helium.Abstractions.Interfaces.Dal.IDatabaseHelpers, DatabaseHelpers>();
             services.AddTransient<IQueryEngine, QueryEngine>();
             
             #endregion
@@ -75,6 +76,7 @@ namespace Helium.Api.Common.Infrastructure
             services.AddSingleton<IArtistDatabaseHelpers, ArtistDatabaseHelpers>();
 
             services.AddTransient<IPictureManager, PictureManager>();
+            services.AddTransient<IPictureCacheHelper, PictureCacheHelper>();
             services.AddTransient<IRecursiveScan,  RecursiveScan>();
             services.AddTransient<IImagePathHelper, ImagePathHelper>();
             services.AddTransient<IAlbumHandlingHelpers, AlbumHandlingHelpers>();

@@ -43,12 +43,14 @@ public class StreamerServiceRegistration
         services.AddSingleton<IConnectionProps, StreamerConnectionProps>();
 
         services.AddTransient(_ => streamerConfiguration as Helium.Dal.Core.Abstractions.Interfaces.IConnectionData);
+        services.AddTransient(_ => streamerConfiguration as Helium.Abstractions.Interfaces.IConnectionData);
         services.AddTransient(_ => streamerConfiguration as IStreamerConfiguration);
         services.AddSingleton<IImLicenseManager>(s => new ImLicenseManager.ImLicenseManager(10));
         services.AddTransient<IStreamerVersionHelper, StreamerVersionHelper>();
 
         services.AddTransient<IHeliumUser, Helium.Api.Common.Models.HeliumUser>();
         services.AddScoped<IHeliumRemoteUser, Helium.Api.Common.Models.HeliumRemoteUser>();
+        services.AddTransient<ICurrentUser, Helium.Api.Common.Models.HeliumCurrentUser>();
         // The exception filter reports through this; Remote.Api is given no reporting options.
         services.AddSingleton<Helium.ErrorReporting.IExceptionReportingService>(new Helium.ErrorReporting.NullExceptionReportingService());
 
@@ -105,6 +107,7 @@ public class StreamerServiceRegistration
         services.AddTransient<IStatisticsService, Logic.Services.StatisticsService>();
         services.AddTransient<ITranscodingService, TranscodingService>();
         services.AddTransient<IAddToDatabaseService, AddToDatabaseService>();
+        services.AddSingleton<IScanLock, Helium.Abstractions.Classes.ScanLock>();
         services.AddTransient<ITranscodingCachePathBuilder, TranscodingCachePathBuilder>();
         // Logic.V4.External.LastFmScrobbler needs Inflatable.Lastfm, which no registry serves.
         services.AddTransient<ILastFmScrobbler, Logic.V4.External.ListenBrainzScrobbler>();
@@ -120,7 +123,8 @@ public class StreamerServiceRegistration
         services.AddSingleton<ZalreLia.Abstractions.Interfaces.IPlatformProvider, Logic.Providers.PlatformProvider>();
         services.AddTransient<ILetterService, LetterService>();
         services.AddTransient<IVolumeService, VolumeService>();
-        services.AddTransient<IAudioTranscoder, Logic.Win.Bass.BassNetTranscoder>();
+        // BassNetTranscoder takes the ApiHost's IApiConfiguration, which this host does not have.
+        services.AddTransient<IAudioTranscoder, Logic.Audio.DummyAudioTranscoder>();
         services.AddSingleton<ZalreLia.Abstractions.Interfaces.ICustomFieldMapper, ZalreLia.Mocks.CustomFieldMapper>();
 
         // Settings objects

@@ -12,6 +12,7 @@ using Helium.Api.Logic.Providers;
 using Helium.Api.Logic.Services;
 using Helium.Api.Logic.Services.Logging;
 using Helium.Api.Logic.V4.Cache;
+using Helium.Api.Logic.V4.External;
 using Helium.Api.Logic.V4.Services;
 using Helium.Api.Dal.Core.V4;
 using Helium.Api.Dal.Core.V4.Base;
