@@ -59,7 +59,7 @@ namespace Helium.Api.Tests
 
             public void Album(int id, string name, string artist, DateTime added, int releaseType = 2, string series = null)
             {
-                Sql("INSERT INTO tblAlbums (Album_ID, AlbumName, AlbumArtist, AddedDate, Releasetype, ReleaseYear, PartOfSeries) VALUES (@id, @name, @artist, @added, @rt, 2001, @series)",
+                Sql("INSERT INTO tblAlbums (Album_ID, AlbumName, AlbumSortorder, AlbumArtist, AddedDate, Releasetype, ReleaseYear, PartOfSeries, TotalItems) VALUES (@id, @name, @name, @artist, @added, @rt, 2001, @series, 1)",
                     ("@id", id), ("@name", name), ("@artist", artist), ("@added", added), ("@rt", releaseType), ("@series", (object)series ?? DBNull.Value));
                 Sql("INSERT INTO tblAlbumRating (Album_ID, User_ID, Rating, isfavourite) VALUES (@id, @user, 0, 0)", ("@id", id), ("@user", User.Id));
             }
@@ -185,6 +185,24 @@ namespace Helium.Api.Tests
             var read = (await albums.GetSimpleByIdListAsync(new[] { 3 })).Single();
             Assert.Equal("Third", read.Title);
             Assert.Equal(Helium.Api.Models.Types.ReleaseType.EP, read.ReleaseType);
+        }
+
+        [Fact]
+        public async Task AlbumLettersPutDigitsAndSymbolsInTheirOwnBucketsLast()
+        {
+            using var library = new Library();
+            library.Album(1, "10 Songs", "Artist", new DateTime(2020, 1, 1));
+            library.Album(2, "!Bang", "Artist", new DateTime(2020, 1, 1));
+            library.Album(3, "abba gold", "Artist", new DateTime(2020, 1, 1));
+            library.Album(4, "Zoo", "Artist", new DateTime(2020, 1, 1));
+            foreach (var album in new[] { 1, 2, 3, 4 })
+                library.Track(album * 10, album, "t", "Artist");
+            var albums = library.Albums();
+
+            Assert.Equal(new[] { "A", "Z", "0-9", "@" }, await albums.GetLetters());
+            Assert.Equal(new[] { 1 }, await albums.GetIdListByLetter("0-9"));
+            Assert.Equal(new[] { 2 }, await albums.GetIdListByLetter("@"));
+            Assert.Equal(new[] { 3 }, await albums.GetIdListByLetter("A"));
         }
 
         [Fact]
@@ -364,6 +382,21 @@ namespace Helium.Api.Tests
             playlists.Delete(playlistId);
             Assert.Null(playlists.Get(playlistId));
             Assert.Empty(library.Tracks().GetByPlaylist(playlistId));
+        }
+
+        [Fact]
+        public void SmartPlaylistIsAddedAndListedForItsUserOnly()
+        {
+            using var library = new Library();
+            var smartPlaylists = new SmartPlaylistDataAccess(library.Repository, library.User);
+            var other = new SmartPlaylistDataAccess(library.Repository, new TestHeliumUser { Id = library.OtherUser() });
+
+            var id = smartPlaylists.Add("Rock", "{}");
+            other.Add("Jazz", "{}");
+
+            Assert.Equal("Rock", smartPlaylists.Get(id).Name);
+            Assert.Equal(new[] { "Rock" }, smartPlaylists.GetAll().Select(p => p.Name));
+            Assert.Equal(new[] { "Rock" }, smartPlaylists.GetByFolder().Select(p => p.Name));
         }
 
         [Theory]

@@ -172,6 +172,10 @@ namespace Helium.Api.Tests
             Assert.Equal(new[] { "First", "Second" }, tracks.GetByAlbum(allAlbums[0].Id).Select(t => t.Title));
             Assert.Contains(allAlbums[0].Id, await albums.GetAlbumsByAddedYear(DateTime.Now.Year));
 
+            Assert.Equal(3, tracks.GetAll().Count());
+            Assert.Equal(new[] { "Rock", "Rock", "Jazz" }, tracks.GetMultipleGenres2().OrderBy(g => g.Key).Select(g => g.Value.Single().Name));
+            Assert.Equal(new[] { "Artist A", "Artist A", "Artist B" }, tracks.GetMultipleArtists2().OrderBy(a => a.Key).Select(a => a.Value.Single().Name));
+
             var artistA = artists.GetArtistIdByName("Artist A").Value;
             Assert.Equal("Artist A", (await artists.GetDetailsAsync(artistA)).ArtistName);
             Assert.Equal(2, tracks.GetIdListByArtistId(artistA).Count);

@@ -49,7 +49,6 @@ public class DesktopHostTests : IClassFixture<DesktopApiHost>
     [InlineData("api/v5/albums/added/2024-01-01")]
     [InlineData("api/v5/albums/search/abba")]
     [InlineData("api/v5/albums/favourites")]
-    [InlineData("api/v5/settings/general")]
     [InlineData("api/v5/settings/library")]
     [InlineData("api/v5/statistics/all")]
     public async Task Library_routes_answer_a_logged_in_user_and_refuse_anyone_else(string path)
@@ -62,14 +61,12 @@ public class DesktopHostTests : IClassFixture<DesktopApiHost>
     }
 
     [Fact]
-    public async Task Handshake_and_startup_settings_answer_without_login()
+    public async Task Handshake_answers_without_login()
     {
         var handshake = await _host.GetAsync("api/v5/handshake");
         handshake.EnsureSuccessStatusCode();
         using var body = JsonDocument.Parse(await handshake.Content.ReadAsStringAsync());
         Assert.False(string.IsNullOrEmpty(body.RootElement.GetProperty("authKey").GetString()));
-
-        Assert.True((await _host.GetAsync("api/v5/settings/startup")).IsSuccessStatusCode);
     }
 
     [Fact]

@@ -61,7 +61,7 @@ namespace Helium.Api.Dal.Core.V4
         /// This is an iterator, so the connection opens on the first MoveNext and closes when
         /// enumeration finishes or is abandoned. A null byte becomes release type 0.
         /// </summary>
-        private IEnumerable<ReleaseType> ReadGetReleaseTypes()
+        private IEnumerable<ReleaseType> ReadReleaseTypes()
         {
             string query = AlbumDataAccessSql.ReleaseTypes();
 
@@ -81,7 +81,7 @@ namespace Helium.Api.Dal.Core.V4
         /// This is an iterator, so the connection and reader stay open while the caller enumerates.
         /// If the reader is null, the sequence is empty.
         /// </summary>
-        private IEnumerable<int> ReadGetReleaseYears()
+        private IEnumerable<int> ReadReleaseYears()
         {
             string query = AlbumDataAccessSql.ReleaseYears();
 
@@ -573,8 +573,7 @@ namespace Helium.Api.Dal.Core.V4
         }
 
         /// <summary>
-        /// The results are streamed, so the connection stays open until the caller finishes
-        /// enumerating.
+        /// The rows are read into a list before the connection closes.
         /// </summary>
         public async Task<IEnumerable<Album>> GetReleasesByArtistName(string artistName)
         {
@@ -717,7 +716,7 @@ namespace Helium.Api.Dal.Core.V4
         /// The genre id and user id are written into the SQL text. This is an iterator, so the
         /// reader stays open during enumeration.
         /// </summary>
-        private IEnumerable<int> ReadGetByGenre(int id)
+        private IEnumerable<int> ReadByGenre(int id)
         {
             string query = AlbumDataAccessSql.AlbumsFromGenre()
                 .Replace("@genreid", id.ToString())
@@ -747,7 +746,7 @@ namespace Helium.Api.Dal.Core.V4
         /// The year is bound as a parameter. The reader is closed in the finally block when
         /// enumeration ends or is abandoned.
         /// </summary>
-        private IEnumerable<int> ReadGetByYear(int year)
+        private IEnumerable<int> ReadByYear(int year)
         {
             string query = AlbumDataAccessSql.AlbumsFromYear();
 
@@ -887,12 +886,12 @@ namespace Helium.Api.Dal.Core.V4
 
         public Task<IEnumerable<ReleaseType>> GetReleaseTypes()
         {
-            return Task.FromResult<IEnumerable<ReleaseType>>(ReadGetReleaseTypes().ToList());
+            return Task.FromResult<IEnumerable<ReleaseType>>(ReadReleaseTypes().ToList());
         }
 
         public Task<IEnumerable<int>> GetReleaseYears()
         {
-            return Task.FromResult<IEnumerable<int>>(ReadGetReleaseYears().ToList());
+            return Task.FromResult<IEnumerable<int>>(ReadReleaseYears().ToList());
         }
 
         public Task<IEnumerable<string>> AddedYears()
@@ -907,12 +906,12 @@ namespace Helium.Api.Dal.Core.V4
 
         public Task<IEnumerable<int>> GetByGenre(int id)
         {
-            return Task.FromResult<IEnumerable<int>>(ReadGetByGenre(id).ToList());
+            return Task.FromResult<IEnumerable<int>>(ReadByGenre(id).ToList());
         }
 
         public Task<IEnumerable<int>> GetByYear(int year)
         {
-            return Task.FromResult<IEnumerable<int>>(ReadGetByYear(year).ToList());
+            return Task.FromResult<IEnumerable<int>>(ReadByYear(year).ToList());
         }
 
         public async Task<string> GetAlbumReview(int albumId)
@@ -994,11 +993,12 @@ namespace Helium.Api.Dal.Core.V4
 
         /// <summary>
         /// The album rows themselves are already the light form (no tracks), so this reads them the
-        /// way GetByIdListAsync does.
+        /// way GetByIdListAsync does; no ids give no albums.
         /// </summary>
-        public Task<IEnumerable<Album>> GetSimpleByIdListAsync(IEnumerable<int> idList)
+        public async Task<IEnumerable<Album>> GetSimpleByIdListAsync(IEnumerable<int> idList)
         {
-            return GetByIdListAsync(idList);
+            var ids = idList.ToList();
+            return ids.Count == 0 ? new List<Album>() : await GetByIdListAsync(ids);
         }
     }
 }

@@ -7,12 +7,14 @@ using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.ApplicationParts;
 using Microsoft.AspNetCore.Mvc.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Hosting;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
 
 namespace Helium.Api.Common;
@@ -61,7 +63,13 @@ public class Startup
         });
 
         services.AddControllers()
-                .ConfigureApplicationPartManager(manager => manager.FeatureProviders.Add(new StreamerControllerFeatureProvider()));
+                .ConfigureApplicationPartManager(manager =>
+                {
+                    // UseStartup makes this assembly the application, so the Streamer.Api controllers
+                    // (an assembly of their own beside the program) are added as a part here.
+                    manager.ApplicationParts.Add(new AssemblyPart(Assembly.Load("Streamer.Api")));
+                    manager.FeatureProviders.Add(new StreamerControllerFeatureProvider());
+                });
         services.AddHttpContextAccessor();
 
         services.AddCors(options =>

@@ -109,8 +109,7 @@ public class StreamerServiceRegistration
         services.AddTransient<IAddToDatabaseService, AddToDatabaseService>();
         services.AddSingleton<IScanLock, Helium.Abstractions.Classes.ScanLock>();
         services.AddTransient<ITranscodingCachePathBuilder, TranscodingCachePathBuilder>();
-        // Logic.V4.External.LastFmScrobbler needs Inflatable.Lastfm, which no registry serves.
-        services.AddTransient<ILastFmScrobbler, Logic.V4.External.ListenBrainzScrobbler>();
+        services.AddTransient<ILastFmScrobbler, Logic.V4.External.LastFmScrobbler>();
 
         services.AddScoped<ILanguage, Language>();
         services.AddScoped<ITracksCache, TracksCache>();

@@ -48,6 +48,7 @@ public static class ApiServices
     {
         services.AddSingleton<IConnectionProps, ApiConnectionProps>();
         services.AddTransient<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>(c => apiConfiguration);
+        services.AddTransient<Helium.Abstractions.Interfaces.IConnectionData>(c => apiConfiguration);
         services.AddTransient<IApiConfiguration>(c => apiConfiguration);
         
         //Helpers
@@ -61,6 +62,7 @@ public static class ApiServices
         
         // For models
         services.AddTransient<IHeliumUser, HeliumUser>();
+        services.AddTransient<ICurrentUser, HeliumCurrentUser>();
         services.AddTransient<IImLog, LogService>();
         services.AddTransient<IImTagLogger, LogService>();
         if (OperatingSystem.IsWindows())

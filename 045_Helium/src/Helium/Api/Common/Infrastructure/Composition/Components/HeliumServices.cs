@@ -25,6 +25,9 @@ namespace Helium.Api.Common.Infrastructure.Composition.Components
         {
             services.AddTransient<IUserVariables, UserVariables>();
             services.AddTransient<IDatabaseHelpers, DatabaseHelpers>();
+            services.AddTransient<Helium.Abstractions.Interfaces.Dal.IDatabaseHelpers, DatabaseHelpers>();
+            services.AddTransient<IPictureCacheHelper, PictureCacheHelper>();
+            services.AddSingleton<IScanLock, Helium.Abstractions.Classes.ScanLock>();
             services.AddTransient<IQueryEngine, QueryEngine>();
             services.AddScoped<IRepositoryBase, RepositoryBaseNew>();
             services.AddScoped<ISmartPlaylist, SmartPlaylistsRepository>();
