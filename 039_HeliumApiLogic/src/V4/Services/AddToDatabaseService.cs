@@ -29,6 +29,7 @@ public class AddToDatabaseService : IAddToDatabaseService
     private readonly IImLog _log;
     private readonly ISupportedFileExtensions _supportedFileExtensions;
     private readonly IScanLock _scanLock;
+    private readonly IUserManager _userManager;
     private const int NO_VOLUME = -1;
 
     public AddToDatabaseService(
@@ -39,7 +40,8 @@ public class AddToDatabaseService : IAddToDatabaseService
         ICacheProvider cacheProvider,
         IImLog log,
         ISupportedFileExtensions supportedFileExtensions,
-        IScanLock scanLock
+        IScanLock scanLock,
+        IUserManager userManager
     )
     {
         _addToDb = addToDb;
@@ -50,6 +52,7 @@ public class AddToDatabaseService : IAddToDatabaseService
         _log = log;
         _supportedFileExtensions = supportedFileExtensions;
         _scanLock = scanLock;
+        _userManager = userManager;
     }
 
     public bool IsScanning
@@ -100,6 +103,8 @@ public class AddToDatabaseService : IAddToDatabaseService
     {
         try
         {
+            // The adder writes ratings for each library user, so the users are read first.
+            _userManager.Populate(_databaseService.GetUsers());
             List<string> list = new List<string>();
             List<string> list2 = new List<string>();
             // Paths already stored are loaded once up front. A folder's tracks are only checked
