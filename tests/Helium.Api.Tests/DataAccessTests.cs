@@ -193,7 +193,7 @@ namespace Helium.Api.Tests
             using var library = new Library();
             library.Album(1, "10 Songs", "Artist", new DateTime(2020, 1, 1));
             library.Album(2, "!Bang", "Artist", new DateTime(2020, 1, 1));
-            library.Album(3, "abba gold", "Artist", new DateTime(2020, 1, 1));
+            library.Album(3, "Abba Gold", "Artist", new DateTime(2020, 1, 1));
             library.Album(4, "Zoo", "Artist", new DateTime(2020, 1, 1));
             foreach (var album in new[] { 1, 2, 3, 4 })
                 library.Track(album * 10, album, "t", "Artist");
@@ -202,7 +202,7 @@ namespace Helium.Api.Tests
             Assert.Equal(new[] { "A", "Z", "0-9", "@" }, await albums.GetLetters());
             Assert.Equal(new[] { 1 }, await albums.GetIdListByLetter("0-9"));
             Assert.Equal(new[] { 2 }, await albums.GetIdListByLetter("@"));
-            Assert.Equal(new[] { 3 }, await albums.GetIdListByLetter("A"));
+            Assert.Equal(new[] { 3 }, await albums.GetIdListByLetter("a"));
         }
 
         [Fact]

@@ -277,5 +277,30 @@ namespace Helium.Api.Tests
             Assert.Equal(HubConnectionState.Connected, connection.State);
             await connection.DisposeAsync();
         }
+
+        [Fact]
+        public async Task AScanThroughTheDatabaseHubAddsTracksForTheUser()
+        {
+            using var host = new RemoteApiHost();
+            var folder = System.IO.Path.Combine(host.Folder, "New");
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.Copy(System.IO.Path.Combine(host.MusicFolder, "Artist B", "Album Two", "01.mp3"), System.IO.Path.Combine(folder, "copy.mp3"));
+            var token = await host.Login();
+            var connection = new HubConnectionBuilder()
+                .WithUrl(new System.Uri(host.Factory.Server.BaseAddress, "hubs/db"), options =>
+                {
+                    options.Transports = HttpTransportType.LongPolling;
+                    options.HttpMessageHandlerFactory = _ => host.Factory.Server.CreateHandler();
+                    options.AccessTokenProvider = () => Task.FromResult(token);
+                })
+                .Build();
+            await connection.StartAsync();
+
+            await connection.InvokeAsync("AddOrUpdate", folder);
+            await connection.DisposeAsync();
+
+            var tracks = await Get(host.Client(token), "/api/v4/tracks");
+            Assert.Equal(4, tracks.GetProperty("pagination").GetProperty("totalItems").GetInt32());
+        }
     }
 }

@@ -112,6 +112,8 @@ public class Startup
         // Authentication must sit after UseRouting and before UseEndpoints so the endpoint's
         // authorize metadata is enforced.
         app.UseAuthentication();
+        // Endpoints that carry [Authorize] themselves (the hubs) need the authorization middleware.
+        app.UseAuthorization();
         // CORS is placed after authentication here; it still runs before the endpoints so
         // preflight responses receive the policy headers.
         app.UseCors("AllowAllOrigins");
