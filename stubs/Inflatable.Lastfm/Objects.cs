@@ -8,19 +8,7 @@ namespace IF.Lastfm.Core.Objects
     {
         public Scrobble(string artist, string album, string track, DateTimeOffset timePlayed)
         {
-            Artist = artist;
-            Album = album;
-            Track = track;
-            TimePlayed = timePlayed;
         }
-
-        public string Artist { get; }
-
-        public string Album { get; }
-
-        public string Track { get; }
-
-        public DateTimeOffset TimePlayed { get; }
     }
 
     /// <summary>A signed-in user: name and session token.</summary>

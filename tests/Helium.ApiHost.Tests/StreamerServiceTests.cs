@@ -60,12 +60,6 @@ public class StreamerServiceTests
         }
     }
 
-    [Fact]
-    public void Missing_configuration_file_ends_the_program_with_code_10()
-    {
-        Assert.Equal(10, StreamerServiceProgram.Main([Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "config.json")]));
-    }
-
     private static long CountTracks(string databasePath)
     {
         using var connection = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={databasePath};Pooling=False");

@@ -118,7 +118,7 @@ public class LastFmScrobbler : ILastFmScrobbler, Helium.Api.Models.Interfaces.IL
 
     private UserServiceEntity? GetApiKeyEntity()
     {
-        var apiKeyEntity = _heliumUser.Services?.FirstOrDefault(s => s.Type == UserServiceType.LastFm);
+        var apiKeyEntity = _heliumUser.Services?.FirstOrDefault(s => s.Type == UserServiceType.LastFmApi);
         // Both Username and Data must be non-empty for the key to count as configured.
         var apiKeyConfigured = !string.IsNullOrEmpty(apiKeyEntity?.Username) && !string.IsNullOrEmpty(apiKeyEntity?.Data);
 

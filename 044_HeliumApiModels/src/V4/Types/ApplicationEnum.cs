@@ -33,11 +33,8 @@ public enum ImageType
 {
     Artist = 0,
     Album = 1, 
-    Label = 2,
-    Playlist = 3,
-    Folder = 4,
+    Label = 2, 
     Converter = 5,
-    Streamer = 6, 
     /// <summary>
     /// Other is set apart at 99 so new categories can take the numbers in between.
     /// </summary>
@@ -57,8 +54,7 @@ public enum MusicFileType
     Mpc = 8,
     Wv = 9,
     Wave = 10,
-    WavePack = 11,
-    Aac = 12
+    WavePack = 11
 }
 
 public enum PasswordFormat

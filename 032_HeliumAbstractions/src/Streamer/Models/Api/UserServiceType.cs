@@ -5,6 +5,7 @@ namespace Streamer.Models.Api;
 /// </summary>
 public enum UserServiceType {
     LastFm = 1,
+    LastFmApi = 2,
     Twitter = 4,
     Facebook = 5,
     ListenBrainz = 6
