@@ -1,3 +1,4 @@
+using Helium.App.Models.Templates;
 namespace Helium.Models
 {
     /// <summary>

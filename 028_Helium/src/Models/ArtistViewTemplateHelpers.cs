@@ -1,5 +1,6 @@
-using Helium.Models.Helpers;
-using Helium.Models.Types;
+using Helium.App.Models.Templates;
+using Helium.App.Models.Helpers;
+using Helium.App.Models.Types;
 using System;
 
 namespace Helium.Models

@@ -1,3 +1,6 @@
+using Helium.App.Models;
+using Helium.App.Models.Templates;
+using Helium.App.Models.Helpers;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -5,7 +8,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Windows;
 using Helium.Abstractions.Interfaces;
-using Helium.Models.Helpers;
 using Helium.Abstractions.Interfaces.Models;
 using ZalreLia.Abstractions.Types;
 
@@ -128,6 +130,12 @@ namespace Helium.Models
         public Int32 TotalItems { get; set; }
         public Int32 TotalLength { get; set; }
         public Int32 TotalSize { get; set; }
+        /// <summary>
+        /// The audio file type of the album's tracks (tblAlbums.ItemType), e.g. 1 for MPEG.
+        /// </summary>
+        public Int32 ItemType { get; set; }
+        public string AlbumGenre { get; set; }
+        public string ItemTypeString => ItemType.ToAudioFileType().ToString();
 
         public byte ReleaseType { get; set; }
         public Int32 ReleaseYear { get; set; }
@@ -402,8 +410,8 @@ namespace Helium.Models
         /// Copies the computed AggregatedAlbumName and the current AlbumImage. IsSelected,
         /// HasReview, IsLoading, ReleaseWeight and Index are not carried over.
         /// </summary>
-        public NeonScripting.NeonScriptAlbum ToScriptAlbum()
-            => new NeonScripting.NeonScriptAlbum
+        public NeonScripting.Models.NeonScriptAlbum ToScriptAlbum()
+            => new NeonScripting.Models.NeonScriptAlbum
             {
                 IsFavourite = IsFavourite,
                 Rating = Rating,
@@ -435,7 +443,7 @@ namespace Helium.Models
         /// rebuilds the image. AlbumId comes before AlbumPicturePath in the initializer so the
         /// cached filename uses the right id. A null AlbumPicturePath throws.
         /// </summary>
-        public static INeonAlbum FromScriptAlbum(NeonScripting.NeonScriptAlbum neonScriptAlbum)
+        public static INeonAlbum FromScriptAlbum(NeonScripting.Models.NeonScriptAlbum neonScriptAlbum)
             => new HeliumAlbum
                {
                    IsFavourite = neonScriptAlbum.IsFavourite,

@@ -1,5 +1,5 @@
 using Helium.Models.Helpers;
-using Helium.Models.Types;
+using Helium.App.Models.Types;
 
 namespace Helium.Models
 {

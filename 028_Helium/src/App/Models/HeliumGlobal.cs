@@ -22,8 +22,9 @@ using Helium.SharedResources;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Models;
 using ZalreLia.Abstractions.Types;
+using ZalreLia.TagFormats;
 using ZalreLia.TagFormats.ID3v2;
-using WeltaVan;
+using Helium.Models;
 using NLog;
 
 namespace Helium.App.Models;
@@ -76,7 +77,7 @@ public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSetti
 
     /// <summary>Legacy compatibility shim — always false. <see cref="ToolbarDock"/> is the source of truth.</summary>
     [JsonPropertyName("VerticalToolbar")]
-    public bool LegacyVerticalToolbar { get => false; set { if (value && ToolbarDock == ToolbarDock.None) ToolbarDock = ToolbarDock.Right; } }
+    public bool LegacyVerticalToolbar { get => false; set { if (value && ToolbarDock == ToolbarDock.Top) ToolbarDock = ToolbarDock.Right; } }
 
     /// <summary>
     /// Gets or sets hide empty fields.
@@ -1156,7 +1157,7 @@ public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSetti
         {
             return false;
         }
-        else if (toolType == AccessToolTypes.None)
+        else if (toolType == AccessToolTypes.NoLimit)
         {
             return true;
         }
@@ -1247,7 +1248,7 @@ public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSetti
     /// <summary>
     /// Gets or sets the currently active user permissions.
     /// </summary>
-    public UserPermissions ActiveUserPermissions { get; set; }
+    public Helium.Abstractions.Models.UserPermissions ActiveUserPermissions { get; set; }
     
     public bool? CalculateUserDefinedFields { get; set; }
 
@@ -2299,6 +2300,9 @@ public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSetti
     [JsonIgnore]
     public string ImageCacheRootFolder { get; set; }
 
+    [JsonIgnore]
+    public string ImageCacheFolder => ImageCacheRootFolder;
+
     /// <summary>
     /// Gets or sets the cached sort order field for the artist.
     /// </summary>
@@ -2489,7 +2493,7 @@ public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSetti
     public bool HasQueuedMeRefresh { get; set; }
 
     [JsonIgnore]
-    public IUserManager UserManager => Helium.Core.Utils.UserManager.Instance;
+    public IUserManager UserManager { get; } = new ZalreLia.Helpers.UserManager();
 
     public List<NodeType> AvailableRootNodes { get; set; }
 
@@ -2560,14 +2564,14 @@ public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSetti
             ReleaseTypes.Bootleg => RT_Bootleg,
             ReleaseTypes.Sampler => RT_Sampler,
             ReleaseTypes.Soundtrack => RT_Soundtrack,
-            ReleaseTypes.Concert => RT_LivePerformance,
+            ReleaseTypes.LivePerformance => RT_LivePerformance,
             ReleaseTypes.Compilation => RT_Compilation,
             ReleaseTypes.AudioBook => RT_AudioBook,
             ReleaseTypes.SoundEffects => RT_SoundEffects,
             ReleaseTypes.Video => RT_Video,
-            ReleaseTypes.Dvd => RT_DVD,
+            ReleaseTypes.DVD => RT_DVD,
             ReleaseTypes.Digital => RT_Digital,
-            ReleaseTypes.Ep => RT_EP,
+            ReleaseTypes.EP => RT_EP,
             ReleaseTypes.Custom1 => Instance.CustomReleaseType1,
             ReleaseTypes.Custom2 => Instance.CustomReleaseType2,
             ReleaseTypes.Custom3 => Instance.CustomReleaseType3,
@@ -2600,7 +2604,7 @@ public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSetti
     {
         get
         {
-            if (ActiveDatabaseType == DatabaseTypes.Postgre)
+            if (ActiveDatabaseType == DatabaseTypes.PostgreSQL)
             {
                 return "N";
             }
@@ -3179,11 +3183,11 @@ public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSetti
             {
                 new() { ReleaseType = ReleaseTypes.Album, Weight = 19 },
                 new() { ReleaseType = ReleaseTypes.Digital, Weight = 18 },
-                new() { ReleaseType = ReleaseTypes.Ep, Weight = 17 },
+                new() { ReleaseType = ReleaseTypes.EP, Weight = 17 },
                 new() { ReleaseType = ReleaseTypes.Maxi, Weight = 16 },
                 new() { ReleaseType = ReleaseTypes.Anthology, Weight = 15 },
-                new() { ReleaseType = ReleaseTypes.Concert, Weight = 14 },
-                new() { ReleaseType = ReleaseTypes.Dvd, Weight = 13 },
+                new() { ReleaseType = ReleaseTypes.LivePerformance, Weight = 14 },
+                new() { ReleaseType = ReleaseTypes.DVD, Weight = 13 },
                 new() { ReleaseType = ReleaseTypes.Video, Weight = 12 },
                 new() { ReleaseType = ReleaseTypes.Compilation, Weight = 11 },
                 new() { ReleaseType = ReleaseTypes.Sampler, Weight = 10 },

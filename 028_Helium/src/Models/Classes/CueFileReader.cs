@@ -1,3 +1,6 @@
+using Helium.App.Models;
+using Helium.App.Models.Classes;
+using Helium.App.Models.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

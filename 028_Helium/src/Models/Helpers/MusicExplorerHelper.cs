@@ -1,3 +1,4 @@
+using Helium.App.Models;
 namespace Helium.Models.Helpers
 {
     /// <summary>

@@ -336,4 +336,17 @@ public static partial class AlbumDetailsColumnHolder
         // the same saved data.
         SetOrder(columns);
     }
+
+    /// <summary>
+    /// Takes the slot order from the saved columns (by DisplayIndex); columns that are not track
+    /// columns are skipped.
+    /// </summary>
+    private static void SetOrder(List<ColumnItem> columns)
+    {
+        SlotColumns = columns.Where(c => System.Array.IndexOf(AlbumDetailsViewColumns.TrackColumns, c.ColumnName) >= 0)
+            .OrderBy(c => c.DisplayIndex)
+            .Select(c => c.ColumnName)
+            .ToArray();
+        TrackColumnSlots = BuildSlotLookup(SlotColumns);
+    }
 }

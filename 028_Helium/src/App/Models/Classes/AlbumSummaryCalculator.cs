@@ -1,3 +1,4 @@
+using Helium.App.Models.Helpers;
 namespace Helium.App.Models.Classes
 {
     #region usings
@@ -7,7 +8,6 @@ namespace Helium.App.Models.Classes
 
     using Helium.App.Models.Types;
     using Helium.Models;
-    using Helium.Models.Helpers;
 
     #endregion
 

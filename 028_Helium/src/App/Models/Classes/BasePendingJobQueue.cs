@@ -1,3 +1,4 @@
+using Helium.App.Models.Helpers;
 namespace Helium.App.Models.Classes
 {
     #region usings
@@ -10,7 +11,6 @@ namespace Helium.App.Models.Classes
     using Helium.App.Models.Types;
     using Helium.Core.Utils;
     using Helium.Models;
-    using Helium.Models.Helpers;
 
     using ZalreLia;
     using ZalreLia.Abstractions.Interfaces;
@@ -300,7 +300,7 @@ namespace Helium.App.Models.Classes
             retVal.SaveId3V2CacheAsFile(tempFilenameId32, true);
             // An ID3v1 cache is written only for MP3 files that already have an ID3v1 tag;
             // otherwise an empty name tells WriteTagsToFile to skip it.
-            if (retVal.ActiveFileType == AudioFileTypes.Mp3 && retVal.Id3V1Tag.Exists)
+            if (retVal.ActiveFileType == AudioFileTypes.MPEG && retVal.Id3V1Tag.Exists)
             {
                 retVal.SaveId3V1CacheAsFile(tempFilenameId31, true);
             }

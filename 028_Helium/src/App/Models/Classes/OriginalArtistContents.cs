@@ -1,3 +1,4 @@
+using System.IO;
 using BrateRix.Abstractions.Entities;
 using Helium.Abstractions.Interfaces;
 

@@ -9,10 +9,11 @@ namespace Helium.App.Models.Helpers
         /// Builds a new options instance on each call. IgnoreCycles writes null for a repeated
         /// reference instead of failing, and NaN or Infinity are allowed as names.
         /// </summary>
-        public static JsonSerializerOptions JsonOptions(bool format=false)
+        public static JsonSerializerOptions JsonOptions(bool format=false, bool camelCase=false)
         {
             return new JsonSerializerOptions()
             {
+                PropertyNamingPolicy = camelCase ? JsonNamingPolicy.CamelCase : null,
                 NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals,
                 WriteIndented = format,
                 ReferenceHandler = ReferenceHandler.IgnoreCycles

@@ -97,7 +97,7 @@ namespace Helium.App.Models.Helpers
         public static string FixBackslashForMySql(string data,bool isLikeQuery = false)
         {
             //If we are using mysql then replace slashes else just return the regular data
-            if (HeliumGlobal.Instance.ActiveDatabaseType == WeltaVan.DatabaseTypes.MySQL)
+            if (HeliumGlobal.Instance.ActiveDatabaseType == Helium.Abstractions.Types.DatabaseTypes.MySQL)
             {
                 string fixedString = string.Empty;
 

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Helium.App.Models.Types;
 using Helium.SharedResources;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using ZalreLia;
 using ZalreLia.Abstractions.Types;
 
@@ -219,7 +219,7 @@ namespace Helium.App.Models.Helpers
             var fs = length;
             // On MariaDB a length of 0 is treated as a limit of 1024 characters. With other
             // database types, zero or a negative length means no truncation.
-            if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MariaDb && fs == 0)
+            if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySQL && fs == 0)
                 fs = 1024;
 
             if (fs <= 0)
@@ -240,7 +240,7 @@ namespace Helium.App.Models.Helpers
         {
             var fs = length;
 
-            if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MariaDb && fs == 0)
+            if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySQL && fs == 0)
                 fs = 8192;
 
             if (fs <= 0)
@@ -602,5 +602,11 @@ namespace Helium.App.Models.Helpers
         /// </summary>
         public static string IndexFolderName(int index)
             => $"{index / 2000 * 2000}-{index / 2000 * 2000 + 2000}";
+
+        /// <summary>
+        /// The cached copy of an album's picture: alb_ID.jpg in the index folder under the image cache.
+        /// </summary>
+        public static string CacheAlbumPictureFilename(int albumId)
+            => Path.Combine(HeliumGlobal.Instance.ImageCacheFolder, IndexFolderName(albumId), $"alb_{albumId}.jpg");
     }
 }

@@ -5,7 +5,6 @@ namespace Helium.App.Models.Helpers
     using System;
 
     using Helium.App.Models.Classes;
-    using Helium.Models.Helpers;
 
     #endregion
 

@@ -1,7 +1,7 @@
+using Helium.App.Models.Helpers;
 using Helium.App.Models.Classes;
 using Helium.App.Models.Types;
 using Helium.Models;
-using Helium.Models.Helpers;
 
 namespace Helium.App.Models.Interfaces
 {

@@ -17,5 +17,16 @@ namespace Helium.App.Models.Types
 		AddUpdateLibrary,
 		AnalyseConvertDuplicates,
 		RunScripts,
+		MusicExplorer,
+		ReleasesView,
+		ArtistsView,
+		LabelsView,
+		MyComputerView,
+		TracksView,
+		PlaylistsView,
+		GenresView,
+		YearsView,
+		StatisticsView,
+		SearchView,
 	}
 }

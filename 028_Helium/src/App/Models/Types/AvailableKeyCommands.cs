@@ -52,6 +52,8 @@ namespace Helium.App.Models.Types
 		QuickTagEditor,
 		MyComputerView,
 		DownloadPicture,
-		ChangePicture
+		ChangePicture,
+		AddToLastPlaylist,
+		ExploreInWindowsExplorer
 	}
 }

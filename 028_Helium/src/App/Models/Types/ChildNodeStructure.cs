@@ -1,3 +1,4 @@
+using Helium.Models;
 using System.Collections.Generic;
 
 namespace Helium.App.Models.Types

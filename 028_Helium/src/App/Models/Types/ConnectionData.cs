@@ -3,7 +3,7 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using Helium.App.Models.Helpers;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Models.Types
 {
@@ -53,7 +53,7 @@ namespace Helium.App.Models.Types
             // before the type is published.
             if (DatabaseType == 0 || (int)DatabaseType == 255)
             {
-                DatabaseType = DatabaseTypes.MySql;
+                DatabaseType = DatabaseTypes.MySQL;
             }
 
             HeliumGlobal.Instance.SetActiveDatabaseType(DatabaseType);

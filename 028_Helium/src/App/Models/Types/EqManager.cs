@@ -1,5 +1,5 @@
+using Helium.App.Models.Helpers;
 using System.Collections.Generic;
-using Helium.Models.Helpers;
 using Newtonsoft.Json;
 using System.IO;
 

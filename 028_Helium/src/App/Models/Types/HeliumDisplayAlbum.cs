@@ -1,3 +1,4 @@
+using Helium.Models;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Media;

@@ -1,4 +1,5 @@
-using NeonScripting;
+using Helium.Abstractions.Interfaces.Models;
+using NeonScripting.Models;
 
 namespace Helium.App.Models.Types
 {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Helium.Models.Helpers;
 
 namespace Helium.App.Models.Types
 {
