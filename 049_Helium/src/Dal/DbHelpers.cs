@@ -15,7 +15,7 @@ namespace Helium.Dal
 
         public static string FixBackslashForMySql(string data, bool isLikeQuery = false)
         {
-            if (HeliumGlobal.Instance.DatabaseType == DatabaseTypes.Mysql)
+            if (HeliumGlobal.Instance.DatabaseType == DatabaseTypes.MySQL)
             {
                 string retVal = string.Empty;
                 if (!isLikeQuery)

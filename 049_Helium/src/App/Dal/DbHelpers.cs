@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 using Helium.App.Models;
 
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Dal
 {
@@ -34,7 +34,7 @@ namespace Helium.App.Dal
         public static string FixBackslashForMySql(string data, bool isLikeQuery = false, bool force = false)
         {
             // The force flag applies the MySQL doubling even when another database type is active.
-            if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySql || force)
+            if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySQL || force)
             {
                 // The verbatim @"\\\\" is four backslashes while "\\\\" is two. One backslash
                 // becomes two in a plain value, and four when the value goes into a LIKE pattern,

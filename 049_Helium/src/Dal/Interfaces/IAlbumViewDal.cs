@@ -1,7 +1,6 @@
 using Helium.App.Models.Types;
 using Helium.Models;
-using Helium.Models.Helpers;
-using Helium.Models.Types;
+using Helium.App.Models.Helpers;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Threading.Tasks;

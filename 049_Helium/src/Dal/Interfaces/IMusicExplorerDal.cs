@@ -1,4 +1,4 @@
-using Helium.Models.SqlResult;
+using Helium.App.Models.SqlResult;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -1,5 +1,4 @@
 using Helium.App.Models.Types;
-using Helium.Models.Types;
 using System.Collections.Generic;
 
 namespace Helium.Dal.Interfaces

@@ -1,6 +1,5 @@
 using Helium.App.Models.Types;
 using Helium.Models;
-using Helium.Models.Types;
 using System.Collections.Generic;
 
 namespace Helium.Dal.Interfaces

@@ -1,5 +1,5 @@
 using Helium.Dal.Core.Repositories.Base;
-using Helium.Models.Types;
+using Helium.App.Models.Types;
 using System;
 using System.Collections.Generic;
 

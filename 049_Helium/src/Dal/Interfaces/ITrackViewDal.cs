@@ -1,8 +1,7 @@
 using Helium.Abstractions.Types;
 using Helium.App.Models.Types;
 using Helium.Models;
-using Helium.Models.Helpers;
-using Helium.Models.Types;
+using Helium.App.Models.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

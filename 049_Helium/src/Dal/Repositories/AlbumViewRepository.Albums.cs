@@ -14,8 +14,7 @@ using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Helpers;
 using Helium.Dal.Interfaces;
 using Helium.Models;
-using Helium.Models.Helpers;
-using Helium.Models.Types;
+using Helium.App.Models.Helpers;
 using ZalreLia.Abstractions.Types;
 using Newtonsoft.Json;
 using Helium.Utils;
@@ -508,7 +507,7 @@ namespace Helium.Dal.Repositories
             $"select DatePart(year, tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) FROM tblAlbums INNER JOIN " +
             $"tblDetail ON tblDetail.album_id = tblalbums.album_id INNER JOIN " +
             $"tblHistory ON tblHistory.detail_id = tbldetail.detail_id WHERE tblalbums.album_id={album.AlbumId} and tblhistory.user_id={HeliumGlobal.Instance.ActiveUserId} GROUP BY DatePart(year, tblhistory.PlayedDate)";
-            if (this.Connection.DatabaseType == DatabaseTypes.MySql)
+            if (this.Connection.DatabaseType == DatabaseTypes.MySQL)
                 commandText = $"select YEAR(tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) FROM tblAlbums INNER JOIN " +
                               $"tblDetail ON tblDetail.album_id = tblalbums.album_id INNER JOIN " +
                               $"tblHistory ON tblHistory.detail_id = tbldetail.detail_id WHERE tblalbums.album_id={album.AlbumId} and tblhistory.user_id={HeliumGlobal.Instance.ActiveUserId} GROUP BY dp";

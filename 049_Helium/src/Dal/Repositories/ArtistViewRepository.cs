@@ -14,10 +14,9 @@ using Helium.Dal.Core;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Interfaces;
 using Helium.Models;
-using Helium.Models.Helpers;
-using Helium.Models.Types;
+using Helium.App.Models.Helpers;
 using ZalreLia.Abstractions.Models;
-using MySql.Data.MySqlClient;
+using MySqlConnector;
 using Newtonsoft.Json;
 
 namespace Helium.Dal.Repositories
@@ -312,14 +311,14 @@ namespace Helium.Dal.Repositories
             DbCommand comm = null;
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.SqlCe:
+                case DatabaseTypes.SQLServerCompact:
                     comm = new SqlCeCommand(sql, (SqlCeConnection)Connection.DatabaseConnection);
                     break;
-                case DatabaseTypes.MsSqlServer:
+                case DatabaseTypes.SQLServer:
                     comm = new System.Data.SqlClient.SqlCommand(sql, (System.Data.SqlClient.SqlConnection)Connection.DatabaseConnection);
                     comm.CommandTimeout = 9999;
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     comm = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                     break;
             }
@@ -328,7 +327,7 @@ namespace Helium.Dal.Repositories
 
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.SqlCe:
+                case DatabaseTypes.SQLServerCompact:
                     ((SqlCeCommand)comm).Parameters.AddWithValue("@artistId", artist.ArtistId);
                     if (artist.CountryId == -1) ((SqlCeCommand)comm).Parameters.AddWithValue("@countryId", DBNull.Value);
                     else
@@ -350,7 +349,7 @@ namespace Helium.Dal.Repositories
 
                     ((SqlCeCommand)comm).Parameters.AddWithValue("@artistSortOrder", DbHelpers.EmptyStr(artist.ArtistSortOrder));
                     break;
-                case DatabaseTypes.MsSqlServer:
+                case DatabaseTypes.SQLServer:
                     ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistId", artist.ArtistId);
                     if (artist.CountryId == -1) ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@countryId", DBNull.Value);
                     else
@@ -373,7 +372,7 @@ namespace Helium.Dal.Repositories
 
                     ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistSortOrder", DbHelpers.EmptyStr(artist.ArtistSortOrder));
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     ((MySqlCommand)comm).Parameters.AddWithValue("@artistId", artist.ArtistId);
                     if (artist.CountryId == -1) ((MySqlCommand)comm).Parameters.AddWithValue("@countryId", DBNull.Value);
                     else
@@ -523,7 +522,7 @@ namespace Helium.Dal.Repositories
                                         "WHERE tblartists.artist_id={0} and tblhistory.user_id={1} GROUP BY DatePart(year, tblhistory.PlayedDate) ORDER BY dp DESC "
                                         , artist.ArtistId, HeliumGlobal.Instance.ActiveUserId);
 
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 sql = string.Format("select Year(tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) " +
                                         "FROM tblArtists INNER JOIN tblArtist_x_detail ON tblArtist_x_detail.artist_id = tblArtists.artist_id " +
                                         "INNER JOIN tblDetail ON tblDetail.detail_id = tblArtist_x_detail.detail_id INNER JOIN tblHistory ON tblHistory.detail_id = tbldetail.detail_id " +

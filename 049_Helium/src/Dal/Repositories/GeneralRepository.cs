@@ -3,23 +3,22 @@ using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Models;
 using Helium.Abstractions.Types;
-using Helium.Api.Dal;
 using Helium.App.Dal.Helpers;
 using Helium.App.Helpers;
 using Helium.App.Models.Types;
 using Helium.Dal.Core;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Models;
-using Helium.Models.Helpers;
-using MySql.Data.MySqlClient;
+using Helium.App.Models.Helpers;
+using MySqlConnector;
 using Newtonsoft.Json;
 using NeonScripting.Models;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.Sql;
-using System.Data.SqlClient;
+using Microsoft.Data.Sql;
+using Microsoft.Data.SqlClient;
 using System.Data.SqlServerCe;
 using System.Globalization;
 using System.IO;
@@ -28,6 +27,8 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using IMT = ZalreLia.Abstractions.Models;
+using ConnectionData = Helium.App.Models.Types.ConnectionData;
+using UserPermissions = Helium.Abstractions.Models.UserPermissions;
 
 namespace Helium.Dal.Repositories
 {
@@ -116,13 +117,13 @@ namespace Helium.Dal.Repositories
                 // command class on the shared connection.
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.Compact:
+                    case DatabaseTypes.SQLServerCompact:
                         cmd = new SqlCeCommand(sql, (SqlCeConnection)Connection.DatabaseConnection);
                         break;
-                    case DatabaseTypes.SqlServer:
+                    case DatabaseTypes.SQLServer:
                         cmd = new SqlCommand(sql, (SqlConnection)Connection.DatabaseConnection) { CommandTimeout = 9999};
                         break;
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         cmd = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                         break;
                 }
@@ -133,17 +134,17 @@ namespace Helium.Dal.Repositories
 
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.Compact:
+                    case DatabaseTypes.SQLServerCompact:
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@userId", HeliumGlobal.Instance.ActiveUserId);
                         break;
-                    case DatabaseTypes.SqlServer:
+                    case DatabaseTypes.SQLServer:
                         ((SqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@userId", HeliumGlobal.Instance.ActiveUserId);
                         break;
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@userId", HeliumGlobal.Instance.ActiveUserId);
@@ -178,13 +179,13 @@ namespace Helium.Dal.Repositories
 
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.Compact:
+                    case DatabaseTypes.SQLServerCompact:
                         cmd = new SqlCeCommand(sql, (SqlCeConnection)Connection.DatabaseConnection);
                         break;
-                    case DatabaseTypes.SqlServer:
+                    case DatabaseTypes.SQLServer:
                         cmd = new SqlCommand(sql, (SqlConnection)Connection.DatabaseConnection) { CommandTimeout = 9999};
                         break;
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         cmd = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                         break;
                 }
@@ -193,17 +194,17 @@ namespace Helium.Dal.Repositories
 
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.Compact:
+                    case DatabaseTypes.SQLServerCompact:
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@playCounter", playCounter);
                         break;
-                    case DatabaseTypes.SqlServer:
+                    case DatabaseTypes.SQLServer:
                         ((SqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@playCounter", playCounter);
                         break;
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playCounter", playCounter);
@@ -384,15 +385,15 @@ namespace Helium.Dal.Repositories
             string sql = String.Empty;
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.Compact:
+                case DatabaseTypes.SQLServerCompact:
                     // On Compact, + is used to join the strings. If Path or Filename is NULL, the
                     // whole value comes back NULL.
                     sql = "select tblDetail.Path + '\\' + tblDetail.Filename FROM tblDetail";
                     break;
-                case DatabaseTypes.SqlServer:
+                case DatabaseTypes.SQLServer:
                     sql = "select CONCAT(tblDetail.Path, '\\', tblDetail.Filename) FROM tblDetail";
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     sql = "select CONCAT(tblDetail.Path, '\\\\', tblDetail.Filename) FROM tblDetail";
                     break;
             }
@@ -462,7 +463,7 @@ namespace Helium.Dal.Repositories
                     // MySQL returns COUNT as a long, while the other engines return an int. The
                     // object has to be unboxed to its exact type before narrowing, or the cast
                     // throws.
-                    if (Connection.DatabaseType == DatabaseTypes.MySql)
+                    if (Connection.DatabaseType == DatabaseTypes.MySQL)
                     {
                         sbh.Tracks = (int)((long)tracks);
                         sbh.Albums = (int)((long)albums);
@@ -614,7 +615,7 @@ namespace Helium.Dal.Repositories
 
             bool connected = false;
 
-            if (cd.DatabaseType == DatabaseTypes.SqlServer)
+            if (cd.DatabaseType == DatabaseTypes.SQLServer)
             {
                 try
                 {
@@ -626,7 +627,7 @@ namespace Helium.Dal.Repositories
                     connected = false;
                 }
             }
-            else if (cd.DatabaseType == DatabaseTypes.MySql)
+            else if (cd.DatabaseType == DatabaseTypes.MySQL)
             {
                 try
                 {
@@ -653,7 +654,7 @@ namespace Helium.Dal.Repositories
 
             bool connected = false;
 
-            if (cd.DatabaseType == DatabaseTypes.SqlServer)
+            if (cd.DatabaseType == DatabaseTypes.SQLServer)
             {
                 try
                 {
@@ -677,7 +678,7 @@ namespace Helium.Dal.Repositories
                 }
             }
 
-            if (cd.DatabaseType == DatabaseTypes.MySql)
+            if (cd.DatabaseType == DatabaseTypes.MySQL)
             {
                 try
                 {
@@ -796,7 +797,7 @@ namespace Helium.Dal.Repositories
 
             bool connected = false;
 
-            if (cd.DatabaseType == DatabaseTypes.Compact)
+            if (cd.DatabaseType == DatabaseTypes.SQLServerCompact)
             {
                 try
                 {
@@ -810,7 +811,7 @@ namespace Helium.Dal.Repositories
                 }
             }
 
-            else if (cd.DatabaseType == DatabaseTypes.SqlServer)
+            else if (cd.DatabaseType == DatabaseTypes.SQLServer)
             {
                 try
                 {
@@ -824,7 +825,7 @@ namespace Helium.Dal.Repositories
                 }
             }
 
-            else if (cd.DatabaseType == DatabaseTypes.MySql)
+            else if (cd.DatabaseType == DatabaseTypes.MySQL)
             {
                 try
                 {
@@ -1072,21 +1073,21 @@ namespace Helium.Dal.Repositories
             string sql = String.Empty;
 
             // Add a picturesettings column to tblAlbums and tblArtists
-            if (repo.Connection.DatabaseType == DatabaseTypes.Compact)
+            if (repo.Connection.DatabaseType == DatabaseTypes.SQLServerCompact)
                 sql = "ALTER TABLE tblAlbums ADD COLUMN picturesettings NTEXT NULL";
-            else if (repo.Connection.DatabaseType == DatabaseTypes.SqlServer)
+            else if (repo.Connection.DatabaseType == DatabaseTypes.SQLServer)
                 sql = "ALTER TABLE tblAlbums ADD picturesettings NTEXT NULL";
-            else if (repo.Connection.DatabaseType == DatabaseTypes.MySql)
+            else if (repo.Connection.DatabaseType == DatabaseTypes.MySQL)
                 sql = "ALTER TABLE tblAlbums ADD picturesettings TEXT NULL";
             // If the database type matched none of the three branches, sql would still be empty
             // when it reaches this call.
             repo.ExecuteNonQuery(sql);
 
-            if (repo.Connection.DatabaseType == DatabaseTypes.Compact)
+            if (repo.Connection.DatabaseType == DatabaseTypes.SQLServerCompact)
                 sql = "ALTER TABLE tblArtists ADD COLUMN picturesettings NTEXT NULL";
-            else if (repo.Connection.DatabaseType == DatabaseTypes.SqlServer)
+            else if (repo.Connection.DatabaseType == DatabaseTypes.SQLServer)
                 sql = "ALTER TABLE tblArtists ADD picturesettings NTEXT NULL";
-            else if (repo.Connection.DatabaseType == DatabaseTypes.MySql)
+            else if (repo.Connection.DatabaseType == DatabaseTypes.MySQL)
                 sql = "ALTER TABLE tblArtists ADD picturesettings TEXT NULL";
             repo.ExecuteNonQuery(sql);
 
@@ -1428,7 +1429,7 @@ namespace Helium.Dal.Repositories
             string sql = string.Empty;
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.Compact:
+                case DatabaseTypes.SQLServerCompact:
                     sql = string.Format($"SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = '{tableName}'");
                     try
                     {
@@ -1443,7 +1444,7 @@ namespace Helium.Dal.Repositories
                         errorMessage = $"Table {tableName} does not exist";
                         return false;
                     }
-                case DatabaseTypes.SqlServer:
+                case DatabaseTypes.SQLServer:
                     sql = $"SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = '{tableName}' AND TABLE_CATALOG = '{Connection.DatabaseConnection.Database}'";
                     try
                     {
@@ -1458,7 +1459,7 @@ namespace Helium.Dal.Repositories
                         errorMessage = $"Table {tableName} does not exist";
                         return false;
                     }
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     try
                     {
                         sql = "show tables";
@@ -1752,7 +1753,7 @@ namespace Helium.Dal.Repositories
 
             // MySQL LIKE patterns treat the backslash as an escape character, so the pattern is
             // fixed up. The replacement itself uses the raw source and dest.
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
             {
                 rootSource = DbHelpers.FixBackslashForMySql(source, false);
                 rootDest = DbHelpers.FixBackslashForMySql(dest, false);
@@ -2338,14 +2339,14 @@ namespace Helium.Dal.Repositories
             DbCommand cmd = null;
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.Compact:
+                case DatabaseTypes.SQLServerCompact:
                     cmd = new SqlCeCommand(sql, (SqlCeConnection)Connection.DatabaseConnection);
                     break;
-                case DatabaseTypes.SqlServer:
+                case DatabaseTypes.SQLServer:
                     cmd = new SqlCommand(sql, (SqlConnection)Connection.DatabaseConnection);
                     cmd.CommandTimeout = 9999;
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     cmd = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                     break;
             }
@@ -2358,17 +2359,17 @@ namespace Helium.Dal.Repositories
 
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.Compact:
+                    case DatabaseTypes.SQLServerCompact:
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@detailId", holder.DetailId);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@playedDate", holder.PlayedDate);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@userId", holder.UserId);
                         break;
-                    case DatabaseTypes.SqlServer:
+                    case DatabaseTypes.SQLServer:
                         ((SqlCommand)cmd).Parameters.AddWithValue("@detailId", holder.DetailId);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@playedDate", holder.PlayedDate);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@userId", holder.UserId);
                         break;
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@detailId", holder.DetailId);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playedDate", holder.PlayedDate);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@userId", holder.UserId);
@@ -2605,7 +2606,7 @@ namespace Helium.Dal.Repositories
         {
             string filter = "%" + path + "%";
 
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 filter = "%" + DbHelpers.FixBackslashForMySql(path, false) + "%";
 
             string sql = $"SELECT detail_id FROM tblDetail WHERE path LIKE {DbHelpers.QuotedArg(filter)}";

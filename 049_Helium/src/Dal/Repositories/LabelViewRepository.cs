@@ -3,16 +3,14 @@ using Helium.Abstractions.Interfaces;
 using Helium.App.Models.Types;
 using Helium.Dal.Core;
 using Helium.Dal.Core.Repositories.Base;
-using Helium.Dal.Extensions;
 using Helium.Dal.Interfaces;
 using Helium.Models;
-using Helium.Models.Types;
-using MySql.Data.MySqlClient;
+using MySqlConnector;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Data.SqlServerCe;
 using System.Diagnostics;
 using System.IO;
@@ -224,23 +222,23 @@ namespace Helium.Dal.Repositories
             DbCommand dbCommand = (DbCommand)null;
             switch (Connection.DatabaseType)
             {
-                case Helium.Abstractions.Types.DatabaseTypes.SqlServerCe:
+                case Helium.Abstractions.Types.DatabaseTypes.SQLServerCompact:
                     dbCommand = (DbCommand)new SqlCeCommand(cmdText, (SqlCeConnection)Connection.DatabaseConnection);
                     break;
-                case Helium.Abstractions.Types.DatabaseTypes.Access:
+                case Helium.Abstractions.Types.DatabaseTypes.SQLServer:
                     dbCommand = (DbCommand)new SqlCommand(cmdText, (SqlConnection)Connection.DatabaseConnection)
                     {
                         CommandTimeout = 9999
                     };
                     break;
-                case Helium.Abstractions.Types.DatabaseTypes.MySql:
+                case Helium.Abstractions.Types.DatabaseTypes.MySQL:
                     dbCommand = (DbCommand)new MySqlCommand(cmdText, (MySqlConnection)Connection.DatabaseConnection);
                     break;
             }
             dbCommand.Parameters.Clear();
             switch (Connection.DatabaseType)
             {
-                case Helium.Abstractions.Types.DatabaseTypes.SqlServerCe:
+                case Helium.Abstractions.Types.DatabaseTypes.SQLServerCompact:
                     ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@labelId", (object)label.LabelId);
                     if (label.CountryId == -1)
                         ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@countryId", (object)DBNull.Value);
@@ -256,7 +254,7 @@ namespace Helium.Dal.Repositories
                     else
                         ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@parentLabel", (object)num);
                     break;
-                case Helium.Abstractions.Types.DatabaseTypes.Access:
+                case Helium.Abstractions.Types.DatabaseTypes.SQLServer:
                     ((SqlCommand)dbCommand).Parameters.AddWithValue("@labelId", (object)label.LabelId);
                     if (label.CountryId == -1)
                         ((SqlCommand)dbCommand).Parameters.AddWithValue("@countryId", (object)DBNull.Value);
@@ -272,7 +270,7 @@ namespace Helium.Dal.Repositories
                     else
                         ((SqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", (object)num);
                     break;
-                case Helium.Abstractions.Types.DatabaseTypes.MySql:
+                case Helium.Abstractions.Types.DatabaseTypes.MySQL:
                     ((MySqlCommand)dbCommand).Parameters.AddWithValue("@labelId", (object)label.LabelId);
                     if (label.CountryId == -1)
                         ((MySqlCommand)dbCommand).Parameters.AddWithValue("@countryId", (object)DBNull.Value);

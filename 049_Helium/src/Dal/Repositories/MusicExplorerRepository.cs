@@ -2,7 +2,7 @@ using FromGenerator;
 using Helium.App.Dal.Helpers;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Interfaces;
-using Helium.Models.SqlResult;
+using Helium.App.Models.SqlResult;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Text.RegularExpressions;
@@ -14,9 +14,7 @@ namespace Helium.Dal.Repositories
     using System.Linq;
 
     using Helium.Abstractions.Interfaces;
-    using Helium.Abstractions.Logging;
     using Helium.Abstractions.Types;
-    using Helium.Dal.Extensions;
 
     public class MusicExplorerRepository : RepositoryBase, IMusicExplorerDal
     {

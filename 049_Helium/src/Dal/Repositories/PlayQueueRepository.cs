@@ -3,11 +3,10 @@ using Helium.App.Models.Types;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Interfaces;
 using Helium.Models;
-using Helium.Models.Types;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Data.SqlServerCe;
 
 namespace Helium.Dal.Repositories

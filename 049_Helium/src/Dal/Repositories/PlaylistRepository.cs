@@ -8,7 +8,7 @@ using Helium.Dal.Core;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Interfaces;
 using Helium.Models;
-using Helium.Models.Types;
+using Helium.App.Models.Types;
 
 namespace Helium.Dal.Repositories
 {

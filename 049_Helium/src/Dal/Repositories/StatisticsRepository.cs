@@ -8,12 +8,11 @@ using System.Text;
 using System.Threading;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
-using Helium.Api.Dal;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Interfaces;
 using Helium.Models;
 using global::FromGenerator;
-using Helium.Models.Types;
+using Helium.App.Models.Types;
 
 #endregion
 
@@ -57,7 +56,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT Count(tblGenres.Genre_ID) as cnt, tblGenres.GenreName ");
             else
                 stb.AppendFormat("SELECT {0} Count(tblGenres.Genre_ID) as cnt, tblGenres.GenreName ", topSqlServer);
@@ -70,7 +69,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblGenres.GenreName ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt DESC " + topMySql);
             else
                 stb.AppendLine("ORDER BY cnt DESC ");
@@ -100,7 +99,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT Count(tblArtists.Artist_ID) as cnt, tblArtists.ArtistName ");
             else
                 stb.AppendFormat("SELECT {0} Count(tblArtists.Artist_ID) as cnt, tblArtists.ArtistName ", topSqlServer);
@@ -112,7 +111,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblArtists.ArtistName ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt DESC " + topMySql);
             else
                 stb.AppendLine("ORDER BY cnt DESC ");
@@ -138,7 +137,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT count(tblDetail.detail_id) cnt, tblDetail.relyear ");
             else
                 stb.AppendFormat("SELECT {0} count(tblDetail.detail_id) cnt, tblDetail.relyear ", topSqlServer);
@@ -149,7 +148,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblDetail.relyear ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt DESC " + topMySql);
             else
                 stb.AppendLine("ORDER BY cnt DESC ");
@@ -182,7 +181,7 @@ namespace Helium.Dal.Repositories
                 var fromGenerator = new FromGenerator(Log, false);
                 var newFrom = fromGenerator.GenerateFrom(sql, "");
                 var stb = new StringBuilder();
-                if (Connection.DatabaseType == DatabaseTypes.MySql)
+                if (Connection.DatabaseType == DatabaseTypes.MySQL)
                     stb.Append("SELECT COUNT(tblDetail.Detail_ID) as cnt, tblGenres.GenreName ");
                 else
                     stb.AppendFormat("SELECT {0} COUNT(tblDetail.Detail_ID) as cnt, tblGenres.GenreName ", topSqlServer);
@@ -193,7 +192,7 @@ namespace Helium.Dal.Repositories
                     stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
                 stb.AppendLine("");
                 stb.AppendLine("GROUP BY tblGenres.GenreName ");
-                if (Connection.DatabaseType == DatabaseTypes.MySql)
+                if (Connection.DatabaseType == DatabaseTypes.MySQL)
                     stb.AppendLine("ORDER BY cnt DESC " + topMySql);
                 else
                     stb.AppendLine("ORDER BY cnt DESC ");
@@ -227,7 +226,7 @@ namespace Helium.Dal.Repositories
                 var fromGenerator = new FromGenerator(Log, false);
                 var newFrom = fromGenerator.GenerateFrom(sql, "");
                 var stb = new StringBuilder();
-                if (Connection.DatabaseType == DatabaseTypes.MySql)
+                if (Connection.DatabaseType == DatabaseTypes.MySQL)
                     stb.Append("SELECT Count(tblArtist_x_Detail.Detail_ID) as cnt, tblArtists.ArtistName ");
                 else
                     stb.AppendFormat("SELECT {0} Count(tblArtist_x_Detail.Detail_ID) as cnt, tblArtists.ArtistName ", topSqlServer);
@@ -238,7 +237,7 @@ namespace Helium.Dal.Repositories
                     stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
                 stb.AppendLine("");
                 stb.AppendLine("GROUP BY tblArtists.ArtistName ");
-                if (Connection.DatabaseType == DatabaseTypes.MySql)
+                if (Connection.DatabaseType == DatabaseTypes.MySQL)
                     stb.AppendLine("ORDER BY cnt DESC " + topMySql);
                 else
                     stb.AppendLine("ORDER BY cnt DESC ");
@@ -276,7 +275,7 @@ namespace Helium.Dal.Repositories
                 var fromGenerator = new FromGenerator(Log, false);
                 var newFrom = fromGenerator.GenerateFrom(sql, "");
                 var stb = new StringBuilder();
-                if (Connection.DatabaseType == DatabaseTypes.MySql)
+                if (Connection.DatabaseType == DatabaseTypes.MySQL)
                     stb.Append("SELECT Count(tblDetail.Detail_ID) as cnt, tblDetail.relyear ");
                 else
                     stb.AppendFormat("SELECT {0} Count(tblDetail.Detail_ID) as cnt, tblDetail.relyear ", topSqlServer);
@@ -287,7 +286,7 @@ namespace Helium.Dal.Repositories
                     stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
                 stb.AppendLine("");
                 stb.AppendLine("GROUP BY tblDetail.relyear ");
-                if (Connection.DatabaseType == DatabaseTypes.MySql)
+                if (Connection.DatabaseType == DatabaseTypes.MySQL)
                     stb.AppendLine("ORDER BY cnt DESC " + topMySql);
                 else
                     stb.AppendLine("ORDER BY cnt DESC ");
@@ -401,7 +400,7 @@ namespace Helium.Dal.Repositories
             var sql = @"select DATEPART(hour, PlayedDate) as ph, count(history_id) from tblHistory group by DATEPART(hour, PlayedDate) order by ph asc ";
             // MySQL has no DATEPART, so HOUR() is used there. Both return 0..23, which is used
             // directly as the list index.
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 sql =
                     @"SELECT HOUR(PlayedDate) AS playinghour, COUNT(History_ID)AS playcount FROM tblhistory WHERE 1 GROUP BY playinghour ORDER BY playinghour ASC";
             using (var reader = rep.ExecuteReader(sql))
@@ -461,7 +460,7 @@ namespace Helium.Dal.Repositories
             // first day set by the server. Which label each count lands on therefore depends on
             // the engine and on the label order chosen above.
             var sql = @"select DATEPART(weekday, PlayedDate) as ph, count(history_id) from tblHistory where tblhistory.user_id={0} group by DATEPART(weekday, PlayedDate) order by ph asc ";
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 sql =
                     @"SELECT WEEKDAY(PlayedDate) AS playinghour, COUNT(History_ID)AS playcount FROM tblhistory WHERE tblhistory.user_id={0} GROUP BY playinghour ORDER BY playinghour ASC";
             // Only the active user's plays are counted. The same {0} placeholder serves both SQL
@@ -500,7 +499,7 @@ namespace Helium.Dal.Repositories
             // WEEKOFYEAR on MySQL returns 1..53. DATEPART(week) on SQL Server can reach 54. Any
             // value that maps outside the 53 slots is skipped by the catch below.
             var sql = @"select DATEPART(week, PlayedDate) as ph, count(history_id) from tblHistory group by DATEPART(week, PlayedDate) order by ph asc ";
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 sql =
                     @"SELECT WEEKOFYEAR(PlayedDate) AS playinghour, COUNT(History_ID)AS playcount FROM tblhistory WHERE 1 GROUP BY playinghour ORDER BY playinghour ASC";
             using (var reader = rep.ExecuteReader(sql))
@@ -1043,7 +1042,7 @@ namespace Helium.Dal.Repositories
             var stb = new StringBuilder();
             // SQL Server takes the row limit as TOP right after SELECT. MySQL takes it as LIMIT at
             // the very end. So only one of the two is written for each engine.
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT count(tblGenre_x_Detail.detail_id) as cnt, tblGenres.genreName ");
             else
                 stb.AppendFormat("SELECT {0} count(tblGenre_x_Detail.detail_id) as cnt, tblGenres.genreName ", topSqlServerLarge);
@@ -1054,7 +1053,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblGenres.genrename ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt desc, tblGenres.genreName " + topMySqlLarge);
             else
                 stb.AppendLine("ORDER BY cnt desc, tblGenres.genreName ");
@@ -1085,7 +1084,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT count(tblArtists.Artist_id) as cnt, tblArtists.ArtistName, tblartists.artist_id ");
             else
                 stb.AppendFormat("SELECT {0} count(tblArtists.Artist_id) as cnt, tblArtists.ArtistName, tblartists.artist_id ", topSqlServerLarge);
@@ -1096,7 +1095,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblArtists.artistName, tblartists.artist_id ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt desc, tblartists.artistname " + topMySqlLarge);
             else
                 stb.AppendLine("ORDER BY cnt desc, tblartists.artistname ");
@@ -1125,7 +1124,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT count(tblDetail.Relyear) as cnt, tblDetail.Relyear ");
             else
                 stb.AppendFormat("SELECT {0} count(tblDetail.Relyear) as cnt, tblDetail.Relyear ", topSqlServerLarge);
@@ -1136,7 +1135,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblDetail.Relyear ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt DESC, tblDetail.Relyear " + topMySqlLarge);
             else
                 stb.AppendLine("ORDER BY cnt DESC, tblDetail.Relyear ");
@@ -1165,7 +1164,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT count(tblLabels.Label_Id) as cnt, tblLabels.LabelName ");
             else
                 stb.AppendFormat("SELECT {0} count(tblLabels.Label_Id) as cnt, tblLabels.LabelName ", topSqlServerLarge);
@@ -1176,7 +1175,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblLabels.LabelName ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt DESC, tblLabels.LabelName " + topMySqlLarge);
             else
                 stb.AppendLine("ORDER BY cnt DESC, tblLabels.LabelName ");
@@ -1205,7 +1204,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT Count(tblGenres.Genre_ID) as cnt, tblGenres.GenreName ");
             else
                 stb.AppendFormat("SELECT {0} Count(tblGenres.Genre_ID) as cnt, tblGenres.GenreName ", topSqlServerLarge);
@@ -1216,7 +1215,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblGenres.GenreName ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt DESC " + topMySqlLarge);
             else
                 stb.AppendLine("ORDER BY cnt DESC ");
@@ -1245,7 +1244,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT Count(tblArtists.Artist_ID) as cnt, tblArtists.ArtistName, tblArtists.Artist_Id ");
             else
                 stb.AppendFormat("SELECT {0} Count(tblArtists.Artist_ID) as cnt, tblArtists.ArtistName, tblArtists.Artist_Id ", topSqlServerLarge);
@@ -1256,7 +1255,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblArtists.ArtistName, tblArtists.Artist_Id ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt DESC " + topMySqlLarge);
             else
                 stb.AppendLine("ORDER BY cnt DESC ");
@@ -1284,7 +1283,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT count(tblDetail.detail_id) cnt, tblDetail.relyear ");
             else
                 stb.AppendFormat("SELECT {0} count(tblDetail.detail_id) cnt, tblDetail.relyear ", topSqlServerLarge);
@@ -1295,7 +1294,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblDetail.relyear ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt DESC " + topMySqlLarge);
             else
                 stb.AppendLine("ORDER BY cnt DESC ");
@@ -1323,7 +1322,7 @@ namespace Helium.Dal.Repositories
             var sql = string.Format(@"select count(detail_id), DATE(AddedDate) DateOnly from tblDetail where itemtype = {0} group by DateOnly", fileType);
             // SQL Server has no DATE(), so the day is built as a yyyy-MM-dd string. str(m, 2) pads
             // month 3 to " 3", and REPLACE turns that into "03", giving for example "2019-03-07".
-            if (!(Connection.DatabaseType == DatabaseTypes.MySql))
+            if (!(Connection.DatabaseType == DatabaseTypes.MySQL))
                 sql = @"select count(detail_id), ( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) "+
                     "from tblDetail where itemtype = " + fileType + " group by "+
                         @"( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) ";
@@ -1333,7 +1332,7 @@ namespace Helium.Dal.Repositories
                 {
                     while (reader.Read())
                     {
-                        if (Connection.DatabaseType == DatabaseTypes.MySql)
+                        if (Connection.DatabaseType == DatabaseTypes.MySQL)
                         {
                             dts.Add(new FileTypeTrendItem { AddedDate = DbHelpers.GetDbDateTime(reader, 1), Count = DbHelpers.GetDbInt(reader, 0) });
                         }
@@ -1381,7 +1380,7 @@ namespace Helium.Dal.Repositories
             var dts = new List<FileTypeTrendItem>();
             try
             {
-                if (!(Connection.DatabaseType == DatabaseTypes.MySql))
+                if (!(Connection.DatabaseType == DatabaseTypes.MySQL))
                     sql =@"select count(detail_id), ( ltrim(str(DATEPART(year, PlayedDate))) + '-' + REPLACE(str(DATEPART(month, PlayedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, PlayedDate), 2), space(1), '0') ) "
                          + "from tblHistory where user_id = "+userId+" group by "
                          + @"( ltrim(str(DATEPART(year, PlayedDate))) + '-' + REPLACE(str(DATEPART(month, PlayedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, PlayedDate), 2), space(1), '0') ) ";
@@ -1393,7 +1392,7 @@ namespace Helium.Dal.Repositories
                     {
                         DateTime dt;
                         var i = 0;
-                        if (Connection.DatabaseType == DatabaseTypes.MySql)
+                        if (Connection.DatabaseType == DatabaseTypes.MySQL)
                         {
                             dt = DbHelpers.GetDbDateTime(reader, 1);
                         i = DbHelpers.GetDbInt(reader, 0);
@@ -1447,7 +1446,7 @@ namespace Helium.Dal.Repositories
             var dts = new List<FileTypeTrendItem>();
             var sql =
                 @"select count(detail_id), DATE(AddedDate) DateOnly from tblDetail where addeddate is not null  group by Date(AddedDate)";
-            if (!(Connection.DatabaseType == DatabaseTypes.MySql))
+            if (!(Connection.DatabaseType == DatabaseTypes.MySQL))
                 sql = @"select count(detail_id), ( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) "
                          + "from tblDetail where AddedDate is not null group by "
                          + @"( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) ";
@@ -1455,7 +1454,7 @@ namespace Helium.Dal.Repositories
             {
                 while (reader.Read())
                 {
-                    if (Connection.DatabaseType == DatabaseTypes.MySql)
+                    if (Connection.DatabaseType == DatabaseTypes.MySQL)
                     {
                         dts.Add(new FileTypeTrendItem { AddedDate = DbHelpers.GetDbDateTime(reader, 1), Count = DbHelpers.GetDbInt(reader, 0) });
                     }
@@ -1549,7 +1548,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT COUNT(tblDetail.Detail_ID) as cnt, tblDetail.ItemType ");
             else
                 stb.AppendFormat("SELECT {0} COUNT(tblDetail.Detail_ID) as cnt, tblDetail.ItemType ", topSqlServer);
@@ -1561,7 +1560,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat("WHERE ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblDetail.ItemType ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt DESC " + topMySql);
             else
                 stb.AppendLine("ORDER BY cnt DESC ");
@@ -1594,7 +1593,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT COUNT(tbldetail.Album_id) as cnt, tbllabels_x_detail.label_id ");
             else
                 stb.AppendFormat("SELECT {0} COUNT(tbldetail.Album_id) as cnt, tbllabels_x_detail.label_id ", topSqlServer);
@@ -1606,7 +1605,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tbllabels_x_detail.label_id ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt DESC " + topMySql);
             else
                 stb.AppendLine("ORDER BY cnt DESC ");
@@ -1639,7 +1638,7 @@ namespace Helium.Dal.Repositories
             var fromGenerator = new FromGenerator(Log, false);
             var newFrom = fromGenerator.GenerateFrom(sql, "");
             var stb = new StringBuilder();
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.Append("SELECT COUNT(tblDetail.Detail_ID) as cnt, tblDetail.ReleaseType ");
             else
                 stb.AppendFormat("SELECT {0} COUNT(tblDetail.Detail_ID) as cnt, tblDetail.ReleaseType ", topSqlServer);
@@ -1649,7 +1648,7 @@ namespace Helium.Dal.Repositories
                 stb.AppendFormat("WHERE ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
             stb.AppendLine("");
             stb.AppendLine("GROUP BY tblDetail.ReleaseType ");
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 stb.AppendLine("ORDER BY cnt DESC " + topMySql);
             else
                 stb.AppendLine("ORDER BY cnt DESC ");
@@ -1689,7 +1688,7 @@ namespace Helium.Dal.Repositories
                     stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
                 stb.AppendLine("");
                 stb.AppendLine("GROUP BY tblAlbums.ReleaseYear  ");
-                if (Connection.DatabaseType == DatabaseTypes.MySql)
+                if (Connection.DatabaseType == DatabaseTypes.MySQL)
                     stb.AppendLine("ORDER BY tblAlbums.ReleaseYear ASC ");
                 else
                     stb.AppendLine("ORDER BY tblAlbums.ReleaseYear ASC ");
@@ -1731,7 +1730,7 @@ namespace Helium.Dal.Repositories
                     stb.AppendFormat(" AND ({0}) ", DbHelpers.FixBackslashForMySql(HeliumGlobal.Instance.GlobalFilter, false));
                 stb.AppendLine("");
                 stb.AppendLine("GROUP BY tblDetail.RecYear  ");
-                if (Connection.DatabaseType == DatabaseTypes.MySql)
+                if (Connection.DatabaseType == DatabaseTypes.MySQL)
                     stb.AppendLine("ORDER BY tblDetail.RecYear ASC ");
                 else
                     stb.AppendLine("ORDER BY tblDetail.RecYear ASC ");

@@ -6,12 +6,12 @@ namespace Helium.Dal.Repositories
     using System.Collections.Generic;
     using System.Data;
     using System.Data.Common;
-    using System.Data.SqlClient;
+    using Microsoft.Data.SqlClient;
     using System.Data.SqlServerCe;
-    using System.Data.Sql;
+    using Microsoft.Data.Sql;
     using System.IO;
     using System.Linq;
-    using MySql.Data.MySqlClient;
+    using MySqlConnector;
     using ZalreLia.Abstractions.Interfaces;
     using FromGenerator;
     using Helium.Abstractions;
@@ -26,11 +26,8 @@ namespace Helium.Dal.Repositories
     using Helium.Dal.Core.Repositories.Base;
     using Helium.Dal.Helpers;
     using Helium.Dal.Interfaces;
-    using Helium.Dal.Models.Types;
     using Helium.Dal.SQL;
     using Helium.Models;
-    using Helium.Models.Helpers;
-    using Helium.Models.Types;
     using Helium.Utils;
 
     #endregion
@@ -597,7 +594,7 @@ namespace Helium.Dal.Repositories
                 DbCommand getIdentity;
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.ComputerSqlCe:
+                    case DatabaseTypes.SQLServerCompact:
                         getIdentity = new SqlCeCommand("SELECT CAST(@@IDENTITY AS INT)",
                                                        (SqlCeConnection)connection.DatabaseConnection);
                         adapterCe = new SqlCeDataAdapter("SELECT AlbumName, AlbumArtist, AlbumPath, AlbumPicturePath, IsNew FROM tblAlbums WHERE Album_ID=-1", (SqlCeConnection)connection.DatabaseConnection);
@@ -612,7 +609,7 @@ namespace Helium.Dal.Repositories
                             }
                         };
                         break;
-                    case DatabaseTypes.MicrosoftSqlServer:
+                    case DatabaseTypes.SQLServer:
                         getIdentity = new SqlCommand("SELECT CAST(@@IDENTITY AS INT)",
                                                      (SqlConnection) connection.DatabaseConnection);
                         getIdentity.CommandTimeout = 9999;
@@ -630,7 +627,7 @@ namespace Helium.Dal.Repositories
                                                   };
                         break;
 
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         
                         adapterMySql = new MySqlDataAdapter("SELECT AlbumName, AlbumArtist, AlbumPath, AlbumPicturePath, IsNew FROM tblAlbums WHERE Album_ID=-1",
                                                             (MySqlConnection)connection.DatabaseConnection);
@@ -669,13 +666,13 @@ namespace Helium.Dal.Repositories
                             dt.Rows.Add(dr);
                             switch (Connection.DatabaseType)
                             {
-                                case DatabaseTypes.ComputerSqlCe:
+                                case DatabaseTypes.SQLServerCompact:
                                     adapterCe.Update(dt);
                                     break;
-                                case DatabaseTypes.MicrosoftSqlServer:
+                                case DatabaseTypes.SQLServer:
                                     adapter.Update(dt);
                                     break;
-                                case DatabaseTypes.MySql:
+                                case DatabaseTypes.MySQL:
                                     adapterMySql.Update(dt);
                                     break;
                             }
@@ -1208,7 +1205,7 @@ namespace Helium.Dal.Repositories
         {
             var list = new List<TrackHolder>();
             var t = "%" + rootPath + "%";
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 t = "%" + rootPath.FixBackslashForMySql(false) + "%";
             else
                 t = "%" + rootPath.Replace("[", "[[") + "%";

@@ -1,3 +1,4 @@
+using Helium.Models;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Models.Types;
 

@@ -1,5 +1,3 @@
-using Helium.App.Models.Interfaces.Base;
-using Helium.App.Models.Types.Settings;
 
 namespace Helium.App.Dal.Exceptions
 {

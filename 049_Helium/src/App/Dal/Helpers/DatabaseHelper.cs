@@ -18,9 +18,9 @@ namespace Helium.App.Dal.Helpers
         {
             switch (dbtype)
             {
-                case DatabaseTypes.Sqlserverce:
+                case DatabaseTypes.SQLServerCompact:
                     break;
-                case DatabaseTypes.Sqlserver:
+                case DatabaseTypes.SQLServer:
                     input = input.Replace("[", "[[]");
                     break;
             }

@@ -11,7 +11,7 @@ namespace Helium.App.Dal.Helpers
         public static void InactivateAutoInc(IConnection connection, RepositoryBase repository, string table)
         {
             string sql = string.Empty;
-            if (connection.DatabaseType == DatabaseTypes.Mysql)
+            if (connection.DatabaseType == DatabaseTypes.MySQL)
             {
                 sql = "SET autocommit = 0;";
                 repository.ExecuteNonQueryUsingSameCon(sql);
@@ -20,8 +20,8 @@ namespace Helium.App.Dal.Helpers
                 sql = "SET foreign_key_checks = 0;";
                 repository.ExecuteNonQueryUsingSameCon(sql);
             }
-            else if (connection.DatabaseType == DatabaseTypes.Sqlserver || 
-                connection.DatabaseType == DatabaseTypes.Sqlserverce)
+            else if (connection.DatabaseType == DatabaseTypes.SQLServer || 
+                connection.DatabaseType == DatabaseTypes.SQLServerCompact)
             {
                 sql = string.Format("SET IDENTITY_INSERT {0} ON;", table);
                 repository.ExecuteNonQueryUsingSameCon(sql);
@@ -30,8 +30,8 @@ namespace Helium.App.Dal.Helpers
 
         public static void ActivateAutoInc(IConnection connection, RepositoryBase repository, string table)
         {
-            if (connection.DatabaseType == DatabaseTypes.Sqlserver ||
-               connection.DatabaseType == DatabaseTypes.Sqlserverce)
+            if (connection.DatabaseType == DatabaseTypes.SQLServer ||
+               connection.DatabaseType == DatabaseTypes.SQLServerCompact)
             {
                 var sql = string.Format("SET IDENTITY_INSERT {0} OFF;", table);
                 repository.ExecuteNonQueryUsingSameCon(sql);

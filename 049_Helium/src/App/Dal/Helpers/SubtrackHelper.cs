@@ -1,7 +1,4 @@
 using Helium.App.Dal.Interfaces;
-using Helium.Dal.Core.Interfaces;
-using Helium.Dal.Core.Models.Requests.Select;
-using Helium.Dal.Core.Models.Requests.Select.Joins;
 
 namespace Helium.App.Dal.Helpers
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Helium.Models.Types;
+using Helium.App.Models.Types;
 
 namespace Helium.App.Dal.Interfaces
 {

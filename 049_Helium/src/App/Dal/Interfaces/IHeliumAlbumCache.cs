@@ -1,3 +1,4 @@
+using Helium.Models;
 using Helium.App.Models.Types;
 using System.Collections.Concurrent;
 

@@ -1,6 +1,7 @@
 using Helium.Abstractions.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.App.Dal.Interfaces;
 

@@ -29,7 +29,7 @@ public interface IStatisticsDal
     /// The two lists run in parallel, pairing each track id with the time it was played on that
     /// date.
     /// </summary>
-    Task<(List<int> ids, List<DateTime> times)> GetTrackIdsForDayAsync(DateTime date, RepositoryBase rep);
+    Task<(List<int> trackIds, List<DateTime> timePoints)> GetTrackIdsForDayAsync(DateTime date, RepositoryBase rep);
     
     Task<LibraryStatistics> LibraryStatisticsAsync(RepositoryBase rep);
     Task<PlayingStatistics> PlayingStatisticsAsync(RepositoryBase rep);

@@ -1,3 +1,4 @@
+using Helium.Models;
 using System.Data;
 using Helium.Abstractions.Types;
 using Helium.App.Models.Helpers;

@@ -1,5 +1,4 @@
 using Helium.Abstractions.Interfaces;
-using Helium.App.Models.Types.Lists;
 using Helium.Core.Utils;
 
 namespace Helium.App.Dal.Interfaces;

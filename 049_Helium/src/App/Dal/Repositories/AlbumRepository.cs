@@ -1,3 +1,4 @@
+using Helium.Models;
 using System;
 using System.Collections.Generic;
 using Helium.App.Dal.Repositories.Sql;
@@ -6,16 +7,16 @@ using Helium.Dal.Core.Repositories.Base;
 using Helium.Abstractions.Types;
 using Helium.Abstractions.Interfaces;
 using Helium.App.Models;
-using Helium.App.Models.Extensions;
 using Helium.Dal.Core;
 using System.Data.Common;
 using Helium.App.Models.Types;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces.Helpers;
 using Helium.Core.Utils;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Abstractions;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.App.Dal.Repositories
 {

@@ -1,3 +1,4 @@
+using Helium.Models;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -19,12 +20,12 @@ using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using Helium.Dal.Core.Enums;
 using Helium.Dal.Core.Helpers;
 using Helium.Dal.Core.Repositories.Base;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Connection = Helium.Dal.Core.Connection;
 using ISimilarAlbums = Helium.Abstractions.Interfaces.ISimilarAlbums;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.App.Dal.Repositories
 {

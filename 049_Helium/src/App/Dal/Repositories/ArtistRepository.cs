@@ -14,7 +14,8 @@ using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.App.Dal.Interfaces;
 using Helium.Core.Utils;
-using WeltaVan;
+using Helium.Abstractions.Types;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 
 namespace Helium.App.Dal.Repositories

@@ -12,13 +12,14 @@ using Helium.Dal.Core.Helpers;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Dal.Repositories.Sql;
 using ZalreLia.Abstractions.Models;
 using BrateRix.Abstractions.Entities.Enums;
 using System.Text.Json;
 using Helium.Dal.Core.Exceptions;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.App.Dal.Repositories
 {
@@ -405,7 +406,7 @@ namespace Helium.App.Dal.Repositories
         /// </summary>
         public async Task<List<ArtistPlaysStatisticsItem>> ArtistPlaysStatisticsItemsAsync(HeliumArtist artist)
         {
-            if (Connection.DatabaseType == DatabaseTypes.SqLite)
+            if (Connection.DatabaseType == DatabaseTypes.SQLite)
                 return await SqLiteArtistPlaysStatisticsItemsAsync(artist);
 
             var sql = ArtistViewSqlRepository.GetPlayStatisticsForArtist(Connection.DatabaseType);

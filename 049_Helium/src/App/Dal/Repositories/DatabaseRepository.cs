@@ -2,7 +2,6 @@ using System.Data;
 using System.Data.Common;
 using Helium.App.Dal.Extensions;
 using Helium.App.Dal.Helpers;
-using Helium.App.Models.Extensions;
 using Helium.Core.Utils;
 using Helium.Dal.Core;
 using Helium.Dal.Core.Repositories.Base;
@@ -10,19 +9,18 @@ using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Helpers;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Microsoft.Data.Sqlite;
 using Microsoft.Data.SqlClient;
 using MySqlConnector;
 using Npgsql;
 using Helium.App.Dal.Repositories.Sql;
 using Helium.App.Models;
-using Database = Helium.App.Dal.Agents.Database;
 using System.Diagnostics;
 using System.Text;
 using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using System.Globalization;
-using Helium.Abstractions.Extensions;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.App.Dal.Repositories;
 
@@ -60,15 +58,15 @@ public class DatabaseRepository : RepositoryBase
         // Types not handled here fall through and report no table, with an empty error message.
         switch (globalCon.DatabaseType)
         {
-            case DatabaseTypes.SqLite:
+            case DatabaseTypes.SQLite:
                 var sqliteResult = this.InternalSqlIteTableExists(tableName, globalCon);
 
                 if (!sqliteResult)
                     errorMessage = $"Table {tableName} does not exist";
 
                 return sqliteResult;
-            case DatabaseTypes.MsSql:
-            case DatabaseTypes.PostgreSql:
+            case DatabaseTypes.SQLServer:
+            case DatabaseTypes.PostgreSQL:
                 // For these engines a null scalar means no match; the catalog parameter ties the
                 // lookup to the current database.
                 if (this.ExecuteScalar<object?>(sql, globalCon.DatabaseConnection, globalCon.DatabaseType, null, parameters) == null)
@@ -78,7 +76,7 @@ public class DatabaseRepository : RepositoryBase
                 }
 
                 return true;
-            case DatabaseTypes.MySql:
+            case DatabaseTypes.MySQL:
                 var result = this.InternalMySqlTableExists(tableName, globalCon);
 
                 if (!result)
@@ -92,7 +90,7 @@ public class DatabaseRepository : RepositoryBase
 
     private bool InternalSqlIteTableExists(string tableName, Helium.Dal.Core.Connection con)
     {
-        var sql = DatabaseSqlRepository.TableExists(DatabaseTypes.SqLite);
+        var sql = DatabaseSqlRepository.TableExists(DatabaseTypes.SQLite);
         using var dr = base.ExecuteReader(sql, con);
         while (dr.Read())
         {
@@ -107,7 +105,7 @@ public class DatabaseRepository : RepositoryBase
 
     private bool InternalMySqlTableExists(string tableName, Helium.Dal.Core.Connection globalCon)
     {
-        var sql = DatabaseSqlRepository.TableExists(DatabaseTypes.MySql);
+        var sql = DatabaseSqlRepository.TableExists(DatabaseTypes.MySQL);
         using var dr = base.ExecuteReader(sql, globalCon);
         while (dr.Read())
         {
@@ -558,7 +556,7 @@ public class DatabaseRepository : RepositoryBase
             con.Open();
             cmd.Connection = con;
 
-            cmd.CommandText = DatabaseSqlRepository.ConnectTest(DatabaseTypes.MySql);
+            cmd.CommandText = DatabaseSqlRepository.ConnectTest(DatabaseTypes.MySQL);
             using var reader = cmd.ExecuteReader();
             while (reader.Read())
             {
@@ -840,7 +838,7 @@ public class DatabaseRepository : RepositoryBase
         var mdf = string.Empty;
 
         using var con = new SqlConnection(constring);
-        var reader = base.ExecuteReaderUsingParams(logical, con, logicalParams, DatabaseTypes.MsSql);
+        var reader = base.ExecuteReaderUsingParams(logical, con, logicalParams, DatabaseTypes.SQLServer);
 
         while (reader.Read())
         {

@@ -4,11 +4,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Helium.Abstractions.Model;
 using FromGenerator;
 using Helium.Dal;
 using Helium.App.Dal.Interfaces;
-using Helium.Models.Types;
+using Helium.App.Models.Types;
 using Helium.Models;
 using Helium.App.Models;
 

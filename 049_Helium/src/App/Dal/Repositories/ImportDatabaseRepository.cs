@@ -1,3 +1,4 @@
+using Helium.Abstractions.Types;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -15,10 +16,9 @@ using Helium.App.Models;
 using Helium.Dal.Core;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Repositories.Base;
-using Helium.Dal.Core.Repositories.Interfaces;
-using Helium.Dal.Core.Snippets;
-using WeltaVan;
 using Helium.Core.Utils;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.App.Dal.Repositories
 {
@@ -42,7 +42,7 @@ namespace Helium.App.Dal.Repositories
             => Connection.DatabaseType == DatabaseTypes.MySQL;
 
         private bool IsSqlServer
-            => Connection.DatabaseType == DatabaseTypes.MSSQL;
+            => Connection.DatabaseType == DatabaseTypes.SQLServer;
 
         /// <summary>
         /// Describes a table import operation: source query (from the old database)
@@ -264,7 +264,7 @@ namespace Helium.App.Dal.Repositories
                     ExecuteNonQueryUsingSpecificCon(
                         $"SET IDENTITY_INSERT {tableName} ON", 
                         con.DatabaseConnection, 
-                        DatabaseTypes.Unknown);
+                        DatabaseTypes.Undefined);
                 }
             }
 
@@ -295,7 +295,7 @@ namespace Helium.App.Dal.Repositories
                         ExecuteNonQueryUsingSpecificCon(
                             $"SET IDENTITY_INSERT {tableName} OFF", 
                             con.DatabaseConnection, 
-                            DatabaseTypes.Unknown);
+                            DatabaseTypes.Undefined);
                     }
                 }
             }
@@ -438,7 +438,7 @@ namespace Helium.App.Dal.Repositories
         /// </summary>
         internal static string QuoteIdentifier(DatabaseTypes databaseType, string identifier) => databaseType switch
         {
-            DatabaseTypes.MSSQL => $"[{identifier}]",
+            DatabaseTypes.SQLServer => $"[{identifier}]",
             DatabaseTypes.MySQL => $"`{identifier}`",
             _ => identifier,
         };
@@ -529,7 +529,7 @@ namespace Helium.App.Dal.Repositories
             // The check uses the type of the main connection, not con. Commits are only issued
             // explicitly for MySQL.
             if (Connection.DatabaseType == DatabaseTypes.MySQL)
-                ExecuteNonQueryUsingSpecificCon("Commit;", con.DatabaseConnection, DatabaseTypes.Unknown);
+                ExecuteNonQueryUsingSpecificCon("Commit;", con.DatabaseConnection, DatabaseTypes.Undefined);
         }
 
         private void SetMySqlTimeouts()
@@ -553,24 +553,24 @@ namespace Helium.App.Dal.Repositories
         /// </summary>
         private void PrepareUsersImport(Connection con)
         {
-            ExecuteNonQueryUsingSpecificCon("DELETE FROM tblUserMap", con.DatabaseConnection, DatabaseTypes.Unknown);
-            ExecuteNonQueryUsingSpecificCon("DELETE FROM tblUserGroup", con.DatabaseConnection, DatabaseTypes.Unknown);
-            ExecuteNonQueryUsingSpecificCon("DELETE FROM tblPlaylists", con.DatabaseConnection, DatabaseTypes.Unknown);
-            ExecuteNonQueryUsingSpecificCon("DELETE FROM tblSmps", con.DatabaseConnection, DatabaseTypes.Unknown);
-            ExecuteNonQueryUsingSpecificCon("DELETE FROM tblUser", con.DatabaseConnection, DatabaseTypes.Unknown);
+            ExecuteNonQueryUsingSpecificCon("DELETE FROM tblUserMap", con.DatabaseConnection, DatabaseTypes.Undefined);
+            ExecuteNonQueryUsingSpecificCon("DELETE FROM tblUserGroup", con.DatabaseConnection, DatabaseTypes.Undefined);
+            ExecuteNonQueryUsingSpecificCon("DELETE FROM tblPlaylists", con.DatabaseConnection, DatabaseTypes.Undefined);
+            ExecuteNonQueryUsingSpecificCon("DELETE FROM tblSmps", con.DatabaseConnection, DatabaseTypes.Undefined);
+            ExecuteNonQueryUsingSpecificCon("DELETE FROM tblUser", con.DatabaseConnection, DatabaseTypes.Undefined);
 
             if (con.DatabaseType == DatabaseTypes.MySQL)
             {
-                ExecuteNonQueryUsingSpecificCon("ALTER TABLE tbluser AUTO_INCREMENT = 1;", con.DatabaseConnection, DatabaseTypes.Unknown);
-                ExecuteNonQueryUsingSpecificCon("ALTER TABLE tblplaylists AUTO_INCREMENT = 1;", con.DatabaseConnection, DatabaseTypes.Unknown);
+                ExecuteNonQueryUsingSpecificCon("ALTER TABLE tbluser AUTO_INCREMENT = 1;", con.DatabaseConnection, DatabaseTypes.Undefined);
+                ExecuteNonQueryUsingSpecificCon("ALTER TABLE tblplaylists AUTO_INCREMENT = 1;", con.DatabaseConnection, DatabaseTypes.Undefined);
             }
-            else if (con.DatabaseType == DatabaseTypes.MSSQL)
+            else if (con.DatabaseType == DatabaseTypes.SQLServer)
             {
                 // RESEED with 0 makes the next generated identity 1 on a table that already has
                 // rows, while a table that has never had rows starts at the 0 seed. Imported ids
                 // are inserted explicitly anyway.
-                ExecuteNonQueryUsingSpecificCon("DBCC CHECKIDENT (tbluser, RESEED, 0)", con.DatabaseConnection, DatabaseTypes.Unknown);
-                ExecuteNonQueryUsingSpecificCon("DBCC CHECKIDENT (tblplaylists, RESEED, 0)", con.DatabaseConnection, DatabaseTypes.Unknown);
+                ExecuteNonQueryUsingSpecificCon("DBCC CHECKIDENT (tbluser, RESEED, 0)", con.DatabaseConnection, DatabaseTypes.Undefined);
+                ExecuteNonQueryUsingSpecificCon("DBCC CHECKIDENT (tblplaylists, RESEED, 0)", con.DatabaseConnection, DatabaseTypes.Undefined);
             }
         }
 
@@ -857,7 +857,7 @@ namespace Helium.App.Dal.Repositories
             // PostgreSQL uses ILIKE, which is case-insensitive. The other databases use LIKE, so
             // whether matching is case-sensitive depends on their collation. The pattern only
             // matches file names that end with the extension.
-            var likeOp = base.DatabaseType == DatabaseTypes.Npgsql ? "ILIKE" : "LIKE";
+            var likeOp = base.DatabaseType == DatabaseTypes.PostgreSQL ? "ILIKE" : "LIKE";
             foreach (var (extension, type) in mappings)
             {
                 var sql = $"UPDATE tblDetail SET ItemType={type} WHERE filename {likeOp} '%{extension}'";
@@ -1217,7 +1217,7 @@ namespace Helium.App.Dal.Repositories
                         ExecuteNonQueryUsingSpecificCon(
                             $"ALTER DATABASE [{Connection.DatabaseName}] SET RECOVERY FULL;", 
                             con.DatabaseConnection, 
-                            DatabaseTypes.Unknown);
+                            DatabaseTypes.Undefined);
                 }
 
                 Log.Info($"Database import completed in {stopwatch.ElapsedMilliseconds}ms");

@@ -9,7 +9,8 @@ using Helium.Dal.Core.Repositories.Base;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Helpers;
 using Helium.Abstractions.Types;
-using WeltaVan;
+using Helium.Abstractions.Types;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.App.Dal.Repositories;
 

@@ -5,17 +5,16 @@ using Helium.App.Models.Classes;
 using Helium.App.Models.Types;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
 using Helium.Core.Utils;
 using Helium.Dal.Core;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using Helium.Dal.Core.Extensions.DbConnectionExtensions;
 using Helium.Dal.Core.Helpers;
 using Helium.Dal.Core.Repositories.Base;
-using Helium.Mappers;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.App.Dal.Repositories;
 
@@ -428,7 +427,7 @@ public class PlaylistRepository : RepositoryBase, IPlaylistDal
 
                         // The last argument is true only on PostgreSQL; it is passed through to
                         // the helper and its effect is decided there.
-                        await ExecuteNonQueryUsingSpecificConAsync(sql, con, dbParameters, trans, Connection.DatabaseType == DatabaseTypes.Postgresql);
+                        await ExecuteNonQueryUsingSpecificConAsync(sql, con, dbParameters, trans, Connection.DatabaseType == DatabaseTypes.PostgreSQL);
                         // Order ids advance only after a successful insert, so skipped or failed
                         // tracks leave no gap; with a start of 5 and three good tracks the new
                         // entries get 5, 6 and 7.

@@ -14,7 +14,8 @@ using Helium.App.Models.Types;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Repositories.Base;
-using WeltaVan;
+using Helium.Abstractions.Types;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.App.Dal.Repositories
 {

@@ -7,10 +7,11 @@ using Helium.Core.Utils;
 using Helium.Dal.Core;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Repositories.Base;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Threading.Tasks;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.App.Dal.Repositories
 {

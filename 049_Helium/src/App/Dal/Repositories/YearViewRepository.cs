@@ -1,9 +1,7 @@
 namespace Helium.App.Dal.Repositories
 {
     using System.Collections.Generic;
-    using Helium.App.Dal.Models;
     using Helium.Dal;
-    using Helium.Dal.Core.Models;
     using Helium.Dal.Core.Repositories.Base;
 
     using Helium.Utils;

@@ -1,7 +1,7 @@
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 
 namespace Helium.App.Dal.Repositories.DuplicateFinder
 {
@@ -11,13 +11,13 @@ namespace Helium.App.Dal.Repositories.DuplicateFinder
         {
             switch (databaseType)
             {
-                case DatabaseTypes.Sqlserver:
+                case DatabaseTypes.SQLServer:
                     var sqlServerCommand = new SqlCommand(sql, (SqlConnection) connection.DatabaseConnection);
                     sqlServerCommand.CommandTimeout = 9999;
                     return sqlServerCommand;
-                case DatabaseTypes.Sqlserverce:
+                case DatabaseTypes.SQLServerCompact:
                     return new System.Data.SqlServerCe.SqlCeCommand(sql, (System.Data.SqlServerCe.SqlCeConnection) connection.DatabaseConnection);
-                case DatabaseTypes.Mysql:
+                case DatabaseTypes.MySQL:
                     return new MySql.Data.MySqlClient.MySqlCommand(sql, (MySql.Data.MySqlClient.MySqlConnection) connection.DatabaseConnection);
                 default:
                     return null;

@@ -11,8 +11,9 @@ using Helium.Dal.Core;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Helpers;
 using Helium.Dal.Core.Repositories.Base;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using ZalreLia.Abstractions;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.App.Dal.Repositories.DuplicateFinder;
 

@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Helium.Dal.Core.Abstractions;
 using Helium.App.Dal.SQL;
 
@@ -11,10 +11,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Only albums with a tblAlbumRating row for @userid are returned, because the
 					// inner join drops any album that has no rating row for that user.
 					sql = "SELECT tblAlbums.Album_ID, tblAlbums.AlbumName, tblAlbums.AlbumSortorder, tblAlbums.AlbumSubtitle, tblAlbums.AlbumArtist, tblAlbums.AlbumPicturePath, tblAlbums.AlbumLabel, tblAlbums.TotalItems,  tblAlbums.TotalLength, tblAlbums.TotalSize, tblAlbums.Releasetype, tblAlbums.ReleaseYear, tblAlbums.PartOfSeries, tblAlbums.TotalCDs, tblAlbums.ArtistSortOrder, tblAlbums.AlbumPath, tblAlbums.AddedDate, tblAlbums.albumversion, tblAlbums.RecYear, tblAlbumRating.Rating, tblAlbumRating.isfavourite, tblAlbums.IsVa, tblalbums.itemtype FROM tblAlbums INNER JOIN tblAlbumRating ON tblAlbums.Album_ID = tblAlbumRating.Album_ID WHERE tblAlbumRating.user_id=@userid";
@@ -34,10 +34,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// inStatement goes inside the IN parentheses, so it must be a comma-separated
 					// list of album ids. whereArg is wrapped in its own parentheses so that an OR
 					// inside it cannot escape the AND. This query has no user condition of its

@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Helium.Dal.Core.Abstractions;
 using Helium.App.Dal.SQL;
 
@@ -11,10 +11,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "UPDATE tblalbums SET albumpicturepath = @picturepath WHERE Album_ID=@albumid";
 					break;
 				default:
@@ -28,10 +28,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "update tblalbums set albumpath=@newpath where Album_ID=@albumid";
 					break;
 				default:
@@ -45,10 +45,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Ordering by ParentCurrentTrack between cd and track keeps subtracks grouped
 					// with their parent track.
 					sql = "SELECT " + SqlConstants.AllDetailFieldsSelect() + "FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE (tblDetail.Album_ID = @albumid) AND (tblRating.User_ID=@userid) ORDER BY tblDetail.current_cd, tblDetail.ParentCurrentTrack, tblDetail.current_track";
@@ -64,10 +64,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// The Album <> '' condition leaves out tracks without an album. It also leaves
 					// out tracks whose Album is NULL, because a comparison with NULL is never
 					// true.
@@ -84,10 +84,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Matches the exact AlbumArtist text on tracks, not an artist id.
 					sql = "SELECT DISTINCT tblDetail.Album_ID FROM tblDetail WHERE (tblDetail.AlbumArtist = @albumartist) AND (tblDetail.Album <> '') ";
 					break;
@@ -102,10 +102,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT DISTINCT tblDetail.Album_ID FROM tblDetail INNER JOIN tblLabels_x_Detail ON tblDetail.Detail_ID = tblLabels_x_Detail.Detail_ID WHERE (tblLabels_x_Detail.Label_ID = @labelid)";
 					break;
 				default:
@@ -119,10 +119,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Sorting by filename first means file names decide the order; cd and track
 					// only break ties.
 					sql = "SELECT detail_id, path, filename FROM tblDetail \r\n                WHERE Album_ID=@albumid \r\n                ORDER BY tblDetail.filename, tblDetail.current_cd, tblDetail.current_track";
@@ -138,10 +138,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Returns only the child rows of one parent track, for the given user's
 					// ratings.
 					sql = "SELECT " + SqlConstants.AllDetailFieldsSelect() + "FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE (tblDetail.parent_detail_id = @parentdetailid) AND (tblRating.User_ID=@userid) ORDER BY tblDetail.current_cd, tblDetail.current_track ";
@@ -157,10 +157,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT DISTINCT ReleaseType FROM tblAlbums";
 					break;
 				default:
@@ -174,10 +174,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// NULL years sort last on SQL Server, MySQL and SQLite, but first on Postgres,
 					// which treats NULL as larger than any value.
 					sql = "SELECT DISTINCT ReleaseYear FROM tblAlbums ORDER BY ReleaseYear DESC";
@@ -193,10 +193,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 
 					// Only an existing rating row is changed. If the user has no tblAlbumRating
 					// row for the album, nothing is updated.
@@ -213,10 +213,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "DELETE FROM tblDetail WHERE Album_ID=@albumid";
 					break;
 				default:
@@ -230,10 +230,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "DELETE FROM tblAlbums WHERE Album_ID=@albumid";
 					break;
 				default:
@@ -247,10 +247,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// inString is the list for referenceid IN (...), and must contain at least one
 					// id.
 					sql = "DELETE FROM tblid WHERE (idtype=9 OR idtype=10) AND referenceid IN(" + inString + ")";
@@ -266,10 +266,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Matches only an empty AlbumName. A NULL name is not found.
 					sql = "SELECT Album_ID FROM tblAlbums WHERE AlbumName=''";
 					break;
@@ -284,10 +284,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// likeCommand is inserted as the operator between title and @title, for
 					// example "=" or "LIKE". Any wildcard characters must already be inside the
 					// @title value.
@@ -304,10 +304,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT DISTINCT tblLabels.LabelName FROM tblLabels INNER JOIN tblLabels_x_Detail ON tblLabels_x_Detail.Label_id = tblLabels.Label_id INNER JOIN tblDetail ON tblDetail.Detail_id = tblLabels_x_Detail.Detail_id WHERE tblDetail.Album_ID=@albumid ORDER BY tblLabels.LabelName ";
 					break;
 				default:
@@ -331,13 +331,13 @@ namespace Helium.App.Dal.Repositories.Sql
 				case DatabaseTypes.SQLite:
 					sql = "select strftime('%Y', tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) FROM tblAlbums INNER JOIN tblDetail ON tblDetail.Album_ID = tblalbums.album_id INNER JOIN tblHistory ON tblHistory.detail_id = tbldetail.detail_id WHERE tblalbums.Album_ID=@albumid and tblhistory.user_id=@userid GROUP BY dp";
 					break;
-				case DatabaseTypes.SqlServer:
+				case DatabaseTypes.SQLServer:
 					sql = "select DatePart(year, tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) as cnt FROM tblAlbums INNER JOIN tblDetail ON tblDetail.Album_ID = tblalbums.Album_ID INNER JOIN tblHistory ON tblHistory.detail_id = tbldetail.detail_id WHERE tblalbums.Album_ID=@albumid and tblhistory.user_id=@userid GROUP BY DatePart(year, tblhistory.PlayedDate)order by dp desc";
 					break;
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.MySQL:
 					sql = "select YEAR(tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) as cnt FROM tblAlbums INNER JOIN tblDetail ON tblDetail.Album_ID = tblalbums.Album_ID INNER JOIN tblHistory ON tblHistory.detail_id = tbldetail.detail_id WHERE tblalbums.Album_ID=@albumid and tblhistory.user_id=@userid GROUP BY dp order by dp desc";
 					break;
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "select DATE_PART('year', tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) as cnt FROM tblAlbums INNER JOIN tblDetail ON tblDetail.Album_ID = tblalbums.Album_ID INNER JOIN tblHistory ON tblHistory.detail_id = tbldetail.detail_id WHERE tblalbums.Album_ID=@albumid and tblhistory.user_id=@userid GROUP BY dp order by dp desc";
 					break;
 				default:
@@ -351,10 +351,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "select distinct tblalbums.Album_ID from tblalbumrating inner join tblalbums on tblalbums.Album_ID=tblalbumrating.Album_ID inner join tbldetail on tbldetail.Album_ID = tblalbums.Album_ID inner join tblgenre_x_detail on tblgenre_x_detail.detail_id = tbldetail.detail_id where tblgenre_x_detail.Genre_ID = @genreid and tblalbumrating.user_id=@userid ";
 					break;
 				default:
@@ -368,10 +368,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// arg is placed directly after genre_style_id, so it must carry its own
 					// operator, for example "= 3" or "IN (1, 2)".
 					sql = "select distinct tblalbums.Album_ID from tblalbumrating inner join tblalbums on tblalbums.Album_ID=tblalbumrating.Album_ID inner join tbldetail on tbldetail.Album_ID = tblalbums.Album_ID inner join tblgenre_x_detail on tblgenre_x_detail.detail_id = tbldetail.detail_id inner join tblGenres on tblgenres.genre_id = tblGenre_x_Detail.genre_id where tblgenres.genre_style_id " + arg + " and tblalbumrating.user_id=@userid ";
@@ -387,10 +387,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "select distinct tblalbums.Album_ID from tblalbumrating inner join tblalbums on tblalbums.album_id=tblalbumrating.Album_ID where tblalbums.releaseyear=@releaseyear and tblalbumrating.user_id=@userid ";
 					break;
 				default:
@@ -404,10 +404,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// MAX picks the alphabetically largest path when an album's tracks span
 					// several folders. It yields NULL when the album has no tracks.
 					sql = "select Max(tblDetail.path) from tbldetail where Album_ID=@albumid";
@@ -423,10 +423,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "select picturesettings FROM tblalbums where Album_ID=@albumid";
 					break;
 				default:
@@ -440,10 +440,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "UPDATE tblAlbums SET picturesettings=@settings WHERE Album_ID=@albumid;";
 					break;
 				default:
@@ -457,10 +457,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Renames the artist on every album that carries the old name. It also resets
 					// ArtistSortOrder to the new name, replacing any custom sort order.
 					sql = "UPDATE tblAlbums SET AlbumArtist=@newalbumartist, ArtistSortOrder=@newalbumartist WHERE AlbumArtist=@albumartist";
@@ -476,10 +476,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT Album_ID FROM tblAlbums WHERE albumartist=@albumartist";
 					break;
 				default:
@@ -493,10 +493,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT AlbumCollection_ID, CollectionName FROM tblAlbumCollections";
 					break;
 				default:
@@ -510,10 +510,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT TemplateData FROM tblTemplates WHERE TemplateType='albumcollectionorder'";
 					break;
 				default:
@@ -527,10 +527,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT Album_ID FROM tblAlbumCollections_x_Albums WHERE AlbumCollection_ID = @collectionid";
 					break;
 				default:
@@ -544,10 +544,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Sorting by collection keeps all rows of one collection adjacent.
 					sql = "SELECT Album_ID, AlbumCollection_ID FROM tblAlbumCollections_x_Albums ORDER BY AlbumCollection_id";
 					break;
@@ -562,10 +562,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "DELETE FROM tblAlbumCollections_x_Albums WHERE Album_ID=@albumid AND AlbumCollection_ID=@collectionid";
 					break;
 				default:
@@ -579,10 +579,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "INSERT INTO tblAlbumCollections_x_Albums(Album_ID, AlbumCollection_ID) VALUES (@albumid, @collectionid)";
 					break;
 				default:
@@ -596,10 +596,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// The new id is not returned; GetCollectionIdByName reads it back by name. If
 					// two collections share a name, that lookup returns more than one row.
 					sql = "INSERT INTO tblAlbumCollections (CollectionName) VALUES (@name)";
@@ -615,10 +615,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT AlbumCollection_ID FROM tblAlbumCollections WHERE CollectionName=@name";
 					break;
 				default:
@@ -632,10 +632,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "DELETE FROM tblAlbumCollections WHERE AlbumCollection_ID=@id";
 					break;
 				default:
@@ -649,10 +649,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "UPDATE tblAlbumCollections SET CollectionName=@name WHERE AlbumCollection_ID=@id";
 					break;
 				default:
@@ -666,10 +666,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT AlbumReview FROM tblAlbumReview WHERE Album_ID=@albumid";
 					break;
 				default:
@@ -683,10 +683,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "DELETE FROM tblAlbumReview WHERE Album_ID=@albumId";
 					break;
 				default:
@@ -700,10 +700,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "INSERT INTO tblAlbumReview (AlbumReview, Album_ID) VALUES (@review, @albumid)";
 					break;
 				default:
@@ -717,10 +717,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Changes an existing review only. Zero rows are affected when none exists
 					// yet; CreateAlbumReview inserts the first one.
 					sql = "UPDATE tblAlbumReview SET AlbumReview=@review WHERE Album_ID=@albumid";
@@ -736,10 +736,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT Album_ID FROM tblAlbumReview";
 					break;
 				default:
@@ -753,10 +753,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Hiding sets hidden to 1, while ShowAlbum resets it to NULL rather than 0.
 					// Both states therefore need checking as "hidden = 1" versus "not 1".
 					sql = "UPDATE tblAlbumRating SET hidden=1 WHERE Album_ID=@albumid AND user_id=@userid";
@@ -772,10 +772,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// NULL, not 0, marks a visible album; this mirrors HideAlbum.
 					sql = "UPDATE tblAlbumRating SET hidden=null WHERE Album_ID=@albumid AND user_id=@userid";
 					break;
@@ -790,10 +790,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "UPDATE tblAlbums SET ArtistSortOrder=@sortorder WHERE Album_ID=@albumid";
 					break;
 				default:
@@ -807,10 +807,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// ordernumber gives the artist order written by CreateCrossArtistAlbum's
 					// @order.
 					sql = "select artist_id, command \r\n                from tblArtists_x_album \r\n                where Album_ID = @albumid order by ordernumber";
@@ -826,10 +826,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT artist_id FROM tblArtists where artistname=@name";
 					break;
 				default:
@@ -843,10 +843,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "UPDATE tblAlbums SET itemtype=@itemtype WHERE album_id=@albumid";
 					break;
 				default:
@@ -860,10 +860,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "update tblalbumrating set rating=@rating WHERE album_id = @albumid AND user_id=@userid";
 					break;
 				default:
@@ -877,10 +877,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "DELETE FROM tblArtists_x_album WHERE Album_ID = @albumid";
 					break;
 				default:
@@ -894,10 +894,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// A new artist starts unrated and not favourite. Without this row, the inner
 					// join in ArtistSqlRepository.CacheArtistsNoWhere would leave the artist out
 					// for this user.
@@ -914,10 +914,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// @albumartist fills both AlbumArtist and ArtistSortOrder, so any custom sort
 					// order is overwritten.
 					sql = "update tblalbums set albumartist = @albumartist, artistsortorder=@albumartist, isva=@IsVarious where Album_ID=@albumid";
@@ -933,10 +933,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "INSERT INTO tblArtists_x_album (artist_id, Album_ID, command, ordernumber) VALUES (@artistid, @albumid, @cmd, @order)";
 					break;
 				default:
@@ -950,10 +950,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// fromClause must bring tblAlbums into scope, because the select list names
 					// tblAlbums.Album_ID. DISTINCT removes the duplicates that joined track rows
 					// produce.
@@ -970,10 +970,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// New artists are flagged IsNew = 1.
 					sql = "INSERT INTO tblArtists (ArtistName, ArtistSortorder, IsNew) VALUES (@name,@sort,1)";
 					break;
@@ -988,10 +988,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Because of the inner joins, only albums this user has played at least once
 					// appear. LastPlayed is the most recent play of any track on the album.
 					sql = "SELECT \r\n    a.album_id,\r\n    MAX(h.PlayedDate) AS LastPlayed\r\nFROM tblAlbums a\r\n    INNER JOIN tblDetail d ON d.album_id = a.album_id\r\n    INNER JOIN tblHistory h ON h.detail_id = d.detail_id\r\nWHERE h.user_id = @userid\r\nGROUP BY a.album_id";
@@ -1007,9 +1007,9 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Finds each album's dominant genre. The inner GROUP BY counts tracks per
 					// genre within an album, and ROW_NUMBER ranks those counts, so rn = 1 is the
 					// genre with the most tracks. For example, an album with 7 rock tracks and 3
@@ -1019,7 +1019,7 @@ namespace Helium.App.Dal.Repositories.Sql
 					break;
 				// SQL Server has no LIMIT, so the same query caps the result with TOP (@topn)
 				// instead.
-				case DatabaseTypes.SqlServer:
+				case DatabaseTypes.SQLServer:
 					sql = "WITH GenrePerAlbum AS (\r\n    SELECT\r\n        a.album_id,\r\n        g.GenreName,\r\n        ROW_NUMBER() OVER (\r\n            PARTITION BY a.album_id\r\n            ORDER BY COUNT(*) DESC\r\n        ) AS rn\r\n    FROM tblAlbums a\r\n        INNER JOIN tblDetail d  ON d.album_id  = a.album_id\r\n        INNER JOIN tblGenre_x_detail gx ON gx.detail_id = d.detail_id\r\n        INNER JOIN tblGenres g  ON g.genre_id  = gx.genre_id\r\n    WHERE g.GenreName IS NOT NULL AND g.GenreName <> ''\r\n    GROUP BY a.album_id, g.GenreName\r\n)\r\nSELECT TOP (@topn)\r\n    GenreName,\r\n    COUNT(*) AS AlbumCount\r\nFROM GenrePerAlbum\r\nWHERE rn = 1\r\nGROUP BY GenreName\r\nORDER BY AlbumCount DESC";
 					break;
 				default:
@@ -1033,10 +1033,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Counts only genres that are linked to at least one track.
 					sql = "SELECT COUNT(DISTINCT gx.genre_id)\r\nFROM tblGenre_x_detail gx;";
 					break;
@@ -1051,10 +1051,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// Each play adds the track's full songlength, so three plays of a 200-second
 					// track add 600. The sum is not converted to hours here. COALESCE turns "no
 					// history" into 0 instead of NULL.
@@ -1071,10 +1071,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// The user condition sits in the ON clause on purpose. Plays by other users
 					// then fail the join and leave h NULL, so a track counts as unlistened unless
 					// this user played it. Moving h.user_id into WHERE would drop every unplayed

@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Helium.Dal.Core.Abstractions;
 
 namespace Helium.App.Dal.Repositories.Sql
@@ -15,10 +15,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT tblArtists.Artist_ID, tblArtists.Country_id, tblArtists.ArtistName, tblArtists.ArtistSortorder, tblArtists.ArtistPicturePath, tblArtists.Formed, tblArtists.Disbanded, tblArtists.ArtistURL, tblArtists.BornName, tblArtists.IsArtist, tblArtists.TotalItems, tblArtistRating.Rating, tblArtistRating.isfavourite, tblArtists.FormedDate, tblArtists.DisbandedDate, tblArtists.Biography FROM tblArtists INNER JOIN tblArtistRating ON tblArtists.Artist_ID = tblArtistRating.Artist_ID WHERE (" + inStatement + ")";
 					break;
 				default:
@@ -32,10 +32,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					sql = "SELECT tblArtists.Artist_ID, tblArtists.Country_id, tblArtists.ArtistName, tblArtists.ArtistSortorder, tblArtists.ArtistPicturePath, tblArtists.Formed, tblArtists.Disbanded, tblArtists.ArtistURL, tblArtists.BornName, tblArtists.IsArtist, tblArtists.TotalItems, tblArtistRating.Rating, tblArtistRating.isfavourite, tblArtists.FormedDate, tblArtists.DisbandedDate, tblArtists.Biography FROM tblArtists INNER JOIN tblArtistRating ON tblArtists.Artist_ID = tblArtistRating.Artist_ID WHERE tblArtistRating.user_id=@userid";
 					break;
 				default:
@@ -49,10 +49,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// The two zeros take the place of Rating and isfavourite. This keeps the
 					// column count and positions the same as the other cache queries, so rows read
 					// the same way.
@@ -69,10 +69,10 @@ namespace Helium.App.Dal.Repositories.Sql
 			string sql;
 			switch (database)
 			{
-				case DatabaseTypes.SqlServer:
-				case DatabaseTypes.MySql:
+				case DatabaseTypes.SQLServer:
+				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
-				case DatabaseTypes.Postgres:
+				case DatabaseTypes.PostgreSQL:
 					// DISTINCT collapses repeated id-and-name pairs. Sorting by name gives the
 					// list in display order.
 					sql = "SELECT DISTINCT Country_id, CountryName FROM tblCountries ORDER BY CountryName";

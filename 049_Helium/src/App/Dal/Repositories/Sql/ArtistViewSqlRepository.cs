@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Dal.Repositories.Sql;
 
@@ -12,7 +12,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetCountries(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "SELECT DISTINCT Country_id, CountryName FROM tblCountries ORDER BY CountryName",
         _ => string.Empty
     };
@@ -23,7 +23,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetArtistId(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "SELECT tblArtists.Artist_ID FROM tblArtists WHERE tblArtists.ArtistName=@name",
         _ => string.Empty
     };
@@ -36,7 +36,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetArtistIds(DatabaseTypes database, string whereClause) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             $"SELECT DISTINCT tblArtists.Artist_ID FROM tblArtists INNER JOIN tblArtistRating ON tblArtists.Artist_ID = tblArtistRating.Artist_ID INNER JOIN tblArtist_x_detail ON tblArtists.artist_id = tblArtist_x_detail.artist_id INNER JOIN tblDetail ON tblArtist_x_detail.detail_id = tblDetail.detail_id WHERE {whereClause}",
         _ => string.Empty
     };
@@ -46,21 +46,21 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetArtistIdsOptimized(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "SELECT DISTINCT tblArtists.Artist_ID FROM tblArtists",
         _ => string.Empty
     };
 
     public static string GetSimilarArtists(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "SELECT relatedartist_id FROM tblartistrelations WHERE artist_id = @artistid AND relationtype = @relationtype",
         _ => string.Empty
     };
 
     public static string UpdateArtistPicture(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblartists SET artistpicturepath = @picturepath WHERE artist_id=@artistId",
         _ => string.Empty
     };
@@ -71,28 +71,28 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string SetArtistFavourite(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtistRating SET isfavourite=@isfav WHERE artist_id=@artistid AND user_id=@userid",
         _ => string.Empty
     };
 
     public static string GetBiography(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "SELECT biography FROM tblArtists WHERE artist_id=@artistid",
         _ => string.Empty
     };
 
     public static string DeleteRelationsByType(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "DELETE FROM tblArtistRelations WHERE ((artist_id = @artistid) AND (RelationType = @relation1)) OR ((RelatedArtist_ID = @relatedartist) AND (RelationType = @relation2))",
         _ => string.Empty
     };
 
     public static string DeleteRelationsByTypeSingle(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "DELETE FROM tblArtistRelations WHERE (artist_id = @artistid) AND (RelationType = @relation)",
         _ => string.Empty
     };
@@ -103,7 +103,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string CreateGroupMember(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "INSERT INTO tblArtistRelations (Artist_ID, RelatedArtist_ID, RelationType) VALUES (@artistid, @memberid, @relation) ",
         _ => string.Empty
     };
@@ -114,7 +114,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string UpdateArtistInfo(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtists SET Country_id = @countryid, Biography = @biography, Formed = @formed, Disbanded = @disbanded, ArtistUrl = @artistUrl, BornName = @bornName, IsArtist = @isArtist, FormedDate = @formedDate, DisbandedDate = @disbandedDate, HasBiography = @hasBiography, ArtistSortOrder = @artistSortOrder WHERE artist_id=@artistId",
         _ => string.Empty
     };
@@ -125,7 +125,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string CreateCountry(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "INSERT INTO tblCountries (CountryName) VALUES (@country)",
         _ => string.Empty
     };
@@ -135,14 +135,14 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetCountryId(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "SELECT Country_id FROM tblCountries WHERE CountryName=@country",
         _ => string.Empty
     };
 
     public static string GetPlayStatisticsForArtist(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select tblDetail.detail_id, tblDetail.Album_ID, tblDetail.title, tblDetail.subtitle, tblDetail.remix, tblRating.isfavourite, count(tblHistory.detail_id) as cnt FROM tblRating INNER JOIN tblDetail ON tblDetail.detail_id = tblRating.detail_id INNER JOIN tblArtist_x_detail ON tblDetail.detail_id = tblArtist_x_Detail.detail_id INNER JOIN tblHistory ON tblHistory.detail_id = tblDetail.detail_id " +
             "where tblArtist_x_Detail.artist_id = @artistid AND tblHistory.user_id=@userid AND tblrating.user_id=@userid GROUP BY tblDetail.detail_id, tblDetail.Album_ID, tblDetail.title, tblDetail.subtitle, tblDetail.remix, tblrating.isfavourite ORDER BY cnt DESC ",
         _ => string.Empty
@@ -165,7 +165,7 @@ public static class ArtistViewSqlRepository
     {
         DatabaseTypes.SQLite =>
             "select strftime('%Y', tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) FROM tblArtists INNER JOIN tblArtist_x_detail ON tblArtist_x_detail.artist_id = tblArtists.artist_id INNER JOIN tblDetail ON tblDetail.detail_id = tblArtist_x_detail.detail_id INNER JOIN tblHistory ON tblHistory.detail_id = tbldetail.detail_id WHERE tblartists.artist_id=@artistid and tblhistory.user_id=@userid GROUP BY dp ORDER BY dp DESC ",
-        DatabaseTypes.SqlServer =>
+        DatabaseTypes.SQLServer =>
             "select DatePart(year, tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) FROM tblArtists INNER JOIN tblArtist_x_detail ON tblArtist_x_detail.artist_id = tblArtists.artist_id INNER JOIN tblDetail ON tblDetail.detail_id = tblArtist_x_detail.detail_id INNER JOIN tblHistory ON tblHistory.detail_id = tbldetail.detail_id WHERE tblartists.artist_id=@artistid and tblhistory.user_id=@userid GROUP BY DatePart(year, tblhistory.PlayedDate) ORDER BY dp DESC ",
         DatabaseTypes.MySQL =>
             "select Year(tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) FROM tblArtists INNER JOIN tblArtist_x_detail ON tblArtist_x_detail.artist_id = tblArtists.artist_id INNER JOIN tblDetail ON tblDetail.detail_id = tblArtist_x_detail.detail_id INNER JOIN tblHistory ON tblHistory.detail_id = tbldetail.detail_id WHERE tblartists.artist_id=@artistid and tblhistory.user_id=@userid GROUP BY dp ORDER BY dp DESC ",
@@ -179,14 +179,14 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetDetailIdsForArtist(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select detail_id from tblArtist_x_Detail where artist_id = @artistid",
         _ => string.Empty
     };
 
     public static string GetArtistsForGenre(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select tblArtists.artist_id FROM tblArtistRating INNER JOIN tblartists ON tblartists.artist_id = tblartistrating.artist_id INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id = tblartists.artist_id INNER JOIN tbldetail ON tbldetail.detail_id = tblartist_x_detail.detail_id INNER JOIN tblgenre_x_detail ON tblgenre_x_detail.detail_id = tbldetail.detail_id WHERE tblgenre_x_detail.genre_id = @genreid and tblartistrating.user_id=@userid",
         _ => string.Empty
     };
@@ -198,14 +198,14 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetArtistsForGenreStyle(DatabaseTypes database, string arg) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select tblArtists.artist_id FROM tblArtistRating INNER JOIN tblartists ON tblartists.artist_id = tblartistrating.artist_id INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id = tblartists.artist_id INNER JOIN tbldetail ON tbldetail.detail_id = tblartist_x_detail.detail_id INNER JOIN tblgenre_x_detail ON tblgenre_x_detail.detail_id = tbldetail.detail_id inner join tblGenres on tblgenres.genre_id = tblGenre_x_Detail.genre_id WHERE tblgenres.genre_style_id " + arg + " and tblartistrating.user_id=@userid",
         _ => string.Empty
     };
 
     public static string GetArtistPictureOptions(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select picturesettings FROM tblartists where artist_id=@artistid",
         _ => string.Empty
     };
@@ -215,7 +215,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string UpdateArtistPictureOptions(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblartists SET picturesettings=@settings WHERE artist_id=@artistid;",
         _ => string.Empty
     };
@@ -226,21 +226,21 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetArtistIdsFromDetailIds(DatabaseTypes database, string inStatement) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             $"SELECT artist_id FROM tblartist_x_detail WHERE detail_id IN ({inStatement})",
         _ => string.Empty
     };
 
     public static string UpdateArtistName(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtists SET artistname=@name WHERE artist_id=@artistid",
         _ => string.Empty
     };
 
     public static string UpdateArtistDetailName(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtist_x_detail SET artist=@name, artistsortorder=@name WHERE artist_id=@artistid",
         _ => string.Empty
     };
@@ -251,7 +251,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetAllAlbumArtists(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             @"select tblArtists.Artist_ID, tblArtists.ArtistName  
                  from tblArtists 
                  inner join tblArtists_x_album on tblArtists.Artist_ID = tblArtists_x_album.Artist_ID",
@@ -260,7 +260,7 @@ public static class ArtistViewSqlRepository
 
     public static string UpdateArtistDetailMerge(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtist_x_detail SET artist=@artist, artistsortorder=@artist, artist_id=@artistid WHERE artist_id=@oldartistid",
         _ => string.Empty
     };
@@ -271,7 +271,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string UpdateArtistRatingMerge(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtistRating SET artist_id=@newid WHERE artist_id=@oldid",
         _ => string.Empty
     };
@@ -283,14 +283,14 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string UpdateArtistRelationsMerge(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtistRelations SET artist_id=@newid WHERE artist_id=@oldid",
         _ => string.Empty
     };
 
     public static string UpdateRelatedArtistMerge(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtistRelations SET RelatedArtist_ID=@newid WHERE RelatedArtist_ID=@oldid",
         _ => string.Empty
     };
@@ -301,7 +301,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string DeleteOrphanedRelationsMerge(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "DELETE FROM tblArtistRelations WHERE artist_id=RelatedArtist_ID",
         _ => string.Empty
     };
@@ -312,7 +312,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string DeleteOldRelationsMerge(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "DELETE FROM tblArtists WHERE artist_id=@oldid",
         _ => string.Empty
     };
@@ -322,7 +322,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GenresFromArtist(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             @"select distinct tblgenres.GenreName, tblgenres.Genre_ID, tbldetail.genre 
                  from tblgenres 
                  inner join tblgenre_x_detail on tblgenre_x_detail.Genre_ID = tblgenres.Genre_ID 
@@ -339,7 +339,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetAlbumArtistMapper(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "SELECT Album_ID, artist_id FROM tblArtists_x_album",
         _ => string.Empty
     };
@@ -349,7 +349,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetAlbumArtistCommands(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select Album_ID, command, ordernumber FROM tblartists_x_album order by album_id, ordernumber",
         _ => string.Empty
     };
@@ -359,7 +359,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string UpdateArtistInfoLite(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtists SET Biography = @biography, Formed = @formed, Disbanded = @disbanded, ArtistUrl = @artistUrl, BornName = @bornName, IsArtist = @isArtist, HasBiography = @hasBiography, ArtistSortOrder = @artistSortOrder WHERE artist_id=@artistId",
         _ => string.Empty
     };
@@ -369,7 +369,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string UpdateArtistInfoLiteWithCountry(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtists SET Biography = @biography, Formed = @formed, Disbanded = @disbanded, ArtistUrl = @artistUrl, BornName = @bornName, IsArtist = @isArtist, HasBiography = @hasBiography, ArtistSortOrder = @artistsortorder, Country_Id = @countryid WHERE artist_id=@artistId",
         _ => string.Empty
     };
@@ -380,7 +380,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string RelationLetters(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select distinct tblArtists.ArtistName from tblArtistRelations inner join tblArtists on tblArtists.Artist_ID = tblArtistRelations.RelatedArtist_ID where tblArtists.TotalItems > 0 order by tblArtists.ArtistName",
         _ => string.Empty
     };
@@ -389,7 +389,7 @@ public static class ArtistViewSqlRepository
     {
         DatabaseTypes.SQLite =>
             "select distinct tblArtists.ArtistName, tblArtists.Artist_ID from tblArtistRelations inner join tblArtists on tblArtists.Artist_ID = tblArtistRelations.Artist_ID where substr(tblArtists.ArtistName, 1, 1) = @letter",
-        DatabaseTypes.SqlServer =>
+        DatabaseTypes.SQLServer =>
             "select distinct tblArtists.ArtistName, tblArtists.Artist_ID from tblArtistRelations inner join tblArtists on tblArtists.Artist_ID = tblArtistRelations.Artist_ID where SUBSTRING(tblArtists.ArtistName, 1, 1) = @letter",
         DatabaseTypes.MySQL =>
             "select distinct tblArtists.ArtistName, tblArtists.Artist_ID from tblArtistRelations inner join tblArtists on tblArtists.Artist_ID = tblArtistRelations.Artist_ID where substr(tblArtists.ArtistName, 1, 1) = @letter",
@@ -404,21 +404,21 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetArtistRelations(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select tblArtistRelations.RelatedArtist_ID, tblArtistRelations.RelationType from tblArtistRelations inner join tblArtists on tblArtists.Artist_ID = tblArtistRelations.RelatedArtist_ID where tblArtistRelations.Artist_ID = @artistid order by tblArtistRelations.RelationType",
         _ => string.Empty
     };
 
     public static string GetArtistsByRelationType(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select tblArtistRelations.RelatedArtist_ID from tblArtistRelations where tblArtistRelations.Artist_ID = @artistid and tblArtistRelations.RelationType = @relationtype",
         _ => string.Empty
     };
 
     public static string GetRelationsOwnedByArtist(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select RelatedArtist_ID, RelationType from tblArtistRelations where Artist_ID = @artistid",
         _ => string.Empty
     };
@@ -429,14 +429,14 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetRelationsPointingToArtist(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select Artist_ID, RelationType from tblArtistRelations where RelatedArtist_ID = @artistid",
         _ => string.Empty
     };
 
     public static string DeleteAllRelationsOwnedByArtist(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "delete from tblArtistRelations where Artist_ID = @artistid",
         _ => string.Empty
     };
@@ -447,7 +447,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string DeleteAllRelationsPointingToArtist(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "delete from tblArtistRelations where RelatedArtist_ID = @artistid",
         _ => string.Empty
     };
@@ -457,7 +457,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetAllCrossTracks(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "select artist_id, detail_id from tblartist_x_detail order by artist_id",
         _ => string.Empty
     };
@@ -467,7 +467,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string UpdateArtistRating(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "update tblartistrating set rating=@rating WHERE artist_id=@artistid AND user_id=@userid",
         _ => string.Empty
     };
@@ -478,7 +478,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string UpdateArtistInfoWithPicture(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtists SET Country_id = @countryid, Biography = @biography, Formed = @formed, Disbanded = @disbanded, ArtistUrl = @artisturl, BornName = @bornname, IsArtist = @isartist, FormedDate = @formeddate, DisbandedDate = @disbandeddate, HasBiography = @hasbiography, ArtistSortOrder = @artistsortorder, ArtistPicturePath = @artistpicturepath WHERE artist_id=@artistid",
         _ => string.Empty
     };
@@ -489,14 +489,14 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string DeleteFromTblId(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "DELETE FROM tblID WHERE IDType=@idtype AND ReferenceID=@referenceid",
         _ => string.Empty
     };
 
     public static string CreateTblId(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "INSERT INTO tblID (IDType, ID, ReferenceID) VALUES (@idtype, @id, @referenceid)",
         _ => string.Empty
     };
@@ -506,7 +506,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string CreateArtist(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "INSERT INTO tblArtists (ArtistName, ArtistSortOrder) VALUES (@artistname, @artistsortorder)",
         _ => string.Empty
     };
@@ -517,7 +517,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string CreateArtistRating(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "INSERT INTO tblArtistRating (Artist_Id, User_Id, Rating) VALUES (@artistid, @userid, @rating)",
         _ => string.Empty
     };
@@ -527,7 +527,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string UpdateTblArtistXDetailSortOrder(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "UPDATE tblArtist_x_Detail SET ArtistSortOrder=@newsortorder WHERE Artist_ID=@artistid",
         _ => string.Empty
     };
@@ -537,7 +537,7 @@ public static class ArtistViewSqlRepository
     /// </summary>
     public static string GetDetailIdsFromArtistXDetailByArtistId(DatabaseTypes database) => database switch
     {
-        DatabaseTypes.SQLite or DatabaseTypes.SqlServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
+        DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL =>
             "SELECT Detail_ID FROM tblArtist_x_Detail WHERE Artist_ID=@artistid",
         _ => string.Empty
     };

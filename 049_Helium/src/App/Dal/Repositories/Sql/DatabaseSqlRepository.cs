@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Dal.Repositories.Sql;
 
@@ -13,7 +13,7 @@ public static class DatabaseSqlRepository
     public static string TableExists(DatabaseTypes database) => database switch
     {
         DatabaseTypes.SQLite => "SELECT name FROM sqlite_master WHERE type='table'",
-        DatabaseTypes.SqlServer => "SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = @tablename AND TABLE_CATALOG = @catalog",
+        DatabaseTypes.SQLServer => "SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = @tablename AND TABLE_CATALOG = @catalog",
         DatabaseTypes.MySQL => "show tables",
         DatabaseTypes.PostgreSQL => "SELECT EXISTS(SELECT FROM information_schema.tables WHERE table_name = @tablename)",
         _ => string.Empty
@@ -31,7 +31,7 @@ public static class DatabaseSqlRepository
     public static string ConnectTest(DatabaseTypes database) => database switch
     {
         DatabaseTypes.SQLite => string.Empty,
-        DatabaseTypes.SqlServer => "SELECT @@version",
+        DatabaseTypes.SQLServer => "SELECT @@version",
         DatabaseTypes.MySQL => "show databases",
         DatabaseTypes.PostgreSQL => "SELECT datname FROM pg_database",
         _ => string.Empty
@@ -43,7 +43,7 @@ public static class DatabaseSqlRepository
     public static string DatabaseExists(DatabaseTypes database) => database switch
     {
         DatabaseTypes.SQLite => string.Empty,
-        DatabaseTypes.SqlServer => "SELECT name FROM sys.databases",
+        DatabaseTypes.SQLServer => "SELECT name FROM sys.databases",
         DatabaseTypes.MySQL => "show databases",
         DatabaseTypes.PostgreSQL => "SELECT datname FROM pg_database",
         _ => string.Empty
@@ -61,10 +61,10 @@ public static class DatabaseSqlRepository
     /// [a]]b] on SQL Server. Every engine other than SQL Server and PostgreSQL falls to MySQL
     /// backtick quoting, SQLite included. A null name yields an empty quoted identifier.
     /// </summary>
-    public static string DropDatabase(string databaseName, WeltaVan.DatabaseTypes database) =>
-        database == WeltaVan.DatabaseTypes.SqlServer
+    public static string DropDatabase(string databaseName, Helium.Abstractions.Types.DatabaseTypes database) =>
+        database == Helium.Abstractions.Types.DatabaseTypes.SQLServer
             ? $"DROP DATABASE [{databaseName?.Replace("]", "]]")}]"
-            : database == WeltaVan.DatabaseTypes.PostgreSQL
+            : database == Helium.Abstractions.Types.DatabaseTypes.PostgreSQL
                 ? $"DROP DATABASE \"{databaseName?.Replace("\"", "\"\"")}\""
                 : $"DROP DATABASE `{databaseName?.Replace("`", "``")}`";
 

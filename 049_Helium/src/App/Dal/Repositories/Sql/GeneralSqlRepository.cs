@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Dal.Repositories.Sql;
 
@@ -87,8 +87,8 @@ public static class GeneralSqlRepository
 		return database switch
 		{
 			DatabaseTypes.SQLServer => "select CONCAT(tblDetail.Path, '\\', tblDetail.Filename) FROM tblDetail", 
-			DatabaseTypes.MySql => "select CONCAT(tblDetail.Path, '\\\\', tblDetail.Filename) FROM tblDetail", 
-			DatabaseTypes.MySqlLinux => "select CONCAT(tblDetail.Path, '\\', tblDetail.Filename) FROM tblDetail", 
+			DatabaseTypes.MySQL => "select CONCAT(tblDetail.Path, '\\\\', tblDetail.Filename) FROM tblDetail", 
+			DatabaseTypes.MySQL => "select CONCAT(tblDetail.Path, '\\', tblDetail.Filename) FROM tblDetail", 
 			DatabaseTypes.SQLite => "select tblDetail.Path || '\\' || tblDetail.Filename FROM tblDetail", 
 			_ => string.Empty, 
 		};
@@ -210,7 +210,7 @@ public static class GeneralSqlRepository
 	/// </summary>
 	public static string CreatePlayQueue(DatabaseTypes database)
 	{
-		if (database == DatabaseTypes.MySql)
+		if (database == DatabaseTypes.MySQL)
 		{
 			return "INSERT INTO tblPlaylists (Name, `System`, User_Id) VALUES ('Now Playing', 1, @userid)";
 		}
@@ -352,8 +352,8 @@ public static class GeneralSqlRepository
 		return database switch
 		{
 			DatabaseTypes.SQLServer => "UPDATE tbluser SET avatar = @Img WHERE user_id = @userid", 
-			DatabaseTypes.MySql => "UPDATE tbluser SET avatar = @Img WHERE user_id = @userid", 
-			DatabaseTypes.MySqlLinux => "UPDATE tbluser SET avatar = @Img WHERE user_id = @userid", 
+			DatabaseTypes.MySQL => "UPDATE tbluser SET avatar = @Img WHERE user_id = @userid", 
+			DatabaseTypes.MySQL => "UPDATE tbluser SET avatar = @Img WHERE user_id = @userid", 
 			DatabaseTypes.SQLite => "UPDATE tbluser SET avatar = @Img WHERE user_id = @userid", 
 			_ => string.Empty, 
 		};
@@ -368,7 +368,7 @@ public static class GeneralSqlRepository
 		return database switch
 		{
 			DatabaseTypes.SQLServer => "SELECT COUNT(1) FROM tblUser WHERE User_ID = @userid AND Avatar IS NOT NULL AND DATALENGTH(Avatar) > 0", 
-			DatabaseTypes.MySql or DatabaseTypes.MySqlLinux or DatabaseTypes.SQLite => "SELECT COUNT(1) FROM tblUser WHERE User_ID = @userid AND Avatar IS NOT NULL AND LENGTH(Avatar) > 0", 
+			DatabaseTypes.MySQL or DatabaseTypes.MySQL or DatabaseTypes.SQLite => "SELECT COUNT(1) FROM tblUser WHERE User_ID = @userid AND Avatar IS NOT NULL AND LENGTH(Avatar) > 0", 
 			_ => string.Empty, 
 		};
 	}
@@ -378,8 +378,8 @@ public static class GeneralSqlRepository
 		return database switch
 		{
 			DatabaseTypes.SQLServer => "SELECT avatar FROM tbluser WHERE user_id = @userid", 
-			DatabaseTypes.MySql => "SELECT avatar FROM tbluser WHERE user_id = @userid", 
-			DatabaseTypes.MySqlLinux => "SELECT avatar FROM tbluser WHERE user_id = @userid", 
+			DatabaseTypes.MySQL => "SELECT avatar FROM tbluser WHERE user_id = @userid", 
+			DatabaseTypes.MySQL => "SELECT avatar FROM tbluser WHERE user_id = @userid", 
 			DatabaseTypes.SQLite => "SELECT avatar FROM tbluser WHERE user_id = @userid", 
 			_ => string.Empty, 
 		};

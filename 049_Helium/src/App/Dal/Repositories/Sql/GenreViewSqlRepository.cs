@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Dal.Repositories.Sql;
 
@@ -14,10 +14,10 @@ public static class GenreViewSqlRepository
         // that each provider accepts with the @ prefix.
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 "INSERT INTO tblGenreStyles (genre_style_name) VALUES (@style)",
 
             _ =>
@@ -33,10 +33,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 "SELECT genre_style_id FROM tblGenreStyles WHERE genre_style_name=@style",
 
             _ =>
@@ -52,10 +52,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 "UPDATE tblGenres SET genre_style_id = NULL WHERE genre_style_id = @oldid",
 
             _ =>
@@ -71,10 +71,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 "DELETE FROM tblGenreStyles WHERE genre_style_id=@oldid",
 
             _ =>
@@ -86,10 +86,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 "UPDATE tblGenreStyles SET genre_style_name=@name WHERE genre_style_id=@id",
 
             _ =>
@@ -101,10 +101,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
                 "UPDATE tblGenres SET genre_style_id = @id WHERE genre_id=@genreid",
 
@@ -120,10 +120,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
                 "SELECT DISTINCT Genre_id, Detail_Id FROM tblGenre_x_detail",
 
@@ -136,10 +136,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
                 "UPDATE tblGenres SET GenreName=@name WHERE Genre_Id = @id",
 
@@ -152,10 +152,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
                 "SELECT Genre_Id FROM tblGenres WHERE GenreName = @name",
 
@@ -168,10 +168,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
                 "UPDATE tblGenre_x_Detail SET Genre_Id=@newid WHERE Genre_Id=@oldid",
 
@@ -188,10 +188,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
                 "DELETE from tblGenres WHERE Genre_Id=@id",
 
@@ -208,10 +208,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 "SELECT COUNT(DISTINCT a.Artist_ID) FROM tblGenre_x_Detail gd JOIN tblArtist_x_Detail ad ON ad.Detail_Id = gd.Detail_Id JOIN tblArtists a ON a.Artist_ID = ad.Artist_ID WHERE gd.Genre_id = @genreid",
 
             _ =>
@@ -223,10 +223,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 "SELECT COUNT(DISTINCT l.Label_ID) FROM tblGenre_x_Detail gd JOIN tblLabels_x_Detail ld ON ld.Detail_Id = gd.Detail_Id JOIN tblLabels l ON l.Label_ID = ld.Label_ID WHERE gd.Genre_id = @genreid",
 
             _ =>
@@ -242,10 +242,10 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 "SELECT COUNT(DISTINCT d.RelYear) FROM tblGenre_x_Detail gd JOIN tblDetail d ON d.Detail_ID = gd.Detail_Id WHERE gd.Genre_id = @genreid AND d.RelYear IS NOT NULL AND d.RelYear > 0",
 
             _ =>
@@ -257,8 +257,8 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQL_SERVER_DATABASE => "SELECT TOP (@topn) a.Artist_ID, a.ArtistName, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblArtist_x_Detail ad ON ad.Detail_Id = gd.Detail_Id JOIN tblArtists a ON a.Artist_ID = ad.Artist_ID WHERE gd.Genre_id = @genreid GROUP BY a.Artist_ID, a.ArtistName ORDER BY TrackCount DESC",
-            DatabaseTypes.SQLITE_DATABASE or DatabaseTypes.MYSQL_SERVER_DATABASE or DatabaseTypes.POSTGRESQL_DATABASE => "SELECT a.Artist_ID, a.ArtistName, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblArtist_x_Detail ad ON ad.Detail_Id = gd.Detail_Id JOIN tblArtists a ON a.Artist_ID = ad.Artist_ID WHERE gd.Genre_id = @genreid GROUP BY a.Artist_ID, a.ArtistName ORDER BY TrackCount DESC LIMIT @topn",
+            DatabaseTypes.SQLServer => "SELECT TOP (@topn) a.Artist_ID, a.ArtistName, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblArtist_x_Detail ad ON ad.Detail_Id = gd.Detail_Id JOIN tblArtists a ON a.Artist_ID = ad.Artist_ID WHERE gd.Genre_id = @genreid GROUP BY a.Artist_ID, a.ArtistName ORDER BY TrackCount DESC",
+            DatabaseTypes.SQLite or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL => "SELECT a.Artist_ID, a.ArtistName, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblArtist_x_Detail ad ON ad.Detail_Id = gd.Detail_Id JOIN tblArtists a ON a.Artist_ID = ad.Artist_ID WHERE gd.Genre_id = @genreid GROUP BY a.Artist_ID, a.ArtistName ORDER BY TrackCount DESC LIMIT @topn",
             _ => string.Empty
         };
     }
@@ -271,8 +271,8 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQL_SERVER_DATABASE => "SELECT TOP (@topn) l.Label_ID, l.LabelName, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblLabels_x_Detail ld ON ld.Detail_Id = gd.Detail_Id JOIN tblLabels l ON l.Label_ID = ld.Label_ID WHERE gd.Genre_id = @genreid GROUP BY l.Label_ID, l.LabelName ORDER BY TrackCount DESC",
-            DatabaseTypes.SQLITE_DATABASE or DatabaseTypes.MYSQL_SERVER_DATABASE or DatabaseTypes.POSTGRESQL_DATABASE => "SELECT l.Label_ID, l.LabelName, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblLabels_x_Detail ld ON ld.Detail_Id = gd.Detail_Id JOIN tblLabels l ON l.Label_ID = ld.Label_ID WHERE gd.Genre_id = @genreid GROUP BY l.Label_ID, l.LabelName ORDER BY TrackCount DESC LIMIT @topn",
+            DatabaseTypes.SQLServer => "SELECT TOP (@topn) l.Label_ID, l.LabelName, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblLabels_x_Detail ld ON ld.Detail_Id = gd.Detail_Id JOIN tblLabels l ON l.Label_ID = ld.Label_ID WHERE gd.Genre_id = @genreid GROUP BY l.Label_ID, l.LabelName ORDER BY TrackCount DESC",
+            DatabaseTypes.SQLite or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL => "SELECT l.Label_ID, l.LabelName, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblLabels_x_Detail ld ON ld.Detail_Id = gd.Detail_Id JOIN tblLabels l ON l.Label_ID = ld.Label_ID WHERE gd.Genre_id = @genreid GROUP BY l.Label_ID, l.LabelName ORDER BY TrackCount DESC LIMIT @topn",
             _ => string.Empty
         };
     }
@@ -285,8 +285,8 @@ public static class GenreViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQL_SERVER_DATABASE => "SELECT TOP (@topn) d.RelYear AS Year, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblDetail d ON d.Detail_ID = gd.Detail_Id WHERE gd.Genre_id = @genreid AND d.RelYear IS NOT NULL AND d.RelYear > 0 GROUP BY d.RelYear ORDER BY TrackCount DESC",
-            DatabaseTypes.SQLITE_DATABASE or DatabaseTypes.MYSQL_SERVER_DATABASE or DatabaseTypes.POSTGRESQL_DATABASE => "SELECT d.RelYear AS Year, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblDetail d ON d.Detail_ID = gd.Detail_Id WHERE gd.Genre_id = @genreid AND d.RelYear IS NOT NULL AND d.RelYear > 0 GROUP BY d.RelYear ORDER BY TrackCount DESC LIMIT @topn",
+            DatabaseTypes.SQLServer => "SELECT TOP (@topn) d.RelYear AS Year, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblDetail d ON d.Detail_ID = gd.Detail_Id WHERE gd.Genre_id = @genreid AND d.RelYear IS NOT NULL AND d.RelYear > 0 GROUP BY d.RelYear ORDER BY TrackCount DESC",
+            DatabaseTypes.SQLite or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL => "SELECT d.RelYear AS Year, COUNT(*) AS TrackCount FROM tblGenre_x_Detail gd JOIN tblDetail d ON d.Detail_ID = gd.Detail_Id WHERE gd.Genre_id = @genreid AND d.RelYear IS NOT NULL AND d.RelYear > 0 GROUP BY d.RelYear ORDER BY TrackCount DESC LIMIT @topn",
             _ => string.Empty
         };
     }

@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Dal.Repositories.Sql;
 /// <summary>
@@ -10,10 +10,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
             @"SELECT tblLabels.Label_ID 
                   FROM tblLabels 
@@ -27,10 +27,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
             "INSERT INTO tblLabels (LabelName) VALUES(@labelname)",
 
@@ -43,10 +43,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
             @"SELECT tblLabels.Label_ID, tblLabels.LabelName 
                 FROM tblLabels ORDER BY tblLabels.LabelName",
@@ -60,10 +60,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
             @"SELECT country_id, countryname FROM tblCountries",
 
@@ -81,10 +81,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 string.IsNullOrEmpty(inStatement) ?
                     @"SELECT tblLabels.Label_ID, tblLabels.Country_ID, tblLabels.LabelName, tblLabels.LabelURL, tblLabels.LabelPicturePath, tblLabels.contactinfo, tblLabels.parentlabel, tblLabels.formed, tblLabels.disbanded, tblLabels.Profile FROM tblLabels" :
                     @$"SELECT tblLabels.Label_ID, tblLabels.country_id, tblLabels.LabelName, tblLabels.LabelURL, tblLabels.LabelPicturePath, 
@@ -103,10 +103,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
                 "SELECT DISTINCT Label_ID FROM tblLabels_x_Detail " + whereArg,
 
@@ -119,10 +119,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 @"UPDATE tblLabels SET LabelPicturePath=@path WHERE Label_id=@labelid",
 
             _ =>
@@ -133,10 +133,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 @"INSERT INTO tblCountries (CountryName) VALUES (@country)",
 
             _ =>
@@ -148,10 +148,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 @"SELECT Country_id FROM tblCountries WHERE CountryName=@country",
 
             _ =>
@@ -163,10 +163,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
             @"SELECT labelname 
                   FROM tblLabels 
                   WHERE parentlabel = @parentlabel",
@@ -184,10 +184,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
             "SELECT label_id FROM tbllabels WHERE parentlabel=@parentlabel ORDER BY labelname",
 
@@ -206,10 +206,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
                 @$"SELECT tblLabels.Label_ID, tblLabels.Country_ID, tblLabels.LabelName, tblLabels.LabelURL, tblLabels.LabelPicturePath, tblLabels.contactinfo, tblLabels.parentlabel, tblLabels.formed, tblLabels.disbanded, tblLabels.Profile FROM tblLabels WHERE (tblLabels.Label_ID IN ({inStatement}))",
 
@@ -223,10 +223,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
                 "SELECT DISTINCT Label_id, Detail_Id FROM tblLabels_x_detail",
 
@@ -244,10 +244,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 @"UPDATE tblLabels SET Country_id = @countryId, Profile = @profile, Formed = @formed, Disbanded = @disbanded, LabelUrl = @labelUrl, ContactInfo = @contactInfo, ParentLabel = @parentLabel WHERE label_id=@labelId",
 
             _ =>
@@ -259,10 +259,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 @"SELECT label_id FROM tblLabels WHERE labelname=@labelname",
 
             _ =>
@@ -274,10 +274,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 @"UPDATE tblLabels SET ParentLabel = @parentid WHERE label_id=@labelid",
 
             _ =>
@@ -292,10 +292,10 @@ public static class LabelViewSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 @"select distinct tblartist_x_detail.artist_id
                     from
                     tblartist_x_detail

@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Dal.Repositories.Sql;
 /// <summary>
@@ -14,10 +14,10 @@ public static class OptimizeSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
                 "SELECT artist_id FROM tblartists WHERE artist_id NOT IN(SELECT artist_id FROM tblartistrating WHERE user_id= @userid)",
 
@@ -34,10 +34,10 @@ public static class OptimizeSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
 
                 @"
                     SELECT
@@ -57,10 +57,10 @@ public static class OptimizeSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SQLITE_DATABASE or
-            DatabaseTypes.SQL_SERVER_DATABASE or
-            DatabaseTypes.MYSQL_SERVER_DATABASE or
-            DatabaseTypes.POSTGRESQL_DATABASE =>
+            DatabaseTypes.SQLite or
+            DatabaseTypes.SQLServer or
+            DatabaseTypes.MySQL or
+            DatabaseTypes.PostgreSQL =>
                 @"INSERT INTO tblArtistRating (artist_id, rating, user_id) VALUES (@artistid, @rating, @userid)",
 
             _ =>

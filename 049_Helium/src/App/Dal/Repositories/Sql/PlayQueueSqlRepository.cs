@@ -1,6 +1,6 @@
 namespace Helium.App.Dal.Repositories.Sql;
 
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 /// <summary>
 /// The play queue is a tblPlaylists row with System=1, and its items are tblEntries rows.
@@ -16,7 +16,7 @@ public static class PlayQueueSqlRepository
         // Order_ID.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT tblDetail.Detail_ID, tblEntries.Manual FROM tblDetail INNER JOIN tblEntries ON tblDetail.Detail_ID = tblEntries.Detail_ID WHERE (tblEntries.Playlist_ID = @plsid) ORDER BY tblEntries.Order_ID",
             _ => string.Empty
         };
@@ -31,9 +31,9 @@ public static class PlayQueueSqlRepository
         // are returned.
         return database switch
         {
-            DatabaseTypes.MySql =>
+            DatabaseTypes.MySQL =>
                 @"SELECT Playlist_ID FROM tblPlaylists WHERE `System`=1 AND User_ID=@userid",
-            DatabaseTypes.SqlServer or DatabaseTypes.PostgreSql or DatabaseTypes.Access =>
+            DatabaseTypes.SQLServer or DatabaseTypes.PostgreSQL or DatabaseTypes.SQLite =>
                 @"SELECT Playlist_ID FROM tblPlaylists WHERE System=1 AND User_ID=@userid",
             _ => string.Empty
         };
@@ -47,7 +47,7 @@ public static class PlayQueueSqlRepository
         // System is fixed at 1, so the queue is left out of every System=0 playlist list.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"INSERT INTO tblPlaylists (Name, Comment, System, User_Id) VALUES (@name, @comment, 1, @userid)",
             _ => string.Empty
         };
@@ -62,7 +62,7 @@ public static class PlayQueueSqlRepository
         // Only the entries go. The queue's tblPlaylists row stays for reuse.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"DELETE FROM tblEntries WHERE Playlist_ID=@plsid",
             _ => string.Empty
         };
@@ -76,7 +76,7 @@ public static class PlayQueueSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT count(entry_id) FROM tblEntries WHERE playlist_id=@plsid",
             _ => string.Empty
         };
@@ -90,7 +90,7 @@ public static class PlayQueueSqlRepository
         // Queue entries set Manual instead of the Added used by playlist entries.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"INSERT INTO tblEntries (Playlist_ID, Detail_ID, Order_ID, Manual) VALUES (@plsid, @detailid, @orderid, @manual)",
             _ => string.Empty
         };

@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Dal.Repositories.Sql;
 
@@ -20,16 +20,16 @@ public static class PlaylistSqlRepository
         // gets an empty string, not an exception. The same holds for every method here.
         return database switch
         {
-            DatabaseTypes.PostgreSql => 
+            DatabaseTypes.PostgreSQL => 
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared, tblPlaylists.created FROM tblPlaylists LEFT JOIN tblEntries ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE `System`=0 AND User_Id = @userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared",
 
-            DatabaseTypes.SqlServer => 
+            DatabaseTypes.SQLServer => 
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared, tblPlaylists.created FROM tblEntries RIGHT JOIN tblPlaylists ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE System=0 AND User_Id = @userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared, tblPlaylists.created",
 
-            DatabaseTypes.MySql => 
+            DatabaseTypes.MySQL => 
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared, tblPlaylists.created FROM tblEntries RIGHT JOIN tblPlaylists ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE `System`=0 AND User_Id = @userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared",
 
-            DatabaseTypes.Access => 
+            DatabaseTypes.SQLite => 
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared, tblPlaylists.created FROM tblPlaylists LEFT JOIN tblEntries ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE system=0 AND User_Id = @userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared",
 
             _ => string.Empty
@@ -46,16 +46,16 @@ public static class PlaylistSqlRepository
         // each row carries its owner.
         return database switch
         {
-            DatabaseTypes.PostgreSql => 
+            DatabaseTypes.PostgreSQL => 
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id, tblPlaylists.created FROM tblPlaylists LEFT JOIN tblEntries ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE `System`=0 AND Shared=1 AND User_id<>@userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id",
 
-            DatabaseTypes.SqlServer => 
+            DatabaseTypes.SQLServer => 
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id, tblPlaylists.created FROM tblEntries RIGHT JOIN tblPlaylists ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE System=0 AND Shared=1 AND User_id<>@userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id, tblPlaylists.created",
 
-            DatabaseTypes.MySql => 
+            DatabaseTypes.MySQL => 
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id, tblPlaylists.created FROM tblEntries RIGHT JOIN tblPlaylists ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE `System`=0 AND Shared=1 AND User_id<>@userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id",
 
-            DatabaseTypes.Access => 
+            DatabaseTypes.SQLite => 
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id, tblPlaylists.created FROM tblPlaylists LEFT JOIN tblEntries ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE system=0 AND Shared=1 AND User_id<>@userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id",
 
             _ => string.Empty
@@ -71,7 +71,7 @@ public static class PlaylistSqlRepository
         // Folder_parent_id.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT Folder_Id, Folder_Name, Folder_parent_id FROM tblPlaylistFolders WHERE User_Id=@userid",
             _ => string.Empty
         };
@@ -85,7 +85,7 @@ public static class PlaylistSqlRepository
         // Order_ID gives the playlist's play order. Added is returned alongside each track.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT tblEntries.Detail_id, tblEntries.added FROM tblEntries WHERE(tblEntries.Playlist_id = @plsid) ORDER BY tblEntries.Order_ID ",
             _ => string.Empty
         };
@@ -100,7 +100,7 @@ public static class PlaylistSqlRepository
         // Order_ID values 1, 2 and 5 give 5.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT Max(Order_ID) FROM tblEntries WHERE playlist_id=@plsid",
             _ => string.Empty
         };
@@ -114,7 +114,7 @@ public static class PlaylistSqlRepository
         // COUNT over no rows gives 0, so an empty playlist yields 0 rather than NULL.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"select count(entry_id) FROM tblEntries WHERE playlist_id=@plsid",
             _ => string.Empty
         };
@@ -130,7 +130,7 @@ public static class PlaylistSqlRepository
         // playlist and order_id, so two entries given the same value would be removed together.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"INSERT INTO tblEntries (Playlist_Id, Detail_Id, Order_Id, Added) VALUES (@plsid, @detailid, @orderid, @added)",
             _ => string.Empty
         };
@@ -145,7 +145,7 @@ public static class PlaylistSqlRepository
         // @folderid.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"INSERT INTO tblPlaylistFolders (Folder_name, folder_parent_id, User_id) VALUES (@name,@parentid,@userid)",
             _ => string.Empty
         };
@@ -161,9 +161,9 @@ public static class PlaylistSqlRepository
         // by name.
         return database switch
         {
-            DatabaseTypes.Access or DatabaseTypes.SqlServer or DatabaseTypes.PostgreSql =>
+            DatabaseTypes.SQLite or DatabaseTypes.SQLServer or DatabaseTypes.PostgreSQL =>
                 @"SELECT Playlist_ID, Name, Comment, Shared FROM tblPlaylists WHERE (folder_id =@folderid) AND (system=0) and (user_id=@userid) ORDER BY Name",
-            DatabaseTypes.MySql => 
+            DatabaseTypes.MySQL => 
                 @"SELECT Playlist_ID, Name, Comment, Shared FROM tblPlaylists WHERE (folder_id =@folderId) AND (`system`=0) and (user_id=@userid) ORDER BY Name",
             _ => string.Empty
         };
@@ -177,7 +177,7 @@ public static class PlaylistSqlRepository
         // This returns only the caller's smart playlists in the folder, sorted by name.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT SMP_ID, Name, Comment, Shared FROM tblSmps WHERE (folder_id =@folderid) and (user_id=@userid) ORDER BY Name",
             _ => string.Empty
         };
@@ -192,7 +192,7 @@ public static class PlaylistSqlRepository
         // @folderid return the root folders.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT folder_id, folder_name FROM tblPlaylistFolders WHERE(folder_parent_id = @folderid OR (@folderid IS NULL AND folder_parent_id IS NULL))ORDER BY folder_name",
             _ => string.Empty
         };
@@ -206,7 +206,7 @@ public static class PlaylistSqlRepository
         // This has a plain equality, so a null @folderid matches no rows here.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT folder_id, folder_name FROM tblSmpFolders WHERE folder_parent_id=@folderid ORDER BY folder_name",
             _ => string.Empty
         };
@@ -221,7 +221,7 @@ public static class PlaylistSqlRepository
         // ClearPlaylist or DeleteEntriesFromPlaylist.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"DELETE FROM tblPlaylists WHERE playlist_id=@plsid",
             _ => string.Empty
         };
@@ -236,7 +236,7 @@ public static class PlaylistSqlRepository
         // are not changed by this statement.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"DELETE FROM tblPlaylistFolders WHERE folder_id=@folderid",
             _ => string.Empty
         };
@@ -249,7 +249,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"UPDATE tblPlaylistFolders SET Folder_Name = @name WHERE folder_id=@folderid",
             _ => string.Empty
         };
@@ -264,7 +264,7 @@ public static class PlaylistSqlRepository
         // filter is applied.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT Name 
                   FROM tblPlaylists 
                   WHERE (folder_id = @folderid OR (@folderid IS NULL AND folder_id IS NULL))",
@@ -279,7 +279,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"UPDATE tblPlaylists SET Name = @name WHERE Playlist_Id=@plsid",
             _ => string.Empty
         };
@@ -294,7 +294,7 @@ public static class PlaylistSqlRepository
         // order_id is deleted. The rest are not renumbered: removing 2 from 1, 2, 3 leaves 1, 3.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"DELETE FROM tblEntries WHERE playlist_id=@plsid AND order_id=@orderid",
             _ => string.Empty
         };
@@ -308,7 +308,7 @@ public static class PlaylistSqlRepository
         // All entries go, but the tblPlaylists row stays, so the playlist remains and is empty.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"DELETE FROM tblEntries WHERE playlist_id=@plsid",
             _ => string.Empty
         };
@@ -324,7 +324,7 @@ public static class PlaylistSqlRepository
         // treat as the root.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"UPDATE tblPlaylists SET Folder_id = @folderid WHERE playlist_id=@plsid",
             _ => string.Empty
         };
@@ -337,7 +337,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT SMP_Id, Name, Folder_Id, shared FROM tblSmps WHERE User_Id=@userid OR shared IS NOT NULL",
             _ => string.Empty
 
@@ -353,7 +353,7 @@ public static class PlaylistSqlRepository
         // Folder_parent_id.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT Folder_Id, Folder_Name, Folder_parent_id FROM tblSmpFolders WHERE User_Id=@userid",
             _ => string.Empty
         };
@@ -367,7 +367,7 @@ public static class PlaylistSqlRepository
         // Definition is stored exactly as bound in @data.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"INSERT INTO tblSmps (Name, Definition, Folder_Id, User_id) VALUES (@name, @data, @folderid, @userid)",
             _ => string.Empty
         };
@@ -381,7 +381,7 @@ public static class PlaylistSqlRepository
         // Only Definition is replaced. Name, folder and sharing stay as they were.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"UPDATE tblSmps SET Definition = @data WHERE smp_id=@plsid",
             _ => string.Empty
         };
@@ -394,7 +394,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT Definition FROM tblSmps WHERE Smp_id=@plsid",
             _ => string.Empty
         };
@@ -409,7 +409,7 @@ public static class PlaylistSqlRepository
         // folders.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT folder_name FROM tblSmpFolders 
               WHERE(folder_parent_id = @folderid OR (@folderid IS NULL AND folder_parent_id IS NULL))",
             _ => string.Empty
@@ -425,7 +425,7 @@ public static class PlaylistSqlRepository
         // SmartPlaylistFolderNamesInFolder.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"INSERT INTO tblSmpFolders (Folder_name, folder_parent_id, User_id) VALUES (@name,@parentid,@userid)",
             _ => string.Empty
         };
@@ -438,7 +438,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"DELETE FROM tblSmps WHERE smp_id=@plsid",
             _ => string.Empty
         };
@@ -452,7 +452,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"DELETE FROM tblSmps WHERE smp_id=@plsid",
             _ => string.Empty
         };
@@ -466,7 +466,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"UPDATE tblSmpFolders SET Folder_Name = @name WHERE folder_id=@folderid",
             _ => string.Empty
         };
@@ -479,7 +479,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT name FROM tblSmps 
                   WHERE(folder_parent_id = @folderid OR (@folderid IS NULL AND folder_parent_id IS NULL))",
             _ => string.Empty
@@ -494,7 +494,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"UPDATE tblSmps SET Name = @name WHERE smp_Id=@plsid",
             _ => string.Empty
         };
@@ -508,7 +508,7 @@ public static class PlaylistSqlRepository
         // This is the same statement text as SmartPlaylistById.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT Definition FROM tblSmps WHERE Smp_id=@plsid",
             _ => string.Empty
         };
@@ -522,7 +522,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT Name FROM tblSmps WHERE smp_id=@plsid",
             _ => string.Empty
         };
@@ -536,7 +536,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"UPDATE tblSmps SET Folder_id = @folderid WHERE smp_id=@plsid",
             _ => string.Empty
         };
@@ -552,7 +552,7 @@ public static class PlaylistSqlRepository
         // come back.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT playlist_id FROM tblPlaylists WHERE Name=@name AND folder_id=@folderid",
             _ => string.Empty
         };
@@ -565,7 +565,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT detail_id FROM tblEntries WHERE playlist_id=@plsid ORDER BY Order_ID",
             _ => string.Empty
         };
@@ -579,7 +579,7 @@ public static class PlaylistSqlRepository
         // This is the same statement as ClearPlaylist and leaves the playlist row in place.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"DELETE FROM tblEntries WHERE playlist_id=@plsid",
             _ => string.Empty
         };
@@ -594,7 +594,7 @@ public static class PlaylistSqlRepository
         // There is no System filter, so play queues holding the track are included.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"select distinct tblPlaylists.Playlist_id, tblPlaylists.Name from tblPlaylists inner join tblEntries on tblEntries.Playlist_id = tblPlaylists.Playlist_id inner join tblDetail on tblDetail.detail_id = tblentries.detail_id where tblDetail.detail_id = @detailid order by tblplaylists.name",
             _ => string.Empty
         };
@@ -609,9 +609,9 @@ public static class PlaylistSqlRepository
         // is read as a column name.
         return database switch
         {
-            DatabaseTypes.MySql =>
+            DatabaseTypes.MySQL =>
                 @"select distinct tblPlaylists.Playlist_id, tblPlaylists.Name from tblPlaylists inner join tblEntries on tblEntries.Playlist_id = tblPlaylists.Playlist_id inner join tblDetail on tblDetail.detail_id = tblentries.detail_id where tblDetail.detail_id = @detailid and tblPlaylists.`System` = 0 order by tblplaylists.name",
-            DatabaseTypes.SqlServer or DatabaseTypes.PostgreSql or DatabaseTypes.Access =>
+            DatabaseTypes.SQLServer or DatabaseTypes.PostgreSQL or DatabaseTypes.SQLite =>
                 @"select distinct tblPlaylists.Playlist_id, tblPlaylists.Name from tblPlaylists inner join tblEntries on tblEntries.Playlist_id = tblPlaylists.Playlist_id inner join tblDetail on tblDetail.detail_id = tblentries.detail_id where tblDetail.detail_id = @detailid and tblPlaylists.System = 0 order by tblplaylists.name",
             _ => string.Empty
         };
@@ -626,7 +626,7 @@ public static class PlaylistSqlRepository
         // by it.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT detail_id, order_id FROM tblEntries WHERE playlist_id=@plsid ORDER BY order_id",
             _ => string.Empty
         };
@@ -641,7 +641,7 @@ public static class PlaylistSqlRepository
         // counts entry_id.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT count(detail_id) FROM tblEntries WHERE playlist_id=@plsid",
             _ => string.Empty
         };
@@ -654,7 +654,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT Folder_Name FROM tblPlaylistFolders WHERE folder_id=@folderid",
             _ => string.Empty
         };
@@ -667,7 +667,7 @@ public static class PlaylistSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT Folder_Name FROM tblSmpFolders WHERE folder_id=@folderid",
             _ => string.Empty
         };
@@ -682,7 +682,7 @@ public static class PlaylistSqlRepository
         // Only the locked flag changes. Entries are untouched.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"UPDATE tblPlaylists SET locked=@locked WHERE playlist_id=@plsid",
             _ => string.Empty
         };
@@ -697,7 +697,7 @@ public static class PlaylistSqlRepository
         // while Shared=1.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"UPDATE tblPlaylists SET shared=@shared WHERE playlist_id=@plsid",
             _ => string.Empty
         };
@@ -712,7 +712,7 @@ public static class PlaylistSqlRepository
         // the inner join.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"select tbldetail.detail_id, tbldetail.tkey, tbldetail.bpm from tbldetail inner join tblentries on tblentries.detail_id = tbldetail.detail_id where tblentries.playlist_id = @plsid order by tblentries.order_id ",
             _ => string.Empty
         };
@@ -726,7 +726,7 @@ public static class PlaylistSqlRepository
         // A NULL folder_id means the playlist sits at the root.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT folder_id FROM tblplaylists WHERE playlist_id=@plsid",
             _ => string.Empty
         };
@@ -742,11 +742,11 @@ public static class PlaylistSqlRepository
         // returns no row. An existing playlist with no entries still comes back with cnt 0.
         return database switch
         {
-            DatabaseTypes.PostgreSql =>
+            DatabaseTypes.PostgreSQL =>
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared FROM tblPlaylists LEFT JOIN tblEntries ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE `System`=0 AND User_Id = @userid AND tblplaylists.playlist_id = @plsid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared",
-            DatabaseTypes.MySql =>
+            DatabaseTypes.MySQL =>
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared FROM tblEntries RIGHT JOIN tblPlaylists ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE `System`=0 AND User_Id = @userid AND tblplaylists.playlist_id = @plsid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared",
-            DatabaseTypes.SqlServer or DatabaseTypes.Access =>
+            DatabaseTypes.SQLServer or DatabaseTypes.SQLite =>
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared FROM tblEntries RIGHT JOIN tblPlaylists ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE System=0 AND User_Id = @userid AND tblplaylists.playlist_id = @plsid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared",
             _ => string.Empty
         };
@@ -761,7 +761,7 @@ public static class PlaylistSqlRepository
         // DISTINCT returns each key once. Tracks with no tkey collapse into a single NULL row.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"select distinct tbldetail.tkey from tbldetail inner join tblentries on tblentries.Detail_ID = tbldetail.Detail_ID where tblentries.Playlist_ID = @plsid",
             _ => string.Empty
         };
@@ -776,7 +776,7 @@ public static class PlaylistSqlRepository
         // a parameter by that name.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"UPDATE tblSmps SET shared=@shared WHERE smp_id=@playlistid",
             _ => string.Empty
         };
@@ -791,7 +791,7 @@ public static class PlaylistSqlRepository
         // returned.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT playlist_id, detail_id FROM tblentries",
             _ => string.Empty
         };
@@ -806,7 +806,7 @@ public static class PlaylistSqlRepository
         // GetAllPlaylistDetailIds would still return.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT tblplaylists.Playlist_ID, tblentries.detail_id FROM tblentries INNER JOIN tblplaylists ON tblentries.playlist_id = tblplaylists.Playlist_ID;",
             _ => string.Empty
         };
@@ -822,9 +822,9 @@ public static class PlaylistSqlRepository
         // System=0 lists. MySql needs the backticks around System.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.SQLite =>
                 @"INSERT INTO tblPlaylists (Name, System, User_Id, folder_id, Shared, created) VALUES (@name, 0, @userid, @folderid, @shared, @created)",
-            DatabaseTypes.MySql =>
+            DatabaseTypes.MySQL =>
                 @"INSERT INTO tblPlaylists (Name, `System`, User_Id, folder_id, Shared, created) VALUES (@name, 0, @userid, @folderid, @shared, @created)",
             _ => string.Empty
         };
@@ -840,7 +840,7 @@ public static class PlaylistSqlRepository
         // every matching id.
         return database switch
         {
-            DatabaseTypes.PostgreSql or DatabaseTypes.SqlServer or DatabaseTypes.MySql or DatabaseTypes.Access =>
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT Playlist_Id FROM tblPlaylists WHERE Name=@name",
             _ => string.Empty
         };

@@ -1,6 +1,6 @@
 using System.Text;
 using Helium.App.Dal.Repositories.Sql;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Dal.Repositories.Sql;
 public static class StatisticsSqlRepository
@@ -14,16 +14,16 @@ public static class StatisticsSqlRepository
         // callers can read results the same way.
         return database switch
         {
-            DatabaseTypes.SqlServer => "SELECT TOP (@maxv) Count(tblGenres.Genre_ID) as cnt, tblGenres.GenreName " +
+            DatabaseTypes.SQLServer => "SELECT TOP (@maxv) Count(tblGenres.Genre_ID) as cnt, tblGenres.GenreName " +
                 "FROM tblgenres " +
                 "INNER JOIN tblgenre_x_detail ON tblgenre_x_detail.genre_id=tblgenres.genre_id " +
                 "INNER JOIN tbldetail ON tbldetail.detail_id=tblgenre_x_detail.detail_id " +
                 "INNER JOIN tblhistory ON tblhistory.detail_id=tbldetail.detail_id " +
                 "WHERE (tblGenres.GenreName <> '') AND (tblHistory.User_id = @userid)" +
                 " GROUP BY tblGenres.GenreName ORDER BY cnt DESC",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT Count(tblGenres.Genre_ID) as cnt, tblGenres.GenreName " +
                 "FROM tblgenres " +
                 "INNER JOIN tblgenre_x_detail ON tblgenre_x_detail.genre_id=tblgenres.genre_id " +
@@ -44,7 +44,7 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer =>
+            DatabaseTypes.SQLServer =>
                 "SELECT TOP (@maxv) Count(tblArtists.Artist_ID) as cnt, tblArtists.ArtistName "
                 + "FROM tblartists "
                 + "INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id=tblartists.artist_id "
@@ -52,9 +52,9 @@ public static class StatisticsSqlRepository
                 + "INNER JOIN tblhistory ON tblhistory.detail_id=tbldetail.detail_id "
                 + "WHERE (tblHistory.User_id = @userid) AND (tblArtists.ArtistName <> 'Various Artists') "
                 + "GROUP BY tblArtists.ArtistName ORDER BY cnt DESC",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT Count(tblArtists.Artist_ID) as cnt, tblArtists.ArtistName "
                     + "FROM tblartists "
                     + "INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id=tblartists.artist_id "
@@ -73,16 +73,16 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer =>
+            DatabaseTypes.SQLServer =>
     "SELECT TOP (@maxv) count(tblDetail.detail_id) cnt, tblDetail.relyear "
     + "FROM tbldetail "
     + "INNER JOIN tblhistory ON tblhistory.detail_id=tbldetail.detail_id "
     + "WHERE (tblDetail.relyear > 0) AND (tblHistory.User_id = @userid) "
     + "GROUP BY tblDetail.relyear "
     + "ORDER BY cnt DESC",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT count(tblDetail.detail_id) cnt, tblDetail.relyear "
                     + "FROM tbldetail "
                     + "INNER JOIN tblhistory ON tblhistory.detail_id=tbldetail.detail_id "
@@ -100,14 +100,14 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer => "SELECT TOP (@maxv) COUNT(tblDetail.Detail_ID) as cnt, tblGenres.GenreName " +
+            DatabaseTypes.SQLServer => "SELECT TOP (@maxv) COUNT(tblDetail.Detail_ID) as cnt, tblGenres.GenreName " +
                 "FROM tblgenres " +
             "INNER JOIN tblgenre_x_detail ON tblgenre_x_detail.genre_id=tblgenres.genre_id " +
             "INNER JOIN tbldetail ON tbldetail.detail_id=tblgenre_x_detail.detail_id " +
                 "WHERE tblGenres.GenreName <> '' GROUP BY tblGenres.GenreName ORDER BY cnt DESC",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT COUNT(tblDetail.Detail_ID) as cnt, tblGenres.GenreName FROM tblgenres " +
                     "INNER JOIN tblgenre_x_detail ON tblgenre_x_detail.genre_id=tblgenres.genre_id " +
                     "INNER JOIN tbldetail ON tbldetail.detail_id=tblgenre_x_detail.detail_id " +
@@ -123,13 +123,13 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer => "SELECT TOP (@maxv) Count(tblArtist_x_Detail.Detail_ID) as cnt, tblArtists.ArtistName FROM tblartists " +
+            DatabaseTypes.SQLServer => "SELECT TOP (@maxv) Count(tblArtist_x_Detail.Detail_ID) as cnt, tblArtists.ArtistName FROM tblartists " +
                 "INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id=tblartists.artist_id " +
                 "INNER JOIN tbldetail ON tbldetail.detail_id=tblartist_x_detail.detail_id " +
                 "WHERE (tblArtists.ArtistName <> '') AND (tblArtists.ArtistName <> 'Various Artists') GROUP BY tblArtists.ArtistName ORDER BY cnt DESC",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT Count(tblArtist_x_Detail.Detail_ID) as cnt, tblArtists.ArtistName FROM tblartists " +
                     "INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id=tblartists.artist_id " +
                     "INNER JOIN tbldetail ON tbldetail.detail_id=tblartist_x_detail.detail_id " +
@@ -145,15 +145,15 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer =>
+            DatabaseTypes.SQLServer =>
     "SELECT TOP (@maxv) Count(tblDetail.Detail_ID) as cnt, tblDetail.relyear FROM tblartists " +
     "INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id=tblartists.artist_id " +
     "INNER JOIN tbldetail ON tbldetail.detail_id=tblartist_x_detail.detail_id " +
     "WHERE tblDetail.relyear > 0 GROUP BY tblDetail.relyear ORDER BY cnt DESC",
 
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT Count(tblDetail.Detail_ID) as cnt, tblDetail.relyear " +
                     "FROM tblartists " +
                     "INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id=tblartists.artist_id " +
@@ -170,16 +170,16 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer =>
+            DatabaseTypes.SQLServer =>
     "SELECT TOP (@maxv) Count(tblartist_x_detail.detail_id) as cnt, tblcountries.country_id, tblcountries.countryname " +
     "FROM tblcountries " +
     "inner join tblartists on tblcountries.country_id = tblartists.country_id " +
     "inner join tblartist_x_detail on tblartists.artist_id = tblartist_x_detail.artist_id " +
     "group by tblcountries.country_id, tblcountries.countryname " +
     "order by cnt desc",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT Count(tblartist_x_detail.detail_id) as cnt, tblcountries.country_id, tblcountries.countryname " +
                     "FROM tblcountries " +
                     "inner join tblartists on tblcountries.country_id = tblartists.country_id " +
@@ -193,10 +193,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT Count(detail_id), playeddate FROM tblHistory where playeddate between @startd and @endd AND user_id=@userid group by playeddate ",
             _ => string.Empty,
         };
@@ -213,9 +213,9 @@ public static class StatisticsSqlRepository
         return database switch
         {
             DatabaseTypes.SQLite => "SELECT strftime('%H',PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory WHERE 1 GROUP BY playinghour ORDER BY playinghour ASC",
-            DatabaseTypes.SqlServer => "select DATEPART(hour, PlayedDate) as ph, count(history_id) from tblHistory group by DATEPART(hour, PlayedDate) order by ph asc ",
-            DatabaseTypes.MySql => "SELECT HOUR(PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory WHERE 1 GROUP BY playinghour ORDER BY playinghour ASC",
-            DatabaseTypes.Postgresql => "SELECT EXTRACT(hour FROM PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory GROUP BY playinghour ORDER BY playinghour ASC",
+            DatabaseTypes.SQLServer => "select DATEPART(hour, PlayedDate) as ph, count(history_id) from tblHistory group by DATEPART(hour, PlayedDate) order by ph asc ",
+            DatabaseTypes.MySQL => "SELECT HOUR(PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory WHERE 1 GROUP BY playinghour ORDER BY playinghour ASC",
+            DatabaseTypes.PostgreSQL => "SELECT EXTRACT(hour FROM PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory GROUP BY playinghour ORDER BY playinghour ASC",
             _ => string.Empty,
         };
     }
@@ -230,9 +230,9 @@ public static class StatisticsSqlRepository
         return database switch
         {
             DatabaseTypes.SQLite => "SELECT strftime('%w', PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory WHERE tblhistory.user_id=@userid GROUP BY playinghour ORDER BY playinghour ASC",
-            DatabaseTypes.SqlServer => "select DATEPART(weekday, PlayedDate) as ph, count(history_id) from tblHistory where tblhistory.user_id=@userid group by DATEPART(weekday, PlayedDate) order by ph asc ",
-            DatabaseTypes.MySql => "SELECT WEEKDAY(PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory WHERE tblhistory.user_id=@userid GROUP BY playinghour ORDER BY playinghour ASC",
-            DatabaseTypes.Postgresql => "SELECT EXTRACT(dow FROM PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory WHERE tblhistory.user_id=@userid GROUP BY playinghour ORDER BY playinghour ASC",
+            DatabaseTypes.SQLServer => "select DATEPART(weekday, PlayedDate) as ph, count(history_id) from tblHistory where tblhistory.user_id=@userid group by DATEPART(weekday, PlayedDate) order by ph asc ",
+            DatabaseTypes.MySQL => "SELECT WEEKDAY(PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory WHERE tblhistory.user_id=@userid GROUP BY playinghour ORDER BY playinghour ASC",
+            DatabaseTypes.PostgreSQL => "SELECT EXTRACT(dow FROM PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory WHERE tblhistory.user_id=@userid GROUP BY playinghour ORDER BY playinghour ASC",
             _ => string.Empty,
         };
     }
@@ -248,9 +248,9 @@ public static class StatisticsSqlRepository
         return database switch
         {
             DatabaseTypes.SQLite => "SELECT strftime('%W',PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory WHERE 1 GROUP BY playinghour ORDER BY playinghour ASC",
-            DatabaseTypes.SqlServer => "select DATEPART(week, PlayedDate) as ph, count(history_id) from tblHistory group by DATEPART(week, PlayedDate) order by ph asc ",
-            DatabaseTypes.MySql => "SELECT WEEKOFYEAR(PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory WHERE 1 GROUP BY playinghour ORDER BY playinghour ASC",
-            DatabaseTypes.Postgresql => "SELECT EXTRACT('week' FROM PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory GROUP BY playinghour ORDER BY playinghour ASC",
+            DatabaseTypes.SQLServer => "select DATEPART(week, PlayedDate) as ph, count(history_id) from tblHistory group by DATEPART(week, PlayedDate) order by ph asc ",
+            DatabaseTypes.MySQL => "SELECT WEEKOFYEAR(PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory WHERE 1 GROUP BY playinghour ORDER BY playinghour ASC",
+            DatabaseTypes.PostgreSQL => "SELECT EXTRACT('week' FROM PlayedDate) AS playinghour, COUNT(History_ID) AS playcount FROM tblhistory GROUP BY playinghour ORDER BY playinghour ASC",
             _ => string.Empty,
         };
     }
@@ -263,10 +263,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT Rating, COUNT(Rating_ID) AS count FROM tblrating WHERE user_id=@userid AND rating > 0 GROUP BY Rating ORDER BY Rating ASC",
             _ => string.Empty,
         };
@@ -278,10 +278,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT Rating, COUNT(AlbumRating_ID) AS count FROM tblalbumrating WHERE user_id=@userid AND rating > 0 GROUP BY Rating ORDER BY Rating ASC",
             _ => string.Empty,
         };
@@ -293,10 +293,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT Rating, COUNT(ArtistRating_ID) AS count FROM tblartistrating WHERE user_id=@userid AND rating > 0 GROUP BY Rating ORDER BY Rating ASC",
             _ => string.Empty,
         };
@@ -333,13 +333,13 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer =>
+            DatabaseTypes.SQLServer =>
     "SELECT TOP (@maxv) COUNT(tblDetail.Detail_ID) as cnt, tblDetail.ItemType " +
     "FROM tbldetail " +
     "WHERE tblDetail.ItemType IS NOT NULL GROUP BY tblDetail.ItemType ORDER BY cnt DESC",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT COUNT(tblDetail.Detail_ID) as cnt, tblDetail.ItemType FROM tbldetail WHERE tblDetail.ItemType IS NOT NULL GROUP BY tblDetail.ItemType ORDER BY cnt DESC LIMIT @maxv",
             _ => string.Empty,
         };
@@ -353,14 +353,14 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer => "SELECT TOP (@maxv) COUNT(tbldetail.Album_ID) as cnt, tbllabels_x_detail.label_id " +
+            DatabaseTypes.SQLServer => "SELECT TOP (@maxv) COUNT(tbldetail.Album_ID) as cnt, tbllabels_x_detail.label_id " +
                 "FROM tbllabels " +
                 "INNER JOIN tbllabels_x_detail ON tbllabels_x_detail.label_id=tbllabels.label_id " +
                 "INNER JOIN tbldetail ON tbldetail.detail_id=tbllabels_x_detail.detail_id " +
                 "WHERE tbllabels_x_detail.label_id <> -1 GROUP BY tbllabels_x_detail.label_id ORDER BY cnt DESC",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT COUNT(tbldetail.Album_ID) as cnt, tbllabels_x_detail.label_id " +
                     "FROM tbllabels " +
                     "INNER JOIN tbllabels_x_detail ON tbllabels_x_detail.label_id=tbllabels.label_id " +
@@ -377,10 +377,10 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer => "SELECT TOP (@maxv) COUNT(tblDetail.Detail_ID) as cnt, tblDetail.ReleaseType FROM tbldetail GROUP BY tblDetail.ReleaseType ORDER BY cnt DESC",
-            DatabaseTypes.MySql
+            DatabaseTypes.SQLServer => "SELECT TOP (@maxv) COUNT(tblDetail.Detail_ID) as cnt, tblDetail.ReleaseType FROM tbldetail GROUP BY tblDetail.ReleaseType ORDER BY cnt DESC",
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT COUNT(tblDetail.Detail_ID) as cnt, tblDetail.ReleaseType FROM tbldetail GROUP BY tblDetail.ReleaseType ORDER BY cnt DESC LIMIT @maxv",
             _ => string.Empty,
         };
@@ -397,10 +397,10 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer => "select count(detail_id), ( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) from tblDetail where itemtype = @itemtype group by ( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) ",
-            DatabaseTypes.MySql
+            DatabaseTypes.SQLServer => "select count(detail_id), ( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) from tblDetail where itemtype = @itemtype group by ( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) ",
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT Count(detail_id), DATE(AddedDate) DateOnly from tblDetail where itemtype = @itemtype group by DateOnly",
             _ => string.Empty,
         };
@@ -413,10 +413,10 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer => "select count(detail_id), ( ltrim(str(DATEPART(year, PlayedDate))) + '-' + REPLACE(str(DATEPART(month, PlayedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, PlayedDate), 2), space(1), '0') ) from tblHistory where user_id = @userid group by ( ltrim(str(DATEPART(year, PlayedDate))) + '-' + REPLACE(str(DATEPART(month, PlayedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, PlayedDate), 2), space(1), '0') ) ",
-            DatabaseTypes.MySql
+            DatabaseTypes.SQLServer => "select count(detail_id), ( ltrim(str(DATEPART(year, PlayedDate))) + '-' + REPLACE(str(DATEPART(month, PlayedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, PlayedDate), 2), space(1), '0') ) from tblHistory where user_id = @userid group by ( ltrim(str(DATEPART(year, PlayedDate))) + '-' + REPLACE(str(DATEPART(month, PlayedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, PlayedDate), 2), space(1), '0') ) ",
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql => "SELECT Count(detail_id), DATE(PlayedDate) DateOnly from tblHistory where user_id = @userid group by DateOnly",
+                or DatabaseTypes.PostgreSQL => "SELECT Count(detail_id), DATE(PlayedDate) DateOnly from tblHistory where user_id = @userid group by DateOnly",
             _ => string.Empty,
         };
     }
@@ -428,10 +428,10 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer => "select count(detail_id), ( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) from tblDetail where AddedDate is not null group by ( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) ",
-            DatabaseTypes.MySql
+            DatabaseTypes.SQLServer => "select count(detail_id), ( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) from tblDetail where AddedDate is not null group by ( ltrim(str(DATEPART(year, AddedDate))) + '-' + REPLACE(str(DATEPART(month, AddedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, AddedDate), 2), space(1), '0') ) ",
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql => "SELECT Count(detail_id), DATE(AddedDate) DateOnly from tblDetail where addeddate is not null group by Date(AddedDate)",
+                or DatabaseTypes.PostgreSQL => "SELECT Count(detail_id), DATE(AddedDate) DateOnly from tblDetail where addeddate is not null group by Date(AddedDate)",
             _ => string.Empty,
         };
     }
@@ -439,10 +439,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT detail_id, playeddate FROM tblHistory WHERE (playeddate >= @startd) AND (playeddate < @endd) AND (user_id=@userid) ORDER BY playeddate",
             _ => string.Empty,
         };
@@ -456,10 +456,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT count(tblDetail.detail_id)",
             _ => string.Empty,
         };
@@ -472,10 +472,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT DISTINCT tblAlbums.Album_ID",
             _ => string.Empty,
         };
@@ -488,10 +488,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT DISTINCT artist_id FROM tblArtists",
             _ => string.Empty,
         };
@@ -503,10 +503,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT DISTINCT tblLabels.label_id",
             _ => string.Empty,
         };
@@ -518,10 +518,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT DISTINCT tblGenres.genre_id",
             _ => string.Empty,
         };
@@ -534,10 +534,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT SUM(tblDetail.songlength)",
             _ => string.Empty,
         };
@@ -546,10 +546,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT count(Detail_Id) as cnt FROM tblHistory WHERE (playeddate >= @startd) AND (playeddate < @endd) AND (user_id=@userid)",
             _ => string.Empty,
         };
@@ -561,10 +561,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT count(tblHistory.Detail_ID) AS PlayedCount FROM tblHistory WHERE tblHistory.User_ID=@userid",
             _ => string.Empty,
         };
@@ -576,10 +576,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT Count(detail_id) FROM tblHistory WHERE user_id=@userid",
             _ => string.Empty,
         };
@@ -591,10 +591,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT Count(genre_id) FROM tblGenres",
             _ => string.Empty,
         };
@@ -606,10 +606,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT Count(artist_id) FROM tblArtists",
             _ => string.Empty,
         };
@@ -622,10 +622,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT DISTINCT releaseyear FROM tblAlbums",
             _ => string.Empty,
         };
@@ -637,10 +637,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "SELECT COUNT(tblDetail.detail_id) FROM tbldetail",
             _ => string.Empty,
         };
@@ -652,10 +652,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql =>
+            or DatabaseTypes.PostgreSQL =>
                 "select min(playeddate) from tblhistory where user_id = @userid",
             _ => string.Empty,
         };
@@ -668,16 +668,16 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer => "SELECT TOP (@maxv) count(tblGenre_x_Detail.detail_id) as cnt, tblGenres.genreName " +
+            DatabaseTypes.SQLServer => "SELECT TOP (@maxv) count(tblGenre_x_Detail.detail_id) as cnt, tblGenres.genreName " +
                 "FROM tblgenres " +
                 "INNER JOIN tblgenre_x_detail ON tblgenre_x_detail.genre_id=tblgenres.genre_id " +
                 "INNER JOIN tbldetail ON tbldetail.detail_id=tblgenre_x_detail.detail_id " +
                 "WHERE tblGenres.genreName<> '' " +
                 "GROUP BY tblGenres.genrename " +
                 "ORDER BY cnt desc, tblGenres.genreName",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT count(tblGenre_x_Detail.detail_id) as cnt, tblGenres.genreName " +
                     "FROM tblgenres " +
                     "INNER JOIN tblgenre_x_detail ON tblgenre_x_detail.genre_id=tblgenres.genre_id " +
@@ -696,15 +696,15 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer => "SELECT TOP (@maxv) count(tblArtists.Artist_id) as cnt, tblArtists.ArtistName, tblartists.artist_id " +
+            DatabaseTypes.SQLServer => "SELECT TOP (@maxv) count(tblArtists.Artist_id) as cnt, tblArtists.ArtistName, tblartists.artist_id " +
                 "FROM tblartists " +
                 "INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id=tblartists.artist_id " +
                 "INNER JOIN tbldetail ON tbldetail.detail_id=tblartist_x_detail.detail_id " +
                 "WHERE tblartists.artistname<> '' and tblartists.artistname<> 'various artists' " +
                 "GROUP BY tblArtists.artistName, tblartists.artist_id ORDER BY cnt desc, tblartists.artistname",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT count(tblArtists.Artist_id) as cnt, tblArtists.ArtistName, tblartists.artist_id FROM tblartists " +
                     "INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id=tblartists.artist_id " +
                     "INNER JOIN tbldetail ON tbldetail.detail_id=tblartist_x_detail.detail_id " +
@@ -722,14 +722,14 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer =>
+            DatabaseTypes.SQLServer =>
     "SELECT TOP (@maxv) count(tblDetail.Relyear) as cnt, tblDetail.Relyear " +
     "FROM tbldetail " +
     "WHERE (tblDetail.Relyear > 0) GROUP BY tblDetail.Relyear " +
     "ORDER BY cnt DESC, tblDetail.Relyear",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT count(tblDetail.Relyear) as cnt, tblDetail.Relyear " +
                     "FROM tbldetail " +
                     "WHERE (tblDetail.Relyear > 0) GROUP BY tblDetail.Relyear " +
@@ -745,15 +745,15 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer => "SELECT TOP (@maxv) count(tblLabels.Label_Id) as cnt, tblLabels.LabelName " +
+            DatabaseTypes.SQLServer => "SELECT TOP (@maxv) count(tblLabels.Label_Id) as cnt, tblLabels.LabelName " +
                 "FROM tbllabels " +
                 "INNER JOIN tbllabels_x_detail ON tbllabels_x_detail.label_id=tbllabels.label_id " +
                 "INNER JOIN tbldetail ON tbldetail.detail_id=tbllabels_x_detail.detail_id " +
                 "WHERE (tblLabels.LabelName <> '') " +
                 "GROUP BY tblLabels.LabelName ORDER BY cnt DESC, tblLabels.LabelName",
-            DatabaseTypes.MySql or
+            DatabaseTypes.MySQL or
             DatabaseTypes.SQLite or
-            DatabaseTypes.Postgresql
+            DatabaseTypes.PostgreSQL
             => "SELECT count(tblLabels.Label_Id) as cnt, tblLabels.LabelName " +
                 "FROM tbllabels " +
                 "INNER JOIN tbllabels_x_detail ON tbllabels_x_detail.label_id=tbllabels.label_id " +
@@ -771,16 +771,16 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer =>
+            DatabaseTypes.SQLServer =>
     "SELECT TOP (@maxv) count(tblartist_x_detail.detail_id) as cnt, tblcountries.country_id, tblcountries.countryname " +
     "from tblcountries " +
     "inner join tblartists on tblcountries.country_id = tblartists.country_id " +
     "inner join tblartist_x_detail on tblartists.artist_id = tblartist_x_detail.artist_id " +
     "group by tblcountries.country_id, tblcountries.countryname " +
     "order by cnt desc, tblcountries.countryname",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "select count(tblartist_x_detail.detail_id) as cnt, tblcountries.country_id, tblcountries.countryname " +
                     "from tblcountries " +
                     "inner join tblartists on tblcountries.country_id = tblartists.country_id " +
@@ -797,7 +797,7 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer =>
+            DatabaseTypes.SQLServer =>
                 "SELECT TOP (@maxv) Count(tblGenres.Genre_ID) as cnt, tblGenres.GenreName " +
                 "FROM tblgenres " +
                 "INNER JOIN tblgenre_x_detail ON tblgenre_x_detail.genre_id=tblgenres.genre_id " +
@@ -805,9 +805,9 @@ public static class StatisticsSqlRepository
                 "INNER JOIN tblhistory ON tblhistory.detail_id=tbldetail.detail_id " +
                 "WHERE (tblGenres.GenreName <> '') AND (tblHistory.User_id = @userid) " +
                 "GROUP BY tblGenres.GenreName ORDER BY cnt DESC",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT Count(tblGenres.Genre_ID) as cnt, tblGenres.GenreName " +
                     "FROM tblgenres " +
                     "INNER JOIN tblgenre_x_detail ON tblgenre_x_detail.genre_id=tblgenres.genre_id " +
@@ -827,7 +827,7 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer =>
+            DatabaseTypes.SQLServer =>
                 "SELECT TOP (@maxv) Count(tblArtists.Artist_ID) as cnt, tblArtists.ArtistName, tblArtists.Artist_Id "
                 + "FROM tblartists "
                 + "INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id=tblartists.artist_id "
@@ -835,9 +835,9 @@ public static class StatisticsSqlRepository
                 + "INNER JOIN tblhistory ON tblhistory.detail_id=tbldetail.detail_id "
                 + "WHERE (tblHistory.User_id = @userid) "
                 + "GROUP BY tblArtists.ArtistName, tblArtists.Artist_Id ORDER BY cnt DESC",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT Count(tblArtists.Artist_ID) as cnt, tblArtists.ArtistName, tblArtists.Artist_Id "
                     + "FROM tblartists "
                     + "INNER JOIN tblartist_x_detail ON tblartist_x_detail.artist_id=tblartists.artist_id "
@@ -856,16 +856,16 @@ public static class StatisticsSqlRepository
     {
         return dbType switch
         {
-            DatabaseTypes.SqlServer =>
+            DatabaseTypes.SQLServer =>
     "SELECT TOP (@maxv) count(tblDetail.detail_id) cnt, tblDetail.relyear "
     + "FROM tbldetail "
     + "INNER JOIN tblhistory ON tblhistory.detail_id=tbldetail.detail_id "
     + "WHERE (tblDetail.relyear > 0) AND (tblHistory.User_id = @userid) "
     + "GROUP BY tblDetail.relyear "
     + "ORDER BY cnt DESC",
-            DatabaseTypes.MySql
+            DatabaseTypes.MySQL
                 or DatabaseTypes.SQLite
-                or DatabaseTypes.Postgresql =>
+                or DatabaseTypes.PostgreSQL =>
                     "SELECT count(tblDetail.detail_id) cnt, tblDetail.relyear "
                     + "FROM tbldetail "
                     + "INNER JOIN tblhistory ON tblhistory.detail_id=tbldetail.detail_id "
@@ -880,10 +880,10 @@ public static class StatisticsSqlRepository
     {
         return database switch
         {
-            DatabaseTypes.SqlServer
-            or DatabaseTypes.MySql
+            DatabaseTypes.SQLServer
+            or DatabaseTypes.MySQL
             or DatabaseTypes.SQLite
-            or DatabaseTypes.Postgresql => "select count(history_id) from tblHistory where playeddate >= @startd and playeddate <= @endd and user_id = @userid",
+            or DatabaseTypes.PostgreSQL => "select count(history_id) from tblHistory where playeddate >= @startd and playeddate <= @endd and user_id = @userid",
             _ => string.Empty
         };
     }

@@ -1,5 +1,4 @@
-using Helium.Dal.Core.DatabaseDrivers;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Dal.Repositories.Sql;
 
@@ -19,7 +19,7 @@ public static class YearViewSqlRepository
     public static string CountArtistsForYear(DatabaseTypes database)
         => database switch
         {
-            DatabaseTypes.MSSQL or DatabaseTypes.MySQL or DatabaseTypes.Postgres or DatabaseTypes.SQLite =>
+            DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL or DatabaseTypes.SQLite =>
                 "SELECT COUNT(DISTINCT a.Artist_ID) FROM tblDetail d JOIN tblArtist_x_Detail ad ON ad.Detail_Id = d.Detail_ID JOIN tblArtists a ON a.Artist_ID = ad.Artist_ID WHERE (d.RelYear = @year OR d.RecYear = @year)",
             _ => string.Empty
         };
@@ -30,7 +30,7 @@ public static class YearViewSqlRepository
     public static string CountGenresForYear(DatabaseTypes database)
         => database switch
         {
-            DatabaseTypes.MSSQL or DatabaseTypes.MySQL or DatabaseTypes.Postgres or DatabaseTypes.SQLite =>
+            DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL or DatabaseTypes.SQLite =>
                 "SELECT COUNT(DISTINCT g.Genre_Id) FROM tblDetail d JOIN tblGenre_x_Detail gd ON gd.Detail_Id = d.Detail_ID JOIN tblGenres g ON g.Genre_Id = gd.Genre_id WHERE (d.RelYear = @year OR d.RecYear = @year)",
             _ => string.Empty
         };
@@ -41,7 +41,7 @@ public static class YearViewSqlRepository
     public static string CountLabelsForYear(DatabaseTypes database)
         => database switch
         {
-            DatabaseTypes.MSSQL or DatabaseTypes.MySQL or DatabaseTypes.Postgres or DatabaseTypes.SQLite =>
+            DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL or DatabaseTypes.SQLite =>
                 "SELECT COUNT(DISTINCT l.Label_ID) FROM tblDetail d JOIN tblLabels_x_Detail ld ON ld.Detail_Id = d.Detail_ID JOIN tblLabels l ON l.Label_ID = ld.Label_ID WHERE (d.RelYear = @year OR d.RecYear = @year)",
             _ => string.Empty
         };
@@ -52,8 +52,8 @@ public static class YearViewSqlRepository
     public static string GetTopArtistsForYear(DatabaseTypes database)
         => database switch
         {
-            DatabaseTypes.MSSQL => "SELECT TOP (@topn) a.Artist_ID, a.ArtistName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblArtist_x_Detail ad ON ad.Detail_Id = d.Detail_ID JOIN tblArtists a ON a.Artist_ID = ad.Artist_ID WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY a.Artist_ID, a.ArtistName ORDER BY TrackCount DESC",
-            DatabaseTypes.MySQL or DatabaseTypes.Postgres or DatabaseTypes.SQLite => "SELECT a.Artist_ID, a.ArtistName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblArtist_x_Detail ad ON ad.Detail_Id = d.Detail_ID JOIN tblArtists a ON a.Artist_ID = ad.Artist_ID WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY a.Artist_ID, a.ArtistName ORDER BY TrackCount DESC LIMIT @topn",
+            DatabaseTypes.SQLServer => "SELECT TOP (@topn) a.Artist_ID, a.ArtistName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblArtist_x_Detail ad ON ad.Detail_Id = d.Detail_ID JOIN tblArtists a ON a.Artist_ID = ad.Artist_ID WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY a.Artist_ID, a.ArtistName ORDER BY TrackCount DESC",
+            DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL or DatabaseTypes.SQLite => "SELECT a.Artist_ID, a.ArtistName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblArtist_x_Detail ad ON ad.Detail_Id = d.Detail_ID JOIN tblArtists a ON a.Artist_ID = ad.Artist_ID WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY a.Artist_ID, a.ArtistName ORDER BY TrackCount DESC LIMIT @topn",
             _ => string.Empty
         };
 
@@ -63,8 +63,8 @@ public static class YearViewSqlRepository
     public static string GetTopGenresForYear(DatabaseTypes database)
         => database switch
         {
-            DatabaseTypes.MSSQL => "SELECT TOP (@topn) g.Genre_Id, g.GenreName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblGenre_x_Detail gd ON gd.Detail_Id = d.Detail_ID JOIN tblGenres g ON g.Genre_Id = gd.Genre_id WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY g.Genre_Id, g.GenreName ORDER BY TrackCount DESC",
-            DatabaseTypes.MySQL or DatabaseTypes.Postgres or DatabaseTypes.SQLite => "SELECT g.Genre_Id, g.GenreName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblGenre_x_Detail gd ON gd.Detail_Id = d.Detail_ID JOIN tblGenres g ON g.Genre_Id = gd.Genre_id WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY g.Genre_Id, g.GenreName ORDER BY TrackCount DESC LIMIT @topn",
+            DatabaseTypes.SQLServer => "SELECT TOP (@topn) g.Genre_Id, g.GenreName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblGenre_x_Detail gd ON gd.Detail_Id = d.Detail_ID JOIN tblGenres g ON g.Genre_Id = gd.Genre_id WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY g.Genre_Id, g.GenreName ORDER BY TrackCount DESC",
+            DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL or DatabaseTypes.SQLite => "SELECT g.Genre_Id, g.GenreName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblGenre_x_Detail gd ON gd.Detail_Id = d.Detail_ID JOIN tblGenres g ON g.Genre_Id = gd.Genre_id WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY g.Genre_Id, g.GenreName ORDER BY TrackCount DESC LIMIT @topn",
             _ => string.Empty
         };
 
@@ -74,8 +74,8 @@ public static class YearViewSqlRepository
     public static string GetTopLabelsForYear(DatabaseTypes database)
         => database switch
         {
-            DatabaseTypes.MSSQL => "SELECT TOP (@topn) l.Label_ID, l.LabelName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblLabels_x_Detail ld ON ld.Detail_Id = d.Detail_ID JOIN tblLabels l ON l.Label_ID = ld.Label_ID WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY l.Label_ID, l.LabelName ORDER BY TrackCount DESC",
-            DatabaseTypes.MySQL or DatabaseTypes.Postgres or DatabaseTypes.SQLite => "SELECT l.Label_ID, l.LabelName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblLabels_x_Detail ld ON ld.Detail_Id = d.Detail_ID JOIN tblLabels l ON l.Label_ID = ld.Label_ID WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY l.Label_ID, l.LabelName ORDER BY TrackCount DESC LIMIT @topn",
+            DatabaseTypes.SQLServer => "SELECT TOP (@topn) l.Label_ID, l.LabelName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblLabels_x_Detail ld ON ld.Detail_Id = d.Detail_ID JOIN tblLabels l ON l.Label_ID = ld.Label_ID WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY l.Label_ID, l.LabelName ORDER BY TrackCount DESC",
+            DatabaseTypes.MySQL or DatabaseTypes.PostgreSQL or DatabaseTypes.SQLite => "SELECT l.Label_ID, l.LabelName, COUNT(*) AS TrackCount FROM tblDetail d JOIN tblLabels_x_Detail ld ON ld.Detail_Id = d.Detail_ID JOIN tblLabels l ON l.Label_ID = ld.Label_ID WHERE (d.RelYear = @year OR d.RecYear = @year) GROUP BY l.Label_ID, l.LabelName ORDER BY TrackCount DESC LIMIT @topn",
             _ => string.Empty
         };
 }

@@ -1,0 +1,6 @@
+namespace Helium.App.Helpers
+{
+    public class HistoryHolderHelper
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Helium.App.Models.Types.DuplicateFinder
+{
+    public class Album
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Helium.App.Models.Types
+{
+    public class FileTypeTrendItem
+    {
+    }
+}
