@@ -3,6 +3,7 @@ namespace Helium.Dal
     using System.Data.Common;
     using Helium.Abstractions.Types;
     using Helium.Models;
+    using Helium.App.Models;
 
     public static class DbHelpers
     {

@@ -29,7 +29,7 @@ using NLog;
 
 namespace Helium.App.Models;
 
-public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSettings, IWebServiceSettings, Helium.Abstractions.Interfaces.Upnp.IUpnpServiceSettings, ICustomFieldMapper, IExtendedLogging, IApplicationPaths
+public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSettings, IWebServiceSettings, Helium.Abstractions.Interfaces.Upnp.IUpnpServiceSettings, ICustomFieldMapper, IExtendedLogging, IApplicationPaths
 {
     private static readonly Lock _lockObject = new();
 
@@ -2398,7 +2398,7 @@ public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSetti
         {
             if (_heliumUser == null)
             {
-                _heliumUser = new HeliumUser()
+                _heliumUser = new ActiveHeliumUser()
                 {
                     UserId = ActiveUserId,
                     ApplyRatingToAllUsers = ApplyRatingToAllUsers

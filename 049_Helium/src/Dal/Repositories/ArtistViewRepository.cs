@@ -1,3 +1,4 @@
+using Helium.App.Models;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

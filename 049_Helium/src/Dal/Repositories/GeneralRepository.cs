@@ -1,3 +1,4 @@
+using Helium.App.Models;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Interfaces.Models;

@@ -1,3 +1,4 @@
+using Helium.App.Models;
 using FromGenerator;
 using Helium.Abstractions.Interfaces;
 using Helium.App.Models.Types;

@@ -1,3 +1,4 @@
+using Helium.App.Models;
 using Helium.Abstractions.Interfaces;
 using Helium.App.Models.Types;
 using Helium.Dal.Core.Repositories.Base;

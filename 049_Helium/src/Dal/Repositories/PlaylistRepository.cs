@@ -1,5 +1,6 @@
 // ReSharper disable CheckNamespace
 
+using Helium.App.Models;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;

@@ -1,5 +1,6 @@
 #region
 
+using Helium.App.Models;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

@@ -28,6 +28,7 @@ namespace Helium.Dal.Repositories
     using Helium.Dal.Interfaces;
     using Helium.Dal.SQL;
     using Helium.Models;
+    using Helium.App.Models;
     using Helium.Utils;
 
     #endregion

@@ -11,6 +11,7 @@ namespace Helium.App.Dal.Repositories
     using FromGenerator;
     using System.Text;
     using Helium.Models;
+    using Helium.App.Models;
     using System.Data.Common;
 
     /// <summary>

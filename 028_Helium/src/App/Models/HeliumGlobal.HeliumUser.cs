@@ -1,14 +1,16 @@
 using System.Collections.Generic;
 using Streamer.Models.Api;
 
-namespace Helium.App.Models
+namespace Helium.App.Models;
+
+public partial class HeliumGlobal
 {
     /// <summary>
     /// The desktop's active library user as the tag and data code read it (HeliumGlobal.HeliumUser):
     /// its id and whether a rating it sets applies to every user. The desktop has no claims or
     /// linked services.
     /// </summary>
-    public class HeliumUser : IHeliumUser
+    private class ActiveHeliumUser : IHeliumUser
     {
         public int UserId { get; set; }
         public string UserName { get; set; }
