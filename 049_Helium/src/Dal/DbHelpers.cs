@@ -155,7 +155,7 @@ namespace Helium.Dal
             }
         }
 
-        public static int SaveGetDbInt(DbDataReader reader, int i, int defaultValue = -1)
+        public static int SaveGetDbInt(this DbDataReader reader, int i, int defaultValue = -1)
         {
             try
             {

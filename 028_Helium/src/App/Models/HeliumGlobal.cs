@@ -2304,6 +2304,16 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
     public string ImageCacheFolder => ImageCacheRootFolder;
 
     /// <summary>
+    /// SQL condition every view adds to its queries (the global filter); empty for none.
+    /// </summary>
+    public string GlobalFilter { get; set; }
+
+    /// <summary>
+    /// Views load the extra album data (genres, collections) with the albums.
+    /// </summary>
+    public bool ExtendedDataLoading { get; set; }
+
+    /// <summary>
     /// Gets or sets the cached sort order field for the artist.
     /// </summary>
     public string StoredArtistSortOrder { get; set; }

@@ -13,7 +13,7 @@ namespace Helium.App.Models
     /// <summary>
     /// Writes through one NLog logger and also reports Error and Fatal messages to telemetry.
     /// </summary>
-    public class LogService : IImLog
+    public class LogService : ILog
     {
         private readonly IImTelemetryClient _imTelemetryClient;
         private readonly Logger _logger;
@@ -58,6 +58,17 @@ namespace Helium.App.Models
         }
 
 
+        private string _className;
+
+        /// <summary>
+        /// Messages written after this start with "className:" (the older logger's form).
+        /// </summary>
+        public void SetClassName(string className) => _className = className;
+
+        public void Error(string message, bool report = false) => Error(message, null, report);
+
+        public void Error(string message, Exception exception) => Error(message, exception, false);
+
         public void Trace(string message) => Log(LogLevel.Trace, message);
 
         public void Debug(string message) => Log(LogLevel.Debug, message);
@@ -84,7 +95,7 @@ namespace Helium.App.Models
         {
             if (ShouldLogToFile(logLevel))
             {
-                var logEvent = new LogEventInfo(logLevel, LOG_NAME, message);
+                var logEvent = new LogEventInfo(logLevel, LOG_NAME, _className == null ? message : _className + ":" + message);
 
                 if (exception != null)
                 {

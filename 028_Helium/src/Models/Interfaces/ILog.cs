@@ -3,15 +3,12 @@ using System;
 namespace Helium.Abstractions.Interfaces
 {
     /// <summary>
-    /// The older logger (Helium.Models.LogService): messages are prefixed with the class name set
-    /// by SetClassName; Error can also report the message beyond the log.
+    /// The older logger interface: the current logger (IImLog) plus a class name that prefixes each
+    /// message, and Error overloads that take a report flag or an exception alone.
     /// </summary>
-    public interface ILog
+    public interface ILog : IImLog
     {
         void SetClassName(string className);
-        void Debug(string message);
-        void Info(string message);
-        void Trace(string message);
         void Error(string message, bool report = false);
         void Error(string message, Exception exception);
     }

@@ -54,7 +54,7 @@ namespace Helium.App.Dal
         /// <summary>
         ///  Makes the string sql readey: quoted and now SQL statment terminators
         /// </summary>
-        public static string QuotedArg(string s)
+        public static string QuotedArg(this string s)
         {
             // Null and empty both become '' with no prefix. Only non-empty values get DbPrefix and
             // the MySQL backslash doubling.
@@ -70,7 +70,7 @@ namespace Helium.App.Dal
         /// Friendly method for reading strings from data objects that may be NULL. Always returns a string, even when they object contained null.
         /// When displaying in the UI, null values show up as an empty string.
         /// </summary>
-        public static string GetDbString(DbDataReader reader, int index)
+        public static string GetDbString(this DbDataReader reader, int index)
         {
             // A null from ToString also falls back to an empty string, so callers never receive
             // null.
@@ -162,7 +162,7 @@ namespace Helium.App.Dal
         {
             return GetDbIntSafe(reader, index);
         }
-        public static int GetDbInt(DbDataReader reader, int index)
+        public static int GetDbInt(this DbDataReader reader, int index)
         {
             // An index past the last column returns 0 instead of throwing. A negative index is not
             // guarded here.

@@ -316,7 +316,7 @@ namespace Helium.Dal.Repositories
                     comm = new SqlCeCommand(sql, (SqlCeConnection)Connection.DatabaseConnection);
                     break;
                 case DatabaseTypes.SQLServer:
-                    comm = new System.Data.SqlClient.SqlCommand(sql, (System.Data.SqlClient.SqlConnection)Connection.DatabaseConnection);
+                    comm = new Microsoft.Data.SqlClient.SqlCommand(sql, (Microsoft.Data.SqlClient.SqlConnection)Connection.DatabaseConnection);
                     comm.CommandTimeout = 9999;
                     break;
                 case DatabaseTypes.MySQL:
@@ -351,27 +351,27 @@ namespace Helium.Dal.Repositories
                     ((SqlCeCommand)comm).Parameters.AddWithValue("@artistSortOrder", DbHelpers.EmptyStr(artist.ArtistSortOrder));
                     break;
                 case DatabaseTypes.SQLServer:
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistId", artist.ArtistId);
-                    if (artist.CountryId == -1) ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@countryId", DBNull.Value);
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistId", artist.ArtistId);
+                    if (artist.CountryId == -1) ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@countryId", DBNull.Value);
                     else
-                        ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@countryId", artist.CountryId);
+                        ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@countryId", artist.CountryId);
 
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@biography", DbHelpers.EmptyStr(artist.Biography));
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@formed", artist.Formed);
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@disbanded", artist.Disbanded);
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistUrl", DbHelpers.EmptyStr(artist.ArtistUrl));
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@bornName", DbHelpers.EmptyStr(artist.BornName));
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@biography", DbHelpers.EmptyStr(artist.Biography));
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@formed", artist.Formed);
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@disbanded", artist.Disbanded);
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistUrl", DbHelpers.EmptyStr(artist.ArtistUrl));
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@bornName", DbHelpers.EmptyStr(artist.BornName));
 
-                    if (artist.IsArtist) ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@isArtist", 1);
+                    if (artist.IsArtist) ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@isArtist", 1);
                     else
-                        ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@isArtist", 0);
+                        ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@isArtist", 0);
 
                     if (!string.IsNullOrEmpty(artist.Biography))
-                        ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@hasBiography", 1);
+                        ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@hasBiography", 1);
                     else
-                        ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@hasBiography", 0);
+                        ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@hasBiography", 0);
 
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistSortOrder", DbHelpers.EmptyStr(artist.ArtistSortOrder));
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistSortOrder", DbHelpers.EmptyStr(artist.ArtistSortOrder));
                     break;
                 case DatabaseTypes.MySQL:
                     ((MySqlCommand)comm).Parameters.AddWithValue("@artistId", artist.ArtistId);
@@ -777,7 +777,7 @@ namespace Helium.Dal.Repositories
                 {
                     // now update the 'artists' table we have, since we have a new one that we are going to throw away.
 
-                    _artistGenreUpdater.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Artists, new List<string> { newName }, false);
+                    _artistGenreUpdater.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Single, new List<string> { newName }, false);
                 });
                 // finally.
                 sql = string.Format("DELETE FROM tblArtists WHERE artist_id={0}", oldId);

@@ -449,7 +449,7 @@ namespace Helium.Dal.Repositories
                 _albumSummaryUpdater
                     .UpdateAlbumSummaryById(track.AlbumId, null, false, "", "", false, "");
                 localAffectedArtists = GetArtistsForTrack(track.DetailId);
-                await _artistGenreUpdater.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Rating,
+                await _artistGenreUpdater.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Single,
                     localAffectedArtists);
             }
             catch

@@ -14,6 +14,6 @@ namespace Helium.App.Models.Types
         public int Count { get; set; }
         public bool IsLocked { get; set; }
         public bool Shared { get; set; }
-        public DateTime Created { get; set; }
+        public DateTime? Created { get; set; }
     }
 }

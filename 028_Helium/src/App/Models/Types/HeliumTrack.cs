@@ -46,6 +46,14 @@ namespace Helium.App.Models.Types
         public string TitleSortOrder { get; set; }
         public string AlbumSortOrder { get; set; }
         public int ItemType { get; set; }
+        /// <summary>
+        /// When the track was put on a playlist (null: not known, the playlist code takes now).
+        /// </summary>
+        public DateTime? Added { get; set; }
+        /// <summary>
+        /// Queued by the user rather than by auto-enqueue (the play queue's Manual flag).
+        /// </summary>
+        public bool ManuallyEnqueued { get; set; }
         public string Comment { get; set; }
         public string Composer { get; set; }
         public string Copyright { get; set; }
@@ -103,7 +111,7 @@ namespace Helium.App.Models.Types
         public int Index { get; set; }
         public DateTime AddedDate { get; set; }
         public DateTime LastModified { get; set; }
-        public DateTime LastPlayed { get; set; }
+        public DateTime? LastPlayed { get; set; }
         public bool HasLyrics { get; set; }
         public int BitsPerSample { get; set; }
         public string CdSubtitle { get; set; }

@@ -315,7 +315,7 @@ namespace Helium.App.Dal.Repositories
                     var releaseType = await DbHelpers.GetDbIntAsync(reader, 0);
                     // The NotSet release type is skipped. The other values are cast to the enum
                     // through a byte, and the enum name becomes the display text.
-                    if (releaseType != Convert.ToInt32(ZalreLia.Abstractions.Types.ReleaseTypes.NotSet))
+                    if (releaseType != Convert.ToInt32(ZalreLia.Abstractions.Types.ReleaseTypes.Undefined))
                     {
                         var style = (ZalreLia.Abstractions.Types.ReleaseTypes)Convert.ToByte(releaseType);
                         var item = new AlbumReleaseType

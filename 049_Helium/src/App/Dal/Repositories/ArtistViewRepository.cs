@@ -158,7 +158,7 @@ namespace Helium.App.Dal.Repositories
 
         public async Task DeleteRelationsAsync(int artistId, HeliumRelationTypes relation1, HeliumRelationTypes relation2)
         {
-            if (relation2 != HeliumRelationTypes.Empty)
+            if (relation2 != HeliumRelationTypes.None)
                 await InternalDeleteArtistRelations(artistId, (int)relation1, artistId, (int)relation2);
             else
                 await InternalDeleteSingleRelation(artistId, (int)relation1);
@@ -198,7 +198,7 @@ namespace Helium.App.Dal.Repositories
             try
             {
                 await InternalCreateGroupMember(artistId, memberId, (int)relation1);
-                if (relation2 != HeliumRelationTypes.Empty) await InternalCreateGroupMember(memberId, artistId, (int)relation2);
+                if (relation2 != HeliumRelationTypes.None) await InternalCreateGroupMember(memberId, artistId, (int)relation2);
             }
             catch (Exception e)
             {
@@ -663,7 +663,7 @@ namespace Helium.App.Dal.Repositories
                 await InternalDeleteOrphanedRelationsMerge();
                 // The summary updater is synchronous, so it is run on the thread pool to keep this
                 // method from blocking its caller.
-                await Task.Run(() => { _artistUpdaterRepository.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.EntityMerge, [newName]); });
+                await Task.Run(() => { _artistUpdaterRepository.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Single, [newName]); });
                 if (oldId != newId) await InternalDeleteOldRelationsMerge(oldId);
             }
             catch (Exception e)
@@ -1416,10 +1416,10 @@ namespace Helium.App.Dal.Repositories
             // The same Discogs value is stored under both the Discogs and the Last id types.
             if (!string.IsNullOrWhiteSpace(artist.DiscogsArtistId))
             {
-                IdReferenceItem item = new(PluginExternalIds.Discogs, artist.OriginalArtistId,
+                IdReferenceItem item = new(PluginExternalIds.DiscogsArtistId, artist.OriginalArtistId,
                     artist.DiscogsArtistId);
                 await UpdateIdReference(item, con, transaction);
-                item = new IdReferenceItem(PluginExternalIds.Last, artist.OriginalArtistId,
+                item = new IdReferenceItem(PluginExternalIds.DownloadedArtist, artist.OriginalArtistId,
                     artist.DiscogsArtistId);
                 await UpdateIdReference(item, con, transaction);
             }
@@ -1481,18 +1481,18 @@ namespace Helium.App.Dal.Repositories
             // Each pair here must match the pairs in CreateArtistRelationsAsync, or stale reverse
             // rows survive.
             await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.Similar, HeliumRelationTypes.Similar, con, transaction);
-            await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.InfluencedBy, HeliumRelationTypes.Following, con, transaction);
-            await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.Following, HeliumRelationTypes.InfluencedBy, con, transaction);
+            await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.InfluencedBy, HeliumRelationTypes.Followers, con, transaction);
+            await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.Followers, HeliumRelationTypes.InfluencedBy, con, transaction);
             await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.SeeAlso, HeliumRelationTypes.SeeAlso, con, transaction);
-            await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.PerformedSong, HeliumRelationTypes.Empty, con, transaction);
-            await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.GroupMember, HeliumRelationTypes.MemberOf, con, transaction);
-            await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.MemberOf, HeliumRelationTypes.GroupMember, con, transaction);
+            await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.PerformedSongsBy, HeliumRelationTypes.None, con, transaction);
+            await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.GroupMembers, HeliumRelationTypes.MemberOf, con, transaction);
+            await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.MemberOf, HeliumRelationTypes.GroupMembers, con, transaction);
             await DeleteRelationsAsyncTrans(artist.OriginalArtistId, HeliumRelationTypes.Aka, HeliumRelationTypes.Aka, con, transaction);
         }
 
         private async Task DeleteRelationsAsyncTrans(int artistId, HeliumRelationTypes relation1, HeliumRelationTypes relation2, Connection con, IDbTransaction transaction)
         {
-            if (relation2 != HeliumRelationTypes.Empty)
+            if (relation2 != HeliumRelationTypes.None)
             {
                 var sql = ArtistViewSqlRepository.DeleteRelationsByType(Connection.DatabaseType);
                 var dbParams = new List<DatabaseParameter>
@@ -1521,12 +1521,12 @@ namespace Helium.App.Dal.Repositories
             List<RelationsHolder> relationsHolders =
             [
                 new(artist.OriginalArtistId, artist.Similar, HeliumRelationTypes.Similar, HeliumRelationTypes.Similar),
-                new(artist.OriginalArtistId, artist.InfluencedBy, HeliumRelationTypes.InfluencedBy, HeliumRelationTypes.Following),
-                new(artist.OriginalArtistId, artist.Followers, HeliumRelationTypes.Following, HeliumRelationTypes.InfluencedBy),
+                new(artist.OriginalArtistId, artist.InfluencedBy, HeliumRelationTypes.InfluencedBy, HeliumRelationTypes.Followers),
+                new(artist.OriginalArtistId, artist.Followers, HeliumRelationTypes.Followers, HeliumRelationTypes.InfluencedBy),
                 new(artist.OriginalArtistId, artist.SeeAlso, HeliumRelationTypes.SeeAlso, HeliumRelationTypes.SeeAlso),
-                new(artist.OriginalArtistId, artist.Performed, HeliumRelationTypes.PerformedSong, HeliumRelationTypes.Empty),
-                new(artist.OriginalArtistId, artist.GroupMembers, HeliumRelationTypes.GroupMember, HeliumRelationTypes.MemberOf),
-                new(artist.OriginalArtistId, artist.MemberOf, HeliumRelationTypes.MemberOf, HeliumRelationTypes.GroupMember),
+                new(artist.OriginalArtistId, artist.Performed, HeliumRelationTypes.PerformedSongsBy, HeliumRelationTypes.None),
+                new(artist.OriginalArtistId, artist.GroupMembers, HeliumRelationTypes.GroupMembers, HeliumRelationTypes.MemberOf),
+                new(artist.OriginalArtistId, artist.MemberOf, HeliumRelationTypes.MemberOf, HeliumRelationTypes.GroupMembers),
                 new(artist.OriginalArtistId, artist.Aka, HeliumRelationTypes.Aka, HeliumRelationTypes.Aka)
             ];
             var newArtists = new List<string>();
@@ -1578,7 +1578,7 @@ namespace Helium.App.Dal.Repositories
                     new("@relation", (int)relation1, 0, false)
                 };
                 await ExecuteNonQueryUsingSpecificConAsync(sql, con, dbParams, transaction);
-                if (relation2 != HeliumRelationTypes.Empty)
+                if (relation2 != HeliumRelationTypes.None)
                 {
                     dbParams = new List<DatabaseParameter>(3)
                     {

@@ -1,3 +1,4 @@
+using Helium.Abstractions.Constants;
 using System.Data;
 using System.Data.Common;
 using Helium.App.Dal.Extensions;

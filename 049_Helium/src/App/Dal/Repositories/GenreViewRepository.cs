@@ -1,4 +1,5 @@
 using Helium.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Dal.Core.Repositories.Base;
 using System;
 using System.Collections.Generic;

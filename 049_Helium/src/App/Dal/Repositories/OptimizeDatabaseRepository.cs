@@ -122,7 +122,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RepairAlbumAddedDate()
     {
         Log.Info("Optimize:RepairAlbumAddedDate(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairAlbumAddedDate));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairAlbumAddedDates));
 
         try
         {
@@ -174,7 +174,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when repairing album added dates.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.RepairAlbumAddedDate
+                OptimizeDatabaseStep = OptimizeDatabaseStep.RepairAlbumAddedDates
             };
         }
     }
@@ -454,7 +454,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RepairArtistRatingsOld(int userId)
     {
         Log.Info($"Optimize:RepairArtistRatings(1). UID: {userId}");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistRatings));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistAndAlbumRatings));
         var sql = string.Empty;
 
         try
@@ -478,7 +478,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RepairArtistRatings(int userId)
     {
         Log.Info($"Optimize:RepairArtistRatings(1). UID: {userId}");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistRatings));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistAndAlbumRatings));
 
         try
         {
@@ -526,7 +526,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RepairAlbumRatingsOld(int userId)
     {
         Log.Info("Optimize:RepairAlbumRatings(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistRatings));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistAndAlbumRatings));
         try
         {
             var albumRatings = new Dictionary<int, int?>();
@@ -610,7 +610,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when repairing album ratings.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.RepairArtistRatings
+                OptimizeDatabaseStep = OptimizeDatabaseStep.RepairArtistAndAlbumRatings
             };
         }
     }
@@ -621,7 +621,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RepairAlbumRatings(int userId)
     {
         Log.Info("Optimize:RepairAlbumRatings(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistRatings));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistAndAlbumRatings));
 
         try
         {
@@ -663,7 +663,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task UpdateArtistTotalTracksCountOld()
     {
         Log.Info("Optimize:UpdateArtistTotalTracksCount(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.UpdateArtistTotalTracksCount));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.UpdateArtistTotalCount));
 
         try
         {
@@ -697,7 +697,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when updating artist total count.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.UpdateArtistTotalTracksCount
+                OptimizeDatabaseStep = OptimizeDatabaseStep.UpdateArtistTotalCount
             };
         }
     }
@@ -709,7 +709,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task UpdateArtistTotalTracksCount()
     {
         Log.Info("Optimize:UpdateArtistTotalTracksCount(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.UpdateArtistTotalTracksCount));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.UpdateArtistTotalCount));
 
         try
         {
@@ -749,7 +749,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when updating artist total count.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.UpdateArtistTotalTracksCount
+                OptimizeDatabaseStep = OptimizeDatabaseStep.UpdateArtistTotalCount
             };
         }
     }
@@ -776,7 +776,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RecalcAlbumItemTypesOld()
     {
         Log.Info("Optimize:RecalcAlbumItemTypes(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RecalcAlbumItemTypes));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RecalculateAlbumItemTypes));
 
         try
         {
@@ -798,7 +798,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when recalculating album item types.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.RecalcAlbumItemTypes
+                OptimizeDatabaseStep = OptimizeDatabaseStep.RecalculateAlbumItemTypes
             };
         }
     }
@@ -848,7 +848,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RecalcAlbumItemTypes()
     {
         Log.Info("Optimize:RecalcAlbumItemTypes(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RecalcAlbumItemTypes));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RecalculateAlbumItemTypes));
 
         try
         {
@@ -938,7 +938,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when recalculating album item types.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.RecalcAlbumItemTypes
+                OptimizeDatabaseStep = OptimizeDatabaseStep.RecalculateAlbumItemTypes
             };
         }
     }

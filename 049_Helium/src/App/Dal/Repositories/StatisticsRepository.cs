@@ -1561,35 +1561,35 @@ namespace Helium.App.Dal.Repositories
       var endDate = DateTime.Now;
       switch (chartTypes)
       {
-        case ChartTypes.Last3Months:
+        case ChartTypes.AlbumRollingThreeMonths:
           startDate = startDate.AddMonths(-3);
           break;
-        case ChartTypes.Last6Months:
+        case ChartTypes.AlbumRollingSixMonths:
           startDate = startDate.AddMonths(-6);
           break;
-        case ChartTypes.LastYear:
+        case ChartTypes.AlbumRollingYearly:
           startDate = startDate.AddYears(-1);
           break;
-        case ChartTypes.AllTime:
+        case ChartTypes.AlbumOverall:
           startDate = new DateTime(1753, 1, 1);
           endDate = new DateTime(9999, 12, 31);
           break;
         // For From* types the range is half-open from the given day, week, month or year start to
         // the next one. FromDate keeps any time of day in dateTime, while FromMonth and FromYear
         // start at midnight.
-        case ChartTypes.FromDate:
+        case ChartTypes.AlbumDaily:
           startDate = dateTime;
           endDate = startDate.AddDays(1);
           break;
-        case ChartTypes.FromWeek:
+        case ChartTypes.AlbumWeekly:
           startDate = dateTime.FirstDateInWeek();
           endDate = startDate.AddDays(7);
           break;
-        case ChartTypes.FromMonth:
+        case ChartTypes.AlbumMonthly:
           startDate = new DateTime(dateTime.Year, dateTime.Month, 1);
           endDate = startDate.AddMonths(1);
           break;
-        case ChartTypes.FromYear:
+        case ChartTypes.AlbumYearly:
           startDate = new DateTime(dateTime.Year, 1, 1);
           endDate = startDate.AddYears(1);
           break;
@@ -1683,32 +1683,32 @@ namespace Helium.App.Dal.Repositories
       var endDate = DateTime.Now;
       switch (chartTypes)
       {
-        case ChartTypes.ArtistLast3Months:
+        case ChartTypes.ArtistRollingThreeMonths:
           startDate = startDate.AddMonths(-3);
           break;
-        case ChartTypes.ArtistLast6Months:
+        case ChartTypes.ArtistRollingSixMonths:
           startDate = startDate.AddMonths(-6);
           break;
-        case ChartTypes.ArtistLastYear:
+        case ChartTypes.ArtistRollingYearly:
           startDate = startDate.AddYears(-1);
           break;
-        case ChartTypes.ArtistAllTime:
+        case ChartTypes.ArtistOverall:
           startDate = new DateTime(1753, 1, 1);
           endDate = new DateTime(9999, 12, 31);
           break;
-        case ChartTypes.ArtistFromDate:
+        case ChartTypes.ArtistDaily:
           startDate = dateTime;
           endDate = startDate.AddDays(1);
           break;
-        case ChartTypes.ArtistFromWeek:
+        case ChartTypes.ArtistWeekly:
           startDate = dateTime.FirstDateInWeek();
           endDate = startDate.AddDays(7);
           break;
-        case ChartTypes.ArtistFromMonth:
+        case ChartTypes.ArtistMonthly:
           startDate = new DateTime(dateTime.Year, dateTime.Month, 1);
           endDate = startDate.AddMonths(1);
           break;
-        case ChartTypes.ArtistFromYear:
+        case ChartTypes.ArtistYearly:
           startDate = new DateTime(dateTime.Year, 1, 1);
           endDate = startDate.AddYears(1);
           break;
@@ -1807,32 +1807,32 @@ namespace Helium.App.Dal.Repositories
       var endDate = DateTime.Now;
       switch (chartTypes)
       {
-        case ChartTypes.TrackLast3Months:
+        case ChartTypes.TrackRollingThreeMonths:
           startDate = startDate.AddMonths(-3);
           break;
-        case ChartTypes.TrackLast6Months:
+        case ChartTypes.TrackRollingSixMonths:
           startDate = startDate.AddMonths(-6);
           break;
-        case ChartTypes.TrackLastYear:
+        case ChartTypes.TrackRollingYearly:
           startDate = startDate.AddYears(-1);
           break;
-        case ChartTypes.TrackAllTime:
+        case ChartTypes.TrackOverall:
           startDate = new DateTime(1753, 1, 1);
           endDate = new DateTime(9999, 12, 31);
           break;
-        case ChartTypes.TrackFromDate:
+        case ChartTypes.TrackDaily:
           startDate = dateTime;
           endDate = startDate.AddDays(1);
           break;
-        case ChartTypes.TrackFromWeek:
+        case ChartTypes.TrackWeekly:
           startDate = dateTime.FirstDateInWeek();
           endDate = startDate.AddDays(7);
           break;
-        case ChartTypes.TrackFromMonth:
+        case ChartTypes.TrackMonthly:
           startDate = new DateTime(dateTime.Year, dateTime.Month, 1);
           endDate = startDate.AddMonths(1);
           break;
-        case ChartTypes.TrackFromYear:
+        case ChartTypes.TrackYearly:
           startDate = new DateTime(dateTime.Year, 1, 1);
           endDate = startDate.AddYears(1);
           break;

@@ -8,6 +8,7 @@ namespace Helium.App.Dal.Repositories
     using Helium.App.Models.Types;
     using Helium.App.Dal.Interfaces;
     using Helium.Abstractions.Interfaces;
+    using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
     using FromGenerator;
     using System.Text;
     using Helium.Models;
@@ -48,7 +49,7 @@ namespace Helium.App.Dal.Repositories
                 {
                     sqlString = sqlString + " " + HeliumGlobal.Instance.GlobalFilter;
 
-                    var genFrom = new FromGenerator.FromGenerator(this.Log, false);
+                    var genFrom = new global::FromGenerator.FromGenerator(this.Log, false);
                     var fromString = genFrom.GenerateFrom(sqlString, "");
 
                     var sb = new StringBuilder();

@@ -18,7 +18,7 @@ namespace Helium.App.Dal.Repositories.DuplicateFinder
                 case DatabaseTypes.SQLServerCompact:
                     return new System.Data.SqlServerCe.SqlCeCommand(sql, (System.Data.SqlServerCe.SqlCeConnection) connection.DatabaseConnection);
                 case DatabaseTypes.MySQL:
-                    return new MySql.Data.MySqlClient.MySqlCommand(sql, (MySql.Data.MySqlClient.MySqlConnection) connection.DatabaseConnection);
+                    return new MySqlConnector.MySqlCommand(sql, (MySqlConnector.MySqlConnection) connection.DatabaseConnection);
                 default:
                     return null;
             }

@@ -88,7 +88,6 @@ public static class GeneralSqlRepository
 		{
 			DatabaseTypes.SQLServer => "select CONCAT(tblDetail.Path, '\\', tblDetail.Filename) FROM tblDetail", 
 			DatabaseTypes.MySQL => "select CONCAT(tblDetail.Path, '\\\\', tblDetail.Filename) FROM tblDetail", 
-			DatabaseTypes.MySQL => "select CONCAT(tblDetail.Path, '\\', tblDetail.Filename) FROM tblDetail", 
 			DatabaseTypes.SQLite => "select tblDetail.Path || '\\' || tblDetail.Filename FROM tblDetail", 
 			_ => string.Empty, 
 		};
@@ -353,7 +352,6 @@ public static class GeneralSqlRepository
 		{
 			DatabaseTypes.SQLServer => "UPDATE tbluser SET avatar = @Img WHERE user_id = @userid", 
 			DatabaseTypes.MySQL => "UPDATE tbluser SET avatar = @Img WHERE user_id = @userid", 
-			DatabaseTypes.MySQL => "UPDATE tbluser SET avatar = @Img WHERE user_id = @userid", 
 			DatabaseTypes.SQLite => "UPDATE tbluser SET avatar = @Img WHERE user_id = @userid", 
 			_ => string.Empty, 
 		};
@@ -378,7 +376,6 @@ public static class GeneralSqlRepository
 		return database switch
 		{
 			DatabaseTypes.SQLServer => "SELECT avatar FROM tbluser WHERE user_id = @userid", 
-			DatabaseTypes.MySQL => "SELECT avatar FROM tbluser WHERE user_id = @userid", 
 			DatabaseTypes.MySQL => "SELECT avatar FROM tbluser WHERE user_id = @userid", 
 			DatabaseTypes.SQLite => "SELECT avatar FROM tbluser WHERE user_id = @userid", 
 			_ => string.Empty, 
