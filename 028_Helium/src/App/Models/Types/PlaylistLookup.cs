@@ -1,6 +1,7 @@
 namespace Helium.App.Models.Types
 {
-    public class PlaylistLookup
-    {
-    }
+    /// <summary>
+    /// One playlist entry: which playlist holds which track.
+    /// </summary>
+    public record PlaylistLookup(int PlaylistId, int DetailId);
 }

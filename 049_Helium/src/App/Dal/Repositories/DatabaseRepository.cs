@@ -1056,7 +1056,7 @@ public class DatabaseRepository : RepositoryBase
             string selectTestConnection = DatabaseSqlRepository.PostgreGetDatabases();
             using (var connection = new NpgsqlConnection(connectionString.ToString()))
             {
-                using (var reader = base.ExecuteReader(selectTestConnection, connection))
+                using (var reader = base.ExecuteReaderUsingParams(selectTestConnection, connection, null, DatabaseTypes.PostgreSQL))
                 {
                     if (reader != null)
                     {

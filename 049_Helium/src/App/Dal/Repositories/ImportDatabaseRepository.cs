@@ -480,7 +480,7 @@ namespace Helium.App.Dal.Repositories
             if (newPercent != oldPercent)
             {
                 oldPercent = newPercent;
-                ProgressUpdater.UpdateUiMultipleSteps(newPercent, TotalSteps, _currentStep, 0, 0);
+                ProgressUpdater.UpdateUiMultipleSteps(newPercent, TotalSteps, _currentStep);
             }
         }
 
@@ -488,7 +488,7 @@ namespace Helium.App.Dal.Repositories
         {
             _currentStep++;
             // 101 is sent as the percent value whenever a step advances.
-            ProgressUpdater.UpdateUiMultipleSteps(101, TotalSteps, _currentStep, 0, 0);
+            ProgressUpdater.UpdateUiMultipleSteps(101, TotalSteps, _currentStep);
         }
 
         /// <summary>Normalize byte/int/long to int.</summary>
@@ -802,7 +802,7 @@ namespace Helium.App.Dal.Repositories
                 var ids = new List<int>();
                 var sql = "select artist_id from tblartists where artistname = @artistName";
                 var nameParameters = new List<DatabaseParameter> { new("@artistName", name) };
-                using (var reader = ExecuteReader(sql, con, null, nameParameters))
+                using (var reader = ExecuteReader(sql, con, nameParameters))
                 {
                     while (reader.Read())
                         ids.Add(DbHelpers.GetDbInt(reader, 0));

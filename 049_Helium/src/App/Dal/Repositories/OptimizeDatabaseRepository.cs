@@ -441,7 +441,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
                 var rating = await InternalGetRatingForArtist(artistId, con2);
                 // A missing rating is stored as DBNull rather than 0, so "unrated" stays distinct
                 // from a zero rating.
-                var dbRating = rating == null ? (object)DBNull.Value : HeliumHelpers.NormalizeRating(rating.Value);
+                var dbRating = rating == null ? (object)DBNull.Value : HeliumHelpers.GetAlbumRating(rating.Value);
                 dbParams[0].Value = artistId;
                 dbParams[1].Value = dbRating;
                 dbParams[2].Value = userId;
@@ -595,7 +595,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
                     foreach (var id in albumRatings.Keys)
                     {
                         var rating2 = albumRatings[id];
-                        var dbRating = rating2==null ? (object)DBNull.Value : HeliumHelpers.NormalizeRating(rating2.Value);
+                        var dbRating = rating2==null ? (object)DBNull.Value : HeliumHelpers.GetAlbumRating(rating2.Value);
                         dbParams[0].Value = id;
                         dbParams[1].Value = dbRating;
 

@@ -2012,7 +2012,7 @@ public class PlaylistRepository : RepositoryBase, IPlaylistDal
         var sql = PlaylistSqlRepository.GetAllPlaylistDetailIds(Connection.DatabaseType);
         var result = new Dictionary<int, HashSet<int>>();
         using (var con = GetConnection)
-        await using (var r = await ExecuteReaderAsync(sql, con, (IDbTransaction)null))
+        await using (var r = await ExecuteReaderAsync(sql, con, null, (IDbTransaction)null))
         {
             while (await r.ReadAsync())
             {
@@ -2036,7 +2036,7 @@ public class PlaylistRepository : RepositoryBase, IPlaylistDal
         var sql = PlaylistSqlRepository.GetAllPlaylistLookup(Connection.DatabaseType);
         var result = new List<PlaylistLookup>();
         using (var con = GetConnection)
-        await using (var r = await ExecuteReaderAsync(sql, con, (IDbTransaction)null))
+        await using (var r = await ExecuteReaderAsync(sql, con, null, (IDbTransaction)null))
         {
             while (await r.ReadAsync())
             {
