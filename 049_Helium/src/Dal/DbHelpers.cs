@@ -16,7 +16,7 @@ namespace Helium.Dal
 
         public static string FixBackslashForMySql(string data, bool isLikeQuery = false)
         {
-            if (HeliumGlobal.Instance.DatabaseType == DatabaseTypes.MySQL)
+            if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySQL)
             {
                 string retVal = string.Empty;
                 if (!isLikeQuery)

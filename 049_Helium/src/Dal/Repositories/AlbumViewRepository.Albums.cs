@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using FromGenerator;
 using Helium.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Types;
 using Helium.App.Models.Types;
@@ -41,7 +42,7 @@ namespace Helium.Dal.Repositories
             _artistDatabaseHelpers = artistDatabaseHelpers;
             _artistGenreUpdater = artistGenreUpdater;
             this.similarAlbums = similarAlbums;
-            Log.SetClassName("AlbumViewRepository");
+            log.SetClassName("AlbumViewRepository");
         }
 
         public void UpdateAlbumPicturePath(int albumId, string newPath)

@@ -8,6 +8,7 @@ using System.IO;
 using System.Threading.Tasks;
 using FromGenerator;
 using Helium.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.App.Models.Types;
 using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Types;
@@ -32,7 +33,7 @@ namespace Helium.Dal.Repositories
             : base(connection, log, extendedLogging)
         {
             _artistGenreUpdater = artistGenreUpdater;
-            Log.SetClassName("ArtistViewRepository");
+            log.SetClassName("ArtistViewRepository");
             _log = log;
         }
 

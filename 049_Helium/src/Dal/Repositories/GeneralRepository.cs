@@ -1,5 +1,7 @@
 using Helium.App.Models;
 using Helium.Abstractions.Interfaces;
+using ZalreLia.Abstractions.Types;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Models;
@@ -1200,45 +1202,45 @@ namespace Helium.Dal.Repositories
                 repo = new RepositoryBase(conn, HeliumGlobal.Instance);
             }
 
-            string sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.flac'", (int)ItemTypes.Flac);
+            string sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.flac'", (int)AudioFileTypes.FLAC);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.ogg'", (int)ItemTypes.Ogg);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.ogg'", (int)AudioFileTypes.OGG);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wma'", (int)ItemTypes.Wma);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wma'", (int)AudioFileTypes.WMA);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4a'", (int)ItemTypes.Aac);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4a'", (int)AudioFileTypes.M4A);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4b'", (int)ItemTypes.Aac);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4b'", (int)AudioFileTypes.M4A);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4p'", (int)ItemTypes.Aac);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4p'", (int)AudioFileTypes.M4A);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wav'", (int)ItemTypes.Riff);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wav'", (int)AudioFileTypes.WAVE);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wave'", (int)ItemTypes.Riff);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wave'", (int)AudioFileTypes.WAVE);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wv'", (int)ItemTypes.WavPack);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wv'", (int)AudioFileTypes.WavePack);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.aac'", (int)ItemTypes.Adts);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.aac'", (int)AudioFileTypes.AAC);
             repo.ExecuteNonQuery(sql);
 
             // In LIKE the plus sign is a literal character, so this matches names ending in
             // ".mp+".
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.mp+'", (int)ItemTypes.Mpc);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.mp+'", (int)AudioFileTypes.MPEGPlus);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.ape'", (int)ItemTypes.Ape);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.ape'", (int)AudioFileTypes.Monkey);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.mp3'", (int)ItemTypes.MP3);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.mp3'", (int)AudioFileTypes.MPEG);
             repo.ExecuteNonQuery(sql);
             
             // Change database version

@@ -1,6 +1,7 @@
 using Helium.App.Models;
 using FromGenerator;
 using Helium.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.App.Models.Types;
 using Helium.Dal.Core;
 using Helium.Dal.Core.Repositories.Base;
@@ -25,7 +26,7 @@ namespace Helium.Dal.Repositories
         public LabelViewRepository(IConnection connection, ILog log, IExtendedLogging extendedLogging)
           : base(connection, log, extendedLogging)
         {
-            this.Log.SetClassName(nameof(LabelViewRepository));
+            log.SetClassName(nameof(LabelViewRepository));
         }
 
         public int GetLabelId(string label, bool createIfNotExists = false)
@@ -36,7 +37,7 @@ namespace Helium.Dal.Repositories
             {
                 while (dbDataReader.Read())
                 {
-                    num = DbHelpers.GetDbInt((IDataReader)dbDataReader, 0);
+                    num = DbHelpers.GetDbInt(dbDataReader, 0);
                     break;
                 }
             }
@@ -61,8 +62,8 @@ namespace Helium.Dal.Repositories
             {
                 while (reader.Read())
                 {
-                    int dbInt = DbHelpers.GetDbInt((IDataReader)reader, 0);
-                    string dbString = DbHelpers.GetDbString((IDataReader)reader, 1);
+                    int dbInt = DbHelpers.GetDbInt(reader, 0);
+                    string dbString = DbHelpers.GetDbString(reader, 1);
                     this.allLabelsDictionary[dbInt] = dbString;
                 }
             }
@@ -95,8 +96,8 @@ namespace Helium.Dal.Repositories
                 {
                     while (reader.Read())
                     {
-                        int dbInt = DbHelpers.GetDbInt((IDataReader)reader, 0);
-                        string dbString = DbHelpers.GetDbString((IDataReader)reader, 1);
+                        int dbInt = DbHelpers.GetDbInt(reader, 0);
+                        string dbString = DbHelpers.GetDbString(reader, 1);
                         this.allLabelsDictionary[dbInt] = dbString;
                     }
                 }
@@ -129,7 +130,7 @@ namespace Helium.Dal.Repositories
                 using (DbDataReader reader = this.ExecuteReader("SELECT country_id, countryname FROM tblCountries", getConnection))
                 {
                     while (reader.Read())
-                        dictionary[DbHelpers.GetDbInt((IDataReader)reader, 0)] = DbHelpers.GetDbString((IDataReader)reader, 1);
+                        dictionary[DbHelpers.GetDbInt(reader, 0)] = DbHelpers.GetDbString(reader, 1);
                 }
             }
             return dictionary;
@@ -138,20 +139,20 @@ namespace Helium.Dal.Repositories
         public HeliumLabel GetLabelFromReader(DbDataReader reader, Dictionary<int, string> countries)
         {
             HeliumLabel heliumLabel = new HeliumLabel();
-            heliumLabel.LabelId = DbHelpers.GetDbInt((IDataReader)reader, 0);
-            int dbInt = DbHelpers.GetDbInt((IDataReader)reader, 1);
+            heliumLabel.LabelId = DbHelpers.GetDbInt(reader, 0);
+            int dbInt = DbHelpers.GetDbInt(reader, 1);
             if (dbInt > 0)
                 heliumLabel.Country = countries[dbInt];
-            heliumLabel.LabelName = DbHelpers.GetDbString((IDataReader)reader, 2);
-            heliumLabel.LabelUrl = DbHelpers.GetDbString((IDataReader)reader, 3);
-            heliumLabel.LabelPicturePath = DbHelpers.GetDbString((IDataReader)reader, 4);
-            heliumLabel.ContactInfo = DbHelpers.GetDbString((IDataReader)reader, 5);
+            heliumLabel.LabelName = DbHelpers.GetDbString(reader, 2);
+            heliumLabel.LabelUrl = DbHelpers.GetDbString(reader, 3);
+            heliumLabel.LabelPicturePath = DbHelpers.GetDbString(reader, 4);
+            heliumLabel.ContactInfo = DbHelpers.GetDbString(reader, 5);
             int parentKey = DbHelpers.GetDbInt(reader, 6);
             if (allLabelsDictionary.ContainsKey(parentKey))
                 heliumLabel.ParentLabel = allLabelsDictionary[parentKey];
-            heliumLabel.Formed = DbHelpers.GetDbInt((IDataReader)reader, 7);
-            heliumLabel.Disbanded = DbHelpers.GetDbInt((IDataReader)reader, 8);
-            heliumLabel.Profile = DbHelpers.GetDbString((IDataReader)reader, 9);
+            heliumLabel.Formed = DbHelpers.GetDbInt(reader, 7);
+            heliumLabel.Disbanded = DbHelpers.GetDbInt(reader, 8);
+            heliumLabel.Profile = DbHelpers.GetDbString(reader, 9);
             if (string.IsNullOrEmpty(heliumLabel.LabelPicturePath))
             {
                 string str = "Images";
@@ -173,7 +174,7 @@ namespace Helium.Dal.Repositories
                 using (DbDataReader reader = this.ExecuteReader(sql, getConnection))
                 {
                     while (reader.Read())
-                        intList.Add(DbHelpers.GetDbInt((IDataReader)reader, 0));
+                        intList.Add(DbHelpers.GetDbInt(reader, 0));
                 }
             }
             return intList;
@@ -201,7 +202,7 @@ namespace Helium.Dal.Repositories
             using (DbDataReader dbDataReader = this.ExecuteReader(sql))
             {
                 while (dbDataReader.Read())
-                    intSet.Add(DbHelpers.GetDbInt((IDataReader)dbDataReader, 0));
+                    intSet.Add(DbHelpers.GetDbInt(dbDataReader, 0));
             }
             return intSet;
         }
@@ -303,8 +304,8 @@ namespace Helium.Dal.Repositories
                     {
                         HeliumLabelContainer labelContainer = new HeliumLabelContainer()
                         {
-                            DisplayName = DbHelpers.GetDbString((IDataReader)reader, 1),
-                            Id = DbHelpers.GetDbInt((IDataReader)reader, 0)
+                            DisplayName = DbHelpers.GetDbString(reader, 1),
+                            Id = DbHelpers.GetDbInt(reader, 0)
                         };
                         parentLabelContainerList.Add(labelContainer);
                     }
@@ -320,7 +321,7 @@ namespace Helium.Dal.Repositories
             using (DbDataReader reader = this.ExecuteReader(sql))
             {
                 while (reader.Read())
-                    stringList.Add(DbHelpers.GetDbString((IDataReader)reader, 0));
+                    stringList.Add(DbHelpers.GetDbString(reader, 0));
             }
             return stringList;
         }
@@ -347,7 +348,7 @@ namespace Helium.Dal.Repositories
             using (DbDataReader reader = this.ExecuteReader(sql))
             {
                 while (reader.Read())
-                    intList.Add(DbHelpers.GetDbInt((IDataReader)reader, 0));
+                    intList.Add(DbHelpers.GetDbInt(reader, 0));
             }
             return intList;
         }

@@ -14,6 +14,7 @@ namespace Helium.Dal.Repositories
     using System.Linq;
 
     using Helium.Abstractions.Interfaces;
+    using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
     using Helium.Abstractions.Types;
 
     public class MusicExplorerRepository : RepositoryBase, IMusicExplorerDal
@@ -76,7 +77,7 @@ namespace Helium.Dal.Repositories
             }
             catch
             {
-                Log.Error("Error getting node data: " + sql, false);
+                Log.Error("Error getting node data: " + sql, null, false);
             }
 
             return resultList;
@@ -110,7 +111,7 @@ namespace Helium.Dal.Repositories
             }
             catch
             {
-                Log.Error("Error getting node track data: " + sql, false);
+                Log.Error("Error getting node track data: " + sql, null, false);
             }
 
             return result;

@@ -1,5 +1,6 @@
 using Helium.App.Models;
 using Helium.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.App.Models.Types;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Interfaces;
@@ -17,7 +18,7 @@ namespace Helium.Dal.Repositories
         public PlayQueueRepository(IConnection connection, ILog log, IExtendedLogging extendedLogging)
           : base(connection, log, extendedLogging)
         {
-            this.Log.SetClassName(nameof(PlayQueueRepository));
+            log.SetClassName(nameof(PlayQueueRepository));
         }
 
         public List<PlayQueueItem> GetPlayQueue()
@@ -29,8 +30,8 @@ namespace Helium.Dal.Repositories
                 while (dbDataReader.Read())
                 {
                     PlayQueueItem playQueueItem = new PlayQueueItem();
-                    int dbInt = DbHelpers.GetDbInt((IDataReader)dbDataReader, 0);
-                    bool flag = DbHelpers.GetDbInt((IDataReader)dbDataReader, 1) == 1;
+                    int dbInt = DbHelpers.GetDbInt(dbDataReader, 0);
+                    bool flag = DbHelpers.GetDbInt(dbDataReader, 1) == 1;
                     playQueueItem.Id = dbInt;
                     playQueueItem.Manual = flag;
                     playQueueItemList.Add(playQueueItem);
@@ -48,7 +49,7 @@ namespace Helium.Dal.Repositories
                 while (reader.Read())
                 {
                     if (!reader.IsDBNull(0))
-                        num = DbHelpers.GetDbInt((IDataReader)reader, 0);
+                        num = DbHelpers.GetDbInt(reader, 0);
                 }
             }
             return num;

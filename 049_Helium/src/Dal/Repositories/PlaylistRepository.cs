@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using Helium.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Dal.Core;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Interfaces;
@@ -30,7 +31,7 @@ namespace Helium.Dal.Repositories
 
         public PlaylistRepository(IConnection connection, ILog log, IExtendedLogging extendedLogging) : base(connection, log, extendedLogging)
         {
-            Log.SetClassName("PlaylistRepository");
+            log.SetClassName("PlaylistRepository");
         }
 
         public List<HeliumPlaylist> GetPlaylists()
@@ -341,7 +342,7 @@ namespace Helium.Dal.Repositories
 
             if (newConnection)
             {
-                var connection = new Connection(HeliumGlobal.Instance);
+                var connection = new Connection(Helium.App.Dal.Helpers.ConnectionDataManager.Instance.ConnectionData);
                 var repo = new RepositoryBase(connection, HeliumGlobal.Instance);
                 repo.ExecuteNonQuery(sql);
             }
@@ -359,7 +360,7 @@ namespace Helium.Dal.Repositories
         {
             if (newConnection)
             {
-                var connection = new Connection(HeliumGlobal.Instance);
+                var connection = new Connection(Helium.App.Dal.Helpers.ConnectionDataManager.Instance.ConnectionData);
                 var repo = new RepositoryBase(connection, HeliumGlobal.Instance);
 
                 var idCt = 0;
@@ -436,7 +437,7 @@ namespace Helium.Dal.Repositories
             }
             catch (global::System.Exception ex)
             {
-                Log.Error($"GetSmartPlaylists: sql:{sql}, ex:{ex.Message}, st:{ex.StackTrace}", false);
+                Log.Error($"GetSmartPlaylists: sql:{sql}, ex:{ex.Message}, st:{ex.StackTrace}", null, false);
             }
 
             return items;

@@ -1,6 +1,7 @@
 #region
 
 using Helium.App.Models;
+using Helium.App.Models.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -8,6 +9,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using Helium.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Abstractions.Types;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Interfaces;
@@ -33,7 +35,7 @@ namespace Helium.Dal.Repositories
         {
             // The class name is set for the log so that entries from this repository can be told
             // apart.
-            Log.SetClassName("StatisticsRepository");
+            log.SetClassName("StatisticsRepository");
         }
 
         /// <summary>
@@ -307,7 +309,7 @@ namespace Helium.Dal.Repositories
             }
             catch (Exception ex)
             {
-                Log.Error(string.Format("GetTopYears: {0}, sql:{1}, st:{2}", ex.Message, HeliumGlobal.Instance.ActiveSql, ex.StackTrace), true);
+                Log.Error(string.Format("GetTopYears: {0}, sql:{1}, st:{2}", ex.Message, HeliumGlobal.Instance.ActiveSql, ex.StackTrace), null, true);
                 return new List<TextItem>();
             }
         }
@@ -726,7 +728,7 @@ namespace Helium.Dal.Repositories
             }
             catch (Exception ex)
             {
-                Log.Error(string.Format("getGenericSql: {0}, sql:{1}, st:{2}", ex.Message, HeliumGlobal.Instance.ActiveSql, ex.StackTrace), true);
+                Log.Error(string.Format("getGenericSql: {0}, sql:{1}, st:{2}", ex.Message, HeliumGlobal.Instance.ActiveSql, ex.StackTrace), null, true);
                 return string.Empty;
             }
         }
@@ -1432,7 +1434,7 @@ namespace Helium.Dal.Repositories
             }
             catch(Exception ex)
             {
-                Log.Error(string.Format("PlayTrend: {0}, st:{1}, sql:{2}", ex.Message, ex.StackTrace, sql), false);
+                Log.Error(string.Format("PlayTrend: {0}, st:{1}, sql:{2}", ex.Message, ex.StackTrace, sql), null, false);
                 return dts;
             }
             

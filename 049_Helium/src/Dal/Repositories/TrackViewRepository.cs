@@ -16,6 +16,7 @@ namespace Helium.Dal.Repositories
     using FromGenerator;
     using Helium.Abstractions;
     using Helium.Abstractions.Interfaces;
+    using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
     using Helium.Abstractions.Interfaces.Dal;
     using Helium.Abstractions.Types;
     using Helium.App.Models.Classes;
@@ -70,7 +71,7 @@ namespace Helium.Dal.Repositories
             _userManager = userManager;
             _pictureManager = pictureManager;
             _generalSettings = generalSettings;
-            Log.SetClassName("TrackViewRepository");
+            log.SetClassName("TrackViewRepository");
         }
 
         #endregion
@@ -754,7 +755,7 @@ namespace Helium.Dal.Repositories
             }
             catch (Exception e)
             {
-                Log.Error(string.Format("Error updating UpdateAlbumPictures. {0} st: {1}", e.Message, e.StackTrace), false);
+                Log.Error(string.Format("Error updating UpdateAlbumPictures. {0} st: {1}", e.Message, e.StackTrace), null, false);
             }
 
             CreateAlbumRatings();
