@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Helium.Dal.Helpers;
 using Helium.Models;
+using Helium.App.Models.Types;
 using Newtonsoft.Json;
 using System.Linq;
 
