@@ -14,7 +14,7 @@ namespace Helium.Dal
             return "'" + s.Replace("'", "''") + "'";
         }
 
-        public static string FixBackslashForMySql(string data, bool isLikeQuery = false)
+        public static string FixBackslashForMySql(this string data, bool isLikeQuery = false)
         {
             if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySQL)
             {

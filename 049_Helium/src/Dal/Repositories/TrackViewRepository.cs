@@ -448,7 +448,7 @@ namespace Helium.Dal.Repositories
             try
             {
                 _albumSummaryUpdater
-                    .UpdateAlbumSummaryById(track.AlbumId, null, false, "", "", false, "");
+                    .UpdateAlbumSummaryById(track.AlbumId, null, false, 0, null, "", "", false, "");
                 localAffectedArtists = GetArtistsForTrack(track.DetailId);
                 await _artistGenreUpdater.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Single,
                     localAffectedArtists);
@@ -554,7 +554,7 @@ namespace Helium.Dal.Repositories
                             AlbumName = GetDbString(reader, 1),
                             AlbumArtist = GetDbString(reader, 2),
                             AlbumPath = GetDbString(reader, 3),
-                            AlbumState = AlbumState.Unknown
+                            AlbumState = AlbumState.Unchanged
                         };
                         _existingAlbums.Add(item);
                     }
@@ -731,7 +731,7 @@ namespace Helium.Dal.Repositories
                 {
                     string query = string.Format(SqlConstants.SQL_DELETE_CROSS_GENRE, item.DatabaseId);
                     ExecuteNonQuery(query);
-                    _updateDetailRepository.UpdateItemByCache(item.TempFilename, item.Filename, item.DatabaseId, true);
+                    _updateDetailRepository.UpdateItemByCache(item.TempFilename, item.Filename, item.DatabaseId, null, true);
                     _affectedDetailIds.Add(item.DatabaseId);
                     _affectedDetailIds.AddRange(_updateDetailRepository.AffectedSubtrackIds);
                 }
@@ -878,7 +878,7 @@ namespace Helium.Dal.Repositories
         public int GetDetailIdByFilename(string filename)
         {
             string path = Path.GetDirectoryName(filename);
-            path = path.ExcludeTrailingBackslash();
+            path = FileSystemHelper.ExcludeTrailingBackslash(path);
             string name = Path.GetFileName(filename);
             var query = string.Format("SELECT detail_id FROM tblDetail WHERE path={0} AND filename={1}", DbHelpers.QuotedArg(path), DbHelpers.QuotedArg(name));
             return ExecuteScalarInt(query);
@@ -933,7 +933,7 @@ namespace Helium.Dal.Repositories
         public List<int> GetTracksFromQuery(string qry, string customSort)
         {
             var query = "SELECT tbldetail.detail_id ";
-            var gen = new FromGenerator.FromGenerator(Log);
+            var gen = new global::FromGenerator.FromGenerator(Log);
             var from = gen.GenerateFrom(query + " " + qry);
             var sql = query + " FROM " + from + " WHERE " + qry;
             // optional sorting
@@ -1181,7 +1181,7 @@ namespace Helium.Dal.Repositories
         public HashSet<int> GetFilteredTrackIds(string filter)
         {
             var qry = "SELECT tbldetail.detail_id ";
-            var gen = new FromGenerator.FromGenerator(Log);
+            var gen = new global::FromGenerator.FromGenerator(Log);
 
             var from = gen.GenerateFrom(qry + " " + filter);
             var sql = qry + " FROM " + from + " WHERE " + filter;
@@ -1294,7 +1294,7 @@ namespace Helium.Dal.Repositories
 
             foreach (var item in fileList.FileList)
             {
-                _updateDetailRepository.UpdateItemByCache(item.TempFilename, item.Filename, item.DatabaseId, false);
+                _updateDetailRepository.UpdateItemByCache(item.TempFilename, item.Filename, item.DatabaseId, null, false);
                 _affectedDetailIds.Add(item.DatabaseId);
                 _affectedDetailIds.AddRange(_updateDetailRepository.AffectedSubtrackIds);
             }
@@ -1317,7 +1317,7 @@ namespace Helium.Dal.Repositories
             ExecuteNonQuery(sql);
             // Update existing album
             _albumSummaryUpdater
-                .UpdateAlbumSummaryById(destAlbum.AlbumId, DateTime.Now, false, destAlbum.AlbumArtist, destAlbum.AlbumSortOrder, destAlbum.IsVA, destAlbum.AlbumSubtitle);
+                .UpdateAlbumSummaryById(destAlbum.AlbumId, DateTime.Now, false, 0, null, destAlbum.AlbumArtist, destAlbum.AlbumSortOrder, destAlbum.IsVA, destAlbum.AlbumSubtitle);
         }
 
         public List<int> AllTracksForLabel(int labelId)

@@ -166,7 +166,7 @@ namespace Helium.App.Models.Helpers
         /// <param name="node">
         /// The node.
         /// </param>
-        public static void IterateNode(TreeNode<NodeDataHelper> node)
+        public static void IterateNode(this TreeNode<NodeDataHelper> node)
         {
             // Recurses depth-first and sets the Shared flag on every node in the subtree,
             // including leaves.
