@@ -9,7 +9,8 @@
 //   coverartarchive/{mbid}.json                                                      Cover Art Archive listing
 //   lyrics/*.json       {artistName, trackName, albumName, duration, instrumental, plainLyrics, syncedLyrics}
 //   listenbrainz/tokens.json {"token": "user"}, listenbrainz/similar-artists/{mbid}.json
-//   spotify/artists/{id}.json, spotify/albums/{id}.json
+//   spotify/artists/{id}.json, spotify/albums/{id}.json, spotify/tracks/{id}.json
+//   spotify/users/{id}.json, spotify/tokens.json, spotify/playlists/{id}.json   (SpotifyAccountRoutes)
 //   images/*            served at /images/{name}
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -51,6 +52,7 @@ public static class StandInServer
         DiscogsRoutes.Map(app, data);
         MusicBrainzRoutes.Map(app, data);
         OtherRoutes.Map(app, data);
+        SpotifyAccountRoutes.Map(app, data);
         app.MapGet("/images/{**name}", (string name) =>
         {
             string file = data.FilePath("images", name);
