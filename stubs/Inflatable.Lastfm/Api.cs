@@ -1,5 +1,6 @@
 // Stand-in for Inflatable.Lastfm (IF.Lastfm.Core): the Last.fm client as 039's LastFmScrobbler
-// uses it. No network: every request answers with a response that reports it was not sent.
+// and the desktop's scrobbler and Last.fm options page use it. No network: every request answers with a response that reports it was not sent.
+using System.Net.Http;
 using System.Threading.Tasks;
 using IF.Lastfm.Core.Objects;
 
@@ -26,7 +27,7 @@ namespace IF.Lastfm.Core.Api
     /// <summary>The client, built from an API key and secret.</summary>
     public class LastfmClient
     {
-        public LastfmClient(string apiKey, string apiSecret)
+        public LastfmClient(string apiKey, string apiSecret, HttpClient httpClient = null)
         {
             Auth = new LastAuth();
             Track = new TrackApi();
@@ -52,6 +53,9 @@ namespace IF.Lastfm.Core.Api
             UserSession = session;
             return true;
         }
+
+        /// <summary>Would sign in with the user's name and password; not sent, so no session is made.</summary>
+        public Task<LastResponse> GetSessionTokenAsync(string username, string password) => Task.FromResult(LastResponse.NotSent());
     }
 
     public class TrackApi

@@ -1,4 +1,5 @@
-// Stand-in for Inflatable.Lastfm (IF.Lastfm.Core): the objects 039's LastFmScrobbler creates.
+// Stand-in for Inflatable.Lastfm (IF.Lastfm.Core): the objects 039's LastFmScrobbler and the
+// desktop's scrobbler create.
 using System;
 
 namespace IF.Lastfm.Core.Objects
@@ -8,7 +9,12 @@ namespace IF.Lastfm.Core.Objects
     {
         public Scrobble(string artist, string album, string track, DateTimeOffset timePlayed)
         {
+            Track = track;
         }
+
+        public string Track { get; }
+
+        public TimeSpan? Duration { get; set; }
     }
 
     /// <summary>A signed-in user: name and session token.</summary>
