@@ -18,7 +18,6 @@ using Helium.App.ViewModels;
 using Helium.Business;
 using Helium.Business.Interfaces;
 using Helium.Downloading.Tidal;
-using MahApps.Metro.IconPacks;
 using System;
 using System.Threading.Tasks;
 using System.Timers;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using HashtagChampion.SpotifyAPI.Web;
 using Helium.Abstractions.Types;
 using Helium.App.Classes;
 using Helium.App.Classes.BassHelpers;

@@ -6,9 +6,7 @@ using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
 
-using IMLib.Core.Enums;
 
-using IMPlugin.Abstractions;
 
 using BrateRix.Abstractions;
 

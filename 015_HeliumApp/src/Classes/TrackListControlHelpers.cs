@@ -8,7 +8,6 @@ using System.Windows.Controls;
 
 using Telerik.Windows.Controls;
 
-using MahApps.Metro.IconPacks;
 
 using System.Text.Json;
 using Helium.App.Models.Types;

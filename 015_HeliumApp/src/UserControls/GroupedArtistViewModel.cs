@@ -12,7 +12,6 @@ using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
 using Helium.App.WindowManagement;
-using MahApps.Metro.IconPacks;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 

@@ -7,7 +7,6 @@ using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
-using MahApps.Metro.IconPacks;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Constants = Helium.App.Constants;

@@ -52,7 +52,6 @@ using Exception = System.Exception;
 using WeltaVan.Context;
 using BrateRix.Cache.Interfaces;
 using BrateRix.Models;
-using Phonix.Services.Interfaces.Audio.Streaming;
 using File = System.IO.File;
 using OpenTK.Mathematics;
 using WeltaVan.Custom.Cache.Models;

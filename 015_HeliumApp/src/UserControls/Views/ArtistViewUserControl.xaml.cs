@@ -17,7 +17,6 @@ using Helium.App.ViewModels;
 using Helium.Business;
 using Helium.Core.Utils;
 using Helium.Dal.Core.QueryInfrastructure;
-using IMTagEngine.Classes;
 using MdXaml;
 using System;
 using System.Linq;

@@ -1,6 +1,5 @@
 #region Using
 
-using Dna;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.App.Classes;
 using Helium.App.Dal.Interfaces;
