@@ -6,4 +6,9 @@ public interface IUpnpServiceSettings {
     /// Media Renderers can pull the audio stream.
     /// </summary>
     int UpnpCastPort { get; }
+
+    /// <summary>
+    /// Whether the UPnP discovery writes to the log.
+    /// </summary>
+    bool LogUPnP { get; }
 }

@@ -12,6 +12,10 @@ public interface IUpnpTransportController {
     Task PlayAsync(Uri controlUrl, CancellationToken ct = default);
     Task PauseAsync(Uri controlUrl, CancellationToken ct = default);
     Task StopAsync(Uri controlUrl, CancellationToken ct = default);
+    /// <summary>
+    /// RenderingControl volume, 0..100.
+    /// </summary>
+    Task SetVolumeAsync(Uri renderingControlUrl, int volume0To100, CancellationToken ct = default);
 }
 
 /// <summary>
