@@ -1,7 +1,9 @@
 // Stand-in UPnP media renderer as a program:
 //   dotnet run --project stubs/UpnpRenderer.StandIn -- [--address IP] [--port PORT] [--name NAME] [--media-dump FILE]
 // --address is the address of this machine it serves on (default: its LAN address, else 127.0.0.1).
+using System;
 using System.Net;
+using System.Threading;
 
 namespace UpnpRenderer.StandIn;
 

@@ -2,12 +2,18 @@
 // service over HTTP, answers SSDP searches (SsdpResponder), keeps the transport state that the
 // SOAP actions set, and on Play fetches the media URL it was given, as a renderer does. It
 // decodes and plays nothing; with a media-dump file set, each complete fetch is written there.
+using System;
 using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Security;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 
 namespace UpnpRenderer.StandIn;

@@ -1,10 +1,15 @@
 // Stand-in UPnP media renderer, its SSDP side: joins the SSDP multicast group on every IPv4
 // interface of this machine that is up, answers M-SEARCH requests (multicast or unicast to port
 // 1900) that match the renderer, and multicasts ssdp:alive on start and ssdp:byebye on stop.
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace UpnpRenderer.StandIn;
 
