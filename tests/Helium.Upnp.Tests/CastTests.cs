@@ -127,7 +127,7 @@ namespace Helium.Upnp.Tests
         }
 
         [Fact]
-        public void The_setup_check_and_the_media_server_report_a_port_in_use()
+        public void The_setup_check_and_the_media_server_tell_a_port_in_use_from_cast_to_not_set_up()
         {
             var blocker = new TcpListener(IPAddress.Loopback, 0);
             blocker.Start();
@@ -148,6 +148,8 @@ namespace Helium.Upnp.Tests
             // Once free, the server takes the port, and the check sees its own cast there.
             server.Start();
             Assert.Equal(CastToSetupState.ReadyCastingInProgress, CastToSetupChecker.Probe(port, server));
+            // Access denied (no URL reservation, on Windows) reads as cast-to not set up.
+            Assert.Equal(CastToSetupState.NotConfigured, CastToSetupChecker.ClassifyBindFailure(new HttpListenerException(5)));
         }
     }
 }
