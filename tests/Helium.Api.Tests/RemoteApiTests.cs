@@ -279,6 +279,17 @@ namespace Helium.Api.Tests
         }
 
         [Fact]
+        public async Task AlbumsCountTheirTracksAndTracksCarryTheirYear()
+        {
+            var client = await _host.LoggedIn();
+
+            var albums = (await Get(client, "/api/v4/albums?SortField=Album&SortOrder=Ascending")).GetProperty("albums");
+            Assert.Equal(new[] { 2, 1 }, albums.EnumerateArray().Select(a => a.GetProperty("totalItems").GetInt32()));
+            var tracks = (await Get(client, "/api/v4/tracks")).GetProperty("tracks");
+            Assert.Equal(new[] { 1999, 2001, 2001 }, tracks.EnumerateArray().Select(t => t.GetProperty("releaseYear").GetInt32()).OrderBy(y => y));
+        }
+
+        [Fact]
         public async Task AScanThroughTheDatabaseHubAddsTracksForTheUser()
         {
             using var host = new RemoteApiHost();
@@ -294,9 +305,21 @@ namespace Helium.Api.Tests
                     options.AccessTokenProvider = () => Task.FromResult(token);
                 })
                 .Build();
+            var finished = new System.Threading.SemaphoreSlim(0);
+            connection.On<JsonElement>("ProgressChanged", progress =>
+            {
+                if (progress.GetProperty("finished").GetBoolean())
+                    finished.Release();
+            });
             await connection.StartAsync();
 
-            await connection.InvokeAsync("AddOrUpdate", folder);
+            // The progress of a scan reaches the client after the hub call has returned; a second
+            // scan (a rescan of the same folder) runs the same way.
+            for (var scan = 0; scan < 2; scan++)
+            {
+                await connection.InvokeAsync("AddOrUpdate", folder);
+                Assert.True(await finished.WaitAsync(System.TimeSpan.FromSeconds(30)));
+            }
             await connection.DisposeAsync();
 
             var tracks = await Get(host.Client(token), "/api/v4/tracks");

@@ -775,7 +775,7 @@ namespace Helium.Api.Dal.Core.V4
 
         /// <summary>
         /// This streaming mapper and GetAlbumsByQueryAsync must map columns the same way. Every
-        /// query passed in must return all ten named columns, or GetOrdinal throws.
+        /// query passed in must return all eleven named columns, or GetOrdinal throws.
         /// </summary>
         private IEnumerable<Album> GetAlbumsByQuery(string query, List<DatabaseParameter> dbParams)
         {
@@ -817,6 +817,7 @@ namespace Helium.Api.Dal.Core.V4
                             item.ReleaseType = dataReader.IsDBNull(releaseTypeIndex) ? 0 : (ReleaseType)Models.V4.Types.ReleaseTypeHelper.GetById(dataReader.GetByte(releaseTypeIndex));
                             item.ReleaseYear = _rb.GetDbInteger(dataReader, releaseYearIndex, 0);
                             item.AddedDate = _rb.GetDbDateTime(dataReader, addedDateIndex);
+                            item.TotalItems = _rb.GetDbInteger(dataReader, dataReader.GetOrdinal("TotalItems"), 0);
 
                             yield return item;
                         }
@@ -870,6 +871,7 @@ namespace Helium.Api.Dal.Core.V4
                             item.ReleaseType = dataReader.IsDBNull(releaseTypeIndex) ? 0 : (ReleaseType)Models.V4.Types.ReleaseTypeHelper.GetById(dataReader.GetByte(releaseTypeIndex));
                             item.ReleaseYear = _rb.GetDbInteger(dataReader, releaseYearIndex, 0);
                             item.AddedDate = _rb.GetDbDateTime(dataReader, addedDateIndex);
+                            item.TotalItems = _rb.GetDbInteger(dataReader, dataReader.GetOrdinal("TotalItems"), 0);
 
                             result.Add(item);
                         }

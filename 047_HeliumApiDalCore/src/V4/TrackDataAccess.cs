@@ -663,6 +663,7 @@ namespace Helium.Api.Dal.Core.V4
                             t.IsFavourite = _db.GetDbInteger(reader, isFavouriteOrdinal, 0, -1) == 1;
                             t.Rating = _db.GetDbByte(reader, ratingOrdinal, 0, (byte)0);
                             t.Bpm = _db.GetDbInteger(reader, bpmOrdinal, 0, -1);
+                            t.ReleaseYear = _db.GetDbInteger(reader, reader.GetOrdinal("recyear"), 0, -1);
                             t.SongLength = _db.GetDbInteger(reader, lengthOrdinal, 0, -1);
                             t.Offset = _db.GetDbInteger(reader, offsetOrdinal, 0, -1);
                             t.AlbumName = _db.GetDbString(reader, albumNameOrdinal, "");

@@ -64,6 +64,7 @@ namespace Helium.Api.Common
 
 			// Register services using IoC
 			ServiceComposition.ComposeServices(builder.Services, _apiConfiguration, args);
+			Helium.Api.Logic.AutoMapperConfiguration.Configure();
 
 			_app = builder.Build();
 

@@ -42,9 +42,12 @@ namespace Helium.Api.Common.Hubs
                 var rootFolders = new List<string>();
 
 
+                // Progress is reported after AddOrUpdate has returned and the hub is disposed, so the
+                // callback sends through the clients taken here, not through the hub's Clients.
+                var clients = Clients.All;
                 IProgress<Api.Models.Types.Progress.UpdateDbProgress> updateDbProgress = new Progress<Api.Models.Types.Progress.UpdateDbProgress>(async progress =>
                 {
-                    await Clients.All.SendAsync(method: "ProgressChanged", progress);
+                    await clients.SendAsync(method: "ProgressChanged", progress);
                     _log.Info($"Updating progress. Description: {progress.Description}, TotalProgress: {progress.TotalProgress}");
                 });
 

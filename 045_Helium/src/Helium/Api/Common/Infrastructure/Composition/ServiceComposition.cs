@@ -120,9 +120,12 @@ public static class ServiceComposition
         // Register HttpContextAccessor for accessing HttpContext in services
         services.AddHttpContextAccessor();
 
-        // Add controllers, including those of the api host assembly
-        services.AddControllers().AddApplicationPart(typeof(ApiHost).Assembly)
-            .ConfigureApplicationPartManager(manager => manager.FeatureProviders.Add(new ApiHostControllerFeatureProvider()));
+        // Add controllers, including those of the api host assembly and the Streamer.Api controllers
+        // (an assembly of their own beside the program) for the routes the api host's do not hold
+        var controllerFilter = new ApiHostControllerFeatureProvider();
+        services.AddControllers(options => options.Conventions.Add(controllerFilter)).AddApplicationPart(typeof(ApiHost).Assembly)
+            .AddApplicationPart(System.Reflection.Assembly.Load("Streamer.Api"))
+            .ConfigureApplicationPartManager(manager => manager.FeatureProviders.Add(controllerFilter));
         
         // Add SignalR
         services.AddSignalR();
