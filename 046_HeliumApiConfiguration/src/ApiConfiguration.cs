@@ -16,7 +16,7 @@ namespace Helium.Api.Configuration;
 /// Wraps the deserialized ConfigurationParams and exposes its values flat; every property reads or
 /// writes the loaded object, so changes persist only after SaveConfiguration.
 /// </summary>
-public class ApiConfiguration : IApiConfiguration, IConnectionData, Helium.Abstractions.Interfaces.IConnectionData, IApiConfigurationPersistence
+public class ApiConfiguration : IApiConfiguration, IStreamerConfiguration, IConnectionData, Helium.Abstractions.Interfaces.IConnectionData, IApiConfigurationPersistence
 {
     #region Field Declarations
 

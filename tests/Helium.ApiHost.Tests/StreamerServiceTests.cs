@@ -1,33 +1,29 @@
-using System.Net;
+using System.Net.Http.Headers;
+using System.Text.Json;
+using Helium.Tests.Shared;
 using Microsoft.AspNetCore.SignalR.Client;
 using Streamer.Host;
+using ZalreLia.Factories;
+using ZalreLia.Helpers;
+using ZalreLia.Mocks;
 
 namespace Helium.ApiHost.Tests;
 
 /// <summary>
-/// Job: the Streamer service start (062) serves the web app and /hubs/db, and a scan started
-/// through the hub fills the library database.
+/// Job: the Streamer service start (062) serves the web app and /hubs/db; a scan started through the
+/// hub (and a rescan) fills the library database, after which the service lists the scanned albums
+/// and streams a track.
 /// </summary>
 public class StreamerServiceTests
 {
-    /// <summary>About one second of silent MPEG-1 Layer III frames (no tag).</summary>
-    private static byte[] SilentMp3()
-    {
-        var frame = new byte[417];
-        frame[0] = 0xFF;
-        frame[1] = 0xFB;
-        frame[2] = 0x90;
-        frame[3] = 0x04;
-        return Enumerable.Repeat(frame, 39).SelectMany(f => f).ToArray();
-    }
-
     [Fact]
-    public async Task Scan_through_the_db_hub_fills_the_library()
+    public async Task Scans_through_the_db_hub_fill_the_library_whose_albums_are_listed_and_tracks_streamed()
     {
         using var library = new LibraryFolder();
-        Directory.CreateDirectory(Path.Combine(library.MusicFolder, "Album"));
-        File.WriteAllBytes(Path.Combine(library.MusicFolder, "Album", "01 First.mp3"), SilentMp3());
-        File.WriteAllBytes(Path.Combine(library.MusicFolder, "Album", "02 Second.mp3"), SilentMp3());
+        var factory = new IMAudioFileFactory(new TestTagSettings { UserManager = new UserManager() }, new CustomFieldMapper(), null);
+        string first = Path.Combine(library.MusicFolder, "Artist A", "Album One", "01 First.mp3");
+        TaggedMp3.Write(factory, first, "First", "Artist A", "Album One", "Rock", 2001, 1);
+        TaggedMp3.Write(factory, Path.Combine(library.MusicFolder, "Artist B", "Album Two", "01 Second.mp3"), "Second", "Artist B", "Album Two", "Jazz", 1999, 1);
 
         var service = new StreamerService(library.ConfigFilePath);
         await service.StartAsync(CancellationToken.None);
@@ -40,19 +36,36 @@ public class StreamerServiceTests
             var login = await client.PostAsync("api/v2/auth/login",
                 new StringContent("{\"username\":\"Default\",\"password\":\"admin\"}", System.Text.Encoding.UTF8, "application/json"));
             login.EnsureSuccessStatusCode();
-            string token = System.Text.Json.JsonDocument.Parse(await login.Content.ReadAsStringAsync()).RootElement.GetProperty("token").GetString();
+            string token = JsonDocument.Parse(await login.Content.ReadAsStringAsync()).RootElement.GetProperty("token").GetString();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
 
             await using var connection = new HubConnectionBuilder()
                 .WithUrl(new Uri(baseUri, "hubs/db"), options => options.AccessTokenProvider = () => Task.FromResult(token))
                 .Build();
-            var dbInfoChanged = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            connection.On<object>("DbInfoChanged", _ => dbInfoChanged.TrySetResult(true));
+            var finished = new SemaphoreSlim(0);
+            connection.On<JsonElement>("ProgressChanged", progress =>
+            {
+                if (progress.GetProperty("finished").GetBoolean())
+                    finished.Release();
+            });
             await connection.StartAsync();
 
-            await connection.InvokeAsync("AddOrUpdate", library.MusicFolder);
-            Assert.True(await dbInfoChanged.Task.WaitAsync(TimeSpan.FromSeconds(60)));
+            // The progress of a scan reaches the client after the hub call has returned; a rescan
+            // runs the same way.
+            for (int scan = 0; scan < 2; scan++)
+            {
+                await connection.InvokeAsync("AddOrUpdate", library.MusicFolder);
+                Assert.True(await finished.WaitAsync(TimeSpan.FromSeconds(60)));
+            }
 
             Assert.Equal(2, CountTracks(library.DatabasePath));
+
+            var albums = JsonDocument.Parse(await client.GetStringAsync("api/v5/albums")).RootElement.GetProperty("albums");
+            Assert.Equal(new[] { "Album One", "Album Two" }, albums.EnumerateArray().Select(a => a.GetProperty("name").GetString()).Order());
+
+            var tracks = JsonDocument.Parse(await client.GetStringAsync("api/v4/tracks")).RootElement.GetProperty("tracks");
+            int track = tracks.EnumerateArray().Single(t => t.GetProperty("name").GetString() == "First").GetProperty("id").GetInt32();
+            Assert.Equal(await File.ReadAllBytesAsync(first), await client.GetByteArrayAsync("api/v4/stream/" + track));
         }
         finally
         {

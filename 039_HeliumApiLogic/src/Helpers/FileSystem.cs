@@ -12,24 +12,18 @@ namespace Helium.Api.Logic.Helpers
     /// </summary>
     public class FileSystem : IFileSystem, Helium.Api.Models.V4.Interfaces.IFileSystem
     {
-        private readonly IApiConfiguration _configuration;
         private readonly IStreamerConfiguration _streamerConfiguration;
 
-        public FileSystem(IApiConfiguration configuration)
-        {
-            _configuration = configuration;
-        }
-
         /// <summary>
-        /// The Remote.Api host (StreamerHostBuilder) has the streamer configuration, with the same
-        /// redirects, instead of the ApiHost's configuration.
+        /// Both hosts have the streamer configuration: the Remote.Api host (StreamerHostBuilder) its
+        /// own, ApiHost its ApiConfiguration.
         /// </summary>
         public FileSystem(IStreamerConfiguration streamerConfiguration)
         {
             _streamerConfiguration = streamerConfiguration;
         }
 
-        private Dictionary<string, string> PathRedirects => _configuration != null ? _configuration.PathRedirects : _streamerConfiguration.PathRedirects;
+        private Dictionary<string, string> PathRedirects => _streamerConfiguration.PathRedirects;
 
         public bool FileExists(string fileName) => File.Exists(fileName);
 

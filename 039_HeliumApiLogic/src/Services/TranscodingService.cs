@@ -22,19 +22,9 @@ public class TranscodingService : ITranscodingService
     private readonly IAudioTranscoder _audioTranscoder;
     private readonly string _applicationRootPath;
 
-    public TranscodingService(ITrackDataAccess trackDataAccess, IFileSystem fileSystem, ITranscodingCachePathBuilder cachePathBuilder,
-        IAudioTranscoder audioTranscoder, IApiConfiguration configuration)
-    {
-        _trackDataAccess = trackDataAccess;
-        _fileSystem = fileSystem;
-        _cachePathBuilder = cachePathBuilder;
-        _audioTranscoder = audioTranscoder;
-        _applicationRootPath = configuration.ApplicationRootPath;
-    }
-
     /// <summary>
-    /// The Remote.Api host (StreamerHostBuilder) has the streamer configuration instead of the
-    /// ApiHost's; both name the application root.
+    /// Both hosts have the streamer configuration: the Remote.Api host (StreamerHostBuilder) its own,
+    /// ApiHost its ApiConfiguration; it names the application root.
     /// </summary>
     public TranscodingService(ITrackDataAccess trackDataAccess, IFileSystem fileSystem, ITranscodingCachePathBuilder cachePathBuilder,
         IAudioTranscoder audioTranscoder, IStreamerConfiguration configuration)

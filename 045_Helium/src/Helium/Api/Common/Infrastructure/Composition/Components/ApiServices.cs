@@ -50,6 +50,8 @@ public static class ApiServices
         services.AddTransient<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>(c => apiConfiguration);
         services.AddTransient<Helium.Abstractions.Interfaces.IConnectionData>(c => apiConfiguration);
         services.AddTransient<IApiConfiguration>(c => apiConfiguration);
+        // The Streamer.Api controllers read the same configuration as IStreamerConfiguration.
+        services.AddTransient<IStreamerConfiguration>(c => apiConfiguration);
         
         //Helpers
         services.AddSingleton<IImLicenseManager>(s =>
@@ -63,6 +65,7 @@ public static class ApiServices
         // For models
         services.AddTransient<IHeliumUser, HeliumUser>();
         services.AddTransient<ICurrentUser, HeliumCurrentUser>();
+        services.AddScoped<IHeliumRemoteUser, HeliumRemoteUser>();
         services.AddTransient<IImLog, LogService>();
         services.AddTransient<IImTagLogger, LogService>();
         if (OperatingSystem.IsWindows())
