@@ -258,13 +258,13 @@ namespace DiscogsPlugin
                         trk.Artist = trk.Artist + " " + DiscogsHelper.GenericListToCsv(extraArtists);
                     }
 
-                    // Trimming comes before the trailing-comma check, so "A ," becomes "A ," → "A"
-                    // and the ", " left by the last credit joiner is removed.
+                    // The " ," left by the last credit joiner is removed, so "A feat. B ," becomes
+                    // "A feat. B".
                     trk.Artist = trk.Artist.Trim();
 
                     if (trk.Artist.EndsWith(","))
                     {
-                        trk.Artist = trk.Artist.Remove(trk.Artist.Length - 1, 1);
+                        trk.Artist = trk.Artist.Remove(trk.Artist.Length - 1, 1).TrimEnd();
                     }
 
                     // Any value below -1 keeps no tracks at all.

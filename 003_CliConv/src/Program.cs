@@ -28,7 +28,7 @@ namespace CliConv
                 log.Debug("Source:  " + input.Source);
             log.Debug("Dest:    " + input.Destination);
             log.Debug("Command: " + input.Command);
-            log.Debug("Bass:    " + input.BassBasePath);
+            log.Debug("Bass:    " + bass);
             log.Debug("Lame:    " + input.LamePath);
             log.Debug($"Start:   {input.Start}");
             log.Debug($"End:     {input.End}");

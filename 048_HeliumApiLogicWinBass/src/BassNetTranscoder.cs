@@ -14,6 +14,7 @@ public class BassNetTranscoder : IAudioTranscoder
     private readonly IApiConfiguration _apiConfiguration;
     private readonly IFileSystem _fileSystem;
     private readonly IImLog _logger;
+    private readonly string _pluginPath;
     private const int CHUNK_SIZE = 20000;
 
     private readonly List<BassPlugin> _bassPlugins =
@@ -38,12 +39,13 @@ public class BassNetTranscoder : IAudioTranscoder
     }
 
     /// <summary>
-    /// For callers outside the API (CliConv): the engine folder serves as both the DLL path and the
-    /// BASS binaries root, next to the LAME encoder path.
+    /// For callers outside the API (CliConv): dllPath is the folder of the engine and its plug-ins, which the
+    /// caller has already chosen (e.g. the x64 subfolder), next to the LAME encoder path.
     /// </summary>
     public BassNetTranscoder(string dllPath, string lameExePath, IImLog logger)
         : this(new TranscoderPaths { ApplicationBinPath = dllPath, BassBinariesRootPath = dllPath, LameExePath = lameExePath }, null, logger)
     {
+        _pluginPath = dllPath;
     }
 
     private sealed class TranscoderPaths : IApiConfiguration
@@ -211,7 +213,7 @@ public class BassNetTranscoder : IAudioTranscoder
 
     private void TryLoadPlugin(BassPlugin plugin)
     {
-        var path = Path.Combine(_apiConfiguration.BassBinariesRootPath, "x64", plugin.FileName);
+        var path = Path.Combine(_pluginPath ?? Path.Combine(_apiConfiguration.BassBinariesRootPath, "x64"), plugin.FileName);
 
         plugin.Handle = Un4seen.Bass.Bass.BASS_PluginLoad(path);
 

@@ -68,8 +68,8 @@ namespace MusicBrainz64Plugin
             {
                 Guid id = r.Item.Id;
                 // The search result carries only summary data, so each release is fetched again
-                // with its recordings to read label, format and date.
-                IRelease release = await qry.LookupReleaseAsync(id, Include.Recordings);
+                // with its labels and recordings to read label, format and date.
+                IRelease release = await qry.LookupReleaseAsync(id, Include.Labels | Include.Recordings);
 
                 string releaseArtist = r.Item.ArtistCredit?.First()?.Artist?.Name;
 
@@ -80,7 +80,7 @@ namespace MusicBrainz64Plugin
 
                 PluginTrackSearchResult tri = new PluginTrackSearchResult
                 {
-                    CatalogNumber = (release.LabelInfo?.First())?.CatalogNumber,
+                    CatalogNumber = (release.LabelInfo?.FirstOrDefault())?.CatalogNumber,
                     Title = $@"{releaseArtist} - {release.Title}"
                 };
 
@@ -90,7 +90,7 @@ namespace MusicBrainz64Plugin
                 }
 
                 tri.Format = (release.Media?.First())?.Format;
-                tri.Label = release.LabelInfo?.First()?.Label?.Name;
+                tri.Label = release.LabelInfo?.FirstOrDefault()?.Label?.Name;
                 tri.Id = release.Id.ToString();
 
                 callback.TrackUpdateCallback(tri);
@@ -111,7 +111,7 @@ namespace MusicBrainz64Plugin
             try
             {
                 Query qry = new Query(USER_AGENT, Version);
-                IRelease release = await qry.LookupReleaseAsync(Guid.Parse(id), Include.Artists | Include.Recordings);
+                IRelease release = await qry.LookupReleaseAsync(Guid.Parse(id), Include.Artists | Include.Labels | Include.Recordings);
 
                 // Only the first medium is used here, so for a multi-disc release the track list
                 // covers disc 1 only.
@@ -136,7 +136,7 @@ namespace MusicBrainz64Plugin
                 }
 
                 Query qry = new Query(USER_AGENT, Version);
-                IDiscIdLookupResult release = await qry.LookupDiscIdAsync(id, null, Include.Artists | Include.Recordings | (Include)(1L << 16));
+                IDiscIdLookupResult release = await qry.LookupDiscIdAsync(id, null, Include.Artists | Include.Labels | Include.Recordings | (Include)(1L << 16));
 
                 // A disc id lookup yields either a full disc with releases or a stub with only
                 // artist, title and tracks. Each case is handled separately.
@@ -232,8 +232,8 @@ namespace MusicBrainz64Plugin
             {
                 Title = release.Title,
                 AlbumArtist = release.ArtistCredit?.First()?.Name,
-                CatalogNumber = release.LabelInfo?.First()?.CatalogNumber,
-                Publisher = release.LabelInfo?.First()?.Label?.Name,
+                CatalogNumber = release.LabelInfo?.FirstOrDefault()?.CatalogNumber,
+                Publisher = release.LabelInfo?.FirstOrDefault()?.Label?.Name,
                 ExternalIds = externalIds
             };
 
@@ -421,7 +421,7 @@ namespace MusicBrainz64Plugin
                     {
                         { PluginExternalIds.MusicBrainzTrackId, $@"{item.Id}" }
                     },
-                    Label = release.LabelInfo?.First()?.Label?.Name,
+                    Label = release.LabelInfo?.FirstOrDefault()?.Label?.Name,
                     Artist = item.ArtistCredit?.First()?.Name,
                     MultipleArtists = GetMultipleArtists(item.ArtistCredit),
                     Title = item.Title,

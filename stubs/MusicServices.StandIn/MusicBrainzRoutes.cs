@@ -32,15 +32,34 @@ public static class MusicBrainzRoutes
     private static HashSet<string> Inc(HttpRequest request) =>
         new HashSet<string>(((string)request.Query["inc"] ?? string.Empty).Split(new[] { '+', ' ' }, StringSplitOptions.RemoveEmptyEntries), StringComparer.OrdinalIgnoreCase);
 
-    /// <summary>Drops what the request did not include: tracks without "recordings", disc ids without "discids".</summary>
+    /// <summary>
+    /// Drops what a lookup did not include: tracks without "recordings", disc ids without "discids", labels
+    /// without "labels", artist credits without "artists" or "artist-credits". Search results keep labels and credits.
+    /// </summary>
     private static JsonNode Shape(JsonNode release, HashSet<string> inc, bool lookup)
     {
         JsonObject copy = release.DeepClone().AsObject();
         copy.Remove("_file");
+        bool credits = !lookup || inc.Contains("artists") || inc.Contains("artist-credits");
+        if (lookup && !inc.Contains("labels"))
+        {
+            copy.Remove("label-info");
+        }
+
+        if (!credits)
+        {
+            copy.Remove("artist-credit");
+        }
+
         foreach (JsonNode medium in Text.Items(copy["media"]))
         {
             JsonObject m = medium.AsObject();
             m["track-count"] ??= Text.Items(m["tracks"]).Count();
+            foreach (JsonNode track in credits ? Enumerable.Empty<JsonNode>() : Text.Items(m["tracks"]))
+            {
+                track.AsObject().Remove("artist-credit");
+            }
+
             if (!lookup || !inc.Contains("recordings"))
             {
                 m.Remove("tracks");

@@ -59,6 +59,7 @@ namespace BrateRix.Tests
             PluginAlbumInformation info = await plugin.DownloadTrackResult(hit.Id, string.Empty, CancellationToken.None);
             Assert.Equal(album, info.Title);
             Assert.Equal(idValue, info.ExternalIds[idKey]);
+            Assert.Equal(("Harbour Records", "Harbour Records"), (hit.Label, info.Publisher));
             Assert.Equal(new[] { firstTrack, secondTrack }, info.TrackList.Select(x => x.Title));
             Assert.All(info.TrackList, x => Assert.Equal("Mira Vale", x.Artist));
             Assert.Equal(new[] { 1, 2 }, info.TrackList.Select(x => x.CurrentTrack));
@@ -75,6 +76,35 @@ namespace BrateRix.Tests
             await plugin.DownloadTrackinfo("Nobody", "Nothing Here", CancellationToken.None, callback);
 
             Assert.True(Assert.Single(callback.Results).IsCompleted);
+        }
+
+        [Fact]
+        public async Task MusicBrainzTrackInformation_OfAReleaseWithoutLabels_GivesTheReleaseWithoutALabel()
+        {
+            IHeliumPlugin plugin = _host.Engine.AllTrackInfoPlugins.Single(x => x.PluginName == "MusicBrainz plugin");
+            TrackCallback callback = new TrackCallback();
+
+            await plugin.DownloadTrackinfo("Mira Vale", "Drift Sketches", CancellationToken.None, callback);
+
+            PluginTrackSearchResult hit = Assert.Single(callback.Results, x => !x.IsCompleted);
+            Assert.Equal(("Mira Vale - Drift Sketches", null, null, "Cassette"), (hit.Title, hit.Label, hit.CatalogNumber, hit.Format));
+            PluginAlbumInformation info = await plugin.DownloadTrackResult(hit.Id, string.Empty, CancellationToken.None);
+            Assert.Equal(("Drift Sketches", null), (info.Title, info.Publisher));
+            Assert.Equal(new[] { "Tape One", "Tape Two" }, info.TrackList.Select(x => x.Title));
+        }
+
+        /// <summary>
+        /// Track artists joined without a join phrase get a comma, and the one after the last artist is
+        /// removed with its space.
+        /// </summary>
+        [Fact]
+        public async Task DiscogsTrackResult_JoinsTheTrackArtistsWithoutATrailingComma()
+        {
+            IHeliumPlugin plugin = _host.Engine.AllTrackInfoPlugins.Single(x => x.PluginName == "Discogs plug-in");
+
+            PluginAlbumInformation info = await plugin.DownloadTrackResult("https://api.discogs.com/releases/2002", string.Empty, CancellationToken.None);
+
+            Assert.Equal("Mira Vale feat. Tomas Reed", Assert.Single(info.TrackList).Artist);
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace CliConv.Tests
 
         public CliConvJobTests()
         {
-            // The transcoder loads its plugins from <engine folder>/x64.
+            // The README's layout: the plug-ins of a 64-bit job in <BassBasePath>/x64.
             Directory.CreateDirectory(Path.Combine(_folder, "bass", "x64"));
             foreach (var plugin in Plugins)
             {
@@ -37,7 +37,7 @@ namespace CliConv.Tests
 
         private string Destination => Path.Combine(_folder, "out", "song.mp3");
 
-        private string WriteJob(string command, int start = 0, int end = 0)
+        private string WriteJob(string command, int start = 0, int end = 0, bool supports64Bit = true)
         {
             var job = Path.Combine(_folder, "job.json");
             File.WriteAllText(job, $@"{{
@@ -46,7 +46,7 @@ namespace CliConv.Tests
   ""Destination"": ""{Destination}"",
   ""BassBasePath"": ""{Path.Combine(_folder, "bass")}"",
   ""LamePath"": ""{Path.Combine(_folder, "lame.exe")}"",
-  ""Supports64Bit"": false,
+  ""Supports64Bit"": {supports64Bit.ToString().ToLowerInvariant()},
   ""Quality"": 192,
   ""Start"": {start},
   ""End"": {end}
@@ -70,6 +70,21 @@ namespace CliConv.Tests
             Assert.Contains("Bass.BASS_StreamCreateFile failed", result.Error);
             Assert.Contains("BASS ERROR CODE: BASS_ERROR_FORMAT", result.Error);
             Assert.False(File.Exists(Destination));
+        }
+
+        /// <summary>
+        /// The plug-ins are looked for in the folder the job names, once: <BassBasePath>/x64 for a
+        /// 64-bit job, else <BassBasePath> itself (which holds none here).
+        /// </summary>
+        [Theory]
+        [InlineData(true, "x64", "BASS ERROR CODE: BASS_ERROR_FORMAT")]
+        [InlineData(false, "", "Unable to load plugin: bassalac.dll")]
+        public void Encode_LoadsThePluginsFromTheFolderTheJobNames(bool supports64Bit, string subfolder, string error)
+        {
+            var result = Run(WriteJob("encode", supports64Bit: supports64Bit));
+
+            Assert.Contains("[DEBUG] Bass:    " + Path.Combine(_folder, "bass", subfolder) + Environment.NewLine, result.Output);
+            Assert.Contains(error, result.Error);
         }
 
         [Fact]

@@ -18,6 +18,7 @@ public class DownloadJobsTests
 {
     private const string NightHarbour = "3f2b7c1e-5a4d-4c8b-9e61-0a1b2c3d4e5f";
     private const string Lanterns = "a8d0f1e2-1111-4c2a-9b3d-5e6f7a8b9c0d";
+    private const string QuietEnginesNightHarbour = "5b4d9e3a-7c6f-4e0d-9a83-2c3d4e5f6071";
 
     public DownloadJobsTests()
     {
@@ -74,6 +75,18 @@ public class DownloadJobsTests
         Assert.Equal(StandInServices.BaseUrl + "/releases/1001", Assert.Single(found).Id);
     }
 
+    [Fact]
+    public async Task DiscogsIdSearchGivesTheReleaseAsAnExactHit()
+    {
+        DiscogsAlbumService service = new(null);
+
+        PluginTrackSearchResult hit = Assert.Single(await service.Search("id:1001", string.Empty, 0));
+
+        Assert.Equal((StandInServices.BaseUrl + "/releases/1001", "Night Harbour", "CD/Album", "Harbour Records", "1999", true),
+            (hit.Id, hit.Title, hit.Format, hit.Label, hit.Year, hit.Exact));
+        Assert.Equal(2, service.ExactMatches.Count);
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -95,6 +108,7 @@ public class DownloadJobsTests
         Assert.Equal(new[] { "The Lanterns - Night Harbour|100", "The Lanterns - Night Harbour Live|90" }, found.Select(x => $"{x.Title}|{x.Score}"));
         PluginTrackSearchResult best = found[0];
         Assert.Equal((NightHarbour, "HR-001", "Harbour Records", "CD", "1999", "GB"), (best.Id, best.CatalogNumber, best.Label, best.Format, best.Year, best.Country));
+        Assert.Equal($"{StandInServices.BaseUrl}/release/{NightHarbour}/front-250", best.ThumbnailUrl);
 
         PluginAlbumInformation album = await MusicBrainzTrackService.GetAlbumWithTrackInformation(best.Id, 0, new DiscogsPluginHelpers(), CancellationToken.None);
 
@@ -123,6 +137,27 @@ public class DownloadJobsTests
 
         Assert.Equal(firstTitle, album.TrackList[0].Title);
         Assert.Equal((currentCd, 2), (album.CurrentCD, album.TotalCDs));
+    }
+
+    [Fact]
+    public async Task MusicBrainzReadsAReleaseWithoutLabels()
+    {
+        PluginAlbumInformation album = await MusicBrainzTrackService.GetAlbumWithTrackInformation(QuietEnginesNightHarbour, 0, new DiscogsPluginHelpers(), CancellationToken.None);
+
+        Assert.Equal(("Night Harbour", "Quiet Engines", null, null), (album.Title, album.AlbumArtist, album.Publisher, album.CatalogNumber));
+        Assert.Equal(new[] { "Night Harbour|Quiet Engines|" }, album.TrackList.Select(t => $"{t.Title}|{t.Artist}|{t.Label}"));
+        Assert.Null(album.LabelInformation);
+        Assert.Equal("United States", album.ArtistInformation.Country);
+    }
+
+    /// <summary>A Discogs link to a page that is gone leaves the MusicBrainz data as it is.</summary>
+    [Fact]
+    public async Task MusicBrainzArtistWhoseDiscogsPageIsGoneKeepsTheMusicBrainzData()
+    {
+        PluginArtist artist = await MusicBrainzArtistService.GetArtist("c0f2a3b4-3333-4e4c-9d5f-7a8b9c0d1e2f");
+
+        Assert.Equal(("Mara Quill", "singer from Hull", "United Kingdom", 1972), (artist.Name, artist.Biography, artist.Country, artist.Formed));
+        Assert.Equal("https://api.discogs.com/artists/599", artist.DiscogsUrl);
     }
 
     [Theory]
