@@ -80,7 +80,7 @@ namespace DiscogsPlugin
         public static async Task<string> DownloadDoc(string url, bool utf8)
         {
             var webRequest = new DiscogsWebRequest();
-            return await webRequest.DownloadDoc(url);
+            return await webRequest.GetContent(url);
         }
         public static bool AllowedRole(string role)
         {

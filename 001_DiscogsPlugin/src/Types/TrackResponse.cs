@@ -9,6 +9,7 @@ namespace DiscogsPlugin.Types
         public int year { get; set; }
         public string title { get; set; }
         public string uri { get; set; }
+        public string resource_url { get; set; }
         public Artist[] artists { get; set; }
         public Label[] labels { get; set; }
         public Series[] series { get; set; }

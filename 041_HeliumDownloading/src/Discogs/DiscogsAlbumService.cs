@@ -105,10 +105,13 @@ public class DiscogsAlbumService
             return [];
         }
         
-        ArtistDetailsResponse? response = JsonSerializer.Deserialize<ArtistDetailsResponse>(content, JsonSerializerOptions);
+        TrackResponse? response = JsonSerializer.Deserialize<TrackResponse>(content, JsonSerializerOptions);
         PluginTrackSearchResult result = new PluginTrackSearchResult()
         {
-            Title = response.name,
+            Title = response.title,
+            Format = response.formats == null ? string.Empty : string.Join("/", response.formats.SelectMany(f => new[] { f.Name }.Concat(f.Descriptions ?? []))),
+            Label = response.labels?.FirstOrDefault()?.name,
+            Year = response.year > 0 ? response.year.ToString() : string.Empty,
             Id = response.resource_url,
             Details = "Exact match",
             Exact = true

@@ -112,7 +112,7 @@ public class MusicBrainzAlbumService
                 var count = item.Item.CoverArtArchive?.Count;
                 // The thumbnail link is always built, whether or not the release has any cover
                 // art.
-                result.ThumbnailUrl = $"https://coverartarchive.org/release/" + result.Id + "/front-250";
+                result.ThumbnailUrl = $"{CoverArt.DefaultUrlScheme}://{CoverArt.DefaultServer}:{CoverArt.DefaultPort}/release/" + result.Id + "/front-250";
                 ret.Add(result);
             }
 

@@ -48,9 +48,7 @@ public class MusicBrainzTrackService
             var media = GetMediaForCd(selectedCd, release);
             var albumInfo = await GetReleaseInformation(release, media, ct);
             ExtractRemix(albumInfo, pluginHelpers);
-            // Indexing [0] throws on an empty list and is caught by the outer catch, giving an
-            // empty album.
-            var primaryLabel = release.LabelInfo?[0];
+            var primaryLabel = release.LabelInfo?.FirstOrDefault();
             if (primaryLabel?.Label != null)
             {
                 albumInfo.LabelInformation = await GetLabelInfo(primaryLabel.Label.Id);
@@ -123,8 +121,8 @@ public class MusicBrainzTrackService
         {
             Title = release.Title,
             AlbumArtist = release.ArtistCredit?[0]?.Name,
-            CatalogNumber = release.LabelInfo?[0]?.CatalogNumber,
-            Publisher = release.LabelInfo?[0]?.Label?.Name,
+            CatalogNumber = release.LabelInfo?.FirstOrDefault()?.CatalogNumber,
+            Publisher = release.LabelInfo?.FirstOrDefault()?.Label?.Name,
             ExternalIds = externalIds,
             Barcode = release.Barcode
         };
@@ -257,7 +255,7 @@ public class MusicBrainzTrackService
 
             var trackInformation = new PluginTrackInformation
             {
-                Label = release.LabelInfo?[0]?.Label?.Name,
+                Label = release.LabelInfo?.FirstOrDefault()?.Label?.Name,
                 Artist = track.ArtistCredit?[0]?.Name,
                 MultipleArtists = GetMultipleArtists(track.ArtistCredit),
                 Title = track.Title,
