@@ -110,8 +110,8 @@ namespace Lornevik.Feature.TagToFilename
 				case "ENCODEDBY":
 					return BuildField(field, track.EncodedBy);
 				case "ENCODINGTYPE":
-					// Only a VbrCbr of 0 means VBR; any other value is reported as CBR.
-					return BuildField(field, track.VbrCbr == 0 ? "VBR" : "CBR");
+					// The scan stores VbrCbr as 1 for VBR and 0 for CBR.
+					return BuildField(field, track.VbrCbr == 1 ? "VBR" : "CBR");
 				case "FILENAME":
 					return BuildField(field, track.Filename);
 				case "FREQUENCY":

@@ -156,8 +156,8 @@ public class FieldParser
                 return BuildField(field, track.EncodedBy);
 
             case "ENCODINGTYPE":
-                // Only a VbrCbr value of 0 means VBR; every other value renders as CBR.
-                return BuildField(field, (track.VbrCbr == 0) ? "VBR" : "CBR");
+                // The scan stores VbrCbr as 1 for VBR and 0 for CBR.
+                return BuildField(field, (track.VbrCbr == 1) ? "VBR" : "CBR");
 
             case "FILENAME":
                 return BuildField(field, track.Filename);

@@ -32,6 +32,18 @@ public class TagTemplateRuleTests
         Assert.Equal(expected, Tools.TagToString().ApplyStringTemplate(Track(), template));
     }
 
+    /// <summary>The scan stores VbrCbr as 1 for a VBR file and 0 for a CBR one.</summary>
+    [Theory]
+    [InlineData(0, "CBR")]
+    [InlineData(1, "VBR")]
+    public void EncodingTypeOfALibraryTrackFollowsTheScan(int vbrCbr, string expected)
+    {
+        var track = Track();
+        track.VbrCbr = vbrCbr;
+        Assert.Equal(expected, Tools.TagToString().ApplyStringTemplate(track, "{{ENCODINGTYPE}}"));
+        Assert.Equal(expected, Tools.TagToFilename().ApplyStringTemplate(track, "{{ENCODINGTYPE}}"));
+    }
+
     [Fact]
     public void CharactersIllegalInFileNamesAreKeptForPlainText()
     {

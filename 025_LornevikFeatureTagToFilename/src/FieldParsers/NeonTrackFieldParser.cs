@@ -141,8 +141,8 @@ public class NeonTrackFieldParser : FieldParserBase
             case "ENCODEDBY":
                 return BuildField(field, track.EncodedBy);
             case "ENCODINGTYPE":
-                // A VbrCbr of 0 is shown as "VBR" and any other value as "CBR".
-                return BuildField(field, track.VbrCbr == 0 ? "VBR" : "CBR");
+                // The scan stores VbrCbr as 1 for VBR and 0 for CBR.
+                return BuildField(field, track.VbrCbr == 1 ? "VBR" : "CBR");
             case "FILENAME":
                 return BuildField(field, track.Filename);
             case "FREQUENCY":
