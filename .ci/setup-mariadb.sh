@@ -1,7 +1,10 @@
 #!/usr/bin/env bash
-# MariaDB for the Helium.Dal.Core tests (tests/Helium.Dal.Core.Tests).
+# MariaDB for the library-database tests (tests/Helium.Dal.Core.Tests, tests/Helium.Library.Tests).
 # Installs MariaDB from Debian's packages when missing, starts it on loopback without systemd,
 # waits until it answers, and creates the test user. Quick and idempotent when already running.
+# MariaDB runs with lower_case_table_names=1: database and table names compare case-insensitively, as
+# on MySQL for Windows, which the code's mixed name case (tbldetail/tblDetail) relies on. A server
+# already running without it is restarted with it.
 #
 # The tests read these environment variables (the MariaDB tests are skipped when
 # HELIUM_TEST_MARIADB_SERVER is not set):
@@ -26,6 +29,12 @@ if [ ! -x /usr/sbin/mariadbd ]; then
 fi
 
 answers() { $SUDO mariadb-admin --protocol=socket -uroot ping >/dev/null 2>&1; }
+lower_case() { [ "$($SUDO mariadb --protocol=socket -uroot -N -B -e 'SELECT @@lower_case_table_names')" = 1 ]; }
+
+if answers && ! lower_case; then
+  echo "setup-mariadb: restarting MariaDB with lower_case_table_names=1"
+  $SUDO mariadb-admin --protocol=socket -uroot shutdown
+fi
 
 if ! answers; then
   echo "setup-mariadb: starting MariaDB on 127.0.0.1:$PORT"
@@ -34,7 +43,7 @@ if ! answers; then
   if [ ! -d /var/lib/mysql/mysql ]; then
     $SUDO mariadb-install-db --user=mysql --datadir=/var/lib/mysql >/dev/null
   fi
-  $SUDO setsid nohup mysqld_safe --user=mysql --bind-address=127.0.0.1 --port="$PORT" >/tmp/helium-mariadb.log 2>&1 < /dev/null &
+  $SUDO setsid nohup mysqld_safe --user=mysql --bind-address=127.0.0.1 --port="$PORT" --lower-case-table-names=1 >/tmp/helium-mariadb.log 2>&1 < /dev/null &
   for i in $(seq 1 60); do
     if answers; then break; fi
     sleep 1

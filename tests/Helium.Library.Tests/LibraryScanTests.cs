@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Helium.Abstractions.Constants;
 using Helium.Abstractions.Types;
 using Helium.Dal.Core.Repositories.Base;
+using Helium.Dal.Core.Tests;
 
 namespace Helium.Library.Tests
 {
@@ -51,6 +52,24 @@ namespace Helium.Library.Tests
         public async Task Scan_fills_a_new_library_database_with_tracks_albums_artists_and_genres()
         {
             using var library = new TestLibrary();
+            await ScanFillsTheLibrary(library);
+        }
+
+        /// <summary>
+        /// The same scan on MariaDB, into a database whose name has capitals. .ci/setup-mariadb.sh starts
+        /// MariaDB with lower_case_table_names=1, so names compare as on MySQL for Windows.
+        /// </summary>
+        [MariaDbFact]
+        public async Task Scan_fills_a_new_MariaDB_library_database_with_a_mixed_case_name()
+        {
+            using var database = TestDatabase.MariaDb();
+            database.ConnectionData.Database = "Helium_Test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            using var library = new TestLibrary(database.ConnectionData);
+            await ScanFillsTheLibrary(library);
+        }
+
+        private static async Task ScanFillsTheLibrary(TestLibrary library)
+        {
             MakeMusic(library);
 
             var result = await AddAll(library);

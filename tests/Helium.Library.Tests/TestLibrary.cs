@@ -79,9 +79,9 @@ namespace Helium.Library.Tests
     }
 
     /// <summary>
-    /// A temp folder with a new SQLite library database (created by CreateDatabaseRepository, as
-    /// the desktop's CreateDatabaseBusiness does) and the scan's repositories wired the way the
-    /// web API registers them.
+    /// A temp folder with a new library database (SQLite unless given other connection data; created
+    /// by CreateDatabaseRepository, as the desktop's CreateDatabaseBusiness does) and the scan's
+    /// repositories wired the way the web API registers them.
     /// </summary>
     public sealed class TestLibrary : IDisposable
     {
@@ -97,12 +97,12 @@ namespace Helium.Library.Tests
 
         private readonly List<IDisposable> _connections = new List<IDisposable>();
 
-        public TestLibrary()
+        public TestLibrary(ConnectionData connectionData = null)
         {
             Folder = Path.Combine(Path.GetTempPath(), "helium-library-" + Guid.NewGuid().ToString("N"));
             MusicFolder = Path.Combine(Folder, "Music");
             Directory.CreateDirectory(MusicFolder);
-            ConnectionData = new ConnectionData { DatabaseType = DatabaseTypes.SQLite, Filename = Path.Combine(Folder, "default.db") };
+            ConnectionData = connectionData ?? new ConnectionData { DatabaseType = DatabaseTypes.SQLite, Filename = Path.Combine(Folder, "default.db") };
             TagSettings.UserManager = UserManager;
             Factory = new IMAudioFileFactory(TagSettings, new CustomFieldMapper(), null);
 

@@ -610,18 +610,10 @@ namespace Helium.Dal.Core.Repositories
 					ct.ThrowIfCancellationRequested();
 				var artist = newIdList[id];
 
-				var sql = string.Format("UPDATE tblArtist_x_Detail SET Artist_ID = {0} WHERE artist = {1}", id,
-						_databaseHelpers.QuotedArg(artist));
-
-				if (Connection.DatabaseType == DatabaseTypes.MySQL)
-				{
-
-					// utf8_bin makes the MySQL match exact and case-sensitive, so artists that
-					// differ only by case or accent are bound separately.
-					sql = string.Format("UPDATE tblArtist_x_Detail SET Artist_ID = {0} WHERE artist = {1} COLLATE utf8_bin", id,
-							_databaseHelpers.QuotedArg(artist));
-				}
-				ExecuteNonQuery(sql);
+				// On MySQL the match is binary (utf8mb4_bin, the connection's character set), so artists
+				// that differ only by case or accent are bound separately.
+				ExecuteNonQuery(Sql.ArtistUpdaterSqlRepository.UpdateArtistXDetail(Connection.DatabaseType),
+					new List<DatabaseParameter> { new DatabaseParameter("@artistid", id), new DatabaseParameter("@artist", artist) });
 			}
 
 			Log.Debug("Clear new");
