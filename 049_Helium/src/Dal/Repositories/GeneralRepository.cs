@@ -14,6 +14,7 @@ using Helium.Dal.Core.Repositories.Base;
 using Helium.Models;
 using Helium.App.Models.Helpers;
 using MySqlConnector;
+using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using NeonScripting.Models;
 using System;
@@ -860,7 +861,7 @@ namespace Helium.Dal.Repositories
 
             string sql = string.Format($"SELECT Template_Id, TemplateType, Description, TemplateData FROM tblTemplates WHERE user_id={HeliumGlobal.Instance.ActiveUserId} AND TemplateType={DbHelpers.QuotedArg(templateType.ToString())} ORDER BY Description");
 
-            if (templateType == TemplateType.Smp)
+            if (templateType == TemplateType.SmartPlaylists)
                 sql = string.Format($"SELECT Smp_Id, 'SmartPlaylists', Name, Definition FROM tblSmps WHERE user_id={HeliumGlobal.Instance.ActiveUserId} ORDER BY Name");
 
             using (var dr = ExecuteReader(sql))
@@ -1311,10 +1312,11 @@ namespace Helium.Dal.Repositories
                 dbType = cd.DatabaseType;
             }
 
-            string sql = createDatabaseHelper.GetCreateTblAlbumCollections(dbType);
+            createDatabaseHelper.DatabaseType = dbType;
+            string sql = createDatabaseHelper.GetCreateTblAlbumCollections();
             repo.ExecuteNonQuery(sql);
 
-            sql = createDatabaseHelper.GetCreateTblAlbumCollections_x_Albums(dbType);
+            sql = createDatabaseHelper.GetCreateTblAlbumCollections_x_Albums();
             repo.ExecuteNonQuery(sql);
             
             // Change database version
@@ -1340,7 +1342,8 @@ namespace Helium.Dal.Repositories
                 dbType = cd.DatabaseType;
             }
 
-            string sql = createDatabaseHelper.GetAddTblAlbums_AlbumArtistIndex(dbType);
+            createDatabaseHelper.DatabaseType = dbType;
+            string sql = createDatabaseHelper.GetAddTblAlbums_AlbumArtistIndex();
 
             if (!string.IsNullOrEmpty(sql))
             {
