@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.App.Models.Helpers;
+using NeonScripting.Models;
 
 namespace Helium.App.Models.Types
 {
@@ -80,6 +81,68 @@ namespace Helium.App.Models.Types
                 return f == 1 ? $"{f} star" : $"{f} stars";
             }
         }
+
+        /// <summary>
+        /// Set when the artist's data were edited and wait to be saved.
+        /// </summary>
+        public bool IsChanged { get; set; }
+
+        /// <summary>
+        /// An id to look the artist up by in the picture download (used instead of the name when set).
+        /// </summary>
+        public string ArtistIdSearch { get; set; }
+
+        /// <summary>
+        /// The formed (born) date when known, else the year, else empty.
+        /// </summary>
+        public string FormattedFormedString => !string.IsNullOrEmpty(FormedDate) ? FormedDate : Formed > 0 ? Formed.ToString() : string.Empty;
+
+        /// <summary>
+        /// The disbanded (died) date when known, else the year, else empty.
+        /// </summary>
+        public string FormattedDisbandedString => !string.IsNullOrEmpty(DisbandedDate) ? DisbandedDate : Disbanded > 0 ? Disbanded.ToString() : string.Empty;
+
+        /// <summary>
+        /// A person's age in years: from the year born to the year died, or to this year; null for a
+        /// group or when the year born is unknown.
+        /// </summary>
+        public int? CurrentAge => IsArtist && Formed > 0 ? (Disbanded > 0 ? Disbanded : System.DateTime.Now.Year) - Formed : null;
+
+        /// <summary>
+        /// The age is that at death.
+        /// </summary>
+        public bool IsDeceasedAge => Disbanded > 0;
+
+        /// <summary>
+        /// The star image for the rating, as HeliumAlbum.RatingFilename.
+        /// </summary>
+        public string RatingFilename => HeliumGlobal.Instance.UseLightTheme
+            ? $"/ImagesDark/a{TalrofenHelpers.DownsizeRating(Rating):D4}.png"
+            : $"/Images/a{TalrofenHelpers.DownsizeRating(Rating):D4}.png";
+
+        public NeonScriptArtist ToScriptArtist()
+            => new NeonScriptArtist
+            {
+                ArtistId = ArtistId,
+                ArtistName = ArtistName,
+                Country = Country,
+                CountryId = CountryId,
+                ArtistSortOrder = ArtistSortOrder,
+                ArtistPicturePath = ArtistPicturePath,
+                Formed = Formed,
+                Disbanded = Disbanded,
+                ArtistUrl = ArtistUrl,
+                BornName = BornName,
+                IsArtist = IsArtist,
+                TotalItems = TotalItems,
+                Rating = Rating,
+                IsFavourite = IsFavourite,
+                Biography = Biography,
+                IsChanged = IsChanged,
+                ArtistImage = ArtistImage,
+                FormedDate = FormedDate,
+                DisbandedDate = DisbandedDate,
+            };
 
         public event PropertyChangedEventHandler PropertyChanged;
 
