@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
@@ -21,6 +22,11 @@ using Telerik.Windows.Data;
 namespace Telerik.Windows.Controls
 {
     public class RadGridView : GridViewDataControl
+    {
+    }
+
+    /// <summary>Base of the grid's rows.</summary>
+    public class RadRowItem : DataGridRow
     {
     }
 
@@ -137,6 +143,7 @@ namespace Telerik.Windows.Controls.GridView
             AutoGenerateColumns = true;
             Columns = new GridViewColumnCollection();
             Columns.CollectionChanged += OnColumnsChanged;
+            SelectedItems.CollectionChanged += OnSelectedItemsChanged;
             GroupDescriptors.CollectionChanged += OnGroupDescriptorsChanged;
             FilterDescriptors.CollectionChanged += (s, e) => ApplyFilter();
             SortDescriptors.CollectionChanged += (s, e) => ApplySortDescriptors();
@@ -198,12 +205,21 @@ namespace Telerik.Windows.Controls.GridView
 
         public bool ShowToolTipOnTrimmedText { get; set; }
 
+        public new GridViewColumn CurrentColumn
+        {
+            get { return base.CurrentColumn as GridViewColumn; }
+            set { base.CurrentColumn = value; }
+        }
+
         /// <summary>The key handling; null falls back to the default one.</summary>
         public IKeyboardCommandProvider KeyboardCommandProvider
         {
             get { return keyboardCommandProvider; }
             set { keyboardCommandProvider = value ?? new DefaultKeyboardCommandProvider(this); }
         }
+
+        /// <summary>The selected row items; adding, removing or clearing here changes the grid's selection.</summary>
+        public new ObservableCollection<object> SelectedItems { get; } = new ObservableCollection<object>();
 
         /// <summary>The selected cells as row item and column.</summary>
         public new IList<GridViewCellInfo> SelectedCells => base.SelectedCells.Select(c => new GridViewCellInfo(c.Item, c.Column as GridViewColumn)).ToList();
@@ -331,14 +347,6 @@ namespace Telerik.Windows.Controls.GridView
                 RowActivated?.Invoke(this, new RowEventArgs(row));
         }
 
-        /// <summary>Lets the grid's exports ask how each value is written.</summary>
-        protected internal object OnElementExporting(ExportElement element, object value)
-        {
-            var args = new GridViewElementExportingToDocumentEventArgs(element, value);
-            ElementExportingToDocument?.Invoke(this, args);
-            return args.Value;
-        }
-
         protected override DependencyObject GetContainerForItemOverride()
         {
             return new GridViewRow();
@@ -444,7 +452,49 @@ namespace Telerik.Windows.Controls.GridView
             }
 
             base.OnSelectionChanged(e);
+            bool wasSyncing = syncingSelection;
+            syncingSelection = true;
+            foreach (object removed in e.RemovedItems)
+                SelectedItems.Remove(removed);
+            foreach (object added in e.AddedItems)
+            {
+                if (!SelectedItems.Contains(added))
+                    SelectedItems.Add(added);
+            }
+
+            syncingSelection = wasSyncing;
             RaiseEvent(new SelectionChangeEventArgs(SelectionChangedEvent, e.RemovedItems, e.AddedItems));
+        }
+
+        private bool syncingSelection;
+
+        private void OnSelectedItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (syncingSelection)
+                return;
+            syncingSelection = true;
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                base.SelectedItems.Clear();
+                foreach (object item in SelectedItems)
+                    base.SelectedItems.Add(item);
+            }
+            else
+            {
+                if (e.OldItems != null)
+                {
+                    foreach (object item in e.OldItems)
+                        base.SelectedItems.Remove(item);
+                }
+
+                if (e.NewItems != null)
+                {
+                    foreach (object item in e.NewItems)
+                        base.SelectedItems.Add(item);
+                }
+            }
+
+            syncingSelection = false;
         }
 
         protected override void OnSelectedCellsChanged(SelectedCellsChangedEventArgs e)
@@ -667,11 +717,6 @@ namespace Telerik.Windows.Controls.GridView
         }
     }
 
-    /// <summary>Base of the grid's rows.</summary>
-    public class RadRowItem : DataGridRow
-    {
-    }
-
     /// <summary>A row of the grid; its cells are GridViewCells.</summary>
     public class GridViewRow : RadRowItem
     {
@@ -724,6 +769,8 @@ namespace Telerik.Windows.Controls.GridView
         public new GridViewColumn Column => base.Column as GridViewColumn;
 
         public object Item => DataContext;
+
+        public bool IsInEditMode => IsEditing;
 
         public GridViewRow ParentRow => this.ParentOfType<GridViewRow>();
 

@@ -9,6 +9,22 @@ using System.Windows.Data;
 
 namespace Telerik.Windows.Controls
 {
+    /// <summary>A column width in pixels; converts to the DataGridLength the columns hold.</summary>
+    public struct GridViewLength
+    {
+        public GridViewLength(double pixels)
+        {
+            Value = pixels;
+        }
+
+        public double Value { get; }
+
+        public static implicit operator DataGridLength(GridViewLength length)
+        {
+            return new DataGridLength(length.Value);
+        }
+    }
+
     public enum SortingState
     {
         None,
@@ -95,6 +111,10 @@ namespace Telerik.Windows.Controls
 
         public bool IsCustomSortingEnabled { get; set; }
 
+        public TextTrimming TextTrimming { get; set; }
+
+        public bool? ShowToolTipOnTrimmedText { get; set; }
+
         /// <summary>The column's sort state, kept in step with DataGridColumn.SortDirection.</summary>
         public SortingState SortingState
         {
@@ -120,7 +140,7 @@ namespace Telerik.Windows.Controls
 
         protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
         {
-            return CellTemplate == null ? new TextBlock { TextAlignment = TextAlignment } : new ContentPresenter { ContentTemplate = CellTemplate, Content = dataItem };
+            return CellTemplate == null ? new TextBlock { TextAlignment = TextAlignment, TextTrimming = TextTrimming } : new ContentPresenter { ContentTemplate = CellTemplate, Content = dataItem };
         }
 
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
@@ -147,6 +167,12 @@ namespace Telerik.Windows.Controls
         }
 
         internal override string MemberPath => DataMemberBinding?.Path?.Path ?? SortMemberPath;
+
+        /// <summary>The name of the member the column is bound to.</summary>
+        public string GetDataMemberName()
+        {
+            return MemberPath;
+        }
 
         protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
         {

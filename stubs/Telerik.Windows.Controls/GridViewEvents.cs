@@ -86,6 +86,11 @@ namespace Telerik.Windows.Controls
             DataControl = dataControl;
         }
 
+        public GridViewSortingEventArgs(GridViewColumn column, SortingState oldSortingState, SortingState newSortingState)
+            : this(GridViewDataControl.SortingRoutedEvent, column, oldSortingState, newSortingState, column?.DataControl)
+        {
+        }
+
         public GridViewColumn Column { get; }
 
         public SortingState OldSortingState { get; }
@@ -213,17 +218,15 @@ namespace Telerik.Windows.Controls
         public object Value { get; set; }
     }
 
-    public class GridViewCellExportingEventArgs : EventArgs
+    /// <summary>Export of one cell: the element kind, the value written and the cell's column.</summary>
+    public class GridViewCellExportingEventArgs : GridViewElementExportingToDocumentEventArgs
     {
-        public GridViewCellExportingEventArgs(ExportElement element, object value)
+        public GridViewCellExportingEventArgs(ExportElement element, object value, GridViewColumn column) : base(element, value)
         {
-            Element = element;
-            Value = value;
+            Column = column;
         }
 
-        public ExportElement Element { get; }
-
-        public object Value { get; set; }
+        public GridViewColumn Column { get; }
     }
 
     public enum ExportElement

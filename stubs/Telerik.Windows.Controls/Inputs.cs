@@ -253,6 +253,21 @@ namespace Telerik.Windows.Controls
 
     public class RadDatePicker : DatePicker
     {
+        public RadDatePicker()
+        {
+            SelectedDateChanged += (s, e) => SelectionChanged?.Invoke(this, e);
+        }
+
+        /// <summary>Raised when the selected date changes.</summary>
+        public event SelectionChangedEventHandler SelectionChanged;
+
+        public bool DisplayDatesOutsideMonth { get; set; } = true;
+
+        public DateTime? SelectedValue
+        {
+            get { return SelectedDate; }
+            set { SelectedDate = value; }
+        }
     }
 
     public class RadCalendar : System.Windows.Controls.Calendar
@@ -304,10 +319,13 @@ namespace Telerik.Windows.Controls
 
     public class RadCircularProgressBar : ProgressBar
     {
+        public static readonly DependencyProperty IndicatorFillProperty = DependencyProperty.Register(
+            nameof(IndicatorFill), typeof(Brush), typeof(RadCircularProgressBar), new PropertyMetadata(null, (d, e) => ((RadCircularProgressBar)d).Foreground = (Brush)e.NewValue));
+
         public Brush IndicatorFill
         {
-            get { return Foreground; }
-            set { Foreground = value; }
+            get { return (Brush)GetValue(IndicatorFillProperty); }
+            set { SetValue(IndicatorFillProperty, value); }
         }
     }
 

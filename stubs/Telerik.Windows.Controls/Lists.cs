@@ -32,6 +32,8 @@ namespace Telerik.Windows.Controls
         }
     }
 
+    public delegate void RadSelectionChangedEventHandler(object sender, RadSelectionChangedEventArgs e);
+
     public class RadListBox : ListBox
     {
         public static readonly DependencyProperty IsBusyProperty = DependencyProperty.Register(
@@ -123,9 +125,16 @@ namespace Telerik.Windows.Controls
         public static readonly RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent(
             "SelectionChanged", RoutingStrategy.Bubble, typeof(SelectionChangedEventHandler), typeof(RadTreeView));
 
+        public static readonly RoutedEvent ExpandedEvent = EventManager.RegisterRoutedEvent(
+            "Expanded", RoutingStrategy.Bubble, typeof(RadRoutedEventHandler), typeof(RadTreeView));
+
+        public static readonly RoutedEvent CollapsedEvent = EventManager.RegisterRoutedEvent(
+            "Collapsed", RoutingStrategy.Bubble, typeof(RadRoutedEventHandler), typeof(RadTreeView));
+
         public RadTreeView()
         {
             AddHandler(TreeViewItem.ExpandedEvent, new RoutedEventHandler(OnItemExpanded));
+            AddHandler(TreeViewItem.CollapsedEvent, new RoutedEventHandler((s, e) => RaiseEvent(new RadRoutedEventArgs(CollapsedEvent, e.OriginalSource))));
         }
 
         public bool IsLoadOnDemandEnabled
@@ -160,16 +169,16 @@ namespace Telerik.Windows.Controls
             remove { RemoveHandler(SelectionChangedEvent, value); }
         }
 
-        public event RoutedEventHandler Expanded
+        public event RadRoutedEventHandler Expanded
         {
-            add { AddHandler(TreeViewItem.ExpandedEvent, value); }
-            remove { RemoveHandler(TreeViewItem.ExpandedEvent, value); }
+            add { AddHandler(ExpandedEvent, value); }
+            remove { RemoveHandler(ExpandedEvent, value); }
         }
 
-        public event RoutedEventHandler Collapsed
+        public event RadRoutedEventHandler Collapsed
         {
-            add { AddHandler(TreeViewItem.CollapsedEvent, value); }
-            remove { RemoveHandler(TreeViewItem.CollapsedEvent, value); }
+            add { AddHandler(CollapsedEvent, value); }
+            remove { RemoveHandler(CollapsedEvent, value); }
         }
 
         /// <summary>The selected item; setting it selects that item's container (generating the containers on its way).</summary>
@@ -215,9 +224,29 @@ namespace Telerik.Windows.Controls
             return null;
         }
 
-        public object GetItemByPath(string path)
+        /// <summary>Expands every item, generating the containers level by level.</summary>
+        public void ExpandAll()
         {
-            return WalkPath(path, false)?.Item;
+            ExpandAll(this);
+        }
+
+        private static void ExpandAll(ItemsControl parent)
+        {
+            parent.UpdateLayout();
+            foreach (object child in parent.Items)
+            {
+                if (parent.ItemContainerGenerator.ContainerFromItem(child) is RadTreeViewItem container)
+                {
+                    container.IsExpanded = true;
+                    ExpandAll(container);
+                }
+            }
+        }
+
+        /// <summary>The container of the item at the path, or null.</summary>
+        public RadTreeViewItem GetItemByPath(string path)
+        {
+            return WalkPath(path, false);
         }
 
         public void SelectItemByPath(string path)
@@ -278,6 +307,7 @@ namespace Telerik.Windows.Controls
 
         private void OnItemExpanded(object sender, RoutedEventArgs e)
         {
+            RaiseEvent(new RadRoutedEventArgs(ExpandedEvent, e.OriginalSource));
             if (e.OriginalSource is RadTreeViewItem item && item.IsLoadOnDemandEnabled && IsLoadOnDemandEnabled)
                 item.RaiseEvent(new RadRoutedEventArgs(LoadOnDemandEvent, item));
         }
@@ -319,6 +349,26 @@ namespace Telerik.Windows.Controls
     {
         public static readonly DependencyProperty IsLoadOnDemandEnabledProperty = DependencyProperty.Register(
             nameof(IsLoadOnDemandEnabled), typeof(bool), typeof(RadTreeViewItem), new PropertyMetadata(false));
+
+        public static readonly DependencyProperty DefaultImageSrcProperty = DependencyProperty.Register(
+            nameof(DefaultImageSrc), typeof(object), typeof(RadTreeViewItem), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty ExpandedImageSrcProperty = DependencyProperty.Register(
+            nameof(ExpandedImageSrc), typeof(object), typeof(RadTreeViewItem), new PropertyMetadata(null));
+
+        /// <summary>The image shown beside the item (an ImageSource or its URI).</summary>
+        public object DefaultImageSrc
+        {
+            get { return GetValue(DefaultImageSrcProperty); }
+            set { SetValue(DefaultImageSrcProperty, value); }
+        }
+
+        /// <summary>The image shown beside the item while it is expanded.</summary>
+        public object ExpandedImageSrc
+        {
+            get { return GetValue(ExpandedImageSrcProperty); }
+            set { SetValue(ExpandedImageSrcProperty, value); }
+        }
 
         public bool IsLoadOnDemandEnabled
         {
@@ -362,8 +412,24 @@ namespace Telerik.Windows.Controls
         }
     }
 
+    /// <summary>A TabControl whose SelectionChanged carries RadSelectionChangedEventArgs.</summary>
     public class RadTabControl : TabControl
     {
+        public static readonly new RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent(
+            "SelectionChanged", RoutingStrategy.Bubble, typeof(RadSelectionChangedEventHandler), typeof(RadTabControl));
+
+        public new event RadSelectionChangedEventHandler SelectionChanged
+        {
+            add { AddHandler(SelectionChangedEvent, value); }
+            remove { RemoveHandler(SelectionChangedEvent, value); }
+        }
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            RaiseEvent(new RadSelectionChangedEventArgs(SelectionChangedEvent, e.RemovedItems, e.AddedItems));
+        }
+
         protected override DependencyObject GetContainerForItemOverride()
         {
             return new RadTabItem();
