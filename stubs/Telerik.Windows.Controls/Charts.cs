@@ -61,10 +61,25 @@ namespace Telerik.Charting
 
 namespace Telerik.Windows.Controls.ChartView
 {
-    /// <summary>Reads a data point's category or value from an item's property.</summary>
+    /// <summary>Reads a data point's category or value from an item's property; XAML writes it as the property name.</summary>
+    [System.ComponentModel.TypeConverter(typeof(DataPointBindingConverter))]
     public abstract class DataPointBinding
     {
         public abstract object GetValue(object instance);
+    }
+
+    /// <summary>Turns a property name written in XAML into a PropertyNameDataPointBinding.</summary>
+    public class DataPointBindingConverter : System.ComponentModel.TypeConverter
+    {
+        public override bool CanConvertFrom(System.ComponentModel.ITypeDescriptorContext context, Type sourceType)
+        {
+            return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
+        }
+
+        public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
+        {
+            return value is string name ? new PropertyNameDataPointBinding(name) : base.ConvertFrom(context, culture, value);
+        }
     }
 
     public class PropertyNameDataPointBinding : DataPointBinding
@@ -89,8 +104,6 @@ namespace Telerik.Windows.Controls.ChartView
     public abstract class Axis : Control
     {
         public string LabelFormat { get; set; }
-
-        public object Title { get; set; }
     }
 
     public class LinearAxis : Axis
@@ -165,10 +178,6 @@ namespace Telerik.Windows.Controls.ChartView
     {
     }
 
-    public class PieSeries : ChartSeries
-    {
-    }
-
     public enum ChartPanZoomMode
     {
         None,
@@ -190,9 +199,6 @@ namespace Telerik.Windows.Controls.ChartView
 
     public class LegendItem
     {
-        public object Title { get; set; }
-
-        public Brush MarkerFill { get; set; }
     }
 }
 
@@ -216,9 +222,7 @@ namespace Telerik.Windows.Controls
         public Point PanOffset { get; set; }
     }
 
-    [System.Windows.Markup.ContentProperty(nameof(Series))]
     public class RadPieChart : Control
     {
-        public ObservableCollection<PieSeries> Series { get; } = new ObservableCollection<PieSeries>();
     }
 }

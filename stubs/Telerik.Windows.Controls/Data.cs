@@ -157,12 +157,10 @@ namespace Telerik.Windows.Data
 
         public object Value { get; set; }
 
-        public bool IsCaseSensitive { get; set; }
-
         public bool Matches(object item)
         {
             object actual = MemberValue.Of(item, Member);
-            StringComparison comparison = IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            StringComparison comparison = StringComparison.OrdinalIgnoreCase;
             string actualText = Convert.ToString(actual, CultureInfo.CurrentCulture) ?? string.Empty;
             string valueText = Convert.ToString(Value, CultureInfo.CurrentCulture) ?? string.Empty;
             switch (Operator)
@@ -219,13 +217,6 @@ namespace Telerik.Windows.Data
     public interface ISortDescriptor
     {
         ListSortDirection SortDirection { get; set; }
-    }
-
-    public class SortDescriptor : ISortDescriptor
-    {
-        public string Member { get; set; }
-
-        public ListSortDirection SortDirection { get; set; }
     }
 
     public class SortDescriptorCollection : ObservableCollection<ISortDescriptor>

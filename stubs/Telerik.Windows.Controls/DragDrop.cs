@@ -40,12 +40,6 @@ namespace Telerik.Windows.DragDrop
 
         public DragDropEffects Effects => inner.Effects;
 
-        public bool UseDefaultCursors
-        {
-            get { return inner.UseDefaultCursors; }
-            set { inner.UseDefaultCursors = value; }
-        }
-
         /// <summary>Shows this cursor for the rest of the feedback step instead of the default one.</summary>
         public void SetCursor(Cursor cursor)
         {
@@ -71,13 +65,6 @@ namespace Telerik.Windows.DragDrop
         {
             get { return inner.Effects; }
             set { inner.Effects = value; }
-        }
-
-        public DragDropKeyStates KeyStates => inner.KeyStates;
-
-        public Point GetPosition(IInputElement relativeTo)
-        {
-            return inner.GetPosition(relativeTo);
         }
     }
 

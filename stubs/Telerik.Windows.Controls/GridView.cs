@@ -387,7 +387,14 @@ namespace Telerik.Windows.Controls.GridView
         {
             base.OnBeginningEdit(e);
             var row = e.Row as GridViewRow;
-            var args = new GridViewBeginningEditRoutedEventArgs(BeginningEditRoutedEvent, row?.CellFor(e.Column), row, null);
+            GridViewCell cell = row?.CellFor(e.Column);
+            if (cell != null && cell.IsReadOnly)
+            {
+                e.Cancel = true;
+                return;
+            }
+
+            var args = new GridViewBeginningEditRoutedEventArgs(BeginningEditRoutedEvent, cell, row, null);
             RaiseEvent(args);
             if (args.Cancel == true)
                 e.Cancel = true;
@@ -500,9 +507,7 @@ namespace Telerik.Windows.Controls.GridView
         protected override void OnSelectedCellsChanged(SelectedCellsChangedEventArgs e)
         {
             base.OnSelectedCellsChanged(e);
-            SelectedCellsChanged?.Invoke(this, new GridViewSelectedCellsChangedEventArgs(
-                e.AddedCells.Select(c => new GridViewCellInfo(c.Item, c.Column as GridViewColumn)).ToList(),
-                e.RemovedCells.Select(c => new GridViewCellInfo(c.Item, c.Column as GridViewColumn)).ToList()));
+            SelectedCellsChanged?.Invoke(this, new GridViewSelectedCellsChangedEventArgs());
         }
 
         protected override void OnColumnReordered(DataGridColumnEventArgs e)
@@ -555,22 +560,17 @@ namespace Telerik.Windows.Controls.GridView
 
         private static readonly DependencyPropertyDescriptor WidthDescriptor = DependencyPropertyDescriptor.FromProperty(DataGridColumn.WidthProperty, typeof(DataGridColumn));
 
-        private readonly Dictionary<GridViewColumn, DataGridLength> widths = new Dictionary<GridViewColumn, DataGridLength>();
-
         private void AddColumn(GridViewColumn column)
         {
             AutoGenerateColumns = false;
             base.Columns.Add(column);
-            widths[column] = column.Width;
             WidthDescriptor.AddValueChanged(column, OnColumnWidthChanged);
         }
 
         private void OnColumnWidthChanged(object sender, EventArgs e)
         {
             var column = (GridViewColumn)sender;
-            widths.TryGetValue(column, out DataGridLength old);
-            widths[column] = column.Width;
-            RaiseEvent(new ColumnWidthChangedEventArgs(ColumnWidthChangedEvent, column, old, column.Width));
+            RaiseEvent(new ColumnWidthChangedEventArgs(ColumnWidthChangedEvent, column, column.Width));
         }
 
         private void OnGroupDescriptorsChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -619,9 +619,9 @@ namespace Telerik.Windows.Controls.GridView
 
         private void OnGroupExpanderToggled(object sender, RoutedEventArgs e)
         {
-            if (revertingExpander || !(e.OriginalSource is Expander expander) || !(expander.DataContext is System.Windows.Data.CollectionViewGroup group))
+            if (revertingExpander || !(e.OriginalSource is Expander expander) || !(expander.DataContext is System.Windows.Data.CollectionViewGroup))
                 return;
-            var args = new GroupRowCancelEventArgs(group);
+            var args = new GroupRowCancelEventArgs();
             GroupRowIsExpandedChanging?.Invoke(this, args);
             if (args.Cancel)
             {
@@ -645,7 +645,7 @@ namespace Telerik.Windows.Controls.GridView
             Items.SortDescriptions.Clear();
             foreach (ISortDescriptor descriptor in SortDescriptors)
             {
-                string member = descriptor is ColumnSortDescriptor columnSort ? columnSort.Column?.MemberPath : (descriptor as SortDescriptor)?.Member;
+                string member = (descriptor as ColumnSortDescriptor)?.Column?.MemberPath;
                 if (!string.IsNullOrEmpty(member))
                     Items.SortDescriptions.Add(new SortDescription(member, descriptor.SortDirection));
                 if (descriptor is ColumnSortDescriptor sorted && sorted.Column != null)
@@ -757,9 +757,19 @@ namespace Telerik.Windows.Controls.GridView
     {
     }
 
-    /// <summary>A cell of the grid: its column, its row's item, and commit of its edit.</summary>
+    /// <summary>A cell of the grid: its column, its row's item, whether it may be edited, and commit of its edit.</summary>
     public class GridViewCell : GridViewCellBase
     {
+        public static readonly new DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
+            nameof(IsReadOnly), typeof(bool), typeof(GridViewCell), new PropertyMetadata(false));
+
+        /// <summary>A read-only cell does not start editing (set per cell, e.g. from the row item through a style).</summary>
+        public new bool IsReadOnly
+        {
+            get { return (bool)GetValue(IsReadOnlyProperty); }
+            set { SetValue(IsReadOnlyProperty, value); }
+        }
+
         public GridViewCell()
         {
             Loaded += (s, e) => ParentDataControl?.OnCellLoaded(this);
@@ -771,8 +781,6 @@ namespace Telerik.Windows.Controls.GridView
         public object Item => DataContext;
 
         public bool IsInEditMode => IsEditing;
-
-        public GridViewRow ParentRow => this.ParentOfType<GridViewRow>();
 
         public GridViewDataControl ParentDataControl => this.ParentOfType<GridViewDataControl>();
 

@@ -124,16 +124,13 @@ namespace Telerik.Windows.Controls
 
     public class ColumnWidthChangedEventArgs : RadRoutedEventArgs
     {
-        public ColumnWidthChangedEventArgs(RoutedEvent routedEvent, GridViewColumn column, DataGridLength originalWidth, DataGridLength newWidth) : base(routedEvent)
+        public ColumnWidthChangedEventArgs(RoutedEvent routedEvent, GridViewColumn column, DataGridLength newWidth) : base(routedEvent)
         {
             Column = column;
-            OriginalWidth = originalWidth;
             NewWidth = newWidth;
         }
 
         public GridViewColumn Column { get; }
-
-        public DataGridLength OriginalWidth { get; }
 
         public DataGridLength NewWidth { get; }
 
@@ -150,15 +147,6 @@ namespace Telerik.Windows.Controls
 
     public class GridViewSelectedCellsChangedEventArgs : EventArgs
     {
-        public GridViewSelectedCellsChangedEventArgs(IList addedCells, IList removedCells)
-        {
-            AddedCells = addedCells;
-            RemovedCells = removedCells;
-        }
-
-        public IList AddedCells { get; }
-
-        public IList RemovedCells { get; }
     }
 
     public class GridViewGroupingEventArgs : EventArgs
@@ -195,13 +183,6 @@ namespace Telerik.Windows.Controls
 
     public class GroupRowCancelEventArgs : EventArgs
     {
-        public GroupRowCancelEventArgs(object group)
-        {
-            Group = group;
-        }
-
-        public object Group { get; }
-
         public bool Cancel { get; set; }
     }
 

@@ -354,8 +354,4 @@ namespace Telerik.Windows.Controls
     public class RadUniformGrid : UniformGrid
     {
     }
-
-    public class RadExpander : Expander
-    {
-    }
 }

@@ -391,7 +391,7 @@ namespace Telerik.Windows.Controls
             }
         }
 
-        public RadTreeView ParentTreeView => this.ParentOfType<RadTreeView>();
+        private RadTreeView ParentTreeView => this.ParentOfType<RadTreeView>();
 
         private ItemsControl ParentItemsControl => ItemsControl.ItemsControlFromItemContainer(this);
 

@@ -1,5 +1,5 @@
-// Stand-in for Telerik UI for WPF: RadMenu, RadMenuItem, RadMenuSeparatorItem and RadContextMenu
-// (Telerik.Windows.Controls), built on WPF's Menu, MenuItem and ContextMenu.
+// Stand-in for Telerik UI for WPF: RadMenuItem, RadMenuSeparatorItem and RadContextMenu (Telerik.Windows.Controls),
+// built on WPF's MenuItem and ContextMenu.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,19 +7,6 @@ using System.Windows.Input;
 
 namespace Telerik.Windows.Controls
 {
-    public class RadMenu : Menu
-    {
-        protected override DependencyObject GetContainerForItemOverride()
-        {
-            return new RadMenuItem();
-        }
-
-        protected override bool IsItemItsOwnContainerOverride(object item)
-        {
-            return item is RadMenuItem;
-        }
-    }
-
     /// <summary>A MenuItem whose Click, Checked and Unchecked carry RadRoutedEventArgs.</summary>
     public class RadMenuItem : MenuItem
     {

@@ -70,21 +70,14 @@ namespace Telerik.Windows.Controls
 
         public string InitialDirectory { get; set; }
 
-        public bool Multiselect { get; set; }
-
         public string FileName { get; private set; }
-
-        public string[] FileNames { get; private set; } = new string[0];
 
         public bool? ShowDialog()
         {
-            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = Filter, InitialDirectory = InitialDirectory, Multiselect = Multiselect };
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = Filter, InitialDirectory = InitialDirectory };
             bool? result = dialog.ShowDialog();
             if (result == true)
-            {
                 FileName = dialog.FileName;
-                FileNames = dialog.FileNames;
-            }
 
             return result;
         }

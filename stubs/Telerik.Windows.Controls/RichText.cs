@@ -93,14 +93,6 @@ namespace Telerik.Windows.Documents.Model
         public string NavigateUri { get; set; }
 
         public bool IsAnchor { get; set; }
-
-        public HyperlinkTargets Target { get; set; }
-    }
-
-    public enum HyperlinkTargets
-    {
-        Blank,
-        Self
     }
 
     public class SpanProperties

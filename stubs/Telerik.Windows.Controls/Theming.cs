@@ -10,10 +10,6 @@ namespace Telerik.Windows.Controls
     {
     }
 
-    public class VisualStudio2013Theme : Theme
-    {
-    }
-
     /// <summary>The theme attached to an element (StyleManager.Theme) and the application's theme.</summary>
     public static class StyleManager
     {

@@ -28,11 +28,6 @@ namespace Telerik.Windows.Controls
             OnPropertyChanged(propertyName);
         }
 
-        protected void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression)
-        {
-            OnPropertyChanged(PropertyName(propertyExpression));
-        }
-
         private static string PropertyName<T>(Expression<Func<T>> propertyExpression)
         {
             if (propertyExpression == null)
@@ -56,37 +51,26 @@ namespace Telerik.Windows.Controls
         }
     }
 
-    /// <summary>An ICommand that runs an action, optionally guarded by a predicate.</summary>
+    /// <summary>An ICommand that runs an action; it can always execute.</summary>
     public class DelegateCommand : ICommand
     {
         private readonly Action<object> execute;
-        private readonly Predicate<object> canExecute;
 
-        public DelegateCommand(Action<object> execute) : this(execute, null)
-        {
-        }
-
-        public DelegateCommand(Action<object> execute, Predicate<object> canExecute)
+        public DelegateCommand(Action<object> execute)
         {
             this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            this.canExecute = canExecute;
         }
 
         public event EventHandler CanExecuteChanged;
 
         public bool CanExecute(object parameter)
         {
-            return canExecute == null || canExecute(parameter);
+            return true;
         }
 
         public void Execute(object parameter)
         {
             execute(parameter);
-        }
-
-        public void InvalidateCanExecute()
-        {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }
