@@ -103,6 +103,18 @@ namespace Telerik.Windows.Controls
                 return;
             }
 
+            if (DropDownContent is ContextMenu menu)
+            {
+                // A menu opens as a menu below the button.
+                menu.PlacementTarget = this;
+                menu.Placement = PlacementMode.Bottom;
+                menu.Closed -= OnMenuClosed;
+                menu.Closed += OnMenuClosed;
+                menu.IsOpen = true;
+                RaiseEvent(new RoutedEventArgs(DropDownOpenedEvent, this));
+                return;
+            }
+
             if (popup == null)
             {
                 popup = new Popup { PlacementTarget = this, Placement = PlacementMode.Bottom, StaysOpen = false };
@@ -114,8 +126,21 @@ namespace Telerik.Windows.Controls
             RaiseEvent(new RoutedEventArgs(DropDownOpenedEvent, this));
         }
 
+        private void OnMenuClosed(object sender, RoutedEventArgs e)
+        {
+            IsOpen = false;
+        }
+
         private void CloseDropDown()
         {
+            if (DropDownContent is ContextMenu menu)
+            {
+                if (menu.IsOpen)
+                    menu.IsOpen = false;
+                RaiseEvent(new RoutedEventArgs(DropDownClosedEvent, this));
+                return;
+            }
+
             if (popup == null || !popup.IsOpen)
                 return;
             popup.IsOpen = false;

@@ -134,12 +134,22 @@ namespace Telerik.Windows.Controls
             set { SetValue(ItemTemplateProperty, value); }
         }
 
-        static CarouselItem()
+        private static readonly ControlTemplate ItemTemplateOfContainer = CreateTemplate();
+
+        public CarouselItem()
+        {
+            // Set locally so that it wins over the DataGridRow theme style's template.
+            Template = ItemTemplateOfContainer;
+        }
+
+        private static ControlTemplate CreateTemplate()
         {
             var presenter = new FrameworkElementFactory(typeof(ContentPresenter));
             presenter.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(ItemProperty));
             presenter.SetValue(ContentPresenter.ContentTemplateProperty, new TemplateBindingExtension(ItemTemplateProperty));
-            TemplateProperty.OverrideMetadata(typeof(CarouselItem), new FrameworkPropertyMetadata(new ControlTemplate(typeof(CarouselItem)) { VisualTree = presenter }));
+            var template = new ControlTemplate(typeof(CarouselItem)) { VisualTree = presenter };
+            template.Seal();
+            return template;
         }
     }
 }

@@ -2,7 +2,6 @@
 // It starts a WPF drag (System.Windows.DragDrop.DoDragDrop) when the mouse is dragged over an element that has a
 // DragInitialize handler, and passes WPF's GiveFeedback, DragOver and Drop on with its own args.
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 
@@ -113,8 +112,11 @@ namespace Telerik.Windows.DragDrop
         public static readonly DependencyProperty AllowCapturedDragProperty = DependencyProperty.RegisterAttached(
             "AllowCapturedDrag", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false));
 
-        private static readonly HashSet<UIElement> Sources = new HashSet<UIElement>();
-        private static readonly HashSet<UIElement> Targets = new HashSet<UIElement>();
+        private static readonly DependencyProperty IsSourceHookedProperty = DependencyProperty.RegisterAttached(
+            "IsSourceHooked", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false));
+
+        private static readonly DependencyProperty IsTargetHookedProperty = DependencyProperty.RegisterAttached(
+            "IsTargetHooked", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false));
         private static Point? dragStart;
         private static UIElement dragSource;
         private static DependencyObject pressedElement;
@@ -132,8 +134,9 @@ namespace Telerik.Windows.DragDrop
             if (element is UIElement source)
             {
                 source.AddHandler(DragInitializeEvent, handler);
-                if (Sources.Add(source))
+                if (!(bool)source.GetValue(IsSourceHookedProperty))
                 {
+                    source.SetValue(IsSourceHookedProperty, true);
                     source.PreviewMouseLeftButtonDown += OnSourceMouseDown;
                     source.PreviewMouseMove += OnSourceMouseMove;
                     source.GiveFeedback += OnSourceGiveFeedback;
@@ -191,8 +194,9 @@ namespace Telerik.Windows.DragDrop
             if (!(element is UIElement target))
                 return null;
             target.AllowDrop = true;
-            if (Targets.Add(target))
+            if (!(bool)target.GetValue(IsTargetHookedProperty))
             {
+                target.SetValue(IsTargetHookedProperty, true);
                 target.DragOver += (s, e) => PassOn(target, DragOverEvent, e);
                 target.Drop += (s, e) => PassOn(target, DropEvent, e);
             }

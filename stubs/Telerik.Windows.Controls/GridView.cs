@@ -354,6 +354,14 @@ namespace Telerik.Windows.Controls.GridView
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
+            // Without a provider of its own the grid keeps the DataGrid's key handling, which does what the default
+            // provider lists; a provider set by the code decides which commands each key runs.
+            if (KeyboardCommandProvider.GetType() == typeof(DefaultKeyboardCommandProvider))
+            {
+                base.OnKeyDown(e);
+                return;
+            }
+
             List<ICommand> commands = KeyboardCommandProvider.ProvideCommandsForKey(e.Key)?.ToList();
             if (commands != null && commands.Count > 0)
             {
@@ -443,17 +451,19 @@ namespace Telerik.Windows.Controls.GridView
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             if (revertingSelection)
+            {
+                base.OnSelectionChanged(e);
                 return;
+            }
+
             var changing = new SelectionChangingEventArgs(SelectionChangingEvent, e.RemovedItems, e.AddedItems);
             RaiseEvent(changing);
-            if (changing.Cancel || changing.Handled)
+            if (changing.Cancel)
             {
                 // Put the selection back as it was.
+                base.OnSelectionChanged(e);
                 revertingSelection = true;
-                foreach (object added in e.AddedItems)
-                    base.SelectedItems.Remove(added);
-                foreach (object removed in e.RemovedItems)
-                    base.SelectedItems.Add(removed);
+                ChangeBaseSelection(e.RemovedItems, e.AddedItems);
                 revertingSelection = false;
                 return;
             }
@@ -482,26 +492,41 @@ namespace Telerik.Windows.Controls.GridView
             syncingSelection = true;
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
-                base.SelectedItems.Clear();
-                foreach (object item in SelectedItems)
-                    base.SelectedItems.Add(item);
+                if (SelectionMode == DataGridSelectionMode.Single)
+                    SelectedItem = SelectedItems.LastOrDefault();
+                else
+                {
+                    base.SelectedItems.Clear();
+                    ChangeBaseSelection(SelectedItems.ToList(), new object[0]);
+                }
             }
             else
             {
-                if (e.OldItems != null)
-                {
-                    foreach (object item in e.OldItems)
-                        base.SelectedItems.Remove(item);
-                }
-
-                if (e.NewItems != null)
-                {
-                    foreach (object item in e.NewItems)
-                        base.SelectedItems.Add(item);
-                }
+                ChangeBaseSelection((IList)e.NewItems ?? new object[0], (IList)e.OldItems ?? new object[0]);
             }
 
             syncingSelection = false;
+        }
+
+        /// <summary>Selects and unselects row items; a single-selection grid keeps only the last one selected.</summary>
+        private void ChangeBaseSelection(IList select, IList unselect)
+        {
+            if (SelectionMode == DataGridSelectionMode.Single)
+            {
+                if (select.Count > 0)
+                    SelectedItem = select[select.Count - 1];
+                else if (unselect.Contains(SelectedItem))
+                    SelectedItem = null;
+                return;
+            }
+
+            foreach (object item in unselect)
+                base.SelectedItems.Remove(item);
+            foreach (object item in select)
+            {
+                if (!base.SelectedItems.Contains(item))
+                    base.SelectedItems.Add(item);
+            }
         }
 
         protected override void OnSelectedCellsChanged(SelectedCellsChangedEventArgs e)
@@ -562,7 +587,6 @@ namespace Telerik.Windows.Controls.GridView
 
         private void AddColumn(GridViewColumn column)
         {
-            AutoGenerateColumns = false;
             base.Columns.Add(column);
             WidthDescriptor.AddValueChanged(column, OnColumnWidthChanged);
         }
@@ -643,6 +667,8 @@ namespace Telerik.Windows.Controls.GridView
         private void ApplySortDescriptors()
         {
             Items.SortDescriptions.Clear();
+            foreach (GridViewColumn column in Columns)
+                column.SortDirection = null;
             foreach (ISortDescriptor descriptor in SortDescriptors)
             {
                 string member = (descriptor as ColumnSortDescriptor)?.Column?.MemberPath;
@@ -720,15 +746,24 @@ namespace Telerik.Windows.Controls.GridView
     /// <summary>A row of the grid; its cells are GridViewCells.</summary>
     public class GridViewRow : RadRowItem
     {
-        static GridViewRow()
+        private static readonly ControlTemplate RowTemplate = CreateRowTemplate();
+
+        public GridViewRow()
         {
-            var presenter = new FrameworkElementFactory(typeof(GridViewCellsPresenter));
+            // Set locally so that it wins over the DataGridRow theme style's template.
+            Template = RowTemplate;
+        }
+
+        private static ControlTemplate CreateRowTemplate()
+        {
             var border = new FrameworkElementFactory(typeof(Border));
             border.SetValue(Border.BackgroundProperty, new TemplateBindingExtension(BackgroundProperty));
             border.SetValue(Border.BorderBrushProperty, new TemplateBindingExtension(BorderBrushProperty));
             border.SetValue(Border.BorderThicknessProperty, new TemplateBindingExtension(BorderThicknessProperty));
-            border.AppendChild(presenter);
-            TemplateProperty.OverrideMetadata(typeof(GridViewRow), new FrameworkPropertyMetadata(new ControlTemplate(typeof(GridViewRow)) { VisualTree = border }));
+            border.AppendChild(new FrameworkElementFactory(typeof(GridViewCellsPresenter)));
+            var template = new ControlTemplate(typeof(GridViewRow)) { VisualTree = border };
+            template.Seal();
+            return template;
         }
 
         /// <summary>The grid the row is in.</summary>

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
 using System.Windows.Media;
 
 namespace Telerik.Windows.Controls
@@ -32,13 +33,13 @@ namespace Telerik.Windows.Controls
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged, CoerceValue));
 
         public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(
-            nameof(Minimum), typeof(double), typeof(RadNumericUpDown), new PropertyMetadata(0d));
+            nameof(Minimum), typeof(double), typeof(RadNumericUpDown), new PropertyMetadata(double.MinValue, OnBoundsChanged));
 
         public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(
-            nameof(Maximum), typeof(double), typeof(RadNumericUpDown), new PropertyMetadata(100d));
+            nameof(Maximum), typeof(double), typeof(RadNumericUpDown), new PropertyMetadata(double.MaxValue, OnBoundsChanged));
 
         public static readonly DependencyProperty IsIntegerProperty = DependencyProperty.Register(
-            nameof(IsInteger), typeof(bool), typeof(RadNumericUpDown), new PropertyMetadata(false));
+            nameof(IsInteger), typeof(bool), typeof(RadNumericUpDown), new PropertyMetadata(false, OnBoundsChanged));
 
         public static readonly DependencyProperty NumberDecimalDigitsProperty = DependencyProperty.Register(
             nameof(NumberDecimalDigits), typeof(int), typeof(RadNumericUpDown), new PropertyMetadata(2));
@@ -84,6 +85,11 @@ namespace Telerik.Windows.Controls
             remove { RemoveHandler(ValueChangedEvent, value); }
         }
 
+        private static void OnBoundsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            d.CoerceValue(ValueProperty);
+        }
+
         private static object CoerceValue(DependencyObject d, object value)
         {
             var box = (RadNumericUpDown)d;
@@ -119,15 +125,18 @@ namespace Telerik.Windows.Controls
     {
     }
 
-    /// <summary>A text box showing WatermarkContent while it is empty.</summary>
+    /// <summary>A text box showing WatermarkContent over itself while it is empty.</summary>
     public class RadWatermarkTextBox : TextBox
     {
         public static readonly DependencyProperty WatermarkContentProperty = DependencyProperty.Register(
-            nameof(WatermarkContent), typeof(object), typeof(RadWatermarkTextBox), new PropertyMetadata(null, OnWatermarkChanged));
+            nameof(WatermarkContent), typeof(object), typeof(RadWatermarkTextBox), new PropertyMetadata(null, (d, e) => ((RadWatermarkTextBox)d).UpdateWatermark()));
+
+        private WatermarkAdorner adorner;
 
         public RadWatermarkTextBox()
         {
             TextChanged += (s, e) => UpdateWatermark();
+            Loaded += (s, e) => UpdateWatermark();
         }
 
         public object WatermarkContent
@@ -136,30 +145,63 @@ namespace Telerik.Windows.Controls
             set { SetValue(WatermarkContentProperty, value); }
         }
 
-        private static void OnWatermarkChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            ((RadWatermarkTextBox)d).UpdateWatermark();
-        }
-
         private void UpdateWatermark()
         {
-            ToolTip = string.IsNullOrEmpty(Text) ? WatermarkContent : null;
+            AdornerLayer layer = AdornerLayer.GetAdornerLayer(this);
+            if (layer == null)
+                return;
+            bool show = string.IsNullOrEmpty(Text) && WatermarkContent != null;
+            if (show && adorner == null)
+            {
+                adorner = new WatermarkAdorner(this);
+                layer.Add(adorner);
+            }
+            else if (!show && adorner != null)
+            {
+                layer.Remove(adorner);
+                adorner = null;
+            }
+        }
+
+        /// <summary>Draws the watermark content, greyed, inside the text box.</summary>
+        private sealed class WatermarkAdorner : Adorner
+        {
+            private readonly ContentPresenter presenter;
+
+            public WatermarkAdorner(RadWatermarkTextBox box) : base(box)
+            {
+                IsHitTestVisible = false;
+                presenter = new ContentPresenter { Content = box.WatermarkContent, Opacity = 0.5, Margin = new Thickness(4, 2, 4, 2), VerticalAlignment = VerticalAlignment.Center };
+                AddVisualChild(presenter);
+            }
+
+            protected override int VisualChildrenCount => 1;
+
+            protected override Visual GetVisualChild(int index) => presenter;
+
+            protected override Size MeasureOverride(Size constraint)
+            {
+                presenter.Measure(AdornedElement.RenderSize);
+                return AdornedElement.RenderSize;
+            }
+
+            protected override Size ArrangeOverride(Size finalSize)
+            {
+                presenter.Arrange(new Rect(finalSize));
+                return finalSize;
+            }
         }
     }
 
-    /// <summary>
-    /// A password entry: WPF's PasswordBox is sealed, so this is a Control that holds a PasswordBox and passes on its
-    /// Password and PasswordChanged.
-    /// </summary>
-    public class RadPasswordBox : Control
+    /// <summary>A password entry: WPF's PasswordBox is sealed, so this control shows one and passes on its Password and PasswordChanged.</summary>
+    public class RadPasswordBox : ContentControl
     {
         private readonly PasswordBox box = new PasswordBox();
 
         public RadPasswordBox()
         {
             box.PasswordChanged += (s, e) => PasswordChanged?.Invoke(this, e);
-            Template = new ControlTemplate(typeof(RadPasswordBox)) { VisualTree = new FrameworkElementFactory(typeof(ContentPresenter)) };
-            AddVisualChild(box);
+            Content = box;
         }
 
         public event RoutedEventHandler PasswordChanged;
@@ -168,25 +210,6 @@ namespace Telerik.Windows.Controls
         {
             get { return box.Password; }
             set { box.Password = value; }
-        }
-
-        protected override int VisualChildrenCount => 1;
-
-        protected override Visual GetVisualChild(int index)
-        {
-            return box;
-        }
-
-        protected override Size MeasureOverride(Size constraint)
-        {
-            box.Measure(constraint);
-            return box.DesiredSize;
-        }
-
-        protected override Size ArrangeOverride(Size arrangeBounds)
-        {
-            box.Arrange(new Rect(arrangeBounds));
-            return arrangeBounds;
         }
     }
 

@@ -377,7 +377,14 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>The data item this container shows.</summary>
-        public object Item => ParentItemsControl?.ItemContainerGenerator.ItemFromContainer(this) ?? DataContext;
+        public object Item
+        {
+            get
+            {
+                object item = ParentItemsControl?.ItemContainerGenerator.ItemFromContainer(this);
+                return item == null || item == DependencyProperty.UnsetValue ? DataContext : item;
+            }
+        }
 
         /// <summary>The depth of the item: 0 for a root item.</summary>
         public int Level

@@ -122,7 +122,7 @@ namespace Telerik.Windows.Controls
     {
         public static readonly DependencyProperty TextPathProperty = DependencyProperty.RegisterAttached(
             "TextPath", typeof(string), typeof(TextSearch),
-            new PropertyMetadata(null, (d, e) => System.Windows.Controls.TextSearch.SetTextPath((FrameworkElement)d, (string)e.NewValue)));
+            new PropertyMetadata(null, (d, e) => System.Windows.Controls.TextSearch.SetTextPath(d, (string)e.NewValue)));
 
         public static string GetTextPath(DependencyObject element)
         {
