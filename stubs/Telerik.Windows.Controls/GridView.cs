@@ -47,8 +47,6 @@ namespace Telerik.Windows.Controls
 
         public static RoutedUICommand MoveNext { get; } = new RoutedUICommand("MoveNext", "MoveNext", typeof(RadGridViewCommands));
 
-        public static RoutedUICommand SelectCurrentUnit { get; } = new RoutedUICommand("SelectCurrentUnit", "SelectCurrentUnit", typeof(RadGridViewCommands));
-
         public static RoutedUICommand ActivateRow { get; } = new RoutedUICommand("ActivateRow", "ActivateRow", typeof(RadGridViewCommands));
     }
 }
@@ -162,7 +160,6 @@ namespace Telerik.Windows.Controls.GridView
             CommandBindings.Add(new CommandBinding(RadGridViewCommands.MoveDown, (s, e) => MoveCurrent(1)));
             CommandBindings.Add(new CommandBinding(RadGridViewCommands.MoveUp, (s, e) => MoveCurrent(-1)));
             CommandBindings.Add(new CommandBinding(RadGridViewCommands.MoveNext, (s, e) => MoveFocus(new TraversalRequest(FocusNavigationDirection.Next))));
-            CommandBindings.Add(new CommandBinding(RadGridViewCommands.SelectCurrentUnit, (s, e) => { if (CurrentItem != null) SelectedItem = CurrentItem; }));
             CommandBindings.Add(new CommandBinding(RadGridViewCommands.ActivateRow, (s, e) => ActivateRow(ContainerFromItem(CurrentItem))));
         }
 

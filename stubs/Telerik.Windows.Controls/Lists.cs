@@ -181,7 +181,7 @@ namespace Telerik.Windows.Controls
             remove { RemoveHandler(CollapsedEvent, value); }
         }
 
-        /// <summary>The selected item; setting it selects that item's container (generating the containers on its way).</summary>
+        /// <summary>The selected item; setting it selects the item's container once that has been generated.</summary>
         public new object SelectedItem
         {
             get { return base.SelectedItem; }
