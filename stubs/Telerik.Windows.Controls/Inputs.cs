@@ -1,7 +1,7 @@
 // Stand-in for Telerik UI for WPF: the input and progress controls (Telerik.Windows.Controls) - RadNumericUpDown,
 // RadSlider, RadWatermarkTextBox, RadPasswordBox, RadMaskedTextInput, RadMaskedDateTimeInput, RadDatePicker,
-// RadCalendar, RadColorPicker, RadProgressBar, RadCircularProgressBar, RadBusyIndicator - built on the nearest
-// WPF controls.
+// RadCalendar, RadColorPicker, RadProgressBar, RadCircularProgressBar, RadBusyIndicator, RadUniformGrid - built on the
+// nearest WPF controls. The colour picker draws no palette: it holds SelectedColor and raises SelectedColorChanged.
 using System;
 using System.Globalization;
 using System.Windows;
