@@ -217,7 +217,7 @@ namespace Helium.App.Models.Helpers
             var str = (string)data;
 
             var fs = length;
-            // On MariaDB a length of 0 is treated as a limit of 1024 characters. With other
+            // On MySQL/MariaDB a length of 0 is treated as a limit of 1024 characters. With other
             // database types, zero or a negative length means no truncation.
             if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySQL && fs == 0)
                 fs = 1024;
@@ -232,7 +232,7 @@ namespace Helium.App.Models.Helpers
 
 
         /// <summary>
-        /// The string overload uses a MariaDB default of 8192 characters for length 0, unlike the
+        /// The string overload uses a MySQL/MariaDB default of 8192 characters for length 0, unlike the
         /// 1024 used by the object overload, so the two overloads can cut the same input at
         /// different lengths.
         /// </summary>
