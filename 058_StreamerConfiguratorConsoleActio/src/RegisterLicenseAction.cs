@@ -1,5 +1,5 @@
 using System;
-using ImLicenseManager.Interfaces;
+using Helium.Abstractions.Interfaces;
 
 namespace Streamer.Configurator.Console.Actions
 {

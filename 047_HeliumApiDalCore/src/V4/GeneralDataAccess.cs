@@ -207,6 +207,8 @@ namespace Helium.Api.Dal.Core.V4
                 {
                     case MY_SQL_ERROR_CODE_UNKNOWN_HOST:
                         return new HeliumDbException("Unknown host was provided.", DbErrorType.InstanceNotFound, mySqlException.Number, mySqlException);
+                    case MY_SQL_ERROR_CODE_ACCESS_DENIED:
+                        return new HeliumDbException("Access was denied.", DbErrorType.AccessDenied, mySqlException.Number, mySqlException);
                     case MY_SQL_ERROR_CODE_TABLE_NOT_FOUND:
                         return new HeliumDbException("Could not find one of the needed database tables.", DbErrorType.NoHeliumDatabase, mySqlException.Number, mySqlException);
                     default:
