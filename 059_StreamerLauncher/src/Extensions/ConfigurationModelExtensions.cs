@@ -1,7 +1,7 @@
 using Helium.Api.Configuration.Encryption;
 using Helium.Api.Configuration.Params;
 using Helium.Api.Models.Types;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Streamer.Launcher.Model;
 using Streamer.Launcher.ViewModels.Partials;
 
@@ -29,7 +29,7 @@ namespace Streamer.Launcher.Extensions
                     Port = configurationModel.DatabasePort,
                     DatabaseType = configurationModel.DatabaseType,
                     Password = SimpleEncryptDecrypt.Encrypt(configurationModel.DatabasePassword),
-                    PasswordFormat = encryptPassword ? PasswordFormat.Encryption : PasswordFormat.Clear,
+                    PasswordFormat = encryptPassword ? PasswordFormat.Encrypted : PasswordFormat.Plain,
                     DatabaseName = configurationModel.DatabaseName,
                     ServerName = configurationModel.DatabaseServerName,
                     UserName = configurationModel.DatabaseUserName
@@ -66,12 +66,12 @@ namespace Streamer.Launcher.Extensions
             switch (configurationModel.DatabaseType)
             {
                 // Sqlite needs only a file name. It has no server, credentials or port.
-                case DatabaseTypes.Sqlite:
+                case DatabaseTypes.SQLite:
                     databaseSettings.SQLiteDatabaseFilename = configurationModel.DatabaseFileName;
                     break;
                 // SQL Server has no port field here, so DatabasePort is not carried across for
                 // this type.
-                case DatabaseTypes.SqlServer:
+                case DatabaseTypes.SQLServer:
                     databaseSettings.SqlServerInstanceName = configurationModel.DatabaseServerName;
                     databaseSettings.SqlServerDatabaseName = configurationModel.DatabaseName;
                     databaseSettings.SqlServerUserName = configurationModel.DatabaseUserName;
@@ -79,14 +79,14 @@ namespace Streamer.Launcher.Extensions
                     break;
                 // MySql and Postgre reuse the shared model fields. DatabaseServerName becomes the
                 // address and DatabasePort becomes the port.
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     databaseSettings.MySqlAddress = configurationModel.DatabaseServerName;
                     databaseSettings.MySqlDatabaseName = configurationModel.DatabaseName;
                     databaseSettings.MySqlUserName = configurationModel.DatabaseUserName;
                     databaseSettings.MySqlPassword = configurationModel.DatabasePassword;
                     databaseSettings.MySqlPort = configurationModel.DatabasePort;
                     break;
-                case DatabaseTypes.Postgre:
+                case DatabaseTypes.PostgreSQL:
                     databaseSettings.PostgreAddress = configurationModel.DatabaseServerName;
                     databaseSettings.PostgreDatabaseName = configurationModel.DatabaseName;
                     databaseSettings.PostgreUserName = configurationModel.DatabaseUserName;
@@ -117,24 +117,24 @@ namespace Streamer.Launcher.Extensions
             // server name and password in the model.
             switch (databaseSettings.SelectedType)
             {
-                case DatabaseTypes.Sqlite:
+                case DatabaseTypes.SQLite:
                     configurationModel.DatabaseFileName = databaseSettings.SQLiteDatabaseFilename;
                     break;
                 // SqlServer leaves DatabasePort unchanged.
-                case DatabaseTypes.SqlServer:
+                case DatabaseTypes.SQLServer:
                     configurationModel.DatabaseServerName = databaseSettings.SqlServerInstanceName;
                     configurationModel.DatabaseName = databaseSettings.SqlServerDatabaseName;
                     configurationModel.DatabaseUserName = databaseSettings.SqlServerUserName;
                     configurationModel.DatabasePassword = databaseSettings.SqlServerPassword;
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     configurationModel.DatabaseServerName = databaseSettings.MySqlAddress;
                     configurationModel.DatabaseName = databaseSettings.MySqlDatabaseName;
                     configurationModel.DatabaseUserName = databaseSettings.MySqlUserName;
                     configurationModel.DatabasePassword = databaseSettings.MySqlPassword;
                     configurationModel.DatabasePort = databaseSettings.MySqlPort;
                     break;
-                case DatabaseTypes.Postgre:
+                case DatabaseTypes.PostgreSQL:
                     configurationModel.DatabaseServerName = databaseSettings.PostgreAddress;
                     configurationModel.DatabaseName = databaseSettings.PostgreDatabaseName;
                     configurationModel.DatabaseUserName = databaseSettings.PostgreUserName;

@@ -1,5 +1,6 @@
 using System.ComponentModel;
-using WeltaVan;
+using Helium.Abstractions.Types;
+using Helium.Api.Models.Types;
 
 namespace Streamer.Launcher.Model
 {

@@ -1,5 +1,6 @@
-using Helium.Api.Utils.Helpers.KeyMaster;
+using static Helium.Api.Utils.Helpers.KeyMaster;
 using Helium.Api.Utils.Helpers.WindowsService;
+using Streamer.Utils.Helpers;
 
 namespace Streamer.Launcher.Services
 {

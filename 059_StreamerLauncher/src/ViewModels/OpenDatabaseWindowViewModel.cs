@@ -7,9 +7,11 @@ using System.Windows;
 using System.Windows.Input;
 using Helium.Abstractions.Interfaces;
 using Helium.Api.Dal.Core;
-using Helium.Api.Dal.Core.Base;
+using Helium.Api.Dal.Core.V4;
+using Helium.Api.Dal.Core.V4.Base;
 using Helium.Api.Models.Exceptions;
-using WeltaVan;
+using Helium.Models;
+using Helium.Abstractions.Types;
 using Microsoft.Win32;
 using Streamer.Launcher.Annotations;
 using Streamer.Launcher.Commands.Base;
@@ -43,7 +45,7 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
     /// Starts as Sqlite so the dialog opens with the file picker when no settings have been applied
     /// yet.
     /// </summary>
-    private DatabaseTypes _selectedDatabaseType = DatabaseTypes.Sqlite;
+    private DatabaseTypes _selectedDatabaseType = DatabaseTypes.SQLite;
 
     private string _selectedMySqlDatabase;
     private string _selectedPostgreDatabase;
@@ -79,19 +81,19 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
         {
             new()
             {
-                DatabaseType = DatabaseTypes.Sqlite, DisplayValue = "SQLite"
+                DatabaseType = DatabaseTypes.SQLite, DisplayValue = "SQLite"
             },
             new()
             {
-                DatabaseType = DatabaseTypes.SqlServer, DisplayValue = "SQL Server"
+                DatabaseType = DatabaseTypes.SQLServer, DisplayValue = "SQL Server"
             },
             new()
             {
-                DatabaseType = DatabaseTypes.MySql, DisplayValue = "MySQL"
+                DatabaseType = DatabaseTypes.MySQL, DisplayValue = "MySQL"
             },
             new()
             {
-                DatabaseType = DatabaseTypes.Postgre, DisplayValue = "PostgreSQL"
+                DatabaseType = DatabaseTypes.PostgreSQL, DisplayValue = "PostgreSQL"
             }
         };
 
@@ -109,25 +111,25 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
         {
             switch (SelectedDatabaseType)
             {
-                case DatabaseTypes.Sqlite:
+                case DatabaseTypes.SQLite:
                     if (!String.IsNullOrEmpty(DatabaseSettings.SQLiteDatabaseFilename))
                         return true;
 
                     break;
 
-                case DatabaseTypes.SqlServer:
+                case DatabaseTypes.SQLServer:
                     if (SqlServerCredentialsValid && !String.IsNullOrEmpty(SelectedSqlServerDatabase))
                         return true;
 
                     break;
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     if (MySqlCredentialsValid && !String.IsNullOrEmpty(SelectedMySqlDatabase))
                         return true;
 
                     break;
 
-                case DatabaseTypes.Postgre:
+                case DatabaseTypes.PostgreSQL:
                     if (PostgreCredentialsValid && !String.IsNullOrEmpty(SelectedPostgreDatabase))
                         return true;
 
@@ -216,18 +218,18 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
     {
         switch (SelectedDatabaseType)
         {
-            case DatabaseTypes.Sqlite:
+            case DatabaseTypes.SQLite:
                 break;
 
-            case DatabaseTypes.SqlServer:
+            case DatabaseTypes.SQLServer:
                 ShowSqlServerDatabasesCommand.Execute(null);
                 break;
 
-            case DatabaseTypes.MySql:
+            case DatabaseTypes.MySQL:
                 ShowMySqlDatabasesCommand.Execute(null);
                 break;
 
-            case DatabaseTypes.Postgre:
+            case DatabaseTypes.PostgreSQL:
                 ShowPostgreDatabasesCommand.Execute(null);
                 break;
         }
@@ -252,9 +254,9 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
             // instead.
             var databaseToCheck = (SelectedDatabaseType switch
             {
-                DatabaseTypes.MySql => SelectedMySqlDatabase,
-                DatabaseTypes.SqlServer => SelectedSqlServerDatabase,
-                DatabaseTypes.Postgre => SelectedPostgreDatabase,
+                DatabaseTypes.MySQL => SelectedMySqlDatabase,
+                DatabaseTypes.SQLServer => SelectedSqlServerDatabase,
+                DatabaseTypes.PostgreSQL => SelectedPostgreDatabase,
                 _ => string.Empty
             })!;
 
@@ -278,12 +280,12 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
             {
                 switch (ex.ErrorType)
                 {
-                    case DbErrorType.WrongCredentials:
+                    case DbErrorType.AccessDenied:
                         MessageBox.Show(
                             "Unable to connect to the selected database using the provided credentials. Please verify that they are correct and try again.");
                         break;
 
-                    case DbErrorType.NotValidDatabase:
+                    case DbErrorType.NoHeliumDatabase:
                         MessageBox.Show("This does not seem to be a Helium database. Please select a valid database.");
                         break;
 
@@ -323,16 +325,16 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
         {
             switch (ex.ErrorType)
             {
-                case DbErrorType.WrongCredentials:
+                case DbErrorType.AccessDenied:
                     MessageBox.Show("Unable to log in using the provided credentials.");
                     break;
 
-                case DbErrorType.NotValidSqlInstanceName:
+                case DbErrorType.InstanceNotFound:
                     MessageBox.Show("Unable to connect to database server at " +
                                     this.DatabaseSettings.SqlServerInstanceName + ".");
                     break;
 
-                case DbErrorType.CannotConnect:
+                case DbErrorType.ServerNotFound:
                     MessageBox.Show("Cannot find database server at " + this.DatabaseSettings.SqlServerInstanceName +
                                     ".");
                     break;
@@ -369,11 +371,11 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
         {
             switch (ex.ErrorType)
             {
-                case DbErrorType.WrongCredentials:
+                case DbErrorType.AccessDenied:
                     MessageBox.Show("Unable to log in using the provided credentials.");
                     break;
 
-                case DbErrorType.NotValidSqlInstanceName:
+                case DbErrorType.InstanceNotFound:
                     MessageBox.Show("Unable to connect to database server at " + this.DatabaseSettings.MySqlAddress +
                                     ".");
                     break;
@@ -410,11 +412,11 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
         {
             switch (ex.ErrorType)
             {
-                case DbErrorType.WrongCredentials:
+                case DbErrorType.AccessDenied:
                     MessageBox.Show("Unable to log in using the provided credentials.");
                     break;
 
-                case DbErrorType.NotValidSqlInstanceName:
+                case DbErrorType.InstanceNotFound:
                     MessageBox.Show("Unable to connect to database server at " +
                                     this.DatabaseSettings.PostgreAddress + ".");
                     break;
@@ -445,11 +447,11 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
 
         switch (this.SelectedDatabaseType)
         {
-            case DatabaseTypes.Sqlite:
+            case DatabaseTypes.SQLite:
                 connectionData.Filename = this.DatabaseSettings.SQLiteDatabaseFilename;
                 break;
 
-            case DatabaseTypes.SqlServer:
+            case DatabaseTypes.SQLServer:
                 connectionData.Server = this.DatabaseSettings.SqlServerInstanceName;
                 connectionData.Database = databaseName;
                 connectionData.Username = this.DatabaseSettings.SqlServerUserName;
@@ -458,7 +460,7 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
                 connectionData.UserId = 1;
                 break;
 
-            case DatabaseTypes.MySql:
+            case DatabaseTypes.MySQL:
                 connectionData.Server = this.DatabaseSettings.MySqlAddress;
                 connectionData.Database = databaseName;
                 connectionData.Username = this.DatabaseSettings.MySqlUserName;
@@ -467,7 +469,7 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
                 connectionData.UserId = 1;
                 break;
 
-            case DatabaseTypes.Postgre:
+            case DatabaseTypes.PostgreSQL:
                 connectionData.Server = this.DatabaseSettings.PostgreAddress;
                 connectionData.Database = databaseName;
                 connectionData.Username = this.DatabaseSettings.PostgreUserName;
@@ -480,7 +482,7 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
         // A new connection object is built on every call; none is cached between tests or
         // listings.
         var dataAccess = new DataAccessBase(connectionData, _connectionProps);
-        var repository = new GeneralDataAccess(dataAccess, _logger);
+        var repository = new GeneralDataAccess(dataAccess);
         return repository;
     }
 
@@ -510,7 +512,7 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
 
                 // SQLite has no database list, so its show button is hidden but keeps its layout
                 // space.
-                if (_selectedDatabaseType == DatabaseTypes.Sqlite)
+                if (_selectedDatabaseType == DatabaseTypes.SQLite)
                     ShowDatabasesVisible = Visibility.Hidden;
                 else
                     ShowDatabasesVisible = Visibility.Visible;
@@ -588,13 +590,13 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
 
     public IEnumerable<DatabaseTypeComboBoxItem> DatabaseTypeList { get; set; }
 
-    public Visibility IsSQLiteVisible => _selectedDatabaseType == DatabaseTypes.Sqlite ? Visibility.Visible : Visibility.Collapsed;
+    public Visibility IsSQLiteVisible => _selectedDatabaseType == DatabaseTypes.SQLite ? Visibility.Visible : Visibility.Collapsed;
 
-    public Visibility IsSqlServerVisible => _selectedDatabaseType == DatabaseTypes.SqlServer ? Visibility.Visible : Visibility.Collapsed;
+    public Visibility IsSqlServerVisible => _selectedDatabaseType == DatabaseTypes.SQLServer ? Visibility.Visible : Visibility.Collapsed;
 
-    public Visibility IsMySqlVisible => _selectedDatabaseType == DatabaseTypes.MySql ? Visibility.Visible : Visibility.Collapsed;
+    public Visibility IsMySqlVisible => _selectedDatabaseType == DatabaseTypes.MySQL ? Visibility.Visible : Visibility.Collapsed;
 
-    public Visibility IsPostgreVisible => _selectedDatabaseType == DatabaseTypes.Postgre ? Visibility.Visible : Visibility.Collapsed;
+    public Visibility IsPostgreVisible => _selectedDatabaseType == DatabaseTypes.PostgreSQL ? Visibility.Visible : Visibility.Collapsed;
 
     public event PropertyChangedEventHandler PropertyChanged;
 
@@ -641,17 +643,17 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
     {
         switch (this.SelectedDatabaseType)
         {
-            case DatabaseTypes.SqlServer:
+            case DatabaseTypes.SQLServer:
                 if (this.ShowSqlServerDatabasesCommand is RelayCommand cmdSqlServer)
                     cmdSqlServer.RaiseCanExecuteChanged();
                 break;
 
-            case DatabaseTypes.MySql:
+            case DatabaseTypes.MySQL:
                 if (this.ShowMySqlDatabasesCommand is RelayCommand cmdMySql)
                     cmdMySql.RaiseCanExecuteChanged();
                 break;
 
-            case DatabaseTypes.Postgre:
+            case DatabaseTypes.PostgreSQL:
                 if (this.ShowPostgreDatabasesCommand is RelayCommand cmdPostgre)
                     cmdPostgre.RaiseCanExecuteChanged();
                 break;

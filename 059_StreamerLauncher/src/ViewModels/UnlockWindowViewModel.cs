@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
-using ImLicenseManager.Interfaces;
+using Helium.Abstractions.Interfaces;
 using Streamer.Launcher.Annotations;
 using Streamer.Launcher.Commands.Base;
 using Streamer.Launcher.Interfaces;

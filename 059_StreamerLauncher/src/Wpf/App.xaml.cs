@@ -70,6 +70,14 @@ public partial class App
     }
 
     /// <summary>
+    /// Reports an exception that no handler on the UI thread caught.
+    /// </summary>
+    private void Current_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
+    {
+        ReportFatalException(e.Exception);
+    }
+
+    /// <summary>
     /// Reports any unhandled exception that escaped every try/catch (UI thread, background
     /// threads, async void handlers).
     /// </summary>

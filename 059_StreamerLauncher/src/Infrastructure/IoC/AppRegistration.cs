@@ -3,13 +3,15 @@ using Autofac;
 using Helium.Abstractions.Interfaces;
 using Helium.Api.Configuration;
 using Helium.Api.Dal.Core;
-using Helium.Api.Dal.Core.Base;
+using Helium.Api.Dal.Core.V4;
+using Helium.Api.Dal.Core.V4.Base;
 using Helium.Api.Logic.Services.Logging;
 using Helium.Api.Models;
 using Helium.Api.Models.Interfaces;
 using Helium.Api.Models.Interfaces.Data;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
-using Helium.Api.Models.Settings;
+using Helium.Api.Models.V4.Settings;
+using Helium.Api.Models.V4.Types;
 using Helium.Api.Models.Types;
 using Helium.Api.Utils.Helpers;
 using Helium.Core.Utils;
@@ -21,9 +23,8 @@ using Helium.Dal.Core.Repositories.Base;
 using Helium.ErrorReporting;
 using Helium.ErrorReporting.Autofac;
 using Helium.ErrorReporting.Configuration;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using ImLicenseManager;
-using ImLicenseManager.Interfaces;
 using Streamer.Launcher.Infrastructure.ExceptionReporting;
 using Streamer.Launcher.Infrastructure.Helpers;
 using Streamer.Launcher.Interfaces;
@@ -31,6 +32,10 @@ using Streamer.Launcher.Models;
 using Streamer.Launcher.Services;
 using Streamer.Launcher.ViewModels;
 using Streamer.Launcher.Wpf.ViewModels;
+using FileSystemHelper = Helium.Api.Utils.Helpers.FileSystemHelper;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
+using PasswordProvider = Helium.Core.Utils.PasswordProvider;
 
 namespace Streamer.Launcher.Infrastructure.IoC
 {
@@ -128,7 +133,7 @@ namespace Streamer.Launcher.Infrastructure.IoC
             builder.RegisterType<ExtractArtistSettings>()
                 .As<IExtractArtistSettings>();
 
-            builder.RegisterType<FromGenerator>()
+            builder.RegisterType<Helium.Core.Utils.FromGenerator>()
                 .As<IFromGenerator>();
 
             builder
@@ -150,7 +155,7 @@ namespace Streamer.Launcher.Infrastructure.IoC
 
             // These are fixed connection properties: licensing is on, the Postgre pool maximum is
             // 100 and the timeout is 30. A new object is created per resolve.
-            builder.Register(c => new ConnectionProps { UseLicense = true, PostgreMaxPools = 100, PostgreTimeout = 30 })
+            builder.Register(c => new StreamerConnectionProps { PostgreMaxPools = 100, PostgreTimeout = 30 })
                 .As<IConnectionProps>();
 
             // This is a single instance, so every view model sees the same host and service state.

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Streamer.Launcher.Annotations;
 
 namespace Streamer.Launcher.ViewModels.Partials;

@@ -85,24 +85,24 @@ public class DatabasePageViewModel : IViewModel, INotifyPropertyChanged
 
     public string MaskedDatabasePassword => PasswordHelper.MaskPassword(Configuration.DatabasePassword);
 
-    public Visibility ShowDatabaseFilename => !Configuration.DatabaseType.IsFileBasedDatabase() ? Visibility.Collapsed : Visibility.Visible;
+    public Visibility ShowDatabaseFilename => !DatabaseHelper.IsFileBasedDatabase(Configuration.DatabaseType) ? Visibility.Collapsed : Visibility.Visible;
 
     /// <summary>
     /// Only MySQL and PostgreSQL show a port. SQL Server counts as a server database, but its port
     /// stays hidden.
     /// </summary>
-    public Visibility ShowDatabasePort => Configuration.DatabaseType == WeltaVan.DatabaseTypes.MySql || Configuration.DatabaseType == WeltaVan.DatabaseTypes.PostgreSql ? Visibility.Visible : Visibility.Collapsed;
+    public Visibility ShowDatabasePort => Configuration.DatabaseType == Helium.Abstractions.Types.DatabaseTypes.MySQL || Configuration.DatabaseType == Helium.Abstractions.Types.DatabaseTypes.PostgreSQL ? Visibility.Visible : Visibility.Collapsed;
 
-    public Visibility IsServerDatabase => Configuration.DatabaseType.IsFileBasedDatabase() ? Visibility.Collapsed : Visibility.Visible;
+    public Visibility IsServerDatabase => DatabaseHelper.IsFileBasedDatabase(Configuration.DatabaseType) ? Visibility.Collapsed : Visibility.Visible;
 
     /// <summary>
     /// Any type not listed, including an unrecognised one, is shown as SQLite.
     /// </summary>
     public string DatabaseTypeDisplay => Configuration.DatabaseType switch
     {
-        WeltaVan.DatabaseTypes.MySql => "My SQL",
-        WeltaVan.DatabaseTypes.SqlServer => "SQL Server",
-        WeltaVan.DatabaseTypes.PostgreSql => "PostgreSQL",
+        Helium.Abstractions.Types.DatabaseTypes.MySQL => "My SQL",
+        Helium.Abstractions.Types.DatabaseTypes.SQLServer => "SQL Server",
+        Helium.Abstractions.Types.DatabaseTypes.PostgreSQL => "PostgreSQL",
         _ => "SQLite",
     };
 
@@ -151,7 +151,7 @@ public class DatabasePageViewModel : IViewModel, INotifyPropertyChanged
                     {
                         // A new database always starts from SQLite in the dialog, whatever the
                         // current type is.
-                        var createDatabaseWindow = new CreateDatabaseWindow(new Streamer.Launcher.ViewModels.Partials.DatabaseSettings { SelectedType = WeltaVan.DatabaseTypes.Sqlite });
+                        var createDatabaseWindow = new CreateDatabaseWindow(new Streamer.Launcher.ViewModels.Partials.DatabaseSettings { SelectedType = Helium.Abstractions.Types.DatabaseTypes.SQLite });
 
                         var result = createDatabaseWindow.ShowDialog();
 
@@ -233,7 +233,7 @@ public class DatabasePageViewModel : IViewModel, INotifyPropertyChanged
                 var message = windowsServiceException.ExceptionType switch
                 {
                     WindowsServiceExceptionType.AccessDenied => "Access to the Helium Streamer service was denied. Please restart the service manually as an administrator.",
-                    WindowsServiceExceptionType.NotInstalled => "The Helium Streamer service is not installed. Please reinstall the application.",
+                    WindowsServiceExceptionType.ServiceNotFound => "The Helium Streamer service is not installed. Please reinstall the application.",
                     _ => "Could not restart the Helium Streamer service. Please restart it manually for the new database settings to take effect.",
                 };
                 MessageBox.Show(message);

@@ -1,0 +1,9 @@
+namespace Streamer.Launcher.Interfaces
+{
+    /// <summary>
+    /// Marks the classes ViewModelResolver hands to the views as their DataContext.
+    /// </summary>
+    public interface IViewModel
+    {
+    }
+}
