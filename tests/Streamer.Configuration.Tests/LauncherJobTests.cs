@@ -53,6 +53,8 @@ namespace Streamer.Configuration.Tests
         [Fact]
         public void SavedConfigurationHoldsThePasswordEncryptedAndReadsItBackPlain()
         {
+            // Longer than three cipher blocks, so decrypting takes more than one read.
+            const string password = "s3cret-pass-of-a-library-database-user-on-a-mysql-server";
             var path = Path.Combine(_folder, "config.json");
             File.WriteAllText(path, "{ \"DataSource\": { \"DatabaseType\": \"SQLite\", \"Filename\": \"library.db\" }, \"Host\": { \"Port\": 8090 }, \"ApplicationPaths\": { \"AppRootPath\": \".\" } }");
 
@@ -64,16 +66,16 @@ namespace Streamer.Configuration.Tests
                 ServerName = "127.0.0.1",
                 DatabaseName = "helium",
                 UserName = "helium",
-                Password = SimpleEncryptDecrypt.Encrypt("s3cret-pass"),
+                Password = SimpleEncryptDecrypt.Encrypt(password),
                 PasswordFormat = PasswordFormat.Encrypted,
                 Port = 3306,
             });
             persistence.SaveConfiguration();
 
             Assert.True(hostChanged);
-            Assert.DoesNotContain("s3cret-pass", File.ReadAllText(path));
+            Assert.DoesNotContain(password, File.ReadAllText(path));
             var reloaded = new ApiConfiguration(path);
-            Assert.Equal("s3cret-pass", reloaded.Password);
+            Assert.Equal(password, reloaded.Password);
             Assert.Equal((DatabaseTypes.MySQL, "127.0.0.1", 3306, 8091), (reloaded.DatabaseType, reloaded.Server, reloaded.Port, reloaded.HostPort));
             Assert.Equal(".", reloaded.ApplicationRootPath);
         }

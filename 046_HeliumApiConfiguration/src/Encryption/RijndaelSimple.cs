@@ -60,8 +60,9 @@ namespace Helium.Api.Configuration.Encryption;
       var cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Read);
       // The plaintext is never longer than the ciphertext, so this buffer is big enough.
       var data = new byte[buffer.Length];
-      // A single Read call is used; count gives the bytes actually decrypted.
-      var count = cryptoStream.Read(data, 0, data.Length);
+      // One Read may return only part of the plaintext, so reading goes on to the end; count gives
+      // the bytes actually decrypted.
+      var count = cryptoStream.ReadAtLeast(data, data.Length, false);
       memoryStream.Close();
       cryptoStream.Close();
       return Encoding.UTF8.GetString(data, 0, count);
