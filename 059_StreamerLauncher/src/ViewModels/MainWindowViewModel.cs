@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using System.Reflection;
 using Helium.Api.Utils.Helpers;
 using Streamer.Launcher.Interfaces;
@@ -9,9 +8,7 @@ namespace Streamer.Launcher.ViewModels;
 /// The main window's title: the product name and the launcher's version. The tabs carry their own
 /// view models.
 /// </summary>
-public class MainWindowViewModel : IViewModel, INotifyPropertyChanged
+public class MainWindowViewModel : IViewModel
 {
     public string Title => $"{KeyMaster.Application.Name} Configurator {Assembly.GetExecutingAssembly().GetName().Version}";
-
-    public event PropertyChangedEventHandler PropertyChanged;
 }
