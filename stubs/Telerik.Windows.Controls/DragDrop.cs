@@ -2,7 +2,6 @@
 // It starts a WPF drag (System.Windows.DragDrop.DoDragDrop) when the mouse is dragged over an element that has a
 // DragInitialize handler, and passes WPF's GiveFeedback, DragOver and Drop on with its own args.
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 
@@ -40,12 +39,6 @@ namespace Telerik.Windows.DragDrop
 
         public DragDropEffects Effects => inner.Effects;
 
-        public bool UseDefaultCursors
-        {
-            get { return inner.UseDefaultCursors; }
-            set { inner.UseDefaultCursors = value; }
-        }
-
         /// <summary>Shows this cursor for the rest of the feedback step instead of the default one.</summary>
         public void SetCursor(Cursor cursor)
         {
@@ -71,13 +64,6 @@ namespace Telerik.Windows.DragDrop
         {
             get { return inner.Effects; }
             set { inner.Effects = value; }
-        }
-
-        public DragDropKeyStates KeyStates => inner.KeyStates;
-
-        public Point GetPosition(IInputElement relativeTo)
-        {
-            return inner.GetPosition(relativeTo);
         }
     }
 
@@ -126,8 +112,11 @@ namespace Telerik.Windows.DragDrop
         public static readonly DependencyProperty AllowCapturedDragProperty = DependencyProperty.RegisterAttached(
             "AllowCapturedDrag", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false));
 
-        private static readonly HashSet<UIElement> Sources = new HashSet<UIElement>();
-        private static readonly HashSet<UIElement> Targets = new HashSet<UIElement>();
+        private static readonly DependencyProperty IsSourceHookedProperty = DependencyProperty.RegisterAttached(
+            "IsSourceHooked", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false));
+
+        private static readonly DependencyProperty IsTargetHookedProperty = DependencyProperty.RegisterAttached(
+            "IsTargetHooked", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false));
         private static Point? dragStart;
         private static UIElement dragSource;
         private static DependencyObject pressedElement;
@@ -145,8 +134,9 @@ namespace Telerik.Windows.DragDrop
             if (element is UIElement source)
             {
                 source.AddHandler(DragInitializeEvent, handler);
-                if (Sources.Add(source))
+                if (!(bool)source.GetValue(IsSourceHookedProperty))
                 {
+                    source.SetValue(IsSourceHookedProperty, true);
                     source.PreviewMouseLeftButtonDown += OnSourceMouseDown;
                     source.PreviewMouseMove += OnSourceMouseMove;
                     source.GiveFeedback += OnSourceGiveFeedback;
@@ -204,8 +194,9 @@ namespace Telerik.Windows.DragDrop
             if (!(element is UIElement target))
                 return null;
             target.AllowDrop = true;
-            if (Targets.Add(target))
+            if (!(bool)target.GetValue(IsTargetHookedProperty))
             {
+                target.SetValue(IsTargetHookedProperty, true);
                 target.DragOver += (s, e) => PassOn(target, DragOverEvent, e);
                 target.Drop += (s, e) => PassOn(target, DropEvent, e);
             }

@@ -47,8 +47,6 @@ namespace Telerik.Windows.Controls
 
         public static RoutedUICommand MoveNext { get; } = new RoutedUICommand("MoveNext", "MoveNext", typeof(RadGridViewCommands));
 
-        public static RoutedUICommand SelectCurrentUnit { get; } = new RoutedUICommand("SelectCurrentUnit", "SelectCurrentUnit", typeof(RadGridViewCommands));
-
         public static RoutedUICommand ActivateRow { get; } = new RoutedUICommand("ActivateRow", "ActivateRow", typeof(RadGridViewCommands));
     }
 }
@@ -162,7 +160,6 @@ namespace Telerik.Windows.Controls.GridView
             CommandBindings.Add(new CommandBinding(RadGridViewCommands.MoveDown, (s, e) => MoveCurrent(1)));
             CommandBindings.Add(new CommandBinding(RadGridViewCommands.MoveUp, (s, e) => MoveCurrent(-1)));
             CommandBindings.Add(new CommandBinding(RadGridViewCommands.MoveNext, (s, e) => MoveFocus(new TraversalRequest(FocusNavigationDirection.Next))));
-            CommandBindings.Add(new CommandBinding(RadGridViewCommands.SelectCurrentUnit, (s, e) => { if (CurrentItem != null) SelectedItem = CurrentItem; }));
             CommandBindings.Add(new CommandBinding(RadGridViewCommands.ActivateRow, (s, e) => ActivateRow(ContainerFromItem(CurrentItem))));
         }
 
@@ -354,6 +351,14 @@ namespace Telerik.Windows.Controls.GridView
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
+            // Without a provider of its own the grid keeps the DataGrid's key handling, which does what the default
+            // provider lists; a provider set by the code decides which commands each key runs.
+            if (KeyboardCommandProvider.GetType() == typeof(DefaultKeyboardCommandProvider))
+            {
+                base.OnKeyDown(e);
+                return;
+            }
+
             List<ICommand> commands = KeyboardCommandProvider.ProvideCommandsForKey(e.Key)?.ToList();
             if (commands != null && commands.Count > 0)
             {
@@ -387,7 +392,14 @@ namespace Telerik.Windows.Controls.GridView
         {
             base.OnBeginningEdit(e);
             var row = e.Row as GridViewRow;
-            var args = new GridViewBeginningEditRoutedEventArgs(BeginningEditRoutedEvent, row?.CellFor(e.Column), row, null);
+            GridViewCell cell = row?.CellFor(e.Column);
+            if (cell != null && cell.IsReadOnly)
+            {
+                e.Cancel = true;
+                return;
+            }
+
+            var args = new GridViewBeginningEditRoutedEventArgs(BeginningEditRoutedEvent, cell, row, null);
             RaiseEvent(args);
             if (args.Cancel == true)
                 e.Cancel = true;
@@ -436,17 +448,19 @@ namespace Telerik.Windows.Controls.GridView
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             if (revertingSelection)
+            {
+                base.OnSelectionChanged(e);
                 return;
+            }
+
             var changing = new SelectionChangingEventArgs(SelectionChangingEvent, e.RemovedItems, e.AddedItems);
             RaiseEvent(changing);
-            if (changing.Cancel || changing.Handled)
+            if (changing.Cancel)
             {
                 // Put the selection back as it was.
+                base.OnSelectionChanged(e);
                 revertingSelection = true;
-                foreach (object added in e.AddedItems)
-                    base.SelectedItems.Remove(added);
-                foreach (object removed in e.RemovedItems)
-                    base.SelectedItems.Add(removed);
+                ChangeBaseSelection(e.RemovedItems, e.AddedItems);
                 revertingSelection = false;
                 return;
             }
@@ -475,34 +489,47 @@ namespace Telerik.Windows.Controls.GridView
             syncingSelection = true;
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
-                base.SelectedItems.Clear();
-                foreach (object item in SelectedItems)
-                    base.SelectedItems.Add(item);
+                if (SelectionMode == DataGridSelectionMode.Single)
+                    SelectedItem = SelectedItems.LastOrDefault();
+                else
+                {
+                    base.SelectedItems.Clear();
+                    ChangeBaseSelection(SelectedItems.ToList(), new object[0]);
+                }
             }
             else
             {
-                if (e.OldItems != null)
-                {
-                    foreach (object item in e.OldItems)
-                        base.SelectedItems.Remove(item);
-                }
-
-                if (e.NewItems != null)
-                {
-                    foreach (object item in e.NewItems)
-                        base.SelectedItems.Add(item);
-                }
+                ChangeBaseSelection((IList)e.NewItems ?? new object[0], (IList)e.OldItems ?? new object[0]);
             }
 
             syncingSelection = false;
         }
 
+        /// <summary>Selects and unselects row items; a single-selection grid keeps only the last one selected.</summary>
+        private void ChangeBaseSelection(IList select, IList unselect)
+        {
+            if (SelectionMode == DataGridSelectionMode.Single)
+            {
+                if (select.Count > 0)
+                    SelectedItem = select[select.Count - 1];
+                else if (unselect.Contains(SelectedItem))
+                    SelectedItem = null;
+                return;
+            }
+
+            foreach (object item in unselect)
+                base.SelectedItems.Remove(item);
+            foreach (object item in select)
+            {
+                if (!base.SelectedItems.Contains(item))
+                    base.SelectedItems.Add(item);
+            }
+        }
+
         protected override void OnSelectedCellsChanged(SelectedCellsChangedEventArgs e)
         {
             base.OnSelectedCellsChanged(e);
-            SelectedCellsChanged?.Invoke(this, new GridViewSelectedCellsChangedEventArgs(
-                e.AddedCells.Select(c => new GridViewCellInfo(c.Item, c.Column as GridViewColumn)).ToList(),
-                e.RemovedCells.Select(c => new GridViewCellInfo(c.Item, c.Column as GridViewColumn)).ToList()));
+            SelectedCellsChanged?.Invoke(this, new GridViewSelectedCellsChangedEventArgs());
         }
 
         protected override void OnColumnReordered(DataGridColumnEventArgs e)
@@ -555,22 +582,16 @@ namespace Telerik.Windows.Controls.GridView
 
         private static readonly DependencyPropertyDescriptor WidthDescriptor = DependencyPropertyDescriptor.FromProperty(DataGridColumn.WidthProperty, typeof(DataGridColumn));
 
-        private readonly Dictionary<GridViewColumn, DataGridLength> widths = new Dictionary<GridViewColumn, DataGridLength>();
-
         private void AddColumn(GridViewColumn column)
         {
-            AutoGenerateColumns = false;
             base.Columns.Add(column);
-            widths[column] = column.Width;
             WidthDescriptor.AddValueChanged(column, OnColumnWidthChanged);
         }
 
         private void OnColumnWidthChanged(object sender, EventArgs e)
         {
             var column = (GridViewColumn)sender;
-            widths.TryGetValue(column, out DataGridLength old);
-            widths[column] = column.Width;
-            RaiseEvent(new ColumnWidthChangedEventArgs(ColumnWidthChangedEvent, column, old, column.Width));
+            RaiseEvent(new ColumnWidthChangedEventArgs(ColumnWidthChangedEvent, column, column.Width));
         }
 
         private void OnGroupDescriptorsChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -619,9 +640,9 @@ namespace Telerik.Windows.Controls.GridView
 
         private void OnGroupExpanderToggled(object sender, RoutedEventArgs e)
         {
-            if (revertingExpander || !(e.OriginalSource is Expander expander) || !(expander.DataContext is System.Windows.Data.CollectionViewGroup group))
+            if (revertingExpander || !(e.OriginalSource is Expander expander) || !(expander.DataContext is System.Windows.Data.CollectionViewGroup))
                 return;
-            var args = new GroupRowCancelEventArgs(group);
+            var args = new GroupRowCancelEventArgs();
             GroupRowIsExpandedChanging?.Invoke(this, args);
             if (args.Cancel)
             {
@@ -643,9 +664,11 @@ namespace Telerik.Windows.Controls.GridView
         private void ApplySortDescriptors()
         {
             Items.SortDescriptions.Clear();
+            foreach (GridViewColumn column in Columns)
+                column.SortDirection = null;
             foreach (ISortDescriptor descriptor in SortDescriptors)
             {
-                string member = descriptor is ColumnSortDescriptor columnSort ? columnSort.Column?.MemberPath : (descriptor as SortDescriptor)?.Member;
+                string member = (descriptor as ColumnSortDescriptor)?.Column?.MemberPath;
                 if (!string.IsNullOrEmpty(member))
                     Items.SortDescriptions.Add(new SortDescription(member, descriptor.SortDirection));
                 if (descriptor is ColumnSortDescriptor sorted && sorted.Column != null)
@@ -720,15 +743,24 @@ namespace Telerik.Windows.Controls.GridView
     /// <summary>A row of the grid; its cells are GridViewCells.</summary>
     public class GridViewRow : RadRowItem
     {
-        static GridViewRow()
+        private static readonly ControlTemplate RowTemplate = CreateRowTemplate();
+
+        public GridViewRow()
         {
-            var presenter = new FrameworkElementFactory(typeof(GridViewCellsPresenter));
+            // Set locally so that it wins over the DataGridRow theme style's template.
+            Template = RowTemplate;
+        }
+
+        private static ControlTemplate CreateRowTemplate()
+        {
             var border = new FrameworkElementFactory(typeof(Border));
             border.SetValue(Border.BackgroundProperty, new TemplateBindingExtension(BackgroundProperty));
             border.SetValue(Border.BorderBrushProperty, new TemplateBindingExtension(BorderBrushProperty));
             border.SetValue(Border.BorderThicknessProperty, new TemplateBindingExtension(BorderThicknessProperty));
-            border.AppendChild(presenter);
-            TemplateProperty.OverrideMetadata(typeof(GridViewRow), new FrameworkPropertyMetadata(new ControlTemplate(typeof(GridViewRow)) { VisualTree = border }));
+            border.AppendChild(new FrameworkElementFactory(typeof(GridViewCellsPresenter)));
+            var template = new ControlTemplate(typeof(GridViewRow)) { VisualTree = border };
+            template.Seal();
+            return template;
         }
 
         /// <summary>The grid the row is in.</summary>
@@ -757,9 +789,19 @@ namespace Telerik.Windows.Controls.GridView
     {
     }
 
-    /// <summary>A cell of the grid: its column, its row's item, and commit of its edit.</summary>
+    /// <summary>A cell of the grid: its column, its row's item, whether it may be edited, and commit of its edit.</summary>
     public class GridViewCell : GridViewCellBase
     {
+        public static readonly new DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
+            nameof(IsReadOnly), typeof(bool), typeof(GridViewCell), new PropertyMetadata(false));
+
+        /// <summary>A read-only cell does not start editing (set per cell, e.g. from the row item through a style).</summary>
+        public new bool IsReadOnly
+        {
+            get { return (bool)GetValue(IsReadOnlyProperty); }
+            set { SetValue(IsReadOnlyProperty, value); }
+        }
+
         public GridViewCell()
         {
             Loaded += (s, e) => ParentDataControl?.OnCellLoaded(this);
@@ -771,8 +813,6 @@ namespace Telerik.Windows.Controls.GridView
         public object Item => DataContext;
 
         public bool IsInEditMode => IsEditing;
-
-        public GridViewRow ParentRow => this.ParentOfType<GridViewRow>();
 
         public GridViewDataControl ParentDataControl => this.ParentOfType<GridViewDataControl>();
 

@@ -181,7 +181,7 @@ namespace Telerik.Windows.Controls
             remove { RemoveHandler(CollapsedEvent, value); }
         }
 
-        /// <summary>The selected item; setting it selects that item's container (generating the containers on its way).</summary>
+        /// <summary>The selected item; setting it selects the item's container once that has been generated.</summary>
         public new object SelectedItem
         {
             get { return base.SelectedItem; }
@@ -377,7 +377,14 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>The data item this container shows.</summary>
-        public object Item => ParentItemsControl?.ItemContainerGenerator.ItemFromContainer(this) ?? DataContext;
+        public object Item
+        {
+            get
+            {
+                object item = ParentItemsControl?.ItemContainerGenerator.ItemFromContainer(this);
+                return item == null || item == DependencyProperty.UnsetValue ? DataContext : item;
+            }
+        }
 
         /// <summary>The depth of the item: 0 for a root item.</summary>
         public int Level
@@ -391,7 +398,7 @@ namespace Telerik.Windows.Controls
             }
         }
 
-        public RadTreeView ParentTreeView => this.ParentOfType<RadTreeView>();
+        private RadTreeView ParentTreeView => this.ParentOfType<RadTreeView>();
 
         private ItemsControl ParentItemsControl => ItemsControl.ItemsControlFromItemContainer(this);
 
