@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Helium.Abstractions.Interfaces;
@@ -11,6 +12,7 @@ using Helium.Models;
 using Microsoft.Win32;
 using Streamer.Launcher.Annotations;
 using Streamer.Launcher.Commands.Base;
+using Streamer.Launcher.Infrastructure.Commands.Base;
 using Streamer.Launcher.Infrastructure.Helpers;
 using Streamer.Launcher.Interfaces;
 using Streamer.Launcher.ViewModels.Partials;
@@ -29,7 +31,7 @@ public class CreateDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
 
     private DatabaseSettings _databaseSettings;
     private ICommand _browseForSQLiteDatabaseCommand;
-    private RelayCommand<object> _createCommand;
+    private AsyncCommand<object> _createCommand;
 
     public CreateDatabaseWindowViewModel(ICreateDatabaseRepository createDatabaseRepository, IImLog logger)
     {
@@ -57,10 +59,10 @@ public class CreateDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
     });
 
     /// <summary>
-    /// Creates the library (tables, default user and settings) while the busy window shows. An
-    /// existing file is not overwritten.
+    /// Creates the library (tables, default user and settings) off the UI thread while the busy
+    /// window shows. An existing file is not overwritten.
     /// </summary>
-    public ICommand CreateCommand => _createCommand ??= new RelayCommand<object>(window =>
+    public ICommand CreateCommand => _createCommand ??= new AsyncCommand<object>(async window =>
     {
         if (File.Exists(DatabaseSettings.SQLiteDatabaseFilename))
         {
@@ -72,11 +74,12 @@ public class CreateDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
         {
             using (new BusyWindowFactory("Creating database", "Creating the Helium database..."))
             {
-                _createDatabaseRepository.CreateDatabase(new ConnectionData
+                var connectionData = new ConnectionData
                 {
                     DatabaseType = DatabaseTypes.SQLite,
                     Filename = DatabaseSettings.SQLiteDatabaseFilename
-                }, true);
+                };
+                await Task.Run(() => _createDatabaseRepository.CreateDatabase(connectionData, true));
             }
 
             DatabaseSettings.SelectedType = DatabaseTypes.SQLite;
