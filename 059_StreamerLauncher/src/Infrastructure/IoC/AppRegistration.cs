@@ -23,7 +23,6 @@ using Helium.Dal.Core.Repositories.Base;
 using Helium.ErrorReporting;
 using Helium.ErrorReporting.Autofac;
 using Helium.ErrorReporting.Configuration;
-using Helium.Abstractions.Types;
 using ImLicenseManager;
 using Streamer.Launcher.Infrastructure.ExceptionReporting;
 using Streamer.Launcher.Infrastructure.Helpers;
