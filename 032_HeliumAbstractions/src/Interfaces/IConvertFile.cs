@@ -13,8 +13,8 @@ public interface IConvertFile
     /// <param name="track">Track number to rip (1-based).</param>
     /// <param name="source">Source identifier (e.g., CD identifier or file path).</param>
     /// <param name="parameters">Conversion parameters including mode, quality settings, and trimming options.</param>
-    /// <returns>A tuple indicating success and an optional warning message.</returns>
-    (bool success, string message) PerformRipFileByTrackNumber(int cdDrive, int track, string source, IConversionParameters parameters);
+    /// <returns>A tuple telling whether the rip failed, and why.</returns>
+    (bool isError, string errorMessage) PerformRipFileByTrackNumber(int cdDrive, int track, string source, IConversionParameters parameters);
 
     /// <summary>
     /// Path of the intermediate file produced while converting.

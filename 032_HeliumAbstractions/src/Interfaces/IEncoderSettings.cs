@@ -65,6 +65,10 @@ namespace Helium.Abstractions.Interfaces
 
         int WmaVbrActual { get; }
 
+        int OpusMode { get; set; }
+
+        int OpusBitrateActual { get; }
+
         List<string> AACQualities { get; }
 
         List<string> Mp3CbrList { get; }

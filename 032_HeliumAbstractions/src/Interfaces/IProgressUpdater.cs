@@ -6,6 +6,6 @@ namespace Helium.Abstractions.Interfaces
         /// <summary>
         /// Reports progress within one step of a multi step operation.
         /// </summary>
-        void UpdateUiMultipleSteps(int value, int totalSteps, int currentStep);
+        void UpdateUiMultipleSteps(int value, int totalSteps, int currentStep, int subValue = 0, int subTotal = 0);
     }
 }

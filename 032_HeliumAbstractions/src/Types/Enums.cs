@@ -11,6 +11,8 @@ namespace Helium.Abstractions.Types
     AAC,
     M4A,
     MP4,
+    Opus,
+    AIFF,
   }
   
   public enum DatabaseTypes

@@ -14,23 +14,23 @@ namespace Helium.App.Classes
         {
             switch (cm)
             {
-                case ConversionModes.Aac:
+                case ConversionModes.AAC:
                     return ".aac";
-                case ConversionModes.Flac:
+                case ConversionModes.FLAC:
                     return ".flac";
                 case ConversionModes.M4A:
                     return ".m4a";
-                case ConversionModes.Mp3:
+                case ConversionModes.MP3:
                     return ".mp3";
-                case ConversionModes.M4V:
+                case ConversionModes.MP4:
                     return ".mp4";
                 case ConversionModes.Ogg:
                     return ".ogg";
-                case ConversionModes.Wma:
+                case ConversionModes.WMA:
                     return ".wma";
                 case ConversionModes.WavPack:
                     return ".wv";
-                case ConversionModes.WAV:
+                case ConversionModes.Wave:
                     return ".wav";
             }
             return string.Empty;

@@ -12,6 +12,9 @@ namespace Helium.Core.Utils
 
         public static string ShortFileName(string long_name)
         {
+            // Short (8.3) names exist only on Windows; elsewhere a path is its own short name.
+            if (!System.OperatingSystem.IsWindows())
+                return long_name;
             char[] buffer = new char[1024];
             uint len = GetShortPathName(long_name, buffer, buffer.Length);
             string short_name = new string(buffer);

@@ -1,7 +1,6 @@
 using System.Text;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
-using WeltaVan;
 using Un4seen.Bass;
 using Un4seen.Bass.AddOn.Cd;
 using Un4seen.Bass.AddOn.Enc;
@@ -248,25 +247,25 @@ namespace Helium.Core.Utils.Win.Convert
         {
             switch (parameters.ConversionMode)
             {
-                case ConversionModes.ToWav:
+                case ConversionModes.Wave:
                     return Path.ChangeExtension(source, ".wav");
-                case ConversionModes.ToMp3:
+                case ConversionModes.MP3:
                     return Path.ChangeExtension(source, ".mp3");
-                case ConversionModes.ToWma:
+                case ConversionModes.WMA:
                     return Path.ChangeExtension(source, ".wma");
-                case ConversionModes.ToFlac:
+                case ConversionModes.FLAC:
                     return Path.ChangeExtension(source, ".flac");
-                case ConversionModes.ToOgg:
+                case ConversionModes.Ogg:
                     return Path.ChangeExtension(source, ".ogg");
-                case ConversionModes.ToOpus:
+                case ConversionModes.Opus:
                     return Path.ChangeExtension(source, ".opus");
-                case ConversionModes.ToWv:
+                case ConversionModes.WavPack:
                     return Path.ChangeExtension(source, ".wv");
-                case ConversionModes.ToAiff:
+                case ConversionModes.AIFF:
                     return Path.ChangeExtension(source, ".aiff");
-                case ConversionModes.ToAac:
-                case ConversionModes.ToM4A:
-                case ConversionModes.ToMp4:
+                case ConversionModes.AAC:
+                case ConversionModes.M4A:
+                case ConversionModes.MP4:
                     var newExt = InternalGetNewExtensionForMpeg4(parameters);
                     return Path.ChangeExtension(source, newExt);
                 default:
@@ -278,9 +277,9 @@ namespace Helium.Core.Utils.Win.Convert
         {
             return parameters.ConversionMode switch
             {
-                ConversionModes.ToAac => ".aac",
-                ConversionModes.ToM4A => ".m4a",
-                ConversionModes.ToMp4 => ".mp4",
+                ConversionModes.AAC => ".aac",
+                ConversionModes.M4A => ".m4a",
+                ConversionModes.MP4 => ".mp4",
                 _ => string.Empty
             };
         }
@@ -310,15 +309,15 @@ namespace Helium.Core.Utils.Win.Convert
 
             return parameters.ConversionMode switch
             {
-                ConversionModes.ToAiff => CreateAiffEncoder(stream, source, localTemp),
-                ConversionModes.ToWav => CreateWaveEncoder(stream, source, localTemp),
-                ConversionModes.ToMp3 => CreateMp3Encoder(stream, source, parameters, encodersPath, localTemp),
-                ConversionModes.ToWma => CreateWmaEncoder(stream, source, localTemp),
-                ConversionModes.ToFlac => CreateFlacEncoder(stream, source, encodersPath, localTemp),
-                ConversionModes.ToOgg => CreateOggEncoder(stream, source, encodersPath, localTemp),
-                ConversionModes.ToOpus => CreateOpusEncoder(stream, source, localTemp),
-                ConversionModes.ToWv => CreateWavPackEncoder(stream, source, encodersPath, localTemp),
-                ConversionModes.ToAac or ConversionModes.ToM4A or ConversionModes.ToMp4 =>
+                ConversionModes.AIFF => CreateAiffEncoder(stream, source, localTemp),
+                ConversionModes.Wave => CreateWaveEncoder(stream, source, localTemp),
+                ConversionModes.MP3 => CreateMp3Encoder(stream, source, parameters, encodersPath, localTemp),
+                ConversionModes.WMA => CreateWmaEncoder(stream, source, localTemp),
+                ConversionModes.FLAC => CreateFlacEncoder(stream, source, encodersPath, localTemp),
+                ConversionModes.Ogg => CreateOggEncoder(stream, source, encodersPath, localTemp),
+                ConversionModes.Opus => CreateOpusEncoder(stream, source, localTemp),
+                ConversionModes.WavPack => CreateWavPackEncoder(stream, source, encodersPath, localTemp),
+                ConversionModes.AAC or ConversionModes.M4A or ConversionModes.MP4 =>
                     CreateAacEncoder(stream, source, parameters, encodersPath, localTemp),
                 _ => null
             };
@@ -336,27 +335,27 @@ namespace Helium.Core.Utils.Win.Convert
             // the remapped value reaches the encoder.
             aac.FAAC_Quality = parameters.ConversionMode switch
             {
-                ConversionModes.ToAac => _encoderSettings.AACQuality,
-                ConversionModes.ToM4A => _encoderSettings.M4AQuality,
-                ConversionModes.ToMp4 => _encoderSettings.Mp4Quality,
+                ConversionModes.AAC => _encoderSettings.AACQuality,
+                ConversionModes.M4A => _encoderSettings.M4AQuality,
+                ConversionModes.MP4 => _encoderSettings.Mp4Quality,
                 _ => aac.FAAC_Quality
             };
             aac.InputFile = null;
             string ext;
             switch (parameters.ConversionMode)
             {
-                case ConversionModes.ToAac:
+                case ConversionModes.AAC:
                     aac.FAAC_Quality = _encoderSettings.RemappedAacQuality(_encoderSettings.AACQuality);
                     // Only the raw .aac output turns off the MP4 container; .m4a and .mp4 keep the
                     // encoder default.
                     aac.FAAC_WrapMP4 = false;
                     ext = ".aac";
                     break;
-                case ConversionModes.ToM4A:
+                case ConversionModes.M4A:
                     aac.FAAC_Quality = _encoderSettings.RemappedAacQuality(_encoderSettings.M4AQuality);
                     ext = ".m4a";
                     break;
-                case ConversionModes.ToMp4:
+                case ConversionModes.MP4:
                     aac.FAAC_Quality = _encoderSettings.RemappedAacQuality(_encoderSettings.Mp4Quality);
                     ext = ".mp4";
                     break;
@@ -634,7 +633,7 @@ namespace Helium.Core.Utils.Win.Convert
                 TempFilename = overrideTempName;
                 // WAV output is handled on its own path before the mixer is built, so the ToWav
                 // case in the switch below is never reached from here.
-                if (parameters.ConversionMode == ConversionModes.ToWav)
+                if (parameters.ConversionMode == ConversionModes.Wave)
                 {
                     InternalConvertToWave(source, parameters, overrideTempName);
                     return;
@@ -669,16 +668,16 @@ namespace Helium.Core.Utils.Win.Convert
 
                 switch (parameters.ConversionMode)
                 {
-                    case ConversionModes.ToWav:
+                    case ConversionModes.Wave:
                         phase = 4;
                         InternalPerformConvertGeneric(encoder, mixer, stream);
 
                         break;
-                    case ConversionModes.ToWma:
+                    case ConversionModes.WMA:
                         phase = 5;
                         InternalPerformConvertGeneric(encoder, mixer, stream);
                         break;
-                    case ConversionModes.ToOpus:
+                    case ConversionModes.Opus:
                         phase = 5;
                         InternalPerformConvertGeneric(encoder, mixer, stream);
                         encoder.Stop();
@@ -689,7 +688,7 @@ namespace Helium.Core.Utils.Win.Convert
                         phase = 6;
                         var sourceExtension = Path.GetExtension(source).ToLowerInvariant();
                         var sourceIsWav = sourceExtension is ".wav" or ".wave";
-                        var targetIsFlac = parameters.ConversionMode == ConversionModes.ToFlac;
+                        var targetIsFlac = parameters.ConversionMode == ConversionModes.FLAC;
                         // A WAV source encoded to FLAC is started without the WAV header that BASS
                         // would otherwise send to the encoder.
                         var sourceIsWavAndTargetIsFlac = sourceIsWav && targetIsFlac;

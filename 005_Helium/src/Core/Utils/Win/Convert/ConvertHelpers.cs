@@ -12,26 +12,26 @@ public static class ConvertHelpers
     {
         switch (cm)
         {
-            case ConversionModes.Aac:
+            case ConversionModes.AAC:
                 return ".aac";
-            case ConversionModes.Flac:
+            case ConversionModes.FLAC:
                 return ".flac";
             // Lltag output uses the .m4a extension rather than one named after the mode.
-            case ConversionModes.Lltag:
+            case ConversionModes.M4A:
                 return ".m4a";
-            case ConversionModes.Mp3:
+            case ConversionModes.MP3:
                 return ".mp3";
-            case ConversionModes.Mp4:
+            case ConversionModes.MP4:
                 return ".mp4";
             case ConversionModes.Ogg:
                 return ".ogg";
             case ConversionModes.Opus:
                 return ".opus";
-            case ConversionModes.Wma:
+            case ConversionModes.WMA:
                 return ".wma";
-            case ConversionModes.Wvpack:
+            case ConversionModes.WavPack:
                 return ".wv";
-            case ConversionModes.Wav:
+            case ConversionModes.Wave:
                 return ".wav";
             default:
                 return string.Empty;
