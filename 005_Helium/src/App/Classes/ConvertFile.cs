@@ -247,13 +247,13 @@ namespace Helium.App.Classes
         {
             switch (parameters.ConversionMode)
             {
-                case ConversionModes.Wave:
+                case ConversionModes.WAV:
                     return Path.ChangeExtension(source, ".wav");
-                case ConversionModes.MP3:
+                case ConversionModes.Mp3:
                     return Path.ChangeExtension(source, ".mp3");
-                case ConversionModes.WMA:
+                case ConversionModes.Wma:
                     return Path.ChangeExtension(source, ".wma");
-                case ConversionModes.FLAC:
+                case ConversionModes.Flac:
                     return Path.ChangeExtension(source, ".flac");
                 case ConversionModes.Ogg:
                     return Path.ChangeExtension(source, ".ogg");
@@ -261,19 +261,19 @@ namespace Helium.App.Classes
                     return Path.ChangeExtension(source, ".wv");
                 case ConversionModes.AIFF:
                     return Path.ChangeExtension(source, ".aiff");
-                case ConversionModes.AAC:  // Fall-through
+                case ConversionModes.Aac:  // Fall-through
                 case ConversionModes.M4A:
-                case ConversionModes.MP4:
+                case ConversionModes.M4V:
                     var extension = string.Empty;
                     switch (parameters.ConversionMode)
                     {
-                        case ConversionModes.AAC:
+                        case ConversionModes.Aac:
                             extension = ".aac";
                             break;
                         case ConversionModes.M4A:
                             extension = ".m4a";
                             break;
-                        case ConversionModes.MP4:
+                        case ConversionModes.M4V:
                             extension = ".mp4";
                             break;
                     }
@@ -327,14 +327,14 @@ namespace Helium.App.Classes
                     return encoder;
                 }
 
-                case ConversionModes.Wave:
+                case ConversionModes.WAV:
                 {
                     var encoder = new EncoderWAV(stream) {InputFile = null};
                     NewFilename = Path.ChangeExtension(source, ".wav");
                     encoder.OutputFile = finalFilename;
                     return encoder;
                 }
-                case ConversionModes.MP3:
+                case ConversionModes.Mp3:
                 {
                     var encoder = new EncoderLAME(stream) {EncoderDirectory = encodersPath, InputFile = null};
                     NewFilename = Path.ChangeExtension(source, ".mp3");
@@ -361,7 +361,7 @@ namespace Helium.App.Classes
                     var cmda = encoder.EncoderCommandLine;
                     return encoder;
                 }
-                case ConversionModes.WMA:
+                case ConversionModes.Wma:
                 {
                     var encoder = new EncoderWMA(stream)
                     {
@@ -375,7 +375,7 @@ namespace Helium.App.Classes
                     return encoder;
 
                 }
-                case ConversionModes.FLAC:
+                case ConversionModes.Flac:
                 {
                     var encoder = new EncoderFLAC(stream) {EncoderDirectory = encodersPath, InputFile = null};
                     NewFilename = Path.ChangeExtension(source, ".flac");
@@ -407,24 +407,24 @@ namespace Helium.App.Classes
                     encoder.OutputFile = finalFilename;
                     return encoder;
                 }
-                case ConversionModes.AAC:
+                case ConversionModes.Aac:
                 case ConversionModes.M4A:
-                case ConversionModes.MP4:
+                case ConversionModes.M4V:
                 {
                     EncoderFAAC encoder =
                         new EncoderFAAC(stream) {EncoderDirectory = encodersPath, FAAC_UseQualityMode = true};
-                    if (parameters.ConversionMode == ConversionModes.AAC)
+                    if (parameters.ConversionMode == ConversionModes.Aac)
                         encoder.FAAC_Quality = _encoderSettings.AACQuality;
                     if (parameters.ConversionMode == ConversionModes.M4A)
                         encoder.FAAC_Quality = _encoderSettings.M4AQuality;
-                    if (parameters.ConversionMode == ConversionModes.MP4)
+                    if (parameters.ConversionMode == ConversionModes.M4V)
                         encoder.FAAC_Quality = _encoderSettings.Mp4Quality;
 
                     // The first quality assignments are overwritten below by the remapped values;
                     // only the later ones reach the encoder.
                     encoder.InputFile = null;
                     var extension = string.Empty;
-                    if (parameters.ConversionMode == ConversionModes.AAC)
+                    if (parameters.ConversionMode == ConversionModes.Aac)
                     {
                         encoder.FAAC_Quality = _encoderSettings.RemappedAacQuality(_encoderSettings.AACQuality);
                         // Plain AAC output is a raw stream; M4A and M4V keep the encoder's default
@@ -437,7 +437,7 @@ namespace Helium.App.Classes
                         encoder.FAAC_Quality = _encoderSettings.RemappedAacQuality(_encoderSettings.M4AQuality);
                         extension = ".m4a";
                     }
-                    if (parameters.ConversionMode == ConversionModes.MP4)
+                    if (parameters.ConversionMode == ConversionModes.M4V)
                     {
                         encoder.FAAC_Quality = _encoderSettings.RemappedAacQuality(_encoderSettings.Mp4Quality);
                         extension = ".mp4";
@@ -524,7 +524,7 @@ namespace Helium.App.Classes
 
                 // WAV output skips the mixer and writes the decoded float stream as it is, to the
                 // override name or else the strict temp name.
-                if (parameters.ConversionMode == ConversionModes.Wave)
+                if (parameters.ConversionMode == ConversionModes.WAV)
                 {
                     var srcStream = Bass.BASS_StreamCreateFile(source, 0, 0, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_SAMPLE_FLOAT);
                     var encoder = new EncoderWAV(srcStream) {InputFile = null};
@@ -577,7 +577,7 @@ namespace Helium.App.Classes
                 // reused with BassEnc.
                 cmda = cmda.Replace(" -r -s 44.1 --bitwidth 16", "");
                 
-                if (parameters.ConversionMode == ConversionModes.Wave)
+                if (parameters.ConversionMode == ConversionModes.WAV)
                 {
                     encoder.Start(null, IntPtr.Zero, false);
                     var buffer = new byte[65536];
@@ -586,7 +586,7 @@ namespace Helium.App.Classes
                         Bass.BASS_ChannelGetData(mixer, buffer, buffer.Length);
                     }
                 }
-                else if (parameters.ConversionMode == ConversionModes.WMA)
+                else if (parameters.ConversionMode == ConversionModes.Wma)
                 {
                     encoder.Start(null, IntPtr.Zero, false);
                     var buffer = new byte[65536];

@@ -14,23 +14,23 @@ namespace Helium.App.Classes
         {
             switch (cm)
             {
-                case ConversionModes.AAC:
+                case ConversionModes.Aac:
                     return ".aac";
-                case ConversionModes.FLAC:
+                case ConversionModes.Flac:
                     return ".flac";
                 case ConversionModes.M4A:
                     return ".m4a";
-                case ConversionModes.MP3:
+                case ConversionModes.Mp3:
                     return ".mp3";
-                case ConversionModes.MP4:
+                case ConversionModes.M4V:
                     return ".mp4";
                 case ConversionModes.Ogg:
                     return ".ogg";
-                case ConversionModes.WMA:
+                case ConversionModes.Wma:
                     return ".wma";
                 case ConversionModes.WavPack:
                     return ".wv";
-                case ConversionModes.Wave:
+                case ConversionModes.WAV:
                     return ".wav";
             }
             return string.Empty;
