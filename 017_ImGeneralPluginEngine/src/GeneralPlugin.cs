@@ -1,6 +1,8 @@
 using System;
+using Helium.App.PluginEngines.GeneralPlugins.Interfaces;
 using ImGeneralPluginEngine.Abstractions;
 using NeonScripting;
+using NeonScripting.Models;
 
 namespace ImGeneralPluginEngine
 {
@@ -52,7 +54,7 @@ namespace ImGeneralPluginEngine
             }
         }
 
-        public void OnEvent(NeonEventTypes eventType)
+        public void OnEvent(NeonScriptEventTypes eventType)
         {
             // Calls the instance directly, so this must follow InitializePlugin with a non-null
             // instance.

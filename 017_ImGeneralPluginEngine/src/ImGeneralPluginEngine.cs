@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Helium.App.PluginEngines.GeneralPlugins.Interfaces;
 using ImGeneralPluginEngine.Abstractions;
 
 namespace ImGeneralPluginEngine

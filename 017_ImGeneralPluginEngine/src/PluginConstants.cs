@@ -1,3 +1,5 @@
+using ImGeneralPluginEngine.Abstractions;
+
 namespace ImGeneralPluginEngine
 {
     public static class PluginConstants
