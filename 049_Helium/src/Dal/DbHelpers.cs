@@ -3,6 +3,7 @@ namespace Helium.Dal
     using System.Data.Common;
     using Helium.Abstractions.Types;
     using Helium.Models;
+    using Helium.App.Models;
 
     public static class DbHelpers
     {
@@ -15,7 +16,7 @@ namespace Helium.Dal
 
         public static string FixBackslashForMySql(string data, bool isLikeQuery = false)
         {
-            if (HeliumGlobal.Instance.DatabaseType == DatabaseTypes.Mysql)
+            if (HeliumGlobal.Instance.DatabaseType == DatabaseTypes.MySQL)
             {
                 string retVal = string.Empty;
                 if (!isLikeQuery)
@@ -154,7 +155,7 @@ namespace Helium.Dal
             }
         }
 
-        public static int SaveGetDbInt(DbDataReader reader, int i, int defaultValue = -1)
+        public static int SaveGetDbInt(this DbDataReader reader, int i, int defaultValue = -1)
         {
             try
             {

@@ -29,7 +29,7 @@ using NLog;
 
 namespace Helium.App.Models;
 
-public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSettings, IWebServiceSettings, Helium.Abstractions.Interfaces.Upnp.IUpnpServiceSettings, ICustomFieldMapper, IExtendedLogging, IApplicationPaths
+public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSettings, IWebServiceSettings, Helium.Abstractions.Interfaces.Upnp.IUpnpServiceSettings, ICustomFieldMapper, IExtendedLogging, IApplicationPaths
 {
     private static readonly Lock _lockObject = new();
 
@@ -2304,6 +2304,16 @@ public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSetti
     public string ImageCacheFolder => ImageCacheRootFolder;
 
     /// <summary>
+    /// SQL condition every view adds to its queries (the global filter); empty for none.
+    /// </summary>
+    public string GlobalFilter { get; set; }
+
+    /// <summary>
+    /// Views load the extra album data (genres, collections) with the albums.
+    /// </summary>
+    public bool ExtendedDataLoading { get; set; }
+
+    /// <summary>
     /// Gets or sets the cached sort order field for the artist.
     /// </summary>
     public string StoredArtistSortOrder { get; set; }
@@ -2398,7 +2408,7 @@ public class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGeneralSetti
         {
             if (_heliumUser == null)
             {
-                _heliumUser = new HeliumUser()
+                _heliumUser = new ActiveHeliumUser()
                 {
                     UserId = ActiveUserId,
                     ApplyRatingToAllUsers = ApplyRatingToAllUsers

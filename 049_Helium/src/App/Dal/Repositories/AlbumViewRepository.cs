@@ -1,3 +1,4 @@
+using Helium.Models;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -19,12 +20,12 @@ using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using Helium.Dal.Core.Enums;
 using Helium.Dal.Core.Helpers;
 using Helium.Dal.Core.Repositories.Base;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Connection = Helium.Dal.Core.Connection;
 using ISimilarAlbums = Helium.Abstractions.Interfaces.ISimilarAlbums;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.App.Dal.Repositories
 {
@@ -314,7 +315,7 @@ namespace Helium.App.Dal.Repositories
                     var releaseType = await DbHelpers.GetDbIntAsync(reader, 0);
                     // The NotSet release type is skipped. The other values are cast to the enum
                     // through a byte, and the enum name becomes the display text.
-                    if (releaseType != Convert.ToInt32(ZalreLia.Abstractions.Types.ReleaseTypes.NotSet))
+                    if (releaseType != Convert.ToInt32(ZalreLia.Abstractions.Types.ReleaseTypes.Undefined))
                     {
                         var style = (ZalreLia.Abstractions.Types.ReleaseTypes)Convert.ToByte(releaseType);
                         var item = new AlbumReleaseType
