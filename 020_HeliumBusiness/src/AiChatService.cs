@@ -110,11 +110,11 @@ public sealed class AiChatService : IAiChatService
             ? resumeFrom.ResumeState
             : null;
 
-        // Only the built-in API mode uses a key; in local CLI mode the session options carry a
+        // Only the API-key mode uses a key; in local CLI mode the session options carry a
         // null key.
-        string? apiKey = mode == AiConnectionMode.BuiltInApi ? GetSavedApiKey(provider) : null;
+        string? apiKey = mode == AiConnectionMode.ApiKey ? GetSavedApiKey(provider) : null;
 
-        if (mode == AiConnectionMode.BuiltInApi && string.IsNullOrEmpty(apiKey))
+        if (mode == AiConnectionMode.ApiKey && string.IsNullOrEmpty(apiKey))
         {
             throw new AiAssistantNotReadyException(AiNotReadyReason.MissingApiKey);
         }
