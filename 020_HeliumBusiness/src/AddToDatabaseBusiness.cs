@@ -1,4 +1,5 @@
 using System;
+using Helium.Business.Interfaces;
 using System.Collections.Generic;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Dal;

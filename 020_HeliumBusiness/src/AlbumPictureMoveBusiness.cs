@@ -9,6 +9,7 @@ using Helium.App.Dal.Interfaces;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Helium.Core.Utils;
+using Helium.Models;
 
 namespace Helium.Business;
 

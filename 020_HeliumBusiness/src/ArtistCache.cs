@@ -1,4 +1,4 @@
-using Helium.Models.Types;
+using Helium.App.Models.Types;
 using System.Collections.Generic;
 
 namespace Helium.Business

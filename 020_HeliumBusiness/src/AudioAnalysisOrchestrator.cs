@@ -12,6 +12,7 @@ using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.Business;
 
@@ -120,7 +121,7 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
         long key = track.DetailId;
 
         // Already done in this session
-        if (_sessionState.TryGetValue(key, out var existing) && existing == AnalysisStatus.Done)
+        if (_sessionState.TryGetValue(key, out var existing) && existing == AnalysisStatus.Completed)
         {
             return;
         }
@@ -200,7 +201,7 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
     {
         long key = request.TrackId;
 
-        if (_sessionState.TryGetValue(key, out var existingStatus) && existingStatus == AnalysisStatus.Done)
+        if (_sessionState.TryGetValue(key, out var existingStatus) && existingStatus == AnalysisStatus.Completed)
         {
             return;
         }
@@ -237,7 +238,7 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
 
             await rc.SaveResultAsync(fakeTrack, result, skipBpm: false, skipKey: !needsKey).ConfigureAwait(false);
 
-            _sessionState[key] = AnalysisStatus.Done;
+            _sessionState[key] = AnalysisStatus.Completed;
 
             NotifyProgress();
         }
@@ -263,7 +264,7 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
 
         try
         {
-            int done = _sessionState.Count(kv => kv.Value == AnalysisStatus.Done);
+            int done = _sessionState.Count(kv => kv.Value == AnalysisStatus.Completed);
             int total = _sessionState.Count;
 
             // Progress reports the Done count out of every tracked entry, including failed ones,

@@ -10,7 +10,8 @@ using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Helpers;
 using Helium.Dal.Core.Repositories;
-using WeltaVan;
+using Helium.Abstractions.Types;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.Business;
 
@@ -42,7 +43,7 @@ public class CreateDatabaseBusiness : ICreateDatabaseBusiness
         // created, so the repository builds the database at that path.
         ConnectionDataManager instance = ConnectionDataManager.Instance;
         instance.ConnectionData.Filename = path;
-        instance.ConnectionData.DatabaseType = DatabaseTypes.Sqlite;
+        instance.ConnectionData.DatabaseType = DatabaseTypes.SQLite;
 
         var databaseHelpers = new DatabaseHelpers(null);
 
@@ -66,7 +67,7 @@ public class CreateDatabaseBusiness : ICreateDatabaseBusiness
         return new ConnectionData
         {
             Filename = path,
-            DatabaseType = DatabaseTypes.Sqlite,
+            DatabaseType = DatabaseTypes.SQLite,
         };
     }
 }

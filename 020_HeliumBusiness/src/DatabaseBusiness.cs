@@ -6,7 +6,7 @@ using Helium.Business.Helpers;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Repositories;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -15,6 +15,7 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
 using Helium.Core.Utils;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.Business
 {
@@ -465,7 +466,7 @@ namespace Helium.Business
       return await DatabaseRepository.GetFilesFromMediaMonkey(filename);
     }
 
-    public async Task<(Dictionary<int, string> playlistTracks, Dictionary<int, List<string>> trackPlaylists)> GetPlaylistsFromMediaMonkey(string filename)
+    public async Task<(Dictionary<int, string> playlists, Dictionary<int, List<string>> playlist_songs)> GetPlaylistsFromMediaMonkey(string filename)
     {
       using var dal = CreateDal;
       return await DatabaseRepository.GetPlaylistsFromMediaMonkey(filename);

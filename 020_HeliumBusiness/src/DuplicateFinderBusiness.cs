@@ -1,4 +1,5 @@
 using System;
+using Helium.Business.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
 using Helium.App.Models.Types.DuplicateFinder;

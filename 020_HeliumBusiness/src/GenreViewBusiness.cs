@@ -1,4 +1,5 @@
 using Helium.App.Dal.Interfaces;
+using Helium.Business.Interfaces;
 using Helium.App.Interfaces;
 using Helium.Business.Caches;
 using Helium.Models;

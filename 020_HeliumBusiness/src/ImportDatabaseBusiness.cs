@@ -2,7 +2,8 @@ using Helium.Abstractions.Interfaces;
 using Helium.App.Dal.Interfaces;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.Business
 {

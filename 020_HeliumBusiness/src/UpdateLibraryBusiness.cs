@@ -1,4 +1,5 @@
 using Helium.Abstractions.Interfaces;
+using Helium.Business.Interfaces;
 using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Models;
 using Helium.Abstractions.Types;

@@ -3,6 +3,8 @@ namespace Helium.Business
     #region Using Directives
 
     using System.Collections.Generic;
+
+    using Helium.Business.Interfaces;
     using System.Linq;
 
     using Helium.Abstractions.Interfaces;

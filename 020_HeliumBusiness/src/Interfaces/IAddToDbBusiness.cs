@@ -1,4 +1,5 @@
-using WeltaVan;
+using Helium.Abstractions.Interfaces;
+using Helium.Abstractions.Types;
 
 namespace Helium.Business.Interfaces;
 

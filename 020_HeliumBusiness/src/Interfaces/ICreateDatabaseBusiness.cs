@@ -2,6 +2,7 @@ using Helium.App.Models;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces;
 using Helium.Core.Utils;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.Business.Interfaces
 {

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Helium.App.Models.Helpers;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.Business.Interfaces
 {

@@ -7,6 +7,7 @@ using Helium.App.Dal.Interfaces;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.Dal.Core.Types;
+using Helium.Models;
 using BrateRix.Abstractions.Entities.Enums;
 
 namespace Helium.Business.Interfaces;

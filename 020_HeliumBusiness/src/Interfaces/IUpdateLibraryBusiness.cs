@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Models;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.Business.Interfaces
 {
