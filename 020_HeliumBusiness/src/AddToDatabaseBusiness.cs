@@ -2,7 +2,7 @@ using System;
 using Helium.Business.Interfaces;
 using System.Collections.Generic;
 using Helium.Abstractions.Interfaces;
-using Helium.Abstractions.Interfaces.Dal;
+using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.App.Interfaces;
 
 namespace Helium.Business
@@ -21,6 +21,9 @@ namespace Helium.Business
 
        public bool OkAdd { get; private set; }
 
+       // The desktop add assigns no volume (a volume id <= 0 leaves the tracks unassigned).
+       private const int NO_VOLUME = -1;
+
        public AddToDatabaseBusiness(IAddToDb dal, ILog log)
        {
           _log = log;
@@ -30,8 +33,12 @@ namespace Helium.Business
 
        public void CancelAdd ()
        {
-          _dal.CancelAdd();
+          _dal.CancelAddAsync().Wait();
        }
+
+       public Task CancelAddAsync() => _dal.CancelAddAsync();
+
+       public string ErrorLogFilename => _dal.ErrorLogFilename;
 
        public bool AddFilesToDatabase (Action<string> pathChangedAction, out int numberOfFilesAdded)
        {
@@ -41,7 +48,7 @@ namespace Helium.Business
 
           // Blocks the calling thread on the task's Result until the add finishes; a failure
           // surfaces as an AggregateException before any cache change or out value is set.
-          var results = _dal.AddFilesToDatabase(RootFoldersToAdd, FilesToAdd, FoundPictures).Result;
+          var results = _dal.AddFilesToDatabase(RootFoldersToAdd, FilesToAdd, FoundPictures, NO_VOLUME).Result;
 
           // Changed artists are evicted so later reads reload them; ids not in the cache are
           // skipped.

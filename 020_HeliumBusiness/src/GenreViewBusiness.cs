@@ -3,7 +3,8 @@ using Helium.Business.Interfaces;
 using Helium.App.Interfaces;
 using Helium.Business.Caches;
 using Helium.Models;
-using Helium.Models.Types;
+using Helium.App.Models.Types;
+using Helium.App.Models;
 using System.Collections.Generic;
 using System.Linq;
 using Helium.Abstractions.Interfaces;
@@ -122,5 +123,32 @@ namespace Helium.Business
                 }
             }
         }
+    
+        public Task<IEnumerable<int>> GetGenreIdsConnectedToDetailIdsAsync(IEnumerable<int> detailIds) =>
+            _dal.GetGenreIdsConnectedToDetailIdsAsync(detailIds);
+
+        public Task<int> GetNumberOfTracksWithGenreAsync(int genreId) => _dal.GetNumberOfTracksWithGenreAsync(genreId);
+
+        /// <summary>
+        /// Renames in the data store first, then the cached genre when it is cached.
+        /// </summary>
+        public void RenameGenre(string newName, int id)
+        {
+            _dal.RenameGenre(newName, id);
+            if (GenreCache.GenresCache.ContainsKey(id))
+                GenreCache.GenresCache[id].Genre = newName;
+        }
+
+        public Task<List<GenreConnectionArtist>> GetTopArtistsForGenreAsync(int genreId, int topN) => _dal.GetTopArtistsForGenreAsync(genreId, topN);
+
+        public Task<List<GenreConnectionLabel>> GetTopLabelsForGenreAsync(int genreId, int topN) => _dal.GetTopLabelsForGenreAsync(genreId, topN);
+
+        public Task<List<GenreConnectionYear>> GetTopYearsForGenreAsync(int genreId, int topN) => _dal.GetTopYearsForGenreAsync(genreId, topN);
+
+        public Task<int> CountArtistsForGenreAsync(int genreId) => _dal.CountArtistsForGenreAsync(genreId);
+
+        public Task<int> CountLabelsForGenreAsync(int genreId) => _dal.CountLabelsForGenreAsync(genreId);
+
+        public Task<int> CountYearsForGenreAsync(int genreId) => _dal.CountYearsForGenreAsync(genreId);
     }
 }

@@ -35,8 +35,24 @@ namespace Helium.Business
             return _dal.GetSyncFolders();
         }
 
+        public Task<List<AddToDbFolder>> GetSyncFoldersAsync() => Task.Run(() => _dal.GetSyncFolders());
+
+        public void BindInterfaces(ICancellation cancellation, IProgressUpdater progressUpdater)
+        {
+            Cancellation = cancellation;
+            ProgressUpdater = progressUpdater;
+        }
+
         public int DeletedFiles { get; private set; }
-        public async Task<List<string>> PerformUpdate(List<string> paths, List<string> filters)
+        public Task<List<string>> PerformUpdate(List<string> paths, List<string> filters) => PerformUpdate(paths, filters, null);
+
+        public Task<List<string>> PerformUpdate(List<string> paths, List<string> filters, Func<string, bool> isInQueue) =>
+            RunUpdate(() => _dal.PerformUpdate(paths, filters, isInQueue));
+
+        public Task<List<string>> PerformUpdateFiles(List<string> files, List<string> filters, Func<string, bool> isInQueue) =>
+            RunUpdate(() => _dal.PerformUpdateFiles(files, filters, isInQueue));
+
+        private async Task<List<string>> RunUpdate(Func<Task<List<string>>> update)
         {
             // Bind progress and cancellation before the update so the data layer can report and
             // stop during the scan.
@@ -45,7 +61,7 @@ namespace Helium.Business
             var res = new List<string>();
             try
             {
-                res = await _dal.PerformUpdate(paths, filters);
+                res = await update();
 
                 if (_dal.DeletedArtists != null)
                 {
@@ -149,6 +165,10 @@ namespace Helium.Business
         }
 
         public List<string> GetRootPaths => _dal.GetRootPaths;
+
+        public Task<List<string>> GetRootPathsAsync() => Task.Run(() => _dal.GetRootPaths);
+
+        public Task<List<string>> GetChildPathsAsync(string path) => Task.Run(() => _dal.GetChildPaths(path));
 
         public List<string> GetChildPaths(string path)
         {

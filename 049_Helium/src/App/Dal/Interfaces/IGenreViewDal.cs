@@ -3,7 +3,7 @@ using Helium.App.Models.Types;
 
 namespace Helium.App.Dal.Interfaces
 {
-    public interface IGenreViewDal
+    public partial interface IGenreViewDal
     {
         /// <summary>
         /// A property rather than a method, so each read may query the store.

@@ -3,7 +3,7 @@ using Helium.App.Models.Types;
 
 namespace Helium.App.Dal.Interfaces
 {
-    public interface IYearViewDal
+    public partial interface IYearViewDal
     {
         /// <summary>
         /// Years present in the library, exposed as a property.

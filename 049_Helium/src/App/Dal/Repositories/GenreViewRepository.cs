@@ -14,7 +14,7 @@ using Helium.App.Models;
 
 namespace Helium.App.Dal.Repositories
 {
-    public class GenreViewRepository : RepositoryBase, IGenreViewDal
+    public partial class GenreViewRepository : RepositoryBase, IGenreViewDal
     {
         internal class SqlConstants
         {

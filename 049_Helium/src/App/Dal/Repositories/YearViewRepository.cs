@@ -18,7 +18,7 @@ namespace Helium.App.Dal.Repositories
     /// <summary>
     /// The year view dal.
     /// </summary>
-    public class YearViewRepository : RepositoryBase, IYearViewDal
+    public partial class YearViewRepository : RepositoryBase, IYearViewDal
     {
         #region Constructors and Destructors
 
