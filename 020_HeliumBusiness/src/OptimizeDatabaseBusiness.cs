@@ -90,12 +90,12 @@ namespace Helium.Business
       // derived from them. Duplicates are removed only after all users are processed.
       if (options.RepairRatings)
       {
-        foreach (var user in UserManager.Instance.Users)
+        foreach (var user in HeliumGlobal.Instance.UserManager.Users)
         {
           await optimizeDatabaseRepository.RepairDetailRatings(user.UserId);
         }
 
-        foreach (var user in UserManager.Instance.Users)
+        foreach (var user in HeliumGlobal.Instance.UserManager.Users)
         {
           await optimizeDatabaseRepository.RepairArtistRatings(user.UserId);
           await optimizeDatabaseRepository.RepairAlbumRatings(user.UserId);

@@ -36,7 +36,7 @@ using UserPermissions = Helium.Abstractions.Models.UserPermissions;
 
 namespace Helium.Dal.Repositories
 {
-    public class GeneralRepository : RepositoryBase
+    public partial class GeneralRepository : RepositoryBase
     {
         #region SQL and property definitions
 
