@@ -6,6 +6,7 @@ using Helium.Business.Helpers;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Dal.Core.Repositories;
+using Helium.Dal.Repositories;
 using Helium.Abstractions.Types;
 using System;
 using System.Collections.Generic;
@@ -155,7 +156,7 @@ namespace Helium.Business
         if (saveToSettings)
         {
           var manager = ConnectionDataManager.Instance;
-          manager.ConnectionData = cd;
+          manager.ConnectionData = (Helium.Models.ConnectionData)cd;
           var filename = TalrofenHelpers.DatabaseSettingsFile;
           manager.SaveToFile(filename);
         }

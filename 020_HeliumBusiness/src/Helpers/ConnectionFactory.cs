@@ -16,5 +16,14 @@ namespace Helium.Business.Helpers
             var connection = new Connection(connectionData);
             return connection;
         }
+
+        /// <summary>
+        /// As CreateConnection, with the desktop's connection settings; the repositories of the newer data access
+        /// take this connection.
+        /// </summary>
+        public static Connection CreateConnection(IConnectionProps connectionProps)
+        {
+            return new Connection(ConnectionDataManager.Instance.ConnectionData, connectionProps);
+        }
     }
 }

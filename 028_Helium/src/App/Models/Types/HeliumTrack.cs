@@ -109,6 +109,10 @@ namespace Helium.App.Models.Types
         public string Biography { get; set; }
         public int Iterator { get; set; }
         public int Index { get; set; }
+        /// <summary>
+        /// Position in the play queue (PlayQueueCache.Reindex keeps it equal to Index there).
+        /// </summary>
+        public int PlayQueueIndex { get; set; }
         public DateTime AddedDate { get; set; }
         public DateTime LastModified { get; set; }
         public DateTime? LastPlayed { get; set; }

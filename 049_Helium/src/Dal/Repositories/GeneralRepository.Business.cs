@@ -1,11 +1,22 @@
 using System.Collections.Generic;
 using Helium.Abstractions.Types;
+using Helium.Abstractions.Interfaces;
 using Helium.App.Dal;
+using Helium.Core.Utils;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.Dal.Repositories
 {
     public partial class GeneralRepository
     {
+        /// <summary>
+        /// With the connection settings, log and query builder of the desktop's database business.
+        /// </summary>
+        public GeneralRepository(IConnection connection, IExtendedLogging extendedLogging, IConnectionProps connectionProps, IImLog log,
+            IFromGenerator fromGenerator) : base(connection, log, extendedLogging, connectionProps, fromGenerator)
+        {
+        }
+
         /// <summary>
         /// On PostgreSQL, sets each table's id sequence past the highest id it holds, so that rows
         /// written with their ids (import, restore) do not make the next insert collide. The tables and
