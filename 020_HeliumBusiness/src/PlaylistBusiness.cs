@@ -18,7 +18,7 @@ namespace Helium.Business
     /// forwards its arguments unchanged, so validation and persistence rules live in the data
     /// layer.
     /// </summary>
-    public class PlaylistBusiness : IPlaylistBusiness
+    public partial class PlaylistBusiness : IPlaylistBusiness
     {
         private readonly IPlaylistDal _dal;
 

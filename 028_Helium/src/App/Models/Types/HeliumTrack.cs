@@ -113,6 +113,12 @@ namespace Helium.App.Models.Types
         /// Position in the play queue (PlayQueueCache.Reindex keeps it equal to Index there).
         /// </summary>
         public int PlayQueueIndex { get; set; }
+
+        /// <summary>
+        /// A copy of the track's fields (lists and objects it holds are shared with the original), which a
+        /// playlist or queue can index without touching the cached track.
+        /// </summary>
+        public HeliumTrack Clone() => (HeliumTrack)MemberwiseClone();
         public DateTime AddedDate { get; set; }
         public DateTime LastModified { get; set; }
         public DateTime? LastPlayed { get; set; }
