@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Helium.App.Dal.Caches;
+using Helium.App.Dal.Interfaces;
 using Helium.Models;
 
 namespace Helium.Business
@@ -6,8 +8,13 @@ namespace Helium.Business
    public static class AlbumCache
    {
       /// <summary>
-      /// Shared by the whole process with no locking; keyed by album id.
+      /// The desktop's album cache (049); the album view business hands in the one it uses.
       /// </summary>
-      public static Dictionary<int, HeliumAlbum> Albums = new Dictionary<int, HeliumAlbum>();
+      public static IHeliumAlbumCache Cache { get; set; } = new HeliumAlbumCache();
+
+      /// <summary>
+      /// Shared by the whole process; keyed by album id.
+      /// </summary>
+      public static IDictionary<int, HeliumAlbum> Albums => Cache.Data;
    }
 }

@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Helium.App.Dal.Interfaces;
+using Helium.App.Models;
+using Helium.App.Models.Types;
+using Helium.Business.Caches;
+using Helium.Business.Interfaces;
+using Helium.Models;
+
+namespace Helium.Business
+{
+    /// <summary>
+    /// The album view over the album repositories (049) and the album caches. The album cache it is given is the one
+    /// the older business classes reach through AlbumCache.
+    /// </summary>
+    public class AlbumViewBusiness : IAlbumViewBusiness
+    {
+        private readonly IAlbumViewDal _dal;
+        private readonly IAlbumRepository _albumRepository;
+        private readonly IHeliumAlbumCache _albumCache;
+        private readonly IAlbumCollectionCache _collectionCache;
+        private readonly IAlbumCollectionMapCache _collectionMapCache;
+        private readonly IHeliumAlbumReviewCache _reviewCache;
+
+        public AlbumViewBusiness(IAlbumViewDal dal, IAlbumRepository albumRepository, IHeliumAlbumCache albumCache,
+            IAlbumCollectionCache collectionCache, IAlbumCollectionMapCache collectionMapCache, IHeliumAlbumReviewCache reviewCache)
+        {
+            _dal = dal;
+            _albumRepository = albumRepository;
+            _albumCache = albumCache;
+            _collectionCache = collectionCache;
+            _collectionMapCache = collectionMapCache;
+            _reviewCache = reviewCache;
+            AlbumCache.Cache = albumCache;
+        }
+
+        public Action<string> SplashUpdateAction { get; set; }
+
+        /// <summary>
+        /// Loads every album of the active user into the cache, then the collections, the collection map and the
+        /// ids of albums with a review.
+        /// </summary>
+        public async Task GetAllAlbumsStartupAsync()
+        {
+            SplashUpdateAction?.Invoke("Albums");
+            var albums = await _albumRepository.GetAlbumsAllAsync();
+            _albumCache.Clear();
+            foreach (var album in albums)
+                _albumCache.Add(album);
+
+            _collectionCache.Assign(await _dal.GetAlbumCollectionsAsync());
+            _collectionMapCache.Assign(await _dal.AlbumCollectionMapAsync());
+            _reviewCache.Assign(await _dal.GetAlbumReviewIdsAsync());
+        }
+
+        public void CacheAllAlbums()
+        {
+            Task.Run(GetAllAlbumsStartupAsync).GetAwaiter().GetResult();
+        }
+
+        public void RecacheAlbums(List<int> albumIds)
+        {
+            Task.Run(() => RecacheAlbumsAsync(albumIds)).GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Reloads the given albums; an id no longer in the library leaves the cache.
+        /// </summary>
+        public async Task RecacheAlbumsAsync(List<int> albumIds)
+        {
+            if (albumIds == null || albumIds.Count == 0)
+                return;
+
+            var ids = albumIds.Distinct().ToList();
+            var albums = await _albumRepository.GetAlbumsAsync(string.Join(",", ids),
+                "tblAlbumRating.User_ID = " + HeliumGlobal.Instance.ActiveUserId);
+            foreach (var id in ids)
+                _albumCache.Remove(id);
+            foreach (var album in albums)
+                _albumCache.Add(album);
+        }
+
+        public HeliumAlbum AlbumFromCache(int albumId) => _albumCache.GetById(albumId);
+
+        public Task<List<HeliumAlbum>> GetSpecificAlbum(int albumId) =>
+            Task.FromResult(_albumCache.Exists(albumId) ? new List<HeliumAlbum> { _albumCache.GetById(albumId) } : new List<HeliumAlbum>());
+
+        public Task<List<HeliumAlbum>> GetAlbumsFromAlbumids(IEnumerable<int> albumIds) =>
+            Task.FromResult(albumIds.Where(_albumCache.Exists).Select(_albumCache.GetById).ToList());
+
+        public List<HeliumAlbum> GetAlbumsFromArtistSync(HeliumArtist artist) =>
+            _dal.GetAlbumsFromArtistSync(artist.ArtistId).Where(_albumCache.Exists).Select(_albumCache.GetById).ToList();
+
+        /// <summary>
+        /// Albums whose name or album artist holds the text, ignoring case; an empty text gives every album.
+        /// </summary>
+        public Task<List<HeliumAlbum>> GetAlbumsFromCacheAsync(string searchText)
+        {
+            return Task.Run(() => _albumCache.Data.Values
+                .Where(a => string.IsNullOrEmpty(searchText)
+                            || (a.AlbumName ?? string.Empty).Contains(searchText, StringComparison.CurrentCultureIgnoreCase)
+                            || (a.AlbumArtist ?? string.Empty).Contains(searchText, StringComparison.CurrentCultureIgnoreCase))
+                .ToList());
+        }
+
+        public List<HeliumAlbum> GetAlbumsFromCacheWithExclusion(IEnumerable<int> excludedAlbumIds = null)
+        {
+            var excluded = excludedAlbumIds == null ? new HashSet<int>() : new HashSet<int>(excludedAlbumIds);
+            return _albumCache.Data.Values.Where(a => !excluded.Contains(a.AlbumId)).ToList();
+        }
+
+        /// <summary>
+        /// The album's cached tracks by disc and track number.
+        /// </summary>
+        public List<HeliumTrack> GetTracksForAlbum(int albumId) =>
+            TracksCache.Tracks.Values.Where(t => t.AlbumId == albumId).OrderBy(t => t.CurrentCd).ThenBy(t => t.CurrentTrack).ToList();
+
+        public string GetAlbumPictureFile(int albumId) => _albumCache.GetById(albumId)?.AlbumPicturePath;
+
+        public BackgroundPictureOptions GetBackgroundPictureOptions(int id) => _dal.GetBackgroundPictureOptions(id);
+
+        public void SetAlbumFavourite(int albumId, bool isFavourite)
+        {
+            _dal.SetAlbumFavourite(albumId, isFavourite);
+            var album = _albumCache.GetById(albumId);
+            if (album != null)
+                album.IsFavourite = isFavourite;
+        }
+
+        public void UpdateItemType(int albumId, byte itemType)
+        {
+            _dal.UpdateItemType(albumId, itemType);
+            var album = _albumCache.GetById(albumId);
+            if (album != null)
+                album.ItemType = itemType;
+        }
+
+        public string GetAlbumReview(int albumId) => _dal.GetAlbumReview(albumId);
+
+        public Task UpdateAlbumReview(int albumId, string review)
+        {
+            return Task.Run(() =>
+            {
+                _dal.UpdateAlbumReview(albumId, review);
+                _reviewCache.AlbumReviews.Add(albumId);
+            });
+        }
+
+        public List<AlbumCollectionItem> AlbumCollectionItems =>
+            _collectionCache.AlbumsCollections.Select(x => new AlbumCollectionItem { Id = x.Key, DisplayName = x.Value }).ToList();
+
+        public bool AlbumIsContainedInCollection(int albumId, int collectionId) =>
+            _collectionMapCache.AlbumCollectionMap.TryGetValue(collectionId, out var albums) && albums.Contains(albumId);
+
+        public async Task<List<HeliumAlbum>> AlbumsInCollectionAsync(int collectionId)
+        {
+            var ids = await _dal.AlbumsFromCollectionAsync(collectionId);
+            return ids.Where(_albumCache.Exists).Select(_albumCache.GetById).ToList();
+        }
+
+        public async Task<bool> AddAlbumToCollectionAsync(int collectionId, int albumId)
+        {
+            var added = await _dal.AddAlbumToCollectionAsync(collectionId, albumId);
+            if (added)
+            {
+                if (!_collectionMapCache.AlbumCollectionMap.TryGetValue(collectionId, out var albums))
+                    _collectionMapCache.AlbumCollectionMap[collectionId] = albums = new List<int>();
+                if (!albums.Contains(albumId))
+                    albums.Add(albumId);
+            }
+
+            return added;
+        }
+
+        public void RemoveAlbumFromCollection(int collectionId, int albumId)
+        {
+            _dal.RemoveAlbumFromCollection(collectionId, albumId);
+            if (_collectionMapCache.AlbumCollectionMap.TryGetValue(collectionId, out var albums))
+                albums.Remove(albumId);
+        }
+    }
+}

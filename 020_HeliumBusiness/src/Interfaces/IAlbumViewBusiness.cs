@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Helium.App.Models.Types;
+using Helium.Models;
+
+namespace Helium.Business.Interfaces
+{
+    /// <summary>
+    /// The albums of the library as the desktop's album pages browse them: the album cache, collections, reviews and
+    /// the album's tracks.
+    /// </summary>
+    public interface IAlbumViewBusiness
+    {
+        /// <summary>
+        /// Receives progress texts while the albums load at start.
+        /// </summary>
+        Action<string> SplashUpdateAction { get; set; }
+
+        Task GetAllAlbumsStartupAsync();
+        void CacheAllAlbums();
+        void RecacheAlbums(List<int> albumIds);
+        Task RecacheAlbumsAsync(List<int> albumIds);
+
+        HeliumAlbum AlbumFromCache(int albumId);
+        Task<List<HeliumAlbum>> GetSpecificAlbum(int albumId);
+        Task<List<HeliumAlbum>> GetAlbumsFromAlbumids(IEnumerable<int> albumIds);
+        List<HeliumAlbum> GetAlbumsFromArtistSync(HeliumArtist artist);
+        Task<List<HeliumAlbum>> GetAlbumsFromCacheAsync(string searchText);
+        List<HeliumAlbum> GetAlbumsFromCacheWithExclusion(IEnumerable<int> excludedAlbumIds = null);
+        List<HeliumTrack> GetTracksForAlbum(int albumId);
+        string GetAlbumPictureFile(int albumId);
+        BackgroundPictureOptions GetBackgroundPictureOptions(int id);
+
+        void SetAlbumFavourite(int albumId, bool isFavourite);
+        void UpdateItemType(int albumId, byte itemType);
+        string GetAlbumReview(int albumId);
+        Task UpdateAlbumReview(int albumId, string review);
+
+        List<AlbumCollectionItem> AlbumCollectionItems { get; }
+        bool AlbumIsContainedInCollection(int albumId, int collectionId);
+        Task<List<HeliumAlbum>> AlbumsInCollectionAsync(int collectionId);
+        Task<bool> AddAlbumToCollectionAsync(int collectionId, int albumId);
+        void RemoveAlbumFromCollection(int collectionId, int albumId);
+    }
+}
