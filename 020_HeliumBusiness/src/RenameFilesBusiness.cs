@@ -43,7 +43,7 @@ namespace Helium.Business
     /// Files whose track is not in the cache are skipped, but they still add no album ids, since
     /// GetAlbumIds also skips them.
     /// </summary>
-    public async Task<(List<int>AlbumIds,bool changedFocusAlbum)> PerformAlbumHandlingAsync(List<RenamedFile> files, IAlbumViewBusiness albumViewBusiness)
+    public async Task<(List<int>, bool)> PerformAlbumHandlingAsync(List<RenamedFile> files, IAlbumViewBusiness albumViewBusiness)
     {
       var albumIds = GetAlbumIds(files);
 

@@ -25,5 +25,9 @@ namespace Helium.Abstractions.Types
         public string AlbumLabel { get; set; }
         public string OriginalPath { get; set; }
         public int AlbumYear { get; set; }
+        /// <summary>
+        /// The release type of the track's album (the rename sets it from the track).
+        /// </summary>
+        public int ItemType { get; set; }
     }
 }
