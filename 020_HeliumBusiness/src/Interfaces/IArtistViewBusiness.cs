@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Helium.Abstractions.Types;
+using Helium.App.Dal.Interfaces;
+using Helium.App.Models.Classes;
+using Helium.App.Models.Types;
+
+namespace Helium.Business.Interfaces
+{
+    /// <summary>
+    /// The artists of the library as the desktop's artist pages browse and edit them: the artist caches, relations,
+    /// countries and the artist's own data.
+    /// </summary>
+    public interface IArtistViewBusiness
+    {
+        /// <summary>
+        /// Receives progress texts while the artists load at start.
+        /// </summary>
+        Action<string> SplashUpdateAction { get; set; }
+
+        Task GetAllArtistsStartupAsync(bool clearCache);
+        void CacheAllArtists();
+        Task CacheAllAlbumArtistsAsync();
+        void CacheAllAlbumArtists();
+        Task CacheAllAlbumArtistsMappingsAsync();
+        void CacheAllAlbumArtistsMappings();
+        void RecacheArtists(List<string> artistNames);
+        Task RecacheArtistsAsync(List<string> artistNames);
+
+        HeliumArtist GetArtistByIdFromCache(int artistId);
+        HeliumArtist GetArtistByNameFromCache(string artistName);
+        int ArtistIdByNameFromCache(string artistName);
+        List<HeliumArtist> GetArtistsFromCache(string searchText);
+        Task<List<HeliumArtist>> GetAllArtists();
+        Task<HeliumArtist> GetSpecificArtist(string artistName);
+        HeliumArtist GetSpecificAlbumArtist(int artistId);
+        Task<HeliumArtist> GetSpecificArtistNoDetailAsync(int artistId);
+        string GetBiography(int artistId, bool useCache);
+        BackgroundPictureOptions GetBackgroundPictureOptions(int artistId);
+
+        Task<List<HeliumCountry>> CountriesAsync();
+        int EnsureCountry(string country);
+        Task CreateMissingCountries(IEnumerable<string> countries);
+        Task<int> CreateArtistAsync(string artistName);
+        void UpdateArtistInformation(HeliumArtist artist);
+        Task<List<string>> SaveAllArtistChanges(List<OriginalArtistContents> artists, IHeliumArtistCache artistCache, Action<int, int> progressAction);
+        Task UpdateSortOrderInTblArtistXDetail(int artistId, string sortOrder);
+        Task<List<int>> GetDetailIdsFromArtistXDetailByArtistId(int artistId);
+        Task MergeDuplicateArtistAsync(int duplicateArtistId, int keepArtistId);
+
+        HeliumArtistRelations GetRelationsForArtist(int artistId);
+        Task<HeliumArtistRelations> GetRelationsForArtistAsync(int artistId);
+        Task<List<string>> GetArtistRelationNamesAsync(int artistId, HeliumRelationTypes relationType);
+        Task<List<int>> SimilarIdsAsync(int artistId, HeliumRelationTypes relationType);
+        Task DeleteRelationsAsync(int artistId, HeliumRelationTypes relation1, HeliumRelationTypes relation2);
+        Task<List<string>> AddRelationsAsync(int artistId, string relatedArtistName, HeliumRelationTypes relation1, HeliumRelationTypes relation2);
+    }
+}
