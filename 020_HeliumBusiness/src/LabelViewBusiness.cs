@@ -20,6 +20,7 @@ namespace Helium.Business
         {
             _dal = dal;
             _labelCache = labelCache;
+            Caches.LabelCache.Cache = labelCache;
         }
 
         public Action<string> SplashUpdateAction { get; set; }

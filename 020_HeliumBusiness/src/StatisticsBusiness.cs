@@ -5,10 +5,12 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Helium.App.Interfaces;
 using Helium.Abstractions.Interfaces;
+using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.Business.Caches;
 using Helium.Dal.Core.Repositories.Base;
-using Helium.Dal.Interfaces;
+using Helium.App.Dal.Interfaces;
+using System.Threading.Tasks;
 using Helium.Models;
 using Helium.Models.Types;
 using ZalreLia.Abstractions.Types;
@@ -20,7 +22,7 @@ namespace Helium.Business
     /// percentages of a user's plays, the Top lists use percentages of library tracks, and the
     /// statistics collections use bar fractions relative to the largest item.
     /// </summary>
-    public class StatisticsBusiness : IStatisticsBusiness
+    public partial class StatisticsBusiness : IStatisticsBusiness
     {
         #region Properties (2) 
 
@@ -44,10 +46,10 @@ namespace Helium.Business
 
         #region Methods (34) 
 
-        public List<TextItem> GetMostPlayedGenres(RepositoryBase rep)
+        public async Task<List<TextItem>> GetMostPlayedGenres(RepositoryBase rep)
         {
-            int totalPlays = _dal.TotalPlaysForUser(rep);
-            var items = _dal.GetMostPlayedGenres(rep);
+            int totalPlays = await _dal.TotalPlaysForUserAsync(rep);
+            var items = await _dal.GetMostPlayedGenresAsync(rep);
             if (items.Count == 0)
                 return items;
 
@@ -67,10 +69,10 @@ namespace Helium.Business
             return items;
         }
 
-        public List<TextItem> GetMostPlayedArtists(RepositoryBase rep)
+        public async Task<List<TextItem>> GetMostPlayedArtists(RepositoryBase rep)
         {
-            int totalPlays = _dal.TotalPlaysForUser(rep);
-            var items = _dal.GetMostPlayedArtists(rep);
+            int totalPlays = await _dal.TotalPlaysForUserAsync(rep);
+            var items = await _dal.GetMostPlayedArtistsAsync(rep);
             if (items.Count == 0)
                 return items;
 
@@ -85,10 +87,10 @@ namespace Helium.Business
             return items;
         }
 
-        public List<TextItem> GetMostPlayedYears(RepositoryBase rep)
+        public async Task<List<TextItem>> GetMostPlayedYears(RepositoryBase rep)
         {
-            int totalPlays = _dal.TotalPlaysForUser(rep);
-            var items = _dal.GetMostPlayedYears(rep);
+            int totalPlays = await _dal.TotalPlaysForUserAsync(rep);
+            var items = await _dal.GetMostPlayedYearsAsync(rep);
             if (items.Count == 0)
                 return items;
 
@@ -102,12 +104,12 @@ namespace Helium.Business
 
             return items;
         }
-        public List<TextItem> GetTopGenres(RepositoryBase rep)
+        public async Task<List<TextItem>> GetTopGenres(RepositoryBase rep)
         {
             // The top lists divide by the number of tracks in the library, not by plays, so here
             // the share is of tracks.
-            int totalPlays = _dal.TotalTracks(rep);
-            var items = _dal.GetTopGenres(rep);
+            int totalPlays = await _dal.TotalTracksAsync();
+            var items = await _dal.GetTopGenresAsync(rep);
             if (items.Count == 0)
                 return items;
 
@@ -122,10 +124,10 @@ namespace Helium.Business
             return items;
         }
 
-        public List<TextItem> GetTopArtists(RepositoryBase rep)
+        public async Task<List<TextItem>> GetTopArtists(RepositoryBase rep)
         {
-            int totalPlays = _dal.TotalTracks(rep);
-            var items = _dal.GetTopArtists(rep);
+            int totalPlays = await _dal.TotalTracksAsync();
+            var items = await _dal.GetTopArtistsAsync(rep);
             if (items.Count == 0)
                 return items;
 
@@ -140,10 +142,10 @@ namespace Helium.Business
             return items;
         }
 
-        public List<TextItem> GetTopYears(RepositoryBase rep)
+        public async Task<List<TextItem>> GetTopYears(RepositoryBase rep)
         {
-            int totalPlays = _dal.TotalTracks(rep);
-            var items = _dal.GetTopYears(rep);
+            int totalPlays = await _dal.TotalTracksAsync();
+            var items = await _dal.GetTopYearsAsync(rep);
             if (items.Count == 0)
                 return items;
 
@@ -159,13 +161,13 @@ namespace Helium.Business
         }
 
 
-        public List<TextItem> GetPlayedThisMonth(RepositoryBase rep)
+        public async Task<List<TextItem>> GetPlayedThisMonth(RepositoryBase rep)
         {
             try
             {
                 // Any exception from the data layer is logged, with its stack trace, and replaced
                 // by an empty list.
-                return _dal.GetPlayedThisMonth(rep);
+                return await _dal.GetPlayedThisMonthAsync(rep);
             }
             catch (Exception ex)
             {
@@ -174,41 +176,40 @@ namespace Helium.Business
             }
         }
 
-        public List<TextItem> GetPlayedHours(RepositoryBase rep)
+        public async Task<List<TextItem>> GetPlayedHours(RepositoryBase rep)
         {
-            return _dal.GetPlayedHours(rep);
+            return await _dal.GetPlayedHoursAsync(rep);
         }
 
-        public List<TextItem> GetPlayedDays(RepositoryBase rep)
+        public async Task<List<TextItem>> GetPlayedDays(RepositoryBase rep)
         {
-            return _dal.GetPlayedDays(rep);
+            return await _dal.GetPlayedDaysAsync(rep);
         }
 
-        public List<TextItem> GetPlayedWeeks(RepositoryBase rep)
+        public async Task<List<TextItem>> GetPlayedWeeks(RepositoryBase rep)
         {
-            return _dal.GetPlayedWeeks(rep);
+            return await _dal.GetPlayedWeeksAsync(rep);
         }
 
-        public List<TextItem> GetTrackRatings(RepositoryBase rep)
+        public async Task<List<TextItem>> GetTrackRatings(RepositoryBase rep)
         {
-            return _dal.GetTrackRatings(rep);
+            return await _dal.GetTrackRatingsAsync(rep);
         }
 
-        public List<TextItem> GetAlbumRatings(RepositoryBase rep)
+        public async Task<List<TextItem>> GetAlbumRatings(RepositoryBase rep)
         {
-            return _dal.GetAlbumRatings(rep);
+            return await _dal.GetAlbumRatingsAsync(rep);
         }
 
-        public List<TextItem> GetArtistRatings(RepositoryBase rep)
+        public async Task<List<TextItem>> GetArtistRatings(RepositoryBase rep)
         {
-            return _dal.GetArtistRatings(rep);
+            return await _dal.GetArtistRatingsAsync(rep);
         }
 
-        public List<HeliumTrack> GetTracksForDay(DateTime date, RepositoryBase rep)
+        public async Task<List<HeliumTrack>> GetTracksForDayAsync(DateTime date, RepositoryBase rep)
         {
             List<HeliumTrack> tracks = new List<HeliumTrack>();
-            List<DateTime> dateList;
-            List<int> idList = _dal.GetTrackIdsForDay(date, rep, out dateList);
+            var (idList, dateList) = await _dal.GetTrackIdsForDayAsync(date, rep);
 
             foreach (int id in idList)
             {
@@ -236,23 +237,23 @@ namespace Helium.Business
             return tracks;
         }
 
-        public LibraryStatistics LibraryStatistics(RepositoryBase rep)
+        public async Task<LibraryStatistics> LibraryStatistics(RepositoryBase rep)
         {
-            return _dal.LibraryStatistics(rep);
+            return await _dal.LibraryStatisticsAsync(rep);
         }
 
-        public PlayingStatistics PlayingStatistics(RepositoryBase rep)
+        public async Task<PlayingStatistics> PlayingStatistics(RepositoryBase rep)
         {
-            return _dal.PlayingStatistics(rep);
+            return await _dal.PlayingStatisticsAsync(rep);
         }
         public DateTime? MinimumPlayedDate(RepositoryBase rep)
         {
             return _dal.MinimumPlayedDate(rep);
         }
 
-        public ObservableCollection<TopGenreStatisticsItem> TopGenreStatisticsItems(RepositoryBase rep)
+        public async Task<ObservableCollection<TopGenreStatisticsItem>> TopGenreStatisticsItemsAsync(RepositoryBase rep)
         {
-            var inList = _dal.TopGenreStatisticsItems(rep);
+            var inList = await _dal.TopGenreStatisticsItemsAsync(rep);
             ObservableCollection<TopGenreStatisticsItem> coll = new ObservableCollection<TopGenreStatisticsItem>();
             // On empty input, returns an empty collection before Max, which would otherwise throw
             // on an empty sequence.
@@ -279,9 +280,9 @@ namespace Helium.Business
             return coll;
         }
 
-        public ObservableCollection<TopArtistsStatisticsItem> TopArtistsStatisticsItems(RepositoryBase rep)
+        public async Task<ObservableCollection<TopArtistsStatisticsItem>> TopArtistsStatisticsItemsAsync(RepositoryBase rep)
         {
-            var inList = _dal.TopArtistsStatisticsItems(rep);
+            var inList = await _dal.TopArtistsStatisticsItemsAsync(rep);
             ObservableCollection<TopArtistsStatisticsItem> coll = new ObservableCollection<TopArtistsStatisticsItem>();
             if (inList.Count == 0)
                 return coll;
@@ -300,9 +301,9 @@ namespace Helium.Business
             return coll;
         }
 
-        public ObservableCollection<TopYearStatisticsItem> TopYearStatisticsItem(RepositoryBase rep)
+        public async Task<ObservableCollection<TopYearStatisticsItem>> TopYearStatisticsItemAsync(RepositoryBase rep)
         {
-            var inList = _dal.TopYearStatisticsItem(rep);
+            var inList = await _dal.TopYearStatisticsItemAsync(rep);
             ObservableCollection<TopYearStatisticsItem> coll = new ObservableCollection<TopYearStatisticsItem>();
             if (inList.Count == 0)
                 return coll;
@@ -321,9 +322,9 @@ namespace Helium.Business
             return coll;
         }
 
-        public ObservableCollection<TopLabelStatisticsItem> TopLabelsStatisticsItem(RepositoryBase rep)
+        public async Task<ObservableCollection<TopLabelStatisticsItem>> TopLabelsStatisticsItemAsync(RepositoryBase rep)
         {
-            var inList = _dal.TopLabelStatisticsItem(rep);
+            var inList = await _dal.TopLabelStatisticsItemAsync(rep);
             ObservableCollection<TopLabelStatisticsItem> coll = new ObservableCollection<TopLabelStatisticsItem>();
             if (inList.Count == 0)
                 return coll;
@@ -342,9 +343,9 @@ namespace Helium.Business
             return coll;
         }
 
-        public ObservableCollection<TopGenreStatisticsItem> MostPlayedGenreStatisticsItems(RepositoryBase rep)
+        public async Task<ObservableCollection<TopGenreStatisticsItem>> MostPlayedGenreStatisticsItemsAsync(RepositoryBase rep)
         {
-            var inList = _dal.MostPlayedGenreStatisticsItems(rep);
+            var inList = await _dal.MostPlayedGenreStatisticsItemsAsync(rep);
             ObservableCollection<TopGenreStatisticsItem> coll = new ObservableCollection<TopGenreStatisticsItem>();
             if (inList.Count == 0)
                 return coll;
@@ -363,13 +364,13 @@ namespace Helium.Business
             return coll;
         }
 
-        public ObservableCollection<TopArtistsStatisticsItem> MostPlayedArtistsStatisticsItems(RepositoryBase rep)
+        public async Task<ObservableCollection<TopArtistsStatisticsItem>> MostPlayedArtistsStatisticsItemsAsync(RepositoryBase rep)
         {
             List<TopArtistsStatisticsItem> inList;
             // Exceptions from the data layer produce an empty collection, without logging.
             try
             {
-                inList = _dal.MostPlayedArtistsStatisticsItems(rep);
+                inList = await _dal.MostPlayedArtistsStatisticsItemsAsync(rep);
             }
             catch
             {
@@ -396,9 +397,9 @@ namespace Helium.Business
             return coll;
         }
 
-        public ObservableCollection<TopYearStatisticsItem> MostPlayedYearStatisticsItem(RepositoryBase rep)
+        public async Task<ObservableCollection<TopYearStatisticsItem>> MostPlayedYearStatisticsItemAsync(RepositoryBase rep)
         {
-            var inList = _dal.MostPlayedYearStatisticsItems(rep);
+            var inList = await _dal.MostPlayedYearStatisticsItemsAsync(rep);
             ObservableCollection<TopYearStatisticsItem> coll = new ObservableCollection<TopYearStatisticsItem>();
             if (inList.Count == 0)
                 return coll;
@@ -417,13 +418,13 @@ namespace Helium.Business
             return coll;
         }
 
-        public ObservableCollection<PlayedTimeAgoItem> PlayedHistoryItems(Func<string, string> getString, RepositoryBase rep)
+        public async Task<ObservableCollection<PlayedTimeAgoItem>> PlayedHistoryItems(Func<string, string> getString, RepositoryBase rep)
         {
             // Errors give an empty collection with no logging. getString is passed through
             // unchanged to the data layer.
             try
             {
-                var inList = _dal.PlayedHistoryItems(getString, rep);
+                var inList = await _dal.PlayedHistoryItemsAsync(getString, rep);
                 return new ObservableCollection<PlayedTimeAgoItem>(inList);
             }
             catch
@@ -432,14 +433,14 @@ namespace Helium.Business
             }
         }
 
-        public List<FileTypeTrendItem> FileTypeTrend(int fileType, RepositoryBase rep)
+        public async Task<List<FileTypeTrendItem>> FileTypeTrend(int fileType, RepositoryBase rep)
         {
-            return _dal.FileTypeTrend(fileType, rep);
+            return await _dal.FileTypeTrendAsync(fileType, rep);
         }
 
-        public List<FileTypeTrendItem> PlayTrend(int userId, RepositoryBase rep)
+        public async Task<List<FileTypeTrendItem>> PlayTrend(int userId, RepositoryBase rep)
         {
-            return _dal.PlayTrend(userId, rep);
+            return await _dal.PlayTrendAsync(userId, rep);
         }
 
 
@@ -459,13 +460,13 @@ namespace Helium.Business
                  if (type == AudioFileTypes.AAC) name = "AAC";
             else if (type == AudioFileTypes.FLAC) name = "FLAC";
             else if (type == AudioFileTypes.MPEG) name = "MPEG";
-            else if (type == AudioFileTypes.MPEGplus) name = "MPEG Plus";
-            else if (type == AudioFileTypes.MusePack) name = "Monkey Audio";
-            else if (type == AudioFileTypes.OggVorbis) name = "Ogg Vorbis";
+            else if (type == AudioFileTypes.MPEGPlus) name = "MPEG Plus";
+            else if (type == AudioFileTypes.Monkey) name = "Monkey Audio";
+            else if (type == AudioFileTypes.OGG) name = "Ogg Vorbis";
             else if (type == AudioFileTypes.WAVE) name = "WAVE";
             else if (type == AudioFileTypes.WMA) name = "WMA";
-            else if (type == AudioFileTypes.WavPack) name = "WavPack";
-            else if (type == AudioFileTypes.MPEG4) name = "M4A";
+            else if (type == AudioFileTypes.WavePack) name = "WavPack";
+            else if (type == AudioFileTypes.M4A) name = "M4A";
             else name = type.ToString();
 
             return name;
@@ -473,12 +474,12 @@ namespace Helium.Business
         #endregion
 
 
-        public List<FileTypeTrendItem> AddedTrend(RepositoryBase rep)
+        public async Task<List<FileTypeTrendItem>> AddedTrend(RepositoryBase rep)
         {
             // A failed query yields an empty trend rather than an exception.
             try
             {
-                return _dal.AddedTrend(rep);
+                return await _dal.AddedTrendAsync(rep);
             }
             catch
             {
@@ -488,14 +489,14 @@ namespace Helium.Business
         }
 
     
-        public List<TextItem> GetTopFiletypes(RepositoryBase rep)
+        public async Task<List<TextItem>> GetTopFiletypes(RepositoryBase rep)
         {
             // TotalTracks is called outside the try, so any exception it throws reaches the caller
             // instead of being logged.
-            int totalPlays = _dal.TotalTracks(rep);
+            int totalPlays = await _dal.TotalTracksAsync();
             try
             {
-                var items = _dal.GetTopFiletypes(rep);
+                var items = await _dal.GetTopFiletypesAsync(rep);
                 if (items.Count == 0)
                     return items;
 
@@ -520,7 +521,7 @@ namespace Helium.Business
             }
         }
 
-        public List<TextItem> GetTopLabels(RepositoryBase rep)
+        public async Task<List<TextItem>> GetTopLabels(RepositoryBase rep)
         {
             int emptyValue = -1;
             // Finds the id of the label whose name is empty. It stays -1 when no such label is
@@ -532,8 +533,8 @@ namespace Helium.Business
                 emptyValue = ret.Value.LabelId;
             }
 
-            int totalPlays = _dal.TotalTracks(rep);
-            var items = _dal.GetTopLabels(rep, emptyValue);
+            int totalPlays = await _dal.TotalTracksAsync();
+            var items = await _dal.GetTopLabelsAsync(rep, emptyValue);
             if (items.Count == 0)
                 return new List<TextItem>();
 
@@ -559,10 +560,10 @@ namespace Helium.Business
             return returnList;
         }
 
-        public List<TextItem> GetTopReleaseTypes(RepositoryBase rep)
+        public async Task<List<TextItem>> GetTopReleaseTypes(RepositoryBase rep)
         {
-            int totalPlays = _dal.TotalTracks(rep);
-            var items = _dal.GetTopReleaseTypes(rep);
+            int totalPlays = await _dal.TotalTracksAsync();
+            var items = await _dal.GetTopReleaseTypesAsync(rep);
             if (items.Count == 0)
                 return items;
 
@@ -588,14 +589,14 @@ namespace Helium.Business
             return items;
         }
         
-        public List<TextItem> GetGetReleasesByReleaseYear(RepositoryBase rep)
+        public async Task<List<TextItem>> GetGetReleasesByReleaseYear(RepositoryBase rep)
         {
-            return _dal.GetGetReleasesByReleaseYear(rep);
+            return await _dal.GetGetReleasesByReleaseYearAsync(rep);
         }
 
-        public List<TextItem> GetGetReleasesByRecordingYear(RepositoryBase rep)
+        public async Task<List<TextItem>> GetGetReleasesByRecordingYear(RepositoryBase rep)
         {
-            return _dal.GetGetReleasesByRecordingYear(rep);
+            return await _dal.GetGetReleasesByRecordingYearAsync(rep);
         }
         #endregion Methods 
 

@@ -22,6 +22,7 @@ namespace Helium.Abstractions.Types
     MySQL,
     SQLite = 3,
     PostgreSQL = 4,
+    Firebird = 5,
     /// <summary>
     /// Undefined sits at 255, apart from the real kinds, so adding a database kind after MySQL
     /// never collides with it.

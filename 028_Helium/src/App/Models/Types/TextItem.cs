@@ -11,5 +11,13 @@ namespace Helium.App.Models.Types
         public int Value { get; set; }
         public int Tag { get; set; }
         public DateTime TimePoint { get; set; }
+
+        /// <summary>
+        /// For the statistics tops: the count again, its share of the total in percent, and the name shown where
+        /// Name holds a code (release types).
+        /// </summary>
+        public int TotalPlays { get; set; }
+        public double PercentOfTotal { get; set; }
+        public string DisplayName { get; set; }
     }
 }

@@ -7,5 +7,10 @@ namespace Helium.App.Models.Types
     {
         public string Genre { get; set; }
         public int Count { get; set; }
+
+        /// <summary>
+        /// Bar width relative to the largest count of the list (0.04 to 1).
+        /// </summary>
+        public double Percent { get; set; }
     }
 }
