@@ -119,6 +119,11 @@ namespace Helium.App.Models.Types
         /// playlist or queue can index without touching the cached track.
         /// </summary>
         public HeliumTrack Clone() => (HeliumTrack)MemberwiseClone();
+
+        /// <summary>
+        /// Tells apart entries of one track in a list (a track queued twice gets two ids).
+        /// </summary>
+        public System.Guid UniqueId { get; set; } = System.Guid.NewGuid();
         public DateTime AddedDate { get; set; }
         public DateTime LastModified { get; set; }
         public DateTime? LastPlayed { get; set; }
