@@ -24,7 +24,7 @@ namespace Helium.App.Models.Classes
     /// Keeps pending tag writes in order. Rating and play count jobs are merged per file, and cache
     /// jobs hold whole prepared tag sets that are written once the file is not playing.
     /// </summary>
-    public class BasePendingJobQueue : IPendingJobQueue  
+    public partial class BasePendingJobQueue : IPendingJobQueue  
     {
         #region Fields
 
@@ -270,6 +270,9 @@ namespace Helium.App.Models.Classes
             if(jobItem.PendingJobType == PendingJobTypes.UpdatePlaycounter)
             {
                 retVal.SetPlayCounter(jobItem.NewValue);
+            } else if (IsAnalysisJob(jobItem.PendingJobType))
+            {
+                SetAnalysisValue(retVal, jobItem);
             } else if (jobItem.PendingJobType == PendingJobTypes.UpdateRating)
             {
                 if (jobItem.Track.ParentDetailId > 0)

@@ -12,6 +12,12 @@ namespace Helium.App.Models.Classes
         public HeliumTrack Track { get; set; }
         public PendingJobTypes PendingJobType { get; set; }
         public int NewValue { get; set; }
+        /// <summary>
+        /// The analysed tempo or temperature, the key, and the play counter an analysis job writes.
+        /// </summary>
+        public float NewFloatValue { get; set; }
+        public string NewStringValue { get; set; }
+        public int PlayCounter { get; set; }
         public string Filename { get; set; }
         public string Cache { get; set; }
         public string CacheId3V1 { get; set; }

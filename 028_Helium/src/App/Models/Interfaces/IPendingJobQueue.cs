@@ -21,6 +21,14 @@ namespace Helium.App.Models.Interfaces
 		/// </summary>
 		void EnqueueJobItem(PendingJobTypes jobType, HeliumTrack track, int newValue, string filename, string cache, string cacheId3V1);
 		/// <summary>
+		/// Adds a job carrying an analysed value (tempo, temperature) and the play counter to write with it (0: none).
+		/// </summary>
+		void EnqueueJobItem(PendingJobTypes jobType, HeliumTrack track, float newValue, string filename, string cache, string cacheId3V1, int playCounter);
+		/// <summary>
+		/// Adds a job carrying a text value (the key).
+		/// </summary>
+		void EnqueueJobItemString(PendingJobTypes jobType, HeliumTrack track, string newValue, string filename, string cache, string cacheId3V1);
+		/// <summary>
 		/// Dequeue returns the removed item, while DequeueJobItem discards it.
 		/// </summary>
 		PendingJobItem Dequeue();

@@ -13,5 +13,11 @@ namespace Helium.App.Models.Interfaces
 		UpdateRating = 1,
 		UpdateTagsFromCache = 2,
 		UpdatePlaycounter = 3,
+		/// <summary>
+		/// Audio analysis results written to the file's tags: tempo (with the play counter), temperature, key.
+		/// </summary>
+		BpmUpdateInTags = 4,
+		TemperatureUpdateInDatabase = 5,
+		KeyUpdateInDatabase = 6,
 	}
 }
