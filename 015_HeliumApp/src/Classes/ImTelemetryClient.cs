@@ -1,7 +1,7 @@
 using Helium.App.Infrastructure.Telemetry;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.ErrorReporting;
-using ImLicenseManager.Interfaces;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

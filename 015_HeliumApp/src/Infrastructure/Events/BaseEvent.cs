@@ -1,6 +1,6 @@
 using System;
 using Helium.App.Helpers;
-using ImLicenseManager.Interfaces;
+using Helium.Abstractions.Interfaces;
 using Microsoft.Win32;
 
 namespace Helium.App.Infrastructure.Events;

@@ -11,6 +11,7 @@ using Helium.App.Models.Interfaces;
 using Helium.Business.Interfaces;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 using WeltaVan;
 
 namespace Helium.App.Infrastructure.Startup

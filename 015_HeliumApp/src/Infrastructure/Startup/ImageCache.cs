@@ -4,6 +4,7 @@ using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Helpers;
 using Helium.App.Models;
 using Helium.Dal.Core.Abstractions.Interfaces;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 using Helium.Dal.Core.Abstractions.Extensions;
 
 namespace Helium.App.Infrastructure.Startup

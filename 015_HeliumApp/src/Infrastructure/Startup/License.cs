@@ -3,7 +3,6 @@ using System.Windows;
 using Helium.Abstractions.Interfaces;
 using Helium.App.Helpers;
 using ImLicenseManager;
-using ImLicenseManager.Interfaces;
 
 namespace Helium.App.Infrastructure.Startup
 {

@@ -11,8 +11,8 @@ using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Exceptions;
 using Helium.App.Infrastructure.Telemetry;
 using Helium.Dal.Core.Abstractions.Interfaces;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 using Helium.ErrorReporting;
-using ImLicenseManager.Interfaces;
 
 namespace Helium.App.Infrastructure.Startup;
 

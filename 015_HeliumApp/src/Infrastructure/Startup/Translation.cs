@@ -4,15 +4,11 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Markup;
 using Helium.Abstractions.Interfaces;
-using Helium.App.Common.Interfaces;
-using Helium.App.Configuration;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Exceptions;
 using Helium.App.Infrastructure.Translation;
 using Helium.App.Models;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using Helium.App.Features.TagEditor.QuickTagsEditor;
-using Helium.App.Features.TagEditor.TagEditor;
 using Helium.SharedResources;
 
 namespace Helium.App.Infrastructure.Startup;

@@ -9,6 +9,7 @@ using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 using WeltaVan;
 
 namespace Helium.App.Infrastructure.Startup;

@@ -6,8 +6,9 @@ using Helium.App.Helpers;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.Dal.Core.Abstractions.Interfaces;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 using Helium.ErrorReporting;
-using ImLicenseManager.Interfaces;
+using Helium.Abstractions.Interfaces;
 
 namespace Helium.App.Infrastructure.Telemetry
 {

@@ -3,7 +3,8 @@ using Helium.App.Helpers;
 using Helium.App.Models;
 using Helium.Downloading.Discogs;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using ImLicenseManager.Interfaces;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
+using Helium.Abstractions.Interfaces;
 
 namespace Helium.App.Infrastructure.Telemetry;
 

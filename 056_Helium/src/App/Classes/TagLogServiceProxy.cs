@@ -11,13 +11,21 @@ public class TagLogServiceProxy : IImTagLogger
     /// that moment.
     /// </summary>
     private static Helium.Abstractions.Interfaces.IImLog Logger => ServiceLocator.Instance.Log;
-    public void Debug(string message) => Logger.Debug(message);
-    public void Info(string message) => Logger.Info(message);
-    public void Trace(string message) => Logger.Trace(message);
-    public void Warning(string message) => Logger.Warning(message);
-    public void Error(string message) => Logger.Error(message);
+    private string _className;
+    public void Debug(string message) => Logger.Debug(WithClassName(message));
+    public void Info(string message) => Logger.Info(WithClassName(message));
+    public void Trace(string message) => Logger.Trace(WithClassName(message));
+    public void Warning(string message) => Logger.Warning(WithClassName(message));
+    public void Error(string message) => Logger.Error(WithClassName(message));
     /// <summary>
     /// The exception form passes false as a third argument to the application log's Error.
     /// </summary>
-    public void Error(string message, Exception exception) => Logger.Error(message, exception, false);
+    public void Error(string message, Exception exception) => Logger.Error(WithClassName(message), exception, false);
+
+    /// <summary>
+    /// Names the class the tag library logs for; later messages start with it.
+    /// </summary>
+    public void SetClassName(string className) => _className = className;
+
+    private string WithClassName(string message) => string.IsNullOrEmpty(_className) ? message : $"{_className}: {message}";
 }

@@ -11,7 +11,7 @@ using WindowState = Helium.App.Models.Types.WindowState;
 
 namespace Helium.App.Helpers;
 
-public static class GeneralAppHelpers
+public static partial class GeneralAppHelpers
 {
     /// <summary>
     /// Runs the action synchronously and blocks a background caller until it is done. When there is
@@ -84,7 +84,7 @@ public static class GeneralAppHelpers
             }
             else
             {
-                window.WindowStartupLocation = WindowStartupLocation.CenterParent;
+                window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             }
 
             if (windowState.CurrentState == WindowState.Maximized)
@@ -92,7 +92,7 @@ public static class GeneralAppHelpers
         }
         else
         {
-            window.WindowStartupLocation = WindowStartupLocation.CenterParent;
+            window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
         }
     }
 
@@ -211,5 +211,115 @@ public static class GeneralAppHelpers
         {
             return Helium.App.Helpers.AudioFileFactory.GetInstance(fastDecoding);
         }
+    }
+
+    /// <summary>
+    /// The view shown in the main window's content area; the same value as GlobalViewStates.ActiveViewType, which
+    /// the error reports read.
+    /// </summary>
+    public static ViewTypes ActiveViewType
+    {
+        get => GlobalViewStates.ActiveViewType;
+        set => GlobalViewStates.ActiveViewType = value;
+    }
+
+    /// <summary>
+    /// The grid column last worked on, attached to error reports.
+    /// </summary>
+    public static string ActiveColumn { get; set; }
+
+    /// <summary>
+    /// The UI thread's dispatcher.
+    /// </summary>
+    public static Dispatcher CurrentDispatcher => Application.Current.Dispatcher;
+
+    /// <summary>
+    /// The product number the licence is checked for.
+    /// </summary>
+    public static int ActiveProgramVersion => ImLicenseManager.LicenseEngine.PRODUCT_HELIUM_15;
+
+    /// <summary>
+    /// Set by the start-up's licence step (License.Init); premium-only paths read it.
+    /// </summary>
+    public static bool IsPremiumVersion { get; set; }
+
+    /// <summary>
+    /// Deletes the log files of earlier runs from the logs folder; the file this run writes to is kept.
+    /// </summary>
+    public static void ClearLogs()
+    {
+        string logsFolder = Path.Combine(Helium.App.Models.Helpers.TalrofenHelpers.AppRootFolder, "logs");
+        if (!Directory.Exists(logsFolder))
+        {
+            return;
+        }
+
+        string activeLog = Path.Combine(logsFolder, HeliumGlobal.Instance.LogFilename ?? string.Empty);
+        foreach (string file in Directory.GetFiles(logsFolder))
+        {
+            if (string.Equals(file, activeLog, StringComparison.OrdinalIgnoreCase))
+            {
+                continue;
+            }
+
+            try
+            {
+                File.Delete(file);
+            }
+            catch (IOException)
+            {
+                // In use by another process: left for the next start.
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+        }
+    }
+
+    /// <summary>
+    /// The Helium Streamer's library settings (its config.json), when the Streamer is installed on this machine.
+    /// StreamerDbExists tells whether that library can be used: its SQLite file exists, or it is a server database.
+    /// </summary>
+    public static (bool StreamerDbExists, Helium.Dal.Core.Abstractions.Interfaces.IConnectionData StreamerConnectionData) GetStreamerConnectionData()
+    {
+        string configFile = Path.Combine(Helium.Api.Utils.Helpers.FileSystemHelper.GetAppDataFolder(), "config.json");
+        if (!File.Exists(configFile))
+        {
+            return (false, null);
+        }
+
+        var configuration = new Helium.Api.Configuration.StreamerConfiguration(configFile);
+        bool exists = configuration.DatabaseType != Helium.Abstractions.Types.DatabaseTypes.SQLite || File.Exists(configuration.Filename);
+        return (exists, configuration);
+    }
+
+    /// <summary>
+    /// The first element below parent in the visual tree that is a T named childName (any T when childName is
+    /// empty); null when there is none.
+    /// </summary>
+    public static T FindChild<T>(DependencyObject parent, string childName) where T : DependencyObject
+    {
+        if (parent == null)
+        {
+            return null;
+        }
+
+        int count = System.Windows.Media.VisualTreeHelper.GetChildrenCount(parent);
+        for (int i = 0; i < count; i++)
+        {
+            DependencyObject child = System.Windows.Media.VisualTreeHelper.GetChild(parent, i);
+            if (child is T typed && (string.IsNullOrEmpty(childName) || (child is FrameworkElement element && element.Name == childName)))
+            {
+                return typed;
+            }
+
+            T found = FindChild<T>(child, childName);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+
+        return null;
     }
 }

@@ -28,6 +28,11 @@ namespace Helium.App.Infrastructure.Bootstrapper
             return _container.Resolve<T>();
         }
 
+        public object Resolve(Type type)
+        {
+            return _container.Resolve(type);
+        }
+
         /// <summary>
         /// Each property resolves again on every access, so whether callers share one object
         /// depends on how the type is registered.

@@ -1,0 +1,87 @@
+namespace Helium.App.Infrastructure.Bootstrapper
+{
+    using System;
+    using Autofac;
+    using Helium.Abstractions.Interfaces;
+    using Helium.Abstractions.Interfaces.Helpers;
+    using Helium.App.Classes;
+    using Helium.App.Helpers;
+    using Helium.App.Helpers.View;
+    using Helium.App.Infrastructure.ExceptionReporting;
+    using Helium.App.Infrastructure.Startup;
+    using Helium.App.Infrastructure.Telemetry;
+    using Helium.App.Models;
+    using Helium.App.Models.Helpers;
+    using Helium.App.Dal.Helpers;
+    using Helium.App.Models.Types;
+    using Helium.App.ViewModels;
+    using Helium.Dal.Core.Helpers;
+    using Helium.ErrorReporting;
+    using Helium.ErrorReporting.Autofac;
+    using ZalreLia.Helpers;
+
+    /// <summary>
+    /// Wires up the Autofac container for the desktop program (Helium.App), as the Splitter's AppBootstrapper does
+    /// for the Splitter, and maps each view model to its window.
+    /// </summary>
+    public static class AppBootstrapper
+    {
+        public static void ConfigureApplication()
+        {
+            // Logging and exception reporting are registered first, so that a crashing service can be logged.
+            var builder = new ContainerBuilder();
+
+            var exceptionReportingOptions = ExceptionReportingConfig.BuildExceptionReportingOptions(
+                ExceptionReportingConfig.BuildConfiguration());
+            if (exceptionReportingOptions is not null)
+            {
+                builder.RegisterModule(new ExceptionReportingModule(exceptionReportingOptions));
+            }
+            else
+            {
+                builder.RegisterInstance(new NullExceptionReportingService()).As<IExceptionReportingService>().SingleInstance();
+            }
+
+            builder.RegisterType<LogService>().As<IImLog>().SingleInstance();
+            builder.RegisterType<ApplicationInsightsClient>().As<IApplicationInsightsClient>().SingleInstance();
+            builder.RegisterType<ImTelemetryClient>().As<IImTelemetryClient>().SingleInstance();
+
+            // Settings and licence. The licence manager is the maker's library; its stand-in refuses every licence.
+            builder.Register(_ => HeliumGlobal.Instance).AsImplementedInterfaces();
+            builder.Register(_ => new ImLicenseManager.ImLicenseManager(GeneralAppHelpers.ActiveProgramVersion)).As<IImLicenseManager>().SingleInstance();
+
+            // The library database: one connection data for the whole program, read from the settings file.
+            builder.Register(_ => ConnectionDataManager.Instance.ConnectionData)
+                .As<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>();
+            builder.RegisterType<ImageResizer>().As<IImageResizer>().SingleInstance();
+            builder.RegisterType<PictureCache>().As<IPictureCache>().SingleInstance();
+            builder.RegisterType<SupportedFileExtensions>().As<ZalreLia.Abstractions.Interfaces.ISupportedFileExtensions>().SingleInstance();
+            builder.RegisterType<VorbisFrameManager>().As<IVorbisFrameManager>().SingleInstance();
+
+            // Start-up: AppStartup and its steps (each step is created when AppStartup reaches it).
+            builder.RegisterType<AppStartup>();
+            builder.RegisterType<SingleInstanceApp>().As<ISingleInstanceApp>().SingleInstance();
+            builder.RegisterType<GlobalState>().As<IGlobalState>().SingleInstance();
+            builder.RegisterType<AssemblyResolver>().As<IAssemblyResolver>();
+            builder.RegisterType<RequiredFiles>().As<IRequiredFiles>();
+            builder.RegisterType<License>().As<ILicense>();
+            builder.RegisterType<EnsureEnsureDatabase>().As<IEnsureDatabase>();
+            builder.RegisterType<ValidateDatabase>().As<IValidateDatabase>();
+            builder.RegisterType<ImageCache>().As<IImageCache>();
+            builder.RegisterType<Translation>().As<ITranslation>();
+            builder.RegisterType<BetaExpiration>().As<IBetaExpiration>();
+            builder.RegisterType<FileArguments>().As<IFileArguments>();
+
+            // Views: the factory creates each window for its view model.
+            var viewFactory = new ViewFactory();
+            builder.RegisterInstance(viewFactory).As<IViewFactory>();
+            builder.RegisterType<MainVm>().SingleInstance();
+            builder.RegisterType<MainWindow>();
+
+            var container = builder.Build();
+            ServiceLocator.SetContainer(container);
+
+            viewFactory.Register<MainVm, MainWindow>();
+        }
+    }
+}
