@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using Velnovo.App.Helpers;
-using Velnovo.App.Models.Templates;
-using Velnovo.App.Models.Types;
+using Helium.App.Helpers;
+using Helium.App.Models.Templates;
+using Helium.App.Models.Types;
 
-namespace Velnovo.App.Features.Options.Views;
+namespace Helium.App.Features.Options.Views;
 
 /// <summary>
 /// Fixed choice lists for the view options. All labels are fetched once, when the static fields are
