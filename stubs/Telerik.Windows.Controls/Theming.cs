@@ -10,10 +10,6 @@ namespace Telerik.Windows.Controls
     {
     }
 
-    public class VisualStudio2013Theme : Theme
-    {
-    }
-
     /// <summary>The theme attached to an element (StyleManager.Theme) and the application's theme.</summary>
     public static class StyleManager
     {
@@ -126,7 +122,7 @@ namespace Telerik.Windows.Controls
     {
         public static readonly DependencyProperty TextPathProperty = DependencyProperty.RegisterAttached(
             "TextPath", typeof(string), typeof(TextSearch),
-            new PropertyMetadata(null, (d, e) => System.Windows.Controls.TextSearch.SetTextPath((FrameworkElement)d, (string)e.NewValue)));
+            new PropertyMetadata(null, (d, e) => System.Windows.Controls.TextSearch.SetTextPath(d, (string)e.NewValue)));
 
         public static string GetTextPath(DependencyObject element)
         {
