@@ -3,6 +3,7 @@ namespace Helium.Dal
     using System.Data.Common;
     using Helium.Abstractions.Types;
     using Helium.Models;
+    using Helium.App.Models;
 
     public static class DbHelpers
     {
@@ -13,9 +14,9 @@ namespace Helium.Dal
             return "'" + s.Replace("'", "''") + "'";
         }
 
-        public static string FixBackslashForMySql(string data, bool isLikeQuery = false)
+        public static string FixBackslashForMySql(this string data, bool isLikeQuery = false)
         {
-            if (HeliumGlobal.Instance.DatabaseType == DatabaseTypes.Mysql)
+            if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySQL)
             {
                 string retVal = string.Empty;
                 if (!isLikeQuery)
@@ -154,7 +155,7 @@ namespace Helium.Dal
             }
         }
 
-        public static int SaveGetDbInt(DbDataReader reader, int i, int defaultValue = -1)
+        public static int SaveGetDbInt(this DbDataReader reader, int i, int defaultValue = -1)
         {
             try
             {

@@ -1,25 +1,27 @@
+using Helium.App.Models;
 using Helium.Abstractions.Interfaces;
+using ZalreLia.Abstractions.Types;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Models;
 using Helium.Abstractions.Types;
-using Helium.Api.Dal;
 using Helium.App.Dal.Helpers;
 using Helium.App.Helpers;
 using Helium.App.Models.Types;
 using Helium.Dal.Core;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Models;
-using Helium.Models.Helpers;
-using MySql.Data.MySqlClient;
+using Helium.App.Models.Helpers;
+using MySqlConnector;
 using Newtonsoft.Json;
 using NeonScripting.Models;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.Sql;
-using System.Data.SqlClient;
+using Microsoft.Data.Sql;
+using Microsoft.Data.SqlClient;
 using System.Data.SqlServerCe;
 using System.Globalization;
 using System.IO;
@@ -28,6 +30,8 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using IMT = ZalreLia.Abstractions.Models;
+using ConnectionData = Helium.App.Models.Types.ConnectionData;
+using UserPermissions = Helium.Abstractions.Models.UserPermissions;
 
 namespace Helium.Dal.Repositories
 {
@@ -116,13 +120,13 @@ namespace Helium.Dal.Repositories
                 // command class on the shared connection.
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.Compact:
+                    case DatabaseTypes.SQLServerCompact:
                         cmd = new SqlCeCommand(sql, (SqlCeConnection)Connection.DatabaseConnection);
                         break;
-                    case DatabaseTypes.SqlServer:
+                    case DatabaseTypes.SQLServer:
                         cmd = new SqlCommand(sql, (SqlConnection)Connection.DatabaseConnection) { CommandTimeout = 9999};
                         break;
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         cmd = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                         break;
                 }
@@ -133,17 +137,17 @@ namespace Helium.Dal.Repositories
 
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.Compact:
+                    case DatabaseTypes.SQLServerCompact:
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@userId", HeliumGlobal.Instance.ActiveUserId);
                         break;
-                    case DatabaseTypes.SqlServer:
+                    case DatabaseTypes.SQLServer:
                         ((SqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@userId", HeliumGlobal.Instance.ActiveUserId);
                         break;
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@userId", HeliumGlobal.Instance.ActiveUserId);
@@ -178,13 +182,13 @@ namespace Helium.Dal.Repositories
 
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.Compact:
+                    case DatabaseTypes.SQLServerCompact:
                         cmd = new SqlCeCommand(sql, (SqlCeConnection)Connection.DatabaseConnection);
                         break;
-                    case DatabaseTypes.SqlServer:
+                    case DatabaseTypes.SQLServer:
                         cmd = new SqlCommand(sql, (SqlConnection)Connection.DatabaseConnection) { CommandTimeout = 9999};
                         break;
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         cmd = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                         break;
                 }
@@ -193,17 +197,17 @@ namespace Helium.Dal.Repositories
 
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.Compact:
+                    case DatabaseTypes.SQLServerCompact:
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@playCounter", playCounter);
                         break;
-                    case DatabaseTypes.SqlServer:
+                    case DatabaseTypes.SQLServer:
                         ((SqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@playCounter", playCounter);
                         break;
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playCounter", playCounter);
@@ -384,15 +388,15 @@ namespace Helium.Dal.Repositories
             string sql = String.Empty;
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.Compact:
+                case DatabaseTypes.SQLServerCompact:
                     // On Compact, + is used to join the strings. If Path or Filename is NULL, the
                     // whole value comes back NULL.
                     sql = "select tblDetail.Path + '\\' + tblDetail.Filename FROM tblDetail";
                     break;
-                case DatabaseTypes.SqlServer:
+                case DatabaseTypes.SQLServer:
                     sql = "select CONCAT(tblDetail.Path, '\\', tblDetail.Filename) FROM tblDetail";
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     sql = "select CONCAT(tblDetail.Path, '\\\\', tblDetail.Filename) FROM tblDetail";
                     break;
             }
@@ -462,7 +466,7 @@ namespace Helium.Dal.Repositories
                     // MySQL returns COUNT as a long, while the other engines return an int. The
                     // object has to be unboxed to its exact type before narrowing, or the cast
                     // throws.
-                    if (Connection.DatabaseType == DatabaseTypes.MySql)
+                    if (Connection.DatabaseType == DatabaseTypes.MySQL)
                     {
                         sbh.Tracks = (int)((long)tracks);
                         sbh.Albums = (int)((long)albums);
@@ -614,7 +618,7 @@ namespace Helium.Dal.Repositories
 
             bool connected = false;
 
-            if (cd.DatabaseType == DatabaseTypes.SqlServer)
+            if (cd.DatabaseType == DatabaseTypes.SQLServer)
             {
                 try
                 {
@@ -626,7 +630,7 @@ namespace Helium.Dal.Repositories
                     connected = false;
                 }
             }
-            else if (cd.DatabaseType == DatabaseTypes.MySql)
+            else if (cd.DatabaseType == DatabaseTypes.MySQL)
             {
                 try
                 {
@@ -653,7 +657,7 @@ namespace Helium.Dal.Repositories
 
             bool connected = false;
 
-            if (cd.DatabaseType == DatabaseTypes.SqlServer)
+            if (cd.DatabaseType == DatabaseTypes.SQLServer)
             {
                 try
                 {
@@ -677,7 +681,7 @@ namespace Helium.Dal.Repositories
                 }
             }
 
-            if (cd.DatabaseType == DatabaseTypes.MySql)
+            if (cd.DatabaseType == DatabaseTypes.MySQL)
             {
                 try
                 {
@@ -796,7 +800,7 @@ namespace Helium.Dal.Repositories
 
             bool connected = false;
 
-            if (cd.DatabaseType == DatabaseTypes.Compact)
+            if (cd.DatabaseType == DatabaseTypes.SQLServerCompact)
             {
                 try
                 {
@@ -810,7 +814,7 @@ namespace Helium.Dal.Repositories
                 }
             }
 
-            else if (cd.DatabaseType == DatabaseTypes.SqlServer)
+            else if (cd.DatabaseType == DatabaseTypes.SQLServer)
             {
                 try
                 {
@@ -824,7 +828,7 @@ namespace Helium.Dal.Repositories
                 }
             }
 
-            else if (cd.DatabaseType == DatabaseTypes.MySql)
+            else if (cd.DatabaseType == DatabaseTypes.MySQL)
             {
                 try
                 {
@@ -1072,21 +1076,21 @@ namespace Helium.Dal.Repositories
             string sql = String.Empty;
 
             // Add a picturesettings column to tblAlbums and tblArtists
-            if (repo.Connection.DatabaseType == DatabaseTypes.Compact)
+            if (repo.Connection.DatabaseType == DatabaseTypes.SQLServerCompact)
                 sql = "ALTER TABLE tblAlbums ADD COLUMN picturesettings NTEXT NULL";
-            else if (repo.Connection.DatabaseType == DatabaseTypes.SqlServer)
+            else if (repo.Connection.DatabaseType == DatabaseTypes.SQLServer)
                 sql = "ALTER TABLE tblAlbums ADD picturesettings NTEXT NULL";
-            else if (repo.Connection.DatabaseType == DatabaseTypes.MySql)
+            else if (repo.Connection.DatabaseType == DatabaseTypes.MySQL)
                 sql = "ALTER TABLE tblAlbums ADD picturesettings TEXT NULL";
             // If the database type matched none of the three branches, sql would still be empty
             // when it reaches this call.
             repo.ExecuteNonQuery(sql);
 
-            if (repo.Connection.DatabaseType == DatabaseTypes.Compact)
+            if (repo.Connection.DatabaseType == DatabaseTypes.SQLServerCompact)
                 sql = "ALTER TABLE tblArtists ADD COLUMN picturesettings NTEXT NULL";
-            else if (repo.Connection.DatabaseType == DatabaseTypes.SqlServer)
+            else if (repo.Connection.DatabaseType == DatabaseTypes.SQLServer)
                 sql = "ALTER TABLE tblArtists ADD picturesettings NTEXT NULL";
-            else if (repo.Connection.DatabaseType == DatabaseTypes.MySql)
+            else if (repo.Connection.DatabaseType == DatabaseTypes.MySQL)
                 sql = "ALTER TABLE tblArtists ADD picturesettings TEXT NULL";
             repo.ExecuteNonQuery(sql);
 
@@ -1198,45 +1202,45 @@ namespace Helium.Dal.Repositories
                 repo = new RepositoryBase(conn, HeliumGlobal.Instance);
             }
 
-            string sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.flac'", (int)ItemTypes.Flac);
+            string sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.flac'", (int)AudioFileTypes.FLAC);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.ogg'", (int)ItemTypes.Ogg);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.ogg'", (int)AudioFileTypes.OGG);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wma'", (int)ItemTypes.Wma);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wma'", (int)AudioFileTypes.WMA);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4a'", (int)ItemTypes.Aac);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4a'", (int)AudioFileTypes.M4A);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4b'", (int)ItemTypes.Aac);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4b'", (int)AudioFileTypes.M4A);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4p'", (int)ItemTypes.Aac);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.m4p'", (int)AudioFileTypes.M4A);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wav'", (int)ItemTypes.Riff);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wav'", (int)AudioFileTypes.WAVE);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wave'", (int)ItemTypes.Riff);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wave'", (int)AudioFileTypes.WAVE);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wv'", (int)ItemTypes.WavPack);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.wv'", (int)AudioFileTypes.WavePack);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.aac'", (int)ItemTypes.Adts);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.aac'", (int)AudioFileTypes.AAC);
             repo.ExecuteNonQuery(sql);
 
             // In LIKE the plus sign is a literal character, so this matches names ending in
             // ".mp+".
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.mp+'", (int)ItemTypes.Mpc);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.mp+'", (int)AudioFileTypes.MPEGPlus);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.ape'", (int)ItemTypes.Ape);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.ape'", (int)AudioFileTypes.Monkey);
             repo.ExecuteNonQuery(sql);
 
-            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.mp3'", (int)ItemTypes.MP3);
+            sql = string.Format("UPDATE tblDetail SET ItemType={0} WHERE filename LIKE '%.mp3'", (int)AudioFileTypes.MPEG);
             repo.ExecuteNonQuery(sql);
             
             // Change database version
@@ -1428,7 +1432,7 @@ namespace Helium.Dal.Repositories
             string sql = string.Empty;
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.Compact:
+                case DatabaseTypes.SQLServerCompact:
                     sql = string.Format($"SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = '{tableName}'");
                     try
                     {
@@ -1443,7 +1447,7 @@ namespace Helium.Dal.Repositories
                         errorMessage = $"Table {tableName} does not exist";
                         return false;
                     }
-                case DatabaseTypes.SqlServer:
+                case DatabaseTypes.SQLServer:
                     sql = $"SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = '{tableName}' AND TABLE_CATALOG = '{Connection.DatabaseConnection.Database}'";
                     try
                     {
@@ -1458,7 +1462,7 @@ namespace Helium.Dal.Repositories
                         errorMessage = $"Table {tableName} does not exist";
                         return false;
                     }
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     try
                     {
                         sql = "show tables";
@@ -1752,7 +1756,7 @@ namespace Helium.Dal.Repositories
 
             // MySQL LIKE patterns treat the backslash as an escape character, so the pattern is
             // fixed up. The replacement itself uses the raw source and dest.
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
             {
                 rootSource = DbHelpers.FixBackslashForMySql(source, false);
                 rootDest = DbHelpers.FixBackslashForMySql(dest, false);
@@ -2338,14 +2342,14 @@ namespace Helium.Dal.Repositories
             DbCommand cmd = null;
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.Compact:
+                case DatabaseTypes.SQLServerCompact:
                     cmd = new SqlCeCommand(sql, (SqlCeConnection)Connection.DatabaseConnection);
                     break;
-                case DatabaseTypes.SqlServer:
+                case DatabaseTypes.SQLServer:
                     cmd = new SqlCommand(sql, (SqlConnection)Connection.DatabaseConnection);
                     cmd.CommandTimeout = 9999;
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     cmd = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                     break;
             }
@@ -2358,17 +2362,17 @@ namespace Helium.Dal.Repositories
 
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.Compact:
+                    case DatabaseTypes.SQLServerCompact:
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@detailId", holder.DetailId);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@playedDate", holder.PlayedDate);
                         ((SqlCeCommand)cmd).Parameters.AddWithValue("@userId", holder.UserId);
                         break;
-                    case DatabaseTypes.SqlServer:
+                    case DatabaseTypes.SQLServer:
                         ((SqlCommand)cmd).Parameters.AddWithValue("@detailId", holder.DetailId);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@playedDate", holder.PlayedDate);
                         ((SqlCommand)cmd).Parameters.AddWithValue("@userId", holder.UserId);
                         break;
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@detailId", holder.DetailId);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playedDate", holder.PlayedDate);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@userId", holder.UserId);
@@ -2605,7 +2609,7 @@ namespace Helium.Dal.Repositories
         {
             string filter = "%" + path + "%";
 
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 filter = "%" + DbHelpers.FixBackslashForMySql(path, false) + "%";
 
             string sql = $"SELECT detail_id FROM tblDetail WHERE path LIKE {DbHelpers.QuotedArg(filter)}";

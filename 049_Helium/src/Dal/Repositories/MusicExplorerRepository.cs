@@ -2,7 +2,7 @@ using FromGenerator;
 using Helium.App.Dal.Helpers;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Interfaces;
-using Helium.Models.SqlResult;
+using Helium.App.Models.SqlResult;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Text.RegularExpressions;
@@ -14,9 +14,8 @@ namespace Helium.Dal.Repositories
     using System.Linq;
 
     using Helium.Abstractions.Interfaces;
-    using Helium.Abstractions.Logging;
+    using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
     using Helium.Abstractions.Types;
-    using Helium.Dal.Extensions;
 
     public class MusicExplorerRepository : RepositoryBase, IMusicExplorerDal
     {
@@ -78,7 +77,7 @@ namespace Helium.Dal.Repositories
             }
             catch
             {
-                Log.Error("Error getting node data: " + sql, false);
+                Log.Error("Error getting node data: " + sql, null, false);
             }
 
             return resultList;
@@ -112,7 +111,7 @@ namespace Helium.Dal.Repositories
             }
             catch
             {
-                Log.Error("Error getting node track data: " + sql, false);
+                Log.Error("Error getting node track data: " + sql, null, false);
             }
 
             return result;
