@@ -12,7 +12,7 @@ using Helium.Business.Interfaces;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Infrastructure.Startup
 {

@@ -10,7 +10,7 @@ using Helium.App.Infrastructure.Bootstrapper;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Infrastructure.Startup;
 
@@ -66,7 +66,7 @@ public class ValidateDatabase : IValidateDatabase
                             "\n\nYou should create a new database and contact support for further assistance with your old database.");
         }
 
-        if (ConnectionDataManager.Instance.ConnectionData.DatabaseType == DatabaseTypes.SqlServer)
+        if (ConnectionDataManager.Instance.ConnectionData.DatabaseType == DatabaseTypes.SQLServer)
         {
             logger.Debug("Validate SQL Server version.");
             if (!_databaseBusiness.ValidateSqlServerDatabase())
