@@ -12,6 +12,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
     using Helium.App.Infrastructure.Telemetry;
     using Helium.App.Models;
     using Helium.App.Models.Helpers;
+    using Helium.App.Models.Interfaces;
     using Helium.App.Dal.Helpers;
     using Helium.App.Models.Types;
     using Helium.App.ViewModels;
@@ -53,6 +54,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // The library database: one connection data for the whole program, read from the settings file.
             builder.Register(_ => ConnectionDataManager.Instance.ConnectionData)
                 .As<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>();
+            builder.RegisterType<RecentDatabase>().As<IRecentDatabase>().SingleInstance();
             builder.RegisterType<ImageResizer>().As<IImageResizer>().SingleInstance();
             builder.RegisterType<PictureCache>().As<IPictureCache>().SingleInstance();
             builder.RegisterType<SupportedFileExtensions>().As<ZalreLia.Abstractions.Interfaces.ISupportedFileExtensions>().SingleInstance();
