@@ -46,5 +46,51 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public IWordReplacerCapitalizer WordReplacerCapitalizer => Resolve<IWordReplacerCapitalizer>();
 
         public IBassPlayer BassPlayer => Resolve<IBassPlayer>();
+
+        public Helium.App.Helpers.View.IViewFactory ViewFactory => Resolve<Helium.App.Helpers.View.IViewFactory>();
+
+        public IImTelemetryClient ImTelemetryClient => Resolve<IImTelemetryClient>();
+
+        public Helium.Dal.Core.Abstractions.Interfaces.IConnectionData ConnectionData => Resolve<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>();
+
+        public Helium.App.Models.Interfaces.IRecentDatabase RecentDatabase => Resolve<Helium.App.Models.Interfaces.IRecentDatabase>();
+
+        public Helium.App.Models.Interfaces.IPendingJobQueue PendingJobQueue => Resolve<Helium.App.Models.Interfaces.IPendingJobQueue>();
+
+        public IUserManager UserManager => Resolve<IUserManager>();
+
+        public IQueryEngine QueryEngine => Resolve<IQueryEngine>();
+
+        public IPasswordProvider PasswordProvider => Resolve<IPasswordProvider>();
+
+        public IServiceSettings ServiceSettings => Resolve<IServiceSettings>();
+
+        public Helium.Dal.Core.Abstractions.Interfaces.ICreateDatabaseHelper CreateDatabaseHelper => Resolve<Helium.Dal.Core.Abstractions.Interfaces.ICreateDatabaseHelper>();
+
+        public BrateRix.Abstractions.Interfaces.IPluginEngine PluginEngine => Resolve<BrateRix.Abstractions.Interfaces.IPluginEngine>();
+
+        public Helium.Abstractions.Interfaces.TagToFilename.ITagToString TagToString => Resolve<Helium.Abstractions.Interfaces.TagToFilename.ITagToString>();
+
+        public Helium.Abstractions.Interfaces.TagToFilename.ITagToFilename TagToFilename => Resolve<Helium.Abstractions.Interfaces.TagToFilename.ITagToFilename>();
+
+        public IWordReplacerCapitalizerSettings WordReplacerCapitalizerSettings => Resolve<IWordReplacerCapitalizerSettings>();
+
+        public NeonScripting.INeonRemoteCalls NeonRemoteCalls => Resolve<NeonScripting.INeonRemoteCalls>();
+
+        public NeonScripting.INeonScriptHost NeonScriptHost => Resolve<NeonScripting.INeonScriptHost>();
+
+        public Helium.App.Dal.Interfaces.ICollectionVolumeCache CollectionVolumeCache => Resolve<Helium.App.Dal.Interfaces.ICollectionVolumeCache>();
+
+        public Helium.App.Dal.Interfaces.IAlbumCollectionCache AlbumCollectionCache => Resolve<Helium.App.Dal.Interfaces.IAlbumCollectionCache>();
+
+        public Helium.App.Dal.Interfaces.IAlbumCollectionMapCache AlbumCollectionMapCache => Resolve<Helium.App.Dal.Interfaces.IAlbumCollectionMapCache>();
+
+        public Helium.Business.Interfaces.IGenreViewBusiness GenreViewBusiness => Resolve<Helium.Business.Interfaces.IGenreViewBusiness>();
+
+        public Helium.Business.Interfaces.IStatisticsBusiness StatisticsBusiness => Resolve<Helium.Business.Interfaces.IStatisticsBusiness>();
+
+        public Helium.Business.Interfaces.IAudioAnalysisBusiness AudioAnalysisBusiness => Resolve<Helium.Business.Interfaces.IAudioAnalysisBusiness>();
+
+        public Helium.Business.Interfaces.IPlayQueueBusiness PlayQueueBusiness => Resolve<Helium.Business.Interfaces.IPlayQueueBusiness>();
     }
 }
