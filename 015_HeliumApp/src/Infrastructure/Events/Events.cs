@@ -1,5 +1,3 @@
-using Helium.Business.Models.Lastfm;
-using Helium.Business.Radio;
 using Helium.App.Models.Types;
 using Helium.Abstractions.Types;
 

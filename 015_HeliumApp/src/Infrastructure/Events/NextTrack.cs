@@ -1,4 +1,3 @@
-using Helium.Business.Models;
 
 namespace Helium.App.Infrastructure.Events
 {

@@ -1,4 +1,3 @@
-using Helium.Business.Insights.Abstractions.Models;
 
 namespace Helium.App.Infrastructure.Events
 {
