@@ -5,6 +5,7 @@ using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
+using Helium.Models;
 
 namespace Helium.App.Infrastructure.Interfaces;
 

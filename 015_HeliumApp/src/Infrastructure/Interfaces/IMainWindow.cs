@@ -9,6 +9,7 @@ using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.ViewModels;
+using Helium.Models;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.Infrastructure.Interfaces;
