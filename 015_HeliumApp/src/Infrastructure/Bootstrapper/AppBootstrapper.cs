@@ -46,6 +46,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<LogService>().As<IImLog>().SingleInstance();
             builder.RegisterType<ApplicationInsightsClient>().As<IApplicationInsightsClient>().SingleInstance();
             builder.RegisterType<ImTelemetryClient>().As<IImTelemetryClient>().SingleInstance();
+            builder.RegisterType<EventAggregator>().As<IEventAggregator>().SingleInstance();
 
             // Settings and licence. The licence manager is the maker's library; its stand-in refuses every licence.
             builder.Register(_ => HeliumGlobal.Instance).AsImplementedInterfaces();

@@ -47,6 +47,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
         public IBassPlayer BassPlayer => Resolve<IBassPlayer>();
 
+        public Helium.App.Classes.IEventAggregator EventAggregator => Resolve<Helium.App.Classes.IEventAggregator>();
+
         public Helium.App.Helpers.View.IViewFactory ViewFactory => Resolve<Helium.App.Helpers.View.IViewFactory>();
 
         public IImTelemetryClient ImTelemetryClient => Resolve<IImTelemetryClient>();
