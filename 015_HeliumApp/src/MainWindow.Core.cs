@@ -5,7 +5,9 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using Helium.Abstractions.Interfaces;
 using Helium.App.Helpers.View;
+using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.ViewModels;
+using Helium.Core.Utils;
 using Telerik.Windows.Controls;
 
 namespace Helium.App
@@ -46,5 +48,9 @@ namespace Helium.App
 		}
 
 		public MainVm ViewModel { get; set; }
+
+		private static IConnectionProps ConnectionProps => ServiceLocator.Instance.Resolve<IConnectionProps>();
+
+		private static IFromGenerator FromGenerator => ServiceLocator.Instance.Resolve<IFromGenerator>();
 	}
 }

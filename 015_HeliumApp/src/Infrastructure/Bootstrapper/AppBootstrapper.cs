@@ -16,6 +16,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
     using Helium.App.Dal.Helpers;
     using Helium.App.Models.Types;
     using Helium.App.ViewModels;
+    using Helium.Core.Utils;
     using Helium.Dal.Core.Helpers;
     using Helium.ErrorReporting;
     using Helium.ErrorReporting.Autofac;
@@ -55,6 +56,10 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // The library database: one connection data for the whole program, read from the settings file.
             builder.Register(_ => ConnectionDataManager.Instance.ConnectionData)
                 .As<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>();
+            builder.RegisterType<Helium.Api.Dal.Core.ApiConnectionProps>().As<IConnectionProps>().SingleInstance();
+            builder.RegisterType<DatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers>();
+            builder.RegisterType<CreateDatabaseHelper>().As<Helium.Dal.Core.Abstractions.Interfaces.ICreateDatabaseHelper>();
+            builder.RegisterType<FromGenerator>().As<IFromGenerator>().SingleInstance();
             builder.RegisterType<RecentDatabase>().As<IRecentDatabase>().SingleInstance();
             builder.RegisterType<ImageResizer>().As<IImageResizer>().SingleInstance();
             builder.RegisterType<PictureCache>().As<IPictureCache>().SingleInstance();
