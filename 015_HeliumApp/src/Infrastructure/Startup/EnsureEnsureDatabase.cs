@@ -78,7 +78,7 @@ namespace Helium.App.Infrastructure.Startup
 					_connectionData.Port = streamerConnectionData.Port;
 					_connectionData.Password = streamerConnectionData.Password;
 					_connectionData.Username = streamerConnectionData.Username;
-					ConnectionDataManager.Instance.ConnectionData = _connectionData;
+					ConnectionDataManager.Instance.ConnectionData = (Helium.Models.ConnectionData)_connectionData;
 					ConnectionDataManager.Instance.SaveToFile(TalrofenHelpers.DatabaseSettingsFile);
 					_recentDatabase.AddRecentDatabase(_connectionData);
 				}
@@ -98,7 +98,7 @@ namespace Helium.App.Infrastructure.Startup
 						_connectionData.DatabaseType = DatabaseTypes.SQLite;
 						_logger.Info($"New database being used: {_connectionData.Filename}");
 
-						ConnectionDataManager.Instance.ConnectionData = _connectionData;
+						ConnectionDataManager.Instance.ConnectionData = (Helium.Models.ConnectionData)_connectionData;
 						_recentDatabase.AddRecentDatabase(_connectionData);
 					}
 					catch (Exception exception)
