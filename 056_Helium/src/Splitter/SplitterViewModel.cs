@@ -17,10 +17,11 @@ using Helium.App.Infrastructure.Commands;
 using Helium.App.Models;
 using Helium.App.Models.Classes;
 using Helium.App.Models.Helpers;
+using Helium.App.Models.Types;
 using Helium.Core.Utils;
 using Helium.Core.Utils.Win.Convert;
+using Helium.Models.Classes;
 using Helium.Splitter.Models;
-using HeliumConverter64.Models;
 using ZalreLia;
 using Application = System.Windows.Application;
 using DataObject = System.Windows.DataObject;
@@ -219,14 +220,14 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
 
     public ObservableCollection<ConversionComboItem> ConversionItems = new ObservableCollection<ConversionComboItem>
     {
-        new ConversionComboItem { DisplayName = "FLAC", Mode = ConversionModes.Flac },
+        new ConversionComboItem { DisplayName = "FLAC", Mode = ConversionModes.FLAC },
         new ConversionComboItem { DisplayName = "M4A", Mode = ConversionModes.M4A },
-        new ConversionComboItem { DisplayName = "MP3", Mode = ConversionModes.Mp3 },
-        new ConversionComboItem { DisplayName = "MP4", Mode = ConversionModes.Mp4 },
+        new ConversionComboItem { DisplayName = "MP3", Mode = ConversionModes.MP3 },
+        new ConversionComboItem { DisplayName = "MP4", Mode = ConversionModes.MP4 },
         new ConversionComboItem { DisplayName = "Ogg", Mode = ConversionModes.Ogg },
-        new ConversionComboItem { DisplayName = "WavPack", Mode = ConversionModes.Wavpack },
-        new ConversionComboItem { DisplayName = "Wave", Mode = ConversionModes.Wav },
-        new ConversionComboItem { DisplayName = "WMA", Mode = ConversionModes.Wma }
+        new ConversionComboItem { DisplayName = "WavPack", Mode = ConversionModes.WavPack },
+        new ConversionComboItem { DisplayName = "Wave", Mode = ConversionModes.Wave },
+        new ConversionComboItem { DisplayName = "WMA", Mode = ConversionModes.WMA }
     };
 
     public List<SplitCueItem> SplitList { get; } = new List<SplitCueItem>();
@@ -432,7 +433,7 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
         if (!UseCapitalizer || string.IsNullOrEmpty(value))
             return value;
 
-        return ServiceLocator.Instance.WordReplacerCapitalizer.Process(value, CapitalizationType.FirstCharacter);
+        return ServiceLocator.Instance.WordReplacerCapitalizer.Process(value, CapitalizationType.UserDefined);
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ public class WordCapitalizer : IWordReplacerCapitalizer
     public string Process(string input, CapitalizationType capitalizationType)
     {
         // Every other capitalization type returns the input unchanged.
-        if (capitalizationType == CapitalizationType.CustomWords)
+        if (capitalizationType == CapitalizationType.UserDefined)
         {
             var interimResult = CapitalizeUserDefined(input);
             return ApplyCustomCapitalization(interimResult);

@@ -391,6 +391,7 @@ namespace Helium.Splitter.Classes
         public System.Action<bool, double> PerformDrawSpectogramCallback { get; set; }
         public System.Action ClearSpectogramCallback { get; set; }
         public System.Action<double> PositionSeekedAction { get; set; }
+        public System.Action<bool> PlayStateChangedAction { get; set; }
         #endregion
     }
 }
