@@ -52,6 +52,12 @@ namespace Helium.Splitter.Bootstrapper
 
             // Application
             builder.RegisterType<LogService>().As<IImLog>().SingleInstance();
+            // What the log's telemetry client needs, registered as the desktop program does.
+            builder.RegisterType<Helium.App.Infrastructure.Telemetry.ApplicationInsightsClient>().As<IApplicationInsightsClient>().SingleInstance();
+            builder.RegisterType<ImTelemetryClient>().As<IImTelemetryClient>().SingleInstance();
+            builder.Register(_ => HeliumGlobal.Instance).As<IGeneralSettings>();
+            builder.Register(_ => new ImLicenseManager.ImLicenseManager(Helium.App.Helpers.GeneralAppHelpers.ActiveProgramVersion)).As<IImLicenseManager>().SingleInstance();
+            builder.Register(_ => Helium.App.Dal.Helpers.ConnectionDataManager.Instance.ConnectionData).As<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>();
             // Resolved per request through a lambda, so the current HeliumGlobal.Instance is
             // returned each time.
             builder.Register(_ => HeliumGlobal.Instance).As<IApplicationPaths>();
