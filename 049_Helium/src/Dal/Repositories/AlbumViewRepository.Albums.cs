@@ -1,3 +1,4 @@
+using Helium.App.Models;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -6,6 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using FromGenerator;
 using Helium.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Types;
 using Helium.App.Models.Types;
@@ -14,8 +16,7 @@ using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Helpers;
 using Helium.Dal.Interfaces;
 using Helium.Models;
-using Helium.Models.Helpers;
-using Helium.Models.Types;
+using Helium.App.Models.Helpers;
 using ZalreLia.Abstractions.Types;
 using Newtonsoft.Json;
 using Helium.Utils;
@@ -41,7 +42,7 @@ namespace Helium.Dal.Repositories
             _artistDatabaseHelpers = artistDatabaseHelpers;
             _artistGenreUpdater = artistGenreUpdater;
             this.similarAlbums = similarAlbums;
-            Log.SetClassName("AlbumViewRepository");
+            log.SetClassName("AlbumViewRepository");
         }
 
         public void UpdateAlbumPicturePath(int albumId, string newPath)
@@ -508,7 +509,7 @@ namespace Helium.Dal.Repositories
             $"select DatePart(year, tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) FROM tblAlbums INNER JOIN " +
             $"tblDetail ON tblDetail.album_id = tblalbums.album_id INNER JOIN " +
             $"tblHistory ON tblHistory.detail_id = tbldetail.detail_id WHERE tblalbums.album_id={album.AlbumId} and tblhistory.user_id={HeliumGlobal.Instance.ActiveUserId} GROUP BY DatePart(year, tblhistory.PlayedDate)";
-            if (this.Connection.DatabaseType == DatabaseTypes.MySql)
+            if (this.Connection.DatabaseType == DatabaseTypes.MySQL)
                 commandText = $"select YEAR(tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) FROM tblAlbums INNER JOIN " +
                               $"tblDetail ON tblDetail.album_id = tblalbums.album_id INNER JOIN " +
                               $"tblHistory ON tblHistory.detail_id = tbldetail.detail_id WHERE tblalbums.album_id={album.AlbumId} and tblhistory.user_id={HeliumGlobal.Instance.ActiveUserId} GROUP BY dp";

@@ -1,3 +1,4 @@
+using Helium.App.Models;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -7,6 +8,7 @@ using System.IO;
 using System.Threading.Tasks;
 using FromGenerator;
 using Helium.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.App.Models.Types;
 using Helium.Abstractions.Interfaces.Dal;
 using Helium.Abstractions.Types;
@@ -14,10 +16,9 @@ using Helium.Dal.Core;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Interfaces;
 using Helium.Models;
-using Helium.Models.Helpers;
-using Helium.Models.Types;
+using Helium.App.Models.Helpers;
 using ZalreLia.Abstractions.Models;
-using MySql.Data.MySqlClient;
+using MySqlConnector;
 using Newtonsoft.Json;
 
 namespace Helium.Dal.Repositories
@@ -32,7 +33,7 @@ namespace Helium.Dal.Repositories
             : base(connection, log, extendedLogging)
         {
             _artistGenreUpdater = artistGenreUpdater;
-            Log.SetClassName("ArtistViewRepository");
+            log.SetClassName("ArtistViewRepository");
             _log = log;
         }
 
@@ -312,14 +313,14 @@ namespace Helium.Dal.Repositories
             DbCommand comm = null;
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.SqlCe:
+                case DatabaseTypes.SQLServerCompact:
                     comm = new SqlCeCommand(sql, (SqlCeConnection)Connection.DatabaseConnection);
                     break;
-                case DatabaseTypes.MsSqlServer:
-                    comm = new System.Data.SqlClient.SqlCommand(sql, (System.Data.SqlClient.SqlConnection)Connection.DatabaseConnection);
+                case DatabaseTypes.SQLServer:
+                    comm = new Microsoft.Data.SqlClient.SqlCommand(sql, (Microsoft.Data.SqlClient.SqlConnection)Connection.DatabaseConnection);
                     comm.CommandTimeout = 9999;
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     comm = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                     break;
             }
@@ -328,7 +329,7 @@ namespace Helium.Dal.Repositories
 
             switch (Connection.DatabaseType)
             {
-                case DatabaseTypes.SqlCe:
+                case DatabaseTypes.SQLServerCompact:
                     ((SqlCeCommand)comm).Parameters.AddWithValue("@artistId", artist.ArtistId);
                     if (artist.CountryId == -1) ((SqlCeCommand)comm).Parameters.AddWithValue("@countryId", DBNull.Value);
                     else
@@ -350,30 +351,30 @@ namespace Helium.Dal.Repositories
 
                     ((SqlCeCommand)comm).Parameters.AddWithValue("@artistSortOrder", DbHelpers.EmptyStr(artist.ArtistSortOrder));
                     break;
-                case DatabaseTypes.MsSqlServer:
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistId", artist.ArtistId);
-                    if (artist.CountryId == -1) ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@countryId", DBNull.Value);
+                case DatabaseTypes.SQLServer:
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistId", artist.ArtistId);
+                    if (artist.CountryId == -1) ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@countryId", DBNull.Value);
                     else
-                        ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@countryId", artist.CountryId);
+                        ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@countryId", artist.CountryId);
 
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@biography", DbHelpers.EmptyStr(artist.Biography));
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@formed", artist.Formed);
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@disbanded", artist.Disbanded);
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistUrl", DbHelpers.EmptyStr(artist.ArtistUrl));
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@bornName", DbHelpers.EmptyStr(artist.BornName));
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@biography", DbHelpers.EmptyStr(artist.Biography));
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@formed", artist.Formed);
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@disbanded", artist.Disbanded);
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistUrl", DbHelpers.EmptyStr(artist.ArtistUrl));
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@bornName", DbHelpers.EmptyStr(artist.BornName));
 
-                    if (artist.IsArtist) ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@isArtist", 1);
+                    if (artist.IsArtist) ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@isArtist", 1);
                     else
-                        ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@isArtist", 0);
+                        ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@isArtist", 0);
 
                     if (!string.IsNullOrEmpty(artist.Biography))
-                        ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@hasBiography", 1);
+                        ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@hasBiography", 1);
                     else
-                        ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@hasBiography", 0);
+                        ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@hasBiography", 0);
 
-                    ((System.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistSortOrder", DbHelpers.EmptyStr(artist.ArtistSortOrder));
+                    ((Microsoft.Data.SqlClient.SqlCommand)comm).Parameters.AddWithValue("@artistSortOrder", DbHelpers.EmptyStr(artist.ArtistSortOrder));
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     ((MySqlCommand)comm).Parameters.AddWithValue("@artistId", artist.ArtistId);
                     if (artist.CountryId == -1) ((MySqlCommand)comm).Parameters.AddWithValue("@countryId", DBNull.Value);
                     else
@@ -523,7 +524,7 @@ namespace Helium.Dal.Repositories
                                         "WHERE tblartists.artist_id={0} and tblhistory.user_id={1} GROUP BY DatePart(year, tblhistory.PlayedDate) ORDER BY dp DESC "
                                         , artist.ArtistId, HeliumGlobal.Instance.ActiveUserId);
 
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 sql = string.Format("select Year(tblhistory.PlayedDate) as dp, count(tbldetail.detail_id) " +
                                         "FROM tblArtists INNER JOIN tblArtist_x_detail ON tblArtist_x_detail.artist_id = tblArtists.artist_id " +
                                         "INNER JOIN tblDetail ON tblDetail.detail_id = tblArtist_x_detail.detail_id INNER JOIN tblHistory ON tblHistory.detail_id = tbldetail.detail_id " +
@@ -777,7 +778,7 @@ namespace Helium.Dal.Repositories
                 {
                     // now update the 'artists' table we have, since we have a new one that we are going to throw away.
 
-                    _artistGenreUpdater.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Artists, new List<string> { newName }, false);
+                    _artistGenreUpdater.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Single, new List<string> { newName }, false);
                 });
                 // finally.
                 sql = string.Format("DELETE FROM tblArtists WHERE artist_id={0}", oldId);

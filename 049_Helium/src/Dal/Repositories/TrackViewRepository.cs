@@ -6,16 +6,17 @@ namespace Helium.Dal.Repositories
     using System.Collections.Generic;
     using System.Data;
     using System.Data.Common;
-    using System.Data.SqlClient;
+    using Microsoft.Data.SqlClient;
     using System.Data.SqlServerCe;
-    using System.Data.Sql;
+    using Microsoft.Data.Sql;
     using System.IO;
     using System.Linq;
-    using MySql.Data.MySqlClient;
+    using MySqlConnector;
     using ZalreLia.Abstractions.Interfaces;
     using FromGenerator;
     using Helium.Abstractions;
     using Helium.Abstractions.Interfaces;
+    using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
     using Helium.Abstractions.Interfaces.Dal;
     using Helium.Abstractions.Types;
     using Helium.App.Models.Classes;
@@ -26,11 +27,9 @@ namespace Helium.Dal.Repositories
     using Helium.Dal.Core.Repositories.Base;
     using Helium.Dal.Helpers;
     using Helium.Dal.Interfaces;
-    using Helium.Dal.Models.Types;
     using Helium.Dal.SQL;
     using Helium.Models;
-    using Helium.Models.Helpers;
-    using Helium.Models.Types;
+    using Helium.App.Models;
     using Helium.Utils;
 
     #endregion
@@ -72,7 +71,7 @@ namespace Helium.Dal.Repositories
             _userManager = userManager;
             _pictureManager = pictureManager;
             _generalSettings = generalSettings;
-            Log.SetClassName("TrackViewRepository");
+            log.SetClassName("TrackViewRepository");
         }
 
         #endregion
@@ -449,9 +448,9 @@ namespace Helium.Dal.Repositories
             try
             {
                 _albumSummaryUpdater
-                    .UpdateAlbumSummaryById(track.AlbumId, null, false, "", "", false, "");
+                    .UpdateAlbumSummaryById(track.AlbumId, null, false, 0, null, "", "", false, "");
                 localAffectedArtists = GetArtistsForTrack(track.DetailId);
-                await _artistGenreUpdater.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Rating,
+                await _artistGenreUpdater.UpdateArtistSummaryByArtistNameFromAdd(ArtistSummaryUpdateModes.Single,
                     localAffectedArtists);
             }
             catch
@@ -555,7 +554,7 @@ namespace Helium.Dal.Repositories
                             AlbumName = GetDbString(reader, 1),
                             AlbumArtist = GetDbString(reader, 2),
                             AlbumPath = GetDbString(reader, 3),
-                            AlbumState = AlbumState.Unknown
+                            AlbumState = AlbumState.Unchanged
                         };
                         _existingAlbums.Add(item);
                     }
@@ -597,7 +596,7 @@ namespace Helium.Dal.Repositories
                 DbCommand getIdentity;
                 switch (Connection.DatabaseType)
                 {
-                    case DatabaseTypes.ComputerSqlCe:
+                    case DatabaseTypes.SQLServerCompact:
                         getIdentity = new SqlCeCommand("SELECT CAST(@@IDENTITY AS INT)",
                                                        (SqlCeConnection)connection.DatabaseConnection);
                         adapterCe = new SqlCeDataAdapter("SELECT AlbumName, AlbumArtist, AlbumPath, AlbumPicturePath, IsNew FROM tblAlbums WHERE Album_ID=-1", (SqlCeConnection)connection.DatabaseConnection);
@@ -612,7 +611,7 @@ namespace Helium.Dal.Repositories
                             }
                         };
                         break;
-                    case DatabaseTypes.MicrosoftSqlServer:
+                    case DatabaseTypes.SQLServer:
                         getIdentity = new SqlCommand("SELECT CAST(@@IDENTITY AS INT)",
                                                      (SqlConnection) connection.DatabaseConnection);
                         getIdentity.CommandTimeout = 9999;
@@ -630,7 +629,7 @@ namespace Helium.Dal.Repositories
                                                   };
                         break;
 
-                    case DatabaseTypes.MySql:
+                    case DatabaseTypes.MySQL:
                         
                         adapterMySql = new MySqlDataAdapter("SELECT AlbumName, AlbumArtist, AlbumPath, AlbumPicturePath, IsNew FROM tblAlbums WHERE Album_ID=-1",
                                                             (MySqlConnection)connection.DatabaseConnection);
@@ -669,13 +668,13 @@ namespace Helium.Dal.Repositories
                             dt.Rows.Add(dr);
                             switch (Connection.DatabaseType)
                             {
-                                case DatabaseTypes.ComputerSqlCe:
+                                case DatabaseTypes.SQLServerCompact:
                                     adapterCe.Update(dt);
                                     break;
-                                case DatabaseTypes.MicrosoftSqlServer:
+                                case DatabaseTypes.SQLServer:
                                     adapter.Update(dt);
                                     break;
-                                case DatabaseTypes.MySql:
+                                case DatabaseTypes.MySQL:
                                     adapterMySql.Update(dt);
                                     break;
                             }
@@ -732,7 +731,7 @@ namespace Helium.Dal.Repositories
                 {
                     string query = string.Format(SqlConstants.SQL_DELETE_CROSS_GENRE, item.DatabaseId);
                     ExecuteNonQuery(query);
-                    _updateDetailRepository.UpdateItemByCache(item.TempFilename, item.Filename, item.DatabaseId, true);
+                    _updateDetailRepository.UpdateItemByCache(item.TempFilename, item.Filename, item.DatabaseId, null, true);
                     _affectedDetailIds.Add(item.DatabaseId);
                     _affectedDetailIds.AddRange(_updateDetailRepository.AffectedSubtrackIds);
                 }
@@ -756,7 +755,7 @@ namespace Helium.Dal.Repositories
             }
             catch (Exception e)
             {
-                Log.Error(string.Format("Error updating UpdateAlbumPictures. {0} st: {1}", e.Message, e.StackTrace), false);
+                Log.Error(string.Format("Error updating UpdateAlbumPictures. {0} st: {1}", e.Message, e.StackTrace), null, false);
             }
 
             CreateAlbumRatings();
@@ -879,7 +878,7 @@ namespace Helium.Dal.Repositories
         public int GetDetailIdByFilename(string filename)
         {
             string path = Path.GetDirectoryName(filename);
-            path = path.ExcludeTrailingBackslash();
+            path = FileSystemHelper.ExcludeTrailingBackslash(path);
             string name = Path.GetFileName(filename);
             var query = string.Format("SELECT detail_id FROM tblDetail WHERE path={0} AND filename={1}", DbHelpers.QuotedArg(path), DbHelpers.QuotedArg(name));
             return ExecuteScalarInt(query);
@@ -934,7 +933,7 @@ namespace Helium.Dal.Repositories
         public List<int> GetTracksFromQuery(string qry, string customSort)
         {
             var query = "SELECT tbldetail.detail_id ";
-            var gen = new FromGenerator.FromGenerator(Log);
+            var gen = new global::FromGenerator.FromGenerator(Log);
             var from = gen.GenerateFrom(query + " " + qry);
             var sql = query + " FROM " + from + " WHERE " + qry;
             // optional sorting
@@ -1182,7 +1181,7 @@ namespace Helium.Dal.Repositories
         public HashSet<int> GetFilteredTrackIds(string filter)
         {
             var qry = "SELECT tbldetail.detail_id ";
-            var gen = new FromGenerator.FromGenerator(Log);
+            var gen = new global::FromGenerator.FromGenerator(Log);
 
             var from = gen.GenerateFrom(qry + " " + filter);
             var sql = qry + " FROM " + from + " WHERE " + filter;
@@ -1208,7 +1207,7 @@ namespace Helium.Dal.Repositories
         {
             var list = new List<TrackHolder>();
             var t = "%" + rootPath + "%";
-            if (Connection.DatabaseType == DatabaseTypes.MySql)
+            if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 t = "%" + rootPath.FixBackslashForMySql(false) + "%";
             else
                 t = "%" + rootPath.Replace("[", "[[") + "%";
@@ -1295,7 +1294,7 @@ namespace Helium.Dal.Repositories
 
             foreach (var item in fileList.FileList)
             {
-                _updateDetailRepository.UpdateItemByCache(item.TempFilename, item.Filename, item.DatabaseId, false);
+                _updateDetailRepository.UpdateItemByCache(item.TempFilename, item.Filename, item.DatabaseId, null, false);
                 _affectedDetailIds.Add(item.DatabaseId);
                 _affectedDetailIds.AddRange(_updateDetailRepository.AffectedSubtrackIds);
             }
@@ -1318,7 +1317,7 @@ namespace Helium.Dal.Repositories
             ExecuteNonQuery(sql);
             // Update existing album
             _albumSummaryUpdater
-                .UpdateAlbumSummaryById(destAlbum.AlbumId, DateTime.Now, false, destAlbum.AlbumArtist, destAlbum.AlbumSortOrder, destAlbum.IsVA, destAlbum.AlbumSubtitle);
+                .UpdateAlbumSummaryById(destAlbum.AlbumId, DateTime.Now, false, 0, null, destAlbum.AlbumArtist, destAlbum.AlbumSortOrder, destAlbum.IsVA, destAlbum.AlbumSubtitle);
         }
 
         public List<int> AllTracksForLabel(int labelId)

@@ -13,7 +13,8 @@ using Helium.Dal.Core.Exceptions;
 using Helium.Dal.Core.Helpers;
 using Helium.Dal.Core.Progress;
 using Helium.Dal.Core.Repositories.Base;
-using WeltaVan;
+using Helium.Abstractions.Types;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
 namespace Helium.App.Dal.Repositories;
 
@@ -121,7 +122,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RepairAlbumAddedDate()
     {
         Log.Info("Optimize:RepairAlbumAddedDate(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairAlbumAddedDate));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairAlbumAddedDates));
 
         try
         {
@@ -173,7 +174,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when repairing album added dates.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.RepairAlbumAddedDate
+                OptimizeDatabaseStep = OptimizeDatabaseStep.RepairAlbumAddedDates
             };
         }
     }
@@ -440,7 +441,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
                 var rating = await InternalGetRatingForArtist(artistId, con2);
                 // A missing rating is stored as DBNull rather than 0, so "unrated" stays distinct
                 // from a zero rating.
-                var dbRating = rating == null ? (object)DBNull.Value : HeliumHelpers.NormalizeRating(rating.Value);
+                var dbRating = rating == null ? (object)DBNull.Value : HeliumHelpers.GetAlbumRating(rating.Value);
                 dbParams[0].Value = artistId;
                 dbParams[1].Value = dbRating;
                 dbParams[2].Value = userId;
@@ -453,7 +454,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RepairArtistRatingsOld(int userId)
     {
         Log.Info($"Optimize:RepairArtistRatings(1). UID: {userId}");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistRatings));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistAndAlbumRatings));
         var sql = string.Empty;
 
         try
@@ -477,7 +478,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RepairArtistRatings(int userId)
     {
         Log.Info($"Optimize:RepairArtistRatings(1). UID: {userId}");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistRatings));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistAndAlbumRatings));
 
         try
         {
@@ -525,7 +526,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RepairAlbumRatingsOld(int userId)
     {
         Log.Info("Optimize:RepairAlbumRatings(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistRatings));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistAndAlbumRatings));
         try
         {
             var albumRatings = new Dictionary<int, int?>();
@@ -594,7 +595,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
                     foreach (var id in albumRatings.Keys)
                     {
                         var rating2 = albumRatings[id];
-                        var dbRating = rating2==null ? (object)DBNull.Value : HeliumHelpers.NormalizeRating(rating2.Value);
+                        var dbRating = rating2==null ? (object)DBNull.Value : HeliumHelpers.GetAlbumRating(rating2.Value);
                         dbParams[0].Value = id;
                         dbParams[1].Value = dbRating;
 
@@ -609,7 +610,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when repairing album ratings.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.RepairArtistRatings
+                OptimizeDatabaseStep = OptimizeDatabaseStep.RepairArtistAndAlbumRatings
             };
         }
     }
@@ -620,7 +621,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RepairAlbumRatings(int userId)
     {
         Log.Info("Optimize:RepairAlbumRatings(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistRatings));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RepairArtistAndAlbumRatings));
 
         try
         {
@@ -662,7 +663,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task UpdateArtistTotalTracksCountOld()
     {
         Log.Info("Optimize:UpdateArtistTotalTracksCount(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.UpdateArtistTotalTracksCount));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.UpdateArtistTotalCount));
 
         try
         {
@@ -696,7 +697,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when updating artist total count.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.UpdateArtistTotalTracksCount
+                OptimizeDatabaseStep = OptimizeDatabaseStep.UpdateArtistTotalCount
             };
         }
     }
@@ -708,7 +709,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task UpdateArtistTotalTracksCount()
     {
         Log.Info("Optimize:UpdateArtistTotalTracksCount(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.UpdateArtistTotalTracksCount));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.UpdateArtistTotalCount));
 
         try
         {
@@ -748,7 +749,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when updating artist total count.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.UpdateArtistTotalTracksCount
+                OptimizeDatabaseStep = OptimizeDatabaseStep.UpdateArtistTotalCount
             };
         }
     }
@@ -775,7 +776,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RecalcAlbumItemTypesOld()
     {
         Log.Info("Optimize:RecalcAlbumItemTypes(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RecalcAlbumItemTypes));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RecalculateAlbumItemTypes));
 
         try
         {
@@ -797,7 +798,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when recalculating album item types.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.RecalcAlbumItemTypes
+                OptimizeDatabaseStep = OptimizeDatabaseStep.RecalculateAlbumItemTypes
             };
         }
     }
@@ -847,7 +848,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
     public async Task RecalcAlbumItemTypes()
     {
         Log.Info("Optimize:RecalcAlbumItemTypes(1)");
-        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RecalcAlbumItemTypes));
+        Progress?.Report(OptimizeDatabaseProgress.Create(OptimizeDatabaseStep.RecalculateAlbumItemTypes));
 
         try
         {
@@ -937,7 +938,7 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
         {
             throw new OptimizeDatabaseException("Error when recalculating album item types.", ex)
             {
-                OptimizeDatabaseStep = OptimizeDatabaseStep.RecalcAlbumItemTypes
+                OptimizeDatabaseStep = OptimizeDatabaseStep.RecalculateAlbumItemTypes
             };
         }
     }

@@ -1,18 +1,18 @@
 namespace Helium.App.Dal.Repositories
 {
     using System.Collections.Generic;
-    using Helium.App.Dal.Models;
     using Helium.Dal;
-    using Helium.Dal.Core.Models;
     using Helium.Dal.Core.Repositories.Base;
 
     using Helium.Utils;
     using Helium.App.Models.Types;
     using Helium.App.Dal.Interfaces;
     using Helium.Abstractions.Interfaces;
+    using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
     using FromGenerator;
     using System.Text;
     using Helium.Models;
+    using Helium.App.Models;
     using System.Data.Common;
 
     /// <summary>
@@ -49,7 +49,7 @@ namespace Helium.App.Dal.Repositories
                 {
                     sqlString = sqlString + " " + HeliumGlobal.Instance.GlobalFilter;
 
-                    var genFrom = new FromGenerator.FromGenerator(this.Log, false);
+                    var genFrom = new global::FromGenerator.FromGenerator(this.Log, false);
                     var fromString = genFrom.GenerateFrom(sqlString, "");
 
                     var sb = new StringBuilder();
