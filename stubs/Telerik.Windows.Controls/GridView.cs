@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
@@ -21,6 +22,11 @@ using Telerik.Windows.Data;
 namespace Telerik.Windows.Controls
 {
     public class RadGridView : GridViewDataControl
+    {
+    }
+
+    /// <summary>Base of the grid's rows.</summary>
+    public class RadRowItem : DataGridRow
     {
     }
 
@@ -137,6 +143,7 @@ namespace Telerik.Windows.Controls.GridView
             AutoGenerateColumns = true;
             Columns = new GridViewColumnCollection();
             Columns.CollectionChanged += OnColumnsChanged;
+            SelectedItems.CollectionChanged += OnSelectedItemsChanged;
             GroupDescriptors.CollectionChanged += OnGroupDescriptorsChanged;
             FilterDescriptors.CollectionChanged += (s, e) => ApplyFilter();
             SortDescriptors.CollectionChanged += (s, e) => ApplySortDescriptors();
@@ -198,12 +205,21 @@ namespace Telerik.Windows.Controls.GridView
 
         public bool ShowToolTipOnTrimmedText { get; set; }
 
+        public new GridViewColumn CurrentColumn
+        {
+            get { return base.CurrentColumn as GridViewColumn; }
+            set { base.CurrentColumn = value; }
+        }
+
         /// <summary>The key handling; null falls back to the default one.</summary>
         public IKeyboardCommandProvider KeyboardCommandProvider
         {
             get { return keyboardCommandProvider; }
             set { keyboardCommandProvider = value ?? new DefaultKeyboardCommandProvider(this); }
         }
+
+        /// <summary>The selected row items; adding, removing or clearing here changes the grid's selection.</summary>
+        public new ObservableCollection<object> SelectedItems { get; } = new ObservableCollection<object>();
 
         /// <summary>The selected cells as row item and column.</summary>
         public new IList<GridViewCellInfo> SelectedCells => base.SelectedCells.Select(c => new GridViewCellInfo(c.Item, c.Column as GridViewColumn)).ToList();
@@ -331,14 +347,6 @@ namespace Telerik.Windows.Controls.GridView
                 RowActivated?.Invoke(this, new RowEventArgs(row));
         }
 
-        /// <summary>Lets the grid's exports ask how each value is written.</summary>
-        protected internal object OnElementExporting(ExportElement element, object value)
-        {
-            var args = new GridViewElementExportingToDocumentEventArgs(element, value);
-            ElementExportingToDocument?.Invoke(this, args);
-            return args.Value;
-        }
-
         protected override DependencyObject GetContainerForItemOverride()
         {
             return new GridViewRow();
@@ -346,6 +354,14 @@ namespace Telerik.Windows.Controls.GridView
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
+            // Without a provider of its own the grid keeps the DataGrid's key handling, which does what the default
+            // provider lists; a provider set by the code decides which commands each key runs.
+            if (KeyboardCommandProvider.GetType() == typeof(DefaultKeyboardCommandProvider))
+            {
+                base.OnKeyDown(e);
+                return;
+            }
+
             List<ICommand> commands = KeyboardCommandProvider.ProvideCommandsForKey(e.Key)?.ToList();
             if (commands != null && commands.Count > 0)
             {
@@ -379,7 +395,14 @@ namespace Telerik.Windows.Controls.GridView
         {
             base.OnBeginningEdit(e);
             var row = e.Row as GridViewRow;
-            var args = new GridViewBeginningEditRoutedEventArgs(BeginningEditRoutedEvent, row?.CellFor(e.Column), row, null);
+            GridViewCell cell = row?.CellFor(e.Column);
+            if (cell != null && cell.IsReadOnly)
+            {
+                e.Cancel = true;
+                return;
+            }
+
+            var args = new GridViewBeginningEditRoutedEventArgs(BeginningEditRoutedEvent, cell, row, null);
             RaiseEvent(args);
             if (args.Cancel == true)
                 e.Cancel = true;
@@ -428,31 +451,88 @@ namespace Telerik.Windows.Controls.GridView
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             if (revertingSelection)
+            {
+                base.OnSelectionChanged(e);
                 return;
+            }
+
             var changing = new SelectionChangingEventArgs(SelectionChangingEvent, e.RemovedItems, e.AddedItems);
             RaiseEvent(changing);
-            if (changing.Cancel || changing.Handled)
+            if (changing.Cancel)
             {
                 // Put the selection back as it was.
+                base.OnSelectionChanged(e);
                 revertingSelection = true;
-                foreach (object added in e.AddedItems)
-                    base.SelectedItems.Remove(added);
-                foreach (object removed in e.RemovedItems)
-                    base.SelectedItems.Add(removed);
+                ChangeBaseSelection(e.RemovedItems, e.AddedItems);
                 revertingSelection = false;
                 return;
             }
 
             base.OnSelectionChanged(e);
+            bool wasSyncing = syncingSelection;
+            syncingSelection = true;
+            foreach (object removed in e.RemovedItems)
+                SelectedItems.Remove(removed);
+            foreach (object added in e.AddedItems)
+            {
+                if (!SelectedItems.Contains(added))
+                    SelectedItems.Add(added);
+            }
+
+            syncingSelection = wasSyncing;
             RaiseEvent(new SelectionChangeEventArgs(SelectionChangedEvent, e.RemovedItems, e.AddedItems));
+        }
+
+        private bool syncingSelection;
+
+        private void OnSelectedItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (syncingSelection)
+                return;
+            syncingSelection = true;
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                if (SelectionMode == DataGridSelectionMode.Single)
+                    SelectedItem = SelectedItems.LastOrDefault();
+                else
+                {
+                    base.SelectedItems.Clear();
+                    ChangeBaseSelection(SelectedItems.ToList(), new object[0]);
+                }
+            }
+            else
+            {
+                ChangeBaseSelection((IList)e.NewItems ?? new object[0], (IList)e.OldItems ?? new object[0]);
+            }
+
+            syncingSelection = false;
+        }
+
+        /// <summary>Selects and unselects row items; a single-selection grid keeps only the last one selected.</summary>
+        private void ChangeBaseSelection(IList select, IList unselect)
+        {
+            if (SelectionMode == DataGridSelectionMode.Single)
+            {
+                if (select.Count > 0)
+                    SelectedItem = select[select.Count - 1];
+                else if (unselect.Contains(SelectedItem))
+                    SelectedItem = null;
+                return;
+            }
+
+            foreach (object item in unselect)
+                base.SelectedItems.Remove(item);
+            foreach (object item in select)
+            {
+                if (!base.SelectedItems.Contains(item))
+                    base.SelectedItems.Add(item);
+            }
         }
 
         protected override void OnSelectedCellsChanged(SelectedCellsChangedEventArgs e)
         {
             base.OnSelectedCellsChanged(e);
-            SelectedCellsChanged?.Invoke(this, new GridViewSelectedCellsChangedEventArgs(
-                e.AddedCells.Select(c => new GridViewCellInfo(c.Item, c.Column as GridViewColumn)).ToList(),
-                e.RemovedCells.Select(c => new GridViewCellInfo(c.Item, c.Column as GridViewColumn)).ToList()));
+            SelectedCellsChanged?.Invoke(this, new GridViewSelectedCellsChangedEventArgs());
         }
 
         protected override void OnColumnReordered(DataGridColumnEventArgs e)
@@ -505,22 +585,16 @@ namespace Telerik.Windows.Controls.GridView
 
         private static readonly DependencyPropertyDescriptor WidthDescriptor = DependencyPropertyDescriptor.FromProperty(DataGridColumn.WidthProperty, typeof(DataGridColumn));
 
-        private readonly Dictionary<GridViewColumn, DataGridLength> widths = new Dictionary<GridViewColumn, DataGridLength>();
-
         private void AddColumn(GridViewColumn column)
         {
-            AutoGenerateColumns = false;
             base.Columns.Add(column);
-            widths[column] = column.Width;
             WidthDescriptor.AddValueChanged(column, OnColumnWidthChanged);
         }
 
         private void OnColumnWidthChanged(object sender, EventArgs e)
         {
             var column = (GridViewColumn)sender;
-            widths.TryGetValue(column, out DataGridLength old);
-            widths[column] = column.Width;
-            RaiseEvent(new ColumnWidthChangedEventArgs(ColumnWidthChangedEvent, column, old, column.Width));
+            RaiseEvent(new ColumnWidthChangedEventArgs(ColumnWidthChangedEvent, column, column.Width));
         }
 
         private void OnGroupDescriptorsChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -569,9 +643,9 @@ namespace Telerik.Windows.Controls.GridView
 
         private void OnGroupExpanderToggled(object sender, RoutedEventArgs e)
         {
-            if (revertingExpander || !(e.OriginalSource is Expander expander) || !(expander.DataContext is System.Windows.Data.CollectionViewGroup group))
+            if (revertingExpander || !(e.OriginalSource is Expander expander) || !(expander.DataContext is System.Windows.Data.CollectionViewGroup))
                 return;
-            var args = new GroupRowCancelEventArgs(group);
+            var args = new GroupRowCancelEventArgs();
             GroupRowIsExpandedChanging?.Invoke(this, args);
             if (args.Cancel)
             {
@@ -593,9 +667,11 @@ namespace Telerik.Windows.Controls.GridView
         private void ApplySortDescriptors()
         {
             Items.SortDescriptions.Clear();
+            foreach (GridViewColumn column in Columns)
+                column.SortDirection = null;
             foreach (ISortDescriptor descriptor in SortDescriptors)
             {
-                string member = descriptor is ColumnSortDescriptor columnSort ? columnSort.Column?.MemberPath : (descriptor as SortDescriptor)?.Member;
+                string member = (descriptor as ColumnSortDescriptor)?.Column?.MemberPath;
                 if (!string.IsNullOrEmpty(member))
                     Items.SortDescriptions.Add(new SortDescription(member, descriptor.SortDirection));
                 if (descriptor is ColumnSortDescriptor sorted && sorted.Column != null)
@@ -667,23 +743,27 @@ namespace Telerik.Windows.Controls.GridView
         }
     }
 
-    /// <summary>Base of the grid's rows.</summary>
-    public class RadRowItem : DataGridRow
-    {
-    }
-
     /// <summary>A row of the grid; its cells are GridViewCells.</summary>
     public class GridViewRow : RadRowItem
     {
-        static GridViewRow()
+        private static readonly ControlTemplate RowTemplate = CreateRowTemplate();
+
+        public GridViewRow()
         {
-            var presenter = new FrameworkElementFactory(typeof(GridViewCellsPresenter));
+            // Set locally so that it wins over the DataGridRow theme style's template.
+            Template = RowTemplate;
+        }
+
+        private static ControlTemplate CreateRowTemplate()
+        {
             var border = new FrameworkElementFactory(typeof(Border));
             border.SetValue(Border.BackgroundProperty, new TemplateBindingExtension(BackgroundProperty));
             border.SetValue(Border.BorderBrushProperty, new TemplateBindingExtension(BorderBrushProperty));
             border.SetValue(Border.BorderThicknessProperty, new TemplateBindingExtension(BorderThicknessProperty));
-            border.AppendChild(presenter);
-            TemplateProperty.OverrideMetadata(typeof(GridViewRow), new FrameworkPropertyMetadata(new ControlTemplate(typeof(GridViewRow)) { VisualTree = border }));
+            border.AppendChild(new FrameworkElementFactory(typeof(GridViewCellsPresenter)));
+            var template = new ControlTemplate(typeof(GridViewRow)) { VisualTree = border };
+            template.Seal();
+            return template;
         }
 
         /// <summary>The grid the row is in.</summary>
@@ -712,9 +792,19 @@ namespace Telerik.Windows.Controls.GridView
     {
     }
 
-    /// <summary>A cell of the grid: its column, its row's item, and commit of its edit.</summary>
+    /// <summary>A cell of the grid: its column, its row's item, whether it may be edited, and commit of its edit.</summary>
     public class GridViewCell : GridViewCellBase
     {
+        public static readonly new DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
+            nameof(IsReadOnly), typeof(bool), typeof(GridViewCell), new PropertyMetadata(false));
+
+        /// <summary>A read-only cell does not start editing (set per cell, e.g. from the row item through a style).</summary>
+        public new bool IsReadOnly
+        {
+            get { return (bool)GetValue(IsReadOnlyProperty); }
+            set { SetValue(IsReadOnlyProperty, value); }
+        }
+
         public GridViewCell()
         {
             Loaded += (s, e) => ParentDataControl?.OnCellLoaded(this);
@@ -725,7 +815,7 @@ namespace Telerik.Windows.Controls.GridView
 
         public object Item => DataContext;
 
-        public GridViewRow ParentRow => this.ParentOfType<GridViewRow>();
+        public bool IsInEditMode => IsEditing;
 
         public GridViewDataControl ParentDataControl => this.ParentOfType<GridViewDataControl>();
 

@@ -86,6 +86,11 @@ namespace Telerik.Windows.Controls
             DataControl = dataControl;
         }
 
+        public GridViewSortingEventArgs(GridViewColumn column, SortingState oldSortingState, SortingState newSortingState)
+            : this(GridViewDataControl.SortingRoutedEvent, column, oldSortingState, newSortingState, column?.DataControl)
+        {
+        }
+
         public GridViewColumn Column { get; }
 
         public SortingState OldSortingState { get; }
@@ -119,16 +124,13 @@ namespace Telerik.Windows.Controls
 
     public class ColumnWidthChangedEventArgs : RadRoutedEventArgs
     {
-        public ColumnWidthChangedEventArgs(RoutedEvent routedEvent, GridViewColumn column, DataGridLength originalWidth, DataGridLength newWidth) : base(routedEvent)
+        public ColumnWidthChangedEventArgs(RoutedEvent routedEvent, GridViewColumn column, DataGridLength newWidth) : base(routedEvent)
         {
             Column = column;
-            OriginalWidth = originalWidth;
             NewWidth = newWidth;
         }
 
         public GridViewColumn Column { get; }
-
-        public DataGridLength OriginalWidth { get; }
 
         public DataGridLength NewWidth { get; }
 
@@ -145,15 +147,6 @@ namespace Telerik.Windows.Controls
 
     public class GridViewSelectedCellsChangedEventArgs : EventArgs
     {
-        public GridViewSelectedCellsChangedEventArgs(IList addedCells, IList removedCells)
-        {
-            AddedCells = addedCells;
-            RemovedCells = removedCells;
-        }
-
-        public IList AddedCells { get; }
-
-        public IList RemovedCells { get; }
     }
 
     public class GridViewGroupingEventArgs : EventArgs
@@ -190,13 +183,6 @@ namespace Telerik.Windows.Controls
 
     public class GroupRowCancelEventArgs : EventArgs
     {
-        public GroupRowCancelEventArgs(object group)
-        {
-            Group = group;
-        }
-
-        public object Group { get; }
-
         public bool Cancel { get; set; }
     }
 
@@ -213,17 +199,15 @@ namespace Telerik.Windows.Controls
         public object Value { get; set; }
     }
 
-    public class GridViewCellExportingEventArgs : EventArgs
+    /// <summary>Export of one cell: the element kind, the value written and the cell's column.</summary>
+    public class GridViewCellExportingEventArgs : GridViewElementExportingToDocumentEventArgs
     {
-        public GridViewCellExportingEventArgs(ExportElement element, object value)
+        public GridViewCellExportingEventArgs(ExportElement element, object value, GridViewColumn column) : base(element, value)
         {
-            Element = element;
-            Value = value;
+            Column = column;
         }
 
-        public ExportElement Element { get; }
-
-        public object Value { get; set; }
+        public GridViewColumn Column { get; }
     }
 
     public enum ExportElement
