@@ -1,3 +1,4 @@
+using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Helpers;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Infrastructure.Bootstrapper;

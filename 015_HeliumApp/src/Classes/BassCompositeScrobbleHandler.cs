@@ -1,5 +1,4 @@
 using Helium.App.Models.Types;
-using Helium.App.Classes.Scrobbling;
 
 namespace Helium.App.Classes
 {

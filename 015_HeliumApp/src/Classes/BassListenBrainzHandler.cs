@@ -2,8 +2,6 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
-using Helium.App.Classes.AudioStuff;
-using Helium.App.Classes.Scrobbling;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models.Types;
 using Helium.Downloading.ListenBrainz;

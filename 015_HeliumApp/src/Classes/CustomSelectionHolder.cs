@@ -1,4 +1,3 @@
-using Helium.Dal.Core.Utils;
 
 namespace Helium.App.Classes;
 

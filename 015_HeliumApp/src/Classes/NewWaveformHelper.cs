@@ -1,4 +1,4 @@
-using Bass.Interfaces.Services;
+using Helium.App.Classes.BassHelpers;
 
 namespace Helium.App.Classes;
 

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using Helium.App.Dialogs;
 using Helium.App.Features;
 using Helium.App.Features.CDRipperDownload;
-using Helium.App.Features.FilenameToTag;
 using Helium.App.Features.TagDownloader;
 using Helium.App.Features.TagEditor;
 using Helium.App.Helpers;

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using Path = System.IO.Path;
 using Helium.Core.Utils.Extensions;
 using ZalreLia;
-using Helium.Abstractions.Helpers.Extensions;
 using Helium.Abstractions.Models;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;

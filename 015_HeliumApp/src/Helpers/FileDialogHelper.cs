@@ -1,11 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using Helium.Dal.Database.Business.Dal;
-using Helium.Dal.Database.Business.Helpers;
 using System.Windows.Forms;
 using System.IO;
 using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
-using Helium.Dal.Database.Business.AppConstants;
 
 namespace Helium.App.Helpers
 {

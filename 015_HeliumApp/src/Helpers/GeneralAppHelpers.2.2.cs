@@ -2,7 +2,6 @@ using Helium.App.Dialogs;
 using Helium.App.Features.ContextMenuDesigner;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Types;
-using Helium.App.Services.Partymode;
 using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.Audio.Analysis;

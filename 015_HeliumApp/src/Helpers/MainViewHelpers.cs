@@ -24,7 +24,6 @@ using ZalreLia;
 using ZalreLia.Abstractions.Interfaces;
 using Helium.App.Classes;
 using Helium.App.Models;
-using Helium.App.Models.Enums;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Interfaces;
 using Helium.App.Models.Types;

@@ -1,3 +1,4 @@
+using Helium.Models;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,3 +1,4 @@
+using Helium.Models;
 using System;
 using System.Linq;
 using System.Windows;

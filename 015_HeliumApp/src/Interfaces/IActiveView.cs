@@ -1,6 +1,8 @@
+using Helium.Abstractions.Interfaces.Models;
+using Helium.App.Infrastructure.Commands;
 using System.Collections.Generic;
 using Helium.App.Helpers;
-using Helium.Models.Helpers;
+using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.Models.Types;
 using NeonScripting;

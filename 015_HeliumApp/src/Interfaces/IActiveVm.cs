@@ -1,3 +1,4 @@
+using Helium.App.Infrastructure.Commands;
 using Helium.App.Helpers;
 using Telerik.Windows.Controls;
 

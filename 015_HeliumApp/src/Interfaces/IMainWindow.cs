@@ -1,3 +1,4 @@
+using Helium.App.Infrastructure.Commands;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -9,7 +10,7 @@ using Helium.App.Types;
 using Helium.Models.Types;
 using Helium.App.Helpers;
 using Helium.Dal.Core.Types;
-using Helium.Models.Helpers;
+using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using NeonScripting;
 using Helium.Abstractions.Interfaces.Models;

@@ -1,3 +1,4 @@
+using Helium.Abstractions.Interfaces.Models;
 using System.Collections.Generic;
 using NeonScripting;
 

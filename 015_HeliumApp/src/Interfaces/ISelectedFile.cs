@@ -1,8 +1,9 @@
+using Helium.App.Infrastructure.Commands;
 using System.Collections.Generic;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.App.Helpers;
 using Helium.Models;
-using Helium.Models.Helpers;
+using Helium.App.Models.Helpers;
 using Helium.Models.Types;
 using NeonScripting;
 

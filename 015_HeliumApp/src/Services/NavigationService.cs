@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Helium.App.Classes;
-using Helium.App.DataBinding;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;

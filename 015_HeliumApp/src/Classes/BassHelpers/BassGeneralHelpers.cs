@@ -1,3 +1,4 @@
+using Helium.Models;
 using Helium.Abstractions.Models.Api.Hub.Models;
 using Helium.App.Models.Types;
 

@@ -1,6 +1,5 @@
 using System.Text;
 using Helium.Abstractions.Interfaces;
-using Helium.App.Config;
 using Helium.App.Dialogs;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;

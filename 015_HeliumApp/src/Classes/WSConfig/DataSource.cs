@@ -1,4 +1,4 @@
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Classes.WSConfig;
 

@@ -3,7 +3,7 @@ using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using System;
 using System.Collections.Generic;
 using System.IO;

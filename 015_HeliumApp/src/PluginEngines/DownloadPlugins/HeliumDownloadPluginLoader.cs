@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using Helium.Abstractions.Interfaces;
 using Helium.App.PluginEngines.DownloadPlugins.Interfaces;
-using Helium.App.PluginEngines.DownloadPlugins.Models;
 using Helium.App.PluginEngines.Helpers;
 using BrateRix.Abstractions.Interfaces;
 

@@ -1,6 +1,5 @@
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
-using Helium.App.HelperServices;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;

@@ -1,7 +1,6 @@
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.FilenameToTag;
 using NeonScripting.Models;
-using NeonScripting.Services;
 
 namespace Helium.App.Classes.Scripting.Tasks;
 

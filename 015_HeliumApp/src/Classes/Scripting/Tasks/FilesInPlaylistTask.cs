@@ -1,8 +1,6 @@
 using System.Text;
 using Helium.Abstractions.Interfaces;
-using Helium.App.HelperServices;
 using Helium.App.Infrastructure.Bootstrapper;
-using NeonScripting.Services;
 
 namespace Helium.App.Classes.Scripting.Tasks;
 

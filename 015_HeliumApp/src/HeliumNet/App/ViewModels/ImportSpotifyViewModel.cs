@@ -12,7 +12,6 @@ using Helium.App.Types;
 using Helium.Business.Interfaces;
 using Helium17.App.Classes;
 using HeliumNet.App.Helpers;
-using HeliumNet.App.Types;
 using Newtonsoft.Json;
 using Phonix;
 using SpotifyAPI.Web;

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Velnovo.App.Helpers;
-using Velnovo.App.Models.Templates;
-using Velnovo.App.Models.Types;
 
 namespace Velnovo.App.Features.Options.Views;
 

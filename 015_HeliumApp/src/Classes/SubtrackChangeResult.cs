@@ -1,0 +1,16 @@
+namespace Helium.App.Classes;
+
+/// <summary>
+/// What the player does when another track is asked for while a file with subtracks is loaded.
+/// </summary>
+public enum SubtrackChangeResult
+{
+	/// <summary>Another file: load it as usual.</summary>
+	LoadNewFile,
+
+	/// <summary>A subtrack of the loaded file: seek to its offset in the playing stream.</summary>
+	SeekWithinFile,
+
+	/// <summary>A subtrack of the loaded file, reached by next/previous while playing: changed at the end sync.</summary>
+	QueueChange
+}
