@@ -66,7 +66,8 @@ namespace Un4seen.Bass
         BASS_CONFIG_CD_CDDB_SERVER = 5,
         BASS_CONFIG_CD_RETRY = 6,
         BASS_CONFIG_CD_AUTOSPEED = 7,
-        BASS_CONFIG_MIXER_POSEX = 8
+        BASS_CONFIG_MIXER_POSEX = 8,
+        BASS_CONFIG_GVOL_STREAM = 9
     }
 
     public enum BASSData

@@ -9,13 +9,13 @@ namespace Helium.App.Classes;
 /// </summary>
 public class BassPlayTickerHandler : IBassPlayTickerHandler
 {
-    private readonly BassLastFmHandler _lastFmHandler;
-    private readonly BassHistoryHandler _historyHandler;
+    private readonly IScrobbleHandler _lastFmHandler;
+    private readonly IBassHistoryHandler _historyHandler;
     
     private int _playerTicker;
     private bool _submittedToLastFm;
     
-    public BassPlayTickerHandler(BassLastFmHandler lastFmHandler, BassHistoryHandler historyHandler)
+    public BassPlayTickerHandler(IScrobbleHandler lastFmHandler, IBassHistoryHandler historyHandler)
     {
         _lastFmHandler = lastFmHandler;
         _historyHandler = historyHandler;

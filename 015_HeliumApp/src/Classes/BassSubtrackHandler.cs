@@ -68,8 +68,7 @@ public class BassSubtrackHandler : IBassSubtrackHandler
 			newTrack.ParentDetailId != currentTrack.ParentDetailId)
 			return SubtrackChangeResult.LoadNewFile;
 
-		// The next subtrack of the same file follows on by itself: the change is only noted at its start.
-		return viaNextPrev ? SubtrackChangeResult.QueueChange : SubtrackChangeResult.SeekWithinFile;
+		return SubtrackChangeResult.SeekWithinFile;
 	}
 
 	public void QueueSubtrackChange(HeliumTrack track, bool changePosition)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NeonScripting;
+using NeonScripting.Models;
 
 namespace Helium.App.Classes
 {
@@ -83,7 +84,7 @@ namespace Helium.App.Classes
             get { return NeonApiVersion.V1; }
         }
 
-        public Action<NeonEventTypes> NeonEvent { get; set; }
+        public Action<NeonScriptEventTypes> NeonEvent { get; set; }
 
         public void UpdateProgress(string status)
         {

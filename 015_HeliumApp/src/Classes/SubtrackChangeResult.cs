@@ -9,8 +9,5 @@ public enum SubtrackChangeResult
 	LoadNewFile,
 
 	/// <summary>A subtrack of the loaded file: seek to its offset in the playing stream.</summary>
-	SeekWithinFile,
-
-	/// <summary>A subtrack of the loaded file, reached by next/previous while playing: changed at the end sync.</summary>
-	QueueChange
+	SeekWithinFile
 }

@@ -1,3 +1,4 @@
+using Helium.App.Models.Types;
 using Helium.App.Infrastructure.Commands;
 using System.Collections.Generic;
 using Helium.Abstractions.Interfaces.Models;

@@ -72,6 +72,16 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<BetaExpiration>().As<IBetaExpiration>();
             builder.RegisterType<FileArguments>().As<IFileArguments>();
 
+            // Playback (issue 20): the player's handlers. The player itself (BassAudioPlayer), the sole player, smart-play,
+            // history, the play ticker and the scrobble handlers are registered when they compile (README, "Left out").
+            builder.RegisterType<Helium.App.Classes.BassStreamManager>().As<Helium.App.Classes.IBassStreamManager>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassMixerHandler>().As<Helium.App.Classes.IBassMixerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassCrossfadeHandler>().As<Helium.App.Classes.IBassCrossfadeHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassHelpers.BassEqualizerHandler>().As<Helium.App.Classes.BassHelpers.IBassEqualizerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassPlaybackSuspendHandler>().As<Helium.App.Classes.IBassPlaybackSuspendHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassSubtrackHandler>().As<Helium.App.Classes.IBassSubtrackHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassNetworkEncodeHandler>().As<Helium.App.Classes.IBassNetworkEncodeHandler>().SingleInstance();
+
             // Views: the factory creates each window for its view model.
             var viewFactory = new ViewFactory();
             builder.RegisterInstance(viewFactory).As<IViewFactory>();
