@@ -14,7 +14,8 @@ namespace Helium.App.Classes
 {
     public class FreeDbTocGenerator
     {
-        private const string base_url = "http://gnudb.gnudb.org/~cddb/cddb.cgi";
+        /// <summary>The CDDB server's address; HELIUM_FREEDB_URL points it elsewhere (e.g. a server on this machine).</summary>
+        public static string BaseUrl { get; set; } = Environment.GetEnvironmentVariable("HELIUM_FREEDB_URL") ?? "http://gnudb.gnudb.org/~cddb/cddb.cgi";
         private const string CDDB_OK = "200";
         private const string CDDB_MULTIPLE = "211";
         /// <summary>
@@ -160,7 +161,7 @@ namespace Helium.App.Classes
 
 
             var freeDbString = BuildInitialCommand(GetTocFromDurationList(toc));
-            var initialResult = await ExecuteCommand(base_url, freeDbString);
+            var initialResult = await ExecuteCommand(BaseUrl, freeDbString);
             var match = string.Empty;
             if (initialResult.StartsWith(CDDB_OK))
             {
@@ -195,7 +196,7 @@ namespace Helium.App.Classes
             }
 
             var readCommand = GetReadCommand(match);
-            var readResult = await ExecuteCommand(base_url, readCommand);
+            var readResult = await ExecuteCommand(BaseUrl, readCommand);
             return (FreeDbParser.ParseData(readResult), true);
         }
     }
