@@ -5,6 +5,8 @@ using Helium.Abstractions.Interfaces;
 using Helium.App.PluginEngines.DownloadPlugins.Interfaces;
 using Helium.App.PluginEngines.Helpers;
 using BrateRix.Abstractions.Interfaces;
+using BrateRix.Helpers;
+using IPluginEngineSettings = Helium.Abstractions.Interfaces.IPluginEngineSettings;
 
 namespace Helium.App.PluginEngines.DownloadPlugins
 {
@@ -38,7 +40,7 @@ namespace Helium.App.PluginEngines.DownloadPlugins
             {
                 try
                 {
-                    if (LoaderHelper.IsValidDownloadPlugin(s))
+                    if (LoaderHelper.IsValidPlugin(s))
                     {
                         IPlugin plugin = LoaderHelper.GetPluginInstance<IPlugin>(s);
                         // A library that passes validation but yields no instance is dropped
