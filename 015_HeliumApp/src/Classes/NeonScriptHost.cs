@@ -81,7 +81,7 @@ namespace Helium.App.Classes
 
         public NeonApiVersion ApiVersion
         {
-            get { return NeonApiVersion.V1; }
+            get { return NeonApiVersion.Version1_0; }
         }
 
         public Action<NeonScriptEventTypes> NeonEvent { get; set; }

@@ -35,7 +35,7 @@ public sealed class BubbleScrollEvent : Behavior<UIElement> // only use Xaml.Beh
         var eventArg =
             new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta)
             {
-                RoutedEvent = MouseWheelEvent
+                RoutedEvent = UIElement.MouseWheelEvent
             };
         AssociatedObject.RaiseEvent(eventArg);
     }

@@ -17,7 +17,7 @@ namespace Helium.App.Helpers
         /// <summary>
         /// Inverts the global UseOldDialogs setting, read on every access.
         /// </summary>
-        public static bool UseNewDialogs => !HeliumGlobal.Instance.UseOldDialogs;
+        public static bool UseNewDialogs => !HeliumGlobal.UseOldDialogs;
 
         /// <summary>
         /// Backed by a public mutable field, so callers can change it at run time.
