@@ -13,7 +13,8 @@ namespace Helium.App.Classes
     /// </summary>
     public class AcoustIdWeb
     {
-        private const string BASE_URL = "http://api.acoustid.org/v2/lookup";
+        /// <summary>The lookup service's address; HELIUM_ACOUSTID_URL points it elsewhere (e.g. a server on this machine).</summary>
+        public static string BaseUrl { get; set; } = Environment.GetEnvironmentVariable("HELIUM_ACOUSTID_URL") ?? "http://api.acoustid.org/v2/lookup";
         private const string CLIENT_ID = "YOUR_ACOUSTID_CLIENT_ID";
 
         private const string META_ATTR = "&meta=recordings+releases+compress";
@@ -111,7 +112,7 @@ namespace Helium.App.Classes
                 try
                 {
                     var response = await client.PostAsync(
-                        BASE_URL,
+                        BaseUrl,
                         stringContent);
                     // Non-success status codes throw here and land in the HttpRequestException
                     // handler, so they read as an empty body.
