@@ -84,6 +84,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Classes.BassSubtrackHandler>().As<Helium.App.Classes.IBassSubtrackHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassNetworkEncodeHandler>().As<Helium.App.Classes.IBassNetworkEncodeHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.MtpManager>().As<Helium.App.Classes.IMtpManager>().SingleInstance();
             // Download plug-ins (issue 20): the loader reads the plug-ins folder, the engine lists and asks them.
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginLoader>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginLoader>();
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginEngine>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>().SingleInstance();
