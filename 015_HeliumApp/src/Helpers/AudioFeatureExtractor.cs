@@ -858,7 +858,7 @@ internal static class AudioFeatureExtractor
     return new AudioFeatures(
       LoudnessDb: loudnessDb,
       Centroid: centroidAgg,
-      CentroidStddev: centroidStddev,
+      CentroidStd: centroidStddev,
       Flux: fluxAgg,
       OnsetsPerSecond: onsetsPerSecond,
       Bpm: bpm,

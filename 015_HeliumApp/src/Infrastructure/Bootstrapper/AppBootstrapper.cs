@@ -83,8 +83,13 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Classes.BassPlaybackSuspendHandler>().As<Helium.App.Classes.IBassPlaybackSuspendHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassSubtrackHandler>().As<Helium.App.Classes.IBassSubtrackHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassNetworkEncodeHandler>().As<Helium.App.Classes.IBassNetworkEncodeHandler>().SingleInstance();
+            // External applications and MTP devices (issue 20).
             builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.MtpManager>().As<Helium.App.Classes.IMtpManager>().SingleInstance();
+            // Audio analysis (issue 20): BPM, key and temperature for 020's AudioAnalysisBusiness; the model files are
+            // looked for beside the library database.
+            builder.RegisterType<Helium.App.Helpers.AudioAnalysisServiceRunner>().As<Helium.App.Models.Interfaces.IAudioAnalysisRunner>();
+            Helium.App.Helpers.AudioAnalysisModelLoaderBootstrap.Initialize();
             // Download plug-ins (issue 20): the loader reads the plug-ins folder, the engine lists and asks them.
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginLoader>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginLoader>();
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginEngine>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>().SingleInstance();
