@@ -54,7 +54,8 @@ namespace Un4seen.Bass
     public enum BASSAttribute
     {
         BASS_ATTRIB_BUFFER = 1,
-        BASS_ATTRIB_TEMPO_FREQ = 2
+        BASS_ATTRIB_TEMPO_FREQ = 2,
+        BASS_ATTRIB_FREQ = 3
     }
 
     public enum BASSConfig

@@ -6,6 +6,7 @@ using Helium.App.Dal.Interfaces;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Types;
+using Helium.Models;
 using NeonScripting.Models;
 using Un4seen.Bass;
 
@@ -81,6 +82,7 @@ public class BassAudioPlayer : IBassPlayer
 
 		if (HeliumGlobal.Instance.VolumeHasBeenSet)
 			_volume = HeliumGlobal.Instance.LastVolume;
+		Bass.BASS_SetConfig(BASSConfig.BASS_CONFIG_GVOL_STREAM, _volume * 100);
 	}
 
 	public void FreeBass()
@@ -245,10 +247,12 @@ public class BassAudioPlayer : IBassPlayer
 
 			if (change == SubtrackChangeResult.SeekWithinFile)
 			{
+				// Another subtrack of the playing file: the stream seeks to its start and plays on.
+				bool wasPaused = IsPaused;
 				SetTrack(track, forceChangeFile, viaNextPrev);
 				SetPositionAsDouble(0);
-				if (IsPaused)
-					Pause();
+				if (wasPaused)
+					_mixer.Play();
 				return;
 			}
 
@@ -453,14 +457,14 @@ public class BassAudioPlayer : IBassPlayer
 
 	public void ApplyPitch(int value)
 	{
-		// The pitch control gives percent; the file is played again from here at the new rate.
-		if (CurrentTrack == null)
+		// The pitch control gives percent: the stream is played at its own rate changed by that much (speed and
+		// pitch together); the mixer resamples it.
+		BassStream stream = _streams.ActiveStream;
+		BASS_CHANNELINFO info = stream.Stream == 0 ? null : Bass.BASS_ChannelGetInfo(stream.Stream);
+		if (info == null)
 			return;
 
-		double position = Position + SongStartOffset;
-		string filename = CurrentTrack.FullFilename;
-		Stop();
-		PlayFileByFilename(filename, position, 1 + value / 100.0);
+		Bass.BASS_ChannelSetAttribute(stream.Stream, BASSAttribute.BASS_ATTRIB_FREQ, info.freq * (1 + value / 100f));
 	}
 
 	public void UpdateEq()
@@ -516,11 +520,11 @@ public class BassAudioPlayer : IBassPlayer
 
 	public Task<NowPlayingInfo> GetNowPlayingInfo()
 	{
-		if (CurrentTrack == null)
+		HeliumAlbum album = CurrentTrack == null ? null : _albumCache.GetById(CurrentAlbumId);
+		if (album == null)
 			return Task.FromResult<NowPlayingInfo>(null);
 
-		return Task.FromResult(BassGeneralHelpers.GetNowPlayingInfo(CurrentTrack, _albumCache.GetById(CurrentAlbumId), CurrentTrackId,
-			CurrentAlbumId));
+		return Task.FromResult(BassGeneralHelpers.GetNowPlayingInfo(CurrentTrack, album, CurrentTrackId, CurrentAlbumId));
 	}
 
 	/// <summary>Frees the playing file when another job must write it (tags, rename): the position is kept.</summary>
