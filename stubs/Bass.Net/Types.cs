@@ -54,7 +54,8 @@ namespace Un4seen.Bass
     public enum BASSAttribute
     {
         BASS_ATTRIB_BUFFER = 1,
-        BASS_ATTRIB_TEMPO_FREQ = 2
+        BASS_ATTRIB_TEMPO_FREQ = 2,
+        BASS_ATTRIB_FREQ = 3
     }
 
     public enum BASSConfig
@@ -66,7 +67,8 @@ namespace Un4seen.Bass
         BASS_CONFIG_CD_CDDB_SERVER = 5,
         BASS_CONFIG_CD_RETRY = 6,
         BASS_CONFIG_CD_AUTOSPEED = 7,
-        BASS_CONFIG_MIXER_POSEX = 8
+        BASS_CONFIG_MIXER_POSEX = 8,
+        BASS_CONFIG_GVOL_STREAM = 9
     }
 
     public enum BASSData

@@ -80,6 +80,26 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<BetaExpiration>().As<IBetaExpiration>();
             builder.RegisterType<FileArguments>().As<IFileArguments>();
 
+            // Playback (issue 20): the player's handlers. The player itself (BassAudioPlayer), the sole player, smart-play,
+            // history, the play ticker and the scrobble handlers are registered when they compile (README, "Left out").
+            builder.RegisterType<Helium.App.Classes.BassStreamManager>().As<Helium.App.Classes.IBassStreamManager>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassMixerHandler>().As<Helium.App.Classes.IBassMixerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassCrossfadeHandler>().As<Helium.App.Classes.IBassCrossfadeHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassHelpers.BassEqualizerHandler>().As<Helium.App.Classes.BassHelpers.IBassEqualizerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassPlaybackSuspendHandler>().As<Helium.App.Classes.IBassPlaybackSuspendHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassSubtrackHandler>().As<Helium.App.Classes.IBassSubtrackHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassNetworkEncodeHandler>().As<Helium.App.Classes.IBassNetworkEncodeHandler>().SingleInstance();
+            // External applications and MTP devices (issue 20).
+            builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.MtpManager>().As<Helium.App.Classes.IMtpManager>().SingleInstance();
+            // Audio analysis (issue 20): BPM, key and temperature for 020's AudioAnalysisBusiness; the model files are
+            // looked for beside the library database.
+            builder.RegisterType<Helium.App.Helpers.AudioAnalysisServiceRunner>().As<Helium.App.Models.Interfaces.IAudioAnalysisRunner>();
+            Helium.App.Helpers.AudioAnalysisModelLoaderBootstrap.Initialize();
+            // Download plug-ins (issue 20): the loader reads the plug-ins folder, the engine lists and asks them.
+            builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginLoader>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginLoader>();
+            builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginEngine>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>().SingleInstance();
+
             // Views: the factory creates each window for its view model.
             var viewFactory = new ViewFactory();
             builder.RegisterInstance(viewFactory).As<IViewFactory>();
