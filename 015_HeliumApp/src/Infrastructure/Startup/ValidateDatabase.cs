@@ -9,7 +9,8 @@ using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Infrastructure.Startup;
 
@@ -65,7 +66,7 @@ public class ValidateDatabase : IValidateDatabase
                             "\n\nYou should create a new database and contact support for further assistance with your old database.");
         }
 
-        if (ConnectionDataManager.Instance.ConnectionData.DatabaseType == DatabaseTypes.SqlServer)
+        if (ConnectionDataManager.Instance.ConnectionData.DatabaseType == DatabaseTypes.SQLServer)
         {
             logger.Debug("Validate SQL Server version.");
             if (!_databaseBusiness.ValidateSqlServerDatabase())

@@ -1,0 +1,115 @@
+namespace Helium.App.Infrastructure.Bootstrapper
+{
+    using System;
+    using Autofac;
+    using Helium.Abstractions.Interfaces;
+    using Helium.Abstractions.Interfaces.Helpers;
+    using Helium.App.Classes;
+    using Helium.App.Helpers;
+    using Helium.App.Helpers.View;
+    using Helium.App.Infrastructure.ExceptionReporting;
+    using Helium.App.Infrastructure.Startup;
+    using Helium.App.Infrastructure.Telemetry;
+    using Helium.App.Models;
+    using Helium.App.Models.Helpers;
+    using Helium.App.Models.Interfaces;
+    using Helium.App.Dal.Helpers;
+    using Helium.App.Models.Types;
+    using Helium.App.ViewModels;
+    using Helium.Core.Utils;
+    using Helium.Dal.Core.Helpers;
+    using Helium.ErrorReporting;
+    using Helium.ErrorReporting.Autofac;
+    using ZalreLia.Helpers;
+
+    /// <summary>
+    /// Wires up the Autofac container for the desktop program (Helium.App), as the Splitter's AppBootstrapper does
+    /// for the Splitter, and maps each view model to its window.
+    /// </summary>
+    public static class AppBootstrapper
+    {
+        public static void ConfigureApplication()
+        {
+            // Logging and exception reporting are registered first, so that a crashing service can be logged.
+            var builder = new ContainerBuilder();
+
+            var exceptionReportingOptions = ExceptionReportingConfig.BuildExceptionReportingOptions(
+                ExceptionReportingConfig.BuildConfiguration());
+            if (exceptionReportingOptions is not null)
+            {
+                builder.RegisterModule(new ExceptionReportingModule(exceptionReportingOptions));
+            }
+            else
+            {
+                builder.RegisterInstance(new NullExceptionReportingService()).As<IExceptionReportingService>().SingleInstance();
+            }
+
+            builder.RegisterType<LogService>().As<IImLog>().SingleInstance();
+            builder.RegisterType<ApplicationInsightsClient>().As<IApplicationInsightsClient>().SingleInstance();
+            builder.RegisterType<ImTelemetryClient>().As<IImTelemetryClient>().SingleInstance();
+            builder.RegisterType<EventAggregator>().As<IEventAggregator>().SingleInstance();
+
+            // Settings and licence. The licence manager is the maker's library; its stand-in refuses every licence.
+            builder.Register(_ => HeliumGlobal.Instance).AsImplementedInterfaces();
+            builder.Register(_ => new ImLicenseManager.ImLicenseManager(GeneralAppHelpers.ActiveProgramVersion)).As<IImLicenseManager>().SingleInstance();
+
+            // The library database: one connection data for the whole program, read from the settings file.
+            builder.Register(_ => ConnectionDataManager.Instance.ConnectionData)
+                .As<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>();
+            builder.RegisterType<Helium.Api.Dal.Core.ApiConnectionProps>().As<IConnectionProps>().SingleInstance();
+            builder.RegisterType<DatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers>();
+            builder.RegisterType<CreateDatabaseHelper>().As<Helium.Dal.Core.Abstractions.Interfaces.ICreateDatabaseHelper>();
+            builder.RegisterType<FromGenerator>().As<IFromGenerator>().SingleInstance();
+            builder.RegisterType<RecentDatabase>().As<IRecentDatabase>().SingleInstance();
+            builder.RegisterType<ImageResizer>().As<IImageResizer>().SingleInstance();
+            builder.RegisterType<PictureCache>().As<IPictureCache>().SingleInstance();
+            builder.RegisterType<SupportedFileExtensions>().As<ZalreLia.Abstractions.Interfaces.ISupportedFileExtensions>().SingleInstance();
+            builder.RegisterType<VorbisFrameManager>().As<IVorbisFrameManager>().SingleInstance();
+
+            // Start-up: AppStartup and its steps (each step is created when AppStartup reaches it).
+            builder.RegisterType<AppStartup>();
+            builder.RegisterType<SingleInstanceApp>().As<ISingleInstanceApp>().SingleInstance();
+            builder.RegisterType<GlobalState>().As<IGlobalState>().SingleInstance();
+            builder.RegisterType<AssemblyResolver>().As<IAssemblyResolver>();
+            builder.RegisterType<RequiredFiles>().As<IRequiredFiles>();
+            builder.RegisterType<License>().As<ILicense>();
+            builder.RegisterType<EnsureEnsureDatabase>().As<IEnsureDatabase>();
+            builder.RegisterType<ValidateDatabase>().As<IValidateDatabase>();
+            builder.RegisterType<ImageCache>().As<IImageCache>();
+            builder.RegisterType<Translation>().As<ITranslation>();
+            builder.RegisterType<BetaExpiration>().As<IBetaExpiration>();
+            builder.RegisterType<FileArguments>().As<IFileArguments>();
+
+            // Playback (issue 20): the player's handlers. The player itself (BassAudioPlayer), the sole player, smart-play,
+            // history, the play ticker and the scrobble handlers are registered when they compile (README, "Left out").
+            builder.RegisterType<Helium.App.Classes.BassStreamManager>().As<Helium.App.Classes.IBassStreamManager>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassMixerHandler>().As<Helium.App.Classes.IBassMixerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassCrossfadeHandler>().As<Helium.App.Classes.IBassCrossfadeHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassHelpers.BassEqualizerHandler>().As<Helium.App.Classes.BassHelpers.IBassEqualizerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassPlaybackSuspendHandler>().As<Helium.App.Classes.IBassPlaybackSuspendHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassSubtrackHandler>().As<Helium.App.Classes.IBassSubtrackHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassNetworkEncodeHandler>().As<Helium.App.Classes.IBassNetworkEncodeHandler>().SingleInstance();
+            // External applications and MTP devices (issue 20).
+            builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.MtpManager>().As<Helium.App.Classes.IMtpManager>().SingleInstance();
+            // Audio analysis (issue 20): BPM, key and temperature for 020's AudioAnalysisBusiness; the model files are
+            // looked for beside the library database.
+            builder.RegisterType<Helium.App.Helpers.AudioAnalysisServiceRunner>().As<Helium.App.Models.Interfaces.IAudioAnalysisRunner>();
+            Helium.App.Helpers.AudioAnalysisModelLoaderBootstrap.Initialize();
+            // Download plug-ins (issue 20): the loader reads the plug-ins folder, the engine lists and asks them.
+            builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginLoader>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginLoader>();
+            builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginEngine>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>().SingleInstance();
+
+            // Views: the factory creates each window for its view model.
+            var viewFactory = new ViewFactory();
+            builder.RegisterInstance(viewFactory).As<IViewFactory>();
+            builder.RegisterType<MainVm>().SingleInstance();
+            builder.RegisterType<MainWindow>();
+
+            var container = builder.Build();
+            ServiceLocator.SetContainer(container);
+
+            viewFactory.Register<MainVm, MainWindow>();
+        }
+    }
+}
