@@ -149,6 +149,10 @@ namespace Helium.Business
 
         public Task HouseKeepRatingsAsync() => Task.Run(() => Repository().HouseKeepRatings());
 
+        public Task HouseKeepReleaseTypesAsync() => Task.Run(() => Repository().HouseKeepReleaseTypes());
+
+        public Task HouseKeepNullSettingKeysAsync() => Task.Run(() => Repository().HouseKeepNullSettingKeys());
+
         public void RepairRatings() => Repository().RepairRatings();
 
         public void OptimizeCETables() => Repository().OptimizeCETables();

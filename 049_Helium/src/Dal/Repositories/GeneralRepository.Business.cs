@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Helium.Abstractions.Types;
 using Helium.Abstractions.Interfaces;
 using Helium.App.Dal;
+using Helium.App.Dal.Repositories.Sql;
 using Helium.Core.Utils;
 using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 
@@ -43,6 +44,23 @@ namespace Helium.Dal.Repositories
                 ExecuteNonQuery($"SELECT setval(pg_get_serial_sequence('\"{table}\"', '{column}'), " +
                                 $"COALESCE((SELECT MAX(\"{column}\") FROM \"{table}\"), 0) + 1, false)");
             }
+        }
+    
+        /// <summary>
+        /// Resets the release type 255 of tracks and albums to 0.
+        /// </summary>
+        public void HouseKeepReleaseTypes()
+        {
+            ExecuteNonQuery(GeneralSqlRepository.HousekeepDetailReleaseType());
+            ExecuteNonQuery(GeneralSqlRepository.HousekeepAlbumReleaseType());
+        }
+
+        /// <summary>
+        /// Drops settings rows without a key, which no lookup by key can reach.
+        /// </summary>
+        public void HouseKeepNullSettingKeys()
+        {
+            ExecuteNonQuery(GeneralSqlRepository.DeleteSettingKeysThatAreNull());
         }
     }
 }
