@@ -143,6 +143,25 @@ namespace Helium.Business
 
         #endregion
 
+        #region Countries and web radio
+
+        public List<Helium.App.Dal.Repositories.CountryDto> GetCountries() => Repository().GetCountries();
+
+        public int AddCountry(string country) => Repository().AddCountry(country);
+
+        public void UpdateCountry(string country, int countryId) => Repository().UpdateCountry(country, countryId);
+
+        public void DeleteCountry(int countryId, IHeliumArtistCache artistCache, IHeliumLabelCache labelCache) =>
+            Repository().DeleteCountry(countryId, artistCache, labelCache);
+
+        public void AddNewWebRadioChannel(Helium.App.Models.Classes.WebRadioChannel channel) => Repository().AddNewWebRadioChannel(channel);
+
+        public void UpdateWebRadioChannel(Helium.App.Models.Classes.WebRadioChannel channel) => Repository().UpdateWebRadioChannel(channel);
+
+        public void DeleteWebRadioChannel(Helium.App.Models.Classes.WebRadioChannel channel) => Repository().DeleteWebRadioChannel(channel);
+
+        #endregion
+
         #region Housekeeping and optimising
 
         public void FixPostgreIterator() => Repository().FixPostgreIterator();

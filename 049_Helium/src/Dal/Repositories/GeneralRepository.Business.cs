@@ -1,4 +1,9 @@
 using System.Collections.Generic;
+using Helium.App.Dal.Interfaces;
+using Helium.App.Dal.Repositories;
+using Helium.App.Models;
+using Helium.App.Models.Classes;
+using Helium.Abstractions.Types;
 using Helium.Abstractions.Types;
 using Helium.Abstractions.Interfaces;
 using Helium.App.Dal;
@@ -61,6 +66,106 @@ namespace Helium.Dal.Repositories
         public void HouseKeepNullSettingKeys()
         {
             ExecuteNonQuery(GeneralSqlRepository.DeleteSettingKeysThatAreNull());
+        }
+    
+        public List<CountryDto> GetCountries()
+        {
+            var result = new List<CountryDto>();
+            using (var reader = ExecuteReader(GeneralSqlRepository.GetCountries()))
+            {
+                while (reader.Read())
+                {
+                    result.Add(new CountryDto(reader.GetDbInt(0), reader.GetDbString(1)));
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Adds the country and returns its id.
+        /// </summary>
+        public int AddCountry(string country)
+        {
+            var parameters = new List<DatabaseParameter> { new DatabaseParameter("@country", country) };
+            ExecNonQuery(GeneralSqlRepository.AddCountry(), parameters);
+            return ExecuteScalar<int>(GeneralSqlRepository.GetCountryId(), Connection.DatabaseConnection, Connection.DatabaseType, null, parameters);
+        }
+
+        public void UpdateCountry(string country, int countryId)
+        {
+            ExecNonQuery(GeneralSqlRepository.UpdateCountry(),
+                new List<DatabaseParameter> { new DatabaseParameter("@country", country), new DatabaseParameter("@countryid", countryId) });
+        }
+
+        /// <summary>
+        /// Takes the country off its artists and labels (in the library and in the caches), then deletes it.
+        /// </summary>
+        public void DeleteCountry(int countryId, IHeliumArtistCache artistCache, IHeliumLabelCache labelCache)
+        {
+            var parameters = new List<DatabaseParameter> { new DatabaseParameter("@countryid", countryId) };
+            var artistIds = ReadIds(GeneralSqlRepository.GetAffectedArtists(), parameters);
+            var labelIds = ReadIds(GeneralSqlRepository.GetAffectedLabels(), parameters);
+            ExecNonQuery(GeneralSqlRepository.RemoveCountryFromArtists(), parameters);
+            ExecNonQuery(GeneralSqlRepository.RemoveCountryFromLabels(), parameters);
+            ExecNonQuery(GeneralSqlRepository.DeleteCountry(), parameters);
+
+            foreach (var id in artistIds)
+            {
+                var artist = artistCache?.GetById(id);
+                if (artist != null)
+                {
+                    artist.CountryId = 0;
+                    artist.Country = string.Empty;
+                }
+            }
+
+            foreach (var id in labelIds)
+            {
+                var label = labelCache?.GetById(id);
+                if (label != null)
+                {
+                    label.CountryId = 0;
+                    label.Country = string.Empty;
+                }
+            }
+        }
+
+        private List<int> ReadIds(string sql, List<DatabaseParameter> parameters)
+        {
+            var result = new List<int>();
+            using (var reader = ExecuteReader(sql, Connection, parameters))
+            {
+                while (reader.Read())
+                {
+                    result.Add(reader.GetDbInt(0));
+                }
+            }
+
+            return result;
+        }
+
+        public void AddNewWebRadioChannel(WebRadioChannel channel)
+        {
+            ExecNonQuery(GeneralSqlRepository.AddWebRadioChannel(), new List<DatabaseParameter>
+            {
+                new DatabaseParameter("@address", channel.Url), new DatabaseParameter("@title", channel.Title),
+                new DatabaseParameter("@userid", HeliumGlobal.Instance.ActiveUserId)
+            });
+        }
+
+        public void UpdateWebRadioChannel(WebRadioChannel channel)
+        {
+            ExecNonQuery(GeneralSqlRepository.UpdateWebRadioChannel(), new List<DatabaseParameter>
+            {
+                new DatabaseParameter("@address", channel.Url), new DatabaseParameter("@title", channel.Title),
+                new DatabaseParameter("@id", channel.Id)
+            });
+        }
+
+        public void DeleteWebRadioChannel(WebRadioChannel channel)
+        {
+            ExecNonQuery(GeneralSqlRepository.DeleteWebRadioChannel(), new List<DatabaseParameter> { new DatabaseParameter("@id", channel.Id) });
         }
     }
 }
