@@ -120,6 +120,27 @@ namespace Helium.Business
 
         public void SaveUserRights(UserPermissions permissions, int userId) => Repository().SaveUserRights(permissions, userId);
 
+        public bool UserHasAvatar(int userId) => Repository().UserHasAvatar(userId);
+
+        public byte[] GetUserAvatar(int userId) => Repository().GetUserAvatar(userId);
+
+        public void UploadAvatar(byte[] avatar, int userId) => Repository().UploadAvatar(avatar, userId);
+
+        public void RemoveAvatar(int userId) => Repository().RemoveAvatar(userId);
+
+        #endregion
+
+        #region External ids
+
+        public Task<string> GetIdItemAsync(int idType, int referenceId) => Repository().GetIdItemAsync(idType, referenceId);
+
+        public Task<Dictionary<int, string>> GetIdItemsForType(BrateRix.Abstractions.Entities.Enums.PluginExternalIds idType) =>
+            Repository().GetIdItemsForType(idType);
+
+        public Task UpdateIdReference(Helium.App.Dal.Repositories.IdReferenceItem item) => Repository().UpdateIdReference(item);
+
+        public Task UpdateIdReferences(List<Helium.App.Dal.Repositories.IdReferenceItem> items) => Repository().UpdateIdReferences(items);
+
         #endregion
 
         #region Templates and custom names

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using BrateRix.Abstractions.Entities.Enums;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Dal.Repositories;
 using Helium.App.Models;
@@ -166,6 +168,101 @@ namespace Helium.Dal.Repositories
         public void DeleteWebRadioChannel(WebRadioChannel channel)
         {
             ExecNonQuery(GeneralSqlRepository.DeleteWebRadioChannel(), new List<DatabaseParameter> { new DatabaseParameter("@id", channel.Id) });
+        }
+    
+        public bool UserHasAvatar(int userId)
+        {
+            return ExecuteScalar<int>(GeneralSqlRepository.UserHasAvatarSql(Connection.DatabaseType), UserParameter(userId)) > 0;
+        }
+
+        /// <summary>
+        /// The user's avatar image bytes; null when there is none.
+        /// </summary>
+        public byte[] GetUserAvatar(int userId)
+        {
+            return ExecuteScalar<byte[]>(GeneralSqlRepository.GetAvatarSql(Connection.DatabaseType), UserParameter(userId));
+        }
+
+        public void UploadAvatar(byte[] avatar, int userId)
+        {
+            var parameters = UserParameter(userId);
+            parameters.Add(new DatabaseParameter("@Img", avatar));
+            ExecNonQuery(GeneralSqlRepository.InsertAvatarSql(Connection.DatabaseType), parameters);
+        }
+
+        public void RemoveAvatar(int userId)
+        {
+            ExecNonQuery(GeneralSqlRepository.DeleteAvatarSql(), UserParameter(userId));
+        }
+
+        private static List<DatabaseParameter> UserParameter(int userId) =>
+            new List<DatabaseParameter> { new DatabaseParameter("@userid", userId) };
+
+        private T ExecuteScalar<T>(string sql, List<DatabaseParameter> parameters)
+        {
+            EnsureOpen();
+            return ExecuteScalar<T>(sql, Connection.DatabaseConnection, Connection.DatabaseType, null, parameters);
+        }
+
+        private void EnsureOpen()
+        {
+            if (Connection.DatabaseConnection.State == System.Data.ConnectionState.Closed)
+                Connection.DatabaseConnection.Open();
+        }
+
+        /// <summary>
+        /// The external id (of the given kind) stored for an artist, album or track; null when there is none.
+        /// </summary>
+        public Task<string> GetIdItemAsync(int idType, int referenceId)
+        {
+            return Task.Run(() => ExecuteScalar<string>(GeneralSqlRepository.GetIdByType(), new List<DatabaseParameter>
+            {
+                new DatabaseParameter("@idtype", idType), new DatabaseParameter("@refid", referenceId)
+            }));
+        }
+
+        /// <summary>
+        /// The stored ids of one kind by the id of what they refer to.
+        /// </summary>
+        public Task<Dictionary<int, string>> GetIdItemsForType(PluginExternalIds idType)
+        {
+            return Task.Run(() =>
+            {
+                var result = new Dictionary<int, string>();
+                EnsureOpen();
+                using (var reader = ExecuteReader(GeneralSqlRepository.GetIdItemsForType(), Connection,
+                           new List<DatabaseParameter> { new DatabaseParameter("@idtype", (int)idType) }))
+                {
+                    while (reader.Read())
+                    {
+                        result[reader.GetDbInt(1)] = reader.GetDbString(0);
+                    }
+                }
+
+                return result;
+            });
+        }
+
+        /// <summary>
+        /// Replaces the id of that kind stored for the item with the given value.
+        /// </summary>
+        public Task UpdateIdReference(IdReferenceItem item) => UpdateIdReferences(new List<IdReferenceItem> { item });
+
+        public Task UpdateIdReferences(List<IdReferenceItem> items)
+        {
+            return Task.Run(() =>
+            {
+                foreach (var item in items)
+                {
+                    var parameters = new List<DatabaseParameter>
+                    {
+                        new DatabaseParameter("@idtype", (int)item.IdType), new DatabaseParameter("@refid", item.ReferenceId),
+                        new DatabaseParameter("@id", item.Value)
+                    };
+                    ExecNonQuery(GeneralSqlRepository.DropId(), parameters);
+                    ExecNonQuery(GeneralSqlRepository.CreateId(), parameters);
+                }
+            });
         }
     }
 }
