@@ -183,6 +183,19 @@ namespace Helium.Business
 
         #endregion
 
+        #region Genres, lyrics and column sizes
+
+        public Task UpdateGenreCacheAsync(IHeliumGenreCache genreCache, IHeliumGenreStyleCache genreStyleCache) =>
+            Repository().UpdateGenreCacheAsync(genreCache, genreStyleCache);
+
+        public Task<string> LyricsForTrackEx(int detailId) => Repository().LyricsForTrack(detailId);
+
+        public Dictionary<string, int> PopulateDetailConstraints() => Repository().PopulateDetailConstraints();
+
+        public Dictionary<string, int> PopulateAlbumConstraints() => Repository().PopulateAlbumConstraints();
+
+        #endregion
+
         #region Housekeeping and optimising
 
         public void FixPostgreIterator() => Repository().FixPostgreIterator();

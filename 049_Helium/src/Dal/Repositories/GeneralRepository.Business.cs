@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Threading.Tasks;
 using BrateRix.Abstractions.Entities.Enums;
+using Helium.App.Models.Types;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Dal.Repositories;
 using Helium.App.Models;
@@ -263,6 +265,58 @@ namespace Helium.Dal.Repositories
                     ExecNonQuery(GeneralSqlRepository.CreateId(), parameters);
                 }
             });
+        }
+    
+        /// <summary>
+        /// Reloads the genre and genre style caches from the library.
+        /// </summary>
+        public Task UpdateGenreCacheAsync(IHeliumGenreCache genreCache, IHeliumGenreStyleCache genreStyleCache)
+        {
+            return Task.Run(() =>
+            {
+                genreCache.Clear();
+                using (var reader = ExecuteReader(GeneralSqlRepository.GetGenres()))
+                {
+                    while (reader.Read())
+                    {
+                        var genre = new HeliumGenre { Id = reader.GetDbInt(0), Genre = reader.GetDbString(1), StyleId = reader.GetDbInt(2) };
+                        genreCache.Add(genre.Id, genre);
+                    }
+                }
+
+                genreStyleCache.Clear();
+                using (var reader = ExecuteReader(GeneralSqlRepository.GetStyles()))
+                {
+                    while (reader.Read())
+                    {
+                        var style = new HeliumStyle { Id = reader.GetDbInt(0), Style = reader.GetDbString(1) };
+                        genreStyleCache.Add(style.Id, style);
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// The declared length of each text column of tracks (tblDetail) the engine reports; the adding code cuts
+        /// values to it.
+        /// </summary>
+        public Dictionary<string, int> PopulateDetailConstraints() => ColumnSizes(GeneralSqlRepository.GetDetailConstraints());
+
+        public Dictionary<string, int> PopulateAlbumConstraints() => ColumnSizes(GeneralSqlRepository.GetAlbumConstraints());
+
+        private Dictionary<string, int> ColumnSizes(string sql)
+        {
+            var result = new Dictionary<string, int>(System.StringComparer.InvariantCultureIgnoreCase);
+            using (var reader = ExecuteReader(sql))
+            {
+                foreach (var column in reader.GetColumnSchema())
+                {
+                    if (column.DataType == typeof(string) && column.ColumnSize is > 0 and < int.MaxValue)
+                        result[column.ColumnName] = column.ColumnSize.Value;
+                }
+            }
+
+            return result;
         }
     }
 }
