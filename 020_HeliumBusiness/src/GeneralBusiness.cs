@@ -27,6 +27,7 @@ namespace Helium.Business
     {
         private readonly IConnectionProps _connectionProps;
         private readonly IImLog _log;
+        private readonly IFromGenerator _fromGenerator;
 
         /// <summary>
         /// Works on the library that ConnectionDataManager holds.
@@ -35,18 +36,16 @@ namespace Helium.Business
         {
         }
 
-        public GeneralBusiness(IConnectionProps connectionProps, IImLog log)
+        public GeneralBusiness(IConnectionProps connectionProps, IImLog log, IFromGenerator fromGenerator = null)
         {
             _connectionProps = connectionProps;
             _log = log;
+            _fromGenerator = fromGenerator;
         }
 
-        /// <summary>
-        /// fromGenerator is taken for the callers' sake; the general repository builds its queries itself.
-        /// </summary>
         public static GeneralBusiness GeneralBusinessFactory(IConnectionProps connectionProps, IImLog log, IFromGenerator fromGenerator = null)
         {
-            return new GeneralBusiness(connectionProps, log);
+            return new GeneralBusiness(connectionProps, log, fromGenerator);
         }
 
         private GeneralRepository Repository()
@@ -57,6 +56,38 @@ namespace Helium.Business
             return new GeneralRepository((Helium.Dal.Core.Abstractions.Interfaces.IConnection)connection, HeliumGlobal.Instance);
         }
 
+        private T Use<T>(Func<GeneralRepository, T> action)
+        {
+            using (var repository = Repository())
+            {
+                return action(repository);
+            }
+        }
+
+        private void Use(Action<GeneralRepository> action)
+        {
+            using (var repository = Repository())
+            {
+                action(repository);
+            }
+        }
+
+        private async Task<T> UseAsync<T>(Func<GeneralRepository, Task<T>> action)
+        {
+            using (var repository = Repository())
+            {
+                return await action(repository);
+            }
+        }
+
+        private async Task UseAsync(Func<GeneralRepository, Task> action)
+        {
+            using (var repository = Repository())
+            {
+                await action(repository);
+            }
+        }
+
         #region History and play counts
 
         /// <summary>
@@ -65,7 +96,7 @@ namespace Helium.Business
         /// </summary>
         public async Task<int> PostToHistoryAsync(int detailId, DateTime playedDate, IHeliumTracksCache tracksCache)
         {
-            var playCounter = await Task.Run(() => Repository().PostToHistory(detailId, playedDate));
+            var playCounter = await Task.Run(() => Use(r => r.PostToHistory(detailId, playedDate)));
             var track = tracksCache?.GetById(detailId);
             if (track != null && playCounter > 0)
             {
@@ -76,185 +107,228 @@ namespace Helium.Business
             return playCounter;
         }
 
-        public int GetPlayCounter(int detailId) => Repository().GetPlayCounter(detailId, HeliumGlobal.Instance.ActiveUserId);
+        public int GetPlayCounter(int detailId) => Use(r => r.GetPlayCounter(detailId, HeliumGlobal.Instance.ActiveUserId));
 
-        public DateTime? GetLastPlayedTime(int detailId) => Repository().GetLastPlayedTime(detailId, HeliumGlobal.Instance.ActiveUserId);
+        public DateTime? GetLastPlayedTime(int detailId) => Use(r => r.GetLastPlayedTime(detailId, HeliumGlobal.Instance.ActiveUserId));
 
         public Task<List<HistoryHolderHelper>> GetHistoryForSubtracksAsync(List<int> detailIds) =>
-            Task.Run(() => Repository().GetHistoryForSubtracks(detailIds));
+            Task.Run(() => Use(r => r.GetHistoryForSubtracks(detailIds)));
 
-        public void AddToHistory(List<HistoryHolderHelper> holders) => Repository().AddToHistory(holders);
+        public void AddToHistory(List<HistoryHolderHelper> holders) => Use(r => r.AddToHistory(holders));
 
-        public Dictionary<int, HistoryItem> GetHistoryItems => Repository().GetHistoryItems;
+        public Dictionary<int, HistoryItem> GetHistoryItems => Use(r => r.GetHistoryItems);
 
         #endregion
 
         #region Files and paths
 
-        public HashSet<string> GetAllFiles() => Repository().GetAllFiles();
+        public HashSet<string> GetAllFiles() => Use(r => r.GetAllFiles());
 
-        public Task<HashSet<string>> GetAllFilesAsync() => Task.Run(() => Repository().GetAllFiles());
+        public Task<HashSet<string>> GetAllFilesAsync() => Task.Run(() => Use(r => r.GetAllFiles()));
 
-        public void AddAddPath(string folder) => Repository().AddAddPath(folder);
+        public void AddAddPath(string folder) => Use(r => r.AddAddPath(folder));
 
-        public void DeleteSyncPath(int id) => Repository().DeleteSyncPath(id);
+        public void DeleteSyncPath(int id) => Use(r => r.DeleteSyncPath(id));
 
-        public Task<HashSet<int>> GetDetailIdsFromArtistFavouritesAsync() => Task.Run(() => Repository().GetDetailIdsFromArtistFavourites());
+        public Task<HashSet<int>> GetDetailIdsFromArtistFavouritesAsync() => Task.Run(() => Use(r => r.GetDetailIdsFromArtistFavourites()));
 
         #endregion
 
         #region Users and rights
 
-        public void PopulateUserManager(ZalreLia.Abstractions.Interfaces.IUserManager userManager) => Repository().PopulateUserManager(userManager);
+        public void PopulateUserManager(ZalreLia.Abstractions.Interfaces.IUserManager userManager) => Use(r => r.PopulateUserManager(userManager));
 
         public Task PopulateUserManagerAsync(ZalreLia.Abstractions.Interfaces.IUserManager userManager) =>
-            Task.Run(() => Repository().PopulateUserManager(userManager));
+            Task.Run(() => Use(r => r.PopulateUserManager(userManager)));
 
-        public int CreateUser(HeliumUser user) => Repository().CreateUser(user);
+        public int CreateUser(HeliumUser user) => Use(r => r.CreateUser(user));
 
-        public void UpdateUser(HeliumUser user, bool updatePassword) => Repository().UpdateUser(user, updatePassword);
+        public void UpdateUser(HeliumUser user, bool updatePassword) => Use(r => r.UpdateUser(user, updatePassword));
 
-        public void DeleteUser(HeliumUser user) => Repository().DeleteUser(user);
+        public void DeleteUser(HeliumUser user) => Use(r => r.DeleteUser(user));
 
-        public UserPermissions PopulateUserRights(int userId) => Repository().PopulateUserRights(userId);
+        public UserPermissions PopulateUserRights(int userId) => Use(r => r.PopulateUserRights(userId));
 
-        public void SaveUserRights(UserPermissions permissions, int userId) => Repository().SaveUserRights(permissions, userId);
+        public void SaveUserRights(UserPermissions permissions, int userId) => Use(r => r.SaveUserRights(permissions, userId));
 
-        public bool UserHasAvatar(int userId) => Repository().UserHasAvatar(userId);
+        public bool UserHasAvatar(int userId) => Use(r => r.UserHasAvatar(userId));
 
-        public byte[] GetUserAvatar(int userId) => Repository().GetUserAvatar(userId);
+        public byte[] GetUserAvatar(int userId) => Use(r => r.GetUserAvatar(userId));
 
-        public void UploadAvatar(byte[] avatar, int userId) => Repository().UploadAvatar(avatar, userId);
+        public void UploadAvatar(byte[] avatar, int userId) => Use(r => r.UploadAvatar(avatar, userId));
 
-        public void RemoveAvatar(int userId) => Repository().RemoveAvatar(userId);
+        public void RemoveAvatar(int userId) => Use(r => r.RemoveAvatar(userId));
 
         #endregion
 
         #region External ids
 
-        public Task<string> GetIdItemAsync(int idType, int referenceId) => Repository().GetIdItemAsync(idType, referenceId);
+        public Task<string> GetIdItemAsync(int idType, int referenceId) => UseAsync(r => r.GetIdItemAsync(idType, referenceId));
 
         public Task<Dictionary<int, string>> GetIdItemsForType(BrateRix.Abstractions.Entities.Enums.PluginExternalIds idType) =>
-            Repository().GetIdItemsForType(idType);
+            UseAsync(r => r.GetIdItemsForType(idType));
 
-        public Task UpdateIdReference(Helium.App.Dal.Repositories.IdReferenceItem item) => Repository().UpdateIdReference(item);
+        public Task UpdateIdReference(Helium.App.Dal.Repositories.IdReferenceItem item) => UseAsync(r => r.UpdateIdReference(item));
 
-        public Task UpdateIdReferences(List<Helium.App.Dal.Repositories.IdReferenceItem> items) => Repository().UpdateIdReferences(items);
+        public Task UpdateIdReferences(List<Helium.App.Dal.Repositories.IdReferenceItem> items) => UseAsync(r => r.UpdateIdReferences(items));
 
         #endregion
 
         #region Templates and custom names
 
-        public List<HeliumTemplate> GetTemplates(TemplateType templateType) => Repository().GetTemplates(templateType);
+        public List<HeliumTemplate> GetTemplates(TemplateType templateType) => Use(r => r.GetTemplates(templateType));
 
         public void SaveTemplate(string description, TemplateType templateType, string data) =>
-            Repository().SaveTemplate(description, templateType.ToString(), data);
+            Use(r => r.SaveTemplate(description, templateType.ToString(), data));
 
-        public void UpdateTemplate(int id, string data) => Repository().UpdateTemplate(id, data);
+        public void UpdateTemplate(int id, string data) => Use(r => r.UpdateTemplate(id, data));
 
-        public void DeleteTemplate(int id) => Repository().DeleteTemplate(id);
+        public void DeleteTemplate(int id) => Use(r => r.DeleteTemplate(id));
 
-        public void LoadCustomReleaseTypes() => Repository().LoadCustomReleaseTypes();
+        public void LoadCustomReleaseTypes() => Use(r => r.LoadCustomReleaseTypes());
 
-        public void SaveCustomReleaseTypes() => Repository().SaveCustomReleaseTypes();
+        public void SaveCustomReleaseTypes() => Use(r => r.SaveCustomReleaseTypes());
 
-        public void LoadCustomFieldNames() => Repository().LoadCustomFieldNames();
+        public void LoadCustomFieldNames() => Use(r => r.LoadCustomFieldNames());
 
-        public void SaveCustomFieldNames() => Repository().SaveCustomFieldNames();
+        public void SaveCustomFieldNames() => Use(r => r.SaveCustomFieldNames());
 
         #endregion
 
         #region Countries and web radio
 
-        public List<Helium.App.Dal.Repositories.CountryDto> GetCountries() => Repository().GetCountries();
+        public List<Helium.App.Dal.Repositories.CountryDto> GetCountries() => Use(r => r.GetCountries());
 
-        public int AddCountry(string country) => Repository().AddCountry(country);
+        public int AddCountry(string country) => Use(r => r.AddCountry(country));
 
-        public void UpdateCountry(string country, int countryId) => Repository().UpdateCountry(country, countryId);
+        public void UpdateCountry(string country, int countryId) => Use(r => r.UpdateCountry(country, countryId));
 
         public void DeleteCountry(int countryId, IHeliumArtistCache artistCache, IHeliumLabelCache labelCache) =>
-            Repository().DeleteCountry(countryId, artistCache, labelCache);
+            Use(r => r.DeleteCountry(countryId, artistCache, labelCache));
 
-        public void AddNewWebRadioChannel(Helium.App.Models.Classes.WebRadioChannel channel) => Repository().AddNewWebRadioChannel(channel);
+        public void AddNewWebRadioChannel(Helium.App.Models.Classes.WebRadioChannel channel) => Use(r => r.AddNewWebRadioChannel(channel));
 
-        public void UpdateWebRadioChannel(Helium.App.Models.Classes.WebRadioChannel channel) => Repository().UpdateWebRadioChannel(channel);
+        public void UpdateWebRadioChannel(Helium.App.Models.Classes.WebRadioChannel channel) => Use(r => r.UpdateWebRadioChannel(channel));
 
-        public void DeleteWebRadioChannel(Helium.App.Models.Classes.WebRadioChannel channel) => Repository().DeleteWebRadioChannel(channel);
+        public void DeleteWebRadioChannel(Helium.App.Models.Classes.WebRadioChannel channel) => Use(r => r.DeleteWebRadioChannel(channel));
 
         #endregion
 
         #region Genres, lyrics and column sizes
 
         public Task UpdateGenreCacheAsync(IHeliumGenreCache genreCache, IHeliumGenreStyleCache genreStyleCache) =>
-            Repository().UpdateGenreCacheAsync(genreCache, genreStyleCache);
+            UseAsync(r => r.UpdateGenreCacheAsync(genreCache, genreStyleCache));
 
-        public Task<string> LyricsForTrackEx(int detailId) => Repository().LyricsForTrack(detailId);
+        public Task<string> LyricsForTrackEx(int detailId) => UseAsync(r => r.LyricsForTrack(detailId));
 
-        public Dictionary<string, int> PopulateDetailConstraints() => Repository().PopulateDetailConstraints();
+        public Dictionary<string, int> PopulateDetailConstraints() => Use(r => r.PopulateDetailConstraints());
 
-        public Dictionary<string, int> PopulateAlbumConstraints() => Repository().PopulateAlbumConstraints();
+        public Dictionary<string, int> PopulateAlbumConstraints() => Use(r => r.PopulateAlbumConstraints());
 
         #endregion
 
         #region Housekeeping and optimising
 
-        public void FixPostgreIterator() => Repository().FixPostgreIterator();
+        public void FixPostgreIterator() => Use(r => r.FixPostgreIterator());
 
-        public Task HouseKeepRatingsAsync() => Task.Run(() => Repository().HouseKeepRatings());
+        public Task HouseKeepRatingsAsync() => Task.Run(() => Use(r => r.HouseKeepRatings()));
 
-        public Task HouseKeepReleaseTypesAsync() => Task.Run(() => Repository().HouseKeepReleaseTypes());
+        public Task HouseKeepReleaseTypesAsync() => Task.Run(() => Use(r => r.HouseKeepReleaseTypes()));
 
-        public Task HouseKeepNullSettingKeysAsync() => Task.Run(() => Repository().HouseKeepNullSettingKeys());
+        public Task HouseKeepNullSettingKeysAsync() => Task.Run(() => Use(r => r.HouseKeepNullSettingKeys()));
 
-        public void RepairRatings() => Repository().RepairRatings();
+        public void RepairRatings() => Use(r => r.RepairRatings());
 
-        public void OptimizeCETables() => Repository().OptimizeCETables();
+        public void OptimizeCETables() => Use(r => r.OptimizeCETables());
 
-        public void ShrinkCeDatabase(string filename) => Repository().ShrinkCeDatabase(filename);
+        public void ShrinkCeDatabase(string filename) => Use(r => r.ShrinkCeDatabase(filename));
 
-        public void OptimizeSqlServerDatabase() => Repository().OptimizeSqlServerDatabase();
+        public void OptimizeSqlServerDatabase() => Use(r => r.OptimizeSqlServerDatabase());
 
-        public void OptimizeMySqlDatabase() => Repository().OptimizeMySqlDatabase();
+        public void OptimizeMySqlDatabase() => Use(r => r.OptimizeMySqlDatabase());
 
-        public StatusBarHelper StatusbarData => Repository().StatusbarData;
+        public StatusBarHelper StatusbarData => Use(r => r.StatusbarData);
 
         #endregion
 
         #region Database checks
 
-        public bool IsOldDatabase(ConnectionData cd) => Repository().IsOldDatabase(cd);
+        /// <summary>
+        /// Creates the library database cd names (019's create repository), stores its picture cache folder when one
+        /// is given, and makes it the program's library when saveToSettings is set.
+        /// </summary>
+        public void CreateDatabase(Helium.Dal.Core.Abstractions.Interfaces.IConnectionData cd, string imageCachePath, bool saveToSettings)
+        {
+            var databaseHelpers = new Helium.Dal.Core.Helpers.DatabaseHelpers(null);
+            using (var repository = new Helium.Dal.Core.Repositories.CreateDatabaseRepository(
+                       new Helium.Dal.Core.Helpers.CreateDatabaseHelper(databaseHelpers) { DatabaseType = cd.DatabaseType },
+                       databaseHelpers, HeliumGlobal.Instance, _connectionProps, _log, _fromGenerator))
+            {
+                repository.CreateDatabase(cd, false);
+            }
 
-        public bool NeedsUpgrade(ConnectionData cd) => Repository().NeedsUpgrade(cd);
+            if (!string.IsNullOrEmpty(imageCachePath))
+            {
+                using (var repository = new GeneralRepository(new Connection(cd, _connectionProps, _log), HeliumGlobal.Instance))
+                {
+                    repository.UpdateImageCachePath(imageCachePath);
+                }
+            }
 
-        public void UpgradeDatabase(ICreateDatabaseHelper createDatabaseHelper, ConnectionData cd) => Repository().UpgradeDatabase(createDatabaseHelper, cd);
+            if (saveToSettings)
+            {
+                var manager = ConnectionDataManager.Instance;
+                var data = manager.ConnectionData;
+                data.DatabaseType = cd.DatabaseType;
+                data.Filename = cd.Filename;
+                data.Server = cd.Server;
+                data.Database = cd.Database;
+                data.Username = cd.Username;
+                data.Password = cd.Password;
+                data.Port = cd.Port;
+                data.UserId = cd.UserId;
+                data.SecureConnection = cd.SecureConnection;
+                data.VerifyServerCertificate = cd.VerifyServerCertificate;
+                data.SslRootCertificate = cd.SslRootCertificate;
+                manager.SaveToFile(TalrofenHelpers.DatabaseSettingsFile);
+            }
+        }
 
-        public bool IsValidDatabase(ConnectionData cd) => Repository().IsValidDatabase(cd);
+        public bool IsOldDatabase(ConnectionData cd) => Use(r => r.IsOldDatabase(cd));
+
+        public bool NeedsUpgrade(ConnectionData cd) => Use(r => r.NeedsUpgrade(cd));
+
+        public void UpgradeDatabase(ICreateDatabaseHelper createDatabaseHelper, ConnectionData cd) => Use(r => r.UpgradeDatabase(createDatabaseHelper, cd));
+
+        public bool IsValidDatabase(ConnectionData cd) => Use(r => r.IsValidDatabase(cd));
 
         public bool IsValidImportDatabase(ConnectionData cd, ref string message)
         {
-            var ok = Repository().IsValidImportDatabase(cd, out var error);
+            string error = null;
+            var ok = Use(r => r.IsValidImportDatabase(cd, out error));
             message = error;
             return ok;
         }
 
         public bool IsValidNeonDatabase(ConnectionData cd, ref string message)
         {
-            var ok = Repository().IsValidNeonDatabase(cd, out var error);
+            string error = null;
+            var ok = Use(r => r.IsValidNeonDatabase(cd, out error));
             message = error;
             return ok;
         }
 
-        public bool ConnectTestToDatabase(ConnectionData cd) => Repository().ConnectTestToDatabase(cd);
+        public bool ConnectTestToDatabase(ConnectionData cd) => Use(r => r.ConnectTestToDatabase(cd));
 
-        public bool IsOldSqlServerEngine(ConnectionData cd) => Repository().IsOldSqlServerEngine(cd);
+        public bool IsOldSqlServerEngine(ConnectionData cd) => Use(r => r.IsOldSqlServerEngine(cd));
 
-        public bool TestMySqlCase(ConnectionData cd) => Repository().TestMySqlCase(cd);
+        public bool TestMySqlCase(ConnectionData cd) => Use(r => r.TestMySqlCase(cd));
 
-        public void GetMySqlInstances() => Repository().GetMySqlInstances();
+        public void GetMySqlInstances() => Use(r => r.GetMySqlInstances());
 
-        public bool DeleteSqlServerDatabase(ConnectionData cd) => Repository().DeleteSqlServerDatabase(cd);
+        public bool DeleteSqlServerDatabase(ConnectionData cd) => Use(r => r.DeleteSqlServerDatabase(cd));
 
-        public bool DeleteMySqlDatabase(ConnectionData cd) => Repository().DeleteMySqlDatabase(cd);
+        public bool DeleteMySqlDatabase(ConnectionData cd) => Use(r => r.DeleteMySqlDatabase(cd));
 
         #endregion
     }
