@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 using Helium.App.Models;
 
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Dal
 {
@@ -34,7 +34,7 @@ namespace Helium.App.Dal
         public static string FixBackslashForMySql(string data, bool isLikeQuery = false, bool force = false)
         {
             // The force flag applies the MySQL doubling even when another database type is active.
-            if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySql || force)
+            if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySQL || force)
             {
                 // The verbatim @"\\\\" is four backslashes while "\\\\" is two. One backslash
                 // becomes two in a plain value, and four when the value goes into a LIKE pattern,
@@ -54,7 +54,7 @@ namespace Helium.App.Dal
         /// <summary>
         ///  Makes the string sql readey: quoted and now SQL statment terminators
         /// </summary>
-        public static string QuotedArg(string s)
+        public static string QuotedArg(this string s)
         {
             // Null and empty both become '' with no prefix. Only non-empty values get DbPrefix and
             // the MySQL backslash doubling.
@@ -70,7 +70,7 @@ namespace Helium.App.Dal
         /// Friendly method for reading strings from data objects that may be NULL. Always returns a string, even when they object contained null.
         /// When displaying in the UI, null values show up as an empty string.
         /// </summary>
-        public static string GetDbString(DbDataReader reader, int index)
+        public static string GetDbString(this DbDataReader reader, int index)
         {
             // A null from ToString also falls back to an empty string, so callers never receive
             // null.
@@ -162,7 +162,7 @@ namespace Helium.App.Dal
         {
             return GetDbIntSafe(reader, index);
         }
-        public static int GetDbInt(DbDataReader reader, int index)
+        public static int GetDbInt(this DbDataReader reader, int index)
         {
             // An index past the last column returns 0 instead of throwing. A negative index is not
             // guarded here.

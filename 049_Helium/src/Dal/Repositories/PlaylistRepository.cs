@@ -1,5 +1,6 @@
 // ReSharper disable CheckNamespace
 
+using Helium.App.Models;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
@@ -8,7 +9,7 @@ using Helium.Dal.Core;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Interfaces;
 using Helium.Models;
-using Helium.Models.Types;
+using Helium.App.Models.Types;
 
 namespace Helium.Dal.Repositories
 {

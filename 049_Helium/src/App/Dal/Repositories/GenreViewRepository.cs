@@ -1,14 +1,14 @@
 using Helium.Abstractions.Interfaces;
+using IConnection = Helium.Dal.Core.Abstractions.Interfaces.IConnection;
 using Helium.Dal.Core.Repositories.Base;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Helium.Abstractions.Model;
 using FromGenerator;
 using Helium.Dal;
 using Helium.App.Dal.Interfaces;
-using Helium.Models.Types;
+using Helium.App.Models.Types;
 using Helium.Models;
 using Helium.App.Models;
 
