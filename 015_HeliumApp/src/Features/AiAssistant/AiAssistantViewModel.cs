@@ -294,7 +294,7 @@ public sealed class AiAssistantViewModel : ViewModelBase
             AddError(_translate("AiAssistantContextNotRestored"));
         }
 
-        _canRetryWithoutContext = start.Resumed && start.ConnectionMode == AiConnectionMode.Api;
+        _canRetryWithoutContext = start.Resumed && start.ConnectionMode == AiConnectionMode.ApiKey;
 
         var now = DateTimeOffset.UtcNow;
         // The title comes from the first message only when there is no current record; a reopened

@@ -259,7 +259,7 @@ public sealed class OptionsAiAssistantVm : ViewModelBase
 
         // Local CLI is only restored for providers that support it, so a saved CLI mode on Google
         // loads as API-key mode.
-        _useLocalCli = settings.AiConnectionMode == AiConnectionMode.ClaudeCode && CanUseLocalCli;
+        _useLocalCli = settings.AiConnectionMode == AiConnectionMode.LocalCli && CanUseLocalCli;
         // When no model is saved yet, seed with the chosen approach's own
         // default. Otherwise seed the exact saved string (best-effort match
         // against current options; Model's setter adds unknowns) so a value
@@ -292,7 +292,7 @@ public sealed class OptionsAiAssistantVm : ViewModelBase
         settings.AiProvider = SelectedProvider.Provider;
         // ClaudeCode is written for any local CLI, Codex included; Load reads it back the same
         // way.
-        settings.AiConnectionMode = UseLocalCli ? AiConnectionMode.ClaudeCode : AiConnectionMode.ApiKey;
+        settings.AiConnectionMode = UseLocalCli ? AiConnectionMode.LocalCli : AiConnectionMode.ApiKey;
         settings.AiModel = Model.Trim();
     }
 
@@ -306,7 +306,7 @@ public sealed class OptionsAiAssistantVm : ViewModelBase
         try
         {
             var provider = SelectedProvider.Provider;
-            var mode = UseLocalCli ? AiConnectionMode.ClaudeCode : AiConnectionMode.ApiKey;
+            var mode = UseLocalCli ? AiConnectionMode.LocalCli : AiConnectionMode.ApiKey;
             var pendingKey = _pendingKeys.GetValueOrDefault(provider);
             // A key removed but not yet saved still exists in storage, so without this check the
             // test would succeed using the key the user just removed.
