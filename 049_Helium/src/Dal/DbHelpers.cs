@@ -14,9 +14,9 @@ namespace Helium.Dal
             return "'" + s.Replace("'", "''") + "'";
         }
 
-        public static string FixBackslashForMySql(string data, bool isLikeQuery = false)
+        public static string FixBackslashForMySql(this string data, bool isLikeQuery = false)
         {
-            if (HeliumGlobal.Instance.DatabaseType == DatabaseTypes.MySQL)
+            if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySQL)
             {
                 string retVal = string.Empty;
                 if (!isLikeQuery)
