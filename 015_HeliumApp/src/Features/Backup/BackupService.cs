@@ -11,7 +11,7 @@ using Helium.App.Types;
 using Helium.Business;
 using Helium.Business.Interfaces;
 using Helium.Core.Utils;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Features.Backup;
 
@@ -66,7 +66,7 @@ public static class BackupService
 
         // This check runs after user settings are already copied, so an early return leaves that
         // temp folder in place and writes no archive.
-        if (connectionDataManager.ConnectionData.DatabaseType == DatabaseTypes.Postgre &&
+        if (connectionDataManager.ConnectionData.DatabaseType == DatabaseTypes.PostgreSQL &&
             string.IsNullOrEmpty(postgrePath))
         {
             MessageBoxWindow.ShowMessage("PostgreSQL bin path not specified", "");
@@ -170,11 +170,11 @@ public static class BackupService
                     res = await BackupSqlServerDatabase(rootPath, connectionDataManager, _log);
                     break;
 
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     BackupMySqlDatabase(rootPath, connectionDataManager, mysqlPath);
                     break;
 
-                case DatabaseTypes.Postgre:
+                case DatabaseTypes.PostgreSQL:
                     // BackupPostgreSqlDatabase returns true only when pg_dump validation fails,
                     // and that is what stops this method early; a finished or failed dump returns
                     // false.

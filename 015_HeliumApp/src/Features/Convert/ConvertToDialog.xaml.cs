@@ -17,7 +17,7 @@ using Dialogs;
 
 using Helpers;
 
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 using Infrastructure.Bootstrapper;
 

@@ -10,7 +10,7 @@ using Helium.App.Models.Types.DuplicateFinder;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.Features.DatabaseManagement;
@@ -48,10 +48,10 @@ public partial class ConnectionDialog : ImBaseWindow, IConnectionManagement
         // database type keeps the tab the XAML selected.
         TabControl.SelectedIndex = ConnectionDataManager.Instance.ConnectionData.DatabaseType switch
         {
-            DatabaseTypes.SqlServer => 0,
-            DatabaseTypes.MariaDb => 1,
-            DatabaseTypes.Sqlite => 2,
-            DatabaseTypes.Npgsql => 3,
+            DatabaseTypes.SQLServer => 0,
+            DatabaseTypes.MySQL => 1,
+            DatabaseTypes.SQLite => 2,
+            DatabaseTypes.PostgreSQL => 3,
             _ => TabControl.SelectedIndex,
         };
 
@@ -113,7 +113,7 @@ public partial class ConnectionDialog : ImBaseWindow, IConnectionManagement
             return;
         }
 
-        _vm.DoOpenFileBasedDatabase(ad.Filename, DatabaseTypes.Sqlite);
+        _vm.DoOpenFileBasedDatabase(ad.Filename, DatabaseTypes.SQLite);
     }
 
     private void PostgreListBox_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -10,7 +10,7 @@ using Helium.App.Helpers.View;
 using Helium.App.Types;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Features.DatabaseManagement;
 

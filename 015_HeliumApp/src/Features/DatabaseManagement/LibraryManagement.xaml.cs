@@ -6,7 +6,7 @@ using Helium.App.Helpers.Theme.Palette;
 using Helium.App.Helpers.View;
 using Helium.App.Models.Types;
 using Helium.App.UserControls;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using System;
 using System.IO;
 using System.Windows;
@@ -47,7 +47,7 @@ namespace Helium.App.Features.DatabaseManagement
                 // case, and only when the active connection is also SQLite.
                 if ((connectionData.Filename
                          .Equals(activeConnectionData.Filename, StringComparison.InvariantCultureIgnoreCase)
-                     && activeConnectionData.DatabaseType == DatabaseTypes.SQLITE))
+                     && activeConnectionData.DatabaseType == DatabaseTypes.SQLite))
                 {
                     MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Library_DatabaseAlreadyActive"), "");
                     return;
@@ -81,7 +81,7 @@ namespace Helium.App.Features.DatabaseManagement
                      .Equals(activeConnectionData.Database, StringComparison.InvariantCultureIgnoreCase) &&
                  connectionData.Server.Equals(activeConnectionData.Server, StringComparison.InvariantCultureIgnoreCase)
                  &&
-                 activeConnectionData.DatabaseType == DatabaseTypes.SQLSERVER))
+                 activeConnectionData.DatabaseType == DatabaseTypes.SQLServer))
             {
                 MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Library_DatabaseAlreadyActive"), "");
                 return;
@@ -103,7 +103,7 @@ namespace Helium.App.Features.DatabaseManagement
             if ((connectionData.Database
                      .Equals(activeConnectionData.Database, StringComparison.InvariantCultureIgnoreCase) &&
                  connectionData.Server.Equals(activeConnectionData.Server, StringComparison.InvariantCultureIgnoreCase)
-                 && activeConnectionData.DatabaseType == DatabaseTypes.MYSQL))
+                 && activeConnectionData.DatabaseType == DatabaseTypes.MySQL))
             {
                 MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Library_DatabaseAlreadyActive"), "");
                 return;
@@ -124,7 +124,7 @@ namespace Helium.App.Features.DatabaseManagement
             if ((connectionData.Database
                      .Equals(activeConnectionData.Database, StringComparison.InvariantCultureIgnoreCase) &&
                  connectionData.Server.Equals(activeConnectionData.Server, StringComparison.InvariantCultureIgnoreCase)
-                 && activeConnectionData.DatabaseType == DatabaseTypes.POSTGRESQL))
+                 && activeConnectionData.DatabaseType == DatabaseTypes.PostgreSQL))
             {
                 MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Library_DatabaseAlreadyActive"), "");
                 return;
@@ -326,16 +326,16 @@ namespace Helium.App.Features.DatabaseManagement
             var tabIndex = -1;
             switch (ConnectionDataManager.Instance.ConnectionData.DatabaseType)
             {
-                case DatabaseTypes.SQLITE:
+                case DatabaseTypes.SQLite:
                     tabIndex = 0;
                     break;
-                case DatabaseTypes.SQLSERVER:
+                case DatabaseTypes.SQLServer:
                     tabIndex = 1;
                     break;
-                case DatabaseTypes.MYSQL:
+                case DatabaseTypes.MySQL:
                     tabIndex = 2;
                     break;
-                case DatabaseTypes.POSTGRESQL:
+                case DatabaseTypes.PostgreSQL:
                     tabIndex = 3;
                     break;
             }

@@ -5,8 +5,8 @@ using System.Windows.Controls;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.Business;
-using Helium.Models.Helpers;
-using WeltaVan;
+using Helium.App.Models.Helpers;
+using Helium.Abstractions.Types;
 using Telerik.Windows.Controls;
 using Helium.Models;
 namespace Helium.App.Features.Helium11Import
@@ -58,13 +58,13 @@ namespace Helium.App.Features.Helium11Import
             // can hide it later.
             switch (_importConnectionData.DatabaseType)
             {
-                case DatabaseTypes.Compact:
+                case DatabaseTypes.SQLServerCompact:
                     SqlCompactPane.Visibility = Visibility.Visible;
                     CEFilename.Text = string.Format("{0}\r\n{1}", "-Import the Sql Server Compact database:", _importConnectionData.Filename);
                     _visiblePane = SqlCompactPane;
                     OKButton.IsEnabled = true;
                     break;
-                case DatabaseTypes.MSSQL:
+                case DatabaseTypes.SQLServer:
                     SqlServerPane.Visibility = Visibility.Visible;
                     // The text shows server and database joined by a backslash, e.g. server SRV
                     // and database Music give "SRV\Music".
@@ -72,7 +72,7 @@ namespace Helium.App.Features.Helium11Import
                     _visiblePane = SqlServerPane;
                     OKButton.IsEnabled = true;
                     break;
-                case DatabaseTypes.MySql:
+                case DatabaseTypes.MySQL:
                     MySqlPane.Visibility = Visibility.Visible;
                     MYSQL_Server.Text = string.Format("{0}\r\n{1}\\{2}", "-Import the MySql database:", _importConnectionData.Server, _importConnectionData.Database);
                     _visiblePane = MySqlPane;

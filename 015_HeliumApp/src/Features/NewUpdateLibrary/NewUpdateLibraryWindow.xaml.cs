@@ -18,7 +18,7 @@ using System.Windows.Threading;
 using Helium.Abstractions.Interfaces;
 using Helium.App.Dialogs;
 using Helium.App.Types;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using ICancellation = WeltaVan.ICancellation;
 using StringCasing = Helium.App.Helpers.StringCasing;
 using UserControl = System.Windows.Controls.UserControl;

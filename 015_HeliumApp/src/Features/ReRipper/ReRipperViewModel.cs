@@ -11,7 +11,6 @@ using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Features.SelectItemWindow;
 using BrateRix.Abstractions.Entities;
-using WeltaVan;
 using Helium.Business.Interfaces;
 using Un4seen.Bass;
 using Un4seen.Bass.AddOn.Cd;

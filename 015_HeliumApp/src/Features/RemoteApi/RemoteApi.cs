@@ -11,7 +11,7 @@ using Helium.App.Models;
 using Helium.App.Models.Classes;
 using Helium.App.Services;
 using Helium.Business.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using ZalreLia.Abstractions.Interfaces;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.AspNetCore.SignalR.Client;

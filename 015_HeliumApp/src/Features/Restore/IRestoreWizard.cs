@@ -1,5 +1,5 @@
 using Helium.App.Types;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Features.Restore;
 

@@ -13,7 +13,7 @@ using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Features.Restore
 {
@@ -165,7 +165,7 @@ namespace Helium.App.Features.Restore
                 Server = ServerNameTb.Text,
                 Username = UserNameTb.Text,
                 Password = PasswordBox.Password,
-                DatabaseType = DatabaseTypes.MySql,
+                DatabaseType = DatabaseTypes.MySQL,
                 Port = port
             };
             ApplySslSettings(cd);
@@ -202,7 +202,7 @@ namespace Helium.App.Features.Restore
                 Server = ServerNameTb.Text,
                 Username = UserNameTb.Text,
                 Password = PasswordBox.Password,
-                DatabaseType = DatabaseTypes.MySql,
+                DatabaseType = DatabaseTypes.MySQL,
                 Port = port
             };
             ApplySslSettings(cd);
@@ -232,7 +232,7 @@ namespace Helium.App.Features.Restore
                 // The restored connection becomes the current one and is written to the settings
                 // file; only a successful result also adds it to the recent databases.
                 var dalManager = ConnectionDataManager.Instance;
-                cd.DatabaseType = DatabaseTypes.MySql;
+                cd.DatabaseType = DatabaseTypes.MySQL;
                 dalManager.ConnectionData = cd;
                 var file = TalrofenHelpers.DatabaseSettingsFile;
                 dalManager.SaveToFile(file);
@@ -257,7 +257,7 @@ namespace Helium.App.Features.Restore
             InternalCanProceed = true;
             ErrorText.Visibility = Visibility.Collapsed;
             var cd = ConnectionDataManager.Instance.ConnectionData;
-            if (cd.DatabaseType == DatabaseTypes.MySql)
+            if (cd.DatabaseType == DatabaseTypes.MySQL)
             {
                 if (cd.Database.Equals(DatabaseTb.Text, StringComparison.InvariantCultureIgnoreCase) &&
                     cd.Port == PortNumericUpDown.Value &&

@@ -14,7 +14,7 @@ using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using Telerik.Windows.Controls;
 
 #endregion
@@ -166,7 +166,7 @@ namespace Helium.App.Features.Restore
                 Server = ServerNameTb.Text,
                 Username = UserNameTb.Text,
                 Password = PasswordBox.Password,
-                DatabaseType = DatabaseTypes.Postgre,
+                DatabaseType = DatabaseTypes.PostgreSQL,
                 Port = (int)PortNumericUpDown.Value!.Value
             };
 
@@ -202,7 +202,7 @@ namespace Helium.App.Features.Restore
                 Server = ServerNameTb.Text,
                 Username = UserNameTb.Text,
                 Password = PasswordBox.Password,
-                DatabaseType = DatabaseTypes.Postgre,
+                DatabaseType = DatabaseTypes.PostgreSQL,
                 Port = (int)PortNumericUpDown.Value!.Value
             };
 
@@ -230,7 +230,7 @@ namespace Helium.App.Features.Restore
                 var manager = ConnectionDataManager.Instance;
                 // The connection is saved to the settings file right away so the restored database
                 // is used on the next start.
-                cd.DatabaseType = DatabaseTypes.Postgre;
+                cd.DatabaseType = DatabaseTypes.PostgreSQL;
                 manager.ConnectionData = cd;
                 var settingsFile = Models.Helpers.TalrofenHelpers.DatabaseSettingsFile;
                 manager.SaveToFile(settingsFile);
@@ -294,7 +294,7 @@ namespace Helium.App.Features.Restore
             // server, database and port, with names compared case-insensitively. For example,
             // "LOCALHOST"/"Music"/5432 matches a connection to "localhost"/"music"/5432.
             var cd = ConnectionDataManager.Instance.ConnectionData;
-            if (cd.DatabaseType == DatabaseTypes.Postgre)
+            if (cd.DatabaseType == DatabaseTypes.PostgreSQL)
             {
                 var equalDatabase = cd.Database.Equals(DatabaseTb.Text,
                     StringComparison.InvariantCultureIgnoreCase);

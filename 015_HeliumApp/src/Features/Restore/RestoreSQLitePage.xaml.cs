@@ -10,7 +10,7 @@ using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helper = Helium.App.Dal.Helpers.ConnectionDataManager;
 using Helium.App.Helpers;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 #endregion
 
@@ -73,7 +73,7 @@ namespace Helium.App.Features.Restore
             var cd = Helper.Instance.ConnectionData;
             // Access is the type this page writes for a restored file database, so it is the type
             // that marks a file connection here.
-            if (cd.DatabaseType == DatabaseTypes.Access &&
+            if (cd.DatabaseType == DatabaseTypes.SQLite &&
                 cd.Filename.Equals(DatabaseTb.Text, StringComparison.InvariantCultureIgnoreCase))
             {
                 ErrorText.Visibility = Visibility.Visible;
@@ -119,7 +119,7 @@ namespace Helium.App.Features.Restore
                 var cd = new ConnectionData
                 {
                     Filename = DatabaseTb.Text,
-                    DatabaseType = DatabaseTypes.Access
+                    DatabaseType = DatabaseTypes.SQLite
                 };
 
                 var manager = Helper.Instance;

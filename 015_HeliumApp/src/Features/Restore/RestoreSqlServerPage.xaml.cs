@@ -11,7 +11,7 @@ using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Features.Restore;
 
@@ -163,7 +163,7 @@ public partial class RestoreSqlServerPage : Page, IRestorePage
 			//Save connection data
 			var manager = ConnectionDataManager.Instance;
 			// Saved as SqlServerExpress, which the in-use check does not match.
-			connectionData.DatabaseType = DatabaseTypes.SqlServerExpress;
+			connectionData.DatabaseType = DatabaseTypes.SQLServer;
 			manager.ConnectionData = connectionData;
 			var databaseSettingsFile = TalrofenHelpers.DatabaseSettingsFile;
 			manager.SaveToFile(databaseSettingsFile);
@@ -211,7 +211,7 @@ public partial class RestoreSqlServerPage : Page, IRestorePage
 		InternalCanProceed = true;
 		ErrorText.Visibility = Visibility.Collapsed;
 		var data = ConnectionDataManager.Instance.ConnectionData;
-		if (data.DatabaseType == DatabaseTypes.SqlServer)
+		if (data.DatabaseType == DatabaseTypes.SQLServer)
 		{
 			var databaseEqual = data.Database.Equals(DatabaseTb.Text, StringComparison.InvariantCultureIgnoreCase);
 			var serverEqual = data.Server.Equals(ServerNameTb.Text, StringComparison.InvariantCultureIgnoreCase);

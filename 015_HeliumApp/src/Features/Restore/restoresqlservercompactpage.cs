@@ -5,8 +5,8 @@ using Microsoft.Win32;
 using System.IO;
 using Helium.Utils;
 using Helium.Models;
-using Helium.Models.Helpers;
-using WeltaVan;
+using Helium.App.Models.Helpers;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Features.Restore
 {
@@ -75,7 +75,7 @@ namespace Helium.App.Features.Restore
             // defaults.
             ConnectionData cd = new ConnectionData();
             cd.Filename = DatabaseTb.Text;
-            cd.DatabaseType = DatabaseTypes.Compact;
+            cd.DatabaseType = DatabaseTypes.SQLServerCompact;
             ConnectionDataManager cm = ConnectionDataManager.Instance;
             cm.ConnectionData = cd;
             string file = TalrofenHelpers.DatabaseSettingsFile;

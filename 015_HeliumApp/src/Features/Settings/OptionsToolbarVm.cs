@@ -5,7 +5,7 @@ using System.Linq;
 using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
-using Helium.Models.Helpers;
+using Helium.App.Models.Helpers;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
 

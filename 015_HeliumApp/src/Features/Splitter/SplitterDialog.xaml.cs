@@ -24,7 +24,6 @@ using Helium.App.UserControls;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Core.Utils.Win.Convert;
-using WeltaVan;
 using ZalreLia;
 
 namespace Helium.App.Features.Splitter

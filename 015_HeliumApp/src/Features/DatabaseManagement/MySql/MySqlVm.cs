@@ -8,7 +8,7 @@ using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Types;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using ServiceLocator = Helium.App.Infrastructure.Bootstrapper.ServiceLocator;
 using Telerik.Windows.Controls;
 
@@ -92,7 +92,7 @@ namespace Helium.App.Features.DatabaseManagement.MySql
             {
                 Database = string.Empty,
                 Server = InstanceName,
-                DatabaseType = DatabaseTypes.MySql
+                DatabaseType = DatabaseTypes.MySQL
             };
 
             // A PasswordBox value cannot be bound, so the box itself is passed as the command
@@ -307,7 +307,7 @@ namespace Helium.App.Features.DatabaseManagement.MySql
 
         private void ValidateDatabaseName()
         {
-            InvalidDatabaseName = !DatabaseNameValidator.DatabaseNameValid(Database, DatabaseTypes.MySql);
+            InvalidDatabaseName = !DatabaseNameValidator.DatabaseNameValid(Database, DatabaseTypes.MySQL);
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace Helium.App.Features.DatabaseManagement.MySql
         public Helium.Dal.Core.Abstractions.Interfaces.IConnectionData GetConnectionData => new ConnectionData
         {
             Database = Mode == MySqlModes.Create ? Database : SelectedMySqlDatabase,
-            DatabaseType = DatabaseTypes.MySql,
+            DatabaseType = DatabaseTypes.MySQL,
             Username = User,
             Password = _password,
             Port = Port,
@@ -337,7 +337,7 @@ namespace Helium.App.Features.DatabaseManagement.MySql
             {
                 Database = "mysql",
                 Server = InstanceName,
-                DatabaseType = DatabaseTypes.MySql,
+                DatabaseType = DatabaseTypes.MySQL,
                 Password = password,
                 Username = User,
                 SecureConnection = SecureConnection,

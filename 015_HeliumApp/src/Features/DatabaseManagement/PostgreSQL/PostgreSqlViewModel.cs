@@ -12,7 +12,7 @@ using Helium.App.Infrastructure.Navigation;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 using PasswordBox = System.Windows.Controls.PasswordBox;
 using ViewModelBase = Telerik.Windows.Controls.ViewModelBase;
 
@@ -203,7 +203,7 @@ public class PostgreSqlViewModel : ViewModelBase
 
     private void ValidateDatabaseName()
     {
-        InvalidDatabaseName = !DatabaseNameValidator.DatabaseNameValid(Database, DatabaseTypes.PostgreSql);
+        InvalidDatabaseName = !DatabaseNameValidator.DatabaseNameValid(Database, DatabaseTypes.PostgreSQL);
     }
 
     /// <summary>
@@ -217,7 +217,7 @@ public class PostgreSqlViewModel : ViewModelBase
         {
             Database = string.Empty,
             Server = InstanceName,
-            DatabaseType = DatabaseTypes.PostgreSql,
+            DatabaseType = DatabaseTypes.PostgreSQL,
         };
 
         if (param is PasswordBox passwordBox)
@@ -317,7 +317,7 @@ public class PostgreSqlViewModel : ViewModelBase
             var cd = new ConnectionData
             {
                 Database = Mode == PostgreSqlModes.Create ? Database : SelectedPostgreSqlDatabase,
-                DatabaseType = DatabaseTypes.PostgreSql,
+                DatabaseType = DatabaseTypes.PostgreSQL,
                 Username = User,
                 Password = _password,
                 Port = Port,
@@ -334,7 +334,7 @@ public class PostgreSqlViewModel : ViewModelBase
     /// </summary>
     private ConnectionData Get(string password)
     {
-        var cd = new ConnectionData { Database = "postgres", Server = InstanceName, DatabaseType = DatabaseTypes.PostgreSql, Password = password, Username = User };
+        var cd = new ConnectionData { Database = "postgres", Server = InstanceName, DatabaseType = DatabaseTypes.PostgreSQL, Password = password, Username = User };
         ApplySslSettings(cd);
         return cd;
     }

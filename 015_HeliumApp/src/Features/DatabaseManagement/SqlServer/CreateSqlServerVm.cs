@@ -8,7 +8,7 @@ using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Features.DatabaseManagement.SqlServer
 {
@@ -62,7 +62,7 @@ namespace Helium.App.Features.DatabaseManagement.SqlServer
             {
                 Database = "master",
                 Server = InstanceName,
-                DatabaseType = DatabaseTypes.MsSQL
+                DatabaseType = DatabaseTypes.SQLServer
             };
 
             if (SqlAuth)
@@ -241,7 +241,7 @@ namespace Helium.App.Features.DatabaseManagement.SqlServer
 
         private void ValidateDatabaseName()
         {
-            InvalidDatabaseName = !DatabaseNameValidator.DatabaseNameValid(Database, DatabaseTypes.MsSQL);
+            InvalidDatabaseName = !DatabaseNameValidator.DatabaseNameValid(Database, DatabaseTypes.SQLServer);
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace Helium.App.Features.DatabaseManagement.SqlServer
                 ConnectionData cData = new ConnectionData
                 {
                     Database = Database,
-                    DatabaseType = DatabaseTypes.MsSQL,
+                    DatabaseType = DatabaseTypes.SQLServer,
                 };
 
                 if (!WindowsAuth)

@@ -12,7 +12,7 @@ using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
-using WeltaVan;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Features.DatabaseManagement.SqlServer
 {
@@ -290,7 +290,7 @@ namespace Helium.App.Features.DatabaseManagement.SqlServer
             {
                 Database = "master",
                 Server = InstanceName,
-                DatabaseType = DatabaseTypes.MsSQL
+                DatabaseType = DatabaseTypes.SQLServer
             };
 
             if (SqlAuth)
@@ -313,7 +313,7 @@ namespace Helium.App.Features.DatabaseManagement.SqlServer
                 ConnectionData cData = new ConnectionData
                 {
                     Database = SelectedSqlServerDatabase,
-                    DatabaseType = DatabaseTypes.MsSQL,
+                    DatabaseType = DatabaseTypes.SQLServer,
                 };
 
                 if (!WindowsAuth)
