@@ -52,9 +52,9 @@ namespace Helium.App {
             
             private global::Helium.App.App_DataTemplate2 _targetRoot;
             
-            private global::Helium.App.Models.Types.HeliumAlbum _dataRoot;
+            private global::Helium.Models.HeliumAlbum _dataRoot;
 
-            public void Initialize(global::Helium.App.App_DataTemplate2 targetRoot, global::Helium.App.Models.Types.HeliumAlbum dataRoot) {
+            public void Initialize(global::Helium.App.App_DataTemplate2 targetRoot, global::Helium.Models.HeliumAlbum dataRoot) {
                 this._targetRoot = targetRoot;
                 this._dataRoot = dataRoot;
                 this.Update();

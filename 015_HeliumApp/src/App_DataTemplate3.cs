@@ -81,7 +81,7 @@ namespace Helium.App {
             
             private App_DataTemplate3 _targetRoot;
             
-            private Helium.App.Models.Types.HeliumAlbum _dataRoot;
+            private Helium.Models.HeliumAlbum _dataRoot;
             
             private App_DataTemplate3_BindingsTrackings_rootElement _bindingsTrackings;
             
@@ -93,7 +93,7 @@ namespace Helium.App {
             /// run alongside change notifications; the checkbox listener is attached last for the
             /// same reason.
             /// </summary>
-            public void Initialize(App_DataTemplate3 targetRoot, Helium.App.Models.Types.HeliumAlbum dataRoot) {
+            public void Initialize(App_DataTemplate3 targetRoot, Helium.Models.HeliumAlbum dataRoot) {
                 this._targetRoot = targetRoot;
                 this._dataRoot = dataRoot;
                 this._bindingsTrackings = new App_DataTemplate3_BindingsTrackings_rootElement(this);
@@ -140,7 +140,7 @@ namespace Helium.App {
                 this.Update0_IsSelected(obj);
             }
             
-            private void Update0_IsSelected(global::Helium.App.Models.Types.HeliumAlbum value) {
+            private void Update0_IsSelected(global::Helium.Models.HeliumAlbum value) {
                 global::System.Boolean _localValue = value.IsSelected;
                 // Assigning IsChecked only when it differs avoids raising a value-changed
                 // notification that would write back to the model.
@@ -190,7 +190,7 @@ namespace Helium.App {
                     this.SetPropertyChangedEventHandler0(null);
                 }
                 
-                public void SetPropertyChangedEventHandler0(global::Helium.App.Models.Types.HeliumAlbum value) {
+                public void SetPropertyChangedEventHandler0(global::Helium.Models.HeliumAlbum value) {
                     global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
                 }
                 

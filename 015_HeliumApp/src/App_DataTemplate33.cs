@@ -98,14 +98,14 @@ namespace Helium.App {
         private class App_DataTemplate33_Bindings_rootElement
         {
             private App_DataTemplate33 _targetRoot;
-            private Helium.App.Models.Types.HeliumAlbum _dataRoot;
+            private Helium.Models.HeliumAlbum _dataRoot;
             private App_DataTemplate33_BindingsTrackings_rootElement _bindingsTrackings;
             private bool _settingBinding8;
             /// <summary>
             /// Values are pushed first and change tracking starts after, so the initial fill raises
             /// no write-back.
             /// </summary>
-            public void Initialize(App_DataTemplate33 targetRoot, Helium.App.Models.Types.HeliumAlbum dataRoot)
+            public void Initialize(App_DataTemplate33 targetRoot, Helium.Models.HeliumAlbum dataRoot)
             {
                 _targetRoot = targetRoot;
                 _dataRoot = dataRoot;
@@ -158,7 +158,7 @@ namespace Helium.App {
             /// These are the properties refreshed on PropertyChanged. A new tracked property needs
             /// a method here and a case in OnPropertyChanged0.
             /// </summary>
-            private void Update0(Helium.App.Models.Types.HeliumAlbum value)
+            private void Update0(Helium.Models.HeliumAlbum value)
             {
                 Update0_IsSelected(value);
                 Update0_TotalItems(value);
@@ -168,7 +168,7 @@ namespace Helium.App {
                 Update0_IsFavourite(value);
             }
             
-            private void Update0_IsSelected(Helium.App.Models.Types.HeliumAlbum value)
+            private void Update0_IsSelected(Helium.Models.HeliumAlbum value)
             {
                 System.Boolean bValue = value.IsSelected;
                 _targetRoot.grid1.Background = Helium.App.Converters.ConverterHelpers.AlbumItemBackground(bValue);
@@ -191,27 +191,27 @@ namespace Helium.App {
                 }
             }
             
-            private void Update0_TotalItems(Helium.App.Models.Types.HeliumAlbum value)
+            private void Update0_TotalItems(Helium.Models.HeliumAlbum value)
             {
                 _targetRoot.textBlock1.ToolTip = Helium.App.Converters.ConverterHelpers.TracksToText(value.TotalItems);
             }
             
-            private void Update0_AlbumArtistString(Helium.App.Models.Types.HeliumAlbum value)
+            private void Update0_AlbumArtistString(Helium.Models.HeliumAlbum value)
             {
                 _targetRoot.textBlock3.Text = value.AlbumArtistString;
             }
             
-            private void Update0_AggregatedAlbumName(Helium.App.Models.Types.HeliumAlbum value)
+            private void Update0_AggregatedAlbumName(Helium.Models.HeliumAlbum value)
             {
                 _targetRoot.textBlock4.Text = value.AggregatedAlbumName;
             }
             
-            private void Update0_AlbumId(Helium.App.Models.Types.HeliumAlbum value)
+            private void Update0_AlbumId(Helium.Models.HeliumAlbum value)
             {
                 _targetRoot.heartUserControl1.ItemId = value.AlbumId;
             }
             
-            private void Update0_IsFavourite(Helium.App.Models.Types.HeliumAlbum value)
+            private void Update0_IsFavourite(Helium.Models.HeliumAlbum value)
             {
                 _targetRoot.heartUserControl1.IsFavourite = value.IsFavourite;
             }
@@ -255,7 +255,7 @@ namespace Helium.App {
                     SetPropertyChangedEventHandler0(default(Helium.App.Models.Types.HeliumAlbum));
                 }
                 
-                public void SetPropertyChangedEventHandler0(Helium.App.Models.Types.HeliumAlbum value)
+                public void SetPropertyChangedEventHandler0(Helium.Models.HeliumAlbum value)
                 {
                     // Unsubscribes from the previous source before subscribing to the new one.
                     // Passing null only unsubscribes.

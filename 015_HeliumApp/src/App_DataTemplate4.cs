@@ -92,7 +92,7 @@ namespace Helium.App {
             
             private App_DataTemplate4 _targetRoot;
             
-            private Helium.App.Models.Types.HeliumAlbum _dataRoot;
+            private Helium.Models.HeliumAlbum _dataRoot;
             
             private App_DataTemplate4_BindingsTrackings_rootElement _bindingsTrackings;
             
@@ -103,7 +103,7 @@ namespace Helium.App {
             /// Initial values are pushed before subscribing to the album and the checkbox, so the
             /// first fill raises no write-back.
             /// </summary>
-            public void Initialize(App_DataTemplate4 targetRoot, Helium.App.Models.Types.HeliumAlbum dataRoot) {
+            public void Initialize(App_DataTemplate4 targetRoot, Helium.Models.HeliumAlbum dataRoot) {
                 this._targetRoot = targetRoot;
                 this._dataRoot = dataRoot;
                 this._bindingsTrackings = new App_DataTemplate4_BindingsTrackings_rootElement(this);
@@ -155,14 +155,14 @@ namespace Helium.App {
                 this.Update0(obj);
             }
             
-            private void Update0(global::Helium.App.Models.Types.HeliumAlbum value) {
+            private void Update0(global::Helium.Models.HeliumAlbum value) {
                 this.Update0_IsSelected(value);
                 this.Update0_AlbumImage(value);
                 this.Update0_AlbumId(value);
                 this.Update0_IsFavourite(value);
             }
             
-            private void Update0_IsSelected(global::Helium.App.Models.Types.HeliumAlbum value) {
+            private void Update0_IsSelected(global::Helium.Models.HeliumAlbum value) {
                 global::System.Boolean _localValue = value.IsSelected;
                 // Background, image selection state and checkbox are all driven by one IsSelected
                 // read so they cannot disagree.
@@ -181,15 +181,15 @@ namespace Helium.App {
                 }
             }
             
-            private void Update0_AlbumImage(global::Helium.App.Models.Types.HeliumAlbum value) {
+            private void Update0_AlbumImage(global::Helium.Models.HeliumAlbum value) {
                 this._targetRoot.albumImageUserControlEx1.Source = value.AlbumImage;
             }
             
-            private void Update0_AlbumId(global::Helium.App.Models.Types.HeliumAlbum value) {
+            private void Update0_AlbumId(global::Helium.Models.HeliumAlbum value) {
                 this._targetRoot.heartUserControl1.ItemId = value.AlbumId;
             }
             
-            private void Update0_IsFavourite(global::Helium.App.Models.Types.HeliumAlbum value) {
+            private void Update0_IsFavourite(global::Helium.Models.HeliumAlbum value) {
                 this._targetRoot.heartUserControl1.IsFavourite = value.IsFavourite;
             }
             
@@ -226,7 +226,7 @@ namespace Helium.App {
                     this.SetPropertyChangedEventHandler0(null);
                 }
                 
-                public void SetPropertyChangedEventHandler0(global::Helium.App.Models.Types.HeliumAlbum value) {
+                public void SetPropertyChangedEventHandler0(global::Helium.Models.HeliumAlbum value) {
                     global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
                 }
                 

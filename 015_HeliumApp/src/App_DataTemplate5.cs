@@ -43,7 +43,7 @@ namespace Helium.App {
             
             private App_DataTemplate5 _targetRoot;
             
-            private Helium.App.Models.Types.HeliumAlbum _dataRoot;
+            private Helium.Models.HeliumAlbum _dataRoot;
             
             private App_DataTemplate5_BindingsTrackings_rootElement _bindingsTrackings;
             
@@ -51,7 +51,7 @@ namespace Helium.App {
             /// Only AlbumLabel is shown and tracked; there is no write-back from the control to the
             /// album.
             /// </summary>
-            public void Initialize(App_DataTemplate5 targetRoot, Helium.App.Models.Types.HeliumAlbum dataRoot) {
+            public void Initialize(App_DataTemplate5 targetRoot, Helium.Models.HeliumAlbum dataRoot) {
                 this._targetRoot = targetRoot;
                 this._dataRoot = dataRoot;
                 this._bindingsTrackings = new App_DataTemplate5_BindingsTrackings_rootElement(this);
@@ -78,7 +78,7 @@ namespace Helium.App {
                 this.Update0_AlbumLabel(obj);
             }
             
-            private void Update0_AlbumLabel(global::Helium.App.Models.Types.HeliumAlbum value) {
+            private void Update0_AlbumLabel(global::Helium.Models.HeliumAlbum value) {
                 this._targetRoot.textBlock7.Text = value.AlbumLabel;
             }
             
@@ -103,7 +103,7 @@ namespace Helium.App {
                     this.SetPropertyChangedEventHandler0(null);
                 }
                 
-                public void SetPropertyChangedEventHandler0(global::Helium.App.Models.Types.HeliumAlbum value) {
+                public void SetPropertyChangedEventHandler0(global::Helium.Models.HeliumAlbum value) {
                     global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
                 }
                 

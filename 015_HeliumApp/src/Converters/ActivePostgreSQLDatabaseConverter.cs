@@ -1,7 +1,6 @@
 using Helium.App.Dal.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models.Types;
-using WeltaVan;
 using System;
 using System.Globalization;
 using System.Windows;

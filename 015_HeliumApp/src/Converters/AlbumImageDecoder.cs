@@ -11,6 +11,7 @@ using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Models;
 using Helium.App.Models.Types;
+using Helium.Models;
 
 namespace Helium.App.Converters;
 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Threading.Tasks;
-using Helium.Abstractions.Defaults;
 using Helium.Abstractions.Interfaces.Helpers;
 using Helium.App.Classes;
 using Helium.App.Helpers;

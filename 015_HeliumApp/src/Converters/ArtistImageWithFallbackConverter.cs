@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
-using Helium.Abstractions.Defaults;
 using Helium.Abstractions.Interfaces.Helpers;
 using Helium.App.Classes;
 using Helium.App.Helpers;

@@ -10,12 +10,10 @@ using System.Windows.Shell;
 using Helium.Abstractions.Constants;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Models;
-using Helium.App.Bootstrapper;
 using Helium.App.Features.AddToDb;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Wpf;
 using Helium.App.Interfaces;
-using Helium.App.Resources;
 using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
@@ -24,9 +22,9 @@ using Helium.Core.Utils;
 using Helium.Core.Utils.Win;
 using Helium.Models;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.FileDialogs;
 using Telerik.Windows.DragDrop;
 using FileFilterConstants = Helium.Abstractions.Constants.FileFilterConstants;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Dialogs
 {

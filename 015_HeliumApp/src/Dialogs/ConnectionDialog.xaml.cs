@@ -10,7 +10,6 @@ using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.Business;
 using Helium.Dal.Core;
-using WeltaVan;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.Dialogs

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Dal;
 using Helium.App.Helpers;
@@ -13,13 +12,14 @@ using Helium.App.ViewModels;
 using Helium.Business;
 using Helium.Dal;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Utils;
 using System.Threading.Tasks;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using Helium.Abstractions.Interfaces;
+using Helium.App.Features.Convert;
+using Helium.Core.Utils.Win.Convert;
 
 namespace Helium.App.Dialogs
 {

@@ -5,7 +5,6 @@ using Helium.App.Models;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.TabControl;
 
 namespace Helium.App.Dialogs;
 

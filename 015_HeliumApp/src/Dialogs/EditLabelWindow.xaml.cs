@@ -6,6 +6,7 @@ using System.Windows;
 using Helium.App.Helpers;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
+using Helium.App.Features.Editing;
 
 // ReSharper disable ArrangeThisQualifier
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Helium.Abstractions.Models;
-using Helium.App.Bootstrapper;
 using Helium.App.ContentDatasources;
 using Helium.App.Helpers;
 using Helium.App.Types;

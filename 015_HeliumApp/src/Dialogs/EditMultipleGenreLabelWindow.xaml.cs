@@ -5,7 +5,6 @@ using System.Windows;
 using Helium.App.UserControls;
 using Helium.Models;
 using Helium.App.Helpers;
-using Helium.App.Bootstrapper;
 using Helium.Abstractions.Interfaces.WordReplacerCapitalizer;
 using Helium.Abstractions.Types;
 using System;

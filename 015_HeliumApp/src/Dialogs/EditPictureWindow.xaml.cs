@@ -1,6 +1,5 @@
 using System.IO;
 using System.Windows;
-using Helium.App.Bootstrapper;
 using Helium.App.Helpers;
 using ZalreLia.Abstractions.Types;
 using Telerik.Windows.Controls;

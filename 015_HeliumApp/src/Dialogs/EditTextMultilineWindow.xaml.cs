@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Windows;
-using Helium.App.Bootstrapper;
 using Helium.App.Helpers;
 using Helium.App.UserControls;
 

@@ -2,7 +2,6 @@ using System.Windows;
 using Helium.Abstractions.Interfaces;
 using Helium.App.Classes;
 using Helium.App.Helpers;
-using Helium.App.Infrastructure.Services;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.Core.Utils.Win.Convert;

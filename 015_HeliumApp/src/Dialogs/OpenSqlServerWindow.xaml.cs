@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.Abstractions.Interfaces;
+using Helium.App.Features.DatabaseManagement.SqlServer;
 
 namespace Helium.App.Dialogs
 {

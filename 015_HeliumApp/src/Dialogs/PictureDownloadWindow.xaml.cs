@@ -18,6 +18,7 @@ using Helium.Downloading;
 using BrateRix.Abstractions.Entities;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.Dialogs
 {

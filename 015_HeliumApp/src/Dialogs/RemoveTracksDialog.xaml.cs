@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Helium.Abstractions.Interfaces;
-using Helium.App.Controls;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
@@ -19,12 +18,9 @@ using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.UserControls;
 using Helium.Business.Interfaces;
-using Helium.Dal.Core.Interfaces;
 using Helium.Dal.Core.Types;
 using Microsoft.VisualBasic.FileIO;
 using Telerik.Windows.Controls;
-using WeltaVan;
-using Helium.App.Dal.Models;
 
 namespace Helium.App.Dialogs
 {

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Helium.App.Controls;
 using Helium.App.Models;
 using Helium.App.UserControls;
 using System.Windows;

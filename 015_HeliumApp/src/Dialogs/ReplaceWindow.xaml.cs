@@ -1,4 +1,3 @@
-using Helium.App.Controls;
 using Helium.App.Models;
 using Helium.App.UserControls;
 

@@ -11,6 +11,7 @@ using Helium.App.Infrastructure.Events;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.UserControls;
+using Helium.Models;
 
 namespace Helium.App.Dialogs;
 

@@ -6,7 +6,6 @@ using Helium.App.Infrastructure.Startup;
 using Helium.App.Models.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
-using Helium.App.Windows;
 using Helium.Core.Utils;
 using Telerik.Windows.Controls;
 

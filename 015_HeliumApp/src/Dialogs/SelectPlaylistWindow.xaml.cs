@@ -1,9 +1,9 @@
 using System.Linq;
 using System.Windows;
-using Helium.App.Bootstrapper;
 using Helium.App.UserControls;
 using Helium.Models.Types;
 using Telerik.Windows.Controls;
+using Helium.App.Models.Types;
 
 namespace Helium.App.Dialogs
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Types;
@@ -10,8 +9,14 @@ using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.App.Views.Options;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Telerik.Windows.Controls;
+using Helium.App.Features.Options.Contents;
+using Helium.App.Features.Options.LastFm;
+using Helium.App.Features.Options.Player;
+using Helium.App.Features.Options.ReleaseOrdering;
+using Helium.App.Features.Options.Shortcuts;
+using Helium.App.Features.Options.Visual;
+using Helium.App.Features.Options.WebService;
 
 namespace Helium.App.Dialogs {
     /// <summary>

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
-using Helium.Models.Helpers;
 using ZalreLia;
 using Telerik.Windows.Controls;
 

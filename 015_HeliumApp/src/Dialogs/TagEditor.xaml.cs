@@ -12,17 +12,15 @@ using BrateRix.Abstractions;
 using Helium.App.Models;
 using Helium.App.ViewModels;
 using TextBox = System.Windows.Controls.TextBox;
-using Helium.App.Bootstrapper;
 using Helium.App.ContentDatasources;
 using Helium.App.Helpers;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.App.UserControls;
 using Helium.App.Classes;
 using BrateRix.Abstractions.Entities;
 using BrateRix.Abstractions.Interfaces;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Animation;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Dialogs
 {

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Shell;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
@@ -18,6 +17,7 @@ using Helium.App.ViewModels;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Constants;
 using Telerik.Windows.Controls;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Dialogs
 {

@@ -1,4 +1,3 @@
-using Helium.App.Bootstrapper;
 using Helium.Models;
 using Helium.Models.Types;
 using System.Windows;

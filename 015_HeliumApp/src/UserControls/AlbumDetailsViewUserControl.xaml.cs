@@ -7,8 +7,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Helium.App.Helium_App_WPF;
 using Helium.App.Models.Types;
+using CompiledBindings.WPF;
 
 namespace Helium.App.UserControls
 {

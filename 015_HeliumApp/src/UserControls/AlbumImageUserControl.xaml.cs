@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Helium.App.Helpers;
 using Helium.Business;
-using Helium.App.Infrastructure.Behaviors;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models;
@@ -17,7 +16,7 @@ using Helium.App.Types;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Helium.Business.Interfaces;
-using Helium.Business.Types;
+using Helium.Models;
 
 namespace Helium.App.UserControls
 {

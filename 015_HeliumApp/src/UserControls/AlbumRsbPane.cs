@@ -13,8 +13,6 @@ using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.Types;
-using Helium.App.UserControls.Abstractions;
-using Helium.App.UserControls.Abstractions.Interfaces;
 using BrateRix.Abstractions.Entities;
 using BrateRix.Abstractions.Entities.Enums;
 using Telerik.Windows.Controls;

@@ -16,6 +16,7 @@ using Telerik.Windows.Controls;
 using Key = System.Windows.Input.Key;
 using MouseWheelEventArgs = System.Windows.Input.MouseWheelEventArgs;
 using ScrollViewer = System.Windows.Controls.ScrollViewer;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

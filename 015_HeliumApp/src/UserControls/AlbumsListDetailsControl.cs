@@ -13,6 +13,7 @@ using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

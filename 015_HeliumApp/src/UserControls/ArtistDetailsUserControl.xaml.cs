@@ -24,6 +24,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.FormatProviders;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.Documents.FormatProviders.Html;
+using Helium.Models;
 
 namespace Helium.App.UserControls
 {

@@ -4,16 +4,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Helium.App.Har.Audio.Controllers;
-using Helium.App.Har.Audio.Models;
 using Helium.App.Helpers;
-using Helium.App.Helpers.AppSound;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.Services;
 using Helium.Audio.Analysis;
-using Helium.Core.Enums;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.UserControls;

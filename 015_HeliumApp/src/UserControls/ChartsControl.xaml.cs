@@ -1,14 +1,11 @@
 using Helium.App.Models.Types;
-using Helium.Dal.Core.SearchModels;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Helium.App.Helpers;
-using Helium.Core.Extensions;
 using Helium.Core.Utils;
-using Helium.Dal.Core.Enums;
 using Telerik.Windows.Controls.ChartView;
 using Telerik.Windows.Data;
 

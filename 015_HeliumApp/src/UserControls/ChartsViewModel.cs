@@ -10,6 +10,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Text;
 using System.Threading.Tasks;
+using Helium.Models;
 
 namespace Helium.App.UserControls
 {

@@ -4,7 +4,6 @@ using Helium.App.Features.Transcoding;
 using Helium.App.Helpers;
 using Helium.App.Models;
 using Helium.App.Models.Types;
-using Helium.Core.Utils.Helpers.Time;
 using Helium.Downloading;
 using Helium.Downloading.Discogs;
 using BrateRix.Abstractions.Entities;

@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ImGeneralPluginEngine.Plugin.Output;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Types;

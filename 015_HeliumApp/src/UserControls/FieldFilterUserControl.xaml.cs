@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Helium.Abstractions.Types;
-using Helium.App.Controls.Grid;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Types;
 using Telerik.Windows.Controls;

@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using Helium.App.Bootstrapper;
 using Helium.App.Helpers;
 using Helium.App.Types;
 using Helium.Models;
@@ -14,6 +13,7 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
+using Helium.App.Infrastructure.Commands;
 
 namespace Helium.App.UserControls {
 	public partial class FullSizeAlbumImageControl : UserControl {

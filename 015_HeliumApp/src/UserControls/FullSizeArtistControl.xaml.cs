@@ -10,6 +10,7 @@ using Telerik.Windows.Controls;
 using Helium.App.Models;
 using Helium.Utils;
 using TranslationHelper = Helium.App.Helpers.TranslationHelper;
+using Helium.App.Infrastructure.Commands;
 
 namespace Helium.App.UserControls
 {

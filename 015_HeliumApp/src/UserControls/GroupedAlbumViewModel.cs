@@ -17,6 +17,7 @@ using ViewModelBase = Telerik.Windows.Controls.ViewModelBase;
 using DelegateCommand = Telerik.Windows.Controls.DelegateCommand;
 using RelayCommand = Helium.App.Infrastructure.Commands.RelayCommand;
 using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using System.Linq.Dynamic.Core;
 using System.Runtime.CompilerServices;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

@@ -6,14 +6,12 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Helium.App.Classes;
-using Helium.App.DataModels;
-using Helium.App.Managers;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
-using Helium.App.WindowManagement;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

@@ -9,8 +9,7 @@ using Helium.App.Models.Types;
 using Helium.App.ViewModels;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using Constants = Helium.App.Constants;
-using Helium.App.Properties;
+using Constants = Helium.Dal.Core.Constants;
 
 namespace Helium.App.UserControls;
 

@@ -15,16 +15,15 @@ using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
-using Helium.App.Models.ViewModels;
 using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Business.Interfaces;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.RadContextMenuRenderers;
 using Telerik.Windows.DragDrop;
 using EventTypes = Helium.App.Types.EventTypes;
 using ILogger = Helium.App.Infrastructure.Interfaces.ILogger;
+using Helium.Models;
 
 namespace Helium.App.UserControls
 {

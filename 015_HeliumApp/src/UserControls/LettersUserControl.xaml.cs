@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Helium.App.Models.Types;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

@@ -9,6 +9,7 @@ using Helium.App.Types;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using LogLevel = Helium.Core.Utils.LogLevel;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

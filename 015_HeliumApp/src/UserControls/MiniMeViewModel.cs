@@ -8,7 +8,6 @@ using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.Business;
-using Helium.Business.Helpers;
 using Helium.Business.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -20,6 +19,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 #endregion
 

@@ -6,20 +6,21 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Helium.Abstractions.Interfaces.Models;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
 using Helium.Utils;
 using NeonScripting;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Helium.App.Types;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.UserControls
 {

@@ -20,6 +20,7 @@ using Helium.App.Types;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using MessageBox = System.Windows.MessageBox;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

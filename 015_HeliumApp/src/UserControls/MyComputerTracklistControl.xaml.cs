@@ -23,7 +23,6 @@ using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Business.Interfaces;
 using ZalreLia.Abstractions.Types;
-using BrateRix.Abstractions.Core;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;

@@ -17,7 +17,6 @@ using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Events;
 using Helium.App.Models.Types;
-using Helium.App.Windows;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Types;
 using Telerik.Windows;

@@ -24,8 +24,8 @@ using Telerik.Windows;
 using Telerik.Windows.Automation.Peers;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.RichTextBoxUI;
 using GridViewColumnEventArgs = Telerik.Windows.Controls.GridViewColumnEventArgs;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

@@ -13,24 +13,18 @@ using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
-using Helium.App.Infrastructure.Validators;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
-using Helium.App.Models.Queries;
-using Helium.App.Models.SearchBuilder;
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Abstractions.Interfaces.Models;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Input;
-using Telerik.Windows.Controls.RichTextBoxUi;
-using Telerik.Windows.Controls.TreeView;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.DragDrop.Behaviors;
+using Helium.Models;
 
 namespace Helium.App.UserControls
 {

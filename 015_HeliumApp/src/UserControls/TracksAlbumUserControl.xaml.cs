@@ -22,6 +22,7 @@ using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
 using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

@@ -4,14 +4,11 @@ using System.Windows.Controls;
 using Helium.App.Infrastructure;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models.Types;
-using Helium.App.UserControls.MusicExplorer;
 using Helium.Business;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using Helium.Abstractions;
-using Helium.App.Models.Types.Search;
-using Helium.App.ModelsExtensions;
 
 namespace Helium.App.UserControls
 {

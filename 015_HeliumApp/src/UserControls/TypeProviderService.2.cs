@@ -1,5 +1,3 @@
-using System.Linq.Dynamic.Core;
-using System.Linq.Dynamic.Core.CustomTypeProviders;
 
 namespace Helium.App.UserControls
 {

@@ -4,6 +4,7 @@ using Helium.App.Classes;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Telerik.Windows.Controls.GridView;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models.Types;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

@@ -23,6 +23,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Path = System.IO.Path;
 using Helium.App.Dialogs;
+using Helium.Models;
 
 
 namespace Helium.App.ViewModels

@@ -1,13 +1,8 @@
 using System.Collections.ObjectModel;
-using Helium.Abstractions.Dal;
-using Helium.Abstractions.Data;
 using Helium.Abstractions.Types;
-using Helium.App.ApplicationServices;
-using Helium.App.ApplicationServices.Models;
 using Helium.App.Dal;
 using Helium.App.Models;
 using Helium.App.Models.Types;
-using Helium.App.ViewModels.Base;
 
 namespace Helium.App.ViewModels;
 

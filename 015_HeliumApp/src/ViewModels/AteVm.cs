@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Helium.Abstractions.Interfaces.TagToFilename;
 using Helium.Abstractions.Models;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Dialogs;
 using Helium.App.Features.FilenameToTag;
@@ -23,17 +22,17 @@ using Helium.App.Models;
 using Helium.App.Models.Interfaces;
 using Helium.App.UserControls;
 using Helium.Models;
-using Helium.Models.Helpers;
 using BrateRix.Abstractions.Entities;
 using ZalreLia;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Structs;
 using ZalreLia.Abstractions.Types;
 using ZalreLia.TagFormats.ID3v2;
-using LibKeyFinderDotNet;
 using Telerik.Windows.Controls;
 using Un4seen.Bass;
 using Un4seen.Bass.AddOn.Fx;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.ViewModels
 {

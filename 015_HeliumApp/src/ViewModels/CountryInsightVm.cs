@@ -11,6 +11,7 @@ using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.ViewModels;
 

@@ -14,6 +14,7 @@ using Helium.App.Infrastructure.Events;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.ViewModels
 {

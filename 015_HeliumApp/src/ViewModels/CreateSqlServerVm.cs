@@ -2,21 +2,17 @@ using System;
 using System.Text;
 using System.Windows.Controls;
 using Helium.Abstractions.Interfaces;
-using Helium.App.Bootstrapper;
 using Helium.App.Converters;
 using Helium.App.Dal;
 using Helium.App.Dal.Exceptions;
 using Helium.App.Dialogs;
-using Helium.App.Enums;
-using Helium.App.Events;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
 using Helium.App.Models;
-using Helium.App.Models.BindableModels;
 using Helium.App.Models.Types;
 using Helium.Business;
-using WeltaVan;
 using Telerik.Windows.Controls;
+using Helium.App.Infrastructure.Commands;
 
 namespace Helium.App.ViewModels
 {

@@ -3,10 +3,10 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Helium.App.Helpers;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
 using Telerik.Windows.Controls;
 using System.Windows;
+using Helium.App.Infrastructure.Commands;
 
 namespace Helium.App.ViewModels
 {

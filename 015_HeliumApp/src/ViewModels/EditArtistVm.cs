@@ -15,18 +15,12 @@ using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
-using Helium.App.Infrastructure.Extensions;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.PluginEngines.DownloadPlugins.Interfaces;
-using Helium.Business.Extensions;
 using Helium.Core.Utils;
-using Helium.Dal.Models;
 using BrateRix.Abstractions.Entities;
-using WeltaVan.Helpers;
-using WeltaVan.Paths;
-using WeltaVan.Types.Pictures;
 using Telerik.Windows.Controls;
 using Helium.App.Types;
 

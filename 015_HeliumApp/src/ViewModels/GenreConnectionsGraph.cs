@@ -1,5 +1,3 @@
-using Helium.Dal.Core.Models;
-using Helium.Downloading.LastFm.ValueTypes;
 using SpotifyAPI.Web;
 using System.Collections.Generic;
 

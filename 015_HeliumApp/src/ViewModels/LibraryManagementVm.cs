@@ -4,15 +4,14 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows;
 using Helium.Abstractions.Types;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Dal.Helpers;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.Business;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Telerik.Windows.Controls;
+using Helium.App.Infrastructure.Commands;
 
 namespace Helium.App.ViewModels
 {

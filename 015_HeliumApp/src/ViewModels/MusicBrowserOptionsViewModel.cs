@@ -5,8 +5,8 @@ using System.Linq;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
+using Helium.App.Infrastructure.Commands;
 
 namespace Helium.App.ViewModels
 {

@@ -6,9 +6,9 @@ using System.Windows;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Classes;
 using Helium.App.Models.Helpers;
-using Helium.App.Models.Implementations;
 using Helium.App.Models.Types;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.ViewModels;
 

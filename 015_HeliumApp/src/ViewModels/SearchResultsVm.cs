@@ -1,6 +1,7 @@
 using Telerik.Windows.Controls;
 
 using Helium.App.Models.Types;
+using Helium.Models;
 namespace Helium.App.ViewModels
 {
 	public class SearchResultsVm : ViewModelBase

@@ -1,19 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
 using Helium.App.Models;
 using Helium.App.Types;
 using Helium.App.UserControls;
-using Helium.App.ViewModels.Library;
 using Helium.Core.Utils;
 using Helium.Models;
 using Telerik.Windows.Controls;
 using Helium.Core.Utils.Win;
 using System.IO;
+using Helium.App.Infrastructure.Commands;
 
 namespace Helium.App.ViewModels
 {

@@ -1,6 +1,4 @@
 using Helium.App.Models.Types;
-using Helium.Dal.Core.Containers;
-using Helium.Dal.Core.Enums;
 using System.Collections.Generic;
 
 namespace Helium.App.ViewModels {

@@ -9,9 +9,7 @@ using Helium.App.Dal.Interfaces;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
-using Helium.App.Infrastructure.Enums;
 using Helium.App.Infrastructure.Interfaces;
-using Helium.App.Models.Notifications;
 using Helium.App.Models.Types;
 using Helium.App.UserControls.Views;
 using BrateRix.Abstractions;
@@ -20,6 +18,7 @@ using Phonix;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using static Helium.App.Classes.Enums.ImTagFieldsEnum;
+using Helium.Models;
 
 namespace Helium.App.ViewModels;
 

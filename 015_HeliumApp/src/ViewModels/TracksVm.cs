@@ -1,12 +1,10 @@
 using Helium.App.Classes.BassHelpers;
-using Helium.App.Dal.Constants;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models.Types;
-using Helium.App.Models.Types.Bass;
 using Helium.App.UserControls.Views;
 using Microsoft.Win32;
 using System;
@@ -17,7 +15,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using Helium.Upnp.Dal.Interfaces;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
@@ -26,6 +23,7 @@ using Cursors = System.Windows.Input.Cursors;
 using DataGridCellInfo = Telerik.Windows.Controls.GridView.DataGridCellInfo;
 using DataObject = System.Windows.DataObject;
 using DataFormats = System.Windows.DataFormats;
+using Helium.Models;
 
 namespace Helium.App.ViewModels
 {

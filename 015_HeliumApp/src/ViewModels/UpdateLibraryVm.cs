@@ -3,12 +3,13 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Helium.App.Bootstrapper;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
 using Helium.App.Models;
 using Telerik.Windows.Controls;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.ViewModels
 {

@@ -5,11 +5,9 @@ using System.Linq;
 using Helium.Abstractions.Models;
 using Helium.App.Helpers;
 using Helium.Business;
-using WeltaVan.Models;
 using ZalreLia.Abstractions.Models;
 using ZalreLia.Abstractions.Interfaces;
 using Telerik.Windows.Controls;
-using Helium.App.Bootstrapper;
 
 namespace Helium.App.ViewModels
 {

@@ -4,11 +4,11 @@ using Helium.App.Helpers;
 using System.Collections.ObjectModel;
 using Telerik.Windows.Controls;
 using Helium.Business;
-using Helium.App.Bootstrapper;
 using ZalreLia.Abstractions.Interfaces;
 using Helium.Abstractions.Models;
 using Helium.App.Dialogs;
 using Helium.Models;
+using Helium.App.Infrastructure.Commands;
 
 namespace Helium.App.ViewModels
 {

@@ -12,7 +12,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Models;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Dialogs;
 using Helium.App.Interfaces;
@@ -22,7 +21,6 @@ using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
 using ZalreLia.Abstractions.Types;
 using Neon;
@@ -37,6 +35,9 @@ using Telerik.Windows.Documents.FormatProviders.Html;
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.DragDrop;
 using WordReplacerCapitalizer;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Views
 {

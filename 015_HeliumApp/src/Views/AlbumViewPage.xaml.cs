@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Helium.Abstractions.Types;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
@@ -26,6 +25,8 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
 using EventTypes = Helium.App.Types.EventTypes;
 using Helium.Abstractions.Interfaces.Models;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Views
 {

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
@@ -22,8 +21,10 @@ using Helium.App.Types;
 using Helium.Abstractions.Interfaces.Models;
 using NeonScripting;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Views
 {

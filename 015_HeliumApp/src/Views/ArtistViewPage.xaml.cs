@@ -11,7 +11,6 @@ using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Types;
 using Helium.App.Classes;
 using Helium.App.Dal;
-using Helium.App.Dlg;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
 using Helium.App.Models;
@@ -19,13 +18,16 @@ using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
 using Microsoft.Win32;
 using NeonScripting;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using ListControl = Telerik.Windows.Controls.Primitives.ListControl;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
+using Helium.App.Models.Types;
 
 namespace Helium.App.Views
 {

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using System.Windows.Threading;
-using Helium.App.Controls.AppTableView;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
 using Helium.App.Models.Types;
@@ -16,11 +15,14 @@ using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.Models;
-using Helium.Models.Helpers;
 using NeonScripting;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
 using IAlbumViewBusiness = Helium.App.Interfaces.IAlbumViewBusiness;
+using Helium.Abstractions.Interfaces.Models;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Views
 {
@@ -519,7 +521,7 @@ namespace Helium.App.Views
             }
         }
 
-        public IEnumerable<Helium.Models.Types.HeliumArtist> SelectedArtists
+        public IEnumerable<Helium.App.Models.Types.HeliumArtist> SelectedArtists
         {
             get
             {

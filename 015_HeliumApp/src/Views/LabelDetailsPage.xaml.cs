@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Types;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
@@ -13,12 +12,14 @@ using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Models;
 using NeonScripting;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
 using Helium.App.Models.Types;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Views
 {

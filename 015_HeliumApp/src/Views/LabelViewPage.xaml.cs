@@ -16,6 +16,8 @@ using Helium.App.ViewModels;
 using Helium.Models;
 using Telerik.Windows.Controls;
 using UserControl = System.Windows.Controls.UserControl;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Views
 {

@@ -1,3 +1,7 @@
+using Helium.Abstractions.Interfaces.Models;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 namespace Helium.App.Views
 {
     using System;
@@ -9,18 +13,14 @@ namespace Helium.App.Views
     using System.Windows.Controls.Primitives;
     using System.Windows.Input;
     using System.Windows.Navigation;
-    using Helium.App.Bootstrapper;
     using Helium.App.Classes;
-    using Helium.App.Dal.Business;
     using Helium.App.Helpers;
     using Helium.App.Interfaces;
     using Helium.App.Models.Types;
     using Helium.App.Types;
     using Helium.App.ViewModels;
-    using Helium.Business.Business;
     using Helium.Dal.Core.Helpers;
     using Helium.Models;
-    using Helium.Models.Helpers;
     using Helium.Models.Types;
     using Helium.Utils;
     using NeonScripting;

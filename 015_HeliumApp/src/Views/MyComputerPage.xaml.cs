@@ -25,11 +25,12 @@ using Helium.App.UserControls;
 using Helium.Abstractions.Types;
 using Helium.Abstractions.Models;
 using Helium.Abstractions.Interfaces.Models;
-using Helium.Models.Helpers;
-using Helium.App.Bootstrapper;
 using Helium.Models.Types;
 using ZalreLia.Abstractions.Types;
 using Newtonsoft.Json;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Views
 {

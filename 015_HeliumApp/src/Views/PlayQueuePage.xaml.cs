@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Helium.Abstractions.Interfaces.Models;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
@@ -18,14 +17,15 @@ using Helium.App.Dialogs;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
-using Neon.Api.Pcl.Messaging;
 using Newtonsoft.Json;
 using NeonScripting;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 
 // ReSharper disable PossibleMultipleEnumeration
 

@@ -6,12 +6,12 @@ using System.Windows.Input;
 using Helium.App.ViewModels;
 using Helium.App.Helpers;
 using Helium.App.Types;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Interfaces;
 using Helium.App.Models.Types;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Views
 {

@@ -10,12 +10,13 @@ using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
 using NeonScripting;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Helium.Abstractions.Interfaces.Models;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Views
 {

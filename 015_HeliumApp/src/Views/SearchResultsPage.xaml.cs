@@ -7,13 +7,11 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using NeonScripting;
-using Helium.App.Bootstrapper;
 using Helium.App.Dal;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
 using Helium.App.ViewModels;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
@@ -22,6 +20,11 @@ using Helium.App.Types;
 using IAlbumViewBusiness = Helium.App.Interfaces.IAlbumViewBusiness;
 using ITrackViewBusiness = Helium.App.Interfaces.ITrackViewBusiness;
 using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
+using Helium.Abstractions.Interfaces.Models;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
+using Helium.App.Models.Types;
 
 namespace Helium.App.Views
 {

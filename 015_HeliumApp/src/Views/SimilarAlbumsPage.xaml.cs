@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Helium.Abstractions.Interfaces;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
@@ -18,6 +17,7 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.DragDrop.Behaviors;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Views
 {

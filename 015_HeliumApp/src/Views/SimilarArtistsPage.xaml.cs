@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Helium.Abstractions.Types;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
@@ -14,6 +13,8 @@ using Helium.Models.Types;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.DragDrop.Behaviors;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Views
 {

@@ -14,6 +14,8 @@ using System.Windows.Media.Animation;
 using Telerik.Charting;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.ChartView;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Types;
 
 namespace Helium.App.Views
 {

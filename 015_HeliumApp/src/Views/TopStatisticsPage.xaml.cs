@@ -3,10 +3,10 @@ using System.Windows;
 using System.Windows.Controls;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
-using Helium.App.Messages;
 using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Models.Types;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Views
 {

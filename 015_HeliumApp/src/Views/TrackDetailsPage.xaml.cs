@@ -14,6 +14,8 @@ using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.Models;
 using Telerik.Windows.Controls;
+using Helium.App.Infrastructure.Interfaces;
+using Telerik.Windows;
 
 namespace Helium.App.Views
 {

@@ -13,7 +13,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
@@ -23,7 +22,6 @@ using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
 using Newtonsoft.Json;
 using NHotkey;
@@ -31,6 +29,9 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using ReleaseTypes = ZalreLia.Abstractions.Types.ReleaseTypes;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Views
 {
@@ -921,7 +922,7 @@ namespace Helium.App.Views
         /// retrieves the NameSpace compatible list. Uses the Album Business and therefore returns propoer genres and the correct result for
         /// compilations
         /// </summary>
-        public IEnumerable<NeonScripting.INeonTrack> SelectedNeonTracks
+        public IEnumerable<Helium.Abstractions.Interfaces.Models.INeonTrack> SelectedNeonTracks
         {
             get
             {

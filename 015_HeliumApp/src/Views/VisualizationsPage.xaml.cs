@@ -8,6 +8,7 @@ using Helium.App.UserControls;
 using Helium.App.Helpers;
 using Helium.App.Types;
 using Helium.Models;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Views
 {

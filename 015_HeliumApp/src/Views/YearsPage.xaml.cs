@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using System.Windows.Threading;
-using Helium.App.Bootstrapper;
 using Helium.App.Helpers;
 
 using Helium.App.Interfaces;
@@ -19,9 +18,12 @@ using Helium.App.UserControls;
 using Helium.App.ViewModels;
 
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
 using NeonScripting;
+using Helium.Abstractions.Interfaces.Models;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Views
 {

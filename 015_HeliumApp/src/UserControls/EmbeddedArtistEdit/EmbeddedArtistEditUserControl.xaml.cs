@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Classes;
-using Features.SelectItemWindow;
 using Helpers;
 using Infrastructure.Bootstrapper;
 using Helium.Abstractions.Interfaces;

@@ -28,11 +28,9 @@ using Helium.App.Types;
 using Helium.FilenameToTag;
 using ZalreLia.Abstractions.Types;
 using BrateRix.Abstractions.Entities;
-using ImGeneralPluginEngine.Abstractions.Interfaces;
 using MdXaml;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Animation;
 using Telerik.Windows.Controls.Primitives;
 
 namespace Helium.App.UserControls.EmbeddedTagEditor;

@@ -4,11 +4,9 @@ using System.Windows.Controls;
 using Helium.App.Features.FilenameToTag;
 using Helium.App.Features.NewFilenameToTag;
 using Helium.App.Helpers;
-using Helium.App.Helpers.FilenameToTag;
 using Helium.App.Models;
 using Helium.App.Types;
 using Helium.FilenameToTag;
-using Helium.Core.Utils.UI;
 
 namespace Helium.App.UserControls.EmbeddedTagEditor
 {

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using Helium.App.Features.TagToFilename.Helpers;
 using Helium.App.Features.TagToFilename.Models;
 using Helium.App.Infrastructure.Commands;
-using Helium.Core.Utils.UI;
 using Telerik.Windows.Controls;
 using MenuItem = Helium.App.Features.TagToFilename.Models.MenuItem;
 

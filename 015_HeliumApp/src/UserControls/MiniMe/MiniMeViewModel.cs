@@ -17,11 +17,11 @@ using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.Business;
-using Helium.Business.Helpers;
 using Helium.Business.Interfaces;
 using Helium.Core.Utils;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.UserControls.MiniMe;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Helium.App.CustomControls.Interfaces;
 using Helium.App.Features.ContextMenuDesigner;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
@@ -15,10 +14,10 @@ using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
 using Helium.Audio.Analysis;
-using WeltaVan;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Timer = System.Windows.Threading.DispatcherTimer;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views
 {

@@ -1,3 +1,5 @@
+using Helium.App.Classes;
+using Helium.Models;
 namespace Helium.App.UserControls.Views;
 
 using Dal.Interfaces;

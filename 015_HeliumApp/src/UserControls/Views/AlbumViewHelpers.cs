@@ -13,6 +13,7 @@ using Helium.App.Models.Types;
 using Helium.App.ViewModels;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views;
 

@@ -10,7 +10,6 @@ using Helium.App.Infrastructure.Events;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
-using HeliumWPF.Helpers;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using MenuBuilder = Helium.App.Helpers.MenuBuilder;

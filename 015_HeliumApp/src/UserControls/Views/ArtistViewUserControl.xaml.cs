@@ -1,7 +1,4 @@
-using Helium.App.Attributes;
 using Helium.App.Classes;
-using Helium.App.Database.EqRepositories;
-using Helium.App.Database.Repositories;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure;
 using Helium.App.Infrastructure.Bootstrapper;
@@ -10,13 +7,11 @@ using Helium.App.Infrastructure.Events;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
-using Helium.App.Models.Helpers.Audio;
 using Helium.App.Models.Types;
 using Helium.App.UserControls.Insights;
 using Helium.App.ViewModels;
 using Helium.Business;
 using Helium.Core.Utils;
-using Helium.Dal.Core.QueryInfrastructure;
 using MdXaml;
 using System;
 using System.Linq;
@@ -27,7 +22,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using HeliumTrack = Helium.Abstractions.Types.HeliumTrack;
+using HeliumTrack = Helium.App.Models.Types.HeliumTrack;
 using System.Text.Json;
 using System.Collections.ObjectModel;
 using System.Globalization;
@@ -37,10 +32,10 @@ using System.Windows.Data;
 using System.Windows.Threading;
 using Helium.Abstractions;
 using Helium.Abstractions.Interfaces.Models;
-using Helium.App.Models.Helpers.Picture;
 using Helium.Business.Interfaces;
 using Helium.App.Dal.Interfaces;
 using SVGImage.SVG;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views
 {

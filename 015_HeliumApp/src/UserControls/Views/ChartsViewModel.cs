@@ -9,6 +9,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Threading.Tasks;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views
 {

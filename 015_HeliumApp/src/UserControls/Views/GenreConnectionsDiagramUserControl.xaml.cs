@@ -11,7 +11,6 @@ using Helium.App.Helpers;
 using Helium.App.Models;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Diagrams.Core;
 
 namespace Helium.App.UserControls.Views;

@@ -16,7 +16,6 @@ using Helium.App.Helpers;
 using Helium.App.Infrastructure;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
-using Helium.App.Infrastructure.Enums;
 using Helium.App.Infrastructure.Events;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models;
@@ -29,6 +28,7 @@ using Helium.Core.Utils;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views;
 

@@ -12,7 +12,6 @@ using Helium.App.Features.ContextMenuDesigner;
 using Helium.App.Helpers;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
-using Helium.App.Ate.UserControls;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
@@ -25,6 +24,8 @@ using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models.Types;
 using Helium.App.Classes;
 using ViewTypes = Helium.App.Models.Types.ViewTypes;
+using Helium.Models;
+using Telerik.Windows;
 
 namespace Helium.App.UserControls.Views;
 

@@ -19,6 +19,7 @@ using Helium.App.Models.Types;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Primitives;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views;
 

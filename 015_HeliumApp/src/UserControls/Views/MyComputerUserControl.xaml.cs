@@ -18,10 +18,10 @@ using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
-using Helium.Controls;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views;
 

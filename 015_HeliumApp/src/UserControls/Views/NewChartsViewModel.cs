@@ -10,6 +10,7 @@ using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views;
 

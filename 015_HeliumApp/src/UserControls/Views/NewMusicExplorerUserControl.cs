@@ -29,6 +29,7 @@ using Helium.Business.Interfaces;
 using Helium.Core.Utils;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views;
 

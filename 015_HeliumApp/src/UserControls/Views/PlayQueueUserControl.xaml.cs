@@ -19,8 +19,6 @@ using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
-using Helium.App.Properties;
-using Helium.App.UserControls.Dialogs;
 using Helium.App.ViewModels;
 using Helium.Business.Interfaces;
 using Helium.Abstractions.Interfaces;
@@ -29,10 +27,9 @@ using Phonix;
 using Telerik.Windows;
 using Telerik.Windows.Automation.Peers;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Data.DataForm;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.TransferControl;
 using Telerik.Windows.Data;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views;
 

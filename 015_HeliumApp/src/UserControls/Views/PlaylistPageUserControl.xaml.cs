@@ -3,20 +3,16 @@
 using Helium.Abstractions.Interfaces.Models;
 using Helium.App.Classes;
 using Helium.App.Dal.Interfaces;
-using Helium.App.Enums;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
-using Helium.App.Infrastructure.Eventing;
 using Helium.App.Infrastructure.Events;
 using Helium.App.Infrastructure.Interfaces;
-using Helium.App.Infrastructure.Services;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
 using Helium.Business.Interfaces;
-using Helium.Core.Utils.Logging.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,6 +26,8 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.DragDrop.Behaviors;
 using TextBox = System.Windows.Controls.TextBox;
+using Helium.Models;
+using Telerik.Windows;
 
 #endregion
 

@@ -1,13 +1,11 @@
 using Helium.App.Classes;
 using Helium.App.Dal;
 using Helium.App.Helpers;
-using Helium.App.Helpers.MyDb.JsonTables;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.SharedResources;
-using NeonScripting.ReturnJson;
 using System;
 using System.Collections.Generic;
 using System.IO;

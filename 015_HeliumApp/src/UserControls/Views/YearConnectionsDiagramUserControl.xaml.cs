@@ -13,7 +13,6 @@ using Helium.App.Converters;
 using Helium.App.Helpers;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Diagrams.Core;
 
 namespace Helium.App.UserControls.Views;

@@ -17,7 +17,6 @@ using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
-using Helium.App.ViewModels.InsightDtos;
 using Helium.Business.Interfaces;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
@@ -28,6 +27,7 @@ using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Types;
 using Helium.App.Classes;
 using Helium.App.Dal.Interfaces;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views;
 

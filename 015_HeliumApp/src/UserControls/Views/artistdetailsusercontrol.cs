@@ -2,7 +2,6 @@ using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Types;
 using Helium.App.Classes;
-using Helium.App.Classes.ActiveFeatures;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Dialogs;
 using Helium.App.Features.ContextMenuDesigner;
@@ -40,11 +39,11 @@ using Helium.App.Features.ContextMenuDesigner.Helpers;
 using Helium.App.Features.TagDownloader.ClassListView;
 using Helium.App.Features.TagDownloader.Helpers;
 using Helium.App.Features.TagDownloader.Models;
-using Helium.App.Models.Developer;
 using Helium.App.UserControls.EmbeddedArtistEdit;
 using Helium.Downloading;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views
 {

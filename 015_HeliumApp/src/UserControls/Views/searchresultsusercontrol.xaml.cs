@@ -21,6 +21,7 @@ using Telerik.Windows.DragDrop;
 using static Helium.App.Infrastructure.Bootstrapper.ServiceLocator;
 using ContextMenuTypes = Helium.App.Features.ContextMenuDesigner.ContextMenuTypes;
 using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views;
 

@@ -1,14 +1,11 @@
 using Helium.Abstractions.Interfaces;
 using Helium.App.Classes;
 using Helium.App.Classes.BassHelpers;
-using Helium.App.Events;
-using Helium.App.Events.Sync;
 using Helium.App.ViewModels;
 using Helium.FilenameToTag;
 using System.Diagnostics;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Helium.App.Extensions;
 using Helium.App.Helpers;
 using System.Windows;
 using System;
@@ -17,10 +14,8 @@ using System.Text;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Slider;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
-using Helium.App.UserControls.MiniPlayer;
 using Helium.App.Infrastructure.Bootstrapper;
 
 namespace Helium.App.UserControls.WaveForm

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using BrateRix.Abstractions.Interfaces;
-using Helium.App.Bootstrapper;
 using Telerik.Windows.Controls;
 
 #endregion
