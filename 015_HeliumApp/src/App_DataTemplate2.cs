@@ -4,7 +4,7 @@ namespace Helium.App {
     /// <summary>
     /// App_DataTemplate2
     /// </summary>
-    internal class App_DataTemplate2 : global::Helium.App.Helium_App_WPF.IGeneratedDataTemplate {
+    internal class App_DataTemplate2 : global::CompiledBindings.WPF.IGeneratedDataTemplate {
         
         private global::System.Windows.Controls.Grid grid1;
         

@@ -6,7 +6,7 @@ namespace Helium.App {
     /// <summary>
     /// DataTemplate3
     /// </summary>
-    internal class App_DataTemplate3 : Helium.App.Helium_App_WPF.IGeneratedDataTemplate {
+    internal class App_DataTemplate3 : CompiledBindings.WPF.IGeneratedDataTemplate {
         
         private System.Windows.Controls.Grid grid1;
         
@@ -191,14 +191,14 @@ namespace Helium.App {
                 }
                 
                 public void SetPropertyChangedEventHandler0(global::Helium.Models.HeliumAlbum value) {
-                    global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
+                    global::CompiledBindings.WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
                 }
                 
                 private void OnPropertyChanged0(object sender, global::System.ComponentModel.PropertyChangedEventArgs e) {
                     App_DataTemplate3_Bindings_rootElement bindings;
                     // Returns null once the bindings object has been collected; the Cleanup
                     // callback is passed so the handler can detach itself in that case.
-                    bindings = global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.TryGetBindings<App_DataTemplate3_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
+                    bindings = global::CompiledBindings.WPF.CompiledBindingsHelper.TryGetBindings<App_DataTemplate3_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
                     if ((bindings == null)) {
                         return;
                     }

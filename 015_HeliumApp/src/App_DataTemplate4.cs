@@ -6,7 +6,7 @@ namespace Helium.App {
     /// <summary>
     /// DataTemplate4
     /// </summary>
-    internal class App_DataTemplate4 : Helium.App.Helium_App_WPF.IGeneratedDataTemplate {
+    internal class App_DataTemplate4 : CompiledBindings.WPF.IGeneratedDataTemplate {
         
         private System.Windows.Controls.Grid grid2;
         
@@ -227,14 +227,14 @@ namespace Helium.App {
                 }
                 
                 public void SetPropertyChangedEventHandler0(global::Helium.Models.HeliumAlbum value) {
-                    global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
+                    global::CompiledBindings.WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
                 }
                 
                 private void OnPropertyChanged0(object sender, global::System.ComponentModel.PropertyChangedEventArgs e) {
                     App_DataTemplate4_Bindings_rootElement bindings;
                     // A null result means the bindings object has been collected; the handler then
                     // detaches through Cleanup.
-                    bindings = global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.TryGetBindings<App_DataTemplate4_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
+                    bindings = global::CompiledBindings.WPF.CompiledBindingsHelper.TryGetBindings<App_DataTemplate4_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
                     if ((bindings == null)) {
                         return;
                     }

@@ -6,7 +6,7 @@ namespace Helium.App {
     /// <summary>
     /// DataTemplate5
     /// </summary>
-    internal class App_DataTemplate5 : Helium.App.Helium_App_WPF.IGeneratedDataTemplate {
+    internal class App_DataTemplate5 : CompiledBindings.WPF.IGeneratedDataTemplate {
         
         private System.Windows.Controls.TextBlock textBlock7;
         
@@ -104,14 +104,14 @@ namespace Helium.App {
                 }
                 
                 public void SetPropertyChangedEventHandler0(global::Helium.Models.HeliumAlbum value) {
-                    global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
+                    global::CompiledBindings.WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
                 }
                 
                 private void OnPropertyChanged0(object sender, global::System.ComponentModel.PropertyChangedEventArgs e) {
                     App_DataTemplate5_Bindings_rootElement bindings;
                     // When the bindings object is gone, Cleanup detaches the handler and the
                     // notification is dropped.
-                    bindings = global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.TryGetBindings<App_DataTemplate5_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
+                    bindings = global::CompiledBindings.WPF.CompiledBindingsHelper.TryGetBindings<App_DataTemplate5_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
                     if ((bindings == null)) {
                         return;
                     }

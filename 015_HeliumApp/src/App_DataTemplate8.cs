@@ -4,7 +4,7 @@ namespace Helium.App {
     /// <summary>
     /// App_DataTemplate8
     /// </summary>
-    internal class App_DataTemplate8 : global::Helium.App.Helium_App_WPF.IGeneratedDataTemplate {
+    internal class App_DataTemplate8 : global::CompiledBindings.WPF.IGeneratedDataTemplate {
         
         private global::System.Windows.Controls.TextBlock textBlock11;
         
@@ -121,7 +121,7 @@ namespace Helium.App {
                 /// attaching a new one.
                 /// </summary>
                 public void SetPropertyChangedEventHandler0(global::Helium.App.Models.Types.HeliumArtist value) {
-                    global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
+                    global::CompiledBindings.WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
                 }
                 
                 /// <summary>
@@ -129,7 +129,7 @@ namespace Helium.App {
                 /// unhook itself, and nothing is updated.
                 /// </summary>
                 private void OnPropertyChanged0(object sender, global::System.ComponentModel.PropertyChangedEventArgs e) {
-                    App_DataTemplate8_Bindings_rootElement bindings = global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.TryGetBindings<App_DataTemplate8_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
+                    App_DataTemplate8_Bindings_rootElement bindings = global::CompiledBindings.WPF.CompiledBindingsHelper.TryGetBindings<App_DataTemplate8_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
                     if ((bindings == null)) {
                         return;
                     }

@@ -8,7 +8,7 @@ namespace Helium.App.UserControls {
     /// <summary>
     /// AlbumDetailsViewUserControl_DataTemplate4
     /// </summary>
-    internal class AlbumDetailsViewUserControl_DataTemplate4 : Helium.App.Helium_App_WPF.IGeneratedDataTemplate
+    internal class AlbumDetailsViewUserControl_DataTemplate4 : CompiledBindings.WPF.IGeneratedDataTemplate
     {
         private Image image1;
         private Telerik.Windows.Controls.RadListBox radListBox1;
@@ -173,7 +173,7 @@ namespace Helium.App.UserControls {
 
                 public void SetPropertyChangedEventHandler0(Models.Types.HeliumDisplayAlbum value)
                 {
-                    Helium.App.Helium_App_WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
+                    CompiledBindings.WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
                 }
 
                 private void OnPropertyChanged0(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -181,7 +181,7 @@ namespace Helium.App.UserControls {
                     // Look up the bindings through the weak reference. When they have been
                     // collected, the helper is handed Cleanup so it can unhook this handler from
                     // the album, and the event is ignored.
-                    AlbumDetailsViewUserControl_DataTemplate4_Bindings_rootElement bindings = Helium.App.Helium_App_WPF.CompiledBindingsHelper.TryGetBindings<AlbumDetailsViewUserControl_DataTemplate4_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
+                    AlbumDetailsViewUserControl_DataTemplate4_Bindings_rootElement bindings = CompiledBindings.WPF.CompiledBindingsHelper.TryGetBindings<AlbumDetailsViewUserControl_DataTemplate4_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
                     if (bindings == null)
                     {
                         return;
