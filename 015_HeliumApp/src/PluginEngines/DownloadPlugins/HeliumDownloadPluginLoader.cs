@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using Helium.Abstractions.Interfaces;
 using Helium.App.PluginEngines.DownloadPlugins.Interfaces;
-using Helium.App.PluginEngines.DownloadPlugins.Models;
 using Helium.App.PluginEngines.Helpers;
 using BrateRix.Abstractions.Interfaces;
+using BrateRix.Helpers;
+using IPluginEngineSettings = Helium.Abstractions.Interfaces.IPluginEngineSettings;
 
 namespace Helium.App.PluginEngines.DownloadPlugins
 {
@@ -39,7 +40,7 @@ namespace Helium.App.PluginEngines.DownloadPlugins
             {
                 try
                 {
-                    if (LoaderHelper.IsValidDownloadPlugin(s))
+                    if (LoaderHelper.IsValidPlugin(s))
                     {
                         IPlugin plugin = LoaderHelper.GetPluginInstance<IPlugin>(s);
                         // A library that passes validation but yields no instance is dropped
