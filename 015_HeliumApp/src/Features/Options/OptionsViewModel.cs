@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Data;
 
 using Helium.App.Classes;
-using Helium.App.Classes.ActiveFeatures;
+using static Helium.App.Classes.ActiveFeatures;
 using Helium.App.Helpers;
 
 using Telerik.Windows.Controls;

@@ -3,9 +3,9 @@ using System.Text;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Models.Api.Hub.Commands;
 using Helium.Api.Common;
+using Helium.Api.Common.Hubs.Models;
 using Helium.Api.Utils;
 using Helium.App.Dialogs;
-using Helium.App.Extensions;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Classes;
@@ -245,9 +245,8 @@ public class RemoteApi : IRemoteApi
             // catch below, which reports the whole connect as failed even though the hub has
             // already started.
             var user = ServiceLocator.Instance.Resolve<IUserManager>().GetUserById(HeliumGlobal.Instance.ActiveUserId);
-            var activeUser = new HeliumUser()
+            var activeUser = new HeliumActiveUser()
             {
-                Id = user.UserId,
                 UserId = user.UserId,
                 Username = user.UserName,
             };

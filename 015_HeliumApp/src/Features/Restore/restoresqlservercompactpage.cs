@@ -86,6 +86,17 @@ namespace Helium.App.Features.Restore
 
         #region IRestorePage implementation
 
+        /// <summary>
+        /// Blocks overwriting the file of the active Compact database; the path is compared
+        /// case-insensitively, as Windows paths are.
+        /// </summary>
+        public bool CanProceed()
+        {
+            var cd = ConnectionDataManager.Instance.ConnectionData;
+            return !(cd.DatabaseType == DatabaseTypes.SQLServerCompact &&
+                     string.Equals(cd.Filename, DatabaseTb.Text, System.StringComparison.InvariantCultureIgnoreCase));
+        }
+
         public bool UserSettings
         {
             get

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using Helium.App.Classes.ActiveFeatures;
+using static Helium.App.Classes.ActiveFeatures;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;

@@ -1,4 +1,4 @@
-using Helium.App.Classes.ActiveFeatures;
+using static Helium.App.Classes.ActiveFeatures;
 using System;
 using System.Collections.Generic;
 using Helium.App.Models.Types;

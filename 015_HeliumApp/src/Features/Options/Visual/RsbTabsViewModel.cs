@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Helium.App.Annotations;
-using Helium.App.Classes.ActiveFeatures;
+using static Helium.App.Classes.ActiveFeatures;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models;
 using Telerik.Windows.Controls;
