@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Helium.App.Models.Types;
-using Helium.App.UserControls.MiniMe;
+using Helium.Models;
+using Helium.App.UserControls;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.Features.SelectItemWindow;
