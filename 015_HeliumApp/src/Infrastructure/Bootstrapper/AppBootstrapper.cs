@@ -16,6 +16,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
     using Helium.App.Dal.Helpers;
     using Helium.App.Models.Types;
     using Helium.App.ViewModels;
+    using Helium.Core.Utils;
     using Helium.Dal.Core.Helpers;
     using Helium.ErrorReporting;
     using Helium.ErrorReporting.Autofac;
@@ -55,6 +56,10 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // The library database: one connection data for the whole program, read from the settings file.
             builder.Register(_ => ConnectionDataManager.Instance.ConnectionData)
                 .As<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>();
+            builder.RegisterType<Helium.Api.Dal.Core.ApiConnectionProps>().As<IConnectionProps>().SingleInstance();
+            builder.RegisterType<DatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers>();
+            builder.RegisterType<CreateDatabaseHelper>().As<Helium.Dal.Core.Abstractions.Interfaces.ICreateDatabaseHelper>();
+            builder.RegisterType<FromGenerator>().As<IFromGenerator>().SingleInstance();
             builder.RegisterType<RecentDatabase>().As<IRecentDatabase>().SingleInstance();
             builder.RegisterType<ImageResizer>().As<IImageResizer>().SingleInstance();
             builder.RegisterType<PictureCache>().As<IPictureCache>().SingleInstance();
@@ -84,6 +89,13 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Classes.BassPlaybackSuspendHandler>().As<Helium.App.Classes.IBassPlaybackSuspendHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassSubtrackHandler>().As<Helium.App.Classes.IBassSubtrackHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassNetworkEncodeHandler>().As<Helium.App.Classes.IBassNetworkEncodeHandler>().SingleInstance();
+            // External applications and MTP devices (issue 20).
+            builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.MtpManager>().As<Helium.App.Classes.IMtpManager>().SingleInstance();
+            // Audio analysis (issue 20): BPM, key and temperature for 020's AudioAnalysisBusiness; the model files are
+            // looked for beside the library database.
+            builder.RegisterType<Helium.App.Helpers.AudioAnalysisServiceRunner>().As<Helium.App.Models.Interfaces.IAudioAnalysisRunner>();
+            Helium.App.Helpers.AudioAnalysisModelLoaderBootstrap.Initialize();
             // Download plug-ins (issue 20): the loader reads the plug-ins folder, the engine lists and asks them.
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginLoader>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginLoader>();
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginEngine>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>().SingleInstance();
