@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NeonScripting;
+using NeonScripting.Models;
 
 namespace Helium.App.Classes
 {
@@ -80,10 +81,10 @@ namespace Helium.App.Classes
 
         public NeonApiVersion ApiVersion
         {
-            get { return NeonApiVersion.V1; }
+            get { return NeonApiVersion.Version1_0; }
         }
 
-        public Action<NeonEventTypes> NeonEvent { get; set; }
+        public Action<NeonScriptEventTypes> NeonEvent { get; set; }
 
         public void UpdateProgress(string status)
         {

@@ -12,6 +12,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
     using Helium.App.Infrastructure.Telemetry;
     using Helium.App.Models;
     using Helium.App.Models.Helpers;
+    using Helium.App.Models.Interfaces;
     using Helium.App.Dal.Helpers;
     using Helium.App.Models.Types;
     using Helium.App.ViewModels;
@@ -53,6 +54,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // The library database: one connection data for the whole program, read from the settings file.
             builder.Register(_ => ConnectionDataManager.Instance.ConnectionData)
                 .As<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>();
+            builder.RegisterType<RecentDatabase>().As<IRecentDatabase>().SingleInstance();
             builder.RegisterType<ImageResizer>().As<IImageResizer>().SingleInstance();
             builder.RegisterType<PictureCache>().As<IPictureCache>().SingleInstance();
             builder.RegisterType<SupportedFileExtensions>().As<ZalreLia.Abstractions.Interfaces.ISupportedFileExtensions>().SingleInstance();
@@ -71,6 +73,19 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Translation>().As<ITranslation>();
             builder.RegisterType<BetaExpiration>().As<IBetaExpiration>();
             builder.RegisterType<FileArguments>().As<IFileArguments>();
+
+            // Playback (issue 20): the player's handlers. The player itself (BassAudioPlayer), the sole player, smart-play,
+            // history, the play ticker and the scrobble handlers are registered when they compile (README, "Left out").
+            builder.RegisterType<Helium.App.Classes.BassStreamManager>().As<Helium.App.Classes.IBassStreamManager>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassMixerHandler>().As<Helium.App.Classes.IBassMixerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassCrossfadeHandler>().As<Helium.App.Classes.IBassCrossfadeHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassHelpers.BassEqualizerHandler>().As<Helium.App.Classes.BassHelpers.IBassEqualizerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassPlaybackSuspendHandler>().As<Helium.App.Classes.IBassPlaybackSuspendHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassSubtrackHandler>().As<Helium.App.Classes.IBassSubtrackHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassNetworkEncodeHandler>().As<Helium.App.Classes.IBassNetworkEncodeHandler>().SingleInstance();
+            // Download plug-ins (issue 20): the loader reads the plug-ins folder, the engine lists and asks them.
+            builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginLoader>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginLoader>();
+            builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginEngine>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>().SingleInstance();
 
             // Views: the factory creates each window for its view model.
             var viewFactory = new ViewFactory();

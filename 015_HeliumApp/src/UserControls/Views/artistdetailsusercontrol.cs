@@ -44,6 +44,7 @@ using Helium.Downloading;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
 using Helium.Models;
+using Helium.App.Interfaces;
 
 namespace Helium.App.UserControls.Views
 {
