@@ -296,6 +296,15 @@ namespace Helium.App.UserControls
             NodeFilter.MusicExplorerFilterExpr = FilterAsLinq;
         }
 
+        /// <summary>Applies the filter as the Apply button does (pages call it after restoring a filter).</summary>
+        public void ApplyFilter() => ApplyFilter_OnClick(this, null);
+
+        /// <summary>Clears the filter as the Reset button does.</summary>
+        public void ResetFilter() => ResetFilter_OnClick(this, null);
+
+        /// <summary>Shows the collections and volumes again after they changed, keeping the selection.</summary>
+        public void RefreshCollections() => CollVolumeUserControl.Populate(CollVolumeUserControl.SelectedVolumeIds, false);
+
         private void ApplyFilter_OnClick(object sender, RoutedEventArgs e)
         {
             var linq = FilterAsLinq;

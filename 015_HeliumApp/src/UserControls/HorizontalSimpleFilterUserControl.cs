@@ -1,0 +1,11 @@
+namespace Helium.App.UserControls
+{
+    /// <summary>
+    /// The filter bar above the genre, year, label, artist, track and music-explorer pages: the simple filter, told
+    /// which page it filters.
+    /// </summary>
+    public class HorizontalSimpleFilterUserControl : SimpleFilterUserControl
+    {
+        public HorisontalFilterView HorisontalFilterView { get; set; }
+    }
+}
