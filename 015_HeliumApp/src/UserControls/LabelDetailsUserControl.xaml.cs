@@ -24,6 +24,7 @@ using Telerik.Windows.DragDrop;
 using EventTypes = Helium.App.Types.EventTypes;
 using ILogger = Helium.App.Infrastructure.Interfaces.ILogger;
 using Helium.Models;
+using Helium.App.Interfaces;
 
 namespace Helium.App.UserControls
 {

@@ -26,6 +26,7 @@ using Helium.App.Classes;
 using ViewTypes = Helium.App.Models.Types.ViewTypes;
 using Helium.Models;
 using Telerik.Windows;
+using Helium.App.Interfaces;
 
 namespace Helium.App.UserControls.Views;
 
