@@ -2,7 +2,6 @@ using Helium.App.Features.ContextMenuDesigner;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Events;
-using Helium.App.PluginEngine.Plugins;
 using Helium.App.UserControls;
 using System;
 using System.CodeDom;

@@ -1,5 +1,3 @@
-using Helium.App.PluginEngine.Plugins;
-using Helium.Core.Enums;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;

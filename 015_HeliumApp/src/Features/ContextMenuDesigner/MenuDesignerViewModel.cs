@@ -1,6 +1,5 @@
 using Helium.App.Dal;
 using Helium.App.Helpers;
-using Helium.App.PluginEngine.Plugins;
 using Helium.App.UserControls;
 using Helium.Dal.Core;
 using System;

@@ -14,7 +14,6 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Helium.App.Models.Types;
 using Helium.App.Models.Helpers;
-using Helium.App.TagEngines.LibIM;
 using BrateRix.Abstractions.Entities;
 using System.Threading.Tasks;
 using System.Threading;

@@ -8,7 +8,6 @@ using Helium.App.Models.Types;
 using Helium.App.Models.Types.DuplicateFinder;
 using Helium.App.Types;
 using Helium.Business.Interfaces;
-using Helium.Core.Utils.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
