@@ -42,7 +42,7 @@ public partial class ArtistRelationsDiagramUserControl : HelpBaseUserControl
     // displayed depth so the diagram doesn't explode into hundreds of nodes.
     const int MaxExpansionDepth = 3;
 
-    static readonly FilePathToImageArtistConverter _imageConverter = new();
+    static readonly ArtistImageWithFallbackConverter _imageConverter = new();
 
     // Teal border — same regardless of what profession the center artist has.
     static readonly Color _centerRingColor = Color.FromRgb(104, 155, 200);

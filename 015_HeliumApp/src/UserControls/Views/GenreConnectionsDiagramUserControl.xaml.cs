@@ -30,7 +30,7 @@ public partial class GenreConnectionsDiagramUserControl : HelpBaseUserControl
     private readonly GenreConnectionsGraph _graph = new();
     private readonly Dictionary<string, RadDiagramShape> _nodeShapes = new();
     private readonly HashSet<GenreConnectionType> _deactivatedTypes = new();
-    private static readonly FilePathToImageArtistConverter _artistImageConverter = new();
+    private static readonly ArtistImageWithFallbackConverter _artistImageConverter = new();
     private static readonly FilePathToImageConverter _labelImageConverter = new();
     private static readonly System.Windows.Media.Color _centerRingColor = System.Windows.Media.Color.FromRgb(104, 155, 200);
     // Theme-aware primary text color.

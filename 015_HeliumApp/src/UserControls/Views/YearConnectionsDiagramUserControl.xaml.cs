@@ -37,7 +37,7 @@ public partial class YearConnectionsDiagramUserControl : HelpBaseUserControl
     /// <summary>Gap between the primary ring and the outer ring when overflow is shown.</summary>
     private const double OuterRingGap = 84;
 
-    private static readonly FilePathToImageArtistConverter _artistImageConverter = new FilePathToImageArtistConverter();
+    private static readonly ArtistImageWithFallbackConverter _artistImageConverter = new ArtistImageWithFallbackConverter();
     private static readonly FilePathToImageConverter _labelImageConverter = new FilePathToImageConverter();
 
     private static Color NodeNameColor => VisualStudio2013Palette.Palette.MarkerColor;
