@@ -13,7 +13,7 @@ using Helium.Abstractions.Models;
 using Helium.App.Features.AddToDb;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Wpf;
-using Helium.App.Interfaces;
+
 using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;

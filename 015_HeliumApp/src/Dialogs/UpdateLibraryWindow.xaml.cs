@@ -10,7 +10,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Shell;
 using Helium.App.Classes;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+
 using Helium.Models;
 using Helium.App.Types;
 using Helium.App.ViewModels;

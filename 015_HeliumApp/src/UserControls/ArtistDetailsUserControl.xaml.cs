@@ -25,7 +25,7 @@ using Telerik.Windows.Documents.FormatProviders;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.Documents.FormatProviders.Html;
 using Helium.Models;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls
 {

@@ -21,10 +21,11 @@ using Helium.Business.Interfaces;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
+using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
 using EventTypes = Helium.App.Types.EventTypes;
 using ILogger = Helium.App.Infrastructure.Interfaces.ILogger;
 using Helium.Models;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls
 {

@@ -8,7 +8,7 @@ using System.Windows.Input;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.App.Classes;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+using ISelectedFile = Helium.App.Interfaces.ISelectedFile;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
 using Helium.Models;

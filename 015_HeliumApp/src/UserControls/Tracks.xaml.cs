@@ -21,7 +21,7 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.Input.Touch;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls;
 

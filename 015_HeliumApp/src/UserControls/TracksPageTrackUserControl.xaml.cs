@@ -42,6 +42,7 @@ using Helium.Business.Interfaces;
 using ZalreLia.Abstractions.Types;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
+using GridViewColumn = Telerik.Windows.Controls.GridViewColumn;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using Telerik.Windows.Input.Touch;

@@ -16,7 +16,7 @@ using Telerik.Windows.Controls.GridView;
 using Exception = System.Exception;
 using File = System.IO.File;
 using OpenTK.Mathematics;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls
 {

@@ -9,7 +9,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using Helium.Abstractions;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls
 {

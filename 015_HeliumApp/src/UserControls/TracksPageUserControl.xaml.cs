@@ -24,7 +24,7 @@ using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using Telerik.Windows;
 using HeliumTrack = Helium.App.Models.Types.HeliumTrack;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls;
 

@@ -7,7 +7,7 @@ using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.UserControls.Views;
 using Telerik.Windows.Controls;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.ViewModels
 {

@@ -35,7 +35,7 @@ using Helium.ErrorReporting;
 using Action = System.Action;
 using ZalreLias = ZalreLia.Abstractions;
 using UserControl = System.Windows.Controls.UserControl;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.ViewModels
 {

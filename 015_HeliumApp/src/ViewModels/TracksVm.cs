@@ -24,7 +24,7 @@ using DataGridCellInfo = Telerik.Windows.Controls.GridView.DataGridCellInfo;
 using DataObject = System.Windows.DataObject;
 using DataFormats = System.Windows.DataFormats;
 using Helium.Models;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.ViewModels
 {

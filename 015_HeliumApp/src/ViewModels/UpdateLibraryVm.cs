@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+
 using Helium.App.Models;
 using Telerik.Windows.Controls;
 using Helium.App.Infrastructure.Commands;

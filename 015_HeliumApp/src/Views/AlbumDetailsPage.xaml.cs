@@ -14,7 +14,7 @@ using Helium.Abstractions.Interfaces.Models;
 using Helium.Abstractions.Models;
 using Helium.App.Classes;
 using Helium.App.Dialogs;
-using Helium.App.Interfaces;
+using ISelectedFile = Helium.App.Interfaces.ISelectedFile;
 using Helium.App.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.Types;

@@ -12,7 +12,7 @@ using Helium.Abstractions.Types;
 using Helium.App.Classes;
 using Helium.App.Dal;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+using ISelectedFile = Helium.App.Interfaces.ISelectedFile;
 using Helium.App.Models;
 using Helium.App.Types;
 using Helium.App.UserControls;

@@ -9,7 +9,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using System.Windows.Threading;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+using ISelectedFile = Helium.App.Interfaces.ISelectedFile;
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.UserControls;

@@ -9,7 +9,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Exceptionless;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+
 using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;

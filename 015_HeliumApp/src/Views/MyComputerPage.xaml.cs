@@ -11,7 +11,7 @@ using System.Windows.Media.Animation;
 using Helium.App.Classes;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+using ISelectedFile = Helium.App.Interfaces.ISelectedFile;
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.Models;

@@ -7,7 +7,7 @@ using Helium.App.ViewModels;
 using Helium.App.Helpers;
 using Helium.App.Types;
 using Helium.App.Classes;
-using Helium.App.Interfaces;
+
 using Helium.App.Models.Types;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;

@@ -9,7 +9,7 @@ using System.Windows.Navigation;
 using NeonScripting;
 using Helium.App.Dal;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+using ISelectedFile = Helium.App.Interfaces.ISelectedFile;
 using Helium.App.ViewModels;
 using Helium.Models;
 using Helium.Models.Types;

@@ -9,7 +9,7 @@ using System.Windows.Threading;
 using Helium.Abstractions.Interfaces;
 using Helium.App.Classes;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+
 using Helium.App.ViewModels;
 using Helium.Models;
 using ZalreLia.Abstractions.Types;

@@ -7,7 +7,7 @@ using System.Windows.Threading;
 using Helium.Abstractions.Types;
 using Helium.App.Classes;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+
 using Helium.App.ViewModels;
 using Helium.Models.Types;
 using Telerik.Windows.Controls;

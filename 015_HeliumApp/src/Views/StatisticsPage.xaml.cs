@@ -1,5 +1,5 @@
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+
 using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+
 using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Models.Types;

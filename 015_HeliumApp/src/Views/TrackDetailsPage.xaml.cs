@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.UserControls;

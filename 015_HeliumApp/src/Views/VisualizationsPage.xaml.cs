@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Helium.App.Classes;
-using Helium.App.Interfaces;
+using IVisualizations = Helium.App.Interfaces.IVisualizations;
 using Helium.App.UserControls;
 using Helium.App.Helpers;
 using Helium.App.Types;

@@ -36,7 +36,7 @@ using Helium.Business.Interfaces;
 using Helium.App.Dal.Interfaces;
 using SVGImage.SVG;
 using Helium.Models;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls.Views
 {

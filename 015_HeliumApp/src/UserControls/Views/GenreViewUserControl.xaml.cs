@@ -29,7 +29,7 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
 using Helium.Models;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls.Views;
 

@@ -15,6 +15,7 @@ using Helium.App.Models.Helpers;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
+using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
 using TalrofenHelpers = Helium.App.Models.Helpers.TalrofenHelpers;
 using Helium.App.Infrastructure;
 using Helium.App.Infrastructure.Bootstrapper;
@@ -26,7 +27,7 @@ using Helium.App.Classes;
 using ViewTypes = Helium.App.Models.Types.ViewTypes;
 using Helium.Models;
 using Telerik.Windows;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls.Views;
 

@@ -20,7 +20,7 @@ using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Primitives;
 using Helium.Models;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls.Views;
 

@@ -30,7 +30,7 @@ using Helium.Core.Utils;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Helium.Models;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls.Views;
 

@@ -20,6 +20,7 @@ using Helium.App.ViewModels;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
+using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
 
 namespace Helium.App.UserControls.Views
 {

@@ -37,7 +37,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Helium.Core.Utils;
 using Helium.Models;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls.Views;
 

@@ -28,7 +28,7 @@ using Helium.Abstractions.Types;
 using Helium.App.Classes;
 using Helium.App.Dal.Interfaces;
 using Helium.Models;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls.Views;
 

@@ -43,8 +43,9 @@ using Helium.App.UserControls.EmbeddedArtistEdit;
 using Helium.Downloading;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
+using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
 using Helium.Models;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls.Views
 {

@@ -22,7 +22,7 @@ using static Helium.App.Infrastructure.Bootstrapper.ServiceLocator;
 using ContextMenuTypes = Helium.App.Features.ContextMenuDesigner.ContextMenuTypes;
 using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
 using Helium.Models;
-using Helium.App.Interfaces;
+
 
 namespace Helium.App.UserControls.Views;
 
