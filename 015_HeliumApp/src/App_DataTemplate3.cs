@@ -6,7 +6,7 @@ namespace Helium.App {
     /// <summary>
     /// DataTemplate3
     /// </summary>
-    internal class App_DataTemplate3 : Helium.App.Helium_App_WPF.IGeneratedDataTemplate {
+    internal class App_DataTemplate3 : CompiledBindings.WPF.IGeneratedDataTemplate {
         
         private System.Windows.Controls.Grid grid1;
         
@@ -81,7 +81,7 @@ namespace Helium.App {
             
             private App_DataTemplate3 _targetRoot;
             
-            private Helium.App.Models.Types.HeliumAlbum _dataRoot;
+            private Helium.Models.HeliumAlbum _dataRoot;
             
             private App_DataTemplate3_BindingsTrackings_rootElement _bindingsTrackings;
             
@@ -93,7 +93,7 @@ namespace Helium.App {
             /// run alongside change notifications; the checkbox listener is attached last for the
             /// same reason.
             /// </summary>
-            public void Initialize(App_DataTemplate3 targetRoot, Helium.App.Models.Types.HeliumAlbum dataRoot) {
+            public void Initialize(App_DataTemplate3 targetRoot, Helium.Models.HeliumAlbum dataRoot) {
                 this._targetRoot = targetRoot;
                 this._dataRoot = dataRoot;
                 this._bindingsTrackings = new App_DataTemplate3_BindingsTrackings_rootElement(this);
@@ -140,7 +140,7 @@ namespace Helium.App {
                 this.Update0_IsSelected(obj);
             }
             
-            private void Update0_IsSelected(global::Helium.App.Models.Types.HeliumAlbum value) {
+            private void Update0_IsSelected(global::Helium.Models.HeliumAlbum value) {
                 global::System.Boolean _localValue = value.IsSelected;
                 // Assigning IsChecked only when it differs avoids raising a value-changed
                 // notification that would write back to the model.
@@ -190,15 +190,15 @@ namespace Helium.App {
                     this.SetPropertyChangedEventHandler0(null);
                 }
                 
-                public void SetPropertyChangedEventHandler0(global::Helium.App.Models.Types.HeliumAlbum value) {
-                    global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
+                public void SetPropertyChangedEventHandler0(global::Helium.Models.HeliumAlbum value) {
+                    global::CompiledBindings.WPF.CompiledBindingsHelper.SetPropertyChangedEventHandler(ref this._propertyChangeSource0, value, this.OnPropertyChanged0);
                 }
                 
                 private void OnPropertyChanged0(object sender, global::System.ComponentModel.PropertyChangedEventArgs e) {
                     App_DataTemplate3_Bindings_rootElement bindings;
                     // Returns null once the bindings object has been collected; the Cleanup
                     // callback is passed so the handler can detach itself in that case.
-                    bindings = global::Helium.App.Helium_App_WPF.CompiledBindingsHelper.TryGetBindings<App_DataTemplate3_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
+                    bindings = global::CompiledBindings.WPF.CompiledBindingsHelper.TryGetBindings<App_DataTemplate3_Bindings_rootElement>(ref this._bindingsWeakRef, this.Cleanup);
                     if ((bindings == null)) {
                         return;
                     }

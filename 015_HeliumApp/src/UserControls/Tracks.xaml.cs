@@ -22,6 +22,7 @@ using Telerik.Windows.Data;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.Input.Touch;
 
+
 namespace Helium.App.UserControls;
 
 public partial class TracksPageUserControl : HelpBaseUserControl, IEventListener, ITracksPage, IMusicExplorerTrackList,

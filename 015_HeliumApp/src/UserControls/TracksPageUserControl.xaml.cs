@@ -1,5 +1,3 @@
-using Helium.App.Animations;
-using Helium.App.Dal.Dto;
 using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure;
@@ -11,7 +9,6 @@ using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Business.Interfaces;
-using Helium.Business.Models;
 using Telerik.Windows.Controls.GridView;
 using Microsoft.Win32;
 using System;
@@ -24,11 +21,10 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using WeltaVan;
-using WeltaVan.Types;
 using Telerik.Windows.Controls;
 using Telerik.Windows;
 using HeliumTrack = Helium.App.Models.Types.HeliumTrack;
+
 
 namespace Helium.App.UserControls;
 

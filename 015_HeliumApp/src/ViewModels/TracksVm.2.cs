@@ -8,6 +8,7 @@ using Helium.App.Models.Types;
 using Helium.App.UserControls.Views;
 using Telerik.Windows.Controls;
 
+
 namespace Helium.App.ViewModels
 {
     public partial class TracksVm : ViewModelBase, IPlaylistTrackView

@@ -6,27 +6,20 @@ using Helium.App.Features.Rekordbox;
 using Helium.App.Features.SelectVolume;
 using Helium.App.Features.DeviceSync;
 using Helium.App.Helpers;
-using Helium.App.Helpers.MessageHelpers;
 using Helium.App.Infrastructure.Bootstrapper;
-using Helium.App.Infrastructure.Caching;
-using Helium.App.Infrastructure.Caching.TagMod;
-using Helium.App.Infrastructure.Caching.TrackPropertyChange;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.UserControls;
 using Helium.App.UserControls.Views;
-using Helium.App.Validation;
 using Helium.Core.Utils;
-using Helium.Upnp.Helpers;
 using BrateRix.Abstractions;
 using ZalreLia.Abstractions.Types;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq.Dynamic.Core;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Windows;
@@ -42,6 +35,7 @@ using Helium.ErrorReporting;
 using Action = System.Action;
 using ZalreLias = ZalreLia.Abstractions;
 using UserControl = System.Windows.Controls.UserControl;
+
 
 namespace Helium.App.ViewModels
 {

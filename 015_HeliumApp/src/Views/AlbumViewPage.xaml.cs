@@ -11,10 +11,9 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Helium.Abstractions.Types;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+using ISelectedFile = Helium.App.Interfaces.ISelectedFile;
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.ViewModels;
@@ -24,8 +23,11 @@ using ZalreLia.Abstractions.Types;
 using NeonScripting;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
+using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
 using EventTypes = Helium.App.Types.EventTypes;
 using Helium.Abstractions.Interfaces.Models;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Views
 {

@@ -8,13 +8,13 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Helium.App.Bootstrapper;
 using Helium.App.Classes;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+using ISelectedFile = Helium.App.Interfaces.ISelectedFile;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
+using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
 using Telerik.Windows.Documents.FormatProviders;
 using Telerik.Windows.Documents.Model;
 using Helium.App.Models.Types;
@@ -22,8 +22,10 @@ using Helium.App.Types;
 using Helium.Abstractions.Interfaces.Models;
 using NeonScripting;
 using Helium.Models;
-using Helium.Models.Helpers;
 using Helium.Models.Types;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Views
 {

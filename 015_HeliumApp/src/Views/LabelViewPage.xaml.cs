@@ -9,13 +9,15 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Exceptionless;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+
 using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.Models;
 using Telerik.Windows.Controls;
 using UserControl = System.Windows.Controls.UserControl;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Views
 {

@@ -11,7 +11,7 @@ using System.Windows.Media.Animation;
 using Helium.App.Classes;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+using ISelectedFile = Helium.App.Interfaces.ISelectedFile;
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.Models;
@@ -25,11 +25,12 @@ using Helium.App.UserControls;
 using Helium.Abstractions.Types;
 using Helium.Abstractions.Models;
 using Helium.Abstractions.Interfaces.Models;
-using Helium.Models.Helpers;
-using Helium.App.Bootstrapper;
 using Helium.Models.Types;
 using ZalreLia.Abstractions.Types;
 using Newtonsoft.Json;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Views
 {

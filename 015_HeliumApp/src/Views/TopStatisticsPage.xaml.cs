@@ -2,11 +2,11 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
-using Helium.App.Messages;
+
 using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Models.Types;
+using Helium.App.Infrastructure.Interfaces;
 
 namespace Helium.App.Views
 {

@@ -7,13 +7,15 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.Models;
 using Telerik.Windows.Controls;
+using Helium.App.Infrastructure.Interfaces;
+using Telerik.Windows;
 
 namespace Helium.App.Views
 {

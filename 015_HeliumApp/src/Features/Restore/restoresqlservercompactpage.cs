@@ -5,8 +5,8 @@ using Microsoft.Win32;
 using System.IO;
 using Helium.Utils;
 using Helium.Models;
-using Helium.Models.Helpers;
-using WeltaVan;
+using Helium.App.Models.Helpers;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Features.Restore
 {
@@ -75,7 +75,7 @@ namespace Helium.App.Features.Restore
             // defaults.
             ConnectionData cd = new ConnectionData();
             cd.Filename = DatabaseTb.Text;
-            cd.DatabaseType = DatabaseTypes.Compact;
+            cd.DatabaseType = DatabaseTypes.SQLServerCompact;
             ConnectionDataManager cm = ConnectionDataManager.Instance;
             cm.ConnectionData = cd;
             string file = TalrofenHelpers.DatabaseSettingsFile;
@@ -85,6 +85,17 @@ namespace Helium.App.Features.Restore
         }
 
         #region IRestorePage implementation
+
+        /// <summary>
+        /// Blocks overwriting the file of the active Compact database; the path is compared
+        /// case-insensitively, as Windows paths are.
+        /// </summary>
+        public bool CanProceed()
+        {
+            var cd = ConnectionDataManager.Instance.ConnectionData;
+            return !(cd.DatabaseType == DatabaseTypes.SQLServerCompact &&
+                     string.Equals(cd.Filename, DatabaseTb.Text, System.StringComparison.InvariantCultureIgnoreCase));
+        }
 
         public bool UserSettings
         {

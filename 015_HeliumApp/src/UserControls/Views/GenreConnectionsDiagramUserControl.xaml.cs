@@ -11,7 +11,6 @@ using Helium.App.Helpers;
 using Helium.App.Models;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Diagrams.Core;
 
 namespace Helium.App.UserControls.Views;
@@ -31,7 +30,7 @@ public partial class GenreConnectionsDiagramUserControl : HelpBaseUserControl
     private readonly GenreConnectionsGraph _graph = new();
     private readonly Dictionary<string, RadDiagramShape> _nodeShapes = new();
     private readonly HashSet<GenreConnectionType> _deactivatedTypes = new();
-    private static readonly FilePathToImageArtistConverter _artistImageConverter = new();
+    private static readonly ArtistImageWithFallbackConverter _artistImageConverter = new();
     private static readonly FilePathToImageConverter _labelImageConverter = new();
     private static readonly System.Windows.Media.Color _centerRingColor = System.Windows.Media.Color.FromRgb(104, 155, 200);
     // Theme-aware primary text color.

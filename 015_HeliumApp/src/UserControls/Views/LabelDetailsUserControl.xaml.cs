@@ -12,10 +12,10 @@ using Helium.App.Features.ContextMenuDesigner;
 using Helium.App.Helpers;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
-using Helium.App.Ate.UserControls;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
+using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
 using TalrofenHelpers = Helium.App.Models.Helpers.TalrofenHelpers;
 using Helium.App.Infrastructure;
 using Helium.App.Infrastructure.Bootstrapper;
@@ -25,6 +25,9 @@ using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models.Types;
 using Helium.App.Classes;
 using ViewTypes = Helium.App.Models.Types.ViewTypes;
+using Helium.Models;
+using Telerik.Windows;
+
 
 namespace Helium.App.UserControls.Views;
 

@@ -15,7 +15,6 @@ using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.App.Classes;
 using Helium.App.Classes.BassHelpers;
-using Helium.App.Constants;
 using Helium.App.Dal;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Dialogs;
@@ -26,22 +25,19 @@ using Helium.App.Infrastructure;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Events;
-using Helium.App.Infrastructure.Extensions;
-using Helium.App.Infrastructure.Http;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
-using Helium.App.ViewModels.PlaylistControl;
-using Helium.App.ViewModels.WebContentViewModels;
 using Helium.Business.Interfaces;
 using Microsoft.Web.WebView2.Core;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Helium.Core.Utils;
-using Helium.Core.Utils.Files;
+using Helium.Models;
+
 
 namespace Helium.App.UserControls.Views;
 

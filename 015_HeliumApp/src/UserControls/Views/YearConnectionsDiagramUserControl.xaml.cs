@@ -13,7 +13,6 @@ using Helium.App.Converters;
 using Helium.App.Helpers;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Diagrams.Core;
 
 namespace Helium.App.UserControls.Views;
@@ -38,7 +37,7 @@ public partial class YearConnectionsDiagramUserControl : HelpBaseUserControl
     /// <summary>Gap between the primary ring and the outer ring when overflow is shown.</summary>
     private const double OuterRingGap = 84;
 
-    private static readonly FilePathToImageArtistConverter _artistImageConverter = new FilePathToImageArtistConverter();
+    private static readonly ArtistImageWithFallbackConverter _artistImageConverter = new ArtistImageWithFallbackConverter();
     private static readonly FilePathToImageConverter _labelImageConverter = new FilePathToImageConverter();
 
     private static Color NodeNameColor => VisualStudio2013Palette.Palette.MarkerColor;
