@@ -3,6 +3,7 @@ using Helium.App.UserControls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using Helium.Models;
 
 namespace Helium.App
 {

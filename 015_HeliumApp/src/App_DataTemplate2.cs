@@ -24,7 +24,7 @@ namespace Helium.App {
             this.rowDefinition1 = ((global::System.Windows.Controls.RowDefinition)(rootElement.FindName("rowDefinition1")));
             this.checkBox1 = ((global::System.Windows.Controls.CheckBox)(rootElement.FindName("checkBox1")));
             rootElement.DataContextChanged += this.rootElement_DataContextChanged;
-            if ((rootElement.DataContext is global::Helium.App.Models.Types.HeliumAlbum dataRoot)) {
+            if ((rootElement.DataContext is global::Helium.Models.HeliumAlbum dataRoot)) {
                 this.Bindings_rootElement.Initialize(this, dataRoot);
             }
         }
@@ -41,7 +41,7 @@ namespace Helium.App {
         /// </summary>
         private void rootElement_DataContextChanged(object sender, global::System.Windows.DependencyPropertyChangedEventArgs e) {
             this.Bindings_rootElement.Cleanup();
-            if ((((global::System.Windows.FrameworkElement)(sender)).DataContext is global::Helium.App.Models.Types.HeliumAlbum dataRoot)) {
+            if ((((global::System.Windows.FrameworkElement)(sender)).DataContext is global::Helium.Models.HeliumAlbum dataRoot)) {
                 this.Bindings_rootElement.Initialize(this, dataRoot);
             }
         }

@@ -51,7 +51,7 @@ namespace Helium.App {
             this.image1 = ((System.Windows.Controls.Image)(rootElement.FindName("image1")));
             this.image2 = ((System.Windows.Controls.Image)(rootElement.FindName("image2")));
             rootElement.DataContextChanged += this.rootElement_DataContextChanged;
-            if ((rootElement.DataContext is Helium.App.Models.Types.HeliumAlbum dataRoot)) {
+            if ((rootElement.DataContext is Helium.Models.HeliumAlbum dataRoot)) {
                 this.Bindings_rootElement.Initialize(this, dataRoot);
             }
         }
@@ -69,7 +69,7 @@ namespace Helium.App {
             // Detaches from the previous album before binding to the new one; a data context that
             // is not a HeliumAlbum leaves the tile unbound and shows its last values.
             this.Bindings_rootElement.Cleanup();
-            if ((sender as System.Windows.FrameworkElement)!.DataContext is Helium.App.Models.Types.HeliumAlbum dataRoot) {
+            if ((sender as System.Windows.FrameworkElement)!.DataContext is Helium.Models.HeliumAlbum dataRoot) {
                 this.Bindings_rootElement.Initialize(this, dataRoot);
             }
         }
@@ -114,7 +114,7 @@ namespace Helium.App {
             }
             
             public void Update() {
-                global::Helium.App.Models.Types.HeliumAlbum obj = this._dataRoot;
+                global::Helium.Models.HeliumAlbum obj = this._dataRoot;
                 global::System.String aggregatedAlbumName = obj.AggregatedAlbumName;
                 global::System.String albumArtistString = obj.AlbumArtistString;
                 global::System.Type _imageSourceType = typeof(global::System.Windows.Media.ImageSource);
@@ -156,7 +156,7 @@ namespace Helium.App {
             }
             
             private void OnTargetChanged0(object sender, global::System.EventArgs e) {
-                global::Helium.App.Models.Types.HeliumAlbum obj = this._dataRoot;
+                global::Helium.Models.HeliumAlbum obj = this._dataRoot;
                 // Skips write-back while Update0_IsSelected is pushing the model value into the
                 // checkbox, so the model is not assigned the value it just raised.
                 if ((this._settingBinding2 != true)) {
@@ -202,7 +202,7 @@ namespace Helium.App {
                     if ((bindings == null)) {
                         return;
                     }
-                    global::Helium.App.Models.Types.HeliumAlbum obj = ((global::Helium.App.Models.Types.HeliumAlbum)(sender));
+                    global::Helium.Models.HeliumAlbum obj = ((global::Helium.Models.HeliumAlbum)(sender));
                     // A null or empty property name means every property may have changed, so it
                     // is handled like an IsSelected change.
                     if ((string.IsNullOrEmpty(e.PropertyName) || (e.PropertyName == "IsSelected"))) {

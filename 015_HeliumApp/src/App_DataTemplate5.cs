@@ -15,7 +15,7 @@ namespace Helium.App {
         public void Initialize(System.Windows.FrameworkElement rootElement) {
             this.textBlock7 = ((System.Windows.Controls.TextBlock)(rootElement.FindName("textBlock7")));
             rootElement.DataContextChanged += this.rootElement_DataContextChanged;
-            if ((rootElement.DataContext is Helium.App.Models.Types.HeliumAlbum dataRoot)) {
+            if ((rootElement.DataContext is Helium.Models.HeliumAlbum dataRoot)) {
                 this.Bindings_rootElement.Initialize(this, dataRoot);
             }
         }
@@ -31,7 +31,7 @@ namespace Helium.App {
         /// </summary>
         private void rootElement_DataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e) {
             this.Bindings_rootElement.Cleanup();
-            if ((sender as System.Windows.FrameworkElement)!.DataContext is Helium.App.Models.Types.HeliumAlbum dataRoot) {
+            if ((sender as System.Windows.FrameworkElement)!.DataContext is Helium.Models.HeliumAlbum dataRoot) {
                 this.Bindings_rootElement.Initialize(this, dataRoot);
             }
         }
@@ -74,7 +74,7 @@ namespace Helium.App {
             }
             
             public void Update() {
-                global::Helium.App.Models.Types.HeliumAlbum obj = this._dataRoot;
+                global::Helium.Models.HeliumAlbum obj = this._dataRoot;
                 this.Update0_AlbumLabel(obj);
             }
             
@@ -115,7 +115,7 @@ namespace Helium.App {
                     if ((bindings == null)) {
                         return;
                     }
-                    global::Helium.App.Models.Types.HeliumAlbum obj = ((global::Helium.App.Models.Types.HeliumAlbum)(sender));
+                    global::Helium.Models.HeliumAlbum obj = ((global::Helium.Models.HeliumAlbum)(sender));
                     // A null or empty property name means all properties may have changed, so the
                     // label is refreshed then too.
                     if ((string.IsNullOrEmpty(e.PropertyName) || (e.PropertyName == "AlbumLabel"))) {

@@ -5,6 +5,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
+using Helium.Abstractions.Types;
 
 namespace Helium.App.Converters;
 

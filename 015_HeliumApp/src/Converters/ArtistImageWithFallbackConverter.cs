@@ -7,6 +7,7 @@ using System.Windows.Media.Imaging;
 using Helium.Abstractions.Interfaces.Helpers;
 using Helium.App.Classes;
 using Helium.App.Helpers;
+using Helium.App.Converters;
 
 namespace Helium.App.Converters;
 /// <summary>

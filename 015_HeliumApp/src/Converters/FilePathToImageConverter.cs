@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using Helium.Abstractions.Interfaces.Helpers;
+using Helium.App.Converters;
 
 namespace Helium.App.Converters;
 

@@ -8,6 +8,8 @@ using Helium.App.Helpers;
 using Helium.Abstractions.Interfaces.WordReplacerCapitalizer;
 using Helium.Abstractions.Types;
 using System;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Models;
 
 // ReSharper disable ArrangeThisQualifier
 

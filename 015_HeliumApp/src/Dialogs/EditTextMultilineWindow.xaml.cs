@@ -2,6 +2,8 @@ using System.Linq;
 using System.Windows;
 using Helium.App.Helpers;
 using Helium.App.UserControls;
+using Helium.App.Dialogs;
+using Helium.App.Infrastructure.Bootstrapper;
 
 // ReSharper disable ArrangeThisQualifier
 

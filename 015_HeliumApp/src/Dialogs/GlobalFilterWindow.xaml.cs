@@ -10,6 +10,8 @@ using Helium.App.UserControls;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.Dialogs
 {

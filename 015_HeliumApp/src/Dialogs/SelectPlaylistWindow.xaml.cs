@@ -4,6 +4,7 @@ using Helium.App.UserControls;
 using Helium.Models.Types;
 using Telerik.Windows.Controls;
 using Helium.App.Models.Types;
+using Helium.App.Infrastructure.Bootstrapper;
 
 namespace Helium.App.Dialogs
 {

@@ -2,6 +2,7 @@ using Helium.App.Models.Types;
 using Helium.App.UserControls;
 using System.Windows;
 using System.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.Selectors;
 

@@ -474,7 +474,7 @@ public partial class AlbumRsbPane : UserControl
         }
         catch
         {
-            Bootstrapper.ServiceLocator.Instance.Log.Warning("Could not set AlbPane " + key);
+            Infrastructure.Bootstrapper.ServiceLocator.Instance.Log.Warning("Could not set AlbPane " + key);
             return -1;
         }
     }
@@ -621,7 +621,7 @@ public partial class AlbumRsbPane : UserControl
         }
         catch (Exception ex)
         {
-            Bootstrapper.ServiceLocator.Instance.Log.Warning("Error executing: PopulateFromViewModel: " + ex.Message);
+            Infrastructure.Bootstrapper.ServiceLocator.Instance.Log.Warning("Error executing: PopulateFromViewModel: " + ex.Message);
         }
 
         BlockPropagation = false;
@@ -659,7 +659,7 @@ public partial class AlbumRsbPane : UserControl
         }
         catch (Exception ex)
         {
-            Bootstrapper.ServiceLocator.Instance.Log.Warning("Error executing: StoreContents: " + ex.Message);
+            Infrastructure.Bootstrapper.ServiceLocator.Instance.Log.Warning("Error executing: StoreContents: " + ex.Message);
         }
     }
 
@@ -736,7 +736,7 @@ public partial class AlbumRsbPane : UserControl
         if (HeliumGlobal.Instance.CapitalizerActive)
         {
             IWordReplacerCapitalizer wordReplacerCapitalizer =
-                Bootstrapper.ServiceLocator.Instance.WordReplacerCapitalizer;
+                Infrastructure.Bootstrapper.ServiceLocator.Instance.WordReplacerCapitalizer;
             comboBox.Text =
                 wordReplacerCapitalizer.Process(comboBox.Text, CapitalizationFieldSettings.Instance.GetCapitalizationType(key));
         }

@@ -8,6 +8,7 @@ using Helium.App.Helpers;
 using Helium.Core.Utils;
 using Telerik.Windows.Controls.ChartView;
 using Telerik.Windows.Data;
+using Helium.Models;
 
 namespace Helium.App.UserControls
 {

@@ -14,6 +14,7 @@ using Telerik.Windows.Controls;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Bootstrapper;
 
 namespace Helium.App.UserControls {
 	public partial class FullSizeAlbumImageControl : UserControl {

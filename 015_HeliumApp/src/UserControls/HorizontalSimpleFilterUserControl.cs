@@ -1,3 +1,4 @@
+using Helium.App.UserControls;
 namespace Helium.App.UserControls
 {
     /// <summary>

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
+using Helium.App.UserControls;
 
 namespace Helium.App.UserControls;
 

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 
 using Helium.App.Types;
+using Helium.App.UserControls;
 
 namespace Helium.App.UserControls;
 

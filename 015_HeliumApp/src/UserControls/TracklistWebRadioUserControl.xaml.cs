@@ -59,7 +59,7 @@ public partial class TracklistWebRadioUserControl : UserControl
     {
         if (_webradioVm.Selected != null)
         {
-            Bootstrapper.ServiceLocator.Instance.BassPlayer.PlayUrl(_webradioVm.Selected.Url, _webradioVm.Selected.Title);
+            Infrastructure.Bootstrapper.ServiceLocator.Instance.BassPlayer.PlayUrl(_webradioVm.Selected.Url, _webradioVm.Selected.Title);
         }
     }
 }

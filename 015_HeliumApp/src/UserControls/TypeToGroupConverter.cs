@@ -4,6 +4,8 @@ using System.Windows;
 using System.Windows.Data;
 using Helium.App.Helpers;
 using Helium.App.Models.Types;
+using Helium.App.UserControls;
+using Helium.Models;
 
 namespace Helium.App.UserControls;
 

@@ -13,6 +13,8 @@ using Helium.App.Models.Types;
 using Helium.Business;
 using Telerik.Windows.Controls;
 using Helium.App.Infrastructure.Commands;
+using Helium.Abstractions.Types;
+using Helium.App.Infrastructure.Bootstrapper;
 
 namespace Helium.App.ViewModels
 {

@@ -12,6 +12,10 @@ using Helium.Business;
 using Helium.Models;
 using Telerik.Windows.Controls;
 using Helium.App.Infrastructure.Commands;
+using Helium.App.Features.DatabaseManagement.MySql;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Models;
+using Helium.App.Models.Helpers;
 
 namespace Helium.App.ViewModels
 {

@@ -1,5 +1,6 @@
 using Helium.App.Models.Types;
 using System.Collections.Generic;
+using Helium.App.ViewModels;
 
 namespace Helium.App.ViewModels {
   public class TrackInsightsItem {

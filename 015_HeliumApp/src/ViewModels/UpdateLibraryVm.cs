@@ -10,6 +10,7 @@ using Helium.App.Models;
 using Telerik.Windows.Controls;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Infrastructure.Bootstrapper;
 
 namespace Helium.App.ViewModels
 {

@@ -8,6 +8,7 @@ using Helium.Business;
 using ZalreLia.Abstractions.Models;
 using ZalreLia.Abstractions.Interfaces;
 using Telerik.Windows.Controls;
+using Helium.App.Infrastructure.Bootstrapper;
 
 namespace Helium.App.ViewModels
 {
@@ -469,7 +470,7 @@ namespace Helium.App.ViewModels
 
                 //save permissions
                 var up = GetPermissions;
-                Helium.Models.HeliumGlobal.Instance.ActiveUserPermissions = up;
+                Helium.App.Models.HeliumGlobal.Instance.ActiveUserPermissions = up;
                 gb.SaveUserRights(up, newid);
             }
             else
@@ -495,9 +496,9 @@ namespace Helium.App.ViewModels
                 var up = GetPermissions;
                 // The running session's rights change only when the edited user is the one logged
                 // in.
-                if (Helium.Models.HeliumGlobal.Instance.ActiveUserId == usr.UserId)
+                if (Helium.App.Models.HeliumGlobal.Instance.ActiveUserId == usr.UserId)
                 {
-                    Helium.Models.HeliumGlobal.Instance.ActiveUserPermissions = up;
+                    Helium.App.Models.HeliumGlobal.Instance.ActiveUserPermissions = up;
                 }
                 gb.SaveUserRights(up, usr.UserId);
             }

@@ -392,7 +392,7 @@ namespace Helium.App.Views
         /// </summary>
         public async Task Rebind()
         {
-            var log = Helium.App.Bootstrapper.ServiceLocator.Instance.Log;
+            var log = Helium.App.Infrastructure.Bootstrapper.ServiceLocator.Instance.Log;
                 var sw = new Stopwatch();
                 sw.Start();
             _vm.BlockRefresh = true;

@@ -95,7 +95,7 @@ namespace Helium.App.Views
         /// </summary>
         private void OnDragInit(object sender, DragInitializeEventArgs e)
         {
-            var av = Bootstrapper.ServiceLocator.Instance.AlbumViewBusiness;
+            var av = Infrastructure.Bootstrapper.ServiceLocator.Instance.AlbumViewBusiness;
             var a = av.GetTracksForAlbum(_vm.SelectedAlbum.AlbumId);
             GeneralAppHelpers.OnDragInit(e, a.ToList(), _vm.SelectedAlbum.AlbumNameWithArtist);
         }
@@ -256,7 +256,7 @@ namespace Helium.App.Views
         /// </summary>
         private void updateHistoryWithActiveTab()
         {
-            var ns = Bootstrapper.ServiceLocator.Instance.Resolve<Abstractions.Interfaces.INavigationStack>();
+            var ns = Infrastructure.Bootstrapper.ServiceLocator.Instance.Resolve<Abstractions.Interfaces.INavigationStack>();
             var n = ns.Peek;
             if (n != null)
             {

@@ -156,7 +156,7 @@ namespace Helium.App.Views
 
             await _vm.Populate();
 
-            Bootstrapper.ServiceLocator.Instance.Log.Info("StatPopulate: " + sw.ElapsedMilliseconds);
+            Infrastructure.Bootstrapper.ServiceLocator.Instance.Log.Info("StatPopulate: " + sw.ElapsedMilliseconds);
             sw.Restart();
 
             // Loaded can fire again whenever the page is shown, so the series, legend items and
@@ -231,7 +231,7 @@ namespace Helium.App.Views
 
             _vm.IsBusy = false;
 
-            Bootstrapper.ServiceLocator.Instance.Log.Info("StatRender: " + sw.ElapsedMilliseconds);
+            Infrastructure.Bootstrapper.ServiceLocator.Instance.Log.Info("StatRender: " + sw.ElapsedMilliseconds);
             sw.Restart();
         }
 
@@ -326,7 +326,7 @@ namespace Helium.App.Views
             // A click that hit neither a label nor a slice leaves the name empty, and nothing is
             // looked up.
             if (string.IsNullOrEmpty(art)) return;
-            var ab = Bootstrapper.ServiceLocator.Instance.ArtistViewBusiness;
+            var ab = Infrastructure.Bootstrapper.ServiceLocator.Instance.ArtistViewBusiness;
             var artist = await ab.GetSpecificArtist(art);
             GeneralAppHelpers.GetMainWindow.ShowArtistDetails(artist.ArtistId, true);
         }
@@ -349,7 +349,7 @@ namespace Helium.App.Views
             // As with artists, a click outside a label or slice opens nothing.
             if (!string.IsNullOrEmpty(lable))
             {
-                var lb = Bootstrapper.ServiceLocator.Instance.LabelViewBusiness;
+                var lb = Infrastructure.Bootstrapper.ServiceLocator.Instance.LabelViewBusiness;
                 var labelId = lb.GetLabelIdByName(lable);
                 GeneralAppHelpers.GetMainWindow.ShowLabelDetails(labelId, true);
             }

@@ -7,6 +7,7 @@ using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Models.Types;
 using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Types;
 
 namespace Helium.App.Views
 {

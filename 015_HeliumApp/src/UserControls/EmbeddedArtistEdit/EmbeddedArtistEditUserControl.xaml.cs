@@ -1,3 +1,4 @@
+using Helium.App.Features.SelectItemWindow;
 namespace Helium.App.UserControls.EmbeddedArtistEdit;
 
 using System;

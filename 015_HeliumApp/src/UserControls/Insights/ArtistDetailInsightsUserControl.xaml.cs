@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Helium.App.ViewModels;
+using Helium.App.UserControls.Views;
 
 namespace Helium.App.UserControls.Insights;
 

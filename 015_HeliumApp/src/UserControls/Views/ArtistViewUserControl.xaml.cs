@@ -48,13 +48,13 @@ namespace Helium.App.UserControls.Views
         #region Private Properties
 
         private static IEventAggregator EventAggregator =>
-            Bootstrapper.ServiceLocator.Instance.EventAggregator;
+            Infrastructure.Bootstrapper.ServiceLocator.Instance.EventAggregator;
 
         private static IHeliumArtistCache ArtistCache =>
-            Bootstrapper.ServiceLocator.Instance.ArtistCache;
-        private static Abstractions.Interfaces.IImLog Log => Bootstrapper.ServiceLocator.Instance.Log;
-        private static ITrackViewBusiness TrackViewBusiness => Bootstrapper.ServiceLocator.Instance.TrackViewBusiness;
-        private static IArtistViewBusiness ArtistViewBusiness => Bootstrapper.ServiceLocator.Instance.ArtistViewBusiness;
+            Infrastructure.Bootstrapper.ServiceLocator.Instance.ArtistCache;
+        private static Abstractions.Interfaces.IImLog Log => Infrastructure.Bootstrapper.ServiceLocator.Instance.Log;
+        private static ITrackViewBusiness TrackViewBusiness => Infrastructure.Bootstrapper.ServiceLocator.Instance.TrackViewBusiness;
+        private static IArtistViewBusiness ArtistViewBusiness => Infrastructure.Bootstrapper.ServiceLocator.Instance.ArtistViewBusiness;
 
 
 

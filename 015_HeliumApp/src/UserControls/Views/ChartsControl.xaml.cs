@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Helium.App.Helpers;
 using Helium.App.Models.Types;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 namespace Helium.App.UserControls.Views;
 

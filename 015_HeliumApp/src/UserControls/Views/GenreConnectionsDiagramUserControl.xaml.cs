@@ -12,6 +12,7 @@ using Helium.App.Models;
 using Helium.App.ViewModels;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
+using Helium.App.UserControls.Views;
 
 namespace Helium.App.UserControls.Views;
 

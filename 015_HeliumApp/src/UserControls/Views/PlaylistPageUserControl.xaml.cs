@@ -41,11 +41,11 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
     public PlaylistPageUserControl()
     {
         InitializeComponent();
-        EventAggregator = Bootstrapper.ServiceLocator.Instance.EventAggregator;
-        PlaylistBusiness = Bootstrapper.ServiceLocator.Instance.PlaylistBusiness;
-        AlbumViewBusiness = Bootstrapper.ServiceLocator.Instance.AlbumViewBusiness;
-        TracksCache = Bootstrapper.ServiceLocator.Instance.TracksCache;
-        ArtistCache = Bootstrapper.ServiceLocator.Instance.ArtistCache;
+        EventAggregator = Infrastructure.Bootstrapper.ServiceLocator.Instance.EventAggregator;
+        PlaylistBusiness = Infrastructure.Bootstrapper.ServiceLocator.Instance.PlaylistBusiness;
+        AlbumViewBusiness = Infrastructure.Bootstrapper.ServiceLocator.Instance.AlbumViewBusiness;
+        TracksCache = Infrastructure.Bootstrapper.ServiceLocator.Instance.TracksCache;
+        ArtistCache = Infrastructure.Bootstrapper.ServiceLocator.Instance.ArtistCache;
 
         // The _tracksPage field initializer has already run by the time the constructor body
         // executes, so its PlaylistTrackView is available to both view models here.

@@ -26,7 +26,7 @@ namespace Helium.App.Views.Options
         public void Populate()
         {
             InitializeComponent();
-            _viewModel = new MusicBrowserOptionsViewModel(new MusicExplorerViewModel(Bootstrapper.ServiceLocator.Instance.MusicExplorerBusiness));
+            _viewModel = new MusicBrowserOptionsViewModel(new MusicExplorerViewModel(Infrastructure.Bootstrapper.ServiceLocator.Instance.MusicExplorerBusiness));
 
             foreach (MusicExplorerNode node in _viewModel.AvailableNodes)
             {

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using BrateRix.Abstractions.Interfaces;
 using Telerik.Windows.Controls;
+using Helium.App.Infrastructure.Bootstrapper;
 
 #endregion
 
