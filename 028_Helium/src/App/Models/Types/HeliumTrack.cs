@@ -109,6 +109,21 @@ namespace Helium.App.Models.Types
         public string Biography { get; set; }
         public int Iterator { get; set; }
         public int Index { get; set; }
+        /// <summary>
+        /// Position in the play queue (PlayQueueCache.Reindex keeps it equal to Index there).
+        /// </summary>
+        public int PlayQueueIndex { get; set; }
+
+        /// <summary>
+        /// A copy of the track's fields (lists and objects it holds are shared with the original), which a
+        /// playlist or queue can index without touching the cached track.
+        /// </summary>
+        public HeliumTrack Clone() => (HeliumTrack)MemberwiseClone();
+
+        /// <summary>
+        /// Tells apart entries of one track in a list (a track queued twice gets two ids).
+        /// </summary>
+        public System.Guid UniqueId { get; set; } = System.Guid.NewGuid();
         public DateTime AddedDate { get; set; }
         public DateTime LastModified { get; set; }
         public DateTime? LastPlayed { get; set; }
