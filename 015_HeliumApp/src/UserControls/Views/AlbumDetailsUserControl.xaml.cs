@@ -1,3 +1,6 @@
+using Helium.App.Classes;
+using Helium.Models;
+using Helium.App.Interfaces;
 namespace Helium.App.UserControls.Views;
 
 using Dal.Interfaces;
