@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Helium.App.Bootstrapper;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Commands;
 using Helium.App.Classes;
 using Helium.App.Helpers;
-using Helium.Models.Helpers;
+using Helium.App.Models.Helpers;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
 
