@@ -7,7 +7,7 @@ namespace Helium.App.Classes;
 /// <summary>
 /// Values the player's handlers share: the 10-band equaliser's bands (centre frequencies in Hz, the usual octave
 /// bands, and bandwidths in semitones, one octave each, as the DX8 parametric EQ effect takes them), the flags of
-/// the sole player's streams (decoded as float and pulled by its mixer), and whether Last.fm is in use.
+/// the sole player's streams (decoded as float and pulled by its mixer), and whether Last.fm and ListenBrainz are in use.
 /// </summary>
 public static class BassConstants
 {
@@ -18,4 +18,6 @@ public static class BassConstants
 	public const BASSFlag LoadStreamDsoundFlags = BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_SAMPLE_FLOAT;
 
 	public static bool LastFmInUse => ServiceLocator.Instance.Resolve<IServiceSettings>().UseLastFm;
+
+	public static bool ListenBrainzInUse => ServiceLocator.Instance.Resolve<IServiceSettings>().UseListenBrainz;
 }

@@ -60,7 +60,7 @@ public class BassSmartPlayHandler : IBassSmartPlayHandler
         // The detail id is looked up from a cache by full filename so plays of this track can be
         // counted in history.
         track.DetailId = _trackViewBusiness.GetDetailIdByFilenameFromCache(track.FullFilename);
-        track.CreatedDate = File.GetCreationTime(track.FullFilename);
+        track.AddedDate = File.GetCreationTime(track.FullFilename);
         
         return track;
     }

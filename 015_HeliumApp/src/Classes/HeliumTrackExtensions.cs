@@ -61,7 +61,7 @@ namespace Helium.App.Classes
 
         public static float ToFloat(string s)
         {
-            return Core.Utils.Extensions.FloatParserExtension.ParseFloat(s);
+            return Core.Utils.Extensions.StringParseExtensions.ParseFloat(s);
         }
 
 

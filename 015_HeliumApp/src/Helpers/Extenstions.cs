@@ -562,7 +562,7 @@ public static class Extenstions
     track.EncodedBy = af.EncodedBy;
 
     // Unsupported files skip these fields even when partial is false.
-    if (!partial && af.ActiveFileType != ZalreLia.Abstractions.Types.AudioFileTypes.UNSUPPORTED)
+    if (!partial && af.ActiveFileType != ZalreLia.Abstractions.Types.AudioFileTypes.Unknown)
     {
       track.Filename = Path.GetFileName(af.ActiveFileName);
       track.Filesize = (int)af.GetAudioProperties.FileSize;
@@ -604,7 +604,7 @@ public static class Extenstions
 
     track.Remix = af.Remix;
 
-    if (!partial && af.ActiveFileType != ZalreLia.Abstractions.Types.AudioFileTypes.UNSUPPORTED)
+    if (!partial && af.ActiveFileType != ZalreLia.Abstractions.Types.AudioFileTypes.Unknown)
     {
       track.Path = Path.GetDirectoryName(af.ActiveFileName);
       track.VbrCbr = af.GetAudioProperties.IsVbr ? 1 : 0;
@@ -719,7 +719,7 @@ public static class Extenstions
       Current = track.CurrentCd, Total = track.TotalCds
     };
 
-    af.SetCd(cdz);
+    af.SetCD(cdz);
     af.SetCopyright(track.Copyright);
 
     af.SetRecordingDate(new ZalreLia.Abstractions.Structs.ImDate(
@@ -735,7 +735,7 @@ public static class Extenstions
     af.SetProducedNotice(track.Produced);
     af.SetEncodedBy(track.EncodedBy);
     af.SetSoftwareSettings(track.SoftwareSettings);
-    af.SetIsrc(track.Isrc);
+    af.SetISRC(track.Isrc);
     af.SetAlbumSubtitle(track.AlbumSubtitle);
     af.SetPartOfSeries(track.PartOfSeries);
     af.SetLanguage(track.Language);

@@ -30,7 +30,7 @@ public static class SaveTagsTask
         // The BPM is stored as text, so a value of 0 is written as "0" and does not leave the
         // field empty.
         audioFile.SetBpm(track.Bpm.ToString());
-        audioFile.SetCd(new ImTrackNumber
+        audioFile.SetCD(new ImTrackNumber
         {
             Current = track.CurrentCd,
             Total = track.TotalCds
@@ -51,7 +51,7 @@ public static class SaveTagsTask
         audioFile.SetCustomTagField10(track.Custom10);
         audioFile.SetEncodedBy(track.EncodedBy);
         audioFile.SetGenre(track.Genre);
-        audioFile.SetIsrc(track.Isrc);
+        audioFile.SetISRC(track.Isrc);
         audioFile.SetInitialKey(track.InitialKey);
         audioFile.SetLanguage(track.Language);
         audioFile.SetLyricist(track.Lyricist);

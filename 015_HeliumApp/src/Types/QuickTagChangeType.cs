@@ -7,5 +7,9 @@ public enum QuickTagChangeType
 {
     Blank,
     Keep,
-    Change
+    Change,
+    /// <summary>
+    /// Clears the field (strings to empty, numbers to -1).
+    /// </summary>
+    Delete
 }

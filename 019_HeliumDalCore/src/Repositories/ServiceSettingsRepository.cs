@@ -134,6 +134,57 @@ namespace Helium.Dal.Core.Repositories
             }
         }
 
+        public string LastFmApiKey
+        {
+            get => serviceItem(ServiceTypes.LastFmApi)?.UserLogin ?? string.Empty;
+            set => serviceItemForWrite(ServiceTypes.LastFmApi).UserLogin = value;
+        }
+
+        public string LastFmApiSecret
+        {
+            get => serviceItem(ServiceTypes.LastFmApi)?.ServiceOptions ?? string.Empty;
+            set => serviceItemForWrite(ServiceTypes.LastFmApi).ServiceOptions = value;
+        }
+
+        public bool UseListenBrainz
+        {
+            get => serviceItem(ServiceTypes.ListenBrainz)?.InUse ?? false;
+            set => serviceItemForWrite(ServiceTypes.ListenBrainz).InUse = value;
+        }
+
+        public string ListenBrainzToken
+        {
+            get => serviceItem(ServiceTypes.ListenBrainz)?.ServiceOptions ?? string.Empty;
+            set => serviceItemForWrite(ServiceTypes.ListenBrainz).ServiceOptions = value;
+        }
+
+        public string ListenBrainzUser
+        {
+            get => serviceItem(ServiceTypes.ListenBrainz)?.UserLogin ?? string.Empty;
+            set => serviceItemForWrite(ServiceTypes.ListenBrainz).UserLogin = value;
+        }
+
+        public void LoadSettings()
+        {
+            serviceDataDictionary.Clear();
+            loadSettings();
+        }
+
+        /// <summary>
+        /// The service's row, created (and inserted on SaveSettings) when the user has none yet.
+        /// </summary>
+        private ServiceItem serviceItemForWrite(ServiceTypes type)
+        {
+            var item = serviceItem(type);
+            if (item == null)
+            {
+                item = new ServiceItem { ServiceType = type };
+                serviceDataDictionary[type] = item;
+            }
+
+            return item;
+        }
+
         private ServiceItem serviceItem(ServiceTypes type)
         {
             if (serviceDataDictionary.ContainsKey(type))
@@ -218,7 +269,10 @@ namespace Helium.Dal.Core.Repositories
         internal enum ServiceTypes
         {
             Undefined = 0,
-            LastFm = 1
+            LastFm = 1,
+            // The numbers the Streamer's user services use (UserServiceType).
+            LastFmApi = 2,
+            ListenBrainz = 6
         }
 
         #endregion

@@ -125,6 +125,12 @@ namespace Helium.Models
             }
         }
 
+        /// <summary>
+        /// The album has a picture of its own: a picture path that is not the no-album placeholder.
+        /// </summary>
+        public bool HasPicture => !string.IsNullOrEmpty(albumPicturePath)
+                                  && albumPicturePath.IndexOf("no-album.jpg", StringComparison.InvariantCultureIgnoreCase) == -1;
+
         public string AlbumLabel { get; set; }
         
         public Int32 TotalItems { get; set; }

@@ -54,7 +54,7 @@ public static class BassFftHelper
 
         // An unset quality is promoted to Basic and written back to the global setting.
         if (HeliumGlobal.Instance.SpectogramQuality == SpectogramQuality.None)
-            HeliumGlobal.Instance.SpectogramQuality = SpectogramQuality.Basic;
+            HeliumGlobal.Instance.SpectogramQuality = SpectogramQuality.Low;
 
         var options = BassFftHelperMethods.GetSpectrogramOptions();
 

@@ -37,12 +37,12 @@ public static class BassFftHelperMethods
         // FFT1024. A freq of -1 disables partial redraws.
         switch (HeliumGlobal.Instance.SpectogramQuality)
         {
-            case SpectogramQuality.Basic:
+            case SpectogramQuality.Low:
 
                 options = (511, (int)BASSData.BASS_DATA_FFT1024, 43.1, 2000);
 
                 break;
-            case SpectogramQuality.Fast:
+            case SpectogramQuality.Medium:
 
                 options = (
                     1023, (int)BASSData.BASS_DATA_FFT2048, 21.58,
@@ -55,7 +55,7 @@ public static class BassFftHelperMethods
                     500);
 
                 break;
-            case SpectogramQuality.HighQuality:
+            case SpectogramQuality.Extreme:
 
                 options = (8191, (int)BASSData.BASS_DATA_FFT16384, 2.7,
                     -1);

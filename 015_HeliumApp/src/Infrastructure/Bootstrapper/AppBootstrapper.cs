@@ -80,8 +80,24 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<BetaExpiration>().As<IBetaExpiration>();
             builder.RegisterType<FileArguments>().As<IFileArguments>();
 
-            // Playback (issue 20): the player's handlers. The player itself (BassAudioPlayer), the sole player, smart-play,
-            // history, the play ticker and the scrobble handlers are registered when they compile (README, "Left out").
+            // Playback (issue 20): the player (IBassPlayer) and its handlers. A finished play goes from the play ticker to
+            // history and to the scrobble handlers (Last.fm and ListenBrainz, one composite).
+            builder.RegisterType<Helium.App.Classes.BassHelpers.BassAudioPlayer>().As<Helium.App.Classes.BassHelpers.IBassPlayer>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassHelpers.BassSolePlayerHandler>().As<Helium.App.Classes.BassHelpers.IBassSolePlayerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassSmartPlayHandler>().As<Helium.App.Classes.IBassSmartPlayHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassPlayTickerHandler>().As<Helium.App.Classes.IBassPlayTickerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassHistoryHandler>().As<Helium.App.Classes.IBassHistoryHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassLastFmHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassListenBrainzHandler>().SingleInstance();
+            builder.Register(c => new Helium.App.Classes.BassCompositeScrobbleHandler(c.Resolve<Helium.App.Classes.BassLastFmHandler>(),
+                c.Resolve<Helium.App.Classes.BassListenBrainzHandler>())).As<Helium.App.Classes.IScrobbleHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumAlbumCache>().As<Helium.App.Dal.Interfaces.IHeliumAlbumCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumTracksCache>().As<Helium.App.Dal.Interfaces.IHeliumTracksCache>().SingleInstance();
+            // The scrobble services' settings (tblServices rows of the active user).
+            builder.Register(c => new Helium.Dal.Core.Connection(c.Resolve<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>(),
+                c.Resolve<IConnectionProps>(), c.Resolve<IImLog>(), true)).As<Helium.Dal.Core.Abstractions.Interfaces.IConnection>();
+            builder.Register(_ => new Helium.App.Models.Classes.CurrentUser { UserId = HeliumGlobal.Instance.ActiveUserId }).As<ICurrentUser>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.ServiceSettingsRepository>().As<IServiceSettings>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassStreamManager>().As<Helium.App.Classes.IBassStreamManager>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassMixerHandler>().As<Helium.App.Classes.IBassMixerHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassCrossfadeHandler>().As<Helium.App.Classes.IBassCrossfadeHandler>().SingleInstance();

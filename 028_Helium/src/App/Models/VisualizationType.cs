@@ -35,6 +35,16 @@ namespace Helium.App.Models
         Polar = 6,
         Hot = 7,
         Ice = 8,
+        // The spectrogram's colour ramps (FftColorHelper.CreateColors).
+        Warm = 9,
+        WarmGrey = 10,
+        Cool = 11,
+        ForestDream = 12,
+        RuddyRhubarb = 13,
+        MoonlightInvestor = 14,
+        AttackPlan = 15,
+        BurningMan = 16,
+        StarWarriors = 17,
     }
 
     /// <summary>

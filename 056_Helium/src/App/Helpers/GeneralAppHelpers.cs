@@ -322,4 +322,13 @@ public static partial class GeneralAppHelpers
 
         return null;
     }
+
+    /// <summary>
+    /// Writes the message to the log when extended logging is on (Options, General).
+    /// </summary>
+    public static void LogIfActive(string message)
+    {
+        if (HeliumGlobal.Instance.ExtendedLogging)
+            ServiceLocator.Instance.Log.Info(message);
+    }
 }

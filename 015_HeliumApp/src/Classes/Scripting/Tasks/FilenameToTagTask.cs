@@ -92,7 +92,7 @@ public static class FilenameToTagTask
     /// </summary>
     private static float Fn2TFloat(float source, string dest)
     {
-        var result = Core.Utils.Extensions.FloatParserExtension.ParseFloat(dest);
+        var result = Core.Utils.Extensions.StringParseExtensions.ParseFloat(dest);
         return source <= 0f ? result : source;
     }
 }

@@ -19,6 +19,44 @@ namespace Helium.App.Models.Types
         public int DetailId { get; set; }
         public int AlbumId { get; set; }
         public string Artist { get; set; }
+
+        /// <summary>
+        /// The track's artists (artist_detail rows) in their order, each with its function ("feat.", ",").
+        /// </summary>
+        public System.Collections.Generic.List<HeliumArtistDetailItem> Artists { get; set; }
+
+        /// <summary>
+        /// The artists as one display text ("A feat. B, C"); Artist where the track has no artist list.
+        /// </summary>
+        public string ArtistString
+        {
+            get
+            {
+                if (Artists == null || Artists.Count == 0) return Artist;
+                var ma = new Helium.Abstractions.Models.MultipleArtists();
+                foreach (var item in Artists) ma.AddItem(item.Function, item.Name);
+                return ma.ContentString(false);
+            }
+        }
+
+        /// <summary>
+        /// The title as scrobbled: title, then subtitle and remix in round brackets ("Song (Live) (Remix)").
+        /// </summary>
+        public string TitleStringLastfm
+        {
+            get
+            {
+                var title = string.IsNullOrEmpty(Title) ? "Unknown title" : Title;
+                if (!string.IsNullOrEmpty(Subtitle)) title += " (" + Subtitle + ")";
+                if (!string.IsNullOrEmpty(Remix)) title += " (" + Remix + ")";
+                return title;
+            }
+        }
+
+        /// <summary>
+        /// The BPM as written to a tag ("120.5"); empty when the track has none.
+        /// </summary>
+        public string BpmString => Bpm > 0 ? Bpm.ToString(System.Globalization.CultureInfo.InvariantCulture) : string.Empty;
         public string Album { get; set; }
         public string Title { get; set; }
         public string Genre { get; set; }
