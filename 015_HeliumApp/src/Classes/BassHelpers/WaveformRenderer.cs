@@ -331,7 +331,7 @@ public static class WaveformRenderer
 					
 					// Pack ARGB pixel value
 					uint rgb;
-					if (colorMode != NewWaveFormColors.White)
+					if (colorMode != NewWaveFormColors.Bright)
 					{
 						// Brightness depends on the row's position in the whole trimmed height,
 						// not within the lane.
