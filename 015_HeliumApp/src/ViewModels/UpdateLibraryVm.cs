@@ -5,11 +5,12 @@ using System.Linq;
 using System.Windows;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+
 using Helium.App.Models;
 using Telerik.Windows.Controls;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Infrastructure.Bootstrapper;
 
 namespace Helium.App.ViewModels
 {

@@ -13,7 +13,7 @@ using System.Windows.Threading;
 using Helium.Abstractions.Types;
 using Helium.App.Classes;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+using ISelectedFile = Helium.App.Interfaces.ISelectedFile;
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.ViewModels;
@@ -23,6 +23,7 @@ using ZalreLia.Abstractions.Types;
 using NeonScripting;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
+using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
 using EventTypes = Helium.App.Types.EventTypes;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.App.Infrastructure.Commands;
@@ -391,7 +392,7 @@ namespace Helium.App.Views
         /// </summary>
         public async Task Rebind()
         {
-            var log = Helium.App.Bootstrapper.ServiceLocator.Instance.Log;
+            var log = Helium.App.Infrastructure.Bootstrapper.ServiceLocator.Instance.Log;
                 var sw = new Stopwatch();
                 sw.Start();
             _vm.BlockRefresh = true;

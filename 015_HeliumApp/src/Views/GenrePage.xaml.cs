@@ -9,7 +9,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using System.Windows.Threading;
 using Helium.App.Helpers;
-using Helium.App.Interfaces;
+using ISelectedFile = Helium.App.Interfaces.ISelectedFile;
 using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.UserControls;
@@ -95,7 +95,7 @@ namespace Helium.App.Views
         /// </summary>
         private void OnDragInit(object sender, DragInitializeEventArgs e)
         {
-            var av = Bootstrapper.ServiceLocator.Instance.AlbumViewBusiness;
+            var av = Infrastructure.Bootstrapper.ServiceLocator.Instance.AlbumViewBusiness;
             var a = av.GetTracksForAlbum(_vm.SelectedAlbum.AlbumId);
             GeneralAppHelpers.OnDragInit(e, a.ToList(), _vm.SelectedAlbum.AlbumNameWithArtist);
         }
@@ -256,7 +256,7 @@ namespace Helium.App.Views
         /// </summary>
         private void updateHistoryWithActiveTab()
         {
-            var ns = Bootstrapper.ServiceLocator.Instance.Resolve<Abstractions.Interfaces.INavigationStack>();
+            var ns = Infrastructure.Bootstrapper.ServiceLocator.Instance.Resolve<Abstractions.Interfaces.INavigationStack>();
             var n = ns.Peek;
             if (n != null)
             {
