@@ -23,7 +23,7 @@ public class UserLinkTypeItem
                 TrackListLinkTypes.Label => TranslationHelper.GetString("Label", StringCasing.Normal),
                 TrackListLinkTypes.None => TranslationHelper.GetString("None", StringCasing.Normal),
                 TrackListLinkTypes.TrackDetails => TranslationHelper.GetString("TrackDetails", StringCasing.Normal),
-                TrackListLinkTypes.ReleaseDetails => TranslationHelper.GetString("ReleaseDetails", StringCasing.Normal),
+                TrackListLinkTypes.Release => TranslationHelper.GetString("ReleaseDetails", StringCasing.Normal),
                 _ => string.Empty
             };
         }

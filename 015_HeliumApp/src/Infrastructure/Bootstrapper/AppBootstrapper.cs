@@ -105,6 +105,12 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Classes.BassPlaybackSuspendHandler>().As<Helium.App.Classes.IBassPlaybackSuspendHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassSubtrackHandler>().As<Helium.App.Classes.IBassSubtrackHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassNetworkEncodeHandler>().As<Helium.App.Classes.IBassNetworkEncodeHandler>().SingleInstance();
+            // Cast to a UPnP renderer (issue 20): the coordinator serves the player's track from 008's local media server and
+            // drives the renderer's transport; the locator finds renderers for the Cast-to menu.
+            builder.RegisterType<Helium.App.Classes.Upnp.CastToCoordinator>().As<Helium.Abstractions.Interfaces.Upnp.ICastToCoordinator>().SingleInstance();
+            builder.RegisterType<Helium.Upnp.Server.LocalMediaServer>().As<Helium.Abstractions.Interfaces.Upnp.ILocalMediaServer>().SingleInstance();
+            builder.RegisterType<Helium.Upnp.Transport.UpnpTransportController>().As<Helium.Abstractions.Interfaces.Upnp.IUpnpTransportController>().SingleInstance();
+            builder.RegisterType<Helium.Upnp.Discovery.UpnpDeviceLocator>().As<Helium.Abstractions.Interfaces.Upnp.IUpnpDeviceLocator>().SingleInstance();
             // External applications and MTP devices (issue 20).
             builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.MtpManager>().As<Helium.App.Classes.IMtpManager>().SingleInstance();
