@@ -180,3 +180,25 @@ namespace Telerik.Windows.Automation.Peers
         public static AutomationMode AutomationMode { get; set; } = AutomationMode.Advanced;
     }
 }
+
+namespace Telerik.Windows.Controls.Theming.Helpers
+{
+    /// <summary>The backdrop material a window asks for (Windows 11 effects); the stand-in keeps the choice.</summary>
+    public enum BackdropMaterialType
+    {
+        None,
+        Mica
+    }
+
+    /// <summary>Window effects: the material is held on the window as an attached value and not drawn.</summary>
+    public static class WindowEffectsHelper
+    {
+        public static readonly DependencyProperty BackdropMaterialProperty = DependencyProperty.RegisterAttached(
+            "BackdropMaterial", typeof(BackdropMaterialType), typeof(WindowEffectsHelper), new PropertyMetadata(BackdropMaterialType.None));
+
+        public static void SetBackdropMaterial(DependencyObject element, BackdropMaterialType value)
+        {
+            element.SetValue(BackdropMaterialProperty, value);
+        }
+    }
+}

@@ -1,5 +1,4 @@
 using Helium.App.Classes.BassHelpers;
-using Helium.App.Dto;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
@@ -83,7 +82,7 @@ public partial class SplitterWaveFormUserControl : UserControl
         InitializeComponent();
         NewWaveformHelpers.Init();
         _player = ServiceLocator.Instance.BassPlayer!;
-        ColorThemePalettes palette = HeliumGlobal.Instance.ActiveTheme ?? ColorThemePalettes.DefaultDark;
+        var palette = HeliumGlobal.Instance.ActiveTheme ?? ColorThemePalettes.DefaultDark;
         TickBgColor = palette.TickBgColor;
     }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using HeliumConverter64.Models;
+using Helium.App.Models.Types;
 using Helium.App.Helpers;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
