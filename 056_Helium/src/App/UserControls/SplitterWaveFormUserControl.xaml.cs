@@ -82,8 +82,9 @@ public partial class SplitterWaveFormUserControl : UserControl
         InitializeComponent();
         NewWaveformHelpers.Init();
         _player = ServiceLocator.Instance.BassPlayer!;
-        var palette = HeliumGlobal.Instance.ActiveTheme ?? ColorThemePalettes.DefaultDark;
-        TickBgColor = palette.TickBgColor;
+        // The active theme's tick colour; without a theme, the default of the other waveform renderers.
+        TickBgColor = HeliumGlobal.Instance.ActiveTheme?.TickBgColor
+                      ?? (HeliumGlobal.Instance.UseLightTheme ? Color.FromRgb(225, 225, 225) : Colors.Black);
     }
 
     private void ZoomSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -126,12 +127,12 @@ public partial class SplitterWaveFormUserControl : UserControl
         WaveformImageX.Source = bitmap;
 
         WaveformRenderer.DrawSegmentColumns(
-            bitmap: bitmap, 
+            target: bitmap, 
             data: _wfData, 
             startX: 0, count: newWidth, 
-            startSec: 0, 
-            endSec: ActiveSongLength, 
-            waveformColors: WAVEFORM_COLOR
+            positionRatio: 0, 
+            songLengthSeconds: ActiveSongLength, 
+            colorMode: WAVEFORM_COLOR
         );
 
         // Redraw markers based on new width
@@ -297,18 +298,18 @@ public partial class SplitterWaveFormUserControl : UserControl
         WaveformData? currentRunData = null;
 
         _wfData = await WaveformRenderer.PrecomputeAsync(
-            filename: ActiveFilename!,
-            width: width,
-            height: _waveformHeight,
-            segmentSize: 2048,
-            bufferStart: startLagMs,
-            bufferEnd: bufferEnd,
-            segmentsReady: (data, endIdx) =>
+            filePath: ActiveFilename!,
+            pixelWidth: width,
+            pixelHeight: _waveformHeight,
+            fftSize: 2048,
+            startSecs: startLagMs,
+            lengthSecs: bufferEnd,
+            onReadySegment: (data, endIdx) =>
             {
                 // Only remember the data instance that belongs to this run
                 if (currentRunData == null) currentRunData = data;
             },
-            renderReady: (data, startX, count) =>
+            onReadyRange: (data, startX, count) =>
             {
                 Dispatcher.Invoke(() =>
                 {
@@ -329,7 +330,7 @@ public partial class SplitterWaveFormUserControl : UserControl
                     );
                 }, System.Windows.Threading.DispatcherPriority.Render);
             },
-            cancellationToken: _cts.Token
+            ct: _cts.Token
         );
 
         _hasAllData = true;
