@@ -79,6 +79,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Translation>().As<ITranslation>();
             builder.RegisterType<BetaExpiration>().As<IBetaExpiration>();
             builder.RegisterType<FileArguments>().As<IFileArguments>();
+            builder.RegisterType<Helium.App.Infrastructure.Startup.Telemetry>().As<ITelemetry>();
+            builder.RegisterType<UpdateCheckListener>().As<IUpdateCheckListener>().SingleInstance();
 
             // Playback (issue 20): the player (IBassPlayer) and its handlers. A finished play goes from the play ticker to
             // history and to the scrobble handlers (Last.fm and ListenBrainz, one composite).
@@ -127,11 +129,14 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterInstance(viewFactory).As<IViewFactory>();
             builder.RegisterType<MainVm>().SingleInstance();
             builder.RegisterType<MainWindow>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
 
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 
             viewFactory.Register<MainVm, MainWindow>();
+            viewFactory.Register<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm, Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
         }
     }
 }

@@ -11,6 +11,7 @@ using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Exceptions;
 using Helium.App.Infrastructure.Telemetry;
 using Helium.Dal.Core.Abstractions.Interfaces;
+using Helium.Dal.Core.Exceptions;
 using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 using Helium.ErrorReporting;
 
@@ -68,6 +69,85 @@ public class Telemetry : ITelemetry
         _exceptionReportingService = _iExceptionReportingService;
 
         _updateInformation = UpdateInformation;
+
+        AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
+        Application.Current.DispatcherUnhandledException += OnDispatcherUnhandledException;
+        TaskScheduler.UnobservedTaskException += OnUnobservedTaskException;
+    }
+
+    private static void OnDispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
+    {
+        e.Handled = HandleUnhandledException(e.Exception);
+    }
+
+    private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
+    {
+        if (e.ExceptionObject is Exception ex)
+        {
+            HandleUnhandledException(ex);
+        }
+    }
+
+    private static void OnUnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
+    {
+        HandleUnhandledException(e.Exception.InnerException ?? e.Exception);
+        e.SetObserved();
+    }
+
+    /// <summary>
+    /// The unhandled-exception handler: a start-up exception ends the program with its reason, a constraint violation
+    /// offers the database repair once, an exhausted handle quota and a file blocked by application control are
+    /// flagged; every other exception is logged, reported and shown. Returns whether the program can go on.
+    /// </summary>
+    private static bool HandleUnhandledException(Exception ex)
+    {
+        if (ex is StartupException startupException)
+        {
+            _applicationShutDownRequested = true;
+            _applicationShutDownReason = startupException.Reason;
+            Application.Current?.Dispatcher.BeginInvoke(new Action(() => Application.Current.Shutdown()));
+            return true;
+        }
+
+        _logger?.Error("Unhandled exception", ex, false);
+        ExceptionReportContext context = HeliumErrorContextBuilder.Build(_connectionData, _imLicenseManager);
+
+        if (ex is DatabaseConstraintException || ex.InnerException is DatabaseConstraintException)
+        {
+            ReportFireAndForget(ex, context);
+            if (!_constraintViolationDetected)
+            {
+                _constraintViolationDetected = true;
+                Application.Current?.Dispatcher.BeginInvoke(new Action(ShowConstraintViolationPrompt));
+            }
+
+            return true;
+        }
+
+        if (IsUserHandleQuotaExhausted(ex))
+        {
+            _knownRenderThreadFailureDetected = true;
+            ReportFireAndForget(ex, context);
+            return false;
+        }
+
+        // 0x800711C7: Windows application control (Smart App Control) refused to load a file.
+        if (ContainsIoExceptionWithHResult(ex, -2147020345))
+        {
+            for (Exception current = ex; current != null; current = current.InnerException)
+            {
+                if (current is FileLoadException fileLoadException)
+                {
+                    _applicationControlBlockedFile = fileLoadException.FileName;
+                }
+            }
+
+            return false;
+        }
+
+        ReportFireAndForget(ex, context);
+        Application.Current?.Dispatcher.BeginInvoke(new Action(() => MessageBoxWindow.ShowErrorMessage(ex.Source, ex)));
+        return true;
     }
 
     public static void ShowConstraintViolationPrompt()
@@ -78,7 +158,7 @@ public class Telemetry : ITelemetry
         MessageBoxResult messageBoxResult = MessageBoxWindow.ShowMessageQuery(text, database, MessageBoxButton.YesNo);
         if (messageBoxResult == MessageBoxResult.Yes)
         {
-            OptimizeDatabaseVm optimizeDatabaseVm = ServiceLocator.Instance.ViewFactory.Resolve<OptimizeDatabaseVm>();
+            var optimizeDatabaseVm = ServiceLocator.Instance.ViewFactory.Resolve<OptimizeDatabaseVm>();
             optimizeDatabaseVm.ShowDialog();
         }
     }
@@ -144,7 +224,7 @@ public class Telemetry : ITelemetry
         {
             if (_exceptionReportingService != null)
             {
-                await _exceptionReportingService.ReportMessageAsync(message, context, ExceptionReportSeverity.Information);
+                await _exceptionReportingService.ReportMessageAsync(message, context, ExceptionReportSeverity.Info);
             }
         }
         catch

@@ -244,6 +244,37 @@ public static partial class GeneralAppHelpers
     public static bool IsPremiumVersion { get; set; }
 
     /// <summary>
+    /// The program's main window (the ViewFactory shows it for MainVm; it is the application's MainWindow).
+    /// </summary>
+    public static MainWindow GetMainWindow => Application.Current.MainWindow as MainWindow;
+
+    /// <summary>
+    /// Whether the active user's permissions allow the tool; when they don't and showMessage is set, the user is told.
+    /// </summary>
+    public static bool CanStartTool(AccessToolTypes toolType, bool showMessage = true)
+    {
+        if (HeliumGlobal.Instance.CanUserExecTool(toolType))
+        {
+            return true;
+        }
+
+        if (showMessage)
+        {
+            Helium.App.Dialogs.MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Permissions"));
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Ends the program (after a library change that needs a new start).
+    /// </summary>
+    public static void Shutdown()
+    {
+        Application.Current.Shutdown();
+    }
+
+    /// <summary>
     /// Deletes the log files of earlier runs from the logs folder; the file this run writes to is kept.
     /// </summary>
     public static void ClearLogs()

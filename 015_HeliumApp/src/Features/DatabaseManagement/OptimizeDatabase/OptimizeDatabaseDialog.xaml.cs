@@ -7,7 +7,6 @@ using Helium.App.Helpers.View;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.UserControls;
-using Help = Helium.App.Resources.Help;
 using System.Threading.Tasks;
 using Helium.Dal.Core.Exceptions;
 using Helium.Dal.Core;
@@ -226,13 +225,13 @@ public class OptimizeDatabaseVm : HeliumViewModelBase
         }
         catch (OptimizeDatabaseException ex)
         {
-            _logger.Error("Optimize database error.", ex, shouldShow: false);
+            _logger.Error("Optimize database error.", ex, report: false);
             IsBusy = false;
             MessageBoxWindow.ShowMessage(TranslationHelper.GetString("OptimizeDb_Error_Message"));
         }
         catch (Exception ex)
         {
-            _logger.Error("Fatal error in optimize database.", ex, shouldShow: false);
+            _logger.Error("Fatal error in optimize database.", ex, report: false);
             IsBusy = false;
             MessageBoxWindow.ShowErrorMessage(GetType().FullName, ex);
         }
