@@ -60,6 +60,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<DatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers>();
             builder.RegisterType<CreateDatabaseHelper>().As<Helium.Dal.Core.Abstractions.Interfaces.ICreateDatabaseHelper>();
             builder.RegisterType<FromGenerator>().As<IFromGenerator>().SingleInstance();
+            builder.RegisterType<Helium.Business.DatabaseBusiness>().As<Helium.Business.Interfaces.IDatabaseBusiness>();
+            builder.RegisterType<Helium.Business.CreateDatabaseBusiness>().As<Helium.Business.Interfaces.ICreateDatabaseBusiness>();
             builder.RegisterType<RecentDatabase>().As<IRecentDatabase>().SingleInstance();
             builder.RegisterType<ImageResizer>().As<IImageResizer>().SingleInstance();
             builder.RegisterType<PictureCache>().As<IPictureCache>().SingleInstance();
