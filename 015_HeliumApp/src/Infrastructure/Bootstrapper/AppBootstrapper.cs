@@ -93,6 +93,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
                 c.Resolve<Helium.App.Classes.BassListenBrainzHandler>())).As<Helium.App.Classes.IScrobbleHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Dal.Caches.HeliumAlbumCache>().As<Helium.App.Dal.Interfaces.IHeliumAlbumCache>().SingleInstance();
             builder.RegisterType<Helium.App.Dal.Caches.HeliumTracksCache>().As<Helium.App.Dal.Interfaces.IHeliumTracksCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumArtistCache>().As<Helium.App.Dal.Interfaces.IHeliumArtistCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumLabelCache>().As<Helium.App.Dal.Interfaces.IHeliumLabelCache>().SingleInstance();
             // The scrobble services' settings (tblServices rows of the active user).
             builder.Register(c => new Helium.Dal.Core.Connection(c.Resolve<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>(),
                 c.Resolve<IConnectionProps>(), c.Resolve<IImLog>(), true)).As<Helium.Dal.Core.Abstractions.Interfaces.IConnection>();

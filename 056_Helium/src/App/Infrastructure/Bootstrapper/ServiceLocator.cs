@@ -94,5 +94,13 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public Helium.Business.Interfaces.IAudioAnalysisBusiness AudioAnalysisBusiness => Resolve<Helium.Business.Interfaces.IAudioAnalysisBusiness>();
 
         public Helium.Business.Interfaces.IPlayQueueBusiness PlayQueueBusiness => Resolve<Helium.Business.Interfaces.IPlayQueueBusiness>();
+
+        public Helium.Business.Interfaces.ITrackViewBusiness TrackViewBusiness => Resolve<Helium.Business.Interfaces.ITrackViewBusiness>();
+
+        public Helium.Business.Interfaces.IAlbumViewBusiness AlbumViewBusiness => Resolve<Helium.Business.Interfaces.IAlbumViewBusiness>();
+
+        public Helium.App.Dal.Interfaces.IHeliumArtistCache ArtistCache => Resolve<Helium.App.Dal.Interfaces.IHeliumArtistCache>();
+
+        public Helium.App.Dal.Interfaces.IHeliumLabelCache LabelCache => Resolve<Helium.App.Dal.Interfaces.IHeliumLabelCache>();
     }
 }
