@@ -1,6 +1,6 @@
 // Stand-in for OpenTK 4's OpenGL bindings (OpenTK.Graphics.OpenGL and .OpenGL4): the GL calls the
 // desktop's shader visualisation makes. A plain renderer: no GPU context exists here, so nothing is
-// drawn or uploaded. Object names (shaders, programs, textures) are handed out from a counter,
+// drawn or uploaded. Object names (shaders, programs, textures, framebuffers) are handed out from a counter,
 // compile and link report success with an empty log, and every uniform location is -1 (unknown),
 // which GL ignores on write. Enum values are the OpenGL constants.
 using System;
@@ -120,7 +120,11 @@ namespace OpenTK.Graphics.OpenGL4
         TextureWrapT = 0x2803
     }
 
-    public enum TextureMinFilter { Nearest = 0x2600 }
+    public enum TextureMinFilter { Nearest = 0x2600, Linear = 0x2601 }
+
+    public enum FramebufferTarget { Framebuffer = 0x8D40 }
+
+    public enum FramebufferAttachment { ColorAttachment0 = 0x8CE0 }
 
     public enum TextureMagFilter { Nearest = 0x2600, Linear = 0x2601 }
 
@@ -131,6 +135,12 @@ namespace OpenTK.Graphics.OpenGL4
     public static class GL
     {
         public static void GenTextures(int n, out int textures) => textures = GLNames.Next();
+
+        public static void GenFramebuffers(int n, out int framebuffers) => framebuffers = GLNames.Next();
+
+        public static void BindFramebuffer(FramebufferTarget target, int framebuffer) { }
+
+        public static void FramebufferTexture2D(FramebufferTarget target, FramebufferAttachment attachment, TextureTarget textarget, int texture, int level) { }
 
         public static void CreateTextures(TextureTarget target, int n, out int textures) => textures = GLNames.Next();
 
