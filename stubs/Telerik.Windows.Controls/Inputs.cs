@@ -340,7 +340,7 @@ namespace Telerik.Windows.Controls
     {
     }
 
-    public class RadCircularProgressBar : ProgressBar
+    public partial class RadCircularProgressBar : ProgressBar
     {
         public static readonly DependencyProperty IndicatorFillProperty = DependencyProperty.Register(
             nameof(IndicatorFill), typeof(Brush), typeof(RadCircularProgressBar), new PropertyMetadata(null, (d, e) => ((RadCircularProgressBar)d).Foreground = (Brush)e.NewValue));
