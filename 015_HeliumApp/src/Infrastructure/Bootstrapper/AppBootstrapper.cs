@@ -60,6 +60,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<DatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers>();
             builder.RegisterType<CreateDatabaseHelper>().As<Helium.Dal.Core.Abstractions.Interfaces.ICreateDatabaseHelper>();
             builder.RegisterType<FromGenerator>().As<IFromGenerator>().SingleInstance();
+            builder.RegisterType<Helium.Business.DatabaseBusiness>().As<Helium.Business.Interfaces.IDatabaseBusiness>();
+            builder.RegisterType<Helium.Business.CreateDatabaseBusiness>().As<Helium.Business.Interfaces.ICreateDatabaseBusiness>();
             builder.RegisterType<RecentDatabase>().As<IRecentDatabase>().SingleInstance();
             builder.RegisterType<ImageResizer>().As<IImageResizer>().SingleInstance();
             builder.RegisterType<PictureCache>().As<IPictureCache>().SingleInstance();
@@ -79,6 +81,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Translation>().As<ITranslation>();
             builder.RegisterType<BetaExpiration>().As<IBetaExpiration>();
             builder.RegisterType<FileArguments>().As<IFileArguments>();
+            builder.RegisterType<Helium.App.Infrastructure.Startup.Telemetry>().As<ITelemetry>();
+            builder.RegisterType<UpdateCheckListener>().As<IUpdateCheckListener>().SingleInstance();
 
             // Playback (issue 20): the player (IBassPlayer) and its handlers. A finished play goes from the play ticker to
             // history and to the scrobble handlers (Last.fm and ListenBrainz, one composite).
@@ -93,6 +97,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
                 c.Resolve<Helium.App.Classes.BassListenBrainzHandler>())).As<Helium.App.Classes.IScrobbleHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Dal.Caches.HeliumAlbumCache>().As<Helium.App.Dal.Interfaces.IHeliumAlbumCache>().SingleInstance();
             builder.RegisterType<Helium.App.Dal.Caches.HeliumTracksCache>().As<Helium.App.Dal.Interfaces.IHeliumTracksCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumArtistCache>().As<Helium.App.Dal.Interfaces.IHeliumArtistCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumLabelCache>().As<Helium.App.Dal.Interfaces.IHeliumLabelCache>().SingleInstance();
             // The scrobble services' settings (tblServices rows of the active user).
             builder.Register(c => new Helium.Dal.Core.Connection(c.Resolve<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>(),
                 c.Resolve<IConnectionProps>(), c.Resolve<IImLog>(), true)).As<Helium.Dal.Core.Abstractions.Interfaces.IConnection>();
@@ -127,11 +133,14 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterInstance(viewFactory).As<IViewFactory>();
             builder.RegisterType<MainVm>().SingleInstance();
             builder.RegisterType<MainWindow>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
 
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 
             viewFactory.Register<MainVm, MainWindow>();
+            viewFactory.Register<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm, Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
         }
     }
 }
