@@ -60,6 +60,7 @@ namespace Helium.Api.Tests
         {
             public string ActiveSql { get; set; }
             public string ActiveUrl { get; set; }
+            public bool LogRemoteCalls { get; set; }
         }
     }
 }

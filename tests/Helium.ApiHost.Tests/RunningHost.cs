@@ -87,6 +87,7 @@ public sealed class LibraryFolder : IDisposable
     {
         public string ActiveSql { get; set; }
         public string ActiveUrl { get; set; }
+        public bool LogRemoteCalls { get; set; }
     }
 
     public sealed class SqliteProps : IConnectionProps

@@ -28,6 +28,7 @@ namespace Helium.Tests.Shared
     {
         public string ActiveSql { get; set; }
         public string ActiveUrl { get; set; }
+        public bool LogRemoteCalls { get; set; }
     }
 
     public static class TestLibraryDatabase

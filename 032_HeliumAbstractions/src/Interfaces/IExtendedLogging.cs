@@ -12,5 +12,10 @@ namespace Helium.Abstractions.Interfaces
         /// The address currently being downloaded, kept so it can be logged.
         /// </summary>
         string ActiveUrl { get; set; }
+
+        /// <summary>
+        /// Whether the calls of the remote API are written to the log.
+        /// </summary>
+        bool LogRemoteCalls { get; set; }
     }
 }

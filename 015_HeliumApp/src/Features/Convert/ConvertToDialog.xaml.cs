@@ -29,6 +29,8 @@ using Telerik.Windows.Controls;
 
 using Types;
 
+using System.Windows;
+
 using UserControls;
 
 using CheckBox = System.Windows.Controls.CheckBox;
