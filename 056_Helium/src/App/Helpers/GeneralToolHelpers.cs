@@ -1,4 +1,3 @@
-using Helium.App.Helpers.Dialogs;
 using Microsoft.Win32;
 using Application = System.Windows.Application;
 
