@@ -10,6 +10,7 @@ using System.Windows;
 using Helium.Abstractions.Types;
 using Helium.App.Classes.BassHelpers;
 using Helium.App.Dialogs;
+using Helium.App.Features.Properties;
 using Helium.App.Features.Splitter;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
