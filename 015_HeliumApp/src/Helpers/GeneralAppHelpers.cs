@@ -12,6 +12,15 @@ namespace Helium.App.Helpers;
 public static partial class GeneralAppHelpers
 {
     /// <summary>
+    /// Runs one album context-menu action for a view that hands no command table (the album view's own handler):
+    /// value carries the action's payload (RateAlbumArgs, collection args...).
+    /// </summary>
+    public static Task HandleAlbumMenuByAction(CustomContextMenuItemAction action, object? value, int albumId)
+    {
+        return HandleAlbumMenu(action, albumId, commands: null, value: value);
+    }
+
+    /// <summary>
     /// Runs one album context-menu action for albumId. The value argument carries a payload for
     /// some actions, and commands supplies the view's command for each action. Failures are logged
     /// and never rethrown, so the returned task always completes normally.
