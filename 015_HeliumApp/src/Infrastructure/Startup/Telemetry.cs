@@ -77,29 +77,30 @@ public class Telemetry : ITelemetry
 
     private static void OnDispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
     {
-        e.Handled = HandleUnhandledException(e.Exception);
+        e.Handled = HandleUnhandledException(e.Exception, true);
     }
 
     private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
     {
         if (e.ExceptionObject is Exception ex)
         {
-            HandleUnhandledException(ex);
+            HandleUnhandledException(ex, false);
         }
     }
 
     private static void OnUnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
     {
-        HandleUnhandledException(e.Exception.InnerException ?? e.Exception);
+        HandleUnhandledException(e.Exception.InnerException ?? e.Exception, false);
         e.SetObserved();
     }
 
     /// <summary>
     /// The unhandled-exception handler: a start-up exception ends the program with its reason, a constraint violation
     /// offers the database repair once, an exhausted handle quota and a file blocked by application control are
-    /// flagged; every other exception is logged, reported and shown. Returns whether the program can go on.
+    /// flagged; every other exception is logged, reported and, from the UI thread, shown. Returns whether the program
+    /// can go on.
     /// </summary>
-    private static bool HandleUnhandledException(Exception ex)
+    private static bool HandleUnhandledException(Exception ex, bool showError)
     {
         if (ex is StartupException startupException)
         {
@@ -146,7 +147,11 @@ public class Telemetry : ITelemetry
         }
 
         ReportFireAndForget(ex, context);
-        Application.Current?.Dispatcher.BeginInvoke(new Action(() => MessageBoxWindow.ShowErrorMessage(ex.Source, ex)));
+        if (showError)
+        {
+            MessageBoxWindow.ShowErrorMessage(ex.Source, ex);
+        }
+
         return true;
     }
 
