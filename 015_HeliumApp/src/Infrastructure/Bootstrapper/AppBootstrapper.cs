@@ -80,8 +80,26 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<BetaExpiration>().As<IBetaExpiration>();
             builder.RegisterType<FileArguments>().As<IFileArguments>();
 
-            // Playback (issue 20): the player's handlers. The player itself (BassAudioPlayer), the sole player, smart-play,
-            // history, the play ticker and the scrobble handlers are registered when they compile (README, "Left out").
+            // Playback (issue 20): the player (IBassPlayer) and its handlers. A finished play goes from the play ticker to
+            // history and to the scrobble handlers (Last.fm and ListenBrainz, one composite).
+            builder.RegisterType<Helium.App.Classes.BassHelpers.BassAudioPlayer>().As<Helium.App.Classes.BassHelpers.IBassPlayer>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassHelpers.BassSolePlayerHandler>().As<Helium.App.Classes.BassHelpers.IBassSolePlayerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassSmartPlayHandler>().As<Helium.App.Classes.IBassSmartPlayHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassPlayTickerHandler>().As<Helium.App.Classes.IBassPlayTickerHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassHistoryHandler>().As<Helium.App.Classes.IBassHistoryHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassLastFmHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassListenBrainzHandler>().SingleInstance();
+            builder.Register(c => new Helium.App.Classes.BassCompositeScrobbleHandler(c.Resolve<Helium.App.Classes.BassLastFmHandler>(),
+                c.Resolve<Helium.App.Classes.BassListenBrainzHandler>())).As<Helium.App.Classes.IScrobbleHandler>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumAlbumCache>().As<Helium.App.Dal.Interfaces.IHeliumAlbumCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumTracksCache>().As<Helium.App.Dal.Interfaces.IHeliumTracksCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumArtistCache>().As<Helium.App.Dal.Interfaces.IHeliumArtistCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumLabelCache>().As<Helium.App.Dal.Interfaces.IHeliumLabelCache>().SingleInstance();
+            // The scrobble services' settings (tblServices rows of the active user).
+            builder.Register(c => new Helium.Dal.Core.Connection(c.Resolve<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>(),
+                c.Resolve<IConnectionProps>(), c.Resolve<IImLog>(), true)).As<Helium.Dal.Core.Abstractions.Interfaces.IConnection>();
+            builder.Register(_ => new Helium.App.Models.Classes.CurrentUser { UserId = HeliumGlobal.Instance.ActiveUserId }).As<ICurrentUser>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.ServiceSettingsRepository>().As<IServiceSettings>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassStreamManager>().As<Helium.App.Classes.IBassStreamManager>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassMixerHandler>().As<Helium.App.Classes.IBassMixerHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassCrossfadeHandler>().As<Helium.App.Classes.IBassCrossfadeHandler>().SingleInstance();
@@ -89,6 +107,12 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Classes.BassPlaybackSuspendHandler>().As<Helium.App.Classes.IBassPlaybackSuspendHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassSubtrackHandler>().As<Helium.App.Classes.IBassSubtrackHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassNetworkEncodeHandler>().As<Helium.App.Classes.IBassNetworkEncodeHandler>().SingleInstance();
+            // Cast to a UPnP renderer (issue 20): the coordinator serves the player's track from 008's local media server and
+            // drives the renderer's transport; the locator finds renderers for the Cast-to menu.
+            builder.RegisterType<Helium.App.Classes.Upnp.CastToCoordinator>().As<Helium.Abstractions.Interfaces.Upnp.ICastToCoordinator>().SingleInstance();
+            builder.RegisterType<Helium.Upnp.Server.LocalMediaServer>().As<Helium.Abstractions.Interfaces.Upnp.ILocalMediaServer>().SingleInstance();
+            builder.RegisterType<Helium.Upnp.Transport.UpnpTransportController>().As<Helium.Abstractions.Interfaces.Upnp.IUpnpTransportController>().SingleInstance();
+            builder.RegisterType<Helium.Upnp.Discovery.UpnpDeviceLocator>().As<Helium.Abstractions.Interfaces.Upnp.IUpnpDeviceLocator>().SingleInstance();
             // External applications and MTP devices (issue 20).
             builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.MtpManager>().As<Helium.App.Classes.IMtpManager>().SingleInstance();
