@@ -1,5 +1,4 @@
 using Helium.App.Dal.Interfaces;
-using Helium.App.Features.ReRipper.Interfaces;
 using Helium.App.Features.ReRipper.Models;
 
 namespace Helium.App.Features.ReRipper
@@ -73,7 +72,7 @@ namespace Helium.App.Features.ReRipper
         /// candidates scoring 20 and 10 leave only the 20 one. Callers pass a non-empty list, since
         /// First throws on empty input.
         /// </summary>
-        private List<Helium.App.Models.Types.HeliumAlbum> GetHiscoreAlbums(ReRipperAlbum sourceAlbum, List<int> albumIds)
+        private List<Helium.Models.HeliumAlbum> GetHiscoreAlbums(ReRipperAlbum sourceAlbum, List<int> albumIds)
         {
             var result = new List<ScoredHeliumAlbum>();
 
@@ -114,7 +113,7 @@ namespace Helium.App.Features.ReRipper
         /// Gets the album with tracks. Sorted by track number.
         /// </summary>
         /// <param name="heliumAlbum">The helium album.</param>
-        public ReRipperAlbum GetAlbumWithTracks(Helium.App.Models.Types.HeliumAlbum heliumAlbum)
+        public ReRipperAlbum GetAlbumWithTracks(Helium.Models.HeliumAlbum heliumAlbum)
         {
             var album = ReRipperAlbum.FromHeliumAlbum(heliumAlbum);
 

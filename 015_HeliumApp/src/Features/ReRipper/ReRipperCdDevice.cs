@@ -1,5 +1,4 @@
 using Helium.Abstractions.Interfaces;
-using Helium.App.Features.ReRipper.Interfaces;
 using Un4seen.Bass.AddOn.Cd;
 
 namespace Helium.App.Features.ReRipper

@@ -3,7 +3,6 @@ using System.Linq;
 using Helium.App.PluginEngines.DownloadPlugins.Interfaces;
 using BrateRix.Abstractions.Entities;
 using BrateRix.Abstractions.Entities.Enums;
-using Helium.App.Features.ReRipper.Interfaces;
 
 namespace Helium.App.Features.ReRipper
 {

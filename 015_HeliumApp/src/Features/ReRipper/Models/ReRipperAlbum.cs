@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Helium.App.Models.Types;
+using Helium.Models;
 
 namespace Helium.App.Features.ReRipper.Models;
 

@@ -1,4 +1,5 @@
 using Helium.App.Models.Types;
+using Helium.Models;
 
 namespace Helium.App.Features.ReRipper.Models;
 
