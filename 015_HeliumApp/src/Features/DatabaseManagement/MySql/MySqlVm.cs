@@ -384,14 +384,14 @@ namespace Helium.App.Features.DatabaseManagement.MySql
                 // with their stack trace.
                 switch (dbe.ErrorType)
                 {
-                    case DbErrorType.LoginFailed:
+                    case DbErrorType.AccessDenied:
                         System.Windows.MessageBox.Show("Unable to log in using the provided credentials.");
                         break;
-                    case DbErrorType.ServerError:
+                    case DbErrorType.InstanceNotFound:
                         System.Windows.MessageBox.Show("Unable to connect to database server at " + InstanceName +
                                                        ".");
                         break;
-                    case DbErrorType.DatabaseNotAvailable:
+                    case DbErrorType.ServerNotFound:
                         System.Windows.MessageBox.Show("Cannot find database server at " + InstanceName + ".");
                         break;
                     default:

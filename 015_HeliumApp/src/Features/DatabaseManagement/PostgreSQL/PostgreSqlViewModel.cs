@@ -8,7 +8,6 @@ using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
-using Helium.App.Infrastructure.Navigation;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
@@ -370,13 +369,13 @@ public class PostgreSqlViewModel : ViewModelBase
         {
             switch (ex.ErrorType)
             {
-                case DbErrorType.LogInFailed:
+                case DbErrorType.AccessDenied:
                     MessageBox.Show("Unable to log in using the provided credentials.");
                     break;
-                case DbErrorType.CannotOpenDbServer:
+                case DbErrorType.InstanceNotFound:
                     MessageBox.Show("Unable to connect to database server at " + InstanceName + ".");
                     break;
-                case DbErrorType.CannotFindServerOrNetworkRelated:
+                case DbErrorType.ServerNotFound:
                     MessageBox.Show("Cannot find database server at " + InstanceName + ".");
                     break;
                 default:

@@ -88,10 +88,10 @@ namespace Helium.App.Features.DatabaseManagement.SqlServer
                 // Every other error type is logged with its stack trace.
                 switch (ex.ErrorType)
                 {
-                    case DbErrorType.LoginFailed:
+                    case DbErrorType.AccessDenied:
                         System.Windows.MessageBox.Show("Unable to log in using the provided credentials.");
                         break;
-                    case DbErrorType.InstanceDoesNotExist:
+                    case DbErrorType.InstanceNotFound:
                         System.Windows.MessageBox.Show("Unable to connect to database server. Instance not found: " + InstanceName + ".");
                         break;
                     case DbErrorType.ServerNotFound:
