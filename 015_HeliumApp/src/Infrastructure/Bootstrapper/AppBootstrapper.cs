@@ -67,6 +67,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<PictureCache>().As<IPictureCache>().SingleInstance();
             builder.RegisterType<SupportedFileExtensions>().As<ZalreLia.Abstractions.Interfaces.ISupportedFileExtensions>().SingleInstance();
             builder.RegisterType<VorbisFrameManager>().As<IVorbisFrameManager>().SingleInstance();
+            builder.RegisterType<Helium.App.Types.EncoderSettings>().As<IEncoderSettings>().SingleInstance();
 
             // Start-up: AppStartup and its steps (each step is created when AppStartup reaches it).
             builder.RegisterType<AppStartup>();
