@@ -10,6 +10,7 @@ namespace Helium.App
 	/// </summary>
 	public partial class App : Application
 	{
+		private int _addedFiles;
 		private int _updatedFiles;
 		private int _removedFiles;
 
@@ -23,14 +24,22 @@ namespace Helium.App
 		/// </summary>
 		public bool AvoidToStoreData { get; set; }
 
+		public int AddedFiles => _addedFiles;
+
 		public int UpdatedFiles => _updatedFiles;
 
 		public int RemovedFiles => _removedFiles;
 
 		public void ClearAddUpdateInformation()
 		{
+			_addedFiles = 0;
 			_updatedFiles = 0;
 			_removedFiles = 0;
+		}
+
+		public void SetAddedFiles(int count)
+		{
+			_addedFiles = count;
 		}
 
 		public void SetUpdatedFiles(int count)

@@ -10,14 +10,16 @@ using System.Windows.Shell;
 using Helium.Abstractions.Constants;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Models;
-using Helium.App.Features.AddToDb;
 using Helium.App.Helpers;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Models;
 using Helium.App.Infrastructure.Wpf;
 
 using Helium.App.Types;
 using Helium.App.UserControls;
 using Helium.App.ViewModels;
 using Helium.Business;
+using Helium.Business.Interfaces;
 using Helium.Core.Utils;
 using Helium.Core.Utils.Win;
 using Helium.Models;
@@ -169,9 +171,9 @@ namespace Helium.App.Dialogs
             artistBus.CacheAllAlbumArtists();
             ServiceLocator.Instance.AlbumViewBusiness.CacheAllAlbums();
             var trackBus = ServiceLocator.Instance.TrackViewBusiness;
-            trackBus.CacheAllTracks();
-            trackBus.CalculateAllUserTrackFields(ServiceLocator.Instance.TagToFilename);
-            trackBus.MapArtistsToTracks();
+            trackBus.CacheAllTracks().Wait();
+            trackBus.CalculateAllUserTrackFields(ServiceLocator.Instance.TagToString);
+            trackBus.MapArtistsToTracksAsync(null).Wait();
 
         }
 
@@ -196,7 +198,7 @@ namespace Helium.App.Dialogs
                     // caches include the new rows.
                     RebuildCache();
                     _worker.ProgressUpdater.UpdateUiMultipleSteps(1, 1, 14);
-                    AddUpdateDbHelper.Instance.SetAddedFiles(addedFiles);
+                    ((App)Application.Current).SetAddedFiles(addedFiles);
                 }, _cancelTokenSource.Token);
                 ErrorLogFilename = _worker.ErrorLogFilename;
                 return true;
@@ -211,7 +213,7 @@ namespace Helium.App.Dialogs
                     // remaining inner exceptions are not logged.
                     if (e is TaskCanceledException)
                     {
-                        _worker.CancelAdd();
+                        _worker.CancelAddAsync().Wait();
                         break;
                     }
                 }
@@ -282,7 +284,7 @@ namespace Helium.App.Dialogs
         /// <param name="value">The value.</param>
         /// <param name="totalSteps">Total steps.</param>
         /// <param name="currentStep">Current step.</param>
-        public void UpdateUiMultipleSteps(int value, int totalSteps, int currentStep)
+        public void UpdateUiMultipleSteps(int value, int totalSteps, int currentStep, int subValue = 0, int subTotal = 0)
         {
             var reportObj = new AddProgressReport
             {
@@ -507,7 +509,7 @@ namespace Helium.App.Dialogs
                     {
                         // The added-file counter is reset to 0 before the direct add. Nothing
                         // awaits this lambda, so its exceptions are shown here.
-                        AddUpdateDbHelper.Instance.SetAddedFiles(0);
+                        ((App)Application.Current).SetAddedFiles(0);
                         await StartAddOperation();
 
                     }
@@ -521,7 +523,7 @@ namespace Helium.App.Dialogs
             {
                 // Only the folder-picking mode clears earlier add information and restores the
                 // saved window placement.
-                AddUpdateDbHelper.Instance.ClearAddUpdateInformation();
+                ((App)Application.Current).ClearAddUpdateInformation();
                 GeneralAppHelpers.RestoreWindowState(this, GetType().Name);
             }
         }

@@ -102,5 +102,10 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public Helium.App.Dal.Interfaces.IHeliumArtistCache ArtistCache => Resolve<Helium.App.Dal.Interfaces.IHeliumArtistCache>();
 
         public Helium.App.Dal.Interfaces.IHeliumLabelCache LabelCache => Resolve<Helium.App.Dal.Interfaces.IHeliumLabelCache>();
+
+        // Issue 21: the businesses the desktop's pages and dialogs call.
+        public Helium.Business.Interfaces.IArtistViewBusiness ArtistViewBusiness => Resolve<Helium.Business.Interfaces.IArtistViewBusiness>();
+
+        public Helium.Business.Interfaces.IAddToDbBusiness AddToDbBusiness => Resolve<Helium.Business.Interfaces.IAddToDbBusiness>();
     }
 }
