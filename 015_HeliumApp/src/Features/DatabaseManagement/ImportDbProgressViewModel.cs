@@ -11,6 +11,7 @@ using Helium.App.Types;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.App.Features.DatabaseManagement;
 
