@@ -32,7 +32,7 @@ namespace Helium.Business
     /// Works on the shared static caches (tracks, genres, styles, artists, labels); every change
     /// made here is seen by all users of those caches.
     /// </summary>
-    public class TrackViewBusiness : ITrackViewBusiness
+    public partial class TrackViewBusiness : ITrackViewBusiness
     {
         // attributes
         private readonly ITrackViewDal _dal;
