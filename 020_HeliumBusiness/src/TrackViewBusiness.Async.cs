@@ -5,7 +5,16 @@ using System.Linq;
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
+using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
+using Helium.Dal.Core.Types;
+using BrateRix.Abstractions.Entities.Enums;
+using Helium.Abstractions.Models;
+using Helium.Abstractions.Interfaces.TagToFilename;
+using Helium.App.Dal.Interfaces;
+using AppTrackViewDal = Helium.App.Dal.Interfaces.ITrackViewDal;
+using RemoveTracksHolder = Helium.App.Dal.Interfaces.RemoveTracksHolder;
+using Helium.Business.Caches;
 using Helium.Business.Interfaces;
 using Helium.Models;
 
@@ -17,6 +26,243 @@ namespace Helium.Business
     /// </summary>
     public partial class TrackViewBusiness
     {
+        private readonly AppTrackViewDal _trackViewDal;
+        private readonly ICollectionVolumeCache _collectionVolumeCache;
+        private readonly IVolumeDetailCache _volumeDetailCache;
+        private readonly List<int> _deletedArtistIds = new List<int>();
+
+        public TrackViewBusiness(Helium.Dal.Interfaces.ITrackViewDal dal, AppTrackViewDal trackViewDal, ICollectionVolumeCache collectionVolumeCache,
+            IVolumeDetailCache volumeDetailCache, ILog log, ISmartPlaylist smartPlaylist, IGeneralSettings generalSettings)
+            : this(dal, log, smartPlaylist, generalSettings)
+        {
+            _trackViewDal = trackViewDal;
+            _collectionVolumeCache = collectionVolumeCache;
+            _volumeDetailCache = volumeDetailCache;
+        }
+
+        public List<int> DeletedArtistIds
+        {
+            get { return _deletedArtistIds; }
+        }
+
+        public async Task UpdateTagsOnFiles(IMFileList fileList, Action<string, int, System.Data.IDbConnection, System.Data.IDbTransaction> updateAlbumPictureAction,
+            IConnectionProps connectionProps)
+        {
+            await _trackViewDal.UpdateTagsOnFiles(fileList, updateAlbumPictureAction, null);
+            AffectedDetailIds = _trackViewDal.AffectedDetailIds;
+            AffectedAlbumIds = _trackViewDal.AffectedAlbumIds;
+            AffectedArtists = _trackViewDal.AffectedArtists;
+            AffectedLabels = _trackViewDal.AffectedLabels;
+        }
+
+        /// <summary>
+        /// The artist mappings are read again on the next MapArtistsToTracksAsync (after an optimise or a sync).
+        /// </summary>
+        public void InvalidateTrackMappings()
+        {
+            _startupMappingsComplete = false;
+            ArtistCache.ArtistDetailMappings.Clear();
+        }
+
+        public void MarkStartupMappingsComplete()
+        {
+            _startupMappingsComplete = true;
+        }
+
+        private bool _startupMappingsComplete;
+
+        /// <summary>
+        /// Searches the cached tracks: a track matches when the filter occurs, ignoring case, in one of the fields
+        /// (the HeliumTrack property of the field's name).
+        /// </summary>
+        public ObservableCollection<HeliumTrack> GetTracksFromCache(string filter, List<SimpleSearchField> searchFields)
+        {
+            if (searchFields == null || searchFields.Count == 0) return GetTracksFromCache(filter, false, 0, string.Empty);
+
+            var properties = searchFields.Select(f => typeof(HeliumTrack).GetProperty(f.ToString())).Where(p => p != null).ToList();
+            var matches = TracksCache.Tracks.Values.Where(t => string.IsNullOrEmpty(filter) || properties.Any(p =>
+                (p.GetValue(t)?.ToString() ?? string.Empty).IndexOf(filter, StringComparison.InvariantCultureIgnoreCase) > -1)).ToList();
+            return GetTracksFromCache(string.Empty, false, 0, string.Empty, matches);
+        }
+
+        public void CalculateAllUserTrackFieldsOpt(ITagToString tagToString) => CalculateAllUserTrackFields(tagToString);
+
+        public void CalculateUserTrackFieldsNoCacheSingleFile(ITagToString tagToString, HeliumTrack? tracks)
+        {
+            if (tracks != null) CalculateUserTrackFieldsNoCache(tagToString, new List<HeliumTrack> { tracks });
+        }
+
+        public async Task UpdateFiletypeByFilenameAsync(byte itemType, List<RenamedFile> fileList)
+        {
+            foreach (RenamedFile file in fileList)
+            {
+                int detailId = file.Id > 0 ? file.Id : _dal.GetDetailIdByFilename(file.Filename);
+                await _trackViewDal.UpdateFiletypeByIdAsync(detailId, itemType);
+            }
+        }
+
+        public void AssignTracksToVolume(int volumeId, List<HeliumTrack> tracks)
+        {
+            foreach (HeliumTrack track in tracks)
+            {
+                _trackViewDal.AddTrackToVolume(volumeId, track.DetailId);
+                if (!_volumeDetailCache.Exists(volumeId)) _volumeDetailCache.Add(volumeId);
+                if (!_volumeDetailCache.VolumeDetailItems[volumeId].Contains(track.DetailId)) _volumeDetailCache.VolumeDetailItems[volumeId].Add(track.DetailId);
+            }
+        }
+
+        public Task ClearVolumeForTracksAsync(List<HeliumTrack> tracks)
+        {
+            return Task.Run(() =>
+            {
+                foreach (HeliumTrack track in tracks)
+                {
+                    _trackViewDal.RemoveTrackFromVolume(track.DetailId);
+                    foreach (List<int> ids in _volumeDetailCache.VolumeDetailItems.Values) ids.Remove(track.DetailId);
+                }
+            });
+        }
+
+        public async Task PopulateVolumeCollectionsAsync()
+        {
+            _collectionVolumeCache.Assign(await _trackViewDal.GetVolumeCacheAsync());
+            _volumeDetailCache.Assign(await _trackViewDal.GetVolumeDetailItemsAsync());
+        }
+
+        /// <summary>
+        /// After a move or rename, the track belongs to the volumes whose path holds its new file name.
+        /// </summary>
+        public void RemapVolumes(int detailId, string filename)
+        {
+            if (detailId == 0 || string.IsNullOrEmpty(filename)) return;
+            HashSet<int> volumes = new HashSet<int>(_collectionVolumeCache.CollectionVolume.Values
+                .Where(v => !string.IsNullOrEmpty(v.Path) && filename.StartsWith(v.Path, StringComparison.InvariantCultureIgnoreCase))
+                .Select(v => v.Id));
+            _trackViewDal.AssignTrackToVolumes(detailId, volumes, false);
+            foreach (KeyValuePair<int, List<int>> item in _volumeDetailCache.VolumeDetailItems)
+            {
+                if (volumes.Contains(item.Key)) { if (!item.Value.Contains(detailId)) item.Value.Add(detailId); }
+                else item.Value.Remove(detailId);
+            }
+        }
+
+        private List<HeliumTrack> AlbumTracks(int albumId) => TracksCache.Tracks.Values.Where(t => t.AlbumId == albumId).ToList();
+
+        public int BitrateForAlbum(int albumId)
+        {
+            var tracks = AlbumTracks(albumId);
+            return tracks.Count == 0 ? 0 : (int)tracks.Average(t => t.Bitrate);
+        }
+
+        public string SamplerateForAlbum(int albumId)
+        {
+            return string.Join("/", AlbumTracks(albumId).Select(t => t.Frequency).Where(f => f > 0).Distinct().OrderBy(f => f));
+        }
+
+        public int BitsPerSecondForAlbum(int albumId)
+        {
+            var tracks = AlbumTracks(albumId);
+            return tracks.Count == 0 ? 0 : tracks.Max(t => t.BitsPerSample);
+        }
+
+        /// <summary>
+        /// The tracks the artist (or, with useGroupMembers, a group the artist is a member of) performs, and the
+        /// tracks the artist remixed.
+        /// </summary>
+        public (List<HeliumTrack> worksAs, List<HeliumTrack> worksWith) AllTracksFromArtistGrouped(string artistName, bool useGroupMembers)
+        {
+            StringComparison sc = StringComparison.InvariantCultureIgnoreCase;
+            HashSet<string> names = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase) { artistName };
+            if (useGroupMembers)
+            {
+                int artistId = _trackViewDal.GetArtistIdByName(artistName);
+                foreach (int groupId in _trackViewDal.GetArtistForGroupMember(artistId))
+                {
+                    if (ArtistCache.Artists.TryGetValue(groupId, out HeliumArtist group)) names.Add(group.ArtistName);
+                }
+            }
+
+            List<HeliumTrack> worksAs = TracksCache.Tracks.Values.Where(t => names.Contains(t.Artist ?? string.Empty) ||
+                (t.Artists != null && t.Artists.Any(a => names.Contains(a.Name ?? string.Empty)))).ToList();
+            List<HeliumTrack> worksWith = TracksCache.Tracks.Values.Where(t => !string.IsNullOrEmpty(t.Remix) &&
+                t.Remix.IndexOf(artistName, sc) > -1 && !worksAs.Contains(t)).ToList();
+            return (worksAs, worksWith);
+        }
+
+        public List<HeliumTrack> AllTracksFromArtist(string artistName, bool includeRemix, bool useGroupMembers)
+        {
+            var (worksAs, worksWith) = AllTracksFromArtistGrouped(artistName, useGroupMembers);
+            if (includeRemix) worksAs.AddRange(worksWith);
+            return worksAs;
+        }
+
+        public (string? discogsid, string? discogsurlclean) DiscogsIdForTrack(int detailId)
+        {
+            var ids = ExternalIdsForTrack(detailId);
+            ids.TryGetValue(PluginExternalIds.DiscogsReleaseTrackId, out string? trackId);
+            ids.TryGetValue(PluginExternalIds.DiscogsReleaseId, out string? releaseId);
+            string? discogsId = string.IsNullOrEmpty(trackId) ? releaseId : trackId;
+            return (discogsId, string.IsNullOrEmpty(releaseId) ? null : "https://www.discogs.com/release/" + releaseId);
+        }
+
+        /// <summary>
+        /// The credits are the track's artist entries that carry a function (tblArtist_x_detail.ArtistFunction).
+        /// </summary>
+        public Task<List<TrackCredit>> GetCreditsForTrackAsync(int detailId)
+        {
+            List<TrackCredit> credits = new List<TrackCredit>();
+            if (ArtistCache.ArtistDetailMappings.TryGetValue(detailId, out List<HeliumArtistDetailItem> items))
+            {
+                int order = 0;
+                foreach (HeliumArtistDetailItem item in items.Where(i => !string.IsNullOrEmpty(i.Function)))
+                    credits.Add(new TrackCredit(HeliumCreditType.InvolvedPeople, item.Function, item.ArtistId, item.Name, order++));
+            }
+            return Task.FromResult(credits);
+        }
+
+        public Task UpdateBpmForTrack(HeliumTrack track, int newBpm) => _trackViewDal.UpdateBpmForTrack(track, newBpm);
+
+        public Task UpdateTemperatureForTrack(HeliumTrack track, float temperature) => _trackViewDal.UpdateTemperatureForTrack(track, temperature);
+
+        public Task UpdateInitialKeyForTrack(HeliumTrack track, string initialKey) => _trackViewDal.UpdateInitialKeyForTrack(track, initialKey);
+
+        public Task UpdateMoodForTrackAsync(HeliumTrack track, string mood) => _trackViewDal.UpdateMoodForTrackAsync(track, mood);
+
+        public Task<List<HeliumTrack>> GetDirtyBpmItemsAsync() => _trackViewDal.GetDirtyBpmItemsAsync();
+
+        public ExtraMetaDataForScripts GetExtraDataForTrack(int detailId) => _trackViewDal.GetExtraDataForTrack(detailId);
+
+        public Task<Dictionary<int, ExtraMetaDataForScripts>> GetExtraDataForTracksAsync(IEnumerable<int> detailIds) => _trackViewDal.GetExtraDataForTracksAsync(detailIds);
+
+        public void UpdateLastModifiedForFilename(string filename) => _trackViewDal.UpdateLastModifiedForFilename(filename);
+
+        public async Task<HeliumTrack> GetParentTrackForSubtrackAsync(int parentId) => await _trackViewDal.GetParentTrackForSubtrackAsync(parentId);
+
+        public Dictionary<PluginExternalIds, string> ExternalIdsForTrack(int detailId) => _trackViewDal.ExternalIdsForTrack(detailId);
+
+        public void UpdateReplayGain(int detailId, double trackGain, double albumGain) => _trackViewDal.UpdateReplayGain(detailId, trackGain, albumGain);
+
+        public void UpdateMetadata(int detailId, string filename, HeliumTrack track) => _trackViewDal.UpdateMetadata(detailId, filename, track);
+
+        public Task UpdateLyricsAsync(int detailId, string lyrics) => _trackViewDal.UpdateLyricsAsync(detailId, lyrics);
+
+        public Dictionary<int, List<int>> GetGroupArtistIdsForMembers(IEnumerable<int> memberArtistIds) => _trackViewDal.GetGroupArtistIdsForMembers(memberArtistIds);
+
+        public async Task<RemoveTracksHolder> RemoveTracksOpt(List<HeliumTrack> tracks, Action updateProgressAction)
+        {
+            RemoveTracksHolder holder = await _trackViewDal.RemoveTracksOpt(tracks, updateProgressAction);
+            foreach (HeliumTrack trk in tracks) TracksCache.Tracks.Remove(trk.DetailId);
+            _deletedArtistIds.Clear();
+            if (holder.RemovedArtists != null) _deletedArtistIds.AddRange(holder.RemovedArtists);
+            return holder;
+        }
+
+        public async Task<List<HeliumTrack>> GetTracksFromSearch(string expr, List<SimpleSearchField> searchFields)
+        {
+            List<int> ids = await _trackViewDal.GetTracksFromSearchAsync(expr, searchFields);
+            return GetTracksFromIdList(ids);
+        }
+
         public Task<int> GetRatingForTrackAsync(int detailId) => Task.FromResult(GetRatingForTrack(detailId));
 
         public Task<ObservableCollection<TrackGenre>> GenresAsync() => Task.FromResult(Genres);

@@ -6,9 +6,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Text;
 using Helium.Models;
+using Helium.App.Models;
+using System.Linq.Dynamic.Core;
 using Helium.Dal;
 using Helium.Models.Types;
-using Helium.Models.ViewCollections;
 using NeonScripting;
 using System.IO;
 using Helium.Business.Caches;
@@ -20,10 +21,8 @@ using Helium.App.Models.Templates;
 using Helium.Abstractions.Types;
 using Helium.App.Models.Types;
 using TagLib.Image;
-using Helium.Models.Traktor;
 using System.Diagnostics;
 using System.Data;
-using Helium.Models.Helpers;
 using Helium.App.Models.Helpers;
 
 namespace Helium.Business
@@ -139,7 +138,7 @@ namespace Helium.Business
             }
         }
 
-        private void InternalCalcUserFields(string userTemplate1, string userTemplate2, string userTemplate3, string userTemplate4, string userTemplate5, HeliumTrack track, Helium.Abstractions.Interfaces.TagToFilename.ITagToFilename tagToFilename)
+        private void InternalCalcUserFields(string userTemplate1, string userTemplate2, string userTemplate3, string userTemplate4, string userTemplate5, HeliumTrack track, Helium.Abstractions.Interfaces.TagToFilename.ITagToString tagToFilename)
         {
             // user fields
             if (string.IsNullOrEmpty(userTemplate1))
@@ -168,7 +167,7 @@ namespace Helium.Business
                 track.UserColumn5 = tagToFilename.ApplyStringTemplate(track, userTemplate5, false);
         }
 
-        public void CalculateAllUserTrackFields(Helium.Abstractions.Interfaces.TagToFilename.ITagToFilename tagToFilename)
+        public void CalculateAllUserTrackFields(Helium.Abstractions.Interfaces.TagToFilename.ITagToString tagToFilename)
         {
             if (HeliumGlobal.Instance.CalculateUserDefinedFields != null && HeliumGlobal.Instance.CalculateUserDefinedFields == true)
             {
@@ -194,7 +193,7 @@ namespace Helium.Business
             }
         }
 
-        public void CalculateUserTrackFields(Helium.Abstractions.Interfaces.TagToFilename.ITagToFilename tagToFilename, List<HeliumTrack> tracks)
+        public void CalculateUserTrackFields(Helium.Abstractions.Interfaces.TagToFilename.ITagToString tagToFilename, List<HeliumTrack> tracks)
         {
             if (HeliumGlobal.Instance.CalculateUserDefinedFields != null && HeliumGlobal.Instance.CalculateUserDefinedFields == true)
             {
@@ -233,7 +232,7 @@ namespace Helium.Business
         /// <summary>
         /// Writes the user fields straight into the given objects, whether cached or not.
         /// </summary>
-        public void CalculateUserTrackFieldsNoCache(Helium.Abstractions.Interfaces.TagToFilename.ITagToFilename tagToFilename, List<HeliumTrack> tracks)
+        public void CalculateUserTrackFieldsNoCache(Helium.Abstractions.Interfaces.TagToFilename.ITagToString tagToFilename, List<HeliumTrack> tracks)
         {
             if (HeliumGlobal.Instance.CalculateUserDefinedFields != null && HeliumGlobal.Instance.CalculateUserDefinedFields == true)
             {
@@ -474,7 +473,8 @@ namespace Helium.Business
             return srt;
         }
 
-        public ObservableCollection<HeliumTrack> GetTracksFromCache(string filter, bool isFavourite, int rating, string genre, List<HeliumTrack> sourceCollection = null)
+        public ObservableCollection<HeliumTrack> GetTracksFromCache(string filter, bool isFavourite, int rating, string genre, List<HeliumTrack> sourceCollection = null,
+            IEnumerable<int> filteredTracks = null, string customSort = "")
         {
             Stopwatch st = new Stopwatch();
             st.Start();
@@ -512,6 +512,12 @@ namespace Helium.Business
                                         
             }
 
+            if (filteredTracks != null)
+            {
+                HashSet<int> filteredIds = new HashSet<int>(filteredTracks);
+                kvp = kvp.Where(x => filteredIds.Contains(x.Key));
+            }
+
             // Rating is a minimum; zero or below means no rating filter.
             if (rating > 0)
                 kvp = kvp.Where(x => x.Value.Rating >= rating);
@@ -527,7 +533,7 @@ namespace Helium.Business
                 kvp = kvp.Where(x => x.Value.Genres.IndexOf(genre) > -1);
             }
 
-            string sortOrder = GetSortingLinq(false);
+            string sortOrder = string.IsNullOrEmpty(customSort) ? GetSortingLinq(false) : customSort;
             if (!string.IsNullOrEmpty(sortOrder)) kvp = kvp.OrderBy(sortOrder);
             _log.Info("GetTracksFromCache(1): " + st.ElapsedMilliseconds);
             st.Restart();
@@ -1175,7 +1181,7 @@ namespace Helium.Business
         /// </summary>
         private string GetSortName(TrackSortFields sortField, bool descending)
         {
-            if (sortField == TrackSortFields.NONE)
+            if (sortField == TrackSortFields.None)
                 return string.Empty;
 
             StringBuilder sb = new StringBuilder();
@@ -1207,7 +1213,7 @@ namespace Helium.Business
                 else
                     sb.Append("Value.Artist");
             }
-            else if (sortField == TrackSortFields.CurrentTrackNumber)
+            else if (sortField == TrackSortFields.CurrentTrack)
             {
                 // The current track number is sorted by ParentCurrentTrack.
                 sb.Append("Value.");

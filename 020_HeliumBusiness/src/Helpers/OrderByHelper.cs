@@ -24,7 +24,7 @@ namespace Helium.Business.Helpers
         /// Orders by the members the sort text names; a text that names no member of T is logged and
         /// the list keeps its order.
         /// </summary>
-        public static IEnumerable<T> OrderBy<T>(IEnumerable<T> source, string ordering)
+        public static IEnumerable<T> OrderBy<T>(this IEnumerable<T> source, string ordering)
         {
             try
             {

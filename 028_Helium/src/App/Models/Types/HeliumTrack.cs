@@ -54,6 +54,40 @@ namespace Helium.App.Models.Types
         }
 
         /// <summary>
+        /// The title as the track list shows it: title, subtitle in round brackets, remix in square brackets
+        /// ("Song (Live) [Remix]", the default template of user column 1).
+        /// </summary>
+        public string AggregatedTitleString
+        {
+            get
+            {
+                var title = Title ?? string.Empty;
+                if (!string.IsNullOrEmpty(Subtitle)) title += " (" + Subtitle + ")";
+                if (!string.IsNullOrEmpty(Remix)) title += " [" + Remix + "]";
+                return title;
+            }
+        }
+
+        /// <summary>
+        /// The release year as shown; empty when the track has none.
+        /// </summary>
+        public string ReleaseYearString => ReleaseYear > 0 ? ReleaseYear.ToString() : string.Empty;
+
+        /// <summary>
+        /// The genre names mapped to the track (tblGenre_x_detail).
+        /// </summary>
+        public System.Collections.Generic.List<string> Genres { get; set; } = new System.Collections.Generic.List<string>();
+
+        /// <summary>
+        /// The user-defined columns of the track list, worked out from the templates in the settings.
+        /// </summary>
+        public string UserColumn1 { get; set; }
+        public string UserColumn2 { get; set; }
+        public string UserColumn3 { get; set; }
+        public string UserColumn4 { get; set; }
+        public string UserColumn5 { get; set; }
+
+        /// <summary>
         /// The BPM as written to a tag ("120.5"); empty when the track has none.
         /// </summary>
         public string BpmString => Bpm > 0 ? Bpm.ToString(System.Globalization.CultureInfo.InvariantCulture) : string.Empty;
