@@ -60,11 +60,14 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<DatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers>();
             builder.RegisterType<CreateDatabaseHelper>().As<Helium.Dal.Core.Abstractions.Interfaces.ICreateDatabaseHelper>();
             builder.RegisterType<FromGenerator>().As<IFromGenerator>().SingleInstance();
+            builder.RegisterType<Helium.Business.DatabaseBusiness>().As<Helium.Business.Interfaces.IDatabaseBusiness>();
+            builder.RegisterType<Helium.Business.CreateDatabaseBusiness>().As<Helium.Business.Interfaces.ICreateDatabaseBusiness>();
             builder.RegisterType<RecentDatabase>().As<IRecentDatabase>().SingleInstance();
             builder.RegisterType<ImageResizer>().As<IImageResizer>().SingleInstance();
             builder.RegisterType<PictureCache>().As<IPictureCache>().SingleInstance();
             builder.RegisterType<SupportedFileExtensions>().As<ZalreLia.Abstractions.Interfaces.ISupportedFileExtensions>().SingleInstance();
             builder.RegisterType<VorbisFrameManager>().As<IVorbisFrameManager>().SingleInstance();
+            builder.RegisterType<Helium.App.Types.EncoderSettings>().As<IEncoderSettings>().SingleInstance();
 
             // Start-up: AppStartup and its steps (each step is created when AppStartup reaches it).
             builder.RegisterType<AppStartup>();
@@ -79,6 +82,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Translation>().As<ITranslation>();
             builder.RegisterType<BetaExpiration>().As<IBetaExpiration>();
             builder.RegisterType<FileArguments>().As<IFileArguments>();
+            builder.RegisterType<Helium.App.Infrastructure.Startup.Telemetry>().As<ITelemetry>();
+            builder.RegisterType<UpdateCheckListener>().As<IUpdateCheckListener>().SingleInstance();
 
             // Playback (issue 20): the player (IBassPlayer) and its handlers. A finished play goes from the play ticker to
             // history and to the scrobble handlers (Last.fm and ListenBrainz, one composite).
@@ -129,11 +134,14 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterInstance(viewFactory).As<IViewFactory>();
             builder.RegisterType<MainVm>().SingleInstance();
             builder.RegisterType<MainWindow>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
 
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 
             viewFactory.Register<MainVm, MainWindow>();
+            viewFactory.Register<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm, Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
         }
     }
 }
