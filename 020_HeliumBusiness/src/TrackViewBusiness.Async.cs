@@ -275,8 +275,9 @@ namespace Helium.Business
 
         public async Task<(bool, string query)> SetFavouriteAsync(int detailId, bool isFavourite)
         {
-            await Task.Run(() => SetFavourite(detailId, isFavourite));
-            return (true, string.Empty);
+            var result = await _trackViewDal.SetFavouriteAsync(detailId, isFavourite);
+            if (TracksCache.Tracks.TryGetValue(detailId, out HeliumTrack track)) track.IsFavourite = isFavourite;
+            return result;
         }
 
         Task ITrackViewBusiness.CacheAllTracks() => Task.Run(CacheAllTracks);
