@@ -33,7 +33,6 @@ using System.Windows.Threading;
 using Telerik.Windows.Automation.Peers;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Input.Touch;
 
 namespace Helium.App;

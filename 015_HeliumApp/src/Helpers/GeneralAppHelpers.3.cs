@@ -38,7 +38,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Effects;
 using Telerik.Windows.Controls.ChartView;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.TreeView;
 namespace Helium.App.Helpers
 {
     public static partial class GeneralAppHelpers
