@@ -8,7 +8,6 @@ using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.LayoutControl;
 using ZalreLia.Abstractions;
 using ZalreLia.Helpers;
 using ZalreLia.TagFormats;
