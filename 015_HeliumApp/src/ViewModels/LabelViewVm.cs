@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Types;
+using Helium.Business.Interfaces;
+using Helium.Models;
+
+namespace Helium.App.ViewModels;
+
+/// <summary>
+/// The labels of the library as the label page and the label details page (its sub-labels) list them: read from
+/// the label cache, filtered by text and picture.
+/// </summary>
+public class LabelViewVm : Telerik.Windows.Controls.ViewModelBase
+{
+    private List<HeliumLabel> _allLabels = new List<HeliumLabel>();
+    private ObservableCollection<HeliumLabel> _labels = new ObservableCollection<HeliumLabel>();
+    private string _filterString = string.Empty;
+    private PictureFilters _pictureFilter;
+    private bool _isCardView;
+    private IRefresh _refresh;
+    private ISelectFile _selectFile;
+
+    public LabelViewVm()
+    {
+        ChangeLabelPictureCommand = new RelayCommand(ExecuteChangeLabelPicture);
+        ClearLabelPictureCommand = new RelayCommand(ExecuteClearLabelPicture);
+        ViewOriginalCommand = new RelayCommand(ExecuteViewOriginal);
+    }
+
+    /// <summary>
+    /// Raised with true while the labels load and with false when they are shown.
+    /// </summary>
+    public event Action<bool> SetAnimationState;
+
+    /// <summary>
+    /// Raised with a letter; the page scrolls to the first label starting with it.
+    /// </summary>
+    public event Action<string> ScrollToLetterAction;
+
+    /// <summary>
+    /// While true, changing a filter does not filter the list again.
+    /// </summary>
+    public bool BlockRefresh { get; set; }
+
+    public ObservableCollection<HeliumLabel> Labels
+    {
+        get => _labels;
+        set
+        {
+            _labels = value;
+            OnPropertyChanged(nameof(Labels));
+        }
+    }
+
+    public HeliumLabel SelectedLabel { get; set; }
+
+    public string FilterString
+    {
+        get => _filterString;
+        set
+        {
+            _filterString = value ?? string.Empty;
+            OnPropertyChanged(nameof(FilterString));
+            if (!BlockRefresh) RefreshWithFilter();
+        }
+    }
+
+    public PictureFilters PictureFilter
+    {
+        get => _pictureFilter;
+        set
+        {
+            _pictureFilter = value;
+            OnPropertyChanged(nameof(PictureFilter));
+            if (!BlockRefresh) RefreshWithFilter();
+        }
+    }
+
+    public bool IsCardView
+    {
+        get => _isCardView;
+        set
+        {
+            _isCardView = value;
+            OnPropertyChanged(nameof(IsCardView));
+            OnPropertyChanged(nameof(IsThumbnailView));
+        }
+    }
+
+    public bool IsThumbnailView => !_isCardView;
+
+    public ICommand ChangeLabelPictureCommand { get; }
+    public ICommand ClearLabelPictureCommand { get; }
+    public ICommand ViewOriginalCommand { get; }
+
+    /// <summary>
+    /// The page that refreshes after an edit and the one that asks for a picture file.
+    /// </summary>
+    public void BindInterfaces(IRefresh refresh, ISelectFile selectFile)
+    {
+        _refresh = refresh;
+        _selectFile = selectFile;
+    }
+
+    /// <summary>
+    /// Reads the labels the label-view business cached at start and shows those that pass the filters.
+    /// </summary>
+    public async Task Refresh()
+    {
+        SetAnimationState?.Invoke(true);
+        var cache = ServiceLocator.Instance.LabelCache;
+        if (cache.Data.IsEmpty)
+            await ServiceLocator.Instance.Resolve<ILabelViewBusiness>().GetAllLabelsStartupAsync();
+        _allLabels = cache.Data.Values.OrderBy(x => x.LabelName).ToList();
+        RefreshWithFilter();
+        SetAnimationState?.Invoke(false);
+    }
+
+    /// <summary>
+    /// Shows the loaded labels that pass the text and picture filters.
+    /// </summary>
+    public void RefreshWithFilter()
+    {
+        IEnumerable<HeliumLabel> query = _allLabels;
+        if (!string.IsNullOrEmpty(FilterString))
+            query = query.Where(x => x.LabelName != null && x.LabelName.IndexOf(FilterString, StringComparison.InvariantCultureIgnoreCase) >= 0);
+        if (PictureFilter == PictureFilters.Pictures)
+            query = query.Where(x => !string.IsNullOrEmpty(x.LabelPicturePath));
+        else if (PictureFilter == PictureFilters.NoPictures)
+            query = query.Where(x => string.IsNullOrEmpty(x.LabelPicturePath));
+        Labels = new ObservableCollection<HeliumLabel>(query);
+    }
+
+    private HeliumLabel LabelFromParameter(object parameter)
+    {
+        if (parameter is HeliumLabel label) return label;
+        return parameter is int labelId ? ServiceLocator.Instance.LabelCache.GetById(labelId) : SelectedLabel;
+    }
+
+    private async void ExecuteChangeLabelPicture(object parameter)
+    {
+        var label = LabelFromParameter(parameter);
+        if (label == null || _selectFile == null) return;
+        var file = _selectFile.SelectFile(string.IsNullOrEmpty(label.LabelPicturePath) ? string.Empty : Path.GetDirectoryName(label.LabelPicturePath));
+        if (string.IsNullOrEmpty(file)) return;
+        await SavePicture(label, file);
+    }
+
+    private async void ExecuteClearLabelPicture(object parameter)
+    {
+        var label = LabelFromParameter(parameter);
+        if (label == null) return;
+        await SavePicture(label, string.Empty);
+    }
+
+    private async Task SavePicture(HeliumLabel label, string path)
+    {
+        label.LabelPicturePath = path;
+        await ServiceLocator.Instance.Resolve<ILabelViewBusiness>().UpdateLabelInformation(label);
+        _refresh?.RefreshData();
+    }
+
+    private void ExecuteViewOriginal(object parameter)
+    {
+        var label = LabelFromParameter(parameter);
+        if (label == null || string.IsNullOrEmpty(label.LabelPicturePath) || !File.Exists(label.LabelPicturePath)) return;
+        Process.Start(new ProcessStartInfo(label.LabelPicturePath) { UseShellExecute = true });
+    }
+}
