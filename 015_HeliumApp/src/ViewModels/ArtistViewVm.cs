@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
@@ -133,9 +132,9 @@ public class ArtistViewVm : Telerik.Windows.Controls.ViewModelBase
         }
     }
 
-    public ICommand ChangeArtistPictureCommand { get; }
-    public ICommand ClearArtistPictureCommand { get; }
-    public ICommand ViewOriginalCommand { get; }
+    public RelayCommand ChangeArtistPictureCommand { get; }
+    public RelayCommand ClearArtistPictureCommand { get; }
+    public RelayCommand ViewOriginalCommand { get; }
 
     /// <summary>
     /// The page that refreshes after an edit and the one that asks for a picture file.

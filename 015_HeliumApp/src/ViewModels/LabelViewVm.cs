@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
@@ -98,9 +97,9 @@ public class LabelViewVm : Telerik.Windows.Controls.ViewModelBase
 
     public bool IsThumbnailView => !_isCardView;
 
-    public ICommand ChangeLabelPictureCommand { get; }
-    public ICommand ClearLabelPictureCommand { get; }
-    public ICommand ViewOriginalCommand { get; }
+    public RelayCommand ChangeLabelPictureCommand { get; }
+    public RelayCommand ClearLabelPictureCommand { get; }
+    public RelayCommand ViewOriginalCommand { get; }
 
     /// <summary>
     /// The page that refreshes after an edit and the one that asks for a picture file.
