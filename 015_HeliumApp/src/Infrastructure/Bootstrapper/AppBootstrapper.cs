@@ -129,6 +129,56 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginLoader>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginLoader>();
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginEngine>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>().SingleInstance();
 
+            // Library data and business (issue 19): the 020 businesses that ServiceLocator and Resolve<T> ask for, with the
+            // 049 (Helium.App.Dal, Helium.Dal) and 019 (Helium.Dal.Core) repositories and the caches their constructors name.
+            // LogService is registered above as IImLog; the older ILog resolves to that same instance.
+            builder.Register(c => (Helium.Abstractions.Interfaces.ILog)c.Resolve<IImLog>()).As<Helium.Abstractions.Interfaces.ILog>();
+            builder.RegisterType<Helium.App.Dal.Caches.AlbumCollectionCache>().As<Helium.App.Dal.Interfaces.IAlbumCollectionCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.AlbumCollectionMapCache>().As<Helium.App.Dal.Interfaces.IAlbumCollectionMapCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumAlbumReviewCache>().As<Helium.App.Dal.Interfaces.IHeliumAlbumReviewCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumAlbumArtistMapperCache>().As<Helium.App.Dal.Interfaces.IHeliumAlbumArtistMapperCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.CollectionVolumeCache>().As<Helium.App.Dal.Interfaces.ICollectionVolumeCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.VolumeDetailCache>().As<Helium.App.Dal.Interfaces.IVolumeDetailCache>().SingleInstance();
+            builder.RegisterType<Helium.Dal.Core.Helpers.ArtistDatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers>();
+            builder.RegisterType<Helium.Dal.Core.Helpers.AlbumHandlingHelpers>().As<Helium.Abstractions.Interfaces.IAlbumHandlingHelpers>();
+            builder.RegisterType<Helium.Dal.Core.Helpers.PictureManager>().As<Helium.Abstractions.Interfaces.IPictureManager>();
+            builder.RegisterType<Helium.Dal.Core.Helpers.QueryEngine>().As<Helium.Abstractions.Interfaces.IQueryEngine>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.UpdateDetailRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IUpdateDetailRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.AlbumSummaryUpdaterRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IAlbumSummaryUpdaterRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.ArtistUpdaterRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IArtistUpdaterRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.UpdateDatabaseRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IUpdateDatabaseRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.GenreRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IGenreRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.LabelRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.ILabelRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.SimilarTracksRepository>().As<Helium.Abstractions.Interfaces.ISimilarTracks>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.SimilarAlbumsRepository>().As<Helium.Abstractions.Interfaces.ISimilarAlbums>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.SmartPlaylistsRepository>().As<Helium.Abstractions.Interfaces.ISmartPlaylist>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.AutoEnqueue.AutoEnqueueRepository>().As<Helium.Abstractions.Interfaces.IAutoEnqueue>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.AddToDatabaseRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IAddToDb>();
+            builder.RegisterType<Helium.Dal.Repositories.TrackViewRepository>().As<Helium.Dal.Interfaces.ITrackViewDal>();
+            builder.RegisterType<Helium.App.Dal.Repositories.GenreViewRepository>().As<Helium.App.Dal.Interfaces.IGenreViewDal>();
+            builder.RegisterType<Helium.App.Dal.Repositories.StatisticsRepository>().As<Helium.App.Dal.Interfaces.IStatisticsDal>();
+            builder.RegisterType<Helium.App.Dal.Repositories.PlayQueueRepository>().As<Helium.App.Dal.Interfaces.IPlayQueueDal>();
+            builder.RegisterType<Helium.App.Dal.Repositories.AlbumViewRepository>().As<Helium.App.Dal.Interfaces.IAlbumViewDal>();
+            builder.RegisterType<Helium.App.Dal.Repositories.AlbumRepository>().As<Helium.App.Dal.Interfaces.IAlbumRepository>();
+            builder.RegisterType<Helium.App.Dal.Repositories.ArtistViewRepository>().As<Helium.App.Dal.Interfaces.IArtistViewDal>();
+            builder.RegisterType<Helium.App.Dal.Repositories.ArtistRepository>().As<Helium.App.Dal.Interfaces.IArtistRepository>();
+            builder.RegisterType<Helium.App.Dal.Repositories.OptimizeDatabaseRepository>().As<Helium.App.Dal.Interfaces.IOptimizeDatabaseRepository>();
+            // PlayQueueBusiness also needs IAutoEnqueueSettings, whose class (015 Classes/AutoEnqueueSettings) is not built yet.
+            // The newer Helium.App.Dal.Interfaces.ITrackViewDal has no implementation, so TrackViewBusiness is built with its
+            // older constructor (the older TrackViewRepository); its members over the newer track-view DAL stay unjoined.
+            builder.Register(c => new Helium.Business.TrackViewBusiness(c.Resolve<Helium.Dal.Interfaces.ITrackViewDal>(),
+                c.Resolve<Helium.Abstractions.Interfaces.ILog>(), c.Resolve<Helium.Abstractions.Interfaces.ISmartPlaylist>(),
+                c.Resolve<Helium.Abstractions.Interfaces.IGeneralSettings>())).As<Helium.Business.Interfaces.ITrackViewBusiness>();
+            builder.RegisterType<Helium.Business.GenreViewBusiness>().As<Helium.Business.Interfaces.IGenreViewBusiness>();
+            builder.RegisterType<Helium.Business.StatisticsBusiness>().As<Helium.Business.Interfaces.IStatisticsBusiness>();
+            builder.RegisterType<Helium.Business.PlayQueueBusiness>().As<Helium.Business.Interfaces.IPlayQueueBusiness>();
+            builder.RegisterType<Helium.Business.AlbumViewBusiness>().As<Helium.Business.Interfaces.IAlbumViewBusiness>();
+            builder.RegisterType<Helium.Business.ArtistViewBusiness>().As<Helium.Business.Interfaces.IArtistViewBusiness>();
+            builder.RegisterType<Helium.Business.AddToDatabaseBusiness>().As<Helium.Business.Interfaces.IAddToDbBusiness>();
+            builder.RegisterType<Helium.Business.GeneralBusiness>();
+            builder.RegisterType<Helium.Business.OptimizeDatabaseBusiness>().As<Helium.Business.Interfaces.IOptimizeDatabaseBusiness>();
+            builder.RegisterType<Helium.Business.AudioAnalysisBusiness>().As<Helium.Business.Interfaces.IAudioAnalysisBusiness>();
+
             // Views: the factory creates each window for its view model.
             var viewFactory = new ViewFactory();
             builder.RegisterInstance(viewFactory).As<IViewFactory>();
