@@ -139,16 +139,27 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Dal.Caches.HeliumAlbumArtistMapperCache>().As<Helium.App.Dal.Interfaces.IHeliumAlbumArtistMapperCache>().SingleInstance();
             builder.RegisterType<Helium.App.Dal.Caches.CollectionVolumeCache>().As<Helium.App.Dal.Interfaces.ICollectionVolumeCache>().SingleInstance();
             builder.RegisterType<Helium.App.Dal.Caches.VolumeDetailCache>().As<Helium.App.Dal.Interfaces.IVolumeDetailCache>().SingleInstance();
-            builder.RegisterType<Helium.Dal.Core.Helpers.ArtistDatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers>();
+            builder.RegisterType<DatabaseHelpers>().As<Helium.Abstractions.Interfaces.Dal.IDatabaseHelpers>();
+            builder.Register(_ => HeliumGlobal.Instance.UserManager).As<ZalreLia.Abstractions.Interfaces.IUserManager>();
+            builder.RegisterType<TagLogServiceProxy>().As<ZalreLia.Abstractions.Interfaces.IImTagLogger>();
+            builder.RegisterType<ZalreLia.Factories.IMAudioFileFactory>().As<ZalreLia.Abstractions.Factories.IIMAudioFileFactory>();
+            builder.RegisterType<Helium.Dal.Core.Helpers.PictureCacheHelper>().As<Helium.Abstractions.Interfaces.IPictureCacheHelper>();
+            builder.RegisterType<Helium.Dal.Core.Helpers.ArtistDatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers>()
+                .As<Helium.Abstractions.Interfaces.Dal.IArtistDatabaseHelpers>();
             builder.RegisterType<Helium.Dal.Core.Helpers.AlbumHandlingHelpers>().As<Helium.Abstractions.Interfaces.IAlbumHandlingHelpers>();
             builder.RegisterType<Helium.Dal.Core.Helpers.PictureManager>().As<Helium.Abstractions.Interfaces.IPictureManager>();
             builder.RegisterType<Helium.Dal.Core.Helpers.QueryEngine>().As<Helium.Abstractions.Interfaces.IQueryEngine>();
-            builder.RegisterType<Helium.Dal.Core.Repositories.UpdateDetailRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IUpdateDetailRepository>();
-            builder.RegisterType<Helium.Dal.Core.Repositories.AlbumSummaryUpdaterRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IAlbumSummaryUpdaterRepository>();
-            builder.RegisterType<Helium.Dal.Core.Repositories.ArtistUpdaterRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IArtistUpdaterRepository>();
-            builder.RegisterType<Helium.Dal.Core.Repositories.UpdateDatabaseRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IUpdateDatabaseRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.UpdateDetailRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IUpdateDetailRepository>()
+                .As<Helium.Abstractions.Interfaces.Dal.IUpdateDetailRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.AlbumSummaryUpdaterRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IAlbumSummaryUpdaterRepository>()
+                .As<Helium.Abstractions.Interfaces.Dal.IAlbumSummaryUpdaterRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.ArtistUpdaterRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IArtistUpdaterRepository>()
+                .As<Helium.Abstractions.Interfaces.Dal.IArtistUpdaterRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.UpdateDatabaseRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IUpdateDatabaseRepository>()
+                .As<Helium.Dal.Core.Types.IGenericSubtrackDataSetter>();
             builder.RegisterType<Helium.Dal.Core.Repositories.GenreRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IGenreRepository>();
-            builder.RegisterType<Helium.Dal.Core.Repositories.LabelRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.ILabelRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.LabelRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.ILabelRepository>()
+                .As<Helium.Abstractions.Interfaces.Dal.ILabelRepository>();
             builder.RegisterType<Helium.Dal.Core.Repositories.SimilarTracksRepository>().As<Helium.Abstractions.Interfaces.ISimilarTracks>();
             builder.RegisterType<Helium.Dal.Core.Repositories.SimilarAlbumsRepository>().As<Helium.Abstractions.Interfaces.ISimilarAlbums>();
             builder.RegisterType<Helium.Dal.Core.Repositories.SmartPlaylistsRepository>().As<Helium.Abstractions.Interfaces.ISmartPlaylist>();
