@@ -174,6 +174,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Dal.Repositories.ArtistViewRepository>().As<Helium.App.Dal.Interfaces.IArtistViewDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.ArtistRepository>().As<Helium.App.Dal.Interfaces.IArtistRepository>();
             builder.RegisterType<Helium.App.Dal.Repositories.OptimizeDatabaseRepository>().As<Helium.App.Dal.Interfaces.IOptimizeDatabaseRepository>();
+            builder.RegisterType<Helium.App.Dal.Repositories.LabelViewRepository>().As<Helium.App.Dal.Interfaces.ILabelViewDal>();
+            builder.RegisterType<Helium.App.Dal.Repositories.YearViewRepository>().As<Helium.App.Dal.Interfaces.IYearViewDal>();
             // PlayQueueBusiness also needs IAutoEnqueueSettings, whose class (015 Classes/AutoEnqueueSettings) is not built yet.
             // The newer Helium.App.Dal.Interfaces.ITrackViewDal has no implementation, so TrackViewBusiness is built with its
             // older constructor (the older TrackViewRepository); its members over the newer track-view DAL stay unjoined.
@@ -185,6 +187,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Business.PlayQueueBusiness>().As<Helium.Business.Interfaces.IPlayQueueBusiness>();
             builder.RegisterType<Helium.Business.AlbumViewBusiness>().As<Helium.Business.Interfaces.IAlbumViewBusiness>();
             builder.RegisterType<Helium.Business.ArtistViewBusiness>().As<Helium.Business.Interfaces.IArtistViewBusiness>();
+            builder.RegisterType<Helium.Business.LabelViewBusiness>().As<Helium.Business.Interfaces.ILabelViewBusiness>();
+            builder.RegisterType<Helium.Business.YearViewBusiness>().As<Helium.Business.Interfaces.IYearViewBusiness>();
             builder.RegisterType<Helium.Business.AddToDatabaseBusiness>().As<Helium.Business.Interfaces.IAddToDbBusiness>();
             builder.RegisterType<Helium.Business.GeneralBusiness>();
             builder.RegisterType<Helium.Business.OptimizeDatabaseBusiness>().As<Helium.Business.Interfaces.IOptimizeDatabaseBusiness>();
