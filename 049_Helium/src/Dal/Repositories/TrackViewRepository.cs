@@ -34,7 +34,7 @@ namespace Helium.Dal.Repositories
 
     #endregion
 
-    public class TrackViewRepository : RepositoryBase, ITrackViewDal
+    public partial class TrackViewRepository : RepositoryBase, ITrackViewDal
     {
         #region Constructor
 
