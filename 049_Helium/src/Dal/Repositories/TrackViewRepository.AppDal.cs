@@ -166,10 +166,15 @@ namespace Helium.Dal.Repositories
             return ids.ToList();
         }
 
-        Task<List<int>> AppTrackViewDal.GetTracksFromSearchAsync(string expr, List<SimpleSearchField> fields)
+        async Task<List<int>> AppTrackViewDal.GetTracksFromSearchAsync(string expr, List<SimpleSearchField> fields)
         {
-            // The search SQL covers the artist, title, subtitle, remix and album columns.
-            return ((AppTrackViewDal)this).GetTracksFromSearchAsync(expr);
+            // Without fields, the search SQL's own columns (artist, title, subtitle, remix, album).
+            if (fields == null || fields.Count == 0)
+                return await ((AppTrackViewDal)this).GetTracksFromSearchAsync(expr);
+            var where = string.Join(" OR ", fields.Select(f => "lower(" + f.ToSqlField() + ") LIKE @term"));
+            var ids = await GetIdListByQueryAsync("SELECT tblDetail.detail_id FROM tblDetail WHERE " + where,
+                Params(("@term", "%" + (expr ?? string.Empty).ToLower() + "%")));
+            return ids.ToList();
         }
 
         async Task<HeliumTrack?> AppTrackViewDal.GetParentTrackForSubtrackAsync(int parentId)
