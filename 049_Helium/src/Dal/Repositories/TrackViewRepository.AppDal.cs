@@ -80,12 +80,24 @@ namespace Helium.Dal.Repositories
 
         async Task<RemoveTracksHolder> AppTrackViewDal.RemoveTracksOpt(List<HeliumTrack> tracks, Action updateProgressAction)
         {
+            // The artists of the tracks, read before the removal: those without a row afterwards were removed with them.
+            var artistIds = new HashSet<int>();
+            foreach (var track in tracks)
+                artistIds.UnionWith(GetIdListByQuery("SELECT artist_id FROM tblArtist_x_Detail WHERE detail_id=@detailid",
+                    Params(("@detailid", track.DetailId))));
+
             await RemoveTracks(tracks);
             updateProgressAction?.Invoke();
+
+            bool Exists(string sql, string name, int id) => ExecuteScalarAsInt(sql, Params((name, id)), 0) > 0;
+            var affectedAlbums = new HashSet<int>(AffectedAlbumIds);
             return new RemoveTracksHolder
             {
-                RemovedLabels = new List<int>(AffectedLabels),
-                AffectedAlbums = new HashSet<int>(AffectedAlbumIds)
+                AffectedAlbums = affectedAlbums,
+                RemovedAlbums = affectedAlbums.Where(id => !Exists("SELECT COUNT(*) FROM tblAlbums WHERE Album_ID=@albumid", "@albumid", id)).ToList(),
+                AffectedArtists = artistIds,
+                RemovedArtists = artistIds.Where(id => !Exists("SELECT COUNT(*) FROM tblArtists WHERE Artist_ID=@artistid", "@artistid", id)).ToList(),
+                RemovedLabels = RemoveOrphanedLabels()
             };
         }
 
