@@ -148,7 +148,7 @@ namespace Helium.Dal.Repositories
             var lastChanged = System.IO.File.GetLastWriteTime(filename);
             ExecNonQuery(TrackViewSqlRepository.UpdateLastModified(),
                 Params(("@lastchanged", lastChanged), ("@modified", DateTime.Now),
-                    ("@path", System.IO.Path.GetDirectoryName(filename)), ("@filename", System.IO.Path.GetFileName(filename))));
+                    ("@path", Helium.Utils.FileSystemHelper.ExcludeTrailingBackslash(System.IO.Path.GetDirectoryName(filename))), ("@filename", System.IO.Path.GetFileName(filename))));
         }
 
         async Task<List<HeliumTrack>> AppTrackViewDal.GetDirtyBpmItemsAsync()
