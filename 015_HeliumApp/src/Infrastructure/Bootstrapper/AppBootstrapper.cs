@@ -165,7 +165,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Dal.Core.Repositories.SmartPlaylistsRepository>().As<Helium.Abstractions.Interfaces.ISmartPlaylist>();
             builder.RegisterType<Helium.Dal.Core.Repositories.AutoEnqueue.AutoEnqueueRepository>().As<Helium.Abstractions.Interfaces.IAutoEnqueue>();
             builder.RegisterType<Helium.Dal.Core.Repositories.AddToDatabaseRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IAddToDb>();
-            builder.RegisterType<Helium.Dal.Repositories.TrackViewRepository>().As<Helium.Dal.Interfaces.ITrackViewDal>();
+            builder.RegisterType<Helium.Dal.Repositories.TrackViewRepository>().As<Helium.Dal.Interfaces.ITrackViewDal>().As<Helium.App.Dal.Interfaces.ITrackViewDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.GenreViewRepository>().As<Helium.App.Dal.Interfaces.IGenreViewDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.StatisticsRepository>().As<Helium.App.Dal.Interfaces.IStatisticsDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.PlayQueueRepository>().As<Helium.App.Dal.Interfaces.IPlayQueueDal>();
@@ -177,11 +177,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Dal.Repositories.LabelViewRepository>().As<Helium.App.Dal.Interfaces.ILabelViewDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.YearViewRepository>().As<Helium.App.Dal.Interfaces.IYearViewDal>();
             // PlayQueueBusiness also needs IAutoEnqueueSettings, whose class (015 Classes/AutoEnqueueSettings) is not built yet.
-            // The newer Helium.App.Dal.Interfaces.ITrackViewDal has no implementation, so TrackViewBusiness is built with its
-            // older constructor (the older TrackViewRepository); its members over the newer track-view DAL stay unjoined.
-            builder.Register(c => new Helium.Business.TrackViewBusiness(c.Resolve<Helium.Dal.Interfaces.ITrackViewDal>(),
-                c.Resolve<Helium.Abstractions.Interfaces.ILog>(), c.Resolve<Helium.Abstractions.Interfaces.ISmartPlaylist>(),
-                c.Resolve<Helium.Abstractions.Interfaces.IGeneralSettings>())).As<Helium.Business.Interfaces.ITrackViewBusiness>();
+            builder.RegisterType<Helium.Business.TrackViewBusiness>().As<Helium.Business.Interfaces.ITrackViewBusiness>();
             builder.RegisterType<Helium.Business.GenreViewBusiness>().As<Helium.Business.Interfaces.IGenreViewBusiness>();
             builder.RegisterType<Helium.Business.StatisticsBusiness>().As<Helium.Business.Interfaces.IStatisticsBusiness>();
             builder.RegisterType<Helium.Business.PlayQueueBusiness>().As<Helium.Business.Interfaces.IPlayQueueBusiness>();
