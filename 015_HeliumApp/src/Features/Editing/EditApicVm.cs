@@ -9,6 +9,7 @@ using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Types;
+using Helium.Models;
 using ZalreLia.Abstractions.Helpers;
 using ZalreLia.Abstractions.Types;
 using Telerik.Windows.Controls;
@@ -307,7 +308,7 @@ namespace Helium.App.Features.Editing
             };
 
             // FLAC pictures are edited with the type controls disabled.
-            if (_fileType == AudioFileTypes.Flac)
+            if (_fileType == AudioFileTypes.FLAC)
             {
                 win.DisableTypeControls();
             }
@@ -364,7 +365,7 @@ namespace Helium.App.Features.Editing
                     }
                 };
 
-                if(_fileType == AudioFileTypes.Flac)
+                if(_fileType == AudioFileTypes.FLAC)
                 {
                     win.DisableTypeControls();
                 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.ObjectModel;
+using Helium.App.Models.Types;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Helium.App.Infrastructure.Commands;
@@ -28,6 +30,8 @@ namespace Helium.App.ViewModels
         }
 
         public int ActiveDetailId { get; set; }
+
+        public ObservableCollection<PlaylistContainer> SelectedPlaylists { get; set; }
 
         public FilePropertiesVm()
         {

@@ -131,7 +131,7 @@ namespace Helium.App.Features.Properties
             try
             {
                 const int photoIndex = 0;
-                var mFIle = GeneralAppHelpers.AudioFileFactory.GetInstance(skipCache: false);
+                var mFIle = GeneralAppHelpers.AudioFileFactory.GetInstance();
                 mFIle.LoadFile(_activeFilename, false);
 
                 OverviewControl.SetProps(_activeFilename, mFIle, photoIndex);

@@ -1,0 +1,35 @@
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using BrateRix.Abstractions.Entities;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.PluginEngines.DownloadPlugins.Interfaces;
+using Helium.Models;
+
+namespace Helium.App.Helpers;
+
+/// <summary>
+/// Downloads through the enabled download plug-ins (the picture editor's Download button).
+/// </summary>
+public static class PluginHelper
+{
+    /// <summary>
+    /// Asks the album picture plug-ins in turn; the first picture found is returned, null when none finds one.
+    /// </summary>
+    public static async Task<PluginImage> DownloadAlbumPictureAsync(HeliumAlbum album)
+    {
+        var engine = ServiceLocator.Instance.Resolve<IHeliumDownloadPluginEngine>();
+        var request = new PluginAlbum { AlbumArtist = album.AlbumArtist, AlbumName = album.AlbumName };
+        PluginImage found = null;
+        foreach (var plugin in engine.AllAlbumPicturePlugins.ToList())
+        {
+            await plugin.DownloadAlbumPicture(request, CancellationToken.None, image => found ??= image, string.Empty);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+
+        return null;
+    }
+}
