@@ -51,7 +51,7 @@ namespace Helium.App.Classes
                     // Defaults leave every filter null and SelectedSmartPlaylist at zero. Saving
                     // right away overwrites the unreadable file.
                     IsEnabled = false;
-                    AutoEnqueueMode = AutoEnqueueModes.Song;
+                    AutoEnqueueMode = AutoEnqueueModes.AddRandomTracks;
                     MaintainAtLeastTracks = 15;
                     RetainAtMostPreviousTracks = 0;
                     this.SaveSettings();
@@ -60,7 +60,7 @@ namespace Helium.App.Classes
             else
             {
                 IsEnabled = false;
-                AutoEnqueueMode = AutoEnqueueModes.Song;
+                AutoEnqueueMode = AutoEnqueueModes.AddRandomTracks;
                 MaintainAtLeastTracks = 15;
                 RetainAtMostPreviousTracks = 0;
                 // Writes a first settings file so later starts take the read path.

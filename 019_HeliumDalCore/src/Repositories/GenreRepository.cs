@@ -15,7 +15,7 @@ namespace Helium.Dal.Core.Repositories
     /// Genre ids by name, cached after Populate; a genre not found is created. The SQL is
     /// GenreSqlRepository's, with the name as a parameter.
     /// </summary>
-    public class GenreRepository : RepositoryBase, IGenreRepository
+    public class GenreRepository : RepositoryBase, IGenreRepository, Helium.Abstractions.Interfaces.Dal.IGenreRepository
     {
         private readonly Dictionary<string, int> _genres = new Dictionary<string, int>(StringComparer.InvariantCultureIgnoreCase);
 
@@ -87,6 +87,11 @@ namespace Helium.Dal.Core.Repositories
         public int CreateGenre(string genre, IDbConnection con)
         {
             return InsertGenre(genre, con, null);
+        }
+
+        void Helium.Abstractions.Interfaces.Dal.IGenreRepository.CreateGenreEx(string genre, IDbConnection con, IDbTransaction trans)
+        {
+            CreateGenreEx(genre, con, trans);
         }
 
         public bool CreateGenreEx(string genre, IDbConnection con, IDbTransaction trans)

@@ -17,7 +17,7 @@ namespace Helium.App.Classes.BassHelpers;
 /// into one mixer, with crossfade, the 10-band EQ, smart-play, suspend and the play ticker that hands a play to
 /// history and scrobbling; single files ("Sole" members) and internet radio play through the sole player.
 /// </summary>
-public class BassAudioPlayer : IBassPlayer
+public class BassAudioPlayer : IBassPlayer, Helium.App.Models.Interfaces.ICurrentlyPlayingFile
 {
 	private readonly IBassStreamManager _streams;
 	private readonly IBassMixerHandler _mixer;
@@ -104,6 +104,15 @@ public class BassAudioPlayer : IBassPlayer
 	public int CurrentAlbumId => CurrentTrack?.AlbumId ?? 0;
 
 	public string PlayingFilename => CurrentTrack?.FullFilename ?? string.Empty;
+
+	/// <summary>
+	/// The pending job queue reads the playing file here; the player's current track decides it, so nothing is set from outside.
+	/// </summary>
+	string Helium.App.Models.Interfaces.ICurrentlyPlayingFile.NowPlayingFilename
+	{
+		get => PlayingFilename;
+		set { }
+	}
 
 	public NeonScriptTrack? ActiveTrackAsScriptTrack => CurrentTrack?.ToScriptTrack();
 

@@ -55,7 +55,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
             // The library database: one connection data for the whole program, read from the settings file.
             builder.Register(_ => ConnectionDataManager.Instance.ConnectionData)
-                .As<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>();
+                .As<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>().As<Helium.Abstractions.Interfaces.IConnectionData>();
             builder.RegisterType<Helium.Api.Dal.Core.ApiConnectionProps>().As<IConnectionProps>().SingleInstance();
             builder.RegisterType<DatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers>();
             builder.RegisterType<CreateDatabaseHelper>().As<Helium.Dal.Core.Abstractions.Interfaces.ICreateDatabaseHelper>();
@@ -87,7 +87,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
             // Playback (issue 20): the player (IBassPlayer) and its handlers. A finished play goes from the play ticker to
             // history and to the scrobble handlers (Last.fm and ListenBrainz, one composite).
-            builder.RegisterType<Helium.App.Classes.BassHelpers.BassAudioPlayer>().As<Helium.App.Classes.BassHelpers.IBassPlayer>().SingleInstance();
+            builder.RegisterType<Helium.App.Classes.BassHelpers.BassAudioPlayer>().As<Helium.App.Classes.BassHelpers.IBassPlayer>()
+                .As<Helium.App.Models.Interfaces.ICurrentlyPlayingFile>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassHelpers.BassSolePlayerHandler>().As<Helium.App.Classes.BassHelpers.IBassSolePlayerHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassSmartPlayHandler>().As<Helium.App.Classes.IBassSmartPlayHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassPlayTickerHandler>().As<Helium.App.Classes.IBassPlayTickerHandler>().SingleInstance();
@@ -147,6 +148,15 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Dal.Core.Helpers.ArtistDatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers>()
                 .As<Helium.Abstractions.Interfaces.Dal.IArtistDatabaseHelpers>();
             builder.RegisterType<Helium.Dal.Core.Helpers.AlbumHandlingHelpers>().As<Helium.Abstractions.Interfaces.IAlbumHandlingHelpers>();
+            // PictureManager names pictures through 018's TagToString, with its template parsers.
+            builder.RegisterType<Helium.TagToString.TemplateStringParsers.NeonTrackTemplateStringParser>().AsImplementedInterfaces();
+            builder.RegisterType<Helium.TagToString.TemplateStringParsers.NeonAlbumTemplateStringParser>().AsImplementedInterfaces();
+            builder.RegisterType<Helium.TagToString.TemplateStringParsers.NeonArtistTemplateStringParser>().AsImplementedInterfaces();
+            builder.RegisterType<Helium.TagToString.TemplateStringParsers.IMAudioFileTemplateStringParser>().AsImplementedInterfaces();
+            builder.RegisterType<Helium.TagToString.AudioFileTemplateParser>().AsImplementedInterfaces();
+            builder.RegisterType<Helium.App.Classes.AlbumCollectionsHelper>().AsImplementedInterfaces();
+            builder.RegisterType<Helium.Abstractions.Interfaces.UserVariables>().As<Helium.Abstractions.Interfaces.IUserVariables>().SingleInstance();
+            builder.RegisterType<Helium.TagToString.TagToString>().As<Helium.Abstractions.Interfaces.TagToFilename.ITagToString>();
             builder.RegisterType<Helium.Dal.Core.Helpers.PictureManager>().As<Helium.Abstractions.Interfaces.IPictureManager>();
             builder.RegisterType<Helium.Dal.Core.Helpers.QueryEngine>().As<Helium.Abstractions.Interfaces.IQueryEngine>();
             builder.RegisterType<Helium.Dal.Core.Repositories.UpdateDetailRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IUpdateDetailRepository>()
@@ -157,7 +167,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
                 .As<Helium.Abstractions.Interfaces.Dal.IArtistUpdaterRepository>();
             builder.RegisterType<Helium.Dal.Core.Repositories.UpdateDatabaseRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IUpdateDatabaseRepository>()
                 .As<Helium.Dal.Core.Types.IGenericSubtrackDataSetter>();
-            builder.RegisterType<Helium.Dal.Core.Repositories.GenreRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IGenreRepository>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.GenreRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IGenreRepository>()
+                .As<Helium.Abstractions.Interfaces.Dal.IGenreRepository>();
             builder.RegisterType<Helium.Dal.Core.Repositories.LabelRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.ILabelRepository>()
                 .As<Helium.Abstractions.Interfaces.Dal.ILabelRepository>();
             builder.RegisterType<Helium.Dal.Core.Repositories.SimilarTracksRepository>().As<Helium.Abstractions.Interfaces.ISimilarTracks>();
@@ -176,7 +187,10 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Dal.Repositories.OptimizeDatabaseRepository>().As<Helium.App.Dal.Interfaces.IOptimizeDatabaseRepository>();
             builder.RegisterType<Helium.App.Dal.Repositories.LabelViewRepository>().As<Helium.App.Dal.Interfaces.ILabelViewDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.YearViewRepository>().As<Helium.App.Dal.Interfaces.IYearViewDal>();
-            // PlayQueueBusiness also needs IAutoEnqueueSettings, whose class (015 Classes/AutoEnqueueSettings) is not built yet.
+            builder.RegisterType<Helium.App.Classes.AutoEnqueueSettings>().As<Helium.Abstractions.Interfaces.IAutoEnqueueSettings>().SingleInstance();
+            // The pending tag-write jobs, with the player telling which file is playing.
+            builder.RegisterType<Helium.App.Helpers.StatusUpdater>().As<Helium.App.Models.Interfaces.IStatusUpdater>();
+            builder.RegisterType<Helium.App.Models.Classes.BasePendingJobQueue>().As<Helium.App.Models.Interfaces.IPendingJobQueue>().SingleInstance();
             builder.RegisterType<Helium.Business.TrackViewBusiness>().As<Helium.Business.Interfaces.ITrackViewBusiness>();
             builder.RegisterType<Helium.Business.GenreViewBusiness>().As<Helium.Business.Interfaces.IGenreViewBusiness>();
             builder.RegisterType<Helium.Business.StatisticsBusiness>().As<Helium.Business.Interfaces.IStatisticsBusiness>();
