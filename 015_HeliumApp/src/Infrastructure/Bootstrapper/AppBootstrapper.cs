@@ -147,6 +147,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Dal.Core.Helpers.PictureCacheHelper>().As<Helium.Abstractions.Interfaces.IPictureCacheHelper>();
             builder.RegisterType<Helium.Dal.Core.Helpers.ArtistDatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers>()
                 .As<Helium.Abstractions.Interfaces.Dal.IArtistDatabaseHelpers>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.Base.RepositoryBaseNew>().As<Helium.Abstractions.Interfaces.Dal.IRepositoryBase>();
             builder.RegisterType<Helium.Dal.Core.Helpers.AlbumHandlingHelpers>().As<Helium.Abstractions.Interfaces.IAlbumHandlingHelpers>();
             // PictureManager names pictures through 018's TagToString, with its template parsers.
             builder.RegisterType<Helium.TagToString.TemplateStringParsers.NeonTrackTemplateStringParser>().AsImplementedInterfaces();

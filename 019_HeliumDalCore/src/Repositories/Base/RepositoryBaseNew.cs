@@ -17,7 +17,7 @@ namespace Helium.Dal.Core.Repositories.Base
     /// Runs SQL text on a fresh connection per call; the engine is chosen by
     /// IConnectionData.DatabaseType, and only SQL Server and MySQL commands get a timeout.
     /// </summary>
-    public sealed partial class RepositoryBaseNew : IRepositoryBase
+    public sealed partial class RepositoryBaseNew : IRepositoryBase, Helium.Abstractions.Interfaces.Dal.IRepositoryBase
     {
         private readonly IConnectionData _connectionData;
         private readonly IImLog _logger;
@@ -44,6 +44,20 @@ namespace Helium.Dal.Core.Repositories.Base
         }
 
         public IConnectionData ConnectionData => _connectionData;
+
+        // The older interface names the same connection data and connection under Helium.Abstractions; Connection and the
+        // program's ConnectionData implement both.
+        Helium.Abstractions.Interfaces.IConnectionData Helium.Abstractions.Interfaces.Dal.IRepositoryBase.ConnectionData =>
+            (Helium.Abstractions.Interfaces.IConnectionData)_connectionData;
+
+        Helium.Abstractions.Interfaces.IConnection Helium.Abstractions.Interfaces.Dal.IRepositoryBase.GetConnection() =>
+            (Helium.Abstractions.Interfaces.IConnection)GetConnection();
+
+        DbDataReader Helium.Abstractions.Interfaces.Dal.IRepositoryBase.ExecuteReader(string query, Helium.Abstractions.Interfaces.IConnection connection) =>
+            ExecuteReader(query, (IConnection)connection);
+
+        object Helium.Abstractions.Interfaces.Dal.IRepositoryBase.ExecuteScalar(string query, Helium.Abstractions.Interfaces.IConnection con) =>
+            ExecuteScalar(query, (IConnection)con);
 
         /// <summary>
         /// The caller owns the returned connection and must dispose it; every method here wraps it
