@@ -33,9 +33,9 @@ public class BaseLockControl : UserControl
     {
         if (!IsLocked)
         {
-            // ChangedBy is refreshed only while unlocked; locking keeps the last Manual or
-            // Original value.
-            ChangedBy = IsDataChanged ? ChangedByType.Manual : ChangedByType.Original;
+            // ChangedBy is refreshed only while unlocked; locking keeps the last User or
+            // None value.
+            ChangedBy = IsDataChanged ? ChangedByType.User : ChangedByType.None;
             UpdateControlColors(ChangedByColorHelper.GetChangedByColor(ChangedBy));
         }
         else

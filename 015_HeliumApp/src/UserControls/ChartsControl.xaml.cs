@@ -49,39 +49,39 @@ namespace Helium.App.UserControls
         private ChartPayload GetChartType()
         {
             var payload = new ChartPayload();
-            if(AlbC3m.IsChecked == true) payload.ChartType = ChartTypes.AlbC3m;
-            if(AlbC6m.IsChecked == true) payload.ChartType = ChartTypes.AlbC6m;
-            if(AlbC1y.IsChecked == true) payload.ChartType = ChartTypes.AlbC1y;
-            if(AlbOverall.IsChecked == true) payload.ChartType = ChartTypes.AlbOverall;
+            if(AlbC3m.IsChecked == true) payload.ChartType = ChartTypes.AlbumRollingThreeMonths;
+            if(AlbC6m.IsChecked == true) payload.ChartType = ChartTypes.AlbumRollingSixMonths;
+            if(AlbC1y.IsChecked == true) payload.ChartType = ChartTypes.AlbumRollingYearly;
+            if(AlbOverall.IsChecked == true) payload.ChartType = ChartTypes.AlbumOverall;
 
-            if(AlbDaily.IsChecked == true) payload.ChartType = ChartTypes.AlbDaily;
-            if(AlbWeekly.IsChecked == true) payload.ChartType = ChartTypes.AlbWeekly;
-            if(AlbMonthly.IsChecked == true) payload.ChartType = ChartTypes.AlbMonthly;
-            if(AlbYearly.IsChecked == true) payload.ChartType = ChartTypes.AlbYearly;
+            if(AlbDaily.IsChecked == true) payload.ChartType = ChartTypes.AlbumDaily;
+            if(AlbWeekly.IsChecked == true) payload.ChartType = ChartTypes.AlbumWeekly;
+            if(AlbMonthly.IsChecked == true) payload.ChartType = ChartTypes.AlbumMonthly;
+            if(AlbYearly.IsChecked == true) payload.ChartType = ChartTypes.AlbumYearly;
             // An empty date picker falls back to the current time. All three dates are always
             // filled, whichever chart type is chosen.
             payload.AlbumDate = AlbDate.SelectedDate.HasValue ? AlbDate.SelectedDate.Value : DateTime.Now;
 
-            if(ArtC3m.IsChecked == true) payload.ChartType = ChartTypes.ArtC3m;
-            if(ArtC6m.IsChecked == true) payload.ChartType = ChartTypes.ArtC6m;
-            if(ArtC1y.IsChecked == true) payload.ChartType = ChartTypes.ArtC1y;
-            if(ArtOverall.IsChecked == true) payload.ChartType = ChartTypes.ArtOverall;
+            if(ArtC3m.IsChecked == true) payload.ChartType = ChartTypes.ArtistRollingThreeMonths;
+            if(ArtC6m.IsChecked == true) payload.ChartType = ChartTypes.ArtistRollingSixMonths;
+            if(ArtC1y.IsChecked == true) payload.ChartType = ChartTypes.ArtistRollingYearly;
+            if(ArtOverall.IsChecked == true) payload.ChartType = ChartTypes.ArtistOverall;
 
-            if(ArtDaily.IsChecked == true) payload.ChartType = ChartTypes.ArtDaily;
-            if(ArtWeekly.IsChecked == true) payload.ChartType = ChartTypes.ArtWeekly;
-            if(ArtMonthly.IsChecked == true) payload.ChartType = ChartTypes.ArtMonthly;
-            if(ArtYearly.IsChecked == true) payload.ChartType = ChartTypes.ArtYearly;
+            if(ArtDaily.IsChecked == true) payload.ChartType = ChartTypes.ArtistDaily;
+            if(ArtWeekly.IsChecked == true) payload.ChartType = ChartTypes.ArtistWeekly;
+            if(ArtMonthly.IsChecked == true) payload.ChartType = ChartTypes.ArtistMonthly;
+            if(ArtYearly.IsChecked == true) payload.ChartType = ChartTypes.ArtistYearly;
             payload.ArtistDate = ArtDate.SelectedDate.HasValue ? ArtDate.SelectedDate.Value : DateTime.Now;
 
-            if(TrkC3m.IsChecked == true) payload.ChartType = ChartTypes.TrkC3m;
-            if(TrkC6m.IsChecked == true) payload.ChartType = ChartTypes.TrkC6m;
-            if(TrkC1y.IsChecked == true) payload.ChartType = ChartTypes.TrkC1y;
-            if(TrkOverall.IsChecked == true) payload.ChartType = ChartTypes.TrkOverall;
+            if(TrkC3m.IsChecked == true) payload.ChartType = ChartTypes.TrackRollingThreeMonths;
+            if(TrkC6m.IsChecked == true) payload.ChartType = ChartTypes.TrackRollingSixMonths;
+            if(TrkC1y.IsChecked == true) payload.ChartType = ChartTypes.TrackRollingYearly;
+            if(TrkOverall.IsChecked == true) payload.ChartType = ChartTypes.TrackOverall;
             
-            if(TrkDaily.IsChecked == true) payload.ChartType = ChartTypes.TrkDaily;
-            if(TrkWeekly.IsChecked == true) payload.ChartType = ChartTypes.TrkWeekly;
-            if(TrkMonthly.IsChecked == true) payload.ChartType = ChartTypes.TrkMonthly;
-            if(TrkYearly.IsChecked == true) payload.ChartType = ChartTypes.TrkYearly;
+            if(TrkDaily.IsChecked == true) payload.ChartType = ChartTypes.TrackDaily;
+            if(TrkWeekly.IsChecked == true) payload.ChartType = ChartTypes.TrackWeekly;
+            if(TrkMonthly.IsChecked == true) payload.ChartType = ChartTypes.TrackMonthly;
+            if(TrkYearly.IsChecked == true) payload.ChartType = ChartTypes.TrackYearly;
             payload.TrackDate = TrkDate.SelectedDate.HasValue ? TrkDate.SelectedDate.Value : DateTime.Now;
 
 

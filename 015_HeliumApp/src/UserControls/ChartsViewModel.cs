@@ -371,24 +371,24 @@ namespace Helium.App.UserControls
          // the default case and hide them.
          switch (chartType)
          {
-            case ChartTypes.TopAlbumsWeek:
-            case ChartTypes.TopAlbumsForWeek:
-            case ChartTypes.TopAlbumsMonth:
-            case ChartTypes.TopAlbumsYear:
+            case ChartTypes.AlbumDaily:
+            case ChartTypes.AlbumWeekly:
+            case ChartTypes.AlbumMonthly:
+            case ChartTypes.AlbumYearly:
                HasTotals = true;
                break;
 
-            case ChartTypes.TopArtistsWeek:
-            case ChartTypes.TopArtistsForWeek:
-            case ChartTypes.TopArtistsMonth:
-            case ChartTypes.TopArtistsYear:
+            case ChartTypes.ArtistDaily:
+            case ChartTypes.ArtistWeekly:
+            case ChartTypes.ArtistMonthly:
+            case ChartTypes.ArtistYearly:
                HasTotals = true;
                break;
 
-            case ChartTypes.TopTracksWeek:
-            case ChartTypes.TopTracksForWeek:
-            case ChartTypes.TopTracksMonth:
-            case ChartTypes.TopTracksYear:
+            case ChartTypes.TrackDaily:
+            case ChartTypes.TrackWeekly:
+            case ChartTypes.TrackMonthly:
+            case ChartTypes.TrackYearly:
                HasTotals = true;
                break;
 
@@ -638,22 +638,22 @@ namespace Helium.App.UserControls
          {
             // Rolling and overall charts take no date. Their title is the group name followed by
             // the period label.
-            case ChartTypes.TopAlbumsBy3months:
+            case ChartTypes.AlbumRollingThreeMonths:
                t = TranslationHelper.GetString("Albums", StringCasing.Normal) + ": " + TranslationHelper.GetString("RollingThreeMonths", StringCasing.Normal);
                break;
-            case ChartTypes.TopAlbumsBy6months:
+            case ChartTypes.AlbumRollingSixMonths:
                t = TranslationHelper.GetString("Albums", StringCasing.Normal) + ": " + TranslationHelper.GetString("RollingSixMonths", StringCasing.Normal);
                break;
-            case ChartTypes.TopAlbumsByYear:
+            case ChartTypes.AlbumRollingYearly:
                t = TranslationHelper.GetString("Albums", StringCasing.Normal) + ": " + TranslationHelper.GetString("RollingYearly", StringCasing.Normal);
                break;
-            case ChartTypes.TopAlbumsOverall:
+            case ChartTypes.AlbumOverall:
                t = TranslationHelper.GetString("Albums", StringCasing.Normal) + ": " + TranslationHelper.GetString("Overall", StringCasing.Normal);
                break;
-            case ChartTypes.TopAlbumsWeek:
+            case ChartTypes.AlbumDaily:
                t = TranslationHelper.GetString("TopAlbumsFor", StringCasing.Normal) + ": " + payload.AlbumDate.ToShortDateString();
                break;
-            case ChartTypes.TopAlbumsForWeek:
+            case ChartTypes.AlbumWeekly:
                // The week title shows the week number and the range from FirstDateInWeek to seven
                // days after it.
                weekNumber = GetWeekNumber(payload.AlbumDate);
@@ -662,7 +662,7 @@ namespace Helium.App.UserControls
                weekTitle = fd.ToShortDateString() + "-" + ld.ToShortDateString();
                t = $"{TranslationHelper.GetString("TopAlbumsFor", StringCasing.Normal)} {TranslationHelper.GetString("week", StringCasing.Normal)} {weekNumber}, {weekTitle}";
                break;
-            case ChartTypes.TopAlbumsMonth:
+            case ChartTypes.AlbumMonthly:
                // Month names come from the current culture. Only the first letter is raised,
                // because some cultures return month names in lower case.
                DateTimeFormatInfo dateFormat = CultureInfo.CurrentCulture.DateTimeFormat;
@@ -671,73 +671,73 @@ namespace Helium.App.UserControls
                sd = monthName[0].ToString().ToUpper() + monthName.Substring(1);
                t = $"{TranslationHelper.GetString("TopAlbumsFor", StringCasing.Normal)}: {sd}, {payload.AlbumDate.Year}";
                break;
-            case ChartTypes.TopAlbumsYear:
+            case ChartTypes.AlbumYearly:
                t = $"{TranslationHelper.GetString("TopAlbumsFor", StringCasing.Normal)}: {payload.AlbumDate.Year}";
                break;
 
             //----------ARTISTS
-            case ChartTypes.TopArtistsBy3months:
+            case ChartTypes.ArtistRollingThreeMonths:
                t = TranslationHelper.GetString("Artists", StringCasing.Normal) + ": " + TranslationHelper.GetString("RollingThreeMonths", StringCasing.Normal);
                break;
-            case ChartTypes.TopArtistsBy6months:
+            case ChartTypes.ArtistRollingSixMonths:
                t = TranslationHelper.GetString("Artists", StringCasing.Normal) + ": " + TranslationHelper.GetString("RollingSixMonths", StringCasing.Normal);
                break;
-            case ChartTypes.TopArtistsByYear:
+            case ChartTypes.ArtistRollingYearly:
                t = TranslationHelper.GetString("Artists", StringCasing.Normal) + ": " + TranslationHelper.GetString("RollingYearly", StringCasing.Normal);
                break;
-            case ChartTypes.TopArtistsOverall:
+            case ChartTypes.ArtistOverall:
                t = TranslationHelper.GetString("Artists", StringCasing.Normal) + ": " + TranslationHelper.GetString("Overall", StringCasing.Normal);
                break;
-            case ChartTypes.TopArtistsWeek:
+            case ChartTypes.ArtistDaily:
                t = TranslationHelper.GetString("TopArtistsFor", StringCasing.Normal) + ": " + payload.ArtistDate.ToShortDateString();
                break;
-            case ChartTypes.TopArtistsForWeek:
+            case ChartTypes.ArtistWeekly:
                weekNumber = GetWeekNumber(payload.ArtistDate);
                fd = payload.ArtistDate.FirstDateInWeek();
                ld = fd.AddDays(7);
                weekTitle = fd.ToShortDateString() + "-" + ld.ToShortDateString();
                t = $"{TranslationHelper.GetString("TopArtistsFor", StringCasing.Normal)} {TranslationHelper.GetString("week", StringCasing.Normal)} {weekNumber}, {weekTitle}";
                break;
-            case ChartTypes.TopArtistsMonth:
+            case ChartTypes.ArtistMonthly:
                DateTimeFormatInfo dateFormat2 = CultureInfo.CurrentCulture.DateTimeFormat;
                var monthName2 = dateFormat2.GetMonthName(payload.ArtistDate.Month);
                sd = monthName2[0].ToString().ToUpper() + monthName2.Substring(1);
                t = $"{TranslationHelper.GetString("TopArtistsFor", StringCasing.Normal)}: {sd}, {payload.ArtistDate.Year}";
                break;
-            case ChartTypes.TopArtistsYear:
+            case ChartTypes.ArtistYearly:
                t = $"{TranslationHelper.GetString("TopArtistsFor", StringCasing.Normal)}: {payload.ArtistDate.Year}";
                break;
 
             //----------TRACKS
-            case ChartTypes.TopTracksBy3months:
+            case ChartTypes.TrackRollingThreeMonths:
                t = TranslationHelper.GetString("Tracks", StringCasing.Normal) + ": " + TranslationHelper.GetString("RollingThreeMonths", StringCasing.Normal);
                break;
-            case ChartTypes.TopTracksBy6months:
+            case ChartTypes.TrackRollingSixMonths:
                t = TranslationHelper.GetString("Tracks", StringCasing.Normal) + ": " + TranslationHelper.GetString("RollingSixMonths", StringCasing.Normal);
                break;
-            case ChartTypes.TopTracksByYear:
+            case ChartTypes.TrackRollingYearly:
                t = TranslationHelper.GetString("Tracks", StringCasing.Normal) + ": " + TranslationHelper.GetString("RollingYearly", StringCasing.Normal);
                break;
-            case ChartTypes.TopTracksOverall:
+            case ChartTypes.TrackOverall:
                t = TranslationHelper.GetString("Tracks", StringCasing.Normal) + ": " + TranslationHelper.GetString("Overall", StringCasing.Normal);
                break;
-            case ChartTypes.TopTracksWeek:
+            case ChartTypes.TrackDaily:
                t = TranslationHelper.GetString("TopTracksFor", StringCasing.Normal) + ": " + payload.TrackDate.ToShortDateString();
                break;
-            case ChartTypes.TopTracksForWeek:
+            case ChartTypes.TrackWeekly:
                weekNumber = GetWeekNumber(payload.TrackDate);
                fd = payload.TrackDate.FirstDateInWeek();
                ld = fd.AddDays(7);
                weekTitle = fd.ToShortDateString() + "-" + ld.ToShortDateString();
                t = $"{TranslationHelper.GetString("TopTracksFor", StringCasing.Normal)} {TranslationHelper.GetString("week", StringCasing.Normal)} {weekNumber}, {weekTitle}";
                break;
-            case ChartTypes.TopTracksMonth:
+            case ChartTypes.TrackMonthly:
                DateTimeFormatInfo dateFormat3 = CultureInfo.CurrentCulture.DateTimeFormat;
                var monthName3 = dateFormat3.GetMonthName(payload.TrackDate.Month);
                sd = monthName3[0].ToString().ToUpper() + monthName3.Substring(1);
                t = $"{TranslationHelper.GetString("TopTracksFor", StringCasing.Normal)}: {sd}, {payload.TrackDate.Year}";
                break;
-            case ChartTypes.TopTracksYear:
+            case ChartTypes.TrackYearly:
                t = $"{TranslationHelper.GetString("TopTracksFor", StringCasing.Normal)}: {payload.TrackDate.Year}";
                break;
          }

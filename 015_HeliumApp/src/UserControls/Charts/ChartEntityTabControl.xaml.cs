@@ -34,9 +34,9 @@ public partial class ChartEntityTabControl : UserControl
         {
             EntityType = entityType;
 
-            AlbumsButton.IsChecked = entityType == ChartEntityType.Album;
-            ArtistsButton.IsChecked = entityType == ChartEntityType.Artist;
-            TracksButton.IsChecked = entityType == ChartEntityType.Track;
+            AlbumsButton.IsChecked = entityType == ChartEntityType.Albums;
+            ArtistsButton.IsChecked = entityType == ChartEntityType.Artists;
+            TracksButton.IsChecked = entityType == ChartEntityType.Tracks;
         }
         finally
         {
@@ -60,10 +60,10 @@ public partial class ChartEntityTabControl : UserControl
         // Album.
         EntityType = rb.Name switch
         {
-            nameof(AlbumsButton) => ChartEntityType.Album,
-            nameof(ArtistsButton) => ChartEntityType.Artist,
-            nameof(TracksButton) => ChartEntityType.Track,
-            _ => ChartEntityType.Album
+            nameof(AlbumsButton) => ChartEntityType.Albums,
+            nameof(ArtistsButton) => ChartEntityType.Artists,
+            nameof(TracksButton) => ChartEntityType.Tracks,
+            _ => ChartEntityType.Albums
         };
 
         EntityChanged?.Invoke(EntityType);

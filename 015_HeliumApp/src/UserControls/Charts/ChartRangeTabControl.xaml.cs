@@ -35,11 +35,11 @@ public partial class ChartRangeTabControl : UserControl
             RangeType = rangeType;
 
             // three months
-            Rolling3mButton.IsChecked = rangeType == ChartRangeType.Rolling3m;
+            Rolling3mButton.IsChecked = rangeType == ChartRangeType.Rolling3Months;
             // six months
-            Rolling6mButton.IsChecked = rangeType == ChartRangeType.Rolling6m;
+            Rolling6mButton.IsChecked = rangeType == ChartRangeType.Rolling6Months;
             // twelve months
-            RollingYearlyButton.IsChecked = rangeType == ChartRangeType.RollingYear;
+            RollingYearlyButton.IsChecked = rangeType == ChartRangeType.RollingYearly;
             // all time
             OverallButton.IsChecked = rangeType == ChartRangeType.Overall;
             // Day
@@ -72,15 +72,15 @@ public partial class ChartRangeTabControl : UserControl
         // Determine which range this is
         RangeType = rb.Name switch
         {
-            nameof(Rolling3mButton) => ChartRangeType.Rolling3m,
-            nameof(Rolling6mButton) => ChartRangeType.Rolling6m,
-            nameof(RollingYearlyButton) => ChartRangeType.RollingYear,
+            nameof(Rolling3mButton) => ChartRangeType.Rolling3Months,
+            nameof(Rolling6mButton) => ChartRangeType.Rolling6Months,
+            nameof(RollingYearlyButton) => ChartRangeType.RollingYearly,
             nameof(OverallButton) => ChartRangeType.Overall,
             nameof(DailyButton) => ChartRangeType.Daily,
             nameof(WeeklyButton) => ChartRangeType.Weekly,
             nameof(MonthlyButton) => ChartRangeType.Monthly,
             nameof(YearlyButton) => ChartRangeType.Yearly,
-            _ => ChartRangeType.Rolling3m
+            _ => ChartRangeType.Rolling3Months
         };
 
         RangeChanged?.Invoke(RangeType);
