@@ -107,5 +107,12 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public Helium.Business.Interfaces.IArtistViewBusiness ArtistViewBusiness => Resolve<Helium.Business.Interfaces.IArtistViewBusiness>();
 
         public Helium.Business.Interfaces.IAddToDbBusiness AddToDbBusiness => Resolve<Helium.Business.Interfaces.IAddToDbBusiness>();
+
+        // part uca: the caches and label business the charts, grouped-artist tree and label tiles read.
+        public Helium.App.Dal.Interfaces.IHeliumAlbumCache AlbumCache => Resolve<Helium.App.Dal.Interfaces.IHeliumAlbumCache>();
+
+        public Helium.App.Dal.Interfaces.IHeliumTracksCache TracksCache => Resolve<Helium.App.Dal.Interfaces.IHeliumTracksCache>();
+
+        public Helium.Business.Interfaces.ILabelViewBusiness LabelViewBusiness => Resolve<Helium.Business.Interfaces.ILabelViewBusiness>();
     }
 }

@@ -1,0 +1,17 @@
+namespace Helium.App.UserControls
+{
+    /// <summary>
+    /// The album tile's picture in the album thumbnails and the track list's album column: the album picture with
+    /// its overlay buttons and menu (<see cref="AlbumImageUserControl"/>), which can be pointed at a new picture
+    /// file after the picture changed.
+    /// </summary>
+    public class AlbumImageUserControlEx : AlbumImageUserControl
+    {
+        /// <summary>Shows the picture at <paramref name="imagePath"/>, read again even when the path is unchanged.</summary>
+        public void Refresh(string imagePath)
+        {
+            Source = null;
+            Source = imagePath;
+        }
+    }
+}
