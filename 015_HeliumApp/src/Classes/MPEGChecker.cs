@@ -170,7 +170,7 @@ namespace Helium.App.Classes
             long pos = 0;
             bitrateList.Clear();
             // One frame object is reused for every read.
-            MpegFrame frame = new ZalreLia.MpegFrame();
+            MpegFrame frame = new MpegFrame();
             // Starts true and is cleared on the first valid frame, so VBRI/XING/LAME headers are
             // read from that frame only.
             bool isVbrChecked = true;
@@ -193,10 +193,10 @@ namespace Helium.App.Classes
                     {
                         //don't run this every sync
                         isVbrChecked = false;
-                        frame.ReadVBRI(fs);
-                        frame.ReadXING(fs);
-                        frame.ReadLAME(fs);
-                        if (frame.IsXING)
+                        frame.ReadVbri(fs);
+                        frame.ReadXing(fs);
+                        frame.ReadLame(fs);
+                        if (frame.IsXing)
                         {
                             mpegInfo.BrokenXing = frame.ErrorInXingHeader;
                         }
@@ -208,7 +208,7 @@ namespace Helium.App.Classes
                         mpegInfo.XingEnd = frame.XingEndPos;
                         mpegInfo.XingExpectedOffset = frame.ExpectedXingOffset;
                         //special case for Xing Vbr maybe missing lame header
-                        if (mpegInfo.IsVbr && frame.IsXING && !frame.IsLAME && !frame.IsVBRI)
+                        if (mpegInfo.IsVbr && frame.IsXing && !frame.IsLame && !frame.IsVbri)
                         {
                             mpegInfo.VendorId = "Xing";
                         }
@@ -217,7 +217,7 @@ namespace Helium.App.Classes
                     totalSyncs++;
                     // Frames that are not both XING and LAME are stepped from the header end. The
                     // others are stepped from the saved frame start.
-                    if (!frame.IsXING || !frame.IsLAME)
+                    if (!frame.IsXing || !frame.IsLame)
                     {
 
                         if (!firstSyncChecked)
@@ -259,7 +259,7 @@ namespace Helium.App.Classes
                     if (!syncErrorOnLastCheck && !frame.IsBlank && firstSyncChecked && fs.Position < fs.Length - 4)
                     {
                         //lots of errors in last 128 bytes, assume these are last 128 bytes of file correctly
-                        if (frame.IsId3v1TagHead && af.Id3V1Tag.Exists)
+                        if (frame.IsId3V1TagHead && af.Id3V1Tag.Exists)
                         {
                             long calcPosition = fs.Length - 128;
                             // Position - 4 is where the tag head starts. Any head that does not
@@ -482,7 +482,7 @@ namespace Helium.App.Classes
                 // For an .mp3 the library could not type, the gap is read again. Here an all-zero
                 // gap sets BadLeadingData and SpecialFlagSet, which stops summarizeData from
                 // marking the file null.
-                if (ext == ".mp3" && af.ActiveFileType == ZalreLia.Abstractions.Types.AudioFileTypes.None)
+                if (ext == ".mp3" && af.ActiveFileType == ZalreLia.Abstractions.Types.AudioFileTypes.Unknown)
                 {
                     bool startsWithSilence = checkIfLeadingDataContainsPaddingOnly(fs, syncStartPos, mpegInfo.AudioStartPosition);
                     mpegInfo.BadLeadingData = startsWithSilence;

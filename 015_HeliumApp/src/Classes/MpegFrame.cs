@@ -35,6 +35,9 @@ namespace Helium.App.Classes
         public int XingEndPos { get; set; }
         public int ExpectedXingOffset { get; set; }
         public bool IsId3V1TagHead { get; set; }
+        /// <summary>The Xing header's frame and byte counts (0 when it holds none).</summary>
+        public int XingFrames { get; set; }
+        public int XingBytes { get; set; }
 
         /// <summary>
         /// These tables are indexed by 3 minus the two layer bits, so index 1 is Layer I, 2 is
@@ -211,6 +214,8 @@ namespace Helium.App.Classes
         public void ReadXing(System.IO.Stream fs)
         {
             ErrorInXingHeader = false;
+            XingFrames = 0;
+            XingBytes = 0;
             long seekBackPos = fs.Position;
             int seekForwardBy;
 
@@ -332,13 +337,13 @@ namespace Helium.App.Classes
                 {
                     // frame count
                     fs.ReadExactly(tag, 0, tag.Length);
-                    ExtractI4Ex(tag);
+                    XingFrames = ExtractI4Ex(tag);
                 }
                 if (hasBytes)
                 {
                     // file bytes count
                     fs.ReadExactly(tag, 0, tag.Length);
-                    ExtractI4Ex(tag);
+                    XingBytes = ExtractI4Ex(tag);
                 }
 
                 if (hasTOC)

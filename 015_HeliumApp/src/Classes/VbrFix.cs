@@ -5,7 +5,7 @@ namespace Helium.App.Classes {
     public class VbrFix {
         public static void FixVbrTag(String filename) {
             // Get information about file
-            MpegChecker xCheck = new MpegChecker();
+            MPEGChecker xCheck = new MPEGChecker();
             MpegInfoClass xInfo = xCheck.CheckFile(filename);
 
             long numSyncs = xInfo.NumberOfSyncs;
@@ -45,7 +45,7 @@ namespace Helium.App.Classes {
         /// <param name="filename">file path</param>
         public static void FixBrokenXingHeader(String filename) {
             // Get information about file
-            MpegChecker xCheck = new MpegChecker();
+            MPEGChecker xCheck = new MPEGChecker();
             MpegInfoClass xInfo = xCheck.CheckFile(filename);
 
             int xingPos = xInfo.XingExpectedOffset;

@@ -8,12 +8,18 @@ namespace ZalreLia.AudioFormats.Mpeg
     /// </summary>
     public class MpegAudioFile : TagLibAudioFile
     {
+        /// <summary>The first frame's header, and the Xing header it carries (the MPEG check reports both).</summary>
+        public AudioHeader Frame { get; private set; }
+        public XingHeader VbrFrame { get; private set; }
+
         protected override void ReadCodec(TagLib.Properties properties)
         {
             foreach (var codec in properties.Codecs)
             {
                 if (codec is AudioHeader header)
                 {
+                    Frame = header;
+                    VbrFrame = header.XingHeader;
                     Channels = (byte)header.ChannelMode;
                     Version = header.Version switch
                     {
