@@ -1,6 +1,5 @@
 using Helium.App.Classes;
 using Helium.App.Features.TagDownloader;
-using Helium.App.Features.Transcoding;
 using Helium.App.Helpers;
 using Helium.App.Models;
 using Helium.App.Models.Types;

@@ -23,7 +23,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
 using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
 using EventTypes = Helium.App.Types.EventTypes;
-using ILogger = Helium.App.Infrastructure.Interfaces.ILogger;
 using Helium.Models;
 
 

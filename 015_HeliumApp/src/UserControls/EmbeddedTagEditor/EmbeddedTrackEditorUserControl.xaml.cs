@@ -14,7 +14,6 @@ using Helium.App.Classes.BassHelpers;
 using Helium.App.Dialogs;
 using Helium.App.Features.CapSettings;
 using Helium.App.Features.CDRipperDownload;
-using Helium.App.Features.FixTags;
 using Helium.App.Features.TagDownloader;
 using Helium.App.Features.TagEditor;
 using Helium.App.Helpers;
