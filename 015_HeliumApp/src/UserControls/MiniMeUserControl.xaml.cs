@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Helium.App.Types;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using LogLevel = Helium.Core.Utils.LogLevel;
 using Helium.Models;
 
 namespace Helium.App.UserControls;

@@ -17,13 +17,13 @@ public partial class TrackListModeUserControl : UserControl
     public TrackListModeUserControl()
     {
         InitializeComponent();
-        ViewMode = TracklistViewModes.List;
+        ViewMode = TracklistViewModes.Tracks;
     }
     
     public void SetDefault()
     {
         BlockUpdates = true;
-        ViewMode = TracklistViewModes.List;
+        ViewMode = TracklistViewModes.Tracks;
         TracklistButton.IsChecked = true;
         BlockUpdates = false;
     }
@@ -36,7 +36,7 @@ public partial class TrackListModeUserControl : UserControl
         // A mode with no case here updates ViewMode but leaves every button as it was.
         switch (ViewMode)
         {
-            case TracklistViewModes.List:
+            case TracklistViewModes.Tracks:
                 TracklistButton.IsChecked = true;
                 break;
             
@@ -48,7 +48,7 @@ public partial class TrackListModeUserControl : UserControl
                 AlbumDetailsButton.IsChecked = true;        
                 break;
             
-            case TracklistViewModes.AlbumCards:
+            case TracklistViewModes.Cards:
                 AlbumCardsButton.IsChecked = true;        
                 break;
             
@@ -79,7 +79,7 @@ public partial class TrackListModeUserControl : UserControl
         // as it was but ModeChanged still fires.
         if (TracklistButton.IsChecked.GetValueOrDefault())
         {
-            ViewMode = TracklistViewModes.List;
+            ViewMode = TracklistViewModes.Tracks;
             
         } else if (AlbumsButton.IsChecked.GetValueOrDefault())
         {
@@ -91,7 +91,7 @@ public partial class TrackListModeUserControl : UserControl
             
         } else if (AlbumCardsButton.IsChecked.GetValueOrDefault())
         {
-            ViewMode = TracklistViewModes.AlbumCards;
+            ViewMode = TracklistViewModes.Cards;
             
         } else if (ArtistsButton.IsChecked.GetValueOrDefault())
         {

@@ -1280,6 +1280,11 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
 
     public bool ApplyQuickTagChangesWhenDataDiffersMyComputer { get; set; }
 
+    /// <summary>
+    /// The tag keys (TE_...) the quick tag editor shows, in order; empty shows them all.
+    /// </summary>
+    public List<string> QuickTagTemplate { get; set; }
+
     public bool MultiSelectAlbums { get; set; }
 
     public int CrossfadeLength { get; set; }
