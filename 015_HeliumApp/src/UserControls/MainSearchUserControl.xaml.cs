@@ -144,7 +144,7 @@ namespace Helium.App.UserControls
             ResultsPopup.IsOpen = false;
             switch (ResultsListBox.SelectedItem)
             {
-                case HeliumAlbum album:
+                case Helium.Models.HeliumAlbum album:
                     GeneralAppHelpers.GetMainWindow.ShowAlbumsDetails(album.AlbumId);
                     break;
                 case HeliumArtist artist:

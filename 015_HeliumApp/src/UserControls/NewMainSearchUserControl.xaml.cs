@@ -322,7 +322,7 @@ public partial class NewMainSearchUserControl
 
                         break;
                     }
-                    case IEnumerable<HeliumAlbum>
+                    case IEnumerable<Helium.Models.HeliumAlbum>
                         albums:
                     {
                         var albumList = albums.ToList();
@@ -399,7 +399,7 @@ public partial class NewMainSearchUserControl
                     // Open search page
                     SearchExecuted?.Invoke(this, new SearchExecutedEventArgs { SearchText = SearchTextBox.Text });
                     break;
-                case HeliumAlbum album:
+                case Helium.Models.HeliumAlbum album:
                     GeneralAppHelpers.GetMainWindow.ShowAlbumsDetails(album.AlbumId, true);
                     break;
                 case HeliumArtist artist:
@@ -412,7 +412,7 @@ public partial class NewMainSearchUserControl
                         List<HeliumTrack> trackList = [selectedTrack];
                         
                         PlayQueueBusiness.EnqueueAndPlay(trackList);
-                        Player.PlayTrack(PlayQueueBusiness.ActiveTrack, bRequestRequireRefresh: false, true);
+                        Player.PlayTrack(PlayQueueBusiness.ActiveTrack, forceChangeFile: false, true);
                         
                         EventAggregator.Publish(new RefreshPlayqueueEvent());
                         break;
@@ -618,7 +618,7 @@ public partial class NewMainSearchUserControl
 
                         break;
                     }
-                    case IEnumerable<HeliumAlbum>
+                    case IEnumerable<Helium.Models.HeliumAlbum>
                         albums:
                     {
                         var albumList = albums.ToList();

@@ -213,6 +213,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
 
+            // part ucb: the waveform of the playing track (WaveFormUserControl, WaveFormHelper).
+            builder.RegisterType<Helium.App.Classes.BassHelpers.BassWaveformHelper>().As<Helium.App.Classes.BassHelpers.IBassWaveformHelper>().SingleInstance();
+
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 

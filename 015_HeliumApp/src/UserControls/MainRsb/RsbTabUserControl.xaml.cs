@@ -259,7 +259,7 @@ namespace Helium.App.UserControls.MainRsb
 
             // The buttons share the "RsbTab" group, so normally at most one is checked. If several
             // were, the last check below wins.
-            var selectedButton = RsbTabTypes.InvalidRsbTabType;
+            var selectedButton = RsbTabTypes.Undefined;
             if (PlayQueueButton.IsChecked == true) selectedButton = RsbTabTypes.PlayQueue;
             if (NowPlayingButton.IsChecked == true) selectedButton = RsbTabTypes.NowPlaying;
             if (LyricsButton.IsChecked == true) selectedButton = RsbTabTypes.Lyrics;
@@ -273,29 +273,29 @@ namespace Helium.App.UserControls.MainRsb
             switch (selectedButton)
             {
                 case RsbTabTypes.PlayQueue:
-                    selectedButton = PlayQueueButton.Visibility == Visibility.Visible ? RsbTabTypes.PlayQueue : RsbTabTypes.InvalidRsbTabType;
+                    selectedButton = PlayQueueButton.Visibility == Visibility.Visible ? RsbTabTypes.PlayQueue : RsbTabTypes.Undefined;
                     break;
                 case RsbTabTypes.NowPlaying:
-                    selectedButton = NowPlayingButton.Visibility == Visibility.Visible ? RsbTabTypes.NowPlaying : RsbTabTypes.InvalidRsbTabType;
+                    selectedButton = NowPlayingButton.Visibility == Visibility.Visible ? RsbTabTypes.NowPlaying : RsbTabTypes.Undefined;
                     break;
                 case RsbTabTypes.Lyrics:
-                    selectedButton = LyricsButton.Visibility == Visibility.Visible ? RsbTabTypes.Lyrics : RsbTabTypes.InvalidRsbTabType;
+                    selectedButton = LyricsButton.Visibility == Visibility.Visible ? RsbTabTypes.Lyrics : RsbTabTypes.Undefined;
                     break;
                 case RsbTabTypes.Biography:
-                    selectedButton = BiographyButton.Visibility == Visibility.Visible ? RsbTabTypes.Biography : RsbTabTypes.InvalidRsbTabType;
+                    selectedButton = BiographyButton.Visibility == Visibility.Visible ? RsbTabTypes.Biography : RsbTabTypes.Undefined;
                     break;
                 case RsbTabTypes.AlbumReview:
-                    selectedButton = AlbumReviewButton.Visibility == Visibility.Visible ? RsbTabTypes.AlbumReview : RsbTabTypes.InvalidRsbTabType;
+                    selectedButton = AlbumReviewButton.Visibility == Visibility.Visible ? RsbTabTypes.AlbumReview : RsbTabTypes.Undefined;
                     break;
                 case RsbTabTypes.Visuals:
-                    selectedButton = VisualsButton.Visibility == Visibility.Visible ? RsbTabTypes.Visuals : RsbTabTypes.InvalidRsbTabType;
+                    selectedButton = VisualsButton.Visibility == Visibility.Visible ? RsbTabTypes.Visuals : RsbTabTypes.Undefined;
                     break;
                 case RsbTabTypes.AiAssistant:
-                    selectedButton = AiAssistantButton.Visibility == Visibility.Visible ? RsbTabTypes.AiAssistant : RsbTabTypes.InvalidRsbTabType;
+                    selectedButton = AiAssistantButton.Visibility == Visibility.Visible ? RsbTabTypes.AiAssistant : RsbTabTypes.Undefined;
                     break;
             }
 
-            if (selectedButton != RsbTabTypes.InvalidRsbTabType)
+            if (selectedButton != RsbTabTypes.Undefined)
             {
                 return;
             }

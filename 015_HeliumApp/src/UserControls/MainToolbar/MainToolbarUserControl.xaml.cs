@@ -229,7 +229,7 @@ public partial class MainToolbarUserControl
         var artist = selectedArtists?.FirstOrDefault();
 
         var selectedAlbum = GeneralAppHelpers.GetMainWindow.SelectedAlbum;
-        var album = selectedAlbum as Models.Types.HeliumAlbum;
+        var album = selectedAlbum as Helium.Models.HeliumAlbum;
 
         var nTracks = GeneralAppHelpers.GetMainWindow.SelectedNeonTracks;
         // Only the first selected track is used, and only when it is a HeliumTrack; any other type

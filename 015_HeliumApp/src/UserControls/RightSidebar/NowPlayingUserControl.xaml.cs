@@ -99,7 +99,7 @@ public partial class NowPlayingUserControl
     /// <param name="e"></param>
     void AlbumControl_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
     {
-        var album = (HeliumAlbum)AlbumsLb.SelectedItem;
+        var album = (Helium.Models.HeliumAlbum)AlbumsLb.SelectedItem;
         if (album != null)
             GeneralAppHelpers.GetMainWindow.ShowAlbumsDetails(album.AlbumId, true);
     }

@@ -45,6 +45,25 @@ public partial class TopsUserControl : UserControl
         }
     }
 
+    /// <summary>
+    /// The name of the clicked slice's top-list item (genre, artist, year or label), else what
+    /// the statistics pie charts give for a label or TextItem slice.
+    /// </summary>
+    private static string ExtractNameFromPieClick(System.Windows.Input.MouseButtonEventArgs e)
+    {
+        var dataItem = (e.OriginalSource as System.Windows.Shapes.Path)?.DataContext is Telerik.Charting.PieDataPoint point
+            ? point.DataItem
+            : null;
+        return dataItem switch
+        {
+            Helium.App.Models.Types.TopGenreStatisticsItem genre => genre.Genre,
+            Helium.App.Models.Types.TopArtistsStatisticsItem artist => artist.Artist,
+            Helium.App.Models.Types.TopYearStatisticsItem year => year.Year.ToString(),
+            Helium.App.Models.Types.TopLabelStatisticsItem label => label.Label,
+            _ => PieChartHelper.GetTopNameFromPieNameChart(null, e)
+        };
+    }
+
     private void TopYearsChart_OnMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
     {
         var name = ExtractNameFromPieClick(e);

@@ -103,7 +103,7 @@ namespace Helium.App.UserControls.WaveForm
             var oldMouseOverWaveForm = _mouseOverWaveForm;
             var oldMouseOverWaveFormPoint = _mouseOverWaveFormPoint;
             _mouseOverWaveForm = true;
-            ServiceLocator.BassWaveform.MouseOverWaveform = true;
+            ServiceLocator.Instance.BassWaveform.MouseOverWaveform = true;
             var waveForm = (Image)sender;
             _mouseOverWaveFormPoint = e.GetPosition(waveForm);
 
@@ -130,11 +130,11 @@ namespace Helium.App.UserControls.WaveForm
             {
                 var remainSongLength = songLength - calculatedPos;
                 // The double is truncated to whole seconds by the int cast before formatting.
-                ServiceLocator.BassWaveform.MouseOverWaveformPosition = "-" + ((long)(int)remainSongLength).FormatTime(false);
+                ServiceLocator.Instance.BassWaveform.MouseOverWaveformPosition = "-" + TalrofenHelpers.FormatTime((long)(int)remainSongLength, false);
             }
             else
             {
-                ServiceLocator.BassWaveform.MouseOverWaveformPosition = ((long)(int)calculatedPos).FormatTime(false);
+                ServiceLocator.Instance.BassWaveform.MouseOverWaveformPosition = TalrofenHelpers.FormatTime((long)(int)calculatedPos, false);
             }
         }
 
@@ -143,7 +143,7 @@ namespace Helium.App.UserControls.WaveForm
             //Called when the mouse leaves the waveform.
             var oldMouseOverWaveForm = _mouseOverWaveForm;
             _mouseOverWaveForm = false;
-            ServiceLocator.BassWaveform.MouseOverWaveform = false;
+            ServiceLocator.Instance.BassWaveform.MouseOverWaveform = false;
 
             // Redraws only on a real transition, so the hover marker is removed once.
             if (oldMouseOverWaveForm != _mouseOverWaveForm)
@@ -175,7 +175,7 @@ namespace Helium.App.UserControls.WaveForm
 
             // Spectrogram mode goes through its own path. Every other VisualizationType is drawn
             // as a waveform.
-            if (HeliumGlobal.Instance.VisualizationType == VisualizationType.Spectogram)
+            if (HeliumGlobal.Instance.VisualizationType == VisualizationType.Spectrogram)
             {
                 PerformDrawSpectogram(updateAll, mixerPos);
             }
@@ -545,19 +545,19 @@ namespace Helium.App.UserControls.WaveForm
             switch (tag)
             {
                 case "0":
-                    t = VisualizationType.Mixed;
+                    t = VisualizationType.WaveFormMix;
                     break;
                 case "1":
-                    t = VisualizationType.Mono;
+                    t = VisualizationType.WaveFormMono;
                     break;
                 case "2":
-                    t = VisualizationType.Separate;
+                    t = VisualizationType.WaveFormTwoChannels;
                     break;
                 case "3":
-                    t = VisualizationType.Spectogram;
+                    t = VisualizationType.Spectrogram;
                     break;
                 default:
-                    t = VisualizationType.Mono;
+                    t = VisualizationType.WaveFormMono;
                     break;
             }
 
@@ -581,7 +581,7 @@ namespace Helium.App.UserControls.WaveForm
         /// </summary>
         private async void UpdateVisMenu(string tag)
         {
-            var computeWaveForm = HeliumGlobal.Instance.VisualizationType != VisualizationType.Spectogram;
+            var computeWaveForm = HeliumGlobal.Instance.VisualizationType != VisualizationType.Spectrogram;
             var computeSpectogram = !computeWaveForm;
 
             //Clear all
@@ -595,19 +595,19 @@ namespace Helium.App.UserControls.WaveForm
             {
                 case "0":
                     VisTypeWaveFormMixed.IsChecked = true;
-                    HeliumGlobal.Instance.VisualizationType = VisualizationType.Mixed;
+                    HeliumGlobal.Instance.VisualizationType = VisualizationType.WaveFormMix;
                     break;
                 case "1":
                     VisTypeWaveFormMono.IsChecked = true;
-                    HeliumGlobal.Instance.VisualizationType = VisualizationType.Mono;
+                    HeliumGlobal.Instance.VisualizationType = VisualizationType.WaveFormMono;
                     break;
                 case "2":
                     VisTypeWaveFormSeparate.IsChecked = true;
-                    HeliumGlobal.Instance.VisualizationType = VisualizationType.Separate;
+                    HeliumGlobal.Instance.VisualizationType = VisualizationType.WaveFormTwoChannels;
                     break;
                 case "3":
                     VisTypeSpectogram.IsChecked = true;
-                    HeliumGlobal.Instance.VisualizationType = VisualizationType.Spectogram;
+                    HeliumGlobal.Instance.VisualizationType = VisualizationType.Spectrogram;
                     break;
             }
 
@@ -618,7 +618,7 @@ namespace Helium.App.UserControls.WaveForm
             HeliumGlobal.SaveSettings();
 
             //Redraw...
-            var calculateWaveForm = HeliumGlobal.Instance.VisualizationType != VisualizationType.Spectogram;
+            var calculateWaveForm = HeliumGlobal.Instance.VisualizationType != VisualizationType.Spectrogram;
             var calculateSpectogram = !calculateWaveForm;
 
             if (calculateWaveForm)
@@ -628,7 +628,7 @@ namespace Helium.App.UserControls.WaveForm
                     // Leaving spectrogram mode discards FFT data and computes the waveform for the
                     // current track.
                     BassFftHelper.ClearFftData();
-                    ServiceLocator.BassWaveform.CalculateWaveForm(_player.CurrentTrack);
+                    ServiceLocator.Instance.BassWaveform.CalculateWaveForm(_player.CurrentTrack);
                 }
             }
 
@@ -677,7 +677,7 @@ namespace Helium.App.UserControls.WaveForm
 
             if(HeliumGlobal.Instance.ShowWaveForm)
             {
-                if(HeliumGlobal.Instance.VisualizationType == VisualizationType.Spectogram)
+                if(HeliumGlobal.Instance.VisualizationType == VisualizationType.Spectrogram)
                 {
                     var delayMilliseconds = 500D;  //Otherwise we draw before the user control has been resized.
                     // One-shot timer: the first Tick stops it, so the spectrogram is drawn once,

@@ -47,6 +47,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
         public IBassPlayer BassPlayer => Resolve<IBassPlayer>();
 
+        public Helium.App.Classes.BassHelpers.IBassWaveformHelper BassWaveform => Resolve<Helium.App.Classes.BassHelpers.IBassWaveformHelper>();
+
         public Helium.App.Classes.IEventAggregator EventAggregator => Resolve<Helium.App.Classes.IEventAggregator>();
 
         public Helium.App.Helpers.View.IViewFactory ViewFactory => Resolve<Helium.App.Helpers.View.IViewFactory>();
