@@ -117,6 +117,46 @@ namespace Helium.Business
         public List<HeliumTrack> GetTracksForAlbum(int albumId) =>
             TracksCache.Tracks.Values.Where(t => t.AlbumId == albumId).OrderBy(t => t.CurrentCd).ThenBy(t => t.CurrentTrack).ToList();
 
+        /// <summary>
+        /// Removes the album's tracks from the play queue, the album, its tracks and their ids from
+        /// the library and the caches, recaches the album's artists and, with deleteFromDisk, sends
+        /// its files to the recycle bin (each failure goes to errorAction). True when the play
+        /// queue held one of the tracks, so the caller stops playback.
+        /// </summary>
+        public async Task<bool> DeleteAlbum(int albumId, IPlayQueueBusiness playQueueBusiness, IArtistViewBusiness artistViewBusiness,
+            ITrackViewBusiness trackViewBusiness, bool deleteFromDisk, Action<string> errorAction, Helium.Abstractions.Interfaces.IConnectionProps connectionProps)
+        {
+            List<HeliumTrack> tracks = GetTracksForAlbum(albumId);
+            List<string> artists = tracks.Select(t => t.Artist).Where(a => !string.IsNullOrEmpty(a)).Distinct().ToList();
+            if (!string.IsNullOrEmpty(_albumCache.GetById(albumId)?.AlbumArtist)) artists.Add(_albumCache.GetById(albumId).AlbumArtist);
+
+            bool inPlayQueue = playQueueBusiness.RemoveItemsByDetailId(tracks);
+
+            await _dal.DeleteAlbum(albumId, tracks);
+            foreach (HeliumTrack track in tracks) TracksCache.Tracks.Remove(track.DetailId);
+            _albumCache.Remove(albumId);
+            await artistViewBusiness.RecacheArtistsAsync(artists.Distinct().ToList());
+
+            if (deleteFromDisk)
+            {
+                foreach (HeliumTrack track in tracks)
+                {
+                    try
+                    {
+                        Microsoft.VisualBasic.FileIO.FileSystem.DeleteFile(track.FullFilename,
+                            Microsoft.VisualBasic.FileIO.UIOption.OnlyErrorDialogs,
+                            Microsoft.VisualBasic.FileIO.RecycleOption.SendToRecycleBin);
+                    }
+                    catch (Exception ex)
+                    {
+                        errorAction?.Invoke($"{track.FullFilename}: {ex.Message}");
+                    }
+                }
+            }
+
+            return inPlayQueue;
+        }
+
         public string GetAlbumPictureFile(int albumId) => _albumCache.GetById(albumId)?.AlbumPicturePath;
 
         public BackgroundPictureOptions GetBackgroundPictureOptions(int id) => _dal.GetBackgroundPictureOptions(id);

@@ -2,6 +2,8 @@ using System;
 using Helium.Business.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using Helium.App.Models.Types;
 using Helium.App.Models.Types.DuplicateFinder;
 using Helium.App.Interfaces;
 using Helium.App.Models;
@@ -55,8 +57,8 @@ namespace Helium.Business
             foreach (var l in libraries)
             {
                 referenceCollection.Add(_dupRepository.GetIdList(l, true));
-                // The black lists gathered in slbs are not what the matching uses. Comparisons
-                // read the SoundexBlackList property, which comes from the cache.
+                // The black lists gathered in slbs reach the matching through the cache, which the
+                // SoundexBlackList property reads.
                 if (useSoundexBlackList)
                 {
                     var slb = _dupRepository.GetSoundexBlackList(l);
@@ -76,12 +78,12 @@ namespace Helium.Business
                             _dupRepository.GetDetailsForUser(userId.Value, mode, l)
                             : _dupRepository.GetDetails(mode, l));
                         break;
-                    case DuplicateFileTypes.AAC:
+                    case DuplicateFileTypes.Aac:
                         details.AddRange(userId.HasValue ?
                             _dupRepository.GetDetailsForUser(userId.Value, mode, l).Where(x => x.Filename.EndsWith(".aac", StringComparison.InvariantCultureIgnoreCase))
                             : _dupRepository.GetDetails(mode, l).Where(x => x.Filename.EndsWith(".aac", StringComparison.InvariantCultureIgnoreCase)));
                         break;
-                    case DuplicateFileTypes.FLAC:
+                    case DuplicateFileTypes.Flac:
                         details.AddRange(userId.HasValue ?
                             _dupRepository.GetDetailsForUser(userId.Value, mode, l).Where(x => x.Filename.EndsWith(".fla", StringComparison.InvariantCultureIgnoreCase) || x.Filename.EndsWith(".flac", StringComparison.InvariantCultureIgnoreCase))
                             : _dupRepository.GetDetails(mode, l).Where(x => x.Filename.EndsWith(".fla", StringComparison.InvariantCultureIgnoreCase) || x.Filename.EndsWith(".flac", StringComparison.InvariantCultureIgnoreCase)));
@@ -91,37 +93,37 @@ namespace Helium.Business
                             _dupRepository.GetDetailsForUser(userId.Value, mode, l).Where(x => x.Filename.EndsWith(".m4a", StringComparison.InvariantCultureIgnoreCase) || x.Filename.EndsWith(".m4b", StringComparison.InvariantCultureIgnoreCase) || x.Filename.EndsWith(".m4p", StringComparison.InvariantCultureIgnoreCase))
                             : _dupRepository.GetDetails(mode, l).Where(x => x.Filename.EndsWith(".m4a", StringComparison.InvariantCultureIgnoreCase) || x.Filename.EndsWith(".m4b", StringComparison.InvariantCultureIgnoreCase) || x.Filename.EndsWith(".m4p", StringComparison.InvariantCultureIgnoreCase)));
                         break;
-                    case DuplicateFileTypes.APE:
+                    case DuplicateFileTypes.Monkey:
                         details.AddRange(userId.HasValue ?
                             _dupRepository.GetDetailsForUser(userId.Value, mode, l).Where(x => x.Filename.EndsWith(".ape", StringComparison.InvariantCultureIgnoreCase))
                             : _dupRepository.GetDetails(mode, l).Where(x => x.Filename.EndsWith(".ape", StringComparison.InvariantCultureIgnoreCase)));
                         break;
-                    case DuplicateFileTypes.MPC:
+                    case DuplicateFileTypes.Mpc:
                         details.AddRange(userId.HasValue ?
                             _dupRepository.GetDetailsForUser(userId.Value, mode, l).Where(x => x.Filename.EndsWith(".mpc", StringComparison.InvariantCultureIgnoreCase) || x.Filename.EndsWith(".mp+", StringComparison.InvariantCultureIgnoreCase))
                             : _dupRepository.GetDetails(mode, l).Where(x => x.Filename.EndsWith(".mpc", StringComparison.InvariantCultureIgnoreCase) || x.Filename.EndsWith(".mp+", StringComparison.InvariantCultureIgnoreCase)));
                         break;
-                    case DuplicateFileTypes.MP3:
+                    case DuplicateFileTypes.Mpeg:
                         details.AddRange(userId.HasValue ?
                             _dupRepository.GetDetailsForUser(userId.Value, mode, l).Where(x => x.Filename.EndsWith(".mp3", StringComparison.InvariantCultureIgnoreCase))
                             : _dupRepository.GetDetails(mode, l).Where(x => x.Filename.EndsWith(".mp3", StringComparison.InvariantCultureIgnoreCase)));
                         break;
-                    case DuplicateFileTypes.OGG:
+                    case DuplicateFileTypes.Ogg:
                         details.AddRange(userId.HasValue ?
                             _dupRepository.GetDetailsForUser(userId.Value, mode, l).Where(x => x.Filename.EndsWith(".ogg", StringComparison.InvariantCultureIgnoreCase))
                             : _dupRepository.GetDetails(mode, l).Where(x => x.Filename.EndsWith(".ogg", StringComparison.InvariantCultureIgnoreCase)));
                         break;
-                    case DuplicateFileTypes.WAV:
+                    case DuplicateFileTypes.Wave:
                         details.AddRange(userId.HasValue ?
                             _dupRepository.GetDetailsForUser(userId.Value, mode, l).Where(x => x.Filename.EndsWith(".wav", StringComparison.InvariantCultureIgnoreCase) || x.Filename.EndsWith(".wave", StringComparison.InvariantCultureIgnoreCase))
                             : _dupRepository.GetDetails(mode, l).Where(x => x.Filename.EndsWith(".wav", StringComparison.InvariantCultureIgnoreCase) || x.Filename.EndsWith(".wave", StringComparison.InvariantCultureIgnoreCase)));
                         break;
-                    case DuplicateFileTypes.WV:
+                    case DuplicateFileTypes.WavPack:
                         details.AddRange(userId.HasValue ?
                             _dupRepository.GetDetailsForUser(userId.Value, mode, l).Where(x => x.Filename.EndsWith(".wv", StringComparison.InvariantCultureIgnoreCase))
                             : _dupRepository.GetDetails(mode, l).Where(x => x.Filename.EndsWith(".wv", StringComparison.InvariantCultureIgnoreCase)));
                         break;
-                    case DuplicateFileTypes.WMA:
+                    case DuplicateFileTypes.Wma:
                         details.AddRange(userId.HasValue ?
                             _dupRepository.GetDetailsForUser(userId.Value, mode, l).Where(x => x.Filename.EndsWith(".wma", StringComparison.InvariantCultureIgnoreCase))
                             : _dupRepository.GetDetails(mode, l).Where(x => x.Filename.EndsWith(".wma", StringComparison.InvariantCultureIgnoreCase)));
@@ -130,11 +132,13 @@ namespace Helium.Business
 
             }
 
+            CacheManager.Instance.Set(slbs.FirstOrDefault());
+
             // The sort order is part of the matching contract. GetDuplicatesByArtistTitle and
             // GetDuplicatesByTitle only detect duplicates between neighbours in this order.
             // Songlength as the last key keeps tracks of similar length next to each other within
             // equal titles.
-            var matchGroups = mode == DuplicateFinderMode.Artist
+            var matchGroups = mode == DuplicateFinderMode.ArtistTitleMode
                 ? GetDuplicatesByArtistTitle(
                     details.OrderBy(t => t.Artist).ThenBy(t => t.Title).ThenBy(t => t.Songlength),
                     thresholdValue,
@@ -148,9 +152,9 @@ namespace Helium.Business
                     mode2,
                     sourceLibraryId);
 
-            // ProcessMode.Regular keeps the groups as found. Every other mode is reshaped relative
+            // ProcessMode.Single keeps the groups as found. Every other mode is reshaped relative
             // to sourceLibraryId after grouping, so this call has to come after the grouping step.
-            matchGroups = mode2 == ProcessMode.Regular
+            matchGroups = mode2 == ProcessMode.Single
                 ? matchGroups
                 : DuplicateFinderUtils.PreProcesMultipleLibraries(matchGroups, sourceLibraryId, mode2);
 
@@ -366,7 +370,9 @@ namespace Helium.Business
                 albums.AddRange(_dupRepository.GetAlbums(mode, l));
             }
 
-            var matchGroups = mode == DuplicateFinderMode.Artist
+            CacheManager.Instance.Set(slbs.FirstOrDefault());
+
+            var matchGroups = mode == DuplicateFinderMode.ArtistTitleMode
                 ?
                     GetAlbumDuplicatesByArtistTitle(albums.OrderBy(a => a.AlbumArtist).ThenBy(a => a.Title).ThenBy(a => a.AlbumLength), thresholdValue, folder, mode2, sourceLibraryId)
                 :
@@ -377,7 +383,7 @@ namespace Helium.Business
                     mode2,
                     sourceLibraryId);
 
-            matchGroups = mode2 == ProcessMode.Regular
+            matchGroups = mode2 == ProcessMode.Single
                 ? matchGroups
                 : DuplicateFinderUtils.PreProcesMultipleLibraries(matchGroups, sourceLibraryId, mode2);
 
@@ -536,6 +542,84 @@ namespace Helium.Business
             };
 
             return item;
+        }
+        #endregion
+
+        #region Async
+        public Task<List<MatchGroup>> FindDuplicateTracksInLibrariesAsync(DuplicateFinderMode mode, List<LibraryConnection> libraries,
+            int? userId = null, int thresholdValue = 5, string folder = "", bool useSoundexBlackList = true,
+            DuplicateFileTypes fileTypes = DuplicateFileTypes.All)
+        {
+            return Task.Run(() => FindDuplicateTracksInLibraries(mode, libraries, userId, thresholdValue, folder, useSoundexBlackList, fileTypes));
+        }
+
+        public Task<List<MatchGroup>> FindDuplicateAlumbsInLibrariesAsync(DuplicateFinderMode mode, List<LibraryConnection> libraries,
+            int? userId = null, int thresholdValue = 5, string folder = "", bool useSoundexBlackList = true,
+            DuplicateFileTypes fileTypes = DuplicateFileTypes.All)
+        {
+            return Task.Run(() => FindDuplicateAlumbsInLibraries(mode, libraries, userId, thresholdValue, folder, useSoundexBlackList, fileTypes));
+        }
+        #endregion
+
+        #region Artist DupFinder
+        /// <summary>
+        /// Artists in name order; an artist joins the open group when its name sounds like the
+        /// previous one's (with the black list cached by the last track or album search). Each
+        /// group suggests the artist to keep (IsTarget): the one with the most items, and with
+        /// byArtistImage one with a picture before one without.
+        /// </summary>
+        public Task<List<MatchGroup>> FindDuplicateArtistsAsync(IHeliumArtistCache artistCache, bool useSoundexBlackList = true, bool byArtistImage = false)
+        {
+            return Task.Run(() =>
+            {
+                var blackList = useSoundexBlackList ? SoundexBlackList : null;
+                var matchGroups = new List<MatchGroup>();
+                var group = new List<HeliumArtist>();
+                var artists = artistCache.Data.Values
+                    .Where(a => !string.IsNullOrWhiteSpace(a.ArtistName))
+                    .OrderBy(a => a.ArtistName, StringComparer.InvariantCultureIgnoreCase);
+
+                foreach (var artist in artists)
+                {
+                    if (group.Count > 0 && !DuplicateFinderUtils.IsEqualString(artist.ArtistName, group[group.Count - 1].ArtistName, blackList))
+                    {
+                        AddArtistGroup(matchGroups, group, byArtistImage);
+                        group = new List<HeliumArtist>();
+                    }
+                    group.Add(artist);
+                }
+
+                AddArtistGroup(matchGroups, group, byArtistImage);
+                return matchGroups;
+            });
+        }
+
+        private static void AddArtistGroup(List<MatchGroup> matchGroups, List<HeliumArtist> group, bool byArtistImage)
+        {
+            if (group.Count < 2) return;
+
+            var first = group[0];
+            var target = group
+                .OrderByDescending(a => byArtistImage && !string.IsNullOrEmpty(a.ArtistPicturePath))
+                .ThenByDescending(a => a.TotalItems)
+                .First();
+
+            var matchGroup = new MatchGroup { Name = first.ArtistName };
+            foreach (var artist in group)
+            {
+                matchGroup.Items.Add(new ArtistMatchItem
+                {
+                    ArtistId = artist.ArtistId,
+                    ArtistName = artist.ArtistName,
+                    Country = artist.Country ?? string.Empty,
+                    TotalItems = artist.TotalItems,
+                    Rating = artist.Rating,
+                    IsTarget = ReferenceEquals(artist, target),
+                    MatchRating = DuplicateFinderUtils.GetMatchRating(first.ArtistName, artist.ArtistName)
+                });
+            }
+
+            matchGroups.Add(matchGroup);
         }
         #endregion
 

@@ -42,5 +42,7 @@ namespace Helium.Business.Interfaces
         Task<List<HeliumAlbum>> AlbumsInCollectionAsync(int collectionId);
         Task<bool> AddAlbumToCollectionAsync(int collectionId, int albumId);
         void RemoveAlbumFromCollection(int collectionId, int albumId);
+        Task<bool> DeleteAlbum(int albumId, IPlayQueueBusiness playQueueBusiness, IArtistViewBusiness artistViewBusiness,
+            ITrackViewBusiness trackViewBusiness, bool deleteFromDisk, Action<string> errorAction, Helium.Abstractions.Interfaces.IConnectionProps connectionProps);
     }
 }

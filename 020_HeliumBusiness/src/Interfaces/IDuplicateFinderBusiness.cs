@@ -22,7 +22,7 @@ namespace Helium.Business.Interfaces
         /// <returns>List of duplicate match groups.</returns>
         Task<List<MatchGroup>> FindDuplicateTracksInLibrariesAsync(DuplicateFinderMode mode, List<LibraryConnection> libraries,
             int? userId = null, int thresholdValue = 5, string folder = "", bool useSoundexBlackList = true,
-            DuplicateFileTypes fileTypes = DuplicateFileTypes.None);
+            DuplicateFileTypes fileTypes = DuplicateFileTypes.All);
 
 
         /// <summary>
@@ -30,12 +30,12 @@ namespace Helium.Business.Interfaces
         /// </summary>
         Task<List<MatchGroup>> FindDuplicateAlumbsInLibrariesAsync(DuplicateFinderMode mode, List<LibraryConnection> libraries,
     int? userId = null, int thresholdValue = 5, string folder = "", bool useSoundexBlackList = true,
-    DuplicateFileTypes fileTypes = DuplicateFileTypes.None);
+    DuplicateFileTypes fileTypes = DuplicateFileTypes.All);
 
         /// <summary>
         /// Works from an artist cache rather than database connections, so no folder or file type
         /// filter applies.
         /// </summary>
-        Task<List<MatchGroup>> FindDuplicateArtistsAsync(IHeliumArtistCache artistCache, bool useSoundexBlackList = true);
+        Task<List<MatchGroup>> FindDuplicateArtistsAsync(IHeliumArtistCache artistCache, bool useSoundexBlackList = true, bool byArtistImage = false);
     }
 }

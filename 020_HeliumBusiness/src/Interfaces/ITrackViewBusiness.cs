@@ -134,6 +134,7 @@ public interface ITrackViewBusiness
     /// The progress callback takes no arguments, so it can only signal that a step finished;
     /// counting and percentages are left to the caller.
     /// </summary>
+    Task RemoveTracksEx(List<HeliumTrack> tracks);
     Task RemoveTracksEx(List<HeliumTrack> tracks, Action updateProgressAction);
     Task<RemoveTracksHolder> RemoveTracksOpt(List<HeliumTrack> tracks, Action updateProgressAction);
     List<int> DeletedArtistIds { get; }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Helium.App.Models.Types;
+using Helium.Models;
 using Helium.App.UserControls;
 using Telerik.Windows.Controls;
 

@@ -1,11 +1,11 @@
 using Helium.App.Dialogs;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
-using Helium.Business.Utils;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.Features.DuplicateFinder
@@ -81,7 +81,7 @@ namespace Helium.App.Features.DuplicateFinder
             {
                 if (!_summaries.ContainsKey(albumId))
                 {
-                    var album = await _albumViewBusiness.GetSpecificAlbum(albumId);
+                    var album = (await _albumViewBusiness.GetSpecificAlbum(albumId)).FirstOrDefault();
                     if (album != null)
                         _summaries[albumId] = AlbumCompareSummary.Create(album, _albumViewBusiness.GetTracksForAlbum(albumId));
                 }

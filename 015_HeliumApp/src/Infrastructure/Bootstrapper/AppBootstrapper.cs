@@ -213,6 +213,10 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
 
+            // part ucviews: the duplicate finder (tracks, albums, artists) over the library databases.
+            builder.RegisterType<Helium.App.Dal.Repositories.DuplicateFinderDal>().As<Helium.App.Dal.Interfaces.IDuplicateFinderDal>();
+            builder.RegisterType<Helium.Business.DuplicateFinderBusiness>().As<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
+
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 

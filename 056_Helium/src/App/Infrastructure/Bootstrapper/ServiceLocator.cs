@@ -107,5 +107,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public Helium.Business.Interfaces.IArtistViewBusiness ArtistViewBusiness => Resolve<Helium.Business.Interfaces.IArtistViewBusiness>();
 
         public Helium.Business.Interfaces.IAddToDbBusiness AddToDbBusiness => Resolve<Helium.Business.Interfaces.IAddToDbBusiness>();
+
+        public Helium.Business.Interfaces.IDuplicateFinderBusiness DuplicateFinderBusiness => Resolve<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
     }
 }

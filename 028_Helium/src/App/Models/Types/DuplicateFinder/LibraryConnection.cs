@@ -10,5 +10,7 @@ namespace Helium.App.Models.Types.DuplicateFinder
         public int LibraryId { get; set; }
         public string LibraryName { get; set; }
         public IConnectionData ConnectionData { get; set; }
+        /// <summary>The library the others are compared with when several are searched.</summary>
+        public bool IsSource { get; set; }
     }
 }
