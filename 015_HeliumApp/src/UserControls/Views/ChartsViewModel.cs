@@ -171,9 +171,9 @@ namespace Helium.App.UserControls.Views
             // rolling and overall charts still fill the three lines but keep them hidden.
             this.HasTotals = chartType switch
             {
-                ChartTypes.DayAlbums or ChartTypes.WeekAlbums or ChartTypes.MonthAlbums or ChartTypes.YearAlbums => true,
-                ChartTypes.DayArtists or ChartTypes.WeekArtists or ChartTypes.MonthArtists or ChartTypes.YearArtists => true,
-                ChartTypes.DayTracks or ChartTypes.WeekTracks or ChartTypes.MonthTracks or ChartTypes.YearTracks => true,
+                ChartTypes.AlbumDaily or ChartTypes.AlbumWeekly or ChartTypes.AlbumMonthly or ChartTypes.AlbumYearly => true,
+                ChartTypes.ArtistDaily or ChartTypes.ArtistWeekly or ChartTypes.ArtistMonthly or ChartTypes.ArtistYearly => true,
+                ChartTypes.TrackDaily or ChartTypes.TrackWeekly or ChartTypes.TrackMonthly or ChartTypes.TrackYearly => true,
                 _ => false
             };
         }
@@ -350,15 +350,15 @@ namespace Helium.App.UserControls.Views
         {
             return chartType switch
             {
-                ChartTypes.RollingThreeMonthsAlbums => true,
-                ChartTypes.RollingSixMonthsAlbums => true,
-                ChartTypes.RollingYearlyAlbums => true,
-                ChartTypes.OverallAlbums => true,
+                ChartTypes.AlbumRollingThreeMonths => true,
+                ChartTypes.AlbumRollingSixMonths => true,
+                ChartTypes.AlbumRollingYearly => true,
+                ChartTypes.AlbumOverall => true,
 
-                ChartTypes.DayAlbums => true,
-                ChartTypes.WeekAlbums => true,
-                ChartTypes.MonthAlbums => true,
-                ChartTypes.YearAlbums => true,
+                ChartTypes.AlbumDaily => true,
+                ChartTypes.AlbumWeekly => true,
+                ChartTypes.AlbumMonthly => true,
+                ChartTypes.AlbumYearly => true,
 
                 _ => false
             };
@@ -373,15 +373,15 @@ namespace Helium.App.UserControls.Views
         {
             return chartType switch
             {
-                ChartTypes.RollingThreeMonthsArtists => true,
-                ChartTypes.RollingSixMonthsArtists => true,
-                ChartTypes.RollingYearlyArtists => true,
-                ChartTypes.OverallArtists => true,
+                ChartTypes.ArtistRollingThreeMonths => true,
+                ChartTypes.ArtistRollingSixMonths => true,
+                ChartTypes.ArtistRollingYearly => true,
+                ChartTypes.ArtistOverall => true,
 
-                ChartTypes.DayArtists => true,
-                ChartTypes.WeekArtists => true,
-                ChartTypes.MonthArtists => true,
-                ChartTypes.YearArtists => true,
+                ChartTypes.ArtistDaily => true,
+                ChartTypes.ArtistWeekly => true,
+                ChartTypes.ArtistMonthly => true,
+                ChartTypes.ArtistYearly => true,
 
                 _ => false
             };
@@ -396,15 +396,15 @@ namespace Helium.App.UserControls.Views
         {
             return chartType switch
             {
-                ChartTypes.RollingThreeMonthsTracks => true,
-                ChartTypes.RollingSixMonthsTracks => true,
-                ChartTypes.RollingYearlyTracks => true,
-                ChartTypes.OverallTracks => true,
+                ChartTypes.TrackRollingThreeMonths => true,
+                ChartTypes.TrackRollingSixMonths => true,
+                ChartTypes.TrackRollingYearly => true,
+                ChartTypes.TrackOverall => true,
 
-                ChartTypes.DayTracks => true,
-                ChartTypes.WeekTracks => true,
-                ChartTypes.MonthTracks => true,
-                ChartTypes.YearTracks => true,
+                ChartTypes.TrackDaily => true,
+                ChartTypes.TrackWeekly => true,
+                ChartTypes.TrackMonthly => true,
+                ChartTypes.TrackYearly => true,
                 _ => false
             };
         }
@@ -435,24 +435,24 @@ namespace Helium.App.UserControls.Views
 
             switch (payload.ChartType)
             {
-                case ChartTypes.RollingThreeMonthsAlbums:
+                case ChartTypes.AlbumRollingThreeMonths:
                     result = TranslationHelper.GetString("Albums") + ": " + TranslationHelper.GetString("RollingThreeMonths");
                     break;
-                case ChartTypes.RollingSixMonthsAlbums:
+                case ChartTypes.AlbumRollingSixMonths:
                     result = TranslationHelper.GetString("Albums") + ": " + TranslationHelper.GetString("RollingSixMonths");
                     break;
-                case ChartTypes.RollingYearlyAlbums:
+                case ChartTypes.AlbumRollingYearly:
                     result = TranslationHelper.GetString("Albums") + ": " + TranslationHelper.GetString("RollingYearly");
                     break;
-                case ChartTypes.OverallAlbums:
+                case ChartTypes.AlbumOverall:
                     result = TranslationHelper.GetString("Albums")  + ": " + TranslationHelper.GetString("Overall");
                     break;
-                case ChartTypes.DayAlbums:
+                case ChartTypes.AlbumDaily:
                     // Each chart kind reads its own date from the payload, so album charts use
                     // AlbumDate, artist charts ArtistDate and track charts TrackDate.
                     result = TranslationHelper.GetString("TopAlbumsFor") + ": " + payload.AlbumDate.ToShortDateString();
                     break;
-                case ChartTypes.WeekAlbums:
+                case ChartTypes.AlbumWeekly:
                     int week = GetWeekNumber(payload.AlbumDate);
                     // The range starts at FirstDateInWeek, and the last shown date is seven days
                     // after it.
@@ -461,7 +461,7 @@ namespace Helium.App.UserControls.Views
                     string dateRange = firstDayOfWeek.ToShortDateString() + "-" + lastDayOfWeek.ToShortDateString();
                     result = $"{TranslationHelper.GetString("TopAlbumsFor")} {TranslationHelper.GetString("week")} {week}, {dateRange}";
                     break;
-                case ChartTypes.MonthAlbums:
+                case ChartTypes.AlbumMonthly:
                     // Some cultures return month names in lower case, so the first letter is
                     // raised with the current culture, for example "janvier" becomes "Janvier".
                     // The rest of the name is kept as returned.
@@ -470,71 +470,71 @@ namespace Helium.App.UserControls.Views
                     string formattedMonthName = firstChar.ToUpper() + monthName[1..];
                     result = $"{TranslationHelper.GetString("TopAlbumsFor")}: {formattedMonthName}, {payload.AlbumDate.Year}";
                     break;
-                case ChartTypes.YearAlbums:
+                case ChartTypes.AlbumYearly:
                     result = $"{TranslationHelper.GetString("TopAlbumsFor")}: {payload.AlbumDate.Year}";
                     break;
 
-                case ChartTypes.RollingThreeMonthsArtists:
+                case ChartTypes.ArtistRollingThreeMonths:
                     result = TranslationHelper.GetString("Artists") + ": " + TranslationHelper.GetString("RollingThreeMonths");
                     break;
-                case ChartTypes.RollingSixMonthsArtists:
+                case ChartTypes.ArtistRollingSixMonths:
                     result = TranslationHelper.GetString("Artists") + ": " + TranslationHelper.GetString("RollingSixMonths");
                     break;
-                case ChartTypes.RollingYearlyArtists:
+                case ChartTypes.ArtistRollingYearly:
                     result = TranslationHelper.GetString("Artists") + ": " + TranslationHelper.GetString("RollingYearly");
                     break;
-                case ChartTypes.OverallArtists:
+                case ChartTypes.ArtistOverall:
                     result = TranslationHelper.GetString("Artists") + ": " + TranslationHelper.GetString("Overall");
                     break;
-                case ChartTypes.DayArtists:
+                case ChartTypes.ArtistDaily:
                     result = TranslationHelper.GetString("TopArtistsFor") + ": " + payload.ArtistDate.ToShortDateString();
                     break;
-                case ChartTypes.WeekArtists:
+                case ChartTypes.ArtistWeekly:
                     int week1 = GetWeekNumber(payload.ArtistDate);
                     DateTime firstDayOfWeek1 = payload.ArtistDate.FirstDateInWeek();
                     DateTime lastDayOfWeek1 = firstDayOfWeek1.AddDays(7);
                     string dateRange1 = firstDayOfWeek1.ToShortDateString() + "-" + lastDayOfWeek1.ToShortDateString();
                     result = $"{TranslationHelper.GetString("TopArtistsFor")} {TranslationHelper.GetString("week")} {week1}, {dateRange1}";
                     break;
-                case ChartTypes.MonthArtists:
+                case ChartTypes.ArtistMonthly:
                     string monthName1 = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(payload.ArtistDate.Month);
                     string firstChar1 = monthName1[0].ToString();
                     string formattedMonthName1 = firstChar1.ToUpper() + monthName1[1..];
                     result = $"{TranslationHelper.GetString("TopArtistsFor")}: {formattedMonthName1}, {payload.ArtistDate.Year}";
                     break;
-                case ChartTypes.YearArtists:
+                case ChartTypes.ArtistYearly:
                     result = $"{TranslationHelper.GetString("TopArtistsFor")}: {payload.ArtistDate.Year}";
                     break;
 
-                case ChartTypes.RollingThreeMonthsTracks:
+                case ChartTypes.TrackRollingThreeMonths:
                     result = TranslationHelper.GetString("Tracks") + ": " + TranslationHelper.GetString("RollingThreeMonths");
                     break;
-                case ChartTypes.RollingSixMonthsTracks:
+                case ChartTypes.TrackRollingSixMonths:
                     result = TranslationHelper.GetString("Tracks") + ": " + TranslationHelper.GetString("RollingSixMonths");
                     break;
-                case ChartTypes.RollingYearlyTracks:
+                case ChartTypes.TrackRollingYearly:
                     result = TranslationHelper.GetString("Tracks") + ": " + TranslationHelper.GetString("RollingYearly");
                     break;
-                case ChartTypes.OverallTracks:
+                case ChartTypes.TrackOverall:
                     result = TranslationHelper.GetString("Tracks") + ": " + TranslationHelper.GetString("Overall");
                     break;
-                case ChartTypes.DayTracks:
+                case ChartTypes.TrackDaily:
                     result = TranslationHelper.GetString("TopTracksFor") + ": " + payload.TrackDate.ToShortDateString();
                     break;
-                case ChartTypes.WeekTracks:
+                case ChartTypes.TrackWeekly:
                     int week2 = GetWeekNumber(payload.TrackDate);
                     DateTime firstDayOfWeek2 = payload.TrackDate.FirstDateInWeek();
                     DateTime lastDayOfWeek2 = firstDayOfWeek2.AddDays(7);
                     string dateRange2 = firstDayOfWeek2.ToShortDateString() + "-" + lastDayOfWeek2.ToShortDateString();
                     result = $"{TranslationHelper.GetString("TopTracksFor")} {TranslationHelper.GetString("week")} {week2}, {dateRange2}";
                     break;
-                case ChartTypes.MonthTracks:
+                case ChartTypes.TrackMonthly:
                     string monthName2 = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(payload.TrackDate.Month);
                     string firstChar2 = monthName2[0].ToString();
                     string formattedMonthName2 = firstChar2.ToUpper() + monthName2[1..];
                     result = $"{TranslationHelper.GetString("TopTracksFor")}: {formattedMonthName2}, {payload.TrackDate.Year}";
                     break;
-                case ChartTypes.YearTracks:
+                case ChartTypes.TrackYearly:
                     result = $"{TranslationHelper.GetString("TopTracksFor")}: {payload.TrackDate.Year}";
                     break;
             }

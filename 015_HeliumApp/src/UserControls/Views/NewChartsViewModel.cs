@@ -395,11 +395,11 @@ public class NewChartsViewModel : ViewModelBase
         TotalLine3 = $"{TranslationHelper.GetString("TotalTracks")}: {totals.TotalTracks}";
         // Totals apply only to calendar periods (daily, weekly, monthly, yearly); rolling and
         // all-time charts hide them.
-        HasTotals = chartType is ChartTypes.DailyArtists or ChartTypes.MonthlyArtists or
-            ChartTypes.WeeklyArtists or ChartTypes.YearlyArtists or ChartTypes.DailyTracks or
-            ChartTypes.MonthlyTracks or ChartTypes.WeeklyTracks or ChartTypes.YearlyTracks or
-            ChartTypes.DailyAlbums or ChartTypes.MonthlyAlbums or ChartTypes.WeeklyAlbums or
-            ChartTypes.YearlyAlbums;
+        HasTotals = chartType is ChartTypes.ArtistDaily or ChartTypes.ArtistMonthly or
+            ChartTypes.ArtistWeekly or ChartTypes.ArtistYearly or ChartTypes.TrackDaily or
+            ChartTypes.TrackMonthly or ChartTypes.TrackWeekly or ChartTypes.TrackYearly or
+            ChartTypes.AlbumDaily or ChartTypes.AlbumMonthly or ChartTypes.AlbumWeekly or
+            ChartTypes.AlbumYearly;
     }
 
     /// <summary>
@@ -410,31 +410,31 @@ public class NewChartsViewModel : ViewModelBase
     {
         return (entity, range) switch
         {
-            (ChartEntityType.Albums, ChartRangeType.Rolling3Months) => ChartTypes.Rolling3MonthAlbums,
-            (ChartEntityType.Albums, ChartRangeType.Rolling6Months) => ChartTypes.Rolling6MonthAlbums,
-            (ChartEntityType.Albums, ChartRangeType.RollingYearly) => ChartTypes.RollingYearlyAlbums,
-            (ChartEntityType.Albums, ChartRangeType.Overall) => ChartTypes.AllTimeAlbums,
-            (ChartEntityType.Albums, ChartRangeType.Daily) => ChartTypes.DailyAlbums,
-            (ChartEntityType.Albums, ChartRangeType.Weekly) => ChartTypes.WeeklyAlbums,
-            (ChartEntityType.Albums, ChartRangeType.Monthly) => ChartTypes.MonthlyAlbums,
-            (ChartEntityType.Albums, ChartRangeType.Yearly) => ChartTypes.YearlyAlbums,
-            (ChartEntityType.Artists, ChartRangeType.Rolling3Months) => ChartTypes.Rolling3MonthArtists,
-            (ChartEntityType.Artists, ChartRangeType.Rolling6Months) => ChartTypes.Rolling6MonthArtists,
-            (ChartEntityType.Artists, ChartRangeType.RollingYearly) => ChartTypes.RollingYearlyArtists,
-            (ChartEntityType.Artists, ChartRangeType.Overall) => ChartTypes.AllTimeArtists,
-            (ChartEntityType.Artists, ChartRangeType.Daily) => ChartTypes.DailyArtists,
-            (ChartEntityType.Artists, ChartRangeType.Weekly) => ChartTypes.WeeklyArtists,
-            (ChartEntityType.Artists, ChartRangeType.Monthly) => ChartTypes.MonthlyArtists,
-            (ChartEntityType.Artists, ChartRangeType.Yearly) => ChartTypes.YearlyArtists,
-            (ChartEntityType.Tracks, ChartRangeType.Rolling3Months) => ChartTypes.Rolling3MonthTracks,
-            (ChartEntityType.Tracks, ChartRangeType.Rolling6Months) => ChartTypes.Rolling6MonthTracks,
-            (ChartEntityType.Tracks, ChartRangeType.RollingYearly) => ChartTypes.RollingYearlyTracks,
-            (ChartEntityType.Tracks, ChartRangeType.Overall) => ChartTypes.AllTimeTracks,
-            (ChartEntityType.Tracks, ChartRangeType.Daily) => ChartTypes.DailyTracks,
-            (ChartEntityType.Tracks, ChartRangeType.Weekly) => ChartTypes.WeeklyTracks,
-            (ChartEntityType.Tracks, ChartRangeType.Monthly) => ChartTypes.MonthlyTracks,
-            (ChartEntityType.Tracks, ChartRangeType.Yearly) => ChartTypes.YearlyTracks,
-            _ => ChartTypes.Rolling3MonthAlbums
+            (ChartEntityType.Albums, ChartRangeType.Rolling3Months) => ChartTypes.AlbumRollingThreeMonths,
+            (ChartEntityType.Albums, ChartRangeType.Rolling6Months) => ChartTypes.AlbumRollingSixMonths,
+            (ChartEntityType.Albums, ChartRangeType.RollingYearly) => ChartTypes.AlbumRollingYearly,
+            (ChartEntityType.Albums, ChartRangeType.Overall) => ChartTypes.AlbumOverall,
+            (ChartEntityType.Albums, ChartRangeType.Daily) => ChartTypes.AlbumDaily,
+            (ChartEntityType.Albums, ChartRangeType.Weekly) => ChartTypes.AlbumWeekly,
+            (ChartEntityType.Albums, ChartRangeType.Monthly) => ChartTypes.AlbumMonthly,
+            (ChartEntityType.Albums, ChartRangeType.Yearly) => ChartTypes.AlbumYearly,
+            (ChartEntityType.Artists, ChartRangeType.Rolling3Months) => ChartTypes.ArtistRollingThreeMonths,
+            (ChartEntityType.Artists, ChartRangeType.Rolling6Months) => ChartTypes.ArtistRollingSixMonths,
+            (ChartEntityType.Artists, ChartRangeType.RollingYearly) => ChartTypes.ArtistRollingYearly,
+            (ChartEntityType.Artists, ChartRangeType.Overall) => ChartTypes.ArtistOverall,
+            (ChartEntityType.Artists, ChartRangeType.Daily) => ChartTypes.ArtistDaily,
+            (ChartEntityType.Artists, ChartRangeType.Weekly) => ChartTypes.ArtistWeekly,
+            (ChartEntityType.Artists, ChartRangeType.Monthly) => ChartTypes.ArtistMonthly,
+            (ChartEntityType.Artists, ChartRangeType.Yearly) => ChartTypes.ArtistYearly,
+            (ChartEntityType.Tracks, ChartRangeType.Rolling3Months) => ChartTypes.TrackRollingThreeMonths,
+            (ChartEntityType.Tracks, ChartRangeType.Rolling6Months) => ChartTypes.TrackRollingSixMonths,
+            (ChartEntityType.Tracks, ChartRangeType.RollingYearly) => ChartTypes.TrackRollingYearly,
+            (ChartEntityType.Tracks, ChartRangeType.Overall) => ChartTypes.TrackOverall,
+            (ChartEntityType.Tracks, ChartRangeType.Daily) => ChartTypes.TrackDaily,
+            (ChartEntityType.Tracks, ChartRangeType.Weekly) => ChartTypes.TrackWeekly,
+            (ChartEntityType.Tracks, ChartRangeType.Monthly) => ChartTypes.TrackMonthly,
+            (ChartEntityType.Tracks, ChartRangeType.Yearly) => ChartTypes.TrackYearly,
+            _ => ChartTypes.AlbumRollingThreeMonths
         };
     }
 

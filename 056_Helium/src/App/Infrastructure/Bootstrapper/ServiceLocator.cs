@@ -108,6 +108,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
         public Helium.Business.Interfaces.IAddToDbBusiness AddToDbBusiness => Resolve<Helium.Business.Interfaces.IAddToDbBusiness>();
 
+        public Helium.App.Dal.Interfaces.IHeliumAlbumCache AlbumCache => Resolve<Helium.App.Dal.Interfaces.IHeliumAlbumCache>();
+
         public Helium.Business.Interfaces.IDuplicateFinderBusiness DuplicateFinderBusiness => Resolve<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
     }
 }
