@@ -110,6 +110,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
         public Helium.App.Dal.Interfaces.IHeliumAlbumCache AlbumCache => Resolve<Helium.App.Dal.Interfaces.IHeliumAlbumCache>();
 
+        public Helium.Business.Interfaces.ILabelViewBusiness LabelViewBusiness => Resolve<Helium.Business.Interfaces.ILabelViewBusiness>();
+
         public Helium.Business.Interfaces.IDuplicateFinderBusiness DuplicateFinderBusiness => Resolve<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
     }
 }
