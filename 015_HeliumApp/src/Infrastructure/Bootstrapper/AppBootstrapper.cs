@@ -216,6 +216,10 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // part ucb: the waveform of the playing track (WaveFormUserControl, WaveFormHelper).
             builder.RegisterType<Helium.App.Classes.BassHelpers.BassWaveformHelper>().As<Helium.App.Classes.BassHelpers.IBassWaveformHelper>().SingleInstance();
 
+            // part ucviews: the duplicate finder (tracks, albums, artists) over the library databases.
+            builder.RegisterType<Helium.App.Dal.Repositories.DuplicateFinderDal>().As<Helium.App.Dal.Interfaces.IDuplicateFinderDal>();
+            builder.RegisterType<Helium.Business.DuplicateFinderBusiness>().As<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
+
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 

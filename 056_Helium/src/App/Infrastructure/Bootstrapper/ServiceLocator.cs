@@ -116,5 +116,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public Helium.App.Dal.Interfaces.IHeliumTracksCache TracksCache => Resolve<Helium.App.Dal.Interfaces.IHeliumTracksCache>();
 
         public Helium.Business.Interfaces.ILabelViewBusiness LabelViewBusiness => Resolve<Helium.Business.Interfaces.ILabelViewBusiness>();
+
+        public Helium.Business.Interfaces.IDuplicateFinderBusiness DuplicateFinderBusiness => Resolve<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
     }
 }
