@@ -119,6 +119,25 @@ namespace Helium.Business
 
         public string GetAlbumPictureFile(int albumId) => _albumCache.GetById(albumId)?.AlbumPicturePath;
 
+        public async Task UpdateAlbumRatings(int userId, Action updateProgress, IEnumerable<int> albumIds)
+        {
+            var ratings = new Dictionary<int, int>();
+            foreach (var albumId in albumIds)
+            {
+                var tracks = GetTracksForAlbum(albumId);
+                var rating = tracks.Count == 0 ? 0 : Helium.Dal.Core.Helpers.HeliumHelpers.GetAlbumRating((int)tracks.Average(t => t.Rating));
+                ratings[albumId] = rating;
+                var album = _albumCache.GetById(albumId);
+                if (album != null)
+                {
+                    album.Rating = (byte)rating;
+                }
+            }
+
+            await _dal.UpdateAlbumRatings(ratings, userId);
+            updateProgress?.Invoke();
+        }
+
         public BackgroundPictureOptions GetBackgroundPictureOptions(int id) => _dal.GetBackgroundPictureOptions(id);
 
         public void SetAlbumFavourite(int albumId, bool isFavourite)

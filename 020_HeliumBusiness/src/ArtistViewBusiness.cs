@@ -226,5 +226,36 @@ namespace Helium.Business
             await _dal.AddRelationsAsync(artistId, relatedId, relation1, relation2);
             return created;
         }
+
+        public async Task UpdateArtistRatings(int userId, Action updateProgress, IEnumerable<int> artistIds, IHeliumTracksCache tracksCache, IHeliumArtistCache artistCache)
+        {
+            var ids = artistIds.ToHashSet();
+            var trackRatings = ids.ToDictionary(id => id, _ => new List<int>());
+            foreach (var track in tracksCache.Data.Values)
+            {
+                foreach (var artistId in (track.Artists ?? []).Select(a => a.ArtistId).Distinct())
+                {
+                    if (trackRatings.TryGetValue(artistId, out var list))
+                    {
+                        list.Add(track.Rating);
+                    }
+                }
+            }
+
+            var ratings = new Dictionary<int, int>();
+            foreach (var (artistId, list) in trackRatings)
+            {
+                var rating = list.Count == 0 ? 0 : Helium.Dal.Core.Helpers.HeliumHelpers.GetAlbumRating((int)list.Average());
+                ratings[artistId] = rating;
+                var artist = artistCache.GetById(artistId);
+                if (artist != null)
+                {
+                    artist.Rating = (byte)rating;
+                }
+            }
+
+            await _dal.UpdateArtistRatings(ratings, userId);
+            updateProgress?.Invoke();
+        }
     }
 }

@@ -289,12 +289,12 @@ public class ContentDataSources
         _userLinkTypes.Add(new UserLinkTypeItem { LinkType = Types.UserLinkType.Twitter });
 
         // The blank Unknown entry comes first, as in the popularity list.
-        _qualities.Add(new AteQualityItem { DisplayName = "", Quality = TrackQuality.Unknown });
-        _qualities.Add(new AteQualityItem { DisplayName = "Poor", Quality = TrackQuality.Bad });
+        _qualities.Add(new AteQualityItem { DisplayName = "", Quality = TrackQuality.Undefined });
+        _qualities.Add(new AteQualityItem { DisplayName = "Poor", Quality = TrackQuality.Poor });
         _qualities.Add(new AteQualityItem { DisplayName = "Fair", Quality = TrackQuality.Fair });
         _qualities.Add(new AteQualityItem { DisplayName = "Good", Quality = TrackQuality.Good });
-        _qualities.Add(new AteQualityItem { DisplayName = "Very good", Quality = TrackQuality.High });
-        _qualities.Add(new AteQualityItem { DisplayName = "Excellent", Quality = TrackQuality.Great });
+        _qualities.Add(new AteQualityItem { DisplayName = "Very good", Quality = TrackQuality.VeryGood });
+        _qualities.Add(new AteQualityItem { DisplayName = "Excellent", Quality = TrackQuality.Excellent });
 
         // A file that parses replaces Data entirely. Keys missing from the file stay absent, and
         // the joining words are not seeded. Only parse errors fall back to defaults; an error

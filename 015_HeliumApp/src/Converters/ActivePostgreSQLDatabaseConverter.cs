@@ -18,7 +18,7 @@ public class ActivePostgreSQLDatabaseConverter : IValueConverter
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
         // Only PostgreSQL libraries are highlighted; for other database types nothing is.
-        if (ServiceLocator.Instance.ConnectionData.DatabaseType != DatabaseTypes.PostgreSql)
+        if (ServiceLocator.Instance.ConnectionData.DatabaseType != DatabaseTypes.PostgreSQL)
         {
             return null;
         }

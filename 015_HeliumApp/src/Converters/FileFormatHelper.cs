@@ -12,11 +12,11 @@ namespace Helium.App.Converters
         {
             switch (format)
             {
-                case AudioFileTypes.Dsf:
+                case AudioFileTypes.DSF:
                 case AudioFileTypes.Dsdiff:
                 case AudioFileTypes.TrueAudio:
                 case AudioFileTypes.OggOpus:
-                case AudioFileTypes.Ogg:
+                case AudioFileTypes.OGG:
                 case AudioFileTypes.OggFlac:
                     {
                         return true;

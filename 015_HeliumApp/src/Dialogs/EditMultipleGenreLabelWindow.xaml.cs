@@ -85,7 +85,7 @@ namespace Helium.App.Dialogs
 
         foreach (var text in textInList)
         {
-          var capitalized = capitalizer.Process(text, CapitalizationType.Mixed);
+          var capitalized = capitalizer.Process(text, CapitalizationType.Word);
           // Entries that the capitalizer turns into whitespace are dropped.
           if (!string.IsNullOrEmpty(capitalized.Trim()))
             outString.AppendLine(capitalized + HeliumGlobal.Instance.MultipleGenreSplitChar);

@@ -47,7 +47,7 @@ public partial class RenameWindow : UserControls.ImBaseWindow
         // Any other mode leaves Header as it was.
         if (RenameMode == RenameMode.New)
             Header = TranslationHelper.GetString("NewFolder", StringCasing.Normal);
-        if (RenameMode == RenameMode.Edit)
+        if (RenameMode == RenameMode.Rename)
             Header = TranslationHelper.GetString("Rename", StringCasing.Normal);
     }
 }

@@ -32,4 +32,25 @@ public static class PluginHelper
 
         return null;
     }
+
+    private static readonly HttpClient DownloadClient = new();
+
+    /// <summary>
+    /// A picture found on the web (http/https) is downloaded to a temporary file, whose name is
+    /// returned; a local file name is returned as it is.
+    /// </summary>
+    public static string DownloadImageIfNeeded(string picture)
+    {
+        if (string.IsNullOrEmpty(picture)
+            || !(picture.StartsWith("http://", System.StringComparison.OrdinalIgnoreCase)
+                 || picture.StartsWith("https://", System.StringComparison.OrdinalIgnoreCase)))
+        {
+            return picture;
+        }
+
+        var extension = Path.GetExtension(new System.Uri(picture).AbsolutePath);
+        var file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + (string.IsNullOrEmpty(extension) ? ".jpg" : extension));
+        File.WriteAllBytes(file, DownloadClient.GetByteArrayAsync(picture).GetAwaiter().GetResult());
+        return file;
+    }
 }

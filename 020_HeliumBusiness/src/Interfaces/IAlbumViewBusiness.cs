@@ -42,5 +42,11 @@ namespace Helium.Business.Interfaces
         Task<List<HeliumAlbum>> AlbumsInCollectionAsync(int collectionId);
         Task<bool> AddAlbumToCollectionAsync(int collectionId, int albumId);
         void RemoveAlbumFromCollection(int collectionId, int albumId);
+
+        /// <summary>
+        /// Recomputes the given albums' ratings (the mean rating of their tracks) for the user and
+        /// stores them; progress is reported once when done.
+        /// </summary>
+        Task UpdateAlbumRatings(int userId, Action updateProgress, IEnumerable<int> albumIds);
     }
 }

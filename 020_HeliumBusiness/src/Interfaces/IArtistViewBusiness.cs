@@ -55,5 +55,12 @@ namespace Helium.Business.Interfaces
         Task<List<int>> SimilarIdsAsync(int artistId, HeliumRelationTypes relationType);
         Task DeleteRelationsAsync(int artistId, HeliumRelationTypes relation1, HeliumRelationTypes relation2);
         Task<List<string>> AddRelationsAsync(int artistId, string relatedArtistName, HeliumRelationTypes relation1, HeliumRelationTypes relation2);
+
+        /// <summary>
+        /// Recomputes the given artists' ratings (the mean rating of their tracks in the track
+        /// cache) for the user, stores them and sets them on the cached artists; progress is
+        /// reported once when done.
+        /// </summary>
+        Task UpdateArtistRatings(int userId, Action updateProgress, IEnumerable<int> artistIds, IHeliumTracksCache tracksCache, IHeliumArtistCache artistCache);
     }
 }

@@ -210,6 +210,13 @@ namespace Helium.Models
 		/// <summary>
 		/// Last member; new kinds go after it to keep existing values.
 		/// </summary>
-		AlbumVersion
+		AlbumVersion,
+		/// <summary>
+		/// The roots the picture managers' mini explorer adds for the albums, artists and tracks
+		/// selected when the manager was opened.
+		/// </summary>
+		SelectedAlbums,
+		SelectedArtists,
+		SelectedTracks
 	}
 }

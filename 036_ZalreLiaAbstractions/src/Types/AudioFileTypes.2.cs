@@ -33,7 +33,15 @@ public enum AudioFileTypes
     Oga = 17,
     Ac3 = 18,
     MkA = 19,
-    Tak = 20
+    Tak = 20,
+    /// <summary>
+    /// Formats the player shows as special (FileFormatHelper); no tag reader of the library maps
+    /// a file to them.
+    /// </summary>
+    Dsdiff = 21,
+    TrueAudio = 22,
+    OggOpus = 23,
+    OggFlac = 24
 }
 
 public static class AudioFileTypesExtensions

@@ -63,15 +63,15 @@ namespace Helium.App.Features.DownloadAlbumPictures
             // A filter value not listed here leaves DisplayAlbums as it was.
             switch (PictureFilter)
             {
-                case PictureFilters.All:
+                case PictureFilters.None:
                     DisplayAlbums = Albums.ToObservableCollection();
                     break;
-                case PictureFilters.WithoutPicturesOnly:
+                case PictureFilters.NoPictures:
                     // Albums are filtered by whether a path is set, not by whether the file
                     // exists.
                     DisplayAlbums = Albums.Where(x => string.IsNullOrEmpty(x.Album.AlbumPicturePath)).ToObservableCollection();
                     break;
-                case PictureFilters.WithPicturesOnly:
+                case PictureFilters.Pictures:
                     DisplayAlbums = Albums.Where(x => !string.IsNullOrEmpty(x.Album.AlbumPicturePath)).ToObservableCollection();
                     break;
             }

@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Features.DownloadAlbumPictures;
 using Helium.App.Helpers;
+using Helium.App.Models;
 using Helium.App.Types;
 using Helium.Models;
 using BrateRix.Abstractions.Entities;
@@ -118,7 +119,7 @@ namespace Helium.App.Features.DownloadMultiplePics
                 itemToUpdate.DownloadState = PictureDownloadStates.Downloading;
             // The limit is read once per album at call time. Because all calls happen during
             // ToList, every album uses the value set when Download was clicked.
-            var results = await pe.DownloadAlbumPictureWithAllPlugins(input, ct, (int)PicsUpDown.Value, string.Empty);
+            var results = await pe.DownloadAlbumPictureWithAllPlugins(input, ct, (int)PicsUpDown.Value);
             return new ImageDownloadResult() { Results = results, Id = input.Id };
         }
 

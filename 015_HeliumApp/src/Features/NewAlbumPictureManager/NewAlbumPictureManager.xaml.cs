@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Input;
 using Helium.App.Features.TagDownloader;
 using Helium.App.Helpers;
+using Helium.Models;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Types;

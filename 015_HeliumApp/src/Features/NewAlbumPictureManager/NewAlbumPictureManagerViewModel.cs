@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
+using Helium.Models;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models;
@@ -259,7 +260,7 @@ public class NewAlbumPictureManagerViewModel : ViewModelBase
             return;
         }
 
-        if (_pictureFilter == PictureFilters.All)
+        if (_pictureFilter == PictureFilters.None)
         {
             if (_selectedOnly)
             {
@@ -270,7 +271,7 @@ public class NewAlbumPictureManagerViewModel : ViewModelBase
                 DisplayAlbums = Albums.ToObservableCollection();
             }
         }
-        else if (_pictureFilter == PictureFilters.CoverlessAlbums)
+        else if (_pictureFilter == PictureFilters.NoPictures)
         {
             if (_selectedOnly)
             {

@@ -1,5 +1,6 @@
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
+using Helium.Models;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Events;
@@ -150,9 +151,9 @@ public class NewArtistPictureManagerViewModel : ViewModelBase
 
     public void UpdateArtists(List<HeliumArtist> artists, NodeType nodeType)
     {
-        // For a selected metadata search the artists argument is not read; the containers built by
+        // For the selected-artists node the artists argument is not read; the containers built by
         // AssignSelectedArtistsAsync are shown instead, keeping their state.
-        if (nodeType == NodeType.SelectedMetadataSearch)
+        if (nodeType == NodeType.SelectedArtists)
         {
             var c = new ObservableCollection<ArtistDownloadContainer>();
             foreach (var item in SelectedArtists) { var cd = item; c.Add(cd); }
@@ -196,15 +197,15 @@ public class NewArtistPictureManagerViewModel : ViewModelBase
         // Nothing to filter before the first UpdateArtists; DisplayArtists then stays null.
         if (_artists == null) return;
 
-        // Any filter other than All or Missing shows artists that do have a picture path. A path
+        // Any filter other than None or NoPictures shows artists that do have a picture path. A path
         // counts as present even when the file no longer exists.
         DisplayArtists = PictureFilter switch
         {
-            PictureFilters.All =>
+            PictureFilters.None =>
                 _selectedOnly
                     ? Artists.Where(x => x.IsSelected).ToObservableCollection()
                     : Artists.ToObservableCollection(),
-            PictureFilters.Missing =>
+            PictureFilters.NoPictures =>
                 _selectedOnly
                     ? Artists.Where(x => string.IsNullOrEmpty(x.Artist.ArtistPicturePath) && x.IsSelected).ToObservableCollection()
                     : Artists.Where(x => string.IsNullOrEmpty(x.Artist.ArtistPicturePath)).ToObservableCollection(),

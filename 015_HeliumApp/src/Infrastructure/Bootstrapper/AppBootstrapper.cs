@@ -213,6 +213,12 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
 
+            // part dialogs: the playlist business the playlist pickers (SelectPlaylistWindow, HarmonicMixSettingsDialog)
+            // and the remove-tracks dialog call, over both playlist repositories.
+            builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
+            builder.RegisterType<Helium.App.Dal.Repositories.PlaylistRepository>().As<Helium.App.Dal.Interfaces.IPlaylistDal>();
+            builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
+
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 

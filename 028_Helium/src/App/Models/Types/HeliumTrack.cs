@@ -168,6 +168,12 @@ namespace Helium.App.Models.Types
         public float Temperature { get; set; }
         public string AcoustId { get; set; }
         public bool IgnoreChanges { get; set; }
+
+        /// <summary>
+        /// Set while the track is being removed from the library and disk; cleared again when its
+        /// file could not be deleted.
+        /// </summary>
+        public bool MarkedForDelete { get; set; }
         public string AlbumArtistSortOrder { get; set; }
         public double AlbumGain { get; set; }
         public double TrackGain { get; set; }
