@@ -25,7 +25,7 @@ namespace Helium.App {
         
         private System.Windows.Controls.RowDefinition rowDefinition1;
         
-        private Helium.App.UserControls.AlbumImageUserControlEx albumImageUserControlEx1;
+        private Helium.App.UserControls.AlbumImageUserControl albumImageUserControlEx1;
         
         private System.Windows.Controls.CheckBox checkBox1;
         
@@ -57,7 +57,7 @@ namespace Helium.App {
         public void Initialize(FrameworkElement rootElement) {
             grid1 = ((System.Windows.Controls.Grid)(rootElement.FindName("grid1")));
             rowDefinition1 = ((System.Windows.Controls.RowDefinition)(rootElement.FindName("rowDefinition1")));
-            albumImageUserControlEx1 = ((Helium.App.UserControls.AlbumImageUserControlEx)(rootElement.FindName("albumImageUserControlEx1")));
+            albumImageUserControlEx1 = ((Helium.App.UserControls.AlbumImageUserControl)(rootElement.FindName("albumImageUserControlEx1")));
             checkBox1 = ((System.Windows.Controls.CheckBox)(rootElement.FindName("checkBox1")));
             textBlock1 = ((System.Windows.Controls.TextBlock)(rootElement.FindName("textBlock1")));
             image1 = ((System.Windows.Controls.Image)(rootElement.FindName("image1")));

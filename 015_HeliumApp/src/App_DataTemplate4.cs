@@ -12,7 +12,7 @@ namespace Helium.App {
         
         private System.Windows.Controls.RowDefinition rowDefinition2;
         
-        private Helium.App.UserControls.AlbumImageUserControlEx albumImageUserControlEx1;
+        private Helium.App.UserControls.AlbumImageUserControl albumImageUserControlEx1;
         
         private System.Windows.Controls.CheckBox checkBox2;
         
@@ -50,7 +50,7 @@ namespace Helium.App {
         public void Initialize(System.Windows.FrameworkElement rootElement) {
             this.grid2 = ((System.Windows.Controls.Grid)(rootElement.FindName("grid2")));
             this.rowDefinition2 = ((System.Windows.Controls.RowDefinition)(rootElement.FindName("rowDefinition2")));
-            this.albumImageUserControlEx1 = ((Helium.App.UserControls.AlbumImageUserControlEx)(rootElement.FindName("albumImageUserControlEx1")));
+            this.albumImageUserControlEx1 = ((Helium.App.UserControls.AlbumImageUserControl)(rootElement.FindName("albumImageUserControlEx1")));
             this.checkBox2 = ((System.Windows.Controls.CheckBox)(rootElement.FindName("checkBox2")));
             this.textBlock4 = ((System.Windows.Controls.TextBlock)(rootElement.FindName("textBlock4")));
             this.glyphControl1 = ((Helium.App.UserControls.GlyphControl)(rootElement.FindName("glyphControl1")));

@@ -143,7 +143,7 @@ namespace Helium.App.Dialogs
         {
         }
 
-        public void UpdateUiMultipleSteps(int value, int totalSteps, int currentStep)
+        public void UpdateUiMultipleSteps(int value, int totalSteps, int currentStep, int subValue = 0, int subTotal = 0)
         {
             var report = new AddProgressReport
             {

@@ -23,7 +23,7 @@ namespace Helium.App.Dialogs
       LockPictureControl.HideLockPanel();
     }
 
-    public void Populate(List<IMPictureFrame> frames, AudioFileTypes fileType, string sourceFile)
+    public void Populate(List<ImPictureFrame> frames, AudioFileTypes fileType, string sourceFile)
     {
       LockPictureControl.Populate(frames, fileType, sourceFile);
     }
@@ -34,7 +34,7 @@ namespace Helium.App.Dialogs
       Close();
     }
 
-    public List<IMPictureFrame> Frames => LockPictureControl.Frames;
+    public List<ImPictureFrame> Frames => LockPictureControl.Frames;
 
     // On load
     private void EditPicturesWindow_OnLoaded(object sender, RoutedEventArgs e)

@@ -15,6 +15,7 @@ using Helium.Models;
 using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Abstractions.Interfaces;
+using Helium.Business.Interfaces;
 using Helium.Abstractions.Constants;
 using Telerik.Windows.Controls;
 using Helium.App.Infrastructure.Interfaces;
@@ -224,7 +225,7 @@ namespace Helium.App.Dialogs
         /// value is progress within the current step, totalSteps its maximum, currentStep the
         /// 0-based step index.
         /// </summary>
-        public void UpdateUiMultipleSteps(int value, int totalSteps, int currentStep)
+        public void UpdateUiMultipleSteps(int value, int totalSteps, int currentStep, int subValue = 0, int subTotal = 0)
         {
             _progress.Report(new AddProgressReport { Progress = value, TotalSteps = totalSteps, TotalProgress = currentStep });
         }
