@@ -219,6 +219,11 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // part ucviews: the duplicate finder (tracks, albums, artists) over the library databases.
             builder.RegisterType<Helium.App.Dal.Repositories.DuplicateFinderDal>().As<Helium.App.Dal.Interfaces.IDuplicateFinderDal>();
             builder.RegisterType<Helium.Business.DuplicateFinderBusiness>().As<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
+            // part dialogs: the playlist business the playlist pickers (SelectPlaylistWindow, HarmonicMixSettingsDialog)
+            // and the remove-tracks dialog call, over both playlist repositories.
+            builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
+            builder.RegisterType<Helium.App.Dal.Repositories.PlaylistRepository>().As<Helium.App.Dal.Interfaces.IPlaylistDal>();
+            builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
 
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
