@@ -34,6 +34,21 @@ namespace Helium.Abstractions.Models
             _items.Clear();
         } // end method Clear
 
+        /// <summary>
+        /// A new list with copies of the items, so the copy can change without touching this one.
+        /// </summary>
+        public MultipleArtists Clone()
+        {
+            var clone = new MultipleArtists();
+            foreach (var item in _items)
+                clone._items.Add(new MultipleArtistItem
+                {
+                    Command = item.Command, Artist = item.Artist, ArtistSortOrder = item.ArtistSortOrder,
+                    DiscogsArtistId = item.DiscogsArtistId
+                });
+            return clone;
+        } // end method Clone
+
         public void AddItem(string command, string artist, string artistSortOrder = "")
         {
             if (_items == null) return;
