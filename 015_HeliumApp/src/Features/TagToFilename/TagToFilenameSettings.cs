@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using Helium.Abstractions.Interfaces;
+using Helium.App.Helpers;
 using Helium.App.Features.TagToFilename.Interfaces;
 using Helium.App.Features.TagToFilename.Models;
 using Newtonsoft.Json;

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Helium.App.Helpers;
 using Helium.App.Helpers.View;
+using Helium.App.Infrastructure.Commands;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.Features.TagToFilename
@@ -9,7 +10,7 @@ namespace Helium.App.Features.TagToFilename
     /// <summary>
     /// Backs the dialog that edits rename templates.
     /// </summary>
-    public class TagToFilenameTemplateListViewModel : HeliumViewModelBase, IViewEventAware
+    public class TagToFilenameTemplateListViewModel : HeliumViewModelBase, IViewModelEventAware
     {
         private ObservableCollection<string> _items;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Helium.App.Features.TagToFilename.Models;
-using Helium.Abstractions.Interfaces;
+using Helium.App.Helpers;
 
 namespace Helium.App.Features.TagToFilename.Interfaces
 {
