@@ -47,7 +47,7 @@ namespace Helium.App.Features.ActionExecutor
             await Task.Yield();
             try
             {
-                var result = await ActionManager.ActionExecutor.RunScript(script:_template.GetScript(), progressText: text =>
+                var result = await ActionManager.ActionExecutor.RunScript(_template.GetScript(), progressCallback: text =>
                 {
                     // Progress may be reported off the UI thread, so the subtitle update is
                     // marshalled back to it.

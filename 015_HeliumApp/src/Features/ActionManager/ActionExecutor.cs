@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Helium.Abstractions.Interfaces.Models;
+using Helium.App.Classes;
 using Helium.App.Classes.Scripting;
 using Helium.App.Features.Scripting;
 using Helium.App.Helpers;

@@ -45,7 +45,7 @@ public static class ActionManagerExtensions
             CapitalizationType.Sentence => "Sentence",
             CapitalizationType.Uppercase => "Uppercase",
             CapitalizationType.Word => "Word",
-            CapitalizationType.Custom => "User defined",
+            CapitalizationType.UserDefined => "User defined",
             _ => "<unknown>"
         };
     }
@@ -111,11 +111,12 @@ public static class ActionManagerExtensions
     {
         return fieldType switch
         {
-            ActionManagerFieldType.Track => true,
-            ActionManagerFieldType.TrackCount => true,
-            ActionManagerFieldType.DiscNumber => true,
-            ActionManagerFieldType.DiscCount => true,
-            ActionManagerFieldType.Year => true,
+            ActionManagerFieldType.CurrentTrack => true,
+            ActionManagerFieldType.TotalTracks => true,
+            ActionManagerFieldType.CurrentCd => true,
+            ActionManagerFieldType.TotalCds => true,
+            ActionManagerFieldType.RecordingYear => true,
+            ActionManagerFieldType.ReleaseYear => true,
             ActionManagerFieldType.Bpm => true,
             ActionManagerFieldType.OrgYear => true,
             _ => false,

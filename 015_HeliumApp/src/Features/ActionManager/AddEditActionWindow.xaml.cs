@@ -66,7 +66,7 @@ public partial class AddEditActionWindow
     /// Shows the dialog modally and blocks until it closes. In edit mode the given holder
     /// preselects the action and fills its page; in add mode the holder is not read.
     /// </summary>
-    public static IActionManagerHolder SelectAction(bool editMode, IActionManagerHolder holder)
+    public static IActionManagerHolder SelectAction(bool editMode, IActionManagerHolder holder = null)
     {
         // The header uses the "EditAction" or "AddAction" translation key depending on the mode.
         var win = new AddEditActionWindow { Header = editMode ? TranslationHelper.GetString("EditAction") : TranslationHelper.GetString("AddAction") };

@@ -16,28 +16,28 @@ public class CapitalizationActionItems
             new CapitalizationActionItem
             {
                 // The list runs in display order, not enum order; "User defined" is kept last.
-                CapitalizationType = CapitalizationType.kCapitalizationLowercase,
+                CapitalizationType = CapitalizationType.Lowercase,
                 DisplayName = "Lowercase"
             },
 
             new CapitalizationActionItem
             {
-                CapitalizationType = CapitalizationType.kCapitalizationSentence,
+                CapitalizationType = CapitalizationType.Sentence,
                 DisplayName = "Sentence"
             },
             new CapitalizationActionItem
             {
-                CapitalizationType = CapitalizationType.kCapitalizationUpper,
+                CapitalizationType = CapitalizationType.Uppercase,
                 DisplayName = "Uppercase"
             },
             new CapitalizationActionItem
             {
-                CapitalizationType = CapitalizationType.kCapitalizationWord,
+                CapitalizationType = CapitalizationType.Word,
                 DisplayName = "Word"
             },
             new CapitalizationActionItem
             {
-                CapitalizationType = CapitalizationType.kUserDefined,
+                CapitalizationType = CapitalizationType.UserDefined,
                 DisplayName = "User defined"
             }
         ];

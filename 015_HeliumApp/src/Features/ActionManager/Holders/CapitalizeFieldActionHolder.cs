@@ -27,16 +27,16 @@ namespace Helium.App.Features.ActionManager.Holders
                 // explicitly. The number is passed to Capitalize unchanged.
                 switch (CapitalizationType)
                 {
-                    case CapitalizationType.AllCaps:
+                    case CapitalizationType.Uppercase:
                         mode = 4;
                         break;
-                    case CapitalizationType.FirstLetterCaps:
+                    case CapitalizationType.Word:
                         mode = 1;
                         break;
-                    case CapitalizationType.Lower:
+                    case CapitalizationType.Lowercase:
                         mode = 3;
                         break;
-                    case CapitalizationType.Mixed:
+                    case CapitalizationType.UserDefined:
                         mode = 2;
                         break;
                     case CapitalizationType.Sentence:
@@ -50,7 +50,7 @@ namespace Helium.App.Features.ActionManager.Holders
                 // For an unmapped type ResultingText is an empty string rather than a statement.
                 if (mode >= 1)
                 {
-                    // Example: Lower on field Title gives
+                    // Example: Lowercase on field Title gives
                     // "Title=host.RemoteCalls.Capitalize(Title, 3);".
                     resultText.AppendLine($"{FieldType.ToScriptName()}=host.RemoteCalls.Capitalize({FieldType.ToScriptName()}, {mode});");
                 }

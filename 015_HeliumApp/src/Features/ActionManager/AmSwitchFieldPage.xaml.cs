@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using System.Windows.Controls;
+using Helium.App.Features.ActionManager.Holders;
+
+namespace Helium.App.Features.ActionManager;
+
+/// <summary>
+/// Options of "switch fields": the two fields whose values trade places (two different editable fields).
+/// </summary>
+public partial class AmSwitchFieldPage : Page, IActionPage
+{
+    private readonly ActionManagerFields _fields = new();
+
+    public AmSwitchFieldPage()
+    {
+        InitializeComponent();
+        var editable = _fields.Fields.Where(x => x.CanEdit).OrderBy(x => x.DisplayName).ToList();
+        FieldComboBox.ItemsSource = editable;
+        FieldToComboBox.ItemsSource = editable;
+    }
+
+    public void Populate(IActionManagerHolder holder)
+    {
+        FieldComboBox.SelectedItem = _fields.Fields.FirstOrDefault(x => x.FieldType == holder.FieldType);
+        FieldToComboBox.SelectedItem = _fields.Fields.FirstOrDefault(x => x.FieldType == holder.FieldTypeTo);
+    }
+
+    public IActionManagerHolder GetHolder()
+    {
+        return new SwitchFieldsHolder
+        {
+            ActionType = ActionManagerActionType.SwitchFields,
+            FieldType = ((ActionManagerField)FieldComboBox.SelectedItem).FieldType,
+            FieldTypeTo = ((ActionManagerField)FieldToComboBox.SelectedItem).FieldType
+        };
+    }
+
+    public bool IsValid => FieldComboBox.SelectedItem != null && FieldToComboBox.SelectedItem != null &&
+                           FieldComboBox.SelectedItem != FieldToComboBox.SelectedItem;
+
+    public Action RefreshUi { get; set; }
+
+    private void Selection_OnChanged(object sender, SelectionChangedEventArgs e)
+    {
+        RefreshUi?.Invoke();
+    }
+}
