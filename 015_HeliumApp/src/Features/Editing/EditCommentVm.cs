@@ -84,7 +84,7 @@ public class EditCommentVm : ViewModelBase
 
     private void AddCommentExecute(object? param)
     {
-        var window = new EditCommentWindow
+        var window = new EditTxxxWindow
         {   
             Description =
             {
@@ -112,7 +112,7 @@ public class EditCommentVm : ViewModelBase
         // Guards against a stale or -1 index, for example right after a delete.
         if (this.SelectedIndex < 0 || this.SelectedIndex >= _comments.Count) return;
         var curItem = _comments[SelectedIndex];
-        var window = new EditCommentWindow
+        var window = new EditTxxxWindow
         {
             Description =
             {

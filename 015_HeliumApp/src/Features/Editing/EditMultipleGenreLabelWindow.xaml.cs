@@ -75,7 +75,7 @@ public partial class EditMultipleGenreLabelWindow : ImBaseWindow
 
             foreach (var line in linesToProcess)
             {
-                var processedText = wordReplacer.Process(line, Abstractions.Types.CapitalizationType.Capitalize);
+                var processedText = wordReplacer.Process(line, Abstractions.Types.CapitalizationType.Word);
                 // Skips values the capitalizer turns blank, so no empty entry sits between
                 // separators.
                 if (string.IsNullOrEmpty(processedText.Trim())) continue;
