@@ -1,4 +1,4 @@
-using Helium.App.Models.Types;
+using Helium.Models;
 
 namespace Helium.App.Types;
 

@@ -227,6 +227,22 @@ namespace Helium.Dal.Core.Repositories
             }
         }
 
+        public void ClearLastFm()
+        {
+            UseLastFm = false;
+            LastFmSession = string.Empty;
+            LastFmUser = string.Empty;
+            SaveSettings();
+        }
+
+        public void ClearListenBrainz()
+        {
+            UseListenBrainz = false;
+            ListenBrainzToken = string.Empty;
+            ListenBrainzUser = string.Empty;
+            SaveSettings();
+        }
+
         #region Nested type: ServiceItem
 
         internal class ServiceItem

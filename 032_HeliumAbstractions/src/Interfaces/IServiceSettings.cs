@@ -24,5 +24,10 @@ namespace Helium.Abstractions.Interfaces
         /// </summary>
         void LoadSettings();
         void SaveSettings();
+        /// <summary>
+        /// Signs the user out of the service: its login is emptied, turned off and saved.
+        /// </summary>
+        void ClearLastFm();
+        void ClearListenBrainz();
     }
 }

@@ -33,7 +33,8 @@ public enum AudioFileTypes
     Oga = 17,
     Ac3 = 18,
     MkA = 19,
-    Tak = 20
+    Tak = 20,
+    Opus = 21
 }
 
 public static class AudioFileTypesExtensions

@@ -7,6 +7,7 @@ using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
+using ConnectionData = Helium.Models.ConnectionData;
 using Helium.App.Types;
 using Helium.Business;
 using Helium.Business.Interfaces;
@@ -295,7 +296,7 @@ public static class BackupService
         var test = FileSystemHelper.IncludeTrailingBackslash(derp);
         log.Info("NativeBackupPath: " + test);
         var SQLbackupRes = dbBiz.BackupSqlServerDatabaseEx(test, rootPath,
-            SQLServerBakName, log, ref result);
+            SQLServerBakName, log, out result);
         log.Info($"SQLbackupRes: {SQLbackupRes}");
         if (!SQLbackupRes)
         {

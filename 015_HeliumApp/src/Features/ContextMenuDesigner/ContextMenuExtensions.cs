@@ -101,5 +101,10 @@ namespace Helium.App.Features.ContextMenuDesigner
 
             return null;
         }
+
+        /// <summary>
+        /// The translated text of a key, such as an action's enum name.
+        /// </summary>
+        public static string GetString(this string key) => Helium.App.Helpers.TranslationHelper.GetString(key);
     }
 }

@@ -1,8 +1,6 @@
 using Helium.App.Dal.Helpers;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
-using Helium.App.Helpers.Theme;
-using Helium.App.Helpers.Theme.Palette;
 using Helium.App.Helpers.View;
 using Helium.App.Models.Types;
 using Helium.App.UserControls;

@@ -40,19 +40,19 @@ namespace Helium.App.Features.DeviceSync
             // an Unknown entry that is checked.
             var type = ext.ToLowerInvariant() switch
             {
-                ".mp3" => AudioFileTypes.Mp3,
-                ".mpc" or ".mp+" => AudioFileTypes.MultiPackPlus,
-                ".mp4" => AudioFileTypes.Mpeg4,
-                ".m4a" or ".m4b" or ".m4p" => AudioFileTypes.MpegAlac,
-                ".fla" or ".flac" => AudioFileTypes.Flac,
-                ".wav" or ".wave" => AudioFileTypes.Wav,
-                ".wma" => AudioFileTypes.Wmv,
-                ".ogg" => AudioFileTypes.OggFlac,
+                ".mp3" => AudioFileTypes.MPEG,
+                ".mpc" or ".mp+" => AudioFileTypes.MPEGPlus,
+                ".mp4" => AudioFileTypes.AAC,
+                ".m4a" or ".m4b" or ".m4p" => AudioFileTypes.M4A,
+                ".fla" or ".flac" => AudioFileTypes.FLAC,
+                ".wav" or ".wave" => AudioFileTypes.WAVE,
+                ".wma" => AudioFileTypes.WMA,
+                ".ogg" => AudioFileTypes.OGG,
                 ".opus" => AudioFileTypes.Opus,
-                ".wv" => AudioFileTypes.Wavpack,
-                ".ape" => AudioFileTypes.Ape,
-                ".aif" or ".aiff" => AudioFileTypes.Aiff,
-                ".dsf" => AudioFileTypes.Dsf,
+                ".wv" => AudioFileTypes.WavePack,
+                ".ape" => AudioFileTypes.Monkey,
+                ".aif" or ".aiff" => AudioFileTypes.AIFF,
+                ".dsf" => AudioFileTypes.DSF,
                 _ => AudioFileTypes.Unknown
             };
 
@@ -76,19 +76,19 @@ namespace Helium.App.Features.DeviceSync
                 DestinationFolder = @"d:\_synctest",
                 SupportedFileFormats = new List<SelectedAudioType>
                 {
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.Mpeg4, IsChecked = true },
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.Flac, IsChecked = true },
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.MpegAlac, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.AAC, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.FLAC, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.M4A, IsChecked = true },
 
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.Mp3, IsChecked = true },
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.MultiPackPlus, IsChecked = true },
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.Ape, IsChecked = true },
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.OggFlac, IsChecked = true },
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.Wav, IsChecked = true },
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.Wmv, IsChecked = true },
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.Wavpack, IsChecked = true },
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.Aiff, IsChecked = true },
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.Dsf, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.MPEG, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.MPEGPlus, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.Monkey, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.OGG, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.WAVE, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.WMA, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.WavePack, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.AIFF, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.DSF, IsChecked = true },
                     new SelectedAudioType { AudioFileType = AudioFileTypes.Opus, IsChecked = true },
                 },
                 SyncItems = new List<SyncItem>

@@ -12,6 +12,7 @@ using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.UserControls;
 using Helium.App.Models.Types;
+using Helium.Models;
 using Helium.Core.Utils.Win.Convert;
 using Telerik.Windows.Controls;
 using System.ComponentModel;

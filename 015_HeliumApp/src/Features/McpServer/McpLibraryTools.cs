@@ -323,7 +323,7 @@ public sealed class McpLibraryTools
 
         // An unrecognised label is an error instead of being ignored, so a typo cannot silently
         // drop the temperature filter.
-        if (McpTemperatureLabels.TryGetLevel(label, TemperatureLabels.ForValue, out var level))
+        if (McpTemperatureLabels.TryGetLevel(label, l => TemperatureLabels.ForValue(l), out var level))
         {
             return level;
         }

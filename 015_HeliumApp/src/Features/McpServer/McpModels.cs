@@ -76,7 +76,7 @@ public sealed record McpTrackDetails
         Bpm = System.Math.Round((double)track.Bpm, 2),
         InitialKey = track.InitialKey ?? "",
         Temperature = System.Math.Round((double)track.Temperature, 1),
-        TemperatureLabel = track.TemperatureLabel ?? "",
+        TemperatureLabel = Helium.App.Helpers.TemperatureLabels.ForValue(track.Temperature),
         Mood = track.Mood ?? "",
         Composer = track.Composer ?? "",
         Publisher = track.Publisher ?? "",

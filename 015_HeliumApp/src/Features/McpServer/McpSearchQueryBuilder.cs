@@ -18,11 +18,11 @@ public static class McpSearchQueryBuilder
     private static readonly AdvancedSearchField BpmField = Numeric("Bpm", "tbldetail.bpm");
     private static readonly AdvancedSearchField RatingField = new()
     {
-        Name = "Rating", DbField = "tblrating.rating", FieldType = AdvancedSearchType.eRating
+        Name = "Rating", DbField = "tblrating.rating", FieldType = AdvancedSearchType.Rating
     };
     private static readonly AdvancedSearchField TemperatureField = new()
     {
-        Name = "Temperature", DbField = "tbldetail.temperature", FieldType = AdvancedSearchType.eTemperature
+        Name = "Temperature", DbField = "tbldetail.temperature", FieldType = AdvancedSearchType.Temperature
     };
 
     /// <summary>
@@ -74,7 +74,7 @@ public static class McpSearchQueryBuilder
             {
                 AdvancedSearchField = RatingField,
                 ExpressionCombineField = And(),
-                RatingOperator = new RatingArgumentField { Operator = RatingOperators.eValueIsAtLeastTheGiven },
+                RatingOperator = new RatingArgumentField { Operator = RatingOperators.IsAtLeast },
                 RatingParam1 = halves,
                 RatingParam2 = halves
             });
@@ -82,13 +82,13 @@ public static class McpSearchQueryBuilder
 
         if (criteria.TemperatureMin != null)
         {
-            holders.Add(TemperatureHolder(TemperatureOperators.eValueIsAtLeastTheGiven,
+            holders.Add(TemperatureHolder(TemperatureOperators.IsAtLeast,
                 criteria.TemperatureMin.Value));
         }
 
         if (criteria.TemperatureMax != null)
         {
-            holders.Add(TemperatureHolder(TemperatureOperators.eValueIsLowerThanTheGiven,
+            holders.Add(TemperatureHolder(TemperatureOperators.IsAtMost,
                 criteria.TemperatureMax.Value));
         }
 
@@ -96,7 +96,7 @@ public static class McpSearchQueryBuilder
         // clamped to 0–10 instead.
         if (criteria.TemperatureLevel is >= 1 and <= 10)
         {
-            holders.Add(TemperatureHolder(TemperatureOperators.eValueIsEqualToTheGiven,
+            holders.Add(TemperatureHolder(TemperatureOperators.Is,
                 criteria.TemperatureLevel.Value));
         }
 
@@ -114,9 +114,9 @@ public static class McpSearchQueryBuilder
             // empty string.
             holders.Add(missingField.FieldType switch
             {
-                AdvancedSearchType.eValue => NumericHolder(missingField, ValueOperators.eValueIsEmpty, 0, 0),
-                AdvancedSearchType.eTemperature => TemperatureHolder(TemperatureOperators.eValueIsNotSet, 0),
-                _ => TextHolder(missingField, TextOperators.eValueIsEmpty, string.Empty)
+                AdvancedSearchType.Numeric => NumericHolder(missingField, ValueOperators.IsEmpty, 0, 0),
+                AdvancedSearchType.Temperature => TemperatureHolder(TemperatureOperators.IsEmpty, 0),
+                _ => TextHolder(missingField, TextOperators.IsEmpty, string.Empty)
             });
         }
 
@@ -138,7 +138,7 @@ public static class McpSearchQueryBuilder
         AdvancedSearchField field, string? value)
     {
         if (!string.IsNullOrWhiteSpace(value))
-            holders.Add(TextHolder(field, TextOperators.eContains, value.Trim()));
+            holders.Add(TextHolder(field, TextOperators.Contains, value.Trim()));
     }
 
     private static void AddRange(List<AdvancedSearchFieldHolder> holders,
@@ -149,17 +149,17 @@ public static class McpSearchQueryBuilder
         {
             var low = from.Value <= to.Value ? from.Value : to.Value;
             var high = from.Value <= to.Value ? to.Value : from.Value;
-            holders.Add(NumericHolder(field, ValueOperators.eValueIsInBetweenTheBoundaries, low, high));
+            holders.Add(NumericHolder(field, ValueOperators.IsInTheRange, low, high));
         }
         else if (from != null)
         {
             // A one-sided bound puts the same value in both params. Only the first param matters
             // to the single-value operator.
-            holders.Add(NumericHolder(field, ValueOperators.eValueIsAtLeastTheGiven, from.Value, from.Value));
+            holders.Add(NumericHolder(field, ValueOperators.IsAtLeast, from.Value, from.Value));
         }
         else if (to != null)
         {
-            holders.Add(NumericHolder(field, ValueOperators.eValueIsLowerThanTheGiven, to.Value, to.Value));
+            holders.Add(NumericHolder(field, ValueOperators.IsAtMost, to.Value, to.Value));
         }
     }
 
@@ -184,21 +184,21 @@ public static class McpSearchQueryBuilder
 
     private static ExpressionCombineField And() => new()
     {
-        Name = "AND", CombineType = ExpressionCombineType.eEveryCondition
+        Name = "AND", CombineType = ExpressionCombineType.And
     };
 
     private static AdvancedSearchField Textual(string name, string dbField) => new()
     {
         Name = name,
         DbField = dbField,
-        FieldType = AdvancedSearchType.eString
+        FieldType = AdvancedSearchType.Textual
     };
 
     private static AdvancedSearchField Numeric(string name, string dbField) => new()
     {
         Name = name,
         DbField = dbField,
-        FieldType = AdvancedSearchType.eValue
+        FieldType = AdvancedSearchType.Numeric
     };
 
     /// <summary>

@@ -302,7 +302,7 @@ public sealed class McpSmartPlaylistTools
         {
             UseLimitor = maxTracks is not null,
             Number = maxTracks ?? DefaultLimitNumber,
-            LimitToType = LimitToType.Tracks,
+            LimitToType = LimitToType.Songs,
             LimitToSelectedByType = selector
         };
     }

@@ -121,7 +121,7 @@ public static partial class McpTagFields
     /// <summary>
     /// Unknown is left out of the names offered to the caller.
     /// </summary>
-    public static readonly string ReleaseTypeNames = string.Join(", ", Enum.GetNames<ReleaseTypes>().Where(n => n != nameof(ReleaseTypes.Unknown)));
+    public static readonly string ReleaseTypeNames = string.Join(", ", Enum.GetNames<ReleaseTypes>().Where(n => n != nameof(ReleaseTypes.Undefined)));
 
     private const int MaxTextLength = 1024;
 
@@ -169,6 +169,15 @@ public static partial class McpTagFields
             v => TryParseReleaseType(v, out _) ? null : "ReleaseType must be one of: " + ReleaseTypeNames + ".",
             (s, v) => s.ReleaseType = TryParseReleaseType(v, out var type) ? type : default),
     };
+
+    /// <summary>
+    /// A release type by its name ("Live Performance" or "liveperformance"); numbers and Undefined are refused.
+    /// </summary>
+    private static bool TryParseReleaseType(string value, out ReleaseTypes type)
+        => Enum.TryParse(value.Replace(" ", string.Empty), ignoreCase: true, out type)
+        && Enum.IsDefined(type)
+        && type != ReleaseTypes.Undefined
+        && !int.TryParse(value, out _);
 
     public static bool TryGet(string name, [NotNullWhen(true)] out McpTagField? field)
     {

@@ -15,6 +15,14 @@ public sealed partial class McpTagTools
         _tagWriter = tagWriter;
     }
 
+    private const int MaxTracksPerCall = 200;
+
+    /// <summary>
+    /// The requested changes checked against the library's tracks (at most 200 tracks per call).
+    /// </summary>
+    private System.Collections.Generic.IReadOnlyList<McpPlannedChange> Plan(McpTagChangeRequest[] changes)
+        => McpTagChangePlanner.Plan(changes ?? [], _trackViewBusiness.GetTrackById, MaxTracksPerCall);
+
     [ModelContextProtocol.Server.McpServerTool(Name = "update_tags", Destructive = true, Idempotent = true, OpenWorld = false)]
     [System.ComponentModel.Description("Change tag fields on tracks. Writes to the audio files and the Helium database. ALWAYS call with dryRun=true first and show the user the returned diff. When called with dryRun=false, the user must also approve the changes in a dialog in Helium. At most 200 tracks per call.")]
     public async System.Threading.Tasks.Task<McpTagUpdateResult> UpdateTags(

@@ -9,16 +9,16 @@ public sealed record McpTagWriteFailure(int TrackId, string Reason);
 
 public sealed record McpTagUpdateResult
 {
-    public required bool DryRun { get; init; }
+    public bool DryRun { get; init; }
 
-    public required bool Applied { get; init; }
+    public bool Applied { get; init; }
 
     public string Message { get; init; } = string.Empty;
 
     /// <summary>
     /// Required so every result states its count explicitly, even when zero.
     /// </summary>
-    public required int TracksUpdated { get; init; }
+    public int TracksUpdated { get; init; }
 
     public IReadOnlyList<McpTagChangePreview> Changes { get; init; } = Array.Empty<McpTagChangePreview>();
 

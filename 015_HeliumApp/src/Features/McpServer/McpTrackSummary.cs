@@ -67,7 +67,7 @@ public sealed record McpTrackSummary
             LengthSeconds = track.Songlength,
             InitialKey = track.InitialKey ?? string.Empty,
             Temperature = Math.Round((double)track.Temperature, 1),
-            TemperatureLabel = track.TemperatureLabel ?? string.Empty,
+            TemperatureLabel = Helium.App.Helpers.TemperatureLabels.ForValue(track.Temperature),
             Rating = McpRating.ToStars(track.Rating),
             IsFavourite = track.IsFavourite,
             AddedDate = McpDate.Format(track.AddedDate)

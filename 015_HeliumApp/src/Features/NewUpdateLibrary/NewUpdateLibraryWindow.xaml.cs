@@ -1,10 +1,10 @@
-using Helium.App.Features.AddToDb;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.UserControls;
 using Helium.Business.Interfaces;
+using Telerik.Windows;
 using Telerik.Windows.Controls;
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ using Helium.Abstractions.Interfaces;
 using Helium.App.Dialogs;
 using Helium.App.Types;
 using Helium.Abstractions.Types;
-using ICancellation = WeltaVan.ICancellation;
+using ICancellation = Helium.Abstractions.Interfaces.ICancellation;
 using StringCasing = Helium.App.Helpers.StringCasing;
 using UserControl = System.Windows.Controls.UserControl;
 
@@ -320,10 +320,10 @@ public partial class NewUpdateLibraryWindow : ImBaseWindow, ICancellation, IProg
             NewFiles = res;
             if (_worker.AffectedTrackIds != null)
             {
-                AddUpdateDbHelper.Instance.SetUpdatedFiles(_worker.AffectedTrackIds.Count);
+                ((App)Application.Current).SetUpdatedFiles(_worker.AffectedTrackIds.Count);
             }
 
-            AddUpdateDbHelper.Instance.SetRemovedFiles(_worker.DeletedFiles);
+            ((App)Application.Current).SetRemovedFiles(_worker.DeletedFiles);
 
             return true;
         }
@@ -362,7 +362,7 @@ public partial class NewUpdateLibraryWindow : ImBaseWindow, ICancellation, IProg
 
     private void MinimizeButton_OnClick(object sender, RoutedEventArgs e)
     {
-        WindowState = WindowState.Minimized;
+        WindowState = System.Windows.WindowState.Minimized;
     }
 
     private async void StartUpdateButtonClick(object sender, RoutedEventArgs e)

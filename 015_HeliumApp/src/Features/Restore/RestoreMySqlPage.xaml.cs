@@ -11,6 +11,7 @@ using Helium.App.Models;
 using Telerik.Windows.Controls;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
+using ConnectionData = Helium.Models.ConnectionData;
 using Helium.Business.Interfaces;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helium.Abstractions.Types;

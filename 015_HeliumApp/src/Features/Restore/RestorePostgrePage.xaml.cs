@@ -11,6 +11,7 @@ using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Types;
+using ConnectionData = Helium.Models.ConnectionData;
 using Helium.Business.Interfaces;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;

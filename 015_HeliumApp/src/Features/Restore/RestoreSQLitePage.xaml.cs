@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
+using ConnectionData = Helium.Models.ConnectionData;
 using Helium.Core.Utils;
 using Helium.Dal.Core.Abstractions.Interfaces;
 using Helper = Helium.App.Dal.Helpers.ConnectionDataManager;

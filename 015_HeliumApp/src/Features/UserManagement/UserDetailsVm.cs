@@ -10,7 +10,7 @@ using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Events;
 using Helium.App.Models;
-using BrateRix.Abstractions.Managers;
+using Helium.App.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -61,8 +61,8 @@ public sealed class OptionsAiAssistantVm : ViewModelBase
     public IReadOnlyList<AiProviderOption> Providers { get; } =
     [
         new(AiProvider.Anthropic, "Anthropic (Claude)", "https://console.anthropic.com/settings/keys"),
-        new(AiProvider.OpenAi, "OpenAI (GPT)", "https://platform.openai.com/api-keys"),
-        new(AiProvider.Google, "Google (Gemini)", "https://aistudio.google.com/apikey"),
+        new(AiProvider.OpenAI, "OpenAI (GPT)", "https://platform.openai.com/api-keys"),
+        new(AiProvider.Gemini, "Google (Gemini)", "https://aistudio.google.com/apikey"),
     ];
 
     public OptionsAiAssistantVm(IAiChatService chatService, IImLog log, Func<string, string> translate, Action<string> openUrl)
@@ -100,13 +100,13 @@ public sealed class OptionsAiAssistantVm : ViewModelBase
     }
 
     /// <summary>Anthropic and OpenAI (through the local Codex CLI) can be used via a local CLI.</summary>
-    public bool CanUseLocalCli => SelectedProvider.Provider is AiProvider.Anthropic or AiProvider.OpenAi;
+    public bool CanUseLocalCli => SelectedProvider.Provider is AiProvider.Anthropic or AiProvider.OpenAI;
 
     /// <summary>
     /// OpenAI is the only CLI-capable provider that goes through Codex, so this decides which
     /// label, hint and not-found text apply.
     /// </summary>
-    private bool IsCodex => SelectedProvider.Provider == AiProvider.OpenAi;
+    private bool IsCodex => SelectedProvider.Provider == AiProvider.OpenAI;
 
     /// <summary>
     /// OpenAI gets its own option label rather than reusing the Claude one,
@@ -311,7 +311,7 @@ public sealed class OptionsAiAssistantVm : ViewModelBase
             // A key removed but not yet saved still exists in storage, so without this check the
             // test would succeed using the key the user just removed.
             if (mode == AiConnectionMode.ApiKey && pendingKey is null && _removedKeys.Contains(provider))
-                throw new AiAssistantNotReadyException(AiNotReadyReason.ApiKeyMissing);
+                throw new AiAssistantNotReadyException(AiNotReadyReason.MissingApiKey);
             await _chatService.TestConnectionAsync(provider, mode, pendingKey, Model);
             TestStatusText = _translate("AiTestSucceeded");
         }

@@ -99,17 +99,17 @@ namespace Helium.App.Features.Options.Player
 
             switch (HeliumGlobal.Instance.ReplayGainMode)
             {
-                case ReplayGainModes.DoNotUseReplayGain:
+                case ReplayGainModes.None:
 
                     this.RbDoNotUseRg.IsChecked = true;
                     break;
 
-                case ReplayGainModes.UseAlbumGain:
+                case ReplayGainModes.AlbumGain:
 
                     this.RbUseAlbumGain.IsChecked = true;
                     break;
 
-                case ReplayGainModes.UseTrackGain:
+                case ReplayGainModes.TrackGain:
 
                     this.RbUseTrackGain.IsChecked = true;
                     break;
@@ -185,15 +185,15 @@ namespace Helium.App.Features.Options.Player
             // If no radio button is checked, ReplayGainMode keeps its previous value.
             if (this.RbDoNotUseRg.IsChecked.GetValueOrDefault())
             {
-                HeliumGlobal.Instance.ReplayGainMode = ReplayGainModes.DoNotUseReplayGain;
+                HeliumGlobal.Instance.ReplayGainMode = ReplayGainModes.None;
             }
             else if (this.RbUseAlbumGain.IsChecked.GetValueOrDefault())
             {
-                HeliumGlobal.Instance.ReplayGainMode = ReplayGainModes.UseAlbumGain;
+                HeliumGlobal.Instance.ReplayGainMode = ReplayGainModes.AlbumGain;
             }
             else if (this.RbUseTrackGain.IsChecked.GetValueOrDefault())
             {
-                HeliumGlobal.Instance.ReplayGainMode = ReplayGainModes.UseTrackGain;
+                HeliumGlobal.Instance.ReplayGainMode = ReplayGainModes.TrackGain;
             }
 
             HeliumGlobal.Instance.UseRgWhenEqIsActive = this.UseRgWhenEqIsActive.IsChecked.GetValueOrDefault();

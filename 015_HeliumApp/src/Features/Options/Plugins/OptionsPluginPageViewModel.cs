@@ -4,7 +4,6 @@ using Helium.App.Features.TagDownloader;
 using Helium.App.Helpers.View;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
-using Helium.App.Models.Helpers.Logging;
 using Helium.App.PluginEngines.DownloadPlugins.Interfaces;
 using System;
 using System.Collections.Generic;

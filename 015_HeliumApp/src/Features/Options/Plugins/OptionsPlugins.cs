@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 using Helium.App.Features.TagDownloader;
 using Helium.App.Helpers.View;
-using Helium.App.Managers;
 using Helium.App.PluginEngines.DownloadPlugins.Interfaces;
 
 namespace Helium.App.Features.Options.Plugins;

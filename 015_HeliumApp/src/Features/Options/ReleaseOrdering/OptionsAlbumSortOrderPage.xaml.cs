@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models;
+using Helium.Models;
 using Helium.App.Models.Helpers;
 using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
 

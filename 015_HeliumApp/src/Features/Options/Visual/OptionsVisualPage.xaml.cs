@@ -189,9 +189,9 @@ namespace Helium.App.Features.Options.Visual
 			if (HeliumGlobal.Instance.SpectogramQuality == SpectogramQuality.None)
 			{
 				// A stored quality of None has no entry in SpecQuality, so it is replaced with
-				// High before the index is chosen. This writes to the shared settings while
+				// Medium before the index is chosen. This writes to the shared settings while
 				// loading, before the user saves anything.
-				HeliumGlobal.Instance.SpectogramQuality = SpectogramQuality.High;
+				HeliumGlobal.Instance.SpectogramQuality = SpectogramQuality.Medium;
 			}
 
             // Index order must follow the SpecQuality items in the XAML: Low=0, High=1, Very
@@ -200,9 +200,9 @@ namespace Helium.App.Features.Options.Visual
             SpecQuality.SelectedIndex = HeliumGlobal.Instance.SpectogramQuality switch
             {
                 SpectogramQuality.Low => 0,
-                SpectogramQuality.High => 1,
-                SpectogramQuality.VeryHigh => 2,
-                SpectogramQuality.SuperHigh => 3,
+                SpectogramQuality.Medium => 1,
+                SpectogramQuality.Good => 2,
+                SpectogramQuality.Extreme => 3,
                 _ => SpecQuality.SelectedIndex
             };
 
@@ -218,28 +218,28 @@ namespace Helium.App.Features.Options.Visual
 				case BackgroundPictureModes.FillTop:
                     BeFillTop.IsChecked = true;
 					break;
-				case BackgroundPictureModes.FillTopHigh:
+				case BackgroundPictureModes.FillAboveCenter:
                     BeFillTopHigh.IsChecked = true;
 					break;
 				case BackgroundPictureModes.FillCenter:
                     BeFillCenter.IsChecked = true;
 					break;
-				case BackgroundPictureModes.FillTopLow:
+				case BackgroundPictureModes.FillBelowCenter:
                     BeFillTopLow.IsChecked = true;
 					break;
-				case BackgroundPictureModes.FillTopBottom:
+				case BackgroundPictureModes.FillBottom:
                     BeFillTopBottom.IsChecked = true;
 					break;
 				case BackgroundPictureModes.Center:
                     BeCenter.IsChecked = true;
 					break;
-				case BackgroundPictureModes.TilyByXy:
+				case BackgroundPictureModes.TileByXy:
                     BeTileByXy.IsChecked = true;
 					break;
-				case BackgroundPictureModes.TilyByX:
+				case BackgroundPictureModes.TileByX:
                     BeTileByX.IsChecked = true;
 					break;
-				case BackgroundPictureModes.Half:
+				case BackgroundPictureModes.TileHalf:
                     BeHalf.IsChecked = true;
 					break;
 			}
@@ -257,28 +257,28 @@ namespace Helium.App.Features.Options.Visual
 				case BackgroundPictureModes.FillTop:
                     BeAFillTop.IsChecked = true;
 					break;
-				case BackgroundPictureModes.FillTopHigh:
+				case BackgroundPictureModes.FillAboveCenter:
                     BeAFillTopHigh.IsChecked = true;
 					break;
 				case BackgroundPictureModes.FillCenter:
                     BeAFillCenter.IsChecked = true;
 					break;
-				case BackgroundPictureModes.FillTopLow:
+				case BackgroundPictureModes.FillBelowCenter:
                     BeAFillTopLow.IsChecked = true;
 					break;
-				case BackgroundPictureModes.FillTopBottom:
+				case BackgroundPictureModes.FillBottom:
                     BeAFillTopBottom.IsChecked = true;
 					break;
 				case BackgroundPictureModes.Center:
                     BeACenter.IsChecked = true;
 					break;
-				case BackgroundPictureModes.TilyByXy:
+				case BackgroundPictureModes.TileByXy:
                     BeATileByXy.IsChecked = true;
 					break;
-				case BackgroundPictureModes.TilyByX:
+				case BackgroundPictureModes.TileByX:
                     BeATileByX.IsChecked = true;
 					break;
-				case BackgroundPictureModes.Half:
+				case BackgroundPictureModes.TileHalf:
                     BeAHalf.IsChecked = true;
 					break;
 			}
@@ -410,15 +410,15 @@ namespace Helium.App.Features.Options.Visual
 			}
 			else if (SpecQuality.SelectedIndex == 1)
 			{
-				HeliumGlobal.Instance.SpectogramQuality = SpectogramQuality.High;
+				HeliumGlobal.Instance.SpectogramQuality = SpectogramQuality.Medium;
 			}
 			else if (SpecQuality.SelectedIndex == 2)
 			{
-				HeliumGlobal.Instance.SpectogramQuality = SpectogramQuality.VeryHigh;
+				HeliumGlobal.Instance.SpectogramQuality = SpectogramQuality.Good;
 			}
 			else if (SpecQuality.SelectedIndex == 3)
 			{
-				HeliumGlobal.Instance.SpectogramQuality = SpectogramQuality.SuperHigh;
+				HeliumGlobal.Instance.SpectogramQuality = SpectogramQuality.Extreme;
 			}
 
 			HeliumGlobal.Instance.HideMarkersInWaveForm = HideWaveFormMarkersCheckbox.IsChecked.Value;
@@ -451,7 +451,7 @@ namespace Helium.App.Features.Options.Visual
 			}
 			else if (BeFillTopHigh.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.FillTopHigh;
+				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.FillAboveCenter;
 			}
 			else if (BeFillCenter.IsChecked == true)
 			{
@@ -459,11 +459,11 @@ namespace Helium.App.Features.Options.Visual
 			}
 			else if (BeFillTopLow.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.FillTopLow;
+				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.FillBelowCenter;
 			}
 			else if (BeFillTopBottom.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.FillTopBottom;
+				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.FillBottom;
 			}
 			else if (BeCenter.IsChecked == true)
 			{
@@ -471,15 +471,15 @@ namespace Helium.App.Features.Options.Visual
 			}
 			else if (BeTileByXy.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.TilyByXy;
+				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.TileByXy;
 			}
 			else if (BeTileByX.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.TilyByX;
+				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.TileByX;
 			}
 			else if (BeHalf.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.Half;
+				HeliumGlobal.Instance.BackgroundPictureMode = BackgroundPictureModes.TileHalf;
 			}
 
 			HeliumGlobal.Instance.BackgroundOpacity = OpacitySlider.Value;
@@ -496,7 +496,7 @@ namespace Helium.App.Features.Options.Visual
 			}
 			else if (BeAFillTopHigh.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.FillTopHigh;
+				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.FillAboveCenter;
 			}
 			else if (BeAFillCenter.IsChecked == true)
 			{
@@ -504,11 +504,11 @@ namespace Helium.App.Features.Options.Visual
 			}
 			else if (BeAFillTopLow.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.FillTopLow;
+				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.FillBelowCenter;
 			}
 			else if (BeAFillTopBottom.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.FillTopBottom;
+				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.FillBottom;
 			}
 			else if (BeACenter.IsChecked == true)
 			{
@@ -516,15 +516,15 @@ namespace Helium.App.Features.Options.Visual
 			}
 			else if (BeATileByXy.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.TilyByXy;
+				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.TileByXy;
 			}
 			else if (BeATileByX.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.TilyByX;
+				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.TileByX;
 			}
 			else if (BeAHalf.IsChecked == true)
 			{
-				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.Half;
+				HeliumGlobal.Instance.BackgroundPictureModeArtists = BackgroundPictureModes.TileHalf;
 			}
 
 			HeliumGlobal.Instance.BackgroundOpacityArtists = OpacitySliderA.Value;

@@ -6,6 +6,7 @@ using Helium.App.Annotations;
 using static Helium.App.Classes.ActiveFeatures;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models;
+using Helium.App.Models.Types;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.Features.Options.Visual;
@@ -74,7 +75,7 @@ public class RsbTabsViewModel : ViewModelBase
     /// Only the AI tab can be unavailable, and only while the AI feature toggle is off.
     /// </summary>
     private static bool IsTabAvailable(RsbCheckableItem item)
-        => item.Tag != RsbTabTypes.Ai || FeatureTogglerValues.AiEnabled;
+        => item.Tag != RsbTabTypes.AiAssistant || FeatureTogglerValues.AiEnabled;
 
     private bool CanMove(int direction)
     {

@@ -492,6 +492,14 @@ namespace Helium.App.Models.Classes
             }
         }
 
+        /// <summary>
+        /// True when a job waits for this file (compared ignoring case).
+        /// </summary>
+        public bool FileExistsInQueue(string filename)
+        {
+            return _pendingJobItems.Any(x => x.Filename.Equals(filename, System.StringComparison.InvariantCultureIgnoreCase));
+        }
+
         public bool AnyFileExistsInQueue(IMFileList filelist)
         {
             return filelist.FileList.Select(file => _pendingJobItems.FirstOrDefault(x => x.Filename.Equals(file.Filename, System.StringComparison.InvariantCultureIgnoreCase))).Any(item => item != null);

@@ -15,6 +15,7 @@ namespace Helium.App.Models.Interfaces
 		void RemoveAllJobs(string filename);
 		PendingJobItem JobItemByFilenameAndType(string filename, PendingJobTypes jobType);
 		bool AnyFileExistsInQueue(IMFileList filelist);
+		bool FileExistsInQueue(string filename);
 		/// <summary>
 		/// Adds a job for a file; newValue holds the rating or play count, and cache and cacheId3V1
 		/// hold cached tag data.

@@ -107,5 +107,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public Helium.Business.Interfaces.IArtistViewBusiness ArtistViewBusiness => Resolve<Helium.Business.Interfaces.IArtistViewBusiness>();
 
         public Helium.Business.Interfaces.IAddToDbBusiness AddToDbBusiness => Resolve<Helium.Business.Interfaces.IAddToDbBusiness>();
+
+        public Helium.Business.Interfaces.IUpdateLibraryBusiness UpdateLibraryBusiness => Resolve<Helium.Business.Interfaces.IUpdateLibraryBusiness>();
+
+        public Helium.Business.Interfaces.IPlaylistBusiness PlaylistBusiness => Resolve<Helium.Business.Interfaces.IPlaylistBusiness>();
     }
 }
