@@ -213,6 +213,13 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
 
+            // part tools: the update-library, playlist and external-application services the tool windows use.
+            builder.RegisterType<Helium.Dal.Core.Repositories.UpdateLibraryRepository>().As<Helium.Abstractions.Interfaces.Dal.IUpdateLibrary>();
+            builder.RegisterType<Helium.Business.UpdateLibraryBusiness>().As<Helium.Business.Interfaces.IUpdateLibraryBusiness>();
+            builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
+            builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
+            builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
+
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 

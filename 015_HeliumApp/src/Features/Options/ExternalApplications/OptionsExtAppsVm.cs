@@ -60,7 +60,7 @@ public class OptionsExtAppsVm : ViewModelBase
         }, () => SelectedApplication != null);
 
         // Enabled only while an item is selected.
-        RemoveAppCommand = new RelayCommand(o => {}, () => SelectedApplication != null);
+        RemoveAppCommand = new RelayCommand(o => ExternalApplications.Remove(SelectedApplication), () => SelectedApplication != null);
     }
 
     /// <summary>

@@ -111,5 +111,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public Helium.Business.Interfaces.IUpdateLibraryBusiness UpdateLibraryBusiness => Resolve<Helium.Business.Interfaces.IUpdateLibraryBusiness>();
 
         public Helium.Business.Interfaces.IPlaylistBusiness PlaylistBusiness => Resolve<Helium.Business.Interfaces.IPlaylistBusiness>();
+
+        public Helium.App.Classes.IExternalApplicationsService ExternalApplicationsService => Resolve<Helium.App.Classes.IExternalApplicationsService>();
     }
 }
