@@ -309,3 +309,14 @@ namespace Telerik.Windows.DragDrop
         }
     }
 }
+
+namespace Telerik.Windows.Controls
+{
+    /// <summary>Where a dragged item lands relative to the item under the mouse.</summary>
+    public enum DropPosition
+    {
+        Before,
+        Inside,
+        After
+    }
+}

@@ -47,7 +47,7 @@ public static class ColumnHelpers
                 else if (col.Header is string s)
                 {
                     s = s.ToLowerInvariant();
-                    item.DisplayName = replace.Process(s, CapitalizationType.TitleCase);
+                    item.DisplayName = replace.Process(s, CapitalizationType.Word);
                 }
             }
 
@@ -170,7 +170,7 @@ public static class ColumnHelpers
 
             // CdSubtitle is only added when this toggle is on; otherwise a missing CdSubtitle
             // stays missing.
-            if (FeatureToggler.IsVersion18())
+            if (Helium.Core.Utils.FeatureToggler.IsVersion18())
             {
                 if (cols.FirstOrDefault(x => x.UniqueName == "CdSubtitle") == null)
                 {

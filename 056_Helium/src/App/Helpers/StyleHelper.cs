@@ -14,6 +14,9 @@ public static class StyleHelper
     public static double DefaultFontSize => 13 + HeliumGlobal.Instance.FontSizeChange;
     public static double AdaptiveLinkOpacity => 0.4;
 
+    /// <summary>The favourite marker shown in the Favourite column header.</summary>
+    public static string IsFavImage => "/Images/isfavr.png";
+
     public static SolidColorBrush NavLinkBrush => NavLinkTextBrush;
 
     public static double LargerFontSize

@@ -186,6 +186,10 @@ namespace Helium.App.Models.Helpers
 
         public static string UpgradeFrom17File => Path.Combine(AppRootFolder, "upgradefrom17.json");
 
+        public static string UpgradeFrom15File => Path.Combine(AppRootFolder, "upgradefrom15.json");
+
+        public static string UpgradeFrom14File => Path.Combine(AppRootFolder, "upgradefrom14.json");
+
         /// <summary>
         ///     Returns true if the path contains a subfolder, false if it doesn't or the folder cannot be accessed.
         /// </summary>
