@@ -142,7 +142,7 @@ public sealed class NavigationService : INavigationService
         {
             switch (request.Page)
             {
-                case NavPageType.NewMusicExplorer: await ShowMusicExplorerAsync(request); break;
+                case NavPageType.MusicExplorer: await ShowMusicExplorerAsync(request); break;
                 case NavPageType.Albums: ShowAlbumsView(request); break;
                 case NavPageType.AlbumDetails: await ShowAlbumDetails(request); break;
                 case NavPageType.Artists: ShowArtistsView(request); break;
@@ -158,7 +158,7 @@ public sealed class NavigationService : INavigationService
                 case NavPageType.Statistics: ShowStatisticsView(request); break;
                 case NavPageType.TopStatistics: ShowTopStatisticsView(request); break;
                 case NavPageType.PlayedThisDay: ShowPlayedThisDay(request); break;
-                case NavPageType.Search: ShowSearchResultsView(request); break;
+                case NavPageType.SearchResult: ShowSearchResultsView(request); break;
                 case NavPageType.MyComputer: ShowMyComputerView(request); break;
                 case NavPageType.SimilarArtists: await ShowSimilarArtists(request); break;
                 case NavPageType.SimilarAlbums: await ShowSimilarAlbums(request); break;
@@ -1614,7 +1614,7 @@ public sealed class NavigationService : INavigationService
         // navigation itself has already published a search event.
         await NavigateAsync(new NavigationRequest
         {
-            Page = NavPageType.Search,
+            Page = NavPageType.SearchResult,
             StringData = searchArg,
             SubPage = tab,
             AddToHistory = addToHistory

@@ -170,6 +170,15 @@ namespace Helium.Abstractions.Types
     TopStatistics = 18,
     Visualizations = 19,
     MyComputer = 20,
+    AlbumInsights = 21,
+    ArtistInsights = 22,
+    LabelInsights = 23,
+    GenreInsights = 24,
+    CountryInsights = 25,
+    CountryInsight = 26,
+    YearInsights = 27,
+    TrackInsights = 28,
+    Theatre = 29,
   }
   
   public enum PopularityOperators

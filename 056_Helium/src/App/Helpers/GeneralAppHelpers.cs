@@ -362,4 +362,76 @@ public static partial class GeneralAppHelpers
         if (HeliumGlobal.Instance.ExtendedLogging)
             ServiceLocator.Instance.Log.Info(message);
     }
+
+    /// <summary>
+    /// Starts (true) or stops (false) a page's busy animation, the storyboard it took from its resources.
+    /// </summary>
+    public static void SetAnimationState(bool active, System.Windows.Media.Animation.Storyboard storyboard)
+    {
+        if (storyboard == null)
+        {
+            return;
+        }
+
+        if (active)
+        {
+            storyboard.Begin();
+        }
+        else
+        {
+            storyboard.Stop();
+        }
+    }
+
+    /// <summary>
+    /// The user's settings files that a backup copies beside the database: the JSON files of the program's root folder
+    /// (settings, database settings, filters, toolbar, context menus...).
+    /// </summary>
+    public static IEnumerable<string> GetBackupFiles()
+    {
+        string root = Helium.App.Models.Helpers.TalrofenHelpers.AppRootFolder;
+        return Directory.Exists(root) ? Directory.GetFiles(root, "*.json") : Array.Empty<string>();
+    }
+
+    /// <summary>
+    /// The folder of the installed MySQL (or MariaDB) command-line tools (mysqldump.exe), the newest version found under
+    /// Program Files; empty when none is installed, so the tools are looked up on PATH.
+    /// </summary>
+    public static string GetMySqlPath()
+    {
+        return FindToolsFolder(new[] { "MySQL", "MariaDB*" }, "mysqldump.exe");
+    }
+
+    /// <summary>
+    /// The folder of the installed PostgreSQL command-line tools (pg_dump.exe), the newest version found under
+    /// Program Files; empty when none is installed.
+    /// </summary>
+    public static string GetPostgrePath()
+    {
+        return FindToolsFolder(new[] { "PostgreSQL" }, "pg_dump.exe");
+    }
+
+    private static string FindToolsFolder(string[] vendorFolders, string exeName)
+    {
+        string programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+        if (string.IsNullOrEmpty(programFiles) || !Directory.Exists(programFiles))
+        {
+            return string.Empty;
+        }
+
+        // <Program Files>\<vendor>\<version>\bin, or <Program Files>\<vendor version>\bin (MariaDB).
+        var candidates = new List<string>();
+        foreach (string vendor in vendorFolders)
+        {
+            foreach (string vendorFolder in Directory.GetDirectories(programFiles, vendor))
+            {
+                candidates.Add(Path.Combine(vendorFolder, "bin"));
+                candidates.AddRange(Directory.GetDirectories(vendorFolder).Select(version => Path.Combine(version, "bin")));
+            }
+        }
+
+        return candidates.Where(folder => File.Exists(Path.Combine(folder, exeName)))
+            .OrderByDescending(folder => folder, StringComparer.OrdinalIgnoreCase)
+            .FirstOrDefault() ?? string.Empty;
+    }
 }

@@ -106,6 +106,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
         // Issue 21: the businesses the desktop's pages and dialogs call.
         public Helium.Business.Interfaces.IArtistViewBusiness ArtistViewBusiness => Resolve<Helium.Business.Interfaces.IArtistViewBusiness>();
 
+        public Helium.Business.Interfaces.ILabelViewBusiness LabelViewBusiness => Resolve<Helium.Business.Interfaces.ILabelViewBusiness>();
+
         public Helium.Business.Interfaces.IAddToDbBusiness AddToDbBusiness => Resolve<Helium.Business.Interfaces.IAddToDbBusiness>();
     }
 }
