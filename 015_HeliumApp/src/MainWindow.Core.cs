@@ -4,6 +4,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using Helium.Abstractions.Interfaces;
+using Helium.App.Helpers;
 using Helium.App.Helpers.View;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.ViewModels;
@@ -48,6 +49,14 @@ namespace Helium.App
 		}
 
 		public MainVm ViewModel { get; set; }
+
+		/// <summary>
+		/// Shows a status text (e.g. while pending tag jobs are written); callable from any thread.
+		/// </summary>
+		public void UpdateStatusbarStatus(string data)
+		{
+			GeneralAppHelpers.InvokeOnUiThread(() => StatusText.Text = data);
+		}
 
 		private static IConnectionProps ConnectionProps => ServiceLocator.Instance.Resolve<IConnectionProps>();
 

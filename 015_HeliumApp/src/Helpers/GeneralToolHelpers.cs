@@ -590,7 +590,7 @@ public static class GeneralToolHelpers
                     var realArtistItem = aCache.GetItemByExpression(x => x.Value.ArtistName.Equals(item, StringComparison.CurrentCultureIgnoreCase));
                     if (realArtistItem != null)
                     {
-                        var idItem = new IdReferenceItem(PluginExternalIds.Discogs, realArtistItem.ArtistId, v);
+                        var idItem = new IdReferenceItem(PluginExternalIds.DiscogsArtistId, realArtistItem.ArtistId, v);
                         references.Add(idItem);
                     }
                 }

@@ -1,3 +1,9 @@
+using System.Data;
+using Helium.Abstractions.Interfaces.Helpers;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Events;
+using Helium.Models;
+
 namespace Helium.App.Helpers;
 
 /// <summary>
@@ -13,5 +19,22 @@ public static class SelectPictureFileHelper
         GeneralToolHelpers.OpenFileDialogNew(out var result, initialDirectory, string.Empty,
             "Pictures|*.jpg;*.jpeg;*.png;*.bmp;*.gif|All files|*.*");
         return result;
+    }
+
+    /// <summary>
+    /// Makes pictureFile the album's picture: stored in the library (on the caller's connection and transaction when
+    /// it hands them in), cached as the album's thumbnail and set on the cached album; the album's views are told.
+    /// </summary>
+    public static void UpdateAlbumPicture(HeliumAlbum album, string pictureFile, IDbConnection con, IDbTransaction trans)
+    {
+        if (album == null || string.IsNullOrEmpty(pictureFile))
+        {
+            return;
+        }
+
+        ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.IAlbumViewDal>().UpdateAlbumPicturePath(album.AlbumId, pictureFile, con, trans);
+        ServiceLocator.Instance.Resolve<IPictureCache>().CreateImageCache(pictureFile, album.AlbumId, ImageCacheType.Album);
+        album.AlbumPicturePath = pictureFile;
+        ServiceLocator.Instance.EventAggregator.Publish(new AlbumPictureChangedEvent { AlbumId = album.AlbumId });
     }
 }
