@@ -3,6 +3,9 @@ using Helium.Abstractions.Interfaces;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models.Types;
+using Helium.Abstractions.Interfaces.Helpers;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Events;
 using Helium.Models;
 
 namespace Helium.App.Helpers;
@@ -75,5 +78,19 @@ public static class SelectPictureFileHelper
         ServiceLocator.Instance.Resolve<IArtistViewDal>().UpdateArtistPicturePath(artist.ArtistId, string.Empty);
         artist.ArtistPicturePath = string.Empty;
         return string.Empty;
+    /// Makes pictureFile the album's picture: stored in the library (on the caller's connection and transaction when
+    /// it hands them in), cached as the album's thumbnail and set on the cached album; the album's views are told.
+    /// </summary>
+    public static void UpdateAlbumPicture(HeliumAlbum album, string pictureFile, IDbConnection con, IDbTransaction trans)
+    {
+        if (album == null || string.IsNullOrEmpty(pictureFile))
+        {
+            return;
+        }
+
+        ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.IAlbumViewDal>().UpdateAlbumPicturePath(album.AlbumId, pictureFile, con, trans);
+        ServiceLocator.Instance.Resolve<IPictureCache>().CreateImageCache(pictureFile, album.AlbumId, ImageCacheType.Album);
+        album.AlbumPicturePath = pictureFile;
+        ServiceLocator.Instance.EventAggregator.Publish(new AlbumPictureChangedEvent { AlbumId = album.AlbumId });
     }
 }

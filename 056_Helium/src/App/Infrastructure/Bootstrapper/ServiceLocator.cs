@@ -108,6 +108,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
         // Issue 21: the businesses the desktop's pages and dialogs call.
         public Helium.Business.Interfaces.IArtistViewBusiness ArtistViewBusiness => Resolve<Helium.Business.Interfaces.IArtistViewBusiness>();
 
+        public Helium.Business.Interfaces.ILabelViewBusiness LabelViewBusiness => Resolve<Helium.Business.Interfaces.ILabelViewBusiness>();
+
         public Helium.Business.Interfaces.IAddToDbBusiness AddToDbBusiness => Resolve<Helium.Business.Interfaces.IAddToDbBusiness>();
 
         // part uca: the caches and label business the charts, grouped-artist tree and label tiles read.
