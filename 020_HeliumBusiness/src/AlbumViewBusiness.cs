@@ -180,5 +180,44 @@ namespace Helium.Business
             if (_collectionMapCache.AlbumCollectionMap.TryGetValue(collectionId, out var albums))
                 albums.Remove(albumId);
         }
+    
+        public Task<List<AlbumReleaseYear>> YearsAsync() => _dal.YearsAsync();
+
+        public Task<List<AlbumReleaseType>> ReleaseTypesAsync() => _dal.ReleaseTypesAsync();
+
+        public List<int> GetSuggestedAlbums(HeliumAlbum album) => _dal.GetSuggestedAlbums(album);
+
+        public Task<List<int>> GetAlbumsForGenreAsync(int genreId) => _dal.GetAlbumsForGenreAsync(genreId);
+
+        public Task<List<int>> GetAlbumsForGenreStyleAsync(int styleId) => _dal.GetAlbumsForGenreStyleAsync(styleId);
+
+        public Task<List<int>> GetAlbumsFromYearAsync(int year) => _dal.GetAlbumsFromYearAsync(year);
+
+        public Task<List<int>> GetAlbumIdsFromSearchAsync(string expr) => _dal.GetAlbumIdsFromSearchAsync(expr);
+
+        public Task<List<int>> GetAlbumIdsAsync(string sqlArg) => _dal.GetAlbumIdsAsync(sqlArg);
+
+        /// <summary>Stores the album's picture file and puts it on the cached album.</summary>
+        public void UpdateAlbumPicturePath(int albumId, string newPath)
+        {
+            _dal.UpdateAlbumPicturePath(albumId, newPath);
+            var album = _albumCache.GetById(albumId);
+            if (album != null) album.AlbumPicturePath = newPath;
+        }
+
+        /// <summary>Deletes the album and its tracks from the library and drops it from the album cache.</summary>
+        public async Task DeleteAlbumAsync(int albumId, List<HeliumTrack> tracks)
+        {
+            await _dal.DeleteAlbum(albumId, tracks);
+            await RecacheAlbumsAsync(new List<int> { albumId });
+        }
+
+        public Task<int> CreateNewAlbumCollectionAsync(string name) => _dal.CreateNewAlbumCollectionAsync(name);
+
+        public Task<Dictionary<int, DateTime>> GetLastPlayedPerAlbumAsync() => _dal.GetLastPlayedPerAlbumAsync(HeliumGlobal.Instance.ActiveUserId);
+
+        public Task<GenreInsightsResult> GetGenreInsightsAsync(int topN) => _dal.GetGenreInsightsAsync(topN);
+
+        public Task<double> GetTotalHoursListenedAsync() => _dal.GetTotalHoursListenedAsync(HeliumGlobal.Instance.ActiveUserId);
     }
 }

@@ -24,6 +24,7 @@ using Telerik.Windows.Data;
 using Path = System.IO.Path;
 using Helium.App.Dialogs;
 using Helium.Models;
+using Helium.App.Features.Properties;
 
 
 namespace Helium.App.ViewModels
@@ -43,15 +44,15 @@ namespace Helium.App.ViewModels
             // Sort field → CollectionView property mapping
             string propertyName = sortField switch
             {
-                AlbumViewSortFields.CreatedDate => "AddedDate",
-                AlbumViewSortFields.Name => useSortOrder ? "AlbumSortOrder" : "AggregatedAlbumName",
+                AlbumViewSortFields.AddedDate => "AddedDate",
+                AlbumViewSortFields.Album => useSortOrder ? "AlbumSortOrder" : "AggregatedAlbumName",
                 AlbumViewSortFields.Artist => useSortOrder ? "ArtistSortOrder" : "AlbumArtist",
-                AlbumViewSortFields.Rating => "Rating",
-                AlbumViewSortFields.VersionType => "AlbumVersion",
-                AlbumViewSortFields.AlbumLabel => "AlbumLabel",
+                AlbumViewSortFields.AlbumRating => "Rating",
+                AlbumViewSortFields.AlbumVersion => "AlbumVersion",
+                AlbumViewSortFields.Label => "AlbumLabel",
                 AlbumViewSortFields.ReleaseType => "ReleaseTypeString",
                 AlbumViewSortFields.ReleaseYear => "ReleaseYear",
-                AlbumViewSortFields.TotalItems => "TotalItems",
+                AlbumViewSortFields.TotalTracks => "TotalItems",
                 AlbumViewSortFields.TotalLength => "TotalLength",
                 _ => null
             };
@@ -140,7 +141,7 @@ namespace Helium.App.ViewModels
                 await Task.Delay(_refreshDebounce, cts.Token);
 
                 // Check if we're on the similar view
-                if (GlobalViewStates.ActiveViewType == ViewTypes.SimilarSpace)
+                if (GlobalViewStates.ActiveViewType == ViewTypes.SimilarAlbums)
                 {
                     RefreshWithFilterSimilar();
                     return;

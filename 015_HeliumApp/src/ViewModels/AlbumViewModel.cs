@@ -25,8 +25,8 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 using Telerik.Windows.DragDrop;
-using ViewResources = Helium.App.Properties.Resources;
 using Telerik.Windows.Controls.GridView;
+using Helium.Models;
 
 namespace Helium.App.ViewModels;
 
@@ -231,7 +231,7 @@ public partial class AlbumViewModel : Telerik.Windows.Controls.ViewModelBase
 
         // Get genres once — derive both count and details from the same result
         var genreResult = await AlbumViewBusiness.GetGenreInsightsAsync(10);
-        UniqueGenreCount = genreResult.UniqueGenreCount;
+        UniqueGenreCount = genreResult.TotalCount;
         BuildGenreBarWidths(genreResult.TopGenres);
 
         var hours = await AlbumViewBusiness.GetTotalHoursListenedAsync();

@@ -1,8 +1,5 @@
 using Helium.App.Classes;
 using Helium.App.Dal;
-using Helium.App.Features.FilenameToTag;
-using Helium.App.Features.PendingJobs;
-using Helium.App.Features.Rekordbox;
 using Helium.App.Features.SelectVolume;
 using Helium.App.Features.DeviceSync;
 using Helium.App.Helpers;
@@ -28,9 +25,6 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using TLib = ZalreLia;
 using TB = ZalreLia.Abstractions;
-using Helium.App.Features.Services.UpdateLibrary;
-using Helium.App.Features.PlayQueueView;
-using Helium.App.Features.Queries;
 using Helium.ErrorReporting;
 using Action = System.Action;
 using ZalreLias = ZalreLia.Abstractions;
@@ -79,7 +73,7 @@ namespace Helium.App.ViewModels
         /// Takes its collaborators from ServiceLocator, so they are resolved at construction. Only
         /// the tracks page is passed in.
         /// </summary>
-        public TracksVm(ITracksPage tracksPage)
+        public TracksVm(Helium.App.UserControls.Views.ITracksPage tracksPage)
         {
             _player = ServiceLocator.Instance.BassPlayer;
             TrackViewBusiness = ServiceLocator.Instance.TrackViewBusiness;

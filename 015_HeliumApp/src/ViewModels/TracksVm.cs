@@ -20,7 +20,6 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using Binding = System.Windows.Data.Binding;
 using Cursors = System.Windows.Input.Cursors;
-using DataGridCellInfo = Telerik.Windows.Controls.GridView.DataGridCellInfo;
 using DataObject = System.Windows.DataObject;
 using DataFormats = System.Windows.DataFormats;
 using Helium.Models;

@@ -42,5 +42,21 @@ namespace Helium.Business.Interfaces
         Task<List<HeliumAlbum>> AlbumsInCollectionAsync(int collectionId);
         Task<bool> AddAlbumToCollectionAsync(int collectionId, int albumId);
         void RemoveAlbumFromCollection(int collectionId, int albumId);
+    
+        // The album view model's lists and insights (through the album-view repository).
+        Task<List<AlbumReleaseYear>> YearsAsync();
+        Task<List<AlbumReleaseType>> ReleaseTypesAsync();
+        List<int> GetSuggestedAlbums(HeliumAlbum album);
+        Task<List<int>> GetAlbumsForGenreAsync(int genreId);
+        Task<List<int>> GetAlbumsForGenreStyleAsync(int styleId);
+        Task<List<int>> GetAlbumsFromYearAsync(int year);
+        Task<List<int>> GetAlbumIdsFromSearchAsync(string expr);
+        Task<List<int>> GetAlbumIdsAsync(string sqlArg);
+        void UpdateAlbumPicturePath(int albumId, string newPath);
+        Task DeleteAlbumAsync(int albumId, List<HeliumTrack> tracks);
+        Task<int> CreateNewAlbumCollectionAsync(string name);
+        Task<Dictionary<int, DateTime>> GetLastPlayedPerAlbumAsync();
+        Task<GenreInsightsResult> GetGenreInsightsAsync(int topN);
+        Task<double> GetTotalHoursListenedAsync();
     }
 }

@@ -36,4 +36,14 @@ public static class StyleHelper
     /// </summary>
     public static SolidColorBrush SmallGlyphColorLight => SmallGlyphColorDarkBrush;
     public static SolidColorBrush SmallGlyphColor => HeliumGlobal.Instance.UseLightTheme ? SmallGlyphColorLightBrush : SmallGlyphColorDarkBrush;
+
+    /// <summary>
+    /// Shows or hides the selection boxes of the album items: the resource "AlbumMultiSelectVisibility" that the
+    /// album item templates read.
+    /// </summary>
+    public static void UpdateMultiSelect(bool enabled)
+    {
+        System.Windows.Application.Current.Resources["AlbumMultiSelectVisibility"] =
+            enabled ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+    }
 }

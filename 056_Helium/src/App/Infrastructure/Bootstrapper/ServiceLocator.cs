@@ -101,6 +101,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
         public Helium.App.Dal.Interfaces.IHeliumArtistCache ArtistCache => Resolve<Helium.App.Dal.Interfaces.IHeliumArtistCache>();
 
+        public Helium.App.Dal.Interfaces.IHeliumAlbumArtistMapperCache AlbumArtistMapperCache => Resolve<Helium.App.Dal.Interfaces.IHeliumAlbumArtistMapperCache>();
+
         public Helium.App.Dal.Interfaces.IHeliumLabelCache LabelCache => Resolve<Helium.App.Dal.Interfaces.IHeliumLabelCache>();
 
         // Issue 21: the businesses the desktop's pages and dialogs call.
