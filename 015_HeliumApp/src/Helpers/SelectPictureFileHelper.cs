@@ -1,8 +1,4 @@
 using System.Data;
-using Helium.Abstractions.Interfaces;
-using Helium.App.Dal.Interfaces;
-using Helium.App.Infrastructure.Bootstrapper;
-using Helium.App.Models.Types;
 using Helium.Abstractions.Interfaces.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Events;
@@ -11,9 +7,7 @@ using Helium.Models;
 namespace Helium.App.Helpers;
 
 /// <summary>
-/// The picture file picker the edit windows' Browse buttons open, and the saving of a chosen
-/// picture as an album's or artist's picture (copied where the library keeps pictures, the path
-/// stored in the library).
+/// The picture file picker the edit windows' Browse buttons open.
 /// </summary>
 public static class SelectPictureFileHelper
 {
@@ -28,56 +22,6 @@ public static class SelectPictureFileHelper
     }
 
     /// <summary>
-    /// Copies the picture to the album's place and stores its path; on the caller's connection and
-    /// transaction when given. Returns the stored path.
-    /// </summary>
-    public static string UpdateAlbumPicture(HeliumAlbum album, string pictureFile, IDbConnection con, IDbTransaction trans)
-    {
-        if (album == null || string.IsNullOrEmpty(pictureFile))
-        {
-            return string.Empty;
-        }
-
-        var newPath = ServiceLocator.Instance.Resolve<IPictureManager>().CopyAlbumPicture(pictureFile, album.AlbumPath, album, false, true);
-        ServiceLocator.Instance.Resolve<IAlbumViewDal>().UpdateAlbumPicturePath(album.AlbumId, newPath, con, trans);
-        album.AlbumPicturePath = newPath;
-        return newPath;
-    }
-
-    /// <summary>
-    /// The album keeps no picture; the file stays on disk.
-    /// </summary>
-    public static string RemoveAlbumPicture(HeliumAlbum album)
-    {
-        ServiceLocator.Instance.Resolve<IAlbumViewDal>().UpdateAlbumPicturePath(album.AlbumId, string.Empty);
-        album.AlbumPicturePath = string.Empty;
-        return string.Empty;
-    }
-
-    /// <summary>
-    /// Copies the picture to the artist image folder and stores its path. Returns the stored path.
-    /// </summary>
-    public static string UpdateArtistPicture(HeliumArtist artist, string pictureFile)
-    {
-        if (artist == null || string.IsNullOrEmpty(pictureFile))
-        {
-            return string.Empty;
-        }
-
-        var newPath = ServiceLocator.Instance.Resolve<IPictureManager>().CopyArtistPicture(pictureFile, artist.ArtistName);
-        ServiceLocator.Instance.Resolve<IArtistViewDal>().UpdateArtistPicturePath(artist.ArtistId, newPath);
-        artist.ArtistPicturePath = newPath;
-        return newPath;
-    }
-
-    /// <summary>
-    /// The artist keeps no picture; the file stays on disk.
-    /// </summary>
-    public static string RemoveArtistPicture(HeliumArtist artist)
-    {
-        ServiceLocator.Instance.Resolve<IArtistViewDal>().UpdateArtistPicturePath(artist.ArtistId, string.Empty);
-        artist.ArtistPicturePath = string.Empty;
-        return string.Empty;
     /// Makes pictureFile the album's picture: stored in the library (on the caller's connection and transaction when
     /// it hands them in), cached as the album's thumbnail and set on the cached album; the album's views are told.
     /// </summary>
@@ -92,5 +36,21 @@ public static class SelectPictureFileHelper
         ServiceLocator.Instance.Resolve<IPictureCache>().CreateImageCache(pictureFile, album.AlbumId, ImageCacheType.Album);
         album.AlbumPicturePath = pictureFile;
         ServiceLocator.Instance.EventAggregator.Publish(new AlbumPictureChangedEvent { AlbumId = album.AlbumId });
+    }
+
+    /// <summary>
+    /// Copies the picture to the artist image folder and stores its path. Returns the stored path.
+    /// </summary>
+    public static string UpdateArtistPicture(Helium.App.Models.Types.HeliumArtist artist, string pictureFile)
+    {
+        if (artist == null || string.IsNullOrEmpty(pictureFile))
+        {
+            return string.Empty;
+        }
+
+        var newPath = ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.IPictureManager>().CopyArtistPicture(pictureFile, artist.ArtistName);
+        ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.IArtistViewDal>().UpdateArtistPicturePath(artist.ArtistId, newPath);
+        artist.ArtistPicturePath = newPath;
+        return newPath;
     }
 }

@@ -41,8 +41,9 @@ public enum AudioFileTypes
     Dsdiff = 21,
     TrueAudio = 22,
     OggOpus = 23,
-    OggFlac = 24
-    Opus = 21
+    OggFlac = 24,
+    /// <summary>Device sync's name for .opus files (Ogg Opus).</summary>
+    Opus = OggOpus
 }
 
 public static class AudioFileTypesExtensions
