@@ -362,4 +362,24 @@ public static partial class GeneralAppHelpers
         if (HeliumGlobal.Instance.ExtendedLogging)
             ServiceLocator.Instance.Log.Info(message);
     }
+
+    /// <summary>
+    /// Starts (true) or stops (false) a page's busy animation, the storyboard it took from its resources.
+    /// </summary>
+    public static void SetAnimationState(bool active, System.Windows.Media.Animation.Storyboard storyboard)
+    {
+        if (storyboard == null)
+        {
+            return;
+        }
+
+        if (active)
+        {
+            storyboard.Begin();
+        }
+        else
+        {
+            storyboard.Stop();
+        }
+    }
 }
