@@ -223,7 +223,7 @@ public partial class ConvertToDialog : ImBaseWindow, IProgressUpdater, ICancella
                     }
                     else if (conflictMode == ConvertConflictMode.AppendNumber)
                     {
-                        destinationFilename = destinationFilename.GenerateUniqueFilenameWithNumber();
+                        destinationFilename = Helium.Core.Utils.FileSystemHelper.GenerateUniqueFilenameWithNumber(destinationFilename);
                     }
                 }
                 if (performItem)
@@ -240,11 +240,11 @@ public partial class ConvertToDialog : ImBaseWindow, IProgressUpdater, ICancella
                     convertItem.DetailId = item.DatabaseId;
                     switch (_conversionParameters.ConversionMode)
                     {
-                        case ConversionModes.Mp3:
+                        case ConversionModes.MP3:
                             convertItem.ApplyGain = _encoderSettings.Mp3UseNormalize;
                             convertItem.TrackGain = _encoderSettings.Mp3TrackNormalization;
                             break;
-                        case ConversionModes.Flac:
+                        case ConversionModes.FLAC:
                             convertItem.ApplyGain = _encoderSettings.FlacUseNormalize;
                             // FLAC normalization is always per track.
                             convertItem.TrackGain = true;
@@ -253,7 +253,7 @@ public partial class ConvertToDialog : ImBaseWindow, IProgressUpdater, ICancella
                             convertItem.ApplyGain = _encoderSettings.OggUseNormalize;
                             convertItem.TrackGain = _encoderSettings.OggTrackNormalization;
                             break;
-                        case ConversionModes.Wv:
+                        case ConversionModes.WavPack:
                             convertItem.ApplyGain = _encoderSettings.WavPackUseNormalize;
                             convertItem.TrackGain = _encoderSettings.WavPackTrackNormalization;
                             break;
@@ -295,7 +295,7 @@ public partial class ConvertToDialog : ImBaseWindow, IProgressUpdater, ICancella
             // skips it too.
             if (File.Exists(item.TempFilename))
             {
-                TagTranscoder.TranscodeTags(item.Sourcefile, item.TempFilename, _conversionParameters.ConversionMode == ConversionModes.Mp3, false, false);
+                TagTranscoder.TranscodeTags(item.Sourcefile, item.TempFilename, _conversionParameters.ConversionMode == ConversionModes.MP3, false, false);
             }
             else
             {

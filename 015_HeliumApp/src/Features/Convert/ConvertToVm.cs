@@ -24,15 +24,15 @@ public class ConvertToVm : ViewModelBase
     /// </summary>
     public ObservableCollection<ConversionComboItem> ConversionItems = new()
     {
-        new ConversionComboItem { DisplayName = "FLAC", Mode = ConversionModes.Flac },
+        new ConversionComboItem { DisplayName = "FLAC", Mode = ConversionModes.FLAC },
         new ConversionComboItem { DisplayName = "M4A", Mode = ConversionModes.M4A },
-        new ConversionComboItem { DisplayName = "MP3", Mode = ConversionModes.Mp3 },
+        new ConversionComboItem { DisplayName = "MP3", Mode = ConversionModes.MP3 },
         new ConversionComboItem { DisplayName = "MP4", Mode = ConversionModes.MP4 },
         new ConversionComboItem { DisplayName = "Ogg", Mode = ConversionModes.Ogg },
         new ConversionComboItem { DisplayName = "Opus", Mode = ConversionModes.Opus },
         new ConversionComboItem { DisplayName = "WavPack", Mode = ConversionModes.WavPack },
         new ConversionComboItem { DisplayName = "Wave", Mode = ConversionModes.Wave },
-        new ConversionComboItem { DisplayName = "WMA", Mode = ConversionModes.Wma },
+        new ConversionComboItem { DisplayName = "WMA", Mode = ConversionModes.WMA },
     };
     private string _settingInfo;
     public string SettingInfo

@@ -16,7 +16,7 @@ public static class McpConnectionInfo
     /// 32 random bytes encoded as 64 hex characters.
     /// </summary>
     public static string NewToken() =>
-        Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
+        System.Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
 
     /// <summary>
     /// A blank token is replaced and saved straight away, so the server and the snippets shown to
