@@ -14,6 +14,9 @@ public static class StyleHelper
     public static double DefaultFontSize => 13 + HeliumGlobal.Instance.FontSizeChange;
     public static double AdaptiveLinkOpacity => 0.4;
 
+    /// <summary>The favourite marker shown in the Favourite column header.</summary>
+    public static string IsFavImage => "/Images/isfavr.png";
+
     public static SolidColorBrush NavLinkBrush => NavLinkTextBrush;
 
     public static double LargerFontSize
@@ -36,4 +39,14 @@ public static class StyleHelper
     /// </summary>
     public static SolidColorBrush SmallGlyphColorLight => SmallGlyphColorDarkBrush;
     public static SolidColorBrush SmallGlyphColor => HeliumGlobal.Instance.UseLightTheme ? SmallGlyphColorLightBrush : SmallGlyphColorDarkBrush;
+
+    /// <summary>
+    /// Shows or hides the selection boxes of the album items: the resource "AlbumMultiSelectVisibility" that the
+    /// album item templates read.
+    /// </summary>
+    public static void UpdateMultiSelect(bool enabled)
+    {
+        System.Windows.Application.Current.Resources["AlbumMultiSelectVisibility"] =
+            enabled ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+    }
 }
