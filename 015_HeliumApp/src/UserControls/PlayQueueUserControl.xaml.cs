@@ -230,7 +230,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IEventListener,
     {
         IPlayQueueBusiness plQueueBll = ServiceLocator.Instance.PlayQueueBusiness;
         plQueueBll.SetActivePlayQueueIndex(index);
-        BassPlayer.Instance.PlayFile(plQueueBll.ActiveTrack);
+        ServiceLocator.Instance.BassPlayer.PlayTrack(plQueueBll.ActiveTrack);
         Rebind();
     }
 
@@ -261,7 +261,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IEventListener,
         {
             IPlayQueueBusiness plQueueBll = ServiceLocator.Instance.PlayQueueBusiness;
             plQueueBll.SetActivePlayQueueIndex(track.PlayQueueIndex);
-            BassPlayer.Instance.PlayFile(plQueueBll.ActiveTrack);
+            ServiceLocator.Instance.BassPlayer.PlayTrack(plQueueBll.ActiveTrack);
             Rebind();
         }
     }

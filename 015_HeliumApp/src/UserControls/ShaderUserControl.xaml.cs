@@ -210,13 +210,13 @@ namespace Helium.App.UserControls
                 return;
             }
 
-            if (BassPlayer.Instance.CurrentTrack != null)
+            if (ServiceLocator.Instance.BassPlayer.CurrentTrack != null)
             {
                 // Album art is loaded only when the track's DetailId changes, not on every frame;
                 // a missing picture file falls back to the default image.
-                if (activeDetailId != BassPlayer.Instance.CurrentTrack.DetailId)
+                if (activeDetailId != ServiceLocator.Instance.BassPlayer.CurrentTrack.DetailId)
                 {
-                    var album = ServiceLocator.Instance.AlbumCache.GetById(BassPlayer.Instance.CurrentAlbumId);
+                    var album = ServiceLocator.Instance.AlbumCache.GetById(ServiceLocator.Instance.BassPlayer.CurrentAlbumId);
                     if (album != null)
                     {
                         var picture = album.AlbumPicturePath;
@@ -232,10 +232,10 @@ namespace Helium.App.UserControls
 
                     // Updated even when the album lookup returns null, so a missing album is not
                     // retried each frame.
-                    activeDetailId = BassPlayer.Instance.CurrentTrack.DetailId;
+                    activeDetailId = ServiceLocator.Instance.BassPlayer.CurrentTrack.DetailId;
                 }
 
-                TitleTb.Text = BassPlayer.Instance.CurrentTrack.Artist + " - " + BassPlayer.Instance.CurrentTrack.AggregatedTitleString;
+                TitleTb.Text = ServiceLocator.Instance.BassPlayer.CurrentTrack.Artist + " - " + ServiceLocator.Instance.BassPlayer.CurrentTrack.AggregatedTitleString;
                 LyricsOverlayTb.Text = Lyrics;
             }
 

@@ -76,7 +76,7 @@ public partial class TeDownloadUserControl : ITrackCallback {
 
         // Setting IsChecked raises Checked, which copies the global mode into the view model.
         switch (HeliumGlobal.Instance.PluginMergeMode) {
-            case PluginMergeMode.Keep: KeepRadioButton.IsChecked = true; break;
+            case PluginMergeMode.KeepExisting: KeepRadioButton.IsChecked = true; break;
             case PluginMergeMode.Merge: MergeRadioButton.IsChecked = true; break;
             case PluginMergeMode.Overwrite: OverwriteRadioButton.IsChecked = true; break;
         }
@@ -109,7 +109,7 @@ public partial class TeDownloadUserControl : ITrackCallback {
 
     private void PluginStateRadioButton_OnChecked(object sender, RoutedEventArgs e) {
         if (KeepRadioButton.IsChecked == true) {
-            _vm.PluginMergeMode = PluginMergeMode.Keep;
+            _vm.PluginMergeMode = PluginMergeMode.KeepExisting;
         }
         else if (MergeRadioButton.IsChecked == true) {
             _vm.PluginMergeMode = PluginMergeMode.Merge;
@@ -275,7 +275,7 @@ public partial class TeDownloadUserControl : ITrackCallback {
                     dic = new Dictionary<PluginExternalIds, string> {
                         { PluginExternalIds.AcoustId, imFile.AcoustId },
                         { PluginExternalIds.MusicBrainzAlbumId, imFile.MusicBrainzAlbumId },
-                        { PluginExternalIds.MusicBrainzRecordingId, imFile.MusicBrainzRecordingId },
+                        { PluginExternalIds.MusicBrainzTrackId, imFile.MusicBrainzRecordingId },
                         { PluginExternalIds.MusicBrainzArtistId, imFile.MusicBrainzArtistId }
                     };
                 }
@@ -286,7 +286,7 @@ public partial class TeDownloadUserControl : ITrackCallback {
                     Duration = trackItem.TrackLength.Seconds,
                     TrackNumber = trackItem.CurrentTrack,
                     CatalogNumber = trackItem.CatalogNumber,
-                    ReleaseType = trackItem.ReleaseTypeValue,
+                    ReleaseType = (int)trackItem.ReleaseType,
                     Subtitle = trackItem.Subtitle,
                     Remix = trackItem.Remix,
                     ExternalIds = dic,
