@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Helium.Business.Interfaces;
 using Helium.App.Dialogs;
+using Helium.App.Features.Properties;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Events;
