@@ -86,6 +86,18 @@ namespace Helium.Abstractions.Types
     GroupMembers = 6,
     MemberOf = 7,
     Aka = 99,
+    // Credit roles the artist relation panel colours (Views/ArtistRelationsSidePanelUserControl).
+    DirectedBy = 100,
+    WrittenBy = 101,
+    Remix = 102,
+    Featured = 103,
+    PerformingOrchestra = 104,
+    Conductor = 105,
+    Choir = 106,
+    Vocal = 107,
+    Producer = 108,
+    Percussion = 109,
+    Composer = 110,
   }
 
 

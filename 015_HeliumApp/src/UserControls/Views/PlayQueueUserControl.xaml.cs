@@ -9,8 +9,6 @@ using System.Windows.Threading;
 using Helium.App.Classes;
 using Helium.App.Classes.BassHelpers;
 using Helium.App.Features.ContextMenuDesigner;
-using Helium.App.Features.SearchAndReplace.Enums;
-using Helium.App.Features.SearchAndReplace.Services;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
