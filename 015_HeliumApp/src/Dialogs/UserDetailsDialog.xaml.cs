@@ -1,7 +1,7 @@
 using System.Windows;
 using Helium.Abstractions.Models;
 using Helium.App.UserControls;
-using Helium.App.ViewModels;
+using Helium.App.Features.UserManagement;
 
 namespace Helium.App.Dialogs;
 
