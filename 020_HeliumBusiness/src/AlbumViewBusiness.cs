@@ -117,6 +117,46 @@ namespace Helium.Business
         public List<HeliumTrack> GetTracksForAlbum(int albumId) =>
             TracksCache.Tracks.Values.Where(t => t.AlbumId == albumId).OrderBy(t => t.CurrentCd).ThenBy(t => t.CurrentTrack).ToList();
 
+        /// <summary>
+        /// Removes the album's tracks from the play queue, the album, its tracks and their ids from
+        /// the library and the caches, recaches the album's artists and, with deleteFromDisk, sends
+        /// its files to the recycle bin (each failure goes to errorAction). True when the play
+        /// queue held one of the tracks, so the caller stops playback.
+        /// </summary>
+        public async Task<bool> DeleteAlbum(int albumId, IPlayQueueBusiness playQueueBusiness, IArtistViewBusiness artistViewBusiness,
+            ITrackViewBusiness trackViewBusiness, bool deleteFromDisk, Action<string> errorAction, Helium.Abstractions.Interfaces.IConnectionProps connectionProps)
+        {
+            List<HeliumTrack> tracks = GetTracksForAlbum(albumId);
+            List<string> artists = tracks.Select(t => t.Artist).Where(a => !string.IsNullOrEmpty(a)).Distinct().ToList();
+            if (!string.IsNullOrEmpty(_albumCache.GetById(albumId)?.AlbumArtist)) artists.Add(_albumCache.GetById(albumId).AlbumArtist);
+
+            bool inPlayQueue = playQueueBusiness.RemoveItemsByDetailId(tracks);
+
+            await _dal.DeleteAlbum(albumId, tracks);
+            foreach (HeliumTrack track in tracks) TracksCache.Tracks.Remove(track.DetailId);
+            _albumCache.Remove(albumId);
+            await artistViewBusiness.RecacheArtistsAsync(artists.Distinct().ToList());
+
+            if (deleteFromDisk)
+            {
+                foreach (HeliumTrack track in tracks)
+                {
+                    try
+                    {
+                        Microsoft.VisualBasic.FileIO.FileSystem.DeleteFile(track.FullFilename,
+                            Microsoft.VisualBasic.FileIO.UIOption.OnlyErrorDialogs,
+                            Microsoft.VisualBasic.FileIO.RecycleOption.SendToRecycleBin);
+                    }
+                    catch (Exception ex)
+                    {
+                        errorAction?.Invoke($"{track.FullFilename}: {ex.Message}");
+                    }
+                }
+            }
+
+            return inPlayQueue;
+        }
+
         public string GetAlbumPictureFile(int albumId) => _albumCache.GetById(albumId)?.AlbumPicturePath;
 
         public async Task UpdateAlbumRatings(int userId, Action updateProgress, IEnumerable<int> albumIds)
@@ -199,5 +239,44 @@ namespace Helium.Business
             if (_collectionMapCache.AlbumCollectionMap.TryGetValue(collectionId, out var albums))
                 albums.Remove(albumId);
         }
+    
+        public Task<List<AlbumReleaseYear>> YearsAsync() => _dal.YearsAsync();
+
+        public Task<List<AlbumReleaseType>> ReleaseTypesAsync() => _dal.ReleaseTypesAsync();
+
+        public List<int> GetSuggestedAlbums(HeliumAlbum album) => _dal.GetSuggestedAlbums(album);
+
+        public Task<List<int>> GetAlbumsForGenreAsync(int genreId) => _dal.GetAlbumsForGenreAsync(genreId);
+
+        public Task<List<int>> GetAlbumsForGenreStyleAsync(int styleId) => _dal.GetAlbumsForGenreStyleAsync(styleId);
+
+        public Task<List<int>> GetAlbumsFromYearAsync(int year) => _dal.GetAlbumsFromYearAsync(year);
+
+        public Task<List<int>> GetAlbumIdsFromSearchAsync(string expr) => _dal.GetAlbumIdsFromSearchAsync(expr);
+
+        public Task<List<int>> GetAlbumIdsAsync(string sqlArg) => _dal.GetAlbumIdsAsync(sqlArg);
+
+        /// <summary>Stores the album's picture file and puts it on the cached album.</summary>
+        public void UpdateAlbumPicturePath(int albumId, string newPath)
+        {
+            _dal.UpdateAlbumPicturePath(albumId, newPath);
+            var album = _albumCache.GetById(albumId);
+            if (album != null) album.AlbumPicturePath = newPath;
+        }
+
+        /// <summary>Deletes the album and its tracks from the library and drops it from the album cache.</summary>
+        public async Task DeleteAlbumAsync(int albumId, List<HeliumTrack> tracks)
+        {
+            await _dal.DeleteAlbum(albumId, tracks);
+            await RecacheAlbumsAsync(new List<int> { albumId });
+        }
+
+        public Task<int> CreateNewAlbumCollectionAsync(string name) => _dal.CreateNewAlbumCollectionAsync(name);
+
+        public Task<Dictionary<int, DateTime>> GetLastPlayedPerAlbumAsync() => _dal.GetLastPlayedPerAlbumAsync(HeliumGlobal.Instance.ActiveUserId);
+
+        public Task<GenreInsightsResult> GetGenreInsightsAsync(int topN) => _dal.GetGenreInsightsAsync(topN);
+
+        public Task<double> GetTotalHoursListenedAsync() => _dal.GetTotalHoursListenedAsync(HeliumGlobal.Instance.ActiveUserId);
     }
 }

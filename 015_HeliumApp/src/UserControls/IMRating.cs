@@ -5,14 +5,16 @@ using System.Windows.Media;
 namespace Helium.App.UserControls
 {
     /// <summary>
-    /// Five stars showing <see cref="Value"/> (0 to 5); a click on star n sets the value to n, a click on the set
-    /// star clears it. The theatre mode shows the playing track's rating with it; <see cref="IMRatingFilter"/> is
-    /// the browse pages' filter on it.
+    /// Five stars showing <see cref="Value"/> (0 to 5, halves shown as a full star) in gold, the rest in gray; a click on
+    /// star n sets the value to n, a click on the set star clears it. The theatre mode binds the playing track's rating
+    /// to it; <see cref="IMRatingFilter"/> is the browse pages' filter on it.
     /// </summary>
     public class IMRating : UserControl
     {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
+            nameof(Value), typeof(double), typeof(IMRating), new PropertyMetadata(0.0, (d, _) => ((IMRating)d).ValueChanged()));
+
         private readonly Button[] _stars = new Button[5];
-        private double _value;
 
         public IMRating()
         {
@@ -32,24 +34,24 @@ namespace Helium.App.UserControls
         /// <summary>The rating in stars (0 to 5, 0 = none).</summary>
         public double Value
         {
-            get => _value;
-            set
-            {
-                if (_value == value) return;
-                _value = value;
-                ShowValue();
-                OnValueChanged();
-            }
+            get => (double)GetValue(ValueProperty);
+            set => SetValue(ValueProperty, value);
         }
 
         protected virtual void OnValueChanged()
         {
         }
 
+        private void ValueChanged()
+        {
+            ShowValue();
+            OnValueChanged();
+        }
+
         private void ShowValue()
         {
             for (int i = 0; i < _stars.Length; i++)
-                _stars[i].Foreground = i < _value ? Brushes.Gold : Brushes.Gray;
+                _stars[i].Foreground = i < Value ? Brushes.Gold : Brushes.Gray;
         }
     }
 }
