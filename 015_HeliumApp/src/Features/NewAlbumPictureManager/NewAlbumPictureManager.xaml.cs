@@ -14,7 +14,6 @@ using Helium.App.Models.Types;
 using Helium.App.PluginEngines.DownloadPlugins.Interfaces;
 using Helium.App.Types;
 using Helium.App.UserControls;
-using Helium.App.UserControls.MiniMe;
 using Helium.Business.Interfaces;
 using Helium.Downloading;
 using BrateRix.Abstractions.Entities;
@@ -84,7 +83,7 @@ public partial class NewAlbumPictureManager : ImBaseWindow
 
         // Get all albums
         await SetModeAsync(MiniMeModes.Albums, _albums);
-        _vm.UpdateAlbums(MiniMe.ViewModel.Albums.ToList());
+        _vm.UpdateAlbums(MiniMe.ViewModel.Albums.ToList(), NodeType.None);
         _vm.IsBusy = false;
     }
 

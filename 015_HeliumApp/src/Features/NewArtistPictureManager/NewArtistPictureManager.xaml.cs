@@ -15,7 +15,6 @@ using Helium.App.Models.Types;
 using Helium.App.PluginEngines.DownloadPlugins.Interfaces;
 using Helium.App.Types;
 using Helium.App.UserControls;
-using Helium.App.UserControls.MiniMe;
 using Helium.Downloading;
 using BrateRix.Abstractions.Entities;
 using Telerik.Windows;
@@ -46,7 +45,7 @@ public partial class NewArtistPictureManager : ImBaseWindow
 
     public async Task SetModeAsync(MiniMeModes mode, IEnumerable<HeliumArtist> artists)
     {
-        MiniMe.SetMode(mode, false, artists != null && artists.Any());
+        MiniMe.SetMode(mode, false, artists != null && artists.Any(), false);
         await _vm.AssignSelectedArtistsAsync(artists);
     }
 
