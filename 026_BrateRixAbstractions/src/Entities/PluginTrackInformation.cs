@@ -86,6 +86,21 @@ namespace BrateRix.Abstractions.Entities
         public string Mood { get; set; }
         public string Situation { get; set; }
         public string CatalogNumber { get; set; }
+        /// <summary>
+        /// Rating and popularity (obscure) on the plug-in's scale; 0 when the plug-in has none.
+        /// </summary>
+        public double Rating { get; set; }
+        public double Obscure { get; set; }
+        public string OriginalArtist { get; set; }
+        public string OriginalTitle { get; set; }
+        public string OriginalLyricist { get; set; }
+        public int OriginalYear { get; set; }
+        public int OriginalDateMonth { get; set; }
+        public int OriginalDateDay { get; set; }
+        public int ReleaseDateMonth { get; set; }
+        public int ReleaseDateDay { get; set; }
+        public int RecordingDateMonth { get; set; }
+        public int RecordingDateDay { get; set; }
         public Dictionary<BrateRix.Abstractions.Entities.Enums.PluginExternalIds, string> ExternalIds { get; set; }
         public List<PluginMultipleArtist> MultipleArtists { get; set; }
         public PluginReleaseTypes ReleaseType { get; set; }

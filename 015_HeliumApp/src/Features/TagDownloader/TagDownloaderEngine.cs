@@ -12,7 +12,6 @@ using BrateRix.Abstractions.Entities;
 using Jint.Native;
 using Jint.Native.Function;
 using Jint.Runtime;
-using NeonScripting.Funcs;
 using ILog = Helium.Abstractions.Interfaces.IImLog;
 
 namespace Helium.App.Features.TagDownloader

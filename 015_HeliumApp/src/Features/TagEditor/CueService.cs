@@ -4,7 +4,7 @@ using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
-using Helium.App.Models.Classes;
+using Helium.Models.Classes;
 using Helium.App.Types;
 using Helium.Core.Utils.Extensions;
 using System;

@@ -50,11 +50,11 @@ public static class PluginService
                 {
                     var pluginPropValue = prop.GetValue(downloadedTrack);
                     var tagItemPropValue = ObjectHelpers.GetPropValue(track, propName);
-                    // DontMerge fills only empty strings and ints of zero or less. Any other type,
+                    // KeepExisting fills only empty strings and ints of zero or less. Any other type,
                     // including a null current value, is overwritten.
                     switch (pluginMergeMode)
                     {
-                        case PluginMergeMode.DontMerge:
+                        case PluginMergeMode.KeepExisting:
                             switch (tagItemPropValue)
                             {
                                 case string vString:
@@ -81,7 +81,7 @@ public static class PluginService
                         // The plugin value replaces the file value whenever it is non-empty or
                         // positive. This assumes the plugin property has the same type as the tag
                         // property, or the cast throws.
-                        case PluginMergeMode.FileIsMasterGapFillOnly:
+                        case PluginMergeMode.Merge:
                             switch (tagItemPropValue)
                             {
                                 case string:
@@ -121,7 +121,7 @@ public static class PluginService
 
                             break;
                         // This overwrites even with empty or zero plugin values.
-                        case PluginMergeMode.DownloadedIsMaster:
+                        case PluginMergeMode.Overwrite:
                             ObjectHelpers.SetPropValue(track, propName, pluginPropValue);
                             break;
                     }
@@ -141,7 +141,7 @@ public static class PluginService
             "MusicBrainz Album Id");
         TagEditorUtils.SetIdValue(downloadedTrack, PluginExternalIds.MusicBrainzTrackId, track,
             "MusicBrainz Recording Id");
-        TagEditorUtils.SetIdValue(downloadedTrack, PluginExternalIds.DiscogsTrackId, track, "Discogs Release Id");
+        TagEditorUtils.SetIdValue(downloadedTrack, PluginExternalIds.DiscogsReleaseId, track, "Discogs Release Id");
         TagEditorUtils.SetIdValue(downloadedTrack, PluginExternalIds.DiscogsArtistId, track,
             "Discogs Artist Id");
 
@@ -156,7 +156,7 @@ public static class PluginService
             track.Popularity = TalrofenHelpers.DownsizeObscure((int)downloadedTrack.Obscure);
         }
 
-        // The fields from here down are set in every merge mode, including DontMerge, whenever the
+        // The fields from here down are set in every merge mode, including KeepExisting, whenever the
         // plugin has a value.
         if (!string.IsNullOrEmpty(downloadedTrack.OriginalLyricist))
         {
@@ -259,9 +259,9 @@ public static class PluginService
         }
         else
         {
-            // Outside DontMerge, an empty plugin artist first clears the list and string. The list
+            // Outside KeepExisting, an empty plugin artist first clears the list and string. The list
             // is then rebuilt from the merged Artist.
-            if (pluginMergeMode != PluginMergeMode.DontMerge && string.IsNullOrEmpty(downloadedTrack.Artist))
+            if (pluginMergeMode != PluginMergeMode.KeepExisting && string.IsNullOrEmpty(downloadedTrack.Artist))
             {
                 track.MultipleArtists.Clear();
                 track.MultipleArtistString = string.Empty;

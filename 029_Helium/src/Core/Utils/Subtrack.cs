@@ -46,6 +46,8 @@ namespace Helium.Core.Utils
         public string AlbumArtistSortOrder { get; set; }
         public string AlbumSortOrder { get; set; }
         public string Language { get; set; }
+        public string Lyrics { get; set; }
+        public string AlbumArtist { get; set; }
         public string Custom1 { get; set; }
         public string Custom2 { get; set; }
         public string Custom3 { get; set; }
