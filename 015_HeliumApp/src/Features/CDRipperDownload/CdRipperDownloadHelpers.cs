@@ -113,17 +113,17 @@ public static class CdRipperDownloadHelpers
     {
         tag.Pictures ??= [];
 
-        var fs = tag.Pictures.FirstOrDefault(x => x.PictureType == ImPictureTypes.FrontCover);
+        var fs = tag.Pictures.FirstOrDefault(x => x.PictureType == ImPictureTypes.CoverArtFront);
         if(fs==null)
         {
             var frontcover = new ImPictureFrame();
             // The album name is passed as the description, or "Unknown album" when it is null.
-            frontcover.LoadFromFile(filename, ImPictureTypes.FrontCover, tag.Album ?? "Unknown album");
+            frontcover.LoadFromFile(filename, ImPictureTypes.CoverArtFront, tag.Album ?? "Unknown album");
             tag.Pictures.Add(frontcover);
         }
         else
         {
-            fs.LoadFromFile(filename, ImPictureTypes.FrontCover, tag.Album ?? "Unknown album");
+            fs.LoadFromFile(filename, ImPictureTypes.CoverArtFront, tag.Album ?? "Unknown album");
         }
 
         // This is called after the list is changed, so the tag is told its pictures were altered.
