@@ -121,6 +121,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Upnp.Discovery.UpnpDeviceLocator>().As<Helium.Abstractions.Interfaces.Upnp.IUpnpDeviceLocator>().SingleInstance();
             // External applications and MTP devices (issue 20).
             builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.LibraryManagementVm>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.LibraryManagement>();
             builder.RegisterType<Helium.App.Classes.MtpManager>().As<Helium.App.Classes.IMtpManager>().SingleInstance();
             // Audio analysis (issue 20): BPM, key and temperature for 020's AudioAnalysisBusiness; the model files are
             // looked for beside the library database.
@@ -225,6 +227,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
             viewFactory.Register<MainVm, MainWindow>();
             viewFactory.Register<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm, Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
+            // part tools
+            viewFactory.Register<Helium.App.Features.DatabaseManagement.LibraryManagementVm, Helium.App.Features.DatabaseManagement.LibraryManagement>();
         }
     }
 }
