@@ -294,6 +294,9 @@ namespace Helium.Business
             }
         }
 
+        public Task<List<string>> GetUniqueTableDataAsync(string table, string field) =>
+            Task.Run(() => Use(r => r.GetUniqueTableData(table, field)));
+
         public bool IsOldDatabase(ConnectionData cd) => Use(r => r.IsOldDatabase(cd));
 
         public bool NeedsUpgrade(ConnectionData cd) => Use(r => r.NeedsUpgrade(cd));

@@ -6,7 +6,7 @@ using Helium.App.Models.Helpers;
 namespace Helium.App.Helpers;
 
 /// <summary>
-/// The GeneralAppHelpers members the backup, restore, database-option and user-management screens call.
+/// The GeneralAppHelpers members the option pages, update-library and user-management screens call.
 /// </summary>
 public static partial class GeneralAppHelpers
 {
@@ -19,51 +19,16 @@ public static partial class GeneralAppHelpers
     ];
 
     /// <summary>
-    /// The user settings a backup takes: the JSON settings files of the application folder (db.json among them).
+    /// Opens the web service's port in the firewall, through the elevated helper (UAC).
     /// </summary>
-    public static List<string> GetBackupFiles()
-    {
-        if (!Directory.Exists(TalrofenHelpers.AppRootFolder))
-            return [];
-        return Directory.GetFiles(TalrofenHelpers.AppRootFolder, "*.json").ToList();
-    }
+    public static (bool failed, string error) OpenPort(int port) =>
+        Helium.Business.ElevatedCommandResolver.OpenPort(port, Helium.App.Infrastructure.Bootstrapper.ServiceLocator.Instance.Log);
 
     /// <summary>
-    /// The folder holding mysqldump/mysql: the first folder of PATH that has them, else the newest bin folder under
-    /// Program Files\MySQL; empty when none is found.
+    /// Prepares the cast-to media server's port (URL reservation and firewall), through the elevated helper (UAC).
     /// </summary>
-    public static string GetMySqlPath() => FindToolFolder("mysqldump", "MySQL");
-
-    /// <summary>
-    /// The folder holding pg_dump/pg_restore, found like <see cref="GetMySqlPath"/> under Program Files\PostgreSQL.
-    /// </summary>
-    public static string GetPostgrePath() => FindToolFolder("pg_dump", "PostgreSQL");
-
-    private static string FindToolFolder(string tool, string vendorFolder)
-    {
-        var names = new[] { tool + ".exe", tool };
-        var pathFolders = (Environment.GetEnvironmentVariable("PATH") ?? string.Empty)
-            .Split(Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries);
-        foreach (var folder in pathFolders)
-        {
-            if (names.Any(n => File.Exists(Path.Combine(folder, n))))
-                return folder;
-        }
-
-        var vendorRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), vendorFolder);
-        if (Directory.Exists(vendorRoot))
-        {
-            var bin = Directory.GetDirectories(vendorRoot)
-                .Select(d => Path.Combine(d, "bin"))
-                .Where(d => names.Any(n => File.Exists(Path.Combine(d, n))))
-                .OrderByDescending(d => d)
-                .FirstOrDefault();
-            if (bin != null)
-                return bin;
-        }
-
-        return string.Empty;
-    }
+    public static (bool failed, string error) SetupUpnpCastTo(int port) =>
+        Helium.Business.ElevatedCommandResolver.SetupUpnpCastTo(port, Helium.App.Infrastructure.Bootstrapper.ServiceLocator.Instance.Log);
 
     /// <summary>
     /// Adds the files to the library at once: the add-to-library window opens in direct mode with them.

@@ -42,7 +42,6 @@ public enum AudioFileTypes
     TrueAudio = 22,
     OggOpus = 23,
     OggFlac = 24
-    Opus = 21
 }
 
 public static class AudioFileTypesExtensions

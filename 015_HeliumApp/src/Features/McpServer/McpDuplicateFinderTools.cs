@@ -68,12 +68,12 @@ public sealed class McpDuplicateFinderTools
     // This sets a static flag from the global setting before every search, so the result follows
     // whatever the user last chose in the app.
     DuplicateFinderUtils.ExactStringComparission = HeliumGlobal.Instance.DuplicateFinderUseExactMatch;
-    DuplicateFinderMode mode = matchArtist ? DuplicateFinderMode.AlbumArtistAndTitle : DuplicateFinderMode.TitleOnly;
+    DuplicateFinderMode mode = matchArtist ? DuplicateFinderMode.ArtistTitleMode : DuplicateFinderMode.TitleMode;
 
     // The folder is trimmed, and a null folder becomes an empty string.
     IReadOnlyList<MatchGroup> matchGroups = await this.duplicateFinderBusiness
       .FindDuplicateAlumbsInLibrariesAsync(mode, source, HeliumGlobal.Instance.ActiveUserId, threshold,
-        folder?.Trim() ?? string.Empty, true, DuplicateFileTypes.AllAudioFiles);
+        folder?.Trim() ?? string.Empty, true, DuplicateFileTypes.All);
 
     // Groups that keep fewer than two albums after conversion are dropped. With minMatchRating =
     // 80, a group stays if any one album rates 80 or higher, even when the others rate lower.

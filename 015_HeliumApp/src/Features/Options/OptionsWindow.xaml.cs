@@ -7,9 +7,9 @@ using Helium.App.Classes;
 using Helium.App.Features.Options.Capitalizer;
 using Helium.App.Features.Options.Contents;
 using Helium.App.Features.Options.CustomCapitalization;
-using Helium.App.Features.Options.CustomFields;
+using OptionsCustomFieldsAndReleaseTypeNames = Helium.App.Views.Options.OptionsCustomFieldsAndReleaseTypeNames;
+using OptionsNewMusicExplorerPage = Helium.App.Views.Options.OptionsNewMusicExplorerPage;
 using Helium.App.Features.Options.Database;
-using Helium.App.Features.Options.Database.Vacuum;
 using Helium.App.Features.Options.ExternalApplications;
 using Helium.App.Features.Options.FN2T;
 using Helium.App.Features.Options.General;
@@ -577,7 +577,7 @@ namespace Helium.App.Features.Options
 
             _optionsPicturesPage.Populate();
             _optionsAlbumSortOrderPage.Populate();
-            OptionsCustomFieldsAndReleaseTypeNames.Populate();
+            _optionsCustomFieldsAndReleaseTypeNames.Populate();
             _optionsMusicExplorerPage.Populate();
             _optionsMultipleArtistsPage.Populate();
             _optionsWebservicePage.Populate();

@@ -56,6 +56,24 @@ namespace Helium.Dal.Repositories
         }
     
         /// <summary>
+        /// The distinct non-empty values of one column of a table, sorted (e.g. the studios or publishers for the
+        /// content lists). The table and column are the program's own names, not user input.
+        /// </summary>
+        public List<string> GetUniqueTableData(string table, string field)
+        {
+            var result = new List<string>();
+            using (var reader = ExecuteReader($"SELECT DISTINCT {field} FROM {table} WHERE {field} IS NOT NULL AND {field} <> '' ORDER BY {field}"))
+            {
+                while (reader.Read())
+                {
+                    result.Add(reader.GetDbString(0));
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>
         /// Resets the release type 255 of tracks and albums to 0.
         /// </summary>
         public void HouseKeepReleaseTypes()

@@ -88,7 +88,7 @@ public partial class OptionsCastToPage : Page, IOptionsPage
 			case CastToSetupState.Ready:
 				statusId = "CastToStatusReady";
 				break;
-			case CastToSetupState.Casting:
+			case CastToSetupState.ReadyCastingInProgress:
 				statusId = "CastToStatusCasting";
 				break;
 			case CastToSetupState.PortInUse:
