@@ -48,7 +48,7 @@ namespace Helium.App.Features.DeviceSync
                 ".wav" or ".wave" => AudioFileTypes.WAVE,
                 ".wma" => AudioFileTypes.WMA,
                 ".ogg" => AudioFileTypes.OggFlac,
-                ".opus" => AudioFileTypes.OggOpus,
+                ".opus" => AudioFileTypes.Opus,
                 ".wv" => AudioFileTypes.WavePack,
                 ".ape" => AudioFileTypes.Monkey,
                 ".aif" or ".aiff" => AudioFileTypes.AIFF,
@@ -89,7 +89,7 @@ namespace Helium.App.Features.DeviceSync
                     new SelectedAudioType { AudioFileType = AudioFileTypes.WavePack, IsChecked = true },
                     new SelectedAudioType { AudioFileType = AudioFileTypes.AIFF, IsChecked = true },
                     new SelectedAudioType { AudioFileType = AudioFileTypes.DSF, IsChecked = true },
-                    new SelectedAudioType { AudioFileType = AudioFileTypes.OggOpus, IsChecked = true },
+                    new SelectedAudioType { AudioFileType = AudioFileTypes.Opus, IsChecked = true },
                 },
                 SyncItems = new List<SyncItem>
                 {

@@ -120,6 +120,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public Helium.App.Dal.Interfaces.IHeliumTracksCache TracksCache => Resolve<Helium.App.Dal.Interfaces.IHeliumTracksCache>();
 
         public Helium.Business.Interfaces.IDuplicateFinderBusiness DuplicateFinderBusiness => Resolve<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
+
         public Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine HeliumDownloadPluginEngine => Resolve<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>();
 
         public Helium.Business.Interfaces.IPlaylistBusiness PlaylistBusiness => Resolve<Helium.Business.Interfaces.IPlaylistBusiness>();
