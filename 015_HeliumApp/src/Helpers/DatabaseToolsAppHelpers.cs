@@ -6,7 +6,7 @@ using Helium.App.Models.Helpers;
 namespace Helium.App.Helpers;
 
 /// <summary>
-/// The GeneralAppHelpers members the option pages, update-library and user-management screens call.
+/// The GeneralAppHelpers members the backup, restore, database-option, web-service, update-library and user-management screens call.
 /// </summary>
 public static partial class GeneralAppHelpers
 {
@@ -17,6 +17,53 @@ public static partial class GeneralAppHelpers
         Color.FromRgb(0x00, 0x89, 0x7B), Color.FromRgb(0x43, 0xA0, 0x47), Color.FromRgb(0xF4, 0x51, 0x1E),
         Color.FromRgb(0x6D, 0x4C, 0x41)
     ];
+
+    /// <summary>
+    /// The user settings a backup takes: the JSON settings files of the application folder (db.json among them).
+    /// </summary>
+    public static List<string> GetBackupFiles()
+    {
+        if (!Directory.Exists(TalrofenHelpers.AppRootFolder))
+            return [];
+        return Directory.GetFiles(TalrofenHelpers.AppRootFolder, "*.json").ToList();
+    }
+
+    /// <summary>
+    /// The folder holding mysqldump/mysql: the first folder of PATH that has them, else the newest bin folder under
+    /// Program Files\MySQL; empty when none is found.
+    /// </summary>
+    public static string GetMySqlPath() => FindToolFolder("mysqldump", "MySQL");
+
+    /// <summary>
+    /// The folder holding pg_dump/pg_restore, found like <see cref="GetMySqlPath"/> under Program Files\PostgreSQL.
+    /// </summary>
+    public static string GetPostgrePath() => FindToolFolder("pg_dump", "PostgreSQL");
+
+    private static string FindToolFolder(string tool, string vendorFolder)
+    {
+        var names = new[] { tool + ".exe", tool };
+        var pathFolders = (Environment.GetEnvironmentVariable("PATH") ?? string.Empty)
+            .Split(Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries);
+        foreach (var folder in pathFolders)
+        {
+            if (names.Any(n => File.Exists(Path.Combine(folder, n))))
+                return folder;
+        }
+
+        var vendorRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), vendorFolder);
+        if (Directory.Exists(vendorRoot))
+        {
+            var bin = Directory.GetDirectories(vendorRoot)
+                .Select(d => Path.Combine(d, "bin"))
+                .Where(d => names.Any(n => File.Exists(Path.Combine(d, n))))
+                .OrderByDescending(d => d)
+                .FirstOrDefault();
+            if (bin != null)
+                return bin;
+        }
+
+        return string.Empty;
+    }
 
     /// <summary>
     /// Opens the web service's port in the firewall, through the elevated helper (UAC).
