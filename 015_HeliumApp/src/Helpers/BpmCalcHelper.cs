@@ -1,5 +1,6 @@
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Events;
+using Helium.App.UserControls.Player;
 using Helium.Audio.Analysis;
 
 namespace Helium.App.Helpers;

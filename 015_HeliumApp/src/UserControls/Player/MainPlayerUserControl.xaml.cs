@@ -86,6 +86,21 @@ namespace Helium.App.UserControls.Player
             ArtistText.Text = player.StreamPlayerInfoLine2;
         }
 
+        /// <summary>
+        /// Shows the playing track's tempo, key and temperature (after an audio analysis has set them); callable from
+        /// any thread.
+        /// </summary>
+        public void UpdatePitchAndInfoTexts()
+        {
+            GeneralAppHelpers.InvokeOnUiThread(() =>
+            {
+                var track = Player.CurrentTrack;
+                InfoText.Text = track == null
+                    ? string.Empty
+                    : $"{track.Bpm:0.#} BPM  {track.InitialKey}  {track.Temperature}";
+            });
+        }
+
         private void UpdateTrackInformation()
         {
             var track = Player.CurrentTrack;
@@ -96,6 +111,8 @@ namespace Helium.App.UserControls.Player
             {
                 _viewModel.IsPlaying = Player.IsPlaying;
             }
+
+            UpdatePitchAndInfoTexts();
         }
 
         /// <summary>
