@@ -1,4 +1,3 @@
-using Bass.Net;
 using System;
 using System.ComponentModel;
 using System.Data;
@@ -10,51 +9,21 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using Helium.App.Behavior.Sidebar;
 using Helium.App.Converters;
-using Helium.App.Dal.Services;
 using Helium.App.Helpers;
-using Helium.App.Helpers.Alerts;
-using Helium.App.Helpers.Gui;
 using Helium.App.Helpers.View;
 using Helium.App.Infrastructure.Bootstrapper;
-using Helium.App.Infrastructure.Enums;
-using Helium.App.Infrastructure.Helpers;
 using Helium.App.Infrastructure.Interfaces;
-using Helium.App.Infrastructure.Services;
 using Helium.App.Infrastructure.Startup;
-using Helium.App.Infrastructure.ViewModelMessaging;
-using Helium.App.Infrastructure.ViewModelMessaging.Messages;
 using Helium.App.Models;
-using Helium.App.Models.CommandLine;
-using Helium.App.Models.Post;
-using Helium.App.Models.ResourceFiles;
-using Helium.App.MpcServer;
 using Helium.App.UserControls;
-using Helium.App.UserControls.PlaybackHistory;
-using Helium.App.Utils;
 using Helium.App.ViewModels;
-using Helium.App.Windows;
 using Helium.Audio;
 using Helium.Audio.Analysis;
-using Helium.Audio.Bass.MultiInstance;
-using Helium.BpmCheck.BassMulti;
 using Helium.Business;
-using Helium.Business.Contracts.Business;
-using Helium.Business.Contracts.Json;
 using Helium.Core.Utils;
-using Helium.Core.Utils.SortIndex;
 using Helium.Dal;
-using Helium.Dal.Core.Enums;
-using Helium.Dal.Core.Serialization;
-using Helium.Dal.Helpers.LogDataUtils;
-using Helium.Dal.Model;
-using Helium.Downloading.Common.Models;
-using Helium.Downloading.Interfaces;
-using Helium.Downloading.YoutubeDl;
 using Helium.FilenameToTag;
-using Helium.PluginEngine.GeneralEngine;
-using WeltaVan;
 using ZalreLia;
 using NeonScripting;
 using Newtonsoft.Json;
@@ -72,7 +41,6 @@ using DragDrop = System.Windows.DragDrop;
 using DragDropEffects = System.Windows.DragDropEffects;
 using DragEventArgs = System.Windows.DragEventArgs;
 using Image = System.Windows.Controls.Image;
-using InputLanguageManager = Telerik.Windows.Controls.Input.InputLanguageManager;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using Line = System.Windows.Shapes.Line;
 using ListBox = System.Windows.Controls.ListBox;
@@ -87,27 +55,7 @@ using TextBox = System.Windows.Controls.TextBox;
 using ToolBar = System.Windows.Controls.ToolBar;
 using ToolTip = System.Windows.Controls.ToolTip;
 using Window = System.Windows.Window;
-using Helium.App.Helpers.Extensions;
-using Helium.App.Helpers.Previews;
-using Helium.App.Helpers.View.Tabstrip;
-using Helium.App.Helpers.View.TabstripHelpers;
-using Helium.App.Models.Settings;
-using Helium.App.UserControls.TrackPreview;
-using Helium.Backup;
-using Helium.Dal.Model.DTO;
-using Helium.Downloading.Downloaders;
-using Helium.Downloading.Downloaders.Common.UserSettings;
-using Helium.Downloading.Downloaders.YouTubeMusic.Common;
-using Helium.Downloading.Downloaders.YouTubeMusic.QwatchSearch.Serializer;
-using Helium.Downloading.Interfaces.Authentication;
-using Helium.Downloading.Services;
 using Helium.ErrorReporting;
-using Helium.App.Infrastructure.Bootstrapper.ServiceLocator;
-using Helium.App.Infrastructure.ViewModelMessaging.ViewModelMessageParams;
-using Helium.App.Messages.ViewModelMessaging.ViewModelMessageParams;
-using Helium.App.UserControls.MoreInfo;
-using Helium.App.UserControls.NowPlaying;
-using Helium.App.UserControls.SearchPlaylistPreview;
 
 namespace Helium.App
 {
@@ -162,10 +110,10 @@ namespace Helium.App
                 await generalBusiness.PopulateUserManagerAsync(UserManager).ConfigureAwait(true);
 
                 initPhase = 6;
-                var loginSuccess = await this.LoginIfNeeded().ConfigureAwait(true);
-                // A failed or cancelled login returns without shutting down. None of the later
+                var shutdownRequested = await this.LoginIfNeeded().ConfigureAwait(true);
+                // A cancelled login has asked the application to shut down. None of the later
                 // steps run, so the content grid stays hidden and AppLoaded stays false.
-                if (!loginSuccess)
+                if (shutdownRequested)
                 {
                     return;
                 }

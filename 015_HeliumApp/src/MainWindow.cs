@@ -1,7 +1,6 @@
 using Helium.App.Helpers;
 using Helium.App.Helpers.View;
 using Helium.App.Infrastructure.Interfaces;
-using Helium.App.Infrastructure.View.ViewModels;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;

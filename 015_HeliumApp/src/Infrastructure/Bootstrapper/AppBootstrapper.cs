@@ -204,6 +204,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Business.GeneralBusiness>();
             builder.RegisterType<Helium.Business.OptimizeDatabaseBusiness>().As<Helium.Business.Interfaces.IOptimizeDatabaseBusiness>();
             builder.RegisterType<Helium.Business.AudioAnalysisBusiness>().As<Helium.Business.Interfaces.IAudioAnalysisBusiness>();
+            // Playlists (tracks dropped on a playlist).
+            builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
+            builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
 
             // Views: the factory creates each window for its view model.
             var viewFactory = new ViewFactory();

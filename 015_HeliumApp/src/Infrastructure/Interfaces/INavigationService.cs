@@ -5,6 +5,7 @@ using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
+using Helium.App.UserControls;
 using Helium.App.UserControls.Views;
 using Helium.App.ViewModels;
 using Type = System.Type;
