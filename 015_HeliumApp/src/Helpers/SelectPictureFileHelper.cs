@@ -37,4 +37,20 @@ public static class SelectPictureFileHelper
         album.AlbumPicturePath = pictureFile;
         ServiceLocator.Instance.EventAggregator.Publish(new AlbumPictureChangedEvent { AlbumId = album.AlbumId });
     }
+
+    /// <summary>
+    /// Copies the picture to the artist image folder and stores its path. Returns the stored path.
+    /// </summary>
+    public static string UpdateArtistPicture(Helium.App.Models.Types.HeliumArtist artist, string pictureFile)
+    {
+        if (artist == null || string.IsNullOrEmpty(pictureFile))
+        {
+            return string.Empty;
+        }
+
+        var newPath = ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.IPictureManager>().CopyArtistPicture(pictureFile, artist.ArtistName);
+        ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.IArtistViewDal>().UpdateArtistPicturePath(artist.ArtistId, newPath);
+        artist.ArtistPicturePath = newPath;
+        return newPath;
+    }
 }

@@ -47,6 +47,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
         public IBassPlayer BassPlayer => Resolve<IBassPlayer>();
 
+        public Helium.App.Classes.BassHelpers.IBassWaveformHelper BassWaveform => Resolve<Helium.App.Classes.BassHelpers.IBassWaveformHelper>();
+
         public Helium.App.Classes.IEventAggregator EventAggregator => Resolve<Helium.App.Classes.IEventAggregator>();
 
         public Helium.App.Helpers.View.IViewFactory ViewFactory => Resolve<Helium.App.Helpers.View.IViewFactory>();
@@ -101,6 +103,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
         public Helium.App.Dal.Interfaces.IHeliumArtistCache ArtistCache => Resolve<Helium.App.Dal.Interfaces.IHeliumArtistCache>();
 
+        public Helium.App.Dal.Interfaces.IHeliumAlbumArtistMapperCache AlbumArtistMapperCache => Resolve<Helium.App.Dal.Interfaces.IHeliumAlbumArtistMapperCache>();
+
         public Helium.App.Dal.Interfaces.IHeliumLabelCache LabelCache => Resolve<Helium.App.Dal.Interfaces.IHeliumLabelCache>();
 
         // Issue 21: the businesses the desktop's pages and dialogs call.
@@ -109,5 +113,20 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public Helium.Business.Interfaces.ILabelViewBusiness LabelViewBusiness => Resolve<Helium.Business.Interfaces.ILabelViewBusiness>();
 
         public Helium.Business.Interfaces.IAddToDbBusiness AddToDbBusiness => Resolve<Helium.Business.Interfaces.IAddToDbBusiness>();
+
+        // part uca: the caches and label business the charts, grouped-artist tree and label tiles read.
+        public Helium.App.Dal.Interfaces.IHeliumAlbumCache AlbumCache => Resolve<Helium.App.Dal.Interfaces.IHeliumAlbumCache>();
+
+        public Helium.App.Dal.Interfaces.IHeliumTracksCache TracksCache => Resolve<Helium.App.Dal.Interfaces.IHeliumTracksCache>();
+
+        public Helium.Business.Interfaces.IDuplicateFinderBusiness DuplicateFinderBusiness => Resolve<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
+
+        public Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine HeliumDownloadPluginEngine => Resolve<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>();
+
+        public Helium.Business.Interfaces.IPlaylistBusiness PlaylistBusiness => Resolve<Helium.Business.Interfaces.IPlaylistBusiness>();
+
+        public Helium.Business.Interfaces.IUpdateLibraryBusiness UpdateLibraryBusiness => Resolve<Helium.Business.Interfaces.IUpdateLibraryBusiness>();
+
+        public Helium.App.Classes.IExternalApplicationsService ExternalApplicationsService => Resolve<Helium.App.Classes.IExternalApplicationsService>();
     }
 }
