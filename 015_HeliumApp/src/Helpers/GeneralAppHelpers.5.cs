@@ -17,7 +17,7 @@ using Helium.Business.Interfaces;
 using Helium.Core.Utils;
 using Helium.Dal.Core;
 using Helium.Dal.Core.Abstractions;
-using WeltaVan;
+using Helium.Models;
 using ZalreLia;
 using ZalreLia.Abstractions;
 using Newtonsoft.Json;
