@@ -3,7 +3,6 @@ using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Types;
-using Helium.App.Features.SpotifyExport;
 using Helium.App.Types;
 using Phonix;
 using SpotifyAPI.Web;

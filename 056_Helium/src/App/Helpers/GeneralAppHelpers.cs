@@ -362,4 +362,23 @@ public static partial class GeneralAppHelpers
         if (HeliumGlobal.Instance.ExtendedLogging)
             ServiceLocator.Instance.Log.Info(message);
     }
+
+    private static readonly System.Windows.Media.Color[] AvatarColors =
+    {
+        System.Windows.Media.Color.FromRgb(0xE5, 0x39, 0x35), System.Windows.Media.Color.FromRgb(0x8E, 0x24, 0xAA),
+        System.Windows.Media.Color.FromRgb(0x39, 0x49, 0xAB), System.Windows.Media.Color.FromRgb(0x03, 0x9B, 0xE5),
+        System.Windows.Media.Color.FromRgb(0x00, 0x89, 0x7B), System.Windows.Media.Color.FromRgb(0x7C, 0xB3, 0x42),
+        System.Windows.Media.Color.FromRgb(0xFB, 0x8C, 0x00), System.Windows.Media.Color.FromRgb(0x6D, 0x4C, 0x41),
+    };
+
+    /// <summary>
+    /// The colour of a user's avatar when the user has no picture: chosen from the name, so a user keeps the same
+    /// colour everywhere.
+    /// </summary>
+    public static System.Windows.Media.Brush GetAvatarBrush(string name)
+    {
+        var sum = 0;
+        foreach (var c in name ?? string.Empty) sum += c;
+        return new System.Windows.Media.SolidColorBrush(AvatarColors[sum % AvatarColors.Length]);
+    }
 }
