@@ -42,6 +42,14 @@ namespace Helium.Business.Interfaces
         Task<List<HeliumAlbum>> AlbumsInCollectionAsync(int collectionId);
         Task<bool> AddAlbumToCollectionAsync(int collectionId, int albumId);
         void RemoveAlbumFromCollection(int collectionId, int albumId);
+        Task<bool> DeleteAlbum(int albumId, IPlayQueueBusiness playQueueBusiness, IArtistViewBusiness artistViewBusiness,
+            ITrackViewBusiness trackViewBusiness, bool deleteFromDisk, Action<string> errorAction, Helium.Abstractions.Interfaces.IConnectionProps connectionProps);
+
+        /// <summary>
+        /// Recomputes the given albums' ratings (the mean rating of their tracks) for the user and
+        /// stores them; progress is reported once when done.
+        /// </summary>
+        Task UpdateAlbumRatings(int userId, Action updateProgress, IEnumerable<int> albumIds);
     
         // The album view model's lists and insights (through the album-view repository).
         Task<List<AlbumReleaseYear>> YearsAsync();
