@@ -40,7 +40,9 @@ public static class SelectPictureFileHelper
 
         var newPath = ServiceLocator.Instance.Resolve<IPictureManager>().CopyAlbumPicture(pictureFile, album.AlbumPath, album, false, true);
         ServiceLocator.Instance.Resolve<IAlbumViewDal>().UpdateAlbumPicturePath(album.AlbumId, newPath, con, trans);
+        ServiceLocator.Instance.Resolve<IPictureCache>().CreateImageCache(newPath, album.AlbumId, ImageCacheType.Album);
         album.AlbumPicturePath = newPath;
+        ServiceLocator.Instance.EventAggregator.Publish(new AlbumPictureChangedEvent { AlbumId = album.AlbumId });
         return newPath;
     }
 
@@ -78,19 +80,5 @@ public static class SelectPictureFileHelper
         ServiceLocator.Instance.Resolve<IArtistViewDal>().UpdateArtistPicturePath(artist.ArtistId, string.Empty);
         artist.ArtistPicturePath = string.Empty;
         return string.Empty;
-    /// Makes pictureFile the album's picture: stored in the library (on the caller's connection and transaction when
-    /// it hands them in), cached as the album's thumbnail and set on the cached album; the album's views are told.
-    /// </summary>
-    public static void UpdateAlbumPicture(HeliumAlbum album, string pictureFile, IDbConnection con, IDbTransaction trans)
-    {
-        if (album == null || string.IsNullOrEmpty(pictureFile))
-        {
-            return;
-        }
-
-        ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.IAlbumViewDal>().UpdateAlbumPicturePath(album.AlbumId, pictureFile, con, trans);
-        ServiceLocator.Instance.Resolve<IPictureCache>().CreateImageCache(pictureFile, album.AlbumId, ImageCacheType.Album);
-        album.AlbumPicturePath = pictureFile;
-        ServiceLocator.Instance.EventAggregator.Publish(new AlbumPictureChangedEvent { AlbumId = album.AlbumId });
     }
 }

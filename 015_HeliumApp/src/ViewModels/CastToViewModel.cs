@@ -65,7 +65,7 @@ public sealed class CastToViewModel : HeliumViewModelBase
         {
             if (_isDiscovering == value) return;
             _isDiscovering = value;
-            OnPropertyChanged();
+            OnPropertyChanged(nameof(IsDiscovering));
         }
     }
 

@@ -9,6 +9,8 @@ using Helium.Abstractions.Models;
 using Helium.App.Dialogs;
 using Helium.Models;
 using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Models;
 
 namespace Helium.App.ViewModels
 {

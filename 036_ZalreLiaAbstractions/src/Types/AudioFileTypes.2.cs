@@ -41,7 +41,7 @@ public enum AudioFileTypes
     Dsdiff = 21,
     TrueAudio = 22,
     OggOpus = 23,
-    OggFlac = 24
+    OggFlac = 24,
     Opus = 21
 }
 

@@ -119,7 +119,6 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
         public Helium.App.Dal.Interfaces.IHeliumTracksCache TracksCache => Resolve<Helium.App.Dal.Interfaces.IHeliumTracksCache>();
 
-        public Helium.Business.Interfaces.ILabelViewBusiness LabelViewBusiness => Resolve<Helium.Business.Interfaces.ILabelViewBusiness>();
 
         public Helium.Business.Interfaces.IDuplicateFinderBusiness DuplicateFinderBusiness => Resolve<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
         public Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine HeliumDownloadPluginEngine => Resolve<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>();
@@ -127,9 +126,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public Helium.Business.Interfaces.IPlaylistBusiness PlaylistBusiness => Resolve<Helium.Business.Interfaces.IPlaylistBusiness>();
 
         public Helium.Business.Interfaces.IUpdateLibraryBusiness UpdateLibraryBusiness => Resolve<Helium.Business.Interfaces.IUpdateLibraryBusiness>();
-        public Helium.Business.Interfaces.IUpdateLibraryBusiness UpdateLibraryBusiness => Resolve<Helium.Business.Interfaces.IUpdateLibraryBusiness>();
 
-        public Helium.Business.Interfaces.IPlaylistBusiness PlaylistBusiness => Resolve<Helium.Business.Interfaces.IPlaylistBusiness>();
 
         public Helium.App.Classes.IExternalApplicationsService ExternalApplicationsService => Resolve<Helium.App.Classes.IExternalApplicationsService>();
     }
