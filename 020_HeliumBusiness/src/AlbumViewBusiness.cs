@@ -278,8 +278,5 @@ namespace Helium.Business
         public Task<GenreInsightsResult> GetGenreInsightsAsync(int topN) => _dal.GetGenreInsightsAsync(topN);
 
         public Task<double> GetTotalHoursListenedAsync() => _dal.GetTotalHoursListenedAsync(HeliumGlobal.Instance.ActiveUserId);
-
-        public Task<List<int>> GetAlbumsWhereTitleAppearsAsync(string title, string artist, string remix) =>
-            _dal.GetAlbumsWhereTitleAppearsAsync(title, artist, remix);
     }
 }

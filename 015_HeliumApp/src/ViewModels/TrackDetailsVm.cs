@@ -5,75 +5,77 @@ using System.Linq;
 using System.Threading.Tasks;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models.Types;
+using Helium.Business.Interfaces;
 using Helium.Models;
+using Telerik.Windows.Controls;
 
-namespace Helium.App.ViewModels;
-
-/// <summary>
-/// One track as the track details page shows it: the track from the track view business, its play count and play
-/// dates, the albums the title appears on, the other versions of the title in the library and similar tracks.
-/// </summary>
-public class TrackDetailsVm : Telerik.Windows.Controls.ViewModelBase
+namespace Helium.App.ViewModels
 {
-    private HeliumTrack _track;
-
-    public HeliumTrack Track
+    /// <summary>
+    /// The track details page: the track from the track cache, how often and when it was played, its
+    /// other versions (same title and artist), the albums those versions are on, and similar tracks,
+    /// all read through the track view business.
+    /// </summary>
+    public class TrackDetailsVm : ViewModelBase
     {
-        get => _track;
-        private set
+        private HeliumTrack _track;
+        private HeliumAlbum _selectedAlbum;
+
+        public HeliumTrack Track
         {
-            _track = value;
-            OnPropertyChanged(nameof(Track));
+            get => _track;
+            set { _track = value; OnPropertyChanged(() => Track); }
         }
-    }
 
-    public int PlayCounter { get; private set; }
+        public HeliumAlbum SelectedAlbum
+        {
+            get => _selectedAlbum;
+            set { _selectedAlbum = value; OnPropertyChanged(() => SelectedAlbum); }
+        }
 
-    /// <summary>The last play as text; empty when the track was never played.</summary>
-    public string LastPlayed { get; private set; } = string.Empty;
+        public int PlayCounter { get; private set; }
 
-    /// <summary>The albums the track's title (by the same artist and remix) appears on.</summary>
-    public ObservableCollection<HeliumAlbum> Appearances { get; private set; } = new ObservableCollection<HeliumAlbum>();
+        /// <summary>Empty when the track was never played.</summary>
+        public string LastPlayed { get; private set; } = string.Empty;
 
-    /// <summary>The times the track was played, newest first.</summary>
-    public ObservableCollection<DateTime> PlayedHistory { get; private set; } = new ObservableCollection<DateTime>();
+        public ObservableCollection<DateTime> PlayedHistory { get; private set; } = new();
 
-    /// <summary>The other files of the library with the same artist and title.</summary>
-    public ObservableCollection<HeliumTrack> OtherVersions { get; private set; } = new ObservableCollection<HeliumTrack>();
+        public ObservableCollection<HeliumTrack> OtherVersions { get; private set; } = new();
 
-    public ObservableCollection<HeliumTrack> Similar { get; private set; } = new ObservableCollection<HeliumTrack>();
+        public ObservableCollection<HeliumTrack> Similar { get; private set; } = new();
 
-    /// <summary>The appearance the user selected, for the album menu.</summary>
-    public HeliumAlbum SelectedAlbum { get; set; }
+        /// <summary>The albums holding the track or one of its other versions.</summary>
+        public ObservableCollection<HeliumAlbum> Appearances { get; private set; } = new();
 
-    /// <summary>Loads everything the page shows for the track with this detail id.</summary>
-    public async Task Populate(int detailId)
-    {
-        var trackBusiness = ServiceLocator.Instance.TrackViewBusiness;
-        var track = trackBusiness.GetTrackById(detailId);
-        if (track == null) return;
-        Track = track;
+        public async Task Populate(int detailId)
+        {
+            ITrackViewBusiness business = ServiceLocator.Instance.TrackViewBusiness;
+            Track = business.FromCacheById(detailId) ?? business.GetTrackById(detailId);
+            if (Track == null) return;
 
-        PlayCounter = await trackBusiness.PlayCounterAsync(detailId);
-        var lastPlayed = await trackBusiness.LastPlayedAsync(detailId);
-        LastPlayed = lastPlayed?.ToString("g") ?? string.Empty;
-        PlayedHistory = new ObservableCollection<DateTime>((await trackBusiness.PlayedDatesAsync(detailId)).OrderByDescending(x => x));
+            PlayCounter = await business.PlayCounterAsync(detailId);
+            DateTime? lastPlayed = await business.LastPlayedAsync(detailId);
+            LastPlayed = lastPlayed.HasValue ? lastPlayed.Value.ToString("g") : string.Empty;
+            PlayedHistory = new ObservableCollection<DateTime>((await business.PlayedDatesAsync(detailId)).OrderByDescending(d => d));
 
-        var albumBusiness = ServiceLocator.Instance.AlbumViewBusiness;
-        var albumIds = await albumBusiness.GetAlbumsWhereTitleAppearsAsync(track.Title, track.Artist, track.Remix);
-        Appearances = new ObservableCollection<HeliumAlbum>(await albumBusiness.GetAlbumsFromAlbumids(albumIds));
+            List<HeliumTrack> versions = business.GetTrackVersions(Track.Title, Track.Artist, Track.Remix);
+            OtherVersions = new ObservableCollection<HeliumTrack>(versions.Where(t => t.DetailId != detailId));
+            Similar = new ObservableCollection<HeliumTrack>(await business.GetSimilarTracksAsync(Track));
 
-        OtherVersions = new ObservableCollection<HeliumTrack>(ServiceLocator.Instance.TracksCache.Data.Values
-            .Where(x => x.DetailId != track.DetailId &&
-                        string.Equals(x.Title, track.Title, StringComparison.CurrentCultureIgnoreCase) &&
-                        string.Equals(x.Artist, track.Artist, StringComparison.CurrentCultureIgnoreCase)));
-        Similar = new ObservableCollection<HeliumTrack>(await trackBusiness.GetSimilarTracksAsync(track) ?? new List<HeliumTrack>());
+            IAlbumViewBusiness albumBusiness = ServiceLocator.Instance.AlbumViewBusiness;
+            var albums = new List<HeliumAlbum>();
+            foreach (int albumId in versions.Select(t => t.AlbumId).Append(Track.AlbumId).Where(id => id > 0).Distinct())
+            {
+                albums.AddRange(await albumBusiness.GetSpecificAlbum(albumId));
+            }
+            Appearances = new ObservableCollection<HeliumAlbum>(albums);
 
-        OnPropertyChanged(nameof(PlayCounter));
-        OnPropertyChanged(nameof(LastPlayed));
-        OnPropertyChanged(nameof(Appearances));
-        OnPropertyChanged(nameof(PlayedHistory));
-        OnPropertyChanged(nameof(OtherVersions));
-        OnPropertyChanged(nameof(Similar));
+            OnPropertyChanged(() => PlayCounter);
+            OnPropertyChanged(() => LastPlayed);
+            OnPropertyChanged(() => PlayedHistory);
+            OnPropertyChanged(() => OtherVersions);
+            OnPropertyChanged(() => Similar);
+            OnPropertyChanged(() => Appearances);
+        }
     }
 }

@@ -66,6 +66,5 @@ namespace Helium.Business.Interfaces
         Task<Dictionary<int, DateTime>> GetLastPlayedPerAlbumAsync();
         Task<GenreInsightsResult> GetGenreInsightsAsync(int topN);
         Task<double> GetTotalHoursListenedAsync();
-        Task<List<int>> GetAlbumsWhereTitleAppearsAsync(string title, string artist, string remix);
     }
 }
