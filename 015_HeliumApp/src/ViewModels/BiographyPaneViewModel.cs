@@ -642,7 +642,7 @@ public class BiographyPaneViewModel : ViewModelBase, IEventAwareControl
 			ActiveArtistId = artist.ArtistId;
 			var pics = GetPictures(artist, track.FullFilename);
 			var memberNames = await _artistViewBusiness.GetArtistRelationNamesAsync(
-				artist.ArtistId, HeliumRelationTypes.GroupMember);
+				artist.ArtistId, HeliumRelationTypes.GroupMembers);
 			var members = new List<HeliumArtistDetailItem>();
 			foreach (var memberName in memberNames)
 			{

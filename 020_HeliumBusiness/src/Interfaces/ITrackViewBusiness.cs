@@ -72,6 +72,7 @@ public interface ITrackViewBusiness
     Task RecacheTracksAsync(List<int> ids, bool forceUseInStatement = false);
 
     void RemoveOrphanedGenres();
+    void HousekeepAddFolders(IEnumerable<string> newFolders = null);
     List<int> RemoveOrphanedLabels();
     Task UpdateGainForFileAsync(int detailId, double trackGain, double albumGain);
     int GetDetailIdByFilename(string filename);

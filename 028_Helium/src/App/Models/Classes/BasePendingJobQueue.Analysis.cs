@@ -19,7 +19,7 @@ namespace Helium.App.Models.Classes
             job.PlayCounter = playCounter;
         }
 
-        public void EnqueueJobItemString(PendingJobTypes jobType, HeliumTrack track, string newValue, string filename, string cache, string cacheId3V1)
+        public void EnqueueJobItemString(PendingJobTypes jobType, HeliumTrack track, string newValue, string filename, string cache = "", string cacheId3V1 = "")
         {
             var job = WaitingJob(jobType, filename) ?? AddJob(jobType, track, filename, cache, cacheId3V1);
             job.NewStringValue = newValue;
@@ -37,7 +37,8 @@ namespace Helium.App.Models.Classes
         }
 
         private static bool IsAnalysisJob(PendingJobTypes jobType) =>
-            jobType == PendingJobTypes.BpmUpdateInTags || jobType == PendingJobTypes.TemperatureUpdateInDatabase || jobType == PendingJobTypes.KeyUpdateInDatabase;
+            jobType == PendingJobTypes.BpmUpdateInTags || jobType == PendingJobTypes.TemperatureUpdateInDatabase || jobType == PendingJobTypes.KeyUpdateInDatabase ||
+            jobType == PendingJobTypes.JobUpdateLyrics;
 
         private static void SetAnalysisValue(IMAudioFile audioFile, PendingJobItem jobItem)
         {
@@ -53,6 +54,9 @@ namespace Helium.App.Models.Classes
                     break;
                 case PendingJobTypes.KeyUpdateInDatabase:
                     audioFile.SetInitialKey(jobItem.NewStringValue);
+                    break;
+                case PendingJobTypes.JobUpdateLyrics:
+                    audioFile.SetLyrics(jobItem.NewStringValue);
                     break;
             }
         }

@@ -26,9 +26,9 @@ namespace Helium.App.Models.Interfaces
 		/// </summary>
 		void EnqueueJobItem(PendingJobTypes jobType, HeliumTrack track, float newValue, string filename, string cache, string cacheId3V1, int playCounter);
 		/// <summary>
-		/// Adds a job carrying a text value (the key).
+		/// Adds a job carrying a text value (the key, downloaded lyrics).
 		/// </summary>
-		void EnqueueJobItemString(PendingJobTypes jobType, HeliumTrack track, string newValue, string filename, string cache, string cacheId3V1);
+		void EnqueueJobItemString(PendingJobTypes jobType, HeliumTrack track, string newValue, string filename, string cache = "", string cacheId3V1 = "");
 		/// <summary>
 		/// Dequeue returns the removed item, while DequeueJobItem discards it.
 		/// </summary>

@@ -19,5 +19,9 @@ namespace Helium.App.Models.Interfaces
 		BpmUpdateInTags = 4,
 		TemperatureUpdateInDatabase = 5,
 		KeyUpdateInDatabase = 6,
+		/// <summary>
+		/// Downloaded lyrics written to the playing file's tags.
+		/// </summary>
+		JobUpdateLyrics = 7,
 	}
 }
