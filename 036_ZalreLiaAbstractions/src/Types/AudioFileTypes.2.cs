@@ -42,7 +42,8 @@ public enum AudioFileTypes
     TrueAudio = 22,
     OggOpus = 23,
     OggFlac = 24,
-    Opus = 21
+    /// <summary>Device sync's name for .opus files (Ogg Opus).</summary>
+    Opus = OggOpus
 }
 
 public static class AudioFileTypesExtensions
