@@ -219,11 +219,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // part ucviews: the duplicate finder (tracks, albums, artists) over the library databases.
             builder.RegisterType<Helium.App.Dal.Repositories.DuplicateFinderDal>().As<Helium.App.Dal.Interfaces.IDuplicateFinderDal>();
             builder.RegisterType<Helium.Business.DuplicateFinderBusiness>().As<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
-            // part dialogs: the playlist business the playlist pickers (SelectPlaylistWindow, HarmonicMixSettingsDialog)
-            // and the remove-tracks dialog call, over both playlist repositories.
-            builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
+            // part dialogs: the newer playlist repository, over which the playlist business (registered below) adds
+            // tracks for the playlist pickers (SelectPlaylistWindow, HarmonicMixSettingsDialog).
             builder.RegisterType<Helium.App.Dal.Repositories.PlaylistRepository>().As<Helium.App.Dal.Interfaces.IPlaylistDal>();
-            builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
             // part tools: the update-library, playlist and external-application services the tool windows use.
             builder.RegisterType<Helium.Dal.Core.Repositories.UpdateLibraryRepository>().As<Helium.Abstractions.Interfaces.Dal.IUpdateLibrary>();
             builder.RegisterType<Helium.Business.UpdateLibraryBusiness>().As<Helium.Business.Interfaces.IUpdateLibraryBusiness>();
