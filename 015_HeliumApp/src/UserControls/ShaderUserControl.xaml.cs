@@ -6,7 +6,9 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Helium.App.Classes;
 using Helium.App.Dialogs;
+using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Shaders;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
@@ -257,7 +259,7 @@ namespace Helium.App.UserControls
         {
             EventBroadcaster.Instance.BroadcastEvent(EventTypes.ToggleFullscreen);
             // Toggles between the two glyphs; assumes the fullscreen broadcast always succeeds.
-            FsGlyph.GlyphType = FsGlyph.GlyphType != GlyphTypes.Fullscreen ? GlyphTypes.Fullscreen : GlyphTypes.FullscreenExit;
+            FsGlyph.GlyphType = FsGlyph.GlyphType != GlyphTypes.Fullscreen ? GlyphTypes.Fullscreen : GlyphTypes.FullscreenRestore;
         }
 
         private VisItem InternalLoadVisItem(string filename)
