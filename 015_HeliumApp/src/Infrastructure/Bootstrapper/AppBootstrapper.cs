@@ -121,6 +121,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Upnp.Discovery.UpnpDeviceLocator>().As<Helium.Abstractions.Interfaces.Upnp.IUpnpDeviceLocator>().SingleInstance();
             // External applications and MTP devices (issue 20).
             builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.LibraryManagementVm>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.LibraryManagement>();
             builder.RegisterType<Helium.App.Classes.MtpManager>().As<Helium.App.Classes.IMtpManager>().SingleInstance();
             // Audio analysis (issue 20): BPM, key and temperature for 020's AudioAnalysisBusiness; the model files are
             // looked for beside the library database.
@@ -204,6 +206,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Business.GeneralBusiness>();
             builder.RegisterType<Helium.Business.OptimizeDatabaseBusiness>().As<Helium.Business.Interfaces.IOptimizeDatabaseBusiness>();
             builder.RegisterType<Helium.Business.AudioAnalysisBusiness>().As<Helium.Business.Interfaces.IAudioAnalysisBusiness>();
+            // Playlists (tracks dropped on a playlist).
+            builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
+            builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
 
             // Views: the factory creates each window for its view model.
             var viewFactory = new ViewFactory();
@@ -230,12 +235,16 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
             builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
             builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
+            // part vm: the lyrics of the playing track (lyrics pane, right sidebar, main window).
+            builder.RegisterType<Helium.App.ViewModels.CurrentLyricsViewModel>().As<Helium.App.ViewModels.ICurrentLyricsViewModel>().SingleInstance();
 
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 
             viewFactory.Register<MainVm, MainWindow>();
             viewFactory.Register<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm, Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
+            // part tools
+            viewFactory.Register<Helium.App.Features.DatabaseManagement.LibraryManagementVm, Helium.App.Features.DatabaseManagement.LibraryManagement>();
         }
     }
 }
