@@ -281,7 +281,7 @@ public static class TrackListControlHelpers
     }
 
     /// <summary>
-    /// Applies a saved layout, including sort state. A file that cannot be read or applied is
+    /// Applies a saved layout (visibility, order, width). A file that cannot be read or applied is
     /// deleted, so the next start uses the grid's own columns.
     /// </summary>
     public static void LoadColumns(RadGridView grid, string activeColumnFile)
@@ -295,7 +295,7 @@ public static class TrackListControlHelpers
         {
             var json = File.ReadAllText(activeColumnFile);
             List<ColumnItem> restoredColumns = JsonSerializer.Deserialize<List<ColumnItem>>(json);
-            ColumnHelpers.SetColumnsTracklist(restoredColumns, grid, withSorting: true);
+            ColumnHelpers.SetColumnsTracklist(restoredColumns, grid);
         }
         catch (Exception ex)
         {

@@ -213,7 +213,7 @@ public partial class TrackListControl : UserControl
 
     private void Grid_OnSelectionChanged(object sender, SelectionChangeEventArgs e)
     {
-        ViewModel.SelectedRows = grid.SelectedItems.OfType<TagItem>().ToList();
+        ViewModel.SelectedRows = grid.SelectedItems.OfType<TagItem>().Select(x => ViewModel.Tags.IndexOf(x)).ToList();
         if (FilenameToTagVisible)
         {
             OnUpdateFilenameToTag?.Invoke();
