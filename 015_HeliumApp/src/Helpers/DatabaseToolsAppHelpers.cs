@@ -6,7 +6,7 @@ using Helium.App.Models.Helpers;
 namespace Helium.App.Helpers;
 
 /// <summary>
-/// The GeneralAppHelpers members the backup, restore, database-option and user-management screens call.
+/// The GeneralAppHelpers members the backup, restore, database-option, web-service, update-library and user-management screens call.
 /// </summary>
 public static partial class GeneralAppHelpers
 {
@@ -64,6 +64,18 @@ public static partial class GeneralAppHelpers
 
         return string.Empty;
     }
+
+    /// <summary>
+    /// Opens the web service's port in the firewall, through the elevated helper (UAC).
+    /// </summary>
+    public static (bool failed, string error) OpenPort(int port) =>
+        Helium.Business.ElevatedCommandResolver.OpenPort(port, Helium.App.Infrastructure.Bootstrapper.ServiceLocator.Instance.Log);
+
+    /// <summary>
+    /// Prepares the cast-to media server's port (URL reservation and firewall), through the elevated helper (UAC).
+    /// </summary>
+    public static (bool failed, string error) SetupUpnpCastTo(int port) =>
+        Helium.Business.ElevatedCommandResolver.SetupUpnpCastTo(port, Helium.App.Infrastructure.Bootstrapper.ServiceLocator.Instance.Log);
 
     /// <summary>
     /// Adds the files to the library at once: the add-to-library window opens in direct mode with them.
