@@ -23,7 +23,7 @@ namespace Telerik.Windows.Controls
             OnPropertyChanged(PropertyName(propertyExpression));
         }
 
-        protected void RaisePropertyChanged(string propertyName)
+        protected void RaisePropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             OnPropertyChanged(propertyName);
         }
