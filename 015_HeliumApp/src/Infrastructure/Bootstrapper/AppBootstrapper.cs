@@ -204,6 +204,10 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Business.GeneralBusiness>();
             builder.RegisterType<Helium.Business.OptimizeDatabaseBusiness>().As<Helium.Business.Interfaces.IOptimizeDatabaseBusiness>();
             builder.RegisterType<Helium.Business.AudioAnalysisBusiness>().As<Helium.Business.Interfaces.IAudioAnalysisBusiness>();
+            // Navigation history (the main window's back/forward); the NavigationService that pages through it waits with
+            // its pages (README, "Left out").
+            builder.RegisterType<Helium.App.Services.NavigationHelper>().As<Helium.Abstractions.Interfaces.INavigationHelper>();
+            builder.RegisterType<Helium.Abstractions.Classes.NavigationStack>().As<Helium.Abstractions.Interfaces.INavigationStack>().SingleInstance();
             // Playlists (tracks dropped on a playlist).
             builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
             builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
