@@ -208,9 +208,6 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // its pages (README, "Left out").
             builder.RegisterType<Helium.App.Services.NavigationHelper>().As<Helium.Abstractions.Interfaces.INavigationHelper>();
             builder.RegisterType<Helium.Abstractions.Classes.NavigationStack>().As<Helium.Abstractions.Interfaces.INavigationStack>().SingleInstance();
-            // Playlists (tracks dropped on a playlist).
-            builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
-            builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
 
             // Views: the factory creates each window for its view model.
             var viewFactory = new ViewFactory();

@@ -1,5 +1,8 @@
 using System;
+using Helium.App.Features.ManageGenreStyles;
+using Helium.App.Helpers;
 using Helium.App.Helpers.View;
+using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Types;
 using Telerik.Windows.Controls;
 
@@ -28,6 +31,21 @@ namespace Helium.App.ViewModels
         private string _openPortString;
         private string _activeUserVisualName;
         private ToolbarDock _toolbarDock;
+
+        /// <summary>
+        /// The toolbar's and the keys' commands (those whose windows are built; the others wait with their windows).
+        /// </summary>
+        public MainVm()
+        {
+            ManageGenresCommand = new RelayCommand(_ => ManageGenresWindow.ManageGenres());
+            ExitCommand = new RelayCommand(_ => GeneralAppHelpers.Shutdown());
+        }
+
+        /// <summary>Genres and styles of the library (toolbar Manage genres).</summary>
+        public RelayCommand ManageGenresCommand { get; }
+
+        /// <summary>Ends the program (toolbar Exit).</summary>
+        public RelayCommand ExitCommand { get; }
 
         /// <summary>
         /// Plain flag with no change notification, so bindings will not see updates to this flag.
