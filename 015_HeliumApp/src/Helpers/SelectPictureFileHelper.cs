@@ -53,4 +53,24 @@ public static class SelectPictureFileHelper
         artist.ArtistPicturePath = newPath;
         return newPath;
     }
+
+    /// <summary>
+    /// The album keeps no picture (the file stays on disk); the album's views are told.
+    /// </summary>
+    public static void RemoveAlbumPicture(HeliumAlbum album)
+    {
+        ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.IAlbumViewDal>().UpdateAlbumPicturePath(album.AlbumId, string.Empty);
+        album.AlbumPicturePath = string.Empty;
+        ServiceLocator.Instance.EventAggregator.Publish(new AlbumPictureChangedEvent { AlbumId = album.AlbumId });
+    }
+
+    /// <summary>
+    /// The artist keeps no picture (the file stays on disk). Returns the stored path, empty.
+    /// </summary>
+    public static string RemoveArtistPicture(Helium.App.Models.Types.HeliumArtist artist)
+    {
+        ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.IArtistViewDal>().UpdateArtistPicturePath(artist.ArtistId, string.Empty);
+        artist.ArtistPicturePath = string.Empty;
+        return string.Empty;
+    }
 }
