@@ -382,13 +382,13 @@ namespace Helium.App.ViewModels
 
 				var pliInf = new PluginArtist { Name = Artist.ArtistName };
 
-				foreach (var name in HeliumGlobal.Instance.SelectedArtistInfoPlugins)
+				foreach (var name in HeliumGlobal.SelectedArtistInfoPlugins)
 				{
 					ServiceLocator.Instance.Log.Warning($"EditArtistAllDownload: {name}. Input:{pliInf.Name}");
 				}
 
 				var res =
-					await downloadPluginEngine.DownloadArtistInformation(pliInf, HeliumGlobal.Instance.SelectedArtistInfoPlugins);
+					await downloadPluginEngine.DownloadArtistInformation(pliInf, HeliumGlobal.SelectedArtistInfoPlugins);
 
 				if (res == null)
 				{
@@ -613,28 +613,28 @@ namespace Helium.App.ViewModels
 				// GroupMembers is read from the MemberOf type and MemberOf from Member, mirroring
 				// how CreateRelationsAsync writes them. The two methods have to stay crossed the
 				// same way.
-				var data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.AKA);
+				var data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Aka);
 				Aka = string.Join(Environment.NewLine, data);
 
 				data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.MemberOf);
 				GroupMembers = string.Join(Environment.NewLine, data);
 
-				data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Member);
+				data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.GroupMembers);
 				MemberOf = string.Join(Environment.NewLine, data);
 
-				data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.SimilarTo);
+				data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Similar);
 				Similar = string.Join(Environment.NewLine, data);
 
 				data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.InfluencedBy);
 				InfluencedBy = string.Join(Environment.NewLine, data);
 
-				data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Influence);
+				data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Followers);
 				Followers = string.Join(Environment.NewLine, data);
 
 				data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.SeeAlso);
 				SeeAlso = string.Join(Environment.NewLine, data);
 
-				data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.SongArtist);
+				data = await ab.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.PerformedSongsBy);
 				Performed = string.Join(Environment.NewLine, data);
 			}
 			catch
@@ -707,14 +707,14 @@ namespace Helium.App.ViewModels
 			var ab = ServiceLocator.Instance.ArtistViewBusiness;
 			var sw2 = new Stopwatch();
 			sw2.Start();
-			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.SimilarTo, HeliumRelationTypes.SimilarTo);
-			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.InfluencedBy, HeliumRelationTypes.Influence);
-			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.Influence, HeliumRelationTypes.InfluencedBy);
+			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.Similar, HeliumRelationTypes.Similar);
+			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.InfluencedBy, HeliumRelationTypes.Followers);
+			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.Followers, HeliumRelationTypes.InfluencedBy);
 			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.SeeAlso, HeliumRelationTypes.SeeAlso);
-			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.SongArtist, HeliumRelationTypes.Unknown);
-			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.MemberOf, HeliumRelationTypes.Member);
-			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.Member, HeliumRelationTypes.MemberOf);
-			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.AKA, HeliumRelationTypes.AKA);
+			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.PerformedSongsBy, HeliumRelationTypes.None);
+			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.MemberOf, HeliumRelationTypes.GroupMembers);
+			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.GroupMembers, HeliumRelationTypes.MemberOf);
+			await ab.DeleteRelationsAsync(Artist.ArtistId, HeliumRelationTypes.Aka, HeliumRelationTypes.Aka);
 		}
 
 		private async Task<List<string>> CreateRelationsAsync()
@@ -723,14 +723,14 @@ namespace Helium.App.ViewModels
 			var newArtists = new List<string>();
 
 			sw2.Start();
-			newArtists.AddRange(await StoreRelationsAsync(Similar, HeliumRelationTypes.SimilarTo, HeliumRelationTypes.SimilarTo));
-			newArtists.AddRange(await StoreRelationsAsync(InfluencedBy, HeliumRelationTypes.InfluencedBy, HeliumRelationTypes.Influence));
-			newArtists.AddRange(await StoreRelationsAsync(Followers, HeliumRelationTypes.Influence, HeliumRelationTypes.InfluencedBy));
+			newArtists.AddRange(await StoreRelationsAsync(Similar, HeliumRelationTypes.Similar, HeliumRelationTypes.Similar));
+			newArtists.AddRange(await StoreRelationsAsync(InfluencedBy, HeliumRelationTypes.InfluencedBy, HeliumRelationTypes.Followers));
+			newArtists.AddRange(await StoreRelationsAsync(Followers, HeliumRelationTypes.Followers, HeliumRelationTypes.InfluencedBy));
 			newArtists.AddRange(await StoreRelationsAsync(SeeAlso, HeliumRelationTypes.SeeAlso, HeliumRelationTypes.SeeAlso));
-			newArtists.AddRange(await StoreRelationsAsync(Performed, HeliumRelationTypes.SongArtist, HeliumRelationTypes.Unknown));
-			newArtists.AddRange(await StoreRelationsAsync(GroupMembers, HeliumRelationTypes.MemberOf, HeliumRelationTypes.Member));
-			newArtists.AddRange(await StoreRelationsAsync(MemberOf, HeliumRelationTypes.Member, HeliumRelationTypes.MemberOf));
-			newArtists.AddRange(await StoreRelationsAsync(Aka, HeliumRelationTypes.AKA, HeliumRelationTypes.AKA));
+			newArtists.AddRange(await StoreRelationsAsync(Performed, HeliumRelationTypes.PerformedSongsBy, HeliumRelationTypes.None));
+			newArtists.AddRange(await StoreRelationsAsync(GroupMembers, HeliumRelationTypes.MemberOf, HeliumRelationTypes.GroupMembers));
+			newArtists.AddRange(await StoreRelationsAsync(MemberOf, HeliumRelationTypes.GroupMembers, HeliumRelationTypes.MemberOf));
+			newArtists.AddRange(await StoreRelationsAsync(Aka, HeliumRelationTypes.Aka, HeliumRelationTypes.Aka));
 			return newArtists;
 		}
 
