@@ -206,9 +206,10 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Business.GeneralBusiness>();
             builder.RegisterType<Helium.Business.OptimizeDatabaseBusiness>().As<Helium.Business.Interfaces.IOptimizeDatabaseBusiness>();
             builder.RegisterType<Helium.Business.AudioAnalysisBusiness>().As<Helium.Business.Interfaces.IAudioAnalysisBusiness>();
-            // Playlists (tracks dropped on a playlist).
-            builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
-            builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
+            // Navigation history (the main window's back/forward); the NavigationService that pages through it waits with
+            // its pages (README, "Left out").
+            builder.RegisterType<Helium.App.Services.NavigationHelper>().As<Helium.Abstractions.Interfaces.INavigationHelper>();
+            builder.RegisterType<Helium.Abstractions.Classes.NavigationStack>().As<Helium.Abstractions.Interfaces.INavigationStack>().SingleInstance();
 
             // Views: the factory creates each window for its view model.
             var viewFactory = new ViewFactory();
@@ -224,11 +225,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // part ucviews: the duplicate finder (tracks, albums, artists) over the library databases.
             builder.RegisterType<Helium.App.Dal.Repositories.DuplicateFinderDal>().As<Helium.App.Dal.Interfaces.IDuplicateFinderDal>();
             builder.RegisterType<Helium.Business.DuplicateFinderBusiness>().As<Helium.Business.Interfaces.IDuplicateFinderBusiness>();
-            // part dialogs: the playlist business the playlist pickers (SelectPlaylistWindow, HarmonicMixSettingsDialog)
-            // and the remove-tracks dialog call, over both playlist repositories.
-            builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
+            // part dialogs: the newer playlist repository, over which the playlist business (registered below) adds
+            // tracks for the playlist pickers (SelectPlaylistWindow, HarmonicMixSettingsDialog).
             builder.RegisterType<Helium.App.Dal.Repositories.PlaylistRepository>().As<Helium.App.Dal.Interfaces.IPlaylistDal>();
-            builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
             // part tools: the update-library, playlist and external-application services the tool windows use.
             builder.RegisterType<Helium.Dal.Core.Repositories.UpdateLibraryRepository>().As<Helium.Abstractions.Interfaces.Dal.IUpdateLibrary>();
             builder.RegisterType<Helium.Business.UpdateLibraryBusiness>().As<Helium.Business.Interfaces.IUpdateLibraryBusiness>();
