@@ -15,7 +15,7 @@ using Models.Helpers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using App.ViewModels;
+using Helium.App.ViewModels;
 using Models;
 using Classes;
 using Infrastructure.Bootstrapper;
