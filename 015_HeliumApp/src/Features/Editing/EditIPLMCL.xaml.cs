@@ -46,13 +46,13 @@ namespace Helium.App.Features.Editing
                 var text = combo.Text;
                 // With the capitalizer on, the text is trimmed before it is both stored and
                 // remembered, so both hold the same value.
-                if (HeliumGlobal.Instance.CapitalizerActive) text = Infrastructure.Bootstrapper.ServiceLocator.Instance.WordReplacerCapitalizer.Process(text, Abstractions.Types.CapitalizationType.Trim);
+                if (HeliumGlobal.Instance.CapitalizerActive) text = Infrastructure.Bootstrapper.ServiceLocator.Instance.WordReplacerCapitalizer.Process(text, Abstractions.Types.CapitalizationType.None);
                 ContentDatasources.ContentDataSources.Instance.AddToList("TE_FUNCTIONS" ,text);
                 ((EditIplMclItem)e.Cell.DataContext).Function = text;
             } else if (e.Cell.Column.UniqueName == "Name")
             {
                 var text = combo.Text;
-                if (HeliumGlobal.Instance.CapitalizerActive) text = Infrastructure.Bootstrapper.ServiceLocator.Instance.WordReplacerCapitalizer.Process(text, Abstractions.Types.CapitalizationType.Trim);
+                if (HeliumGlobal.Instance.CapitalizerActive) text = Infrastructure.Bootstrapper.ServiceLocator.Instance.WordReplacerCapitalizer.Process(text, Abstractions.Types.CapitalizationType.None);
                 ContentDatasources.ContentDataSources.Instance.AddToList("TE_FUNCTION_PERSON", text);
                 ((EditIplMclItem)e.Cell.DataContext).Name = text;
             }

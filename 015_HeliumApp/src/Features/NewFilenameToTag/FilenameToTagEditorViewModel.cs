@@ -239,7 +239,7 @@ public class FilenameToTagEditorViewModel : ViewModelBase
         // The capitalizer is passed only when it is globally active; RecalculateWorkingString
         // always passes it.
         IWordReplacerCapitalizer? capi = HeliumGlobal.Instance.CapitalizerActive ? _capitalizer : null;
-        var template = new StringToTag(_settingsService, capi, UseFullPath ? ParseMode.FullPath : ParseMode.FilenameOnly).GetTemplateUsingSystemTemplates(source, true);
+        var template = new StringToTag(_settingsService, capi, UseFullPath ? ParseMode.FullPath : ParseMode.Normal).GetTemplateUsingSystemTemplates(source, true);
 
         Template = template;
         RecalculateResult();
@@ -255,7 +255,7 @@ public class FilenameToTagEditorViewModel : ViewModelBase
 
     private void RecalculateWorkingString()
     {
-        var workingString = new StringToTag(_settingsService, _capitalizer, UseFullPath ? ParseMode.FullPath : ParseMode.FilenameOnly).GetNormalizedFilename(Filename, true);
+        var workingString = new StringToTag(_settingsService, _capitalizer, UseFullPath ? ParseMode.FullPath : ParseMode.Normal).GetNormalizedFilename(Filename, true);
         WorkingString = workingString;
     }
 
@@ -264,7 +264,7 @@ public class FilenameToTagEditorViewModel : ViewModelBase
         // Returns early until both values are set, since Populate assigns them one at a time.
         if (Template == null || Filename == null) { return; }
         IWordReplacerCapitalizer? capi = HeliumGlobal.Instance.CapitalizerActive ? _capitalizer : null;
-        var tagConverter = new StringToTag(_settingsService, capi, UseFullPath ? ParseMode.FullPath : ParseMode.FilenameOnly);
+        var tagConverter = new StringToTag(_settingsService, capi, UseFullPath ? ParseMode.FullPath : ParseMode.Normal);
         var result = tagConverter.GetResultSet(Template, Filename, true, true);
         Lines.Clear();
 
