@@ -16,6 +16,8 @@ public static class StyleHelper
 
     /// <summary>The favourite marker shown in the Favourite column header.</summary>
     public static string IsFavImage => "/Images/isfavr.png";
+    /// <summary>The track icon of the rename preview tree.</summary>
+    public static string TracksIcon => "/Images/Views/tracks.png";
 
     public static SolidColorBrush NavLinkBrush => NavLinkTextBrush;
 
