@@ -66,6 +66,13 @@ public class TagEditorVm : ViewModelBase
         {
             if (ActiveTagItem != null) ShowFilenameToTagAction?.Invoke(ActiveTagItem);
         });
+        if (_grid == null) return;
+        // The grid's selection as row indexes and cells, which the grid services and download windows read.
+        _grid.SelectionChanged += (_, _) =>
+            SelectedRows = _grid.SelectedItems.OfType<TagItem>().Select(x => Tags.IndexOf(x)).Where(x => x >= 0).ToList();
+        _grid.SelectedCellsChanged += (_, _) =>
+            SelectedCells = _grid.SelectedCells.Where(x => x.Item is TagItem)
+                .Select(x => new CellInfo { Column = x.Column?.UniqueName, Row = Tags.IndexOf((TagItem)x.Item) }).ToList();
     }
 
     #region Rows and selection
