@@ -273,7 +273,7 @@ namespace Helium.Business
 
         public Task<List<HeliumTrack>> GetTracksFromArtistUsingCacheAsync(int artistId) => Task.Run(() => GetTracksFromArtistUsingCache(artistId));
 
-        public async Task<(bool, string query)> SetFavouriteAsync(int detailId, bool isFavourite)
+        public async Task<(bool updateOk, string errorMessage)> SetFavouriteAsync(int detailId, bool isFavourite)
         {
             var result = await _trackViewDal.SetFavouriteAsync(detailId, isFavourite);
             if (TracksCache.Tracks.TryGetValue(detailId, out HeliumTrack track)) track.IsFavourite = isFavourite;

@@ -38,7 +38,8 @@ public enum ScriptAttachedPictureTypes
 {
     Other = 0,
     Cover = 1,
-    Artist = 2
+    Artist = 2,
+    CoverFrontScan = 3
 }
 
 /// <summary>

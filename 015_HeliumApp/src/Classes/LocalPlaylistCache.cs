@@ -17,7 +17,7 @@ namespace Helium.App.Classes
         /// </summary>
         public static async Task<List<HeliumPlaylist>> Playlists()
         {
-            var stateManager = Bootstrapper.ServiceLocator.Instance.Resolve<Dal.Interfaces.IHeliumPlaylistState>();
+            var stateManager = Infrastructure.Bootstrapper.ServiceLocator.Instance.Resolve<Dal.Interfaces.IHeliumPlaylistState>();
             if (stateManager.IsDirty)
             {
                 await RefreshPlaylists();
@@ -38,7 +38,7 @@ namespace Helium.App.Classes
 
         private static async Task RefreshPlaylists()
         {
-            var pb = Bootstrapper.ServiceLocator.Instance.PlaylistBusiness;
+            var pb = Infrastructure.Bootstrapper.ServiceLocator.Instance.PlaylistBusiness;
             var playlists = await pb.GetPlaylistsAsync();
 
 

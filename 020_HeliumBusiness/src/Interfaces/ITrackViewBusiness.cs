@@ -50,7 +50,7 @@ public interface ITrackViewBusiness
     /// <summary>
     /// Besides the success flag, the result carries a string named query back to the caller.
     /// </summary>
-    Task<(bool, string query)> SetFavouriteAsync(int detailId, bool isFavourite);
+    Task<(bool updateOk, string errorMessage)> SetFavouriteAsync(int detailId, bool isFavourite);
     Task CacheAllTracks();
     Task CacheAllTracksStartupAsync();
     Task MapArtistsToTracksAsync(List<int> detailIds);

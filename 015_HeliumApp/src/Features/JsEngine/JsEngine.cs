@@ -5,6 +5,7 @@ using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
+using Helium.Models;
 using Helium.Business.Interfaces;
 using Jint;
 using Jint.Runtime;

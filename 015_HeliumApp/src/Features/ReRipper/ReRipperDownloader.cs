@@ -24,7 +24,7 @@ namespace Helium.App.Features.ReRipper
             if (plugin != null)
             {
                 // Passes no cancellation token, so the download cannot be cancelled from here.
-                return await plugin.DownloadAlbumInformation(musicBrainzDiscId, PluginExternalIds.MbDiscId, CancellationToken.None);
+                return await plugin.DownloadAlbumInformation(musicBrainzDiscId, PluginExternalIds.MusicBrainzDiscId, CancellationToken.None);
             }
 
             return null;

@@ -341,7 +341,7 @@ public class ReRipperViewModel : HeliumViewModelBase, IProgressUpdater, ICancell
         if (result != null)
         {
             var picturePath = string.IsNullOrEmpty(result.PictureFile)
-                ? _pictureCache.GetDefaultImagePath(ImageCacheType.Unknown)
+                ? _pictureCache.GetDefaultImagePath(ImageCacheType.Album)
                 : result.PictureFile;
 
             // With no track list from either service, one numbered stub per disc track keeps
@@ -401,7 +401,7 @@ public class ReRipperViewModel : HeliumViewModelBase, IProgressUpdater, ICancell
     {
         get
         {
-            return _formatIndex == 0 ? ConversionModes.Flac : ConversionModes.Wave;
+            return _formatIndex == 0 ? ConversionModes.FLAC : ConversionModes.Wave;
         }
     }
 
@@ -502,8 +502,8 @@ public class ReRipperViewModel : HeliumViewModelBase, IProgressUpdater, ICancell
         if (filesToUpdateInDatabase.Count > 0)
         {
             _renameFilesBusiness.RenameFiles(filesToUpdateInDatabase);
-            await _trackViewBusiness.UpdateFiletypeByFilenameAsync(SelectedConversionMode == ConversionModes.Flac ? (byte)FileTypes.Flac : (byte)FileTypes.Wave, filesToUpdateInDatabase);
-            ServiceLocator.Instance.AlbumViewBusiness.UpdateItemType(_destinationAlbum!.Id, SelectedConversionMode == ConversionModes.Flac ? (byte)FileTypes.Flac : (byte)FileTypes.Wave);
+            await _trackViewBusiness.UpdateFiletypeByFilenameAsync(SelectedConversionMode == ConversionModes.FLAC ? (byte)ZalreLia.Abstractions.Types.AudioFileTypes.FLAC : (byte)ZalreLia.Abstractions.Types.AudioFileTypes.WAVE, filesToUpdateInDatabase);
+            ServiceLocator.Instance.AlbumViewBusiness.UpdateItemType(_destinationAlbum!.Id, SelectedConversionMode == ConversionModes.FLAC ? (byte)ZalreLia.Abstractions.Types.AudioFileTypes.FLAC : (byte)ZalreLia.Abstractions.Types.AudioFileTypes.WAVE);
         }
 
         IsRipping = false;

@@ -73,7 +73,7 @@ namespace Helium.App.Features.Scripting
                 var engine = new Engine();
                 // Defined before the script runs so the script's top-level code and getScriptData
                 // can refer to it.
-                engine.SetValue("scriptTypeGeneral", (int)ScriptTypes.General);
+                engine.SetValue("scriptTypeGeneral", (int)Helium.App.Features.TagDownloader.ScriptType.ScriptTypeGeneral);
 
                 string input = File.ReadAllText(filename);
                 // Running the file defines getScriptData. Any top-level code in the file also runs

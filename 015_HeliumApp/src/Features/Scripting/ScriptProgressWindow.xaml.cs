@@ -1,6 +1,8 @@
 using System.Collections.ObjectModel;
 using System.IO;
+using Helium.App.Classes;
 using Helium.App.Classes.Scripting;
+using Helium.Models;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;

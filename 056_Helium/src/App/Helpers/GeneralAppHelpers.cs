@@ -382,4 +382,15 @@ public static partial class GeneralAppHelpers
             storyboard.Stop();
         }
     }
+
+    /// <summary>
+    /// Makes a playlist entry absolute: a fully qualified path stays as it is, any other is joined
+    /// to <paramref name="basePath"/> (or the current folder when there is none).
+    /// </summary>
+    public static string GetAbsolutePath(string path, string? basePath)
+    {
+        if (string.IsNullOrEmpty(path) || System.IO.Path.IsPathFullyQualified(path))
+            return path;
+        return System.IO.Path.GetFullPath(path, basePath ?? System.Environment.CurrentDirectory);
+    }
 }

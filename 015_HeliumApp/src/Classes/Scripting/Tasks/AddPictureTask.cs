@@ -57,8 +57,8 @@ public static class AddPictureTask
                 // Other.
                 ImPictureTypes internalPictureType = pictureType switch
                 {
-                    ScriptAttachedPictureTypes.CoverFront => ImPictureTypes.CoverFront,
-                    ScriptAttachedPictureTypes.CoverFrontScan => ImPictureTypes.DigitalMedia,
+                    ScriptAttachedPictureTypes.Cover => ImPictureTypes.CoverArtFront,
+                    ScriptAttachedPictureTypes.CoverFrontScan => ImPictureTypes.Media,
                     _ => ImPictureTypes.Other
                 };
                 var attachedPicture = attachedPictures.FirstOrDefault(x => x.PictureType == internalPictureType);

@@ -13,7 +13,7 @@ public static class FilenameToTagTask
     public static void FilenameToTag(IEnumerable<NeonScriptTrack>? tracks, string? template)
     {
         var wrc = ServiceLocator.Instance.WordReplacerCapitalizer;
-        var fn2t = new StringToTag(ServiceLocator.Instance.Resolve<IFilenameToTagSettingsService>(), wrc);
+        var fn2t = new StringToTag(ServiceLocator.Instance.Resolve<IFilenameToTagSettingsService>(), wrc, ParseMode.Normal);
         // A null or empty template means each file name gets its own system template, chosen per
         // track.
         bool doNotUseTemplate = string.IsNullOrEmpty(template);

@@ -1,5 +1,6 @@
 using System.Text;
 using Helium.Abstractions.Interfaces;
+using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 
 namespace Helium.App.Classes.Scripting.Tasks;

@@ -65,7 +65,7 @@ public static class ResizeAndSaveAlbumPictureToTagsTask
                         // Exceptions from the lookup are swallowed, and then the frame is treated
                         // as absent and a new cover is added.
                         imPictureFrame =
-                            pictures.FirstOrDefault(x => x.PictureType == ImPictureTypes.FrontCover);
+                            pictures.FirstOrDefault(x => x.PictureType == ImPictureTypes.CoverArtFront);
                     }
                     catch
                     {
@@ -77,12 +77,12 @@ public static class ResizeAndSaveAlbumPictureToTagsTask
                     {
                         if (imPictureFrame != null)
                         {
-                            imPictureFrame.LoadFromFile(tmpFilename, ImPictureTypes.FrontCover, album.AggregatedAlbumName);
+                            imPictureFrame.LoadFromFile(tmpFilename, ImPictureTypes.CoverArtFront, album.AggregatedAlbumName);
                         }
                         else
                         {
                             ImPictureFrame imPictureFrameNew = new ImPictureFrame();
-                            imPictureFrameNew.LoadFromFile(tmpFilename, ImPictureTypes.FrontCover, album.AggregatedAlbumName);
+                            imPictureFrameNew.LoadFromFile(tmpFilename, ImPictureTypes.CoverArtFront, album.AggregatedAlbumName);
                             pictures.Add(imPictureFrameNew);
                         }
 

@@ -43,7 +43,7 @@ public static class UpdateFileTypeTask
             Helpers.TagTranscoder.TranscodeTags(filename, newFilename);
 
             await tvb.UpdateFilenameAndTypeByIdAsync(
-                trackId, newFilename, fileType, bitRate, sampleRate, isVbr,
+                trackId, newFilename, fileType, bitRate, sampleRate, isVbr ? 1 : 0,
                 !string.IsNullOrEmpty(tags.Subtracks), duration);
 
             // The cache is read after the update so the album id reflects the refreshed track
@@ -51,7 +51,7 @@ public static class UpdateFileTypeTask
             Models.Types.HeliumTrack? track = Infrastructure.Bootstrapper.ServiceLocator.Instance.TrackViewBusiness.FromCacheById(trackId);
             if (track != null)
             {
-                Models.Types.HeliumAlbum? album = Infrastructure.Bootstrapper.ServiceLocator.Instance.AlbumViewBusiness.AlbumFromCache(track.AlbumId);
+                global::Helium.Models.HeliumAlbum? album = Infrastructure.Bootstrapper.ServiceLocator.Instance.AlbumViewBusiness.AlbumFromCache(track.AlbumId);
                 if (album != null)
                 {
                     affectedAlbumIds.Add(album.AlbumId);

@@ -83,6 +83,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
         public NeonScripting.INeonScriptHost NeonScriptHost => Resolve<NeonScripting.INeonScriptHost>();
 
+        public Helium.App.Infrastructure.Interfaces.ISelectedFilesLocator SelectedFilesLocator => Resolve<Helium.App.Infrastructure.Interfaces.ISelectedFilesLocator>();
+
         public Helium.App.Dal.Interfaces.ICollectionVolumeCache CollectionVolumeCache => Resolve<Helium.App.Dal.Interfaces.ICollectionVolumeCache>();
 
         public Helium.App.Dal.Interfaces.IAlbumCollectionCache AlbumCollectionCache => Resolve<Helium.App.Dal.Interfaces.IAlbumCollectionCache>();
