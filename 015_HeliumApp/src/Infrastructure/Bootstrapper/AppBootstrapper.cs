@@ -237,6 +237,10 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // part vm: the lyrics of the playing track (lyrics pane, right sidebar, main window).
             builder.RegisterType<Helium.App.ViewModels.CurrentLyricsViewModel>().As<Helium.App.ViewModels.ICurrentLyricsViewModel>().SingleInstance();
 
+            // part classes: the user-script runner (C# through CS-Script, .js through JsEngine) of the script windows
+            // and the action manager.
+            builder.RegisterType<Helium.App.Classes.Scripting.RunScriptService>().As<Helium.App.Classes.Scripting.IRunScriptService>();
+
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 

@@ -5,6 +5,8 @@ using Microsoft.Win32;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Threading;
+using SixLabors.ImageSharp.Processing;
+using Helium.App.Models.Helpers;
 using Application = System.Windows.Application;
 using File = System.IO.File;
 using WindowState = Helium.App.Models.Types.WindowState;
@@ -392,5 +394,70 @@ public static partial class GeneralAppHelpers
         if (string.IsNullOrEmpty(path) || System.IO.Path.IsPathFullyQualified(path))
             return path;
         return System.IO.Path.GetFullPath(path, basePath ?? System.Environment.CurrentDirectory);
+    }
+
+    /// <summary>
+    /// Writes the picture at <paramref name="source"/> to <paramref name="destination"/> at the
+    /// given size (within it when <paramref name="keepAspect"/>); the format follows the extension.
+    /// </summary>
+    public static void ResizeImage(string source, string destination, int width, int height, bool keepAspect)
+    {
+        using var image = SixLabors.ImageSharp.Image.Load(source);
+        image.Mutate(x => x.Resize(new SixLabors.ImageSharp.Processing.ResizeOptions
+        {
+            Size = new SixLabors.ImageSharp.Size(width, height),
+            Mode = keepAspect ? SixLabors.ImageSharp.Processing.ResizeMode.Max : SixLabors.ImageSharp.Processing.ResizeMode.Stretch
+        }));
+        SixLabors.ImageSharp.ImageExtensions.Save(image, destination);
+    }
+
+    /// <summary>
+    /// Puts the album picture as front cover into the cached tags of each track (replacing one only
+    /// when <paramref name="overwrite"/>) and returns the changed files for the database update.
+    /// </summary>
+    public static IMFileList InternalSaveAlbumPictureToTags(List<HeliumTrack> tracks, Helium.Abstractions.Interfaces.Models.INeonAlbum album, bool overwrite)
+    {
+        var imFileList = new IMFileList();
+        string picture = ((Helium.Models.HeliumAlbum)album).AlbumPicturePath;
+        var imAudioFile = AudioFileFactory.GetInstance();
+        foreach (var track in tracks)
+        {
+            if (string.IsNullOrEmpty(track?.FullFilename) || !File.Exists(track.FullFilename))
+                continue;
+            try
+            {
+                imAudioFile.LoadFile(track.FullFilename);
+                imAudioFile.CopyActiveTagTypeToId3V2();
+                var pictures = imAudioFile.Pictures;
+                var frame = pictures.FirstOrDefault(x => x.PictureType == ZalreLia.Abstractions.Types.ImPictureTypes.CoverArtFront);
+                if (frame != null && !overwrite)
+                {
+                    track.IgnoreChanges = true;
+                    continue;
+                }
+                track.IgnoreChanges = false;
+                if (frame == null)
+                {
+                    frame = new ZalreLia.Abstractions.Types.ImPictureFrame();
+                    pictures.Add(frame);
+                }
+                frame.LoadFromFile(picture, ZalreLia.Abstractions.Types.ImPictureTypes.CoverArtFront, album.AlbumNameWithArtist);
+                imAudioFile.SetPictures(pictures);
+                imFileList.AddItem(track.FullFilename, track.DetailId, true);
+                var imFileItem = imFileList.FileList[^1];
+                imFileItem.IsChanged = true;
+                imAudioFile.SaveId3V2CacheAsFile(imFileItem.TempFilename, true);
+                if (imAudioFile.Id3V1Tag.Exists)
+                {
+                    imAudioFile.CopyToId3V1();
+                    imAudioFile.SaveId3V1CacheAsFile(imFileItem.TempFilenameId3v1, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.Instance.Log.Error("SaveAlbumPictureToTags: " + ex.Message + ". File: " + track.FullFilename);
+            }
+        }
+        return imFileList;
     }
 }

@@ -4,6 +4,7 @@ using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
+using Helium.Models;
 using NeonScripting.Models;
 
 namespace Helium.App.Classes.Scripting.Tasks;
