@@ -15,6 +15,7 @@ using Helium.App.UserControls;
 using Helium.Business;
 using Helium.Business.Interfaces;
 using Helium.Core.Utils;
+using Helium.App.Features.TagEditor;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.Features.SubtrackEditor

@@ -112,6 +112,20 @@ public static class SubtrackService
     /// Builds subtracks from the rows in their collection order; CurrentTrack and TotalTracks are
     /// copied as edited, not renumbered.
     /// </summary>
+    /// <summary>
+    /// The subtracks of the rows as tag XML, ratings and obscure values scaled to the tag's range.
+    /// </summary>
+    public static string ToXml(this ObservableCollection<TagItem> tags, Func<int, int> upsizeRating, Func<int, int> upsizeObscure)
+    {
+        var subtrackManager = GetSubtracks(tags);
+        foreach (var subtrack in subtrackManager.Subtracks)
+        {
+            subtrack.Rating = upsizeRating(subtrack.Rating);
+            subtrack.Obscure = upsizeObscure(subtrack.Obscure);
+        }
+        return subtrackManager.ToXml;
+    }
+
     public static SubtrackManager GetSubtracks(ObservableCollection<TagItem> tags)
     {
         var subtrackManager = new SubtrackManager();
