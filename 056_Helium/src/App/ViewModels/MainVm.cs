@@ -1,9 +1,22 @@
 using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Helium.App.Dialogs;
+using Helium.App.Features.Convert;
+using Helium.App.Features.DatabaseManagement;
+using Helium.App.Features.DeviceSync;
+using Helium.App.Features.DownloadAlbumPictures;
+using Helium.App.Features.DownloadArtistPictures;
 using Helium.App.Features.ManageGenreStyles;
+using Helium.App.Features.NewUpdateLibrary;
 using Helium.App.Helpers;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models.Helpers;
 using Helium.App.Helpers.View;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Types;
+using Helium.Models;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.ViewModels
@@ -39,13 +52,66 @@ namespace Helium.App.ViewModels
         {
             ManageGenresCommand = new RelayCommand(_ => ManageGenresWindow.ManageGenres());
             ExitCommand = new RelayCommand(_ => GeneralAppHelpers.Shutdown());
+            AddToDatabaseCommand = new RelayCommand(_ => new AddToDbWindow().ShowDialog());
+            UpdateLibraryCommand = new RelayCommand(_ => new NewUpdateLibraryWindow().ShowDialog());
+            LibraryManagementCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<LibraryManagementVm>());
+            ConvertCommand = new RelayCommand(async _ =>
+            {
+                var dlg = new ConvertToDialog { FileList = await SelectedFilesAsync() };
+                // The dialog converts on OK; the new files go to the library when the user asked for it.
+                if (dlg.ShowDialog() == true && dlg.AddToLibrary && dlg.NewFiles.Count > 0)
+                    GeneralAppHelpers.GeneralAddToDbDirect(dlg.NewFiles);
+            });
+            NormalizeCommand = new RelayCommand(async _ => new NormalizationDialog { FileList = await SelectedFilesAsync() }.ShowDialog());
+            FileSyncCommand = new RelayCommand(async _ => DeviceSyncWindow.ShowFileSync(await SelectedFilesAsync()));
+            DownloadAlbumPicturesCommand = new RelayCommand(async _ =>
+            {
+                var dlg = new DownloadMultiplePicsWindow();
+                dlg.SetData(await (ActiveView?.SelectedAlbumsAsync() ?? Task.FromResult(Enumerable.Empty<HeliumAlbum>())));
+                dlg.ShowDialog();
+            });
+            DownloadArtistPicturesCommand = new RelayCommand(async _ =>
+            {
+                var dlg = new DownloadArtistPicturesWindow();
+                dlg.SetData(await (ActiveView?.SelectedArtistsAsync() ?? Task.FromResult(Enumerable.Empty<HeliumArtist>())));
+                dlg.ShowDialog();
+            });
         }
+
+        /// <summary>The view the main window shows (handed in through GetActiveViewFunc); its selection is what the commands act on.</summary>
+        private IActiveView ActiveView => GetActiveViewFunc?.Invoke() as IActiveView;
+
+        private Task<IMFileList> SelectedFilesAsync() => ActiveView?.SelectedFilesAsync() ?? Task.FromResult(new IMFileList());
 
         /// <summary>Genres and styles of the library (toolbar Manage genres).</summary>
         public RelayCommand ManageGenresCommand { get; }
 
         /// <summary>Ends the program (toolbar Exit).</summary>
         public RelayCommand ExitCommand { get; }
+
+        /// <summary>Adds folders to the library (toolbar, keys, album menu Add to library).</summary>
+        public RelayCommand AddToDatabaseCommand { get; }
+
+        /// <summary>Looks for new and changed files in the library's folders (toolbar, keys, album menu).</summary>
+        public RelayCommand UpdateLibraryCommand { get; }
+
+        /// <summary>Opens, creates and removes libraries (toolbar, keys, album menu).</summary>
+        public RelayCommand LibraryManagementCommand { get; }
+
+        /// <summary>Converts the selected files (toolbar, keys, album menu).</summary>
+        public RelayCommand ConvertCommand { get; }
+
+        /// <summary>Normalizes the selected files (keys).</summary>
+        public RelayCommand NormalizeCommand { get; }
+
+        /// <summary>Copies the selected files to a device or folder (toolbar).</summary>
+        public RelayCommand FileSyncCommand { get; }
+
+        /// <summary>Downloads pictures for the selected albums (toolbar, keys).</summary>
+        public RelayCommand DownloadAlbumPicturesCommand { get; }
+
+        /// <summary>Downloads pictures for the selected artists (toolbar, keys).</summary>
+        public RelayCommand DownloadArtistPicturesCommand { get; }
 
         /// <summary>
         /// Plain flag with no change notification, so bindings will not see updates to this flag.
