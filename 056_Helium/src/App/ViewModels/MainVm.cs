@@ -76,6 +76,10 @@ namespace Helium.App.ViewModels
                 dlg.SetData(await (ActiveView?.SelectedArtistsAsync() ?? Task.FromResult(Enumerable.Empty<HeliumArtist>())));
                 dlg.ShowDialog();
             });
+            ClearPlayQueueCommand = new RelayCommand(_ => ClearPlayQueueAction?.Invoke());
+            SelectColumnsCommand = new RelayCommand(_ => ActiveView?.InvokeSelectColumns());
+            ToggleMultiSelectCommand = new RelayCommand(_ => ActiveView?.ToggleMultiselect());
+            BrowseInWindowsExplorerCommand = new RelayCommand(_ => GeneralAppHelpers.OpenWindowsExplorer(ActiveView?.SelectedFolder, true));
         }
 
         /// <summary>The view the main window shows (handed in through GetActiveViewFunc); its selection is what the commands act on.</summary>
@@ -112,6 +116,18 @@ namespace Helium.App.ViewModels
 
         /// <summary>Downloads pictures for the selected artists (toolbar, keys).</summary>
         public RelayCommand DownloadArtistPicturesCommand { get; }
+
+        /// <summary>Empties the play queue (toolbar); the main window hands in the action.</summary>
+        public RelayCommand ClearPlayQueueCommand { get; }
+
+        /// <summary>Chooses the columns of the shown view (toolbar).</summary>
+        public RelayCommand SelectColumnsCommand { get; }
+
+        /// <summary>Turns multi-select of the shown view on or off (toolbar).</summary>
+        public RelayCommand ToggleMultiSelectCommand { get; }
+
+        /// <summary>Opens the shown view's selected folder in Windows Explorer (toolbar).</summary>
+        public RelayCommand BrowseInWindowsExplorerCommand { get; }
 
         /// <summary>
         /// Plain flag with no change notification, so bindings will not see updates to this flag.
