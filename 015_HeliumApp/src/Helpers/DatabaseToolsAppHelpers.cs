@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
 using Helium.App.Models.Helpers;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Events;
 
 namespace Helium.App.Helpers;
 
@@ -100,5 +102,20 @@ public static partial class GeneralAppHelpers
         var brush = new SolidColorBrush(AvatarColors[(hash & int.MaxValue) % AvatarColors.Length]);
         brush.Freeze();
         return brush;
+    }
+
+    /// <summary>
+    /// Plays an album (the album views' spotlight play and the grouped album tree's double click): its tracks, by disc
+    /// and track number, become the play queue and the first one plays.
+    /// </summary>
+    public static void PlayAlbum(int albumId)
+    {
+        var tracks = ServiceLocator.Instance.AlbumViewBusiness.GetTracksForAlbum(albumId);
+        if (tracks.Count == 0)
+            return;
+        var playQueue = ServiceLocator.Instance.PlayQueueBusiness;
+        playQueue.EnqueueAndPlay(tracks);
+        ServiceLocator.Instance.EventAggregator.Publish(new RefreshPlayqueueEvent());
+        ServiceLocator.Instance.BassPlayer.PlayTrack(playQueue.ActiveTrack, true);
     }
 }

@@ -133,10 +133,10 @@ public partial class AlbumViewModel
         {
             if (DetailsGridView == null) return;
             var dialog = new SelectColumns();
-            dialog.Populate(GeneralAppHelpers.GetColumns(DetailsGridView, true));
+            dialog.Populate(ColumnHelpers.GetColumns(DetailsGridView, true));
             dialog.ShowDialog();
             if (dialog.DialogResult is true)
-                GeneralAppHelpers.SetColumns(dialog.GetResult(), DetailsGridView, false);
+                ColumnHelpers.SetColumns(dialog.GetResult(), DetailsGridView, false);
         });
         MoveToAlbumCommand = new RelayCommand(ExecuteMoveToAlbum);
         PropertiesCommand = new RelayCommand(ExecutePropertiesCommand);
