@@ -74,7 +74,7 @@ public partial class AlbumViewModel
         ArtistViewBusiness = ServiceLocator.Instance.ArtistViewBusiness;
         EventAggregator = ServiceLocator.Instance.EventAggregator;
 
-        PlayCommand = new RelayCommand(o => ServiceLocator.Instance.PlayQueueBusiness.EnqueueAndPlay(TracksFromParameter(o)));
+        PlayCommand = new RelayCommand(ExecutePlay);
         EnqueueNextCommand = new RelayCommand(o => ServiceLocator.Instance.PlayQueueBusiness.EnqueueNext(TracksFromParameter(o)));
         EnqueueLastCommand = new RelayCommand(o => ServiceLocator.Instance.PlayQueueBusiness.EnqueueLast(TracksFromParameter(o)));
         AddToPlaylistCommand = new RelayCommand(ExecuteAddToPlaylist);
@@ -748,6 +748,17 @@ public partial class AlbumViewModel
         var list = new IMFileList();
         list.Assign(tracks);
         return list;
+    }
+
+    /// <summary>The albums' tracks become the play queue and the first one plays.</summary>
+    private void ExecutePlay(object o)
+    {
+        var tracks = TracksFromParameter(o);
+        if (tracks.Count == 0) return;
+        var playQueue = ServiceLocator.Instance.PlayQueueBusiness;
+        playQueue.EnqueueAndPlay(tracks);
+        EventAggregator.Publish(new RefreshPlayqueueEvent());
+        ServiceLocator.Instance.BassPlayer.PlayTrack(playQueue.ActiveTrack, true);
     }
 
     private void ExecuteAddToPlaylist(object o)
