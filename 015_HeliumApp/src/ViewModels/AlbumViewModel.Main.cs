@@ -75,8 +75,16 @@ public partial class AlbumViewModel
         EventAggregator = ServiceLocator.Instance.EventAggregator;
 
         PlayCommand = new RelayCommand(ExecutePlay);
-        EnqueueNextCommand = new RelayCommand(o => ServiceLocator.Instance.PlayQueueBusiness.EnqueueNext(TracksFromParameter(o)));
-        EnqueueLastCommand = new RelayCommand(o => ServiceLocator.Instance.PlayQueueBusiness.EnqueueLast(TracksFromParameter(o)));
+        EnqueueNextCommand = new RelayCommand(o =>
+        {
+            ServiceLocator.Instance.PlayQueueBusiness.EnqueueNext(TracksFromParameter(o));
+            EventAggregator.Publish(new RefreshPlayqueueEvent());
+        });
+        EnqueueLastCommand = new RelayCommand(o =>
+        {
+            ServiceLocator.Instance.PlayQueueBusiness.EnqueueLast(TracksFromParameter(o));
+            EventAggregator.Publish(new RefreshPlayqueueEvent());
+        });
         AddToPlaylistCommand = new RelayCommand(ExecuteAddToPlaylist);
         TagEditorCommand = new RelayCommand(ExecuteTagEditor, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags, false));
         DefaultTagEditorCommand = new RelayCommand(ExecuteTagEditor, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags, false));
