@@ -74,9 +74,17 @@ public partial class AlbumViewModel
         ArtistViewBusiness = ServiceLocator.Instance.ArtistViewBusiness;
         EventAggregator = ServiceLocator.Instance.EventAggregator;
 
-        PlayCommand = new RelayCommand(o => ServiceLocator.Instance.PlayQueueBusiness.EnqueueAndPlay(TracksFromParameter(o)));
-        EnqueueNextCommand = new RelayCommand(o => ServiceLocator.Instance.PlayQueueBusiness.EnqueueNext(TracksFromParameter(o)));
-        EnqueueLastCommand = new RelayCommand(o => ServiceLocator.Instance.PlayQueueBusiness.EnqueueLast(TracksFromParameter(o)));
+        PlayCommand = new RelayCommand(ExecutePlay);
+        EnqueueNextCommand = new RelayCommand(o =>
+        {
+            ServiceLocator.Instance.PlayQueueBusiness.EnqueueNext(TracksFromParameter(o));
+            EventAggregator.Publish(new RefreshPlayqueueEvent());
+        });
+        EnqueueLastCommand = new RelayCommand(o =>
+        {
+            ServiceLocator.Instance.PlayQueueBusiness.EnqueueLast(TracksFromParameter(o));
+            EventAggregator.Publish(new RefreshPlayqueueEvent());
+        });
         AddToPlaylistCommand = new RelayCommand(ExecuteAddToPlaylist);
         TagEditorCommand = new RelayCommand(ExecuteTagEditor, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags, false));
         DefaultTagEditorCommand = new RelayCommand(ExecuteTagEditor, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags, false));
@@ -133,10 +141,10 @@ public partial class AlbumViewModel
         {
             if (DetailsGridView == null) return;
             var dialog = new SelectColumns();
-            dialog.Populate(GeneralAppHelpers.GetColumns(DetailsGridView, true));
+            dialog.Populate(ColumnHelpers.GetColumns(DetailsGridView, true));
             dialog.ShowDialog();
             if (dialog.DialogResult is true)
-                GeneralAppHelpers.SetColumns(dialog.GetResult(), DetailsGridView, false);
+                ColumnHelpers.SetColumns(dialog.GetResult(), DetailsGridView, false);
         });
         MoveToAlbumCommand = new RelayCommand(ExecuteMoveToAlbum);
         PropertiesCommand = new RelayCommand(ExecutePropertiesCommand);
@@ -748,6 +756,17 @@ public partial class AlbumViewModel
         var list = new IMFileList();
         list.Assign(tracks);
         return list;
+    }
+
+    /// <summary>The albums' tracks become the play queue and the first one plays.</summary>
+    private void ExecutePlay(object o)
+    {
+        var tracks = TracksFromParameter(o);
+        if (tracks.Count == 0) return;
+        var playQueue = ServiceLocator.Instance.PlayQueueBusiness;
+        playQueue.EnqueueAndPlay(tracks);
+        EventAggregator.Publish(new RefreshPlayqueueEvent());
+        ServiceLocator.Instance.BassPlayer.PlayTrack(playQueue.ActiveTrack, true);
     }
 
     private void ExecuteAddToPlaylist(object o)
