@@ -1,0 +1,12 @@
+namespace Helium.App.Models.Types
+{
+    /// <summary>
+    /// The ".." entry at the top of a playlist folder's list: a double-click on it goes up one folder level.
+    /// </summary>
+    public class HeliumPlaylistParentFolder
+    {
+        public int ParentFolderId { get; set; }
+        public string Name => "..";
+        public override string ToString() => Name;
+    }
+}
