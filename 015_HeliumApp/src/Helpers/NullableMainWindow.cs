@@ -87,8 +87,9 @@ public class NullableMainWindow : IMainWindow
     {
     }
 
-    public void ShowTracksView(NavFilterArguments filterArgs, bool addToHistory = true)
+    public Task ShowTracksView(NavFilterArguments filterArgs, bool addToHistory = true)
     {
+        return Task.CompletedTask;
     }
 
     public void ShowStatisticsView(bool addToHistory = true)
@@ -131,12 +132,14 @@ public class NullableMainWindow : IMainWindow
     {
     }
 
-    public void ShowGenresView(string genre, bool addToHistory = true)
+    public Task ShowGenresView(string genre, bool addToHistory = true)
     {
+        return Task.CompletedTask;
     }
 
-    public void ShowYearsView(int year, bool addToHistory = true)
+    public Task ShowYearsView(int year, bool addToHistory = true)
     {
+        return Task.CompletedTask;
     }
 
     public void ShowMyComputerView(string path, bool addToHistory = true)
@@ -217,8 +220,9 @@ public class NullableMainWindow : IMainWindow
     {
     }
 
-    public void MusicStopped()
+    public Task MusicStopped()
     {
+        return Task.CompletedTask;
     }
 
     public void DockVisualizationInNowPlaying()
@@ -361,4 +365,34 @@ public class NullableMainWindow : IMainWindow
     }
 
     public TaskbarItemInfo TaskbarItemInfo { get; }
+
+    // The members the newer IMainWindow adds: without a window there is no view to show, select from or dock into.
+    public Task ShowMusicExplorerAsync(string browseToPath = "", bool addToHistory = true) => Task.CompletedTask;
+    public Task ShowMusicExplorerWithArgsAsync(MusicExplorerArgs args, HeliumTrack track) => Task.CompletedTask;
+    public Task ShowMusicExplorerWithArgsAsync(MusicExplorerArgs args, HeliumAlbum album) => Task.CompletedTask;
+    public Task ShowMusicExplorerWithArgsAsync(MusicExplorerArgs args, HeliumArtist artist) => Task.CompletedTask;
+    public Task ShowMusicExplorerWithArgsAsync(MusicExplorerArgs args, HeliumLabel label) => Task.CompletedTask;
+    public void ShowAlbumsViewNoRefresh() { }
+    public void ShowArtistsViewNoRefresh() { }
+    public void ShowLabelsViewNoRefresh() { }
+    public void ShowTracksViewNoRefresh() { }
+    public void ShowAlbumInsightsView(bool addToHistory = true) { }
+    public void ShowArtistInsightsView(bool addToHistory = true) { }
+    public void ShowLabelInsightsView(bool addToHistory = true) { }
+    public Task ShowGenreInsightsView(bool addToHistory = true) => Task.CompletedTask;
+    public Task ShowCountryInsightsView(bool addToHistory = true) => Task.CompletedTask;
+    public Task ShowCountryInsightView(string country, bool addToHistory = true) => Task.CompletedTask;
+    public Task ShowYearInsightsView(bool addToHistory = true) => Task.CompletedTask;
+    public void ShowTrackInsightsView(bool addToHistory = true) { }
+    public void ShowTrackInsightsView(TracksVm vm, bool addToHistory = true) { }
+    public Task<IMFileList> SelectedFilesAsync() => Task.FromResult(new IMFileList());
+    public Task<IEnumerable<HeliumAlbum>> SelectedAlbumsAsync() => Task.FromResult<IEnumerable<HeliumAlbum>>(new List<HeliumAlbum>());
+    public Task<IEnumerable<HeliumArtist>> SelectedArtistsAsync() => Task.FromResult<IEnumerable<HeliumArtist>>(new List<HeliumArtist>());
+    public Task<int> SelectedFilesCountAsync() => Task.FromResult(0);
+    public Task<bool> ViewHasFilesAsync() => Task.FromResult(false);
+    public Task SelectAllIfNoneSelectedAsync() => Task.CompletedTask;
+    public void UndoChanges() { }
+    public void SetSplashText(string text) { }
+    public bool IsClosing { get; }
+    public void DockPlayQueue() { }
 }
