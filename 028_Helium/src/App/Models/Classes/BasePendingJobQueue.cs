@@ -341,6 +341,8 @@ namespace Helium.App.Models.Classes
                 {
                     System.IO.File.Delete(tempFilenameL32);
                 }
+
+                OnFileTagged(jobItem.Filename);
             }
             catch (System.IO.IOException)
             {
@@ -358,6 +360,19 @@ namespace Helium.App.Models.Classes
         }
 
         public void DequeueJobItem()
+        {
+            IsCommittingJobs = true;
+            try
+            {
+                WriteNextJobItem();
+            }
+            finally
+            {
+                IsCommittingJobs = false;
+            }
+        }
+
+        private void WriteNextJobItem()
         {
             // update UI
 
@@ -430,6 +445,7 @@ namespace Helium.App.Models.Classes
                         // Removing the job from the queue is enough to cancel it; other failures
                         // are logged and the job is lost.
                         System.IO.File.Delete(jobItem.CacheId3V1);
+                        OnFileTagged(jobItem.Filename);
                     }
                     catch (System.IO.IOException)
                     {
@@ -517,6 +533,18 @@ namespace Helium.App.Models.Classes
         }
 
         public int Count { get { return _pendingJobItems.Count; } }
+
+        public bool IsCommittingJobs { get; private set; }
+
+        public event System.Action<string> FileBackgroundTaggedAction;
+
+        public event System.Action<string> UpdateLastModifiedAction;
+
+        private void OnFileTagged(string filename)
+        {
+            FileBackgroundTaggedAction?.Invoke(filename);
+            UpdateLastModifiedAction?.Invoke(filename);
+        }
         #endregion
     }
 }

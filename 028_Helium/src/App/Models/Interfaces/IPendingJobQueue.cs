@@ -48,5 +48,16 @@ namespace Helium.App.Models.Interfaces
 		/// </summary>
 		void AddJobs(IMFileList fileList);
 		void UnlockAllJobs();
+
+		/// <summary>
+		/// True while DequeueJobItem writes a job's tags.
+		/// </summary>
+		bool IsCommittingJobs { get; }
+		/// <summary>
+		/// Raised with the filename after a job's tags were written to it (the views reload it, the library takes its new
+		/// modification time).
+		/// </summary>
+		event System.Action<string> FileBackgroundTaggedAction;
+		event System.Action<string> UpdateLastModifiedAction;
 	}
 }

@@ -1,0 +1,130 @@
+using System;
+using System.Threading.Tasks;
+using Helium.App.Helpers;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Models.Interfaces;
+
+namespace Helium.App
+{
+    /// <summary>
+    /// The main window's members its other parts call: the player bar's state, the pending tag jobs and the views'
+    /// refresh after a song change or added files.
+    /// </summary>
+    public partial class MainWindow
+    {
+        /// <summary>
+        /// How far the now-playing update got (HeliumGlobal.CurrentOperationPhase, sent with an error report).
+        /// </summary>
+        private enum InternalUpdatePhases
+        {
+            EnterUpdateInternal = 1,
+            AfterLyrics,
+            AfterBiography,
+            AfterReadData,
+            AfterNowPlayingInformationLoad,
+            AfterBiographyUpdate,
+            UpdateComplete
+        }
+
+
+        /// <summary>
+        /// Nothing playing: the position slider, time, titles and picture of the player bar are emptied.
+        /// </summary>
+        private void ClearPlayerUi()
+        {
+            PositionSlider.IsEnabled = false;
+            PositionSlider.Value = 0;
+            MainPlayer.TimeText.Text = string.Empty;
+            MainPlayer.TitleText.Text = string.Empty;
+            MainPlayer.ArtistText.Text = string.Empty;
+            MainPlayer.InfoText.Text = string.Empty;
+            MainPlayer.UpdatePlayerImageFromUri(null);
+        }
+
+        /// <summary>
+        /// The player's position (seconds) on the slider and as the player's time text (elapsed or remaining).
+        /// </summary>
+        private void UpdatePlayerTimeVisually(double position)
+        {
+            var length = _player.SongLengthDouble;
+            if (length > 0)
+            {
+                PositionSlider.Maximum = length;
+                PositionSlider.IsEnabled = true;
+            }
+
+            PositionSlider.Value = Math.Max(0, Math.Min(position, PositionSlider.Maximum));
+            MainPlayer.TimeText.Text = _player.VisualPositionDouble(position);
+        }
+
+        /// <summary>
+        /// The deferred stop at a subtrack's end (from _deferedStopTimer, on a pool thread).
+        /// </summary>
+        private void ForceStopPlaybackSubtrack()
+        {
+            GeneralAppHelpers.InvokeOnUiThread(ForceStopPlayback);
+        }
+
+        /// <summary>
+        /// Every half second one pending tag job is written, unless one is being written.
+        /// </summary>
+        private void OnPendingJobTimerTick(object sender, EventArgs e)
+        {
+            if (PendingJobQueue.Count > 0 && !PendingJobQueue.IsCommittingJobs)
+            {
+                PendingJobQueue.DequeueJobItem();
+            }
+        }
+
+        /// <summary>
+        /// Writes every pending tag job now (CommitPendingJobsEvent, e.g. before pictures are saved to the tags);
+        /// with stopTimer the timer's one-at-a-time writing waits until the queue is empty.
+        /// </summary>
+        private async Task CommitPendingJobsAsync(bool stopTimer)
+        {
+            var timerWasRunning = _pendingJobTimer?.IsEnabled == true;
+            if (stopTimer)
+            {
+                _pendingJobTimer?.Stop();
+            }
+
+            var queue = PendingJobQueue;
+            await Task.Run(() =>
+            {
+                // A job of the playing file goes back to the end of the queue: one pass over the queue as it stands.
+                var jobs = queue.Count;
+                for (var i = 0; i < jobs && queue.Count > 0; i++)
+                {
+                    queue.DequeueJobItem();
+                }
+            }).ConfigureAwait(true);
+
+            if (stopTimer && timerWasRunning)
+            {
+                _pendingJobTimer.Start();
+            }
+        }
+
+        private async void CommitPendingJobsFireAndForget(bool stopTimer)
+        {
+            try
+            {
+                await CommitPendingJobsAsync(stopTimer);
+            }
+            catch (Exception ex)
+            {
+                _log.Error("CommitPendingJobs: " + ex.Message, ex);
+            }
+        }
+
+        /// <summary>
+        /// Files were added to the library: the active view reloads.
+        /// </summary>
+        private Task GenericViewRefresh() => NavigationService.GenericViewRefreshAsync();
+
+        /// <summary>
+        /// The song changed: the active view marks the new one.
+        /// </summary>
+        private void SyncViews() => NavigationService.OnSongChanged();
+    }
+}
