@@ -2,7 +2,9 @@ using System;
 using System.Threading.Tasks;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Events;
 using Helium.App.Models.Interfaces;
+using Helium.App.Models.Types;
 
 namespace Helium.App
 {
@@ -26,6 +28,59 @@ namespace Helium.App
             UpdateComplete
         }
 
+
+        // The player's position and the waveform follow these (on pool threads; they hand over to the UI thread).
+        private System.Threading.Timer _playerTicker;
+        private System.Threading.Timer _waveFormTicker;
+
+        /// <summary>
+        /// Window_Loaded, after the player is initialised: the player asks the play queue for the next track, and its
+        /// song changes, subtrack changes, end and state changes reach the window; the tickers start.
+        /// </summary>
+        private void SetupBassEvents()
+        {
+            _player.GetNextTrackFunc = GetNextActiveTrack;
+            _player.SongChangedAction += OnPlayerSongChanged;
+            _player.SubtrackEndedAction += () => GeneralAppHelpers.InvokeOnUiThread(SyncRsbAndViews);
+            _player.SongEndedAction += OnPlayerSongEnded;
+            _player.StateChangedAction += () => GeneralAppHelpers.InvokeOnUiThread(() => ViewModel.IsPlaying = _player.IsPlaying);
+
+            _playerTicker = new System.Threading.Timer(UpdatePlayerTicker, null, 0, 100);
+            _waveFormTicker = new System.Threading.Timer(UpdateWaveFormTicker, null, 0, 50);
+        }
+
+        /// <summary>
+        /// A new track plays. When the player took it from GetNextTrackFunc (end of a track, crossfade) the play queue
+        /// moves on to it; the side bar and views show it, the player bar is told (SongChangedEvent) and the lyrics,
+        /// biography and review are loaded.
+        /// </summary>
+        private void OnPlayerSongChanged(HeliumTrack track, bool forceChangeFile, bool viaNextPrev)
+        {
+            GeneralAppHelpers.InvokeOnUiThread(async () =>
+            {
+                if (track != null && ReferenceEquals(track, PlayQueueBusiness.GetNextTrack))
+                {
+                    PlayQueueBusiness.NextTrack();
+                }
+
+                ViewModel.IsPlaying = _player.IsPlaying;
+                SyncRsbAndViews();
+                await EventAggregator.PublishAsync(new SongChangedEvent());
+                await InternalUpdateNowPlayingInformationAsync();
+            });
+        }
+
+        /// <summary>
+        /// The last track played to its end: the player stops itself; the deferred stop clears the player bar and tells
+        /// the views (MusicStopped).
+        /// </summary>
+        private void OnPlayerSongEnded()
+        {
+            if (GetNextActiveTrack() == null)
+            {
+                _deferedStopTimer.Start();
+            }
+        }
 
         /// <summary>
         /// Nothing playing: the position slider, time, titles and picture of the player bar are emptied.
