@@ -1,6 +1,11 @@
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Types;
+using Helium.App.Models.Helpers;
+using Helium.Models;
+using Helium.Abstractions.Types;
+using Helium.App.Infrastructure.Commands;
+using ZalreLia.Abstractions.Types;
 using Microsoft.Win32;
 using System.Diagnostics;
 using System.Windows;
@@ -382,4 +387,100 @@ public static partial class GeneralAppHelpers
             storyboard.Stop();
         }
     }
+
+    /// <summary>
+    /// Plays all tracks of the album from the start of the play queue.
+    /// </summary>
+    public static void PlayAlbum(int albumId)
+    {
+        var tracks = ServiceLocator.Instance!.AlbumViewBusiness.GetTracksForAlbum(albumId);
+        if (tracks == null || tracks.Count == 0)
+            return;
+        ServiceLocator.Instance.PlayQueueBusiness.EnqueueAndPlay(tracks);
+    }
+
+    public static List<ColumnItem> GetColumns(Telerik.Windows.Controls.RadGridView grid, bool useTagForName = false) =>
+        ColumnHelpers.GetColumns(grid, useTagForName);
+
+    public static void SetColumns(List<ColumnItem> cols, Telerik.Windows.Controls.RadGridView grid, bool setWidth = true) =>
+        ColumnHelpers.SetColumns(cols, grid, setWidth);
+
+    /// <summary>
+    /// Writes sourceFile, scaled to width x height (keeping its aspect when keepAspect is set), to targetFile as PNG.
+    /// </summary>
+    public static void ResizeImage(string sourceFile, string targetFile, int width, int height, bool keepAspect)
+    {
+        using var source = System.Drawing.Image.FromFile(sourceFile);
+        using var resized = Helium.Dal.Helpers.ImageHelpers.ResizeImage(source, new System.Drawing.Size(width, height), keepAspect);
+        resized.Save(targetFile, System.Drawing.Imaging.ImageFormat.Png);
+    }
+
+    /// <summary>
+    /// Saves the album picture to the tags of the album's tracks and updates the database from them.
+    /// </summary>
+    public static async Task SaveAlbumPicturesToTags(HeliumAlbum album, bool overwrite)
+    {
+        if (album == null || string.IsNullOrEmpty(album.AlbumPicturePath) || !File.Exists(album.AlbumPicturePath))
+            return;
+        var tracks = ServiceLocator.Instance!.AlbumViewBusiness.GetTracksForAlbum(album.AlbumId);
+        if (tracks == null || tracks.Count == 0)
+            return;
+        await GeneralToolHelpers.UpdateTagsInDatabase(InternalSaveAlbumPictureToTags(tracks, album, overwrite));
+    }
+
+    /// <summary>
+    /// Puts the album picture as front cover into each track's ID3v2 cache (replacing an existing cover only when overwrite
+    /// is set) and returns the changed files, saved to their temp files, for UpdateTagsInDatabase.
+    /// </summary>
+    public static IMFileList InternalSaveAlbumPictureToTags(List<HeliumTrack> tracks, HeliumAlbum album, bool overwrite)
+    {
+        var imFileList = new IMFileList();
+        var imAudioFile = AudioFileFactory.GetInstance();
+        foreach (var track in tracks)
+        {
+            if (string.IsNullOrEmpty(track?.FullFilename) || !File.Exists(track.FullFilename))
+                continue;
+            try
+            {
+                track.IgnoreChanges = false;
+                imAudioFile.LoadFile(track.FullFilename);
+                imAudioFile.CopyActiveTagTypeToId3V2();
+                var pictures = imAudioFile.Pictures;
+                var frontCover = pictures.FirstOrDefault(x => x.PictureType == ImPictureTypes.CoverArtFront);
+                if (frontCover != null && !overwrite)
+                {
+                    track.IgnoreChanges = true;
+                    continue;
+                }
+
+                if (frontCover == null)
+                {
+                    frontCover = new ImPictureFrame();
+                    pictures.Add(frontCover);
+                }
+                frontCover.LoadFromFile(album.AlbumPicturePath, ImPictureTypes.CoverArtFront, album.AggregatedAlbumName);
+                imAudioFile.SetPictures(pictures);
+                imFileList.AddItem(track.FullFilename, track.DetailId, true);
+                var imFileItem = imFileList.FileList[^1];
+                imFileItem.IsChanged = true;
+                imAudioFile.SaveId3V2CacheAsFile(imFileItem.TempFilename, true);
+                if (imAudioFile.Id3V1Tag.Exists)
+                {
+                    imAudioFile.CopyToId3V1();
+                    imAudioFile.SaveId3V1CacheAsFile(imFileItem.TempFilenameId3v1, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.Instance!.Log.Error("InternalSaveAlbumPictureToTags: " + ex.Message + ". File: " + track.FullFilename);
+            }
+        }
+        return imFileList;
+    }
+
+    /// <summary>
+    /// The command the view registered for key, or null when it has none (the menu handlers then do nothing).
+    /// </summary>
+    private static RelayCommand? CommandFromDict<TKey>(TKey key, Dictionary<TKey, RelayCommand>? commands) where TKey : notnull =>
+        commands != null && commands.TryGetValue(key, out var command) ? command : null;
 }
