@@ -432,7 +432,25 @@ public static partial class GeneralAppHelpers
     /// Puts the album picture as front cover into each track's ID3v2 cache (replacing an existing cover only when overwrite
     /// is set) and returns the changed files, saved to their temp files, for UpdateTagsInDatabase.
     /// </summary>
-    public static IMFileList InternalSaveAlbumPictureToTags(List<HeliumTrack> tracks, HeliumAlbum album, bool overwrite)
+    public static IMFileList InternalSaveAlbumPictureToTags(List<HeliumTrack> tracks, HeliumAlbum album, bool overwrite) =>
+        SavePictureToTags(tracks, album.AlbumPicturePath, ImPictureTypes.CoverArtFront, album.AggregatedAlbumName, overwrite);
+
+    /// <summary>
+    /// Saves the artist picture (picture type Artist) to the tags of all tracks of the artist and updates the database.
+    /// </summary>
+    public static async Task SaveArtistPicturesToTags(HeliumArtist artist, bool overwrite)
+    {
+        if (artist == null || string.IsNullOrEmpty(artist.ArtistPicturePath) || !File.Exists(artist.ArtistPicturePath))
+            return;
+        var tracks = await ServiceLocator.Instance!.TrackViewBusiness.GetTracksFromArtistAsync(artist.ArtistId);
+        if (tracks == null || tracks.Count == 0)
+            return;
+        await GeneralToolHelpers.UpdateTagsInDatabase(SavePictureToTags(tracks, artist.ArtistPicturePath, ImPictureTypes.Artist,
+            artist.ArtistName, overwrite));
+    }
+
+    private static IMFileList SavePictureToTags(List<HeliumTrack> tracks, string picturePath, ImPictureTypes pictureType,
+        string description, bool overwrite)
     {
         var imFileList = new IMFileList();
         var imAudioFile = AudioFileFactory.GetInstance();
@@ -446,7 +464,7 @@ public static partial class GeneralAppHelpers
                 imAudioFile.LoadFile(track.FullFilename);
                 imAudioFile.CopyActiveTagTypeToId3V2();
                 var pictures = imAudioFile.Pictures;
-                var frontCover = pictures.FirstOrDefault(x => x.PictureType == ImPictureTypes.CoverArtFront);
+                var frontCover = pictures.FirstOrDefault(x => x.PictureType == pictureType);
                 if (frontCover != null && !overwrite)
                 {
                     track.IgnoreChanges = true;
@@ -458,7 +476,7 @@ public static partial class GeneralAppHelpers
                     frontCover = new ImPictureFrame();
                     pictures.Add(frontCover);
                 }
-                frontCover.LoadFromFile(album.AlbumPicturePath, ImPictureTypes.CoverArtFront, album.AggregatedAlbumName);
+                frontCover.LoadFromFile(picturePath, pictureType, description);
                 imAudioFile.SetPictures(pictures);
                 imFileList.AddItem(track.FullFilename, track.DetailId, true);
                 var imFileItem = imFileList.FileList[^1];
@@ -472,7 +490,7 @@ public static partial class GeneralAppHelpers
             }
             catch (Exception ex)
             {
-                ServiceLocator.Instance!.Log.Error("InternalSaveAlbumPictureToTags: " + ex.Message + ". File: " + track.FullFilename);
+                ServiceLocator.Instance!.Log.Error("SavePictureToTags: " + ex.Message + ". File: " + track.FullFilename);
             }
         }
         return imFileList;
@@ -483,4 +501,56 @@ public static partial class GeneralAppHelpers
     /// </summary>
     private static RelayCommand? CommandFromDict<TKey>(TKey key, Dictionary<TKey, RelayCommand>? commands) where TKey : notnull =>
         commands != null && commands.TryGetValue(key, out var command) ? command : null;
+
+    /// <summary>
+    /// The album's Discogs release id, read from the external ids of its tracks: the first track's only, or with
+    /// searchAllTracks the first track that holds one. Empty when there is none.
+    /// </summary>
+    public static Task<string> GetDiscogsReleaseId(int albumId, bool searchAllTracks = true) =>
+        Task.Run(() => DiscogsReleaseIdOfAlbum(albumId, searchAllTracks));
+
+    /// <summary>
+    /// The Discogs release id of every album in the album cache that has one (album id -> release id).
+    /// </summary>
+    public static Task<Dictionary<int, string>> GetDiscogsReleaseIdsBulkAsync() =>
+        Task.Run(() =>
+        {
+            var result = new Dictionary<int, string>();
+            foreach (var albumId in ServiceLocator.Instance!.AlbumCache.Data.Keys)
+            {
+                var releaseId = DiscogsReleaseIdOfAlbum(albumId, true);
+                if (!string.IsNullOrEmpty(releaseId))
+                    result[albumId] = releaseId;
+            }
+            return result;
+        });
+
+    private static string DiscogsReleaseIdOfAlbum(int albumId, bool searchAllTracks)
+    {
+        var tracks = ServiceLocator.Instance!.AlbumViewBusiness.GetTracksForAlbum(albumId);
+        if (tracks == null)
+            return string.Empty;
+        foreach (var track in searchAllTracks ? tracks : tracks.Take(1))
+        {
+            if (ServiceLocator.Instance.TrackViewBusiness.ExternalIdsForTrack(track.DetailId)
+                    .TryGetValue(BrateRix.Abstractions.Entities.Enums.PluginExternalIds.DiscogsReleaseId, out var releaseId) && !string.IsNullOrEmpty(releaseId))
+                return releaseId;
+        }
+        return string.Empty;
+    }
+
+    /// <summary>
+    /// The Discogs artist id stored with the artist, or empty.
+    /// </summary>
+    public static Task<string> GetDiscogsArtistId(int artistId) =>
+        Task.Run(() => ServiceLocator.Instance!.ArtistCache.GetById(artistId)?.DiscogsArtistId ?? string.Empty);
+
+    // The services the album-menu and browse helpers of the 015 partials use by name.
+    private static Helium.App.Dal.Interfaces.IHeliumAlbumCache HeliumAlbumCache => ServiceLocator.Instance!.AlbumCache;
+    private static Helium.Business.Interfaces.IAlbumViewBusiness AlbumViewBusiness => ServiceLocator.Instance!.AlbumViewBusiness;
+    private static Helium.Business.Interfaces.ITrackViewBusiness TrackViewBusiness => ServiceLocator.Instance!.TrackViewBusiness;
+    private static Helium.Business.Interfaces.IArtistViewBusiness ArtistViewBusiness => ServiceLocator.Instance!.ArtistViewBusiness;
+    private static Helium.Business.Interfaces.ILabelViewBusiness LabelViewBusiness => ServiceLocator.Instance!.LabelViewBusiness;
+    private static Helium.App.Classes.IEventAggregator EventAggregator => ServiceLocator.Instance!.EventAggregator;
+    private static Helium.Abstractions.Interfaces.IImLog Log => ServiceLocator.Instance!.Log;
 }
