@@ -553,4 +553,24 @@ public static partial class GeneralAppHelpers
     private static Helium.Business.Interfaces.ILabelViewBusiness LabelViewBusiness => ServiceLocator.Instance!.LabelViewBusiness;
     private static Helium.App.Classes.IEventAggregator EventAggregator => ServiceLocator.Instance!.EventAggregator;
     private static Helium.Abstractions.Interfaces.IImLog Log => ServiceLocator.Instance!.Log;
+
+    // The markers of an external application's parameters (the Wait, Refresh, Files, Full filename, Filename and
+    // Directory entries of ExtAppsMenuHelper's argument menu).
+    private const string APP_CMD_WAIT = "%wait%";
+    private const string APP_CMD_REFRESH = "%refresh%";
+    private const string APP_CMD_FILES = "%files%";
+    private const string APP_CMD_FILENAME_FULL = "%fullfilename%";
+    private const string APP_CMD_FILENAME = "%filename%";
+    private const string APP_CMD_DIRECTORY = "%directory%";
+
+    /// <summary>
+    /// Starts an external application with its arguments; with waitForExit it returns when the application has ended,
+    /// so the tags it wrote can be read back.
+    /// </summary>
+    private static void InternalStartProcess(string target, string arguments, bool waitForExit)
+    {
+        using var process = Process.Start(new ProcessStartInfo(target, arguments) { UseShellExecute = true });
+        if (waitForExit)
+            process?.WaitForExit();
+    }
 }
