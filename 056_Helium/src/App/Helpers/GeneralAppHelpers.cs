@@ -573,4 +573,16 @@ public static partial class GeneralAppHelpers
         if (waitForExit)
             process?.WaitForExit();
     }
+
+    /// <summary>
+    /// Adds the album's tracks to the default playlist (Options: DefaultPlaylistId); nothing when none is set.
+    /// </summary>
+    private static async Task AddAlbumToDefaultPlaylistAsync(int albumId)
+    {
+        var playlistId = HeliumGlobal.Instance.DefaultPlaylistId;
+        var tracks = AlbumViewBusiness.GetTracksForAlbum(albumId);
+        if (playlistId <= 0 || tracks == null || tracks.Count == 0)
+            return;
+        await ServiceLocator.Instance!.PlaylistBusiness.AddTracksToPlaylistAsync(playlistId, tracks);
+    }
 }
