@@ -402,4 +402,10 @@ public static partial class GeneralAppHelpers
             Log.Warning($"Error in HandleAlbumMenu: {ex.Message}");
         }
     }
+
+    /// <summary>
+    /// Sets the rating chosen in the album menu on the album's tracks (GeneralAppHelpers.4's SetRating).
+    /// </summary>
+    private static Task HandleRateAlbumArgs(RateAlbumArgs args, int albumId) =>
+        SetRating(args.AlbumId > 0 ? args.AlbumId : albumId, args.NewRating);
 }

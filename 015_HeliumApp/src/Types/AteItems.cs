@@ -8,6 +8,8 @@ namespace Helium.App.Types;
 
 public class AteReltypeItem
 {
+    public int AlbumId { get; set; }
+
     public int ReleaseType { get; set; }
 
     public string DisplayName => TalrofenHelpers.ReleaseTypeToString((ReleaseTypes)ReleaseType);
