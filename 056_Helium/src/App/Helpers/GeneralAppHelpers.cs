@@ -1,15 +1,16 @@
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Types;
+using Microsoft.Win32;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Threading;
+using SixLabors.ImageSharp.Processing;
 using Helium.App.Models.Helpers;
 using Helium.Models;
 using Helium.Abstractions.Types;
 using Helium.App.Infrastructure.Commands;
 using ZalreLia.Abstractions.Types;
-using Microsoft.Win32;
-using System.Diagnostics;
-using System.Windows;
-using System.Windows.Threading;
 using Application = System.Windows.Application;
 using File = System.IO.File;
 using WindowState = Helium.App.Models.Types.WindowState;
@@ -389,14 +390,79 @@ public static partial class GeneralAppHelpers
     }
 
     /// <summary>
-    /// Plays all tracks of the album from the start of the play queue.
+    /// Makes a playlist entry absolute: a fully qualified path stays as it is, any other is joined
+    /// to <paramref name="basePath"/> (or the current folder when there is none).
     /// </summary>
-    public static void PlayAlbum(int albumId)
+    public static string GetAbsolutePath(string path, string? basePath)
     {
-        var tracks = ServiceLocator.Instance!.AlbumViewBusiness.GetTracksForAlbum(albumId);
-        if (tracks == null || tracks.Count == 0)
-            return;
-        ServiceLocator.Instance.PlayQueueBusiness.EnqueueAndPlay(tracks);
+        if (string.IsNullOrEmpty(path) || System.IO.Path.IsPathFullyQualified(path))
+            return path;
+        return System.IO.Path.GetFullPath(path, basePath ?? System.Environment.CurrentDirectory);
+    }
+
+    /// <summary>
+    /// Writes the picture at <paramref name="source"/> to <paramref name="destination"/> at the
+    /// given size (within it when <paramref name="keepAspect"/>); the format follows the extension.
+    /// </summary>
+    public static void ResizeImage(string source, string destination, int width, int height, bool keepAspect)
+    {
+        using var image = SixLabors.ImageSharp.Image.Load(source);
+        image.Mutate(x => x.Resize(new SixLabors.ImageSharp.Processing.ResizeOptions
+        {
+            Size = new SixLabors.ImageSharp.Size(width, height),
+            Mode = keepAspect ? SixLabors.ImageSharp.Processing.ResizeMode.Max : SixLabors.ImageSharp.Processing.ResizeMode.Stretch
+        }));
+        SixLabors.ImageSharp.ImageExtensions.Save(image, destination);
+    }
+
+    /// <summary>
+    /// Puts the album picture as front cover into the cached tags of each track (replacing one only
+    /// when <paramref name="overwrite"/>) and returns the changed files for the database update.
+    /// </summary>
+    public static IMFileList InternalSaveAlbumPictureToTags(List<HeliumTrack> tracks, Helium.Abstractions.Interfaces.Models.INeonAlbum album, bool overwrite)
+    {
+        var imFileList = new IMFileList();
+        string picture = ((Helium.Models.HeliumAlbum)album).AlbumPicturePath;
+        var imAudioFile = AudioFileFactory.GetInstance();
+        foreach (var track in tracks)
+        {
+            if (string.IsNullOrEmpty(track?.FullFilename) || !File.Exists(track.FullFilename))
+                continue;
+            try
+            {
+                imAudioFile.LoadFile(track.FullFilename);
+                imAudioFile.CopyActiveTagTypeToId3V2();
+                var pictures = imAudioFile.Pictures;
+                var frame = pictures.FirstOrDefault(x => x.PictureType == ZalreLia.Abstractions.Types.ImPictureTypes.CoverArtFront);
+                if (frame != null && !overwrite)
+                {
+                    track.IgnoreChanges = true;
+                    continue;
+                }
+                track.IgnoreChanges = false;
+                if (frame == null)
+                {
+                    frame = new ZalreLia.Abstractions.Types.ImPictureFrame();
+                    pictures.Add(frame);
+                }
+                frame.LoadFromFile(picture, ZalreLia.Abstractions.Types.ImPictureTypes.CoverArtFront, album.AlbumNameWithArtist);
+                imAudioFile.SetPictures(pictures);
+                imFileList.AddItem(track.FullFilename, track.DetailId, true);
+                var imFileItem = imFileList.FileList[^1];
+                imFileItem.IsChanged = true;
+                imAudioFile.SaveId3V2CacheAsFile(imFileItem.TempFilename, true);
+                if (imAudioFile.Id3V1Tag.Exists)
+                {
+                    imAudioFile.CopyToId3V1();
+                    imAudioFile.SaveId3V1CacheAsFile(imFileItem.TempFilenameId3v1, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.Instance.Log.Error("SaveAlbumPictureToTags: " + ex.Message + ". File: " + track.FullFilename);
+            }
+        }
+        return imFileList;
     }
 
     public static List<ColumnItem> GetColumns(Telerik.Windows.Controls.RadGridView grid, bool useTagForName = false) =>
@@ -404,16 +470,6 @@ public static partial class GeneralAppHelpers
 
     public static void SetColumns(List<ColumnItem> cols, Telerik.Windows.Controls.RadGridView grid, bool setWidth = true) =>
         ColumnHelpers.SetColumns(cols, grid, setWidth);
-
-    /// <summary>
-    /// Writes sourceFile, scaled to width x height (keeping its aspect when keepAspect is set), to targetFile as PNG.
-    /// </summary>
-    public static void ResizeImage(string sourceFile, string targetFile, int width, int height, bool keepAspect)
-    {
-        using var source = System.Drawing.Image.FromFile(sourceFile);
-        using var resized = Helium.Dal.Helpers.ImageHelpers.ResizeImage(source, new System.Drawing.Size(width, height), keepAspect);
-        resized.Save(targetFile, System.Drawing.Imaging.ImageFormat.Png);
-    }
 
     /// <summary>
     /// Saves the album picture to the tags of the album's tracks and updates the database from them.
@@ -427,13 +483,6 @@ public static partial class GeneralAppHelpers
             return;
         await GeneralToolHelpers.UpdateTagsInDatabase(InternalSaveAlbumPictureToTags(tracks, album, overwrite));
     }
-
-    /// <summary>
-    /// Puts the album picture as front cover into each track's ID3v2 cache (replacing an existing cover only when overwrite
-    /// is set) and returns the changed files, saved to their temp files, for UpdateTagsInDatabase.
-    /// </summary>
-    public static IMFileList InternalSaveAlbumPictureToTags(List<HeliumTrack> tracks, HeliumAlbum album, bool overwrite) =>
-        SavePictureToTags(tracks, album.AlbumPicturePath, ImPictureTypes.CoverArtFront, album.AggregatedAlbumName, overwrite);
 
     /// <summary>
     /// Saves the artist picture (picture type Artist) to the tags of all tracks of the artist and updates the database.
