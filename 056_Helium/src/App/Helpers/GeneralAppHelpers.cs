@@ -7,6 +7,10 @@ using System.Windows;
 using System.Windows.Threading;
 using SixLabors.ImageSharp.Processing;
 using Helium.App.Models.Helpers;
+using Helium.Models;
+using Helium.Abstractions.Types;
+using Helium.App.Infrastructure.Commands;
+using ZalreLia.Abstractions.Types;
 using Application = System.Windows.Application;
 using File = System.IO.File;
 using WindowState = Helium.App.Models.Types.WindowState;
@@ -459,5 +463,175 @@ public static partial class GeneralAppHelpers
             }
         }
         return imFileList;
+    }
+
+    public static List<ColumnItem> GetColumns(Telerik.Windows.Controls.RadGridView grid, bool useTagForName = false) =>
+        ColumnHelpers.GetColumns(grid, useTagForName);
+
+    public static void SetColumns(List<ColumnItem> cols, Telerik.Windows.Controls.RadGridView grid, bool setWidth = true) =>
+        ColumnHelpers.SetColumns(cols, grid, setWidth);
+
+    /// <summary>
+    /// Saves the album picture to the tags of the album's tracks and updates the database from them.
+    /// </summary>
+    public static async Task SaveAlbumPicturesToTags(HeliumAlbum album, bool overwrite)
+    {
+        if (album == null || string.IsNullOrEmpty(album.AlbumPicturePath) || !File.Exists(album.AlbumPicturePath))
+            return;
+        var tracks = ServiceLocator.Instance!.AlbumViewBusiness.GetTracksForAlbum(album.AlbumId);
+        if (tracks == null || tracks.Count == 0)
+            return;
+        await GeneralToolHelpers.UpdateTagsInDatabase(InternalSaveAlbumPictureToTags(tracks, album, overwrite));
+    }
+
+    /// <summary>
+    /// Saves the artist picture (picture type Artist) to the tags of all tracks of the artist and updates the database.
+    /// </summary>
+    public static async Task SaveArtistPicturesToTags(HeliumArtist artist, bool overwrite)
+    {
+        if (artist == null || string.IsNullOrEmpty(artist.ArtistPicturePath) || !File.Exists(artist.ArtistPicturePath))
+            return;
+        var tracks = await ServiceLocator.Instance!.TrackViewBusiness.GetTracksFromArtistAsync(artist.ArtistId);
+        if (tracks == null || tracks.Count == 0)
+            return;
+        await GeneralToolHelpers.UpdateTagsInDatabase(SavePictureToTags(tracks, artist.ArtistPicturePath, ImPictureTypes.Artist,
+            artist.ArtistName, overwrite));
+    }
+
+    private static IMFileList SavePictureToTags(List<HeliumTrack> tracks, string picturePath, ImPictureTypes pictureType,
+        string description, bool overwrite)
+    {
+        var imFileList = new IMFileList();
+        var imAudioFile = AudioFileFactory.GetInstance();
+        foreach (var track in tracks)
+        {
+            if (string.IsNullOrEmpty(track?.FullFilename) || !File.Exists(track.FullFilename))
+                continue;
+            try
+            {
+                track.IgnoreChanges = false;
+                imAudioFile.LoadFile(track.FullFilename);
+                imAudioFile.CopyActiveTagTypeToId3V2();
+                var pictures = imAudioFile.Pictures;
+                var frontCover = pictures.FirstOrDefault(x => x.PictureType == pictureType);
+                if (frontCover != null && !overwrite)
+                {
+                    track.IgnoreChanges = true;
+                    continue;
+                }
+
+                if (frontCover == null)
+                {
+                    frontCover = new ImPictureFrame();
+                    pictures.Add(frontCover);
+                }
+                frontCover.LoadFromFile(picturePath, pictureType, description);
+                imAudioFile.SetPictures(pictures);
+                imFileList.AddItem(track.FullFilename, track.DetailId, true);
+                var imFileItem = imFileList.FileList[^1];
+                imFileItem.IsChanged = true;
+                imAudioFile.SaveId3V2CacheAsFile(imFileItem.TempFilename, true);
+                if (imAudioFile.Id3V1Tag.Exists)
+                {
+                    imAudioFile.CopyToId3V1();
+                    imAudioFile.SaveId3V1CacheAsFile(imFileItem.TempFilenameId3v1, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.Instance!.Log.Error("SavePictureToTags: " + ex.Message + ". File: " + track.FullFilename);
+            }
+        }
+        return imFileList;
+    }
+
+    /// <summary>
+    /// The command the view registered for key, or null when it has none (the menu handlers then do nothing).
+    /// </summary>
+    private static RelayCommand? CommandFromDict<TKey>(TKey key, Dictionary<TKey, RelayCommand>? commands) where TKey : notnull =>
+        commands != null && commands.TryGetValue(key, out var command) ? command : null;
+
+    /// <summary>
+    /// The album's Discogs release id, read from the external ids of its tracks: the first track's only, or with
+    /// searchAllTracks the first track that holds one. Empty when there is none.
+    /// </summary>
+    public static Task<string> GetDiscogsReleaseId(int albumId, bool searchAllTracks = true) =>
+        Task.Run(() => DiscogsReleaseIdOfAlbum(albumId, searchAllTracks));
+
+    /// <summary>
+    /// The Discogs release id of every album in the album cache that has one (album id -> release id).
+    /// </summary>
+    public static Task<Dictionary<int, string>> GetDiscogsReleaseIdsBulkAsync() =>
+        Task.Run(() =>
+        {
+            var result = new Dictionary<int, string>();
+            foreach (var albumId in ServiceLocator.Instance!.AlbumCache.Data.Keys)
+            {
+                var releaseId = DiscogsReleaseIdOfAlbum(albumId, true);
+                if (!string.IsNullOrEmpty(releaseId))
+                    result[albumId] = releaseId;
+            }
+            return result;
+        });
+
+    private static string DiscogsReleaseIdOfAlbum(int albumId, bool searchAllTracks)
+    {
+        var tracks = ServiceLocator.Instance!.AlbumViewBusiness.GetTracksForAlbum(albumId);
+        if (tracks == null)
+            return string.Empty;
+        foreach (var track in searchAllTracks ? tracks : tracks.Take(1))
+        {
+            if (ServiceLocator.Instance.TrackViewBusiness.ExternalIdsForTrack(track.DetailId)
+                    .TryGetValue(BrateRix.Abstractions.Entities.Enums.PluginExternalIds.DiscogsReleaseId, out var releaseId) && !string.IsNullOrEmpty(releaseId))
+                return releaseId;
+        }
+        return string.Empty;
+    }
+
+    /// <summary>
+    /// The Discogs artist id stored with the artist, or empty.
+    /// </summary>
+    public static Task<string> GetDiscogsArtistId(int artistId) =>
+        Task.Run(() => ServiceLocator.Instance!.ArtistCache.GetById(artistId)?.DiscogsArtistId ?? string.Empty);
+
+    // The services the album-menu and browse helpers of the 015 partials use by name.
+    private static Helium.App.Dal.Interfaces.IHeliumAlbumCache HeliumAlbumCache => ServiceLocator.Instance!.AlbumCache;
+    private static Helium.Business.Interfaces.IAlbumViewBusiness AlbumViewBusiness => ServiceLocator.Instance!.AlbumViewBusiness;
+    private static Helium.Business.Interfaces.ITrackViewBusiness TrackViewBusiness => ServiceLocator.Instance!.TrackViewBusiness;
+    private static Helium.Business.Interfaces.IArtistViewBusiness ArtistViewBusiness => ServiceLocator.Instance!.ArtistViewBusiness;
+    private static Helium.Business.Interfaces.ILabelViewBusiness LabelViewBusiness => ServiceLocator.Instance!.LabelViewBusiness;
+    private static Helium.App.Classes.IEventAggregator EventAggregator => ServiceLocator.Instance!.EventAggregator;
+    private static Helium.Abstractions.Interfaces.IImLog Log => ServiceLocator.Instance!.Log;
+
+    // The markers of an external application's parameters (the Wait, Refresh, Files, Full filename, Filename and
+    // Directory entries of ExtAppsMenuHelper's argument menu).
+    private const string APP_CMD_WAIT = "%wait%";
+    private const string APP_CMD_REFRESH = "%refresh%";
+    private const string APP_CMD_FILES = "%files%";
+    private const string APP_CMD_FILENAME_FULL = "%fullfilename%";
+    private const string APP_CMD_FILENAME = "%filename%";
+    private const string APP_CMD_DIRECTORY = "%directory%";
+
+    /// <summary>
+    /// Starts an external application with its arguments; with waitForExit it returns when the application has ended,
+    /// so the tags it wrote can be read back.
+    /// </summary>
+    private static void InternalStartProcess(string target, string arguments, bool waitForExit)
+    {
+        using var process = Process.Start(new ProcessStartInfo(target, arguments) { UseShellExecute = true });
+        if (waitForExit)
+            process?.WaitForExit();
+    }
+
+    /// <summary>
+    /// Adds the album's tracks to the default playlist (Options: DefaultPlaylistId); nothing when none is set.
+    /// </summary>
+    private static async Task AddAlbumToDefaultPlaylistAsync(int albumId)
+    {
+        var playlistId = HeliumGlobal.Instance.DefaultPlaylistId;
+        var tracks = AlbumViewBusiness.GetTracksForAlbum(albumId);
+        if (playlistId <= 0 || tracks == null || tracks.Count == 0)
+            return;
+        await ServiceLocator.Instance!.PlaylistBusiness.AddTracksToPlaylistAsync(playlistId, tracks);
     }
 }
