@@ -234,6 +234,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Dal.Repositories.PlaylistRepository>().As<Helium.Dal.Interfaces.IPlaylistDal>();
             builder.RegisterType<Helium.Business.PlaylistBusiness>().As<Helium.Business.Interfaces.IPlaylistBusiness>();
             builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
+            // part tools: the Cast to devices (MainVm.CastTo), one for the menu and the options page.
+            builder.RegisterType<Helium.App.ViewModels.CastToViewModel>().SingleInstance();
             // part vm: the lyrics of the playing track (lyrics pane, right sidebar, main window).
             builder.RegisterType<Helium.App.ViewModels.CurrentLyricsViewModel>().As<Helium.App.ViewModels.ICurrentLyricsViewModel>().SingleInstance();
 

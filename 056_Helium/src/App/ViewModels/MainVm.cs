@@ -85,6 +85,11 @@ namespace Helium.App.ViewModels
         /// <summary>The view the main window shows (handed in through GetActiveViewFunc); its selection is what the commands act on.</summary>
         private IActiveView ActiveView => GetActiveViewFunc?.Invoke() as IActiveView;
 
+        private CastToViewModel _castTo;
+
+        /// <summary>Cast to (UPnP devices): the window's Cast to menu lists its devices; the options' Cast to page starts and stops its discovery.</summary>
+        public CastToViewModel CastTo => _castTo ??= ServiceLocator.Instance.Resolve<CastToViewModel>();
+
         private Task<IMFileList> SelectedFilesAsync() => ActiveView?.SelectedFilesAsync() ?? Task.FromResult(new IMFileList());
 
         /// <summary>Genres and styles of the library (toolbar Manage genres).</summary>
