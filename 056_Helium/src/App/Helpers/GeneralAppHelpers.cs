@@ -421,48 +421,8 @@ public static partial class GeneralAppHelpers
     /// </summary>
     public static IMFileList InternalSaveAlbumPictureToTags(List<HeliumTrack> tracks, Helium.Abstractions.Interfaces.Models.INeonAlbum album, bool overwrite)
     {
-        var imFileList = new IMFileList();
-        string picture = ((Helium.Models.HeliumAlbum)album).AlbumPicturePath;
-        var imAudioFile = AudioFileFactory.GetInstance();
-        foreach (var track in tracks)
-        {
-            if (string.IsNullOrEmpty(track?.FullFilename) || !File.Exists(track.FullFilename))
-                continue;
-            try
-            {
-                imAudioFile.LoadFile(track.FullFilename);
-                imAudioFile.CopyActiveTagTypeToId3V2();
-                var pictures = imAudioFile.Pictures;
-                var frame = pictures.FirstOrDefault(x => x.PictureType == ZalreLia.Abstractions.Types.ImPictureTypes.CoverArtFront);
-                if (frame != null && !overwrite)
-                {
-                    track.IgnoreChanges = true;
-                    continue;
-                }
-                track.IgnoreChanges = false;
-                if (frame == null)
-                {
-                    frame = new ZalreLia.Abstractions.Types.ImPictureFrame();
-                    pictures.Add(frame);
-                }
-                frame.LoadFromFile(picture, ZalreLia.Abstractions.Types.ImPictureTypes.CoverArtFront, album.AlbumNameWithArtist);
-                imAudioFile.SetPictures(pictures);
-                imFileList.AddItem(track.FullFilename, track.DetailId, true);
-                var imFileItem = imFileList.FileList[^1];
-                imFileItem.IsChanged = true;
-                imAudioFile.SaveId3V2CacheAsFile(imFileItem.TempFilename, true);
-                if (imAudioFile.Id3V1Tag.Exists)
-                {
-                    imAudioFile.CopyToId3V1();
-                    imAudioFile.SaveId3V1CacheAsFile(imFileItem.TempFilenameId3v1, true);
-                }
-            }
-            catch (Exception ex)
-            {
-                ServiceLocator.Instance.Log.Error("SaveAlbumPictureToTags: " + ex.Message + ". File: " + track.FullFilename);
-            }
-        }
-        return imFileList;
+        return SavePictureToTags(tracks, ((Helium.Models.HeliumAlbum)album).AlbumPicturePath, ImPictureTypes.CoverArtFront,
+            album.AlbumNameWithArtist, overwrite);
     }
 
     public static List<ColumnItem> GetColumns(Telerik.Windows.Controls.RadGridView grid, bool useTagForName = false) =>
