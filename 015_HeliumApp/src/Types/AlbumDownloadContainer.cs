@@ -19,89 +19,11 @@ namespace Helium.App.Types;
 /// picture it has now (ActivePictureFile), the pictures found for it (Results, SelectedIndex the
 /// one chosen) and the state of its download.
 /// </summary>
-public class AlbumDownloadContainer : ViewModelBase
+public class AlbumDownloadContainer : PictureDownloadContainer
 {
-    private bool _isSelected;
-    private PictureDownloadStates _downloadState;
-    private List<string> _results = [];
-    private int _selectedIndex;
-    private string _activePictureFile;
-    private bool _showMissingOriginal;
-
     public HeliumAlbum Album { get; set; }
 
     public string DiscogsReleaseId { get; set; }
-
-    public bool IsSelected
-    {
-        get => _isSelected;
-        set { _isSelected = value; OnPropertyChanged(() => IsSelected); }
-    }
-
-    public PictureDownloadStates DownloadState
-    {
-        get => _downloadState;
-        set { _downloadState = value; OnPropertyChanged(() => DownloadState); }
-    }
-
-    public List<string> Results
-    {
-        get => _results;
-        set { _results = value; OnPropertyChanged(() => Results); }
-    }
-
-    public int SelectedIndex
-    {
-        get => _selectedIndex;
-        set { _selectedIndex = value; OnPropertyChanged(() => SelectedIndex); }
-    }
-
-    public string ActivePictureFile
-    {
-        get => _activePictureFile;
-        set { _activePictureFile = value; OnPropertyChanged(() => ActivePictureFile); }
-    }
-
-    public bool ShowMissingOriginal
-    {
-        get => _showMissingOriginal;
-        set { _showMissingOriginal = value; OnPropertyChanged(() => ShowMissingOriginal); }
-    }
-
-    public bool IsChanged { get; set; }
-    public bool IsDownloaded { get; set; }
-    public bool HasResults { get; set; }
-    public bool HasNoResults { get; set; }
-
-    /// <summary>
-    /// The state before any download: nothing found, nothing changed.
-    /// </summary>
-    public void InitialInit()
-    {
-        Results = [];
-        SelectedIndex = 0;
-        IsChanged = false;
-        IsDownloaded = false;
-        HasResults = false;
-        HasNoResults = false;
-        DownloadState = PictureDownloadStates.Pending;
-    }
-
-    /// <summary>
-    /// A picture chosen by hand (file, folder scan, tag, drop, clipboard) becomes the album's
-    /// picture when the changes are saved.
-    /// </summary>
-    public void AssignResult(string file)
-    {
-        Results = [];
-        SelectedIndex = 0;
-        HasResults = false;
-        HasNoResults = false;
-        IsDownloaded = false;
-        ActivePictureFile = file;
-        ShowMissingOriginal = !File.Exists(file);
-        IsChanged = true;
-    }
 
     /// <summary>
     /// Drops what was found or chosen; the album's own picture shows again.
