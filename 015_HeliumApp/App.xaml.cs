@@ -24,6 +24,11 @@ namespace Helium.App
 		/// </summary>
 		public bool AvoidToStoreData { get; set; }
 
+		/// <summary>
+		/// The page the main window shows, as the navigation service hosted it (null for a page without a view model).
+		/// </summary>
+		public Helium.App.Infrastructure.Interfaces.IActiveVm ActiveVm { get; set; }
+
 		public int AddedFiles => _addedFiles;
 
 		public int UpdatedFiles => _updatedFiles;

@@ -68,7 +68,7 @@ namespace Helium.App {
             textBlock6 = ((System.Windows.Controls.TextBlock)(rootElement.FindName("textBlock6")));
             heartUserControl1 = ((Helium.App.UserControls.HeartUserControl)(rootElement.FindName("heartUserControl1")));
             rootElement.DataContextChanged += rootElement_DataContextChanged;
-            if ((rootElement.DataContext as Helium.App.Models.Types.HeliumAlbum) is Helium.App.Models.Types.HeliumAlbum DataContext)
+            if ((rootElement.DataContext as Helium.Models.HeliumAlbum) is Helium.Models.HeliumAlbum DataContext)
             {
                 Bindings_rootElement.Initialize(this, DataContext);
             }
@@ -89,7 +89,7 @@ namespace Helium.App {
         /// </summary>
         private void rootElement_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e) {
             Bindings_rootElement.Cleanup();
-            if ((((FrameworkElement)(sender)).DataContext as Helium.App.Models.Types.HeliumAlbum) is Helium.App.Models.Types.HeliumAlbum DataContext)
+            if ((((FrameworkElement)(sender)).DataContext as Helium.Models.HeliumAlbum) is Helium.Models.HeliumAlbum DataContext)
             {
                 Bindings_rootElement.Initialize(this, DataContext);
             }
@@ -121,7 +121,7 @@ namespace Helium.App {
                 {
                     ((DependencyPropertyDescriptor)DependencyPropertyDescriptor.FromProperty(ToggleButton.IsCheckedProperty, typeof(ToggleButton))).RemoveValueChanged(_targetRoot.checkBox1, OnTargetChanged0);
                     _bindingsTrackings.Cleanup();
-                    _dataRoot = default(Helium.App.Models.Types.HeliumAlbum);
+                    _dataRoot = default(Helium.Models.HeliumAlbum);
                     _targetRoot = default(App_DataTemplate33);
                 }
             }
@@ -133,7 +133,7 @@ namespace Helium.App {
             /// </summary>
             public void Update()
             {
-                Helium.App.Models.Types.HeliumAlbum obj = _dataRoot;
+                Helium.Models.HeliumAlbum obj = _dataRoot;
                 System.String String2 = obj.AlbumArtistString;
                 System.Double TargetNullValue5 = Helium.App.Helpers.StyleHelper.ThumbnailWidth;
                 _targetRoot.grid1.Width = TargetNullValue5;
@@ -222,7 +222,7 @@ namespace Helium.App {
             /// </summary>
             private void OnTargetChanged0(object sender, EventArgs e)
             {
-                Helium.App.Models.Types.HeliumAlbum obj = _dataRoot;
+                Helium.Models.HeliumAlbum obj = _dataRoot;
                 if ((_settingBinding8 == false))
                 {
                     try
@@ -252,7 +252,7 @@ namespace Helium.App {
                 
                 public void Cleanup()
                 {
-                    SetPropertyChangedEventHandler0(default(Helium.App.Models.Types.HeliumAlbum));
+                    SetPropertyChangedEventHandler0(default(Helium.Models.HeliumAlbum));
                 }
                 
                 public void SetPropertyChangedEventHandler0(Helium.Models.HeliumAlbum value)
@@ -267,7 +267,7 @@ namespace Helium.App {
                     // If the bindings were collected, TryGetBindings runs Cleanup, which detaches
                     // the handler from the album.
                     if (!(CompiledBindings.WPF.CompiledBindingsHelper.TryGetBindings<App_DataTemplate33_Bindings_rootElement>(ref _bindingsWeakRef, Cleanup) is App_DataTemplate33_Bindings_rootElement bindings)) return;
-                    Helium.App.Models.Types.HeliumAlbum obj = (Helium.App.Models.Types.HeliumAlbum)(sender);
+                    Helium.Models.HeliumAlbum obj = (Helium.Models.HeliumAlbum)(sender);
                     switch (e.PropertyName)
                     {
                         // A null or empty property name means every property may have changed, so
@@ -282,16 +282,16 @@ namespace Helium.App {
                         case "TotalItems":
                             bindings.Update0_TotalItems(obj);
                             break;
-                        case nameof(Helium.App.Models.Types.HeliumAlbum.AlbumArtistString):
+                        case nameof(Helium.Models.HeliumAlbum.AlbumArtistString):
                             bindings.Update0_AlbumArtistString(obj);
                             break;
-                        case nameof(Helium.App.Models.Types.HeliumAlbum.AggregatedAlbumName):
+                        case nameof(Helium.Models.HeliumAlbum.AggregatedAlbumName):
                             bindings.Update0_AggregatedAlbumName(obj);
                             break;
-                        case nameof(Helium.App.Models.Types.HeliumAlbum.AlbumId):
+                        case nameof(Helium.Models.HeliumAlbum.AlbumId):
                             bindings.Update0_AlbumId(obj);
                             break;
-                        case nameof(Helium.App.Models.Types.HeliumAlbum.IsFavourite):
+                        case nameof(Helium.Models.HeliumAlbum.IsFavourite):
                             bindings.Update0_IsFavourite(obj);
                             break;
                     }

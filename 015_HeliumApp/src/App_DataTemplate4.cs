@@ -60,7 +60,7 @@ namespace Helium.App {
             this.heartUserControl1 = ((Helium.App.UserControls.HeartUserControl)(rootElement.FindName("heartUserControl1")));
             this.image3 = ((System.Windows.Controls.Image)(rootElement.FindName("image3")));
             rootElement.DataContextChanged += this.rootElement_DataContextChanged;
-            if ((rootElement.DataContext is Helium.App.Models.Types.HeliumAlbum dataRoot)) {
+            if ((rootElement.DataContext is Helium.Models.HeliumAlbum dataRoot)) {
                 this.Bindings_rootElement.Initialize(this, dataRoot);
             }
         }
@@ -80,7 +80,7 @@ namespace Helium.App {
         /// </summary>
         private void rootElement_DataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e) {
             this.Bindings_rootElement.Cleanup();
-            if ((sender as System.Windows.FrameworkElement)!.DataContext is Helium.App.Models.Types.HeliumAlbum dataRoot) {
+            if ((sender as System.Windows.FrameworkElement)!.DataContext is Helium.Models.HeliumAlbum dataRoot) {
                 this.Bindings_rootElement.Initialize(this, dataRoot);
             }
         }
@@ -126,7 +126,7 @@ namespace Helium.App {
             }
             
             public void Update() {
-                global::Helium.App.Models.Types.HeliumAlbum obj = this._dataRoot;
+                global::Helium.Models.HeliumAlbum obj = this._dataRoot;
                 global::System.String aggregatedAlbumName = obj.AggregatedAlbumName;
                 global::System.String albumArtistString = obj.AlbumArtistString;
                 global::System.Int32 albumId = obj.AlbumId;
@@ -194,7 +194,7 @@ namespace Helium.App {
             }
             
             private void OnTargetChanged0(object sender, global::System.EventArgs e) {
-                global::Helium.App.Models.Types.HeliumAlbum obj = this._dataRoot;
+                global::Helium.Models.HeliumAlbum obj = this._dataRoot;
                 // Ignores notifications caused by Update0_IsSelected, so a model-driven change is
                 // not written back to the model.
                 if ((this._settingBinding8 != true)) {
@@ -238,7 +238,7 @@ namespace Helium.App {
                     if ((bindings == null)) {
                         return;
                     }
-                    global::Helium.App.Models.Types.HeliumAlbum obj = ((global::Helium.App.Models.Types.HeliumAlbum)(sender));
+                    global::Helium.Models.HeliumAlbum obj = ((global::Helium.Models.HeliumAlbum)(sender));
                     // A null or empty property name refreshes all four tracked properties through
                     // Update0.
                     switch (e.PropertyName) {

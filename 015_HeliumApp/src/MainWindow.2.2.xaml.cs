@@ -47,7 +47,7 @@ public partial class MainWindow : Telerik.Windows.Controls.RadWindow, IMainWindo
 
         DesktopAlertService.ShowDesktopAlert(
             TranslationHelper.GetString("DAT_AddedFiles", StringCasing.Normal),
-            AddUpdateDbHelper.Instance.GetAddUpdateInformation(),
+            GetAddUpdateInformation(),
             _isActive
         );
         _log.Warning("OnFilesAdded (MainWindow(2))");
@@ -165,7 +165,7 @@ public partial class MainWindow : Telerik.Windows.Controls.RadWindow, IMainWindo
             retrainMenuItem.Visibility = Visibility.Visible;
 
         // The cast menu is shown and bound only when UPnP casting is enabled.
-        if (FeatureTogglerValues.UpnpCastEnabled)
+        if (Helium.App.Classes.ActiveFeatures.FeatureTogglerValues.UpnpCastEnabled)
         {
             var castToMenuItem = GetTemplateChild("CastToMenuItem") as Telerik.Windows.Controls.RadMenuItem;
             if (castToMenuItem != null)
@@ -290,7 +290,7 @@ public partial class MainWindow : Telerik.Windows.Controls.RadWindow, IMainWindo
 
             GeneralAppHelpers.InvokeOnUiThread(() =>
             {
-                NewWaveFormUserControl.ExternalUpdateWaveform();
+                NewWaveFormUserControl.PerformDrawWaveForm(false, position);
             });
         }
     }

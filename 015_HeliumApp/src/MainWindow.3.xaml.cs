@@ -121,7 +121,6 @@ namespace Helium.App
                 initPhase = 7;
                 generalBusiness.LoadCustomReleaseTypes();
                 generalBusiness.LoadCustomFieldNames();
-                CustomColumnNamesVm.Instance.UpdateCustomNames();
                 ColumnNames.UpdateCustomNames();
                 StyleHelper.GenerateBrushes();
 
@@ -192,7 +191,7 @@ namespace Helium.App
                 initPhase = 17;
                 _log.Debug("Cache tracks took: " + perf.ElapsedMilliseconds);
                 perf.Restart();
-                await TrackViewBusiness.MapArtistsToTracksAsync();
+                await TrackViewBusiness.MapArtistsToTracksAsync(null);
                 // The flag is set only after the artist mapping has been awaited to completion.
                 TrackViewBusiness.MarkStartupMappingsComplete();
                 initPhase = 18;
@@ -202,7 +201,7 @@ namespace Helium.App
                 // The orchestrator call is not awaited. Play queue loading below starts without
                 // waiting for audio analysis.
                 if (HeliumGlobal.Instance.AutoAudioAnalysis) 
-                    MainWindow.StartAudioAnalysisOrchestratorAsync();
+                    _ = StartAudioAnalysisOrchestratorAsync();
                 
                 SplashScreenHelper.ShowText(TranslationHelper.GetString("ReadingPlayQueue"));
 
@@ -325,7 +324,7 @@ namespace Helium.App
                 // The server starts only when it is enabled in settings and the user is premium.
                 // StartAsync is not awaited.
                 if (HeliumGlobal.Instance.McpServerEnabled && ViewModel.IsPremium)
-                    McpServerHost.StartAsync();
+                    _ = McpServerHost.StartAsync();
 
                 // This cast assumes Application.Current is the App type. The stopwatch is stopped
                 // after logging, so the total covers everything up to this point.

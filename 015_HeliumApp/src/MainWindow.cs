@@ -49,13 +49,14 @@ namespace Helium.App
                 HeliumGlobal.Instance.CurrentOperationPhase = (int)InternalUpdatePhases.AfterLyrics;
                 try
                 {
-                    var ai = await ArtistViewBusiness.GetArtistIdsFromDetailIds(new System.Collections.Generic.HashSet<int> { _player.CurrentTrackId }, true);
+                    // The playing track's artists (MapArtistsToTracks puts them on the track).
+                    var ai = _player.CurrentTrack?.Artists;
                     if (ai != null && ai.Count > 0 && HeliumGlobal.Instance.AutoDownloadArtistInfo)
                     {
                         // Not awaited, so the download runs alongside the rest of this method. The
                         // biography read below can happen before it finishes. Only the first
                         // artist of the track is used.
-                        AutoDownloadArtistInfoIfNeededAsync(ai.First().ArtistId);
+                        _ = AutoDownloadArtistInfoIfNeededAsync(ai.First().ArtistId);
                     }
 
                     string bio;
@@ -128,12 +129,13 @@ namespace Helium.App
                 switch (tag)
                 {
                     case "0":
-                        await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest { Page = Abstractions.Types.NavPageType.Home });
+                        // Home is the start page of the history (the albums).
+                        await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest { Page = NavigationService.NavigationStack.DefaultPage.NavigationPageType });
                         break;
                     case "1":
                         await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest
                         {
-                            Page = Abstractions.Types.NavPageType.Library,
+                            Page = Abstractions.Types.NavPageType.Albums,
                             FilterArguments = new Abstractions.Types.NavFilterArguments { FilterTypes = Abstractions.Types.NavFilterTypes.None }
                         });
                         break;
@@ -153,27 +155,30 @@ namespace Helium.App
                     case "5":
                         await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest
                         {
-                            Page = Abstractions.Types.NavPageType.Folders,
+                            Page = Abstractions.Types.NavPageType.MyComputer,
                             FilterArguments = new Abstractions.Types.NavFilterArguments { FilterTypes = Abstractions.Types.NavFilterTypes.None }
                         });
                         break;
                     case "6":
-                        await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest { Page = Abstractions.Types.NavPageType.Queue });
+                        await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest { Page = Abstractions.Types.NavPageType.PlayQueue });
                         break;
                     case "7":
-                        await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest { Page = Abstractions.Types.NavPageType.MiniPlayer });
+                        // The mini player is a general plug-in, not a page.
+                        ViewModel.StartMiniPlayerAction?.Invoke();
                         break;
                     case "8":
-                        await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest { Page = Abstractions.Types.NavPageType.Tools });
+                        // The tools are in the main menu.
+                        ViewModel.ShowMainMenuAction?.Invoke();
                         break;
                     case "9":
-                        await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest { Page = Abstractions.Types.NavPageType.Settings, StringData = string.Empty });
+                        ViewModel.SettingsCommand.Execute(null);
                         break;
                     case "10":
-                        await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest { Page = Abstractions.Types.NavPageType.Analytics, Data = -1 });
+                        await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest { Page = Abstractions.Types.NavPageType.Statistics, Data = -1 });
                         break;
                     case "11":
-                        await NavigationService.NavigateAsync(new Abstractions.Types.NavigationRequest { Page = Abstractions.Types.NavPageType.WhatsNew, StringData = string.Empty });
+                        // The program's version and what it holds.
+                        Dialogs.AboutWindow.ShowAbout();
                         break;
                     case "12":
                         // Theatre mode is a toggle handled by its own click handler, not a

@@ -45,7 +45,7 @@ public partial class MainWindow : RadWindow, IMainWindow, IViewModelAware<MainVm
     public void OnLoaded()
     {
         _log.Info("Init NewWaveform");
-        NewWaveFormUserControl.Initialize(_log, ViewModel);
+        NewWaveFormUserControl.Initialize(ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.ILog>(), ViewModel, OnWaveFormVisibility);
 
         _log.Info("Init Navbar");
         MainNavBar.SetViewModelAndRefs(ViewModel, NavColumn, TogglePlayerVisibility, ChangeViewByTag);
@@ -472,7 +472,7 @@ public partial class MainWindow : RadWindow, IMainWindow, IViewModelAware<MainVm
         {
             _resizeTimer.Stop();
             NewWaveFormUserControl.SetHasPendingSizeChange(false);
-            NewWaveFormUserControl.RedrawFullWaveform();
+            NewWaveFormUserControl.PerformDrawWaveForm(true, _player.GetCalculatedMixerPosition);
         };
     }
 

@@ -23,10 +23,13 @@ namespace Helium.Business
         private readonly IAlbumCollectionCache _collectionCache;
         private readonly IAlbumCollectionMapCache _collectionMapCache;
         private readonly IHeliumAlbumReviewCache _reviewCache;
+        private readonly Helium.Abstractions.Interfaces.Helpers.IPictureCache _pictureCache;
 
         public AlbumViewBusiness(IAlbumViewDal dal, IAlbumRepository albumRepository, IHeliumAlbumCache albumCache,
-            IAlbumCollectionCache collectionCache, IAlbumCollectionMapCache collectionMapCache, IHeliumAlbumReviewCache reviewCache)
+            IAlbumCollectionCache collectionCache, IAlbumCollectionMapCache collectionMapCache, IHeliumAlbumReviewCache reviewCache,
+            Helium.Abstractions.Interfaces.Helpers.IPictureCache pictureCache)
         {
+            _pictureCache = pictureCache;
             _dal = dal;
             _albumRepository = albumRepository;
             _albumCache = albumCache;
@@ -37,6 +40,29 @@ namespace Helium.Business
         }
 
         public Action<string> SplashUpdateAction { get; set; }
+
+        /// <summary>
+        /// The thumbnails of every album picture of the library, made in the picture cache (start-up, when the cache
+        /// is new). A picture that cannot be read keeps the default image.
+        /// </summary>
+        public void CacheAllAlbumPictures()
+        {
+            SplashUpdateAction?.Invoke("Album pictures");
+            foreach (var item in _albumCache.Data.Values)
+            {
+                if (string.IsNullOrEmpty(item.AlbumPicturePath) || !System.IO.File.Exists(item.AlbumPicturePath))
+                    continue;
+
+                try
+                {
+                    _pictureCache.CreateImageCache(item.AlbumPicturePath, item.AlbumId, Helium.Abstractions.Interfaces.Helpers.ImageCacheType.Album);
+                }
+                catch (Exception)
+                {
+                    // An unreadable picture: the default image stays.
+                }
+            }
+        }
 
         /// <summary>
         /// Loads every album of the active user into the cache, then the collections, the collection map and the
@@ -116,6 +142,14 @@ namespace Helium.Business
         /// </summary>
         public List<HeliumTrack> GetTracksForAlbum(int albumId) =>
             TracksCache.Tracks.Values.Where(t => t.AlbumId == albumId).OrderBy(t => t.CurrentCd).ThenBy(t => t.CurrentTrack).ToList();
+
+        public (string barcode, string catalogNumber) GetBarcodeAndCatNoForAlbum(HeliumAlbum album)
+        {
+            var tracks = GetTracksForAlbum(album.AlbumId);
+            var barcode = tracks.Select(t => t.Isrc).FirstOrDefault(x => !string.IsNullOrEmpty(x)) ?? string.Empty;
+            var catalogNumber = tracks.Select(t => t.CatalogNumber).FirstOrDefault(x => !string.IsNullOrEmpty(x)) ?? string.Empty;
+            return (barcode, catalogNumber);
+        }
 
         /// <summary>
         /// Removes the album's tracks from the play queue, the album, its tracks and their ids from
@@ -205,6 +239,15 @@ namespace Helium.Business
                 _dal.UpdateAlbumReview(albumId, review);
                 _reviewCache.AlbumReviews.Add(albumId);
             });
+        }
+
+        /// <summary>
+        /// Reads the album collections and which albums each holds into their caches (start-up).
+        /// </summary>
+        public async Task PopulateAlbumCollectionsAsync()
+        {
+            _collectionCache.Assign(await _dal.GetAlbumCollectionsAsync());
+            _collectionMapCache.Assign(await _dal.AlbumCollectionMapAsync());
         }
 
         public List<AlbumCollectionItem> AlbumCollectionItems =>

@@ -20,10 +20,12 @@ namespace Helium.Business
         private readonly IArtistRepository _artistRepository;
         private readonly IHeliumArtistCache _artistCache;
         private readonly IHeliumAlbumArtistMapperCache _albumArtistMapperCache;
+        private readonly Helium.Abstractions.Interfaces.Helpers.IPictureCache _pictureCache;
 
         public ArtistViewBusiness(IArtistViewDal dal, IArtistRepository artistRepository, IHeliumArtistCache artistCache,
-            IHeliumAlbumArtistMapperCache albumArtistMapperCache)
+            IHeliumAlbumArtistMapperCache albumArtistMapperCache, Helium.Abstractions.Interfaces.Helpers.IPictureCache pictureCache)
         {
+            _pictureCache = pictureCache;
             _dal = dal;
             _artistRepository = artistRepository;
             _artistCache = artistCache;
@@ -31,6 +33,29 @@ namespace Helium.Business
         }
 
         public Action<string> SplashUpdateAction { get; set; }
+
+        /// <summary>
+        /// The thumbnails of every artist picture of the library, made in the picture cache (start-up, when the cache
+        /// is new). A picture that cannot be read keeps the default image.
+        /// </summary>
+        public void CacheAllArtistPictures()
+        {
+            SplashUpdateAction?.Invoke("Artist pictures");
+            foreach (var item in _artistCache.Data.Values)
+            {
+                if (string.IsNullOrEmpty(item.ArtistPicturePath) || !System.IO.File.Exists(item.ArtistPicturePath))
+                    continue;
+
+                try
+                {
+                    _pictureCache.CreateImageCache(item.ArtistPicturePath, item.ArtistId, Helium.Abstractions.Interfaces.Helpers.ImageCacheType.Artist);
+                }
+                catch (Exception)
+                {
+                    // An unreadable picture: the default image stays.
+                }
+            }
+        }
 
         // The repository binds @userid to the active user.
         private const string UserCondition = "tblArtistRating.User_ID = @userid";
@@ -104,6 +129,21 @@ namespace Helium.Business
 
         public HeliumArtist GetArtistByIdFromCache(int artistId) => _artistCache.GetById(artistId);
 
+        /// <summary>
+        /// The artists of the given tracks (detail ids), read from the artist cache or, with <paramref name="fromCache"/>
+        /// false, from the library; ids the source does not know are skipped.
+        /// </summary>
+        public async Task<List<HeliumArtist>> GetArtistIdsFromDetailIds(HashSet<int> detailIds, bool fromCache)
+        {
+            var result = new List<HeliumArtist>();
+            foreach (var artistId in await _dal.GetArtistIdsFromDetailIdsAsync(detailIds))
+            {
+                var artist = fromCache ? _artistCache.GetById(artistId) : await _artistRepository.GetSpecificArtistNoDetailAsync(artistId);
+                if (artist != null) result.Add(artist);
+            }
+            return result;
+        }
+
         public HeliumArtist GetArtistByNameFromCache(string artistName) =>
             _artistCache.GetItemByExpression(x => string.Equals(x.Value.ArtistName, artistName, StringComparison.CurrentCultureIgnoreCase));
 
@@ -134,6 +174,12 @@ namespace Helium.Business
             return id > 0 ? await _artistRepository.GetSpecificArtistNoDetailAsync(id) : null;
         }
 
+        public async Task<List<HeliumArtist>> GetSpecificArtist(int artistId)
+        {
+            var artist = await _artistRepository.GetSpecificArtistNoDetailAsync(artistId);
+            return artist != null ? new List<HeliumArtist> { artist } : new List<HeliumArtist>();
+        }
+
         public HeliumArtist GetSpecificAlbumArtist(int artistId) =>
             _artistCache.GetById(artistId) ?? Task.Run(() => _artistRepository.GetSpecificArtistNoDetailAsync(artistId)).GetAwaiter().GetResult();
 
@@ -146,6 +192,8 @@ namespace Helium.Business
         }
 
         public BackgroundPictureOptions GetBackgroundPictureOptions(int artistId) => _dal.GetBackgroundPictureOptions(artistId);
+
+        public void SaveBackgroundPictureOptions(BackgroundPictureOptions options, int artistId) => _dal.SaveBackgroundPictureOptions(options, artistId);
 
         public Task<List<HeliumCountry>> CountriesAsync() => _dal.CountriesAsync();
 
@@ -167,6 +215,28 @@ namespace Helium.Business
             _dal.UpdateArtistInformation(artist);
             _artistCache.Remove(artist.ArtistId);
             _artistCache.Add(artist);
+        }
+
+        /// <summary>
+        /// Renames the artist in the library and in the cached artist.
+        /// </summary>
+        public void RenameArtist(int artistId, string newName)
+        {
+            _dal.RenameArtist(artistId, newName);
+            var cached = _artistCache.GetById(artistId);
+            if (cached != null)
+                cached.ArtistName = newName;
+        }
+
+        /// <summary>
+        /// Stores the artist's relation lists (akas, members, similar...) and reloads the artists they name
+        /// into the cache.
+        /// </summary>
+        public async Task UpdateRelationsForArtist(string artistName, OriginalArtistContents contents, IHeliumArtistCache artistCache)
+        {
+            var toRecache = await _dal.UpdateRelationsForArtist(contents, artistCache);
+            toRecache.Add(artistName);
+            await RecacheArtistsAsync(toRecache);
         }
 
         public Task<List<string>> SaveAllArtistChanges(List<OriginalArtistContents> artists, IHeliumArtistCache artistCache, Action<int, int> progressAction) =>

@@ -178,6 +178,8 @@ namespace Helium.Business
 
         public List<HeliumTemplate> GetTemplates(TemplateType templateType) => Use(r => r.GetTemplates(templateType));
 
+        public HeliumTemplate GetTemplateById(int id) => Use(r => r.GetTemplateById(id));
+
         public void SaveTemplate(string description, TemplateType templateType, string data) =>
             Use(r => r.SaveTemplate(description, templateType.ToString(), data));
 
@@ -205,6 +207,8 @@ namespace Helium.Business
 
         public void DeleteCountry(int countryId, IHeliumArtistCache artistCache, IHeliumLabelCache labelCache) =>
             Use(r => r.DeleteCountry(countryId, artistCache, labelCache));
+
+        public List<Helium.App.Models.Classes.WebRadioChannel> GetWebRadioChannels() => Use(r => r.GetWebRadioChannels());
 
         public void AddNewWebRadioChannel(Helium.App.Models.Classes.WebRadioChannel channel) => Use(r => r.AddNewWebRadioChannel(channel));
 
@@ -238,6 +242,9 @@ namespace Helium.Business
         public Task HouseKeepNullSettingKeysAsync() => Task.Run(() => Use(r => r.HouseKeepNullSettingKeys()));
 
         public void RepairRatings() => Use(r => r.RepairRatings());
+
+        /// <summary>Maps the albums that have no artist to the artist of their album artist (start-up).</summary>
+        public Task RepairArtistAlbumAsync() => Task.Run(() => Use(r => r.RepairArtistAlbum()));
 
         public void OptimizeCETables() => Use(r => r.OptimizeCETables());
 

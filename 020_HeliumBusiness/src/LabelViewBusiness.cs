@@ -16,14 +16,40 @@ namespace Helium.Business
         private readonly ILabelViewDal _dal;
         private readonly IHeliumLabelCache _labelCache;
 
-        public LabelViewBusiness(ILabelViewDal dal, IHeliumLabelCache labelCache)
+        private readonly Helium.Abstractions.Interfaces.Helpers.IPictureCache _pictureCache;
+
+        public LabelViewBusiness(ILabelViewDal dal, IHeliumLabelCache labelCache, Helium.Abstractions.Interfaces.Helpers.IPictureCache pictureCache)
         {
+            _pictureCache = pictureCache;
             _dal = dal;
             _labelCache = labelCache;
             Caches.LabelCache.Cache = labelCache;
         }
 
         public Action<string> SplashUpdateAction { get; set; }
+
+        /// <summary>
+        /// The thumbnails of every label picture of the library, made in the picture cache (start-up, when the cache
+        /// is new). A picture that cannot be read keeps the default image.
+        /// </summary>
+        public void CacheAllLabelPictures()
+        {
+            SplashUpdateAction?.Invoke("Label pictures");
+            foreach (var item in _labelCache.Data.Values)
+            {
+                if (string.IsNullOrEmpty(item.LabelPicturePath) || !System.IO.File.Exists(item.LabelPicturePath))
+                    continue;
+
+                try
+                {
+                    _pictureCache.CreateImageCache(item.LabelPicturePath, item.LabelId, Helium.Abstractions.Interfaces.Helpers.ImageCacheType.Label);
+                }
+                catch (Exception)
+                {
+                    // An unreadable picture: the default image stays.
+                }
+            }
+        }
 
         public async Task GetAllLabelsStartupAsync()
         {

@@ -156,6 +156,18 @@ namespace System.Windows.Media.Imaging
             }
         }
 
+        /// <summary>The same fill with the colour packed as an ARGB int.</summary>
+        public static void FillRectangle(this WriteableBitmap bmp, int x1, int y1, int x2, int y2, int color)
+        {
+            FillRectangle(bmp, x1, y1, x2, y2, color, false);
+        }
+
+        public static void FillRectangle(this WriteableBitmap bmp, int x1, int y1, int x2, int y2, int color, bool doAlphaBlend)
+        {
+            var c = Color.FromArgb((byte)(color >> 24), (byte)(color >> 16), (byte)(color >> 8), (byte)color);
+            FillRectangle(bmp, x1, y1, x2, y2, c, doAlphaBlend);
+        }
+
         /// <summary>A one-pixel line from (x1, y1) to (x2, y2), both ends included (Bresenham).</summary>
         public static unsafe void DrawLine(this WriteableBitmap bmp, int x1, int y1, int x2, int y2, Color color)
         {

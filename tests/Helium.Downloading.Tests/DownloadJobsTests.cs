@@ -186,6 +186,20 @@ public class DownloadJobsTests
     }
 
     [Fact]
+    public async Task DiscogsFindsAnArtistByNameAndLoadsItByItsId()
+    {
+        DiscogsArtistService service = new(null);
+
+        List<PluginTrackSearchResult> found = await service.GetArtists("the lanterns", 0, true);
+        PluginTrackSearchResult match = Assert.Single(found);
+        Assert.True(match.Exact);
+        Assert.True(DiscogsArtistService.HasExactResults(found));
+
+        await service.DownloadArtistById(match.Id);
+        Assert.Equal("The Lanterns", service.ExactArtistResponse.Name);
+    }
+
+    [Fact]
     public async Task DiscogsDownloadsALabel()
     {
         PluginLabelInformation label = await new DiscogsLabelService().GetLabel("Harbour Records", 0);

@@ -91,21 +91,21 @@ namespace Helium.App.Classes
 
                 ratio = ratio / 2;
 
-                // Top
-                if (options.PictureOptions == BackgroundPictureModes.Top)
+                // FillTop
+                if (options.PictureOptions == BackgroundPictureModes.FillTop)
                 {
                     visualBrush.Stretch = Stretch.UniformToFill;
                     visualBrush.ViewportUnits = BrushMappingMode.RelativeToBoundingBox;
-                    // Top moves the viewbox up by the full ratio (-0.2 in the example above).
-                    // FocusTop uses a third of it (-0.067), FocusCenter uses +0.067 and
-                    // FocusCenter2 uses +0.2.
+                    // FillTop moves the viewbox up by the full ratio (-0.2 in the example above).
+                    // FillAboveCenter uses a third of it (-0.067), FillBelowCenter uses +0.067 and
+                    // FillBottom uses +0.2.
                     ratio = -ratio;
                     if (tallRatio < 0) ratio = 0;
                     visualBrush.Viewbox = new Rect(0, ratio, 1, 1);
                 }
 
-                // FocusTop
-                if (options.PictureOptions == BackgroundPictureModes.FocusTop)
+                // FillAboveCenter
+                if (options.PictureOptions == BackgroundPictureModes.FillAboveCenter)
                 {
                     visualBrush.Stretch = Stretch.UniformToFill;
                     visualBrush.ViewportUnits = BrushMappingMode.RelativeToBoundingBox;
@@ -114,13 +114,13 @@ namespace Helium.App.Classes
                     if (tallRatio < 0) tempratio = 0;
                     visualBrush.Viewbox = new Rect(0, tempratio, 1, 1);
                 }
-                else if (options.PictureOptions == BackgroundPictureModes.Center)
+                else if (options.PictureOptions == BackgroundPictureModes.FillCenter)
                 {
                     visualBrush.Stretch = Stretch.UniformToFill;
                     visualBrush.ViewportUnits = BrushMappingMode.RelativeToBoundingBox;
                     visualBrush.Viewbox = new Rect(0, 0, 1, 1);
                 }
-                if (options.PictureOptions == BackgroundPictureModes.FocusCenter)
+                if (options.PictureOptions == BackgroundPictureModes.FillBelowCenter)
                 {
                     visualBrush.Stretch = Stretch.UniformToFill;
                     visualBrush.ViewportUnits = BrushMappingMode.RelativeToBoundingBox;
@@ -128,31 +128,31 @@ namespace Helium.App.Classes
                     if (tallRatio < 0) tempratio = 0;
                     visualBrush.Viewbox = new Rect(0, tempratio, 1, 1);
                 }
-                else if (options.PictureOptions == BackgroundPictureModes.FocusCenter2)
+                else if (options.PictureOptions == BackgroundPictureModes.FillBottom)
                 {
                     visualBrush.Stretch = Stretch.UniformToFill;
                     visualBrush.ViewportUnits = BrushMappingMode.RelativeToBoundingBox;
                     if (tallRatio < 0) ratio = 0;
                     visualBrush.Viewbox = new Rect(0, ratio, 1, 1);
                 }
-                else if (options.PictureOptions == BackgroundPictureModes.Uniform)
+                else if (options.PictureOptions == BackgroundPictureModes.Center)
                 {
                     visualBrush.Stretch = Stretch.Uniform;
                 }
-                else if (options.PictureOptions == BackgroundPictureModes.Tile)
+                else if (options.PictureOptions == BackgroundPictureModes.TileByXy)
                 {
                     visualBrush.TileMode = TileMode.Tile;
                     visualBrush.ViewportUnits = BrushMappingMode.Absolute;
                     // Each tile is the decoded bitmap's size in device-independent units.
                     visualBrush.Viewport = new Rect(0, 0, image.Source.Width, image.Source.Height);
                 }
-                else if (options.PictureOptions == BackgroundPictureModes.TileHeightBased)
+                else if (options.PictureOptions == BackgroundPictureModes.TileByX)
                 {
                     visualBrush.TileMode = TileMode.Tile;
                     visualBrush.ViewportUnits = BrushMappingMode.Absolute;
                     visualBrush.Viewport = new Rect(0, 0, visualHeight, visualHeight);
                 }
-                else if (options.PictureOptions == BackgroundPictureModes.TileHalfWidthBased)
+                else if (options.PictureOptions == BackgroundPictureModes.TileHalf)
                 {
                     visualBrush.TileMode = TileMode.Tile;
                     visualBrush.ViewportUnits = BrushMappingMode.Absolute;

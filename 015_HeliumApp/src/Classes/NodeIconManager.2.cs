@@ -4,6 +4,7 @@ using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.UserControls;
 using Telerik.Windows.Controls;
+using Helium.Models;
 
 
 namespace Helium.App.Classes;
@@ -101,6 +102,10 @@ public static class NodeIconManager
     /// Every branch, including the default, sets both the default and expanded image, so the result
     /// depends only on NodeType and, for Library, on level.
     /// </summary>
+    /// <summary>The icon of a node at the depth its tree item has.</summary>
+    public static void AssignIcon(RadTreeViewItemPreparedEventArgs e, MusicExplorerNodeItem item) =>
+        AssignIcon(e, item, e.PreparedItem.Level);
+
     public static void AssignIcon(RadTreeViewItemPreparedEventArgs e, MusicExplorerNodeItem item, int level)
     {
         switch (item.NodeType)
@@ -201,25 +206,25 @@ public static class NodeIconManager
                 e.PreparedItem.DefaultImageSrc = _artImage;
                 e.PreparedItem.ExpandedImageSrc = _artImage;
                 break;
-            case NodeType.Favorites:
+            case NodeType.FavouriteRoot:
                 e.PreparedItem.DefaultImageSrc = _favImage;
                 e.PreparedItem.ExpandedImageSrc = _favImage;
                 break;
-            case NodeType.Playlist:
+            case NodeType.PLSItem:
             case NodeType.SaveAsPlaylist:
                 e.PreparedItem.DefaultImageSrc = _plsImage;
                 e.PreparedItem.ExpandedImageSrc = _plsImage;
                 break;
-            case NodeType.PlaylistFolder:
+            case NodeType.PLSFolder:
                 e.PreparedItem.DefaultImageSrc = _plsFolderImage;
                 e.PreparedItem.ExpandedImageSrc = _plsFolderImage;
                 break;
             // Smart playlists reuse the plain playlist icon, while PlaylistFolder has its own.
-            case NodeType.SmartPlaylist:
+            case NodeType.SMPItem:
                 e.PreparedItem.DefaultImageSrc = _plsImage;
                 e.PreparedItem.ExpandedImageSrc = _plsImage;
                 break;
-            case NodeType.MyComputer:
+            case NodeType.MyComputerRoot:
                 e.PreparedItem.DefaultImageSrc = _myComputerImage;
                 e.PreparedItem.ExpandedImageSrc = _myComputerImage;
                 break;
@@ -227,7 +232,7 @@ public static class NodeIconManager
                 e.PreparedItem.DefaultImageSrc = _myComputerDriveImage;
                 e.PreparedItem.ExpandedImageSrc = _myComputerDriveImage;
                 break;
-            case NodeType.FavoritesFolder:
+            case NodeType.MyComputerFavourites:
                 e.PreparedItem.DefaultImageSrc = _favFolderImage;
                 e.PreparedItem.ExpandedImageSrc = _favFolderImage;
                 break;

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using Helium.App.Dialogs;
 using Helium.App.Features;
+using Helium.App.Features.FilenameToTag;
 using Helium.App.Features.CDRipperDownload;
 using Helium.App.Features.TagDownloader;
 using Helium.App.Features.TagEditor;
@@ -445,7 +446,7 @@ public static class TrackListHelpers
 
         var wordReplacerCapitalizer = ServiceLocator.Instance.WordReplacerCapitalizer;
         var stringToTag = new StringToTag(ServiceLocator.Instance.Resolve<IFilenameToTagSettingsService>(),
-            wordReplacerCapitalizer);
+            wordReplacerCapitalizer, ParseMode.Normal);
 
         foreach (var cell in gridView.SelectedCells)
         {
@@ -482,7 +483,7 @@ public static class TrackListHelpers
                     case ExtractModes.ArtistDashTitle or ExtractModes.ArtistSlashTitle or ExtractModes.TitleDashArtist or ExtractModes.TitleSlashArtist:
                         thisTrack.Title = result.Title;
                         thisTrack.Artist = result.Artist;
-                        artistsList.Populate(result.Artist, result.Artist);
+                        artistsList.Populate(result.Artist, result.Artist, string.Empty);
                         thisTrack.Artists = FromMultipleArtists(artistsList);
                         thisTrack.Edited = true;
                         break;
@@ -496,7 +497,7 @@ public static class TrackListHelpers
                             .ReplaceInsensitive("feat", "", StringComparison.CurrentCultureIgnoreCase)
                             .ReplaceInsensitive("ft.", "", StringComparison.CurrentCultureIgnoreCase)
                             .ReplaceInsensitive("ft", "", StringComparison.CurrentCultureIgnoreCase);
-                        artistsList.Populate(result.Artist, result.Artist);
+                        artistsList.Populate(result.Artist, result.Artist, string.Empty);
                         artistsList.AddItem("ft.", featStatement);
                         thisTrack.Artists = FromMultipleArtists(artistsList);
                         thisTrack.Edited = true;
@@ -528,7 +529,7 @@ public static class TrackListHelpers
                         var title = originalTitle.Substring(firstSlashPos + 1).Trim();
                         thisTrack.Title = title;
                         thisTrack.Artist = artist;
-                        artistsList.Populate(artist, artist);
+                        artistsList.Populate(artist, artist, string.Empty);
                         thisTrack.Artists = FromMultipleArtists(artistsList);
                         thisTrack.Edited = true;
                     }
@@ -864,7 +865,7 @@ public static class TrackListHelpers
         var totalTracks = tagEditorVm.SelectedRows.Count;
         tagEditorVm.PopulateFromTracks(tracks);
 
-        var (success, indexesLoaded) = CdRipperDownloadWindow.InvokeCdRipDownloader(tagEditorVm,
+        var (success, indexesLoaded) = CdRipperDownloadContainerWindow.InvokeCdRipDownloader(tagEditorVm,
             TagDownloaderSource.Discogs, "", 0,
             false, totalTracks, 0);
 

@@ -39,7 +39,7 @@ static class AlbumImageDecoder
                 GeneralAppHelpers.LogIfActive("[AlbumImageDecoder] Decode: path is null/empty, returning placeholder (album=" + (album?.AlbumName ?? "n/a") + ")");
             // An empty name is never cached or marked pending, so every call lands here and no
             // decode starts.
-            return DefaultImageProvider.GetDefaultImage(ImageCacheType.HighQualityRow);
+            return DefaultImageProvider.GetDefaultImage(ImageCacheType.Album);
         }
 
         // Fast path for known "no cover" placeholders — skip the cache dictionary AND the disk read.
@@ -59,7 +59,7 @@ static class AlbumImageDecoder
                 GeneralAppHelpers.LogIfActive($"[AlbumImageDecoder] Decode: cache hit for '{filename}', hasImage={cachedImage is not null}");
             // A cached null means an earlier decode failed or found no file; the placeholder is
             // served without retrying.
-            return cachedImage ?? DefaultImageProvider.GetDefaultImage(ImageCacheType.HighQualityRow);
+            return cachedImage ?? DefaultImageProvider.GetDefaultImage(ImageCacheType.Album);
         }
 
         // Cache miss -> start one background decode per filename (TryMarkPending dedupes concurrent requests for the same path). Returns the default placeholder; the album's image is re-assigned when the real cover lands in the cache.
@@ -70,7 +70,7 @@ static class AlbumImageDecoder
             // Read here on the calling thread, before the thread-pool hop, so the worker does not
             // touch the UI style values.
             var decodeWidth = (int)StyleHelper.ThumbnailWidth;
-            var onComplete = album is null
+            Action? onComplete = album is null
                 ? null
                 : () =>
                 {
@@ -96,7 +96,7 @@ static class AlbumImageDecoder
 
         // Returned on both the start and in-flight paths; the real cover only appears through the
         // later refresh.
-        return DefaultImageProvider.GetDefaultImage(ImageCacheType.HighQualityRow);
+        return DefaultImageProvider.GetDefaultImage(ImageCacheType.Album);
     }
 
     /// <summary>
@@ -116,7 +116,7 @@ static class AlbumImageDecoder
         // only if it passed the cache and placeholder checks. ToList forces the marking to happen
         // now, on this thread, and not lazily inside the task.
         var pending = filenames
-            .Where(f => !string.IsNullOrWhiteSpace(f) && DefaultImageProvider.TryGetCachedFallback(f) is null && !HeliumAlbumPictureCache.TryGetValue(f).exists)
+            .Where(f => !string.IsNullOrWhiteSpace(f) && DefaultImageProvider.TryGetCachedFallback(f) is null && !HeliumAlbumPictureCache.TryGetValue(f).Item1)
             .Distinct()
             .Where(HeliumAlbumPictureCache.TryMarkPending)
             .ToList();

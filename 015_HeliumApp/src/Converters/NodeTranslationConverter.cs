@@ -26,7 +26,7 @@ namespace Helium.App.Converters
             // whose names are shown as they are.
             if (node.IsRoot)
             {
-                if (node.NodeType != NodeType.Playlists &&
+                if (node.NodeType != NodeType.PLSRoot &&
                     (int)node.NodeType != 137 &&
                     (int)node.NodeType != 138 &&
                     (int)node.NodeType != 139 &&

@@ -19,7 +19,7 @@ public class HeliumDownloadPluginHelper : IPluginHelpers
 
         try
         {
-            var stringToTag = new Helium.FilenameToTag.StringToTag(filenameToTagSettingsService, WordReplacerCapitalizer, FromString);
+            var stringToTag = new Helium.FilenameToTag.StringToTag(filenameToTagSettingsService, WordReplacerCapitalizer, Custom);
             foreach (PluginTrackInformation pluginTrackInformation in albumInformation.TrackList)
             {
                 var title = pluginTrackInformation.Title;
@@ -32,7 +32,7 @@ public class HeliumDownloadPluginHelper : IPluginHelpers
                     pluginTrackInformation.Remix = resultSet.Remix;
 
                     // The sort title is taken from the title with the remix already removed.
-                    var titleSortOrder = Helium.App.Helpers.SortOrderHelper.GetSortOrder(resultSet.Title, false);
+                    var titleSortOrder = Helium.App.Helpers.SortOrderHelper.GetSortOrder(resultSet.Title);
                     pluginTrackInformation.TitleSortOrder = titleSortOrder;
                 }
             }

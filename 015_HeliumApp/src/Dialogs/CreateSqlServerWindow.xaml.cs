@@ -29,7 +29,7 @@ namespace Helium.App.Dialogs
             DataContext = vm;
         }
 
-        public IConnectionData GetConnectionData => vm.GetConnectionData;
+        public Helium.Dal.Core.Abstractions.Interfaces.IConnectionData GetConnectionData => vm.GetConnectionData;
 
         private void WAToggleButton_OnChecked(object sender, RoutedEventArgs e)
         {

@@ -264,7 +264,7 @@ namespace Helium.App.Dialogs
             {
                 // Undo the +1 offset from the constructor. This yields the plugin's index in
                 // AvailablePlugins, which holds even when some plugins are left out of the menu.
-                _vm.DownloadUsingSpecificPlugin(index - 1);
+                _vm.DownloadUsingSpecificPlugin(ServiceLocator.Instance.HeliumDownloadPluginEngine.AvailablePlugins[index - 1].PluginName);
             }
         }
 

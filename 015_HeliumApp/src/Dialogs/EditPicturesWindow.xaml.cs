@@ -23,9 +23,9 @@ namespace Helium.App.Dialogs
       LockPictureControl.HideLockPanel();
     }
 
-    public void Populate(List<ImPictureFrame> frames, AudioFileTypes fileType, string sourceFile)
+    public void Populate(List<ImPictureFrame> frames, AudioFileTypes fileType, string sourceFile, string album, string artist)
     {
-      LockPictureControl.Populate(frames, fileType, sourceFile);
+      LockPictureControl.Populate(frames, fileType, sourceFile, album, artist);
     }
 
     private void OKButton_OnClick(object sender, RoutedEventArgs e)

@@ -224,13 +224,14 @@ namespace Helium.App.Dialogs
             // Scripts run first and synchronously on the UI thread, ignoring the token, so Stop
             // cannot interrupt them. Both and Scripts run them; the Scripts mode then returns
             // before any plugin runs.
-            if (HeliumGlobal.Instance.PictureDownloadMode == PictureDownloadModeEnum.Both 
-                || HeliumGlobal.Instance.PictureDownloadMode == PictureDownloadModeEnum.Scripts)
+            // The picture download mode of the options: 0 both, 1 plugins only, 2 scripts only.
+            if (HeliumGlobal.Instance.PictureDownloadMode == 0
+                || HeliumGlobal.Instance.PictureDownloadMode == 2)
             {
                 DownloadUsingScripts();
             }
 
-            if (HeliumGlobal.Instance.PictureDownloadMode == PictureDownloadModeEnum.Scripts)
+            if (HeliumGlobal.Instance.PictureDownloadMode == 2)
             {
                 return;
             }

@@ -437,9 +437,9 @@ namespace Helium.App.Dialogs
             if (HeliumGlobal.Instance.AutoSetSortOrder)
             {
                 if (helper.Tag == "TE_ALBUM")
-                    AP_AlbumSortOrder.Text = SortOrderHelper.GetSortOrder(cbo.Text, false);
+                    AP_AlbumSortOrder.Text = SortOrderHelper.GetSortOrder(cbo.Text);
                 else if (helper.Tag == "TE_ALBUMARTIST")
-                    AP_AlbumArtistSortOrder.Text = SortOrderHelper.GetSortOrder(cbo.Text, false);
+                    AP_AlbumArtistSortOrder.Text = SortOrderHelper.GetSortOrder(cbo.Text);
             }
             
         }

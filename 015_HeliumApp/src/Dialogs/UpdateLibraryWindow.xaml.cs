@@ -10,6 +10,8 @@ using System.Windows.Media.Animation;
 using System.Windows.Shell;
 using Helium.App.Classes;
 using Helium.App.Helpers;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Models;
 
 using Helium.Models;
 using Helium.App.Types;
@@ -83,7 +85,7 @@ namespace Helium.App.Dialogs
             this.InitializeComponent();
             _vm = new UpdateLibraryVm(this);
             Owner = (System.Windows.Controls.ContentControl) Application.Current.MainWindow;
-            var log = ServiceLocator.Instance.Log;
+            var log = ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.ILog>();
             log.SetClassName("UpdateLibraryWindow");
             _worker = ServiceLocator.Instance.UpdateLibraryBusiness;
             // The view model asks for a full rebind whenever its folder set changes.
@@ -146,7 +148,7 @@ namespace Helium.App.Dialogs
                     // collected during this update.
                     albumViewBusiness.RecacheAlbums(_worker.AffectedAlbumIds.ToList());
                     var trackViewBusiness = ServiceLocator.Instance.TrackViewBusiness;
-                    trackViewBusiness.RecacheTracks(_worker.AffectedTrackIds, false);
+                    await trackViewBusiness.RecacheTracksAsync(_worker.AffectedTrackIds, false);
                     // Assigned from the pool thread; readers should wait until the dialog has
                     // closed.
                     NewFiles = result;

@@ -115,7 +115,6 @@ namespace Helium.App.Dialogs
             if (GeneralToolHelpers.OpenFileDialogNew(
                     out var fileName,
                     title: "",
-                    preFilename: "",
                     filter: "Playlists (*.pls, *.m3u, *.m3u8)|*.pls;*.m3u;*.m3u8",
                     defaultExt: ".pls")
                )

@@ -54,7 +54,7 @@ namespace Helium.App.Helpers
                 case 6:
                     // The folder path comes from AlbumViewBusiness rather than the cache. Opening
                     // the folder needs no unlock.
-                    var album = await AlbumViewBusiness.GetSpecificAlbum(albumId);
+                    var album = (await AlbumViewBusiness.GetSpecificAlbum(albumId)).FirstOrDefault();
 
                     // A missing album leaves nothing to open, so the action ends quietly.
                     if (album != null)

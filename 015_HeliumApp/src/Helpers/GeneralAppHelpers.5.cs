@@ -490,9 +490,168 @@ public static partial class GeneralAppHelpers
         if (track == null)		{			return;		}
         // The label is found by the track's Publisher text. If no match is found, nothing is
         // shown.
-        var label =  await LabelViewBusiness.GetSpecificLabel(track.Publisher);
+        var label =  await LabelViewBusiness.GetSpecificLabel(await LabelViewBusiness.GetLabelIdByNameAsync(track.Publisher));
         if (label == null)		{			return;		}
         GetMainWindow.ShowLabelDetails(label.LabelId, true);
+    }
+
+    /// <summary>
+    /// Deletes the picture cache folder with its cached pictures, so the next start creates it and
+    /// caches every picture again (MainViewHelpers rebuilds a missing cache root). A picture still
+    /// shown may keep a file locked; with forceRebuild the rebuild is also requested through
+    /// ForceCachePictures, so it happens even when the folder could not be removed.
+    /// </summary>
+    public static void ClearImageCache(bool forceRebuild = false)
+    {
+        var cacheRoot = HeliumGlobal.Instance.ImageCacheRootFolder;
+        if (forceRebuild)		{			HeliumGlobal.Instance.ForceCachePictures = true;		}
+        if (string.IsNullOrEmpty(cacheRoot) || !Directory.Exists(cacheRoot))		{			return;		}
+        try
+        {
+            Directory.Delete(cacheRoot, true);
+        }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+        {
+            Log.Warning("ClearImageCache: " + ex.Message);
+        }
+    }
+
+    /// <summary>
+    /// Deletes the cached pictures of one kind (alb_, art_ or lbl_ files of the cache folders) and
+    /// asks the next start to cache the pictures again.
+    /// </summary>
+    public static void ClearImageCacheByType(DeletePictureTypes pictureType)
+    {
+        var cacheRoot = HeliumGlobal.Instance.ImageCacheRootFolder;
+        HeliumGlobal.Instance.ForceCachePictures = true;
+        if (string.IsNullOrEmpty(cacheRoot) || !Directory.Exists(cacheRoot))		{			return;		}
+        var prefix = pictureType switch
+        {
+            DeletePictureTypes.Artists => "art_",
+            DeletePictureTypes.Labels => "lbl_",
+            _ => "alb_"
+        };
+        foreach (var file in Directory.EnumerateFiles(cacheRoot, prefix + "*.jpg", SearchOption.AllDirectories))
+        {
+            try
+            {
+                File.Delete(file);
+            }
+            catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+            {
+                Log.Warning("ClearImageCacheByType: " + ex.Message);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Set when the Music Explorer's saved state was deleted for a restart (a language change
+    /// renames its nodes), so the state is not written back on the way out.
+    /// </summary>
+    public static bool SkipSaveMeState { get; set; }
+
+    /// <summary>
+    /// Markdown joins single line breaks into one paragraph; each line end gets the two trailing
+    /// spaces that make it a hard break, so the preview keeps the lines as typed. Blank lines
+    /// still separate paragraphs.
+    /// </summary>
+    public static string FixMarkdownBreaks(string source)
+    {
+        if (string.IsNullOrEmpty(source))		{			return string.Empty;		}
+        return source.Replace("\r\n", "\n").Replace("\n", "  \n");
+    }
+
+    /// <summary>
+    /// The colours of a linear gradient from start to end in the given number of steps (start
+    /// first, end last); the waveform indexes them by column percent.
+    /// </summary>
+    public static IEnumerable<Color> GetGradients(Color start, Color end, int steps)
+    {
+        for (var i = 0; i < steps; i++)
+        {
+            var f = steps > 1 ? (double)i / (steps - 1) : 0d;
+            yield return Color.FromArgb(
+                (byte)(start.A + (end.A - start.A) * f),
+                (byte)(start.R + (end.R - start.R) * f),
+                (byte)(start.G + (end.G - start.G) * f),
+                (byte)(start.B + (end.B - start.B) * f));
+        }
+    }
+
+    /// <summary>
+    /// Goes the artist in music explorer.
+    /// </summary>
+    /// <param name="artist">The artist.</param>
+    public static async Task BrowseArtistInMusicExplorer(HeliumArtist artist)
+    {
+        if (artist == null)		{			return;		}
+        await GetMainWindow.ShowMusicExplorerWithArgsAsync(MusicExplorerArgs.Artist, artist);
+    }
+
+    /// <summary>
+    /// Goes the artist in artist view.
+    /// </summary>
+    /// <param name="artist">The artist.</param>
+    public static async Task BrowseArtistInArtistView(HeliumArtist artist)
+    {
+        await Task.CompletedTask;
+        if (artist == null)		{			return;		}
+        GetMainWindow.ShowArtistDetails(artist.ArtistId, true);
+    }
+
+    /// <summary>
+    /// Goes the artist in search.
+    /// </summary>
+    /// <param name="artist">The artist.</param>
+    public static async Task BrowseArtistInSearch(HeliumArtist artist)
+    {
+        await Task.CompletedTask;
+        if (artist == null)		{			return;		}
+        GetMainWindow.ShowSearchResultsViewWithSearch(artist.ArtistName, true);
+    }
+
+    /// <summary>
+    /// Goes the label in music explorer.
+    /// </summary>
+    /// <param name="label">The label.</param>
+    public static async Task BrowseLabelInMusicExplorer(HeliumLabel label)
+    {
+        if (label == null)		{			return;		}
+        await GetMainWindow.ShowMusicExplorerWithArgsAsync(MusicExplorerArgs.Label, label);
+    }
+
+    /// <summary>
+    /// Goes the label in label view.
+    /// </summary>
+    /// <param name="label">The label.</param>
+    public static async Task BrowseLabelInLabelView(HeliumLabel label)
+    {
+        await Task.CompletedTask;
+        if (label == null)		{			return;		}
+        GetMainWindow.ShowLabelDetails(label.LabelId, true);
+    }
+
+    /// <summary>
+    /// Goes the album's label in music explorer.
+    /// </summary>
+    /// <param name="album">The album.</param>
+    public static async Task BrowseLabelInMusicExplorer(HeliumAlbum album)
+    {
+        if (album == null)		{			return;		}
+        await GetMainWindow.ShowMusicExplorerWithArgsAsync(MusicExplorerArgs.Label, album);
+    }
+
+    /// <summary>
+    /// Goes the album's label in label view. The label is found by the album's label name; with
+    /// no match nothing is shown.
+    /// </summary>
+    /// <param name="album">The album.</param>
+    public static async Task BrowseLabelInLabelView(HeliumAlbum album)
+    {
+        if (album == null)		{			return;		}
+        var labelId = await LabelViewBusiness.GetLabelIdByNameAsync(album.AlbumLabel);
+        if (labelId <= 0)		{			return;		}
+        GetMainWindow.ShowLabelDetails(labelId, true);
     }
 
     /// <summary>
@@ -638,5 +797,21 @@ public static partial class GeneralAppHelpers
         if (album == null)		{			return;		}
        // Opens AlbumPath, the album folder, rather than the path of any one track.
        OpenWindowsExplorer(album.AlbumPath, true);
+    }
+
+    /// <summary>
+    /// The album's genre: its genre field, or else the genre most of its tracks carry.
+    /// </summary>
+    public static string GetAlbumGenre(HeliumAlbum album)
+    {
+        if (!string.IsNullOrEmpty(album.AlbumGenre))
+            return album.AlbumGenre;
+
+        return AlbumViewBusiness.GetTracksForAlbum(album.AlbumId)
+            .Where(t => !string.IsNullOrEmpty(t.Genre))
+            .GroupBy(t => t.Genre)
+            .OrderByDescending(g => g.Count())
+            .Select(g => g.Key)
+            .FirstOrDefault() ?? string.Empty;
     }
 }

@@ -8,6 +8,8 @@ using Helium.App.PluginEngines.GeneralPlugins.Interfaces;
 using ImGeneralPluginEngine.Abstractions;
 using NeonScripting;
 using NeonScripting.Models;
+using Helium.App.Classes;
+using HeliumAlbum = Helium.Models.HeliumAlbum;
 
 namespace Helium.App.Helpers;
 

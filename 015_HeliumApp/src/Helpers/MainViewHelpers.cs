@@ -33,6 +33,7 @@ using ZalreLia.Abstractions.Models;
 using Helium.Abstractions.Types;
 using Helium.Dal.Core.Types;
 using System;
+using HeliumAlbum = Helium.Models.HeliumAlbum;
 
 namespace Helium.App.Helpers
 {
@@ -369,13 +370,13 @@ namespace Helium.App.Helpers
                 // Nothing is written when every dirty track was skipped.
                 if (imFileList.FileList.Count > 0)
                 {
-                    _ = await GeneralToolHelpers.UpdateTagsInDatabase(imFileList, false, null, false);
+                    await GeneralToolHelpers.UpdateTagsInDatabase(imFileList, false, null, false);
                 }
 
                 // Re-queue playcounts as play-xml jobs.
                 foreach (HeliumTrack track in dirtyItems.Where(t => t.PlayCounter > 0))
                 {
-                    ServiceLocator.Instance.PendingJobQueue.EnqueueJobItem(PendingJobTypes.PlayXml, track, track.Bpm, track.FullFilename, string.Empty, string.Empty, HeliumGlobal.Instance.DoNotSavePcntToTags ? 0 : track.PlayCounter);
+                    ServiceLocator.Instance.PendingJobQueue.EnqueueJobItem(PendingJobTypes.UpdatePlaycounter, track, track.Bpm, track.FullFilename, string.Empty, string.Empty, HeliumGlobal.Instance.DoNotSavePcntToTags ? 0 : track.PlayCounter);
                 }
 
                 // Flags are cleared only after the writes and queueing above. Any exception before
@@ -412,7 +413,7 @@ namespace Helium.App.Helpers
                 ViewTypes lastView = (ViewTypes)HeliumGlobal.Instance.LastView;
                 switch (lastView)
                 {
-                    case ViewTypes.Album:
+                    case ViewTypes.AlbumDetails:
                         HeliumAlbum? album = ab.AlbumFromCache(HeliumGlobal.Instance.LastAlbumId);
                         // For the detail views, an entity missing from the cache falls back to the
                         // unfiltered albums view. The same applies to the next three cases.
@@ -424,7 +425,7 @@ namespace Helium.App.Helpers
 
                         mainWindow.ShowAlbumsDetails(album.AlbumId);
                         break;
-                    case ViewTypes.Artist:
+                    case ViewTypes.ArtistDetails:
                         HeliumArtist? artist = arb.GetArtistByIdFromCache(HeliumGlobal.Instance.LastArtistId);
                         if (artist is null)
                         {
@@ -434,7 +435,7 @@ namespace Helium.App.Helpers
 
                         mainWindow.ShowArtistDetails(artist.ArtistId);
                         break;
-                    case ViewTypes.Label:
+                    case ViewTypes.LabelDetails:
                         HeliumLabel? label = lb.LabelFromCache(HeliumGlobal.Instance.LastLabelId);
                         if (label is null)
                         {
@@ -457,19 +458,19 @@ namespace Helium.App.Helpers
                     case ViewTypes.MusicExplorer:
                         await mainWindow.ShowMusicExplorerAsync(string.Empty);
                         break;
-                    case ViewTypes.AlbumsView:
+                    case ViewTypes.Albums:
                         mainWindow.ShowAlbumsView(new NavFilterArguments() { FilterTypes = NavFilterTypes.None });
                         break;
-                    case ViewTypes.ArtistsView:
+                    case ViewTypes.Artists:
                         mainWindow.ShowArtistsView(new NavFilterArguments() { FilterTypes = NavFilterTypes.None });
                         break;
-                    case ViewTypes.LabelsView:
+                    case ViewTypes.Labels:
                         mainWindow.ShowLabelsView();
                         break;
-                    case ViewTypes.TracksView:
+                    case ViewTypes.Tracks:
                         await mainWindow.ShowTracksView(new NavFilterArguments() { FilterTypes = NavFilterTypes.None });
                         break;
-                    case ViewTypes.PlayQueueView:
+                    case ViewTypes.PlayQueue:
                         // A docked play queue does not get its own view, so the albums view is
                         // shown instead.
                         if (!HeliumGlobal.Instance.PlayQueueIsDocked)
@@ -480,18 +481,18 @@ namespace Helium.App.Helpers
 
                         mainWindow.ShowAlbumsView(new NavFilterArguments() { FilterTypes = NavFilterTypes.None });
                         break;
-                    case ViewTypes.PlaylistView:
+                    case ViewTypes.Playlists:
                         mainWindow.ShowPlaylistsView();
                         break;
-                    case ViewTypes.GenreView:
+                    case ViewTypes.Genres:
                         await mainWindow.ShowGenresView(string.Empty);
                         break;
-                    case ViewTypes.YearView:
+                    case ViewTypes.Years:
                         // A value of -1 is what is passed for the years view on restore.
                         await mainWindow.ShowYearsView(-1);
                         break;
-                    case ViewTypes.MyComputer:
-                        mainWindow.ShowMyComputerView();
+                    case ViewTypes.MyComputerView:
+                        mainWindow.ShowMyComputerView(string.Empty);
                         break;
                     default:
                         mainWindow.ShowAlbumsView(new NavFilterArguments() { FilterTypes = NavFilterTypes.None });
@@ -731,42 +732,42 @@ namespace Helium.App.Helpers
         {
             Dictionary<AvailableKeyCommands, RelayCommand> commandMapping = new Dictionary<AvailableKeyCommands, RelayCommand>()
             {
-                { AvailableKeyCommands.OpenPlayQueue, vm.ShowPqCommand },
-                { AvailableKeyCommands.OpenNowPlaying, vm.ToggleNowPlayingCommand },
+                { AvailableKeyCommands.PlayQueue, vm.ShowPqCommand },
+                { AvailableKeyCommands.NowPlaying, vm.ToggleNowPlayingCommand },
                 { AvailableKeyCommands.AdvancedSearch, vm.AdvancedSearchCommand },
                 { AvailableKeyCommands.LibraryManagement, vm.LibraryManagementCommand },
-                { AvailableKeyCommands.AddToDatabase, vm.AddToDatabaseCommand },
+                { AvailableKeyCommands.AddToLibrary, vm.AddToDatabaseCommand },
                 { AvailableKeyCommands.TagToFilename, vm.TagToFilenameCommand },
                 { AvailableKeyCommands.RunScript, vm.RunScriptCommand },
-                { AvailableKeyCommands.Settings, vm.SettingsCommand },
-                { AvailableKeyCommands.SplitFile, vm.SplitFileCommand },
-                { AvailableKeyCommands.Convert, vm.ConvertCommand },
+                { AvailableKeyCommands.Options, vm.SettingsCommand },
+                { AvailableKeyCommands.Splitter, vm.SplitFileCommand },
+                { AvailableKeyCommands.Converter, vm.ConvertCommand },
                 { AvailableKeyCommands.CdRipper, vm.CdRipperCommand },
                 { AvailableKeyCommands.UpdateLibrary, vm.UpdateLibraryCommand },
                 { AvailableKeyCommands.MusicExplorer, vm.MusicExplorerCommand },
                 { AvailableKeyCommands.ReleasesView, vm.ReleasesViewCommand },
-                { AvailableKeyCommands.Artists, vm.ArtistsViewCommand },
-                { AvailableKeyCommands.Labels, vm.LabelsViewCommand },
-                { AvailableKeyCommands.Tracks, vm.TracksViewCommand },
-                { AvailableKeyCommands.Playlists, vm.PlaylistsViewCommand },
-                { AvailableKeyCommands.Genres, vm.GenresViewCommand },
-                { AvailableKeyCommands.Years, vm.YearsViewCommand },
-                { AvailableKeyCommands.Statistics, vm.StatisticsViewCommand },
+                { AvailableKeyCommands.ArtistsView, vm.ArtistsViewCommand },
+                { AvailableKeyCommands.LabelsView, vm.LabelsViewCommand },
+                { AvailableKeyCommands.TracksView, vm.TracksViewCommand },
+                { AvailableKeyCommands.PlaylistsView, vm.PlaylistsViewCommand },
+                { AvailableKeyCommands.GenresView, vm.GenresViewCommand },
+                { AvailableKeyCommands.YearsView, vm.YearsViewCommand },
+                { AvailableKeyCommands.StatisticsView, vm.StatisticsViewCommand },
                 { AvailableKeyCommands.SearchResults, vm.SearchResultsCommand },
-                { AvailableKeyCommands.ChangeNavPaneWidth, vm.ToggleNavigationPaneWidthCommand },
+                { AvailableKeyCommands.ToggleNavigationPaneWidth, vm.ToggleNavigationPaneWidthCommand },
                 { AvailableKeyCommands.ToggleGraphicPositionBar, vm.ToggleGraphicPositionBarCommand },
-                { AvailableKeyCommands.Subtrack, vm.SubtrackCommand },
+                { AvailableKeyCommands.EditSubtracks, vm.SubtrackCommand },
                 { AvailableKeyCommands.AnalyseFiles, vm.AnalyseFilesCommand },
                 { AvailableKeyCommands.DownloadAlbumPictures, vm.DownloadAlbumPicturesCommand },
                 { AvailableKeyCommands.DownloadArtistPictures, vm.DownloadArtistPicturesCommand },
-                { AvailableKeyCommands.OpenEq, vm.EqCommand },
-                { AvailableKeyCommands.ToggleEqualizer, vm.ToggleEqualizerCommand },
-                { AvailableKeyCommands.Normalize, vm.NormalizeCommand },
-                { AvailableKeyCommands.NormalizeAlbum, vm.NormalizeAlbumCommand },
+                { AvailableKeyCommands.EqOptions, vm.EqCommand },
+                { AvailableKeyCommands.ToggleEq, vm.ToggleEqualizerCommand },
+                { AvailableKeyCommands.CalculateTrackGain, vm.NormalizeCommand },
+                { AvailableKeyCommands.CalculateAlbumGain, vm.NormalizeAlbumCommand },
                 { AvailableKeyCommands.ExecuteDefaultScript, vm.ExecuteDefaultScriptCommand },
                 { AvailableKeyCommands.EditArtist, vm.EditArtistCommand },
-                { AvailableKeyCommands.SortQueueByTrackNo, vm.ShowQtCommand },
-                { AvailableKeyCommands.SortQueueByTrackNoForSameAlbum, vm.MyComputerViewCommand },
+                { AvailableKeyCommands.QuickTagEditor, vm.ShowQtCommand },
+                { AvailableKeyCommands.MyComputerView, vm.MyComputerViewCommand },
             };
 
             KeyMapper.MapCommandToKeys(bindElement, commandMapping);

@@ -2,6 +2,7 @@ using Helium.Abstractions.Types;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Types;
+using Helium.Models;
 
 namespace Helium.App.Helpers
 {
@@ -18,52 +19,52 @@ namespace Helium.App.Helpers
 		{
 			switch (args.NavigationPageType)
 			{
-				case NavPageType.AlbumDetailsPage:
-				case NavPageType.ExploreInsightsAlbum:
+				case NavPageType.AlbumDetails:
+				case NavPageType.AlbumInsights:
 					return FormatLabel("Album", ResolveAlbumName(args.Data));
 
-				case NavPageType.ArtistDetailsPage:
-				case NavPageType.ExploreInsightsArtist:
+				case NavPageType.ArtistDetails:
+				case NavPageType.ArtistInsights:
 					return FormatLabel("Artist", ResolveArtistName(args));
 
-				case NavPageType.LabelDetailsPage:
+				case NavPageType.LabelDetails:
 					return FormatLabel("Label", ResolveLabelName(args.Data));
 
-				case NavPageType.ExploreInsightsTrack:
+				case NavPageType.TrackInsights:
 					return FormatLabel("Track", ResolveTrackTitle(args.Data));
 
-				case NavPageType.ExploreInsightsSearchResults:
+				case NavPageType.SearchResult:
 					return string.IsNullOrWhiteSpace(args.StringData)
 						? "Search"
 						: FormatLabel("Search", args.StringData);
 
-				case NavPageType.ExploreInsightsGenre:
+				case NavPageType.GenreInsights:
 					return string.IsNullOrWhiteSpace(args.StringData)
 						? "Genres"
 						: FormatLabel("Genre", args.StringData);
 
-				case NavPageType.ExploreInsightsYear:
+				case NavPageType.YearInsights:
 					// Data of zero or less means no year was chosen.
 					return args.Data > 0
 						? FormatLabel("Year", args.Data.ToString())
 						: "Years";
 
-				case NavPageType.DatesListenedTo:
+				case NavPageType.PlayedThisDay:
 					return args.Date.HasValue
 						? FormatLabel("Played", args.Date.Value.ToLongDateString())
 						: "Played This Day";
 
-				case NavPageType.ExploreInsightsFolder:
+				case NavPageType.MyComputer:
 					return string.IsNullOrWhiteSpace(args.StringData)
 						? "My Computer"
 						: FormatLabel("My Computer", args.StringData);
 
-				case NavPageType.ExploreInsightsCountry:
+				case NavPageType.CountryInsight:
 					return string.IsNullOrWhiteSpace(args.StringData)
 						? "Country"
 						: FormatLabel("Country", args.StringData);
 
-				case NavPageType.ExploreInsights:
+				case NavPageType.MusicExplorer:
 					return string.IsNullOrWhiteSpace(args.StringData)
 						? "Music Explorer"
 						: FormatLabel("Explorer", args.StringData);
@@ -85,7 +86,7 @@ namespace Helium.App.Helpers
 
 		private static string ResolveAlbumName(int albumId)
 		{
-			AlbumHolder holder = ServiceLocator.Instance.AlbumViewBusiness.AlbumFromCache(albumId);
+			HeliumAlbum holder = ServiceLocator.Instance.AlbumViewBusiness.AlbumFromCache(albumId);
 
 			// A cache miss yields null, which FormatLabel turns into the bare prefix.
 			return holder?.AggregatedAlbumName;
@@ -97,14 +98,14 @@ namespace Helium.App.Helpers
 			if (!string.IsNullOrWhiteSpace(args.Artist))
 				return args.Artist;
 
-			ArtistHolder holder = ServiceLocator.Instance.ArtistViewBusiness.GetArtistByIdFromCache(args.Data);
+			HeliumArtist holder = ServiceLocator.Instance.ArtistViewBusiness.GetArtistByIdFromCache(args.Data);
 
 			return holder?.ArtistName;
 		}
 
 		private static string ResolveLabelName(int labelId)
 		{
-			LabelHolder holder = ServiceLocator.Instance.LabelViewBusiness.LabelFromCache(labelId);
+			HeliumLabel holder = ServiceLocator.Instance.LabelViewBusiness.LabelFromCache(labelId);
 
 			return holder?.LabelName;
 		}
@@ -120,14 +121,14 @@ namespace Helium.App.Helpers
 		{
 			switch (pageType)
 			{
-				case NavPageType.AlbumsPage: return "Albums";
-				case NavPageType.ArtistsPage: return "Artists";
-				case NavPageType.LabelsPage: return "Labels";
-				case NavPageType.TracksPage: return "Tracks";
-				case NavPageType.PlaylistsPage: return "Playlists";
-				case NavPageType.NowPlaying: return "Play Queue";
-				case NavPageType.StatsPage: return "Statistics";
-				case NavPageType.StatsPageEx: return "Top Statistics";
+				case NavPageType.Albums: return "Albums";
+				case NavPageType.Artists: return "Artists";
+				case NavPageType.Labels: return "Labels";
+				case NavPageType.Tracks: return "Tracks";
+				case NavPageType.Playlists: return "Playlists";
+				case NavPageType.PlayQueue: return "Play Queue";
+				case NavPageType.Statistics: return "Statistics";
+				case NavPageType.TopStatistics: return "Top Statistics";
 				case NavPageType.AlbumInsights: return "Album Insights";
 				case NavPageType.ArtistInsights: return "Artist Insights";
 				case NavPageType.LabelInsights: return "Label Insights";
@@ -135,8 +136,8 @@ namespace Helium.App.Helpers
 				case NavPageType.YearInsights: return "Year Insights";
 				case NavPageType.TrackInsights: return "Track Insights";
 				case NavPageType.CountryInsights: return "Country Insights";
-				case NavPageType.VisualizationsPage: return "Visualizations";
-				case NavPageType.ExploreInsights: return "Music Explorer";
+				case NavPageType.Visualizations: return "Visualizations";
+				case NavPageType.MusicExplorer: return "Music Explorer";
 				// Page types without a mapping show their enum name as is.
 				default: return pageType.ToString();
 			}

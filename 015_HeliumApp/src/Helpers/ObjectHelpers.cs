@@ -14,7 +14,7 @@ public static class ObjectHelpers
 		return prop is { CanRead: true } ? prop.GetValue(source) : null;
 	}
 
-	public static void SetPropValue(object target, string name, object value)
+	public static void SetPropValue(this object target, string name, object value)
 	{
 		PropertyInfo prop = target?.GetType().GetProperty(name);
 		if (prop is not { CanWrite: true })

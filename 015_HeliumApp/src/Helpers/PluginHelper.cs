@@ -33,6 +33,27 @@ public static class PluginHelper
         return null;
     }
 
+    /// <summary>
+    /// Asks the artist picture plug-ins in turn (by the artist's name and its Discogs id for the search); the
+    /// first picture found is returned, null when none finds one.
+    /// </summary>
+    public static async Task<PluginImage> DownloadArtistPictureAsync(Helium.App.Models.Types.HeliumArtist artist)
+    {
+        var engine = ServiceLocator.Instance.Resolve<IHeliumDownloadPluginEngine>();
+        var request = new PluginArtist { Name = artist.ArtistName, DiscogsArtistId = artist.ArtistIdSearch };
+        PluginImage found = null;
+        foreach (var plugin in engine.AllArtistPicturePlugins.ToList())
+        {
+            await plugin.DownloadArtistPicture(request, CancellationToken.None, image => found ??= image);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+
+        return null;
+    }
+
     private static readonly HttpClient DownloadClient = new();
 
     /// <summary>

@@ -73,4 +73,29 @@ public static class SelectPictureFileHelper
         artist.ArtistPicturePath = string.Empty;
         return string.Empty;
     }
+
+    /// <summary>
+    /// Makes pictureFile the label's picture in the library. Returns the stored path.
+    /// </summary>
+    public static async Task<string> UpdateLabelPictureAsync(Helium.App.Models.Types.HeliumLabel label, string pictureFile)
+    {
+        if (label == null || string.IsNullOrEmpty(pictureFile))
+        {
+            return string.Empty;
+        }
+
+        await ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.ILabelViewDal>().UpdateLabelPicturePathAsync(label.LabelId, pictureFile);
+        label.LabelPicturePath = pictureFile;
+        return pictureFile;
+    }
+
+    /// <summary>
+    /// The label keeps no picture (the file stays on disk). Returns the stored path, empty.
+    /// </summary>
+    public static async Task<string> RemoveLabelPictureAsync(Helium.App.Models.Types.HeliumLabel label)
+    {
+        await ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.ILabelViewDal>().UpdateLabelPicturePathAsync(label.LabelId, string.Empty);
+        label.LabelPicturePath = string.Empty;
+        return string.Empty;
+    }
 }

@@ -51,8 +51,8 @@ namespace Helium.App.Helpers
             Color dimColor;
             Color dimColor2;
 
-            // diff only tints the Gradient palette; the fixed colours ignore it.
-            if (HeliumGlobal.Instance.WaveFormColor != WaveFormColors.Gradient)
+            // diff only tints the Auto (gradient) palette; the fixed colours ignore it.
+            if (HeliumGlobal.Instance.WaveFormColor != WaveFormColors.Auto)
             {
                 diff = 0;
             }
@@ -122,8 +122,8 @@ namespace Helium.App.Helpers
         }
 
         /// <summary>
-        /// The fixed palettes return the same colour twice, giving a flat gradient. Only Gradient
-        /// reads app resources, and FindResource throws if a key is absent.
+        /// The fixed palettes return the same colour twice, giving a flat gradient. Only Auto (the
+        /// theme's gradient) reads app resources, and FindResource throws if a key is absent.
         /// </summary>
         private static (Color, Color) GetWaveFormStartEndColor()
         {
@@ -132,39 +132,39 @@ namespace Helium.App.Helpers
 
             switch (HeliumGlobal.Instance.WaveFormColor)
             {
-                case WaveFormColors.Gradient:
+                case WaveFormColors.Auto:
                     colStart = (Color)System.Windows.Application.Current.FindResource("WaveFormStart");
                     colEnd = (Color)System.Windows.Application.Current.FindResource("WaveFormEnd");
                     break;
-                case WaveFormColors.TrafficWay:
+                case WaveFormColors.DarkBlue:
                     colStart = Color.FromArgb(255, 0, 63, 92);
                     colEnd = colStart;
                     break;
-                case WaveFormColors.OakBlueMetallic:
+                case WaveFormColors.Purple:
                     colStart = Color.FromArgb(255, 88, 80, 141);
                     colEnd = colStart;
                     break;
-                case WaveFormColors.ApplePurple:
+                case WaveFormColors.Pink:
                     colStart = Color.FromArgb(255, 188, 80, 144);
                     colEnd = colStart;
                     break;
-                case WaveFormColors.LightSalmon:
+                case WaveFormColors.Apricot:
                     colStart = Color.FromArgb(255, 255, 99, 97);
                     colEnd = colStart;
                     break;
-                case WaveFormColors.Jaffa:
+                case WaveFormColors.Orange:
                     colStart = Color.FromArgb(255, 255, 166, 000);
                     colEnd = colStart;
                     break;
-                case WaveFormColors.Monte:
+                case WaveFormColors.Cyan:
                     colStart = Color.FromArgb(255, 133, 213, 202);
                     colEnd = colStart;
                     break;
-                case WaveFormColors.ReefGreen:
+                case WaveFormColors.Lime:
                     colStart = Color.FromArgb(255, 197, 234, 153);
                     colEnd = colStart;
                     break;
-                case WaveFormColors.CosmicLatte:
+                case WaveFormColors.LemonCurd:
                     colStart = Color.FromArgb(255, 252, 253, 191);
                     colEnd = colStart;
                     break;
@@ -175,6 +175,20 @@ namespace Helium.App.Helpers
             }
 
             return (colStart, colEnd);
+        }
+
+        /// <summary>
+        /// Draws a time label onto the bitmap on a transparent background (LetterGlyphTool). A
+        /// positive fontScale other than 1 scales the font's size; the 0 most callers pass keeps it.
+        /// </summary>
+        private static void DrawString(this WriteableBitmap writeableBmp, int x, int y, Color color, PortableFontDesc font, string text, double fontScale)
+        {
+            if (fontScale > 0 && fontScale != 1.0)
+            {
+                font = new PortableFontDesc(font.FontName, (int)Math.Round(font.EmSize * fontScale), font.IsBold, font.IsItalic, font.IsClearType);
+            }
+
+            LetterGlyphTool.DrawStringX(writeableBmp, x, y, color, font, text, 0, Colors.Transparent);
         }
 
         public static void DrawMarkers(WriteableBitmap writeableBmp, int iw, int ih, double songLen, bool withText = false)
@@ -235,7 +249,7 @@ namespace Helium.App.Helpers
 
                     // Labels sit at y=ih, in the extra rows the callers allocate below the
                     // waveform, shifted 12 px left of the line.
-                    if (ofs > 0) writeableBmp.DrawString((int) ofs - 12, ih, textCol, desc, ((long)sec).FormatTime(), 0);
+                    if (ofs > 0) writeableBmp.DrawString((int) ofs - 12, ih, textCol, desc, TalrofenHelpers.FormatTime((long)sec), 0);
 
                     ofs += pp*30;
                     sec += 30;
@@ -296,7 +310,7 @@ namespace Helium.App.Helpers
                     writeableBmp.DrawLine((int) ofs, 0, (int) ofs, 5, markerHil);
                     writeableBmp.DrawLine((int) ofs, ih - 5, (int) ofs, ih, markerHil);
 
-                    if (ofs > 0) writeableBmp.DrawString((int) ofs - 12, ih, textCol, desc, ((long)sec).FormatTime(), 0);
+                    if (ofs > 0) writeableBmp.DrawString((int) ofs - 12, ih, textCol, desc, TalrofenHelpers.FormatTime((long)sec), 0);
                     
                     ofs += pp*60;
                     sec += 60;
@@ -341,7 +355,7 @@ namespace Helium.App.Helpers
                 ofs = pp*30;
                 while (ofs < iw)
                 {
-                    if (ofs > 0) writeableBmp.DrawString((int) ofs - 16, ih, markerCol, desc, ((long)sec).FormatTime(), 0);
+                    if (ofs > 0) writeableBmp.DrawString((int) ofs - 16, ih, markerCol, desc, TalrofenHelpers.FormatTime((long)sec), 0);
                     
                     ofs += pp*30;
                     sec += 30;
@@ -397,7 +411,7 @@ namespace Helium.App.Helpers
                 while (ofs < iw)
                 {
                     if (ofs > 0)
-                        writeableBmp.DrawString((int) ofs - 16, ih, markerCol, desc, sec3.FormatTime(), 0);
+                        writeableBmp.DrawString((int) ofs - 16, ih, markerCol, desc, TalrofenHelpers.FormatTime(sec3), 0);
 
                     ofs += pp * sec;
                     sec3 += sec;
@@ -468,7 +482,7 @@ namespace Helium.App.Helpers
             while (ofs < iw)
             {
                 // Labels are scaled by the app font factor, unlike the other marker texts.
-                if (ofs > 0) writeableBmp.DrawString((int) ofs - 16, ih, textCol, desc, ((long)sec).FormatTime(), HeliumGlobal.Instance.FontScaleFactor);
+                if (ofs > 0) writeableBmp.DrawString((int) ofs - 16, ih, textCol, desc, TalrofenHelpers.FormatTime((long)sec), HeliumGlobal.Instance.FontScaleFactor);
 
                 ofs += pp * second;
                 sec += start;
@@ -573,7 +587,7 @@ namespace Helium.App.Helpers
                 return;
             }
 
-            var wavData = ServiceLocator.BassWaveform.WaveBuffer;
+            var wavData = ServiceLocator.Instance.BassWaveform.WaveBuffer;
             if (wavData?.data == null)
             {
                 return;
@@ -663,15 +677,15 @@ namespace Helium.App.Helpers
                             actualColor = waveGrey;
                     }
                     // Any other visualization type draws no waveform, only markers and labels.
-                    if (t == VisualizationType.StereoSeparated)
+                    if (t == VisualizationType.WaveFormTwoChannels)
                     {
                         (prevLeft, prevRight) = DrawWaveformTwoChannels(wavData, ofs, fourthHeight, writeableBmp, prevLeft, prevRight, actualColor, halfHeight, x);
                     }
-                    else if (t == VisualizationType.StereoMix)
+                    else if (t == VisualizationType.WaveFormMix)
                     {
                         (prevLeft, prevRight) = DrawWaveformMix(wavData, ofs, yMargin, writeableBmp, prevLeft, prevRight, actualColor, halfHeight, x);
                     }
-                    else if (t == VisualizationType.Mono)
+                    else if (t == VisualizationType.WaveFormMono)
                     {
                         (prevLeft, prevRight) = DrawWaveformMono(wavData, ofs, yMargin, writeableBmp, prevLeft, prevRight, actualColor, halfHeight, x);
                     }

@@ -16,6 +16,12 @@ using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Core.Utils;
 using IImLog = Helium.Abstractions.Interfaces.IImLog;
+using ArtistDetailsUserControl = Helium.App.UserControls.Views.ArtistDetailsUserControl;
+using LabelDetailsUserControl = Helium.App.UserControls.Views.LabelDetailsUserControl;
+using PlayQueueUserControl = Helium.App.UserControls.Views.PlayQueueUserControl;
+using TracksPageUserControl = Helium.App.UserControls.Views.TracksPageUserControl;
+using YearsPageUserControl = Helium.App.UserControls.Views.YearsPageUserControl;
+using PlaylistPageUserControl = Helium.App.UserControls.Views.PlaylistPageUserControl;
 
 namespace Helium.App.Services;
 
@@ -254,7 +260,7 @@ public sealed class NavigationService : INavigationService
             if (_albumView is null)
             {
                 _albumView = new AlbumViewUserControl();
-                InternalViewCreated(_albumView);
+                _albumView.SubscribeToEvents();
             }
 
             return _albumView;
@@ -383,21 +389,21 @@ public sealed class NavigationService : INavigationService
             if (_playlistsPage is null)
             {
                 _playlistsPage = new PlaylistPageUserControl();
-                InternalViewCreated(_playlistsPage);
+                _playlistsPage.SubscribeToEvents();
             }
 
             return _playlistsPage;
         }
     }
 
-    private PlayQueueUserControl PlayQueuePage
+    public PlayQueueUserControl PlayQueuePage
     {
         get
         {
             if (_playQueue is null)
             {
                 _playQueue = new PlayQueueUserControl();
-                InternalViewCreated(_playQueue);
+                _playQueue.SubscribeToEvents();
             }
 
             return _playQueue;
@@ -636,12 +642,12 @@ public sealed class NavigationService : INavigationService
     /// </summary>
     private async Task ShowMusicExplorerAsync(NavigationRequest request)
     {
-        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.NewMusicExplorer))
+        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.MusicExplorer))
             return;
 
         string browseToPath = request.StringData ?? string.Empty;
 
-        if (GlobalViewStates.ActiveViewType == ViewTypes.NewMusicExplorer)
+        if (GlobalViewStates.ActiveViewType == ViewTypes.MusicExplorer)
         {
             if (!string.IsNullOrEmpty(browseToPath))
             {
@@ -662,23 +668,23 @@ public sealed class NavigationService : INavigationService
             explorerView.BrowseToPath = browseToPath;
         }
 
-        GenericChangeView(ViewTypes.NewMusicExplorer, request, explorerView);
+        GenericChangeView(ViewTypes.MusicExplorer, request, explorerView);
     }
 
     private void ShowMyComputerView(NavigationRequest request)
     {
-        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.MyComputer))
+        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.MyComputerView))
             return;
 
-        if (GlobalViewStates.ActiveViewType == ViewTypes.MyComputer)
+        if (GlobalViewStates.ActiveViewType == ViewTypes.MyComputerView)
             return;
 
-        GenericChangeView(ViewTypes.MyComputer, request, MyComputerPage);
+        GenericChangeView(ViewTypes.MyComputerView, request, MyComputerPage);
     }
 
     private void ShowAlbumsView(NavigationRequest request)
     {
-        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.AlbumView)) 
+        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.ReleasesView)) 
             return;
         
         // NoRefresh marks the page as loaded and shows it without forwarding any filter. The
@@ -728,7 +734,7 @@ public sealed class NavigationService : INavigationService
 
     private void ShowArtistsView(NavigationRequest request)
     {
-        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.ArtistView))
+        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.ArtistsView))
             return;
 
         if (request.NoRefresh)
@@ -746,7 +752,7 @@ public sealed class NavigationService : INavigationService
 
         var page = ArtistViewPage;
         // Only an Artist filter is forwarded. Any other filter type is ignored for this view.
-        if (request.FilterArguments is { FilterTypes: NavFilterTypes.Artist })
+        if (request.FilterArguments is { FilterTypes: NavFilterTypes.Multiple })
             ArtistViewPage.SetFilter(request.FilterArguments);
 
         // A page that has already loaded gets a soft change instead of a full reload.
@@ -776,7 +782,7 @@ public sealed class NavigationService : INavigationService
         if (!GeneralAppHelpers.ShowUpgradeVersionDialog)
             return;
 
-        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.LabelView))
+        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.LabelsView))
             return;
 
         if (request.NoRefresh)
@@ -852,7 +858,7 @@ public sealed class NavigationService : INavigationService
         if (filter == null) 
             return;
 
-        if (filter.FilterTypes == NavFilterTypes.Genre)
+        if (filter.FilterTypes == NavFilterTypes.TrackGenre)
         {
             await _eventAggregator.PublishAsync(new GenreSelectedEvent
             {
@@ -889,7 +895,7 @@ public sealed class NavigationService : INavigationService
 
     private void ShowPlaylistsView(NavigationRequest request)
     {
-        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.PlaylistView))
+        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.PlaylistsView))
             return;
 
         if (GlobalViewStates.ActiveViewType == ViewTypes.Playlists)
@@ -907,7 +913,7 @@ public sealed class NavigationService : INavigationService
         if (!GeneralAppHelpers.ShowUpgradeVersionDialog)
             return;
 
-        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.GenreView))
+        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.GenresView))
             return;
 
         if (GlobalViewStates.ActiveViewType == ViewTypes.Genres)
@@ -930,7 +936,7 @@ public sealed class NavigationService : INavigationService
         if (!GeneralAppHelpers.ShowUpgradeVersionDialog)
             return;
 
-        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.YearView))
+        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.YearsView))
             return;
 
         if (GlobalViewStates.ActiveViewType == ViewTypes.Years)
@@ -984,12 +990,12 @@ public sealed class NavigationService : INavigationService
         if (request.Date.HasValue)
             _playedThisDayPage.Refresh(request.Date.Value);
 
-        GenericChangeView(ViewTypes.PlayedThisDay, request, _playedThisDayPage);
+        GenericChangeView(ViewTypes.PlayedOnThisDay, request, _playedThisDayPage);
     }
 
     private void ShowSearchResultsView(NavigationRequest request)
     {
-        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.SearchResults))
+        if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.SearchView))
             return;
 
         var data = request.StringData;
@@ -1000,15 +1006,15 @@ public sealed class NavigationService : INavigationService
         // query. A Data value of 1 selects the advanced results event.
         if (string.IsNullOrEmpty(data))
         {
-            if (GlobalViewStates.ActiveViewType == ViewTypes.Search)
+            if (GlobalViewStates.ActiveViewType == ViewTypes.SearchResults)
                 return;
 
-            GenericChangeView(ViewTypes.Search, request, SearchResultsPage_);
+            GenericChangeView(ViewTypes.SearchResults, request, SearchResultsPage_);
         }
         else
         {
             GenericChangeView(
-                ViewTypes.Search,
+                ViewTypes.SearchResults,
                 request,
                 SearchResultsPage_);
 
@@ -1222,12 +1228,12 @@ public sealed class NavigationService : INavigationService
 
     private void ShowTheatreModeView()
     {
-        if (GlobalViewStates.ActiveViewType == ViewTypes.TheatreMode)
+        if (GlobalViewStates.ActiveViewType == ViewTypes.TheaterView)
             return;
 
         // Theatre mode likewise never enters history.
         GenericChangeView(
-            ViewTypes.TheatreMode,
+            ViewTypes.TheaterView,
             new NavigationRequest
             {
                 Page = NavPageType.Theatre,
@@ -1247,7 +1253,7 @@ public sealed class NavigationService : INavigationService
         if (filterArgs is null)
             return;
 
-        if (filterArgs.FilterTypes == NavFilterTypes.Year)
+        if (filterArgs.FilterTypes == NavFilterTypes.AlbumReleaseYear)
         {
             // Year and release-type filters are queued on the dispatcher and not awaited. The
             // filter reset and the event therefore run after the page is hosted, and possibly
@@ -1263,7 +1269,7 @@ public sealed class NavigationService : INavigationService
                 });
             });
         }
-        else if (filterArgs.FilterTypes == NavFilterTypes.ReleaseType)
+        else if (filterArgs.FilterTypes == NavFilterTypes.AlbumReleaseType)
         {
             RunOnUiAsync(async () =>
             {
@@ -1275,7 +1281,7 @@ public sealed class NavigationService : INavigationService
                 });
             });
         }
-        else if (filterArgs.FilterTypes == NavFilterTypes.Album)
+        else if (filterArgs.FilterTypes == NavFilterTypes.Multiple)
         {
             // An album filter is applied synchronously, unlike the queued year and release-type
             // filters.
@@ -1368,7 +1374,7 @@ public sealed class NavigationService : INavigationService
     {
         return GlobalViewStates.ActiveViewType switch
         {
-            ViewTypes.NewMusicExplorer => _newMusicExplorerPage,
+            ViewTypes.MusicExplorer => _newMusicExplorerPage,
             ViewTypes.AlbumDetails => _albumDetailsPage,
             ViewTypes.Tracks => _tracksPage,
             ViewTypes.Playlists => _playlistsPage,
@@ -1378,10 +1384,10 @@ public sealed class NavigationService : INavigationService
             ViewTypes.LabelDetails => _labelDetailsPage,
             ViewTypes.Genres => _genrePage,
             ViewTypes.Years => _yearsPage,
-            ViewTypes.Search => _searchResultsPage,
+            ViewTypes.SearchResults => _searchResultsPage,
             ViewTypes.PlayQueue => _playQueue,
             ViewTypes.Artists => _artistsViewPage,
-            ViewTypes.MyComputer => _myComputerPage,
+            ViewTypes.MyComputerView => _myComputerPage,
             _ => null
         };
     }
@@ -1408,7 +1414,7 @@ public sealed class NavigationService : INavigationService
         _myComputerPage?.UnloadContent();
 
         // Explorer state is saved only when the explorer is the active view at shutdown.
-        if (GlobalViewStates.ActiveViewType == ViewTypes.NewMusicExplorer)
+        if (GlobalViewStates.ActiveViewType == ViewTypes.MusicExplorer)
             _newMusicExplorerPage?.SaveState();
 
         _albumView?.SaveLsbSize();
@@ -1501,7 +1507,7 @@ public sealed class NavigationService : INavigationService
                 _yearsPage?.RefreshAsync();
                 break;
 
-            case ViewTypes.NewMusicExplorer:
+            case ViewTypes.MusicExplorer:
                 // Awaiting this yields once the lambda reaches its first await, not when the
                 // refresh completes.
                 await Application.Current.Dispatcher.InvokeAsync(async () =>

@@ -5,6 +5,7 @@ using System.Windows.Data;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
+using Helium.App.UserControls.Views;
 
 namespace Helium.App.UserControls;
 

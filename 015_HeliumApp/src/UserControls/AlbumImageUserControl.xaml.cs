@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
+using Helium.App.Features.ContextMenuDesigner;
 using Helium.App.Helpers;
 using Helium.Business;
 using Helium.App.Infrastructure.Bootstrapper;
@@ -356,7 +357,7 @@ namespace Helium.App.UserControls
         /// The tooltip goes on OverlayBorder rather than the image. When the builder returns null,
         /// whatever tooltip was set before stays in place.
         /// </summary>
-        private void AssignToolTip()
+        public void AssignToolTip()
         {
             var tooltip = TooltipHelpers.BuildAlbumTooltip(ActiveAlbum);
             if (tooltip != null)
@@ -595,7 +596,7 @@ namespace Helium.App.UserControls
                 }
                 else
                 {
-                    selectedAlbums = GeneralAppHelpers.GetMainWindow.SelectedAlbums.ToList();
+                    selectedAlbums = (await GeneralAppHelpers.GetMainWindow.SelectedAlbumsAsync()).ToList();
                 }
 
                 var args = (AlbumCollectionArgs) tag;
@@ -648,7 +649,7 @@ namespace Helium.App.UserControls
                 }
                 else
                 {
-                    selectedAlbums = GeneralAppHelpers.GetMainWindow.SelectedAlbums.ToList();
+                    selectedAlbums = (await GeneralAppHelpers.GetMainWindow.SelectedAlbumsAsync()).ToList();
                 }
 
                 var args = (AteReltypeItem)tag;
@@ -656,14 +657,14 @@ namespace Helium.App.UserControls
                 {
                     foreach (var album in selectedAlbums)
                     {
-                        // ReleaseType is cast to the tag library's ReleaseTypes enum. Each album
-                        // is updated in turn.
-                        await GeneralAppHelpers.SetReleaseTypeForAlbum((ZalreLia.Abstractions.Types.ReleaseTypes)args.ReleaseType, album.AlbumId);
+                        // The release type goes through the album menu's SetReleaseType action. Each
+                        // album is updated in turn.
+                        await GeneralAppHelpers.HandleAlbumMenuByAction(CustomContextMenuItemAction.SetReleaseType, args.ReleaseType, album.AlbumId);
                     }
                 }
                 else
                 {
-                    await GeneralAppHelpers.SetReleaseTypeForAlbum((ZalreLia.Abstractions.Types.ReleaseTypes)args.ReleaseType, args.AlbumId);
+                    await GeneralAppHelpers.HandleAlbumMenuByAction(CustomContextMenuItemAction.SetReleaseType, args.ReleaseType, args.AlbumId);
                 }
             }
             else

@@ -13,5 +13,15 @@ namespace Helium.App.UserControls
             Source = null;
             Source = imagePath;
         }
+
+        /// <summary>
+        /// The album's data changed (its collections, for example): the overlay's tooltip is built again
+        /// from the album as the view cache now holds it.
+        /// </summary>
+        public void ForceUpdateOverlay()
+        {
+            ActiveAlbum = Infrastructure.Bootstrapper.ServiceLocator.Instance.AlbumViewBusiness.AlbumFromCache(AlbumId);
+            AssignToolTip();
+        }
     }
 }

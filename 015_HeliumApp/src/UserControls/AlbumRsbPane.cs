@@ -359,7 +359,7 @@ public partial class AlbumRsbPane : UserControl
             }
             // Forced mode also sets genre, barcode and release type, but leaves the CD numbers
             // unchanged.
-            case PluginMergeMode.ForceAlbumpaneFields:
+            case PluginMergeMode.Overwrite:
             {
                 SetTextValue("TE_LABEL", albumInfo.Publisher);
                 SetTextValue("TE_CATALOGNUMBER", albumInfo.CatalogNumber);
@@ -376,7 +376,7 @@ public partial class AlbumRsbPane : UserControl
             }
             // Default mode fills only fields that are still empty (text) or not above zero
             // (numbers). Merge overwrites only with non-empty or positive plugin values.
-            // ForceAlbumpaneFields overwrites even with empty values.
+            // Overwrite overwrites even with empty values.
             case default(PluginMergeMode):
             {
                 if (string.IsNullOrEmpty(GetTextValue("TE_LABEL")))
@@ -763,7 +763,7 @@ public partial class AlbumRsbPane : UserControl
             {
                 // Only a text control receives the sort order value; other control types for the
                 // sort tag are ignored.
-                textControl.ComboBox.Text = SortOrderHelper.GetSortOrder(comboBox.Text, false);
+                textControl.ComboBox.Text = SortOrderHelper.GetSortOrder(comboBox.Text);
             }
         }
     }
@@ -958,18 +958,6 @@ public partial class AlbumRsbPane : UserControl
                     break;
                 case ApNumericControl numericControl:
                     controlTag = (string)numericControl.Tag;
-
-                    break;
-                case LockBpmControl lockBpmControl:
-                    controlTag = (string)lockBpmControl.Tag;
-
-                    break;
-                case LockLyricsControl lockLyricsControl:
-                    controlTag = (string)lockLyricsControl.Tag;
-
-                    break;
-                case QtNumericalControl qtNumericalControl:
-                    controlTag = (string)qtNumericalControl.Tag;
 
                     break;
                 case ApReleaseTypeControl releaseTypeControl:

@@ -61,7 +61,10 @@ public partial class AlbumsListDetailsControl : UserControl
         // With no selected album, -1 is passed so the menu items are enabled and stamped for no
         // album.
         var albumId = AlbumsViewModel.SelectedAlbum?.AlbumId ?? -1;
-        ContextMenuBuilder.EnableAlbumItems(menu, AlbumsViewModel.ContextMenuHandlerCommand, albumId);
+        // The album view's own list: the Select entries stay enabled, and Browse selected is offered when albums
+        // are checked in multi-select mode.
+        ContextMenuBuilder.EnableAlbumItems(menu, AlbumsViewModel.ContextMenuHandlerCommand, albumId, false,
+            AlbumsViewModel.EnableMultiSelect && AlbumsViewModel.SelectedAlbums.Any());
         menu.StampAlbumId(albumId);
     }
 

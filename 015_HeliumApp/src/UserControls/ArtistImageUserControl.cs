@@ -277,41 +277,41 @@ public partial class ArtistImageUserControl : UserControl
         // The artist is looked up fresh on each click, but only the browse cases use it.
         var selectedArtist = ServiceLocator.Instance.ArtistViewBusiness.GetArtistByIdFromCache(ArtistId);
 
-        // Tag must be a boxed int from HeliumGlobal.ArtistCMenu; any other Tag makes this unboxing
+        // Tag must be a boxed int from MenuBuilder.Eum; any other Tag makes this unboxing
         // throw.
         switch ((int)tag)
         {
-            case (int)HeliumGlobal.ArtistCMenu.ChangePicture:
+            case (int)MenuBuilder.Eum.ArtistChangePicture:
                 // Commands left unbound are skipped. Every command receives ArtistId rather than
                 // the artist object.
                 ChangePictureCommand?.Execute(ArtistId);
                 break;
-            case (int)HeliumGlobal.ArtistCMenu.ViewOriginal:
+            case (int)MenuBuilder.Eum.ArtistViewOriginal:
                 ViewOriginalCommand?.Execute(ArtistId);
                 break;
-            case (int)HeliumGlobal.ArtistCMenu.EditCommand:
+            case (int)MenuBuilder.Eum.ArtistEdit:
                 EditArtistCommand?.Execute(ArtistId);
                 break;
-            case (int)HeliumGlobal.ArtistCMenu.DownloadPictureCommand:
+            case (int)MenuBuilder.Eum.ArtistDownloadImage:
                 DownloadArtistPictureCommand?.Execute(ArtistId);
                 break;
-            case (int)HeliumGlobal.ArtistCMenu.ClearPicture:
+            case (int)MenuBuilder.Eum.ArtistDeleteImage:
                 ClearArtistPictureCommand?.Execute(ArtistId);
                 break;
-            case (int)HeliumGlobal.ArtistCMenu.Rename:
+            case (int)MenuBuilder.Eum.EditRename:
                 RenameCommand?.Execute(ArtistId);
                 break;
-            case (int)HeliumGlobal.ArtistCMenu.PasteImage:
+            case (int)MenuBuilder.Eum.PasteImage:
                 GeneralAppHelpers.PerformPasteArtistImage(ArtistId);
                 break;
 
-            case (int)HeliumGlobal.ArtistCMenu.BrowseMusicExplorer:
+            case (int)MenuBuilder.Eum.BrowseMusicExplorer:
                 await GeneralAppHelpers.BrowseArtistInMusicExplorer(selectedArtist);
                 break;
-            case (int)HeliumGlobal.ArtistCMenu.BrowseArtistView:
+            case (int)MenuBuilder.Eum.BrowseArtistView:
                 await GeneralAppHelpers.BrowseArtistInArtistView(selectedArtist);
                 break;
-            case (int)HeliumGlobal.ArtistCMenu.BrowseSearch:
+            case (int)MenuBuilder.Eum.BrowseSearch:
                 await GeneralAppHelpers.BrowseArtistInSearch(selectedArtist);
                 break;
         }

@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Telerik.Windows.Controls;
-using static WeltaVan.PathUtil;
 
 namespace Helium.App.UserControls
 {
@@ -118,7 +117,7 @@ namespace Helium.App.UserControls
         {
             // Builds the search only from the edited artist and album text; the other payload
             // fields stay empty.
-            var payload = new TrackDownloadPayload(TrackDownloadMode.Artist, this.ArtistTb.Text, this.AlbumTb.Text, string.Empty, string.Empty);    
+            var payload = new TrackDownloadPayload(TrackDownloadMode.ArtistAlbum, this.ArtistTb.Text, this.AlbumTb.Text, string.Empty, string.Empty);    
             await this.SelectResults.PerformSearch(payload, true, string.Empty);
         }
 

@@ -22,7 +22,7 @@ public partial class EmbeddedArtistEditUserControl : UserControl
     public Action? CloseAction { get; set; }
     private bool DataContextSet { get; set; }
     public EditArtistVm ViewModel { get; } = new();
-    private ILog Log { get; }
+    private IImLog Log { get; }
 
     public EmbeddedArtistEditUserControl()
     {

@@ -122,7 +122,7 @@ public class GroupedAlbumViewModel : ViewModelBase
                     foreach (var album in SourceVm.Albums)
                         AddAlbumNode(album);
                     break;
-                case AlbumGroupModes.Year:
+                case AlbumGroupModes.ReleaseYear:
                 {
                     var years = _ascendingGrouping ? SourceVm.Albums.Select(x => x.ReleaseYear).Distinct().OrderBy(x => x)
                         : SourceVm.Albums.Select(x => x.ReleaseYear).Distinct().OrderByDescending(x => x);
@@ -134,7 +134,7 @@ public class GroupedAlbumViewModel : ViewModelBase
                     }
                     break;
                 }
-                case AlbumGroupModes.AlbumName:
+                case AlbumGroupModes.AlbumLetter:
                 {
                     var useSortOrder = HeliumGlobal.Instance.UseSortOrder;
                     var displaySortOrder = HeliumGlobal.Instance.ShowSortOrderValues;
@@ -172,7 +172,7 @@ public class GroupedAlbumViewModel : ViewModelBase
                     break;
                 }
                     
-                case AlbumGroupModes.AlbumLabel:
+                case AlbumGroupModes.Label:
                 {
                     var labels = _ascendingGrouping ? SourceVm.Albums.Select(x => x.AlbumLabel).Distinct().OrderBy(x => x)
                         : SourceVm.Albums.Select(x => x.AlbumLabel).Distinct().OrderByDescending(x => x);
@@ -180,7 +180,7 @@ public class GroupedAlbumViewModel : ViewModelBase
                         AddInternalNode(label, NodeType.AlbumLabel, label, 0);
                     break;
                 }
-                case AlbumGroupModes.AlbumCatNumber:
+                case AlbumGroupModes.PartOfSeries:
                 {
                     var catNumbers = _ascendingGrouping ? SourceVm.Albums.Select(x => x.PartOfSeries).Distinct().OrderBy(x => x)
                         : SourceVm.Albums.Select(x => x.PartOfSeries).Distinct().OrderByDescending(x => x);
@@ -188,7 +188,7 @@ public class GroupedAlbumViewModel : ViewModelBase
                         AddInternalNode(catNumber, NodeType.AlbumCatNumber, catNumber, 0);
                     break;
                 }
-                case AlbumGroupModes.AlbumItems:
+                case AlbumGroupModes.TotalItems:
                 {
                     var itemCounts = _ascendingGrouping ? SourceVm.Albums.Select(x => x.TotalItems).Distinct().OrderBy(x => x)
                         : SourceVm.Albums.Select(x => x.TotalItems).Distinct().OrderByDescending(x => x);
@@ -196,7 +196,7 @@ public class GroupedAlbumViewModel : ViewModelBase
                         AddInternalNode(itemCount.ToString(), NodeType.AlbumItemCount, itemCount.ToString(), itemCount);
                     break;
                 }
-                case AlbumGroupModes.AlbumDate:
+                case AlbumGroupModes.AddedDate:
                 {
                     // Dates become "yyyy-MM-dd" text, so each group is one calendar day and
                     // ordinal string order matches date order.
@@ -230,7 +230,7 @@ public class GroupedAlbumViewModel : ViewModelBase
                     break;
                 }
                 
-                case AlbumGroupModes.AlbumCollection:
+                case AlbumGroupModes.Collection:
                 {
                     var homeContext = ServiceLocator.Instance.AlbumCollectionCache; // id -> name
                     var mapContext = ServiceLocator.Instance.AlbumCollectionMapCache; // (CollectionId -> [AlbumIds])
@@ -268,7 +268,7 @@ public class GroupedAlbumViewModel : ViewModelBase
                         AddInternalNode(orderedResult[id], NodeType.AlbumGroupedCollection, orderedResult[id], id);
                     break;
                 }
-                case AlbumGroupModes.AlbumGenre:
+                case AlbumGroupModes.Genre:
                 {
                     var genres = _ascendingGrouping ? SourceVm.Albums.Select(x => x.AlbumGenre).Distinct().OrderBy(x => x)
                         : SourceVm.Albums.Select(x => x.AlbumGenre).Distinct().OrderByDescending(x => x);
@@ -284,7 +284,7 @@ public class GroupedAlbumViewModel : ViewModelBase
                         AddInternalNode(v, NodeType.AlbumVersion, v, 0);
                     break;
                 }
-                case AlbumGroupModes.AlbumRelType:
+                case AlbumGroupModes.ReleaseType:
                 {
                     var relTypes = _ascendingGrouping ? SourceVm.Albums.Select(x => x.ReleaseTypeString).Distinct().OrderBy(x => x)
                         : SourceVm.Albums.Select(x => x.ReleaseTypeString).Distinct().OrderByDescending(x => x);
@@ -292,7 +292,7 @@ public class GroupedAlbumViewModel : ViewModelBase
                         AddInternalNode(relType, NodeType.AlbumRelType, relType, 0);
                     break;
                 }
-                case AlbumGroupModes.ParentFolder:
+                case AlbumGroupModes.Path:
                 default:
                     // Returning here exits only the dispatcher lambda, after Items was already
                     // cleared.

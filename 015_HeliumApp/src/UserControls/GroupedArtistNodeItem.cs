@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using System.Linq.Dynamic.Core;
 using System.Runtime.CompilerServices;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
@@ -112,7 +113,7 @@ public class GroupedArtistNodeItem : INotifyPropertyChanged
         {
             var node = new GroupedArtistNodeItem
             {
-                NodeType = NodeType.ArtistHeader,
+                NodeType = NodeType.Artist,
                 Parent = this,
                 IsRoot = false,
                 Level = 1,
@@ -144,7 +145,7 @@ public class GroupedArtistNodeItem : INotifyPropertyChanged
             ArtistSubGroup.Preference => GetNodesByProperty("Preference", NodeType.Preference),
             ArtistSubGroup.Tempo => GetNodesByProperty("Tempo", NodeType.Tempo),
             ArtistSubGroup.Situation => GetNodesByProperty("Situation", NodeType.Situation),
-            ArtistSubGroup.Series => GetNodesByProperty("PartOfSeries", NodeType.PartOfSeries),
+            ArtistSubGroup.PartOfSeries => GetNodesByProperty("PartOfSeries", NodeType.PartOfSeries),
             ArtistSubGroup.Custom1 => GetNodesByProperty("Custom1", NodeType.Custom1),
             ArtistSubGroup.Custom2 => GetNodesByProperty("Custom2", NodeType.Custom2),
             ArtistSubGroup.Custom3 => GetNodesByProperty("Custom3", NodeType.Custom3),
@@ -209,7 +210,7 @@ public class GroupedArtistNodeItem : INotifyPropertyChanged
             var title = item.Title;
             var id = item.Id;
 
-            nodes.Add(InternalCreateItem(title, id, NodeType.ReleaseYear));
+            nodes.Add(InternalCreateItem(title, id, NodeType.RelYear));
         }
         
         return nodes;
@@ -253,7 +254,7 @@ public class GroupedArtistNodeItem : INotifyPropertyChanged
 
         foreach (var item in sorted)
         {
-            nodes.Add(InternalCreateItem(item, -1, NodeType.Publisher));
+            nodes.Add(InternalCreateItem(item, -1, NodeType.Label));
         }
         
         return nodes;
@@ -333,7 +334,7 @@ public class GroupedArtistNodeItem : INotifyPropertyChanged
             ArtistSubGroup.Preference => GetAlbumsByProp("Preference"),
             ArtistSubGroup.Tempo => GetAlbumsByProp("Tempo"),
             ArtistSubGroup.Situation => GetAlbumsByProp("Situation"),
-            ArtistSubGroup.Series => GetAlbumsByProp("PartOfSeries"),
+            ArtistSubGroup.PartOfSeries => GetAlbumsByProp("PartOfSeries"),
             ArtistSubGroup.Custom1 => GetAlbumsByProp("Custom1"),
             ArtistSubGroup.Custom2 => GetAlbumsByProp("Custom2"),
             ArtistSubGroup.Custom3 => GetAlbumsByProp("Custom3"),
@@ -457,12 +458,12 @@ public class GroupedArtistNodeItem : INotifyPropertyChanged
     {
         return NodeType switch
         {
-            NodeType.ArtistLetter => LoadItemsForNodeArtistLetter(),
+            NodeType.ArtistFirstLetter => LoadItemsForNodeArtistLetter(),
             NodeType.Country => LoadItemsForNodeCountry(),
             NodeType.Disbanded => LoadItemsForNodeDisbanded(),
             NodeType.Formed => LoadItemsForNodeFormed(),
             NodeType.Rating => LoadItemsForNodeRating(),
-            NodeType.TotalItems => LoadItemsForNodeTotalItems(),
+            NodeType.TotalTracks => LoadItemsForNodeTotalItems(),
             _ => []
         };
     }

@@ -89,7 +89,7 @@ public class GroupedArtistViewModel : ViewModelBase
 		// value until ChangeGroupMode sets it.
 		switch (GroupMode)
 		{
-			case ArtistGroupModes.Artist:
+			case ArtistGroupModes.None:
 
 				foreach (var artist in _ascendingGrouping ?
 					SourceVm.Artists.OrderBy(x => x.ArtistName) :
@@ -100,7 +100,7 @@ public class GroupedArtistViewModel : ViewModelBase
 
 				break;
 
-			case ArtistGroupModes.ArtistName:
+			case ArtistGroupModes.ArtistLetter:
 			{
 				var firstChars
 					= (_ascendingGrouping ? SourceVm.Artists.Select(x => GetFirstLetterOrEmpty(x.ArtistName)).Distinct().OrderBy(x => x)
@@ -108,7 +108,7 @@ public class GroupedArtistViewModel : ViewModelBase
 
 				foreach (var firstChar in firstChars)
 				{
-					AddInternalNode(firstChar, NodeType.ArtistNameGroup, firstChar, 0);
+					AddInternalNode(firstChar, NodeType.ArtistFirstLetter, firstChar, 0);
 				}
 			}
 			break;
@@ -122,7 +122,7 @@ public class GroupedArtistViewModel : ViewModelBase
 
 				foreach (var country in countries)
 				{
-					AddInternalNode(country, NodeType.CountryGroupNode, country, 0);
+					AddInternalNode(country, NodeType.Country, country, 0);
 				}
 			}
 			break;
@@ -135,7 +135,7 @@ public class GroupedArtistViewModel : ViewModelBase
 
 				foreach (var disbanded in disbandeds)
 				{
-					AddInternalNode(disbanded, NodeType.DisbandedGroupNode, disbanded, 0);
+					AddInternalNode(disbanded, NodeType.Disbanded, disbanded, 0);
 				}
 			}
 			break;
@@ -149,7 +149,7 @@ public class GroupedArtistViewModel : ViewModelBase
 
 				foreach (var formed in formeds)
 				{
-					AddInternalNode(formed, NodeType.FormedGroupNode, formed, 0);
+					AddInternalNode(formed, NodeType.Formed, formed, 0);
 				}
 			}
 			break;
@@ -162,12 +162,12 @@ public class GroupedArtistViewModel : ViewModelBase
 
 				foreach (var rating in ratings)
 				{
-					AddInternalNode(rating, NodeType.RatingGroupNode, rating, 0);
+					AddInternalNode(rating, NodeType.Rating, rating, 0);
 				}
 			}
 			break;
 
-			case ArtistGroupModes.TotalTracks:
+			case ArtistGroupModes.TotalItems:
 			{
 				// Ordering is numeric here, so 9 comes before 10 ascending; the other grouped
 				// modes order strings, where "10" sorts before "9".
@@ -179,7 +179,7 @@ public class GroupedArtistViewModel : ViewModelBase
 				{
 					// The count is kept as the node Id as well as its text, so the group node
 					// carries the number itself.
-					AddInternalNode(trackCount.ToString(), NodeType.TotalTracksGroupNode, trackCount.ToString(), trackCount);
+					AddInternalNode(trackCount.ToString(), NodeType.TotalTracks, trackCount.ToString(), trackCount);
 				}
 			}
 			break;
@@ -256,9 +256,9 @@ public class GroupedArtistViewModel : ViewModelBase
 			return;
 		}
 
-		// Only GroupedArtist nodes get load-on-demand switched off here; other node types keep it,
+		// Only album nodes (the leaves) get load-on-demand switched off here; other node types keep it,
 		// and the event is still marked handled.
-		if (nodeItem.NodeType != NodeType.GroupedArtist)
+		if (nodeItem.NodeType != NodeType.Album)
 		{
 			return;
 		}

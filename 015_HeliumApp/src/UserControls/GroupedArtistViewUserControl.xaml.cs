@@ -7,6 +7,7 @@ using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
+using Helium.Models;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Constants = Helium.Dal.Core.Constants;

@@ -8,5 +8,8 @@ namespace Helium.App.UserControls
     public class HorizontalSimpleFilterUserControl : SimpleFilterUserControl
     {
         public HorisontalFilterView HorisontalFilterView { get; set; }
+
+        /// <summary>The collection volumes chosen in the bar ("1,4"), which the music explorer filters by.</summary>
+        public string SelectedVolumeIds => CollVolumeUserControl.SelectedVolumeIds;
     }
 }

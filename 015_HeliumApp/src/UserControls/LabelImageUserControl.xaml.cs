@@ -237,40 +237,40 @@ public partial class LabelImageUserControl : UserControl
     private async void RadMenuItem_OnClick(object sender, RadRoutedEventArgs e)
     {
         var menuItem = (RadMenuItem)sender;
-        // Each menu item's Tag must hold a MenuTypes value, or this cast throws.
-        var label = (MenuTypes)menuItem.Tag;
+        // Each menu item's Tag must hold a MenuBuilder.Eum code (a boxed int), or this cast throws.
+        var label = (MenuBuilder.Eum)(int)menuItem.Tag;
         // The label lookup runs before the switch, so every menu action waits for it and silently
         // does nothing when no label matches ArtistId, even actions that only pass the id to a
         // command.
-        var foundArtist = (await ServiceLocator.Instance.LabelViewBusiness.GetSpecificLabel(ArtistId)).FirstOrDefault();
+        var foundArtist = await ServiceLocator.Instance.LabelViewBusiness.GetSpecificLabel(ArtistId);
         if (foundArtist == null)
         {
             return;
         }
         switch (label)
         {
-            case MenuTypes.ArtistType:
+            case MenuBuilder.Eum.ArtistChangePicture:
                 ChangePictureCommand?.Execute(ArtistId);
                 break;
-            case MenuTypes.ChangeArtistOriginalPicture:
+            case MenuBuilder.Eum.ArtistViewOriginal:
                 ViewOriginalCommand?.Execute(ArtistId);
                 break;
-            case MenuTypes.ArtistLabelEditor:
+            case MenuBuilder.Eum.ArtistEdit:
                 EditArtistCommand?.Execute(ArtistId);
                 break;
-            case MenuTypes.DownloadSetArtistPicture:
+            case MenuBuilder.Eum.ArtistDownloadImage:
                 DownloadArtistPictureCommand?.Execute(ArtistId);
                 break;
-            case MenuTypes.ClearArtistPicture:
+            case MenuBuilder.Eum.ArtistDeleteImage:
                 ClearArtistPictureCommand?.Execute(ArtistId);
                 break;
-            case MenuTypes.RenameArtistFromPicture:
+            case MenuBuilder.Eum.EditRename:
                 RenameCommand?.Execute(ArtistId);
                 break;
-            case MenuTypes.BrowseArtistInMusicExplorer:
+            case MenuBuilder.Eum.BrowseMusicExplorer:
                 await GeneralAppHelpers.BrowseLabelInMusicExplorer(foundArtist);
                 break;
-            case MenuTypes.BrowseArtistInArtistView:
+            case MenuBuilder.Eum.BrowseArtistView:
                 await GeneralAppHelpers.BrowseLabelInLabelView(foundArtist);
                 break;
         }

@@ -318,12 +318,9 @@ namespace Helium.App.UserControls
 
         private void BuildSearchMenu()
         {
-            var connectionProps = ServiceLocator.Instance.Resolve<IConnectionProps>();
-            var fromGenerator = ServiceLocator.Instance.Resolve<Core.Utils.IFromGenerator>();
-            var bus = GeneralBusiness.GeneralBusinessFactory(connectionProps, Log, fromGenerator);
-            // The active field list starts from these four track and album fields. The search menu
-            // is then built from what GetSimpleSearchFields returns.
-            _simpleSearchFields = bus.GetSimpleSearchFields([SimpleSearchField.TrackTitle, SimpleSearchField.TrackArtist, SimpleSearchField.TrackAlbum, SimpleSearchField.AlbumArtist]);
+            // The active field list (the track title, artist, album and album artist until the user chose others); the
+            // search menu is built from it.
+            _simpleSearchFields = ServiceLocator.Instance.Resolve<Helium.App.Classes.ISimpleSearchService>().ActiveFields;
             _groupFieldMenuItem = new RadMenuItem { Header = TranslationHelper.GetString("SimpleSearchTrackFields", StringCasing.Normal), Name = "GroupFieldItem" };
             MainViewHelpers.BuildSearchMenu(SearchContextMenu, _groupFieldMenuItem, _simpleSearchFields);
         }

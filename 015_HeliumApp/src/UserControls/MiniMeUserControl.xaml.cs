@@ -1,3 +1,4 @@
+using Helium.App.Classes;
 using Helium.App.Models.Types;
 using Helium.App.UserControls.MiniMe;
 using System;
@@ -48,7 +49,7 @@ public partial class MiniMeUserControl : UserControl
     /// <summary>
     /// Reconfigures the embedded tree's behaviour at runtime.
     /// </summary>
-    public void SetMode(MiniMeModes mode, bool showSelectedAlbums, bool showSelectedArtists, bool showSelectedTracks)
+    public void SetMode(MiniMeModes mode, bool showSelectedAlbums, bool showSelectedArtists = false, bool showSelectedTracks = false)
     {
         _vm.Mode = mode;
         _vm.ShowSelectedAlbums = showSelectedAlbums;
@@ -83,7 +84,7 @@ public partial class MiniMeUserControl : UserControl
         // Honour the "show selected" flags by preselecting the matching node.
         if (_vm.ShowSelectedAlbums)
         {
-            var albumsNode = _vm.Items.FirstOrDefault(x => x.NodeType == NodeType.Albums);
+            var albumsNode = _vm.Items.FirstOrDefault(x => x.NodeType == NodeType.AlbumRoot);
             if (albumsNode != null)
             {
                 MusicExplorer.SelectedItem = albumsNode;
@@ -94,7 +95,7 @@ public partial class MiniMeUserControl : UserControl
             {
                 // Albums falls back to the All node when the tree has no Albums node, and still
                 // counts as preselected.
-                var allNode = _vm.Items.FirstOrDefault(x => x.NodeType == NodeType.All);
+                var allNode = _vm.Items.FirstOrDefault(x => x.NodeType == NodeType.EntireLibrary);
                 if (allNode != null)
                 {
                     MusicExplorer.SelectedItem = allNode;
@@ -108,7 +109,7 @@ public partial class MiniMeUserControl : UserControl
         // (or All) replaces the albums selection and HandleSelection runs twice.
         if (_vm.ShowSelectedArtists)
         {
-            var artistsNode = _vm.Items.FirstOrDefault(x => x.NodeType == NodeType.Artists);
+            var artistsNode = _vm.Items.FirstOrDefault(x => x.NodeType == NodeType.ArtistRoot);
             if (artistsNode != null)
             {
                 MusicExplorer.SelectedItem = artistsNode;
@@ -117,7 +118,7 @@ public partial class MiniMeUserControl : UserControl
             }
             else
             {
-                var allNode = _vm.Items.FirstOrDefault(x => x.NodeType == NodeType.All);
+                var allNode = _vm.Items.FirstOrDefault(x => x.NodeType == NodeType.EntireLibrary);
                 if (allNode != null)
                 {
                     MusicExplorer.SelectedItem = allNode;
@@ -130,7 +131,7 @@ public partial class MiniMeUserControl : UserControl
         // Default: select the ALL node.
         if (preselected == false)
         {
-            var allNode = _vm.Items.FirstOrDefault(x => x.NodeType == NodeType.All);
+            var allNode = _vm.Items.FirstOrDefault(x => x.NodeType == NodeType.EntireLibrary);
             if (allNode != null)
             {
                 MusicExplorer.SelectedItem = allNode;

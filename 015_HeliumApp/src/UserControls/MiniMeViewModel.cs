@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Linq.Dynamic.Core;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -116,7 +117,7 @@ public class MiniMeViewModel : ViewModelBase
 
         node = new MusicExplorerNodeItem
         {
-            NodeType = NodeType.Artists,
+            NodeType = NodeType.ArtistRoot,
             IsRoot = true,
             Title = TranslationHelper.GetString("Artists"),
         };
@@ -124,7 +125,7 @@ public class MiniMeViewModel : ViewModelBase
 
         node = new MusicExplorerNodeItem
         {
-            NodeType = NodeType.AlbumArtists,
+            NodeType = NodeType.AlbumArtistRoot,
             IsRoot = true,
             Title = TranslationHelper.GetString("AlbumArtists"),
         };
@@ -132,7 +133,7 @@ public class MiniMeViewModel : ViewModelBase
 
         node = new MusicExplorerNodeItem
         {
-            NodeType = NodeType.Albums,
+            NodeType = NodeType.AlbumRoot,
             IsRoot = true,
             Title = TranslationHelper.GetString("Albums"),
         };
@@ -140,7 +141,7 @@ public class MiniMeViewModel : ViewModelBase
 
         node = new MusicExplorerNodeItem
         {
-            NodeType = NodeType.Titles,
+            NodeType = NodeType.TitleRoot,
             IsRoot = true,
             Title = TranslationHelper.GetString("Titles"),
         };
@@ -148,7 +149,7 @@ public class MiniMeViewModel : ViewModelBase
 
         node = new MusicExplorerNodeItem
         {
-            NodeType = NodeType.ReleaseYears,
+            NodeType = NodeType.RelYearRoot,
             IsRoot = true,
             Title = TranslationHelper.GetString("ReleaseYears"),
         };
@@ -156,7 +157,7 @@ public class MiniMeViewModel : ViewModelBase
 
         node = new MusicExplorerNodeItem
         {
-            NodeType = NodeType.RecordingYears,
+            NodeType = NodeType.RecYearRoot,
             IsRoot = true,
             Title = TranslationHelper.GetString("RecordingYears"),
         };
@@ -164,7 +165,7 @@ public class MiniMeViewModel : ViewModelBase
 
         node = new MusicExplorerNodeItem
         {
-            NodeType = NodeType.Favourites,
+            NodeType = NodeType.FavouriteRoot,
             IsRoot = true,
             Title = TranslationHelper.GetString("Favourites"),
         };
@@ -326,17 +327,17 @@ public class MiniMeViewModel : ViewModelBase
 
             //Artists, Albums, Titles
             case NodeType.Library:
-            case NodeType.Artists:
-            case NodeType.Albums:
-            case NodeType.Titles:
-            case NodeType.ReleaseYears:
-            case NodeType.RecordingYears:
-            case NodeType.Playlists:
-            case NodeType.SmartPlaylists:
-            case NodeType.History:
+            case NodeType.ArtistRoot:
+            case NodeType.AlbumRoot:
+            case NodeType.TitleRoot:
+            case NodeType.RelYearRoot:
+            case NodeType.RecYearRoot:
+            case NodeType.PLSRoot:
+            case NodeType.SMPRoot:
+            case NodeType.PlayingHistoryRoot:
             case NodeType.HistoryDevice:
-            case NodeType.Favourites:
-            case NodeType.AlbumArtists:
+            case NodeType.FavouriteRoot:
+            case NodeType.AlbumArtistRoot:
 
             //Years and months
             case NodeType.HistoryTrackDate:
@@ -348,7 +349,7 @@ public class MiniMeViewModel : ViewModelBase
             case NodeType.ModifiedTrackDate:
             case NodeType.ModifiedTrackMonth:
             case NodeType.ModifiedTrackDay:
-            case NodeType.AddTrackDate:
+            case NodeType.AddedDateRoot:
             case NodeType.AddTrackMonth:
             case NodeType.AddTrackDay:
             case NodeType.MusicExplorerYears:
@@ -455,17 +456,17 @@ public class MiniMeViewModel : ViewModelBase
                 break;
 
             //Track added YYYY
-            case NodeType.AddTrackYear:
+            case NodeType.AddedDateYear:
                 data = NodeFilter.TracksFiltered.Where(x => x.AddedDate.Year == node.Id);
                 break;
 
-            case NodeType.AddTrackYearMonthLeaf:
+            case NodeType.AddedDateMonth:
                 year = node.Parent.Id;
                 data = NodeFilter.TracksFiltered
                     .Where(x => x.AddedDate.Year == year && x.AddedDate.Month == node.Id);
                 break;
 
-            case NodeType.AddTrackYearMonthDayLeaf:
+            case NodeType.AddedDateDay:
                 year = node.Parent.Parent.Id;
                 month = node.Parent.Id;
                 data = NodeFilter.TracksFiltered
@@ -476,15 +477,15 @@ public class MiniMeViewModel : ViewModelBase
                 break;
 
             //Played YYYY
-            case NodeType.HistoryViewYear:
+            case NodeType.PlayingHistoryYear:
                 data = NodeBuilder.GetPlayedYearTracks(node);
                 break;
 
-            case NodeType.HistoryViewYearMonth:
+            case NodeType.PlayingHistoryMonth:
                 data = NodeBuilder.GetPlayedMonthTracks(node);
                 break;
 
-            case NodeType.HistoryViewYearMonthDayLeaf:
+            case NodeType.PlayingHistoryDay:
                 data = NodeBuilder.GetPlayedDayTracks(node);
                 break;
 
@@ -505,7 +506,7 @@ public class MiniMeViewModel : ViewModelBase
                 }
                 break;
 
-            case NodeType.Favourites_Albums:
+            case NodeType.FavouriteAlbumsRoot:
 
                 // Local / Global
                 if (useFilter)
@@ -523,7 +524,7 @@ public class MiniMeViewModel : ViewModelBase
                 }
                 break;
 
-            case NodeType.Favourites_Artists:
+            case NodeType.FavouriteArtistsRoot:
 
                 // Local / Global
                 var ids = await GeneralBusiness.GeneralBusinessFactory(ServiceLocator.Instance.Resolve<Abstractions.Interfaces.IConnectionProps>(), log).GetDetailIdsFromArtistFavouritesAsync();
@@ -532,7 +533,7 @@ public class MiniMeViewModel : ViewModelBase
                 data = NodeFilter.TracksFiltered.Where(x => ids.Contains(x.DetailId));
                 break;
 
-            case NodeType.Favourites_Tracks:
+            case NodeType.FavouriteTracksRoot:
                 // Local / Global
                 if (useFilter)
                 {
@@ -611,7 +612,7 @@ public class MiniMeViewModel : ViewModelBase
             {
                 // OrderBy here takes a string expression, so the sort text from GetSortingLinq
                 // must name members of HeliumTrack.
-                Tracks = new ObservableCollection<HeliumTrack>(data.OrderBy(orderBy));
+                Tracks = new ObservableCollection<HeliumTrack>(data.AsQueryable().OrderBy(orderBy));
             }
             else
             {

@@ -93,7 +93,7 @@ public class FoldersViewModel : ViewModelBase
         var favourites = MyComputerFavouriteService.Instance.Favourites;
         foreach (var path in favourites)
         {
-            AddInternalNode(path, NodeType.Favourites);
+            AddInternalNode(path, NodeType.MyComputerFavourites);
         }
 
         // Add Virtual paths (virtualized items from any sources, such as Ftp/local)
@@ -111,7 +111,7 @@ public class FoldersViewModel : ViewModelBase
             var item = new MusicExplorerNodeItem
             {
                 MyComputerMode = true,
-                NodeType = NodeType.Drive,
+                NodeType = NodeType.MyComputerDrive,
                 Parent = null,
                 IsRoot = true,
                 Level = -1,
@@ -162,11 +162,11 @@ public class FoldersViewModel : ViewModelBase
         // closed and open folder icons.
         switch (itemSource.NodeType)
         {
-            case NodeType.Drive:
+            case NodeType.MyComputerDrive:
                 itemPreparedArgs.PreparedItem.DefaultImageSrc = _driveImage;
                 itemPreparedArgs.PreparedItem.ExpandedImageSrc = _driveImage;
                 break;
-            case NodeType.Favourites:
+            case NodeType.MyComputerFavourites:
                 itemPreparedArgs.PreparedItem.DefaultImageSrc = _favImage;
                 itemPreparedArgs.PreparedItem.ExpandedImageSrc = _favImage;
                 break;
@@ -204,7 +204,7 @@ public class FoldersViewModel : ViewModelBase
 
         // Favourites are leaf shortcuts here; disabling load on demand removes the expander arrow
         // instead of trying to read them as folders.
-        if (node.NodeType == NodeType.Favourites)
+        if (node.NodeType == NodeType.MyComputerFavourites)
         {
             expandedItem.IsLoadOnDemandEnabled = false;
             return;
@@ -212,7 +212,7 @@ public class FoldersViewModel : ViewModelBase
 
         // A drive root with an empty, non-null Children list is reloaded too, because a state
         // restored from file resets collapsed roots to an empty list rather than null.
-        var loadDriveFrontskirt = node.NodeType == NodeType.Drive && node.Children != null && node.Children.Count == 0;
+        var loadDriveFrontskirt = node.NodeType == NodeType.MyComputerDrive && node.Children != null && node.Children.Count == 0;
         var needsLoad = node.Children == null || loadDriveFrontskirt;
 
         // An empty list on any node also triggers a reload, so folders that were saved or reset as
@@ -306,7 +306,7 @@ public class FoldersViewModel : ViewModelBase
         // Parent is not kept by the JSON round trip, so it is rebuilt top-down from each root.
         item.Parent = parent;
 
-        if (item.NodeType == NodeType.Favourites)
+        if (item.NodeType == NodeType.MyComputerFavourites)
         {
             // make sure collapsed node always expands his child while expanding.
             item.IsExpanded = true;

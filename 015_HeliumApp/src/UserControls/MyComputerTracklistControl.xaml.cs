@@ -22,6 +22,7 @@ using Helium.App.Models.Types;
 using Helium.App.Types;
 using Helium.App.ViewModels;
 using Helium.Business.Interfaces;
+using Helium.Dal.Core.Helpers;
 using ZalreLia.Abstractions.Types;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
@@ -266,7 +267,7 @@ public partial class MyComputerTracklistControl
         if (cell.Column.UniqueName == "Artist" && track.Artists != null && track.Artists.Count > 1)
         {
             // Multiple artist
-            var editMultArt = new EditMultipleArtists();
+            var editMultArt = new Features.Editing.EditMultipleArtists();
             var mulArt = new MultipleArtists();
             foreach (HeliumArtistDetailItem itm in track.Artists)
             {
@@ -335,13 +336,13 @@ public partial class MyComputerTracklistControl
                 // the typed text, and return before capitalization and sort order are applied.
                 if (tag == "TE_RATING")
                 {
-                    track.Rating = combo.SelectedIndex.UpsizeRating();
+                    track.Rating = HeliumHelpers.UpsizeRating(combo.SelectedIndex);
                     return;
                 }
 
                 if (tag == "TE_POPULARITY")
                 {
-                    track.Obscure = combo.SelectedIndex.UpsizeObscure();
+                    track.Obscure = HeliumHelpers.UpsizeObscure(combo.SelectedIndex);
                     return;
                 }
 

@@ -44,8 +44,8 @@ namespace Helium.App.UserControls
         }
 
         /// <summary>
-        /// Each read builds a new brush. Values 18 and 19 have colours but no named member. Any
-        /// other unmatched value falls back to dark red.
+        /// Each read builds a new brush, one colour per release type. Any other value falls back to
+        /// dark red.
         /// </summary>
         private SolidColorBrush GetColor
         {
@@ -55,23 +55,23 @@ namespace Helium.App.UserControls
                     (int)ReleaseTypes.Album => new SolidColorBrush(Color.FromRgb(219, 68, 68)),
                     (int)ReleaseTypes.EP => new SolidColorBrush(Color.FromRgb(219, 113, 68)),
                     (int)ReleaseTypes.Compilation => new SolidColorBrush(Color.FromRgb(219, 159, 68)),
-                    (int)ReleaseTypes.Single => new SolidColorBrush(Color.FromRgb(219, 204, 68)),
+                    (int)ReleaseTypes.Maxi => new SolidColorBrush(Color.FromRgb(219, 204, 68)),
                     (int)ReleaseTypes.Soundtrack => new SolidColorBrush(Color.FromRgb(189, 219, 68)),
-                    (int)ReleaseTypes.Spokenword => new SolidColorBrush(Color.FromRgb(144, 219, 68)),
-                    (int)ReleaseTypes.Interview => new SolidColorBrush(Color.FromRgb(98, 219, 68)),
-                    (int)ReleaseTypes.Audiobook => new SolidColorBrush(Color.FromRgb(68, 219, 68)),
-                    (int)ReleaseTypes.Live => new SolidColorBrush(Color.FromRgb(68, 219, 129)),
-                    (int)ReleaseTypes.Remix => new SolidColorBrush(Color.FromRgb(68, 219, 174)),
-                    (int)ReleaseTypes.DJMix => new SolidColorBrush(Color.FromRgb(68, 219, 219)),
-                    (int)ReleaseTypes.Mixtape => new SolidColorBrush(Color.FromRgb(68, 174, 219)),
-                    (int)ReleaseTypes.Demo => new SolidColorBrush(Color.FromRgb(68, 129, 219)),
-                    (int)ReleaseTypes.FieldRecording => new SolidColorBrush(Color.FromRgb(68, 83, 219)),
+                    (int)ReleaseTypes.Anthology => new SolidColorBrush(Color.FromRgb(144, 219, 68)),
+                    (int)ReleaseTypes.Sampler => new SolidColorBrush(Color.FromRgb(98, 219, 68)),
+                    (int)ReleaseTypes.AudioBook => new SolidColorBrush(Color.FromRgb(68, 219, 68)),
+                    (int)ReleaseTypes.LivePerformance => new SolidColorBrush(Color.FromRgb(68, 219, 129)),
+                    (int)ReleaseTypes.SoundEffects => new SolidColorBrush(Color.FromRgb(68, 219, 174)),
+                    (int)ReleaseTypes.Video => new SolidColorBrush(Color.FromRgb(68, 219, 219)),
+                    (int)ReleaseTypes.DVD => new SolidColorBrush(Color.FromRgb(68, 174, 219)),
+                    (int)ReleaseTypes.Digital => new SolidColorBrush(Color.FromRgb(68, 129, 219)),
+                    (int)ReleaseTypes.Custom1 => new SolidColorBrush(Color.FromRgb(68, 83, 219)),
                     (int)ReleaseTypes.Bootleg => new SolidColorBrush(Color.FromRgb(98, 68, 219)),
-                    (int)ReleaseTypes.Promotional => new SolidColorBrush(Color.FromRgb(144, 68, 219)),
-                    (int)ReleaseTypes.Other => new SolidColorBrush(Color.FromRgb(189, 68, 219)),
+                    (int)ReleaseTypes.Custom2 => new SolidColorBrush(Color.FromRgb(144, 68, 219)),
+                    (int)ReleaseTypes.Custom3 => new SolidColorBrush(Color.FromRgb(189, 68, 219)),
                     (int)ReleaseTypes.Undefined => new SolidColorBrush(Color.FromRgb(219, 68, 204)),
-                    18 => new SolidColorBrush(Color.FromRgb(219, 68, 159)),
-                    19 => new SolidColorBrush(Color.FromRgb(219, 68, 113)),
+                    (int)ReleaseTypes.Custom4 => new SolidColorBrush(Color.FromRgb(219, 68, 159)),
+                    (int)ReleaseTypes.Custom5 => new SolidColorBrush(Color.FromRgb(219, 68, 113)),
                     _ => new SolidColorBrush(Colors.DarkRed)
                 };
         }
@@ -82,7 +82,7 @@ namespace Helium.App.UserControls
 
             // The int is narrowed to a byte before the enum cast, so only its low eight bits pick
             // the name: 257 names the same type as 1.
-            var str = GeneralAppHelpers.ReleaseTypeAsString((ReleaseTypes)(byte)ReleaseType, false);
+            var str = Helium.App.Models.Helpers.TalrofenHelpers.ReleaseTypeToString((ReleaseTypes)(byte)ReleaseType);
 
             ToolTip = str;
             // The circle shows only the name's first character, and the tooltip above carries the

@@ -244,7 +244,7 @@ namespace Helium.App.UserControls
             // Size and framebuffer are pushed every frame because either can change when the
             // control is resized.
             ShaderScene.WndSize = new Vector2((float)OpenTkControl.ActualWidth, (float)OpenTkControl.ActualHeight);
-            ShaderScene.MasterFBO = OpenTkControl.Framebuffer;
+            ShaderScene.MasterFbo = OpenTkControl.Framebuffer;
             ShaderScene.Render();
         }
 

@@ -49,6 +49,8 @@ namespace Helium.App.UserControls
             PopularityOperatorCombo.ItemsSource = SearchFieldTypes.PopularityContentOperators;
             FileTypeOperatorCombo.ItemsSource = SearchFieldTypes.FileTypeContentOperators; 
             DateOperatorCombo.ItemsSource = SearchFieldTypes.DateTypeOperatorsFilter;
+            FilterHelpers.PopulateValueCombos(RatingValue1, RatingValue2, ReleaseTypeValue, QualityValue1, QualityValue2,
+                PopularityValue1, PopularityValue2, FileTypeValue, DateDynamicArgument);
 
             _isInitialized = true;
             // Matches the ToggleButton's initial IsChecked="True" in XAML, which starts the panel
@@ -304,6 +306,9 @@ namespace Helium.App.UserControls
 
         /// <summary>Shows the collections and volumes again after they changed, keeping the selection.</summary>
         public void RefreshCollections() => CollVolumeUserControl.Populate(CollVolumeUserControl.SelectedVolumeIds, false);
+
+        /// <summary>The checked volumes' ids, comma-separated.</summary>
+        public string SelectedVolumeIds => CollVolumeUserControl.SelectedVolumeIds;
 
         private void ApplyFilter_OnClick(object sender, RoutedEventArgs e)
         {

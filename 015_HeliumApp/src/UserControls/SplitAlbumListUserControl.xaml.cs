@@ -445,16 +445,16 @@ namespace Helium.App.UserControls
             {
                 AlbumGroupModes.None => album.AlbumName,
                 AlbumGroupModes.AddedDate => $"{album.AddedDate:yyyy-MM-dd}|{album.AlbumName}",
-                AlbumGroupModes.Initial => album.AlbumName.Substring(0, 1).ToUpper() + "|" + album.AlbumName,
-                AlbumGroupModes.Artist => album.AlbumArtist + "|" + album.AlbumName,
+                AlbumGroupModes.AlbumLetter => album.AlbumName.Substring(0, 1).ToUpper() + "|" + album.AlbumName,
+                AlbumGroupModes.AlbumArtist => album.AlbumArtist + "|" + album.AlbumName,
                 AlbumGroupModes.Genre => album.AlbumGenre + "|" + album.AlbumName,
                 AlbumGroupModes.Path => album.AlbumPath + "|" + album.AlbumName,
-                AlbumGroupModes.Series => album.PartOfSeries + "|" + album.AlbumName,
+                AlbumGroupModes.PartOfSeries => album.PartOfSeries + "|" + album.AlbumName,
                 AlbumGroupModes.Label => album.AlbumLabel + "|" + album.AlbumName,
                 AlbumGroupModes.ReleaseType => album.ReleaseTypeString + "|" + album.AlbumName,
-                AlbumGroupModes.Year => $"{album.ReleaseYear}|{album.AlbumName}",
+                AlbumGroupModes.ReleaseYear => $"{album.ReleaseYear}|{album.AlbumName}",
                 AlbumGroupModes.TotalItems => $"{album.TotalItems}|{album.AlbumName}",
-                AlbumGroupModes.Version => album.AlbumVersion + "|" + album.AlbumName,
+                AlbumGroupModes.AlbumVersion => album.AlbumVersion + "|" + album.AlbumName,
                 AlbumGroupModes.Rating => album.RatingText + "|" + album.AlbumName,
                 _ => album.AlbumName
             };

@@ -116,7 +116,7 @@ public partial class TopStatisticsUserControl : IStatusbar, IContentUnloader
     {
         await GlobalRefreshAsync();
         
-        GlobalViewStates.ActiveViewType = ViewTypes.TopStatisticsView;
+        GlobalViewStates.ActiveViewType = ViewTypes.Statistics;
         GeneralAppHelpers.GetMainWindow.EnableNavigationButtons(true);
     }
 

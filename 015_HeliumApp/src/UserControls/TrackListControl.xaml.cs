@@ -231,6 +231,36 @@ public partial class TrackListControl : UserControl
     private void Grid_OnCellEditEnded(object sender, GridViewCellEditEndedEventArgs e)
     {
         OnCellChangedEvent?.Invoke(this, EventArgs.Empty);
+        MarkComparedCell(e.Cell);
+    }
+
+    private Func<TagItem, string, bool> _compareSource;
+
+    /// <summary>
+    /// Marks each cell for which compare (row, column name) reports a difference (the tag
+    /// downloader's details step compares the edited rows with the downloaded ones), again after
+    /// each edit.
+    /// </summary>
+    public void SetCompareSource(Func<TagItem, string, bool> compare)
+    {
+        _compareSource = compare;
+        grid.CellLoaded -= Grid_OnCompareCellLoaded;
+        grid.CellLoaded += Grid_OnCompareCellLoaded;
+    }
+
+    private void Grid_OnCompareCellLoaded(object sender, CellEventArgs e)
+    {
+        MarkComparedCell(e.Cell as GridViewCell);
+    }
+
+    private void MarkComparedCell(GridViewCell cell)
+    {
+        if (_compareSource == null || cell?.Item is not TagItem item)
+        {
+            return;
+        }
+
+        cell.Background = _compareSource(item, cell.Column?.UniqueName) ? System.Windows.Media.Brushes.Gold : null;
     }
 
     private void Grid_OnColumnWidthChanged(object sender, ColumnWidthChangedEventArgs e)

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Helium.App.Classes;
 using Helium.App.Infrastructure;
 using Helium.App.Models.Classes;
 using Helium.App.Types;

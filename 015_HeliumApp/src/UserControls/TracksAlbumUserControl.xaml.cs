@@ -209,18 +209,18 @@ public partial class TracksAlbumUserControl : UserControl
 
         var map = new Dictionary<AvailableKeyCommands, RelayCommand>
                   {
-                      { AvailableKeyCommands.LaunchTagEditor, _albumVm.TagEditorCommand },
-                      { AvailableKeyCommands.AddToExternalTagEditor, _albumVm.AteCommand },
-                      { AvailableKeyCommands.LaunchDefaultTagEditor, _albumVm.DefaultTagEditorCommand },
-                      { AvailableKeyCommands.Play, _albumVm.PlayCommand },
-                      { AvailableKeyCommands.EnqueueNext, _albumVm.EnqueueNextCommand },
-                      { AvailableKeyCommands.EnqueueLast, _albumVm.EnqueueLastCommand },
-                      { AvailableKeyCommands.ChangeAlbumPicture, _albumVm.ChangeSelectedPictureCommand },
-                      { AvailableKeyCommands.DownloadAlbumPicture, _albumVm.DownloadSelectedAlbumPictureCommand },
-                      { AvailableKeyCommands.ExploreFolder, _albumVm.ExploreFolderCommand }
+                      { AvailableKeyCommands.TagEditor, _albumVm.TagEditorCommand },
+                      { AvailableKeyCommands.AdvancedTagEditor, _albumVm.AteCommand },
+                      { AvailableKeyCommands.DefaultTagEditor, _albumVm.DefaultTagEditorCommand },
+                      { AvailableKeyCommands.PlayNow, _albumVm.PlayCommand },
+                      { AvailableKeyCommands.QueueNext, _albumVm.EnqueueNextCommand },
+                      { AvailableKeyCommands.QueueLast, _albumVm.EnqueueLastCommand },
+                      { AvailableKeyCommands.ChangePicture, _albumVm.ChangeSelectedPictureCommand },
+                      { AvailableKeyCommands.DownloadPicture, _albumVm.DownloadSelectedAlbumPictureCommand },
+                      { AvailableKeyCommands.ExploreInWindowsExplorer, _albumVm.ExploreFolderCommand }
                   };
 
-        AlbumsListBox.MapCommandToKeys(map);
+        KeyMapper.MapCommandToKeys(AlbumsListBox, map);
     }
 
     public void RefreshWithFilter()
@@ -418,7 +418,7 @@ public partial class TracksAlbumUserControl : UserControl
         ItemsPanelTemplate itPanelTemplate = null;
         DataTemplate dataTemplate = null;
 
-        if (mode == TracklistViewModes.ThumbnailView)
+        if (mode == TracklistViewModes.Albums)
         {
             var templateKey = HeliumGlobal.Instance.UseOptimizedAlbumTemplate
                                   ? "AlbumThumbnailTemplateSlim"
@@ -426,7 +426,7 @@ public partial class TracksAlbumUserControl : UserControl
             dataTemplate = TryFindResource(templateKey) as DataTemplate;
             itPanelTemplate = TryFindResource("AlbumThumbnailsItemsPanelTemplate") as ItemsPanelTemplate;
         }
-        else if (mode == TracklistViewModes.CardView)
+        else if (mode == TracklistViewModes.Cards)
         {
             dataTemplate = TryFindResource("AlbumCardviewTemplate") as DataTemplate;
             itPanelTemplate = TryFindResource("AlbumCardViewItemsPanelTemplate") as ItemsPanelTemplate;

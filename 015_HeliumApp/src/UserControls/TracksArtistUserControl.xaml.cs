@@ -368,7 +368,8 @@ public partial class TracksArtistUserControl
         var artistId = artist.ArtistId;
         var heliumArtist = ServiceLocator.Instance.ArtistViewBusiness.GetArtistByIdFromCache(artistId);
 
-        switch (((RadMenuItem)sender).Tag)
+        // The menu items carry their Eum code as a boxed int.
+        switch ((MenuBuilder.Eum)(int)((RadMenuItem)sender).Tag)
         {
             case MenuBuilder.Eum.ArtistChangePicture:
                 _artistVm.ChangeArtistPictureCommand?.Execute(artistId);

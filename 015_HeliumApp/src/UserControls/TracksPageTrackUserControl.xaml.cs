@@ -114,12 +114,12 @@ namespace Helium.App.UserControls
         public bool OwnerHasFocus { get; set; }
         private bool _isLockMode;
 
-        private TracklistType _tracklistType;
+        private Views.TracklistType _tracklistType;
         /// <summary>
         /// Setting this forwards the value to the view model, so Vm must already be assigned by
         /// InitControl before the setter runs.
         /// </summary>
-        public TracklistType TracklistType
+        public Views.TracklistType TracklistType
         {
             get => _tracklistType;
             set
@@ -346,7 +346,7 @@ namespace Helium.App.UserControls
             // afterwards, whatever the dialog result.
             if (cell.Column.UniqueName == "Artist" && item.Artists is { Count: > 1 })
             {
-                var multipleArtists = new EditMultipleArtists();
+                var multipleArtists = new Features.Editing.EditMultipleArtists();
                 var currentArtists = new MultipleArtists();
                 foreach (var mItem in item.Artists)
                 {
@@ -480,7 +480,7 @@ namespace Helium.App.UserControls
             Rebind(true, true);
             // In a playlist, the sorted order becomes the playlist order and is marked dirty so it
             // can be saved.
-            if (GlobalViewStates.ActiveViewType == ViewTypes.Playlist)
+            if (GlobalViewStates.ActiveViewType == ViewTypes.Playlists)
             {
                 Vm.ForcePushTracks();
                 Vm.IsDirty = true;
@@ -1077,16 +1077,16 @@ namespace Helium.App.UserControls
                 switch (convertedName)
                 {
                     case "Title":
-                        item.TitleSortOrder = SortOrderHelper.GetSortOrder(text, false);
+                        item.TitleSortOrder = SortOrderHelper.GetSortOrder(text);
                         break;
                     case "Album":
-                        item.AlbumSortOrder = SortOrderHelper.GetSortOrder(text, false);
+                        item.AlbumSortOrder = SortOrderHelper.GetSortOrder(text);
                         break;
                     case "AlbumArtist":
-                        item.AlbumArtistSortOrder = SortOrderHelper.GetSortOrder(text, false);
+                        item.AlbumArtistSortOrder = SortOrderHelper.GetSortOrder(text);
                         break;
                     case "Artist":
-                        item.ArtistSortOrder = SortOrderHelper.GetSortOrder(text, false);
+                        item.ArtistSortOrder = SortOrderHelper.GetSortOrder(text);
                         break;
                 }
             }
@@ -1107,7 +1107,7 @@ namespace Helium.App.UserControls
                 {
                     ArtistId = artist.ArtistId,
                     Name = text,
-                    SortName = Vm.UseAutoSortOrder ? SortOrderHelper.GetSortOrder(text, false) : artist.ArtistSortOrder
+                    SortName = Vm.UseAutoSortOrder ? SortOrderHelper.GetSortOrder(text) : artist.ArtistSortOrder
                 });
             }
             else
@@ -1117,7 +1117,7 @@ namespace Helium.App.UserControls
                 {
                     ArtistId = -1,
                     Name = text,
-                    SortName = Vm.UseAutoSortOrder ? SortOrderHelper.GetSortOrder(text, false) : text
+                    SortName = Vm.UseAutoSortOrder ? SortOrderHelper.GetSortOrder(text) : text
                 });
             }
         }
@@ -1254,7 +1254,7 @@ namespace Helium.App.UserControls
         public void RestoreSorting()
         {
             // Playlists keep their manual order and are never re-sorted.
-            if (Vm.TracklistType == TracklistType.Playlist) return;
+            if (Vm.TracklistType == Views.TracklistType.Playlist) return;
             if (_currentSortingColumn != null)
             {
                 ForceCustomSorting = true;
@@ -1794,16 +1794,16 @@ namespace Helium.App.UserControls
             RadGridView.InputBindings.Clear();
             Dictionary<AvailableKeyCommands, RelayCommand> boundControls = new()
             {
-                { AvailableKeyCommands.TAG_EDIT, Vm.TeCommand },
-                { AvailableKeyCommands.TAG_EDIT_ALL, Vm.AteCommand },
-                { AvailableKeyCommands.TAG_EDITOR, Vm.DefaultTagEditorCommand },
-                { AvailableKeyCommands.PLAY_NOW, Vm.PlayNowCommand },
-                { AvailableKeyCommands.ADD_TO_PLAYQUEUE_NEXT, Vm.EnqueueNextCommand },
-                { AvailableKeyCommands.ADD_TO_PLAYQUEUE_LAST, Vm.EnqueueLastCommand },
-                { AvailableKeyCommands.ADD_TO_PLAYLIST, Vm.AddToPlaylistCommand },
-                { AvailableKeyCommands.TRACK_DETAILS, Vm.PropertiesCommand },
-                { AvailableKeyCommands.ADD_TO_LAST_PLAYLIST, Vm.AddToLastPlaylistCommand },
-                { AvailableKeyCommands.EXPLORE_FOLDER, Vm.ExploreFolderCommand }
+                { AvailableKeyCommands.TagEditor, Vm.TeCommand },
+                { AvailableKeyCommands.AdvancedTagEditor, Vm.AteCommand },
+                { AvailableKeyCommands.DefaultTagEditor, Vm.DefaultTagEditorCommand },
+                { AvailableKeyCommands.PlayNow, Vm.PlayNowCommand },
+                { AvailableKeyCommands.QueueNext, Vm.EnqueueNextCommand },
+                { AvailableKeyCommands.QueueLast, Vm.EnqueueLastCommand },
+                { AvailableKeyCommands.AddToPlaylist, Vm.AddToPlaylistCommand },
+                { AvailableKeyCommands.Properties, Vm.PropertiesCommand },
+                { AvailableKeyCommands.AddToLastPlaylist, Vm.AddToLastPlaylistCommand },
+                { AvailableKeyCommands.ExploreInWindowsExplorer, Vm.ExploreFolderCommand }
             };
             KeyMapper.MapCommandToKeys(RadGridView, boundControls);
 

@@ -175,7 +175,7 @@ public partial class AlbumViewModel
     public Action<string> ScrollToLetterAction { get; set; }
 
     /// <summary>Raised when the list must be redrawn by its page.</summary>
-    public Action RedrawParentAction { get; set; }
+    public Action<int> RedrawParentAction { get; set; }
 
     /// <summary>Raised with an album id and its new picture, so the page redraws that item only.</summary>
     public Action<int, string> RedrawItemAction { get; set; }
@@ -594,7 +594,7 @@ public partial class AlbumViewModel
             Albums = new ObservableCollection<HeliumAlbum>(albums);
             if (HeliumGlobal.Instance.AlbumGroupMode != AlbumGroupModes.None)
                 ApplyGroupingToStandardListViews();
-            RedrawParentAction?.Invoke();
+            RedrawParentAction?.Invoke(-1);
             if (StoredAlbumId != -1)
                 SelectAlbumByIdAction?.Invoke(StoredAlbumId);
         });
@@ -658,7 +658,7 @@ public partial class AlbumViewModel
         {
             album.ReleaseType = (byte)data.NewReleaseType;
         }
-        RedrawParentAction?.Invoke();
+        RedrawParentAction?.Invoke(data.AlbumId);
     }
 
     /// <summary>Forgets the loaded albums (the tracks page loads its own).</summary>
@@ -780,11 +780,27 @@ public partial class AlbumViewModel
     }
 
     /// <summary>Opens the tag editor on the files of the albums (renaming an album is editing its album tag).</summary>
+    /// <summary>
+    /// The album lists' keys: tag editors, play and queue act on the selected album.
+    /// </summary>
+    public void BindShortcuts(UIElement element)
+    {
+        KeyMapper.MapCommandToKeys(element, new Dictionary<AvailableKeyCommands, RelayCommand>
+        {
+            { AvailableKeyCommands.TagEditor, TagEditorCommand },
+            { AvailableKeyCommands.AdvancedTagEditor, AteCommand },
+            { AvailableKeyCommands.DefaultTagEditor, DefaultTagEditorCommand },
+            { AvailableKeyCommands.PlayNow, PlayCommand },
+            { AvailableKeyCommands.QueueNext, EnqueueNextCommand },
+            { AvailableKeyCommands.QueueLast, EnqueueLastCommand }
+        });
+    }
+
     private void ExecuteTagEditor(object o)
     {
         var files = FileListFromTracks(TracksFromParameter(o));
         if (files.FileList.Count == 0) return;
-        GeneralAppHelpers.StartTagEditor(files);
+        Features.TagEditor.NewTagEditorWindow.StartTagEditor(files);
     }
 
     private void ExecuteChangePicture(object o)

@@ -645,14 +645,6 @@ public partial class AlbumViewModel : Telerik.Windows.Controls.ViewModelBase
         // This falls back to 0 when the parameter is not a row or the row has no data context.
         _selectedAlbumId = ((HeliumAlbum)grid?.DataContext)?.AlbumId ?? 0;
 
-        // Delegate the "ghost view" preview to YearsViewModel to avoid duplicating
-        // the dispatcher/virtualization stuff here.
-        if (GeneralAppHelpers.GetMainWindow.DataContext is MainView.MainViewModel main)
-        {
-            var yearsVm = main.YearsView.DataContext as YearsViewModel;
-            yearsVm?.CreateSingleAlbumPreview(_selectedAlbumId);
-        }
-
         await GeneralAppHelpers.GetMainWindow.UpdateCoverSelectLightEarly(_selectedAlbumId);
     }
 

@@ -438,7 +438,16 @@ public class BiographyPaneViewModel : ViewModelBase, IEventAwareControl
 			{
 				return;
 			}
-			await GeneralAppHelpers.EditArtist(ActiveArtist, ActiveArtist.ArtistId, null, null);
+			// The artist editor; once saved, ArtistUpdatedEvent makes every view of the artist reload, this pane too
+			// (OnArtistUpdated).
+			var artistId = ActiveArtist.ArtistId;
+			var dlg = new Features.EditArtist.NewEditArtistWindow();
+			await dlg.Populate(artistId);
+			if (dlg.ShowDialog() != true)
+			{
+				return;
+			}
+			await _eventAggregator.PublishAsync(new ArtistUpdatedEvent { ArtistId = artistId });
 		});
 
 		PreviousArtistCommand = new RelayCommand(async _ =>
@@ -662,7 +671,7 @@ public class BiographyPaneViewModel : ViewModelBase, IEventAwareControl
 			GeneralAppHelpers.InvokeOnUiThread(() =>
 			{
 				var pic = pics.FirstOrDefault();
-				ActivePicture = pic?.Filename ?? GeneralAppHelpers.DefaultArtistPicture;
+				ActivePicture = pic?.Filename ?? Converters.DefaultImageProvider.GetDefaultImagePath(Helium.Abstractions.Interfaces.Helpers.ImageCacheType.Artist);
 				ArtistName = artist.ArtistName;
 				BornName = artist.BornName;
 				// Members are sorted by name for display only; the order in which relation names

@@ -77,7 +77,7 @@ namespace Helium.App.ViewModels
         /// <summary>
         /// Validate connection and close window.
         /// </summary>
-        private void executeCloseCommand(object param)
+        private async void executeCloseCommand(object param)
         {
             DatabaseBusiness business = ServiceLocator.Instance.Resolve<DatabaseBusiness>();
 
@@ -86,7 +86,7 @@ namespace Helium.App.ViewModels
             // The chosen name is only checked against the server below.
             data.Database = "master";
             data.Server = InstanceName;
-            data.DatabaseType = DatabaseTypes.MSSQL;
+            data.DatabaseType = DatabaseTypes.SQLServer;
 
             if (SqlAuth)
             {
@@ -111,7 +111,7 @@ namespace Helium.App.ViewModels
                 business.TryConnect(data);
 
                 //check if database already exists
-                if (business.CheckIfDatabaseExists(data, Database))
+                if (await business.CheckIfDatabaseExistsAsync(data, Database))
                 {
                     // Leaving here keeps OkResult false, so the dialog stays open and the user can
                     // pick another name.
@@ -236,14 +236,14 @@ namespace Helium.App.ViewModels
             }
         }
 
-        public IConnectionData GetConnectionData
+        public Helium.Dal.Core.Abstractions.Interfaces.IConnectionData GetConnectionData
         {
             get
             {
                 // Unlike the test connection, this targets the new database, not master.
                 ConnectionData data = new ConnectionData();
                 data.Database = Database;
-                data.DatabaseType = DatabaseTypes.MSSQL;
+                data.DatabaseType = DatabaseTypes.SQLServer;
                 // This branches on WindowsAuth, while executeCloseCommand branches on SqlAuth.
                 // Credentials are copied unless Windows login is chosen.
                 if (!WindowsAuth)

@@ -270,12 +270,7 @@ namespace Helium.App.ViewModels
 						// swallowed, so the relation merge below still runs.
 						if (res.ImageName.StartsWith("http", StringComparison.CurrentCultureIgnoreCase))
 						{
-							var image = new PluginImage
-							{
-								Filename = res.ImageName
-							};
-							PluginHelper.DownloadImageIfNeeded(image);
-							SelectedPicture = image.Filename;
+							SelectedPicture = PluginHelper.DownloadImageIfNeeded(res.ImageName);
 						}
 						else
 						{
@@ -443,9 +438,9 @@ namespace Helium.App.ViewModels
 			}
 		}
 
-		private void ExecuteDownloadPicture(object param)
+		private async void ExecuteDownloadPicture(object param)
 		{
-			var pliImage = PluginHelper.DownloadArtistPicture(_artist);
+			var pliImage = await PluginHelper.DownloadArtistPictureAsync(_artist);
 			if (pliImage != null)
 			{
 				if (File.Exists(pliImage.Filename))
@@ -601,7 +596,7 @@ namespace Helium.App.ViewModels
 
 				// This assigns the field directly, so no change notification is raised for
 				// Countries.
-				_countries = await ab.CountriesAsync();
+				_countries = new ObservableCollection<HeliumCountry>(await ab.CountriesAsync());
 				var bio = ab.GetBiography(artistId, false);
 				Biography = bio;
 				// ReSharper disable once InvertIf

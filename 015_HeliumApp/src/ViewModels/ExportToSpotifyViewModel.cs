@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Telerik.Windows.Controls;
+using HeliumNet.App.Helpers;
 
 namespace Helium.App.ViewModels;
 

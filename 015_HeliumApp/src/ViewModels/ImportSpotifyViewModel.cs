@@ -10,6 +10,7 @@ using Helium.App.Types;
 using Phonix;
 using SpotifyAPI.Web;
 using Telerik.Windows.Controls;
+using HeliumNet.App.Helpers;
 
 namespace Helium.App.ViewModels
 {
@@ -89,7 +90,7 @@ namespace Helium.App.ViewModels
                 });
 
                 CloseAction?.Invoke();
-            }, _ => !string.IsNullOrEmpty(_playlistName));
+            }, () => !string.IsNullOrEmpty(_playlistName));
         }
 
         public async Task<bool> VerifySpotifyCredentials()
@@ -102,7 +103,7 @@ namespace Helium.App.ViewModels
                 await ReadSpotifyPlaylists();
             });
 
-            _accessToken = spotifyCreds.Token;
+            _accessToken = spotifyCreds.Item2;
 
             return !string.IsNullOrEmpty(_accessToken);
         }

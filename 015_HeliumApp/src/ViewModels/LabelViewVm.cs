@@ -5,10 +5,14 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Helium.App.Dialogs;
+using Helium.App.Features.Editing;
 using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Models;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models.Types;
+using Helium.App.Types;
 using Helium.Business.Interfaces;
 using Helium.Models;
 
@@ -27,12 +31,15 @@ public class LabelViewVm : Telerik.Windows.Controls.ViewModelBase
     private bool _isCardView;
     private IRefresh _refresh;
     private ISelectFile _selectFile;
+    private HashSet<string> _advancedFilterLabels;
 
     public LabelViewVm()
     {
         ChangeLabelPictureCommand = new RelayCommand(ExecuteChangeLabelPicture);
         ClearLabelPictureCommand = new RelayCommand(ExecuteClearLabelPicture);
         ViewOriginalCommand = new RelayCommand(ExecuteViewOriginal);
+        EditLabelCommand = new RelayCommand(ExecuteEditLabel);
+        DownloadLabelPictureCommand = new RelayCommand(ExecuteDownloadLabelPicture);
     }
 
     /// <summary>
@@ -97,9 +104,52 @@ public class LabelViewVm : Telerik.Windows.Controls.ViewModelBase
 
     public bool IsThumbnailView => !_isCardView;
 
+    private bool _isWideLayout;
+
+    /// <summary>
+    /// Set by the label insights view from its width (above 1240 is wide).
+    /// </summary>
+    public bool IsWideLayout
+    {
+        get => _isWideLayout;
+        set
+        {
+            _isWideLayout = value;
+            OnPropertyChanged(nameof(IsWideLayout));
+        }
+    }
+
     public RelayCommand ChangeLabelPictureCommand { get; }
     public RelayCommand ClearLabelPictureCommand { get; }
     public RelayCommand ViewOriginalCommand { get; }
+    public RelayCommand EditLabelCommand { get; }
+    public RelayCommand DownloadLabelPictureCommand { get; }
+
+    private bool _showAdvancedFilter = HeliumGlobal.Instance.ShowAdvancedFilters;
+
+    /// <summary>
+    /// Whether the page shows its advanced (saved) filter bar; follows the global option.
+    /// </summary>
+    public bool ShowAdvancedFilter
+    {
+        get => _showAdvancedFilter;
+        set
+        {
+            _showAdvancedFilter = value;
+            OnPropertyChanged(nameof(ShowAdvancedFilter));
+        }
+    }
+
+    public void UpdateAdvancedFilterState()
+    {
+        ShowAdvancedFilter = HeliumGlobal.Instance.ShowAdvancedFilters;
+    }
+
+    /// <summary>
+    /// True while the text, picture or saved label filter narrows the list.
+    /// </summary>
+    public bool FilterActive =>
+        !string.IsNullOrEmpty(FilterString) || PictureFilter != PictureFilters.None || _advancedFilterLabels != null;
 
     /// <summary>
     /// The page that refreshes after an edit and the one that asks for a picture file.
@@ -120,8 +170,19 @@ public class LabelViewVm : Telerik.Windows.Controls.ViewModelBase
         if (cache.Data.IsEmpty)
             await ServiceLocator.Instance.Resolve<ILabelViewBusiness>().GetAllLabelsStartupAsync();
         _allLabels = cache.Data.Values.OrderBy(x => x.LabelName).ToList();
+        _advancedFilterLabels = await Task.Run(AdvancedFilterLabels);
         RefreshWithFilter();
         SetAnimationState?.Invoke(false);
+    }
+
+    /// <summary>
+    /// The label insights page: the key figures read the labels, loaded here when the page is shown
+    /// before the labels page loaded them.
+    /// </summary>
+    public async Task LoadLabelInsightsAsync()
+    {
+        if (_allLabels.Count == 0)
+            await Refresh();
     }
 
     /// <summary>
@@ -130,6 +191,8 @@ public class LabelViewVm : Telerik.Windows.Controls.ViewModelBase
     public void RefreshWithFilter()
     {
         IEnumerable<HeliumLabel> query = _allLabels;
+        if (_advancedFilterLabels != null)
+            query = query.Where(x => x.LabelName != null && _advancedFilterLabels.Contains(x.LabelName));
         if (!string.IsNullOrEmpty(FilterString))
             query = query.Where(x => x.LabelName != null && x.LabelName.IndexOf(FilterString, StringComparison.InvariantCultureIgnoreCase) >= 0);
         if (PictureFilter == PictureFilters.Pictures)
@@ -137,6 +200,71 @@ public class LabelViewVm : Telerik.Windows.Controls.ViewModelBase
         else if (PictureFilter == PictureFilters.NoPictures)
             query = query.Where(x => string.IsNullOrEmpty(x.LabelPicturePath));
         Labels = new ObservableCollection<HeliumLabel>(query);
+    }
+
+    /// <summary>
+    /// Filters again, the saved (advanced) label filter and volume filter included.
+    /// </summary>
+    public async Task RefreshWithFilterAsync()
+    {
+        _advancedFilterLabels = await Task.Run(AdvancedFilterLabels);
+        RefreshWithFilter();
+    }
+
+    /// <summary>
+    /// The labels of the albums the saved label filter and volume filter let through; null while neither is set.
+    /// </summary>
+    private static HashSet<string> AdvancedFilterLabels()
+    {
+        var filter = HeliumGlobal.Instance.ActiveLabelFilter;
+        var volumeFilter = HeliumGlobal.Instance.LabelVolumeFilter;
+        if (string.IsNullOrEmpty(filter) && string.IsNullOrEmpty(volumeFilter))
+            return null;
+        var albumIds = NodeFilter.FilteredAlbumIds(filter, volumeFilter).ToHashSet();
+        return ServiceLocator.Instance.AlbumViewBusiness.GetAlbumsFromCacheWithExclusion()
+            .Where(a => albumIds.Contains(a.AlbumId) && !string.IsNullOrEmpty(a.AlbumLabel))
+            .Select(a => a.AlbumLabel)
+            .ToHashSet(StringComparer.OrdinalIgnoreCase);
+    }
+
+    /// <summary>
+    /// The labels new to the library: their first album was added within the last 90 days.
+    /// </summary>
+    public IEnumerable<int> GetNewLabelIds()
+    {
+        var cutoff = DateTime.Now.AddDays(-90);
+        var newNames = ServiceLocator.Instance.AlbumViewBusiness.GetAlbumsFromCacheWithExclusion()
+            .Where(a => !string.IsNullOrEmpty(a.AlbumLabel))
+            .GroupBy(a => a.AlbumLabel, StringComparer.OrdinalIgnoreCase)
+            .Where(g => g.Min(a => a.AddedDate) > cutoff)
+            .Select(g => g.Key)
+            .ToHashSet(StringComparer.OrdinalIgnoreCase);
+        return _allLabels.Where(l => l.LabelName != null && newNames.Contains(l.LabelName)).Select(l => l.LabelId).ToList();
+    }
+
+    private async void ExecuteEditLabel(object parameter)
+    {
+        var label = LabelFromParameter(parameter);
+        if (label == null) return;
+        var window = new NewEditLabelWindow();
+        await window.Populate(label.LabelId);
+        window.ShowDialog();
+        _refresh?.RefreshData();
+    }
+
+    /// <summary>
+    /// The picture picked in the download window (a file the plugin stored) becomes the label's picture.
+    /// </summary>
+    private async void ExecuteDownloadLabelPicture(object parameter)
+    {
+        var label = LabelFromParameter(parameter);
+        if (label == null) return;
+        var window = new PictureDownloadWindow();
+        window.SetParameters(label);
+        if (window.ShowDialog() != true) return;
+        var file = window.ResultingImage?.Filename;
+        if (string.IsNullOrEmpty(file) || !File.Exists(file)) return;
+        await SavePicture(label, file);
     }
 
     private HeliumLabel LabelFromParameter(object parameter)

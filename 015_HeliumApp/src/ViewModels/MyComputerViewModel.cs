@@ -3,14 +3,21 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows;
 using System.Threading.Tasks;
+using Helium.Abstractions.Models;
 using Helium.App.Classes;
+using Helium.App.Dialogs;
+using Helium.App.Features.ContextMenuDesigner;
+using Helium.App.Features.Properties;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
+using Helium.App.Types;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.ViewModels
@@ -19,7 +26,7 @@ namespace Helium.App.ViewModels
     /// "My computer": the audio files of a folder on disk (not the library), read with their tags into
     /// <see cref="Tracks"/>; played or queued from there, and in edit mode changed and written back to the files.
     /// </summary>
-    public class MyComputerViewModel : ViewModelBase
+    public partial class MyComputerViewModel : ViewModelBase
     {
         private ObservableCollection<HeliumTrack> _tracks;
         private List<HeliumTrack> _selectedTracks;
@@ -33,8 +40,23 @@ namespace Helium.App.ViewModels
         public Action RebindSoftAction { get; set; }
         public Action EditModeToggled { get; set; }
         public Helium.App.UserControls.QuickTagUserControl QuickTagUserControl { get; set; }
-        public Action BeginBusyOperation { get; set; }
-        public Action EndBusyOperation { get; set; }
+        private CancellationTokenSource _busyCancellation;
+        private bool _isBusy;
+
+        /// <summary>True while a folder is read (from the list or the folder tree).</summary>
+        public bool IsBusy
+        {
+            get { return _isBusy; }
+            set { _isBusy = value; OnPropertyChanged(() => IsBusy); }
+        }
+
+        public RelayCommand ExecScriptCommand { get; }
+        public RelayCommand MenuActionCommand { get; }
+        public RelayCommand PropertiesCommand { get; }
+
+        /// <summary>The Index of the track and the column of the grid's current cell (edit mode works from them).</summary>
+        public int SelectedRow { get; set; }
+        public string SelectedColumn { get; set; }
 
         public RadGridView GridView { get; set; }
 
@@ -64,6 +86,113 @@ namespace Helium.App.ViewModels
                 SelectedTracks = new List<HeliumTrack>();
                 UpdateItemSourceAction?.Invoke();
             }, HasSelection);
+            ExecScriptCommand = new RelayCommand(o =>
+            {
+                if (o is ScriptExecArgs script) Features.Scripting.ScriptProgressWindow.ExecScript(script.Filename);
+            });
+            MenuActionCommand = new RelayCommand(ExecuteMenuAction);
+            PropertiesCommand = new RelayCommand(ExecutePropertiesCommand, HasSelection);
+            InitCellTools();
+        }
+
+        partial void InitCellTools();
+
+        /// <summary>The actions of the list's context menu (built from the "my computer" menu layout).</summary>
+        private void ExecuteMenuAction(object o)
+        {
+            if (o is not MenuCommandArgs args)
+                return;
+            switch (args.Action)
+            {
+                case CustomContextMenuItemAction.ToggleEditMode:
+                    if (ToggleEditModeCommand.CanExecute(null)) ToggleEditModeCommand.Execute(null);
+                    break;
+                case CustomContextMenuItemAction.Properties:
+                    if (PropertiesCommand.CanExecute(null)) PropertiesCommand.Execute(null);
+                    break;
+                case CustomContextMenuItemAction.Remove:
+                    if (RemoveTracksCommand.CanExecute(null)) RemoveTracksCommand.Execute(null);
+                    break;
+                case CustomContextMenuItemAction.SelectColumns:
+                    SelectColumns();
+                    break;
+                case CustomContextMenuItemAction.AutosizeColumns:
+                    AutoSizeAction?.Invoke();
+                    break;
+                case CustomContextMenuItemAction.CopyToFolder:
+                    var files = SelectedFileList;
+                    if (files.FileList.Count == 0)
+                        break;
+                    var folder = string.Empty;
+                    GeneralToolHelpers.SelectFolder(string.Empty, x => { folder = x; }, "");
+                    CopyFilesDialog.CopyFiles(files, folder);
+                    break;
+                case CustomContextMenuItemAction.BrowseFolderInWindowsExplorer:
+                    var track = SelectedTracks?.FirstOrDefault();
+                    if (track != null)
+                        System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + track.FullFilename + "\"");
+                    break;
+            }
+        }
+
+        private async void ExecutePropertiesCommand(object o)
+        {
+            var tracks = SelectedTracks.Where(t => File.Exists(t.FullFilename)).ToList();
+            if (tracks.Count == 0) return;
+            var window = new FilePropertiesDialog();
+            await window.InitializeToolAsync(tracks);
+            window.ShowDialog();
+        }
+
+        /// <summary>The grid's columns (which, order, width) as saved last time.</summary>
+        public void LoadColumns()
+        {
+            TrackListControlHelpers.LoadColumns(GridView, TalrofenHelpers.MyComputerColumnsFile);
+        }
+
+        public void SaveColumns()
+        {
+            if (GridView != null)
+                TrackListControlHelpers.SaveColumns(GridView, TalrofenHelpers.MyComputerColumnsFile);
+        }
+
+        /// <summary>Lets the user pick the grid's columns, then keeps the choice.</summary>
+        public void SelectColumns()
+        {
+            if (GridView == null) return;
+            var dialog = new SelectColumns();
+            dialog.Populate(ColumnHelpers.GetColumns(GridView, true), false);
+            dialog.ShowDialog();
+            if (dialog.DialogResult.GetValueOrDefault())
+            {
+                ColumnHelpers.SetColumns(dialog.GetResult(), GridView, false);
+                SaveColumns();
+            }
+        }
+
+        /// <summary>Marks the view busy; the token is cancelled when the next busy operation starts.</summary>
+        public CancellationToken BeginBusyOperation()
+        {
+            _busyCancellation?.Cancel();
+            _busyCancellation = new CancellationTokenSource();
+            IsBusy = true;
+            return _busyCancellation.Token;
+        }
+
+        public void EndBusyOperation()
+        {
+            IsBusy = false;
+        }
+
+        /// <summary>The view's key shortcuts (queue next/last, edit mode) on the track grid.</summary>
+        public void BindShortcuts(UIElement element)
+        {
+            KeyMapper.MapCommandToKeys(element, new Dictionary<AvailableKeyCommands, RelayCommand>
+            {
+                { AvailableKeyCommands.QueueNext, EnqueueNextCommand },
+                { AvailableKeyCommands.QueueLast, EnqueueLastCommand },
+                { AvailableKeyCommands.ToggleEditMode, ToggleEditModeCommand }
+            });
         }
 
         private bool HasSelection() => SelectedTracks != null && SelectedTracks.Count > 0;
@@ -132,7 +261,7 @@ namespace Helium.App.ViewModels
                 return;
             }
 
-            BeginBusyOperation?.Invoke();
+            BeginBusyOperation();
             var path = _path;
             var option = _recurse ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
             var tracks = await Task.Run(() => Directory.EnumerateFiles(path, "*.*", option)
@@ -143,7 +272,7 @@ namespace Helium.App.ViewModels
                 tracks[i].Index = i + 1;
             Tracks = new ObservableCollection<HeliumTrack>(tracks);
             HasPendingChanges = false;
-            EndBusyOperation?.Invoke();
+            EndBusyOperation();
             UpdateItemSourceAction?.Invoke();
             AutoSizeAction?.Invoke();
         }
@@ -181,20 +310,12 @@ namespace Helium.App.ViewModels
         /// <summary>Writes the rows changed in edit mode to their files.</summary>
         private void SaveChanges()
         {
-            BeginBusyOperation?.Invoke();
-            var temp = HeliumGlobal.Instance.TempPath;
+            BeginBusyOperation();
             foreach (var track in Tracks.Where(x => x.Edited).ToList())
             {
-                var audioFile = AudioFileFactory.GetInstance(false);
-                audioFile.LoadFile(track.FullFilename, false);
-                audioFile.MapFromHeliumTrack(track);
-                var idv2TempFilename = $"{temp}{track.Index}.id32";
-                var idv1TempFilename = $"{temp}{track.Index}.id31";
-                audioFile.SaveId3V2CacheAsFile(idv2TempFilename, false);
-                audioFile.SaveId3V1CacheAsFile(idv1TempFilename, true);
                 try
                 {
-                    audioFile.WriteTagsToFile(track.FullFilename, idv2TempFilename, idv1TempFilename, string.Empty, false);
+                    GeneralAppHelpers.WriteTrackTags(track);
                     track.Edited = false;
                 }
                 catch (Exception ex)
@@ -203,7 +324,7 @@ namespace Helium.App.ViewModels
                 }
             }
             HasPendingChanges = Tracks.Any(x => x.Edited);
-            EndBusyOperation?.Invoke();
+            EndBusyOperation();
             RebindSoftAction?.Invoke();
         }
     }

@@ -1,7 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Windows;
+using Helium.App.Dialogs;
+using Helium.App.Features.ContextMenuDesigner;
+using Helium.App.Features.TagEditor;
+using Helium.App.Helpers;
+using Helium.App.Models.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
@@ -31,6 +39,21 @@ namespace Helium.App.ViewModels
         public RelayCommand MoveDownCommand { get; }
         public RelayCommand RemoveCommand { get; }
         public RelayCommand RemoveAllCommand { get; }
+        public RelayCommand TeCommand { get; }
+        public RelayCommand AteCommand { get; }
+        public RelayCommand DefaultTagEditorCommand { get; }
+        public RelayCommand SelectColumnsCommand { get; }
+        public RelayCommand AutoSizeColumnsCommand { get; }
+
+        /// <summary>
+        /// The handler of the play queue's context menu (built from the play-queue menu file).
+        /// </summary>
+        public RelayCommand MenuActionCommand { get; }
+
+        /// <summary>
+        /// Set by the page: sizes the columns after the queue was read again, when the option asks for it.
+        /// </summary>
+        public Action AutoSizeAction { get; set; }
 
         public PlayQueueVm(IPlayqueuePage page)
         {
@@ -43,6 +66,12 @@ namespace Helium.App.ViewModels
                 PlayQueueBusiness.ClearPlayQueue();
                 Refresh();
             }, () => Tracks != null && Tracks.Count > 0);
+            TeCommand = new RelayCommand(_ => StartTagEditor(), () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags, false));
+            AteCommand = new RelayCommand(_ => StartTagEditor(), () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags, false));
+            DefaultTagEditorCommand = new RelayCommand(_ => StartTagEditor(), () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags, false));
+            SelectColumnsCommand = new RelayCommand(_ => SelectColumns());
+            AutoSizeColumnsCommand = new RelayCommand(_ => AutoSizeColumns());
+            MenuActionCommand = new RelayCommand(ExecuteMenuAction);
             Refresh();
         }
 
@@ -62,6 +91,7 @@ namespace Helium.App.ViewModels
         public void Refresh()
         {
             Tracks = new ObservableCollection<HeliumTrack>(PlayQueueBusiness.GetPlayQueue());
+            AutoSizeAction?.Invoke();
         }
 
         /// <summary>Takes the stored data of one track into the queue again.</summary>
@@ -105,6 +135,144 @@ namespace Helium.App.ViewModels
                 track.LastPlayed = lastPlayed;
             }
             GridView?.Rebind();
+        }
+
+        /// <summary>
+        /// The tag-editor keys (and the menu's tag editor) act on the selected rows.
+        /// </summary>
+        public void BindShortcuts(UIElement element)
+        {
+            KeyMapper.MapCommandToKeys(element, new Dictionary<AvailableKeyCommands, RelayCommand>
+            {
+                { AvailableKeyCommands.TagEditor, TeCommand },
+                { AvailableKeyCommands.AdvancedTagEditor, AteCommand },
+                { AvailableKeyCommands.DefaultTagEditor, DefaultTagEditorCommand }
+            });
+        }
+
+        /// <summary>
+        /// The docked and undocked play queue keep separate column layouts.
+        /// </summary>
+        private static string ActiveColumnFile => HeliumGlobal.Instance.PlayQueueIsDocked
+            ? TalrofenHelpers.PlayqueueColumnsDockedFile
+            : TalrofenHelpers.PlayqueueColumnsFile;
+
+        /// <summary>
+        /// A missing file, or any read or parse failure, leaves the layout declared in XAML unchanged.
+        /// </summary>
+        public void LoadColumns()
+        {
+            if (GridView == null || !File.Exists(ActiveColumnFile)) return;
+            try
+            {
+                var cols = JsonSerializer.Deserialize<List<ColumnItem>>(File.ReadAllText(ActiveColumnFile));
+                ColumnHelpers.SetColumns(cols, GridView, true);
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.Instance.Log.Warning($"PlayQueueVm.LoadColumns: {ex.Message}");
+            }
+        }
+
+        /// <summary>
+        /// Runs on every column reorder and width change, writing the whole layout to the file for the
+        /// current docking state.
+        /// </summary>
+        public void SaveColumns()
+        {
+            if (GridView == null) return;
+            var cols = ColumnHelpers.GetColumns(GridView, true);
+            ColumnHelpers.ReindexColumns(cols);
+            File.WriteAllText(ActiveColumnFile, JsonSerializer.Serialize(cols));
+        }
+
+        /// <summary>
+        /// Persists the current widths and order first, so cancelling the dialog still leaves the file
+        /// matching the grid.
+        /// </summary>
+        private void SelectColumns()
+        {
+            if (GridView == null) return;
+            SaveColumns();
+            var dialog = new SelectColumns();
+            dialog.Populate(ColumnHelpers.GetColumns(GridView, true));
+            dialog.ShowDialog();
+            if (dialog.DialogResult == true)
+            {
+                ColumnHelpers.SetColumns(dialog.GetResult(), GridView);
+                SaveColumns();
+            }
+        }
+
+        private void AutoSizeColumns()
+        {
+            if (GridView == null) return;
+            foreach (var column in GridView.Columns)
+            {
+                column.Width = System.Windows.Controls.DataGridLength.Auto;
+            }
+            SaveColumns();
+        }
+
+        private List<HeliumTrack> SelectedTracks =>
+            GridView == null ? new List<HeliumTrack>() : GridView.SelectedItems.Cast<HeliumTrack>().ToList();
+
+        private void StartTagEditor()
+        {
+            var files = new IMFileList();
+            files.Assign(SelectedTracks);
+            if (files.FileList.Count == 0) return;
+            NewTagEditorWindow.StartTagEditor(files);
+        }
+
+        /// <summary>
+        /// The play-queue menu's own actions; the others of the menu file act on the selected rows
+        /// through the page's commands.
+        /// </summary>
+        private void ExecuteMenuAction(object parameter)
+        {
+            if (parameter is not MenuCommandArgs args) return;
+            switch (args.Action)
+            {
+                case CustomContextMenuItemAction.EditTags:
+                case CustomContextMenuItemAction.TagEditor:
+                case CustomContextMenuItemAction.AdvancedTagEditor:
+                    StartTagEditor();
+                    break;
+                case CustomContextMenuItemAction.Remove:
+                    if (RemoveCommand.CanExecute(null)) RemoveCommand.Execute(null);
+                    break;
+                case CustomContextMenuItemAction.RemoveAll:
+                    RemoveAllCommand.Execute(null);
+                    break;
+                case CustomContextMenuItemAction.MoveUp:
+                    _page.MoveSelectedUp();
+                    break;
+                case CustomContextMenuItemAction.MoveDown:
+                    _page.MoveSelectedDown();
+                    break;
+                case CustomContextMenuItemAction.Shuffle:
+                    PlayQueueBusiness.Shuffle();
+                    Refresh();
+                    break;
+                case CustomContextMenuItemAction.QueueNext:
+                    PlayQueueBusiness.EnqueueNext(SelectedTracks);
+                    Refresh();
+                    break;
+                case CustomContextMenuItemAction.QueueLast:
+                    PlayQueueBusiness.EnqueueLast(SelectedTracks);
+                    Refresh();
+                    break;
+                case CustomContextMenuItemAction.SelectColumns:
+                    SelectColumns();
+                    break;
+                case CustomContextMenuItemAction.AutosizeColumns:
+                    AutoSizeColumns();
+                    break;
+                case CustomContextMenuItemAction.CustomizeContextMenu:
+                    ContextMenuBuilderUserControl.ShowContextMenuBuilderDialog(ContextMenuTypes.Playqueue);
+                    break;
+            }
         }
 
         private void RemoveExecute(object param)

@@ -4,6 +4,7 @@ using Helium.App.Types;
 using SpotifyAPI.Web;
 using System.Collections.ObjectModel;
 using Telerik.Windows.Controls;
+using HeliumNet.App.Helpers;
 
 namespace Helium.App.ViewModels
 {
@@ -43,7 +44,7 @@ namespace Helium.App.ViewModels
 				_accessToken = SpotifyAuth.FetchedToken;
 			});
 
-			_accessToken = spotifyCreds.Token;
+			_accessToken = spotifyCreds.Item2;
 
 			return !string.IsNullOrEmpty(_accessToken);
 		}

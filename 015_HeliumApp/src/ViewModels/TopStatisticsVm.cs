@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading.Tasks;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
@@ -36,6 +37,11 @@ namespace Helium.App.ViewModels
         public ObservableCollection<TopArtistsStatisticsItem> MostPlayedArtistStatisticsItems { get; } = new();
         public ObservableCollection<TopYearStatisticsItem> MostPlayedYearStatisticsItems { get; } = new();
 
+        /// <summary>
+        /// The pictures of the listed artists (top and most played artists) that have one, in list order.
+        /// </summary>
+        public ObservableCollection<StatisticsPictureItem> ArtistPictureItems { get; } = new();
+
         /// <summary>Parameter: the artist id.</summary>
         public RelayCommand BrowseArtistCommand { get; }
 
@@ -58,6 +64,7 @@ namespace Helium.App.ViewModels
                     break;
                 case TopStatisticsTypes.Artists:
                     Fill(TopArtistStatisticsItems, await business.TopArtistsStatisticsItemsAsync(rep));
+                    FillArtistPictures(TopArtistStatisticsItems);
                     break;
                 case TopStatisticsTypes.Years:
                     Fill(TopYearStatisticsItems, await business.TopYearStatisticsItemAsync(rep));
@@ -73,6 +80,7 @@ namespace Helium.App.ViewModels
                     break;
                 case TopStatisticsTypes.MostPlayedArtists:
                     Fill(MostPlayedArtistStatisticsItems, await business.MostPlayedArtistsStatisticsItemsAsync(rep));
+                    FillArtistPictures(MostPlayedArtistStatisticsItems);
                     break;
                 case TopStatisticsTypes.MostPlayedYears:
                     Fill(MostPlayedYearStatisticsItems, await business.MostPlayedYearStatisticsItemAsync(rep));
@@ -85,6 +93,15 @@ namespace Helium.App.ViewModels
             target.Clear();
             foreach (var item in items)
                 target.Add(item);
+        }
+
+        private void FillArtistPictures(IEnumerable<TopArtistsStatisticsItem> items)
+        {
+            var cache = ServiceLocator.Instance.ArtistCache;
+            Fill(ArtistPictureItems, items
+                .Select(x => cache.GetById(x.ArtistId))
+                .Where(a => a != null && !string.IsNullOrEmpty(a.ArtistPicturePath))
+                .Select(a => new StatisticsPictureItem { Id = a.ArtistId, Name = a.ArtistName, PicturePath = a.ArtistPicturePath }));
         }
 
         private void ExecuteBrowseArtist(object parameter)

@@ -210,22 +210,19 @@ namespace Helium.App.ViewModels
         public bool CanEditTags()
         {
             // Checked first so the view switch is skipped when the tool cannot start.
-            if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.TagEditor, false))
+            if (!GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags, false))
             {
                 return false;
             }
 
             switch (GlobalViewStates.ActiveViewType)
             {
-                case ViewTypes.SavedPlaylist:
-                case ViewTypes.SavedPlaylistStart:
-                case ViewTypes.Search:
-                case ViewTypes.SearchStart:
-                case ViewTypes.MusicExplorerTitle:
-                case ViewTypes.Playback:
-                case ViewTypes.PlaybackLastfm:
-                case ViewTypes.Queue:
-                case ViewTypes.TrackProperties:
+                case ViewTypes.Playlists:
+                case ViewTypes.SearchResults:
+                case ViewTypes.MusicExplorer:
+                case ViewTypes.Tracks:
+                case ViewTypes.PlayQueue:
+                case ViewTypes.TrackDetails:
                     // Even in an allowed view, editing is only offered in the TrackDetails mode.
                     return TrackViewMode == TrackViewModes.TrackDetails;
 

@@ -8,7 +8,6 @@ using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models;
 using Helium.App.Models.Types;
-using Helium.App.UserControls;
 using Helium.App.UserControls.Views;
 using Helium.Core.Utils;
 using BrateRix.Abstractions;
@@ -125,7 +124,7 @@ namespace Helium.App.ViewModels
                     {
                         // Removing tracks needs full access and is blocked while editing. A
                         // playlist list adds a further rule below.
-                        bool can = GeneralAppHelpers.CanStartTool(AccessToolTypes.FullAccess) && !IsEditing;
+                        bool can = GeneralAppHelpers.CanStartTool(AccessToolTypes.MoveRenameDelete) && !IsEditing;
 
                         bool isPlaylist = TracklistType == TracklistType.Playlist;
                         // For a playlist, removal also needs a selected playlist that is not
@@ -144,13 +143,13 @@ namespace Helium.App.ViewModels
                     });
                 AteCommand =
                     new RelayCommand(ExecuteAteCommand, () =>
-                        GeneralAppHelpers.CanStartTool(AccessToolTypes.TagEditing) && !IsEditing);
+                        GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags) && !IsEditing);
                 TeCommand =
                     new RelayCommand(ExecuteTeCommand, () =>
-                        GeneralAppHelpers.CanStartTool(AccessToolTypes.TagEditing) && !IsEditing);
+                        GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags) && !IsEditing);
                 DefaultTagEditorCommand =
                     new RelayCommand(ExecuteTagEditorCommand, () =>
-                        GeneralAppHelpers.CanStartTool(AccessToolTypes.TagEditing) && !IsEditing);
+                        GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags) && !IsEditing);
                 // All four reorder commands share CanRearrange, so they enable and disable
                 // together.
                 MoveUpCommand =
@@ -168,7 +167,7 @@ namespace Helium.App.ViewModels
                     new RelayCommand(ExecuteBrowseTitle, () => !IsEditing);
                 ExecScriptCommand =
                     new RelayCommand(ExecScriptExecute, () =>
-                        GeneralAppHelpers.CanStartTool(AccessToolTypes.PluginsFullAccess) && !IsEditing);
+                        GeneralAppHelpers.CanStartTool(AccessToolTypes.RunScripts) && !IsEditing);
                 ExportToM3UCommand =
                     new RelayCommand(ExecuteExportToM3U, () => !IsEditing);
                 ExportToM3U8Command =
@@ -183,7 +182,7 @@ namespace Helium.App.ViewModels
                 // Undo drops the rights requirement.
                 ApplyChangesCommand =
                     new RelayCommand(ExecuteApplyChanges, () =>
-                        GeneralAppHelpers.CanStartTool(AccessToolTypes.TagEditing) && IsEditing &&
+                        GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags) && IsEditing &&
                         HasPendingChanges);
                 UndoChangesCommand =
                     new RelayCommand(ExecuteUndoChanges, () => IsEditing && HasPendingChanges);
@@ -238,11 +237,11 @@ namespace Helium.App.ViewModels
                 CopyToFolderCommand =
                     new RelayCommand(ExecuteCopyToFolder, () =>
                         !IsEditing && SelectedTracks != null && SelectedTracks.Count > 0 &&
-                        GeneralAppHelpers.CanStartTool(AccessToolTypes.FullAccess));
+                        GeneralAppHelpers.CanStartTool(AccessToolTypes.MoveRenameDelete));
                 MoveToFolderCommand =
                     new RelayCommand(ExecuteMoveToFolder, () =>
                         !IsEditing && SelectedTracks != null && SelectedTracks.Count > 0 &&
-                        GeneralAppHelpers.CanStartTool(AccessToolTypes.FullAccess));
+                        GeneralAppHelpers.CanStartTool(AccessToolTypes.MoveRenameDelete));
                 AutoSizeColumnsCommand = new RelayCommand(_ => AutoSizeColumnsAction?.Invoke());
                 SelectColumnsCommand = new RelayCommand(_ => SelectColumnsAction?.Invoke());
                 UpdateFilesFromTagsCommand = new RelayCommand(ExecuteUpdateFilesFromTags);
@@ -252,11 +251,11 @@ namespace Helium.App.ViewModels
                 BrowseFolderInMeCommand =
                     new RelayCommand(ExecuteBrowseInMeExecute, () => !IsEditing);
                 SetRatingCommand =
-                    new RelayCommand(ExecuteSetRating, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.TagEditing) && !IsEditing);
+                    new RelayCommand(ExecuteSetRating, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags) && !IsEditing);
                 SetAsFavouriteCommand =
-                    new RelayCommand(ExecuteSetFav, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.TagEditing) && !IsEditing);
+                    new RelayCommand(ExecuteSetFav, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags) && !IsEditing);
                 UnsetAsFavouriteCommand =
-                    new RelayCommand(ExecuteUnSetFav, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.TagEditing) && !IsEditing);
+                    new RelayCommand(ExecuteUnSetFav, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags) && !IsEditing);
                 BrowseAlbumLinkCommand =
                     new RelayCommand((o) =>
                     {
@@ -327,14 +326,14 @@ namespace Helium.App.ViewModels
                         // object to ReleaseTypes or byte would throw InvalidCastException.
                         await GeneralAppHelpers.SetReleaseType((ReleaseTypes)(byte)(int)o, SelectedFileList);
                     },
-                    () => GeneralAppHelpers.CanStartTool(AccessToolTypes.TagEditing));
+                    () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags));
 
                 MoveToAlbumCommand =
                     new RelayCommand(async (_) => await ExecuteMoveToAlbum(),
-                        () => GeneralAppHelpers.CanStartTool(AccessToolTypes.FullAccess));
+                        () => GeneralAppHelpers.CanStartTool(AccessToolTypes.MoveRenameDelete));
 
                 SaveChangesCommand = new RelayCommand(ExecSaveChanges,
-                    () => GeneralAppHelpers.CanStartTool(AccessToolTypes.TagEditing) && SelectedTracks != null);
+                    () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags) && SelectedTracks != null);
                 SavePlaylistChangesCommand = new RelayCommand((_) =>
                 {
                     // A custom save action, when set, replaces the default one. The two never both
@@ -403,7 +402,7 @@ namespace Helium.App.ViewModels
                     DeviceSyncWindow.ShowFileSync(SelectedFileList);
                 });
                 RenameFileCommand = new RelayCommand(ExecuteRenameFile,
-                    () => !IsEditing && ((DataControl)GridView).SelectedItem != null);
+                    () => !IsEditing && GridView?.SelectedItem != null);
                 BrowseArtistInMusicExplorerCommand =
                     new RelayCommand(async (_) => await GeneralAppHelpers.BrowseArtistInMusicExplorer(SelectedTrack()));
                 BrowseArtistInArtistViewCommand =

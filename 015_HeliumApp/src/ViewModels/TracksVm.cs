@@ -261,14 +261,14 @@ namespace Helium.App.ViewModels
             TopRatedTrackCount = _insightsTracks.Count(t =>
                 t.Rating >= 3);
             FavouriteTrackCount = _insightsTracks.Count(t =>
-                t.Favourite);
+                t.IsFavourite);
             PlayedThisMonthCount = _insightsTracks.Count(t =>
                 t.PlayCounter > 0 && t.LastPlayed.HasValue &&
                 t.LastPlayed.Value > cutoffMonth);
             // TrackLength is divided by 3600, so it is treated as seconds. For example, 7200 +
             // 3600 gives 3.0 hours.
             double totalHours = _insightsTracks.Sum(t =>
-                t.TrackLength) / 3600.0;
+                t.Songlength) / 3600.0;
             TotalTrackDuration = FormatHours(totalHours);
 
             // On reloads the spotlight already exists, so its description is rebuilt here with the

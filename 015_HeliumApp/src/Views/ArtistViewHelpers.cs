@@ -104,7 +104,7 @@ namespace Helium.App.Views
                 // so numeric groups sort by text ("10" before "9").
                 var orderedGroups = viewModel.CollectionView.Groups
                     .Cast<object>()
-                    .Select(item => item.GetPropValue("Name").ToString())
+                    .Select(item => ObjectHelpers.GetPropValue(item, "Name").ToString())
                     .OrderBy(x => x)
                     .ToList();
 

@@ -12,6 +12,8 @@ namespace Helium.Business.Interfaces
     /// </summary>
     public interface IAlbumViewBusiness
     {
+        void CacheAllAlbumPictures();
+
         /// <summary>
         /// Receives progress texts while the albums load at start.
         /// </summary>
@@ -29,6 +31,12 @@ namespace Helium.Business.Interfaces
         Task<List<HeliumAlbum>> GetAlbumsFromCacheAsync(string searchText);
         List<HeliumAlbum> GetAlbumsFromCacheWithExclusion(IEnumerable<int> excludedAlbumIds = null);
         List<HeliumTrack> GetTracksForAlbum(int albumId);
+
+        /// <summary>
+        /// The album's barcode (its tracks' ISRC field, where the album pane stores it) and catalog number: the first
+        /// of its tracks that holds one; empty when none does.
+        /// </summary>
+        (string barcode, string catalogNumber) GetBarcodeAndCatNoForAlbum(HeliumAlbum album);
         string GetAlbumPictureFile(int albumId);
         BackgroundPictureOptions GetBackgroundPictureOptions(int id);
 
@@ -37,6 +45,7 @@ namespace Helium.Business.Interfaces
         string GetAlbumReview(int albumId);
         Task UpdateAlbumReview(int albumId, string review);
 
+        Task PopulateAlbumCollectionsAsync();
         List<AlbumCollectionItem> AlbumCollectionItems { get; }
         bool AlbumIsContainedInCollection(int albumId, int collectionId);
         Task<List<HeliumAlbum>> AlbumsInCollectionAsync(int collectionId);

@@ -14,6 +14,8 @@ namespace Helium.Business.Interfaces
     /// </summary>
     public interface IArtistViewBusiness
     {
+        void CacheAllArtistPictures();
+
         /// <summary>
         /// Receives progress texts while the artists load at start.
         /// </summary>
@@ -34,19 +36,27 @@ namespace Helium.Business.Interfaces
         List<HeliumArtist> GetArtistsFromCache(string searchText);
         Task<List<HeliumArtist>> GetAllArtists();
         Task<HeliumArtist> GetSpecificArtist(string artistName);
+        /// <summary>
+        /// The artist as the library holds it now (not the cache): one item, or none when it no longer exists.
+        /// </summary>
+        Task<List<HeliumArtist>> GetSpecificArtist(int artistId);
         HeliumArtist GetSpecificAlbumArtist(int artistId);
         Task<HeliumArtist> GetSpecificArtistNoDetailAsync(int artistId);
         string GetBiography(int artistId, bool useCache);
         BackgroundPictureOptions GetBackgroundPictureOptions(int artistId);
+        void SaveBackgroundPictureOptions(BackgroundPictureOptions options, int artistId);
 
         Task<List<HeliumCountry>> CountriesAsync();
         int EnsureCountry(string country);
         Task CreateMissingCountries(IEnumerable<string> countries);
         Task<int> CreateArtistAsync(string artistName);
         void UpdateArtistInformation(HeliumArtist artist);
+        void RenameArtist(int artistId, string newName);
+        Task UpdateRelationsForArtist(string artistName, OriginalArtistContents contents, IHeliumArtistCache artistCache);
         Task<List<string>> SaveAllArtistChanges(List<OriginalArtistContents> artists, IHeliumArtistCache artistCache, Action<int, int> progressAction);
         Task UpdateSortOrderInTblArtistXDetail(int artistId, string sortOrder);
         Task<List<int>> GetDetailIdsFromArtistXDetailByArtistId(int artistId);
+        Task<List<HeliumArtist>> GetArtistIdsFromDetailIds(HashSet<int> detailIds, bool fromCache);
         Task MergeDuplicateArtistAsync(int duplicateArtistId, int keepArtistId);
 
         HeliumArtistRelations GetRelationsForArtist(int artistId);

@@ -10,6 +10,8 @@ namespace Helium.Business.Interfaces
     /// </summary>
     public interface ILabelViewBusiness
     {
+        void CacheAllLabelPictures();
+
         /// <summary>
         /// Receives progress texts while the labels load at start.
         /// </summary>

@@ -26,6 +26,13 @@ namespace Helium.Business.Interfaces
         Task<List<PlaylistLookup>> GetAllPlaylistLookupsAsync();
 
         int CreatePlaylist(string name, int parentFolder = -1, bool shared = false);
+        void CreateFolder(string name, int parentFolder);
+        void DeleteFolder(int folderId);
+        void DeletePlaylist(int playlistId);
+        void RenamePlaylistFolder(int folderId, string name);
+        void RenamePlaylist(int playlistId, string name);
+        List<string> GetFoldersInFolder(int folderId);
+        List<string> GetPlaylistNamesInFolder(int folderId);
         Task<bool> AddTracksToPlaylistAsync(int playlistId, List<HeliumTrack> tracks);
         void AddTracksFromDetailIds(int playlistId, List<int> detailIds, bool newConnection = false);
         void MovePlaylistToFolder(int playlistId, int folderId);

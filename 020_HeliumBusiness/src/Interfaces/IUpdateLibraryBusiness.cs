@@ -17,7 +17,11 @@ namespace Helium.Business.Interfaces
         ICancellation Cancellation { get; set; }
         IProgressUpdater ProgressUpdater { get; set; }
         
+        List<AddToDbFolder> GetSyncFolders();
         Task<List<AddToDbFolder>> GetSyncFoldersAsync();
+
+        /// <summary>The update with no play-queue check (the update library window's form).</summary>
+        Task<List<string>> PerformUpdate(List<string> paths, List<string> filters);
 
         /// <summary>
         /// The isInQueue predicate receives a path and lets the update treat files already in the

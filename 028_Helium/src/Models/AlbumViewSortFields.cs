@@ -22,5 +22,6 @@ namespace Helium.Models
 		ReleaseYear,
 		TotalTracks,
 		TotalLength,
+		RecordingYear,
 	}
 }

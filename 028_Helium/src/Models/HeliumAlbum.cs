@@ -316,6 +316,16 @@ namespace Helium.Models
         /// </summary>
         public string ReleaseTypeString => TalrofenHelpers.ReleaseTypeToString((ReleaseTypes)ReleaseType).ToUpperInvariant();
 
+        /// <summary>
+        /// The release type's name as the settings hold it, not upper-cased (the album details rows).
+        /// </summary>
+        public string ReleaseTypeStringNoFmt => TalrofenHelpers.ReleaseTypeToString((ReleaseTypes)ReleaseType);
+
+        /// <summary>
+        /// TotalLength (seconds) as shown in the album rows: hours only from one hour on.
+        /// </summary>
+        public string DurationVis => TalrofenHelpers.FormatTime((long)TotalLength, TotalLength >= 3600);
+
         private bool _isLoading;
         public bool IsLoading
         {

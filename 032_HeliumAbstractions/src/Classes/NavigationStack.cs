@@ -132,6 +132,12 @@ namespace Helium.Abstractions.Classes
             return _stack[_iterator];
         }
 
+        public NavigationArguments GoToIndex(int index)
+        {
+            _iterator = index;
+            return _stack[_iterator];
+        }
+
         public NavigationArguments Peek
         {
             get

@@ -67,7 +67,16 @@ namespace Helium.Abstractions.Interfaces
 
         int OpusMode { get; set; }
 
+        /// <summary>
+        /// The position of the chosen bitrate in OpusBitrateList.
+        /// </summary>
+        int OpusBitrateQuality { get; set; }
+
         int OpusBitrateActual { get; }
+
+        List<string> OpusBitrateList { get; }
+
+        List<string> OpusModeList { get; }
 
         List<string> AACQualities { get; }
 

@@ -23,6 +23,11 @@ namespace Helium.Abstractions.Interfaces
         NavigationArguments GoBack();
         NavigationArguments GoForward();
 
+        /// <summary>
+        /// Moves to the entry at the given position of the history (0 is the oldest).
+        /// </summary>
+        NavigationArguments GoToIndex(int index);
+
         // Return the current page without any other action
         NavigationArguments Peek { get; }
 

@@ -98,6 +98,10 @@ namespace Helium.Abstractions.Types
     Producer = 108,
     Percussion = 109,
     Composer = 110,
+    // Credit groups of the artist relations diagram (ArtistDetailsVm.BuildCreditGroupsAsync).
+    InstrumentCredit = 111,
+    ProductionCredit = 112,
+    TrackCredit = 113,
   }
 
 

@@ -93,6 +93,71 @@ namespace Helium.Downloading.Discogs
             return searchInformationList;
         }
 
+        /// <summary>
+        /// The artist that DownloadArtistById found last; null when that download came back empty.
+        /// </summary>
+        public PluginArtist ExactArtistResponse { get; private set; }
+
+        /// <summary>
+        /// The artists a name search finds on one page, each with its Discogs id, its thumbnail and whether its
+        /// name is the query (ignoring case); with takeFirstMatch only the first exact match is kept when there is
+        /// one.
+        /// </summary>
+        public async Task<List<PluginTrackSearchResult>> GetArtists(string artist, int page, bool takeFirstMatch)
+        {
+            string initialUrl = DiscogsHelper.PrepareAndUrlEncode("https://api.discogs.com/database/search?type=artist&q={0}", DiscogsHelper.FixArtist(artist));
+            string content = string.Empty;
+            try
+            {
+                content = await new DiscogsWebRequest().DownloadDoc(DiscogsHelper.BuildUrlWithPage(initialUrl, page));
+            }
+            catch
+            {
+            }
+
+            var results = new List<PluginTrackSearchResult>();
+            if (string.IsNullOrEmpty(content))
+            {
+                return results;
+            }
+
+            var jsOption = new JsonSerializerOptions { PropertyNameCaseInsensitive = true, PropertyNamingPolicy = JsonNamingPolicy.CamelCase };
+            ArtistResponse artistResponse = JsonSerializer.Deserialize<ArtistResponse>(content, jsOption);
+            foreach (var item in artistResponse?.results ?? new ArtistResult[0])
+            {
+                results.Add(new PluginTrackSearchResult
+                {
+                    Id = item.resource_url?.TrimEnd('/').Split('/').Last() ?? string.Empty,
+                    Title = item.title,
+                    ResourceUrl = item.resource_url,
+                    ThumbnailUrl = item.cover_image,
+                    Exact = string.Equals(item.title, artist, System.StringComparison.CurrentCultureIgnoreCase)
+                });
+            }
+
+            if (takeFirstMatch && HasExactResults(results))
+            {
+                return new List<PluginTrackSearchResult> { results.First(x => x.Exact) };
+            }
+
+            return results;
+        }
+
+        /// <summary>True when a search result's name is the query.</summary>
+        public static bool HasExactResults(List<PluginTrackSearchResult> results) => results != null && results.Any(x => x.Exact);
+
+        /// <summary>The search results whose name is the query.</summary>
+        public List<PluginTrackSearchResult> GetExactTrackResult(List<PluginTrackSearchResult> results) => results.Where(x => x.Exact).ToList();
+
+        /// <summary>
+        /// Loads the artist with this Discogs id into ExactArtistResponse (null when nothing came back).
+        /// </summary>
+        public async Task DownloadArtistById(string discogsId)
+        {
+            var artist = await GetArtistInformationFromURL("https://api.discogs.com/artists/" + discogsId);
+            ExactArtistResponse = string.IsNullOrEmpty(artist?.Name) ? null : artist;
+        }
+
         private PluginTrackSearchResult DiscogsSearchResultToSearchInformation(DiscogsSearchResult item)
         {
             PluginTrackSearchResult searchInformation = new PluginTrackSearchResult()

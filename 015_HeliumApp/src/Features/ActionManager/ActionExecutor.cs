@@ -9,6 +9,7 @@ using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
+using Helium.Models;
 using NeonScripting;
 using NeonScripting.Models;
 

@@ -87,14 +87,14 @@ public partial class CdRipperDownloadWindow : ImBaseWindow
         TagDownloaderSource source,
         string downloaderFile, int sourceOffset, bool fromCdRipper, int selectedRowCount, int rowOffset, bool showDownloadTrackLengths)
     {
-        // Init must run before ShowWindow, because with DownloadAlwaysUseDiscogs set it already
+        // Init must run before ShowDialog, because with DownloadAlwaysUseDiscogs set it already
         // advances past the source page.
         var w = new CdRipperDownloadWindow();
         w.Init(originalSource, source, downloaderFile, sourceOffset, fromCdRipper, selectedRowCount, rowOffset);
 
         w.DownloadTrackLengths.Visibility = showDownloadTrackLengths ? Visibility.Visible : Visibility.Collapsed;
 
-        w.ShowWindow(true);
+        w.ShowDialog();
 
         // A window closed without setting DialogResult counts as cancelled. In that case the image
         // is reported as an empty string.

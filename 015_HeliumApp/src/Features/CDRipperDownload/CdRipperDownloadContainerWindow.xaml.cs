@@ -21,7 +21,7 @@ public partial class CdRipperDownloadContainerWindow
         // entry point.
         window.CdRipDownloadContainerUserControl.Init(originalSource, source, downloaderFile, sourceOffset, fromCdRipper, selectedRowCount, rowOffset, window, null);
 
-        window.ShowWindow(true);
+        window.ShowDialog();
         if (window.DialogResult == true) return (true, window.CdRipDownloadContainerUserControl.DownloadedAlbumImage);
         return (false, string.Empty);
     }

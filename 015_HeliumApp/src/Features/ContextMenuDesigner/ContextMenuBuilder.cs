@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using Helium.App.ContentDatasources;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure;
+using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
@@ -52,7 +53,7 @@ namespace Helium.App.Features.ContextMenuDesigner
                 }
                 catch
                 {
-                    Bootstrapper.ServiceLocator.Instance.Log.Warning("Failed to write context menu JSON file: " + jsonFilePath);
+                    ServiceLocator.Instance.Log.Warning("Failed to write context menu JSON file: " + jsonFilePath);
                 }
             }
             else
@@ -71,7 +72,7 @@ namespace Helium.App.Features.ContextMenuDesigner
                     }
                     catch
                     {
-                        Bootstrapper.ServiceLocator.Instance.Log.Warning("Failed to write context menu JSON file: " + jsonFilePath);
+                        ServiceLocator.Instance.Log.Warning("Failed to write context menu JSON file: " + jsonFilePath);
                     }
                 }
             }
@@ -143,7 +144,7 @@ namespace Helium.App.Features.ContextMenuDesigner
         /// this albumId, because its check marks depend on the album, and sets the enabled state of
         /// the Select submenu entries.
         /// </summary>
-        public static void EnableAlbumItems(RadContextMenu menu, System.Windows.Input.ICommand? genericHandler, int albumId, bool disableSelectMenu, bool displayBrowseSelected)
+        public static void EnableAlbumItems(RadContextMenu menu, System.Windows.Input.ICommand? genericHandler, int albumId, bool disableSelectMenu = false, bool displayBrowseSelected = false)
         {
             var albumCollectionsItem = menu.Items.FindMenuItemByTag("AlbumCollectionsMenu");
             if (albumCollectionsItem != null)
@@ -1192,7 +1193,7 @@ namespace Helium.App.Features.ContextMenuDesigner
             };
             
             // Reload the external applications to ensure up-to-date data
-            Bootstrapper.ServiceLocator.Instance.ExternalApplicationsService.Load();
+            ServiceLocator.Instance.ExternalApplicationsService.Load();
             MenuBuilder.BuildExternalAppsMenu(root, null);
             
             return root;
@@ -1333,7 +1334,7 @@ namespace Helium.App.Features.ContextMenuDesigner
 
             root.Items.Add(new RadMenuSeparatorItem());
 
-            IAlbumViewBusiness viewBusiness = Bootstrapper.ServiceLocator.Instance.AlbumViewBusiness;
+            IAlbumViewBusiness viewBusiness = ServiceLocator.Instance.AlbumViewBusiness;
             
             foreach (AlbumCollectionItem collectionItem in viewBusiness.AlbumCollectionItems)
             {
@@ -1378,7 +1379,7 @@ namespace Helium.App.Features.ContextMenuDesigner
         /// folder, script entries come before subfolders, each in the order the file system returns
         /// them.
         /// </summary>
-        private static List<ScriptsItem> ScanScriptTree(string sDir)
+        internal static List<ScriptsItem> ScanScriptTree(string sDir)
         {
             var list = new List<ScriptsItem>();
 
@@ -1431,7 +1432,7 @@ namespace Helium.App.Features.ContextMenuDesigner
         /// subfolder's entries in Children; a script node has a Filename and an empty Children
         /// list.
         /// </summary>
-        private record ScriptsItem(string Header, string? Filename, List<ScriptsItem> Children)
+        internal record ScriptsItem(string Header, string? Filename, List<ScriptsItem> Children)
         {
             /// <summary>
             /// Folder status comes only from the null Filename, so a script entry must always carry

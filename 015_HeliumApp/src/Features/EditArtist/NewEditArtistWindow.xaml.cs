@@ -46,7 +46,7 @@ namespace Helium.App.Features.EditArtist
         
         private void EditArtistWindow_OnLoaded(object sender, RoutedEventArgs e)
         {
-            EmbeddedArtistEditUserControl.Init();
+            EmbeddedArtistEditUserControl.Init(null);
             
             // The embedded control decides when editing is finished; this sets a true dialog
             // result so the caller can tell a finished edit from a cancel.
@@ -163,13 +163,16 @@ namespace Helium.App.Features.EditArtist
         {
             // Scripts are offered only when the picture download mode is the plugin mode or the
             // all mode.
-            if (HeliumGlobal.Instance.PictureDownloadMode != (int)PictureDownloadMode.PictureDownloadModePlugin &&
-                HeliumGlobal.Instance.PictureDownloadMode != (int)PictureDownloadMode.PictureDownloadModeAll)
+            // Modes 0 and 2, as the artist details page and the picture manager read them.
+            // Scripts are offered only when the picture download mode runs scripts: 0 (plugins and
+            // scripts) or 2 (scripts only), as the options page sets it.
+            if (HeliumGlobal.Instance.PictureDownloadMode != 0 &&
+                HeliumGlobal.Instance.PictureDownloadMode != 2)
             {
                 return mi;
             }   
             
-            var scripts = DownloaderEngine.GetAllScripts(ScriptType.ScriptTypeArtistInfo);
+            var scripts = DownloaderEngine.GetAllScripts(ScriptType.ScriptTypeArtistInfo, false);
 
             if (scripts.Count == 0)
             {
@@ -207,7 +210,7 @@ namespace Helium.App.Features.EditArtist
                 var scriptName = (string)((RadMenuItem)sender).Tag;
 
                 // If no artist information comes back, the editor is left unchanged.
-                var artistInfo = DownloaderEngine.GetArtistInfo(new ArtistInfoPayload(artistName), scriptName);
+                var artistInfo = DownloaderEngine.GetArtistInfo(new ArtistInfoPayload(artistName, false), scriptName);
                 if (artistInfo != null)
                 {
                     await EmbeddedArtistEditUserControl.ViewModel.SetDownloadedDataAsync(artistInfo);

@@ -231,9 +231,9 @@ namespace Helium.App.Features.EditMultipleArtistInfo
         public async Task Populate(List<Models.Types.HeliumArtist> artists)
         {
             var businessItems = GeneralBusiness.GeneralBusinessFactory(ConnectionProps, Log, FromGenerator);
-            var downloadedIds = await businessItems.GetIdItemsForType(PluginExternalIds.Discogs);
+            var downloadedIds = await businessItems.GetIdItemsForType(PluginExternalIds.DiscogsArtistId);
             
-            NoArtistImage = EmartImageConverter.DefaultImage();
+            NoArtistImage = DefaultImageProvider.GetDefaultImagePath(ImageCacheType.Artist);
 
             Log.Debug($"EditMart: Populate view");
             SourceArtists = artists;
@@ -268,12 +268,12 @@ namespace Helium.App.Features.EditMultipleArtistInfo
                         ? SourceArtists.Where(x => x.IsSelected).ToObservableCollection() 
                         : SourceArtists.ToObservableCollection();
                     break;
-                case PictureFilters.HavePicture:
+                case PictureFilters.Pictures:
                     DisplayArtists = SelectedOnly 
                         ? SourceArtists.Where(x => !ArtistHasNoPicture(x.ArtistPicturePath) && x.IsSelected).ToObservableCollection() 
                         : SourceArtists.Where(x => !ArtistHasNoPicture(x.ArtistPicturePath)).ToObservableCollection();
                     break;
-                case PictureFilters.NoPicture:
+                case PictureFilters.NoPictures:
                     DisplayArtists = SelectedOnly 
                         ? SourceArtists.Where(x => ArtistHasNoPicture(x.ArtistPicturePath) && x.IsSelected).ToObservableCollection() 
                         : SourceArtists.Where(x => ArtistHasNoPicture(x.ArtistPicturePath)).ToObservableCollection();
@@ -547,16 +547,16 @@ namespace Helium.App.Features.EditMultipleArtistInfo
         private async Task MergeRelations(PluginArtist originalArtist, int artistId)
         {
             if (originalArtist.Akas is null || originalArtist.Akas.Count == 0)
-                originalArtist.Akas = (await ArtistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.RelationAs));
+                originalArtist.Akas = (await ArtistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Aka));
 
             if (originalArtist.GroupMembers is null || originalArtist.GroupMembers.Count == 0)
-                originalArtist.GroupMembers = (await ArtistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Members));
+                originalArtist.GroupMembers = (await ArtistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.GroupMembers));
 
             if (originalArtist.MemberOf is null || originalArtist.MemberOf.Count == 0)
                 originalArtist.MemberOf = (await ArtistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.MemberOf));
 
             if (originalArtist.SimilarArtists is null || originalArtist.SimilarArtists.Count == 0)
-                originalArtist.SimilarArtists = (await ArtistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Related));
+                originalArtist.SimilarArtists = (await ArtistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Similar));
 
             if (originalArtist.InfluencedBy is null || originalArtist.InfluencedBy.Count == 0)
                 originalArtist.InfluencedBy = (await ArtistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.InfluencedBy));
@@ -698,7 +698,7 @@ namespace Helium.App.Features.EditMultipleArtistInfo
             {
                 try
                 {
-                    newPicture = new PictureManager(HeliumGlobal.Instance, TagToString, Log).CopyArtistPicture(newPicture, artist);
+                    newPicture = ServiceLocator.Instance.Resolve<IPictureManager>().CopyArtistPicture(newPicture, artist.ArtistName);
                 }
                 catch (UnauthorizedAccessException ex)
                 {
@@ -710,9 +710,9 @@ namespace Helium.App.Features.EditMultipleArtistInfo
                 if (string.IsNullOrEmpty(newPicture)) return string.Empty;
                                 
                 artist.ArtistPicturePath = newPicture;
-                PictureCache.CreateImageCache(newPicture, artist.ArtistId, ImageCacheType.Thumb);
+                PictureCache.CreateImageCache(newPicture, artist.ArtistId, ImageCacheType.Artist);
 
-                var newImagePath = PictureCache.GetPictureCacheFilename(artist.ArtistId, ImageCacheType.Thumb);
+                var newImagePath = PictureCache.GetPictureCacheFilename(artist.ArtistId, ImageCacheType.Artist);
                 artist.ArtistImage = newImagePath;
 
                 return newPicture;

@@ -136,6 +136,16 @@ public class EditLabelVm : ViewModelBase
         }
     }
 
+    /// <summary>
+    /// The labels the parent-label box offers (every label of the library); filled by Populate.
+    /// </summary>
+    public List<HeliumLabelContainer> ParentLabels { get; private set; } = new();
+
+    /// <summary>
+    /// The entry of ParentLabels that names the label's parent, or null.
+    /// </summary>
+    public HeliumLabelContainer? SelectedParentLabel => ParentLabels.FirstOrDefault(x => x.DisplayName == ParentLabel);
+
     public string? Sublabels
     {
         get => _sublabels;
@@ -177,7 +187,7 @@ public class EditLabelVm : ViewModelBase
     }
 
     /// <summary>
-    /// Id -1 means no stored label and leaves every field unset; otherwise the first matching label
+    /// Id -1 means no stored label and leaves every field unset; otherwise the stored label
     /// is used.
     /// </summary>
     public async Task Populate(int labelId)
@@ -186,12 +196,11 @@ public class EditLabelVm : ViewModelBase
         var ab = ServiceLocator.Instance.ArtistViewBusiness;
         var lb = ServiceLocator.Instance.LabelViewBusiness;
 
-        var lbl = await lb.GetSpecificLabel(labelId);
-
-        this.Label = lbl.First();
+        this.Label = await lb.GetSpecificLabel(labelId);
         this.ParentLabel = this.Label.ParentLabel;
+        this.ParentLabels = await ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.ILabelViewDal>().GetParentLabelsAsync();
         // Assigned to the field, so no change notification is raised for Countries.
-        this._countries = await ab.CountriesAsync();
+        this._countries = new ObservableCollection<HeliumCountry>(await ab.CountriesAsync());
         this.Profile = this.Label.Profile;
         _oldProfile = _profile;
 
@@ -244,7 +253,7 @@ public class EditLabelVm : ViewModelBase
             if (Label.LabelId == -1)
             {
                 // We don't have a label, but one might be loaded by the database, let's check
-                var lbl = await lb.GetSpecificLabel(Label.LabelName);
+                var lbl = await lb.GetSpecificLabel(await lb.GetLabelIdByNameAsync(Label.LabelName));
                 if (lbl == null) Label.LabelId = lb.CreateLabel(Label.LabelName);
                 else Label.LabelId = lbl.LabelId;
             }
@@ -342,9 +351,7 @@ public class EditLabelVm : ViewModelBase
             // values are used as given.
             if (res.ImageName != null && res.ImageName.StartsWith("http", StringComparison.CurrentCultureIgnoreCase))
             {
-                var p = new PluginImage {Filename = res.ImageName};
-                PluginHelper.DownloadImageIfNeeded(p);
-                this.SelectedPicture = p.Filename;
+                this.SelectedPicture = PluginHelper.DownloadImageIfNeeded(res.ImageName);
             }
             else if (res.ImageName != null)
             {

@@ -7,6 +7,7 @@ using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models;
 using Helium.App.Types;
+using Helium.App.UserControls;
 using Telerik.Windows.Automation.Peers;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
@@ -31,7 +32,7 @@ namespace Helium.App.Features.Editing
 
             Owner = Application.Current.MainWindow;
 
-            var commandprovider = new TagEditorKeyboardCommandProvider(GridView)
+            var commandprovider = new NeonKeyboardCommandProvider(GridView)
                                   {DeleteCommand = RadGridViewCommands.Delete};
 
             GridView.KeyboardCommandProvider = commandprovider;

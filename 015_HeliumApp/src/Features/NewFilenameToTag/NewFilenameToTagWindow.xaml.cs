@@ -165,7 +165,7 @@ namespace Helium.App.Features.NewFilenameToTag
         /// Template changes apply to the active item, and the other tags are then recalculated from
         /// it. The ResultSet argument is not used here.
         /// </summary>
-        private void UpdateTemplateForItemAction(string template, bool useFullPath, FilenameToTag.ResultSet resultSet)
+        private void UpdateTemplateForItemAction(string template, bool useFullPath, Helium.FilenameToTag.ResultSet resultSet)
         {
             var tag = TrackListControl.ViewModel.ActiveTagItem;
             tag.UseFullPath = useFullPath;

@@ -217,7 +217,7 @@ namespace Helium.App.Features.Options
 
             // These refresh outside the try, so they run even when a page save failed.
             KeyMapperVm.Instance.UpdateShortcuts();
-            TracklistColumnsVm.Instance.UpdateTexts();
+            ColumnNames.UpdateCustomNames();
 
             var restartNeeded = false;
             var messageOnRestart = string.Empty;
@@ -376,7 +376,7 @@ namespace Helium.App.Features.Options
                 // messageOnRestart is a translation key and is looked up through
                 // TranslationHelper.
                 MessageBoxWindow.ShowMessage(TranslationHelper.GetString(messageOnRestart, StringCasing.Normal), "");
-                GeneralAppHelpers.Shutdown(false);
+                GeneralAppHelpers.Shutdown();
                 return;
             }
 

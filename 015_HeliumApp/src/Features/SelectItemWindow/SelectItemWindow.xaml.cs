@@ -132,7 +132,7 @@ public partial class SelectItemWindow : ImBaseWindow
         _vm.Mode = mode;
         // The navigator is told whether a non-empty album set was supplied. A null or empty
         // sequence counts as none.
-        MiniMe.SetMode(mode, albums != null && albums.Any());
+        MiniMe.SetMode(mode, albums != null && albums.Any(), false, false);
 
         switch (mode)
         {

@@ -38,14 +38,14 @@ namespace Helium.App.Features.TagDownloader
         /// </summary>
         public static DiscogsIdsFromTagsSettings ReadSettings()
         {
-            if (!File.Exists(Models.Helpers.TalrofenHelpers.DiscogsFromTagsSettingsFile))
+            if (!File.Exists(Helium.App.Models.Helpers.TalrofenHelpers.DiscogsFromTagsSettingsFile))
             {
                 return DefaultSettings();
             }
 
             try
             {
-                var json = File.ReadAllText(Models.Helpers.TalrofenHelpers.DiscogsFromTagsSettingsFile);
+                var json = File.ReadAllText(Helium.App.Models.Helpers.TalrofenHelpers.DiscogsFromTagsSettingsFile);
                 return JsonSerializer.Deserialize<DiscogsIdsFromTagsSettings>(json);
             }
             catch
@@ -63,7 +63,7 @@ namespace Helium.App.Features.TagDownloader
             try
             {
                 var json = JsonSerializer.Serialize(settings);
-                File.WriteAllText(Models.Helpers.TalrofenHelpers.DiscogsFromTagsSettingsFile, json);
+                File.WriteAllText(Helium.App.Models.Helpers.TalrofenHelpers.DiscogsFromTagsSettingsFile, json);
             }
             catch
             {

@@ -469,7 +469,7 @@ namespace Helium.App.Features.TagDownloader
             if (Settings.SaveTypes == DiscogsSaveTypes.All)
             {
                 af.SetCatalogNumber(albumResult.CatalogNumber);
-                af.SetIsrc(albumResult.Barcode);
+                af.SetISRC(albumResult.Barcode);
                 af.SetPublisher(albumResult.Publisher);
                 af.SetGenre(trackListItem.Genre);
                 af.SetReleaseType((ZalreLia.Abstractions.Types.ReleaseTypes)trackListItem.ReleaseType);
@@ -489,7 +489,7 @@ namespace Helium.App.Features.TagDownloader
                 af.SetAlbum(trackListItem.Album);
                 af.SetPartOfSeries(trackListItem.PartOfSeries);
                 af.SetTrack(ZalreLia.Abstractions.Structs.ImTrackNumber.Create(trackListItem.CurrentTrack, trackListItem.TotalTracks));
-                af.SetCd(ZalreLia.Abstractions.Structs.ImTrackNumber.Create(trackListItem.CurrentCd, trackListItem.TotalTracks));
+                af.SetCD(ZalreLia.Abstractions.Structs.ImTrackNumber.Create(trackListItem.CurrentCd, trackListItem.TotalTracks));
             }
             else
             {
@@ -499,7 +499,7 @@ namespace Helium.App.Features.TagDownloader
                 }
                 if (Settings.SaveBarcode)
                 {
-                    af.SetIsrc(albumResult.Barcode);
+                    af.SetISRC(albumResult.Barcode);
                 }
                 if (Settings.SavePublisher)
                 {
@@ -553,7 +553,7 @@ namespace Helium.App.Features.TagDownloader
                 }
                 if (Settings.SaveCds)
                 {
-                    af.SetCd(ZalreLia.Abstractions.Structs.ImTrackNumber.Create(trackListItem.CurrentCd, trackListItem.TotalTracks));
+                    af.SetCD(ZalreLia.Abstractions.Structs.ImTrackNumber.Create(trackListItem.CurrentCd, trackListItem.TotalTracks));
                 }
             }
         }

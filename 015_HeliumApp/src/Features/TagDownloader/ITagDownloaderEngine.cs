@@ -10,7 +10,7 @@ namespace Helium.App.Features.TagDownloader;
 /// </summary>
 public interface ITagDownloaderEngine
 {
-    Dictionary<string, string?> GetAllScripts(ScriptType? scriptType, bool useFilter);
+    Dictionary<string, string?> GetAllScripts(ScriptType? scriptType, bool useFilter = false);
 
     List<AlbumPictureResult>? GetAlbumPictures(AlbumPictureDownloadPayload payload, string filename);
 

@@ -21,5 +21,7 @@ public enum ScriptType
     
     ScriptTypeAlbumInfo,
     
-    ScriptTypeGeneral
+    ScriptTypeGeneral,
+
+    ScriptTypeTrackInfo
 }

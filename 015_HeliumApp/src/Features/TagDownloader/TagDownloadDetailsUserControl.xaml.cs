@@ -245,7 +245,8 @@ public partial class TagDownloadDetailsUserControl : ITagDownloaderPage
         {
             // A label missing from the library is represented by id -1 so Populate starts an empty
             // record.
-            var existingLabel = await ServiceLocator.Instance.LabelViewBusiness.GetSpecificLabel(res.LabelInformation.Name) ?? new HeliumLabel() { LabelId = -1 };
+            var labelViewBusiness = ServiceLocator.Instance.LabelViewBusiness;
+            var existingLabel = await labelViewBusiness.GetSpecificLabel(await labelViewBusiness.GetLabelIdByNameAsync(res.LabelInformation.Name)) ?? new HeliumLabel() { LabelId = -1 };
             await EmbeddedEditLabeUserControl.Populate(existingLabel.LabelId);
 
             // Set the downloaded data

@@ -75,7 +75,7 @@ namespace Helium.App.Features.TagDownloader
             // The log is optional, so the null check lets the engine run without one. The script
             // log view is still updated either way.
             _log?.Info("[Script]" + arg);
-            ServiceLocator.Instance.Resolve<IScriptLogViewModel>().AddToLog(arg.ToString(), hideInLog: false);
+            ServiceLocator.Instance.Resolve<IScriptLogViewModel>().AddToLog(arg.ToString());
         }
 
         private void Alert(object obj)
@@ -105,14 +105,14 @@ namespace Helium.App.Features.TagDownloader
             engine.SetValue("searchModeCatalogNumber", SearchMode.CatalogNumber);
 #pragma warning restore CS0618 // Type or member is obsolete
 
-            engine.SetValue("scriptTypeTagDownloader", ScriptType.TagDownloader);
-            engine.SetValue("scriptTypeLyrics", ScriptType.Lyrics);
-            engine.SetValue("scriptTypeAlbumPicture", ScriptType.AlbumPicture);
-            engine.SetValue("scriptTypeArtistPicture", ScriptType.ArtistPicture);
-            engine.SetValue("scriptTypeLabelPicture", ScriptType.LabelPicture);
-            engine.SetValue("scriptTypeLabelInfo", ScriptType.LabelInfo);
-            engine.SetValue("scriptTypeArtistInfo", ScriptType.ArtistInfo);
-            engine.SetValue("scriptTypeTrackInformation", ScriptType.TrackInfo);
+            engine.SetValue("scriptTypeTagDownloader", ScriptType.ScriptTypeTagDownloader);
+            engine.SetValue("scriptTypeLyrics", ScriptType.ScriptTypeLyrics);
+            engine.SetValue("scriptTypeAlbumPicture", ScriptType.ScriptTypeAlbumPicture);
+            engine.SetValue("scriptTypeArtistPicture", ScriptType.ScriptTypeArtistPicture);
+            engine.SetValue("scriptTypeLabelPicture", ScriptType.ScriptTypeLabelPicture);
+            engine.SetValue("scriptTypeLabelInfo", ScriptType.ScriptTypeLabelInfo);
+            engine.SetValue("scriptTypeArtistInfo", ScriptType.ScriptTypeArtistInfo);
+            engine.SetValue("scriptTypeTrackInformation", ScriptType.ScriptTypeTrackInfo);
 
             var variables = _userVariables.GetVariables();
             foreach (var key in variables.Keys)
@@ -148,7 +148,7 @@ namespace Helium.App.Features.TagDownloader
         /// <summary>
         /// Reads script names and metadata from a folder, optionally filtered by type.
         /// </summary>
-        public Dictionary<string, string> GetAllScripts(ScriptType? scriptType, bool useFilter)
+        public Dictionary<string, string> GetAllScripts(ScriptType? scriptType, bool useFilter = false)
         {
             var retVal = new Dictionary<string, string>();
             // With no downloaders folder there are no scripts, and an empty dictionary is returned

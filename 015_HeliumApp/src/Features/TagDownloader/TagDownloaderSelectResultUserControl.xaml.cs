@@ -19,7 +19,7 @@ namespace Helium.App.Features.TagDownloader;
 /// releases found and hands on the chosen one (SelectedId), downloaded ahead (PredownloadSelectedAlbum) when
 /// its CD count is needed.
 /// </summary>
-public partial class TagDownloaderSelectResultUserControl
+public partial class TagDownloaderSelectResultUserControl : ITagDownloaderPage
 {
     private TagDownloaderSource _source;
     private string _downloaderFile;
@@ -83,6 +83,11 @@ public partial class TagDownloaderSelectResultUserControl
     }
 
     public bool CanGoNext() => !string.IsNullOrEmpty(SelectedId);
+
+    /// <summary>
+    /// The input step lies behind this one.
+    /// </summary>
+    public bool CanGoBack() => true;
 
     public bool HasMoreThanOneResult() => _results.Count > 1;
 

@@ -77,7 +77,7 @@ namespace Helium.App.Features.TagDownloader
 
       // Init input type page
       InputSelectPage.UpdateUiAction += UpdateUi;
-      InputSelectPage.Init(files, _source, DownloaderFile);
+      InputSelectPage.Init(files, _source, DownloaderFile, false);
 
       // Init Select result page
       ResultsPage.Init(source, DownloaderFile);

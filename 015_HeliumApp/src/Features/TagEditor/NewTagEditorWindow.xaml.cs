@@ -16,6 +16,21 @@ public partial class NewTagEditorWindow
         nte.Show();
     }
 
+    /// <summary>
+    /// Opens the editor on the files and waits for it to close; true when the changes were applied. The simple mode
+    /// hides the download, filename and tool panes.
+    /// </summary>
+    public static bool? StartTagEditorModal(IMFileList fileList, bool forceNoGrouping, bool simpleMode)
+    {
+        var nte = new NewTagEditorWindow();
+        nte.Init(fileList, forceNoGrouping);
+        if (simpleMode)
+        {
+            nte.EmbeddedTrackEditorUserControl.SimpleMode();
+        }
+        return nte.ShowDialog();
+    }
+
     public NewTagEditorWindow()
     {
         InitializeComponent();

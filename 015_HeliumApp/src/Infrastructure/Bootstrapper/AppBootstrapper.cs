@@ -123,6 +123,10 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.LibraryManagementVm>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.LibraryManagement>();
+            // part toolbar: the toolbar's buttons (toolbar.json), the options window (MainVm.SettingsCommand).
+            builder.RegisterType<Helium.App.Classes.ToolbarManager>().As<Helium.App.Classes.IToolbarManager>().SingleInstance();
+            builder.RegisterType<Helium.App.Features.Options.OptionsWindowViewModel>();
+            builder.RegisterType<Helium.App.Features.Options.OptionsWindow>();
             builder.RegisterType<Helium.App.Classes.MtpManager>().As<Helium.App.Classes.IMtpManager>().SingleInstance();
             // Audio analysis (issue 20): BPM, key and temperature for 020's AudioAnalysisBusiness; the model files are
             // looked for beside the library database.
@@ -206,15 +210,40 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Business.GeneralBusiness>();
             builder.RegisterType<Helium.Business.OptimizeDatabaseBusiness>().As<Helium.Business.Interfaces.IOptimizeDatabaseBusiness>();
             builder.RegisterType<Helium.Business.AudioAnalysisBusiness>().As<Helium.Business.Interfaces.IAudioAnalysisBusiness>();
-            // Navigation history (the main window's back/forward); the NavigationService that pages through it waits with
-            // its pages (README, "Left out").
+            // Navigation history (the main window's back/forward) and the service that shows the pages through it.
             builder.RegisterType<Helium.App.Services.NavigationHelper>().As<Helium.Abstractions.Interfaces.INavigationHelper>();
             builder.RegisterType<Helium.Abstractions.Classes.NavigationStack>().As<Helium.Abstractions.Interfaces.INavigationStack>().SingleInstance();
+            builder.RegisterType<Helium.App.Services.NavigationService>().As<Helium.App.Infrastructure.Interfaces.INavigationService>().SingleInstance();
+            // The country insight pages' view models, which the navigation service resolves when it shows them.
+            builder.RegisterType<Helium.App.ViewModels.CountryInsightsVm>();
+            builder.RegisterType<Helium.App.ViewModels.CountryInsightVm>();
+            // The main window's menus and services: tag-downloader scripts, general plug-ins (from the plug-ins folder),
+            // the MCP server and the remote API.
+            builder.RegisterType<SimpleSearchService>().As<ISimpleSearchService>().SingleInstance();
+            builder.Register(_ => Helium.App.Infrastructure.CommonSettings.Load()).As<Helium.App.Infrastructure.Interfaces.ICommonSettings>().SingleInstance();
+            builder.RegisterType<Helium.App.Features.TagDownloader.TagDownloaderEngine>().As<Helium.App.Features.TagDownloader.ITagDownloaderEngine>();
+            builder.RegisterType<GeneralPluginSettings>().As<Helium.App.PluginEngines.GeneralPlugins.Interfaces.IImGeneralPluginSettings>();
+            builder.RegisterType<ImGeneralPluginEngine.ImGeneralPluginEngine>().As<Helium.App.PluginEngines.GeneralPlugins.Interfaces.IImGeneralPluginEngine>().SingleInstance();
+            builder.RegisterType<Helium.App.Features.McpServer.McpServerHost>().As<Helium.Business.Interfaces.IMcpServerHost>().SingleInstance();
+            builder.RegisterType<Helium.App.Features.RemoteApi.RemoteApi>().As<Helium.Business.Interfaces.IRemoteApi>().SingleInstance();
 
             // Views: the factory creates each window for its view model.
             var viewFactory = new ViewFactory();
             builder.RegisterInstance(viewFactory).As<IViewFactory>();
             builder.RegisterType<MainVm>().SingleInstance();
+            // The windows the main window's commands open through the view factory, and what they need.
+            builder.RegisterType<Helium.App.Features.Options.OptionsWindowViewModel>();
+            builder.RegisterType<Helium.App.Features.TagToFilename.TagToFilenameTemplateListViewModel>();
+            builder.RegisterType<Helium.App.Features.Options.OptionsWindow>();
+            builder.RegisterType<Helium.App.Features.ReRipper.ReRipperWindow>();
+            builder.RegisterType<Helium.App.Features.TagToFilename.TagToFilenameTemplateListWindow>();
+            builder.RegisterType<Helium.App.Features.ReRipper.ReRipperViewModel>();
+            builder.RegisterType<Helium.App.Features.ReRipper.ReRipperAlbumFinder>().As<Helium.App.Features.ReRipper.IReRipperAlbumFinder>();
+            builder.RegisterType<Helium.App.Features.ReRipper.ReRipperCdDevice>().As<Helium.App.Features.ReRipper.IReRipperCdDevice>();
+            builder.RegisterType<Helium.App.Features.ReRipper.ReRipperDownloader>().As<Helium.App.Features.ReRipper.IReRipperDownloader>();
+            builder.RegisterType<Helium.Core.Utils.Win.Convert.ConvertFile>().AsImplementedInterfaces();
+            builder.RegisterType<Helium.Business.RenameFilesBusiness>().As<Helium.Business.Interfaces.IRenameFilesBusiness>();
+            builder.RegisterType<Helium.Dal.Core.Repositories.RenameFilesRepository>().AsImplementedInterfaces();
             builder.RegisterType<MainWindow>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
@@ -243,13 +272,39 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // and the action manager.
             builder.RegisterType<Helium.App.Classes.Scripting.RunScriptService>().As<Helium.App.Classes.Scripting.IRunScriptService>();
 
+            // part features: the script log the downloader scripts write to (tag downloader, tag editor, picture/info
+            // downloads).
+            builder.RegisterType<Helium.App.Features.Scripting.ScriptLogViewModel>().As<Helium.App.Features.Scripting.IScriptLogViewModel>().SingleInstance();
+            // The player commands the MCP server and the remote API carry out, and the playlists' changed flag the MCP
+            // playlist tools set.
+            builder.RegisterType<Helium.App.Services.RpcService>().As<Helium.App.Services.IRpcService>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumPlaylistState>().As<Helium.App.Dal.Interfaces.IHeliumPlaylistState>().SingleInstance();
+            // The AI assistant pane and the Options MCP/AI page: sessions over the MCP server, the local CLI run in
+            // the program's AiAssistant folder, conversations kept beside it.
+            builder.Register(c => new Helium.Business.AiChatService(c.Resolve<Helium.Business.Interfaces.IMcpServerHost>(),
+                    new Helium.Ai.AiChatSessionFactory(), HeliumGlobal.Instance,
+                    System.IO.Path.Combine(Helium.App.Models.Helpers.TalrofenHelpers.AppRootFolder, "AiAssistant"),
+                    new Helium.Ai.AiConversationStore(System.IO.Path.Combine(Helium.App.Models.Helpers.TalrofenHelpers.AppRootFolder, "AiAssistant", "Conversations"))))
+                .As<Helium.Business.Interfaces.IAiChatService>().SingleInstance();
+
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 
             viewFactory.Register<MainVm, MainWindow>();
+            viewFactory.Register<Helium.App.Features.Options.OptionsWindowViewModel, Helium.App.Features.Options.OptionsWindow>();
+            viewFactory.Register<Helium.App.Features.ReRipper.ReRipperViewModel, Helium.App.Features.ReRipper.ReRipperWindow>();
+            viewFactory.Register<Helium.App.Features.TagToFilename.TagToFilenameTemplateListViewModel, Helium.App.Features.TagToFilename.TagToFilenameTemplateListWindow>();
             viewFactory.Register<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm, Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
             // part tools
             viewFactory.Register<Helium.App.Features.DatabaseManagement.LibraryManagementVm, Helium.App.Features.DatabaseManagement.LibraryManagement>();
+            // part toolbar
+            viewFactory.Register<Helium.App.Features.Options.OptionsWindowViewModel, Helium.App.Features.Options.OptionsWindow>();
+        }
+
+        /// <summary>The general plug-ins are read from the program's plug-ins folder.</summary>
+        private sealed class GeneralPluginSettings : Helium.App.PluginEngines.GeneralPlugins.Interfaces.IImGeneralPluginSettings
+        {
+            public string PluginsPath => HeliumGlobal.Instance.PluginsPath;
         }
     }
 }

@@ -35,6 +35,10 @@ public interface INavigationService
     void SetContentHost(ContentControl host);
     void SetEnableNavigationButtonsAction(Action<bool> action);
     void SetShaderPage(ShaderUserControl shaderPage);
+    /// <summary>
+    /// The play queue page, created on first use; the right sidebar docks the same instance.
+    /// </summary>
+    Helium.App.UserControls.Views.PlayQueueUserControl PlayQueuePage { get; }
     INavigationStack NavigationStack { get; }
     void SetTrackInsightsVm(TracksVm vm);
     IActiveView ActiveView { get; }

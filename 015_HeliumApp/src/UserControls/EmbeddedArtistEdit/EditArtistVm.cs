@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.Json;
+using System.Threading;
 using System.Threading.Tasks;
 using Helium.Abstractions.Types;
+using Helium.App.Classes;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
@@ -165,7 +167,7 @@ public class EditArtistVm : ViewModelBase
         _log.Warning("DownloadUsingSpecificPlugin: " + plugin.PluginName);
         try
         {
-            var result = await plugin.DownloadArtistInformation(res);
+            var result = await plugin.DownloadArtistInformation(res, CancellationToken.None);
             if (result == null)
             {
                 _log.Warning("No data found");
@@ -555,7 +557,7 @@ public class EditArtistVm : ViewModelBase
     {
         if(Artist == null)
             return;
-        var image = Converters.EmartImageConverter.DefaultImage();
+        var image = Converters.DefaultImageProvider.GetDefaultImagePath(Helium.Abstractions.Interfaces.Helpers.ImageCacheType.Artist);
         SelectedPicture = image;
         _eventAggregator.Publish(new EditArtistPictureChangedEvent {ArtistId = Artist.ArtistId, NewPicture = image});
     }
@@ -815,9 +817,9 @@ public class EditArtistVm : ViewModelBase
 
             // This assigns the backing field directly, so no change notification for Countries is
             // raised here.
-            _countries = await _artistViewBusiness.CountriesAsync();
+            _countries = new ObservableCollection<HeliumCountry>(await _artistViewBusiness.CountriesAsync());
 
-            var bio = _artistViewBusiness.GetBiography(artistId);
+            var bio = _artistViewBusiness.GetBiography(artistId, false);
             ArtistSortOrder = string.IsNullOrEmpty(_artist.ArtistSortOrder) ? _artist.ArtistName : _artist.ArtistSortOrder;
             BornName = _artist.BornName;
             var resCts = _countries.FirstOrDefault(x => x.Id == Artist.CountryId);
@@ -836,11 +838,11 @@ public class EditArtistVm : ViewModelBase
             SelectedPicture = Artist.ArtistPicturePath;
             _originalPicture = SelectedPicture;
 
-            var rel = await _artistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.AlsoKnownAs);
+            var rel = await _artistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Aka);
             Aka = string.Join("\r\n", rel);
-            rel = await _artistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Group);
+            rel = await _artistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.GroupMembers);
             GroupMembers = string.Join("\r\n", rel);
-            rel = await _artistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Member);
+            rel = await _artistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.MemberOf);
             MemberOf = string.Join("\r\n", rel);
             rel = await _artistViewBusiness.GetArtistRelationNamesAsync(artistId, HeliumRelationTypes.Similar);
             Similar = string.Join("\r\n", rel);
@@ -1020,9 +1022,9 @@ public class EditArtistVm : ViewModelBase
         if (!string.IsNullOrEmpty(DiscogsArtistId))
         {
             var gb = Business.GeneralBusiness.GeneralBusinessFactory(_connectionProps, _log, _fromGenerator);
-            var item = new Helium.App.Dal.Repositories.IdReferenceItem(BrateRix.Abstractions.Entities.Enums.PluginExternalIds.DiscogsIdString, Artist.ArtistId, DiscogsArtistId);
+            var item = new Helium.App.Dal.Repositories.IdReferenceItem(BrateRix.Abstractions.Entities.Enums.PluginExternalIds.DiscogsArtistId, Artist.ArtistId, DiscogsArtistId);
             await gb.UpdateIdReference(item);
-            item = new Helium.App.Dal.Repositories.IdReferenceItem(BrateRix.Abstractions.Entities.Enums.PluginExternalIds.DiscogsId, Artist.ArtistId, DiscogsArtistId);
+            item = new Helium.App.Dal.Repositories.IdReferenceItem(BrateRix.Abstractions.Entities.Enums.PluginExternalIds.DiscogsArtistId, Artist.ArtistId, DiscogsArtistId);
             await gb.UpdateIdReference(item);
         }
     }
@@ -1050,9 +1052,7 @@ public class EditArtistVm : ViewModelBase
             {
                 if (source.StartsWith("http", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    var img = new PluginImage() {Filename = source};
-                    PluginHelper.DownloadImageIfNeeded(img);
-                    SelectedPicture = img.Filename;
+                    SelectedPicture = PluginHelper.DownloadImageIfNeeded(source);
                 }
                 else
                 {

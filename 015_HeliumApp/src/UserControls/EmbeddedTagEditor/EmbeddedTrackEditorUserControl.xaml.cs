@@ -376,9 +376,9 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
         TrackListControl.grid.Rebind();
         TrackListControl.Visibility = Visibility.Visible;
         TrackListControl.ViewModel.PluginMergeMode =
-            PluginMergeMode.TakeAlbumTracksToAlbumList;
+            PluginMergeMode.Overwrite;
         TrackListControl.AddPluginTracks(res.TrackList, cdRipMode);
-        AlbumRsbPane.PopulateFromAlbumInformation(res, PluginMergeMode.TakeAlbumTracksToAlbumList);
+        AlbumRsbPane.PopulateFromAlbumInformation(res, PluginMergeMode.Overwrite);
         TrackListControl.ViewModel.InternalUpdateAlbumPictureFromFile(res.PictureFile);
         TrackListControl.ViewModel.IsBusy = false;
     }
@@ -606,7 +606,7 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
         MenuBuilder.BuildExternalAppsMenu(ExtAppsRootMenu, app =>
         {
             var fileList = TrackListControl.ViewModel.GetSelectedFileList();
-            GeneralAppHelpers.RunExternalApp(app, fileList);
+            GeneralAppHelpers.StartApplicationHook(app, fileList);
         });
     }
 

@@ -128,7 +128,7 @@ public partial class LockPictureControl
                     {
                         Description = item.Description,
                         PictureType = item.PictureType,
-                        MIMEType    = ImTagHelpers.GetMimeTypeFromExtension(extension),
+                        MIMEType    = ZalreLia.ImTagHelpers.GetMimeTypeFromExtension(extension),
                         LocalFile   = item.Filename,
                         Data        = null
                     };

@@ -32,7 +32,7 @@ namespace Helium.App.UserControls.MainRsb
 
         private Action? ChangeToAlbumsViewAction { get; set; }
 
-        private PlayQueueUserControl? PlayQueue { get; set; }
+        private Views.PlayQueueUserControl? PlayQueue { get; set; }
 
         private Frame PqFrame { get; set; }
 
@@ -76,7 +76,7 @@ namespace Helium.App.UserControls.MainRsb
             this._player = ServiceLocator.Instance.BassPlayer;
         }
 
-        public void InitControl(ShaderUserControl shaderUserControl, Action changeToAlbumsViewAction, PlayQueueUserControl playQueueUserControl, Action showPlayQueueViewAction, Action onPlayQueueDockedAction)
+        public void InitControl(ShaderUserControl shaderUserControl, Action changeToAlbumsViewAction, Views.PlayQueueUserControl playQueueUserControl, Action showPlayQueueViewAction, Action onPlayQueueDockedAction)
         {
             this.ShaderPage = shaderUserControl;
             this.ChangeToAlbumsViewAction = changeToAlbumsViewAction;
@@ -402,7 +402,7 @@ namespace Helium.App.UserControls.MainRsb
         private void InternalChangeRsbEmbeddedView(RsbViews newView)
         {
             // Special check to see if ShaderUserControl is undocked. If undocked, don't reset playing.
-            var shaderIsUndocked = GlobalViewStates.ActiveViewType == ViewTypes.VisualsView;
+            var shaderIsUndocked = GlobalViewStates.ActiveViewType == ViewTypes.Visualizations;
 
             // If we are going OUT of visuals we want to SetActive(false);
             if (this.ActiveRsbEmbeddedView == RsbViews.Visuals && !shaderIsUndocked)
@@ -418,7 +418,7 @@ namespace Helium.App.UserControls.MainRsb
             // in the sidebar presenter. A WPF element can have only one visual parent.
             if (this.ActiveRsbEmbeddedView == RsbViews.Visuals)
             {
-                if (GlobalViewStates.ActiveViewType == ViewTypes.VisualsView)
+                if (GlobalViewStates.ActiveViewType == ViewTypes.Visualizations)
                 {
                     this.ChangeToAlbumsViewAction?.Invoke();
                 }

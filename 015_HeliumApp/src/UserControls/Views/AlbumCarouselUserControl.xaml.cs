@@ -81,12 +81,12 @@ namespace Helium.App.UserControls.Views
 
         public void SetFlowView()
         {
-            ViewModel.ViewMode = ViewModes.FlowView;
+            ViewModel.ViewMode = ViewModes.Flow;
             if (HeliumGlobal.Instance.CarouselFlatMode)
                 ApplyFlatMode();
             else
                 ApplyCarouselMode();
-            HeliumGlobal.Instance.ReleasesViewMode = ViewModes.FlowView;
+            HeliumGlobal.Instance.ReleasesViewMode = ViewModes.Flow;
         }
 
         public void InitControl(AlbumViewModel vm, Action carouselChanged)
@@ -296,7 +296,7 @@ namespace Helium.App.UserControls.Views
             // Any thumbnail size other than Big or Medium falls back to -2000.
             var margin = HeliumGlobal.Instance.ThumbnailSize switch
             {
-                ThumbnailSize.Big => -4000,
+                ThumbnailSize.Large => -4000,
                 ThumbnailSize.Medium => -3000,
                 _ => -2000
             };

@@ -106,7 +106,7 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
         // the full background; otherwise only the top header image is drawn.
         _vm.UpdateBackgroundPictureAction += () =>
         {
-            if (_options.PictureOptions != BackgroundPictureModes.NoBackground)
+            if (_options.PictureOptions != BackgroundPictureModes.None)
             {
                 SummaryGrid.Background = null;
                 RenderBackground();
@@ -451,7 +451,7 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
 
         // CreateBackground must come before RenderBackground, because the transparent layers are
         // what let the rendered brush show.
-        if (_options.PictureOptions != BackgroundPictureModes.NoBackground)
+        if (_options.PictureOptions != BackgroundPictureModes.None)
         {
             SummaryGrid.Background = null;
             CreateBackground();
@@ -546,19 +546,19 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
             Root.Visibility = Visibility.Collapsed;
         });
 
-        var album = await AlbumViewBusiness.GetSpecificAlbum(albumId);
+        var album = (await AlbumViewBusiness.GetSpecificAlbum(albumId)).FirstOrDefault();
 
         // A missing album (for example, deleted) leaves this view if it is the active one, and
         // clears the transition marker so navigation is not left stuck.
         if (album is null)
         {
             if (GlobalViewStates.ActiveViewType == ViewTypes.AlbumDetails ||
-                GlobalViewStates.ActiveViewType == ViewTypes.TracksInsightsView)
+                GlobalViewStates.ActiveViewType == ViewTypes.TrackInsights)
             {
                 GeneralAppHelpers.GetMainWindow.GoBackOrDefault();
             }
 
-            GeneralAppHelpers.TransitioningToView = ViewTypes.Default;
+            GeneralAppHelpers.TransitioningToView = ViewTypes.None;
 
             return;
         }
@@ -676,7 +676,7 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
             timer.Start();
         }
 
-        GeneralAppHelpers.TransitioningToView = ViewTypes.Default;
+        GeneralAppHelpers.TransitioningToView = ViewTypes.None;
     }
 
     public string SelectFile(string defaultPath)
@@ -781,7 +781,7 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
     {
         // The debounce runs only while a background picture mode is on globally, since only then
         // does the size affect the picture.
-        if (HeliumGlobal.Instance.BackgroundPictureMode != BackgroundPictureModes.NoBackground)
+        if (HeliumGlobal.Instance.BackgroundPictureMode != BackgroundPictureModes.None)
         {
             _timer.Stop();
             _timer.Start();
@@ -882,7 +882,7 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
 
         // The album is reloaded because the album rating may change when a track rating changes;
         // the view model keeps its old album if the reload returns null.
-        var album = await AlbumViewBusiness.GetSpecificAlbum(_vm.Album.AlbumId);
+        var album = (await AlbumViewBusiness.GetSpecificAlbum(_vm.Album.AlbumId)).FirstOrDefault();
 
         if (album is not null)
         {
@@ -899,8 +899,8 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
     {
         if (_vm.Album is not null)
         {
-            ReleaseTypeTextBlock.Text = _vm.Album.ReleaseType
-                .ReleaseTypeAsString();
+            ReleaseTypeTextBlock.Text = Helium.App.Models.Helpers.TalrofenHelpers.ReleaseTypeToString(
+                (ZalreLia.Abstractions.Types.ReleaseTypes)_vm.Album.ReleaseType);
 
             Rebind();
 
@@ -911,7 +911,7 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
                 _options = AlbumViewBusiness.GetBackgroundPictureOptions(_vm.Album.AlbumId);
             }
 
-            if (_options.PictureOptions != BackgroundPictureModes.NoBackground)
+            if (_options.PictureOptions != BackgroundPictureModes.None)
             {
                 CreateBackground();
                 RenderBackground();
@@ -1037,7 +1037,7 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
 
     private void OnQuickTagEditorResized(QuickTagEditorResizedEvent data)
     {
-        if (GlobalViewStates.ActiveViewType != ViewTypes.MyComputer)
+        if (GlobalViewStates.ActiveViewType != ViewTypes.MyComputerView)
         {
             _tracksPage.QtColumnDef.Width = new GridLength(HeliumGlobal.Instance.MyComputerQtWidth);
         }

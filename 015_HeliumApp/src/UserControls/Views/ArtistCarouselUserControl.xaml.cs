@@ -13,6 +13,7 @@ using Helium.App.ViewModels;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using MenuBuilder = Helium.App.Helpers.MenuBuilder;
+using ArtistViewHelpers = Helium.App.Views.ArtistViewHelpers;
 
 namespace Helium.App.UserControls.Views;
 
@@ -56,7 +57,7 @@ public partial class ArtistCarouselUserControl : UserControl
 	}
 	public void SetFlowView()
 	{
-		ViewModel.ViewMode = ViewModes.Carousel;
+		ViewModel.ViewMode = ViewModes.Flow;
 		if (HeliumGlobal.Instance.CarouselFlatMode)
 		{
 			ApplyFlatMode();
@@ -66,7 +67,7 @@ public partial class ArtistCarouselUserControl : UserControl
 			ApplyCarouselMode();
 		}
 
-		HeliumGlobal.Instance.ArtistsViewMode = ViewModes.Carousel;
+		HeliumGlobal.Instance.ArtistsViewMode = ViewModes.Flow;
 	}
 	public void InitControl(ArtistViewVm vm)
 	{

@@ -782,12 +782,12 @@ public partial class ArtistRelationsDiagramUserControl : HelpBaseUserControl
 
     static string RelationTypeTitle(HeliumRelationTypes type) => type switch
     {
-        HeliumRelationTypes.GroupMember => "GROUP MEMBERS",
+        HeliumRelationTypes.GroupMembers => "GROUP MEMBERS",
         HeliumRelationTypes.MemberOf => "MEMBER OF",
-        HeliumRelationTypes.SimilarArtist => "SIMILAR ARTISTS",
-        HeliumRelationTypes.AlsoKnownAs => "ALSO KNOWN AS",
+        HeliumRelationTypes.Similar => "SIMILAR ARTISTS",
+        HeliumRelationTypes.Aka => "ALSO KNOWN AS",
         HeliumRelationTypes.InfluencedBy => "INFLUENCED BY",
-        HeliumRelationTypes.Follower => "FOLLOWERS",
+        HeliumRelationTypes.Followers => "FOLLOWERS",
         HeliumRelationTypes.SeeAlso => "SEE ALSO",
         HeliumRelationTypes.PerformedSongsBy => "PERFORMED SONGS BY",
         HeliumRelationTypes.InstrumentCredit => TranslationHelper.GetString("InsightsCreditedMusicians"),
@@ -802,12 +802,12 @@ public partial class ArtistRelationsDiagramUserControl : HelpBaseUserControl
     /// </summary>
     static string RelationTypeTooltipLabel(HeliumRelationTypes type) => type switch
     {
-        HeliumRelationTypes.GroupMember => "Group Member",
+        HeliumRelationTypes.GroupMembers => "Group Member",
         HeliumRelationTypes.MemberOf => "Member Of",
-        HeliumRelationTypes.SimilarArtist => "Similar Artist",
-        HeliumRelationTypes.AlsoKnownAs => "Also Known As",
+        HeliumRelationTypes.Similar => "Similar Artist",
+        HeliumRelationTypes.Aka => "Also Known As",
         HeliumRelationTypes.InfluencedBy => "Influenced By",
-        HeliumRelationTypes.Follower => "Follower",
+        HeliumRelationTypes.Followers => "Follower",
         HeliumRelationTypes.SeeAlso => "See Also",
         HeliumRelationTypes.PerformedSongsBy => "Performed Songs By",
         HeliumRelationTypes.InstrumentCredit or HeliumRelationTypes.ProductionCredit or HeliumRelationTypes.TrackCredit => RelationTypeTitle(type),

@@ -36,6 +36,7 @@ using Helium.Business.Interfaces;
 using Helium.App.Dal.Interfaces;
 using SVGImage.SVG;
 using Helium.Models;
+using ArtistViewHelpers = Helium.App.Views.ArtistViewHelpers;
 
 
 namespace Helium.App.UserControls.Views
@@ -259,7 +260,7 @@ namespace Helium.App.UserControls.Views
 
             _vm.UpdateBackgroundPictureAction += () =>
             {
-                if (_vm.ViewMode == ViewModes.SplitView)
+                if (_vm.ViewMode == ViewModes.Split)
                 {
                     _artistDetailsPage.PictureUpdated();
                 }
@@ -336,19 +337,19 @@ namespace Helium.App.UserControls.Views
                 default:
                     return; //do nothing
 
-                case ViewModes.Thumbnails:
+                case ViewModes.Thumbs:
                     SetThumbnailsView();
                     break;
 
-                case ViewModes.CardView:
+                case ViewModes.Cards:
                     SetCardView();
                     break;
 
-                case ViewModes.SplitView:
+                case ViewModes.Split:
                     SetSplitView();
                     break;
 
-                case ViewModes.FlowView:
+                case ViewModes.Flow:
                     SetFlowView();
                     break;
 
@@ -381,7 +382,7 @@ namespace Helium.App.UserControls.Views
         /// <param name="s">The s<see cref="string"/>.</param>
         private void InternalScrollToLetter(string s)
         {
-            if (_vm.ViewMode == ViewModes.SplitView)
+            if (_vm.ViewMode == ViewModes.Split)
             {
                 GroupedArtists.ScrollToLetter(s);
                 return;
@@ -511,7 +512,7 @@ namespace Helium.App.UserControls.Views
             {
                 var artist = ArtistCache.GetById(artistId);
                 _vm.SelectedArtist = artist;
-                if (_vm.ViewMode == ViewModes.SplitView)
+                if (_vm.ViewMode == ViewModes.Split)
                 {
                     await SelectionChangedSplitMode();
                     ContentPresenter.Content = _artistDetailsPage;
@@ -537,23 +538,23 @@ namespace Helium.App.UserControls.Views
 
                 switch (HeliumGlobal.Instance.ArtistsViewMode)
                 {
-                    case ViewModes.Thumbnails:
+                    case ViewModes.Thumbs:
                         SetThumbnailsView();
                         break;
-                    case ViewModes.CardView:
+                    case ViewModes.Cards:
                         SetCardView();
                         break;
-                    case ViewModes.SplitView:
+                    case ViewModes.Split:
                         SetSplitView();
                         break;
-                    case ViewModes.FlowView:
+                    case ViewModes.Flow:
                         SetFlowView();
                         break;
                 }
 
                 ApplyTemplates();
 
-                if (_vm.ViewMode == ViewModes.FlowView)
+                if (_vm.ViewMode == ViewModes.Flow)
                 {
                     if (ArtistCarouselContainer.Visibility == Visibility.Collapsed)
                     {
@@ -590,7 +591,7 @@ namespace Helium.App.UserControls.Views
             }
 
             _vm.BindInterfaces(this, this);
-            GlobalViewStates.ActiveViewType = ViewTypes.ArtistsView;
+            GlobalViewStates.ActiveViewType = ViewTypes.Artists;
 
             // The handler delegate is created once and reused so Unloaded can remove the same
             // instance that Loaded added.
@@ -615,7 +616,7 @@ namespace Helium.App.UserControls.Views
                     // The async work is queued on the dispatcher and its exceptions are caught and
                     // logged, because an exception escaping a timer tick lambda would reach the
                     // dispatcher unhandled.
-                    GeneralAppHelpers.CurrentDispatcher.InvokeAsync(async (Func<Task>)(async () =>
+                    GeneralAppHelpers.CurrentDispatcher.InvokeAsync((Func<Task>)(async () =>
                     {
                         try
                         {
@@ -732,7 +733,7 @@ namespace Helium.App.UserControls.Views
         /// </summary>
         private void AssignTrackListControl()
         {
-            if (_vm.ViewMode == ViewModes.Thumbnails)
+            if (_vm.ViewMode == ViewModes.Thumbs)
             {
                 if (HeliumGlobal.Instance.ShowTrackListInArtistView)
                 {
@@ -740,7 +741,7 @@ namespace Helium.App.UserControls.Views
                     ArtistHorTracklistContentPresenter.Content = _tracksPage;
                 }
             }
-            else if (_vm.ViewMode == ViewModes.CardView)
+            else if (_vm.ViewMode == ViewModes.Cards)
             {
                 if (HeliumGlobal.Instance.ShowTrackListInArtistView)
                 {
@@ -748,12 +749,12 @@ namespace Helium.App.UserControls.Views
                     ArtistHorTracklistContentPresenter.Content = _tracksPage;
                 }
             }
-            else if (_vm.ViewMode == ViewModes.FlowView)
+            else if (_vm.ViewMode == ViewModes.Flow)
             {
                 MainContentPresenter.Content = _tracksPage;
                 ArtistHorTracklistContentPresenter.Content = null;
             }
-            else if (_vm.ViewMode == ViewModes.SplitView)
+            else if (_vm.ViewMode == ViewModes.Split)
             {
                 if (HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode)
                 {
@@ -774,7 +775,7 @@ namespace Helium.App.UserControls.Views
         {
             try
             {
-                if (GlobalViewStates.ActiveViewType == ViewTypes.ArtistsView)
+                if (GlobalViewStates.ActiveViewType == ViewTypes.Artists)
                 {
                     if (GeneralAppHelpers.GetMainWindow != null)
                     {
@@ -782,7 +783,7 @@ namespace Helium.App.UserControls.Views
                         GeneralAppHelpers.GetMainWindow.UpdateStatusBar(text);
                     }
                 }
-                if (_vm.ViewMode == ViewModes.SplitView)
+                if (_vm.ViewMode == ViewModes.Split)
                 {
                     _artistDetailsPage.RebindDataSources();
                 }
@@ -837,10 +838,10 @@ namespace Helium.App.UserControls.Views
         {
             switch (_vm.ViewMode)
             {
-                case ViewModes.SplitView:
+                case ViewModes.Split:
                     GroupedArtists?.UpdateSource(_vm);
                     break;
-                case ViewModes.FlowView:
+                case ViewModes.Flow:
                     ArtistCarousel.SetArtistData();
                     break;
             }
@@ -868,7 +869,7 @@ namespace Helium.App.UserControls.Views
         /// <param name="e">The e <see cref="RoutedEventArgs"/>.</param>
         private void OnMouseDoubleClick(object sender, RoutedEventArgs e)
         {
-            if (_vm.ViewMode == ViewModes.SplitView) return; //we shouldnt be able to goto view anyway
+            if (_vm.ViewMode == ViewModes.Split) return; //we shouldnt be able to goto view anyway
 
             if (ArtistsListBox.SelectedItem != null)
             {
@@ -907,7 +908,7 @@ namespace Helium.App.UserControls.Views
         /// </summary>
         private void SetViewMode()
         {
-            if (_vm.ViewMode == ViewModes.SplitView)
+            if (_vm.ViewMode == ViewModes.Split)
             {
                 if (_vm.SelectedArtist == null)
                 {
@@ -941,7 +942,7 @@ namespace Helium.App.UserControls.Views
         private void ApplyTemplates()
         {
             //no need for templates, that panel will handle the views just fine
-            if (_vm.ViewMode == ViewModes.SplitView) return;
+            if (_vm.ViewMode == ViewModes.Split) return;
 
             // Resource lookups during application shutdown are skipped.
             if (Application.Current?.Dispatcher?.HasShutdownStarted ?? false)
@@ -952,7 +953,7 @@ namespace Helium.App.UserControls.Views
             var s = HeliumGlobal.Instance.UseOptimizedAlbumTemplate ? "ArtistThumbnailTemplateSlim" : "ArtistThumbnailTemplate";
 
 
-            if (_vm.ViewMode == ViewModes.CardView)
+            if (_vm.ViewMode == ViewModes.Cards)
             {
                 s = "ArtistCardviewTemplate";
                 var dot = TryFindResource(s) as DataTemplate;
@@ -1149,7 +1150,7 @@ namespace Helium.App.UserControls.Views
         {
             get
             {
-                if (_vm.ViewMode == ViewModes.SplitView)
+                if (_vm.ViewMode == ViewModes.Split)
                 {
                     if (HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode)
                     {
@@ -1169,7 +1170,7 @@ namespace Helium.App.UserControls.Views
         /// <value>The selected files.</value>
         public async Task<IMFileList> SelectedFilesAsync()
         {
-            if (_vm.ViewMode == ViewModes.SplitView)
+            if (_vm.ViewMode == ViewModes.Split)
             {
                 if (HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode)
                 {
@@ -1190,7 +1191,7 @@ namespace Helium.App.UserControls.Views
 
         public async Task<int> SelectedFilesCountAsync()
         {
-            if (_vm.ViewMode == ViewModes.SplitView)
+            if (_vm.ViewMode == ViewModes.Split)
             {
                 if (HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode)
                 {
@@ -1221,7 +1222,7 @@ namespace Helium.App.UserControls.Views
         /// <returns>The <see cref="Task"/>.</returns>
         public async Task SelectAllFilesIfNoneSelectedAsync()
         {
-            if (_vm.ViewMode == ViewModes.SplitView)
+            if (_vm.ViewMode == ViewModes.Split)
             {
                 if (HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode)
                 {
@@ -1245,7 +1246,7 @@ namespace Helium.App.UserControls.Views
         {
             get
             {
-                if (_vm.ViewMode == ViewModes.SplitView)
+                if (_vm.ViewMode == ViewModes.Split)
                 {
                     if (HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode)
                     {
@@ -1269,7 +1270,7 @@ namespace Helium.App.UserControls.Views
         {
             get
             {
-                if (_vm.ViewMode == ViewModes.SplitView)
+                if (_vm.ViewMode == ViewModes.Split)
                 {
                     return _artistDetailsPage.SelectedNeonAlbums; ;
                 }
@@ -1297,7 +1298,7 @@ namespace Helium.App.UserControls.Views
         {
             get
             {
-                if (_vm.ViewMode == ViewModes.SplitView)
+                if (_vm.ViewMode == ViewModes.Split)
                 {
                     return _artistDetailsPage.SelectedAlbum;
                 }
@@ -1315,7 +1316,7 @@ namespace Helium.App.UserControls.Views
         {
             get
             {
-                if (_vm.ViewMode == ViewModes.SplitView)
+                if (_vm.ViewMode == ViewModes.Split)
                 {
                     return ((ArtistDetailsVm)_artistDetailsPage.ViewModel).SetReleaseTypeCommand;
                 }
@@ -1354,7 +1355,7 @@ namespace Helium.App.UserControls.Views
         {
             get
             {
-                if (_vm.ViewMode == ViewModes.SplitView)
+                if (_vm.ViewMode == ViewModes.Split)
                 {
                     return _artistDetailsPage.ActiveExecScriptCommand;
                 }
@@ -1369,7 +1370,7 @@ namespace Helium.App.UserControls.Views
         /// <returns>The <see cref="Task{IEnumerable{HeliumAlbum}}"/>.</returns>
         public async Task<IEnumerable<HeliumAlbum>> SelectedAlbumsAsync()
         {
-            if (_vm.ViewMode == ViewModes.SplitView)
+            if (_vm.ViewMode == ViewModes.Split)
             {
                 return await _artistDetailsPage.SelectedAlbumsAsync();
             }
@@ -1407,7 +1408,7 @@ namespace Helium.App.UserControls.Views
                 return;
             }
             _vm.SelectedArtist = itm;
-            if (_vm.ViewMode == ViewModes.SplitView)
+            if (_vm.ViewMode == ViewModes.Split)
             {
                 if (HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode)
                 {
@@ -1423,7 +1424,7 @@ namespace Helium.App.UserControls.Views
                     ArtistsListBox.IsScrollIntoViewEnabled = false;
                 }
             }
-            else if (_vm.ViewMode == ViewModes.Thumbnails || _vm.ViewMode == ViewModes.CardView)
+            else if (_vm.ViewMode == ViewModes.Thumbs || _vm.ViewMode == ViewModes.Cards)
             {
                 if (HeliumGlobal.Instance.ShowTrackListInArtistView)
                 {
@@ -1449,7 +1450,7 @@ namespace Helium.App.UserControls.Views
             {
                 SetSplitters();
 
-                if (_vm.ViewMode == ViewModes.FlowView)
+                if (_vm.ViewMode == ViewModes.Flow)
                 {
                     if (ArtistCarouselContainer.Visibility == Visibility.Collapsed)
                     {
@@ -1471,7 +1472,7 @@ namespace Helium.App.UserControls.Views
 
                     SetViewMode();
 
-                    if (_vm.ViewMode != ViewModes.SplitView)
+                    if (_vm.ViewMode != ViewModes.Split)
                     {
                         ScrollToItemDeferred(ArtistsListBox.SelectedItem);
                     }
@@ -1501,12 +1502,12 @@ namespace Helium.App.UserControls.Views
         /// </summary>
         private void SetThumbnailsView()
         {
-            if (_vm.ViewMode == ViewModes.Thumbnails) return;
+            if (_vm.ViewMode == ViewModes.Thumbs) return;
             //acknowledge vmtype
             SaveLsbSize();
-            HeliumGlobal.Instance.ArtistsViewMode = ViewModes.Thumbnails;
-            _vm.ViewMode = ViewModes.Thumbnails;
-            ViewTypeControl.SetMode(ViewModes.Thumbnails);
+            HeliumGlobal.Instance.ArtistsViewMode = ViewModes.Thumbs;
+            _vm.ViewMode = ViewModes.Thumbs;
+            ViewTypeControl.SetMode(ViewModes.Thumbs);
             SetViewGeneric();
         }
 
@@ -1516,11 +1517,11 @@ namespace Helium.App.UserControls.Views
 
         private void SetCardView()
         {
-            if (_vm.ViewMode == ViewModes.CardView) return;
+            if (_vm.ViewMode == ViewModes.Cards) return;
 
             SaveLsbSize();
-            HeliumGlobal.Instance.ArtistsViewMode = ViewModes.CardView;
-            _vm.ViewMode = ViewModes.CardView;
+            HeliumGlobal.Instance.ArtistsViewMode = ViewModes.Cards;
+            _vm.ViewMode = ViewModes.Cards;
             SetViewGeneric();
         }
 
@@ -1529,17 +1530,17 @@ namespace Helium.App.UserControls.Views
         /// </summary>
         private void SetSplitView()
         {
-            if (_vm.ViewMode == ViewModes.SplitView) return;
-            HeliumGlobal.Instance.ArtistsViewMode = ViewModes.SplitView;
-            _vm.ViewMode = ViewModes.SplitView;
+            if (_vm.ViewMode == ViewModes.Split) return;
+            HeliumGlobal.Instance.ArtistsViewMode = ViewModes.Split;
+            _vm.ViewMode = ViewModes.Split;
             SetViewGeneric();
         }
 
         private void SetFlowView()
         {
-            if (_vm.ViewMode == ViewModes.FlowView) return;
-            HeliumGlobal.Instance.ArtistsViewMode = ViewModes.FlowView;
-            _vm.ViewMode = ViewModes.FlowView;
+            if (_vm.ViewMode == ViewModes.Flow) return;
+            HeliumGlobal.Instance.ArtistsViewMode = ViewModes.Flow;
+            _vm.ViewMode = ViewModes.Flow;
             StoreLsbSize();
             ArtistCarousel.SetFlowView();
             SetViewGeneric();
@@ -1559,12 +1560,12 @@ namespace Helium.App.UserControls.Views
                         {
                             return title;
                         }
-                    case ViewModes.Thumbnails:
-                    case ViewModes.CardView:
+                    case ViewModes.Thumbs:
+                    case ViewModes.Cards:
                         {
                             return HeliumGlobal.Instance.ShowTrackListInArtistView ? _tracksPage.GenericStatusbarText : title;
                         }
-                    case ViewModes.SplitView:
+                    case ViewModes.Split:
                         {
                             return HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode ? _tracksPage.GenericStatusbarText : _artistDetailsPage.StatusbarText;
                         }
@@ -1577,7 +1578,7 @@ namespace Helium.App.UserControls.Views
         /// </summary>
         public void SaveLsbSize()
         {
-            if (_vm.ViewMode == ViewModes.SplitView)
+            if (_vm.ViewMode == ViewModes.Split)
             {
                 //corrections for abnormal grid resizing
                 var w = ArtistCd.ActualWidth;
@@ -1624,7 +1625,7 @@ namespace Helium.App.UserControls.Views
         public void SetFocusToListView()
         {
             Log.Info("ArtistViewUserControl: SetFocusToListView");
-            if (_vm.ViewMode == ViewModes.Thumbnails || _vm.ViewMode == ViewModes.CardView)
+            if (_vm.ViewMode == ViewModes.Thumbs || _vm.ViewMode == ViewModes.Cards)
             {
                 FocusManager.SetIsFocusScope(ArtistsListBox, true);
 
@@ -1667,7 +1668,7 @@ namespace Helium.App.UserControls.Views
         {
             get
             {
-                return _vm.ViewMode == ViewModes.SplitView ? HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode : HeliumGlobal.Instance.ShowTrackListInArtistView;
+                return _vm.ViewMode == ViewModes.Split ? HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode : HeliumGlobal.Instance.ShowTrackListInArtistView;
             }
         }
 
@@ -1685,7 +1686,7 @@ namespace Helium.App.UserControls.Views
         /// </summary>
         private void InternalResizeControls()
         {
-            if (_vm.ViewMode == ViewModes.SplitView)
+            if (_vm.ViewMode == ViewModes.Split)
             {
                 ArtistCd.Width = new GridLength(HeliumGlobal.Instance.ArtistViewLsbWidth);
                 SplitterCd.Width = new GridLength(5);
@@ -1703,7 +1704,7 @@ namespace Helium.App.UserControls.Views
         /// </summary>
         private void SetSplitters()
         {
-            var visible = _vm.ViewMode == ViewModes.Thumbnails || _vm.ViewMode == ViewModes.CardView ? HeliumGlobal.Instance.ShowTrackListInArtistView : false;
+            var visible = _vm.ViewMode == ViewModes.Thumbs || _vm.ViewMode == ViewModes.Cards ? HeliumGlobal.Instance.ShowTrackListInArtistView : false;
 
             VisGridSplitter.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
             // A row height above 0 means the tracklist splitter was already shown. In that case
@@ -1817,9 +1818,9 @@ namespace Helium.App.UserControls.Views
         {
             return _vm.ViewMode switch
             {
-                ViewModes.Thumbnails or ViewModes.CardView =>
+                ViewModes.Thumbs or ViewModes.Cards =>
                     HeliumGlobal.Instance.ShowTrackListInArtistView,
-                ViewModes.SplitView =>
+                ViewModes.Split =>
                     HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode,
                 _ => false
             };
@@ -1958,17 +1959,17 @@ namespace Helium.App.UserControls.Views
         private void OnRatingChanged(RatingChangedEvent data)
         {
             // This only reacts while the albums view is active.
-            if (GlobalViewStates.ActiveViewType == ViewTypes.AlbumsView)
+            if (GlobalViewStates.ActiveViewType == ViewTypes.Albums)
             {
                 var storedId = -1;
                 // In carousel mode the active artist's id is kept across the refresh so the
                 // carousel can return to it. Id -1 means there is nothing to restore.
-                if (_vm.ViewMode == ViewModes.FlowView && _activeArtistX != null)
+                if (_vm.ViewMode == ViewModes.Flow && _activeArtistX != null)
                 {
                     storedId = _activeArtistX.ArtistId;
                 }
                 _vm.RefreshWithFilter();
-                if (_vm.ViewMode == ViewModes.FlowView)
+                if (_vm.ViewMode == ViewModes.Flow)
                 {
                     if (storedId == -1) return;
                     var itm = _vm.Artists.FirstOrDefault(x => x.ArtistId == storedId);
@@ -2000,7 +2001,7 @@ namespace Helium.App.UserControls.Views
             SetSplitters();
             AssignTrackListControl();
             _vm.UpdateAdvancedFilterState();
-            if (GlobalViewStates.ActiveViewType == ViewTypes.ArtistsView)
+            if (GlobalViewStates.ActiveViewType == ViewTypes.Artists)
             {
                 _vm.RefreshWithFilter();
             }
@@ -2147,7 +2148,7 @@ namespace Helium.App.UserControls.Views
         {
             GeneralAppHelpers.InvokeOnUiThread(() =>
             {
-                if (_vm.ViewMode == ViewModes.SplitView)
+                if (_vm.ViewMode == ViewModes.Split)
                 {
                     SetGroupingForSplitMode();
                 }
@@ -2198,7 +2199,7 @@ namespace Helium.App.UserControls.Views
         {
             var artist = _vm.SelectedArtist;
 
-            if (_vm.ViewMode == ViewModes.SplitView)
+            if (_vm.ViewMode == ViewModes.Split)
             {
                 if (HeliumGlobal.Instance.ShowTracklistInArtistDetailsSplitMode)
                 {
@@ -2288,7 +2289,7 @@ namespace Helium.App.UserControls.Views
 
         private void StoreLsbSize()
         {
-            if (_vm.ViewMode == ViewModes.SplitView)
+            if (_vm.ViewMode == ViewModes.Split)
             {
                 //corrections for abnormal grid resizing
                 var w = ArtistCd.ActualWidth;

@@ -340,22 +340,22 @@ public partial class GenreViewUserControl : HelpBaseUserControl, ISelectFile, IA
         KeyMapper.MapCommandToKeys(AlbumsListBox, new Dictionary<AvailableKeyCommands, RelayCommand>
         {
             { AvailableKeyCommands.TagEditor, _albumVm.TagEditorCommand },
-            { AvailableKeyCommands.AutoTagEditor, _albumVm.AteCommand },
-            { AvailableKeyCommands.TagEditorSingle, _albumVm.DefaultTagEditorCommand },
-            { AvailableKeyCommands.Play, _albumVm.PlayCommand },
-            { AvailableKeyCommands.EnqueueNext, _albumVm.EnqueueNextCommand },
-            { AvailableKeyCommands.EnqueueLast, _albumVm.EnqueueLastCommand },
-            { AvailableKeyCommands.ChangeAlbumCover, _vm.ChangeSelectedPictureCommand },
-            { AvailableKeyCommands.DownloadAlbumCover, _vm.DownloadSelectedPictureCommand },
-            { AvailableKeyCommands.BrowseAlbumInExplorer, _vm.ExploreFolderCommand }
+            { AvailableKeyCommands.AdvancedTagEditor, _albumVm.AteCommand },
+            { AvailableKeyCommands.DefaultTagEditor, _albumVm.DefaultTagEditorCommand },
+            { AvailableKeyCommands.PlayNow, _albumVm.PlayCommand },
+            { AvailableKeyCommands.QueueNext, _albumVm.EnqueueNextCommand },
+            { AvailableKeyCommands.QueueLast, _albumVm.EnqueueLastCommand },
+            { AvailableKeyCommands.ChangePicture, _vm.ChangeSelectedPictureCommand },
+            { AvailableKeyCommands.DownloadPicture, _vm.DownloadSelectedPictureCommand },
+            { AvailableKeyCommands.ExploreInWindowsExplorer, _vm.ExploreFolderCommand }
         });
 
         // On the artist list only the picture keys are bound; they go through the shared picture
         // actions that check which tab is active.
         KeyMapper.MapCommandToKeys(ArtistsListBox, new Dictionary<AvailableKeyCommands, RelayCommand>
         {
-            { AvailableKeyCommands.ChangeAlbumCover, _vm.ChangeSelectedPictureCommand },
-            { AvailableKeyCommands.DownloadAlbumCover, _vm.DownloadSelectedPictureCommand }
+            { AvailableKeyCommands.ChangePicture, _vm.ChangeSelectedPictureCommand },
+            { AvailableKeyCommands.DownloadPicture, _vm.DownloadSelectedPictureCommand }
         });
     }
 

@@ -361,13 +361,13 @@ public partial class LabelDetailsUserControl : HelpBaseUserControl, ISelectionPr
         InputBindings.Clear();
         var bindMap = new Dictionary<AvailableKeyCommands, RelayCommand>
         {
-            {AvailableKeyCommands.Tag, _albumVm.TagEditorCommand},
-            {AvailableKeyCommands.Ate, _albumVm.AteCommand},
-            {AvailableKeyCommands.DefaultTag, _albumVm.DefaultTagEditorCommand},
-            {AvailableKeyCommands.Play, _albumVm.PlayCommand},
-            {AvailableKeyCommands.NextUp, _albumVm.EnqueueNextCommand},
-            {AvailableKeyCommands.EnqueueLast, _albumVm.EnqueueLastCommand},
-            {AvailableKeyCommands.LoadFromTags, _albumVm.ChangeSelectedPictureCommand},
+            {AvailableKeyCommands.TagEditor, _albumVm.TagEditorCommand},
+            {AvailableKeyCommands.AdvancedTagEditor, _albumVm.AteCommand},
+            {AvailableKeyCommands.DefaultTagEditor, _albumVm.DefaultTagEditorCommand},
+            {AvailableKeyCommands.PlayNow, _albumVm.PlayCommand},
+            {AvailableKeyCommands.QueueNext, _albumVm.EnqueueNextCommand},
+            {AvailableKeyCommands.QueueLast, _albumVm.EnqueueLastCommand},
+            {AvailableKeyCommands.ChangePicture, _albumVm.ChangeSelectedPictureCommand},
             {AvailableKeyCommands.DownloadPicture, _albumVm.DownloadSelectedAlbumPictureCommand},
         };
 
@@ -383,17 +383,17 @@ public partial class LabelDetailsUserControl : HelpBaseUserControl, ISelectionPr
         // Rebind does nothing until a label has been loaded by OnLabelSelected.
         if (_vm.Label == null) return;
 
-        var labels = await _labelViewBusiness.GetSpecificLabel(_vm.Label.LabelId);
+        var label = await _labelViewBusiness.GetSpecificLabel(_vm.Label.LabelId);
 
         // The label no longer exists, for example because its last tracks were removed, so the
         // main window falls back to the albums view instead of showing an empty page.
-        if (!labels.Any())
+        if (label == null)
         {
             GeneralAppHelpers.InvokeOnUiThread(() => { GeneralAppHelpers.GetMainWindow.ShowAlbumsView(new NavFilterArguments(), true); });
         }
         else
         {
-            _vm.Label = labels.First();
+            _vm.Label = label;
             await _vm.RefreshAsync(_vm.Label);
 
             GeneralAppHelpers.InvokeOnUiThread(() =>
@@ -429,7 +429,7 @@ public partial class LabelDetailsUserControl : HelpBaseUserControl, ISelectionPr
 
     private void LabelDetailsPage_OnLoaded(object sender, RoutedEventArgs e)
     {
-        GlobalViewStates.ActiveViewType = ViewTypes.LabelSummaryView;
+        GlobalViewStates.ActiveViewType = ViewTypes.LabelDetails;
 
         // The double-click handler is attached on load and detached on unload, which matches the
         // control being loaded and unloaded as the user moves between views.
@@ -749,7 +749,7 @@ public partial class LabelDetailsUserControl : HelpBaseUserControl, ISelectionPr
         // albums, artists, tracks and bio are never shown next to the new header; line 794 makes
         // it visible again whether or not a label was found.
         Root.Visibility = Visibility.Collapsed;
-        GlobalViewStates.ActiveViewType = ViewTypes.LabelSummaryView;
+        GlobalViewStates.ActiveViewType = ViewTypes.LabelDetails;
         await _eventAggregator.PublishAsync(new ViewChangedEvent());
 
         // This repeats the Discography tab handler without calling it, so every newly selected
@@ -767,14 +767,14 @@ public partial class LabelDetailsUserControl : HelpBaseUserControl, ISelectionPr
         BiographyGrid.Visibility = Visibility.Collapsed;
         SublabelsGrid.Visibility = Visibility.Collapsed;
 
-        // GetSpecificLabel is tried first. When it returns null or an empty list, GetLabelOnly is
+        // GetSpecificLabel is tried first. When it returns null, GetLabelOnly is
         // used instead, so a label can still open with its plain details. If both fail, _vm.Label
         // stays null and every list keeps what it held before.
-        var labelLst = await _labelViewBusiness.GetSpecificLabel(data.LabelId);
+        var specificLabel = await _labelViewBusiness.GetSpecificLabel(data.LabelId);
         
-        if (labelLst != null && labelLst.Count > 0)
+        if (specificLabel != null)
         {
-            _vm.Label = labelLst.First();
+            _vm.Label = specificLabel;
 
         }
         else

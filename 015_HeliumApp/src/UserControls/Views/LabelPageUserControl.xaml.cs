@@ -44,7 +44,7 @@ public partial class LabelPageUserControl : HelpBaseUserControl,
     /// Embedded tracks view for the selected label; it gets its rows only through UpdateItemSource
     /// from Lb_OnSelectionChanged, because NoDefaultPopulate is set in the constructor.
     /// </summary>
-    private readonly TracksPageUserControl _tracksPage = new(viewName: "LabelsPage");
+    private readonly TracksPageUserControl _tracksPage = new("LabelsPage");
     /// <summary>
     /// Type-ahead window: each non-navigation key restarts this timer, so typed characters build
     /// one search expression until 650 ms pass without a key.
@@ -128,7 +128,7 @@ public partial class LabelPageUserControl : HelpBaseUserControl,
         // The radio button works as a one-shot button: it is unchecked at once so the next click
         // raises Checked again.
         InsightsButton.IsChecked = false;
-        GeneralAppHelpers.GetMainWindow.ShowLabelInsightsView(addToRecents: true);
+        GeneralAppHelpers.GetMainWindow.ShowLabelInsightsView(addToHistory: true);
     }
 
     private void OnKeyboardTimerOnTick(object o, EventArgs eventArgs)
@@ -212,7 +212,7 @@ public partial class LabelPageUserControl : HelpBaseUserControl,
 
     public void RebindHard()
     {
-        _tracksPage.RebindHard(force: false);
+        _tracksPage.RebindHard();
     }
 
     public async Task Rebind()
@@ -305,7 +305,7 @@ public partial class LabelPageUserControl : HelpBaseUserControl,
         var lbl = (HeliumLabel) LabelsListBox.SelectedItem;
         if (lbl != null)
         {
-            GeneralAppHelpers.GetMainWindow?.ShowLabelDetails(lbl.LabelId, addToRecents: true);
+            GeneralAppHelpers.GetMainWindow?.ShowLabelDetails(lbl.LabelId, addToHistory: true);
         }
     }
 
@@ -347,9 +347,9 @@ public partial class LabelPageUserControl : HelpBaseUserControl,
         // refreshes a second time with the block lifted.
         _vm.BlockRefresh = true;
         FilterTextBox.Text = string.Empty;
-        _vm.PictureFilter = PictureFilters.AnyPicture;
+        _vm.PictureFilter = PictureFilters.None;
         await _vm.RefreshWithFilterAsync();
-        PictureFilterUserControl.SetFilterType(PictureFilters.AnyPicture);
+        PictureFilterUserControl.SetFilterType(PictureFilters.None);
         _vm.BlockRefresh = false;
         await _vm.RefreshWithFilterAsync();
     }
@@ -374,8 +374,8 @@ public partial class LabelPageUserControl : HelpBaseUserControl,
         _vm.BlockRefresh = true;
         FilterTextBox.Text = string.Empty;
         _vm.FilterString = string.Empty;
-        _vm.PictureFilter = PictureFilters.AnyPicture;
-        PictureFilterUserControl.SetFilterType(PictureFilters.AnyPicture);
+        _vm.PictureFilter = PictureFilters.None;
+        PictureFilterUserControl.SetFilterType(PictureFilters.None);
         FilterControl.ResetFilter();
         HeliumGlobal.Instance.ActiveLabelFilter = string.Empty;
         HeliumGlobal.Instance.LabelVolumeFilter = string.Empty;
@@ -391,7 +391,7 @@ public partial class LabelPageUserControl : HelpBaseUserControl,
             _vm.Labels.Where(l => names.Contains(l.LabelName)));
 
         GeneralAppHelpers.GetMainWindow.ShowLabelsViewNoRefresh();
-        GeneralAppHelpers.GetMainWindow.UpdateStatusBar(text: "");
+        GeneralAppHelpers.GetMainWindow.UpdateStatusBar("");
     }
 
     private async void OnLabelInsightsFilterEvent(LabelInsightsFilterEvent data)
@@ -401,8 +401,8 @@ public partial class LabelPageUserControl : HelpBaseUserControl,
         _vm.BlockRefresh = true;
         FilterTextBox.Text = string.Empty;
         _vm.FilterString = string.Empty;
-        _vm.PictureFilter = PictureFilters.AnyPicture;
-        PictureFilterUserControl.SetFilterType(PictureFilters.AnyPicture);
+        _vm.PictureFilter = PictureFilters.None;
+        PictureFilterUserControl.SetFilterType(PictureFilters.None);
         FilterControl.ResetFilter();
         HeliumGlobal.Instance.ActiveLabelFilter = string.Empty;
         HeliumGlobal.Instance.LabelVolumeFilter = string.Empty;
@@ -423,7 +423,7 @@ public partial class LabelPageUserControl : HelpBaseUserControl,
         }
 
         GeneralAppHelpers.GetMainWindow.ShowLabelsViewNoRefresh();
-        GeneralAppHelpers.GetMainWindow.UpdateStatusBar(text: "");
+        GeneralAppHelpers.GetMainWindow.UpdateStatusBar("");
     }
 
     private void Lb_OnKeyDown(object sender, KeyEventArgs e)

@@ -449,7 +449,7 @@ public partial class MyComputerUserControl : HelpBaseUserControl, IActiveView, I
 
     public void SetFocusToListView()
     {
-        if (GlobalViewStates.ActiveViewType != ViewTypes.MyComputer) return;
+        if (GlobalViewStates.ActiveViewType != ViewTypes.MyComputerView) return;
 
         FocusManager.SetIsFocusScope(_vm.GridView, true);
         _vm.GridView?.Focus();
@@ -599,7 +599,7 @@ public partial class MyComputerUserControl : HelpBaseUserControl, IActiveView, I
     {
         // When the editor changes in another view, this view reapplies its own stored state
         // without toggling it.
-        if (GlobalViewStates.ActiveViewType != ViewTypes.MyComputer)
+        if (GlobalViewStates.ActiveViewType != ViewTypes.MyComputerView)
             ToggleQuickTagEditor(false);
     }
 
@@ -607,7 +607,7 @@ public partial class MyComputerUserControl : HelpBaseUserControl, IActiveView, I
     {
         // Only inactive views copy the stored width, and only while their editor pane is shown, so
         // the view whose drag raised the event does not reapply its own width.
-        if (GlobalViewStates.ActiveViewType != ViewTypes.MyComputer && LeftPane.Visibility != Visibility.Collapsed)
+        if (GlobalViewStates.ActiveViewType != ViewTypes.MyComputerView && LeftPane.Visibility != Visibility.Collapsed)
             QtColumnDef.Width = new GridLength(HeliumGlobal.Instance.MyComputerQtWidth);
     }
 

@@ -217,7 +217,7 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
                     BrowseToNode(currentPath);
                 }
                 break;
-            case NodeType.Playlist:
+            case NodeType.PLSItem:
                 await GeneralAppHelpers.RenamePlaylistAsync(await PlaylistBusiness.GetPlaylistByIdAsync(node.Id));
                 break;
         }
@@ -516,7 +516,7 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
         await _vm.UpdateTrackListAsync(item);
         // The tracklist type must be set before SetSelectedPlaylist and UpdateItemSource, so that
         // the page treats the items as playlist entries.
-        _tracksPage.TracklistType = item.NodeType == NodeType.Playlist ? TracklistType.Playlist : TracklistType.Default;
+        _tracksPage.TracklistType = item.NodeType == NodeType.PLSItem ? TracklistType.Playlist : TracklistType.Tracks;
         if (_tracksPage.TracklistType == TracklistType.Playlist)
         {
             var playlist = await PlaylistBusiness.GetPlaylistByIdAsync(item.Id);
@@ -527,7 +527,7 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
             _tracksPage.SetSelectedPlaylist(null);
         }
         _tracksPage.UpdateItemSource(_vm.Tracks);
-        if (item.NodeType == NodeType.WebRadioRoot)
+        if (item.NodeType == NodeType.WRRoot)
         {
             _tracksPage.SetWebradioMode();
         }
@@ -902,23 +902,23 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
             case NodeType.Artist:
             case NodeType.Album:
             case NodeType.Genre:
-            case NodeType.CollectionVolume:
-            case NodeType.AlbumLetter:
-            case NodeType.ArtistLetter:
-            case NodeType.TitleLetter:
+            case NodeType.Volume:
+            case NodeType.AlbumFirstLetter:
+            case NodeType.ArtistFirstLetter:
+            case NodeType.TitleFirstLetter:
             case NodeType.AlbumCollectionRoot:
             case NodeType.AlbumCollection:
-            case NodeType.CollectionVolumeRoot:
+            case NodeType.LibraryVolumeRoot:
             case NodeType.CollectionVolumeFolder:
-            case NodeType.PlaylistRoot:
-            case NodeType.PlaylistFolder:
-            case NodeType.Playlist:
-            case NodeType.WebRadioRoot:
+            case NodeType.PLSRoot:
+            case NodeType.PLSFolder:
+            case NodeType.PLSItem:
+            case NodeType.WRRoot:
             case NodeType.MyComputerFolder:
             case NodeType.MyComputerSpecialFolder:
-            case NodeType.RelationArtist:
-            case NodeType.RelatedArtist:
-            case NodeType.RelatedAlbum:
+            case NodeType.RelationsArtist:
+            case NodeType.RelationsRelatedArtist:
+            case NodeType.RelationsRelatedArtistAlbum:
                 e.Handled = false;
                 break;
             default:
@@ -948,26 +948,26 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
             case NodeType.Folder:
                 MenuBuilder.BuildMeLibraryMenu(contextMenu, RadMenuItem_Click, treeItem);
                 break;
-            case NodeType.LibraryRoot:
+            case NodeType.Library:
                 MenuBuilder.BuildLibraryRootMenu(contextMenu, RadMenuItem_Click);
                 break;
-            case NodeType.AlbumLetter:
+            case NodeType.AlbumFirstLetter:
                 MenuBuilder.BuildMEAlbumLetterMenu(contextMenu, RadMenuItem_Click);
                 break;
             case NodeType.Artist:
                 MenuBuilder.BuildMEArtistMenu(contextMenu, RadMenuItem_Click, treeItem);
                 break;
-            case NodeType.ArtistLetter:
+            case NodeType.ArtistFirstLetter:
                 MenuBuilder.BuildMEAlbumLetterMenu(contextMenu, RadMenuItem_Click);
                 break;
             case NodeType.Album:
                 MenuBuilder.BuildMEAlbumMenu(contextMenu, RadMenuItem_Click, treeItem);
                 break;
-            case NodeType.TitleLetter:
+            case NodeType.TitleFirstLetter:
                 MenuBuilder.BuildMEAlbumLetterMenu(contextMenu, RadMenuItem_Click);
                 break;
-            case NodeType.CollectionVolume:
-            case NodeType.CollectionVolumeRoot:
+            case NodeType.Volume:
+            case NodeType.LibraryVolumeRoot:
             case NodeType.CollectionVolumeFolder:
                 MenuBuilder.BuildMeCollectionVolumeMenu(contextMenu, RadMenuItem_Click);
                 break;
@@ -975,16 +975,16 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
             case NodeType.AlbumCollection:
                 MenuBuilder.BuildMeAlbumCollectionMenu(contextMenu, RadMenuItem_Click);
                 break;
-            case NodeType.PlaylistRoot:
+            case NodeType.PLSRoot:
                 MenuBuilder.BuildMePlsRootMenu(contextMenu, RadMenuItem_Click);
                 break;
-            case NodeType.WebRadioRoot:
+            case NodeType.WRRoot:
                 MenuBuilder.BuildMeWebRadioRootMenu(contextMenu, RadMenuItem_Click);
                 break;
-            case NodeType.PlaylistFolder:
+            case NodeType.PLSFolder:
                 MenuBuilder.BuildMePlsFolderMenu(contextMenu, RadMenuItem_Click);
                 break;
-            case NodeType.Playlist:
+            case NodeType.PLSItem:
                 MenuBuilder.BuildMePlsItemMenu(contextMenu, RadMenuItem_Click);
                 break;
             case NodeType.Genre:
@@ -996,13 +996,13 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
             case NodeType.MyComputerSpecialFolder:
                 MenuBuilder.BuildMyComputerSpecialTreeMenu(contextMenu, RadMenuItem_Click);
                 break;
-            case NodeType.RelationArtist:
+            case NodeType.RelationsArtist:
                 MenuBuilder.BuildMERelationArtistMenu(contextMenu, RadMenuItem_Click);
                 break;
-            case NodeType.RelatedArtist:
+            case NodeType.RelationsRelatedArtist:
                 MenuBuilder.BuildMEArtistMenu(contextMenu, RadMenuItem_Click, treeItem);
                 break;
-            case NodeType.RelatedAlbum:
+            case NodeType.RelationsRelatedArtistAlbum:
                 MenuBuilder.BuildMEAlbumMenu(contextMenu, RadMenuItem_Click, treeItem);
                 break;
             default:
@@ -1199,7 +1199,7 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
                 }
                 // Playlist folder actions use folder id 0 for the playlist root. Only a
                 // PlaylistFolder node supplies its own id.
-                if (node.NodeType == NodeType.PlaylistFolder)
+                if (node.NodeType == NodeType.PLSFolder)
                 {
                     folderId = node.Id;
                 }
@@ -1210,7 +1210,7 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
                 {
                     return;
                 }
-                if (node.NodeType == NodeType.PlaylistFolder)
+                if (node.NodeType == NodeType.PLSFolder)
                 {
                     folderId = node.Id;
                 }
@@ -1224,11 +1224,11 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
                 folderId = 0;
                 // A new playlist goes into the folder of the clicked playlist, into the clicked
                 // folder, or into the root when any other node was clicked.
-                if (node.NodeType == NodeType.Playlist)
+                if (node.NodeType == NodeType.PLSItem)
                 {
                     folderId = await PlaylistBusiness.GetPlaylistFolderByPlaylistIdAsync(node.Id);
                 }
-                else if (node.NodeType == NodeType.PlaylistFolder)
+                else if (node.NodeType == NodeType.PLSFolder)
                 {
                     folderId = node.Id;
                 }
@@ -1943,7 +1943,7 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
             // skipped for them. If nothing is selected, the tree is always refreshed.
             doRefresh = nodeType is not (NodeType.Folder
                 or NodeType.FolderFiles
-                or NodeType.DeviceRoot
+                or NodeType.DevicesRoot
                 or NodeType.MyComputerFavourites
                 or NodeType.MyComputerDrive
                 or NodeType.MyComputerFolder
@@ -1961,7 +1961,7 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
             {
                 await _vm.RefreshAsync(false);
             }
-            if (_vm.SelectedItem?.NodeType == NodeType.SearchResults)
+            if (_vm.SelectedItem?.NodeType == NodeType.SearchItem)
             {
                 await InternalOnSelectionChangedAsync();
             }
@@ -2069,11 +2069,11 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
         switch (node.NodeType)
         {
             case NodeType.Folder:
-            case NodeType.Favourites:
+            case NodeType.FavouriteRoot:
             // Favourite, recent, rating and device nodes are kept as they are during playlist
             // refreshes.
-            case NodeType.FavouriteArtists:
-            case NodeType.FavouriteAlbums:
+            case NodeType.FavouriteArtistsRoot:
+            case NodeType.FavouriteAlbumsRoot:
             case NodeType.RecentlyAdded:
             case NodeType.RecentlyModified:
             case NodeType.RecentlyPlayed:
@@ -2082,20 +2082,20 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
             case NodeType.TopRated:
             case NodeType.Unrated:
             case NodeType.Compilations:
-            case NodeType.Duplicates:
-            case NodeType.LibraryRoot:
-            case NodeType.MissingFiles:
-            case NodeType.SearchResults:
-            case NodeType.WebRadioRoot:
-            case NodeType.WebRadioChannel:
+            case NodeType.DuplicatesRootX:
+            case NodeType.Library:
+            case NodeType.UnavailableItemsRoot:
+            case NodeType.SearchItem:
+            case NodeType.WRRoot:
+            case NodeType.WRitem:
             case NodeType.WebRadioGenre:
             case NodeType.MyComputerRoot:
             case NodeType.MyComputerDrive:
             case NodeType.MyComputerFolder:
             case NodeType.MyComputerFavourites:
             case NodeType.MyComputerSpecialFolder:
-            case NodeType.DeviceRoot:
-            case NodeType.Device:
+            case NodeType.DevicesRoot:
+            case NodeType.DeviceItem:
                 return true;
             default:
                 return false;

@@ -14,7 +14,7 @@ namespace Helium.App.UserControls.Views
     {
         public event EventHandler PlayerImageClicked;
 
-        public LyricsViewUserControl LyricsControl => NewLyricsViewUserControl;
+        public Helium.App.UserControls.RightSidebar.LyricsViewUserControl LyricsControl => NewLyricsViewUserControl;
 
         public NewTheatreModeUserControl()
         {

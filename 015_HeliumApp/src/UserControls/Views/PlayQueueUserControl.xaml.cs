@@ -31,7 +31,7 @@ using Helium.Models;
 
 namespace Helium.App.UserControls.Views;
 
-public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage
+public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage, Helium.App.Infrastructure.Interfaces.IActiveView, IEventAwareControl, IContentUnloader, IActiveVm, IStatusbar
 {
     private readonly IBassPlayer _player;
     private readonly PlayQueueVm _vm;
@@ -180,7 +180,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage
 
         if (!HeliumGlobal.Instance.PlayQueueIsDocked)
         {
-            GlobalViewStates.ActiveViewType = ViewTypes.PlayQueuePage;
+            GlobalViewStates.ActiveViewType = ViewTypes.PlayQueue;
         }
 
         EventAggregator.Publish(new ViewChangedEvent());
@@ -191,7 +191,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage
     public void PlayTrackByIndex(int index)
     {
         PlayQueueBusiness.SetActivePlayQueueIndex(index);
-        _player.PlayTrack(PlayQueueBusiness.ActiveTrack, autoPlay: true);
+        _player.PlayTrack(PlayQueueBusiness.ActiveTrack);
         Rebind();
     }
 
@@ -209,7 +209,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage
         // An undocked queue only reacts while it is the active view, so a double-click reaching a
         // hidden page cannot start playback.
         if (!HeliumGlobal.Instance.PlayQueueIsDocked &&
-            GlobalViewStates.ActiveViewType != ViewTypes.PlayQueuePage)
+            GlobalViewStates.ActiveViewType != ViewTypes.PlayQueue)
         {
             return;
         }
@@ -222,7 +222,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage
             // Uses the track's own PlayQueueIndex, not its position in the grid, so sorting or
             // filtering the grid does not change which entry plays.
             PlayQueueBusiness.SetActivePlayQueueIndex(track.PlayQueueIndex);
-            _player.PlayTrack(PlayQueueBusiness.ActiveTrack, autoPlay: true);
+            _player.PlayTrack(PlayQueueBusiness.ActiveTrack);
             Rebind();
         }
     }
@@ -494,7 +494,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage
     private void OnRefreshPlayqueue(RefreshPlayqueueEvent data)
     {
         // Refreshes only while the queue is on screen, either docked or as the active view.
-        if (GlobalViewStates.ActiveViewType == ViewTypes.PlayQueuePage ||
+        if (GlobalViewStates.ActiveViewType == ViewTypes.PlayQueue ||
             HeliumGlobal.Instance.PlayQueueIsDocked)
         {
             GeneralAppHelpers.InvokeOnUiThread(() =>
@@ -509,7 +509,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage
     {
         GeneralAppHelpers.InvokeOnUiThread(() =>
         {
-            PlayQueueVm.RefreshTrack(data.DetailId);
+            _vm.RefreshTrack(data.DetailId);
             Rebind();
         });
     }
@@ -544,7 +544,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage
     {
         GeneralAppHelpers.InvokeOnUiThread(() =>
         {
-            PlayQueueVm.RefreshTrack(data.DetailId);
+            _vm.RefreshTrack(data.DetailId);
             Rebind();
         });
     }

@@ -36,7 +36,7 @@ namespace Helium.App.UserControls.Views;
 /// <summary>
 /// Interaction logic for PlaylistPageUserControl.xaml
 /// </summary>
-public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPage
+public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPage, Helium.App.Infrastructure.Interfaces.IActiveView, IEventAwareControl, IContentUnloader
 {
     public PlaylistPageUserControl()
     {
@@ -180,7 +180,7 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
             var payLoad = DragDropPayloadManager.GetDataFromObject(args.Data, "DropDetails") as DropIndicationDetails;
             bool draggedCanHoldTracks = payLoad?.CurrentDraggedItem is DropHolderHelper;
 
-            var lbi = GtVisualTreeHelper.FindVisualParent<RadListBoxItem>((FrameworkElement)args.OriginalSource);
+            var lbi = Helium.App.Classes.VisualTreeHelpers.FindAncestor<RadListBoxItem>((FrameworkElement)args.OriginalSource);
 
             if (lbi != null && payLoad != null)
             {
@@ -277,9 +277,9 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
 
         var keyMap = new Dictionary<AvailableKeyCommands, RelayCommand>
         {
-            {AvailableKeyCommands.PlayOrQueue,_vm.PlayCommand},
-            {AvailableKeyCommands.EnqueueNext,_vm.EnqueueNextCommand},
-            {AvailableKeyCommands.EnqueueEnd,_vm.EnqueueLastCommand},
+            {AvailableKeyCommands.PlayNow,_vm.PlayCommand},
+            {AvailableKeyCommands.QueueNext,_vm.EnqueueNextCommand},
+            {AvailableKeyCommands.QueueLast,_vm.EnqueueLastCommand},
         };
         KeyMapper.MapCommandToKeys(Playlists, keyMap);
 
@@ -290,9 +290,9 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
 
         keyMap = new Dictionary<AvailableKeyCommands, RelayCommand>
         {
-            {AvailableKeyCommands.PlayOrQueue,_smpVm.PlayCommand},
-            {AvailableKeyCommands.EnqueueNext,_smpVm.EnqueueNextCommand},
-            {AvailableKeyCommands.EnqueueEnd,_smpVm.EnqueueLastCommand},
+            {AvailableKeyCommands.PlayNow,_smpVm.PlayCommand},
+            {AvailableKeyCommands.QueueNext,_smpVm.EnqueueNextCommand},
+            {AvailableKeyCommands.QueueLast,_smpVm.EnqueueLastCommand},
         };
         KeyMapper.MapCommandToKeys(SmartPlaylists, keyMap);
     }
@@ -322,7 +322,7 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
             _vm.UpdateActualView();
         }
 
-        GlobalViewStates.ActiveViewType = ViewTypes.PlaylistTracks;
+        GlobalViewStates.ActiveViewType = ViewTypes.Playlists;
         GeneralAppHelpers.GetMainWindow.EnableNavigationButtons(true);
 
         // With no playlists, the track view gets no item source, so it does not keep showing old
@@ -885,7 +885,7 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
     /// </summary>
     private void OnDropOperationCompleted(DropOperationCompletedEvent data)
     {
-        if (GlobalViewStates.ActiveViewType == ViewTypes.PlaylistTracks)
+        if (GlobalViewStates.ActiveViewType == ViewTypes.Playlists)
         {
             _tracksPage.SetIsDirty();
             _tracksPage.Rebind(true,true);
@@ -907,7 +907,7 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
     
     private async Task OnFilesTagged(FilesTaggedEvent data)
     {
-        if(GlobalViewStates.ActiveViewType == ViewTypes.PlaylistTracks)
+        if(GlobalViewStates.ActiveViewType == ViewTypes.Playlists)
         {
             // The work is marshalled to the UI dispatcher because it touches controls. The async
             // lambda's task is awaited, so the handler finishes only after the tracks reload.
@@ -930,7 +930,7 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
     {
         // The quick tag editor is toggled here only while another view is active, so that view's
         // change is mirrored.
-        if(GlobalViewStates.ActiveViewType != ViewTypes.PlaylistTracks)
+        if(GlobalViewStates.ActiveViewType != ViewTypes.Playlists)
         {
             ToggleQuickTagEditor(false);
         }
@@ -938,7 +938,7 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
 
     private void OnQuickTagEditorResized(QuickTagEditorResizedEvent data)
     {
-        if(GlobalViewStates.ActiveViewType != ViewTypes.PlaylistTracks)
+        if(GlobalViewStates.ActiveViewType != ViewTypes.Playlists)
             _tracksPage.QtColumnDef.Width = new GridLength(HeliumGlobal.Instance.MyComputerQtWidth);
     }
 

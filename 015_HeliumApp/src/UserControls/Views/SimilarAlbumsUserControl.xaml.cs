@@ -17,6 +17,8 @@ using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
+using Helium.App.Features.ContextMenuDesigner;
+using Helium.Models;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
@@ -210,7 +212,7 @@ namespace Helium.App.UserControls.Views
                 return;
             }
 
-            GeneralAppHelpers.GetMainWindow.ShowAlbumsDetails(album.AlbumId, forceContent: true);
+            GeneralAppHelpers.GetMainWindow.ShowAlbumsDetails(album.AlbumId, true);
         }
 
         void OnMouseDoubleClick(object sender, RoutedEventArgs e)

@@ -3,6 +3,7 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
@@ -72,7 +73,7 @@ namespace Helium.App.UserControls.Views
         private async void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             _vm.UpdatePlayerState();
-            GlobalViewStates.ActiveViewType = Models.Types.ViewTypes.TheaterMode;
+            GlobalViewStates.ActiveViewType = Models.Types.ViewTypes.TheaterView;
 
             var bg = HeliumGlobal.Instance.TheatreModeBg;
             if (File.Exists(bg)) {
@@ -180,7 +181,7 @@ namespace Helium.App.UserControls.Views
             }
 
             var albumId = track.AlbumId;
-            var album = await ServiceLocator.Instance.AlbumViewBusiness.GetSpecificAlbum(albumId);
+            var album = (await ServiceLocator.Instance.AlbumViewBusiness.GetSpecificAlbum(albumId)).FirstOrDefault();
             if (album != null && File.Exists(album.AlbumPicturePath)) {
                 // We found a picture for the active album
                 ActiveAlbumPicture = album.AlbumPicturePath;

@@ -18,6 +18,7 @@ using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.ViewModels;
+using Helium.Models;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using StringCasing = Helium.App.Helpers.StringCasing;
@@ -154,7 +155,7 @@ public partial class TrackDetailsUserControl : HelpBaseUserControl, ISelectFile,
                     _albumVm.TagEditorCommand
                 },
                 {
-                    AvailableKeyCommands.ActivateTagEditor,
+                    AvailableKeyCommands.AdvancedTagEditor,
                     _albumVm.AteCommand
                 },
                 {
@@ -162,19 +163,19 @@ public partial class TrackDetailsUserControl : HelpBaseUserControl, ISelectFile,
                     _albumVm.DefaultTagEditorCommand
                 },
                 {
-                    AvailableKeyCommands.PlayFile,
+                    AvailableKeyCommands.PlayNow,
                     _albumVm.PlayCommand
                 },
                 {
-                    AvailableKeyCommands.EnqueueAsNext,
+                    AvailableKeyCommands.QueueNext,
                     _albumVm.EnqueueNextCommand
                 },
                 {
-                    AvailableKeyCommands.EnqueueAsLast,
+                    AvailableKeyCommands.QueueLast,
                     _albumVm.EnqueueLastCommand
                 },
                 {
-                    AvailableKeyCommands.ExploreFolder,
+                    AvailableKeyCommands.ExploreInWindowsExplorer,
                     _albumVm.ExploreFolderCommand
                 }
             };

@@ -19,7 +19,6 @@ using Helium.App.Dal;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Dialogs;
 using Helium.App.Features.AlbumDetailsOptions;
-using Helium.App.Features.QuickTagger.UserControls;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure;
 using Helium.App.Infrastructure.Bootstrapper;
@@ -321,7 +320,7 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
     {
         switch (control.ViewMode)
         {
-            case TracklistViewModes.TrackDetails:
+            case TracklistViewModes.Tracks:
                 ShowTrackDetails();
                 break;
             case TracklistViewModes.Albums:
@@ -542,12 +541,12 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
             // This is the fast path when the page is shown again. The tracks are already loaded
             // and the columns initialised, so only the grid source, sorting and insights state are
             // restored, without a data refresh.
-            if (_isLoaded && TracklistType == TracklistType.TrackDetails &&
+            if (_isLoaded && TracklistType == TracklistType.Tracks &&
                 TracksControl.InitLoadedColumns)
             {
                 if (!NoViewChangeEvent)
                 {
-                    GlobalViewStates.ActiveViewType = ViewTypes.NowPlaying;
+                    GlobalViewStates.ActiveViewType = ViewTypes.Tracks;
 
                     await EventAggregator.PublishAsync(new ViewChangedEvent());
                 }
@@ -565,11 +564,11 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
 
             BindShortCuts();
 
-            if (TracklistType == TracklistType.TrackDetails)
+            if (TracklistType == TracklistType.Tracks)
             {
                 if (!NoViewChangeEvent)
                 {
-                    GlobalViewStates.ActiveViewType = ViewTypes.NowPlaying;
+                    GlobalViewStates.ActiveViewType = ViewTypes.Tracks;
                     await EventAggregator.PublishAsync(new ViewChangedEvent());
                 }
 
@@ -690,7 +689,7 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
             switch ((TrackViewModes) HeliumGlobal.Instance.TrackListMode)
             {
                 case TrackViewModes.TrackDetails:
-                    TrackListModeUserControl.SetMode(TracklistViewModes.TrackDetails);
+                    TrackListModeUserControl.SetMode(TracklistViewModes.Tracks);
                     break;
                 case TrackViewModes.Albums:
                     TrackListModeUserControl.SetMode(TracklistViewModes.Albums);
@@ -706,7 +705,7 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
                     break;
             }
 
-            if (TrackListModeUserControl.ViewMode == TracklistViewModes.TrackDetails)
+            if (TrackListModeUserControl.ViewMode == TracklistViewModes.Tracks)
             {
                 ShowTrackDetails();
             }
@@ -773,7 +772,7 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
         InnerGrid.Margin = new Thickness(0);
         FilterSplitter.Visibility = Visibility.Collapsed;
 
-        TrackListModeUserControl.SetMode(TracklistViewModes.TrackDetails);
+        TrackListModeUserControl.SetMode(TracklistViewModes.Tracks);
         TracksPageTrackUserControl.SetAlbumDetailsMode();
         ShowTrackDetails();
         BackingEditPanel.Visibility = Visibility.Collapsed;
@@ -912,7 +911,7 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
 
         // While the active view is NowPlaying, the albums view is refreshed. The artists view is
         // refreshed only otherwise.
-        if (GlobalViewStates.ActiveViewType == ViewTypes.NowPlaying)
+        if (GlobalViewStates.ActiveViewType == ViewTypes.Tracks)
             AlbumsRoot.RefreshWithFilter();
         else if (_vm.TrackViewMode == TrackViewModes.Artists)
             await ArtistsRoot.RefreshWithFilter();
@@ -1564,7 +1563,7 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
     {
         await Task.CompletedTask;
 
-        if (TrackListModeUserControl.ViewMode == TracklistViewModes.TrackDetails)
+        if (TrackListModeUserControl.ViewMode == TracklistViewModes.Tracks)
             return TracksControl.SelectedItemsCount;
 
         // Outside track details, only the albums view with a selected album counts, and it reports
@@ -1632,7 +1631,7 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
     private void RestoreQuickFilter()
     {
         // Quick filters are restored only under the NowPlaying view.
-        if (GlobalViewStates.ActiveViewType != ViewTypes.NowPlaying)
+        if (GlobalViewStates.ActiveViewType != ViewTypes.Tracks)
             return;
 
         var (filterHolder, success) = TracksVm.RestoreQuickFilter();
@@ -1911,7 +1910,7 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
 
     private void OnDropOperationCompleted(DropOperationCompletedEvent data)
     {
-        if (GlobalViewStates.ActiveViewType == ViewTypes.NowPlaying)
+        if (GlobalViewStates.ActiveViewType == ViewTypes.Tracks)
             GeneralAppHelpers.InvokeOnUiThread(() => Rebind());
 
         if (_vm.TracklistType == TracklistType.Playlist)
@@ -1996,14 +1995,14 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
 
     private void OnQuickTagEditorChanged(QuickTagEditorChangedEvent data)
     {
-        if (GlobalViewStates.ActiveViewType != ViewTypes.NowPlaying)
+        if (GlobalViewStates.ActiveViewType != ViewTypes.Tracks)
             ToggleQuickTagEditor(false);
     }
 
     private void OnQuickTagEditorResized(QuickTagEditorResizedEvent data)
     {
         // Pages shown under NowPlaying and embedded playlists keep their own quick-tag width.
-        if (GlobalViewStates.ActiveViewType == ViewTypes.NowPlaying || IsEmbeddedPls)
+        if (GlobalViewStates.ActiveViewType == ViewTypes.Tracks || IsEmbeddedPls)
             return;
         QtColumnDef.Width = new GridLength(HeliumGlobal.Instance.MyComputerQtWidth);
     }

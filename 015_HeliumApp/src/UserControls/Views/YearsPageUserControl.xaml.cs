@@ -292,14 +292,14 @@ public partial class YearsPageUserControl : HelpBaseUserControl, ISelectFile, IA
         AlbumsListBox.InputBindings.Clear();
         var cmds = new Dictionary<AvailableKeyCommands, RelayCommand>
         {
-            { AvailableKeyCommands.Command1, _albumVm.TagEditorCommand },
-            { AvailableKeyCommands.Command2, _albumVm.AteCommand },
-            { AvailableKeyCommands.Command3, _albumVm.DefaultTagEditorCommand },
-            { AvailableKeyCommands.Command6, _albumVm.PlayCommand },
-            { AvailableKeyCommands.Command7, _albumVm.EnqueueNextCommand },
-            { AvailableKeyCommands.Command8, _albumVm.EnqueueLastCommand },
-            { AvailableKeyCommands.Command47, _albumVm.ChangeSelectedPictureCommand },
-            { AvailableKeyCommands.Command46, _albumVm.DownloadSelectedAlbumPictureCommand },
+            { AvailableKeyCommands.TagEditor, _albumVm.TagEditorCommand },
+            { AvailableKeyCommands.AdvancedTagEditor, _albumVm.AteCommand },
+            { AvailableKeyCommands.DefaultTagEditor, _albumVm.DefaultTagEditorCommand },
+            { AvailableKeyCommands.PlayNow, _albumVm.PlayCommand },
+            { AvailableKeyCommands.QueueNext, _albumVm.EnqueueNextCommand },
+            { AvailableKeyCommands.QueueLast, _albumVm.EnqueueLastCommand },
+            { AvailableKeyCommands.ChangePicture, _albumVm.ChangeSelectedPictureCommand },
+            { AvailableKeyCommands.DownloadPicture, _albumVm.DownloadSelectedAlbumPictureCommand },
         };
         KeyMapper.MapCommandToKeys(AlbumsListBox, cmds);
     }
@@ -371,8 +371,8 @@ public partial class YearsPageUserControl : HelpBaseUserControl, ISelectFile, IA
             _needsRefresh = false;
         }
 
-        GlobalViewStates.ActiveViewType = ViewTypes.YearView;
-        GeneralAppHelpers.GetMainWindow.EnableNavigationButtons();
+        GlobalViewStates.ActiveViewType = ViewTypes.Years;
+        GeneralAppHelpers.GetMainWindow.EnableNavigationButtons(true);
         YearListbox.Focus();
 
         // LoadYear is a one-shot request. It is reset to -1 after use so later visits keep the
@@ -940,14 +940,14 @@ public partial class YearsPageUserControl : HelpBaseUserControl, ISelectFile, IA
     {
         // The quick tag editor is toggled here only while another view is active, so this page
         // follows changes made elsewhere.
-        if (GlobalViewStates.ActiveViewType != ViewTypes.YearView)
+        if (GlobalViewStates.ActiveViewType != ViewTypes.Years)
             ToggleQuickTagEditor(false);
     }
 
     private void OnQuickTagEditorResized(QuickTagEditorResizedEvent data)
     {
         // The quick tag editor column follows the shared width only while another view is active.
-        if (GlobalViewStates.ActiveViewType != ViewTypes.YearView)
+        if (GlobalViewStates.ActiveViewType != ViewTypes.Years)
             _tracksPage.QtColumnDef.Width = new GridLength(HeliumGlobal.Instance.MyComputerQtWidth);
     }
 

@@ -5,7 +5,6 @@ using Helium.App.Classes;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Dialogs;
 using Helium.App.Features.ContextMenuDesigner;
-using Helium.App.Features.FileImport;
 using Helium.App.Features.TagDownloader;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure;
@@ -35,15 +34,12 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
-using Helium.App.Features.ContextMenuDesigner.Helpers;
-using Helium.App.Features.TagDownloader.ClassListView;
-using Helium.App.Features.TagDownloader.Helpers;
-using Helium.App.Features.TagDownloader.Models;
 using Helium.App.UserControls.EmbeddedArtistEdit;
 using Helium.Downloading;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop;
 using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
+using EditArtistVm = Helium.App.UserControls.EmbeddedArtistEdit.EditArtistVm;
 using Helium.Models;
 
 
@@ -281,7 +277,7 @@ namespace Helium.App.UserControls.Views
       _viewModel.SelectedAlbum = current;
 
       // re-enable part of the menu
-      ContextMenuBuilder.EnableAlbumItems(menu, _viewModel.ContextMenuHandlerCommand, _viewModel.SelectedAlbum.AlbumId);
+      ContextMenuBuilder.EnableAlbumItems(menu, _viewModel.ContextMenuHandlerCommand, _viewModel.SelectedAlbum.AlbumId, false, false);
 
       // stamp albumid
       menu.StampAlbumId(_viewModel.SelectedAlbum.AlbumId);
@@ -727,7 +723,7 @@ namespace Helium.App.UserControls.Views
 
       if (relations.HasAkas)
       {
-        relationTypes.Add((HeliumRelationTypes.Akas, "ALSO KNOWN AS"));
+        relationTypes.Add((HeliumRelationTypes.Aka, "ALSO KNOWN AS"));
       }
 
       if (relations.HasInfluences)
@@ -737,13 +733,12 @@ namespace Helium.App.UserControls.Views
 
       if (relations.HasFollowers)
       {
-        relationTypes.Add((HeliumRelationTypes.FollowedBy, "FOLLOWERS"));
+        relationTypes.Add((HeliumRelationTypes.Followers, "FOLLOWERS"));
       }
 
       if (relations.HasSeeAlso)
       {
-        // "SEE ALSO" is backed by the ThisArtistIsAKeyPerson relation type.
-        relationTypes.Add((HeliumRelationTypes.ThisArtistIsAKeyPerson, "SEE ALSO"));
+        relationTypes.Add((HeliumRelationTypes.SeeAlso, "SEE ALSO"));
       }
 
       if (relations.HasPerformedSongs)
@@ -800,7 +795,7 @@ namespace Helium.App.UserControls.Views
       }
 
       // Credit groups are appended after all relation groups, and only when the toggle is on.
-      if (FeatureTogglerValues.ArtistCreditsEnabled)
+      if (ActiveFeatures.FeatureTogglerValues.ArtistCreditsEnabled)
       {
         var creditGroups = await _viewModel.BuildCreditGroupsAsync(item.ArtistId, artistCache);
         groups.AddRange(creditGroups);
@@ -920,7 +915,7 @@ namespace Helium.App.UserControls.Views
     {
       if (!IsEmbedded)
       {
-        GlobalViewStates.ActiveViewType = ViewTypes.ArtistDetailsView;
+        GlobalViewStates.ActiveViewType = ViewTypes.ArtistDetails;
         EventAggregator.Publish(new ViewChangedEvent());
       }
 
@@ -1058,7 +1053,7 @@ namespace Helium.App.UserControls.Views
 
       if (!IsEmbedded)
       {
-        GlobalViewStates.ActiveViewType = ViewTypes.ArtistDetailsView;
+        GlobalViewStates.ActiveViewType = ViewTypes.ArtistDetails;
         await EventAggregator.PublishAsync(new ViewChangedEvent());
       }
 
@@ -1604,7 +1599,7 @@ namespace Helium.App.UserControls.Views
       if (HeliumGlobal.Instance.PictureDownloadMode == 0 ||
           HeliumGlobal.Instance.PictureDownloadMode == 2)
       {
-        var availableScripts = _downloaderEngine.GetAllScripts(ScriptType.ScriptTypeArtistInfo);
+        var availableScripts = _downloaderEngine.GetAllScripts(ScriptType.ScriptTypeArtistInfo, false);
         if (availableScripts.Count > 0)
         {
           ctx.Items.Add(new RadMenuSeparatorItem());
@@ -2083,7 +2078,7 @@ namespace Helium.App.UserControls.Views
     private void OnQuickTagEditorChanged(QuickTagEditorChangedEvent data)
     {
       // Applies only while another view is active.
-      if (GlobalViewStates.ActiveViewType != ViewTypes.ArtistDetailsView)
+      if (GlobalViewStates.ActiveViewType != ViewTypes.ArtistDetails)
       {
         this.ToggleQuickTagEditor(false);
       }
@@ -2091,7 +2086,7 @@ namespace Helium.App.UserControls.Views
 
     private void OnQuickTagEditorResized(QuickTagEditorResizedEvent data)
     {
-      if (GlobalViewStates.ActiveViewType != ViewTypes.ArtistDetailsView)
+      if (GlobalViewStates.ActiveViewType != ViewTypes.ArtistDetails)
       {
         _tracksPage.QtColumnDef.Width = new GridLength(HeliumGlobal.Instance.MyComputerQtWidth);
       }

@@ -113,7 +113,7 @@ public partial class SearchResultsUserControl : ISelectFile, IActiveView, IActiv
         _tracksPage.FilterControl.Visibility = Visibility.Collapsed;
         _tracksPage.ViewHasSimpleFilter = true;
         _tracksPage.ApplyButton.Visibility = Visibility.Collapsed;
-        _tracksPage.SetHasFilter(HasFilter: true);
+        _tracksPage.SetHasFilter(true);
         TracksContentPresenter.Content = _tracksPage;
         AlbumsListBox.AlbumSelectedAction += OnAlbumSelectedAction;
         AlbumsListBox.GetAlbumByExpression += OnGetAlbumByExpression;
@@ -149,8 +149,8 @@ public partial class SearchResultsUserControl : ISelectFile, IActiveView, IActiv
             _albumVm.ContextMenuHandlerCommand,
             Features.ContextMenuDesigner.ContextMenuTypes.AlbumView,
             AlbumMenuOpeningAction,
-            optionalSeparatorAction: null,
-            index: -1);
+            closingAction: null,
+            albumId: -1);
         // The menu is attached to the inner list box of AlbumsListBox, not to the user control
         // itself.
         RadContextMenu.SetContextMenu(AlbumsListBox.AlbumsListBox, listBoxMenu);
@@ -270,15 +270,15 @@ public partial class SearchResultsUserControl : ISelectFile, IActiveView, IActiv
         AlbumsListBox.InputBindings.Clear();
         var albumsCommandDictionary = new Dictionary<AvailableKeyCommands, RelayCommand>
         {
-            { AvailableKeyCommands.TagFile, _albumVm.TagEditorCommand! },
-            { AvailableKeyCommands.ViewMetadata, _albumVm.AteCommand! },
+            { AvailableKeyCommands.TagEditor, _albumVm.TagEditorCommand! },
+            { AvailableKeyCommands.AdvancedTagEditor, _albumVm.AteCommand! },
             { AvailableKeyCommands.DefaultTagEditor, _albumVm.DefaultTagEditorCommand! },
-            { AvailableKeyCommands.PlayFile, _albumVm.PlayCommand! },
-            { AvailableKeyCommands.EnqueueNext, _albumVm.EnqueueNextCommand! },
-            { AvailableKeyCommands.EnqueueLast, _albumVm.EnqueueLastCommand! },
-            { AvailableKeyCommands.AlbumPictureChange, _albumVm.ChangeSelectedPictureCommand! },
-            { AvailableKeyCommands.AlbumPictureDownload, _albumVm.DownloadSelectedAlbumPictureCommand! },
-            { AvailableKeyCommands.ExploreFolder, _albumVm.ExploreFolderCommand! }
+            { AvailableKeyCommands.PlayNow, _albumVm.PlayCommand! },
+            { AvailableKeyCommands.QueueNext, _albumVm.EnqueueNextCommand! },
+            { AvailableKeyCommands.QueueLast, _albumVm.EnqueueLastCommand! },
+            { AvailableKeyCommands.ChangePicture, _albumVm.ChangeSelectedPictureCommand! },
+            { AvailableKeyCommands.DownloadPicture, _albumVm.DownloadSelectedAlbumPictureCommand! },
+            { AvailableKeyCommands.ExploreInWindowsExplorer, _albumVm.ExploreFolderCommand! }
         };
         KeyMapper.MapCommandToKeys(AlbumsListBox, albumsCommandDictionary);
 
@@ -286,8 +286,8 @@ public partial class SearchResultsUserControl : ISelectFile, IActiveView, IActiv
         ArtistsListBox.InputBindings.Clear();
         var artistsCommandDictionary = new Dictionary<AvailableKeyCommands, RelayCommand>
         {
-            { AvailableKeyCommands.AlbumPictureChange, _artistVm.ChangeSelectedArtistPictureCommand! },
-            { AvailableKeyCommands.AlbumPictureDownload, _artistVm.DownloadSelectedArtistPictureCommand! }
+            { AvailableKeyCommands.ChangePicture, _artistVm.ChangeSelectedArtistPictureCommand! },
+            { AvailableKeyCommands.DownloadPicture, _artistVm.DownloadSelectedArtistPictureCommand! }
         };
         KeyMapper.MapCommandToKeys(ArtistsListBox, artistsCommandDictionary);
     }
@@ -534,7 +534,7 @@ public partial class SearchResultsUserControl : ISelectFile, IActiveView, IActiv
         await _tracksPage.AdjustFilterForTrackViewsAsync();
         // This marks the search view as active. The quick tag editor handlers below compare
         // against this value.
-        GlobalViewStates.ActiveViewType = ViewTypes.SearchResultsViewType;
+        GlobalViewStates.ActiveViewType = ViewTypes.SearchResults;
         GeneralAppHelpers.GetMainWindow.EnableNavigationButtons(true);
         AlbumsListBox.SetItemSource(_albumVm.Albums);
         ArtistsListBox.SetItemSource(_artistVm.Artists);
@@ -947,14 +947,14 @@ public partial class SearchResultsUserControl : ISelectFile, IActiveView, IActiv
     private void OnQuickTagEditorChanged(QuickTagEditorChangedEvent data)
     {
         // The editor is closed here only when another view is active.
-        if (GlobalViewStates.ActiveViewType != ViewTypes.SearchResultsViewType)
+        if (GlobalViewStates.ActiveViewType != ViewTypes.SearchResults)
             ToggleQuickTagEditor(false);
     }
 
     private void OnQuickTagEditorResized(QuickTagEditorResizedEvent data)
     {
         // While another view is active, the editor width follows the shared global width.
-        if (GlobalViewStates.ActiveViewType != ViewTypes.SearchResultsViewType)
+        if (GlobalViewStates.ActiveViewType != ViewTypes.SearchResults)
             _tracksPage.QtColumnDef.Width = new GridLength(HeliumGlobal.Instance.MyComputerQtWidth);
     }
 

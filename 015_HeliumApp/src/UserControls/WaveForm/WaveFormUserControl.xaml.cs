@@ -52,6 +52,11 @@ namespace Helium.App.UserControls.WaveForm
             _player = ServiceLocator.Instance.BassPlayer;
         }
 
+        /// <summary>
+        /// The width drawn at while the control has not been laid out yet (the main window sets it when it loads).
+        /// </summary>
+        public double FallbackWidth { get; set; }
+
         public void SetHasPendingSizeChange(bool hasPendingSizeChange)
         {
             _pendingSizeChange = hasPendingSizeChange;
@@ -654,7 +659,7 @@ namespace Helium.App.UserControls.WaveForm
         /// </summary>
         public void ClearSpectogram()
         {
-            var w = (int)WaveFormBorder.ActualWidth;
+            var w = (int)(WaveFormBorder.ActualWidth > 0 ? WaveFormBorder.ActualWidth : FallbackWidth);
             var h = HeliumGlobal.Instance.WaveformHeight;
             var wb = BitmapFactory.New(w, h);
             WaveFormImage.Source = wb;

@@ -11,6 +11,9 @@ using Helium.Business;
 using Helium.App.ViewModels;
 using Helium.App.Helpers;
 using Helium.App.Features.Settings;
+using Helium.App.Features.Options.Views;
+using Helium.App.Models;
+using Helium.App.Models.Types;
 
 namespace Helium.App.Views.Options
 {

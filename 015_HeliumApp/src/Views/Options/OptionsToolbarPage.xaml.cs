@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Helium.App.Classes;
 using Helium.App.Features.Settings;
 using Helium.Models;
+using Helium.App.Models;
 using Telerik.Windows.Controls;
 
 namespace Helium.App.Views.Options {

@@ -1001,6 +1001,11 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
 
     public bool ShowAdvancedFilters { get; set; }
 
+    /// <summary>
+    /// Biographies and reviews are edited and shown as plain text instead of rich text.
+    /// </summary>
+    public bool DisableRichTextFormatting { get; set; }
+
     public bool ShowContentFilter { get; set; }
 
     public string AlbumViewQuickFilter { get; set; }

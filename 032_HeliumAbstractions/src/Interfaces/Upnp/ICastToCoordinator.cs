@@ -27,6 +27,10 @@ public interface ICastToCoordinator {
     /// </summary>
     bool IsSeekPending { get; }
     /// <summary>
+    /// True while a play, pause, stop or seek command waits for the cast device.
+    /// </summary>
+    bool IsCastCommandPending { get; }
+    /// <summary>
     /// Raised when IsSeekPending changes, so UI can hold off position updates during a seek.
     /// </summary>
     event EventHandler SeekPendingChanged;

@@ -90,6 +90,53 @@ namespace Helium.Dal.Repositories
             ExecuteNonQuery(GeneralSqlRepository.DeleteSettingKeysThatAreNull());
         }
     
+        /// <summary>
+        /// Albums that no artist is mapped to get the artist named by their album artist (start-up repair); an album
+        /// whose album artist is not in the library stays as it is.
+        /// </summary>
+        public void RepairArtistAlbum()
+        {
+            var artists = new Dictionary<string, int>(System.StringComparer.OrdinalIgnoreCase);
+            using (var reader = ExecuteReader(GeneralSqlRepository.GetAllArtists()))
+            {
+                while (reader.Read())
+                {
+                    var name = reader.GetDbString(1);
+                    if (!string.IsNullOrEmpty(name))
+                        artists[name] = reader.GetDbInt(0);
+                }
+            }
+
+            var mappedAlbums = new HashSet<int>();
+            using (var reader = ExecuteReader(GeneralSqlRepository.GetAlbumXArtistForRepairArtist()))
+            {
+                while (reader.Read())
+                    mappedAlbums.Add(reader.GetDbInt(0));
+            }
+
+            var albums = new List<(int AlbumId, string AlbumArtist)>();
+            using (var reader = ExecuteReader(GeneralSqlRepository.GetAlbumsForRepairArtist()))
+            {
+                while (reader.Read())
+                    albums.Add((reader.GetDbInt(0), reader.GetDbString(1)));
+            }
+
+            foreach (var album in albums)
+            {
+                if (mappedAlbums.Contains(album.AlbumId) || string.IsNullOrEmpty(album.AlbumArtist) ||
+                    !artists.TryGetValue(album.AlbumArtist, out var artistId))
+                    continue;
+
+                ExecNonQuery(GeneralSqlRepository.CreateArtistsForRepairArtists(), new List<DatabaseParameter>
+                {
+                    new DatabaseParameter("@artistid", artistId),
+                    new DatabaseParameter("@albumid", album.AlbumId),
+                    new DatabaseParameter("@order", 0),
+                    new DatabaseParameter("@command", string.Empty)
+                });
+            }
+        }
+
         public List<CountryDto> GetCountries()
         {
             var result = new List<CountryDto>();
@@ -161,6 +208,21 @@ namespace Helium.Dal.Repositories
                 while (reader.Read())
                 {
                     result.Add(reader.GetDbInt(0));
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>The web radio channels of the library (address, title, id).</summary>
+        public List<WebRadioChannel> GetWebRadioChannels()
+        {
+            var result = new List<WebRadioChannel>();
+            using (var reader = ExecuteReader(GeneralSqlRepository.GetWebRadioChannels(), Connection, new List<DatabaseParameter>()))
+            {
+                while (reader.Read())
+                {
+                    result.Add(new WebRadioChannel { Url = reader.GetDbString(0), Title = reader.GetDbString(1), Id = reader.GetDbInt(2) });
                 }
             }
 

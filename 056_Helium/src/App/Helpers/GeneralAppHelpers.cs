@@ -250,6 +250,22 @@ public static partial class GeneralAppHelpers
     public static bool IsPremiumVersion { get; set; }
 
     /// <summary>
+    /// The gate of the premium features: true on a premium version; on a free one the upgrade window is shown and
+    /// the feature does not start.
+    /// </summary>
+    public static bool ShowUpgradeVersionDialog
+    {
+        get
+        {
+            if (IsPremiumVersion)
+                return true;
+
+            Helium.App.Features.PremiumVersionWindow.UpgradeVersionWindow.ShowUpgradeVersionDialog();
+            return false;
+        }
+    }
+
+    /// <summary>
     /// The program's main window (the ViewFactory shows it for MainVm; it is the application's MainWindow).
     /// </summary>
     public static MainWindow GetMainWindow => Application.Current.MainWindow as MainWindow;

@@ -13,6 +13,21 @@ namespace Helium.App.Models
         private static Color C(byte r, byte g, byte b) => Color.FromRgb(r, g, b);
 
         /// <summary>
+        /// Builds a theme definition from a palette written with the palette names: the nine brush
+        /// overrides are the Telerik palette colours, then the surfaces, accents and the light flag,
+        /// in the definition's order (WindowBackground is MainBg ... ConsiderLight is IsLight).
+        /// </summary>
+        private static ColorThemeDefinition P(Color? AbyssBrush, Color? WindowBackgroundBrush, Color? SidebarBackgroundBrush,
+            Color? ButtonBackgroundBrush, Color? BorderBrush, Color? ControlBackgroundBrush, Color? MutedForegroundBrush,
+            Color? HoverBrush, Color? HoverForegroundBrush, Color WindowBackground, Color SidebarBackground,
+            Color ToolbarBackground, Color ToolbarHover, Color ControlBackground, Color ControlHover, Color ThemePink,
+            Color ThemeCyan, Color? ThemeAccent, Color OnAccentForeground, bool ConsiderLight) =>
+            new(AbyssBrush, WindowBackgroundBrush, SidebarBackgroundBrush, ButtonBackgroundBrush, BorderBrush,
+                ControlBackgroundBrush, MutedForegroundBrush, HoverBrush, HoverForegroundBrush, WindowBackground,
+                SidebarBackground, ToolbarBackground, ToolbarHover, ControlBackground, ControlHover, ThemePink, ThemeCyan,
+                ThemeAccent, OnAccentForeground, ConsiderLight);
+
+        /// <summary>
         /// Any value without an arm falls through to WarmDark, so this never throws and never
         /// returns null. That includes a member added to ColorTheme later and an integer cast to
         /// the enum. Each call returns the same shared static instance, not a new one.
@@ -44,7 +59,7 @@ namespace Helium.App.Models
         /// null. Every brush override is null here, and ThemeAccent is null in every palette in
         /// this file. Unlike the other dark palettes, its text on accents is pure black.
         /// </summary>
-        public static readonly ColorThemeDefinition DefaultDark = new(
+        public static readonly ColorThemeDefinition DefaultDark = P(
             AbyssBrush: null, WindowBackgroundBrush: null, SidebarBackgroundBrush: null,
             ButtonBackgroundBrush: null, BorderBrush: null, ControlBackgroundBrush: null,
             MutedForegroundBrush: null, HoverBrush: null, HoverForegroundBrush: null,
@@ -60,7 +75,7 @@ namespace Helium.App.Models
         /// are both C(15, 17, 23), WindowBackgroundBrush and SidebarBackground are both C(24, 28,
         /// 37), and SidebarBackgroundBrush and ToolbarBackground are both C(19, 22, 30).
         /// </summary>
-        public static readonly ColorThemeDefinition WarmDark = new(
+        public static readonly ColorThemeDefinition WarmDark = P(
             AbyssBrush: C(15, 17, 23), WindowBackgroundBrush: C(24, 28, 37),
             SidebarBackgroundBrush: C(19, 22, 30), ButtonBackgroundBrush: C(34, 40, 64),
             BorderBrush: C(42, 46, 61), ControlBackgroundBrush: C(47, 51, 74),
@@ -78,7 +93,7 @@ namespace Helium.App.Models
         /// from 19, 22, 30 to 17, 20, 25. Text on accents is light grey C(225, 225, 225) rather
         /// than a dark surface colour.
         /// </summary>
-        public static readonly ColorThemeDefinition DefaultLight = new(
+        public static readonly ColorThemeDefinition DefaultLight = P(
             AbyssBrush: null, WindowBackgroundBrush: null, SidebarBackgroundBrush: null,
             ButtonBackgroundBrush: null, BorderBrush: null, ControlBackgroundBrush: null,
             MutedForegroundBrush: null, HoverBrush: null, HoverForegroundBrush: C(255, 255, 255),
@@ -92,7 +107,7 @@ namespace Helium.App.Models
         /// SidebarBackground reuses WindowBackground, C(244, 246, 250), so these two surfaces share
         /// one colour. Only some brush overrides are set, and the rest stay null.
         /// </summary>
-        public static readonly ColorThemeDefinition WarmLight = new(
+        public static readonly ColorThemeDefinition WarmLight = P(
             AbyssBrush: null, WindowBackgroundBrush: C(244, 246, 250),
             SidebarBackgroundBrush: C(238, 241, 248), ButtonBackgroundBrush: null,
             BorderBrush: C(192, 198, 216), ControlBackgroundBrush: null,
@@ -109,7 +124,7 @@ namespace Helium.App.Models
         /// colour-based surfaces disagree. OnAccentForeground equals WindowBackground here, C(26,
         /// 27, 38), as in most dark palettes.
         /// </summary>
-        public static readonly ColorThemeDefinition Tokyonight = new(
+        public static readonly ColorThemeDefinition Tokyonight = P(
             AbyssBrush: C(26, 27, 38), WindowBackgroundBrush: C(36, 40, 59),
             SidebarBackgroundBrush: C(31, 35, 53), ButtonBackgroundBrush: C(46, 50, 103),
             BorderBrush: C(65, 72, 104), ControlBackgroundBrush: C(41, 46, 66),
@@ -124,7 +139,7 @@ namespace Helium.App.Models
         /// <summary>
         /// HoverBrush C(74, 46, 140) matches neither accent, unlike most dark palettes.
         /// </summary>
-        public static readonly ColorThemeDefinition Synthwave84 = new(
+        public static readonly ColorThemeDefinition Synthwave84 = P(
             AbyssBrush: C(26, 19, 51), WindowBackgroundBrush: C(36, 27, 64),
             SidebarBackgroundBrush: C(30, 22, 54), ButtonBackgroundBrush: C(46, 31, 94),
             BorderBrush: C(61, 43, 122), ControlBackgroundBrush: C(42, 32, 80),
@@ -141,7 +156,7 @@ namespace Helium.App.Models
         /// C(42, 162, 152), the same value as HoverBrush. Several dark palettes reuse one accent as
         /// HoverBrush this way, so changing that accent alone splits them apart.
         /// </summary>
-        public static readonly ColorThemeDefinition OsakaJade = new(
+        public static readonly ColorThemeDefinition OsakaJade = P(
             AbyssBrush: C(0, 20, 26), WindowBackgroundBrush: C(0, 45, 56),
             SidebarBackgroundBrush: C(5, 40, 48), ButtonBackgroundBrush: C(10, 61, 74),
             BorderBrush: C(64, 92, 98), ControlBackgroundBrush: C(7, 53, 65),
@@ -157,7 +172,7 @@ namespace Helium.App.Models
         /// Here ThemePink holds an orange, C(204, 120, 50), and ThemeCyan doubles as HoverBrush,
         /// C(104, 151, 187).
         /// </summary>
-        public static readonly ColorThemeDefinition Darcula = new(
+        public static readonly ColorThemeDefinition Darcula = P(
             AbyssBrush: C(43, 43, 43), WindowBackgroundBrush: C(60, 63, 65),
             SidebarBackgroundBrush: C(49, 51, 53), ButtonBackgroundBrush: C(75, 85, 99),
             BorderBrush: C(92, 99, 112), ControlBackgroundBrush: C(69, 72, 74),
@@ -169,7 +184,7 @@ namespace Helium.App.Models
             ThemePink: C(204, 120, 50), ThemeCyan: C(104, 151, 187), ThemeAccent: null,
             OnAccentForeground: C(43, 43, 43), ConsiderLight: false);
 
-        public static readonly ColorThemeDefinition AyuDark = new(
+        public static readonly ColorThemeDefinition AyuDark = P(
             AbyssBrush: C(13, 16, 23), WindowBackgroundBrush: C(16, 20, 28),
             SidebarBackgroundBrush: C(20, 24, 33), ButtonBackgroundBrush: C(71, 82, 102),
             BorderBrush: C(27, 31, 41), ControlBackgroundBrush: C(22, 26, 36),
@@ -185,7 +200,7 @@ namespace Helium.App.Models
         /// ButtonBackgroundBrush repeats WindowBackgroundBrush, C(45, 43, 85), so buttons share the
         /// window's override colour.
         /// </summary>
-        public static readonly ColorThemeDefinition ShadesOfPurple = new(
+        public static readonly ColorThemeDefinition ShadesOfPurple = P(
             AbyssBrush: C(30, 30, 63), WindowBackgroundBrush: C(45, 43, 85),
             SidebarBackgroundBrush: C(34, 34, 68), ButtonBackgroundBrush: C(45, 43, 85),
             BorderBrush: C(37, 37, 75), ControlBackgroundBrush: C(31, 31, 65),
@@ -197,7 +212,7 @@ namespace Helium.App.Models
             ThemePink: C(250, 208, 0), ThemeCyan: C(179, 98, 255), ThemeAccent: null,
             OnAccentForeground: C(30, 30, 63), ConsiderLight: false);
 
-        public static readonly ColorThemeDefinition Gruvbox = new(
+        public static readonly ColorThemeDefinition Gruvbox = P(
             AbyssBrush: C(40, 40, 40), WindowBackgroundBrush: C(60, 56, 54),
             SidebarBackgroundBrush: C(50, 48, 47), ButtonBackgroundBrush: C(80, 73, 69),
             BorderBrush: C(102, 92, 84), ControlBackgroundBrush: C(60, 56, 54),
@@ -213,7 +228,7 @@ namespace Helium.App.Models
         /// One of two dark palettes whose HoverForegroundBrush is not pure white, C(205, 214, 244);
         /// RosePine is the other.
         /// </summary>
-        public static readonly ColorThemeDefinition CatppuccinMocha = new(
+        public static readonly ColorThemeDefinition CatppuccinMocha = P(
             AbyssBrush: C(30, 30, 46), WindowBackgroundBrush: C(49, 50, 68),
             SidebarBackgroundBrush: C(24, 24, 37), ButtonBackgroundBrush: C(69, 71, 90),
             BorderBrush: C(88, 91, 112), ControlBackgroundBrush: C(49, 50, 68),
@@ -225,7 +240,7 @@ namespace Helium.App.Models
             ThemePink: C(203, 166, 247), ThemeCyan: C(137, 180, 250), ThemeAccent: null,
             OnAccentForeground: C(30, 30, 46), ConsiderLight: false);
 
-        public static readonly ColorThemeDefinition Nord = new(
+        public static readonly ColorThemeDefinition Nord = P(
             AbyssBrush: C(46, 52, 64), WindowBackgroundBrush: C(59, 66, 82),
             SidebarBackgroundBrush: C(46, 52, 64), ButtonBackgroundBrush: C(67, 76, 94),
             BorderBrush: C(76, 86, 106), ControlBackgroundBrush: C(59, 66, 82),
@@ -237,7 +252,7 @@ namespace Helium.App.Models
             ThemePink: C(136, 192, 208), ThemeCyan: C(129, 161, 193), ThemeAccent: null,
             OnAccentForeground: C(46, 52, 64), ConsiderLight: false);
 
-        public static readonly ColorThemeDefinition OneDarkPro = new(
+        public static readonly ColorThemeDefinition OneDarkPro = P(
             AbyssBrush: C(33, 37, 43), WindowBackgroundBrush: C(40, 44, 52),
             SidebarBackgroundBrush: C(33, 37, 43), ButtonBackgroundBrush: C(44, 49, 60),
             BorderBrush: C(62, 68, 81), ControlBackgroundBrush: C(40, 44, 52),
@@ -249,7 +264,7 @@ namespace Helium.App.Models
             ThemePink: C(198, 120, 221), ThemeCyan: C(97, 175, 239), ThemeAccent: null,
             OnAccentForeground: C(33, 37, 43), ConsiderLight: false);
 
-        public static readonly ColorThemeDefinition RosePine = new(
+        public static readonly ColorThemeDefinition RosePine = P(
             AbyssBrush: C(25, 23, 36), WindowBackgroundBrush: C(31, 29, 46),
             SidebarBackgroundBrush: C(25, 23, 36), ButtonBackgroundBrush: C(38, 35, 58),
             BorderBrush: C(110, 106, 134), ControlBackgroundBrush: C(31, 29, 46),
@@ -267,7 +282,7 @@ namespace Helium.App.Models
         /// 228, 232, 239 to 245, 247, 250. OnAccentForeground is C(205, 211, 220), not the 225 grey
         /// of the other light palettes.
         /// </summary>
-        public static readonly ColorThemeDefinition ArcticDawn = new(
+        public static readonly ColorThemeDefinition ArcticDawn = P(
             AbyssBrush: C(232, 236, 240), WindowBackgroundBrush: C(240, 243, 247),
             SidebarBackgroundBrush: C(237, 240, 245), ButtonBackgroundBrush: C(216, 223, 232),
             BorderBrush: C(197, 205, 217), ControlBackgroundBrush: C(221, 226, 234),

@@ -18,6 +18,8 @@ using Helium.App.Infrastructure.Commands;
 using Helium.App.Models.Types;
 using Helium.Models;
 using Telerik.Windows.Controls;
+using Helium.Abstractions.Types;
+using Helium.App.Models;
 
 namespace Helium.App.ViewModels
 {
@@ -25,7 +27,7 @@ namespace Helium.App.ViewModels
     /// The main window's view model: the window's state (toolbar, panes, web server, player) and the actions the
     /// window hands it, so that other parts can ask the window to act.
     /// </summary>
-    public class MainVm : ViewModelBase, IViewModel
+    public partial class MainVm : ViewModelBase, IViewModel
     {
         private bool _isBusy;
         private bool _isPremium;
@@ -54,7 +56,9 @@ namespace Helium.App.ViewModels
             ExitCommand = new RelayCommand(_ => GeneralAppHelpers.Shutdown());
             AddToDatabaseCommand = new RelayCommand(_ => new AddToDbWindow().ShowDialog());
             UpdateLibraryCommand = new RelayCommand(_ => new NewUpdateLibraryWindow().ShowDialog());
+            LibraryManagementCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<Helium.App.Features.DatabaseManagement.LibraryManagementVm>());
             LibraryManagementCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<LibraryManagementVm>());
+            SettingsCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<Helium.App.Features.Options.OptionsWindowViewModel>());
             ConvertCommand = new RelayCommand(async _ =>
             {
                 var dlg = new ConvertToDialog { FileList = await SelectedFilesAsync() };
@@ -80,6 +84,119 @@ namespace Helium.App.ViewModels
             SelectColumnsCommand = new RelayCommand(_ => ActiveView?.InvokeSelectColumns());
             ToggleMultiSelectCommand = new RelayCommand(_ => ActiveView?.ToggleMultiselect());
             BrowseInWindowsExplorerCommand = new RelayCommand(_ => GeneralAppHelpers.OpenWindowsExplorer(ActiveView?.SelectedFolder, true));
+
+            // The views (navigation bar, keys, toolbar): the main window shows them.
+            MusicExplorerCommand = new RelayCommand(_ => _ = MainWindow?.ShowMusicExplorerAsync(string.Empty));
+            ReleasesViewCommand = new RelayCommand(_ => MainWindow?.ShowAlbumsView(NoFilter));
+            ArtistsViewCommand = new RelayCommand(_ => MainWindow?.ShowArtistsView(NoFilter));
+            LabelsViewCommand = new RelayCommand(_ => MainWindow?.ShowLabelsView());
+            TracksViewCommand = new RelayCommand(_ => _ = MainWindow?.ShowTracksView(NoFilter));
+            PlaylistsViewCommand = new RelayCommand(_ => MainWindow?.ShowPlaylistsView());
+            GenresViewCommand = new RelayCommand(_ => _ = MainWindow?.ShowGenresView(string.Empty));
+            YearsViewCommand = new RelayCommand(_ => _ = MainWindow?.ShowYearsView(0));
+            StatisticsViewCommand = new RelayCommand(_ => MainWindow?.ShowStatisticsView());
+            SearchResultsCommand = new RelayCommand(_ => MainWindow?.ShowSearchResultsView());
+            MyComputerViewCommand = new RelayCommand(_ => MainWindow?.ShowMyComputerView(string.Empty));
+            ShowPqCommand = new RelayCommand(_ => MainWindow?.ShowPlayQueueView());
+            ShowQtCommand = new RelayCommand(_ => MainWindow?.ToggleQuickTagEditor());
+            ToggleNowPlayingCommand = new RelayCommand(_ => MainWindow?.ToggleNowPlaying());
+            ToggleNavigationPaneWidthCommand = new RelayCommand(_ => MainWindow?.ToggleNavigationPaneWidth(true));
+            ToggleGraphicPositionBarCommand = new RelayCommand(_ => MainWindow?.ToggleGraphicPositionBar());
+            EditArtistCommand = new RelayCommand(_ => MainWindow?.InvokeArtistEditor());
+            AdvancedSearchCommand = new RelayCommand(ExecuteAdvancedSearch);
+
+            // The tools.
+            // The equalizer's settings are on the Options' player page.
+            EqCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<Helium.App.Features.Options.OptionsWindowViewModel>());
+            ToggleEqualizerCommand = new RelayCommand(_ =>
+            {
+                HeliumGlobal.Instance.EqActive = !HeliumGlobal.Instance.EqActive;
+                ServiceLocator.Instance.BassPlayer.UpdateEq();
+            });
+            ReRipperCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<Helium.App.Features.ReRipper.ReRipperViewModel>());
+            TagToFilenameCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<Helium.App.Features.TagToFilename.TagToFilenameTemplateListViewModel>());
+            RunScriptCommand = new RelayCommand(_ =>
+            {
+                var script = Helium.App.Features.Scripting.SelectScriptWindow.RunScript(out string _);
+                if (!string.IsNullOrEmpty(script))
+                    Helium.App.Features.Scripting.ScriptProgressWindow.ExecScript(script);
+            });
+            ExecuteDefaultScriptCommand = new RelayCommand(_ =>
+            {
+                // Options: the script the key runs without asking.
+                if (!string.IsNullOrEmpty(HeliumGlobal.Instance.DefaultScript))
+                    Helium.App.Features.Scripting.ScriptProgressWindow.ExecScript(HeliumGlobal.Instance.DefaultScript);
+            });
+            RunDefaultScriptCommand = ExecuteDefaultScriptCommand;
+            SubtrackCommand = new RelayCommand(async _ =>
+            {
+                var file = ActiveView?.SelectedFile;
+                if (string.IsNullOrEmpty(file))
+                    return;
+
+                var editor = new Helium.App.Features.SubtrackEditor.SubtrackEditor { ActiveFile = file };
+                await editor.PopulateAsync();
+                editor.ShowDialog();
+            });
+            NormalizeAlbumCommand = new RelayCommand(async _ =>
+            {
+                var albums = await (ActiveView?.SelectedAlbumsAsync() ?? Task.FromResult(Enumerable.Empty<HeliumAlbum>()));
+                var files = new IMFileList();
+                foreach (var album in albums)
+                    foreach (var track in await ServiceLocator.Instance.TrackViewBusiness.GetFilesFromAlbumAsync(album.AlbumId))
+                        files.AddItem(track.Filename, track.Id);
+                new NormalizationDialog { FileList = files }.ShowDialog();
+            });
+            DuplicateFinderCommand = new RelayCommand(_ =>
+            {
+                if (DuplicateFinderSettingsWindow.ShowDuplicateFinderSettings())
+                    new Helium.App.Features.DuplicateFinder.DuplicateFinder().Show();
+            });
+            EditMultipleArtistInfoCommand = new RelayCommand(async _ =>
+                Helium.App.Features.EditMultipleArtistInfo.EditMultipleArtistInfoWindow.EditMultipleArtistInfoSync(
+                    (await (ActiveView?.SelectedArtistsAsync() ?? Task.FromResult(Enumerable.Empty<HeliumArtist>()))).ToList()));
+            SaveAlbumPicturesToTagsCommand = new RelayCommand(async _ =>
+                SaveAlbumPictureToTagsWindow.SaveAlbumPictureToTagsMultiple(await (ActiveView?.SelectedAlbumsAsync() ?? Task.FromResult(Enumerable.Empty<HeliumAlbum>()))));
+            ManageCollectionVolumesCommand = new RelayCommand(async _ => await Helium.App.Features.SelectVolume.SelectVolumeWindow.ManageVolumesAsync());
+            TeSelectedCommand = new RelayCommand(async _ => Helium.App.Features.TagEditor.NewTagEditorWindow.StartTagEditor(await SelectedFilesAsync()));
+            RunActionCommand = new RelayCommand(_ => Helium.App.Features.ActionManager.ActionManagerWindow.InvokeActionManager());
+            CheckForUpdatesCommand = new RelayCommand(async _ => await MainViewHelpers.CheckForUpdates(true));
+            AnalyseFilesCommand = new RelayCommand(async _ => await AnalyseFilesAsync(await SelectedFilesAsync()));
+            // Windows the first version's files do not hold: the commands tell so instead of opening them.
+            CdRipperCommand = new RelayCommand(_ => ShowNotInThisVersion("CD ripper"));
+            ManageCollectionsCommand = new RelayCommand(_ => ShowNotInThisVersion("Manage album collections"));
+            MigrateFromHelium17Command = new RelayCommand(_ => ShowNotInThisVersion("Migrate from Helium 17"));
+            // The toolbar's three action buttons run the action-manager templates chosen in Options.
+            RunDefaultAction1Command = new RelayCommand(_ => RunToolbarAction(HeliumGlobal.Instance.SelectedToolbarAction1Id));
+            RunDefaultAction2Command = new RelayCommand(_ => RunToolbarAction(HeliumGlobal.Instance.SelectedToolbarAction2Id));
+            RunDefaultAction3Command = new RelayCommand(_ => RunToolbarAction(HeliumGlobal.Instance.SelectedToolbarAction3Id));
+            MoveFolderCommand = new RelayCommand(_ =>
+            {
+                var folder = ActiveView?.SelectedFolder;
+                if (!string.IsNullOrEmpty(folder))
+                    GeneralAppHelpers.MoveFolder(folder);
+            });
+            BackupCommand = new RelayCommand(async _ =>
+            {
+                var file = FileDialogHelper.SaveFile(string.Empty, "Backup (*.zip)|*.zip", ".zip");
+                if (!string.IsNullOrEmpty(file))
+                    await Helium.App.Features.Backup.BackupService.PerformBackupAsync(file, true, true, true, true, null);
+            });
+            LogoutCommand = new RelayCommand(_ =>
+            {
+                // Another user logs in (the start-up's login); the window shows who is logged in.
+                if (LoginWindow.Login())
+                    SetActiveUser();
+            });
+            RestoreCommand = new RelayCommand(_ => ShowNotInThisVersion("Restore"));
+            UserManagerCommand = new RelayCommand(_ => ShowNotInThisVersion("User manager"));
+            JoinFilesCommand = new RelayCommand(_ => ShowNotInThisVersion("Join files"));
+            CopyTagsCommand = new RelayCommand(_ => ShowNotInThisVersion("Copy tags"));
+            CopyTracksCommand = new RelayCommand(_ => ShowNotInThisVersion("Copy tracks"));
+            MoveTracksCommand = new RelayCommand(_ => ShowNotInThisVersion("Move tracks"));
+            AteSelectedCommand = new RelayCommand(_ => ShowNotInThisVersion("Advanced tag editor"));
+            InitToolCommands();
+            InitSplitterCommand();
         }
 
         /// <summary>The view the main window shows (handed in through GetActiveViewFunc); its selection is what the commands act on.</summary>
@@ -90,13 +207,17 @@ namespace Helium.App.ViewModels
         /// <summary>Cast to (UPnP devices): the window's Cast to menu lists its devices; the options' Cast to page starts and stops its discovery.</summary>
         public CastToViewModel CastTo => _castTo ??= ServiceLocator.Instance.Resolve<CastToViewModel>();
 
-        private Task<IMFileList> SelectedFilesAsync() => ActiveView?.SelectedFilesAsync() ?? Task.FromResult(new IMFileList());
+        /// <summary>The shown view's selected files (what the file tools act on).</summary>
+        public Task<IMFileList> SelectedFilesAsync() => ActiveView?.SelectedFilesAsync() ?? Task.FromResult(new IMFileList());
 
         /// <summary>Genres and styles of the library (toolbar Manage genres).</summary>
         public RelayCommand ManageGenresCommand { get; }
 
         /// <summary>Ends the program (toolbar Exit).</summary>
         public RelayCommand ExitCommand { get; }
+
+        /// <summary>Opens the options window (toolbar Options).</summary>
+        public RelayCommand SettingsCommand { get; }
 
         /// <summary>Adds folders to the library (toolbar, keys, album menu Add to library).</summary>
         public RelayCommand AddToDatabaseCommand { get; }
@@ -133,6 +254,201 @@ namespace Helium.App.ViewModels
 
         /// <summary>Opens the shown view's selected folder in Windows Explorer (toolbar).</summary>
         public RelayCommand BrowseInWindowsExplorerCommand { get; }
+
+        /// <summary>Shows the music explorer (keys, toolbar).</summary>
+        public RelayCommand MusicExplorerCommand { get; }
+
+        /// <summary>Shows the albums (keys, toolbar).</summary>
+        public RelayCommand ReleasesViewCommand { get; }
+
+        /// <summary>Shows the artists.</summary>
+        public RelayCommand ArtistsViewCommand { get; }
+
+        /// <summary>Shows the labels.</summary>
+        public RelayCommand LabelsViewCommand { get; }
+
+        /// <summary>Shows the tracks.</summary>
+        public RelayCommand TracksViewCommand { get; }
+
+        /// <summary>Shows the playlists.</summary>
+        public RelayCommand PlaylistsViewCommand { get; }
+
+        /// <summary>Shows the genres.</summary>
+        public RelayCommand GenresViewCommand { get; }
+
+        /// <summary>Shows the years.</summary>
+        public RelayCommand YearsViewCommand { get; }
+
+        /// <summary>Shows the statistics.</summary>
+        public RelayCommand StatisticsViewCommand { get; }
+
+        /// <summary>Shows the search results.</summary>
+        public RelayCommand SearchResultsCommand { get; }
+
+        /// <summary>Shows the folders of the computer.</summary>
+        public RelayCommand MyComputerViewCommand { get; }
+
+        /// <summary>Shows the play queue.</summary>
+        public RelayCommand ShowPqCommand { get; }
+
+        /// <summary>Shows or hides the quick tag editor of the shown view.</summary>
+        public RelayCommand ShowQtCommand { get; }
+
+        /// <summary>Shows or hides the right sidebar.</summary>
+        public RelayCommand ToggleNowPlayingCommand { get; }
+
+        /// <summary>Narrow or wide navigation bar.</summary>
+        public RelayCommand ToggleNavigationPaneWidthCommand { get; }
+
+        /// <summary>Shows or hides the waveform.</summary>
+        public RelayCommand ToggleGraphicPositionBarCommand { get; }
+
+        /// <summary>Edits the shown view's artist.</summary>
+        public RelayCommand EditArtistCommand { get; }
+
+        /// <summary>Searches the library with a query (the search box's menu).</summary>
+        public RelayCommand AdvancedSearchCommand { get; }
+
+        /// <summary>The equalizer's settings.</summary>
+        public RelayCommand EqCommand { get; }
+
+        /// <summary>Turns the equalizer on or off.</summary>
+        public RelayCommand ToggleEqualizerCommand { get; }
+
+        /// <summary>Rips a disc again to replace the library's files of it.</summary>
+        public RelayCommand ReRipperCommand { get; }
+
+        /// <summary>Renames files from their tags (the templates).</summary>
+        public RelayCommand TagToFilenameCommand { get; }
+
+        /// <summary>Runs a script the user picks.</summary>
+        public RelayCommand RunScriptCommand { get; }
+
+        /// <summary>Runs the default script (Options).</summary>
+        public RelayCommand ExecuteDefaultScriptCommand { get; }
+
+        /// <summary>Runs the default script (toolbar).</summary>
+        public RelayCommand RunDefaultScriptCommand { get; }
+
+        /// <summary>Edits the subtracks (cue points) of the selected file.</summary>
+        public RelayCommand SubtrackCommand { get; }
+
+        /// <summary>Album gain for the selected albums' files.</summary>
+        public RelayCommand NormalizeAlbumCommand { get; }
+
+        /// <summary>Finds duplicate tracks.</summary>
+        public RelayCommand DuplicateFinderCommand { get; }
+
+        /// <summary>Edits the information of the selected artists.</summary>
+        public RelayCommand EditMultipleArtistInfoCommand { get; }
+
+        /// <summary>Writes the selected albums' pictures into their files' tags.</summary>
+        public RelayCommand SaveAlbumPicturesToTagsCommand { get; }
+
+        /// <summary>Manages the collection volumes.</summary>
+        public RelayCommand ManageCollectionVolumesCommand { get; }
+
+        /// <summary>The tag editor for the selected files.</summary>
+        public RelayCommand TeSelectedCommand { get; }
+
+        /// <summary>The action manager.</summary>
+        public RelayCommand RunActionCommand { get; }
+
+        /// <summary>Looks for a newer version.</summary>
+        public RelayCommand CheckForUpdatesCommand { get; }
+
+        /// <summary>Analyses the selected files' audio (tempo, temperature, key) and stores the results.</summary>
+        public RelayCommand AnalyseFilesCommand { get; }
+
+        /// <summary>Rips a CD (not in this version).</summary>
+        public RelayCommand CdRipperCommand { get; }
+
+        /// <summary>Manages the album collections (not in this version).</summary>
+        public RelayCommand ManageCollectionsCommand { get; }
+
+        /// <summary>Takes over the settings of Helium 17 (not in this version).</summary>
+        public RelayCommand MigrateFromHelium17Command { get; }
+
+        /// <summary>Splits the selected file into tracks (MainVm.Splitter.cs).</summary>
+        public RelayCommand SplitFileCommand { get; private set; }
+
+        /// <summary>Tags the selected files from their file names (MainVm.Tools.cs).</summary>
+        public RelayCommand FilenameToTagCommand { get; private set; }
+
+        /// <summary>Finds the Discogs release ids of the selected files' albums from their tags (MainVm.Tools.cs).</summary>
+        public RelayCommand CalculateDiscogsIdsForReleasesCommand { get; private set; }
+
+        /// <summary>Runs the action-manager template chosen for toolbar action button 1 (Options).</summary>
+        public RelayCommand RunDefaultAction1Command { get; }
+
+        /// <summary>Runs the action-manager template chosen for toolbar action button 2 (Options).</summary>
+        public RelayCommand RunDefaultAction2Command { get; }
+
+        /// <summary>Runs the action-manager template chosen for toolbar action button 3 (Options).</summary>
+        public RelayCommand RunDefaultAction3Command { get; }
+
+        /// <summary>Moves the shown view's folder elsewhere (the library's tracks follow).</summary>
+        public RelayCommand MoveFolderCommand { get; }
+
+        /// <summary>Backs up the settings, the library, the pictures and the scripts into an archive.</summary>
+        public RelayCommand BackupCommand { get; }
+
+        /// <summary>Another user logs in.</summary>
+        public RelayCommand LogoutCommand { get; }
+
+        // Windows the first version's files do not hold.
+        public RelayCommand RestoreCommand { get; }
+        public RelayCommand UserManagerCommand { get; }
+        public RelayCommand JoinFilesCommand { get; }
+        public RelayCommand CopyTagsCommand { get; }
+        public RelayCommand CopyTracksCommand { get; }
+        public RelayCommand MoveTracksCommand { get; }
+        public RelayCommand AteSelectedCommand { get; }
+
+        private static void RunToolbarAction(int templateId)
+        {
+            if (templateId <= 0)
+                return;
+
+            var business = Helium.Business.GeneralBusiness.GeneralBusinessFactory(ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.IConnectionProps>(),
+                ServiceLocator.Instance.Log, ServiceLocator.Instance.Resolve<Helium.Core.Utils.IFromGenerator>());
+            var template = business.GetTemplateById(templateId);
+            if (template == null)
+                return;
+
+            var window = new Helium.App.Features.ActionExecutor.ActionExecutorWindow();
+            window.SetTemplate(template.TemplateData);
+            window.ShowDialog();
+        }
+
+        partial void InitToolCommands();
+
+        partial void InitSplitterCommand();
+
+        private static void ShowNotInThisVersion(string feature)
+        {
+            MessageBoxWindow.ShowMessage($"{feature} is not part of this version.", feature);
+        }
+
+        /// <summary>
+        /// The library tracks of the files are analysed one after another; each result is stored, and the status bar
+        /// shows the progress (AudioAnalysisProgressEvent).
+        /// </summary>
+        private static async Task AnalyseFilesAsync(IMFileList files)
+        {
+            var business = ServiceLocator.Instance.AudioAnalysisBusiness;
+            var tracks = files.FileList.Select(f => ServiceLocator.Instance.TracksCache.GetById(f.DatabaseId)).Where(t => t != null).ToList();
+            var done = 0;
+            foreach (var track in tracks)
+            {
+                var result = await business.AnalyzeAsync(track, System.Threading.CancellationToken.None);
+                if (result != null)
+                    await business.SaveResultAsync(track, result);
+
+                done++;
+                ServiceLocator.Instance.EventAggregator.Publish(new Helium.App.Infrastructure.Events.AudioAnalysisProgressEvent { Completed = done, Total = tracks.Count });
+            }
+        }
 
         /// <summary>
         /// Plain flag with no change notification, so bindings will not see updates to this flag.
@@ -185,6 +501,40 @@ namespace Helium.App.ViewModels
         public Action ClearPlayQueueAction { get; set; }
         public Action ForceUpdatePlayerImageAction { get; set; }
         public Func<object> GetActiveViewFunc { get; set; }
+
+        private object _results;
+
+        /// <summary>The search box's results (tracks, albums, artists), shown in its popup.</summary>
+        public object Results { get => _results; set { _results = value; OnPropertyChanged(() => Results); } }
+
+        private static IMainWindow MainWindow => GeneralAppHelpers.GetMainWindow;
+
+        private static NavFilterArguments NoFilter => new NavFilterArguments { FilterTypes = NavFilterTypes.None };
+
+        /// <summary>The advanced search: the search results view with its query page.</summary>
+        public static void ExecuteAdvancedSearch(object parameter)
+        {
+            MainWindow?.ShowAdvancedSearchResult(parameter as string ?? string.Empty);
+        }
+
+        /// <summary>Play or pause (the media key): the main player acts on it.</summary>
+        public void PlayExecute(object parameter)
+        {
+            ServiceLocator.Instance.EventAggregator.Publish(new Helium.App.Infrastructure.Events.PlayPauseMainPlayerEvent());
+        }
+
+        /// <summary>The logged-in user's name on the window (after the login).</summary>
+        public void SetActiveUser()
+        {
+            ActiveUserVisualName = HeliumGlobal.Instance.ActiveUserVisualName;
+        }
+
+        /// <summary>The play queues as they were saved, read at start-up before the last view is shown.</summary>
+        public async Task InitPlayQueueAsync()
+        {
+            await ServiceLocator.Instance.PlayQueueBusiness.ReadPlayQueueFromDatabaseAsync();
+            ServiceLocator.Instance.EventAggregator.Publish(new Helium.App.Infrastructure.Events.RefreshPlayqueueEvent());
+        }
 
         public void SetState<T>(Action<T> action) where T : class, IViewModel
         {

@@ -550,7 +550,7 @@ public class OptionsToolbarVm : ViewModelBase
         // waiting for SaveSettings.
         SelectAction1Command = new RelayCommand(o =>
         {
-            var template = LoadTemplateDialog.LoadFullTemplate(TemplateType.TagCommand);
+            var template = LoadTemplateDialog.LoadFullTemplate(TemplateType.ActionManager);
             if (template != null)
             {
                 SelectedAction1 = template.Description;
@@ -562,7 +562,7 @@ public class OptionsToolbarVm : ViewModelBase
         // Works like SelectAction1Command for the second action slot.
         SelectAction2Command = new RelayCommand(o =>
         {
-            var template = LoadTemplateDialog.LoadFullTemplate(TemplateType.TagCommand);
+            var template = LoadTemplateDialog.LoadFullTemplate(TemplateType.ActionManager);
             if (template != null)
             {
                 SelectedAction2 = template.Description;
@@ -574,7 +574,7 @@ public class OptionsToolbarVm : ViewModelBase
         // Works like SelectAction1Command for the third action slot.
         SelectAction3Command = new RelayCommand(o =>
         {
-            var template = LoadTemplateDialog.LoadFullTemplate(TemplateType.TagCommand);
+            var template = LoadTemplateDialog.LoadFullTemplate(TemplateType.ActionManager);
             if (template != null)
             {
                 SelectedAction3 = template.Description;

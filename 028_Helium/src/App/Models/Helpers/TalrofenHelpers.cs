@@ -62,6 +62,9 @@ namespace Helium.App.Models.Helpers
 
         public static string YearsFilterFile => Path.Combine(AppRootFolder, "yearsfilter.json");
 
+        /// <summary>The global filter's rows as the global filter window saves them.</summary>
+        public static string GlobalFilterFile => Path.Combine(AppRootFolder, "globalfilter.json");
+
         public static string DuplicateFinderColumnFile => Path.Combine(AppRootFolder, "dupefinder.json");
 
         public static string ExtractArtistsCommandsFile => Path.Combine(AppRootFolder, "extractartistscommands.json");

@@ -84,6 +84,10 @@ namespace Helium.App.Models.Types
         YearInsights = 27,
         TrackInsights = 28,
         CountryInsights = 29,
-        CountryInsight = 30
+        CountryInsight = 30,
+        /// <summary>The home page: the views' shared quick tag editor events do not apply to it.</summary>
+        ImHome = 32,
+        /// <summary>The selected album pictures on their own: an album menu there acts on its own album only.</summary>
+        SelectedImages = 31
     }
 }

@@ -35,6 +35,12 @@ namespace Helium.App.Models.Types
         public string DiscogsArtistId { get; set; }
         public bool IsAlbumArtist { get; set; }
 
+        /// <summary>
+        /// True when the library already holds downloaded (Discogs) data for the artist; the multiple-artist
+        /// editor marks it.
+        /// </summary>
+        public bool IsDownloaded { get; set; }
+
         public bool IsSelected
         {
             get => _isSelected;
@@ -87,6 +93,7 @@ namespace Helium.App.Models.Types
         /// </summary>
         public bool IsChanged { get; set; }
 
+
         /// <summary>
         /// An id to look the artist up by in the picture download (used instead of the name when set).
         /// </summary>
@@ -96,6 +103,13 @@ namespace Helium.App.Models.Types
         /// The formed (born) date when known, else the year, else empty.
         /// </summary>
         public string FormattedFormedString => !string.IsNullOrEmpty(FormedDate) ? FormedDate : Formed > 0 ? Formed.ToString() : string.Empty;
+
+        /// <summary>
+        /// The country line of the artist tile. Empty (the line hidden) when the artist view is grouped by country,
+        /// because the group header already names it.
+        /// </summary>
+        public string CountryStringWithArtistGroup =>
+            HeliumGlobal.Instance.ArtistGroupMode == ArtistGroupModes.Country ? string.Empty : Country ?? string.Empty;
 
         /// <summary>
         /// The disbanded (died) date when known, else the year, else empty.

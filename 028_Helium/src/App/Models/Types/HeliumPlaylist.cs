@@ -15,5 +15,23 @@ namespace Helium.App.Models.Types
         public bool IsLocked { get; set; }
         public bool Shared { get; set; }
         public DateTime? Created { get; set; }
+
+        private bool _isSelected;
+
+        /// <summary>
+        /// Ticked in a playlist picker (select and export dialogs); each change is reported to CheckedChangedAction.
+        /// </summary>
+        public bool IsSelected
+        {
+            get => _isSelected;
+            set
+            {
+                _isSelected = value;
+                CheckedChangedAction?.Invoke();
+            }
+        }
+
+        /// <summary>Set by the picker that lists the playlist, to recheck its selection when a box is ticked.</summary>
+        public Action CheckedChangedAction { get; set; }
     }
 }

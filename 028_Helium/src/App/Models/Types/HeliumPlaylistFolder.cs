@@ -8,5 +8,9 @@ namespace Helium.App.Models.Types
         public int FolderId { get; set; }
         public string FolderName { get; set; }
         public int ParentFolderId { get; set; }
+
+        /// <summary>"subfolders / playlists" directly in the folder, as a playlist picker shows it.</summary>
+        public string Summary { get; set; }
+        public string Tooltip { get; set; }
     }
 }

@@ -6,7 +6,9 @@ namespace Helium.App.Models.Types
     public class HeliumPlaylistParentFolder
     {
         public int ParentFolderId { get; set; }
-        public string Name => "..";
+        public string Name { get; set; } = "..";
+        /// <summary>The name of the folder the entry goes up to, as a playlist picker shows it.</summary>
+        public string ParentName { get; set; }
         public override string ToString() => Name;
     }
 }

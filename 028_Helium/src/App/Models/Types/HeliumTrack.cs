@@ -222,5 +222,63 @@ namespace Helium.App.Models.Types
         /// The audio file type that ItemType holds, e.g. "MPEG" for 1.
         /// </summary>
         public string FileTypeString => ItemType.ToAudioFileType().ToString();
+
+        /// <summary>The playlists that hold the track, as the file properties list them.</summary>
+        public string InPlaylists { get; set; }
+
+        // The track list's column names (the grid's column files and tag tools address the columns by
+        // these names); each stands for the field it names.
+        public int RelYear { get => ReleaseYear; set => ReleaseYear = value; }
+        public int RecYear { get => RecordingYear; set => RecordingYear = value; }
+        /// <summary>The popularity column is the track's obscure value.</summary>
+        public int Popularity { get => Obscure; set => Obscure = value; }
+        public string BandOrch { get => BandOrchestra; set => BandOrchestra = value; }
+        public bool Favourite => IsFavourite;
+        public int FileSize => Filesize;
+        public string FileType => FileTypeString;
+        public int Length => Songlength;
+        public string FullCd => FullCdString;
+
+        /// <summary>User columns 6 to 10 of the column settings, beside 1 to 5.</summary>
+        public string UserColumn6 { get; set; }
+        public string UserColumn7 { get; set; }
+        public string UserColumn8 { get; set; }
+        public string UserColumn9 { get; set; }
+        public string UserColumn10 { get; set; }
+
+
+        /// <summary>The length (seconds) as "m:ss", or "h:mm:ss" from an hour on.</summary>
+        public string SongLengthString
+        {
+            get
+            {
+                var time = System.TimeSpan.FromSeconds(Songlength < 0 ? 0 : Songlength);
+                return time.TotalHours >= 1
+                    ? $"{(int)time.TotalHours}:{time.Minutes:00}:{time.Seconds:00}"
+                    : $"{time.Minutes}:{time.Seconds:00}";
+            }
+        }
+
+        public string CurrentTrackString => CurrentTrack > 0 ? CurrentTrack.ToString() : string.Empty;
+
+        /// <summary>The disc a track list groups by ("CD 2").</summary>
+        public string CurrentCdString => "CD " + (CurrentCd > 0 ? CurrentCd : 1);
+
+        /// <summary>Disc of discs ("1/2"); the disc alone without a total, empty without a disc.</summary>
+        public string FullCdString => CurrentCd <= 0 ? string.Empty : TotalCds > 0 ? $"{CurrentCd}/{TotalCds}" : CurrentCd.ToString();
+
+        /// <summary>Track of tracks ("3/12"); the track alone without a total.</summary>
+        public string AggregatedTrackString => CurrentTrack <= 0 ? string.Empty : TotalTracks > 0 ? $"{CurrentTrack}/{TotalTracks}" : CurrentTrack.ToString();
+
+        public string BitrateString => Bitrate > 0 ? $"{Bitrate} kbps" : string.Empty;
+        public string QualityString => Quality > 0 ? Quality.ToString() : string.Empty;
+        public string ObscureString => Obscure > 0 ? Obscure.ToString() : string.Empty;
+        public string LastPlayedTime => LastPlayed.HasValue ? LastPlayed.Value.ToString("g") : string.Empty;
+
+        /// <summary>The genres one after the other ("Rock, Pop"); Genre where the track has no genre list.</summary>
+        public string GenreVis => Genres != null && Genres.Count > 0 ? string.Join(", ", Genres) : Genre;
+
+        /// <summary>The rating picture (0 to 10 half stars) the track details show.</summary>
+        public string RatingImageString => $"/Images/rating{System.Math.Clamp(Rating, 0, 10)}.png";
     }
 }

@@ -112,5 +112,60 @@ namespace Helium.App.Models.Types
                 return new NeonScriptTrack();
             }
         }
+
+        /// <summary>
+        /// The album as user scripts and general plug-ins see it (the selection handed to the script host).
+        /// </summary>
+        public static NeonScriptAlbum ToScriptAlbum(this Helium.Models.HeliumAlbum album) => new NeonScriptAlbum
+        {
+            AlbumId = album.AlbumId,
+            AlbumArtist = album.AlbumArtist ?? string.Empty,
+            AggregatedAlbumName = album.AggregatedAlbumName ?? string.Empty,
+            AlbumPath = album.AlbumPath ?? string.Empty,
+            AlbumSortOrder = album.AlbumSortOrder ?? string.Empty,
+            AlbumSubtitle = album.AlbumSubtitle ?? string.Empty,
+            AlbumPicturePath = album.AlbumPicturePath ?? string.Empty,
+            AlbumLabel = album.AlbumLabel ?? string.Empty,
+            AlbumVersion = album.AlbumVersion ?? string.Empty,
+            ArtistSortOrder = album.ArtistSortOrder ?? string.Empty,
+            PartOfSeries = album.PartOfSeries ?? string.Empty,
+            TotalItems = album.TotalItems,
+            TotalLength = album.TotalLength,
+            TotalCds = album.TotalCds,
+            ReleaseType = album.ReleaseType,
+            ReleaseYear = album.ReleaseYear,
+            RecordingYear = album.RecordingYear,
+            AddedDate = album.AddedDate,
+            Rating = album.Rating,
+            IsFavourite = album.IsFavourite,
+            IsVA = album.IsVA,
+            AlbumImage = album.AlbumImage ?? string.Empty
+        };
+
+        /// <summary>
+        /// The artist as user scripts and general plug-ins see it.
+        /// </summary>
+        public static NeonScriptArtist ToScriptArtist(this HeliumArtist artist) => new NeonScriptArtist
+        {
+            ArtistId = artist.ArtistId,
+            ArtistName = artist.ArtistName ?? string.Empty,
+            Country = artist.Country ?? string.Empty,
+            CountryId = artist.CountryId,
+            ArtistSortOrder = artist.ArtistSortOrder ?? string.Empty,
+            ArtistPicturePath = artist.ArtistPicturePath ?? string.Empty,
+            Formed = artist.Formed,
+            Disbanded = artist.Disbanded,
+            ArtistUrl = artist.ArtistUrl ?? string.Empty,
+            BornName = artist.BornName ?? string.Empty,
+            IsArtist = artist.IsArtist,
+            TotalItems = artist.TotalItems,
+            Rating = artist.Rating,
+            IsFavourite = artist.IsFavourite,
+            Biography = artist.Biography ?? string.Empty,
+            IsChanged = artist.IsChanged,
+            ArtistImage = artist.ArtistImage ?? string.Empty,
+            FormedDate = artist.FormedDate ?? string.Empty,
+            DisbandedDate = artist.DisbandedDate ?? string.Empty
+        };
     }
 }

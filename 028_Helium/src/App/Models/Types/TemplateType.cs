@@ -3,5 +3,5 @@ namespace Helium.App.Models.Types
 	/// <summary>
 	/// AdvancedSearch is 0, the default.
 	/// </summary>
-	public enum TemplateType { AdvancedSearch, SmartPlaylists }
+	public enum TemplateType { AdvancedSearch, SmartPlaylists, ActionManager }
 }

@@ -130,5 +130,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
         public Helium.Business.Interfaces.IUpdateLibraryBusiness UpdateLibraryBusiness => Resolve<Helium.Business.Interfaces.IUpdateLibraryBusiness>();
 
         public Helium.App.Classes.IExternalApplicationsService ExternalApplicationsService => Resolve<Helium.App.Classes.IExternalApplicationsService>();
+
+        public Helium.App.Infrastructure.Interfaces.INavigationService NavigationService => Resolve<Helium.App.Infrastructure.Interfaces.INavigationService>();
     }
 }

@@ -15,19 +15,19 @@ public static class OptionViewContentTypes
 {
     /// <summary>
     /// Group choices for the artist view. None comes first with an empty label, so a list bound to
-    /// these entries shows a blank row for "no grouping". Preference is labelled with the "Rating"
+    /// these entries shows a blank row for "no grouping". Rating is labelled with the "Rating"
     /// key, while the sub-group list uses "Preference" for the same kind of field.
     /// </summary>
     public static readonly List<ArtistGroupContainer> ArtistGroupContainers =
     [
         new() {GroupField = ArtistGroupModes.None, DisplayName = string.Empty},
-        new() {GroupField = ArtistGroupModes.FirstLetter, DisplayName = TranslationHelper.GetString("ArtistLetter")},
+        new() {GroupField = ArtistGroupModes.ArtistLetter, DisplayName = TranslationHelper.GetString("ArtistLetter")},
         new() {GroupField = ArtistGroupModes.Country, DisplayName = TranslationHelper.GetString("Country")},
         new() {GroupField = ArtistGroupModes.Disbanded, DisplayName = TranslationHelper.GetString("Disbanded")},
         new() {GroupField = ArtistGroupModes.Formed, DisplayName = TranslationHelper.GetString("Formed")},
         new()
         {
-            GroupField = ArtistGroupModes.Preference, DisplayName = TranslationHelper.GetString("Rating")
+            GroupField = ArtistGroupModes.Rating, DisplayName = TranslationHelper.GetString("Rating")
         },
         new()
         {
@@ -73,37 +73,36 @@ public static class OptionViewContentTypes
     ];
 
     /// <summary>
-    /// Group choices for the album view, with None first and an empty label. The labels do not
-    /// follow the enum names here: FirstLetter is labelled "AlbumCollection", Letter "AlbumLetter"
-    /// and Title "AlbumVersion". Preference is labelled "Rating" as in the artist group list.
+    /// Group choices for the album view, with None first and an empty label. Rating is labelled
+    /// "Rating" as in the artist group list.
     /// </summary>
     public static readonly List<AlbumGroupContainer> AlbumGroupContainers =
     [
         new() {GroupField = AlbumGroupModes.None, DisplayName = string.Empty},
-        new() {GroupField = AlbumGroupModes.DateAdded, DisplayName = TranslationHelper.GetString("AddedDate")},
+        new() {GroupField = AlbumGroupModes.AddedDate, DisplayName = TranslationHelper.GetString("AddedDate")},
         new()
         {
-            GroupField = AlbumGroupModes.FirstArtist,
+            GroupField = AlbumGroupModes.AlbumArtist,
             DisplayName = TranslationHelper.GetString("AlbumArtist")
         },
         new()
         {
-            GroupField = AlbumGroupModes.FirstLetter,
+            GroupField = AlbumGroupModes.Collection,
             DisplayName = TranslationHelper.GetString("AlbumCollection")
         },
         new()
         {
-            GroupField = AlbumGroupModes.Letter,
+            GroupField = AlbumGroupModes.AlbumLetter,
             DisplayName = TranslationHelper.GetString("AlbumLetter")
         },
         new()
         {
-            GroupField = AlbumGroupModes.Title,
+            GroupField = AlbumGroupModes.AlbumVersion,
             DisplayName = TranslationHelper.GetString("AlbumVersion")
         },
         new() {GroupField = AlbumGroupModes.Genre, DisplayName = TranslationHelper.GetString("Genre")},
         new() {GroupField = AlbumGroupModes.Label, DisplayName = TranslationHelper.GetString("Label")},
-        new() {GroupField = AlbumGroupModes.Preference, DisplayName = TranslationHelper.GetString("Rating")},
+        new() {GroupField = AlbumGroupModes.Rating, DisplayName = TranslationHelper.GetString("Rating")},
         new()
         {
             GroupField = AlbumGroupModes.ReleaseType,
@@ -114,31 +113,29 @@ public static class OptionViewContentTypes
             GroupField = AlbumGroupModes.ReleaseYear,
             DisplayName = TranslationHelper.GetString("ReleaseYear")
         },
-        new() {GroupField = AlbumGroupModes.Series, DisplayName = TranslationHelper.GetString("Series")},
+        new() {GroupField = AlbumGroupModes.PartOfSeries, DisplayName = TranslationHelper.GetString("Series")},
         new() {GroupField = AlbumGroupModes.TotalItems, DisplayName = TranslationHelper.GetString("TotalItems")}
     ];
 
     /// <summary>
     /// Sort choices for the album view. The first entry is always None with a "NoSorting" label,
-    /// unlike the group lists where None has an empty label. Several entries map sort fields to
-    /// labels whose names differ from the field: Alt2 shows "AlbumVersion", Alt1 shows "Label",
-    /// AlItemCount shows "TotalTracks". Changing one side of such a pair changes what users see
-    /// without changing what is sorted.
+    /// unlike the group lists where None has an empty label. AlbumRating shows "Rating" and
+    /// TotalTracks shows "TotalTracks".
     /// </summary>
     public static readonly List<AlbumSortItemContainer> AlbumItems =
     [
         new() {SortField = AlbumViewSortFields.None, DisplayName = TranslationHelper.GetString("NoSorting")},
-        new() {SortField = AlbumViewSortFields.DateAdded, DisplayName = TranslationHelper.GetString("AddedDate")},
-        new() {SortField = AlbumViewSortFields.Title, DisplayName = TranslationHelper.GetString("Album")},
-        new() {SortField = AlbumViewSortFields.Preference, DisplayName = TranslationHelper.GetString("Rating")},
+        new() {SortField = AlbumViewSortFields.AddedDate, DisplayName = TranslationHelper.GetString("AddedDate")},
+        new() {SortField = AlbumViewSortFields.Album, DisplayName = TranslationHelper.GetString("Album")},
+        new() {SortField = AlbumViewSortFields.AlbumRating, DisplayName = TranslationHelper.GetString("Rating")},
         new()
         {
-            SortField = AlbumViewSortFields.AlbumArtist, DisplayName = TranslationHelper.GetString("Artist")
+            SortField = AlbumViewSortFields.Artist, DisplayName = TranslationHelper.GetString("Artist")
         },
-        new() {SortField = AlbumViewSortFields.Alt2, DisplayName = TranslationHelper.GetString("AlbumVersion")},
+        new() {SortField = AlbumViewSortFields.AlbumVersion, DisplayName = TranslationHelper.GetString("AlbumVersion")},
         new()
         {
-            SortField = AlbumViewSortFields.Alt1, DisplayName = TranslationHelper.GetString("Label")
+            SortField = AlbumViewSortFields.Label, DisplayName = TranslationHelper.GetString("Label")
         },
         new()
         {
@@ -150,34 +147,34 @@ public static class OptionViewContentTypes
         },
         new()
         {
-            SortField = AlbumViewSortFields.AlItemCount, DisplayName = TranslationHelper.GetString("TotalTracks")
+            SortField = AlbumViewSortFields.TotalTracks, DisplayName = TranslationHelper.GetString("TotalTracks")
         },
         new()
         {
-            SortField = AlbumViewSortFields.TotalDuration,
+            SortField = AlbumViewSortFields.TotalLength,
             DisplayName = TranslationHelper.GetString("TotalLength")
         }
     ];
 
     /// <summary>
-    /// Same choices as AlbumItems plus RecordingDate, which appears only in this list and sits
+    /// Same choices as AlbumItems plus RecordingYear, which appears only in this list and sits
     /// between ReleaseType and ReleaseYear. A sort mode added to one album list is not added to the
     /// other, so both need updating when a mode applies to albums everywhere.
     /// </summary>
     public static readonly List<AlbumSortItemContainer> ArtistAlbumItems =
     [
         new() {SortField = AlbumViewSortFields.None, DisplayName = TranslationHelper.GetString("NoSorting")},
-        new() {SortField = AlbumViewSortFields.DateAdded, DisplayName = TranslationHelper.GetString("AddedDate")},
-        new() {SortField = AlbumViewSortFields.Title, DisplayName = TranslationHelper.GetString("Album")},
-        new() {SortField = AlbumViewSortFields.Preference, DisplayName = TranslationHelper.GetString("Rating")},
+        new() {SortField = AlbumViewSortFields.AddedDate, DisplayName = TranslationHelper.GetString("AddedDate")},
+        new() {SortField = AlbumViewSortFields.Album, DisplayName = TranslationHelper.GetString("Album")},
+        new() {SortField = AlbumViewSortFields.AlbumRating, DisplayName = TranslationHelper.GetString("Rating")},
         new()
         {
-            SortField = AlbumViewSortFields.AlbumArtist, DisplayName = TranslationHelper.GetString("Artist")
+            SortField = AlbumViewSortFields.Artist, DisplayName = TranslationHelper.GetString("Artist")
         },
-        new() {SortField = AlbumViewSortFields.Alt2, DisplayName = TranslationHelper.GetString("AlbumVersion")},
+        new() {SortField = AlbumViewSortFields.AlbumVersion, DisplayName = TranslationHelper.GetString("AlbumVersion")},
         new()
         {
-            SortField = AlbumViewSortFields.Alt1, DisplayName = TranslationHelper.GetString("Label")
+            SortField = AlbumViewSortFields.Label, DisplayName = TranslationHelper.GetString("Label")
         },
         new()
         {
@@ -185,7 +182,7 @@ public static class OptionViewContentTypes
         },
         new()
         {
-            SortField = AlbumViewSortFields.RecordingDate, DisplayName = TranslationHelper.GetString("RecordingYear")
+            SortField = AlbumViewSortFields.RecordingYear, DisplayName = TranslationHelper.GetString("RecordingYear")
         },
         new()
         {
@@ -193,27 +190,27 @@ public static class OptionViewContentTypes
         },
         new()
         {
-            SortField = AlbumViewSortFields.AlItemCount, DisplayName = TranslationHelper.GetString("TotalTracks")
+            SortField = AlbumViewSortFields.TotalTracks, DisplayName = TranslationHelper.GetString("TotalTracks")
         },
         new()
         {
-            SortField = AlbumViewSortFields.TotalDuration,
+            SortField = AlbumViewSortFields.TotalLength,
             DisplayName = TranslationHelper.GetString("TotalLength")
         }
     ];
 
     /// <summary>
-    /// Sort choices for the artist view. TotalItems is labelled "TotalTracks", matching the album
+    /// Sort choices for the artist view. TotalTracks is labelled "TotalTracks", matching the album
     /// lists' count entry rather than the "TotalItems" label used in the group lists.
     /// </summary>
     public static readonly List<ArtistSortItemContainer> ArtistItems =
     [
         new() {SortField = ArtistViewSortFields.None, DisplayName = TranslationHelper.GetString("NoSorting")},
-        new() {SortField = ArtistViewSortFields.Artist, DisplayName = TranslationHelper.GetString("Artist")},
+        new() {SortField = ArtistViewSortFields.ArtistName, DisplayName = TranslationHelper.GetString("Artist")},
         new() {SortField = ArtistViewSortFields.Rating, DisplayName = TranslationHelper.GetString("Rating")},
         new()
         {
-            SortField = ArtistViewSortFields.TotalItems, DisplayName = TranslationHelper.GetString("TotalTracks")
+            SortField = ArtistViewSortFields.TotalTracks, DisplayName = TranslationHelper.GetString("TotalTracks")
         }
     ];
 }

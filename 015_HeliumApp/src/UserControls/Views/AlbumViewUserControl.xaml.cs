@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
+using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -28,19 +29,27 @@ using EventTypes = Helium.App.Types.EventTypes;
 using Helium.Abstractions.Interfaces.Models;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Models;
+using Helium.App.Models.Templates;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Events;
 
-namespace Helium.App.Views
+namespace Helium.App.UserControls.Views
 {
-    public partial class AlbumViewPage : Page, IRefresh, ISelectFile, ISelectionPropagator, IEventListener, IActiveVm, ISelectedFile, IStatusbar
+    /// <summary>
+    /// The albums view NavigationService shows (the older AlbumViewPage as a user control): the album
+    /// list in thumbnail, card or split layout, with the album details beside it in split mode.
+    /// </summary>
+    public partial class AlbumViewUserControl : UserControl, IRefresh, ISelectFile, IActiveVm, IStatusbar, IContentUnloader, IEventAwareControl, IActiveView
     {
         private AlbumViewModel _vm;
         private readonly DispatcherTimer _timer;
         private bool _isLoaded;
         private readonly Storyboard _sb;
         private bool _initiated;
-        private readonly AlbumDetailsPage _albumDetailsPage = new AlbumDetailsPage();
+        private readonly AlbumDetailsUserControl _albumDetailsPage = new AlbumDetailsUserControl();
         
-        public AlbumViewPage()
+        public AlbumViewUserControl()
         {
             try
             {
@@ -48,7 +57,7 @@ namespace Helium.App.Views
             }
             catch (Exception ex)
             {
-                GeneralAppHelpers.ReportIssue("AlbumViewPage.Init", ex);
+                ServiceLocator.Instance.Log.Error($"AlbumViewUserControl.Init: {ex.Message}, st:{ex.StackTrace}");
             }
 
             // The storyboard spins RotateImage while the view model reports work in progress.
@@ -56,13 +65,13 @@ namespace Helium.App.Views
             _vm = Application.Current.Resources["AlbumViewModel"] as AlbumViewModel;
             _vm.SetAnimationState += b => { GeneralAppHelpers.SetAnimationState(b, _sb); };
             _vm.BindInterfaces(this, this);
-            _vm.RedrawParentAction += () => { lb.Items.Refresh(); };
+            _vm.RedrawParentAction += _ => { lb.Items.Refresh(); };
 
-            // The details page is reused for the lifetime of this view and registered for
-            // broadcast events, so it stays current while embedded in the split pane.
+            // The details page is reused for the lifetime of this view and subscribed to the
+            // application events, so it stays current while embedded in the split pane.
             _albumDetailsPage.ToggleHeaderButton.Visibility = Visibility.Visible;
             _albumDetailsPage.IsEmbedded = true;
-            EventBroadcaster.Instance.RegisterListenter(_albumDetailsPage);
+            _albumDetailsPage.SubscribeToEvents();
             
             _timer = new DispatcherTimer
             {
@@ -95,11 +104,11 @@ namespace Helium.App.Views
                 }
                 else
                 {
-                    if (ViewTypeControl.ViewMode == ViewModes.Minimal)
+                    if (ViewTypeControl.ViewMode == ViewModes.Thumbs)
                     {
                         setThumbnailsView();
                     }
-                    else if (ViewTypeControl.ViewMode == ViewModes.Full)
+                    else if (ViewTypeControl.ViewMode == ViewModes.Cards)
                     {
                         setCardView();
                     }
@@ -198,12 +207,12 @@ namespace Helium.App.Views
         {
             var dict = new Dictionary<AvailableKeyCommands, RelayCommand>()
             {
-                {AvailableKeyCommands.T , _vm.TagEditorCommand},
-                {AvailableKeyCommands.P , _vm.AteCommand},
-                {AvailableKeyCommands.D , _vm.DefaultTagEditorCommand},
-                {AvailableKeyCommands.G , _vm.PlayCommand},
-                {AvailableKeyCommands.W , _vm.EnqueueNextCommand},
-                {AvailableKeyCommands.Q , _vm.EnqueueLastCommand},
+                {AvailableKeyCommands.TagEditor, _vm.TagEditorCommand},
+                {AvailableKeyCommands.AdvancedTagEditor, _vm.AteCommand},
+                {AvailableKeyCommands.DefaultTagEditor, _vm.DefaultTagEditorCommand},
+                {AvailableKeyCommands.PlayNow, _vm.PlayCommand},
+                {AvailableKeyCommands.QueueNext, _vm.EnqueueNextCommand},
+                {AvailableKeyCommands.QueueLast, _vm.EnqueueLastCommand},
             };
 
             KeyMapper.MapCommandToKeys(this, dict);
@@ -234,7 +243,6 @@ namespace Helium.App.Views
         {
             var tier = RenderCapability.Tier;
             var log = ServiceLocator.Instance.Log;
-            log.SetClassName("AlbumView");
 
             if (tier <= 1)
             {
@@ -248,6 +256,119 @@ namespace Helium.App.Views
                 log.Info($"Has hw acc: {tier}");
             }
         }
+
+        #region navigation
+
+        /// <summary>
+        /// True once the view has been shown and its albums loaded; NavigationService then
+        /// applies a plain filter change with SoftViewChange instead of a reload.
+        /// </summary>
+        public bool IsViewLoaded => _isLoaded && _initiated;
+
+        /// <summary>
+        /// The caller has already loaded the albums (a filtered navigation), so the next Loaded
+        /// event only rebinds the list.
+        /// </summary>
+        public void MarkViewLoaded()
+        {
+            _isLoaded = true;
+        }
+
+        /// <summary>
+        /// Re-shows the view without reloading: the status bar gets the current count and the
+        /// embedded details page is brought up to date in split mode.
+        /// </summary>
+        public void SoftViewChange()
+        {
+            lb.ItemsSource = _vm.Albums;
+            GeneralAppHelpers.GetMainWindow?.UpdateStatusBar(StatusbarText);
+            if (_vm.ViewMode == ViewModes.Split && _vm.SelectedAlbum != null)
+            {
+                _ = _albumDetailsPage.AlbumSelected(_vm.SelectedAlbumId);
+            }
+        }
+
+        public async Task ResetFilterAsync()
+        {
+            ResetFilter();
+            await _vm.RefreshWithFilterAsync();
+            lb.ItemsSource = _vm.Albums;
+        }
+
+        /// <summary>
+        /// Remembers the selected album so the list selects it again after the next refresh.
+        /// </summary>
+        public void StoreAlbumId()
+        {
+            _vm.StoreSelectedAlbumId();
+        }
+
+        /// <summary>
+        /// Only split mode shows a track list (inside the embedded album details).
+        /// </summary>
+        public bool SupportsQuickEditor => _vm.ViewMode == ViewModes.Split;
+
+        private sealed class AlbumQuickFilterHolder
+        {
+            public bool IsFavourite { get; init; }
+            public double Rating { get; init; }
+            public string Query { get; init; }
+            public PictureFilters PictureFilters { get; init; }
+        }
+
+        /// <summary>
+        /// The quick filter is persisted only while a filter is active. Otherwise the stored value
+        /// is cleared, so the next start opens unfiltered.
+        /// </summary>
+        public void SaveQuickFilter()
+        {
+            if (_vm.FilterActive)
+            {
+                var holder = new AlbumQuickFilterHolder
+                {
+                    IsFavourite = _vm.IsFavourite,
+                    Rating = Rating.Value,
+                    Query = FilterTextBox.Text,
+                    PictureFilters = _vm.PictureFilter
+                };
+                HeliumGlobal.Instance.AlbumViewQuickFilter = JsonSerializer.Serialize(holder);
+            }
+            else
+            {
+                HeliumGlobal.Instance.AlbumViewQuickFilter = string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// The stored quick filter is applied once, on the first load, and then cleared.
+        /// </summary>
+        private void RestoreQuickFilter()
+        {
+            if (string.IsNullOrEmpty(HeliumGlobal.Instance.AlbumViewQuickFilter))
+                return;
+
+            var holder = JsonSerializer.Deserialize<AlbumQuickFilterHolder>(HeliumGlobal.Instance.AlbumViewQuickFilter);
+            _vm.BlockRefresh = true;
+            Rating.Value = holder.Rating;
+            _vm.IsFavourite = holder.IsFavourite;
+            _vm.PictureFilter = holder.PictureFilters;
+            PictureFilterUserControl.SetFilterType(holder.PictureFilters);
+            FilterTextBox.Text = holder.Query;
+            _vm.FilterString = holder.Query;
+            _vm.BlockRefresh = false;
+            _vm.RefreshWithFilter();
+            HeliumGlobal.Instance.AlbumViewQuickFilter = string.Empty;
+        }
+
+        /// <summary>
+        /// The embedded details page lets go of its tracks; the albums stay for the next visit.
+        /// </summary>
+        public void UnloadContent()
+        {
+            _albumDetailsPage.UnloadContent();
+        }
+
+        #endregion
 
         #region transition stuf
 
@@ -268,9 +389,9 @@ namespace Helium.App.Views
                 _initiated = true;
                 ViewTypeControl.SetMode(HeliumGlobal.Instance.ReleasesViewMode);
 
-                if (HeliumGlobal.Instance.ReleasesViewMode == ViewModes.Minimal)
+                if (HeliumGlobal.Instance.ReleasesViewMode == ViewModes.Thumbs)
                     setThumbnailsView();
-                else if (HeliumGlobal.Instance.ReleasesViewMode == ViewModes.Full)
+                else if (HeliumGlobal.Instance.ReleasesViewMode == ViewModes.Cards)
                     setCardView();
                 else if (HeliumGlobal.Instance.ReleasesViewMode == ViewModes.Split)
                     setSplitView();
@@ -278,8 +399,7 @@ namespace Helium.App.Views
             
 
             
-            GeneralAppHelpers.ActiveViewType = ViewTypes.Albums;
-            EventBroadcaster.Instance.BroadcastEvent(EventTypes.ViewChanged);
+            GlobalViewStates.ActiveViewType = ViewTypes.Albums;
 
             if (!_isLoaded)
             {
@@ -294,7 +414,12 @@ namespace Helium.App.Views
                 // ItemsSource is reassigned after the refresh because Refresh may replace the
                 // Albums collection instance.
                 lb.ItemsSource = _vm.Albums;
-            SetScrollMode();
+                SetScrollMode();
+                RestoreQuickFilter();
+            }
+            else
+            {
+                lb.ItemsSource = _vm.Albums;
             }
         }
 
@@ -339,7 +464,7 @@ namespace Helium.App.Views
         /// </summary>
         public void SetFilter(NavFilterArguments args)
         {
-            var rating = Helium.Models.Helpers.TalrofenHelpers.DownsizeRating(args.Rating) / 2d;
+            var rating = Helium.App.Models.Helpers.TalrofenHelpers.DownsizeRating(args.Rating) / 2d;
             Rating.Value = rating;
             _vm.IsFavourite = args.IsFavourite;
             var year = _vm.Years.FirstOrDefault(x => x.Id == args.ReleaseYear);
@@ -431,12 +556,12 @@ namespace Helium.App.Views
                 ContentCd.Width = new GridLength(0);
                 GridSplitter.Visibility = Visibility.Hidden;
 
-                if (_vm.ViewMode == ViewModes.Full)
+                if (_vm.ViewMode == ViewModes.Cards)
                 {
                     template = FindResource("AlbumCardviewTemplate") as DataTemplate;
                     container = FindResource("AlbumCardViewItemsPanelTemplate") as ItemsPanelTemplate;
                 }
-                else if (_vm.ViewMode == ViewModes.Minimal)
+                else if (_vm.ViewMode == ViewModes.Thumbs)
                 {
                     template = FindResource("AlbumThumbnailTemplate") as DataTemplate;
                     container = FindResource("AlbumThumbnailsItemsPanelTemplate") as ItemsPanelTemplate;
@@ -461,7 +586,7 @@ namespace Helium.App.Views
 
                 lb.ItemsPanel = container;
                 lb.ItemTemplate = template;
-                TracklistFrame.Navigate(_albumDetailsPage);
+                DetailsContentPresenter.Content = _albumDetailsPage;
             }
         }
 
@@ -503,19 +628,19 @@ namespace Helium.App.Views
         /// </summary>
         private void setThumbnailsView()
         {
-            if (_vm.ViewMode == ViewModes.Minimal) return;
+            if (_vm.ViewMode == ViewModes.Thumbs) return;
             saveLsbSize();
-            HeliumGlobal.Instance.ReleasesViewMode = ViewModes.Minimal;
-            _vm.ViewMode = ViewModes.Minimal;
+            HeliumGlobal.Instance.ReleasesViewMode = ViewModes.Thumbs;
+            _vm.ViewMode = ViewModes.Thumbs;
             setViewGeneric();
         }
 
         private void setCardView()
         {
-            if (_vm.ViewMode == ViewModes.Full) return;
+            if (_vm.ViewMode == ViewModes.Cards) return;
             saveLsbSize();
-            _vm.ViewMode = ViewModes.Full;
-            HeliumGlobal.Instance.ReleasesViewMode = ViewModes.Full;
+            _vm.ViewMode = ViewModes.Cards;
+            HeliumGlobal.Instance.ReleasesViewMode = ViewModes.Cards;
             setViewGeneric();
         }
 
@@ -604,65 +729,48 @@ namespace Helium.App.Views
         /// <summary>
         /// AlbumFavouriteChangedSoft only refilters when the favourites filter is on, since only
         /// then can membership change. RatingChanged and OptionsUpdated refilter only while the
-        /// album view is the active view.
+        /// album view is the active view. NavigationService calls this once, when it creates the view.
         /// </summary>
-        public void OnEvent(EventTypes eventType, int value = -1, string data = "", bool bdata = false, DateTime? date = default(DateTime?),
-            object dataObject = null)
+        public void SubscribeToEvents()
         {
-            switch (eventType)
+            var events = ServiceLocator.Instance.EventAggregator;
+            events.Subscribe<AlbumFavouriteChangedSoftEvent>(_ =>
             {
-                case EventTypes.AlbumFavouriteChangedSoft:
-                    if (_vm.IsFavourite)
-                    {
-                        _vm.RefreshWithFilter();
-                    }
-                    break;
-                case EventTypes.AlbumFavouriteChanged:
-                case EventTypes.AlbumDeleted:
-                case EventTypes.TracksRemoved:
+                if (_vm.IsFavourite)
+                {
                     _vm.RefreshWithFilter();
-                    break;
-                case EventTypes.YearSelected:
-                    _vm.SetFilterYear(value);
-                    break;
-                case EventTypes.RatingChanged:
-                    if (GeneralAppHelpers.ActiveViewType == ViewTypes.Albums) _vm.RefreshWithFilter();
-                    break;
-                case EventTypes.ReleaseTypeSelected:
-                    // The event value is truncated to a byte before being cast to ReleaseTypes.
-                    _vm.SetFilterReleaseType((ReleaseTypes) (byte) value);
-                    break;
-                case EventTypes.AlbumNameChanged:
+                }
+            });
+            events.Subscribe<AlbumFavouriteChangedEvent>(_ => _vm.RefreshWithFilter());
+            events.Subscribe<AlbumDeletedEvent>(_ => _vm.RefreshWithFilter());
+            events.Subscribe<TracksRemovedEvent>(_ => _vm.RefreshWithFilter());
+            events.Subscribe<YearSelectedEvent>(e => _vm.SetFilterYear(e.Year));
+            events.Subscribe<RatingChangedEvent>(_ =>
+            {
+                if (GlobalViewStates.ActiveViewType == ViewTypes.Albums) _vm.RefreshWithFilter();
+            });
+            events.Subscribe<ReleaseTypeSelectedEvent>(e => _vm.SetFilterReleaseType(e.ReleaseType));
+            events.Subscribe<AlbumNameChangedEvent>(_ => _vm.RefreshWithFilter());
+            events.Subscribe<OptionsUpdatedEvent>(_ =>
+            {
+                BindShortCuts();
+                LettersListbox.Visibility = HeliumGlobal.Instance.HideLettersNavigation ? Visibility.Collapsed : Visibility.Visible;
+                if (GlobalViewStates.ActiveViewType == ViewTypes.Albums)
+                {
                     _vm.RefreshWithFilter();
-                    break;
-                case EventTypes.OptionsUpdated:
-                    BindShortCuts();
-                    LettersListbox.Visibility = HeliumGlobal.Instance.HideLettersNavigation ? Visibility.Collapsed : Visibility.Visible;
-                    if (GeneralAppHelpers.ActiveViewType == ViewTypes.Albums)
-                    {
-                        _vm.RefreshWithFilter();
-                    }
-                    break;
-                case EventTypes.RedrawAlbumView:
-                    lb.Items.Refresh();
-                    break;
-                // A collection change refilters only when a collection filter is active and the
-                // affected album is currently listed.
-                case EventTypes.AlbumCollectionChanged:
-                    if (_vm.SelectedCollectionIndex != -1)
-                    {
-                        var albumitem = _vm.Albums.FirstOrDefault(x => x.AlbumId == value);
-                        if (albumitem != null)
-                        {
-                            _vm.RefreshWithFilter();
-                        }
-                    }
-                    break;
-                case EventTypes.AlbumCollectionsChanged:
+                }
+            });
+            events.Subscribe<RedrawAlbumViewEvent>(_ => lb.Items.Refresh());
+            // A collection change refilters only when a collection filter is active and the
+            // affected album is currently listed.
+            events.Subscribe<AlbumCollectionChangedEvent>(e =>
+            {
+                if (_vm.SelectedCollectionIndex != -1 && _vm.Albums.Any(x => x.AlbumId == e.AlbumId))
+                {
                     _vm.RefreshWithFilter();
-                    break;
-
-            }
+                }
+            });
+            events.Subscribe<AlbumCollectionsChangedEvent>(_ => _vm.RefreshWithFilter());
         }
 
         /// <summary>
@@ -728,7 +836,7 @@ namespace Helium.App.Views
             return null;
         }
 
-        public Helium.Models.Helpers.IMFileList SelectedFiles => _vm.SelectedFiles;
+        public Helium.App.Models.Helpers.IMFileList SelectedFiles => _vm.SelectedFiles;
 
         /// <summary>
         /// Only the split view embeds a track pane, so other modes report an empty string.
@@ -764,10 +872,64 @@ namespace Helium.App.Views
             }
         }
 
-        public Helium.Models.Helpers.IMFileList AllFilesInView => _vm.AllFilesInView;
+        public Helium.App.Models.Helpers.IMFileList AllFilesInView => _vm.AllFilesInView;
 
+        /// <summary>
+        /// Only the split view shows a track list (in the embedded album details).
+        /// </summary>
         public void InvokeSelectColumns()
         {
+            if (_vm.ViewMode == ViewModes.Split)
+                _albumDetailsPage.InvokeSelectColumns();
+        }
+
+        public Task<Helium.App.Models.Helpers.IMFileList> SelectedFilesAsync() =>
+            _vm.ViewMode == ViewModes.Split ? _albumDetailsPage.SelectedFilesAsync() : _vm.SelectedFilesAsync();
+
+        public Task<IEnumerable<HeliumAlbum>> SelectedAlbumsAsync() => Task.FromResult(SelectedAlbums);
+
+        public Task<IEnumerable<Helium.App.Models.Types.HeliumArtist>> SelectedArtistsAsync() =>
+            _vm.ViewMode == ViewModes.Split
+                ? _albumDetailsPage.SelectedArtistsAsync()
+                : Task.FromResult(Enumerable.Empty<Helium.App.Models.Types.HeliumArtist>());
+
+        public void SetFocusToListView()
+        {
+            lb.Focus();
+        }
+
+        public async Task<int> SelectedFilesCountAsync() => (await SelectedFilesAsync()).FileList.Count;
+
+        public void SyncSongPositionBar()
+        {
+            if (_vm.ViewMode == ViewModes.Split)
+                _albumDetailsPage.SyncSongPositionBar();
+        }
+
+        public Task<bool> ViewHasFilesAsync() => Task.FromResult(_vm.Albums.Count > 0);
+
+        public async Task SelectAllFilesIfNoneSelectedAsync()
+        {
+            if (_vm.ViewMode == ViewModes.Split)
+                await _albumDetailsPage.SelectAllFilesIfNoneSelectedAsync();
+        }
+
+        public void ToggleMultiselect()
+        {
+            _vm.ToggleMultiselectCommand.Execute(null);
+        }
+
+        /// <summary>
+        /// The folder of the selected album (of the selected track in the split view).
+        /// </summary>
+        public string SelectedFolder => _vm.ViewMode == ViewModes.Split
+            ? _albumDetailsPage.SelectedFolder
+            : _vm.SelectedAlbum?.AlbumPath ?? string.Empty;
+
+        public void UndoChanges()
+        {
+            if (_vm.ViewMode == ViewModes.Split)
+                _albumDetailsPage.UndoChanges();
         }
 
         /// <summary>
@@ -835,16 +997,18 @@ namespace Helium.App.Views
             get
             {
                 if (_vm.SelectedCollectionIndex == -1)
-                    return $"{_vm.Albums.Count} {TranslationHelper.GetString("albums")} {TranslationHelper.GetString("shown")}";
+                    return $"{_vm.Albums.Count} {TranslationHelper.GetString("AlbumsLower")} {TranslationHelper.GetString("ShownLower")}";
                 else
                 {
                     var collection = ServiceLocator.Instance.AlbumViewBusiness.AlbumCollectionItems.FirstOrDefault(x => x.Id == _vm.SelectedCollectionIndex);
-                    return $"{_vm.Albums.Count} {TranslationHelper.GetString("albums")} {TranslationHelper.GetString("shown")} (Collection: {collection.DisplayName})";
+                    return $"{_vm.Albums.Count} {TranslationHelper.GetString("AlbumsLower")} {TranslationHelper.GetString("ShownLower")} (Collection: {collection.DisplayName})";
                 }
             }
         }
         public void ToggleQuickTagEditor(bool change = true)
         {
+            if (_vm.ViewMode == ViewModes.Split)
+                _albumDetailsPage.ToggleQuickTagEditor(change);
         }
 
         private void ButtonBase_OnClick(object sender, RoutedEventArgs e)

@@ -12,19 +12,20 @@ using Helium.App.Models.Types;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Helium.App.Infrastructure.Interfaces;
+using Helium.App.Infrastructure.Bootstrapper;
 
-namespace Helium.App.Views
+namespace Helium.App.UserControls.Views
 {
 	/// <summary>
-	/// Interaction logic for PlayedThisDayPage.xaml
+	/// The played-on-this-day page NavigationService shows (the older PlayedThisDayPage as a user control).
 	/// </summary>
-	public partial class PlayedThisDayPage : IStatusbar
+	public partial class PlayedThisDayUserControl : UserControl, IStatusbar, IContentUnloader
 	{
 		#region Declarations
 
 		private readonly PlayedThisDayVm _vm = new PlayedThisDayVm();
 		#endregion
-		public PlayedThisDayPage()
+		public PlayedThisDayUserControl()
 		{
 			InitializeComponent();
 			DataContext = _vm;
@@ -39,7 +40,7 @@ namespace Helium.App.Views
 
             Rebind();
 
-		    GeneralAppHelpers.ActiveViewType = ViewTypes.PlayedOnThisDay;
+		    GlobalViewStates.ActiveViewType = ViewTypes.PlayedOnThisDay;
 		    GeneralAppHelpers.GetMainWindow.UpdateStatusBar("");
 		}
 
@@ -69,7 +70,7 @@ namespace Helium.App.Views
                 // Playback goes by the track's position in the play queue, not by its row in this
                 // grid.
                 service.SetActivePlayQueueIndex(data.PlayQueueIndex);
-                BassPlayer.Instance.PlayFile(service.ActiveTrack, false);
+                ServiceLocator.Instance.BassPlayer.PlayTrack(service.ActiveTrack);
                 Rebind();
             }
         }
@@ -100,8 +101,17 @@ namespace Helium.App.Views
         /// Builds text such as "12 tracks shown" from the translated words.
         /// </summary>
         public string StatusbarText => string.Format("{0} {1} {2}", _vm.Tracks.Count,
-            TranslationHelper.GetString("tracks", StringCasing.Normal),
-            TranslationHelper.GetString("shown", StringCasing.Normal));
+            TranslationHelper.GetString("TracksLower", StringCasing.Normal),
+            TranslationHelper.GetString("ShownLower", StringCasing.Normal));
+
+        /// <summary>
+        /// The tracks stay, so the page shows its previous day when it is shown again without a
+        /// date; only the selection is dropped.
+        /// </summary>
+        public void UnloadContent()
+        {
+            RadGridView.SelectedItems.Clear();
+        }
 
         #endregion
     }
