@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Helium.Abstractions.Types;
+using Helium.App.Classes.Scripting;
+using Helium.App.Features.Scripting;
+using Helium.App.Helpers;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Models.Types;
+using NeonScripting;
+using NeonScripting.Models;
+
+namespace Helium.App.Classes
+{
+    /// <summary>
+    /// The host operations scripts call (INeonRemoteCalls): album collections, albums, artists, utilities and the
+    /// script API, carried out through the program's caches and businesses.
+    /// </summary>
+    public partial class NeonRemoteCalls
+    {
+        private static readonly HttpClient HttpClient = new HttpClient();
+
+        private static ServiceLocator Locator => ServiceLocator.Instance;
+
+        #region Album Collections
+        public void RemoveAlbumsFromCollection(IEnumerable<NeonScriptAlbum> albums, NeonScriptAlbumCollection collection)
+        {
+            foreach (var album in albums)
+                RemoveAlbumFromCollection(album, collection);
+        }
+
+        public void RemoveAlbumFromCollection(NeonScriptAlbum album, NeonScriptAlbumCollection collection)
+            => Locator.AlbumViewBusiness.RemoveAlbumFromCollection(collection.CollectionId, album.AlbumId);
+
+        public void AddAlbumsToCollection(IEnumerable<NeonScriptAlbum> albums, NeonScriptAlbumCollection collection)
+            => AddAlbumsToCollectionAsync(albums, collection).GetAwaiter().GetResult();
+
+        public void AddAlbumToCollection(NeonScriptAlbum album, NeonScriptAlbumCollection collection)
+            => AddAlbumToCollectionAsync(album, collection).GetAwaiter().GetResult();
+
+        public async Task AddAlbumsToCollectionAsync(IEnumerable<NeonScriptAlbum> albums, NeonScriptAlbumCollection collection)
+        {
+            foreach (var album in albums)
+                await AddAlbumToCollectionAsync(album, collection);
+        }
+
+        public Task AddAlbumToCollectionAsync(NeonScriptAlbum album, NeonScriptAlbumCollection collection)
+            => Locator.AlbumViewBusiness.AddAlbumToCollectionAsync(collection.CollectionId, album.AlbumId);
+
+        public IEnumerable<NeonScriptAlbumCollection> AlbumCollections => GetAlbumCollections();
+
+        public List<NeonScriptAlbumCollection> GetAlbumCollections()
+            => Locator.AlbumCollectionCache.AlbumsCollections
+                .Select(c => new NeonScriptAlbumCollection { CollectionId = c.Key, CollectionName = c.Value })
+                .ToList();
+        #endregion Album Collections
+
+        #region Albums
+        public IEnumerable<NeonScriptTrack> TracksInAlbum(NeonScriptAlbum album)
+            => Locator.AlbumViewBusiness.GetTracksForAlbum(album.AlbumId).Select(t => t.ToScriptTrack()).ToList();
+
+        public NeonScriptAlbum? AlbumById(int albumId)
+            => Locator.AlbumCache.Exists(albumId) ? Locator.AlbumCache.GetById(albumId).ToScriptAlbum() : null;
+
+        public void SetAlbumAsFavourite(NeonScriptAlbum album, bool isFavourite)
+        {
+            Locator.AlbumViewBusiness.SetAlbumFavourite(album.AlbumId, isFavourite);
+            album.IsFavourite = isFavourite;
+        }
+        #endregion Albums
+
+        #region Artists
+        public NeonScriptArtist? ArtistByName(string artist)
+            => Locator.ArtistViewBusiness.GetArtistByNameFromCache(artist)?.ToScriptArtist();
+
+        public NeonScriptArtist? ArtistById(int artistId)
+            => Locator.ArtistCache.Exists(artistId) ? Locator.ArtistCache.GetById(artistId).ToScriptArtist() : null;
+
+        public IEnumerable<NeonScriptTrack> TracksForArtist(NeonScriptArtist artist)
+            => Locator.TracksCache
+                .GetManyByExpression(p => string.Equals(p.Value.Artist, artist.ArtistName, StringComparison.OrdinalIgnoreCase))
+                .Select(p => p.Value.ToScriptTrack())
+                .ToList();
+
+        public Task<IEnumerable<NeonScriptTrack>> TracksForArtistAsync(NeonScriptArtist artist)
+            => Task.Run(() => TracksForArtist(artist));
+
+        public Task CommitAllChanges(IEnumerable<NeonScriptArtist> artists)
+            => Task.Run(() =>
+            {
+                foreach (var artist in artists.Where(a => a.IsChanged))
+                    CommitAllChanges(artist);
+            });
+
+        public void CommitAllChanges(NeonScriptArtist artist)
+        {
+            var cached = Locator.ArtistViewBusiness.GetArtistByIdFromCache(artist.ArtistId);
+            if (cached == null)
+                return;
+            cached.ArtistSortOrder = artist.ArtistSortOrder;
+            cached.Country = artist.Country;
+            cached.CountryId = artist.CountryId;
+            cached.ArtistPicturePath = artist.ArtistPicturePath;
+            cached.Formed = artist.Formed;
+            cached.Disbanded = artist.Disbanded;
+            cached.FormedDate = artist.FormedDate;
+            cached.DisbandedDate = artist.DisbandedDate;
+            cached.ArtistUrl = artist.ArtistUrl;
+            cached.BornName = artist.BornName;
+            cached.IsArtist = artist.IsArtist;
+            cached.Rating = artist.Rating;
+            cached.Biography = artist.Biography;
+            Locator.ArtistViewBusiness.UpdateArtistInformation(cached);
+            artist.IsChanged = false;
+        }
+        #endregion Artists
+
+        #region Utilities
+        public void Log(string message) => Locator.Resolve<IScriptLogViewModel>().AddToLog(message);
+
+        public void Error(string message) => Locator.Resolve<IScriptLogViewModel>().AddToLog(message, true);
+
+        public string RatingToString(int rating) => GeneralAppHelpers.RatingToString((byte)rating);
+
+        public string HtmlEncode(string inData) => System.Net.WebUtility.HtmlEncode(inData);
+
+        public string Capitalize(string value, int mode)
+            => Locator.WordReplacerCapitalizer.Process(value, (CapitalizationType)mode);
+
+        public string StringReplaceCaseInsensitive(string data, string replace, string with)
+            => data.Replace(replace, with, StringComparison.OrdinalIgnoreCase);
+        #endregion Utilities
+
+        #region API
+        [Obsolete("Use async")]
+        public void RunScript(string filename, IEnumerable<NeonScriptTrack> tracks) => _ = RunScriptAsync(filename, tracks);
+
+        public Task RunScriptAsync(string filename, IEnumerable<NeonScriptTrack> tracks)
+        {
+            var host = (NeonScriptHost)Locator.NeonScriptHost;
+            host.SetTracks(tracks);
+            return Locator.Resolve<IRunScriptService>().ExecuteScriptFile(filename, host);
+        }
+
+        public void RunScriptSync(string filename, IEnumerable<NeonScriptTrack> tracks)
+            => RunScriptAsync(filename, tracks).GetAwaiter().GetResult();
+
+        public bool HasPendingJobs() => Locator.PendingJobQueue.Count > 0;
+
+        public async Task<string> FetchAsync(string url, string agent = "", string authorization = "")
+        {
+            using var request = new HttpRequestMessage(HttpMethod.Get, url);
+            if (!string.IsNullOrEmpty(agent))
+                request.Headers.TryAddWithoutValidation("User-Agent", agent);
+            if (!string.IsNullOrEmpty(authorization))
+                request.Headers.TryAddWithoutValidation("Authorization", authorization);
+            using var response = await HttpClient.SendAsync(request);
+            return await response.Content.ReadAsStringAsync();
+        }
+
+        public string Fetch(string url, string agent = "", string authorization = "")
+            => Task.Run(() => FetchAsync(url, agent, authorization)).GetAwaiter().GetResult();
+
+        public void ShowMessage(string message) => System.Windows.MessageBox.Show(message);
+
+        public bool ConfirmationDialog(string title)
+            => System.Windows.MessageBox.Show(title, title, System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.Yes;
+        #endregion API
+    }
+}
