@@ -287,6 +287,11 @@ namespace Helium.App.Infrastructure.Bootstrapper
                     new Helium.Ai.AiConversationStore(System.IO.Path.Combine(Helium.App.Models.Helpers.TalrofenHelpers.AppRootFolder, "AiAssistant", "Conversations"))))
                 .As<Helium.Business.Interfaces.IAiChatService>().SingleInstance();
 
+            // script host: the host the script runner hands to scripts, over the library database view scripts use.
+            builder.RegisterType<Helium.App.Classes.NeonScriptDatabase>().As<NeonScripting.INeonScriptDatabase>();
+            // NeonRemoteCalls as INeonRemoteCalls: added when the class is complete
+            builder.RegisterType<Helium.App.Classes.NeonScriptHost>().As<NeonScripting.INeonScriptHost>();
+
             var container = builder.Build();
             ServiceLocator.SetContainer(container);
 
