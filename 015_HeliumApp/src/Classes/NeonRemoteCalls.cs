@@ -167,6 +167,25 @@ namespace Helium.App.Classes
 
         public bool ConfirmationDialog(string title)
             => System.Windows.MessageBox.Show(title, title, System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.Yes;
+        public IEnumerable<string> SelectFilesFromDialog()
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Multiselect = true };
+            return dialog.ShowDialog() == true ? dialog.FileNames : Enumerable.Empty<string>();
+        }
+
+        public string OpenFile(string title, string filter = "", string defaultExt = "")
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Title = title, Filter = filter, DefaultExt = defaultExt };
+            return dialog.ShowDialog() == true ? dialog.FileName : string.Empty;
+        }
+
+        public string SelectFile(string filter = "", string defaultExt = "") => OpenFile(string.Empty, filter, defaultExt);
+
+        public string SelectFolder(string title = "")
+        {
+            var dialog = new Microsoft.Win32.OpenFolderDialog { Title = title };
+            return dialog.ShowDialog() == true ? dialog.FolderName : string.Empty;
+        }
         #endregion API
     }
 }
