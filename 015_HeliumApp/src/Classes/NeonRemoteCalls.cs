@@ -115,6 +115,11 @@ namespace Helium.App.Classes
             Locator.ArtistViewBusiness.UpdateArtistInformation(cached);
             artist.IsChanged = false;
         }
+        public void SetArtistAsFavourite(NeonScriptArtist artist, bool isFavourite)
+        {
+            Locator.Resolve<Helium.App.Dal.Interfaces.IArtistViewDal>().SetArtistFavourite(artist.ArtistId, isFavourite);
+            artist.IsFavourite = isFavourite;
+        }
         #endregion Artists
 
         #region Utilities
@@ -185,6 +190,26 @@ namespace Helium.App.Classes
         {
             var dialog = new Microsoft.Win32.OpenFolderDialog { Title = title };
             return dialog.ShowDialog() == true ? dialog.FolderName : string.Empty;
+        }
+        /// <summary>
+        /// The script's own SQL runs as given against the library database.
+        /// </summary>
+        public void ExecSql(string sql) => Locator.Resolve<Helium.Abstractions.Interfaces.Dal.IRepositoryBase>().ExecuteNonQuery(sql);
+
+        public NeonDataReader GetDataReader(string sql)
+        {
+            var repository = Locator.Resolve<Helium.Abstractions.Interfaces.Dal.IRepositoryBase>();
+            var result = new NeonDataReader();
+            using var connection = repository.GetConnection();
+            using var reader = repository.ExecuteReader(sql, connection);
+            while (reader.Read())
+            {
+                var row = new NeonDataRow();
+                for (var i = 0; i < reader.FieldCount; i++)
+                    row.Fields.Add(reader.GetValue(i));
+                result.Rows.Add(row);
+            }
+            return result;
         }
         #endregion API
     }
