@@ -138,6 +138,14 @@ namespace Helium.App.Classes
             => data.Replace(replace, with, StringComparison.OrdinalIgnoreCase);
         #endregion Utilities
 
+        #region Audio Metadata
+        public string CalculateMusicKey(string filename)
+            => AudioFeatureExtractor.Extract(filename, System.Threading.CancellationToken.None, 0f, false, true).Key ?? string.Empty;
+
+        public int CalculateBpm(string filename)
+            => (int)Math.Round(AudioFeatureExtractor.Extract(filename, System.Threading.CancellationToken.None, 0f, false, false).Bpm);
+        #endregion Audio Metadata
+
         #region API
         [Obsolete("Use async")]
         public void RunScript(string filename, IEnumerable<NeonScriptTrack> tracks) => _ = RunScriptAsync(filename, tracks);
