@@ -221,6 +221,66 @@ public partial class NeonRemoteCalls
     public void FilenameToTag(IEnumerable<NeonScriptTrack> tracks, string template) =>
         FilenameToTagTask.FilenameToTag(tracks, template);
 
+    // The two sequences are paired by position; each file is moved and the library, cache and play
+    // queue follow it, with the player paused and resumed around a playing file.
+    public void RenameFiles(IEnumerable<NeonScriptTrack> tracks, IEnumerable<string> newFilenames)
+    {
+        var player = ServiceLocator.Instance.BassPlayer;
+        var renamed = tracks.Zip(newFilenames, (t, n) => new Helium.Abstractions.Types.RenamedFile
+            { Id = t.DetailId, SourceFilename = t.FullFilename, Filename = Path.Combine(t.Path, n) }).ToList();
+        foreach (var file in renamed)
+        {
+            player.PauseIfCurrentlyPlaying(file.SourceFilename);
+            File.Move(file.SourceFilename, file.Filename);
+            ServiceLocator.Instance.PlayQueueBusiness.UpdateFilename(file.SourceFilename, file.Filename);
+            ServiceLocator.Instance.TrackViewBusiness.UpdateFilenameInCache(file.Id, file.Filename);
+        }
+
+        ServiceLocator.Instance.Resolve<Helium.Business.Interfaces.IRenameFilesBusiness>().RenameFiles(renamed);
+        player.ResumeFileWithNewName();
+    }
+
+    public void RenameFile(NeonScriptTrack track, string newFilename) => RenameFiles([track], [newFilename]);
+
+    public void GetMCLIPL(string filename, out string MCL, out string IPL)
+    {
+        var audioFile = AudioFileFactory.GetInstance();
+        audioFile.LoadFile(filename);
+        MCL = audioFile.MusicianCreditsList;
+        IPL = audioFile.InvolvedPeoples;
+    }
+
+    // Written the way SaveTagsTask writes tags: the caches go to temporary files that WriteTagsToFile reads.
+    public void SetMCLIPL(string filename, string MCL, string IPL)
+    {
+        var audioFile = AudioFileFactory.GetInstance();
+        audioFile.LoadFile(filename);
+        audioFile.SetMusicianCreditsList(MCL);
+        audioFile.SetInvolvedPeoples(IPL);
+        var temp = HeliumGlobal.Instance.TempPath + Path.GetFileNameWithoutExtension(filename);
+        audioFile.SaveId3V2CacheAsFile(temp + ".id32", false);
+        audioFile.SaveId3V1CacheAsFile(temp + ".id31", true);
+        audioFile.WriteTagsToFile(filename, temp + ".id32", temp + ".id31", string.Empty, false);
+    }
+
+    // Each text field gets the capitalization set for its tag editor field (Word when none is set).
+    public void CapitalizeAllFields(NeonScriptTrack track)
+    {
+        track.Artist = _playerCapitalize(track.Artist, "TE_ARTIST");
+        track.AlbumArtist = _playerCapitalize(track.AlbumArtist, "TE_ALBUMARTIST");
+        track.Title = _playerCapitalize(track.Title, "TE_TITLE");
+        track.Subtitle = _playerCapitalize(track.Subtitle, "TE_SUBTITLE");
+        track.Remix = _playerCapitalize(track.Remix, "TE_REMIX");
+        track.Album = _playerCapitalize(track.Album, "TE_ALBUM");
+        track.AlbumSubtitle = _playerCapitalize(track.AlbumSubtitle, "TE_ALBUMSUBTITLE");
+        track.Composer = _playerCapitalize(track.Composer, "TE_COMPOSER");
+        track.Genre = _playerCapitalize(track.Genre, "TE_GENRE");
+    }
+
+    private static string _playerCapitalize(string text, string field) =>
+        ServiceLocator.Instance.WordReplacerCapitalizer.Process(text,
+            Helium.App.Helpers.CapitalizationFieldSettings.Instance.GetCapitalizationType(field));
+
     public NeonScriptTrack TrackFromFilename(string filename)
     {
         var audioFile = AudioFileFactory.GetInstance();
