@@ -281,6 +281,25 @@ public partial class NeonRemoteCalls
         ServiceLocator.Instance.WordReplacerCapitalizer.Process(text,
             Helium.App.Helpers.CapitalizationFieldSettings.Instance.GetCapitalizationType(field));
 
+    // Type, bitrate, sample rate, VBR and duration are read again from each file into its library record,
+    // as UpdateFileTypeTask does for a converted file, and the affected albums are recached.
+    public void UpdateAudioMetadata(IEnumerable<NeonScriptTrack> tracks)
+    {
+        var tvb = ServiceLocator.Instance.TrackViewBusiness;
+        foreach (var track in tracks)
+        {
+            var audioFile = AudioFileFactory.GetInstance();
+            audioFile.LoadFile(track.FullFilename);
+            var properties = audioFile.GetAudioProperties;
+            tvb.UpdateFilenameAndTypeByIdAsync(track.DetailId, track.FullFilename, (byte)audioFile.ActiveFileType,
+                properties.Bitrate, properties.SampleRate, properties.IsVbr ? 1 : 0,
+                !string.IsNullOrEmpty(audioFile.Subtracks), properties.Duration).GetAwaiter().GetResult();
+        }
+
+        var albumIds = tracks.Select(t => t.AlbumId).Distinct().ToList();
+        ServiceLocator.Instance.AlbumViewBusiness.RecacheAlbumsAsync(albumIds).GetAwaiter().GetResult();
+    }
+
     public NeonScriptTrack TrackFromFilename(string filename)
     {
         var audioFile = AudioFileFactory.GetInstance();
