@@ -300,6 +300,23 @@ public partial class NeonRemoteCalls
         ServiceLocator.Instance.AlbumViewBusiness.RecacheAlbumsAsync(albumIds).GetAwaiter().GetResult();
     }
 
+    // The first picture embedded in the album's files is saved as folder.jpg, as the album page's
+    // "load album picture from tags" does; an existing folder.jpg is kept unless overwrite is set.
+    public void SaveTagPictureToAlbumFolder(NeonScriptAlbum album, bool overwrite)
+    {
+        var target = Path.Combine(album.AlbumPath, "folder.jpg");
+        if (!Directory.Exists(album.AlbumPath) || (File.Exists(target) && !overwrite)) return;
+        foreach (var track in ServiceLocator.Instance.AlbumViewBusiness.GetTracksForAlbum(album.AlbumId))
+        {
+            if (!File.Exists(track.FullFilename)) continue;
+            var audioFile = AudioFileFactory.GetInstance();
+            audioFile.LoadFile(track.FullFilename);
+            if (audioFile.Pictures == null || audioFile.Pictures.Count == 0) continue;
+            audioFile.Pictures[0].SaveToFile(target);
+            return;
+        }
+    }
+
     public NeonScriptTrack TrackFromFilename(string filename)
     {
         var audioFile = AudioFileFactory.GetInstance();
