@@ -306,15 +306,7 @@ public partial class NeonRemoteCalls
     {
         var target = Path.Combine(album.AlbumPath, "folder.jpg");
         if (!Directory.Exists(album.AlbumPath) || (File.Exists(target) && !overwrite)) return;
-        foreach (var track in ServiceLocator.Instance.AlbumViewBusiness.GetTracksForAlbum(album.AlbumId))
-        {
-            if (!File.Exists(track.FullFilename)) continue;
-            var audioFile = AudioFileFactory.GetInstance();
-            audioFile.LoadFile(track.FullFilename);
-            if (audioFile.Pictures == null || audioFile.Pictures.Count == 0) continue;
-            audioFile.Pictures[0].SaveToFile(target);
-            return;
-        }
+        GeneralAppHelpers.SaveFirstTagPictureToAlbumFolder(album.AlbumId, album.AlbumPath);
     }
 
     public NeonScriptTrack TrackFromFilename(string filename)

@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Types;
 
 namespace Helium.App.Helpers;
@@ -60,5 +61,23 @@ public static partial class GeneralAppHelpers
         {
             Log.Warning($"Error in ProcessDropAsync: {ex.Message}");
         }
+    }
+
+    /// <summary>
+    /// Saves the first picture embedded in the album's tracks as folder.jpg in the album folder; the saved path, or null
+    /// when no track holds a picture.
+    /// </summary>
+    public static string SaveFirstTagPictureToAlbumFolder(int albumId, string albumPath)
+    {
+        foreach (var track in ServiceLocator.Instance.AlbumViewBusiness.GetTracksForAlbum(albumId))
+        {
+            if (!File.Exists(track.FullFilename)) continue;
+            var audioFile = AudioFileFactory.GetInstance(false);
+            audioFile.LoadFile(track.FullFilename, false);
+            if (audioFile.Pictures == null || audioFile.Pictures.Count == 0) continue;
+            return audioFile.Pictures[0].SaveToFile(Path.Combine(albumPath, "folder.jpg"));
+        }
+
+        return null;
     }
 }

@@ -698,16 +698,8 @@ public class ArtistDetailsVm : ViewModelBase
         foreach (var album in AlbumsFromParameter(o))
         {
             if (string.IsNullOrEmpty(album.AlbumPath) || !Directory.Exists(album.AlbumPath)) continue;
-            foreach (var track in AlbumViewBusiness.GetTracksForAlbum(album.AlbumId))
-            {
-                if (!File.Exists(track.FullFilename)) continue;
-                var audioFile = GeneralAppHelpers.AudioFileFactory.GetInstance(false);
-                audioFile.LoadFile(track.FullFilename, false);
-                if (audioFile.Pictures == null || audioFile.Pictures.Count == 0) continue;
-                var path = audioFile.Pictures[0].SaveToFile(Path.Combine(album.AlbumPath, "folder.jpg"));
-                if (!string.IsNullOrEmpty(path)) SaveAlbumPicture(album, path);
-                break;
-            }
+            var path = GeneralAppHelpers.SaveFirstTagPictureToAlbumFolder(album.AlbumId, album.AlbumPath);
+            if (!string.IsNullOrEmpty(path)) SaveAlbumPicture(album, path);
         }
     }
 
