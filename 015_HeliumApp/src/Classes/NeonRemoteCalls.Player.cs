@@ -329,7 +329,14 @@ public partial class NeonRemoteCalls
 
     #region Helpers
 
-    public IntPtr WindowHandle => new WindowInteropHelper(System.Windows.Application.Current.MainWindow).Handle;
+    public IntPtr WindowHandle => _onUi(() => new WindowInteropHelper(System.Windows.Application.Current.MainWindow).Handle);
+
+    // The visualisation is the shader page, which draws in the window that shows it: its handle is that window's,
+    // zero while no window shows it.
+    public IntPtr VisualizationHandle => _onUi(() => System.Windows.Application.Current.Windows.Cast<System.Windows.Window>()
+        .SelectMany(VisualTreeHelpers.FindVisualChildren<Helium.App.UserControls.ShaderUserControl>)
+        .Select(page => (System.Windows.PresentationSource.FromVisual(page) as HwndSource)?.Handle ?? IntPtr.Zero)
+        .FirstOrDefault(handle => handle != IntPtr.Zero));
 
     #endregion Helpers
 

@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Helium.Abstractions.Types;
 using Helium.App.Classes.Scripting;
+using Helium.App.Dialogs;
 using Helium.App.Features.Scripting;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
@@ -176,29 +177,45 @@ namespace Helium.App.Classes
         public string Fetch(string url, string agent = "", string authorization = "")
             => Task.Run(() => FetchAsync(url, agent, authorization)).GetAwaiter().GetResult();
 
-        public void ShowMessage(string message) => System.Windows.MessageBox.Show(message);
+        public void ShowMessage(string message) => _onUi(() => System.Windows.MessageBox.Show(message));
 
         public bool ConfirmationDialog(string title)
-            => System.Windows.MessageBox.Show(title, title, System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.Yes;
-        public IEnumerable<string> SelectFilesFromDialog()
-        {
-            var dialog = new Microsoft.Win32.OpenFileDialog { Multiselect = true };
-            return dialog.ShowDialog() == true ? dialog.FileNames : Enumerable.Empty<string>();
-        }
+            => _onUi(() => System.Windows.MessageBox.Show(title, title, System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.Yes);
 
-        public string OpenFile(string title, string filter = "", string defaultExt = "")
+        public IEnumerable<string> SelectFilesFromDialog() => _onUi(ScriptSelectFilesWindow.SelectFilesFromScript);
+
+        public string OpenFile(string title, string filter = "", string defaultExt = "") => _onUi(() =>
         {
             var dialog = new Microsoft.Win32.OpenFileDialog { Title = title, Filter = filter, DefaultExt = defaultExt };
             return dialog.ShowDialog() == true ? dialog.FileName : string.Empty;
-        }
+        });
 
         public string SelectFile(string filter = "", string defaultExt = "") => OpenFile(string.Empty, filter, defaultExt);
 
-        public string SelectFolder(string title = "")
+        public string SelectFolder(string title = "") => _onUi(() =>
         {
             var dialog = new Microsoft.Win32.OpenFolderDialog { Title = title };
             return dialog.ShowDialog() == true ? dialog.FolderName : string.Empty;
+        });
+
+        public string InputDialog(string title, string defaultText = "") => _onUi(() => ScriptInputDialog.InputDialog(title, defaultText));
+
+        public string SelectItemFromList(IEnumerable<string> contents, int selectedIndex = -1)
+            => _onUi(() => ScriptComboWindow.ScriptComboBoxSelector(contents, selectedIndex).Item1);
+
+        public int SelectIndexFromList(IEnumerable<string> contents, int selectedIndex = -1)
+            => _onUi(() => ScriptComboWindow.ScriptComboBoxSelector(contents, selectedIndex).Item2);
+
+        /// <summary>
+        /// Scripts run on a worker thread; windows are shown, and read, on the UI thread and the answer handed back.
+        /// </summary>
+        private static T _onUi<T>(Func<T> job)
+        {
+            var result = default(T);
+            GeneralAppHelpers.InvokeOnUiThread(() => result = job());
+            return result;
         }
+
         /// <summary>
         /// The script's own SQL runs as given against the library database.
         /// </summary>

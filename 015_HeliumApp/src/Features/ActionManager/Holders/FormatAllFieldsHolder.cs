@@ -3,8 +3,7 @@ using Helium.Abstractions.Types;
 namespace Helium.App.Features.ActionManager.Holders
 {
     /// <summary>
-    /// Runs the capitalizer over every field of all tracks in a single host call. It ignores the
-    /// field and text settings.
+    /// Runs the capitalizer over every field of each track. It ignores the field and text settings.
     /// </summary>
     public class FormatAllFieldsHolder : IActionManagerHolder
     {
@@ -18,9 +17,9 @@ namespace Helium.App.Features.ActionManager.Holders
         public ActionDeleteTagTypes DeleteTagType { get; set; }
 
         /// <summary>
-        /// Works on host.Tracks as a whole, so the snippet is not written per track.
+        /// Written inside the per-track loop (FormatAllFields needs it), so it works on the loop's track.
         /// </summary>
-        public string ResultingText => "host.RemoteCalls.CapitalizeAllFields(host.Tracks);";
+        public string ResultingText => "host.RemoteCalls.CapitalizeAllFields(track);";
 
 
         public string DisplayName => "Format fields with capitalizer";
