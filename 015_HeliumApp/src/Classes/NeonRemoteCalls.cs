@@ -19,7 +19,7 @@ namespace Helium.App.Classes
     /// The host operations scripts call (INeonRemoteCalls): album collections, albums, artists, utilities and the
     /// script API, carried out through the program's caches and businesses.
     /// </summary>
-    public partial class NeonRemoteCalls
+    public partial class NeonRemoteCalls : INeonRemoteCalls
     {
         private static readonly HttpClient HttpClient = new HttpClient();
 
@@ -214,6 +214,39 @@ namespace Helium.App.Classes
             var result = default(T);
             GeneralAppHelpers.InvokeOnUiThread(() => result = job());
             return result;
+        }
+
+        /// <summary>
+        /// The user picks the Helium 11 library file (its location is read from nowhere else); when the database
+        /// business accepts it as an import source, its album reviews are matched by album and artist into this library.
+        /// </summary>
+        public void ImportAlbumReviewsFromHelium11()
+        {
+            var filename = _onUi(() => FileDialogHelper.SelectFile("Helium 11 library (*.sdf)|*.sdf", ".sdf"));
+            if (string.IsNullOrEmpty(filename))
+                return;
+
+            var cd = new Helium.Models.ConnectionData { Filename = filename, DatabaseType = DatabaseTypes.SQLServerCompact };
+            if (!Locator.Resolve<Helium.Business.Interfaces.IDatabaseBusiness>().IsValidImportDatabase(cd, out var message))
+            {
+                GeneralAppHelpers.InvokeOnUiThread(() => MessageBoxWindow.ShowMessage(message, "Helium 11"));
+                return;
+            }
+
+            Locator.Resolve<Helium.Business.ImportDatabaseBusiness>().ImportReviews(cd);
+        }
+
+        /// <summary>
+        /// Every library track is written to an M3U8 playlist the user names, which iTunes imports into its library.
+        /// </summary>
+        public void ExportDatabaseToItunes()
+        {
+            var filename = _onUi(() => FileDialogHelper.SaveFile(string.Empty, "M3U8 playlist (*.m3u8)|*.m3u8", ".m3u8"));
+            if (string.IsNullOrEmpty(filename))
+                return;
+
+            var tracks = Locator.TrackViewBusiness.GetAllTracks().GetAwaiter().GetResult();
+            new M3UExporter(true).ExportPlaylist(filename, false, tracks);
         }
 
         /// <summary>

@@ -192,6 +192,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Dal.Repositories.ArtistViewRepository>().As<Helium.App.Dal.Interfaces.IArtistViewDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.ArtistRepository>().As<Helium.App.Dal.Interfaces.IArtistRepository>();
             builder.RegisterType<Helium.App.Dal.Repositories.OptimizeDatabaseRepository>().As<Helium.App.Dal.Interfaces.IOptimizeDatabaseRepository>();
+            builder.RegisterType<Helium.App.Dal.Repositories.ImportDatabaseRepository>().As<Helium.App.Dal.Interfaces.IImportDatabaseRepository>();
+            builder.RegisterType<Helium.Business.ImportDatabaseBusiness>().AsSelf().As<Helium.Business.Interfaces.IImportDatabaseBusiness>();
             builder.RegisterType<Helium.App.Dal.Repositories.LabelViewRepository>().As<Helium.App.Dal.Interfaces.ILabelViewDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.YearViewRepository>().As<Helium.App.Dal.Interfaces.IYearViewDal>();
             builder.RegisterType<Helium.App.Classes.AutoEnqueueSettings>().As<Helium.Abstractions.Interfaces.IAutoEnqueueSettings>().SingleInstance();
@@ -289,7 +291,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
             // script host: the host the script runner hands to scripts, over the library database view scripts use.
             builder.RegisterType<Helium.App.Classes.NeonScriptDatabase>().As<NeonScripting.INeonScriptDatabase>();
-            // NeonRemoteCalls as INeonRemoteCalls: added when the class is complete
+            builder.RegisterType<Helium.App.Classes.NeonRemoteCalls>().As<NeonScripting.INeonRemoteCalls>();
             builder.RegisterType<Helium.App.Classes.NeonScriptHost>().As<NeonScripting.INeonScriptHost>();
 
             var container = builder.Build();
