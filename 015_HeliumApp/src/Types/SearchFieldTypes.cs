@@ -191,6 +191,10 @@ public static class SearchFieldTypes
         new DateArgumentField { Name = "is not in the last", Operator = DateOperators.NotInTheLast },
     };
 
+    /// <summary>The global filter's date operators: its rows hold dates, no amount and unit, so "in the last" is left out.</summary>
+    public static List<DateArgumentField> DateTypeOperatorsForFilter { get; } = DateTypeOperators
+        .Where(x => x.Operator is not (DateOperators.InTheLast or DateOperators.NotInTheLast)).ToList();
+
     /// <summary>The filter bar's date operators: the same list (its panel has the amount and unit inputs too).</summary>
     public static List<DateArgumentField> DateTypeOperatorsFilter { get; } = DateTypeOperators.ToList();
 }

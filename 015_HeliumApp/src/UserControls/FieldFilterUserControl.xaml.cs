@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Helium.Abstractions.Types;
+using Helium.App.ContentDatasources;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Types;
 using Telerik.Windows.Controls;
@@ -37,7 +38,16 @@ public partial class FieldFilterUserControl : UserControl
         this.LengthOperatorCombo.ItemsSource = SearchFieldTypes.LengthContentOperators;
         this.PopularityOperatorCombo.ItemsSource = SearchFieldTypes.PopularityContentOperators;
         this.FileTypeOperatorCombo.ItemsSource = SearchFieldTypes.FileTypeContentOperators;
-        this.DateOperatorCombo.ItemsSource = SearchFieldTypes.DateTypeOperators;
+        this.DateOperatorCombo.ItemsSource = SearchFieldTypes.DateTypeOperatorsForFilter;
+
+        // The values are saved as positions (stars 0-5, release type and quality codes, popularity 0-10 as the
+        // query engine reads them) and the file type as the item's code.
+        var values = ContentDataSources.Instance;
+        this.RatingValue1.ItemsSource = this.RatingValue2.ItemsSource = Enumerable.Range(0, 6).ToList();
+        this.ReleaseTypeValue.ItemsSource = values.ReleaseTypeCollection;
+        this.QualityValue1.ItemsSource = this.QualityValue2.ItemsSource = values.QualitiesCollection;
+        this.PopularityValue1.ItemsSource = this.PopularityValue2.ItemsSource = Enumerable.Range(0, 11).ToList();
+        this.FileTypeValue.ItemsSource = values.FileTypeCollection;
     }
 
     /// <summary>
@@ -52,8 +62,7 @@ public partial class FieldFilterUserControl : UserControl
 
     /// <summary>
     /// A row is valid once a field is chosen and, for field types with an operator combo, an
-    /// operator is chosen. Parameter values are not checked. HasPictures and HasURLs need no
-    /// operator. An unknown field type is never valid.
+    /// operator is chosen. Parameter values are not checked. An unknown field type is never valid.
     /// </summary>
     public bool IsValid
     {
@@ -71,7 +80,7 @@ public partial class FieldFilterUserControl : UserControl
                         return false;
 
                     return true;
-                case AdvancedSearchType.Numerical:
+                case AdvancedSearchType.Numeric:
                     if (this.IntOperatorCombo.SelectedItem == null)
                         return false;
 
@@ -96,7 +105,7 @@ public partial class FieldFilterUserControl : UserControl
                         return false;
 
                     return true;
-                case AdvancedSearchType.Length:
+                case AdvancedSearchType.SongLength:
                     if (this.LengthOperatorCombo.SelectedItem == null)
                         return false;
 
@@ -105,11 +114,6 @@ public partial class FieldFilterUserControl : UserControl
                     if (this.PopularityOperatorCombo.SelectedItem == null)
                         return false;
 
-                    return true;
-                // These two types have no panel and no operator, so the field alone is a complete
-                // filter.
-                case AdvancedSearchType.HasPictures:
-                case AdvancedSearchType.HasURLs:
                     return true;
                 case AdvancedSearchType.FileType:
                     if (this.FileTypeOperatorCombo.SelectedItem == null)
@@ -137,9 +141,8 @@ public partial class FieldFilterUserControl : UserControl
     }
 
     /// <summary>
-    /// Exactly one panel is visible for each field type, and none for HasPictures, HasURLs or a
-    /// cleared field. Each case sets all ten panels so that no panel from a previous field stays
-    /// visible.
+    /// Exactly one panel is visible for each field type, and none for a cleared field. Each case
+    /// sets all ten panels so that no panel from a previous field stays visible.
     /// </summary>
     private void FieldCombo_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
@@ -177,7 +180,7 @@ public partial class FieldFilterUserControl : UserControl
                 this.FileTypeContent.Visibility = Visibility.Hidden;
                 this.DateContent.Visibility = Visibility.Hidden;
                 break;
-            case AdvancedSearchType.Numerical:
+            case AdvancedSearchType.Numeric:
                 this.TextContent.Visibility = Visibility.Hidden;
                 this.ValueContent.Visibility = Visibility.Visible;
                 this.BoolContent.Visibility = Visibility.Hidden;
@@ -237,7 +240,7 @@ public partial class FieldFilterUserControl : UserControl
                 this.FileTypeContent.Visibility = Visibility.Hidden;
                 this.DateContent.Visibility = Visibility.Hidden;
                 break;
-            case AdvancedSearchType.Length:
+            case AdvancedSearchType.SongLength:
                 this.TextContent.Visibility = Visibility.Hidden;
                 this.ValueContent.Visibility = Visibility.Hidden;
                 this.BoolContent.Visibility = Visibility.Hidden;
@@ -258,19 +261,6 @@ public partial class FieldFilterUserControl : UserControl
                 this.QualityContent.Visibility = Visibility.Hidden;
                 this.LengthContent.Visibility = Visibility.Hidden;
                 this.PopularityContent.Visibility = Visibility.Visible;
-                this.FileTypeContent.Visibility = Visibility.Hidden;
-                this.DateContent.Visibility = Visibility.Hidden;
-                break;
-            case AdvancedSearchType.HasPictures:
-            case AdvancedSearchType.HasURLs:
-                this.TextContent.Visibility = Visibility.Hidden;
-                this.ValueContent.Visibility = Visibility.Hidden;
-                this.BoolContent.Visibility = Visibility.Hidden;
-                this.RatingContent.Visibility = Visibility.Hidden;
-                this.ReleaseTypeContent.Visibility = Visibility.Hidden;
-                this.QualityContent.Visibility = Visibility.Hidden;
-                this.LengthContent.Visibility = Visibility.Hidden;
-                this.PopularityContent.Visibility = Visibility.Hidden;
                 this.FileTypeContent.Visibility = Visibility.Hidden;
                 this.DateContent.Visibility = Visibility.Hidden;
                 break;
@@ -312,17 +302,18 @@ public partial class FieldFilterUserControl : UserControl
         if(op == null)
             return;
 
-        // Operators not listed here leave the text box visibility as it was.
         switch(op.Operator)
         {
             case TextOperators.Contains:
             case TextOperators.DoesNotContain:
-            case TextOperators.BeginsWith:
+            case TextOperators.Is:
+            case TextOperators.IsNot:
+            case TextOperators.StartsWith:
             case TextOperators.EndsWith:
                 this.TextParameter.Visibility = Visibility.Visible;
                 break;
-            case TextOperators.DoesNotBeginWith:
-            case TextOperators.DoesNotEndWith:
+            case TextOperators.IsEmpty:
+            case TextOperators.IsNotEmpty:
                 this.TextParameter.Visibility = Visibility.Hidden;
                 break;
         }
@@ -334,25 +325,25 @@ public partial class FieldFilterUserControl : UserControl
     {
         var op = this.IntOperatorCombo.SelectedItem as NumericalArgumentField;
 
-        // Between shows both inputs and the separator. A single-bound comparison shows only the
+        // A range shows both inputs and the separator. A single-bound comparison shows only the
         // first input.
         switch (op.Operator)
         {
-            case ValueOperators.LessThan:
-            case ValueOperators.LessOrEqual:
-            case ValueOperators.GreaterThan:
-            case ValueOperators.GreaterOrEqual:
+            case ValueOperators.Is:
+            case ValueOperators.IsNot:
+            case ValueOperators.IsAtLeast:
+            case ValueOperators.IsAtMost:
                 this.IntParameter1.Visibility = Visibility.Visible;
                 this.IntTextSepatator.Visibility = Visibility.Hidden;
                 this.IntParameter2.Visibility = Visibility.Hidden;
                 break;
-            case ValueOperators.Between:
+            case ValueOperators.IsInTheRange:
                 this.IntParameter1.Visibility = Visibility.Visible;
                 this.IntTextSepatator.Visibility = Visibility.Visible;
                 this.IntParameter2.Visibility = Visibility.Visible;
                 break;
-            case ValueOperators.Equal:
-            case ValueOperators.NotEqual:
+            case ValueOperators.IsEmpty:
+            case ValueOperators.IsNotEmpty:
                 this.IntParameter1.Visibility = Visibility.Hidden;
                 this.IntTextSepatator.Visibility = Visibility.Hidden;
                 this.IntParameter2.Visibility = Visibility.Hidden;
@@ -373,21 +364,21 @@ public partial class FieldFilterUserControl : UserControl
 
         switch (op.Operator)
         {
-            case RatingOperators.LessThan:
-            case RatingOperators.LessOrEqual:
-            case RatingOperators.GreaterThan:
-            case RatingOperators.GreaterOrEqual:
+            case RatingOperators.Is:
+            case RatingOperators.IsNot:
+            case RatingOperators.IsAtLeast:
+            case RatingOperators.IsAtMost:
                 this.RatingValue1.Visibility = Visibility.Visible;
                 this.RatingTextSepatator.Visibility = Visibility.Hidden;
                 this.RatingValue2.Visibility = Visibility.Hidden;
                 break;
-            case RatingOperators.Between:
+            case RatingOperators.IsInTheRange:
                 this.RatingValue1.Visibility = Visibility.Visible;
                 this.RatingTextSepatator.Visibility = Visibility.Visible;
                 this.RatingValue2.Visibility = Visibility.Visible;
                 break;
-            case RatingOperators.Equal:
-            case RatingOperators.NotEqual:
+            case RatingOperators.IsEmpty:
+            case RatingOperators.IsNotEmpty:
                 this.RatingValue1.Visibility = Visibility.Hidden;
                 this.RatingTextSepatator.Visibility = Visibility.Hidden;
                 this.RatingValue2.Visibility = Visibility.Hidden;
@@ -408,21 +399,21 @@ public partial class FieldFilterUserControl : UserControl
 
         switch (op.Operator)
         {
-            case QualityOperators.LessThan:
-            case QualityOperators.LessOrEqual:
-            case QualityOperators.GreaterThan:
-            case QualityOperators.GreaterOrEqual:
+            case QualityOperators.Is:
+            case QualityOperators.IsNot:
+            case QualityOperators.IsAtLeast:
+            case QualityOperators.IsAtMost:
                 this.QualityValue1.Visibility = Visibility.Visible;
                 this.QualityTextSepatator.Visibility = Visibility.Hidden;
                 this.QualityValue2.Visibility = Visibility.Hidden;
                 break;
-            case QualityOperators.Between:
+            case QualityOperators.IsInTheRange:
                 this.QualityValue1.Visibility = Visibility.Visible;
                 this.QualityTextSepatator.Visibility = Visibility.Visible;
                 this.QualityValue2.Visibility = Visibility.Visible;
                 break;
-            case QualityOperators.Equal:
-            case QualityOperators.NotEqual:
+            case QualityOperators.IsEmpty:
+            case QualityOperators.IsNotEmpty:
                 this.QualityValue1.Visibility = Visibility.Hidden;
                 this.QualityTextSepatator.Visibility = Visibility.Hidden;
                 this.QualityValue2.Visibility = Visibility.Hidden;
@@ -439,15 +430,15 @@ public partial class FieldFilterUserControl : UserControl
         // Operators not listed here leave the length inputs as they were.
         switch (op.Operator)
         {
-            case LengthOperators.LessThan:
-            case LengthOperators.LessOrEqual:
-            case LengthOperators.GreaterThan:
-            case LengthOperators.GreaterOrEqual:
+            case LengthOperators.Is:
+            case LengthOperators.IsNot:
+            case LengthOperators.IsAtLeast:
+            case LengthOperators.IsAtMost:
                 this.LengthParam1.Visibility = Visibility.Visible;
                 this.LengthTextSepatator.Visibility = Visibility.Hidden;
                 this.LengthParam2.Visibility = Visibility.Hidden;
                 break;
-            case LengthOperators.Between:
+            case LengthOperators.IsInTheRange:
                 this.LengthParam1.Visibility = Visibility.Visible;
                 this.LengthTextSepatator.Visibility = Visibility.Visible;
                 this.LengthParam2.Visibility = Visibility.Visible;
@@ -463,21 +454,21 @@ public partial class FieldFilterUserControl : UserControl
 
         switch (op.Operator)
         {
-            case PopularityOperators.LessThan:
-            case PopularityOperators.LessOrEqual:
-            case PopularityOperators.GreaterThan:
-            case PopularityOperators.GreaterOrEqual:
+            case PopularityOperators.Is:
+            case PopularityOperators.IsNot:
+            case PopularityOperators.IsAtLeast:
+            case PopularityOperators.IsAtMost:
                 this.PopularityValue1.Visibility = Visibility.Visible;
                 this.PopularityTextSepatator.Visibility = Visibility.Hidden;
                 this.PopularityValue2.Visibility = Visibility.Hidden;
                 break;
-            case PopularityOperators.Between:
+            case PopularityOperators.IsInTheRange:
                 this.PopularityValue1.Visibility = Visibility.Visible;
                 this.PopularityTextSepatator.Visibility = Visibility.Visible;
                 this.PopularityValue2.Visibility = Visibility.Visible;
                 break;
-            case PopularityOperators.Equal:
-            case PopularityOperators.NotEqual:
+            case PopularityOperators.IsEmpty:
+            case PopularityOperators.IsNotEmpty:
                 this.PopularityValue1.Visibility = Visibility.Hidden;
                 this.PopularityTextSepatator.Visibility = Visibility.Hidden;
                 this.PopularityValue2.Visibility = Visibility.Hidden;
@@ -498,23 +489,23 @@ public partial class FieldFilterUserControl : UserControl
 
         switch (op.Operator)
         {
-            case DateOperators.Before:
-            case DateOperators.OnOrBefore:
-            case DateOperators.After:
-            case DateOperators.OnOrAfter:
+            case DateOperators.Is:
+            case DateOperators.IsNot:
+            case DateOperators.IsAtLeast:
+            case DateOperators.IsAtMost:
                 this.DateParameter1.Visibility = Visibility.Visible;
                 this.DateTextSepatator.Visibility = Visibility.Hidden;
                 this.DateParameter2.Visibility = Visibility.Hidden;
                 break;
-            case DateOperators.Between:
+            case DateOperators.IsInTheRange:
                 this.DateParameter1.Visibility = Visibility.Visible;
                 this.DateTextSepatator.Visibility = Visibility.Visible;
                 this.DateParameter2.Visibility = Visibility.Visible;
                 break;
             // These operators test only whether a date is present, so no date input is shown.
             // ToHolder still reads both date values.
-            case DateOperators.ItDoesNotExist:
-            case DateOperators.ItExists:
+            case DateOperators.IsEmpty:
+            case DateOperators.IsNotEmpty:
                 this.DateParameter1.Visibility = Visibility.Hidden;
                 this.DateTextSepatator.Visibility = Visibility.Hidden;
                 this.DateParameter2.Visibility = Visibility.Hidden;
@@ -587,7 +578,7 @@ public partial class FieldFilterUserControl : UserControl
 
                 this.TextParameter.Text = data.TextualParam;
                 break;
-            case AdvancedSearchType.Numerical:
+            case AdvancedSearchType.Numeric:
                 var opSearchTypesInt = SearchFieldTypes.NumericalContentOperators;
 
                 var numericalOp = opSearchTypesInt.FirstOrDefault(x => x.Operator == data.NumericalOperator.Operator);
@@ -645,7 +636,7 @@ public partial class FieldFilterUserControl : UserControl
                 this.QualityValue2.SelectedIndex = SafeInt(data.QualityParam2);
 
                 break;
-            case AdvancedSearchType.Length:
+            case AdvancedSearchType.SongLength:
                 var opSearchLengthTypesInt = SearchFieldTypes.LengthContentOperators;
                 // The query engine is used here only to turn the stored length strings into
                 // seconds.
@@ -716,7 +707,7 @@ public partial class FieldFilterUserControl : UserControl
                 }
                 break;
             case AdvancedSearchType.Date:
-                var opSearchDateTypesInt = SearchFieldTypes.DateTypeOperators;
+                var opSearchDateTypesInt = SearchFieldTypes.DateTypeOperatorsForFilter;
 
                 var dateOp = opSearchDateTypesInt.FirstOrDefault(x => x.Operator == data.DateOperator.Operator);
 
@@ -751,7 +742,7 @@ public partial class FieldFilterUserControl : UserControl
                     afh.TextualOperator = this.TextOperatorCombo.SelectedItem as TextualArgumentField;
                     afh.TextualParam = this.TextParameter.Text;
                     break;
-                case AdvancedSearchType.Numerical:
+                case AdvancedSearchType.Numeric:
                     afh.NumericalOperator =
                         this.IntOperatorCombo.SelectedItem as NumericalArgumentField;
                     // Numeric inputs can be empty, and an empty input is saved as 0. Fractional
@@ -778,7 +769,7 @@ public partial class FieldFilterUserControl : UserControl
                     afh.QualityParam1 = this.QualityValue1.SelectedIndex;
                     afh.QualityParam2 = this.QualityValue2.SelectedIndex;
                     break;
-                case AdvancedSearchType.Length:
+                case AdvancedSearchType.SongLength:
                     afh.LengthOperator = this.LengthOperatorCombo.SelectedItem as LengthArgumentField;
                     // Lengths are saved as the masked input's text, not its DateTime.
                     // SetDataFromHolder converts the text back through LengthStringToInt.
