@@ -48,6 +48,8 @@ public partial class FieldFilterUserControl : UserControl
         this.QualityValue1.ItemsSource = this.QualityValue2.ItemsSource = values.QualitiesCollection;
         this.PopularityValue1.ItemsSource = this.PopularityValue2.ItemsSource = Enumerable.Range(0, 11).ToList();
         this.FileTypeValue.ItemsSource = values.FileTypeCollection;
+        // ToHolder reads the selected file type's code, so the list starts on its first entry.
+        this.FileTypeValue.SelectedIndex = 0;
     }
 
     /// <summary>
