@@ -165,9 +165,9 @@ namespace Helium.App.Features.Joiner
                     BassMix.BASS_Mixer_StreamAddChannel(encDecChan, activeItem.Stream, 0);
                     bNextChannel = false;
                 }
-                // Zero bytes means the current source ran out before its end offset. The next
-                // iteration then moves to the next track.
-                if (Bass.BASS_ChannelGetData(encDecChan, buffer, buffer.Length) == 0)
+                // No bytes (0, or -1 when the mixer gives none at all) means the current source ran
+                // out before its end offset. The next iteration then moves to the next track.
+                if (Bass.BASS_ChannelGetData(encDecChan, buffer, buffer.Length) <= 0)
                 {
                     bNextChannel = true;
 
@@ -217,6 +217,7 @@ namespace Helium.App.Features.Joiner
 
             // Any existing destination file is overwritten.
             File.Copy(TempFilename, destFile, true);
+            NewFilename = destFile;
 
             try
             {

@@ -190,7 +190,7 @@ namespace Helium.App.ViewModels
             });
             RestoreCommand = new RelayCommand(_ => ShowNotInThisVersion("Restore"));
             UserManagerCommand = new RelayCommand(_ => ShowNotInThisVersion("User manager"));
-            JoinFilesCommand = new RelayCommand(_ => ShowNotInThisVersion("Join files"));
+            JoinFilesCommand = new RelayCommand(async _ => Helium.App.Features.Joiner.JoinerWindow.JoinFiles(await SelectedFilesAsync()));
             CopyTagsCommand = new RelayCommand(_ => ShowNotInThisVersion("Copy tags"));
             CopyTracksCommand = new RelayCommand(_ => ShowNotInThisVersion("Copy tracks"));
             MoveTracksCommand = new RelayCommand(_ => ShowNotInThisVersion("Move tracks"));
