@@ -92,8 +92,10 @@ public partial class JoinerWindow : ImBaseWindow
             };
             // 0 keeps the track's own BPM, so the joiner makes no tempo stream for it.
             track.NewBpm = 0;
-            track.StartOffset = DateTime.MinValue;
-            track.EndOffset = DateTime.MinValue.AddSeconds(track.FileDuration);
+            // Only the time of day of an offset counts; today's date is the one an edited offset
+            // ("00:01:30.250") is read with, so the offsets' difference (TrackLength) stays right.
+            track.StartOffset = DateTime.Today;
+            track.EndOffset = DateTime.Today.AddSeconds(track.FileDuration);
             _joinTracks.Add(track);
         }
 
@@ -193,11 +195,7 @@ public partial class JoinerWindow : ImBaseWindow
 
     private void ZoomSlider_OnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
     {
-        // Raised once while InitializeComponent builds the slider, before the list exists.
-        if (JoinTracksListView != null)
-        {
-            DrawWaveForm();
-        }
+        DrawWaveForm();
     }
 
     private void JoinerWindow_OnSizeChanged(object sender, SizeChangedEventArgs e)
