@@ -247,6 +247,11 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<MainWindow>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
+            // Migrate from Helium 17 (MainVm): the import of a library into the current one and its progress window.
+            builder.RegisterType<Helium.App.Dal.Repositories.ImportDatabaseRepository>().As<Helium.App.Dal.Interfaces.IImportDatabaseRepository>();
+            builder.RegisterType<Helium.Business.ImportDatabaseBusiness>().As<Helium.Business.Interfaces.IImportDatabaseBusiness>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.ImportDbProgressViewModel>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.ImportDbProgressWindow>();
 
             // part ucb: the waveform of the playing track (WaveFormUserControl, WaveFormHelper).
             builder.RegisterType<Helium.App.Classes.BassHelpers.BassWaveformHelper>().As<Helium.App.Classes.BassHelpers.IBassWaveformHelper>().SingleInstance();
@@ -300,6 +305,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             viewFactory.Register<Helium.App.Features.ReRipper.ReRipperViewModel, Helium.App.Features.ReRipper.ReRipperWindow>();
             viewFactory.Register<Helium.App.Features.TagToFilename.TagToFilenameTemplateListViewModel, Helium.App.Features.TagToFilename.TagToFilenameTemplateListWindow>();
             viewFactory.Register<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm, Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
+            viewFactory.Register<Helium.App.Features.DatabaseManagement.ImportDbProgressViewModel, Helium.App.Features.DatabaseManagement.ImportDbProgressWindow>();
             // part tools
             viewFactory.Register<Helium.App.Features.DatabaseManagement.LibraryManagementVm, Helium.App.Features.DatabaseManagement.LibraryManagement>();
             // part toolbar

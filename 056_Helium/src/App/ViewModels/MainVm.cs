@@ -164,8 +164,8 @@ namespace Helium.App.ViewModels
             AnalyseFilesCommand = new RelayCommand(async _ => await AnalyseFilesAsync(await SelectedFilesAsync()));
             // Windows the first version's files do not hold: the commands tell so instead of opening them.
             CdRipperCommand = new RelayCommand(_ => ShowNotInThisVersion("CD ripper"));
-            ManageCollectionsCommand = new RelayCommand(_ => ShowNotInThisVersion("Manage album collections"));
-            MigrateFromHelium17Command = new RelayCommand(_ => ShowNotInThisVersion("Migrate from Helium 17"));
+            ManageCollectionsCommand = new RelayCommand(_ => ManageAlbumCollectionsWindow.ManageCollections());
+            MigrateFromHelium17Command = new RelayCommand(_ => MigrateFromHelium17());
             // The toolbar's three action buttons run the action-manager templates chosen in Options.
             RunDefaultAction1Command = new RelayCommand(_ => RunToolbarAction(HeliumGlobal.Instance.SelectedToolbarAction1Id));
             RunDefaultAction2Command = new RelayCommand(_ => RunToolbarAction(HeliumGlobal.Instance.SelectedToolbarAction2Id));
@@ -191,9 +191,9 @@ namespace Helium.App.ViewModels
             RestoreCommand = new RelayCommand(_ => ShowNotInThisVersion("Restore"));
             UserManagerCommand = new RelayCommand(_ => ShowNotInThisVersion("User manager"));
             JoinFilesCommand = new RelayCommand(_ => ShowNotInThisVersion("Join files"));
-            CopyTagsCommand = new RelayCommand(_ => ShowNotInThisVersion("Copy tags"));
-            CopyTracksCommand = new RelayCommand(_ => ShowNotInThisVersion("Copy tracks"));
-            MoveTracksCommand = new RelayCommand(_ => ShowNotInThisVersion("Move tracks"));
+            CopyTagsCommand = new RelayCommand(async _ => CopyTagsWindow.CopyTags(await SelectedFilesAsync()));
+            CopyTracksCommand = new RelayCommand(async _ => CopyOrMoveFiles(await SelectedFilesAsync(), false));
+            MoveTracksCommand = new RelayCommand(async _ => CopyOrMoveFiles(await SelectedFilesAsync(), true));
             AteSelectedCommand = new RelayCommand(_ => ShowNotInThisVersion("Advanced tag editor"));
             InitToolCommands();
             InitSplitterCommand();
@@ -428,6 +428,81 @@ namespace Helium.App.ViewModels
         private static void ShowNotInThisVersion(string feature)
         {
             MessageBoxWindow.ShowMessage($"{feature} is not part of this version.", feature);
+        }
+
+        /// <summary>
+        /// Toolbar Copy files / Move files: the shown view's selected files go into a folder the user picks (the tracks
+        /// page's copy/move to folder, for every view). A copy goes through the shell (CopyFilesDialog); a move gives the
+        /// library and the play queue the new file names, as the tracks page's move does, and tells the views.
+        /// </summary>
+        private static void CopyOrMoveFiles(IMFileList files, bool move)
+        {
+            if (files.FileList.Count == 0)
+                return;
+
+            GeneralToolHelpers.SelectFolder(move ? HeliumGlobal.Instance.LastMeMoveFolder : HeliumGlobal.Instance.LastMeCopyFolder, folder =>
+            {
+                if (!move)
+                {
+                    CopyFilesDialog.CopyFiles(files, folder);
+                    HeliumGlobal.Instance.LastMeCopyFolder = folder;
+                    return;
+                }
+
+                var business = ServiceLocator.Instance.TrackViewBusiness;
+                foreach (var file in files.FileList)
+                {
+                    var dest = System.IO.Path.Combine(folder, System.IO.Path.GetFileName(file.Filename));
+                    try
+                    {
+                        System.IO.File.Move(file.Filename, dest);
+                        business.UpdateFilenameById(file.DatabaseId, dest);
+                        business.UpdateFilenameInCache(file.DatabaseId, dest);
+                        ServiceLocator.Instance.PlayQueueBusiness.UpdateFilename(file.Filename, dest);
+                    }
+                    catch (Exception ex)
+                    {
+                        ServiceLocator.Instance.Log.Error("Could not move " + file.Filename, ex);
+                    }
+                }
+                HeliumGlobal.Instance.LastMeMoveFolder = folder;
+                ServiceLocator.Instance.EventAggregator.Publish(new Helium.App.Infrastructure.Events.FilesRenamedEvent());
+            });
+        }
+
+        /// <summary>
+        /// Migrate from Helium 17 (the main window offers it at the first start when the older version is installed): the
+        /// library the older version used (the db.json of its settings folder) is imported into the current library in
+        /// the import window, and the program starts again on it, as the import of a library did.
+        /// </summary>
+        private static void MigrateFromHelium17()
+        {
+            var settingsFile = System.IO.Path.Combine(Helium17ImportHelper.Helium17AppDataPath, System.IO.Path.GetFileName(TalrofenHelpers.DatabaseSettingsFile));
+            if (!System.IO.File.Exists(settingsFile))
+            {
+                MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Import_InvalidDatabase") + Environment.NewLine + settingsFile, "");
+                return;
+            }
+
+            var connectionData = Newtonsoft.Json.JsonConvert.DeserializeObject<Helium.Models.ConnectionData>(System.IO.File.ReadAllText(settingsFile));
+            if (!ServiceLocator.Instance.Resolve<Helium.Business.Interfaces.IDatabaseBusiness>().IsValidImportDatabase(connectionData, out var errorMessage))
+            {
+                MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Import_InvalidDatabase") + Environment.NewLine + errorMessage, "");
+                return;
+            }
+
+            var window = ServiceLocator.Instance.ViewFactory.Resolve<ImportDbProgressViewModel>(vm =>
+            {
+                vm.ImportConnectionData = connectionData;
+                vm.IsNewerHeliumDatabase = true;
+            });
+            if (window.ShowDialog() != true)
+                return;
+
+            MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Library_LibraryImported"), "");
+            HeliumGlobal.ClearMusicExplorerNodeData();
+            System.Diagnostics.Process.Start(Environment.ProcessPath!);
+            GeneralAppHelpers.Shutdown();
         }
 
         /// <summary>
