@@ -28,9 +28,10 @@ public partial class ManageAlbumCollectionsWindow : ImBaseWindow
         CollectionsListBox.ItemsSource = ServiceLocator.Instance.AlbumViewBusiness.AlbumCollectionItems;
     }
 
+    /// <summary>Album collections are a Premium part (the album menus offer them only there): others get the upgrade window.</summary>
     public static void ManageCollections()
     {
-        if (!GeneralAppHelpers.UnlockPartymode())
+        if (!GeneralAppHelpers.UnlockPartymode() || !GeneralAppHelpers.ShowUpgradeVersionDialog)
             return;
 
         new ManageAlbumCollectionsWindow().ShowDialog();
