@@ -188,7 +188,7 @@ namespace Helium.App.ViewModels
                 if (LoginWindow.Login())
                     SetActiveUser();
             });
-            RestoreCommand = new RelayCommand(_ => ShowNotInThisVersion("Restore"));
+            RestoreCommand = new RelayCommand(_ => Helium.App.Features.Restore.RestoreWizardWindow.ShowRestoreWizard());
             UserManagerCommand = new RelayCommand(_ => ShowNotInThisVersion("User manager"));
             JoinFilesCommand = new RelayCommand(_ => ShowNotInThisVersion("Join files"));
             CopyTagsCommand = new RelayCommand(_ => ShowNotInThisVersion("Copy tags"));
