@@ -119,7 +119,7 @@ public partial class RestoreWizardWindow : ImBaseWindow, IRestoreWizard
         {
             await OpenBackupAsync();
         }
-        else if (_page.CanProceed())
+        else
         {
             await RestoreAsync();
         }
@@ -180,11 +180,23 @@ public partial class RestoreWizardWindow : ImBaseWindow, IRestoreWizard
     }
 
     /// <summary>
-    /// The user settings go first, so a restored database connection is not overwritten by the
-    /// backup's db.json. A part that fails is listed in the closing message.
+    /// The database target is checked before anything is copied, so a wrong server entry leaves the
+    /// wizard open. The user settings go first, so a restored database connection is not overwritten
+    /// by the backup's db.json. A part that fails is listed in the closing message.
     /// </summary>
     private async Task RestoreAsync()
     {
+        if (!_page.CanProceed())
+        {
+            MessageBoxWindow.ShowMessage("The database in use cannot be restored over. Please choose another target.", "Restore");
+            return;
+        }
+
+        if (!CheckDatabaseTarget(out var databaseExists))
+        {
+            return;
+        }
+
         var problems = new List<string>();
         EnableNext(false);
         BackButton.IsEnabled = false;
@@ -196,20 +208,22 @@ public partial class RestoreWizardWindow : ImBaseWindow, IRestoreWizard
             restoredSettings = RunPart("User settings", problems, RestoreUserSettings);
         }
 
-        bool? restoredDatabase = false;
-        try
+        var restoredDatabase = false;
+        if (RestoreDatabaseChosen)
         {
-            restoredDatabase = await RestoreDatabaseAsync();
-        }
-        catch (Exception ex)
-        {
-            ServiceLocator.Instance.Log.Warning("Restore database: " + ex.Message);
-            restoredDatabase = null;
-        }
+            try
+            {
+                restoredDatabase = await RestoreDatabaseAsync(databaseExists);
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.Instance.Log.Warning("Restore database: " + ex.Message);
+            }
 
-        if (restoredDatabase == null)
-        {
-            problems.Add("Database: " + BackupHolder!.LocalDatabaseName);
+            if (!restoredDatabase)
+            {
+                problems.Add("Database: " + BackupHolder!.LocalDatabaseName);
+            }
         }
 
         if (_page.Pictures)
@@ -232,7 +246,7 @@ public partial class RestoreWizardWindow : ImBaseWindow, IRestoreWizard
 
         // As after opening another library: the new process reads the restored settings and
         // connection, the running one stays bound to the old ones until it ends.
-        if (restoredSettings || restoredDatabase == true)
+        if (restoredSettings || restoredDatabase)
         {
             ServiceLocator.Instance.BassPlayer.Stop();
             ServiceLocator.Instance.BassPlayer.FreeBass();
@@ -242,40 +256,64 @@ public partial class RestoreWizardWindow : ImBaseWindow, IRestoreWizard
     }
 
     /// <summary>
-    /// Returns false when the database part is not chosen or the user stops, true when it is
-    /// restored, null when the restore failed (the page has shown why).
+    /// The page's Database box (each page has one; the interface carries the other three parts).
     /// </summary>
-    private async Task<bool?> RestoreDatabaseAsync()
+    private bool RestoreDatabaseChosen => _page switch
     {
-        bool databaseExists;
+        RestoreSQLitePage page => page.DatabaseCheckbox.IsChecked == true,
+        RestoreSqlServerCompactPage page => page.DatabaseCheckbox.IsChecked == true,
+        RestoreSqlServerPage page => page.DatabaseCheckbox.IsChecked == true,
+        RestoreMySqlPage page => page.DatabaseCheckbox.IsChecked == true,
+        RestorePostgrePage page => page.DatabaseCheckbox.IsChecked == true,
+        _ => false
+    };
+
+    /// <summary>
+    /// For the server databases: the entries are complete, the server answers and, where the
+    /// database already exists, the user agrees to restore into it. The pages' tests pass at once
+    /// when the database part is not chosen.
+    /// </summary>
+    private bool CheckDatabaseTarget(out bool databaseExists)
+    {
+        databaseExists = false;
         switch (_page)
         {
-            case RestoreSQLitePage sqlitePage when sqlitePage.DatabaseCheckbox.IsChecked == true:
-                return sqlitePage.RestoreSqliteDatabase() ? true : null;
-
-            case RestoreSqlServerCompactPage compactPage when compactPage.DatabaseCheckbox.IsChecked == true:
-                return compactPage.RestoreSqlCompactDatabase() ? true : null;
-
-            case RestoreSqlServerPage sqlServerPage when sqlServerPage.DatabaseCheckbox.IsChecked == true:
-                if (!sqlServerPage.AllFieldsAreFilled)
+            case RestoreSqlServerPage sqlServerPage:
+                if (sqlServerPage.DatabaseCheckbox.IsChecked == true && !sqlServerPage.AllFieldsAreFilled)
                 {
                     MessageBoxWindow.ShowMessage("Please fill in the server, the database and the destination folder.", "Restore");
                     return false;
                 }
 
-                if (!sqlServerPage.TestDatabaseConnection(out databaseExists) || !ConfirmExisting(databaseExists, sqlServerPage.DatabaseTb.Text))
-                {
-                    return false;
-                }
+                return sqlServerPage.TestDatabaseConnection(out databaseExists) && ConfirmExisting(databaseExists, sqlServerPage.DatabaseTb.Text);
 
-                return sqlServerPage.RestoreSqlServerDatabase() ? true : null;
+            case RestoreMySqlPage mySqlPage:
+                return mySqlPage.TestDatabaseConnection(out databaseExists) && ConfirmExisting(databaseExists, mySqlPage.DatabaseTb.Text);
 
-            case RestoreMySqlPage mySqlPage when mySqlPage.DatabaseCheckbox.IsChecked == true:
-                if (!mySqlPage.TestDatabaseConnection(out databaseExists) || !ConfirmExisting(databaseExists, mySqlPage.DatabaseTb.Text))
-                {
-                    return false;
-                }
+            case RestorePostgrePage postgrePage:
+                return postgrePage.TestDatabaseConnection(out databaseExists) && ConfirmExisting(databaseExists, postgrePage.DatabaseTb.Text);
+        }
 
+        return true;
+    }
+
+    /// <summary>
+    /// Runs the page's restore; the page shows what went wrong.
+    /// </summary>
+    private async Task<bool> RestoreDatabaseAsync(bool databaseExists)
+    {
+        switch (_page)
+        {
+            case RestoreSQLitePage sqlitePage:
+                return sqlitePage.RestoreSqliteDatabase();
+
+            case RestoreSqlServerCompactPage compactPage:
+                return compactPage.RestoreSqlCompactDatabase();
+
+            case RestoreSqlServerPage sqlServerPage:
+                return sqlServerPage.RestoreSqlServerDatabase();
+
+            case RestoreMySqlPage mySqlPage:
                 // mysql reads the dump into an existing database.
                 if (!databaseExists)
                 {
@@ -284,21 +322,16 @@ public partial class RestoreWizardWindow : ImBaseWindow, IRestoreWizard
 
                 RestoreProgressBar.Value = 0;
                 RestoreProgressBar.Visibility = Visibility.Visible;
-                return await mySqlPage.RestoreMySqlDatabase(percent => GeneralAppHelpers.InvokeOnUiThread(() => RestoreProgressBar.Value = percent)) ? true : null;
+                return await mySqlPage.RestoreMySqlDatabase(percent => GeneralAppHelpers.InvokeOnUiThread(() => RestoreProgressBar.Value = percent));
 
-            case RestorePostgrePage postgrePage when postgrePage.DatabaseCheckbox.IsChecked == true:
-                if (!postgrePage.TestDatabaseConnection(out databaseExists) || !ConfirmExisting(databaseExists, postgrePage.DatabaseTb.Text))
-                {
-                    return false;
-                }
-
+            case RestorePostgrePage postgrePage:
                 // pg_restore restores into an existing database.
                 if (!databaseExists)
                 {
                     postgrePage.CreateDatabase();
                 }
 
-                return await postgrePage.RestorePostgreDatabase() ? true : null;
+                return await postgrePage.RestorePostgreDatabase();
         }
 
         return false;
