@@ -188,7 +188,7 @@ namespace Helium.App.ViewModels
                 if (LoginWindow.Login())
                     SetActiveUser();
             });
-            RestoreCommand = new RelayCommand(_ => ShowNotInThisVersion("Restore"));
+            RestoreCommand = new RelayCommand(_ => Helium.App.Features.Restore.RestoreWizardWindow.ShowRestoreWizard());
             UserManagerCommand = new RelayCommand(_ => ShowNotInThisVersion("User manager"));
             JoinFilesCommand = new RelayCommand(async _ => Helium.App.Features.Joiner.JoinerWindow.JoinFiles(await SelectedFilesAsync()));
             CopyTagsCommand = new RelayCommand(async _ => CopyTagsWindow.CopyTags(await SelectedFilesAsync()));
