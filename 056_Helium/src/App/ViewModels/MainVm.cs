@@ -180,7 +180,8 @@ namespace Helium.App.ViewModels
             {
                 var file = FileDialogHelper.SaveFile(string.Empty, "Backup (*.zip)|*.zip", ".zip");
                 if (!string.IsNullOrEmpty(file))
-                    await Helium.App.Features.Backup.BackupService.PerformBackupAsync(file, true, true, true, true, null);
+                    await Helium.App.Features.Backup.BackupService.PerformBackupAsync(file, true, true, true, true,
+                        HeliumGlobal.Instance.PostgrePath, mysqlPath: HeliumGlobal.Instance.MySqlToolsPath);
             });
             LogoutCommand = new RelayCommand(_ =>
             {
