@@ -19,6 +19,8 @@ using Helium.App.Models;
 using Helium.App.Models.Classes;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
+using Helium.App.Types;
+using Helium.App.UserControls;
 using Helium.Core.Utils;
 using Helium.Core.Utils.Win.Convert;
 using Helium.Models.Classes;
@@ -166,10 +168,17 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
 
             // The settings summary follows the chosen format, so it is refreshed whenever the
             // format changes.
+            // The split dialog sets none when the saved format is not in the list.
             var settings = ServiceLocator.Instance.EncoderSettings;
-            SettingInfo = settings.EncoderDisplayText(_selectedConversionComboItem.Mode);
+            SettingInfo = _selectedConversionComboItem == null ? string.Empty : settings.EncoderDisplayText(_selectedConversionComboItem.Mode);
         }
     }
+
+    /// <summary>
+    /// The desktop program's split dialog keeps its rows in its track list (the tag editor's rows); the Splitter
+    /// program, which sets none, keeps them in Tracks.
+    /// </summary>
+    public TrackListControl TrackListControl { get; set; }
 
     public RelayCommand OptionsCommand { get; }
     public RelayCommand DownloadCommand { get; }
@@ -309,6 +318,9 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
 
     public Task AddTracksFromSubtracksAsync(string filename)
     {
+        if (TrackListControl != null)
+            return TrackListControl.ViewModel.LoadSubtracksAsync(filename);
+
         MessageBoxWindow.ShowMessage("Adding tracks from subtracks isn't supported in Helium Splitter yet.", string.Empty);
         return Task.CompletedTask;
     }
@@ -322,7 +334,7 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
             return;
 
         // Any existing tracks are replaced, not appended to.
-        Tracks.Clear();
+        ClearRows();
 
         var af = AudioFileFactory.GetInstance(false);
         af.LoadFile(filename, false);
@@ -337,16 +349,16 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
 
         for (var i = 0; i < numberOfParts; i++)
         {
-            Tracks.Add(CreateSplitItem(offset, lengthAsSeconds, i, af));
+            AddRow(CreateSplitItem(offset, lengthAsSeconds, i, af));
             offset += lengthAsSeconds;
         }
 
-        Tracks.Add(CreateSplitItem(offset, lastInterval, (int)numberOfParts, af));
+        AddRow(CreateSplitItem(offset, lastInterval, (int)numberOfParts, af));
     }
 
     public void AddTracksFromEqualParts(string filename, int parts)
     {
-        Tracks.Clear();
+        ClearRows();
 
         var af = AudioFileFactory.GetInstance(false);
         af.LoadFile(filename, false);
@@ -360,7 +372,7 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
         for (var i = 0; i < parts; i++)
         {
             // The last part runs to the real total, not to offset + intervals.
-            Tracks.Add(i == parts - 1
+            AddRow(i == parts - 1
                 ? CreateSplitItem(offset, total - offset, i, af)
                 : CreateSplitItem(offset, intervals, i, af));
 
@@ -382,6 +394,13 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
     /// </summary>
     public void AddTracksFromCueFile(string filename, string sourceFile)
     {
+        // The dialog's track list reads the sheet into its own rows.
+        if (TrackListControl != null)
+        {
+            TrackListControl.ViewModel.AddTracksFromCueFile(filename, sourceFile);
+            return;
+        }
+
         Tracks.Clear();
 
         var cue = new CueFileReader();
@@ -606,6 +625,68 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
 
     #region creation
 
+    private void ClearRows()
+    {
+        if (TrackListControl != null)
+            TrackListControl.ViewModel.ClearTagsFromMemory();
+        else
+            Tracks.Clear();
+    }
+
+    /// <summary>
+    /// A part becomes a row of Tracks, or of the dialog's track list (a tag row numbered after the others, with the
+    /// placeholder file name the tag editor's split rows carry).
+    /// </summary>
+    private void AddRow(SplitTrackItem item)
+    {
+        if (TrackListControl == null)
+        {
+            Tracks.Add(item);
+            return;
+        }
+
+        var tags = TrackListControl.ViewModel.Tags;
+        tags.Add(new TagItem
+        {
+            Row = tags.Count,
+            CurrentTrack = tags.Count + 1,
+            Filename = "1.mp3",
+            IsSelected = item.IsSelected,
+            Artist = item.Artist,
+            Title = item.Title,
+            Album = item.Album,
+            Subtitle = item.Subtitle,
+            Remix = item.Remix,
+            Genre = item.Genre,
+            Comment = item.Comment,
+            ReleaseYear = item.Year,
+            StartOffset = item.StartOffset,
+            EndOffset = item.EndOffset
+        });
+    }
+
+    /// <summary>
+    /// The rows to split: Tracks, or the dialog's track list rows read as parts.
+    /// </summary>
+    private IEnumerable<SplitTrackItem> Rows =>
+        TrackListControl == null ? Tracks : TrackListControl.ViewModel.Tags.Select(ToSplitTrackItem);
+
+    private static SplitTrackItem ToSplitTrackItem(TagItem tag) => new()
+    {
+        Row = tag.Row,
+        IsSelected = tag.IsSelected,
+        Artist = tag.Artist,
+        Title = tag.Title,
+        Album = tag.Album,
+        Subtitle = tag.Subtitle,
+        Remix = tag.Remix,
+        Genre = tag.Genre,
+        Comment = tag.Comment,
+        Year = tag.ReleaseYear,
+        StartOffset = tag.StartOffset,
+        EndOffset = tag.EndOffset
+    };
+
     /// <summary>
     /// Without an audio file, every text tag is empty and the year is 0.
     /// </summary>
@@ -669,7 +750,7 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
         SplitList.Clear();
 
         var track = 1;
-        foreach (var selected in Tracks)
+        foreach (var selected in Rows)
         {
             if (selected.IsSelected)
             {
@@ -835,12 +916,15 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
     #endregion
     
     /// <summary>
-    /// An index outside the list, including the initial -1, yields null.
+    /// An index outside the list, including the initial -1, yields null. In the dialog it is the track list's row
+    /// worked on (the first selected, else the first).
     /// </summary>
     public SplitTrackItem SelectedTrack =>
-        SelectedRowIndex >= 0 && SelectedRowIndex < Tracks.Count
-            ? Tracks[SelectedRowIndex]
-            : null;
+        TrackListControl != null
+            ? TrackListControl.ViewModel.ActiveTagItem is { } tag ? ToSplitTrackItem(tag) : null
+            : SelectedRowIndex >= 0 && SelectedRowIndex < Tracks.Count
+                ? Tracks[SelectedRowIndex]
+                : null;
 
     /// <summary>
     /// The file is loaded again on every read of this property.

@@ -24,6 +24,7 @@ using Helium.App.UserControls;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Core.Utils.Win.Convert;
+using Helium.Splitter;
 using ZalreLia;
 
 namespace Helium.App.Features.Splitter
@@ -236,9 +237,8 @@ namespace Helium.App.Features.Splitter
 
             await PerformTask();
 
-            this.Close();
-
-            // The caller reads NewFiles, AddToLibrary and FileToDelete once the dialog has closed.
+            // The caller reads NewFiles, AddToLibrary and FileToDelete once the dialog has closed; setting the
+            // result closes it, so the files are listed first.
             foreach (SplitCueItem item in _vm.SplitList)
             {
                 NewFiles.Add(item.Filename);
@@ -291,11 +291,11 @@ namespace Helium.App.Features.Splitter
                                            applyGain = encoderSettings.FlacUseNormalize;
                                            trackGain = true; // always true for FLAC
                                            break;
-                                       case ConversionModes.OGG:
+                                       case ConversionModes.Ogg:
                                            applyGain = encoderSettings.OggUseNormalize;
                                            trackGain = true; // always true for OGG
                                            break;
-                                       case ConversionModes.WAVPACK:
+                                       case ConversionModes.WavPack:
                                            applyGain = encoderSettings.WavPackUseNormalize;
                                            trackGain = encoderSettings.WavPackTrackNormalization;
                                            break;

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Commands;
@@ -20,8 +21,17 @@ namespace Helium.App.ViewModels
 
                 var dlg = new Helium.App.Features.Splitter.SplitterDialog();
                 dlg.SetActiveFile(file);
-                if (dlg.ShowDialog() == true && dlg.AddToLibrary && dlg.NewFiles.Count > 0)
-                    GeneralAppHelpers.GeneralAddToDbDirect(dlg.NewFiles.ToList());
+                if (dlg.ShowDialog() != true)
+                    return;
+
+                // A cancelled or failed part leaves no file.
+                var newFiles = dlg.NewFiles.Where(File.Exists).ToList();
+                if (dlg.AddToLibrary && newFiles.Count > 0)
+                    GeneralAppHelpers.GeneralAddToDbDirect(newFiles);
+
+                // The source goes when asked for (FileToDelete is then set), and only once every part was written.
+                if (!string.IsNullOrEmpty(dlg.FileToDelete) && newFiles.Count > 0 && newFiles.Count == dlg.NewFiles.Count && File.Exists(dlg.FileToDelete))
+                    File.Delete(dlg.FileToDelete);
             });
         }
     }

@@ -51,6 +51,8 @@ public class SplitTrackItem : ViewModelBase
     /// </summary>
     public Point SelectedPoint => new Point(TimeToDouble(StartOffset), TimeToDouble(EndOffset));
 
+    public double EndOffsetAsDouble => TimeToDouble(EndOffset);
+
     /// <summary>
     /// The time of day in seconds: 00:02:05.500 gives 125.5.
     /// </summary>
