@@ -93,7 +93,7 @@ namespace Helium.App.Features.Splitter
             // attached to the tag editor still run.
             tagEditor.DownloadInfoAction = tagEditor.DownloadInfoAction + (() => {
                 // When no cells are selected, the downloader starts from the first track.
-                int firstSelectedIndex = TrackListControl.ViewModel.SelectedCells != null ? TrackListControl.ViewModel.SelectedCells.First().Row : 0;
+                int firstSelectedIndex = TrackListControl.ViewModel.SelectedCells != null && TrackListControl.ViewModel.SelectedCells.Count > 0 ? TrackListControl.ViewModel.SelectedCells.First().Row : 0;
                 int numTracks = TrackListControl.ViewModel.SelectedRows.Count;
                 CdRipperDownloadWindow.InvokeCdRipDownloader(TrackListControl.ViewModel, TagDownloaderSource.Discogs, string.Empty, 0, false, numTracks, firstSelectedIndex, true);
             });

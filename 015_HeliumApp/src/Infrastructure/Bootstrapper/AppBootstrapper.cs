@@ -241,7 +241,10 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Features.ReRipper.ReRipperAlbumFinder>().As<Helium.App.Features.ReRipper.IReRipperAlbumFinder>();
             builder.RegisterType<Helium.App.Features.ReRipper.ReRipperCdDevice>().As<Helium.App.Features.ReRipper.IReRipperCdDevice>();
             builder.RegisterType<Helium.App.Features.ReRipper.ReRipperDownloader>().As<Helium.App.Features.ReRipper.IReRipperDownloader>();
-            builder.RegisterType<Helium.Core.Utils.Win.Convert.ConvertFile>().AsImplementedInterfaces();
+            // The converter is resolved by its own type too (split, convert and device sync), and each split part is
+            // a new SplitCueItem.
+            builder.RegisterType<Helium.Core.Utils.Win.Convert.ConvertFile>().AsSelf().AsImplementedInterfaces();
+            builder.RegisterType<Helium.Core.Utils.Win.Convert.SplitCueItem>();
             builder.RegisterType<Helium.Business.RenameFilesBusiness>().As<Helium.Business.Interfaces.IRenameFilesBusiness>();
             builder.RegisterType<Helium.Dal.Core.Repositories.RenameFilesRepository>().AsImplementedInterfaces();
             builder.RegisterType<MainWindow>();
