@@ -167,8 +167,7 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
             OnPropertyChanged(() => SelectedConversionComboItem);
 
             // The settings summary follows the chosen format, so it is refreshed whenever the
-            // format changes.
-            // The split dialog sets none when the saved format is not in the list.
+            // format changes (the split dialog sets none when its saved format is not in the list).
             var settings = ServiceLocator.Instance.EncoderSettings;
             SettingInfo = _selectedConversionComboItem == null ? string.Empty : settings.EncoderDisplayText(_selectedConversionComboItem.Mode);
         }
