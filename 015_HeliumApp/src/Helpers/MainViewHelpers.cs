@@ -606,7 +606,7 @@ namespace Helium.App.Helpers
         /// <summary>
         /// Populate user rights to global object
         /// </summary>
-        private static void PopulateUserRights()
+        internal static void PopulateUserRights()
         {
             IFromGenerator fg = ServiceLocator.Instance.Resolve<IFromGenerator>();
             GeneralBusiness gb = GeneralBusiness.GeneralBusinessFactory(ServiceLocator.Instance.Resolve<IConnectionProps>(), ServiceLocator.Instance.Log, fg);

@@ -633,10 +633,9 @@ namespace Helium.App.Features.UserManagement
                 var userId = gb.CreateUser(newUser);
 
                 var p = GetPermissions;
-                HeliumGlobal.Instance.ActiveUserPermissions = p;
                 gb.SaveUserRights(p, userId);
 
-                UploadAvatar(gb, newUser.UserId);
+                UploadAvatar(gb, userId);
             }
             else
             {

@@ -174,9 +174,13 @@ public class UserManagerVm : ViewModelBase
                                                                                         var bus = GeneralBusiness.GeneralBusinessFactory (ServiceLocator.Instance.Resolve <Abstractions.Interfaces.IConnectionProps>(), ServiceLocator.Instance.Log, fromGenerator);
                                                                                         // The delete must finish before the reload, or the
                                                                                         // removed user would come back into the list.
+                                                                                        var activeUserId = HeliumGlobal.Instance.ActiveUserId;
                                                                                         bus.DeleteUser (SelectedUser.User);
                                                                                         
                                                                                         await bus.PopulateUserManagerAsync (ServiceLocator.Instance.UserManager);
+                                                                                        // The active user is held by its index in the list, which
+                                                                                        // moves when a user before it is removed.
+                                                                                        HeliumGlobal.Instance.ActiveUserIndex = ServiceLocator.Instance.UserManager.GetUserIndexByUserID (activeUserId);
                                                                                         Populate ();
                                                                                     }
                                                                                 });

@@ -148,6 +148,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Dal.Caches.VolumeDetailCache>().As<Helium.App.Dal.Interfaces.IVolumeDetailCache>().SingleInstance();
             builder.RegisterType<DatabaseHelpers>().As<Helium.Abstractions.Interfaces.Dal.IDatabaseHelpers>();
             builder.Register(_ => HeliumGlobal.Instance.UserManager).As<ZalreLia.Abstractions.Interfaces.IUserManager>();
+            // The log-in and the user manager check and store passwords through it (unsalted MD5 hex, as stored in tblUser).
+            builder.RegisterType<Helium.Dal.Core.Helpers.PasswordProvider>().As<IPasswordProvider>().SingleInstance();
             builder.RegisterType<TagLogServiceProxy>().As<ZalreLia.Abstractions.Interfaces.IImTagLogger>();
             builder.RegisterType<ZalreLia.Factories.IMAudioFileFactory>().As<ZalreLia.Abstractions.Factories.IIMAudioFileFactory>();
             builder.RegisterType<Helium.Dal.Core.Helpers.PictureCacheHelper>().As<Helium.Abstractions.Interfaces.IPictureCacheHelper>();

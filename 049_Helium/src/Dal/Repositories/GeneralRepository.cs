@@ -1973,7 +1973,18 @@ namespace Helium.Dal.Repositories
                     CanMoveRenameAndDelete = true,
                     CanEditPictures = true,
                     CanEditTags = true,
-                    CanAnalyseConvert = true
+                    CanAnalyseConvert = true,
+                    CanUseMusicExplorerView = true,
+                    CanUseReleasesView = true,
+                    CanUseArtistsView = true,
+                    CanUseLabelsView = true,
+                    CanUseMyComputerView = true,
+                    CanUseTracksView = true,
+                    CanUsePlaylistsView = true,
+                    CanUseGenresView = true,
+                    CanUseYearsView = true,
+                    CanUseStatisticsView = true,
+                    CanUseSearchView = true
                 };
 
 
@@ -1993,7 +2004,18 @@ namespace Helium.Dal.Repositories
                     CanMoveRenameAndDelete = true,
                     CanEditPictures = true,
                     CanEditTags = true,
-                    CanAnalyseConvert = true
+                    CanAnalyseConvert = true,
+                    CanUseMusicExplorerView = true,
+                    CanUseReleasesView = true,
+                    CanUseArtistsView = true,
+                    CanUseLabelsView = true,
+                    CanUseMyComputerView = true,
+                    CanUseTracksView = true,
+                    CanUsePlaylistsView = true,
+                    CanUseGenresView = true,
+                    CanUseYearsView = true,
+                    CanUseStatisticsView = true,
+                    CanUseSearchView = true
                 };
             }
         }

@@ -184,12 +184,17 @@ namespace Helium.App.ViewModels
             });
             LogoutCommand = new RelayCommand(_ =>
             {
-                // Another user logs in (the start-up's login); the window shows who is logged in.
+                // Another user logs in (the start-up's login): its ratings user and rights follow, and the window shows
+                // who is logged in.
                 if (LoginWindow.Login())
+                {
+                    HeliumGlobal.Instance.UpdateDefaultHeliumUser(ServiceLocator.Instance.UserManager.GetUserByIndex(HeliumGlobal.Instance.ActiveUserIndex));
+                    MainViewHelpers.PopulateUserRights();
                     SetActiveUser();
+                }
             });
             RestoreCommand = new RelayCommand(_ => ShowNotInThisVersion("Restore"));
-            UserManagerCommand = new RelayCommand(_ => ShowNotInThisVersion("User manager"));
+            UserManagerCommand = new RelayCommand(_ => Helium.App.Features.UserManagement.UserManagerWindow.ShowUserManager());
             JoinFilesCommand = new RelayCommand(_ => ShowNotInThisVersion("Join files"));
             CopyTagsCommand = new RelayCommand(_ => ShowNotInThisVersion("Copy tags"));
             CopyTracksCommand = new RelayCommand(_ => ShowNotInThisVersion("Copy tracks"));
