@@ -6,8 +6,8 @@ using Helium.App.Features.UserManagement;
 namespace Helium.App.Dialogs;
 
 /// <summary>
-/// The user manager's add and edit dialog over <see cref="UserDetailsVm"/>: name, tag name, password (twice) and
-/// permissions; OK saves the user and its rights through the view model.
+/// The user manager's add and edit dialog over <see cref="UserDetailsVm"/>: avatar, name, tag name, password (twice)
+/// and permissions; OK saves the user, its rights and avatar through the view model.
 /// </summary>
 public partial class UserDetailsDialog : ImBaseWindow
 {
