@@ -531,7 +531,8 @@ namespace Helium.App
 
         /// <summary>
         /// The application events the main window acts on: files added, status texts, audio-analysis progress,
-        /// pending tag jobs to commit and a changed play queue.
+        /// pending tag jobs to commit, a changed play queue and a changed or removed avatar (the user manager, a
+        /// log-in as another user).
         /// </summary>
         public void SubscribeToEvents()
         {
@@ -540,6 +541,8 @@ namespace Helium.App
             EventAggregator.Subscribe<AudioAnalysisProgressEvent>(OnAudioAnalysisProgress);
             EventAggregator.SubscribeAsync<CommitPendingJobsEvent>(OnCommitPendingJobs);
             EventAggregator.SubscribeAsync<RefreshPlayqueueEvent>(OnRefreshPlayQueue);
+            EventAggregator.Subscribe<AvatarChangedEvent>(_ => _avatarUserControl?.ReloadAvatar());
+            EventAggregator.Subscribe<AvatarRemovedEvent>(_ => _avatarUserControl?.ReloadAvatar());
         }
 
         public void DatabaseIconVisible(bool isVisible) =>

@@ -191,6 +191,7 @@ namespace Helium.App.ViewModels
                     HeliumGlobal.Instance.UpdateDefaultHeliumUser(ServiceLocator.Instance.UserManager.GetUserByIndex(HeliumGlobal.Instance.ActiveUserIndex));
                     MainViewHelpers.PopulateUserRights();
                     SetActiveUser();
+                    ServiceLocator.Instance.EventAggregator.Publish(new Helium.App.Infrastructure.Events.AvatarChangedEvent());
                 }
             });
             RestoreCommand = new RelayCommand(_ => ShowNotInThisVersion("Restore"));
