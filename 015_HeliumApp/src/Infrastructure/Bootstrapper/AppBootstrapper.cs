@@ -194,6 +194,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Dal.Repositories.ArtistViewRepository>().As<Helium.App.Dal.Interfaces.IArtistViewDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.ArtistRepository>().As<Helium.App.Dal.Interfaces.IArtistRepository>();
             builder.RegisterType<Helium.App.Dal.Repositories.OptimizeDatabaseRepository>().As<Helium.App.Dal.Interfaces.IOptimizeDatabaseRepository>();
+            builder.RegisterType<Helium.App.Dal.Repositories.ImportDatabaseRepository>().As<Helium.App.Dal.Interfaces.IImportDatabaseRepository>();
+            builder.RegisterType<Helium.Business.ImportDatabaseBusiness>().AsSelf().As<Helium.Business.Interfaces.IImportDatabaseBusiness>();
             builder.RegisterType<Helium.App.Dal.Repositories.LabelViewRepository>().As<Helium.App.Dal.Interfaces.ILabelViewDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.YearViewRepository>().As<Helium.App.Dal.Interfaces.IYearViewDal>();
             builder.RegisterType<Helium.App.Classes.AutoEnqueueSettings>().As<Helium.Abstractions.Interfaces.IAutoEnqueueSettings>().SingleInstance();
@@ -249,6 +251,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<MainWindow>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
+            // Migrate from Helium 17 (MainVm): the import of a library into the current one and its progress window.
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.ImportDbProgressViewModel>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.ImportDbProgressWindow>();
 
             // part ucb: the waveform of the playing track (WaveFormUserControl, WaveFormHelper).
             builder.RegisterType<Helium.App.Classes.BassHelpers.BassWaveformHelper>().As<Helium.App.Classes.BassHelpers.IBassWaveformHelper>().SingleInstance();
@@ -291,7 +296,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
             // script host: the host the script runner hands to scripts, over the library database view scripts use.
             builder.RegisterType<Helium.App.Classes.NeonScriptDatabase>().As<NeonScripting.INeonScriptDatabase>();
-            // NeonRemoteCalls as INeonRemoteCalls: added when the class is complete
+            builder.RegisterType<Helium.App.Classes.NeonRemoteCalls>().As<NeonScripting.INeonRemoteCalls>();
             builder.RegisterType<Helium.App.Classes.NeonScriptHost>().As<NeonScripting.INeonScriptHost>();
 
             var container = builder.Build();
@@ -302,6 +307,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             viewFactory.Register<Helium.App.Features.ReRipper.ReRipperViewModel, Helium.App.Features.ReRipper.ReRipperWindow>();
             viewFactory.Register<Helium.App.Features.TagToFilename.TagToFilenameTemplateListViewModel, Helium.App.Features.TagToFilename.TagToFilenameTemplateListWindow>();
             viewFactory.Register<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm, Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
+            viewFactory.Register<Helium.App.Features.DatabaseManagement.ImportDbProgressViewModel, Helium.App.Features.DatabaseManagement.ImportDbProgressWindow>();
             // part tools
             viewFactory.Register<Helium.App.Features.DatabaseManagement.LibraryManagementVm, Helium.App.Features.DatabaseManagement.LibraryManagement>();
             // part toolbar
