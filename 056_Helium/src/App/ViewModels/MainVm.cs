@@ -185,12 +185,18 @@ namespace Helium.App.ViewModels
             });
             LogoutCommand = new RelayCommand(_ =>
             {
-                // Another user logs in (the start-up's login); the window shows who is logged in.
+                // Another user logs in (the start-up's login): its ratings user and rights follow, and the window shows
+                // who is logged in.
                 if (LoginWindow.Login())
+                {
+                    HeliumGlobal.Instance.UpdateDefaultHeliumUser(ServiceLocator.Instance.UserManager.GetUserByIndex(HeliumGlobal.Instance.ActiveUserIndex));
+                    MainViewHelpers.PopulateUserRights();
                     SetActiveUser();
+                    ServiceLocator.Instance.EventAggregator.Publish(new Helium.App.Infrastructure.Events.AvatarChangedEvent());
+                }
             });
             RestoreCommand = new RelayCommand(_ => Helium.App.Features.Restore.RestoreWizardWindow.ShowRestoreWizard());
-            UserManagerCommand = new RelayCommand(_ => ShowNotInThisVersion("User manager"));
+            UserManagerCommand = new RelayCommand(_ => Helium.App.Features.UserManagement.UserManagerWindow.ShowUserManager());
             JoinFilesCommand = new RelayCommand(async _ => Helium.App.Features.Joiner.JoinerWindow.JoinFiles(await SelectedFilesAsync()));
             CopyTagsCommand = new RelayCommand(async _ => CopyTagsWindow.CopyTags(await SelectedFilesAsync()));
             CopyTracksCommand = new RelayCommand(async _ => CopyOrMoveFiles(await SelectedFilesAsync(), false));
