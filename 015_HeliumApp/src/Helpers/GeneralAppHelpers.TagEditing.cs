@@ -47,4 +47,26 @@ public static partial class GeneralAppHelpers
         if (res.Formed > 0) label.Formed = res.Formed;
         if (res.Disbanded > 0) label.Disbanded = res.Disbanded;
     }
+
+    /// <summary>
+    /// An involved-people or musician-credits list (IPLS/TMCL: function and name on alternate lines) as one line for
+    /// the tag editor's field: "Producer: Ann; Mixing: Bob". A trailing function without a name is left out, as the
+    /// list editor does.
+    /// </summary>
+    public static string FormatIplText(string data)
+    {
+        if (string.IsNullOrEmpty(data))
+        {
+            return string.Empty;
+        }
+
+        var lines = data.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+        var pairs = new System.Collections.Generic.List<string>();
+        for (var i = 0; i + 1 < lines.Length; i += 2)
+        {
+            pairs.Add(lines[i] + ": " + lines[i + 1]);
+        }
+
+        return string.Join("; ", pairs);
+    }
 }

@@ -15,12 +15,16 @@ using Helium.Abstractions.Interfaces.TagToFilename;
 using Helium.Abstractions.Models;
 using Helium.App.Classes;
 using Helium.App.Dialogs;
+using Helium.App.Features.AdvancedTagEditor;
 using Helium.App.Features.FilenameToTag;
 using Helium.App.Helpers;
 using Helium.App.Interfaces;
 using Helium.App.Models;
 using Helium.App.Models.Interfaces;
 using Helium.App.UserControls;
+using Helium.App.UserControls.LockControls;
+using Helium.App.Infrastructure.Bootstrapper;
+using Keyfinder;
 using Helium.Models;
 using BrateRix.Abstractions.Entities;
 using ZalreLia;
@@ -93,7 +97,7 @@ namespace Helium.App.ViewModels
         private bool _useCapitalizer = HeliumGlobal.Instance.CapitalizerActive;
         private bool _uutoSetSortOrder = HeliumGlobal.Instance.AutoSetSortOrder;
         private readonly IAdvancedTagEditor _advancedTagEditor;
-        private readonly ITagToFilename _tagToFilename;
+        private readonly ITagToString _tagToFilename;
         /// <summary>
         /// Controls whether the tag-to-filename step runs after each save. Nothing in this class
         /// sets it to false.
@@ -103,7 +107,7 @@ namespace Helium.App.ViewModels
 
         #endregion
 
-        public AteVm(IAdvancedTagEditor advancedTagEditor, ITagToFilename tagToFilename)
+        public AteVm(IAdvancedTagEditor advancedTagEditor, ITagToString tagToFilename)
         {
             _tagToFilename = tagToFilename;
             _advancedTagEditor = advancedTagEditor;
@@ -342,7 +346,7 @@ namespace Helium.App.ViewModels
                                         _multipleArtists.Populate(results.Artist, String.Empty, String.Empty);
                                         ctr.EnableControl(!_multipleArtists.HasMultipleArtists);
                                         if (_multipleArtists.HasMultipleArtists)
-                                            ctr.TextContent = _multipleArtists.ContentString;
+                                            ctr.TextContent = _multipleArtists.ContentString(false);
                                         else ctr.TextContent = results.Artist;
                                         ctr.HasMultipleData = _multipleArtists.HasMultipleArtists;
                                     }
@@ -524,7 +528,7 @@ namespace Helium.App.ViewModels
                     _advancedTagEditor.UpdateInitialKey(MusicKeyHandler.KeyChordToCamelotWheel(result));
                 });
                 // Only reached on success. On an exception IsBusy stays true and the combo box
-                // stays disabled. IsCalculatingKey is never reset in this method.
+                // stays disabled.
                 IsBusy = false;
                 if (ctrl != null)
                 {
@@ -536,6 +540,8 @@ namespace Helium.App.ViewModels
             {
 
             }
+            // Either way the command is offered again, for this file or the next.
+            IsCalculatingKey = false;
 
            
         }
@@ -630,8 +636,8 @@ namespace Helium.App.ViewModels
 
         /// <summary>
         /// Runs BPM detection on a background task and passes the result to
-        /// _advancedTagEditor.UpdateBpm. Exceptions are swallowed, and IsCalculatingBpm is never
-        /// reset here.
+        /// _advancedTagEditor.UpdateBpm. Exceptions are swallowed; either way IsCalculatingBpm is
+        /// cleared afterwards, so the command is offered again.
         /// </summary>
         private void ExecuteCalculateBpm(object param)
         {
@@ -653,7 +659,8 @@ namespace Helium.App.ViewModels
                             {
 
 
-                            }  
+                            }
+                            IsCalculatingBpm = false;
                         },
                        _token);
         }
@@ -677,7 +684,7 @@ namespace Helium.App.ViewModels
 
         private void ExecuteRewind(object param)
         {
-            BassPlayer.Instance.RewindSole();
+            ServiceLocator.Instance.BassPlayer.RewindSole();
         }
 
         /// <summary>
@@ -690,25 +697,25 @@ namespace Helium.App.ViewModels
             int databaseId = FileList.FileList[Iterator].DatabaseId;
             var tvb = ServiceLocator.Instance.TrackViewBusiness;
             var track = tvb.GetTrackById(databaseId);
-            BassPlayer.Instance.PlayFileByFilename(track.FullFilename);
+            ServiceLocator.Instance.BassPlayer.PlayFileByFilename(track.FullFilename, 0);
         }
 
         private void ExecutePause(object param)
         {
 
-            BassPlayer.Instance.PauseSole();
+            ServiceLocator.Instance.BassPlayer.PauseSole();
         }
 
         private void ExecuteStop(object param)
         {
 
-            BassPlayer.Instance.StopSole();
+            ServiceLocator.Instance.BassPlayer.StopSole();
         }
 
         private void ExecuteForward(object param)
         {
 
-            BassPlayer.Instance.ForwardSole();
+            ServiceLocator.Instance.BassPlayer.ForwardSole();
         }
 
         #endregion
@@ -923,7 +930,7 @@ namespace Helium.App.ViewModels
                 if (tf.PlayCounter == 0)
                 {
                     // we are running in AutoPopulate mode. Load the playcounter from the database
-                    int plays = tvb.GetPlayCount(FileList.FileList[Iterator].DatabaseId);
+                    int plays = tvb.GetPlayCountSync(FileList.FileList[Iterator].DatabaseId);
                     tf.SetPlayCounter(plays);
                 }
 
@@ -1255,13 +1262,13 @@ namespace Helium.App.ViewModels
                             case "TE_RELEASEYEAR":
                                 // Only a year is edited, so the whole date is rebuilt from that
                                 // year and any day or month is lost.
-                                tf.SetReleaseDate(new IMDate(ctr.ValueForSave));
+                                tf.SetReleaseDate(new ImDate(ctr.ValueForSave));
                                 break;
                             case "TE_RECORDINGYEAR":
-                                tf.SetRecordingDate(new IMDate(ctr.ValueForSave));
+                                tf.SetRecordingDate(new ImDate(ctr.ValueForSave));
                                 break;
                             case "TE_ORG_YEAR":
-                                tf.SetOriginalRecordingDate(new IMDate(ctr.ValueForSave));
+                                tf.SetOriginalRecordingDate(new ImDate(ctr.ValueForSave));
                                 break;
                         }
                     }
@@ -1269,7 +1276,7 @@ namespace Helium.App.ViewModels
             }
             // Starts from the file's own values, so a track field without a control keeps its
             // stored number.
-            var newTrack = new IMTrackNumber { Current = tf.CurrentTrack, Total = tf.TotalTracks };
+            var newTrack = new ImTrackNumber { Current = tf.CurrentTrack, Total = tf.TotalTracks };
             var obj = FindObjectByTag("TE_CURRENTTRACK");
             if (obj != null)
             {
@@ -1285,7 +1292,7 @@ namespace Helium.App.ViewModels
             }
             tf.SetTrack(newTrack);
 
-            var newCd = new IMTrackNumber { Current = tf.CurrentCd, Total = tf.TotalCds };
+            var newCd = new ImTrackNumber { Current = tf.CurrentCd, Total = tf.TotalCds };
             obj = FindObjectByTag("TE_CURRENTCD");
             if (obj != null)
             {
@@ -1476,7 +1483,7 @@ namespace Helium.App.ViewModels
             {
                 _multipleArtists.Populate(tf.Artist, tf.ArtistSortOrder, tf.MultipleArtists);
             }
-            var atf = IMTagHelpers.ActiveFileTypeFromFilename(filename);
+            var atf = ImTagHelpers.ActiveFileTypeFromFilename(filename);
             foreach (RadTabItem tabItem in TabControl.Items)
             {
                 var scrollViewer = (ScrollViewer)tabItem.Content;
@@ -1660,7 +1667,7 @@ namespace Helium.App.ViewModels
                                 {
                                     ctr.EnableControl(!_multipleArtists.HasMultipleArtists);
                                     if (_multipleArtists.HasMultipleArtists)
-                                        ctr.TextContent = _multipleArtists.ContentString;
+                                        ctr.TextContent = _multipleArtists.ContentString(false);
                                     else ctr.TextContent = tf.Artist;
                                     ctr.HasMultipleData = _multipleArtists.HasMultipleArtists;
                                 }
@@ -1734,7 +1741,7 @@ namespace Helium.App.ViewModels
                     {
                         var ctr = (LockPictureControl)control;
                         ctr.EnableControl(TagControlHelper.SupportsTagFormat(atf, "TE_PICTURES"));
-                        ctr.Populate(tf.Pictures, atf, ActiveFile);
+                        ctr.Populate(tf.Pictures, atf, ActiveFile, tf.Album, tf.Artist);
                     }
                     // LockRatingControl
                     else if ((control = grid.Children[j] as LockRatingControl) != null)
@@ -1919,14 +1926,14 @@ namespace Helium.App.ViewModels
             // the sort order as well, so the dialog always has something to edit.
             if (!_multipleArtists.HasMultipleArtists)
                 _multipleArtists.Populate(ctr.TextContent, ctr.TextContent, String.Empty);
-            var frm = new EditMultipleArtists {MultipleArtists = _multipleArtists};
+            var frm = new Features.Editing.EditMultipleArtists {MultipleArtists = _multipleArtists};
             frm.ShowDialog();
             ctrl = FindObjectByTag("TE_ARTIST");
             if (frm.DialogResult == true && ctrl != null)
             {
                 _multipleArtists = frm.GetResult;
                 ctr = (LockButtonControl)ctrl;
-                ctr.TextContent = _multipleArtists.ContentString;
+                ctr.TextContent = _multipleArtists.ContentString(false);
                 ctr.HasMultipleData = _multipleArtists.HasMultipleArtists;
             }
         }
@@ -1966,7 +1973,7 @@ namespace Helium.App.ViewModels
             var ctr = (LockButtonControl)ctrl;
             // IPL and MCL edit the raw OriginalData. TextContent is only its formatted display and
             // is never parsed back.
-            var frm = new EditIPLMCL() {EditMode = EditIplMclMode.Ipl, Indata = ctr.OriginalData};
+            var frm = new Features.Editing.EditIPLMCL() {EditMode = Features.Editing.EditIplMclMode.Ipl, Indata = ctr.OriginalData};
             frm.ShowDialog();
             if (frm.DialogResult == true)
             {
@@ -1981,7 +1988,7 @@ namespace Helium.App.ViewModels
             if (ctrl == null) return;
 
             var ctr = (LockButtonControl)ctrl;
-            var frm = new EditIPLMCL() {EditMode = EditIplMclMode.Mcl, Indata = ctr.OriginalData};
+            var frm = new Features.Editing.EditIPLMCL() {EditMode = Features.Editing.EditIplMclMode.Mcl, Indata = ctr.OriginalData};
             frm.ShowDialog();
             if (frm.DialogResult == true)
             {
@@ -2017,7 +2024,7 @@ namespace Helium.App.ViewModels
                     tf.SaveId3V2CacheAsFile(filename, true);
                     filename = FileList.FileList[i].TempFilenameId3v1;
                     // The ID3v1 file is derived from the same edited ID3v2 data.
-                    tf.CopyToId3v1();
+                    tf.CopyToId3V1();
                     tf.SaveId3V1CacheAsFile(filename, true);
 
                     // Lyrics3 is not edited here. It is copied from the original file on disk, and
@@ -2025,7 +2032,7 @@ namespace Helium.App.ViewModels
                     tf.LoadFile(FileList.FileList[i].Filename);
                     if (tf.Lyrics3Tag.Exists) tf.SaveLyrics3V2CacheAsFile(FileList.FileList[i].TempFilenameLyrics32);
                 }
-                await GeneralAppHelpers.UpdateTagsInDatabase(FileList);
+                await GeneralToolHelpers.UpdateTagsInDatabase(FileList);
                 // The close handler only runs after the database update succeeds. On error a
                 // message is shown and the editor stays open.
                 if (CloseEventHandler != null) CloseEventHandler(null, null);

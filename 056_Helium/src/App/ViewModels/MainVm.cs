@@ -194,7 +194,7 @@ namespace Helium.App.ViewModels
             CopyTagsCommand = new RelayCommand(_ => ShowNotInThisVersion("Copy tags"));
             CopyTracksCommand = new RelayCommand(_ => ShowNotInThisVersion("Copy tracks"));
             MoveTracksCommand = new RelayCommand(_ => ShowNotInThisVersion("Move tracks"));
-            AteSelectedCommand = new RelayCommand(_ => ShowNotInThisVersion("Advanced tag editor"));
+            AteSelectedCommand = new RelayCommand(async _ => Helium.App.Features.AdvancedTagEditor.AdvancedTagEditorWindow.StartAdvancedTagEditor(await SelectedFilesAsync()));
             InitToolCommands();
             InitSplitterCommand();
         }
