@@ -198,6 +198,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // The pending tag-write jobs, with the player telling which file is playing.
             builder.RegisterType<Helium.App.Helpers.StatusUpdater>().As<Helium.App.Models.Interfaces.IStatusUpdater>();
             builder.RegisterType<Helium.App.Models.Classes.BasePendingJobQueue>().As<Helium.App.Models.Interfaces.IPendingJobQueue>().SingleInstance();
+            // The tag editors load a file's tags through it, with the pending jobs' newer values.
+            builder.RegisterType<Helium.App.Classes.ShowErrorWindow>().As<Helium.App.Models.Interfaces.IShowErrorWindow>();
+            builder.RegisterType<Helium.App.Models.Classes.LoadAudioFileHandler>().As<Helium.App.Models.Interfaces.ILoadAudioFileHandler>();
             builder.RegisterType<Helium.Business.TrackViewBusiness>().As<Helium.Business.Interfaces.ITrackViewBusiness>();
             builder.RegisterType<Helium.Business.GenreViewBusiness>().As<Helium.Business.Interfaces.IGenreViewBusiness>();
             builder.RegisterType<Helium.Business.StatisticsBusiness>().As<Helium.Business.Interfaces.IStatisticsBusiness>();
