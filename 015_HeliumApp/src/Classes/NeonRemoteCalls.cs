@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Helium.Abstractions.Types;
 using Helium.App.Classes.Scripting;
+using Helium.App.Dialogs;
 using Helium.App.Features.Scripting;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
@@ -18,7 +19,7 @@ namespace Helium.App.Classes
     /// The host operations scripts call (INeonRemoteCalls): album collections, albums, artists, utilities and the
     /// script API, carried out through the program's caches and businesses.
     /// </summary>
-    public partial class NeonRemoteCalls
+    public partial class NeonRemoteCalls : INeonRemoteCalls
     {
         private static readonly HttpClient HttpClient = new HttpClient();
 
@@ -176,29 +177,78 @@ namespace Helium.App.Classes
         public string Fetch(string url, string agent = "", string authorization = "")
             => Task.Run(() => FetchAsync(url, agent, authorization)).GetAwaiter().GetResult();
 
-        public void ShowMessage(string message) => System.Windows.MessageBox.Show(message);
+        public void ShowMessage(string message) => _onUi(() => System.Windows.MessageBox.Show(message));
 
         public bool ConfirmationDialog(string title)
-            => System.Windows.MessageBox.Show(title, title, System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.Yes;
-        public IEnumerable<string> SelectFilesFromDialog()
-        {
-            var dialog = new Microsoft.Win32.OpenFileDialog { Multiselect = true };
-            return dialog.ShowDialog() == true ? dialog.FileNames : Enumerable.Empty<string>();
-        }
+            => _onUi(() => System.Windows.MessageBox.Show(title, title, System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.Yes);
 
-        public string OpenFile(string title, string filter = "", string defaultExt = "")
+        public IEnumerable<string> SelectFilesFromDialog() => _onUi(ScriptSelectFilesWindow.SelectFilesFromScript);
+
+        public string OpenFile(string title, string filter = "", string defaultExt = "") => _onUi(() =>
         {
             var dialog = new Microsoft.Win32.OpenFileDialog { Title = title, Filter = filter, DefaultExt = defaultExt };
             return dialog.ShowDialog() == true ? dialog.FileName : string.Empty;
-        }
+        });
 
         public string SelectFile(string filter = "", string defaultExt = "") => OpenFile(string.Empty, filter, defaultExt);
 
-        public string SelectFolder(string title = "")
+        public string SelectFolder(string title = "") => _onUi(() =>
         {
             var dialog = new Microsoft.Win32.OpenFolderDialog { Title = title };
             return dialog.ShowDialog() == true ? dialog.FolderName : string.Empty;
+        });
+
+        public string InputDialog(string title, string defaultText = "") => _onUi(() => ScriptInputDialog.InputDialog(title, defaultText));
+
+        public string SelectItemFromList(IEnumerable<string> contents, int selectedIndex = -1)
+            => _onUi(() => ScriptComboWindow.ScriptComboBoxSelector(contents, selectedIndex).Item1);
+
+        public int SelectIndexFromList(IEnumerable<string> contents, int selectedIndex = -1)
+            => _onUi(() => ScriptComboWindow.ScriptComboBoxSelector(contents, selectedIndex).Item2);
+
+        /// <summary>
+        /// Scripts run on a worker thread; windows are shown, and read, on the UI thread and the answer handed back.
+        /// </summary>
+        private static T _onUi<T>(Func<T> job)
+        {
+            var result = default(T);
+            GeneralAppHelpers.InvokeOnUiThread(() => result = job());
+            return result;
         }
+
+        /// <summary>
+        /// The user picks the Helium 11 library file (its location is read from nowhere else); when the database
+        /// business accepts it as an import source, its album reviews are matched by album and artist into this library.
+        /// </summary>
+        public void ImportAlbumReviewsFromHelium11()
+        {
+            var filename = _onUi(() => FileDialogHelper.SelectFile("Helium 11 library (*.sdf)|*.sdf", ".sdf"));
+            if (string.IsNullOrEmpty(filename))
+                return;
+
+            var cd = new Helium.Models.ConnectionData { Filename = filename, DatabaseType = DatabaseTypes.SQLServerCompact };
+            if (!Locator.Resolve<Helium.Business.Interfaces.IDatabaseBusiness>().IsValidImportDatabase(cd, out var message))
+            {
+                GeneralAppHelpers.InvokeOnUiThread(() => MessageBoxWindow.ShowMessage(message, "Helium 11"));
+                return;
+            }
+
+            Locator.Resolve<Helium.Business.ImportDatabaseBusiness>().ImportReviews(cd);
+        }
+
+        /// <summary>
+        /// Every library track is written to an M3U8 playlist the user names, which iTunes imports into its library.
+        /// </summary>
+        public void ExportDatabaseToItunes()
+        {
+            var filename = _onUi(() => FileDialogHelper.SaveFile(string.Empty, "M3U8 playlist (*.m3u8)|*.m3u8", ".m3u8"));
+            if (string.IsNullOrEmpty(filename))
+                return;
+
+            var tracks = Locator.TrackViewBusiness.GetAllTracks().GetAwaiter().GetResult();
+            new M3UExporter(true).ExportPlaylist(filename, false, tracks);
+        }
+
         /// <summary>
         /// The script's own SQL runs as given against the library database.
         /// </summary>
