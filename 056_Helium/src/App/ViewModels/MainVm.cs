@@ -201,7 +201,7 @@ namespace Helium.App.ViewModels
             CopyTagsCommand = new RelayCommand(async _ => CopyTagsWindow.CopyTags(await SelectedFilesAsync()));
             CopyTracksCommand = new RelayCommand(async _ => CopyOrMoveFiles(await SelectedFilesAsync(), false));
             MoveTracksCommand = new RelayCommand(async _ => CopyOrMoveFiles(await SelectedFilesAsync(), true));
-            AteSelectedCommand = new RelayCommand(_ => ShowNotInThisVersion("Advanced tag editor"));
+            AteSelectedCommand = new RelayCommand(async _ => Helium.App.Features.AdvancedTagEditor.AdvancedTagEditorWindow.StartAdvancedTagEditor(await SelectedFilesAsync()));
             InitToolCommands();
             InitSplitterCommand();
         }
