@@ -162,7 +162,7 @@ namespace Helium.App.ViewModels
             RunActionCommand = new RelayCommand(_ => Helium.App.Features.ActionManager.ActionManagerWindow.InvokeActionManager());
             CheckForUpdatesCommand = new RelayCommand(async _ => await MainViewHelpers.CheckForUpdates(true));
             AnalyseFilesCommand = new RelayCommand(async _ => await AnalyseFilesAsync(await SelectedFilesAsync()));
-            // Windows the first version's files do not hold: the commands tell so instead of opening them.
+            // The CD ripper's window is not among the first version's files (only its download pages are): the command tells so.
             CdRipperCommand = new RelayCommand(_ => ShowNotInThisVersion("CD ripper"));
             ManageCollectionsCommand = new RelayCommand(_ => ManageAlbumCollectionsWindow.ManageCollections());
             MigrateFromHelium17Command = new RelayCommand(_ => MigrateFromHelium17());
@@ -403,7 +403,7 @@ namespace Helium.App.ViewModels
         /// <summary>Another user logs in.</summary>
         public RelayCommand LogoutCommand { get; }
 
-        // Windows the first version's files do not hold.
+        // Restore, user management, join files, copy tags, copy/move files and the advanced tag editor.
         public RelayCommand RestoreCommand { get; }
         public RelayCommand UserManagerCommand { get; }
         public RelayCommand JoinFilesCommand { get; }
