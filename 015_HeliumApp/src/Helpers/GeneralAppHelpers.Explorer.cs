@@ -140,9 +140,10 @@ public static partial class GeneralAppHelpers
         new RadWindow { Header = playlist.Name, Content = page, Owner = System.Windows.Application.Current.MainWindow }.Show();
     }
 
-    /// <summary>The full tag editor on the files, waited for; true when the changes were applied.</summary>
+    /// <summary>The advanced tag editor on the files (it edits file by file, so it never groups), waited for; true when
+    /// the changes were applied.</summary>
     public static bool? StartAteModal(IMFileList files, bool forceNoGrouping) =>
-        Features.TagEditor.NewTagEditorWindow.StartTagEditorModal(files, forceNoGrouping, false);
+        Features.AdvancedTagEditor.AdvancedTagEditorWindow.StartAdvancedTagEditorModal(files);
 
     /// <summary>The tag editor on the files (in its simple mode when asked), waited for; true when the changes were applied.</summary>
     public static bool? StartTagEditorModal(IMFileList files, bool forceNoGrouping, bool simpleMode) =>

@@ -29,6 +29,24 @@ public partial class AdvancedTagEditorWindow : ImBaseWindow, IAdvancedTagEditor
         new AdvancedTagEditorWindow(fileList).Show();
     }
 
+    /// <summary>
+    /// The editor on the files, waited for; true when the changes were saved (the view model closes the window then).
+    /// </summary>
+    public static bool? StartAdvancedTagEditorModal(IMFileList fileList)
+    {
+        if (fileList == null || fileList.FileList.Count == 0)
+            return false;
+        var window = new AdvancedTagEditorWindow(fileList);
+        var saved = false;
+        window._vm.CloseEventHandler = (_, _) =>
+        {
+            saved = true;
+            window.Close();
+        };
+        window.ShowDialog();
+        return saved;
+    }
+
     public AdvancedTagEditorWindow(IMFileList fileList)
     {
         InitializeComponent();
