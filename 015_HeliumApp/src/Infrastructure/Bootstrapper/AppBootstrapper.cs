@@ -52,6 +52,17 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // Settings and licence. The licence manager is the maker's library; its stand-in refuses every licence.
             builder.Register(_ => HeliumGlobal.Instance).AsImplementedInterfaces();
             builder.Register(_ => new ImLicenseManager.ImLicenseManager(GeneralAppHelpers.ActiveProgramVersion)).As<IImLicenseManager>().SingleInstance();
+            // The word replacer and capitalizer (014) over the desktop's settings: the replacements in wordreplacer.json,
+            // the delimiters and the custom capitalization list in HeliumGlobal (saved by the options window).
+            builder.RegisterType<WordReplacerCapitalizerSettings>().As<Helium.Abstractions.Interfaces.WordReplacerCapitalizer.IWordReplacerCapitalizerSettings>().SingleInstance();
+            builder.RegisterType<global::WordReplacerCapitalizer.Helpers.RegExReplacePatternBuilder>().As<Helium.Abstractions.Interfaces.WordReplacerCapitalizer.IRegExReplacePatternBuilder>();
+            builder.RegisterType<global::WordReplacerCapitalizer.WordReplacer>().As<Helium.Abstractions.Interfaces.WordReplacerCapitalizer.IWordReplacer>();
+            builder.RegisterType<global::WordReplacerCapitalizer.Capitalizer>().As<Helium.Abstractions.Interfaces.WordReplacerCapitalizer.ICapitalizer>();
+            builder.RegisterType<global::WordReplacerCapitalizer.CustomCapitalization>().As<Helium.Abstractions.Interfaces.WordReplacerCapitalizer.ICustomCapitalization>();
+            builder.RegisterType<global::WordReplacerCapitalizer.WordReplacerCapitalizer>().As<Helium.Abstractions.Interfaces.WordReplacerCapitalizer.IWordReplacerCapitalizer>();
+            // Filename to tag's settings, in the program's file (TalrofenHelpers.FilenameToTagSettingsFile).
+            builder.RegisterType<ApplicationFilesProvider>().As<Helium.Abstractions.Interfaces.IApplicationFilesProvider>();
+            builder.RegisterType<Helium.FilenameToTag.FilenameToTagSettingsService>().As<Helium.FilenameToTag.IFilenameToTagSettingsService>().SingleInstance();
 
             // The library database: one connection data for the whole program, read from the settings file.
             builder.Register(_ => ConnectionDataManager.Instance.ConnectionData)
@@ -60,7 +71,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<DatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IDatabaseHelpers>();
             builder.RegisterType<CreateDatabaseHelper>().As<Helium.Dal.Core.Abstractions.Interfaces.ICreateDatabaseHelper>();
             builder.RegisterType<FromGenerator>().As<IFromGenerator>().SingleInstance();
-            builder.RegisterType<Helium.Business.DatabaseBusiness>().As<Helium.Business.Interfaces.IDatabaseBusiness>();
+            builder.RegisterType<Helium.Business.DatabaseBusiness>().As<Helium.Business.Interfaces.IDatabaseBusiness>().AsSelf();
             builder.RegisterType<Helium.Business.CreateDatabaseBusiness>().As<Helium.Business.Interfaces.ICreateDatabaseBusiness>();
             builder.RegisterType<RecentDatabase>().As<IRecentDatabase>().SingleInstance();
             builder.RegisterType<ImageResizer>().As<IImageResizer>().SingleInstance();
@@ -131,10 +142,17 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // Audio analysis (issue 20): BPM, key and temperature for 020's AudioAnalysisBusiness; the model files are
             // looked for beside the library database.
             builder.RegisterType<Helium.App.Helpers.AudioAnalysisServiceRunner>().As<Helium.App.Models.Interfaces.IAudioAnalysisRunner>();
+            builder.RegisterType<Helium.App.Features.MusicKeyEngine>().As<Helium.App.Features.IMusicKeyEngine>().SingleInstance();
             Helium.App.Helpers.AudioAnalysisModelLoaderBootstrap.Initialize();
             // Download plug-ins (issue 20): the loader reads the plug-ins folder, the engine lists and asks them.
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginLoader>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginLoader>();
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginEngine>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>().SingleInstance();
+            // ...in the user's order, with the choices of the options' plug-ins page (downloadplugins.json).
+            builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.PrioritizedPluginsLoader>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IPrioritizedPluginsLoader>();
+            // The host's helper the plug-ins hand their album data to (remix split), and 009's engine that the older
+            // plug-ins page and the text windows' downloads list the plug-ins with (same folder).
+            builder.RegisterType<Helium.App.DataSources.HeliumDownloadPluginHelper>().As<BrateRix.Abstractions.Interfaces.IPluginHelpers>();
+            builder.RegisterType<BrateRix.PluginEngine>().As<BrateRix.Abstractions.Interfaces.IPluginEngine>().SingleInstance();
 
             // Library data and business (issue 19): the 020 businesses that ServiceLocator and Resolve<T> ask for, with the
             // 049 (Helium.App.Dal, Helium.Dal) and 019 (Helium.Dal.Core) repositories and the caches their constructors name.
@@ -146,8 +164,11 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Dal.Caches.HeliumAlbumArtistMapperCache>().As<Helium.App.Dal.Interfaces.IHeliumAlbumArtistMapperCache>().SingleInstance();
             builder.RegisterType<Helium.App.Dal.Caches.CollectionVolumeCache>().As<Helium.App.Dal.Interfaces.ICollectionVolumeCache>().SingleInstance();
             builder.RegisterType<Helium.App.Dal.Caches.VolumeDetailCache>().As<Helium.App.Dal.Interfaces.IVolumeDetailCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumGenreCache>().As<Helium.App.Dal.Interfaces.IHeliumGenreCache>().SingleInstance();
+            builder.RegisterType<Helium.App.Dal.Caches.HeliumGenreStyleCache>().As<Helium.App.Dal.Interfaces.IHeliumGenreStyleCache>().SingleInstance();
             builder.RegisterType<DatabaseHelpers>().As<Helium.Abstractions.Interfaces.Dal.IDatabaseHelpers>();
             builder.Register(_ => HeliumGlobal.Instance.UserManager).As<ZalreLia.Abstractions.Interfaces.IUserManager>();
+            builder.RegisterType<Helium.Core.Utils.PasswordProvider>().As<IPasswordProvider>();
             builder.RegisterType<TagLogServiceProxy>().As<ZalreLia.Abstractions.Interfaces.IImTagLogger>();
             builder.RegisterType<ZalreLia.Factories.IMAudioFileFactory>().As<ZalreLia.Abstractions.Factories.IIMAudioFileFactory>();
             builder.RegisterType<Helium.Dal.Core.Helpers.PictureCacheHelper>().As<Helium.Abstractions.Interfaces.IPictureCacheHelper>();
@@ -164,6 +185,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Classes.AlbumCollectionsHelper>().AsImplementedInterfaces();
             builder.RegisterType<Helium.Abstractions.Interfaces.UserVariables>().As<Helium.Abstractions.Interfaces.IUserVariables>().SingleInstance();
             builder.RegisterType<Helium.TagToString.TagToString>().As<Helium.Abstractions.Interfaces.TagToFilename.ITagToString>();
+            // Extract artists (track lists, tag editor, edit multiple artists) by the rules HeliumGlobal keeps.
+            builder.RegisterType<Helium.Core.Utils.ExtractArtistListHandler>().As<Helium.Abstractions.Interfaces.Helpers.IExtractArtistListHandler>();
+            builder.RegisterType<Helium.Core.Utils.ExtractArtistsHelperNew>().As<Helium.Abstractions.Interfaces.Helpers.IExtractArtistHelper>();
             builder.RegisterType<Helium.Dal.Core.Helpers.PictureManager>().As<Helium.Abstractions.Interfaces.IPictureManager>();
             builder.RegisterType<Helium.Dal.Core.Helpers.QueryEngine>().As<Helium.Abstractions.Interfaces.IQueryEngine>();
             builder.RegisterType<Helium.Dal.Core.Repositories.UpdateDetailRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IUpdateDetailRepository>()
@@ -173,7 +197,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.Dal.Core.Repositories.ArtistUpdaterRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IArtistUpdaterRepository>()
                 .As<Helium.Abstractions.Interfaces.Dal.IArtistUpdaterRepository>();
             builder.RegisterType<Helium.Dal.Core.Repositories.UpdateDatabaseRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IUpdateDatabaseRepository>()
-                .As<Helium.Dal.Core.Types.IGenericSubtrackDataSetter>();
+                .As<Helium.Dal.Core.Types.IGenericSubtrackDataSetter>().As<Helium.Abstractions.Interfaces.Dal.IUpdateDatabaseRepository>();
             builder.RegisterType<Helium.Dal.Core.Repositories.GenreRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.IGenreRepository>()
                 .As<Helium.Abstractions.Interfaces.Dal.IGenreRepository>();
             builder.RegisterType<Helium.Dal.Core.Repositories.LabelRepository>().As<Helium.Dal.Core.Abstractions.Interfaces.ILabelRepository>()
@@ -222,7 +246,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<SimpleSearchService>().As<ISimpleSearchService>().SingleInstance();
             builder.Register(_ => Helium.App.Infrastructure.CommonSettings.Load()).As<Helium.App.Infrastructure.Interfaces.ICommonSettings>().SingleInstance();
             builder.RegisterType<Helium.App.Features.TagDownloader.TagDownloaderEngine>().As<Helium.App.Features.TagDownloader.ITagDownloaderEngine>();
-            builder.RegisterType<GeneralPluginSettings>().As<Helium.App.PluginEngines.GeneralPlugins.Interfaces.IImGeneralPluginSettings>();
+            builder.RegisterType<GeneralPluginSettings>().As<Helium.App.PluginEngines.GeneralPlugins.Interfaces.IImGeneralPluginSettings>()
+                .As<BrateRix.Abstractions.Interfaces.IPluginEngineSettings>();
             builder.RegisterType<ImGeneralPluginEngine.ImGeneralPluginEngine>().As<Helium.App.PluginEngines.GeneralPlugins.Interfaces.IImGeneralPluginEngine>().SingleInstance();
             builder.RegisterType<Helium.App.Features.McpServer.McpServerHost>().As<Helium.Business.Interfaces.IMcpServerHost>().SingleInstance();
             builder.RegisterType<Helium.App.Features.RemoteApi.RemoteApi>().As<Helium.Business.Interfaces.IRemoteApi>().SingleInstance();
@@ -241,7 +266,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Features.ReRipper.ReRipperAlbumFinder>().As<Helium.App.Features.ReRipper.IReRipperAlbumFinder>();
             builder.RegisterType<Helium.App.Features.ReRipper.ReRipperCdDevice>().As<Helium.App.Features.ReRipper.IReRipperCdDevice>();
             builder.RegisterType<Helium.App.Features.ReRipper.ReRipperDownloader>().As<Helium.App.Features.ReRipper.IReRipperDownloader>();
-            builder.RegisterType<Helium.Core.Utils.Win.Convert.ConvertFile>().AsImplementedInterfaces();
+            builder.RegisterType<Helium.Core.Utils.Win.Convert.ConvertFile>().AsImplementedInterfaces().AsSelf();
+            builder.RegisterType<Helium.Core.Utils.Win.Convert.ConvertItem>();
             builder.RegisterType<Helium.Business.RenameFilesBusiness>().As<Helium.Business.Interfaces.IRenameFilesBusiness>();
             builder.RegisterType<Helium.Dal.Core.Repositories.RenameFilesRepository>().AsImplementedInterfaces();
             builder.RegisterType<MainWindow>();
@@ -289,6 +315,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
             // script host: the host the script runner hands to scripts, over the library database view scripts use.
             builder.RegisterType<Helium.App.Classes.NeonScriptDatabase>().As<NeonScripting.INeonScriptDatabase>();
+            // The main window's selection (tracks, albums, artists) that scripts and general plug-ins run on.
+            builder.RegisterType<Helium.App.Classes.SelectedFilesLocator>().As<Helium.App.Infrastructure.Interfaces.ISelectedFilesLocator>();
             // NeonRemoteCalls as INeonRemoteCalls: added when the class is complete
             builder.RegisterType<Helium.App.Classes.NeonScriptHost>().As<NeonScripting.INeonScriptHost>();
 
@@ -306,8 +334,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
             viewFactory.Register<Helium.App.Features.Options.OptionsWindowViewModel, Helium.App.Features.Options.OptionsWindow>();
         }
 
-        /// <summary>The general plug-ins are read from the program's plug-ins folder.</summary>
-        private sealed class GeneralPluginSettings : Helium.App.PluginEngines.GeneralPlugins.Interfaces.IImGeneralPluginSettings
+        /// <summary>The general plug-ins, and 009's engine's download plug-ins, are read from the program's plug-ins folder.</summary>
+        private sealed class GeneralPluginSettings : Helium.App.PluginEngines.GeneralPlugins.Interfaces.IImGeneralPluginSettings,
+            BrateRix.Abstractions.Interfaces.IPluginEngineSettings
         {
             public string PluginsPath => HeliumGlobal.Instance.PluginsPath;
         }

@@ -4,15 +4,16 @@ using Helium.App.PluginEngines.DownloadPlugins.Interfaces;
 namespace Helium.App.PluginEngines.DownloadPlugins
 {
     /// <summary>
-    /// The desktop program's download plug-in engine: the plug-ins the loader finds in the plug-ins folder (those the
-    /// user disabled left out), asked in the order of the names given, or all of one kind for pictures. Works as the
+    /// The desktop program's download plug-in engine: the plug-ins the loader finds in the plug-ins folder, in the
+    /// user's order (those the user disabled left out), asked in the order of the names given, or all of one kind for
+    /// pictures. Works as the
     /// engine of 009 (BrateRix.PluginEngine) does for its own plug-in list.
     /// </summary>
     public class HeliumDownloadPluginEngine : IHeliumDownloadPluginEngine
     {
-        private readonly IHeliumDownloadPluginLoader _loader;
+        private readonly IPrioritizedPluginsLoader _loader;
 
-        public HeliumDownloadPluginEngine(IHeliumDownloadPluginLoader loader)
+        public HeliumDownloadPluginEngine(IPrioritizedPluginsLoader loader)
         {
             _loader = loader;
             ReloadPlugins();
@@ -32,7 +33,7 @@ namespace Helium.App.PluginEngines.DownloadPlugins
         public void ReloadPlugins()
         {
             AvailablePlugins.Clear();
-            AvailablePlugins.AddRange(_loader.GetAllValidPlugins());
+            AvailablePlugins.AddRange(_loader.GetPrioritizedPlugins());
         }
 
         private IHeliumDownloadPlugin First(List<string> selectedPlugins) =>
