@@ -24,6 +24,7 @@ using Helium.App.UserControls;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Core.Utils.Win.Convert;
+using Helium.Splitter;
 using ZalreLia;
 
 namespace Helium.App.Features.Splitter
@@ -92,7 +93,7 @@ namespace Helium.App.Features.Splitter
             // attached to the tag editor still run.
             tagEditor.DownloadInfoAction = tagEditor.DownloadInfoAction + (() => {
                 // When no cells are selected, the downloader starts from the first track.
-                int firstSelectedIndex = TrackListControl.ViewModel.SelectedCells != null ? TrackListControl.ViewModel.SelectedCells.First().Row : 0;
+                int firstSelectedIndex = TrackListControl.ViewModel.SelectedCells != null && TrackListControl.ViewModel.SelectedCells.Count > 0 ? TrackListControl.ViewModel.SelectedCells.First().Row : 0;
                 int numTracks = TrackListControl.ViewModel.SelectedRows.Count;
                 CdRipperDownloadWindow.InvokeCdRipDownloader(TrackListControl.ViewModel, TagDownloaderSource.Discogs, string.Empty, 0, false, numTracks, firstSelectedIndex, true);
             });
@@ -236,9 +237,8 @@ namespace Helium.App.Features.Splitter
 
             await PerformTask();
 
-            this.Close();
-
-            // The caller reads NewFiles, AddToLibrary and FileToDelete once the dialog has closed.
+            // The caller reads NewFiles, AddToLibrary and FileToDelete once the dialog has closed; setting the
+            // result closes it, so the files are listed first.
             foreach (SplitCueItem item in _vm.SplitList)
             {
                 NewFiles.Add(item.Filename);
@@ -291,11 +291,11 @@ namespace Helium.App.Features.Splitter
                                            applyGain = encoderSettings.FlacUseNormalize;
                                            trackGain = true; // always true for FLAC
                                            break;
-                                       case ConversionModes.OGG:
+                                       case ConversionModes.Ogg:
                                            applyGain = encoderSettings.OggUseNormalize;
                                            trackGain = true; // always true for OGG
                                            break;
-                                       case ConversionModes.WAVPACK:
+                                       case ConversionModes.WavPack:
                                            applyGain = encoderSettings.WavPackUseNormalize;
                                            trackGain = encoderSettings.WavPackTrackNormalization;
                                            break;

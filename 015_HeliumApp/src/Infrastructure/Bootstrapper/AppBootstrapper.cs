@@ -168,7 +168,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Dal.Caches.HeliumGenreStyleCache>().As<Helium.App.Dal.Interfaces.IHeliumGenreStyleCache>().SingleInstance();
             builder.RegisterType<DatabaseHelpers>().As<Helium.Abstractions.Interfaces.Dal.IDatabaseHelpers>();
             builder.Register(_ => HeliumGlobal.Instance.UserManager).As<ZalreLia.Abstractions.Interfaces.IUserManager>();
-            builder.RegisterType<Helium.Core.Utils.PasswordProvider>().As<IPasswordProvider>();
+            // The log-in and the user manager check and store passwords through it (unsalted MD5 hex, as stored in tblUser).
+            builder.RegisterType<Helium.Dal.Core.Helpers.PasswordProvider>().As<IPasswordProvider>().SingleInstance();
             builder.RegisterType<TagLogServiceProxy>().As<ZalreLia.Abstractions.Interfaces.IImTagLogger>();
             builder.RegisterType<ZalreLia.Factories.IMAudioFileFactory>().As<ZalreLia.Abstractions.Factories.IIMAudioFileFactory>();
             builder.RegisterType<Helium.Dal.Core.Helpers.PictureCacheHelper>().As<Helium.Abstractions.Interfaces.IPictureCacheHelper>();
@@ -216,6 +217,8 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Dal.Repositories.ArtistViewRepository>().As<Helium.App.Dal.Interfaces.IArtistViewDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.ArtistRepository>().As<Helium.App.Dal.Interfaces.IArtistRepository>();
             builder.RegisterType<Helium.App.Dal.Repositories.OptimizeDatabaseRepository>().As<Helium.App.Dal.Interfaces.IOptimizeDatabaseRepository>();
+            builder.RegisterType<Helium.App.Dal.Repositories.ImportDatabaseRepository>().As<Helium.App.Dal.Interfaces.IImportDatabaseRepository>();
+            builder.RegisterType<Helium.Business.ImportDatabaseBusiness>().AsSelf().As<Helium.Business.Interfaces.IImportDatabaseBusiness>();
             builder.RegisterType<Helium.App.Dal.Repositories.LabelViewRepository>().As<Helium.App.Dal.Interfaces.ILabelViewDal>();
             builder.RegisterType<Helium.App.Dal.Repositories.YearViewRepository>().As<Helium.App.Dal.Interfaces.IYearViewDal>();
             builder.RegisterType<Helium.App.Classes.AutoEnqueueSettings>().As<Helium.Abstractions.Interfaces.IAutoEnqueueSettings>().SingleInstance();
@@ -266,13 +269,19 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Features.ReRipper.ReRipperAlbumFinder>().As<Helium.App.Features.ReRipper.IReRipperAlbumFinder>();
             builder.RegisterType<Helium.App.Features.ReRipper.ReRipperCdDevice>().As<Helium.App.Features.ReRipper.IReRipperCdDevice>();
             builder.RegisterType<Helium.App.Features.ReRipper.ReRipperDownloader>().As<Helium.App.Features.ReRipper.IReRipperDownloader>();
-            builder.RegisterType<Helium.Core.Utils.Win.Convert.ConvertFile>().AsImplementedInterfaces().AsSelf();
+            // The converter is resolved by its own type too (split, convert and device sync), and each split part is
+            // a new SplitCueItem.
+            builder.RegisterType<Helium.Core.Utils.Win.Convert.ConvertFile>().AsSelf().AsImplementedInterfaces();
+            builder.RegisterType<Helium.Core.Utils.Win.Convert.SplitCueItem>();
             builder.RegisterType<Helium.Core.Utils.Win.Convert.ConvertItem>();
             builder.RegisterType<Helium.Business.RenameFilesBusiness>().As<Helium.Business.Interfaces.IRenameFilesBusiness>();
             builder.RegisterType<Helium.Dal.Core.Repositories.RenameFilesRepository>().AsImplementedInterfaces();
             builder.RegisterType<MainWindow>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
+            // Migrate from Helium 17 (MainVm): the import of a library into the current one and its progress window.
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.ImportDbProgressViewModel>();
+            builder.RegisterType<Helium.App.Features.DatabaseManagement.ImportDbProgressWindow>();
 
             // part ucb: the waveform of the playing track (WaveFormUserControl, WaveFormHelper).
             builder.RegisterType<Helium.App.Classes.BassHelpers.BassWaveformHelper>().As<Helium.App.Classes.BassHelpers.IBassWaveformHelper>().SingleInstance();
@@ -317,7 +326,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Classes.NeonScriptDatabase>().As<NeonScripting.INeonScriptDatabase>();
             // The main window's selection (tracks, albums, artists) that scripts and general plug-ins run on.
             builder.RegisterType<Helium.App.Classes.SelectedFilesLocator>().As<Helium.App.Infrastructure.Interfaces.ISelectedFilesLocator>();
-            // NeonRemoteCalls as INeonRemoteCalls: added when the class is complete
+            builder.RegisterType<Helium.App.Classes.NeonRemoteCalls>().As<NeonScripting.INeonRemoteCalls>();
             builder.RegisterType<Helium.App.Classes.NeonScriptHost>().As<NeonScripting.INeonScriptHost>();
 
             var container = builder.Build();
@@ -328,6 +337,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             viewFactory.Register<Helium.App.Features.ReRipper.ReRipperViewModel, Helium.App.Features.ReRipper.ReRipperWindow>();
             viewFactory.Register<Helium.App.Features.TagToFilename.TagToFilenameTemplateListViewModel, Helium.App.Features.TagToFilename.TagToFilenameTemplateListWindow>();
             viewFactory.Register<Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseVm, Helium.App.Features.DatabaseManagement.OptimizeDatabase.OptimizeDatabaseDialog>();
+            viewFactory.Register<Helium.App.Features.DatabaseManagement.ImportDbProgressViewModel, Helium.App.Features.DatabaseManagement.ImportDbProgressWindow>();
             // part tools
             viewFactory.Register<Helium.App.Features.DatabaseManagement.LibraryManagementVm, Helium.App.Features.DatabaseManagement.LibraryManagement>();
             // part toolbar
