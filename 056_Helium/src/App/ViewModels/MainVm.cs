@@ -162,8 +162,8 @@ namespace Helium.App.ViewModels
             RunActionCommand = new RelayCommand(_ => Helium.App.Features.ActionManager.ActionManagerWindow.InvokeActionManager());
             CheckForUpdatesCommand = new RelayCommand(async _ => await MainViewHelpers.CheckForUpdates(true));
             AnalyseFilesCommand = new RelayCommand(async _ => await AnalyseFilesAsync(await SelectedFilesAsync()));
-            // The CD ripper's window is not among the first version's files (only its download pages are): the command tells so.
-            CdRipperCommand = new RelayCommand(_ => ShowNotInThisVersion("CD ripper"));
+            // The CD ripper: reads the disc, downloads its tags, rips the checked tracks and adds them to the library.
+            CdRipperCommand = new RelayCommand(_ => Helium.App.Features.CdRipper.CdRipperWindow.RipCd());
             ManageCollectionsCommand = new RelayCommand(_ => ManageAlbumCollectionsWindow.ManageCollections());
             MigrateFromHelium17Command = new RelayCommand(_ => MigrateFromHelium17());
             // The toolbar's three action buttons run the action-manager templates chosen in Options.
@@ -431,11 +431,6 @@ namespace Helium.App.ViewModels
         partial void InitToolCommands();
 
         partial void InitSplitterCommand();
-
-        private static void ShowNotInThisVersion(string feature)
-        {
-            MessageBoxWindow.ShowMessage($"{feature} is not part of this version.", feature);
-        }
 
         /// <summary>
         /// Toolbar Copy files / Move files: the shown view's selected files go into a folder the user picks (the tracks
