@@ -43,6 +43,8 @@ public partial class CdRipperWindow : ImBaseWindow, IProgressUpdater, ICancellat
             .Prepend(new SpeedOption("Optimal", -1))
             .ToList();
 
+    private const string InsertCdText = "Please insert a CD into CD device and close the tray.";
+
     private readonly IReRipperCdDevice _cdDevice;
     private readonly ConvertToVm _vm = new();
     private CancellationTokenSource _cancelTokenSource = new();
@@ -70,8 +72,6 @@ public partial class CdRipperWindow : ImBaseWindow, IProgressUpdater, ICancellat
         RipButton.Content = TranslationHelper.GetString("Rip");
 
         TrackListControl.SetViewMode(TracklistViewMode.CdRipper);
-        // The grid's own download key opens the same download as the Download button.
-        TrackListControl.SetDownloadInfoAction(DownloadTags);
         AlbumRsbPane.Populate(TrackListControl, true);
 
         // The last rip's format, folder, speed, retry and name templates are offered again.
@@ -152,7 +152,7 @@ public partial class CdRipperWindow : ImBaseWindow, IProgressUpdater, ICancellat
 
         if (!_cdDevice.IsReady())
         {
-            StatusTextBlock.Text = "Please insert a CD into CD device and close the tray.";
+            StatusTextBlock.Text = InsertCdText;
             return;
         }
 
@@ -187,7 +187,7 @@ public partial class CdRipperWindow : ImBaseWindow, IProgressUpdater, ICancellat
             {
                 Rows.Clear();
                 UpdateRipButton();
-                StatusTextBlock.Text = "Please insert a CD into CD device and close the tray.";
+                StatusTextBlock.Text = InsertCdText;
             });
         }
         else if (!_cdDoorIsOpen && wasOpen)
@@ -304,7 +304,10 @@ public partial class CdRipperWindow : ImBaseWindow, IProgressUpdater, ICancellat
         if (MessageBoxWindow.ShowMessageQuery(TranslationHelper.GetString("RipAnotherCdConfirm"), TranslationHelper.GetString("CdRipper"),
                 MessageBoxButton.YesNo) == MessageBoxResult.Yes)
         {
-            await ReadDiscAsync();
+            // The next disc is read when the tray closes again (CdDeviceOnCdDoorState).
+            Rows.Clear();
+            UpdateRipButton();
+            StatusTextBlock.Text = InsertCdText;
         }
         else
         {
