@@ -52,8 +52,7 @@ public static class GeneralToolHelpers
 
     /// <summary>
     /// The dialog runs on the UI thread, so this may be called from a worker. completeAction runs
-    /// only when the user confirms; on cancel nothing is called. initialDirectory is not passed to
-    /// the dialog.
+    /// only when the user confirms; on cancel nothing is called. The dialog opens in initialDirectory.
     /// </summary>
     public static void SelectFolder(string initialDirectory, Action<string> completeAction, string title = "")
     {
@@ -61,6 +60,7 @@ public static class GeneralToolHelpers
         {
             var folderBrowserDialog = new OpenFolderDialog
             {
+                InitialDirectory = initialDirectory,
                 Title = title
             };
             if (folderBrowserDialog.ShowDialog() == true)
