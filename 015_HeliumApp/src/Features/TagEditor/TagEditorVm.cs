@@ -370,14 +370,15 @@ public class TagEditorVm : ViewModelBase
     public Task LoadSubtracksAsync(string filename) => SubtrackService.AddTracksFromSubtracksAsync(filename, Tags);
 
     /// <summary>
-    /// Downloaded tracks into the rows: with cdRipMode one row per track of the disc, else merged into the rows
+    /// Downloaded tracks into the rows: with cdRipMode one row per track (of the grid, or of the download when the
+    /// download page's grid is still empty), else merged into the rows
     /// by position (kept for undo first) or made the rows of an empty grid.
     /// </summary>
     public void AddPluginTracks<T>(List<T> trackList, bool cdRipMode)
     {
         var tracks = trackList.OfType<PluginTrackInformation>().ToList();
         if (cdRipMode)
-            PluginService.AddPluginTracksFromCdRipper(tracks, Tags.Count, Tags, PluginMergeMode);
+            PluginService.AddPluginTracksFromCdRipper(tracks, Math.Max(Tags.Count, tracks.Count), Tags, PluginMergeMode);
         else if (Tags.Count == 0)
             PluginService.AddPluginTracksToEmptyGrid(tracks, Tags, PluginMergeMode);
         else
