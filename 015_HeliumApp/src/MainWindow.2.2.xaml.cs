@@ -157,6 +157,8 @@ public partial class MainWindow : Telerik.Windows.Controls.RadWindow, IMainWindo
         _avatarUserControl = GetTemplateChild("AvatarUserControl") as AvatarUserControl;
 
         _remoteMenuItem = GetTemplateChild("RemoteMenuItem") as Telerik.Windows.Controls.RadMenuItem;
+        if (_remoteMenuItem != null)
+            _remoteMenuItem.Click += async (_, _) => await RestartRemoteApiAsync();
         _backupSeparator = GetTemplateChild("BackupSeparator") as Telerik.Windows.Controls.RadMenuSeparatorItem;
         _remoteSeparator = GetTemplateChild("RemoteSeparator") as Telerik.Windows.Controls.RadMenuSeparatorItem;
 

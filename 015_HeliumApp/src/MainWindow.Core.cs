@@ -81,6 +81,21 @@ namespace Helium.App
 
 		private static IMcpServerHost McpServerHost => ServiceLocator.Instance.Resolve<IMcpServerHost>();
 
+		/// <summary>
+		/// The main menu's web service item (shown to Premium users only): the remote API's configuration is written from
+		/// the open library and the port in Options, a running API is stopped, and the API host and its hub connection start
+		/// on this machine's port.
+		/// </summary>
+		private async Task RestartRemoteApiAsync()
+		{
+			if (RemoteApi.IsConnected)
+				await RemoteApi.Stop();
+			Helium.App.Classes.WSConfig.WsConfig.CreateConfig();
+			await RemoteApi.Start(Helium.App.Classes.WSConfig.WsConfig.ConfigFilename,
+				new Uri($"http://localhost:{HeliumGlobal.Instance.WebservicePort}/"));
+			UpdateWebServerStrings();
+		}
+
 		private static ICurrentLyricsViewModel CurrentLyricsViewModel => ServiceLocator.Instance.Resolve<ICurrentLyricsViewModel>();
 
 		// Parts of the window's template (the header), looked up in OnApplyTemplate.
