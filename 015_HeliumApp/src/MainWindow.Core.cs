@@ -61,6 +61,8 @@ namespace Helium.App
 			InitializeComponent();
 			Activated += (_, _) => _isActive = true;
 			Deactivated += (_, _) => _isActive = false;
+			// The pages created during the session keep their sizes, quick filters and explorer state for the next start.
+			Closed += (_, _) => ServiceLocator.Instance.NavigationService.OnAppClosing();
 		}
 
 		public MainVm ViewModel { get; set; }
