@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Dialogs;
+using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
@@ -57,11 +59,14 @@ namespace Helium.App.ViewModels
             NewFolderCommand = new RelayCommand(async _ => await NewFolderAsync());
             RemoveItemCommand = new RelayCommand(async _ => await RemoveItemAsync(), () => _page.SelectedItem is HeliumPlaylist || _page.SelectedItem is HeliumPlaylistFolder);
             RenameCommand = new RelayCommand(_ => Rename(), () => _page.SelectedItem is HeliumPlaylist || _page.SelectedItem is HeliumPlaylistFolder);
-            // The playlist import/export and Spotify dialogs are not in the build yet (README "Left out"); the
-            // commands stay disabled until they are.
-            ImportPlaylistsCommand = new RelayCommand(_ => { }, () => false);
-            ExportPlaylistsCommand = new RelayCommand(_ => { }, () => false);
-            ImportPlaylistsSpotifyCommand = new RelayCommand(_ => { }, () => false);
+            ImportPlaylistsCommand = new RelayCommand(async _ => await ImportPlaylistsAsync());
+            ExportPlaylistsCommand = new RelayCommand(async _ => await ExportPlaylistsAsync(), () => Playlists.Count > 0);
+            ImportPlaylistsSpotifyCommand = new RelayCommand(async _ =>
+            {
+                Helium.App.Features.SpotifyImport.ImportFromSpotifyDialog.ImportFromSpotify();
+                await PopulateAsync();
+                UpdateActualView();
+            });
         }
 
         private bool HasTracks() => _trackView.Tracks != null && _trackView.Tracks.Count > 0;
@@ -278,6 +283,65 @@ namespace Helium.App.ViewModels
                     UpdateFoldersAfterFolderRename(folder.FolderId, window.TextBox.Text.Trim());
                     break;
             }
+        }
+
+        /// <summary>
+        /// Each M3U/M3U8/PLS file the user picks becomes a playlist of the folder shown, named after the file, with the
+        /// library tracks of its entries (entries relative to the playlist's folder are read from there, as the
+        /// exporters write them); what was found is shown per playlist.
+        /// </summary>
+        private async Task ImportPlaylistsAsync()
+        {
+            if (!GeneralToolHelpers.OpenFileDialogNewMulti(out var files, "Playlists|*.m3u;*.m3u8;*.pls", string.Empty, ".m3u"))
+                return;
+
+            var results = new List<Helium.App.Features.ImportPlaylists.PlaylistImportResult>();
+            foreach (var file in files)
+            {
+                List<string> entries;
+                if (Path.GetExtension(file).Equals(".pls", StringComparison.OrdinalIgnoreCase))
+                {
+                    var pls = new Helium.App.Classes.PlsPlaylistReader();
+                    pls.LoadPlaylist(file);
+                    entries = pls.Files;
+                }
+                else
+                {
+                    var m3u = new Helium.App.Classes.M3UPlaylistReader();
+                    m3u.LoadPlaylist(file);
+                    entries = m3u.Files;
+                }
+
+                var folder = Path.GetDirectoryName(file);
+                var local = entries.Select(x => x.Trim()).Where(x => x.Length > 0 && !x.Contains("://")).ToList();
+                var detailIds = local.Select(x => ServiceLocator.Instance.TrackViewBusiness.GetDetailIdByFilename(Path.GetFullPath(x, folder)))
+                    .Where(x => x > 0).ToList();
+                var name = Path.GetFileNameWithoutExtension(file);
+                var playlistId = PlaylistBusiness.CreatePlaylist(name, _folderId);
+                PlaylistBusiness.AddTracksFromDetailIds(playlistId, detailIds);
+                results.Add(new Helium.App.Features.ImportPlaylists.PlaylistImportResult(name, detailIds.Count, local.Count));
+            }
+
+            await PopulateAsync();
+            UpdateActualView();
+            MessageBoxWindow.ShowMessage(string.Join(Environment.NewLine, results.Select(x => $"{x.Name}: {x.Matched} / {x.Total}")));
+        }
+
+        /// <summary>All playlists, in their folders, with their tracks, into one Rekordbox XML file.</summary>
+        private async Task ExportPlaylistsAsync()
+        {
+            if (!GeneralToolHelpers.SaveFileDialogNew(out var file, string.Empty, string.Empty, "Rekordbox XML files|*.xml", ".xml"))
+                return;
+
+            var items = new List<Helium.App.Classes.RekordboxPlaylistItem>();
+            foreach (var playlist in Playlists)
+                items.Add(new Helium.App.Classes.RekordboxPlaylistItem
+                {
+                    PlaylistName = playlist.Name,
+                    FolderId = playlist.FolderId,
+                    Tracks = await PlaylistBusiness.GetTracksForPlaylistAsync(playlist.PlaylistId)
+                });
+            new Helium.App.Classes.RekordboxXmlExporter().ExportPlaylists(file, items, _folders);
         }
 
         private async Task RemoveItemAsync()
