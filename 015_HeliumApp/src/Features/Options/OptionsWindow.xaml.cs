@@ -391,7 +391,9 @@ namespace Helium.App.Features.Options
             {
                 StyleHelper.GenerateBrushes();
             }
-            
+
+            // The open views reread the saved options (columns, filters, shortcuts).
+            ServiceLocator.Instance.EventAggregator.Publish(new OptionsUpdatedEvent());
         }
 
         private void SaveSettings_OnClick(object sender, RoutedEventArgs e)
