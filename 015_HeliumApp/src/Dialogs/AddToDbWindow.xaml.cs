@@ -441,6 +441,8 @@ namespace Helium.App.Dialogs
                     _errorDuringAdd = !_worker.OkAdd;
                     TaskbarItemInfo.ProgressState = TaskbarItemProgressState.None;
                     DialogResult = canContinue;
+                    // The views reload the library and the main window shows what was added.
+                    if (canContinue) ServiceLocator.Instance.EventAggregator.Publish(new Helium.App.Infrastructure.Events.FilesAddedEvent());
                 }
                 else
                 {
