@@ -179,6 +179,8 @@ public partial class NewUpdateLibraryWindow : ImBaseWindow, ICancellation, IProg
         _worker.Cancellation = this;
 
         var res = await PerformUpdateLibrary();
+        // The views reload the updated library (before the new files, if any, are added).
+        if (res) ServiceLocator.Instance.EventAggregator.Publish(new Helium.App.Infrastructure.Events.DatabaseUpdatedEvent());
 
         // Setting DialogResult here closes the window and triggers the queueing in PreviewClosed.
         GeneralAppHelpers.InvokeOnUiThread(() =>
