@@ -1,4 +1,6 @@
 using Helium.App.Helpers;
+using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Events;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.App.UserControls;
@@ -69,6 +71,8 @@ public partial class ManageGenresWindow : ImBaseWindow
     {
         var window = new ManageGenresWindow();
         window.ShowDialog();
+        // The genre view reloads the genres and styles edited here.
+        ServiceLocator.Instance.EventAggregator.Publish(new RefreshGenreViewEvent());
     }
 
     private void UpdateStyles(HeliumStyle style)
