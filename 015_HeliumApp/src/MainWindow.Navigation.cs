@@ -543,6 +543,7 @@ namespace Helium.App
             EventAggregator.SubscribeAsync<RefreshPlayqueueEvent>(OnRefreshPlayQueue);
             EventAggregator.Subscribe<AvatarChangedEvent>(_ => _avatarUserControl?.ReloadAvatar());
             EventAggregator.Subscribe<AvatarRemovedEvent>(_ => _avatarUserControl?.ReloadAvatar());
+            EventAggregator.SubscribeAsync<ShowSearchResultsFromSearchEvent>(e => NavigationService.ShowSearchResultsFromSearchAsync(e.SearchArg, e.Tab, e.AddToHistory));
         }
 
         public void DatabaseIconVisible(bool isVisible) =>
