@@ -544,6 +544,8 @@ namespace Helium.App
             EventAggregator.Subscribe<AvatarChangedEvent>(_ => _avatarUserControl?.ReloadAvatar());
             EventAggregator.Subscribe<AvatarRemovedEvent>(_ => _avatarUserControl?.ReloadAvatar());
             EventAggregator.SubscribeAsync<ShowSearchResultsFromSearchEvent>(e => NavigationService.ShowSearchResultsFromSearchAsync(e.SearchArg, e.Tab, e.AddToHistory));
+            // The pending jobs are written: the status bar shows the active view's own text again.
+            EventAggregator.Subscribe<ClearStatusEvent>(_ => UpdateStatusBar());
         }
 
         public void DatabaseIconVisible(bool isVisible) =>
