@@ -546,6 +546,7 @@ namespace Helium.App
             EventAggregator.SubscribeAsync<ShowSearchResultsFromSearchEvent>(e => NavigationService.ShowSearchResultsFromSearchAsync(e.SearchArg, e.Tab, e.AddToHistory));
             // The pending jobs are written: the status bar shows the active view's own text again.
             EventAggregator.Subscribe<ClearStatusEvent>(_ => UpdateStatusBar());
+            EventAggregator.Subscribe<SetFocusToListviewEvent>(_ => ActiveView?.SetFocusToListView());
         }
 
         public void DatabaseIconVisible(bool isVisible) =>
