@@ -547,6 +547,7 @@ namespace Helium.App
             // The pending jobs are written: the status bar shows the active view's own text again.
             EventAggregator.Subscribe<ClearStatusEvent>(_ => UpdateStatusBar());
             EventAggregator.Subscribe<SetFocusToListviewEvent>(_ => ActiveView?.SetFocusToListView());
+            EventAggregator.Subscribe<PlayQueueDockedEvent>(_ => OnPlayQueueDockedAction());
         }
 
         public void DatabaseIconVisible(bool isVisible) =>
