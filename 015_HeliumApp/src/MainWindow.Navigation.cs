@@ -532,7 +532,8 @@ namespace Helium.App
         /// <summary>
         /// The application events the main window acts on: files added, status texts, audio-analysis progress,
         /// pending tag jobs to commit, a changed play queue and a changed or removed avatar (the user manager, a
-        /// log-in as another user).
+        /// log-in as another user); a search from the search box, the cleared status, focus back to the list, the
+        /// play queue docked in the sidebar and a play count for the file's tags.
         /// </summary>
         public void SubscribeToEvents()
         {
@@ -548,6 +549,13 @@ namespace Helium.App
             EventAggregator.Subscribe<ClearStatusEvent>(_ => UpdateStatusBar());
             EventAggregator.Subscribe<SetFocusToListviewEvent>(_ => ActiveView?.SetFocusToListView());
             EventAggregator.Subscribe<PlayQueueDockedEvent>(_ => OnPlayQueueDockedAction());
+            // A play's new count goes into the file's tags through the pending-job queue (Options: save PCNT to tags).
+            EventAggregator.Subscribe<UpdatePlaycounterOnTagsEvent>(e =>
+            {
+                var track = TrackViewBusiness.FromCacheById(e.DetailId);
+                if (track != null && !HeliumGlobal.Instance.DoNotSavePcntToTags)
+                    PendingJobQueue.EnqueueJobItem(PendingJobTypes.UpdatePlaycounter, track, e.PlaycounterValue, track.FullFilename, string.Empty, string.Empty);
+            });
         }
 
         public void DatabaseIconVisible(bool isVisible) =>
