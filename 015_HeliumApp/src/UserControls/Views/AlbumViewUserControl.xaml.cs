@@ -771,6 +771,8 @@ namespace Helium.App.UserControls.Views
                 }
             });
             events.Subscribe<AlbumCollectionsChangedEvent>(_ => _vm.RefreshWithFilter());
+            // The album view's settings (grouping, sort fields) changed: the list is bound grouped or flat again.
+            events.Subscribe<AlbumViewOptionsChangedEvent>(_ => _vm.UpdateGroupedMode(lb));
         }
 
         /// <summary>
