@@ -221,6 +221,7 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
     {
         EventAggregator.Subscribe<BpmUpdatedEvent>(data => OnBpmUpdated(data));
         EventAggregator.Subscribe<TemperatureUpdatedEvent>(data => OnTemperatureUpdated(data));
+        EventAggregator.Subscribe<InitialKeyUpdatedEvent>(data => UpdateInitialKeyForTrack(data.DetailId));
         EventAggregator.Subscribe<RefreshPlayqueueEvent>(data => OnRefreshPlayqueue(data));
         EventAggregator.Subscribe<AdvancedFilterToggledEvent>(data => OnAdvancedFilterToggled(data));
         EventAggregator.Subscribe<ContentFilterToggledEvent>(OnContentFilterToggled);
@@ -1690,6 +1691,15 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
 
         if (t != null && track != null)
             track.Temperature = t.Temperature;
+    }
+
+    public void UpdateInitialKeyForTrack(int detailId)
+    {
+        var t = TrackViewBusiness.FromCacheById(detailId);
+        var track = _vm.Tracks?.FirstOrDefault(x => x.DetailId == detailId);
+
+        if (t != null && track != null)
+            track.InitialKey = t.InitialKey;
     }
 
     public void UpdateRatingForTracks(int newRating)
