@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Events;
 using Helium.App.Models;
 using Helium.App.UserControls.Views;
 
@@ -43,8 +44,18 @@ public partial class AlbumDetailsInfoUserControl : UserControl
         Loaded += delegate
         {
             BuildDynamic();
+            ServiceLocator.Instance.EventAggregator.Subscribe<AlbumDetailsUpdatedEvent>(OnAlbumDetailsUpdated);
+        };
+        Unloaded += delegate
+        {
+            ServiceLocator.Instance.EventAggregator.Unsubscribe<AlbumDetailsUpdatedEvent>(OnAlbumDetailsUpdated);
         };
     }
+
+    /// <summary>
+    ///     The album details options (fields, labels, empty rows) were saved: the rows are built again.
+    /// </summary>
+    private void OnAlbumDetailsUpdated(AlbumDetailsUpdatedEvent data) => Regenerate();
 
     /// <summary>
     ///     Call from VM after changing HeliumGlobal field properties to force a rebuild.

@@ -1,8 +1,8 @@
 namespace Helium.App.Infrastructure.Events
 {
     /// <summary>
-    /// Fired when album details are loaded and groups should update their width
-    /// This ensures groups receive correct coverImageSize after details are loaded
+    /// Fired when the album details options (the info fields beside each album) are saved, so the
+    /// album info panels build their rows again
     /// </summary>
     public class AlbumDetailsUpdatedEvent : BaseEvent
     {
