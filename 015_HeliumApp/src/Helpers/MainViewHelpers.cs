@@ -373,10 +373,11 @@ namespace Helium.App.Helpers
                     await GeneralToolHelpers.UpdateTagsInDatabase(imFileList, false, null, false);
                 }
 
-                // Re-queue playcounts as play-xml jobs.
-                foreach (HeliumTrack track in dirtyItems.Where(t => t.PlayCounter > 0))
+                // Re-queue play counts to be written to the tags (the play-count job writes NewValue), unless Options says
+                // not to save them there.
+                foreach (HeliumTrack track in dirtyItems.Where(t => t.PlayCounter > 0 && !HeliumGlobal.Instance.DoNotSavePcntToTags))
                 {
-                    ServiceLocator.Instance.PendingJobQueue.EnqueueJobItem(PendingJobTypes.UpdatePlaycounter, track, track.Bpm, track.FullFilename, string.Empty, string.Empty, HeliumGlobal.Instance.DoNotSavePcntToTags ? 0 : track.PlayCounter);
+                    ServiceLocator.Instance.PendingJobQueue.EnqueueJobItem(PendingJobTypes.UpdatePlaycounter, track, track.PlayCounter, track.FullFilename, string.Empty, string.Empty);
                 }
 
                 // Flags are cleared only after the writes and queueing above. Any exception before
