@@ -904,6 +904,7 @@ public partial class AlbumViewModel
         var tracks = albums.SelectMany(x => AlbumViewBusiness.GetTracksForAlbum(x.AlbumId)).ToList();
         await ServiceLocator.Instance.TrackViewBusiness.MoveTracksToAlbumAsync(tracks, targetAlbumId);
         await AlbumViewBusiness.RecacheAlbumsAsync(albums.Select(x => x.AlbumId).Append(targetAlbumId).ToList());
+        await EventAggregator.PublishAsync(new TracksMovedEvent());
         await Refresh();
     }
 

@@ -965,6 +965,7 @@ namespace Helium.App.ViewModels
             var excluded = tracks.Select(x => x.AlbumId).Distinct();
             if (!SelectAlbumWindow.SelectAlbum(excluded, out var albumId)) return;
             await TrackViewBusiness.MoveTracksToAlbumAsync(tracks, albumId);
+            await EventAggregator.PublishAsync(new Infrastructure.Events.TracksMovedEvent());
             await Refresh();
         }
 
