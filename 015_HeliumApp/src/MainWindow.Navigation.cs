@@ -464,6 +464,7 @@ namespace Helium.App
             ClearPlayerUi();
             ViewModel.IsPlaying = false;
             await EventAggregator.PublishAsync(new StopMusicEvent());
+            await EventAggregator.PublishAsync(new UpdateNowPlayingEvent());
         }
 
         public async Task RateTrack(int newRating, bool updatePlayerUi = false)

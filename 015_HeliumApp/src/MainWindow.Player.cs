@@ -52,7 +52,7 @@ namespace Helium.App
         /// <summary>
         /// A new track plays. When the player took it from GetNextTrackFunc (end of a track, crossfade) the play queue
         /// moves on to it; the side bar and views show it, the player bar is told (SongChangedEvent) and the lyrics,
-        /// biography and review are loaded.
+        /// biography and review are loaded; then the now-playing panes follow (UpdateNowPlayingEvent).
         /// </summary>
         private void OnPlayerSongChanged(HeliumTrack track, bool forceChangeFile, bool viaNextPrev)
         {
@@ -67,6 +67,7 @@ namespace Helium.App
                 SyncRsbAndViews();
                 await EventAggregator.PublishAsync(new SongChangedEvent());
                 await InternalUpdateNowPlayingInformationAsync();
+                await EventAggregator.PublishAsync(new UpdateNowPlayingEvent());
             });
         }
 
