@@ -44,6 +44,7 @@ namespace Helium.App
             _player.SubtrackEndedAction += () => GeneralAppHelpers.InvokeOnUiThread(SyncRsbAndViews);
             _player.SongEndedAction += OnPlayerSongEnded;
             _player.StateChangedAction += () => GeneralAppHelpers.InvokeOnUiThread(() => ViewModel.IsPlaying = _player.IsPlaying);
+            _player.StateChangedAction += () => GeneralAppHelpers.InvokeOnUiThread(() => EventAggregator.Publish(new PlayerStateChangedEvent()));
 
             _playerTicker = new System.Threading.Timer(UpdatePlayerTicker, null, 0, 100);
             _waveFormTicker = new System.Threading.Timer(UpdateWaveFormTicker, null, 0, 50);
