@@ -66,6 +66,7 @@ namespace Helium.App
 
                 ViewModel.IsPlaying = _player.IsPlaying;
                 SyncRsbAndViews();
+                EventAggregator.Publish(new ScrollToActivePlayQueueTrackEvent());
                 await EventAggregator.PublishAsync(new SongChangedEvent());
                 await InternalUpdateNowPlayingInformationAsync();
                 await EventAggregator.PublishAsync(new UpdateNowPlayingEvent());
