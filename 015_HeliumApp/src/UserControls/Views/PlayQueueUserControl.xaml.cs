@@ -291,7 +291,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage,
         _rowHeight = RadGridView.RowHeight;
         var scrollView = RadGridView.ChildrenOfType<ScrollViewer>().FirstOrDefault();
 
-        var index = HeliumGlobal.Instance.ActivePlayQueueIndex;
+        var index = PlayQueueBusiness.ActivePlayQueueIndex;
 
         // With no realized rows the viewport size is unknown, so the active row is scrolled to the
         // top instead of being centred.
