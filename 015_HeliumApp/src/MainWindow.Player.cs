@@ -44,6 +44,7 @@ namespace Helium.App
             _player.SubtrackEndedAction += () => GeneralAppHelpers.InvokeOnUiThread(SyncRsbAndViews);
             _player.SongEndedAction += OnPlayerSongEnded;
             _player.StateChangedAction += () => GeneralAppHelpers.InvokeOnUiThread(() => ViewModel.IsPlaying = _player.IsPlaying);
+            _player.StateChangedAction += () => GeneralAppHelpers.InvokeOnUiThread(() => EventAggregator.Publish(new PlayerStateChangedEvent()));
 
             _playerTicker = new System.Threading.Timer(UpdatePlayerTicker, null, 0, 100);
             _waveFormTicker = new System.Threading.Timer(UpdateWaveFormTicker, null, 0, 50);
@@ -52,7 +53,7 @@ namespace Helium.App
         /// <summary>
         /// A new track plays. When the player took it from GetNextTrackFunc (end of a track, crossfade) the play queue
         /// moves on to it; the side bar and views show it, the player bar is told (SongChangedEvent) and the lyrics,
-        /// biography and review are loaded.
+        /// biography and review are loaded; then the now-playing panes follow (UpdateNowPlayingEvent).
         /// </summary>
         private void OnPlayerSongChanged(HeliumTrack track, bool forceChangeFile, bool viaNextPrev)
         {
@@ -65,8 +66,10 @@ namespace Helium.App
 
                 ViewModel.IsPlaying = _player.IsPlaying;
                 SyncRsbAndViews();
+                EventAggregator.Publish(new ScrollToActivePlayQueueTrackEvent());
                 await EventAggregator.PublishAsync(new SongChangedEvent());
                 await InternalUpdateNowPlayingInformationAsync();
+                await EventAggregator.PublishAsync(new UpdateNowPlayingEvent());
             });
         }
 
