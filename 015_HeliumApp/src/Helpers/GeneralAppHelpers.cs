@@ -463,6 +463,7 @@ public static partial class GeneralAppHelpers
             return;
 
         SelectPictureFileHelper.UpdateAlbumPicture(AlbumViewBusiness.AlbumFromCache(albumId), pictureFile, null, null);
+        EventAggregator.Publish(new AlbumImagePastedEvent { AlbumId = albumId });
     }
 
     /// <summary>The file properties of the album's tracks whose files exist.</summary>
