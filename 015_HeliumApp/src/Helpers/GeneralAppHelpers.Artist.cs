@@ -39,6 +39,7 @@ public static partial class GeneralAppHelpers
         var path = SelectPictureFileHelper.UpdateArtistPicture(artist, file);
         artist.ArtistImage = path;
         ServiceLocator.Instance.EventAggregator.Publish(new ArtistUpdatedEvent { ArtistId = artistId });
+        ServiceLocator.Instance.EventAggregator.Publish(new ArtistImagePastedEvent { ArtistId = artistId });
         return path;
     }
 
