@@ -62,6 +62,7 @@ public static class SelectPictureFileHelper
         ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.IAlbumViewDal>().UpdateAlbumPicturePath(album.AlbumId, string.Empty);
         album.AlbumPicturePath = string.Empty;
         ServiceLocator.Instance.EventAggregator.Publish(new AlbumPictureChangedEvent { AlbumId = album.AlbumId });
+        ServiceLocator.Instance.EventAggregator.Publish(new AlbumPictureClearedEvent { AlbumId = album.AlbumId });
     }
 
     /// <summary>

@@ -91,7 +91,14 @@ public partial class AlbumViewModel
         AteCommand = new RelayCommand(ExecuteTagEditor, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags, false));
         RenameAlbumCommand = new RelayCommand(ExecuteTagEditor);
         ChangePictureCommand = new RelayCommand(ExecuteChangePicture);
-        ClearPictureCommand = new RelayCommand(o => { foreach (var album in AlbumsFromParameter(o)) SavePicture(album, string.Empty); });
+        ClearPictureCommand = new RelayCommand(o =>
+        {
+            foreach (var album in AlbumsFromParameter(o))
+            {
+                SavePicture(album, string.Empty);
+                EventAggregator.Publish(new AlbumPictureClearedEvent { AlbumId = album.AlbumId });
+            }
+        });
         ViewOriginalCommand = new RelayCommand(ExecuteViewOriginal);
         DownloadAlbumPictureCommand = new RelayCommand(o => Features.NewAlbumPictureManager.NewAlbumPictureManager.ShowAlbumPictureManagerAsync(AlbumsFromParameter(o)));
         SaveAlbumPictureToTagsCommand = new RelayCommand(o => SaveAlbumPictureToTagsWindow.SaveAlbumPictureToTagsMultiple(AlbumsFromParameter(o)));

@@ -76,7 +76,14 @@ public class ArtistDetailsVm : ViewModelBase
         TagEditorCommand = new RelayCommand(ExecuteTagEditor, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags, false));
         RenameAlbumCommand = new RelayCommand(ExecuteTagEditor);
         ChangePictureCommand = new RelayCommand(ExecuteChangeAlbumPicture);
-        ClearPictureCommand = new RelayCommand(o => { foreach (var album in AlbumsFromParameter(o)) SaveAlbumPicture(album, string.Empty); });
+        ClearPictureCommand = new RelayCommand(o =>
+        {
+            foreach (var album in AlbumsFromParameter(o))
+            {
+                SaveAlbumPicture(album, string.Empty);
+                EventAggregator.Publish(new AlbumPictureClearedEvent { AlbumId = album.AlbumId });
+            }
+        });
         ViewOriginalCommand = new RelayCommand(ExecuteViewOriginal);
         DownloadAlbumPictureCommand = new RelayCommand(o => Features.NewAlbumPictureManager.NewAlbumPictureManager.ShowAlbumPictureManagerAsync(AlbumsFromParameter(o)));
         SaveAlbumPictureToTagsCommand = new RelayCommand(o => SaveAlbumPictureToTagsWindow.SaveAlbumPictureToTagsMultiple(AlbumsFromParameter(o)));
