@@ -859,6 +859,7 @@ public partial class AlbumViewModel
             await AlbumViewBusiness.DeleteAlbumAsync(album.AlbumId, AlbumViewBusiness.GetTracksForAlbum(album.AlbumId));
             _orgAlbums.Remove(album);
             _albums.Remove(album);
+            EventAggregator.Publish(new AlbumDeletedEvent { AlbumId = album.AlbumId });
         }
         EventAggregator.Publish(new RedrawAlbumViewEvent());
     }
