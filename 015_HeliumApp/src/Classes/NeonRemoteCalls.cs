@@ -9,6 +9,7 @@ using Helium.App.Dialogs;
 using Helium.App.Features.Scripting;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Events;
 using Helium.App.Models.Types;
 using NeonScripting;
 using NeonScripting.Models;
@@ -69,6 +70,7 @@ namespace Helium.App.Classes
         {
             Locator.AlbumViewBusiness.SetAlbumFavourite(album.AlbumId, isFavourite);
             album.IsFavourite = isFavourite;
+            Locator.EventAggregator.Publish(new AlbumFavouriteChangedEvent { AlbumId = album.AlbumId, IsFavourite = isFavourite });
         }
         #endregion Albums
 
@@ -120,6 +122,7 @@ namespace Helium.App.Classes
         {
             Locator.Resolve<Helium.App.Dal.Interfaces.IArtistViewDal>().SetArtistFavourite(artist.ArtistId, isFavourite);
             artist.IsFavourite = isFavourite;
+            Locator.EventAggregator.Publish(new ArtistFavouriteChangedEvent { ArtistId = artist.ArtistId, IsFavourite = isFavourite });
         }
         #endregion Artists
 
