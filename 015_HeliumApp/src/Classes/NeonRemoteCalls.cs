@@ -122,7 +122,12 @@ namespace Helium.App.Classes
         {
             Locator.Resolve<Helium.App.Dal.Interfaces.IArtistViewDal>().SetArtistFavourite(artist.ArtistId, isFavourite);
             artist.IsFavourite = isFavourite;
+            // The artist views filter the cached artists, so the cached flag follows the library's.
+            var cached = Locator.ArtistViewBusiness.GetArtistByIdFromCache(artist.ArtistId);
+            if (cached != null)
+                cached.IsFavourite = isFavourite;
             Locator.EventAggregator.Publish(new ArtistFavouriteChangedEvent { ArtistId = artist.ArtistId, IsFavourite = isFavourite });
+            Locator.EventAggregator.Publish(new ArtistFavouriteChangedSoftEvent { ArtistId = artist.ArtistId, IsFavourite = isFavourite });
         }
         #endregion Artists
 
