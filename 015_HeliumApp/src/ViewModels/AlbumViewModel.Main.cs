@@ -91,7 +91,14 @@ public partial class AlbumViewModel
         AteCommand = new RelayCommand(ExecuteTagEditor, () => GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags, false));
         RenameAlbumCommand = new RelayCommand(ExecuteTagEditor);
         ChangePictureCommand = new RelayCommand(ExecuteChangePicture);
-        ClearPictureCommand = new RelayCommand(o => { foreach (var album in AlbumsFromParameter(o)) SavePicture(album, string.Empty); });
+        ClearPictureCommand = new RelayCommand(o =>
+        {
+            foreach (var album in AlbumsFromParameter(o))
+            {
+                SavePicture(album, string.Empty);
+                EventAggregator.Publish(new AlbumPictureClearedEvent { AlbumId = album.AlbumId });
+            }
+        });
         ViewOriginalCommand = new RelayCommand(ExecuteViewOriginal);
         DownloadAlbumPictureCommand = new RelayCommand(o => Features.NewAlbumPictureManager.NewAlbumPictureManager.ShowAlbumPictureManagerAsync(AlbumsFromParameter(o)));
         SaveAlbumPictureToTagsCommand = new RelayCommand(o => SaveAlbumPictureToTagsWindow.SaveAlbumPictureToTagsMultiple(AlbumsFromParameter(o)));
@@ -852,6 +859,7 @@ public partial class AlbumViewModel
             await AlbumViewBusiness.DeleteAlbumAsync(album.AlbumId, AlbumViewBusiness.GetTracksForAlbum(album.AlbumId));
             _orgAlbums.Remove(album);
             _albums.Remove(album);
+            EventAggregator.Publish(new AlbumDeletedEvent { AlbumId = album.AlbumId });
         }
         EventAggregator.Publish(new RedrawAlbumViewEvent());
     }
