@@ -807,10 +807,11 @@ public static partial class GeneralAppHelpers
     public static Task NewPlaylistFolderAsync(int folderId)
     {
         var name = AskName(RenameMode.New, string.Empty, PlaylistBusiness.GetFoldersInFolder(folderId));
-        if (name != null)
-            PlaylistBusiness.CreateFolder(name, folderId);
+        if (name == null)
+            return Task.CompletedTask;
 
-        return Task.CompletedTask;
+        PlaylistBusiness.CreateFolder(name, folderId);
+        return EventAggregator.PublishAsync(new PlaylistFolderCreatedEvent());
     }
 
     /// <summary>Renames the playlist (the user types the name).</summary>
@@ -820,10 +821,11 @@ public static partial class GeneralAppHelpers
             return Task.CompletedTask;
 
         var name = AskName(RenameMode.Rename, playlist.Name, PlaylistBusiness.GetPlaylistNamesInFolder(playlist.FolderId));
-        if (name != null)
-            PlaylistBusiness.RenamePlaylist(playlist.PlaylistId, name);
+        if (name == null)
+            return Task.CompletedTask;
 
-        return Task.CompletedTask;
+        PlaylistBusiness.RenamePlaylist(playlist.PlaylistId, name);
+        return EventAggregator.PublishAsync(new PlaylistRenamedEvent { PlaylistId = playlist.PlaylistId, Name = name });
     }
 
     /// <summary>Renames the playlist folder (the user types the name).</summary>
@@ -833,26 +835,31 @@ public static partial class GeneralAppHelpers
             return Task.CompletedTask;
 
         var name = AskName(RenameMode.Rename, folder.FolderName, PlaylistBusiness.GetFoldersInFolder(folder.ParentFolderId));
-        if (name != null)
-            PlaylistBusiness.RenamePlaylistFolder(folder.FolderId, name);
+        if (name == null)
+            return Task.CompletedTask;
 
-        return Task.CompletedTask;
+        PlaylistBusiness.RenamePlaylistFolder(folder.FolderId, name);
+        return EventAggregator.PublishAsync(new PlaylistFolderRenamedEvent { PlaylistFolderId = folder.FolderId, Name = name });
     }
 
     /// <summary>Deletes the playlist after the user confirms.</summary>
     public static void DeletePlaylist(int playlistId)
     {
-        if (Confirm(TranslationHelper.GetString("DeletePlaylist")))
-            PlaylistBusiness.DeletePlaylist(playlistId);
+        if (!Confirm(TranslationHelper.GetString("DeletePlaylist")))
+            return;
+
+        PlaylistBusiness.DeletePlaylist(playlistId);
+        EventAggregator.Publish(new PlaylistDeletedEvent { PlaylistId = playlistId });
     }
 
     /// <summary>Deletes the playlist folder after the user confirms.</summary>
     public static Task DeletePlaylistFolderAsync(int folderId)
     {
-        if (Confirm(TranslationHelper.GetString("DeletePlaylistFolder")))
-            PlaylistBusiness.DeleteFolder(folderId);
+        if (!Confirm(TranslationHelper.GetString("DeletePlaylistFolder")))
+            return Task.CompletedTask;
 
-        return Task.CompletedTask;
+        PlaylistBusiness.DeleteFolder(folderId);
+        return EventAggregator.PublishAsync(new PlaylistFolderDeletedEvent());
     }
 
     /// <summary>Plays the playlist: its tracks replace the play queue.</summary>

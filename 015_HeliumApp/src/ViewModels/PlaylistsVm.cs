@@ -9,6 +9,7 @@ using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Events;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
@@ -258,7 +259,7 @@ namespace Helium.App.ViewModels
             if (window.ShowDialog() != true || string.IsNullOrWhiteSpace(window.TextBox.Text))
                 return;
             PlaylistDal.CreateFolder(window.TextBox.Text.Trim(), _folderId);
-            await RefreshAfterFolderCreatedAsync();
+            await ServiceLocator.Instance.EventAggregator.PublishAsync(new PlaylistFolderCreatedEvent());
         }
 
         private void Rename()
@@ -272,7 +273,7 @@ namespace Helium.App.ViewModels
                     if (window.ShowDialog() != true || string.IsNullOrWhiteSpace(window.TextBox.Text))
                         return;
                     PlaylistDal.RenamePlaylist(playlist.PlaylistId, window.TextBox.Text.Trim());
-                    UpdatePlaylistsAfterPlaylistRename(playlist.PlaylistId, window.TextBox.Text.Trim());
+                    ServiceLocator.Instance.EventAggregator.Publish(new PlaylistRenamedEvent { PlaylistId = playlist.PlaylistId, Name = window.TextBox.Text.Trim() });
                     break;
                 case HeliumPlaylistFolder folder:
                     window.ExistingNames = _folders.Where(x => x.ParentFolderId == folder.ParentFolderId).Select(x => x.FolderName).ToList();
@@ -280,7 +281,7 @@ namespace Helium.App.ViewModels
                     if (window.ShowDialog() != true || string.IsNullOrWhiteSpace(window.TextBox.Text))
                         return;
                     PlaylistDal.RenamePlaylistFolder(folder.FolderId, window.TextBox.Text.Trim());
-                    UpdateFoldersAfterFolderRename(folder.FolderId, window.TextBox.Text.Trim());
+                    ServiceLocator.Instance.EventAggregator.Publish(new PlaylistFolderRenamedEvent { PlaylistFolderId = folder.FolderId, Name = window.TextBox.Text.Trim() });
                     break;
             }
         }
@@ -353,12 +354,11 @@ namespace Helium.App.ViewModels
                     _queuedChanges.Remove(playlist.PlaylistId);
                     HasQueuedChanges = _queuedChanges.Count > 0;
                     ClearTracks();
-                    await PopulateAsync();
-                    UpdateActualView();
+                    await ServiceLocator.Instance.EventAggregator.PublishAsync(new PlaylistDeletedEvent { PlaylistId = playlist.PlaylistId });
                     break;
                 case HeliumPlaylistFolder folder:
                     await PlaylistDal.DeleteFolderAsync(folder.FolderId);
-                    await RefreshFoldersAfterFolderDeleteAsync();
+                    await ServiceLocator.Instance.EventAggregator.PublishAsync(new PlaylistFolderDeletedEvent());
                     break;
             }
         }
