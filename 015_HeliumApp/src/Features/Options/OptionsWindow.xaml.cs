@@ -161,6 +161,7 @@ namespace Helium.App.Features.Options
             var initialThumbnailRatioArtists = HeliumGlobal.Instance.ThumbnailRatioArtists;
             var initialThumbnailRatioLabels= HeliumGlobal.Instance.ThumbnailRatioLabels;
             var initialUseColoredIcons = HeliumGlobal.Instance.UseColoredIcons;
+            var initialShowAdvancedFilters = HeliumGlobal.Instance.ShowAdvancedFilters;
 
             // Pages save one after another into the shared settings. If one throws, the rest,
             // including HeliumGlobal.SaveSettings, are skipped and only a warning is logged. The
@@ -208,6 +209,11 @@ namespace Helium.App.Features.Options
                 if (_optionsMusicExplorerPage.IsDirty)
                 {
                     ServiceLocator.Instance.EventAggregator.Publish(new MusicExplorerNodesChangedEvent());
+                }
+
+                if (initialShowAdvancedFilters != HeliumGlobal.Instance.ShowAdvancedFilters)
+                {
+                    ServiceLocator.Instance.EventAggregator.Publish(new AdvancedFilterToggledEvent());
                 }
             }
             catch (Exception ex)
