@@ -352,7 +352,11 @@ namespace Helium.App
         public bool SupportsQuickTagEditor() => ActiveView != null && (AlbumViewSupportsQuickEditor || ArtistViewSupportsQuickEditor
             || NavigationService.ActivePage is ViewTypes.Tracks or ViewTypes.MusicExplorer or ViewTypes.MyComputerView);
 
-        public void ToggleQuickTagEditor() => ActiveView?.ToggleQuickTagEditor();
+        public void ToggleQuickTagEditor()
+        {
+            ActiveView?.ToggleQuickTagEditor();
+            ServiceLocator.Instance.EventAggregator.Publish(new QuickTagEditorChangedEvent());
+        }
 
         public async Task<int> SelectedFilesCountAsync() => ActiveView == null ? 0 : await ActiveView.SelectedFilesCountAsync();
 
