@@ -743,6 +743,7 @@ namespace Helium.App.UserControls.Views
             });
             events.Subscribe<AlbumFavouriteChangedEvent>(_ => _vm.RefreshWithFilter());
             events.Subscribe<AlbumDeletedEvent>(_ => _vm.RefreshWithFilter());
+            events.Subscribe<AlbumsDeletedEvent>(_ => _vm.RefreshWithFilter());
             events.Subscribe<TracksRemovedEvent>(_ => _vm.RefreshWithFilter());
             events.Subscribe<YearSelectedEvent>(e => _vm.SetFilterYear(e.Year));
             events.Subscribe<RatingChangedEvent>(_ =>
