@@ -41,6 +41,7 @@ namespace Helium.App.ViewModels
         public RelayCommand PlayCommand { get; }
         public RelayCommand EnqueueNextCommand { get; }
         public RelayCommand EnqueueLastCommand { get; }
+        public RelayCommand NewPlaylistCommand { get; }
         public RelayCommand NewFolderCommand { get; }
         public RelayCommand RemoveItemCommand { get; }
         public RelayCommand RenameCommand { get; }
@@ -57,6 +58,13 @@ namespace Helium.App.ViewModels
             PlayCommand = new RelayCommand(_ => ServiceLocator.Instance.PlayQueueBusiness.EnqueueAndPlay(_trackView.Tracks.ToList()), HasTracks);
             EnqueueNextCommand = new RelayCommand(_ => ServiceLocator.Instance.PlayQueueBusiness.EnqueueNext(_trackView.Tracks.ToList()), HasTracks);
             EnqueueLastCommand = new RelayCommand(_ => ServiceLocator.Instance.PlayQueueBusiness.EnqueueLast(_trackView.Tracks.ToList()), HasTracks);
+            NewPlaylistCommand = new RelayCommand(async _ =>
+            {
+                if (!GeneralAppHelpers.NewPlaylist(_folderId))
+                    return;
+                await PopulateAsync();
+                UpdateActualView();
+            });
             NewFolderCommand = new RelayCommand(async _ => await NewFolderAsync());
             RemoveItemCommand = new RelayCommand(async _ => await RemoveItemAsync(), () => _page.SelectedItem is HeliumPlaylist || _page.SelectedItem is HeliumPlaylistFolder);
             RenameCommand = new RelayCommand(_ => Rename(), () => _page.SelectedItem is HeliumPlaylist || _page.SelectedItem is HeliumPlaylistFolder);

@@ -724,7 +724,7 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
     {
         var keyMap = new Dictionary<int, RelayCommand>();
         
-        keyMap.Add((int)CogMenuItems.NewPlaylist, _vm.NewFolderCommand);
+        keyMap.Add((int)CogMenuItems.NewPlaylist, _vm.NewPlaylistCommand);
         keyMap.Add((int)CogMenuItems.NewPlaylistFolder, _vm.NewFolderCommand);
         keyMap.Add((int)CogMenuItems.ImportPlaylists, _vm.ImportPlaylistsCommand);
         keyMap.Add((int)CogMenuItems.ExportPlaylists, _vm.ExportPlaylistsCommand);
