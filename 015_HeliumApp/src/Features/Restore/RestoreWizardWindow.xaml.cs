@@ -250,7 +250,7 @@ public partial class RestoreWizardWindow : ImBaseWindow, IRestoreWizard
         {
             ServiceLocator.Instance.BassPlayer.Stop();
             ServiceLocator.Instance.BassPlayer.FreeBass();
-            Process.Start(Application.ResourceAssembly.Location);
+            Process.Start(Environment.ProcessPath!);
             Application.Current.Shutdown();
         }
     }
