@@ -487,9 +487,9 @@ namespace Helium.App.ViewModels
             }
 
             var connectionData = Newtonsoft.Json.JsonConvert.DeserializeObject<Helium.Models.ConnectionData>(System.IO.File.ReadAllText(settingsFile));
-            if (!ServiceLocator.Instance.Resolve<Helium.Business.Interfaces.IDatabaseBusiness>().IsValidImportDatabase(connectionData, out var errorMessage))
+            if (!ServiceLocator.Instance.Resolve<Helium.Business.Interfaces.IDatabaseBusiness>().IsValidNeonDatabase(connectionData, out var errorMessage))
             {
-                MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Import_InvalidDatabase") + Environment.NewLine + errorMessage, "");
+                MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Import_InvalidNeonDatabase") + Environment.NewLine + errorMessage, "");
                 return;
             }
 
