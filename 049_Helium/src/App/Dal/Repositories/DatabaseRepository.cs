@@ -243,7 +243,12 @@ public class DatabaseRepository : RepositoryBase
         double dblVersion;
         try
         {
-            string? strVersion = this.ExecuteScalar<string>(DatabaseSqlRepository.GetVersion());
+            using var repo = new RepositoryBase(new Helium.Dal.Core.Connection(cd, this.ConnectionProps),
+                Log,
+                HeliumGlobal.Instance,
+                this.ConnectionProps,
+                this.FromGenerator);
+            string? strVersion = repo.ExecuteScalarAsString(DatabaseSqlRepository.GetVersion());
             // A missing or unparsable version counts as 0, which this method reports as old.
             dblVersion = double.Parse(strVersion, CultureInfo.InvariantCulture);
         }
