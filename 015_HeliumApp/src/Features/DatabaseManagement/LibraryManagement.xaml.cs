@@ -22,6 +22,13 @@ namespace Helium.App.Features.DatabaseManagement
         public LibraryManagement()
         {
             InitializeComponent();
+            foreach (var child in TabsContainer.Children)
+            {
+                if (child is NavLinkButtonUserControl navButton)
+                {
+                    navButton.OnSelected += TabControlTabChanged;
+                }
+            }
         }
 
         public LibraryManagementVm ViewModel { get; set; }
@@ -309,6 +316,27 @@ namespace Helium.App.Features.DatabaseManagement
             {
                 dropDownButton.IsOpen = false;
             }
+        }
+
+        // The drop-down's entries act on the selected tab's engine (Optimize on the active library).
+        private void NewMenuItem_OnClick(object sender, RadRoutedEventArgs e)
+        {
+            ViewModel.NewLibrary();
+        }
+
+        private void OpenMenuItem_OnClick(object sender, RadRoutedEventArgs e)
+        {
+            ViewModel.OpenOtherLibrary();
+        }
+
+        private void ImportMenuItem_OnClick(object sender, RadRoutedEventArgs e)
+        {
+            ViewModel.ImportLibrary();
+        }
+
+        private void OptimizeMenuItem_OnClick(object sender, RadRoutedEventArgs e)
+        {
+            ViewModel.OptimizeLibrary();
         }
         #endregion
 

@@ -4,6 +4,9 @@ using System.Windows;
 using Helium.Abstractions.Types;
 using Helium.App.Dal.Helpers;
 using Helium.App.Dialogs;
+using Helium.App.Features.DatabaseManagement.MySql;
+using Helium.App.Features.DatabaseManagement.OptimizeDatabase;
+using Helium.App.Features.DatabaseManagement.PostgreSQL;
 using Helium.App.Helpers;
 using Helium.App.Helpers.View;
 using Helium.App.Infrastructure.Bootstrapper;
@@ -12,13 +15,15 @@ using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Telerik.Windows.Controls;
+using IConnectionData = Helium.Dal.Core.Abstractions.Interfaces.IConnectionData;
 
 namespace Helium.App.Features.DatabaseManagement;
 
 /// <summary>
 /// The library-management window's model: the recent libraries of each engine (SQLite, SQL Server, MySQL,
 /// PostgreSQL), opening one as the active library (checked, upgraded when needed, then the program restarts on it)
-/// and deleting one that is not active.
+/// and deleting one that is not active; from the window's drop-down, a new, another or an imported library on the
+/// selected tab's engine, and the optimisation of the active one.
 /// </summary>
 public class LibraryManagementVm : HeliumViewModelBase
 {
@@ -62,7 +67,7 @@ public class LibraryManagementVm : HeliumViewModelBase
     /// on a too old engine), be upgraded when the user agrees, and be valid. Then it becomes the recent and active
     /// library (db.json), the view state of the old library is reset and the program starts again on it.
     /// </summary>
-    public static void OpenLibrary(ConnectionData cd, Action? showProgress)
+    public static void OpenLibrary(IConnectionData cd, Action? showProgress)
     {
         var databaseBusiness = ServiceLocator.Instance.Resolve<IDatabaseBusiness>();
 
@@ -98,6 +103,15 @@ public class LibraryManagementVm : HeliumViewModelBase
         }
 
         showProgress?.Invoke();
+        UseLibrary(cd, "Library_DatabaseConnected");
+    }
+
+    /// <summary>
+    /// The library becomes the recent and active one (db.json), the view state of the old library is reset and the
+    /// program starts again on it.
+    /// </summary>
+    private static void UseLibrary(IConnectionData cd, string messageKey)
+    {
         ServiceLocator.Instance.RecentDatabase.AddRecentDatabase(cd);
         ServiceLocator.Instance.RecentDatabase.SaveRecentDatabases();
         ConnectionDataManager.Instance.ConnectionData = new Helium.Models.ConnectionData
@@ -116,11 +130,174 @@ public class LibraryManagementVm : HeliumViewModelBase
         };
         ConnectionDataManager.Instance.SaveToFile(TalrofenHelpers.DatabaseSettingsFile);
 
-        MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Library_DatabaseConnected"), "");
+        MessageBoxWindow.ShowMessage(TranslationHelper.GetString(messageKey), "");
         ResetSettings();
 
         Process.Start(Environment.ProcessPath!);
         GeneralAppHelpers.Shutdown();
+    }
+
+    /// <summary>
+    /// New: an SQLite file chosen in the save dialog (an existing file there is replaced), or a MySQL or SQL Server
+    /// database named on the engine's create page; it is created as start-up creates its library
+    /// (CreateDatabaseRepository for the engine) and becomes the active one. The server engines need the Premium
+    /// version. The tree holds no create script for PostgreSQL, so that tab creates nothing.
+    /// </summary>
+    public void NewLibrary()
+    {
+        IConnectionData cd;
+        switch (SelectedTab)
+        {
+            case LibraryManagementConstants.DB_SQLITE_TAB_INDEX:
+                if (!GeneralToolHelpers.SaveFileDialogNew(out var filename, Path.Combine(TalrofenHelpers.AppRootFolder, "Databases"),
+                        string.Empty, "Databases (*.db)|*.db", ".db"))
+                    return;
+                cd = new ConnectionData { Filename = filename, DatabaseType = DatabaseTypes.SQLite };
+                if (IsActiveLibrary(cd))
+                {
+                    MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Library_CannotOverwriteActive"), "");
+                    return;
+                }
+
+                if (File.Exists(filename)) File.Delete(filename);
+                break;
+            case LibraryManagementConstants.DB_SQL_SERVER_TAB_INDEX:
+                if (!GeneralAppHelpers.ShowUpgradeVersionDialog) return;
+                var sqlServerWindow = new SqlServer.CreateSqlServerWindow();
+                if (sqlServerWindow.ShowDialog() != true) return;
+                cd = sqlServerWindow.GetConnectionData;
+                break;
+            case LibraryManagementConstants.DB_MYSQL_TAB_INDEX:
+                if (!GeneralAppHelpers.ShowUpgradeVersionDialog) return;
+                var mySqlWindow = new MySqlWindow { Mode = MySql.MySqlModes.Create };
+                if (mySqlWindow.ShowDialog() != true) return;
+                cd = mySqlWindow.GetConnectionData;
+                break;
+            default:
+                return;
+        }
+
+        try
+        {
+            ShowProgressAction?.Invoke();
+            ServiceLocator.Instance.Resolve<IDatabaseBusiness>().CreateDatabase(cd);
+        }
+        catch (Exception ex)
+        {
+            HideProgressAction?.Invoke();
+            MessageBoxWindow.ShowMessage(ex.Message, "Error");
+            return;
+        }
+
+        UseLibrary(cd, "Library_NewDatabaseCreate");
+    }
+
+    /// <summary>
+    /// Open: a library that is not in the recent list, chosen on the selected tab's engine, opened as a listed one.
+    /// </summary>
+    public void OpenOtherLibrary()
+    {
+        var cd = SelectLibrary();
+        if (cd == null) return;
+        if (IsActiveLibrary(cd))
+        {
+            MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Library_DatabaseAlreadyActive"), "");
+            return;
+        }
+
+        OpenLibrary(cd, ShowProgressAction);
+    }
+
+    /// <summary>
+    /// Import: into the active library, only while it is empty, from a library of the previous version chosen on
+    /// the selected tab's engine (IsValidImportDatabase), in the import window; then the program starts again.
+    /// </summary>
+    public void ImportLibrary()
+    {
+        var databaseBusiness = ServiceLocator.Instance.Resolve<IDatabaseBusiness>();
+        var data = databaseBusiness.StatusbarData();
+        if (data.Tracks != 0 || data.Albums != 0 || data.Artists != 0)
+        {
+            MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Import_DatabaseIsNotEmpty"), "");
+            return;
+        }
+
+        var cd = SelectLibrary();
+        if (cd == null) return;
+        if (!databaseBusiness.IsValidImportDatabase(cd, out var errorMessage))
+        {
+            MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Import_InvalidDatabase") + Environment.NewLine + errorMessage, "");
+            return;
+        }
+
+        ShowProgressAction?.Invoke();
+        GeneralAppHelpers.ClearImageCache();
+        var window = ServiceLocator.Instance.ViewFactory.Resolve<ImportDbProgressViewModel>(vm =>
+        {
+            vm.ImportConnectionData = cd;
+            vm.IsNewerHeliumDatabase = false;
+        });
+        if (window.ShowDialog() != true)
+        {
+            HideProgressAction?.Invoke();
+            return;
+        }
+
+        MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Library_LibraryImported"), "");
+        ResetSettings();
+        Process.Start(Environment.ProcessPath!);
+        GeneralAppHelpers.Shutdown();
+    }
+
+    /// <summary>
+    /// Optimise: the active library, in the optimise window (the one the constraint-error prompt opens).
+    /// </summary>
+    public void OptimizeLibrary()
+    {
+        ServiceLocator.Instance.ViewFactory.ShowDialogFor<OptimizeDatabaseVm>();
+    }
+
+    /// <summary>
+    /// A library of the selected tab's engine: an SQLite file, or a database on the engine's open page (the server
+    /// engines need the Premium version). Null when the user cancels.
+    /// </summary>
+    private IConnectionData? SelectLibrary()
+    {
+        switch (SelectedTab)
+        {
+            case LibraryManagementConstants.DB_SQLITE_TAB_INDEX:
+                return GeneralToolHelpers.OpenFileDialogNew(out var filename, string.Empty, string.Empty, "Databases (*.db)|*.db", ".db")
+                    ? new ConnectionData { Filename = filename, DatabaseType = DatabaseTypes.SQLite }
+                    : null;
+            case LibraryManagementConstants.DB_SQL_SERVER_TAB_INDEX:
+                if (!GeneralAppHelpers.ShowUpgradeVersionDialog) return null;
+                var sqlServerWindow = new SqlServer.OpenSqlServerWindow();
+                return sqlServerWindow.ShowDialog() == true ? sqlServerWindow.GetConnectionData : null;
+            case LibraryManagementConstants.DB_MYSQL_TAB_INDEX:
+                if (!GeneralAppHelpers.ShowUpgradeVersionDialog) return null;
+                var mySqlWindow = new MySqlWindow { Mode = MySql.MySqlModes.Open };
+                return mySqlWindow.ShowDialog() == true ? mySqlWindow.GetConnectionData : null;
+            case LibraryManagementConstants.DB_POSTGRE_TAB_INDEX:
+                if (!GeneralAppHelpers.ShowUpgradeVersionDialog) return null;
+                var postgreSqlWindow = new PostgreSQLWindow { Mode = PostgreSqlModes.Open };
+                return postgreSqlWindow.ShowDialog() == true ? postgreSqlWindow.GetConnectionData : null;
+            default:
+                return null;
+        }
+    }
+
+    /// <summary>
+    /// The active library: for SQLite the same file, for the servers the same database on the same server (names
+    /// ignoring case), as the window's lists check.
+    /// </summary>
+    private static bool IsActiveLibrary(IConnectionData cd)
+    {
+        var active = ConnectionDataManager.Instance.ConnectionData;
+        if (active.DatabaseType != cd.DatabaseType) return false;
+        return cd.DatabaseType == DatabaseTypes.SQLite
+            ? string.Equals(active.Filename, cd.Filename, StringComparison.InvariantCultureIgnoreCase)
+            : string.Equals(active.Database, cd.Database, StringComparison.InvariantCultureIgnoreCase) &&
+              string.Equals(active.Server, cd.Server, StringComparison.InvariantCultureIgnoreCase);
     }
 
     /// <summary>
