@@ -63,6 +63,9 @@ public class DeviceSyncViewModel : ViewModelBase
 
     public DeviceSyncModel Model => _model;
 
+    /// <summary>The targets: the folder on disc first, then the storages of the connected MTP devices.</summary>
+    public List<SyncDestination> SyncDestinations => _mtpManager.SyncDestinations;
+
     public RadListBox ListBox { get; set; }
 
     public bool IsBusy
@@ -98,6 +101,7 @@ public class DeviceSyncViewModel : ViewModelBase
 
         SyncItems = new ObservableCollection<SyncItem>(_model.SyncItems ?? []);
         OnPropertyChanged(() => SyncItems);
+        OnPropertyChanged(() => Model);
     }
 
     public void SaveTemplate()

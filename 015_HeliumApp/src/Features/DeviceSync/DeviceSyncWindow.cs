@@ -273,8 +273,34 @@ public partial class DeviceSyncWindow : ImBaseWindow
     /// </summary>
     private void CancelButtonBase_OnClick(object sender, RoutedEventArgs e) => _vm.Cancel();
 
-    private void DeviceSyncWindow_OnLoaded(object sender, RoutedEventArgs e) =>
+    private void DeviceSyncWindow_OnLoaded(object sender, RoutedEventArgs e)
+    {
         GeneralAppHelpers.RestoreWindowState(this, GetType().FullName);
+
+        // The saved target is selected: the folder on disc, or the MTP storage when that device is connected.
+        SyncModeCombo.ItemsSource = _vm.SyncDestinations;
+        SyncModeCombo.SelectedItem = _vm.Model.SyncToMtp
+            ? _vm.SyncDestinations.FirstOrDefault(x => x.Name == _vm.Model.MtpName && x.RootPath == _vm.Model.MtpRootPath)
+            : _vm.SyncDestinations.FirstOrDefault();
+    }
+
+    /// <summary>
+    /// The first entry syncs to the folder typed below; any other to that MTP device's storage.
+    /// </summary>
+    private void SyncModeCombo_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        if (SyncModeCombo.SelectedItem is not SyncDestination destination)
+            return;
+
+        _vm.Model.SyncToMtp = SyncModeCombo.SelectedIndex > 0;
+        if (_vm.Model.SyncToMtp)
+        {
+            _vm.Model.MtpName = destination.Name;
+            _vm.Model.MtpRootPath = destination.RootPath;
+        }
+
+        OutputFolderTb.IsEnabled = !_vm.Model.SyncToMtp;
+    }
 
     private void DeviceSyncWindow_OnClosed(object sender, WindowClosedEventArgs e) =>
         GeneralAppHelpers.SaveWindowState(this, GetType().FullName);

@@ -67,7 +67,7 @@ namespace Helium.App.ViewModels
                     GeneralAppHelpers.GeneralAddToDbDirect(dlg.NewFiles);
             });
             NormalizeCommand = new RelayCommand(async _ => new NormalizationDialog { FileList = await SelectedFilesAsync() }.ShowDialog());
-            FileSyncCommand = new RelayCommand(async _ => DeviceSyncWindow.ShowFileSync(await SelectedFilesAsync()));
+            FileSyncCommand = new RelayCommand(_ => DeviceSyncWindow.ShowFileSync());
             DownloadAlbumPicturesCommand = new RelayCommand(async _ =>
             {
                 var dlg = new DownloadMultiplePicsWindow();
