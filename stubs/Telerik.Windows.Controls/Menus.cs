@@ -93,8 +93,8 @@ namespace Telerik.Windows.Controls
     }
 
     /// <summary>
-    /// A ContextMenu attached through RadContextMenu.ContextMenu: it opens on its element, raises Opening (cancellable
-    /// through Handled) and ItemClick, and remembers the element under the mouse for GetClickedElement.
+    /// A ContextMenu attached through RadContextMenu.ContextMenu: it opens on its element or when IsOpen is set, raises
+    /// Opening (cancellable through Handled) and ItemClick, and remembers the element under the mouse for GetClickedElement.
     /// </summary>
     public class RadContextMenu : ContextMenu
     {
@@ -108,6 +108,12 @@ namespace Telerik.Windows.Controls
             "ItemClick", RoutingStrategy.Bubble, typeof(RadRoutedEventHandler), typeof(RadContextMenu));
 
         private DependencyObject clickedElement;
+        private bool openingRaised;
+
+        static RadContextMenu()
+        {
+            IsOpenProperty.OverrideMetadata(typeof(RadContextMenu), new FrameworkPropertyMetadata(false, null, CoerceIsOpen));
+        }
 
         public RadContextMenu()
         {
@@ -171,6 +177,26 @@ namespace Telerik.Windows.Controls
             RaiseEvent(args);
             if (args.Handled)
                 e.Handled = true;
+            else
+                openingRaised = true;
+        }
+
+        /// <summary>IsOpen set in code (e.g. a left click on a cog) raises Opening too, once; a handled Opening keeps the menu shut.</summary>
+        private static object CoerceIsOpen(DependencyObject d, object value)
+        {
+            var menu = (RadContextMenu)d;
+            if (!(bool)value || menu.IsOpen)
+                return value;
+            if (menu.openingRaised)
+            {
+                menu.openingRaised = false;
+                return value;
+            }
+
+            menu.clickedElement = Mouse.DirectlyOver as DependencyObject ?? menu.PlacementTarget;
+            var args = new RadRoutedEventArgs(OpeningEvent, menu);
+            menu.RaiseEvent(args);
+            return args.Handled ? false : value;
         }
 
         private void OnItemClicked(object sender, RadRoutedEventArgs e)
