@@ -84,12 +84,14 @@ namespace Helium.App
 		private static IMcpServerHost McpServerHost => ServiceLocator.Instance.Resolve<IMcpServerHost>();
 
 		/// <summary>
-		/// The main menu's web service item (shown to Premium users only): the remote API's configuration is written from
+		/// The main menu's web service item (shown to Premium users only; a free version gets the upgrade window): the remote API's configuration is written from
 		/// the open library and the port in Options, a running API is stopped, and the API host and its hub connection start
 		/// on this machine's port.
 		/// </summary>
 		private async Task RestartRemoteApiAsync()
 		{
+			if (!GeneralAppHelpers.ShowUpgradeVersionDialog)
+				return;
 			if (RemoteApi.IsConnected)
 				await RemoteApi.Stop();
 			Helium.App.Classes.WSConfig.WsConfig.CreateConfig();
