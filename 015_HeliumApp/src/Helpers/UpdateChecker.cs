@@ -6,6 +6,7 @@ using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows;
+using Helium.App.Dialogs;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Events;
 
@@ -28,8 +29,8 @@ public static class UpdateChecker
         Environment.GetEnvironmentVariable("HELIUM_UPDATE_URL") ?? "http://services.example/api/product/checkfornewversion";
 
     /// <summary>
-    /// broadcast: the user asked (main menu), so the answer is shown even when there is no newer version; at start-up
-    /// only a newer version is shown. A failed request ends as "no newer version".
+    /// broadcast: the user asked (main menu), so the answer is shown even when there is no newer version, and a failed
+    /// request is reported; at start-up only a newer version is shown and a failure ends as "no newer version".
     /// </summary>
     public static async Task CheckForUpdates(bool broadcast)
     {
@@ -38,6 +39,7 @@ public static class UpdateChecker
         var content = $"Version={version}&ProductKey={ProductKey}&VersionStateKey={VersionStateKey}";
 
         var information = new UpdateInformation();
+        var failed = true;
         try
         {
             using var http = new HttpClient();
@@ -45,11 +47,18 @@ public static class UpdateChecker
             if (response.StatusCode == HttpStatusCode.OK)
             {
                 information = JsonSerializer.Deserialize<UpdateInformation>(await response.Content.ReadAsStringAsync()) ?? information;
+                failed = false;
             }
         }
         catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or JsonException)
         {
             ServiceLocator.Instance.Log.Warning("Update check failed: " + ex.Message);
+        }
+
+        if (failed && broadcast)
+        {
+            MessageBoxWindow.ShowMessage(TranslationHelper.GetString("UnableToPerformUpdateCheck"), "");
+            return;
         }
 
         ServiceLocator.Instance.EventAggregator.Publish(new VersionCheckedEvent

@@ -95,6 +95,9 @@ public class UpdateCheckListener : IUpdateCheckListener, IEventAwareControl
             }
             else
             {
+                // A check the user asked for says so; the start-up check stays silent.
+                if (!data.SkipUpdateMessage)
+                    MessageBoxWindow.ShowMessage(TranslationHelper.GetString("NoUpdatesAreAvailable"), "");
                 b.ToolTip = string.Empty;
             }
         }

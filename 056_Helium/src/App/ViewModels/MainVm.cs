@@ -160,7 +160,7 @@ namespace Helium.App.ViewModels
             ManageCollectionVolumesCommand = new RelayCommand(async _ => await Helium.App.Features.SelectVolume.SelectVolumeWindow.ManageVolumesAsync());
             TeSelectedCommand = new RelayCommand(async _ => Helium.App.Features.TagEditor.NewTagEditorWindow.StartTagEditor(await SelectedFilesAsync()));
             RunActionCommand = new RelayCommand(_ => Helium.App.Features.ActionManager.ActionManagerWindow.InvokeActionManager());
-            CheckForUpdatesCommand = new RelayCommand(async _ => await MainViewHelpers.CheckForUpdates(true));
+            CheckForUpdatesCommand = new RelayCommand(async _ => await UpdateChecker.CheckForUpdates(true));
             AnalyseFilesCommand = new RelayCommand(async _ => await AnalyseFilesAsync(await SelectedFilesAsync()));
             // The CD ripper: reads the disc, downloads its tags, rips the checked tracks and adds them to the library.
             CdRipperCommand = new RelayCommand(_ => Helium.App.Features.CdRipper.CdRipperWindow.RipCd());
