@@ -340,11 +340,11 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
         var total = af.GetAudioProperties.Duration;
 
         var offset = 0.0;
-        // Only whole parts of the requested length are counted here; the remainder becomes one
-        // extra final track. A 250 s file cut into 60 s parts gives four full parts and a last
+        // Only whole parts of the requested length are counted here; the remainder, if any, becomes
+        // one extra final track. A 250 s file cut into 60 s parts gives four full parts and a last
         // track of 250 - 240 = 10 s.
         var numberOfParts = Math.Truncate(total / lengthAsSeconds);
-        var lastInterval = total - (int)lengthAsSeconds * numberOfParts;
+        var lastInterval = total - lengthAsSeconds * numberOfParts;
 
         for (var i = 0; i < numberOfParts; i++)
         {
@@ -352,7 +352,8 @@ public class SplitterViewModel : Telerik.Windows.Controls.ViewModelBase, ISplitT
             offset += lengthAsSeconds;
         }
 
-        AddRow(CreateSplitItem(offset, lastInterval, (int)numberOfParts, af));
+        if (lastInterval > 0)
+            AddRow(CreateSplitItem(offset, lastInterval, (int)numberOfParts, af));
     }
 
     public void AddTracksFromEqualParts(string filename, int parts)

@@ -45,9 +45,8 @@ namespace Helium.Models.Classes
                     }
                 }
             }
-            // The third field is cue frames read as hundredths of a second, so "01:30:50" gives
-            // 90.5.
-            return ((m*60) + s + (d*10/1000));
+            // The third field is cue frames, 75 to the second, so "01:30:50" gives 90.67.
+            return ((m*60) + s + (d/75));
         }
 
         /// <summary>Convert a Cue length (mm:ss:nn) to a datetime (just to do calculations).</summary>
@@ -80,9 +79,8 @@ namespace Helium.Models.Classes
             int hours = m/60;
             int minutes = m - (hours*60);
             int seconds = s;
-            // The frame field is taken as hundredths of a second and multiplied by 10 to give
-            // milliseconds.
-            double milliseconds = d*10;
+            // The frame field counts cue frames, 75 to the second, turned into milliseconds.
+            double milliseconds = d*1000/75;
             DateTime finalDateTime = new DateTime(dt.Year, dt.Month, dt.Day, hours, minutes, seconds,
                 (int)(milliseconds));
             return finalDateTime;
