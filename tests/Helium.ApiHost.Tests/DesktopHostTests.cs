@@ -1,14 +1,23 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Helium.Abstractions.Types;
+using Helium.Api.Dal.Core.V4;
+using Helium.Api.Dal.Core.V4.Base;
+using Helium.Api.Logic.Services;
+using Helium.Api.Models.Entities.Request;
+using Helium.Api.Models.ViewModels;
+using Helium.Dal.Core.Helpers;
+using Helium.Models;
 using Microsoft.AspNetCore.SignalR.Client;
 
 namespace Helium.ApiHost.Tests;
 
 /// <summary>
 /// Jobs against the API host started as the desktop's RemoteApi starts it (ApiProduct.Helium) on a
-/// new library database: log in, album routes v4 and v5, settings, statistics, handshake, the
-/// remote hub, AI status, /mcp guard and the premium refusals of the refusing licence.
+/// new library database: log in (with the user's permissions), album routes v4 and v5, settings,
+/// statistics, handshake, the remote hub, AI status, /mcp guard and the
+/// premium refusals of the refusing licence.
 /// </summary>
 public class DesktopHostTests : IClassFixture<DesktopApiHost>
 {
@@ -25,6 +34,34 @@ public class DesktopHostTests : IClassFixture<DesktopApiHost>
 
         var wrong = await _host.Client.PostAsJsonAsync("api/v2/auth/login", new { username = "Default", password = "wrong" });
         Assert.Equal(HttpStatusCode.Unauthorized, wrong.StatusCode);
+    }
+
+    [Fact]
+    public async Task Default_user_of_a_new_library_holds_every_permission_and_a_user_with_stored_permissions_only_those()
+    {
+        async Task<Dictionary<string, bool>> PermissionsAtLogin(string username, string password)
+        {
+            var login = await _host.Client.PostAsJsonAsync("api/v2/auth/login", new { username, password });
+            login.EnsureSuccessStatusCode();
+            using var body = JsonDocument.Parse(await login.Content.ReadAsStringAsync());
+            return body.RootElement.GetProperty("user").GetProperty("permissions").EnumerateObject().ToDictionary(p => p.Name, p => p.Value.GetBoolean());
+        }
+
+        var defaultUser = await PermissionsAtLogin("Default", "admin");
+        Assert.Equal(typeof(UserPermissionsViewModel).GetProperties().Length, defaultUser.Count);
+        Assert.All(defaultUser, p => Assert.True(p.Value, p.Key));
+
+        var connectionData = new ConnectionData { DatabaseType = DatabaseTypes.SQLite, Filename = _host.Library.DatabasePath };
+        new UserService(new UserDataAccess(new DataAccessBase(connectionData, new LibraryFolder.SqliteProps()), new PasswordProvider())).Add(new NewUserRequest
+        {
+            DisplayName = "Guest",
+            Username = "guest",
+            Password = "listen",
+            Permissions = new UserPermissionsViewModel { CanUseReleasesView = true, CanUseTracksView = true }
+        });
+
+        var guest = await PermissionsAtLogin("guest", "listen");
+        Assert.Equal(new[] { "canUseReleasesView", "canUseTracksView" }, guest.Where(p => p.Value).Select(p => p.Key).Order());
     }
 
     [Theory]

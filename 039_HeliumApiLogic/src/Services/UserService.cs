@@ -90,8 +90,14 @@ namespace Helium.Api.Logic.Services
         public UserPermissionsViewModel GetUserPermissions(int userId)
         {
             string? permissionsJson = _userDataAccess.GetUserPermissions(userId);
+            // A user without stored permissions (the default user of a new library) holds every one.
             if (string.IsNullOrEmpty(permissionsJson))
-                return new UserPermissionsViewModel();
+                return new UserPermissionsViewModel
+                {
+                    CanManageUsers = true, CanAddUpdateLibrary = true, CanEditTagsAndAlbumCollections = true,
+                    CanUseReleasesView = true, CanUseArtistsView = true, CanUseLabelsView = true, CanUseTracksView = true,
+                    CanUsePlaylistsView = true, CanUseGenresView = true, CanUseYearsView = true, CanUseStatisticsView = true
+                };
 
             return JsonSerializer.Deserialize<UserPermissionsViewModel>(permissionsJson, ApiJsonOptions.Default) ?? new UserPermissionsViewModel();
         }
