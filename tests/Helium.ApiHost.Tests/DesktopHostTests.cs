@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Helium.Abstractions.Types;
 using Helium.Api.Dal.Core.V4;
 using Helium.Api.Dal.Core.V4.Base;
@@ -10,13 +11,15 @@ using Helium.Api.Models.ViewModels;
 using Helium.Dal.Core.Helpers;
 using Helium.Models;
 using Microsoft.AspNetCore.SignalR.Client;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
 
 namespace Helium.ApiHost.Tests;
 
 /// <summary>
 /// Jobs against the API host started as the desktop's RemoteApi starts it (ApiProduct.Helium) on a
 /// new library database: log in (with the user's permissions), album routes v4 and v5, settings,
-/// statistics, handshake, the remote hub, AI status, /mcp guard and the
+/// statistics, handshake, the share page's picture, the remote hub, AI status, /mcp guard and the
 /// premium refusals of the refusing licence.
 /// </summary>
 public class DesktopHostTests : IClassFixture<DesktopApiHost>
@@ -62,6 +65,36 @@ public class DesktopHostTests : IClassFixture<DesktopApiHost>
 
         var guest = await PermissionsAtLogin("guest", "listen");
         Assert.Equal(new[] { "canUseReleasesView", "canUseTracksView" }, guest.Where(p => p.Value).Select(p => p.Key).Order());
+    }
+
+    [Fact]
+    public async Task Share_page_picture_link_answers_the_artists_picture_as_a_jpeg()
+    {
+        string picture = Path.Combine(_host.Library.Folder, "artist.jpg");
+        using (var image = new Image<Rgba32>(48, 48, new Rgba32(30, 30, 200)))
+            image.SaveAsJpeg(picture);
+        long artistId;
+        using (var sqlite = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={_host.Library.DatabasePath};Pooling=False"))
+        {
+            sqlite.Open();
+            using var command = sqlite.CreateCommand();
+            command.CommandText = "INSERT INTO tblArtists (ArtistName, ArtistPicturePath) VALUES ('Shared Artist', $path); SELECT last_insert_rowid();";
+            command.Parameters.AddWithValue("$path", picture);
+            artistId = (long)command.ExecuteScalar();
+        }
+
+        // The page reads the artist as the requesting user (its token); the picture is fetched as a
+        // link preview fetches it, without one.
+        var page = await _host.GetAsync($"share/artist/{artistId}", await _host.LoginAsync());
+        Assert.True(page.IsSuccessStatusCode, $"{(int)page.StatusCode} {await page.Content.ReadAsStringAsync()}");
+        var ogImage = Regex.Match(await page.Content.ReadAsStringAsync(), "<meta property=\"og:image\" content=\"([^\"]+)\"");
+        Assert.True(ogImage.Success);
+
+        var answer = await _host.Client.GetAsync(WebUtility.HtmlDecode(ogImage.Groups[1].Value));
+        Assert.True(answer.IsSuccessStatusCode, $"{(int)answer.StatusCode} {await answer.Content.ReadAsStringAsync()}");
+        Assert.Equal("image/jpeg", answer.Content.Headers.ContentType?.MediaType);
+        byte[] bytes = await answer.Content.ReadAsByteArrayAsync();
+        Assert.Equal(new byte[] { 0xFF, 0xD8 }, bytes.Take(2));
     }
 
     [Theory]

@@ -40,7 +40,7 @@ public class ShareController : ApiV5ControllerBase
             else if (!string.IsNullOrWhiteSpace(track.Subtitle)) artist += $" ({track.Subtitle})";
 
             var origin = $"{Request.Scheme}://{Request.Host}";
-            var imageUrl = $"{origin}/api/v5/images/album/{track.AlbumId}";
+            var imageUrl = $"{origin}/images/album/{track.AlbumId}";
             var shareUrl = $"{origin}/share/track/{track.Id}";
             var redirectUrl = BuildRedirectUrl($"/releases/{track.AlbumId}?playTrackId={track.Id}");
 
@@ -83,7 +83,7 @@ a.play { display: inline-block; padding: 0.6rem 1.4rem; background: #1db954; col
             if (album == null) return NotFound();
 
             var origin = $"{Request.Scheme}://{Request.Host}";
-            var imageUrl = $"{origin}/api/v5/images/album/{album.Id}";
+            var imageUrl = $"{origin}/images/album/{album.Id}";
             var shareUrl = $"{origin}/share/album/{album.Id}";
             var redirectUrl = BuildRedirectUrl($"/releases/{album.Id}");
 
@@ -126,7 +126,7 @@ a.play { display: inline-block; padding: 0.6rem 1.4rem; background: #1db954; col
             if (artist == null) return NotFound();
 
             var origin = $"{Request.Scheme}://{Request.Host}";
-            var imageUrl = $"{origin}/api/v5/images/artist/{artist.Id}";
+            var imageUrl = $"{origin}/images/artist/{artist.Id}";
             var shareUrl = $"{origin}/share/artist/{artist.Id}";
             var redirectUrl = BuildRedirectUrl($"/artists/{artist.Id}");
 
