@@ -124,9 +124,9 @@ namespace Helium.App.Helpers
                 var key = item.Name ?? string.Empty;
                 if (!string.IsNullOrEmpty(prefix) && key.StartsWith(prefix, StringComparison.Ordinal)) key = key[prefix.Length..];
                 if (key.Contains('_')) key = key[(key.LastIndexOf('_') + 1)..];
-                // GetString marks a key it lacks with "zzz"; such items keep their header.
+                // A key that no dictionary holds comes back marked "zzz" (GetString) or "!zzz" (the provider); such items keep their header.
                 var text = string.IsNullOrEmpty(key) ? null : TranslationHelper.GetString(key);
-                if (!string.IsNullOrEmpty(text) && !text.StartsWith("zzz", StringComparison.Ordinal)) item.Header = text;
+                if (!string.IsNullOrEmpty(text) && !text.TrimStart('!').StartsWith("zzz", StringComparison.Ordinal)) item.Header = text;
                 TranslateMenuItems(item.Items, prefix);
             }
         }
