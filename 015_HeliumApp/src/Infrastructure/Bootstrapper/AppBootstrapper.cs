@@ -88,7 +88,11 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<RequiredFiles>().As<IRequiredFiles>();
             builder.RegisterType<License>().As<ILicense>();
             builder.RegisterType<EnsureEnsureDatabase>().As<IEnsureDatabase>();
-            builder.RegisterType<ValidateDatabase>().As<IValidateDatabase>();
+            // ValidateDatabase loads the settings through the desktop's own connection data (028), which reads db.json and
+            // sets the active database type; the program's connection data above (022's, which cannot load) was filled from
+            // the same db.json by EnsureDatabase.
+            builder.RegisterType<ValidateDatabase>().As<IValidateDatabase>()
+                .WithParameter(TypedParameter.From<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>(new Helium.App.Models.Types.ConnectionData()));
             builder.RegisterType<ImageCache>().As<IImageCache>();
             builder.RegisterType<Translation>().As<ITranslation>();
             builder.RegisterType<BetaExpiration>().As<IBetaExpiration>();
