@@ -140,6 +140,11 @@ namespace Helium.App.Infrastructure.Startup
 				splashThread.Start();
 				splashLoaded.Wait();
 
+				// The album pages share one view model (Application.Current.Resources["AlbumViewModel"]). Its businesses
+				// come from the container and open the library, so it is made here, once the library has been validated
+				// and before the main window restores the last view.
+				application.Resources["AlbumViewModel"] = new AlbumViewModel();
+
 				_logger.Info("startup(4)");
 				_viewFactory.Resolve<MainVm>().Show();
 				_logger.Info("startup(5)");
