@@ -84,7 +84,8 @@ public static partial class GeneralAppHelpers
     /// </summary>
     public static void GeneralAddToDbDirect(List<string> files)
     {
-        var window = new Helium.App.Dialogs.AddToDbWindow();
+        // The window shows its progress on the main window's taskbar button.
+        var window = new Helium.App.Dialogs.AddToDbWindow { TaskbarItemInfo = GetMainWindow.TaskbarItemInfo ??= new System.Windows.Shell.TaskbarItemInfo() };
         window.InitDirectAdd(files);
         window.ShowDialog();
     }

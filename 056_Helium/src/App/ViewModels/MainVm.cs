@@ -54,8 +54,8 @@ namespace Helium.App.ViewModels
         {
             ManageGenresCommand = new RelayCommand(_ => ManageGenresWindow.ManageGenres());
             ExitCommand = new RelayCommand(_ => GeneralAppHelpers.Shutdown());
-            AddToDatabaseCommand = new RelayCommand(_ => new AddToDbWindow().ShowDialog());
-            UpdateLibraryCommand = new RelayCommand(_ => new NewUpdateLibraryWindow().ShowDialog());
+            AddToDatabaseCommand = new RelayCommand(_ => new AddToDbWindow { TaskbarItemInfo = GeneralAppHelpers.GetMainWindow.TaskbarItemInfo ??= new System.Windows.Shell.TaskbarItemInfo() }.ShowDialog());
+            UpdateLibraryCommand = new RelayCommand(_ => new NewUpdateLibraryWindow { TaskbarItemInfo = GeneralAppHelpers.GetMainWindow.TaskbarItemInfo ??= new System.Windows.Shell.TaskbarItemInfo() }.ShowDialog());
             LibraryManagementCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<Helium.App.Features.DatabaseManagement.LibraryManagementVm>());
             LibraryManagementCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<LibraryManagementVm>());
             SettingsCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<Helium.App.Features.Options.OptionsWindowViewModel>());
