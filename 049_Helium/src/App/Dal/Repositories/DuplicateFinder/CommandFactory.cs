@@ -19,6 +19,8 @@ namespace Helium.App.Dal.Repositories.DuplicateFinder
                     return new System.Data.SqlServerCe.SqlCeCommand(sql, (System.Data.SqlServerCe.SqlCeConnection) connection.DatabaseConnection);
                 case DatabaseTypes.MySQL:
                     return new MySqlConnector.MySqlCommand(sql, (MySqlConnector.MySqlConnection) connection.DatabaseConnection);
+                case DatabaseTypes.SQLite:
+                    return new Microsoft.Data.Sqlite.SqliteCommand(sql, (Microsoft.Data.Sqlite.SqliteConnection) connection.DatabaseConnection);
                 default:
                     return null;
             }
@@ -26,6 +28,9 @@ namespace Helium.App.Dal.Repositories.DuplicateFinder
         }
     }
 
+    /// <summary>
+    /// The numbers are converted rather than unboxed: SQLite returns every integer as a long (and an average as a double).
+    /// </summary>
     public static class DalUtils
     {
         public static string SubtitleFormatTracks = " [ {0} ]";
@@ -42,7 +47,7 @@ namespace Helium.App.Dal.Repositories.DuplicateFinder
         {
             try
             {
-                return obj == System.DBNull.Value ? faultReturnValue : (int) obj;
+                return obj == System.DBNull.Value ? faultReturnValue : System.Convert.ToInt32(obj);
             }
             catch (System.Exception)
             {
@@ -55,7 +60,7 @@ namespace Helium.App.Dal.Repositories.DuplicateFinder
         {
             try
             {
-                return obj == System.DBNull.Value ? faultReturnValue : (decimal)obj;
+                return obj == System.DBNull.Value ? faultReturnValue : System.Convert.ToDecimal(obj);
             }
             catch (System.Exception)
             {
@@ -66,12 +71,12 @@ namespace Helium.App.Dal.Repositories.DuplicateFinder
 
         public static short GetInt16(object obj, short faultReturnValue = 0)
         {
-            return obj == System.DBNull.Value ? faultReturnValue : (short) obj;
+            return obj == System.DBNull.Value ? faultReturnValue : System.Convert.ToInt16(obj);
         }
 
         internal static byte GetByte(object obj)
         {
-            return obj == System.DBNull.Value ? (byte) 0 : (byte) obj;
+            return obj == System.DBNull.Value ? (byte) 0 : System.Convert.ToByte(obj);
         }
 
         public static string GetAlbumTitleString(string title, string subtitle)
