@@ -118,6 +118,11 @@ namespace Helium.App
 
 
         /// <summary>
+        /// The side menu's items (MainWindow.xaml) carry their tag in Tag.
+        /// </summary>
+        private void SideMenuItem_OnClick(object sender, System.Windows.RoutedEventArgs e) => Menu_OnClick(sender, (sender as System.Windows.FrameworkElement)?.Tag as string);
+
+        /// <summary>
         /// Because this is async void, exceptions from any navigation must be caught here rather
         /// than escaping to the caller. Tags "0" to "12" match the side menu items, and any other
         /// tag is ignored.
