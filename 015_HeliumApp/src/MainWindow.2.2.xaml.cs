@@ -214,6 +214,15 @@ public partial class MainWindow : Telerik.Windows.Controls.RadWindow, IMainWindo
         _player.Position = value;
     }
 
+    /// <summary>
+    /// The thumb is let go (or the bar clicked): the player seeks to where the slider is and the ticker moves it again.
+    /// </summary>
+    private void OnPositionSliderMouseUp(object sender, MouseButtonEventArgs e)
+    {
+        _dragStarted = false;
+        _player.Position = PositionSlider.Value;
+    }
+
     private void HandleSongUnderCursor(string filename)
     {
         EventAggregator.Publish(new FileBackgroundTaggedEvent { Filename = filename });
@@ -234,10 +243,11 @@ public partial class MainWindow : Telerik.Windows.Controls.RadWindow, IMainWindo
 
     private void UpdatePlayerTicker(object sender)
     {
-        // Streams take their own path and skip the closing and stopped checks below.
+        // Streams take their own path and skip the closing and stopped checks below; the player counts their time.
         if (_player.PlayingStream)
         {
-            MainPlayer.UpdatePlayerTimeFromStream();
+            _player.UpdatePlayerTicker();
+            GeneralAppHelpers.InvokeOnUiThread(MainPlayer.UpdatePlayerTimeFromStream);
             return;
         }
 

@@ -2,13 +2,12 @@ using Helium.Abstractions.Interfaces;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Models.Types;
 using Un4seen.Bass;
-using Un4seen.Bass.AddOn.Fx;
 
 namespace Helium.App.Classes;
 
 /// <summary>
-/// One decoder stream of the player (the stream manager keeps two): the track it holds, its BASS handle, and
-/// the preamp volume effect on it. The mixer plays it; the handle is 0 when nothing is loaded.
+/// One decoder stream of the player (the stream manager keeps two): the track it holds and its BASS handle.
+/// The mixer plays it; the handle is 0 when nothing is loaded.
 /// </summary>
 public class BassStream
 {
@@ -26,7 +25,8 @@ public class BassStream
 	public double PositionAsDouble => Stream == 0 ? 0 : Bass.BASS_ChannelBytes2Seconds(Stream, Bass.BASS_ChannelGetPosition(Stream));
 
 	/// <summary>
-	/// Opens the track's file as a float decoder stream (the mixer pulls it) and sets the preamp on it.
+	/// Opens the track's file as a float decoder stream (the mixer pulls it). The preamp is not set here: the EQ
+	/// sets it on the mixer as a dB gain while the EQ is on (BassEqualizerHandler.ApplyPreamp).
 	/// A subtrack is positioned at its offset in the parent file.
 	/// </summary>
 	public bool Load(HeliumTrack track, float preamp)
@@ -42,10 +42,6 @@ public class BassStream
 		}
 
 		Track = track;
-
-		int fx = Bass.BASS_ChannelSetFX(Stream, BASSFXType.BASS_FX_BFX_VOLUME, 0);
-		if (fx != 0)
-			Bass.BASS_FXSetParameters(fx, new BASS_BFX_VOLUME { lChannel = BASSFXChan.BASS_BFX_CHANNONE, fVolume = preamp });
 
 		if (track.ParentDetailId > 0 && track.SongOffset > 0)
 			Bass.BASS_ChannelSetPosition(Stream, Bass.BASS_ChannelSeconds2Bytes(Stream, track.SongOffset));

@@ -82,7 +82,7 @@ public class BassAudioPlayer : IBassPlayer, Helium.App.Models.Interfaces.ICurren
 
 		if (HeliumGlobal.Instance.VolumeHasBeenSet)
 			_volume = HeliumGlobal.Instance.LastVolume;
-		Bass.BASS_SetConfig(BASSConfig.BASS_CONFIG_GVOL_STREAM, _volume * 100);
+		Bass.BASS_SetConfig(BASSConfig.BASS_CONFIG_GVOL_STREAM, _volume * 10000 / 255);
 	}
 
 	public void FreeBass()
@@ -163,10 +163,10 @@ public class BassAudioPlayer : IBassPlayer, Helium.App.Models.Interfaces.ICurren
 		get => _volume;
 		set
 		{
-			_volume = Math.Clamp(value, 0, 100);
+			_volume = Math.Clamp(value, 0, 255);
 			HeliumGlobal.Instance.LastVolume = _volume;
 			HeliumGlobal.Instance.VolumeHasBeenSet = true;
-			Bass.BASS_SetConfig(BASSConfig.BASS_CONFIG_GVOL_STREAM, _volume * 100);
+			Bass.BASS_SetConfig(BASSConfig.BASS_CONFIG_GVOL_STREAM, _volume * 10000 / 255);
 		}
 	}
 
@@ -306,7 +306,7 @@ public class BassAudioPlayer : IBassPlayer, Helium.App.Models.Interfaces.ICurren
 			_networkEncode.OnMixerRecreated(_mixer.MixerHandle);
 
 		_endSyncHandle = _mixer.PlugChannel(_streams.ActiveStream, _endSync);
-		_equalizer.Apply(_mixer.MixerHandle);
+		_equalizer.Update(_mixer.MixerHandle);
 		_mixer.Play(true);
 		return true;
 	}
@@ -361,7 +361,7 @@ public class BassAudioPlayer : IBassPlayer, Helium.App.Models.Interfaces.ICurren
 
 		SongChangedAction?.Invoke(track, forceChangeFile, viaNextPrev);
 		StateChangedAction?.Invoke();
-		PlayStateChangedAction?.Invoke(true);
+		PlayStateChangedAction?.Invoke(false);
 	}
 
 	private async Task LoadSubtracksAsync(HeliumTrack track)
@@ -428,7 +428,7 @@ public class BassAudioPlayer : IBassPlayer, Helium.App.Models.Interfaces.ICurren
 		}
 
 		StateChangedAction?.Invoke();
-		PlayStateChangedAction?.Invoke(IsPlaying);
+		PlayStateChangedAction?.Invoke(IsPaused);
 	}
 
 	public void Stop()
@@ -444,7 +444,7 @@ public class BassAudioPlayer : IBassPlayer, Helium.App.Models.Interfaces.ICurren
 		_state = BassPlayerStates.Stopped;
 		ClearSpectogramCallback?.Invoke();
 		StateChangedAction?.Invoke();
-		PlayStateChangedAction?.Invoke(false);
+		PlayStateChangedAction?.Invoke(true);
 	}
 
 	public void Rewind() => SetPositionAsDouble(Math.Max(0, Position - 10));
@@ -496,6 +496,10 @@ public class BassAudioPlayer : IBassPlayer, Helium.App.Models.Interfaces.ICurren
 
 		if (!IsPlaying || CurrentTrack == null)
 			return;
+
+		// A crossfade ends when the faded-out stream's envelope is silent (a manual change fades before its end).
+		if (_crossfade.CheckCrossfadeComplete(_streams.InactiveStream))
+			OnCrossfadeEnded();
 
 		_ticker.Tick(CurrentTrack);
 

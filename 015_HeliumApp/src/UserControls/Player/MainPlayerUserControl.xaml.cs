@@ -13,8 +13,8 @@ using Helium.App.ViewModels;
 namespace Helium.App.UserControls.Player
 {
     /// <summary>
-    /// The main window's player bar over the one player (IBassPlayer): play/pause and stop, the volume, the playing
-    /// track's title, time and picture, and the default playlist tracks are added to.
+    /// The main window's player bar over the one player (IBassPlayer): previous, play/pause, stop and next, the volume,
+    /// the playing track's title, time and picture, and the default playlist tracks are added to.
     /// </summary>
     public partial class MainPlayerUserControl : UserControl
     {
@@ -116,16 +116,18 @@ namespace Helium.App.UserControls.Player
         }
 
         /// <summary>
-        /// Pauses or resumes; a stopped player starts its current track again.
+        /// Pauses or resumes; a stopped player starts its current track again, or the play queue's active track (the
+        /// queue restored at start-up).
         /// </summary>
         private void PlayPause()
         {
             var player = Player;
             if (player.IsStopped)
             {
-                if (player.CurrentTrack != null)
+                var track = player.CurrentTrack ?? ServiceLocator.Instance.PlayQueueBusiness.ActiveTrack;
+                if (track != null)
                 {
-                    player.PlayTrack(player.CurrentTrack);
+                    player.PlayTrack(track);
                 }
             }
             else
@@ -141,10 +143,22 @@ namespace Helium.App.UserControls.Player
             PlayPause();
         }
 
+        /// <summary>
+        /// Stops as the end of the play queue does: the player bar and the now-playing panes are cleared (MusicStopped).
+        /// </summary>
         private void StopButton_OnClick(object sender, RoutedEventArgs e)
         {
-            Player.Stop();
-            UpdateTrackInformation();
+            GeneralAppHelpers.GetMainWindow.ForceStopPlayback();
+        }
+
+        private void PreviousButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            GeneralAppHelpers.GetMainWindow.PlayPreviousTrack();
+        }
+
+        private void NextButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            GeneralAppHelpers.GetMainWindow.PlayNextTrack();
         }
 
         private void VolumeSlider_OnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
