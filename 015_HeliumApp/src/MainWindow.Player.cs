@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Events;
+using Helium.App.Models;
 using Helium.App.Models.Interfaces;
 using Helium.App.Models.Types;
 
@@ -35,7 +36,8 @@ namespace Helium.App
 
         /// <summary>
         /// Window_Loaded, after the player is initialised: the player asks the play queue for the next track, and its
-        /// song changes, subtrack changes, end and state changes reach the window; the tickers start.
+        /// song changes, subtrack changes, end and state changes reach the window; the tickers start. The play queue and
+        /// its position are kept when the window closes.
         /// </summary>
         private void SetupBassEvents()
         {
@@ -48,12 +50,24 @@ namespace Helium.App
 
             _playerTicker = new System.Threading.Timer(UpdatePlayerTicker, null, 0, 100);
             _waveFormTicker = new System.Threading.Timer(UpdateWaveFormTicker, null, 0, 50);
+            Closed += (_, _) => SavePlayQueueState();
+        }
+
+        /// <summary>
+        /// The play queue is stored for the active user and its position in the settings, which start-up applies.
+        /// </summary>
+        private void SavePlayQueueState()
+        {
+            HeliumGlobal.Instance.ActivePlayQueueIndex = PlayQueueBusiness.ActivePlayQueueIndex;
+            HeliumGlobal.SaveSettings();
+            PlayQueueBusiness.SavePlayQueueAsync().Wait();
         }
 
         /// <summary>
         /// A new track plays. When the player took it from GetNextTrackFunc (end of a track, crossfade) the play queue
-        /// moves on to it; the side bar and views show it, the player bar is told (SongChangedEvent) and the lyrics,
-        /// biography and review are loaded; then the now-playing panes follow (UpdateNowPlayingEvent).
+        /// moves on to it; auto-enqueue tops the queue up; the side bar and views show it, the player bar is told
+        /// (SongChangedEvent) and the lyrics, biography and review are loaded; then the now-playing panes follow
+        /// (UpdateNowPlayingEvent).
         /// </summary>
         private void OnPlayerSongChanged(HeliumTrack track, bool forceChangeFile, bool viaNextPrev)
         {
@@ -64,6 +78,7 @@ namespace Helium.App
                     PlayQueueBusiness.NextTrack();
                 }
 
+                _playQueue.UpdatePlayQueueAfterTrackChange();
                 ViewModel.IsPlaying = _player.IsPlaying;
                 SyncRsbAndViews();
                 EventAggregator.Publish(new ScrollToActivePlayQueueTrackEvent());

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Threading.Tasks;
 using System.Windows;
 using Helium.App.Dialogs;
 using Helium.App.Features.ContextMenuDesigner;
@@ -12,11 +13,13 @@ using Helium.App.Helpers;
 using Helium.App.Models.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Events;
 using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models;
 using Helium.App.Models.Types;
 using Helium.Business.Interfaces;
 using Telerik.Windows.Controls;
+using ZalreLia.Abstractions.Types;
 
 namespace Helium.App.ViewModels
 {
@@ -226,14 +229,75 @@ namespace Helium.App.ViewModels
         }
 
         /// <summary>
-        /// The play-queue menu's own actions; the others of the menu file act on the selected rows
-        /// through the page's commands.
+        /// The play-queue menu's actions on the selected rows; rating, favourite, release type, add to playlist and
+        /// browse do what the track list's menu does, with the same helpers.
         /// </summary>
-        private void ExecuteMenuAction(object parameter)
+        private async void ExecuteMenuAction(object parameter)
         {
             if (parameter is not MenuCommandArgs args) return;
             switch (args.Action)
             {
+                case CustomContextMenuItemAction.SetRating:
+                    if (args.Value is int rating) await SetRatingAsync(rating);
+                    break;
+                case CustomContextMenuItemAction.SetReleaseType:
+                    if (args.Value is int releaseType && GeneralAppHelpers.UnlockPartymode())
+                        await GeneralAppHelpers.SetReleaseType((ReleaseTypes)(byte)releaseType, SelectedTracks.ToIMFileList());
+                    break;
+                case CustomContextMenuItemAction.SetFavourite:
+                    await SetFavouriteAsync(args.Value is not bool fav || fav);
+                    break;
+                case CustomContextMenuItemAction.AddToPlaylist:
+                    await AddToPlaylistAsync();
+                    break;
+                case CustomContextMenuItemAction.BrowseArtistInMusicExplorer:
+                    await GeneralAppHelpers.BrowseArtistInMusicExplorer(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseArtistInArtistView:
+                    await GeneralAppHelpers.BrowseArtistInArtistView(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseArtistInSearch:
+                    await GeneralAppHelpers.BrowseArtistInSearch(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseAlbumInMusicExplorer:
+                    await GeneralAppHelpers.BrowseAlbumInMusicExplorer(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseAlbumInAlbumView:
+                    await GeneralAppHelpers.BrowseAlbumInAlbumView(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseAlbumInSearch:
+                    await GeneralAppHelpers.BrowseAlbumInSearch(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseTitleInMusicExplorer:
+                    await GeneralAppHelpers.BrowseTitleInMusicExplorer(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseTitleInSearch:
+                    await GeneralAppHelpers.BrowseTitleInSearch(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseGenreInMusicExplorer:
+                    await GeneralAppHelpers.BrowseGenreInMusicExplorer(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseGenreInGenreView:
+                    await GeneralAppHelpers.BrowseGenreInGenreView(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseYearInMusicExplorer:
+                    await GeneralAppHelpers.BrowseYearInMusicExplorer(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseYearInYearView:
+                    await GeneralAppHelpers.BrowseYearInYearView(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseLabelInMusicExplorer:
+                    await GeneralAppHelpers.BrowseLabelInMusicExplorer(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseLabelInLabelView:
+                    await GeneralAppHelpers.BrowseLabelInLabelView(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseFolderInMusicExplorer:
+                    await GeneralAppHelpers.BrowseFolderInMusicExplorer(SelectedTracks.FirstOrDefault());
+                    break;
+                case CustomContextMenuItemAction.BrowseFolderInWindowsExplorer:
+                    GeneralAppHelpers.BrowseFolderInWindowsExplorer(SelectedTracks.FirstOrDefault());
+                    break;
                 case CustomContextMenuItemAction.EditTags:
                 case CustomContextMenuItemAction.TagEditor:
                 case CustomContextMenuItemAction.AdvancedTagEditor:
@@ -273,6 +337,43 @@ namespace Helium.App.ViewModels
                     ContextMenuBuilderUserControl.ShowContextMenuBuilderDialog(ContextMenuTypes.Playqueue);
                     break;
             }
+        }
+
+        private async Task SetRatingAsync(int rating)
+        {
+            foreach (var track in SelectedTracks)
+            {
+                await ServiceLocator.Instance.TrackViewBusiness.UpdateRatingForTrack(track, rating);
+                track.Rating = rating;
+            }
+            GridView?.Rebind();
+        }
+
+        private async Task SetFavouriteAsync(bool isFavourite)
+        {
+            if (!GeneralAppHelpers.UnlockPartymode()) return;
+            foreach (var track in SelectedTracks)
+            {
+                var (updateOk, errorMessage) = await ServiceLocator.Instance.TrackViewBusiness.SetFavouriteAsync(track.DetailId, isFavourite);
+                if (!updateOk)
+                {
+                    ServiceLocator.Instance.Log.Warning("Could not set favourite: " + errorMessage);
+                    continue;
+                }
+                track.IsFavourite = isFavourite;
+            }
+            GridView?.Rebind();
+        }
+
+        private async Task AddToPlaylistAsync()
+        {
+            if (!GeneralAppHelpers.UnlockPartymode()) return;
+            var tracks = SelectedTracks;
+            if (tracks.Count == 0) return;
+            var playlist = SelectPlaylistWindow.SelectPlaylist();
+            if (playlist == null) return;
+            await ServiceLocator.Instance.PlaylistBusiness.AddTracksToPlaylistAsync(playlist.PlaylistId, tracks);
+            await ServiceLocator.Instance.EventAggregator.PublishAsync(new PlaylistChangedEvent { PlaylistId = playlist.PlaylistId });
         }
 
         private void RemoveExecute(object param)

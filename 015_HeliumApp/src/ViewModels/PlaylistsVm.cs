@@ -55,9 +55,9 @@ namespace Helium.App.ViewModels
             _trackView = trackView;
             FilterString = filterString ?? string.Empty;
 
-            PlayCommand = new RelayCommand(_ => ServiceLocator.Instance.PlayQueueBusiness.EnqueueAndPlay(_trackView.Tracks.ToList()), HasTracks);
-            EnqueueNextCommand = new RelayCommand(_ => ServiceLocator.Instance.PlayQueueBusiness.EnqueueNext(_trackView.Tracks.ToList()), HasTracks);
-            EnqueueLastCommand = new RelayCommand(_ => ServiceLocator.Instance.PlayQueueBusiness.EnqueueLast(_trackView.Tracks.ToList()), HasTracks);
+            PlayCommand = new RelayCommand(_ => GeneralAppHelpers.PlayTracks(_trackView.Tracks), HasTracks);
+            EnqueueNextCommand = new RelayCommand(_ => GeneralAppHelpers.PlayTracksNext(_trackView.Tracks), HasTracks);
+            EnqueueLastCommand = new RelayCommand(_ => GeneralAppHelpers.PlayTracksLast(_trackView.Tracks), HasTracks);
             NewPlaylistCommand = new RelayCommand(async _ =>
             {
                 if (!GeneralAppHelpers.NewPlaylist(_folderId))

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Helium.App.Dal.Interfaces;
 using Helium.App.Dialogs;
+using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
 using Helium.App.Infrastructure.Interfaces;
@@ -42,9 +43,9 @@ namespace Helium.App.ViewModels
         {
             _page = page;
             _trackView = trackView;
-            PlayCommand = new RelayCommand(_ => ServiceLocator.Instance.PlayQueueBusiness.EnqueueAndPlay(_trackView.Tracks.ToList()), HasTracks);
-            EnqueueNextCommand = new RelayCommand(_ => ServiceLocator.Instance.PlayQueueBusiness.EnqueueNext(_trackView.Tracks.ToList()), HasTracks);
-            EnqueueLastCommand = new RelayCommand(_ => ServiceLocator.Instance.PlayQueueBusiness.EnqueueLast(_trackView.Tracks.ToList()), HasTracks);
+            PlayCommand = new RelayCommand(_ => GeneralAppHelpers.PlayTracks(_trackView.Tracks), HasTracks);
+            EnqueueNextCommand = new RelayCommand(_ => GeneralAppHelpers.PlayTracksNext(_trackView.Tracks), HasTracks);
+            EnqueueLastCommand = new RelayCommand(_ => GeneralAppHelpers.PlayTracksLast(_trackView.Tracks), HasTracks);
             NewFolderCommand = new RelayCommand(async _ => await NewFolderAsync());
             NewSmartPlaylistCommand = new RelayCommand(async _ => await NewSmartPlaylistAsync());
         }

@@ -712,19 +712,19 @@ namespace Helium.App.ViewModels
         {
             var tracks = SelectedOrAllTracks();
             if (tracks.Count == 0) return;
-            PlayQueueBusiness.EnqueueAndPlay(tracks);
+            GeneralAppHelpers.PlayTracks(tracks);
         }
 
         private void EnqueueNextCommandExecute(object o)
         {
             if (SelectedTracks.Count == 0) return;
-            PlayQueueBusiness.EnqueueNext(SelectedTracks.ToList());
+            GeneralAppHelpers.PlayTracksNext(SelectedTracks);
         }
 
         private void EnqueueLastCommandExecute(object o)
         {
             if (SelectedTracks.Count == 0) return;
-            PlayQueueBusiness.EnqueueLast(SelectedTracks.ToList());
+            GeneralAppHelpers.PlayTracksLast(SelectedTracks);
         }
 
         private void ExecuteBrowseArtist(object o)
