@@ -127,7 +127,8 @@ namespace Helium.Dal.Repositories
 
             var obj = ExecuteScalar(sql);
 
-            return (int)obj;
+            // SQLite returns the id as an Int64.
+            return System.Convert.ToInt32(obj);
 
         }
 
