@@ -36,8 +36,9 @@ namespace Helium.App
 
         /// <summary>
         /// Window_Loaded, after the player is initialised: the player asks the play queue for the next track, and its
-        /// song changes, subtrack changes, end and state changes reach the window; the tickers start. The play queue and
-        /// its position are kept when the window closes.
+        /// song changes, subtrack changes, end and state changes reach the window; the tickers start (the player's
+        /// each second, as its play ticker counts seconds). The play queue and its position are kept when the window
+        /// closes.
         /// </summary>
         private void SetupBassEvents()
         {
@@ -48,7 +49,7 @@ namespace Helium.App
             _player.StateChangedAction += () => GeneralAppHelpers.InvokeOnUiThread(() => ViewModel.IsPlaying = _player.IsPlaying);
             _player.StateChangedAction += () => GeneralAppHelpers.InvokeOnUiThread(() => EventAggregator.Publish(new PlayerStateChangedEvent()));
 
-            _playerTicker = new System.Threading.Timer(UpdatePlayerTicker, null, 0, 100);
+            _playerTicker = new System.Threading.Timer(UpdatePlayerTicker, null, 0, 1000);
             _waveFormTicker = new System.Threading.Timer(UpdateWaveFormTicker, null, 0, 50);
             Closed += (_, _) => SavePlayQueueState();
         }

@@ -23,6 +23,8 @@ using System.Data;
 using System.Data.Common;
 using Microsoft.Data.Sql;
 using Microsoft.Data.SqlClient;
+using Microsoft.Data.Sqlite;
+using Npgsql;
 using System.Data.SqlServerCe;
 using System.Globalization;
 using System.IO;
@@ -130,6 +132,12 @@ namespace Helium.Dal.Repositories
                     case DatabaseTypes.MySQL:
                         cmd = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                         break;
+                    case DatabaseTypes.SQLite:
+                        cmd = new SqliteCommand(sql, (SqliteConnection)Connection.DatabaseConnection);
+                        break;
+                    case DatabaseTypes.PostgreSQL:
+                        cmd = new NpgsqlCommand(sql, (NpgsqlConnection)Connection.DatabaseConnection);
+                        break;
                 }
 
                 // The command is newly built, so it has no parameters yet. This Clear keeps the
@@ -152,6 +160,16 @@ namespace Helium.Dal.Repositories
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@userId", HeliumGlobal.Instance.ActiveUserId);
+                        break;
+                    case DatabaseTypes.SQLite:
+                        ((SqliteCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
+                        ((SqliteCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
+                        ((SqliteCommand)cmd).Parameters.AddWithValue("@userId", HeliumGlobal.Instance.ActiveUserId);
+                        break;
+                    case DatabaseTypes.PostgreSQL:
+                        ((NpgsqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
+                        ((NpgsqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
+                        ((NpgsqlCommand)cmd).Parameters.AddWithValue("@userId", HeliumGlobal.Instance.ActiveUserId);
                         break;
                 }
 
@@ -192,6 +210,12 @@ namespace Helium.Dal.Repositories
                     case DatabaseTypes.MySQL:
                         cmd = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                         break;
+                    case DatabaseTypes.SQLite:
+                        cmd = new SqliteCommand(sql, (SqliteConnection)Connection.DatabaseConnection);
+                        break;
+                    case DatabaseTypes.PostgreSQL:
+                        cmd = new NpgsqlCommand(sql, (NpgsqlConnection)Connection.DatabaseConnection);
+                        break;
                 }
 
                 cmd.Parameters.Clear();
@@ -212,6 +236,16 @@ namespace Helium.Dal.Repositories
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playCounter", playCounter);
+                        break;
+                    case DatabaseTypes.SQLite:
+                        ((SqliteCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
+                        ((SqliteCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
+                        ((SqliteCommand)cmd).Parameters.AddWithValue("@playCounter", playCounter);
+                        break;
+                    case DatabaseTypes.PostgreSQL:
+                        ((NpgsqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
+                        ((NpgsqlCommand)cmd).Parameters.AddWithValue("@playedDate", lt);
+                        ((NpgsqlCommand)cmd).Parameters.AddWithValue("@playCounter", playCounter);
                         break;
                 }
 
