@@ -30,6 +30,9 @@ namespace Helium.App.Features.NewFilenameToTag
             InitializeComponent();
             Owner = (ContentControl) Application.Current.MainWindow;
             DataContext = TrackListControl.ViewModel;
+            TrackListControl.ViewModel.FillToolMenus(ApplyMenu, SwitchMenu, ExtractMenu, CalculateMenu);
+            // FilenameToTagCommand (run on Loaded) opens the pane on the active row.
+            TrackListControl.ViewModel.ShowFilenameToTagAction = ShowFilenameToTagPane;
 
             EventAggregator = ServiceLocator.Instance.EventAggregator;           
         }
@@ -204,7 +207,10 @@ namespace Helium.App.Features.NewFilenameToTag
             await Task.Run(async () =>
                 {
                     try
-                    {                        
+                    {
+                        // The picture goes into the rows first, so SaveTags writes it with the tags.
+                        await TrackListControl.ViewModel.StorePicture();
+
                         await TrackListControl.ViewModel.SaveTags(new Action<int, int>(
                             (i, i1) =>
                             {
@@ -224,10 +230,6 @@ namespace Helium.App.Features.NewFilenameToTag
                                 });
                             }
                         ));
-
-                        // The picture is stored only after every tag save has completed, because
-                        // SaveTags is awaited first.
-                        await TrackListControl.ViewModel.StorePicture();
 
                         success = true;
                     }

@@ -7,11 +7,14 @@ using Helium.Abstractions.Interfaces.Helpers;
 using Helium.Abstractions.Interfaces.TagToFilename;
 using Helium.Abstractions.Interfaces.WordReplacerCapitalizer;
 using Helium.Abstractions.Models;
+using Helium.App.Classes;
 using Helium.App.Classes.BassHelpers;
+using Helium.App.Dialogs;
 using Helium.App.Features.TagEditor;
 using Helium.App.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
 using Helium.App.Infrastructure.Commands;
+using Helium.App.Infrastructure.Interfaces;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Models.Types;
@@ -22,6 +25,7 @@ using ZalreLia;
 using ZalreLia.Abstractions.Structs;
 using ZalreLia.Abstractions.Types;
 using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.GridView;
 
 namespace Helium.App.Features;
 
@@ -30,7 +34,7 @@ namespace Helium.App.Features;
 /// files of <see cref="FileList"/> (all at once, or one album at a time in grouped mode), edited in the grid and
 /// its services, and written back to the files and the library by <see cref="SaveTags"/>.
 /// </summary>
-public class TagEditorVm : ViewModelBase
+public class TagEditorVm : ViewModelBase, ITagEditor
 {
     private readonly RadGridView _grid;
     private readonly ITagToString _tagToString;
@@ -46,6 +50,7 @@ public class TagEditorVm : ViewModelBase
     private bool _albumPaneVisible;
     private bool _downloadPaneVisible;
     private string _selectedPicture;
+    private string _loadedPicture;
     private string _undoData;
 
     public TagEditorVm(RadGridView grid, ITagToString tagToString, IPictureCache pictureCache, IMusicKeyEngine musicKeyEngine,
@@ -260,7 +265,7 @@ public class TagEditorVm : ViewModelBase
         SetRows(rows);
         var picture = rows.SelectMany(x => x.Pictures ?? new List<ImPictureFrame>())
             .FirstOrDefault(x => x.PictureType == ImPictureTypes.CoverArtFront);
-        SelectedPicture = picture?.SaveToFile();
+        SelectedPicture = _loadedPicture = picture?.SaveToFile();
     }
 
     /// <summary>
@@ -464,11 +469,128 @@ public class TagEditorVm : ViewModelBase
 
     #endregion
 
+    #region Tools
+
+    /// <summary>
+    /// The editor's Apply, Switch, Extract and Calculate drop-downs: one item a tool of the grid's services.
+    /// </summary>
+    public void FillToolMenus(System.Windows.Controls.ItemsControl applyMenu, System.Windows.Controls.ItemsControl switchMenu,
+        System.Windows.Controls.ItemsControl extractMenu, System.Windows.Controls.ItemsControl calculateMenu)
+    {
+        void Add(System.Windows.Controls.ItemsControl menu, string header, Action action)
+        {
+            var item = new RadMenuItem { Header = header };
+            item.Click += (_, _) => action();
+            menu.Items.Add(item);
+        }
+
+        Add(applyMenu, TranslationHelper.GetString("Apply"), ApplyToColumn);
+        Add(applyMenu, TranslationHelper.GetString("ApplyDown"), ApplyDown);
+        Add(applyMenu, "Replace", Replace);
+        Add(applyMenu, TranslationHelper.GetString("AutoTrack"), AutoTrack);
+        foreach (var target in new[] { "Artist", "Title", "Album", "Remix", "Subtitle" })
+            Add(switchMenu, TranslationHelper.GetString("SwitchWith" + target), () => Switch(target));
+        foreach (var mode in Enum.GetValues<ExtractModes>())
+            Add(extractMenu, ExtractModeHelper.GetTemplate(mode).Replace("{{", "<").Replace("}}", ">"), () => Extract(mode));
+        Add(extractMenu, "Multiple artists", ExtractMultipleArtists);
+        Add(calculateMenu, TranslationHelper.GetString("CalculateBpm"), CalculateBpm);
+        Add(calculateMenu, TranslationHelper.GetString("CalcMusicKey"), CalculateMusicKey);
+    }
+
+    /// <summary>
+    /// The column and row the tools work on: the first selected cell, else the active row's title.
+    /// </summary>
+    private (string Cell, int Row) ToolCell => SelectedCells is { Count: > 0 } && SelectedCells[0].Row >= 0
+        ? (SelectedCells[0].Column, SelectedCells[0].Row)
+        : ("Title", Math.Max(0, Tags.IndexOf(ActiveTagItem)));
+
+    private GridViewCell EditedCell => _grid?.ChildrenOfType<GridViewCell>().FirstOrDefault(x => x.IsInEditMode);
+
+    public void ApplyToColumn() => ApplyService.DoApplyToColumn(ToolCell.Cell, ToolCell.Row, Tags, EditedCell,
+        HeliumGlobal.Instance.AutoSetSortOrder, CreateUndoData);
+
+    public void ApplyDown() => ApplyService.DoApplyDown(ToolCell.Cell, ToolCell.Row, Tags, EditedCell,
+        HeliumGlobal.Instance.AutoSetSortOrder, CreateUndoData, SelectedRows);
+
+    public void Replace()
+    {
+        var (ok, find, with, isRegExp) = ReplaceWindow.ShowReplaceDialog();
+        if (string.IsNullOrEmpty(find)) return;
+        CreateUndoData();
+        ReplaceService.ExecuteReplace(new ReplacePayload(ok, find, with, isRegExp), Tags, SelectedRows, ToolCell.Row, ToolCell.Cell);
+    }
+
+    public void AutoTrack()
+    {
+        var files = 0;
+        CreateUndoData();
+        AutoTrackService.ExecuteAutoTrack(Tags, ToolCell.Row, SelectedRows, ToolCell.Cell, ref files);
+    }
+
+    /// <summary>
+    /// Swaps the tool cell's column with the target column in the chosen rows.
+    /// </summary>
+    public void Switch(string targetColumn)
+    {
+        var cell = ToolCell.Cell;
+        if (cell == targetColumn || TagEditorUtils.IsReadonlyCell(cell)) return;
+        CreateUndoData();
+        foreach (var row in RowsToWorkOn().Select(i => Tags[i]))
+        {
+            var value = ObjectHelpers.GetPropValue(row, cell);
+            row.SetPropValue(cell, ObjectHelpers.GetPropValue(row, targetColumn));
+            row.SetPropValue(targetColumn, value);
+            if (cell == "Artist" || targetColumn == "Artist")
+                row.MultipleArtists.Populate(row.Artist ?? string.Empty, row.ArtistSortOrder ?? string.Empty, string.Empty);
+        }
+    }
+
+    /// <summary>
+    /// Splits the title of the chosen rows by the mode's template (ExtractService).
+    /// </summary>
+    public void Extract(ExtractModes mode)
+    {
+        var engine = new StringToTag(_filenameToTagSettingsService, _wordReplacerCapitalizer, ParseMode.Normal);
+        CreateUndoData();
+        foreach (var row in RowsToWorkOn().Select(i => Tags[i]))
+        {
+            var title = row.Title ?? string.Empty;
+            var res = engine.GetResultSet(ExtractModeHelper.GetTemplate(mode), title, true);
+            ExtractService.GenericExtract(mode, row, res, new MultipleArtists(), engine, title);
+        }
+    }
+
+    public void ExtractMultipleArtists()
+    {
+        CreateUndoData();
+        ExtractService.ExecuteExtractMultipleArtists(RowsToWorkOn(), Tags, ToolCell.Cell,
+            ServiceLocator.Instance.Resolve<IExtractArtistHelper>());
+    }
+
+    public async void CalculateBpm()
+    {
+        if (IsCalculateBpmRunning) return;
+        IsCalculateBpmRunning = true;
+        await CalculateBpmService.ExecuteCalculateBpm(RowsToWorkOn().Select(i => Tags[i]).ToList(), ProgressAction, this,
+            _cancellationTokenSource.Token);
+    }
+
+    public void CancelBpmCalculation() => IsCalculateBpmRunning = false;
+
+    public async void CalculateMusicKey()
+    {
+        await CalcMusicKeyService.GetMusicKeyExecute(RowsToWorkOn().Select(i => Tags[i]).ToList(), ProgressAction, _ => { },
+            _cancellationTokenSource.Token);
+    }
+
+    #endregion
+
     #region Saving
 
     /// <summary>
-    /// Writes every row to its file (through the tag caches the library's update reads), then updates the
-    /// library; progress is (files written, total).
+    /// Writes every row to its tag caches, then updates the library and its caches from them and queues the
+    /// writes to the files (GeneralToolHelpers.UpdateTagsInDatabase); progress is (files done, total), then
+    /// (-1, -1) for the library update.
     /// </summary>
     public async Task SaveTags(Action<int, int> progress)
     {
@@ -480,7 +602,10 @@ public class TagEditorVm : ViewModelBase
             {
                 progress?.Invoke(i + 1, rows.Count);
                 var row = rows[i];
-                var fileItem = new IMFileItem { Filename = row.Filename, DatabaseId = row.DatabaseId, IsChanged = true };
+                var fileItem = new IMFileItem
+                {
+                    Filename = row.Filename, DatabaseId = row.DatabaseId, IsChanged = true, Uid = Guid.NewGuid().ToString()
+                };
                 var audioFile = AudioFileFactory.GetInstance();
                 audioFile.LoadFile(row.Filename);
                 audioFile.CopyActiveTagTypeToId3V2();
@@ -492,8 +617,8 @@ public class TagEditorVm : ViewModelBase
                 fileList.AddItemFromExisting(fileItem);
             }
         });
-        await ServiceLocator.Instance.TrackViewBusiness.UpdateTagsOnFiles(fileList, null,
-            ServiceLocator.Instance.Resolve<IConnectionProps>());
+        progress?.Invoke(-1, -1);
+        await GeneralToolHelpers.UpdateTagsInDatabase(fileList, false);
     }
 
     /// <summary>
@@ -533,11 +658,13 @@ public class TagEditorVm : ViewModelBase
     }
 
     /// <summary>
-    /// The selected picture as the front cover of every row (it is written with the tags).
+    /// A picture chosen in the editor (not the one it loaded) as the front cover of every row; run before
+    /// SaveTags, which writes it with the tags.
     /// </summary>
     public Task StorePicture()
     {
-        if (string.IsNullOrEmpty(SelectedPicture) || !File.Exists(SelectedPicture)) return Task.CompletedTask;
+        if (string.IsNullOrEmpty(SelectedPicture) || SelectedPicture == _loadedPicture || !File.Exists(SelectedPicture))
+            return Task.CompletedTask;
         InternalUpdateAlbumPictureFromFile(SelectedPicture);
         return Task.CompletedTask;
     }
@@ -567,7 +694,7 @@ public class TagEditorVm : ViewModelBase
     {
         var first = Tags.FirstOrDefault();
         var track = first != null && first.DatabaseId > 0 ? ServiceLocator.Instance.TracksCache.GetById(first.DatabaseId) : null;
-        SelectedPicture = track != null ? _pictureCache.GetAlbumPictureCacheFilename(track.AlbumId) : null;
+        SelectedPicture = _loadedPicture = track != null ? _pictureCache.GetAlbumPictureCacheFilename(track.AlbumId) : null;
     }
 
     /// <summary>

@@ -76,6 +76,15 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
         InitLyricsPlugins();
 
         TrackListControl.ViewModel.LsbDownloadAction += () => { DownloadButtonBase_OnClick(null, null); };
+        TrackListControl.ViewModel.FillToolMenus(ApplyMenu, SwitchMenu, ExtractMenu, CalculateMenu);
+
+        // The album pane shows the editor's picture and takes a new one (pick, paste or drop) for every row.
+        TrackListControl.ViewModel.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(Features.TagEditorVm.SelectedPicture))
+                GeneralAppHelpers.InvokeOnUiThread(() => AlbumImage.ShowFile(TrackListControl.ViewModel.SelectedPicture));
+        };
+        AlbumImage.PictureSelectedAction = file => TrackListControl.ViewModel.InternalUpdateAlbumPictureFromFile(file);
 
         Unloaded += EmbeddedTrackEditorUserControl_Unloaded;
     }
@@ -255,6 +264,7 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
     {
         FilenameToTagEmbeddedControl.UpdateTemplateForItemAction += UpdateTemplateForItemAction;
         TrackListControl.OnShowFilenameToTagEmbeddedAction += ShowFilenameToTagPane;
+        TrackListControl.ViewModel.ShowFilenameToTagAction = ShowFilenameToTagPane;
 
         TrackListControl.ViewModel.SetAnimationState += _ => {};
         TrackListControl.ViewModel.SetProgressStyleAction += isIndeterminate =>
@@ -408,14 +418,15 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
         {
             try
             {
+                // The picture goes into the rows first, so SaveTags writes it with the tags.
+                await TrackListControl.ViewModel.StorePicture();
+
                 await TrackListControl.ViewModel.SaveTags(((_, _) =>
                 {
                     GeneralAppHelpers.InvokeOnUiThread(() =>
                     {
                     });
                 }));
-
-                await TrackListControl.ViewModel.StorePicture();
 
                 ok = true;
             }
@@ -767,6 +778,9 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
         {
             try
             {
+                // The picture goes into the rows first, so SaveTags writes it with the tags.
+                await TrackListControl.ViewModel.StorePicture();
+
                 // The progress pair (-1, -1) marks the database update step; every other pair is a
                 // file count such as "Saving file 3 of 12".
                 await TrackListControl.ViewModel.SaveTags(((i, i1) =>
@@ -784,8 +798,6 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
                     });
                 }));
 
-                await TrackListControl.ViewModel.StorePicture();
-                
                 ok = true;
             }
             catch (Exception ex)
@@ -967,6 +979,10 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
             : Visibility.Visible;
 
         TrackListControl.FilenameToTagVisible = FilenameToTagPane.Visibility == Visibility.Visible;
+        if (TrackListControl.FilenameToTagVisible && TrackListControl.ViewModel.ActiveTagItem != null)
+        {
+            UpdateFilenameToTagWithSelectedFile();
+        }
     }
 
     private void UpdateFilenameToTagWithSelectedFile()
