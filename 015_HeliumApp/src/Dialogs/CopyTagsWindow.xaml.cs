@@ -105,9 +105,10 @@ public partial class CopyTagsWindow : ImBaseWindow
 
         if (inLibrary.Count > 0)
         {
-            await ServiceLocator.Instance.UpdateLibraryBusiness.PerformUpdateFiles(inLibrary,
+            var updateLibrary = ServiceLocator.Instance.UpdateLibraryBusiness;
+            await updateLibrary.PerformUpdateFiles(inLibrary,
                 ServiceLocator.Instance.SupportedFileExtensions.AllAudioFilesFilterList, _ => false);
-            await ServiceLocator.Instance.EventAggregator.PublishAsync(new FilesTaggedEvent());
+            await GeneralToolHelpers.RecacheUpdatedFiles(updateLibrary);
         }
 
         DialogResult = true;

@@ -570,6 +570,28 @@ public static class GeneralToolHelpers
     }
 
     /// <summary>
+    /// For files whose tags were written straight to disk and read again by UpdateLibraryBusiness.PerformUpdateFiles
+    /// (copy tags, script commits): the albums and tracks that update touched are cached again, as after a library
+    /// update, and the views are told (FilesTaggedEvent).
+    /// </summary>
+    public static async Task RecacheUpdatedFiles(Helium.Business.Interfaces.IUpdateLibraryBusiness worker)
+    {
+        if (worker.AffectedAlbumIds != null)
+        {
+            await ServiceLocator.Instance.AlbumViewBusiness.RecacheAlbumsAsync(worker.AffectedAlbumIds.ToList());
+        }
+
+        if (worker.AffectedTrackIds != null)
+        {
+            var tb = ServiceLocator.Instance.TrackViewBusiness;
+            await tb.RecacheTracksAsync(worker.AffectedTrackIds);
+            tb.CalculateUserTrackFields(ServiceLocator.Instance.TagToString, tb.GetTracksFromIdList(worker.AffectedTrackIds));
+        }
+
+        await ServiceLocator.Instance.EventAggregator.PublishAsync(new FilesTaggedEvent());
+    }
+
+    /// <summary>
     /// Each name in the map with a non-blank value and a matching cached artist, compared
     /// case-insensitively in the current culture, becomes one Discogs id reference. The map is
     /// cleared afterwards even for names that matched nothing.

@@ -22,5 +22,6 @@ public static class CommitAllChangesTask
         var updateLibrary = ServiceLocator.Instance.UpdateLibraryBusiness;
         await updateLibrary.PerformUpdateFiles(list.Select(t => t.FullFilename).ToList(),
             ServiceLocator.Instance.SupportedFileExtensions.AllAudioFilesFilterList, _ => false);
+        await Helium.App.Helpers.GeneralToolHelpers.RecacheUpdatedFiles(updateLibrary);
     }
 }
