@@ -23,7 +23,7 @@ namespace Helium.App.UserControls;
 /// "QtClear"; the rating, release type and temperature rows pick from [clear, keep, values...],
 /// the index being the IntData that <see cref="Extenstions.SetTagValueByKey"/> reads.
 /// The page's SaveChangesCommand applies <see cref="GetChanges"/> to the selected tracks
-/// (<see cref="ApplyChanges"/>) and writes them.
+/// (<see cref="ApplyChanges"/>) and writes them with the other edited rows.
 /// </summary>
 public partial class QuickTagUserControl : UserControl
 {
@@ -161,10 +161,12 @@ public partial class QuickTagUserControl : UserControl
     }
 
     /// <summary>
-    /// Writes the changed rows into each selected track (not to the files: the caller saves them).
+    /// Writes the changed rows into each selected track and flags it Edited (not to the files: the page's save
+    /// writes the edited tracks). Nothing happens while no row was changed.
     /// </summary>
     public void ApplyChanges()
     {
+        if (!DataIsChanged) return;
         var changes = GetChanges();
         foreach (var track in SelectedTracks)
         {
@@ -172,6 +174,8 @@ public partial class QuickTagUserControl : UserControl
             {
                 track.SetTagValueByKey(key, item);
             }
+
+            track.Edited = true;
         }
 
         _original = GetChanges();

@@ -77,7 +77,7 @@ namespace Helium.App.ViewModels
                 IsEditing = !IsEditing;
                 EditModeToggled?.Invoke();
             }, () => Tracks != null && Tracks.Count > 0);
-            SaveChangesCommand = new RelayCommand(_ => SaveChanges(), () => HasPendingChanges);
+            SaveChangesCommand = new RelayCommand(_ => SaveChanges(), () => HasPendingChanges || QuickTagUserControl?.DataIsChanged == true);
             // Takes the selected rows out of the list only; the files stay on disk.
             RemoveTracksCommand = new RelayCommand(_ =>
             {
@@ -307,9 +307,10 @@ namespace Helium.App.ViewModels
             return audioFile.ToHeliumTrack(false);
         }
 
-        /// <summary>Writes the rows changed in edit mode to their files.</summary>
+        /// <summary>Writes the rows changed in edit mode or in the quick tag pane to their files.</summary>
         private void SaveChanges()
         {
+            QuickTagUserControl?.ApplyChanges();
             BeginBusyOperation();
             foreach (var track in Tracks.Where(x => x.Edited).ToList())
             {

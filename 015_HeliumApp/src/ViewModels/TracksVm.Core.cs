@@ -838,16 +838,17 @@ namespace Helium.App.ViewModels
         {
             var files = SelectedFileList;
             if (files.FileList.Count == 0) return;
-            NewTagEditorWindow.StartTagEditor(files);
+            Features.AdvancedTagEditor.AdvancedTagEditorWindow.StartAdvancedTagEditor(files);
         }
 
         /// <summary>The tag editor the settings name: the embedded one or the tag editor window.</summary>
         private void ExecuteTagEditorCommand(object o)
         {
+            var files = SelectedFileList;
             if (HeliumGlobal.Instance.EmbeddedTagEditor)
                 ExecuteTeCommand(o);
-            else
-                ExecuteAteCommand(o);
+            else if (files.FileList.Count > 0)
+                NewTagEditorWindow.StartTagEditor(files);
         }
 
         private void ExecScriptExecute(object o)
@@ -1038,13 +1039,13 @@ namespace Helium.App.ViewModels
             EditModeToggled?.Invoke();
         }
 
-        /// <summary>Writes the rows changed in edit mode to their files and the library.</summary>
+        /// <summary>Writes the rows changed in edit mode or in the quick tag pane to their files and the library.</summary>
         private async void ExecuteApplyChanges(object o)
         {
+            QuickTagUserControl?.ApplyChanges();
             var changed = Tracks?.Where(x => x.Edited).ToList() ?? new List<HeliumTrack>();
             if (changed.Count == 0) return;
             SetBusy(true);
-            var temp = HeliumGlobal.Instance.TempPath;
             var fileList = new IMFileList();
             await Task.Run(() =>
             {
@@ -1053,23 +1054,24 @@ namespace Helium.App.ViewModels
                     var audioFile = AudioFileFactory.GetInstance(false);
                     audioFile.LoadFile(track.FullFilename, false);
                     audioFile.MapFromHeliumTrack(track);
-                    var idv2TempFilename = $"{temp}{track.Index}.id32";
-                    var idv1TempFilename = $"{temp}{track.Index}.id31";
-                    audioFile.SaveId3V2CacheAsFile(idv2TempFilename, false);
-                    audioFile.SaveId3V1CacheAsFile(idv1TempFilename, true);
+                    // The caches are the item's, which the library update reads (UpdateTagsInDatabase).
+                    var item = fileList.AddItem(track.FullFilename, track.DetailId, false);
+                    audioFile.SaveId3V2CacheAsFile(item.TempFilename, false);
+                    audioFile.SaveId3V1CacheAsFile(item.TempFilenameId3v1, true);
                     try
                     {
-                        audioFile.WriteTagsToFile(track.FullFilename, idv2TempFilename, idv1TempFilename, string.Empty, false);
+                        audioFile.WriteTagsToFile(track.FullFilename, item.TempFilename, item.TempFilenameId3v1, string.Empty, false);
                         track.Edited = false;
-                        fileList.AddItem(track.FullFilename, track.DetailId);
                     }
                     catch (Exception ex)
                     {
+                        fileList.RemoveLastItem();
                         Log.Warning("Tracks: Error saving tags: " + track.FullFilename + " error: " + ex.Message);
                     }
                 }
             });
-            await GeneralToolHelpers.UpdateTagsInDatabase(fileList);
+            // The files are written above, so no tag-write jobs are queued.
+            await GeneralToolHelpers.UpdateTagsInDatabase(fileList, true, null, true);
             HasPendingChanges = Tracks.Any(x => x.Edited);
             SetBusy(false);
             RefreshItemsFromCache();
