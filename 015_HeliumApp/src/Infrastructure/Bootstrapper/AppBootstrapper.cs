@@ -285,6 +285,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
             // Migrate from Helium 17 (MainVm): the import of a library into the current one and its progress window.
             builder.RegisterType<Helium.App.Features.DatabaseManagement.ImportDbProgressViewModel>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.ImportDbProgressWindow>();
+            // Rename files from tags (MainVm): the saved templates and the rename with its library update.
+            builder.RegisterType<Helium.App.Features.TagToFilename.Settings.TagToFilenameSettingsProvider>().As<Helium.App.Features.TagToFilename.Interfaces.ITagToFilenameSettingsProvider>();
+            builder.RegisterType<Helium.App.Features.TagToFilename.TagToFilenameUnitOfWork>();
 
             // part ucb: the waveform of the playing track (WaveFormUserControl, WaveFormHelper).
             builder.RegisterType<Helium.App.Classes.BassHelpers.BassWaveformHelper>().As<Helium.App.Classes.BassHelpers.IBassWaveformHelper>().SingleInstance();

@@ -114,7 +114,12 @@ namespace Helium.App.ViewModels
                 ServiceLocator.Instance.BassPlayer.UpdateEq();
             });
             ReRipperCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<Helium.App.Features.ReRipper.ReRipperViewModel>());
-            TagToFilenameCommand = new RelayCommand(_ => ServiceLocator.Instance.ViewFactory.ShowDialogFor<Helium.App.Features.TagToFilename.TagToFilenameTemplateListViewModel>());
+            TagToFilenameCommand = new RelayCommand(async _ =>
+            {
+                // The rename window works on the selected files.
+                var files = await SelectedFilesAsync();
+                ServiceLocator.Instance.ViewFactory.Resolve<Helium.App.Features.TagToFilename.TagToFilenameTemplateListViewModel>(vm => vm.Files = files).ShowDialog();
+            });
             RunScriptCommand = new RelayCommand(_ =>
             {
                 var script = Helium.App.Features.Scripting.SelectScriptWindow.RunScript(out string _);
