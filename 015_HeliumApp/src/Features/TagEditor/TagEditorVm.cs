@@ -533,7 +533,7 @@ public class TagEditorVm : ViewModelBase, ITagEditor
     public void Switch(string targetColumn)
     {
         var cell = ToolCell.Cell;
-        if (cell == targetColumn || TagEditorUtils.IsReadonlyCell(cell)) return;
+        if (cell == targetColumn || TagEditorUtils.IsReadonlyCell(cell) || !IsTextCell(cell)) return;
         CreateUndoData();
         foreach (var row in RowsToWorkOn().Select(i => Tags[i]))
         {
@@ -563,9 +563,11 @@ public class TagEditorVm : ViewModelBase, ITagEditor
     public void ExtractMultipleArtists()
     {
         CreateUndoData();
-        ExtractService.ExecuteExtractMultipleArtists(RowsToWorkOn(), Tags, ToolCell.Cell,
+        ExtractService.ExecuteExtractMultipleArtists(RowsToWorkOn(), Tags, IsTextCell(ToolCell.Cell) ? ToolCell.Cell : "Artist",
             ServiceLocator.Instance.Resolve<IExtractArtistHelper>());
     }
+
+    private static bool IsTextCell(string cell) => typeof(TagItem).GetProperty(cell ?? string.Empty)?.PropertyType == typeof(string);
 
     public async void CalculateBpm()
     {
