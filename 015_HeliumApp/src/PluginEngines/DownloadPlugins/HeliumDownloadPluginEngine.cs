@@ -16,6 +16,9 @@ namespace Helium.App.PluginEngines.DownloadPlugins
         public HeliumDownloadPluginEngine(IPrioritizedPluginsLoader loader)
         {
             _loader = loader;
+            // The plug-ins read their temp and settings folders from PluginPathHelper; the same folders 009's engine sets.
+            BrateRix.Abstractions.Helpers.PluginPathHelper.TempPath = BrateRix.Helpers.PluginConstants.TempPath;
+            BrateRix.Abstractions.Helpers.PluginPathHelper.SettingsPath = BrateRix.Helpers.PluginConstants.SettingsPath;
             ReloadPlugins();
         }
 
