@@ -22,12 +22,20 @@ public static class SelectPictureFileHelper
     }
 
     /// <summary>
-    /// Makes pictureFile the album's picture: stored in the library (on the caller's connection and transaction when
+    /// Makes pictureFile the album's picture: copied to the album folder or album image folder ("Album artist -
+    /// Album", replacing an older copy), stored in the library (on the caller's connection and transaction when
     /// it hands them in), cached as the album's thumbnail and set on the cached album; the album's views are told.
     /// </summary>
     public static void UpdateAlbumPicture(HeliumAlbum album, string pictureFile, IDbConnection con, IDbTransaction trans)
     {
         if (album == null || string.IsNullOrEmpty(pictureFile))
+        {
+            return;
+        }
+
+        // Callers hand in downloaded or pasted temp files and delete them afterwards, so the album keeps a copy.
+        pictureFile = ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.IPictureManager>().CopyAlbumPicture(pictureFile, album.AlbumPath, album, false, true);
+        if (string.IsNullOrEmpty(pictureFile))
         {
             return;
         }
