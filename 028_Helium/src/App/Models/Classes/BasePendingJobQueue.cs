@@ -429,6 +429,14 @@ namespace Helium.App.Models.Classes
                     InternalUpdateFile(jobItem.Filename, jobItem);
                 }
             }
+            else if (IsAnalysisJob(jobItem.PendingJobType))
+            {
+                // Tempo, temperature, key and downloaded lyrics: written through the cache files as the rating is.
+                if (System.IO.File.Exists(jobItem.Filename))
+                {
+                    InternalUpdateFile(jobItem.Filename, jobItem);
+                }
+            }
             else if (jobItem.PendingJobType == PendingJobTypes.UpdateTagsFromCache)
             {
                 // A job whose file no longer exists is dropped silently, and its cache files stay
