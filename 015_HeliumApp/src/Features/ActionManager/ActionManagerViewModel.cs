@@ -138,6 +138,12 @@ public class ActionManagerViewModel : ViewModelBase
                 case ActionManagerActionType.CalculateMusicKey:
                     result.Add(actionHolder.FromBaseAction<CalculateMusicKeyActionHolder>());
                     break;
+                case ActionManagerActionType.CalculateBpm:
+                    result.Add(actionHolder.FromBaseAction<CalculateBpmActionHolder>());
+                    break;
+                case ActionManagerActionType.CalculateAcoustId:
+                    result.Add(actionHolder.FromBaseAction<CalculateAcoustIdHolder>());
+                    break;
             }
         }
 

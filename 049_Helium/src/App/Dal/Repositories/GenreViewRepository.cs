@@ -107,7 +107,7 @@ namespace Helium.App.Dal.Repositories
         {
             string styleArg = " {0} ";
             if (styleId == 0)
-                styleArg = string.Format(styleArg, "IS NULL");
+                styleArg = string.Format(styleArg, "= NULL");
             else
                 styleArg = string.Format(styleArg, "= " + styleId.ToString());
 
