@@ -76,7 +76,23 @@ namespace Helium.App.ViewModels
 
         public RelayCommand SetAsFavouriteCommand { get; }
         public RelayCommand UnsetAsFavouriteCommand { get; }
-        public RelayCommand DownloadTrackinfoCommand { get; }
+        /// <summary>
+        /// Tagging tools, Download, "Download track info": the selected tracks in the tag editor with the download
+        /// plug-ins' album data beside them, searched for the first track's album artist (or artist) and album.
+        /// </summary>
+        public RelayCommand DownloadTrackinfoCommand => _downloadTrackinfoCommand ??= new RelayCommand(_ =>
+        {
+            var files = SelectedFileList;
+            if (files.FileList.Count == 0 || !GeneralAppHelpers.CanStartTool(AccessToolTypes.EditTags)) return;
+            var track = SelectedTracks[0];
+            var input = new Helium.App.UserControls.DownloadInputHelper
+            {
+                Artist = string.IsNullOrEmpty(track.AlbumArtist) ? track.Artist : track.AlbumArtist,
+                Album = track.Album
+            };
+            Features.TagEditor.NewTagEditorWindow.StartTagEditorWithPluginDownload(files, input);
+        });
+        private RelayCommand _downloadTrackinfoCommand;
         public RelayCommand RenameFileCommand { get; }
         public RelayCommand CopyToFolderCommand { get; }
         public RelayCommand MoveToFolderCommand { get; }

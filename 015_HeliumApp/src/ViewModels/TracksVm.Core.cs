@@ -1368,6 +1368,7 @@ namespace Helium.App.ViewModels
                 case TaggingToolsActions.Capitalize: CapitalizeCommand.Execute(null); break;
                 case TaggingToolsActions.FilenameToTag: FilenameToTagCommand.Execute(null); break;
                 case TaggingToolsActions.DownloadAlbum: TagDownloaderCommand.Execute(null); break;
+                case TaggingToolsActions.DownloadTrackInfo: DownloadTrackinfoCommand.Execute(null); break;
             }
         }
 

@@ -48,5 +48,7 @@ public enum TaggingToolsActions
 
     FilenameToTag,
 
-    DownloadAlbum
+    DownloadAlbum,
+
+    DownloadTrackInfo
 }
