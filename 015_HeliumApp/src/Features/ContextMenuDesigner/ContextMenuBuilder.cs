@@ -1261,6 +1261,7 @@ namespace Helium.App.Features.ContextMenuDesigner
             };
 
             CreateAndAddItem(root, genericHandler, TranslationHelper.GetString("DownloadAlbumInfo"), CustomContextMenuItemAction.TaggingTools, TaggingToolsActions.DownloadAlbum);
+            CreateAndAddItem(root, genericHandler, "Download track info", CustomContextMenuItemAction.TaggingTools, TaggingToolsActions.DownloadTrackInfo);
 
             return root;
         }
