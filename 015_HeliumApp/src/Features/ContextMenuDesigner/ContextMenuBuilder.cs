@@ -1261,7 +1261,7 @@ namespace Helium.App.Features.ContextMenuDesigner
             };
 
             CreateAndAddItem(root, genericHandler, TranslationHelper.GetString("DownloadAlbumInfo"), CustomContextMenuItemAction.TaggingTools, TaggingToolsActions.DownloadAlbum);
-            CreateAndAddItem(root, genericHandler, "Download track info", CustomContextMenuItemAction.TaggingTools, TaggingToolsActions.DownloadTrackInfo);
+            CreateAndAddItem(root, genericHandler, TranslationHelper.GetString("DownloadTrackInfo"), CustomContextMenuItemAction.TaggingTools, TaggingToolsActions.DownloadTrackInfo);
 
             return root;
         }
