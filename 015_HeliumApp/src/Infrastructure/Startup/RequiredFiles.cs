@@ -25,28 +25,12 @@ namespace Helium.App.Infrastructure.Startup
 		public void Verify(string[] arguments)
 		{
 			_logger.Debug("Verifying required files.");
+			// The UI suite and the audio engine are their stand-ins (stubs/): one Telerik.Windows.Controls.dll for the
+			// suite's assemblies, and a Bass.Net.dll that loads no native bass libraries.
 			var filepaths = new List<string>
 							{
 								"Telerik.Windows.Controls.dll",
-								"Telerik.Windows.Controls.Chart.dll",
-								"Telerik.Windows.Controls.GridView.dll",
-								"Telerik.Windows.Controls.Input.dll",
-								"Telerik.Windows.Controls.Navigation.dll",
-								"Telerik.Windows.Data.dll",
-								"Telerik.Windows.Themes.VisualStudio2013.dll",
-								"Bass.dll", 
-								"Bass.net.dll",
-								"bass_aac.dll",
-								"bassalac.dll",
-								"bassape.dll",
-								"bass_fx.dll",
-								"bass_mpc.dll",
-								"basscd.dll",
-								"bassenc.dll",
-								"bassflac.dll",
-								"bassmix.dll",
-								"basswma.dll",
-								"basswv.dll"
+								"Bass.net.dll"
 			};
 
 			var basePath = AppDomain.CurrentDomain.BaseDirectory;
