@@ -96,7 +96,7 @@ public class RpcService : IRpcService
     public void SetPlayerPosition(double position) => GeneralAppHelpers.InvokeOnUiThread(() => _player.SetPositionAsDouble(position));
 
     /// <summary>
-    /// The volume in percent (the player keeps 0 to 100).
+    /// The volume (0 to 255, the player's scale).
     /// </summary>
     public Task SetPlayerVolume(byte volume)
     {

@@ -113,11 +113,12 @@ public class NowPlayingViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// Reads the playing track and fills the pane; with no track playing the pane is cleared.
+    /// Reads the playing track and fills the pane; with no track playing (stopped: the player keeps its last track to
+    /// restart it) the pane is cleared.
     /// </summary>
     public async Task UpdateAsync()
     {
-        var track = _player.CurrentTrack;
+        var track = _player.IsStopped ? null : _player.CurrentTrack;
         ClearPictureAction?.Invoke();
         SuggestedTracks.Clear();
         SimilarArtists.Clear();
