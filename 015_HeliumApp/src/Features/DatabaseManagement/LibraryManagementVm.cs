@@ -46,18 +46,21 @@ public class LibraryManagementVm : HeliumViewModelBase
 
     public void DoOpenSqlServerDatabase(ConnectionData cd)
     {
+        if (!GeneralAppHelpers.ShowUpgradeVersionDialog) return;
         cd.DatabaseType = DatabaseTypes.SQLServer;
         OpenLibrary(cd, ShowProgressAction);
     }
 
     public void DoOpenMySqlDatabase(ConnectionData cd)
     {
+        if (!GeneralAppHelpers.ShowUpgradeVersionDialog) return;
         cd.DatabaseType = DatabaseTypes.MySQL;
         OpenLibrary(cd, ShowProgressAction);
     }
 
     public void DoOpenPostgreSqlDatabase(ConnectionData cd)
     {
+        if (!GeneralAppHelpers.ShowUpgradeVersionDialog) return;
         cd.DatabaseType = DatabaseTypes.PostgreSQL;
         OpenLibrary(cd, ShowProgressAction);
     }

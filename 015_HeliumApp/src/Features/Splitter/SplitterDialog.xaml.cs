@@ -59,6 +59,7 @@ namespace Helium.App.Features.Splitter
             TrackListControl.SetViewMode(TracklistViewMode.Splitter);
 
             ConversionModeComboBox.ItemsSource = _vm.ConversionItems;
+            ServiceLocator.Instance.EncoderSettings.LoadSettings(Helium.App.Models.Helpers.TalrofenHelpers.EncoderSettingsFile);
             // This is null when the saved mode number matches none of the items, and the combo
             // then starts with no selection.
             ConversionComboItem convMode = _vm.ConversionItems.FirstOrDefault(x => (int)x.Mode == HeliumGlobal.Instance.SplitterEncodingMode);
