@@ -444,10 +444,10 @@ namespace Helium.Dal.Core.Helpers
                 case DatabaseTypes.SQLite:
                 case DatabaseTypes.SQLServerCompact:
                     // System is TINYINT with default 0; the seeded play queue stores 1 in it.
-                    return string.Format(@"CREATE TABLE tblPlaylists ( Playlist_ID {0} PRIMARY KEY, Name NVARCHAR(128)  NULL, Comment NVARCHAR(255)  NULL, System {1} NULL DEFAULT 0, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, Sync INT NULL, CONSTRAINT FK_tblPlaylists_tblPlaylistsFolder FOREIGN KEY (folder_id) REFERENCES tblPlaylistFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblPls_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) )",
+                    return string.Format(@"CREATE TABLE tblPlaylists ( Playlist_ID {0} PRIMARY KEY, Name NVARCHAR(128)  NULL, Comment NVARCHAR(255)  NULL, System {1} NULL DEFAULT 0, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, Sync INT NULL, locked INT NULL, created DateTime NULL, CONSTRAINT FK_tblPlaylists_tblPlaylistsFolder FOREIGN KEY (folder_id) REFERENCES tblPlaylistFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblPls_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) )",
                         IdentityColumn, "TINYINT");
                 case DatabaseTypes.MySQL:
-                    return string.Format(@"CREATE TABLE tblPlaylists ( Playlist_ID {0} PRIMARY KEY, Name NVARCHAR(128)  NULL, Comment NVARCHAR(255)  NULL, System {1} NULL DEFAULT 0, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, Sync INT NULL, CONSTRAINT FK_tblPlaylists_tblPlaylistsFolder FOREIGN KEY (folder_id) REFERENCES tblPlaylistFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblPls_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
+                    return string.Format(@"CREATE TABLE tblPlaylists ( Playlist_ID {0} PRIMARY KEY, Name NVARCHAR(128)  NULL, Comment NVARCHAR(255)  NULL, System {1} NULL DEFAULT 0, folder_id INT NULL, User_ID INT NOT NULL, Shared INT  NULL, Sync INT NULL, locked INT NULL, created DateTime NULL, CONSTRAINT FK_tblPlaylists_tblPlaylistsFolder FOREIGN KEY (folder_id) REFERENCES tblPlaylistFolders (folder_id) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblPls_tblUser FOREIGN KEY (User_ID) REFERENCES tblUser (User_ID) ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TINYINT UNSIGNED");
                 default:
                     return "";
@@ -704,11 +704,11 @@ namespace Helium.Dal.Core.Helpers
                 case DatabaseTypes.SQLServer:
                 case DatabaseTypes.SQLite:
                 case DatabaseTypes.SQLServerCompact:
-                    return string.Format(@"CREATE TABLE tblEntries ( Entry_ID {0} PRIMARY KEY, Playlist_ID INT  NOT NULL, Detail_ID INT  NOT NULL, Order_ID INT  NOT NULL, Manual INT NULL, CONSTRAINT FK_tblEntries_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblEntries_tblPlaylists FOREIGN KEY(Playlist_ID) REFERENCES tblPlaylists(Playlist_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
+                    return string.Format(@"CREATE TABLE tblEntries ( Entry_ID {0} PRIMARY KEY, Playlist_ID INT  NOT NULL, Detail_ID INT  NOT NULL, Order_ID INT  NOT NULL, Manual INT NULL, Added DateTime NULL, CONSTRAINT FK_tblEntries_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblEntries_tblPlaylists FOREIGN KEY(Playlist_ID) REFERENCES tblPlaylists(Playlist_ID) ON DELETE CASCADE ON UPDATE CASCADE )",
                             IdentityColumn);
 
                 case DatabaseTypes.MySQL:
-                    return string.Format(@"CREATE TABLE tblEntries ( Entry_ID {0} PRIMARY KEY, Playlist_ID INT  NOT NULL, Detail_ID INT  NOT NULL, Order_ID INT  NOT NULL, Manual INT NULL, CONSTRAINT FK_tblEntries_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblEntries_tblPlaylists FOREIGN KEY(Playlist_ID) REFERENCES tblPlaylists(Playlist_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
+                    return string.Format(@"CREATE TABLE tblEntries ( Entry_ID {0} PRIMARY KEY, Playlist_ID INT  NOT NULL, Detail_ID INT  NOT NULL, Order_ID INT  NOT NULL, Manual INT NULL, Added DateTime NULL, CONSTRAINT FK_tblEntries_tblDetail FOREIGN KEY(Detail_ID) REFERENCES tblDetail(Detail_ID) ON DELETE CASCADE ON UPDATE CASCADE, CONSTRAINT FK_tblEntries_tblPlaylists FOREIGN KEY(Playlist_ID) REFERENCES tblPlaylists(Playlist_ID) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL");
                 
                     default:
