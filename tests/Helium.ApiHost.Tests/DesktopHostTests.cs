@@ -10,7 +10,10 @@ using Helium.Api.Models.Entities.Request;
 using Helium.Api.Models.ViewModels;
 using Helium.Dal.Core.Helpers;
 using Helium.Models;
+using MetaBrainz.MusicBrainz;
+using MetaBrainz.MusicBrainz.CoverArt;
 using Microsoft.AspNetCore.SignalR.Client;
+using MusicServices.StandIn;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 
@@ -19,8 +22,8 @@ namespace Helium.ApiHost.Tests;
 /// <summary>
 /// Jobs against the API host started as the desktop's RemoteApi starts it (ApiProduct.Helium) on a
 /// new library database: log in (with the user's permissions), album routes v4 and v5, settings,
-/// statistics, handshake, the share page's picture, the remote hub, AI status, /mcp guard and the
-/// premium refusals of the refusing licence.
+/// statistics, handshake, the share pages and their picture, the CD-rip lookup's MusicBrainz cover,
+/// the remote hub, AI status, /mcp guard and the premium refusals of the refusing licence.
 /// </summary>
 public class DesktopHostTests : IClassFixture<DesktopApiHost>
 {
@@ -95,6 +98,47 @@ public class DesktopHostTests : IClassFixture<DesktopApiHost>
         Assert.Equal("image/jpeg", answer.Content.Headers.ContentType?.MediaType);
         byte[] bytes = await answer.Content.ReadAsByteArrayAsync();
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, bytes.Take(2));
+    }
+
+    [Theory]
+    [InlineData("INSERT INTO tblAlbums (AlbumName, AlbumArtist) VALUES ('Visited Album', 'Visited Artist')", "share/album/", "Visited Album")]
+    [InlineData("INSERT INTO tblArtists (ArtistName) VALUES ('Visited Artist')", "share/artist/", "Visited Artist")]
+    public async Task Album_and_artist_share_pages_answer_a_visitor_without_a_token(string insert, string route, string title)
+    {
+        long id;
+        using (var sqlite = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={_host.Library.DatabasePath};Pooling=False"))
+        {
+            sqlite.Open();
+            using var command = sqlite.CreateCommand();
+            command.CommandText = insert + "; SELECT last_insert_rowid();";
+            id = (long)command.ExecuteScalar();
+        }
+
+        var page = await _host.GetAsync(route + id);
+        Assert.True(page.StatusCode == HttpStatusCode.OK, $"{(int)page.StatusCode} {await page.Content.ReadAsStringAsync()}");
+        Assert.Contains($"<meta property=\"og:title\" content=\"{title}\" />", await page.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task Cd_rip_lookup_keeps_the_MusicBrainz_release_cover_and_answers_its_bytes()
+    {
+        // The music-services stand-in with the downloaders' test data; the API host itself sets the plug-ins' temp folder.
+        string data = Path.Combine(AppContext.BaseDirectory, "TestData");
+        var standIn = new Uri(StandInServer.Start(data));
+        Query.DefaultUrlScheme = CoverArt.DefaultUrlScheme = standIn.Scheme;
+        Query.DefaultServer = CoverArt.DefaultServer = standIn.Host;
+        Query.DefaultPort = CoverArt.DefaultPort = standIn.Port;
+        const string release = "3f2b7c1e-5a4d-4c8b-9e61-0a1b2c3d4e5f";
+        string token = await _host.LoginAsync();
+
+        var detail = await _host.GetAsync($"api/v5/cdripdownload/releases/MusicBrainz/{release}", token);
+        Assert.True(detail.IsSuccessStatusCode, $"{(int)detail.StatusCode} {await detail.Content.ReadAsStringAsync()}");
+        using (var body = JsonDocument.Parse(await detail.Content.ReadAsStringAsync()))
+            Assert.True(body.RootElement.GetProperty("hasCoverArt").GetBoolean());
+
+        var cover = await _host.GetAsync($"api/v5/cdripdownload/coverart?source=MusicBrainz&releaseId={release}", token);
+        Assert.True(cover.IsSuccessStatusCode, $"{(int)cover.StatusCode}");
+        Assert.Equal(File.ReadAllBytes(Path.Combine(data, "images", "caa-night-harbour-front.png")), await cover.Content.ReadAsByteArrayAsync());
     }
 
     [Theory]

@@ -34,6 +34,11 @@ namespace Helium.Api.Dal.Core.V4
         /// The queries read by ordinal put the wanted value in the first column.
         /// </summary>
         private const int ORDINAL_INDEX_0 = 0;
+        /// <summary>
+        /// The album rows alone, without a rating, for a request that carries no signed-in user (the
+        /// share page); {0} is the list of id parameters.
+        /// </summary>
+        private const string SIMPLE_BY_ID_LIST_SQL = "SELECT Album_ID, AlbumName, AlbumSubtitle, AlbumArtist, AlbumPicturePath, NULL AS isfavourite, NULL AS Rating, Releasetype, ReleaseYear, AddedDate, TotalItems FROM tblAlbums WHERE Album_ID IN ({0})";
 
         public AlbumDataAccess(IRepositoryBase repositoryBase, ITrackDataAccess trackRepository, ISimilarAlbums similarAlbums, IHeliumUser heliumUser, IDatabaseHelpers databaseHelpers)
         {
@@ -994,13 +999,19 @@ namespace Helium.Api.Dal.Core.V4
         }
 
         /// <summary>
-        /// The album rows themselves are already the light form (no tracks), so this reads them the
-        /// way GetByIdListAsync does; no ids give no albums.
+        /// The album rows themselves are already the light form (no tracks); no ids give no albums.
+        /// A signed-in user gets them as GetByIdListAsync reads them, with that user's rating; a
+        /// request without one (the share page) the rows alone.
         /// </summary>
         public async Task<IEnumerable<Album>> GetSimpleByIdListAsync(IEnumerable<int> idList)
         {
             var ids = idList.ToList();
-            return ids.Count == 0 ? new List<Album>() : await GetByIdListAsync(ids);
+            if (ids.Count == 0)
+                return new List<Album>();
+            if (_heliumUser.IsAuthenticated)
+                return await GetByIdListAsync(ids);
+            var dbParams = ids.Select((id, i) => new DatabaseParameter("@id" + i, id)).ToList();
+            return await GetAlbumsByQueryAsync(string.Format(SIMPLE_BY_ID_LIST_SQL, string.Join(",", dbParams.Select(p => p.Key))), dbParams);
         }
     }
 }

@@ -120,6 +120,12 @@ public class ArtistDataAccess : IArtistDataAccess
     private readonly string MULTIPLE_ARTIST_ID_LIST = @"SELECT Artist_ID FROM tblArtists_x_album";
 
     /// <summary>
+    /// The artist rows alone, without a rating, for a request that carries no signed-in user (the
+    /// share page); {0} is the list of id parameters.
+    /// </summary>
+    private const string SIMPLE_BY_ID_LIST_SQL = @"SELECT tblArtists.Artist_ID, tblArtists.ArtistName, tblArtists.TotalItems, tblArtists.ArtistPicturePath, tblCountries.CountryName, NULL AS Rating, NULL AS isfavourite FROM tblArtists LEFT JOIN tblCountries ON tblArtists.Country_ID = tblCountries.Country_ID WHERE tblArtists.Artist_ID IN ({0})";
+
+    /// <summary>
     /// {0} is the genre id and {1} the user id. The query starts from tblArtistRating, so only
     /// artists that have at least one rating row can be returned.
     /// </summary>
@@ -820,12 +826,18 @@ public class ArtistDataAccess : IArtistDataAccess
     }
 
     /// <summary>
-    /// The artist rows are already the light form; no ids give no artists.
+    /// The artist rows are already the light form; no ids give no artists. A signed-in user gets
+    /// the rows with that user's rating; a request without one (the share page) the rows alone.
     /// </summary>
     public async Task<IEnumerable<Artist>> GetSimpleByIdList(IEnumerable<int> idList)
     {
         var ids = idList.ToList();
-        return ids.Count == 0 ? new List<Artist>() : ReadByIdList(ids).ToList();
+        if (ids.Count == 0)
+            return new List<Artist>();
+        if (_heliumUser.IsAuthenticated)
+            return ReadByIdList(ids).ToList();
+        var dbParams = ids.Select((id, i) => new DatabaseParameter("@id" + i, id)).ToList();
+        return GetArtistsByQuery(string.Format(SIMPLE_BY_ID_LIST_SQL, string.Join(",", dbParams.Select(p => p.Key))), dbParams).ToList();
     }
 
     /// <summary>
@@ -1033,11 +1045,11 @@ public class ArtistDataAccess : IArtistDataAccess
     /// ArtistName, ArtistPicturePath, Rating and isfavourite, because they are looked up by name; a
     /// missing column makes GetOrdinal throw on the first row.
     /// </summary>
-    private IEnumerable<Artist> GetArtistsByQuery(string query)
+    private IEnumerable<Artist> GetArtistsByQuery(string query, List<DatabaseParameter> dbParams = null)
     {
         using (var conn = _repositoryBase.GetConnection())
         {
-            var reader = _repositoryBase.ExecuteReader(query, conn);
+            var reader = dbParams == null ? _repositoryBase.ExecuteReader(query, conn) : _repositoryBase.ExecuteReaderWithParams(query, conn, dbParams);
             if (reader != null)
             {
                 try

@@ -7,6 +7,10 @@ public interface IHeliumUser {
     /// When true, a rating set by this user applies to every user.
     /// </summary>
     bool ApplyRatingToAllUsers { get; set;}
+    /// <summary>
+    /// False when there is no signed-in user, as on the web API's anonymous routes (the share page), where Id throws.
+    /// </summary>
+    bool IsAuthenticated => true;
     int Id { get; }
     string Username { get; }
     string DisplayName { get; }

@@ -33,6 +33,9 @@ namespace Helium.Api.Common
 			Utils.ApiGlobals.ApiProduct = args.ApiProduct;
 			Utils.ApiGlobals.Port = _apiConfiguration.HostPort;
 			Utils.ApiGlobals.EnableExceptionReportingTestEndpoint = args.EnableExceptionReportingTestEndpoint;
+			// The download services (the CD-rip lookup's MusicBrainz cover) write to the plug-ins' temp folder; the same folders the plug-in engines set.
+			BrateRix.Abstractions.Helpers.PluginPathHelper.TempPath = BrateRix.Helpers.PluginConstants.TempPath;
+			BrateRix.Abstractions.Helpers.PluginPathHelper.SettingsPath = BrateRix.Helpers.PluginConstants.SettingsPath;
 
 			var builder = WebApplication.CreateBuilder();
 

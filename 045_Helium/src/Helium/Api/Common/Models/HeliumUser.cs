@@ -27,6 +27,7 @@ namespace Helium.Api.Common.Models
 			}
 		}
 
+		public bool IsAuthenticated => _httpContextAccessor.HttpContext?.User.Identity?.IsAuthenticated == true;
 		public string Username { get; private set; }
 		public string DisplayName { get; }
 		public IEnumerable<string> Claims => _userService.GetUserPermissionsAsClaims(Id);
