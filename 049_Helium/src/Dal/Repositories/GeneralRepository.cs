@@ -498,10 +498,10 @@ namespace Helium.Dal.Repositories
                     sql = "SELECT Count(Artist_id) FROM tblArtists";
                     var artists = ExecuteScalar(sql);
 
-                    // MySQL returns COUNT as a long, while the other engines return an int. The
-                    // object has to be unboxed to its exact type before narrowing, or the cast
-                    // throws.
-                    if (Connection.DatabaseType == DatabaseTypes.MySQL)
+                    // MySQL and SQLite return COUNT as a long, while the other engines return an
+                    // int. The object has to be unboxed to its exact type before narrowing, or the
+                    // cast throws.
+                    if (Connection.DatabaseType == DatabaseTypes.MySQL || Connection.DatabaseType == DatabaseTypes.SQLite)
                     {
                         sbh.Tracks = (int)((long)tracks);
                         sbh.Albums = (int)((long)albums);

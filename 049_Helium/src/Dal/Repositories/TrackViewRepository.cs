@@ -677,6 +677,11 @@ namespace Helium.Dal.Repositories
                                 case DatabaseTypes.MySQL:
                                     adapterMySql.Update(dt);
                                     break;
+                                case DatabaseTypes.SQLite:
+                                    ExecuteNonQueryUsingSpecificCon("INSERT INTO tblAlbums (AlbumName, AlbumArtist, AlbumPath, AlbumPicturePath, IsNew) VALUES (@AlbumName, @AlbumArtist, @AlbumPath, @AlbumPicturePath, 1)", connection,
+                                        new List<DatabaseParameter> { new DatabaseParameter("@AlbumName", dr[0]), new DatabaseParameter("@AlbumArtist", dr[1]), new DatabaseParameter("@AlbumPath", dr[2]), new DatabaseParameter("@AlbumPicturePath", dr[3]) }, null);
+                                    addedAlbumId = ExecuteScalar<int>("SELECT last_insert_rowid()", connection.DatabaseConnection, connection.DatabaseType);
+                                    break;
                             }
                             album.AlbumId = addedAlbumId;
                             _affectedAlbumIds.Add(addedAlbumId);
