@@ -58,6 +58,12 @@ namespace Helium.App.ViewModels
         /// </summary>
         public Action AutoSizeAction { get; set; }
 
+        /// <summary>Set by the page: scrolls the active track to the middle of the grid.</summary>
+        public Action CenterActiveTrackAction { get; set; }
+
+        /// <summary>Set by the page: shows or hides the grid's column filters.</summary>
+        public Action ToggleColumnFiltersAction { get; set; }
+
         public PlayQueueVm(IPlayqueuePage page)
         {
             _page = page;
@@ -229,8 +235,8 @@ namespace Helium.App.ViewModels
         }
 
         /// <summary>
-        /// The play-queue menu's actions on the selected rows; rating, favourite, release type, add to playlist and
-        /// browse do what the track list's menu does, with the same helpers.
+        /// The play-queue menu's actions on the selected rows; rating, favourite, release type, add to playlist, browse and
+        /// properties do what the track list's menu does, with the same helpers.
         /// </summary>
         private async void ExecuteMenuAction(object parameter)
         {
@@ -333,6 +339,15 @@ namespace Helium.App.ViewModels
                 case CustomContextMenuItemAction.AutosizeColumns:
                     AutoSizeColumns();
                     break;
+                case CustomContextMenuItemAction.CenterActiveTrack:
+                    CenterActiveTrackAction?.Invoke();
+                    break;
+                case CustomContextMenuItemAction.ToggleColumnFilters:
+                    ToggleColumnFiltersAction?.Invoke();
+                    break;
+                case CustomContextMenuItemAction.Properties:
+                    await ShowPropertiesAsync();
+                    break;
                 case CustomContextMenuItemAction.CustomizeContextMenu:
                     ContextMenuBuilderUserControl.ShowContextMenuBuilderDialog(ContextMenuTypes.Playqueue);
                     break;
@@ -374,6 +389,16 @@ namespace Helium.App.ViewModels
             if (playlist == null) return;
             await ServiceLocator.Instance.PlaylistBusiness.AddTracksToPlaylistAsync(playlist.PlaylistId, tracks);
             await ServiceLocator.Instance.EventAggregator.PublishAsync(new PlaylistChangedEvent { PlaylistId = playlist.PlaylistId });
+        }
+
+        /// <summary>Opens the file properties dialog on the selected tracks whose files exist.</summary>
+        private async Task ShowPropertiesAsync()
+        {
+            var tracks = SelectedTracks.Where(t => File.Exists(t.FullFilename)).ToList();
+            if (tracks.Count == 0) return;
+            var window = new Helium.App.Features.Properties.FilePropertiesDialog();
+            await window.InitializeToolAsync(tracks);
+            window.ShowDialog();
         }
 
         private void RemoveExecute(object param)

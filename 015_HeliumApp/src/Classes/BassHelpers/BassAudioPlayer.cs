@@ -433,6 +433,7 @@ public class BassAudioPlayer : IBassPlayer, Helium.App.Models.Interfaces.ICurren
 
 	public void Stop()
 	{
+		CheckIfStreamShouldBeStopped();
 		RemoveEndSync();
 		_crossfade.Reset();
 		TrackSwitchInProgress = false;

@@ -116,13 +116,17 @@ namespace Helium.App.UserControls.Player
         }
 
         /// <summary>
-        /// Pauses or resumes; a stopped player starts its current track again, or the play queue's active track (the
+        /// Pauses or resumes (a playing station through the sole player); a stopped player starts its current track again, or the play queue's active track (the
         /// queue restored at start-up).
         /// </summary>
         private void PlayPause()
         {
             var player = Player;
-            if (player.IsStopped)
+            if (player.PlayingStream)
+            {
+                player.PauseSole(true);
+            }
+            else if (player.IsStopped)
             {
                 var track = player.CurrentTrack ?? ServiceLocator.Instance.PlayQueueBusiness.ActiveTrack;
                 if (track != null)

@@ -64,7 +64,9 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage,
                 {
                     _vm.AutoSizeColumnsCommand.Execute(null);
                 }
-            }
+            },
+            CenterActiveTrackAction = ScrollToActiveTrack,
+            ToggleColumnFiltersAction = ToggleTrackFilter
         };
         
         // The custom keyboard provider routes move and delete keys to view-model commands so they

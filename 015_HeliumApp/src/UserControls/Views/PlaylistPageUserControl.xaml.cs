@@ -143,6 +143,7 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
 
     public void SubscribeToEvents()
     {
+        _tracksPage.SubscribeToEvents();
         EventAggregator.Subscribe<BpmUpdatedEvent>(OnBpmUpdated);
         EventAggregator.SubscribeAsync<PlaylistShuffledEvent>(OnPlaylistShuffled);
         EventAggregator.SubscribeAsync<PlaylistDeletedEvent>(OnPlaylistDeleted);
@@ -304,7 +305,6 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
     /// </summary>
     private async void PlaylistsPage_OnLoaded(object sender, RoutedEventArgs e)
     {
-        _tracksPage.SubscribeToEvents();
         await _tracksPage.SetPlaylistModeAsync();
         MainContentPresenter.Content = _tracksPage;
 
@@ -704,9 +704,9 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
     #region Onwards 2024
     private void CogImage_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
     {
-        var img = sender as Image;
+        var grid = sender as Grid;
 
-        CogOptionsMenu.PlacementTarget = img;
+        CogOptionsMenu.PlacementTarget = grid;
         CogOptionsMenu.IsOpen = true;
     }
 
