@@ -301,7 +301,7 @@ public class TagEditorVm : ViewModelBase, ITagEditor
 
     private void SetRows(IEnumerable<TagItem> rows)
     {
-        Tags.Clear();
+        Tags = new ObservableCollection<TagItem>();
         foreach (var row in rows)
         {
             row.Row = Tags.Count;

@@ -310,6 +310,7 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
             groupTheFiles = false;
         }
 
+        SaveButton.IsEnabled = CancelButton.IsEnabled = true;
         TrackListControl.ViewModel.SetSourceFileList(files, groupTheFiles);
         AdjustAlbumListPane(TrackListControl.ViewModel.GroupedMode);
 
@@ -860,7 +861,7 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
         {
             menuItem = new RadMenuItem();
             menuItem.Header = TranslationHelper.GetString("DownloadLyricsSelected");
-            menuItem.Click += DownloadButtonBase_OnClick;
+            menuItem.Click += DDButtonBase_OnClick;
             menuItem.Command = TrackListControl.ViewModel.DownloadLyricsCommand;
             menuItem.InputGestureText = "Ctrl+L";
             rootMenu.Items.Add(menuItem);
