@@ -44,10 +44,8 @@ namespace Helium.App.ViewModels
                     // When the window returns an empty list, this is null and the property reads
                     // below will throw.
                     HeliumTrack heliumTrack = res.FirstOrDefault();
-                    // The command parameter is read as the row's Id. Once a match is chosen, Id is
-                    // overwritten with the local DetailId, so this row may no longer be found by
-                    // its old Id.
-                    SpotifyDisplayTrack? selectedSourceTrack = DisplayMatches.FirstOrDefault(x => x.Id == (int)o);
+                    // The command parameter is the row's Index (unmatched rows all carry Id -1).
+                    SpotifyDisplayTrack? selectedSourceTrack = DisplayMatches.FirstOrDefault(x => x.Index == (int)o);
 
                     if (selectedSourceTrack != null)
                     {
@@ -56,6 +54,8 @@ namespace Helium.App.ViewModels
                         selectedSourceTrack.Duration = heliumTrack.Songlength;
                         selectedSourceTrack.Id = heliumTrack.DetailId;
                         selectedSourceTrack.Match = true;
+                        // The row raises no change notification: putting it back redraws it.
+                        DisplayMatches[DisplayMatches.IndexOf(selectedSourceTrack)] = selectedSourceTrack;
                     }
                 }
             });

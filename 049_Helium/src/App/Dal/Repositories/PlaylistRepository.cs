@@ -356,7 +356,7 @@ public class PlaylistRepository : RepositoryBase, IPlaylistDal
     {
         var sql = PlaylistSqlRepository.GetMaxOrderIdForPlaylist(Connection.DatabaseType);
         var dbParameters = new List<DatabaseParameter> { new DatabaseParameter("@plsid", playlistId) };
-        return await ExecuteScalarAsIntAsync(sql, dbParameters);
+        return await ExecuteScalarAsIntAsync(sql, dbParameters, 0);
     }
 
     private async Task<int> InternalGetPlaylistTrackCount(int playlistId)
