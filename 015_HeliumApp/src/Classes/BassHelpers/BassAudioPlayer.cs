@@ -491,7 +491,8 @@ public class BassAudioPlayer : IBassPlayer, Helium.App.Models.Interfaces.ICurren
 	{
 		if (_sole.IsPlayingStream)
 		{
-			_sole.IncrementStreamTimer(1);
+			if (_sole.State != BassPlayerStates.Paused)
+				_sole.IncrementStreamTimer(1);
 			return;
 		}
 
