@@ -35,8 +35,8 @@ namespace Helium.Api.Dal.Core.V4
         /// </summary>
         private const int ORDINAL_INDEX_0 = 0;
         /// <summary>
-        /// The album rows alone, without a rating, for a request that carries no signed-in user (the
-        /// share page); {0} is the list of id parameters.
+        /// The album rows alone, without a rating, as the share page needs them with or without a
+        /// signed-in user; {0} is the list of id parameters.
         /// </summary>
         private const string SIMPLE_BY_ID_LIST_SQL = "SELECT Album_ID, AlbumName, AlbumSubtitle, AlbumArtist, AlbumPicturePath, NULL AS isfavourite, NULL AS Rating, Releasetype, ReleaseYear, AddedDate, TotalItems FROM tblAlbums WHERE Album_ID IN ({0})";
 
@@ -1000,16 +1000,13 @@ namespace Helium.Api.Dal.Core.V4
 
         /// <summary>
         /// The album rows themselves are already the light form (no tracks); no ids give no albums.
-        /// A signed-in user gets them as GetByIdListAsync reads them, with that user's rating; a
-        /// request without one (the share page) the rows alone.
+        /// They are read without a user, so an album the user has no rating row for is still found.
         /// </summary>
         public async Task<IEnumerable<Album>> GetSimpleByIdListAsync(IEnumerable<int> idList)
         {
             var ids = idList.ToList();
             if (ids.Count == 0)
                 return new List<Album>();
-            if (_heliumUser.IsAuthenticated)
-                return await GetByIdListAsync(ids);
             var dbParams = ids.Select((id, i) => new DatabaseParameter("@id" + i, id)).ToList();
             return await GetAlbumsByQueryAsync(string.Format(SIMPLE_BY_ID_LIST_SQL, string.Join(",", dbParams.Select(p => p.Key))), dbParams);
         }
