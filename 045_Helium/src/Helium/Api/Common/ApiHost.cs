@@ -33,9 +33,8 @@ namespace Helium.Api.Common
 			Utils.ApiGlobals.ApiProduct = args.ApiProduct;
 			Utils.ApiGlobals.Port = _apiConfiguration.HostPort;
 			Utils.ApiGlobals.EnableExceptionReportingTestEndpoint = args.EnableExceptionReportingTestEndpoint;
-			// The download services (the CD-rip lookup's MusicBrainz cover) write to the plug-ins' temp folder; the same folders the plug-in engines set.
+			// The download services (the CD-rip lookup's MusicBrainz cover) write to the plug-ins' temp folder, which the plug-in engines set the same way.
 			BrateRix.Abstractions.Helpers.PluginPathHelper.TempPath = BrateRix.Helpers.PluginConstants.TempPath;
-			BrateRix.Abstractions.Helpers.PluginPathHelper.SettingsPath = BrateRix.Helpers.PluginConstants.SettingsPath;
 
 			var builder = WebApplication.CreateBuilder();
 
