@@ -170,7 +170,7 @@ public class PlaylistRepository : RepositoryBase, IPlaylistDal
                     Count = await DbHelpers.GetDbIntAsync(r, 0, -1),
                     PlaylistId = await DbHelpers.GetDbIntAsync(r, 1),
                     Name = await DbHelpers.GetDbStringAsync(r, 2),
-                    FolderId = await DbHelpers.GetDbIntAsync(r, 3),
+                    FolderId = await DbHelpers.GetDbIntAsync(r, 3, 0),
                     IsLocked = await DbHelpers.GetDbIntAsync(r, 4, -1) == 1,
                     Shared = await DbHelpers.GetDbIntAsync(r, 5, -1) == 1,
                     UserId = HeliumGlobal.Instance.ActiveUserId,
@@ -236,7 +236,7 @@ public class PlaylistRepository : RepositoryBase, IPlaylistDal
                 {
                     FolderId = await DbHelpers.GetDbIntAsync(r, 0),
                     FolderName = await DbHelpers.GetDbStringAsync(r, 1),
-                    ParentFolderId = await DbHelpers.GetDbIntAsync(r, 2)
+                    ParentFolderId = await DbHelpers.GetDbIntAsync(r, 2, 0)
                 };
                 res.Add(item);
             }
