@@ -1017,7 +1017,7 @@ public class PlaylistRepository : RepositoryBase, IPlaylistDal
                     {
                         PlaylistId = await DbHelpers.GetDbIntAsync(r, 0, -1),
                         Name = await DbHelpers.GetDbStringAsync(r, 1),
-                        FolderId = await DbHelpers.GetDbIntAsync(r, 2, -1),
+                        FolderId = await DbHelpers.GetDbIntAsync(r, 2, 0),
                         Shared = DbHelpers.GetDbBool(r, 3),
                         UserId = HeliumGlobal.Instance.ActiveUserId
                     };
@@ -1071,7 +1071,7 @@ public class PlaylistRepository : RepositoryBase, IPlaylistDal
                 {
                     FolderId = await DbHelpers.GetDbIntAsync(r, 0, -1),
                     FolderName = await DbHelpers.GetDbStringAsync(r, 1),
-                    ParentFolderId = await DbHelpers.GetDbIntAsync(r, 2, -1)
+                    ParentFolderId = await DbHelpers.GetDbIntAsync(r, 2, 0)
                 };
                 res.Add(item);
             }

@@ -481,7 +481,7 @@ public static class PlaylistSqlRepository
         {
             DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
                 @"SELECT name FROM tblSmps 
-                  WHERE(folder_parent_id = @folderid OR (@folderid IS NULL AND folder_parent_id IS NULL))",
+                  WHERE(folder_id = @folderid OR (@folderid IS NULL AND folder_id IS NULL))",
             _ => string.Empty
         };
 
