@@ -434,6 +434,9 @@ namespace Helium.Dal.Repositories
                 case DatabaseTypes.MySQL:
                     sql = "select CONCAT(tblDetail.Path, '\\\\', tblDetail.Filename) FROM tblDetail";
                     break;
+                case DatabaseTypes.SQLite:
+                    sql = "select tblDetail.Path || '\\' || tblDetail.Filename FROM tblDetail";
+                    break;
             }
 
             using (var dr = ExecuteReader(sql))
@@ -2411,6 +2414,9 @@ namespace Helium.Dal.Repositories
                 case DatabaseTypes.MySQL:
                     cmd = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                     break;
+                case DatabaseTypes.SQLite:
+                    cmd = new SqliteCommand(sql, (SqliteConnection)Connection.DatabaseConnection);
+                    break;
             }
 
             foreach (var holder in holders)
@@ -2435,6 +2441,11 @@ namespace Helium.Dal.Repositories
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@detailId", holder.DetailId);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@playedDate", holder.PlayedDate);
                         ((MySqlCommand)cmd).Parameters.AddWithValue("@userId", holder.UserId);
+                        break;
+                    case DatabaseTypes.SQLite:
+                        ((SqliteCommand)cmd).Parameters.AddWithValue("@detailId", holder.DetailId);
+                        ((SqliteCommand)cmd).Parameters.AddWithValue("@playedDate", holder.PlayedDate);
+                        ((SqliteCommand)cmd).Parameters.AddWithValue("@userId", holder.UserId);
                         break;
                 }
 

@@ -1214,7 +1214,7 @@ namespace Helium.Dal.Repositories
             var t = "%" + rootPath + "%";
             if (Connection.DatabaseType == DatabaseTypes.MySQL)
                 t = "%" + rootPath.FixBackslashForMySql(false) + "%";
-            else
+            else if (Connection.DatabaseType != DatabaseTypes.SQLite)
                 t = "%" + rootPath.Replace("[", "[[") + "%";
             var sql = string.Format("SELECT path, filename, detail_id FROM tblDetail WHERE path LIKE {0}", DbHelpers.QuotedArg(t));
             using (var reader = ExecuteReader(sql))
