@@ -54,8 +54,6 @@ namespace Helium.App.ViewModels
                         selectedSourceTrack.Duration = heliumTrack.Songlength;
                         selectedSourceTrack.Id = heliumTrack.DetailId;
                         selectedSourceTrack.Match = true;
-                        // The row raises no change notification: putting it back redraws it.
-                        DisplayMatches[DisplayMatches.IndexOf(selectedSourceTrack)] = selectedSourceTrack;
                     }
                 }
             });

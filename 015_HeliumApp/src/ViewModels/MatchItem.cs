@@ -20,10 +20,13 @@ public class MatchItem
 }
 
 /// <summary>One row of the import's source or match list (Id -1 and Match false: no match).</summary>
-public class SpotifyDisplayTrack
+public class SpotifyDisplayTrack : Telerik.Windows.Controls.ViewModelBase
 {
-    public string Artist { get; set; }
-    public string Title { get; set; }
+    private string _artist;
+    private string _title;
+
+    public string Artist { get => _artist; set { _artist = value; OnPropertyChanged(nameof(Artist)); } }
+    public string Title { get => _title; set { _title = value; OnPropertyChanged(nameof(Title)); } }
     public int Duration { get; set; }
     public int Id { get; set; }
     public int Diff { get; set; }

@@ -700,8 +700,6 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
                 shouldClose = true;
                 return;
             }
-
-            _cancelWindowClose = true;
         });
         
         if (!shouldClose)

@@ -50,6 +50,7 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
     private bool _isLoaded;
 
     private bool _filterControlInitiated;
+    private bool _eventsAndActionsBound;
     private bool _filterIsDirty;
     private bool _artistFilterIsDirty;
 
@@ -342,6 +343,11 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
 
     private void BindEventsAndActions()
     {
+        // Loaded fires each time the page is shown again; the handlers are added only once.
+        if (_eventsAndActionsBound) return;
+
+        _eventsAndActionsBound = true;
+
         DataContext = _vm;
         TagToolsButton.DataContext = _vm;
 
