@@ -1,10 +1,12 @@
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using Helium.Abstractions.Interfaces;
+using Helium.Api.Configuration;
 using Helium.Api.Configuration.Params;
 using Helium.Api.Models.Entities;
 using Helium.Api.Models.Interfaces.Data;
@@ -38,7 +40,6 @@ public class DatabasePageViewModel : IViewModel, INotifyPropertyChanged
 
     private readonly IImLog _logger;
     private readonly IUserDataAccess _userRepository;
-    private readonly IApiConfigurationPersistence _apiConfigurationPersistence;
     private readonly IWindowsService _windowsService;
     private readonly GlobalState _globalState;
 
@@ -48,14 +49,12 @@ public class DatabasePageViewModel : IViewModel, INotifyPropertyChanged
     /// <param name="settingsHelper">The settings helper.</param>
     /// <param name="logger">The logger.</param>
     /// <param name="userRepository">The user repository.</param>
-    /// <param name="apiConfigurationPersistence">The application configuration persistence.</param>
     /// <param name="windowsService">The Windows service controller.</param>
     /// <param name="globalState">The global application state.</param>
-    public DatabasePageViewModel(ISettingsHelper settingsHelper, IImLog logger, IUserDataAccess userRepository, IApiConfigurationPersistence apiConfigurationPersistence, IWindowsService windowsService, GlobalState globalState)
+    public DatabasePageViewModel(ISettingsHelper settingsHelper, IImLog logger, IUserDataAccess userRepository, IWindowsService windowsService, GlobalState globalState)
     {
         _logger = logger;
         _userRepository = userRepository;
-        _apiConfigurationPersistence = apiConfigurationPersistence;
         _windowsService = windowsService;
         _globalState = globalState;
 
@@ -208,11 +207,13 @@ public class DatabasePageViewModel : IViewModel, INotifyPropertyChanged
     {
         var configurationParams = Configuration.ToConfigurationParams(true);
 
-        // The host value returned through out is discarded. Host and data source are staged before
-        // SaveConfiguration writes them.
-        _apiConfigurationPersistence.SetHost(configurationParams.Host, out _);
-        _apiConfigurationPersistence.SetDataSource(configurationParams.DataSource);
-        _apiConfigurationPersistence.SaveConfiguration();
+        // The file is read afresh and only its data source is replaced, so a port or certificate
+        // applied on the Settings page since this page was built is kept, and so is the secure
+        // connection flag this page does not show.
+        var apiConfiguration = new ApiConfiguration(Path.Combine(FileSystemHelper.GetAppDataFolder(), "config.json"));
+        configurationParams.DataSource.SecureConnection = apiConfiguration.SecureConnection;
+        apiConfiguration.SetDataSource(configurationParams.DataSource);
+        apiConfiguration.SaveConfiguration();
 
         // the running service has to be restarted for the new database settings to take effect
         if (_globalState.IsServiceRunning)

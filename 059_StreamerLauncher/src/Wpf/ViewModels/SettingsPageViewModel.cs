@@ -1,3 +1,4 @@
+using Helium.Api.Configuration;
 using Helium.Api.Configuration.Params;
 using Helium.Api.Models.Interfaces.StreamerConfiguration;
 using Helium.Api.Utils;
@@ -50,7 +51,6 @@ public class SettingsPageViewModel : IViewModel, INotifyPropertyChanged
     private ICommand _applyPortCommand;
     private ICommand _trustCertificateCommand;
     private ICommand _browseCertificateFileCommand;
-    private readonly IApiConfigurationPersistence _apiConfigurationPersistence;
     private readonly IImLog _logger;
     private readonly GlobalState _globalState;
     private readonly IWindowsService _windowsService;
@@ -63,12 +63,10 @@ public class SettingsPageViewModel : IViewModel, INotifyPropertyChanged
     private readonly string _savedCertificateThumbprint;
 
     public SettingsPageViewModel(ISettingsHelper settingsHelper,
-        IApiConfigurationPersistence apiConfigurationPersistence,
         IImLog logger,
         GlobalState globalState,
         IWindowsService windowsService)
     {
-        _apiConfigurationPersistence = apiConfigurationPersistence;
         _logger = logger;
         _globalState = globalState;
         _windowsService = windowsService;
@@ -348,13 +346,19 @@ public class SettingsPageViewModel : IViewModel, INotifyPropertyChanged
     {
         var configurationParams = Configuration.ToConfigurationParams(true);
 
+        // The file is read afresh and only its host is replaced, so a database saved on the
+        // Database page since this page was built is kept, and so are the two host flags this page
+        // does not show.
+        var apiConfiguration = new ApiConfiguration(Path.Combine(FileSystemHelper.GetAppDataFolder(), "config.json"));
+        configurationParams.Host.DebugMode = apiConfiguration.DebugMode;
+        configurationParams.Host.ExtendedLogging = apiConfiguration.ExtendedLogging;
+
         // SetHost reports whether the port changed, and that result gates OpenPort below.
-        _apiConfigurationPersistence.SetHost(configurationParams.Host, out var portChanged);
-        _apiConfigurationPersistence.SetDataSource(configurationParams.DataSource);
+        apiConfiguration.SetHost(configurationParams.Host, out var portChanged);
 
         // Written before RestartService, so the service is restarted only after the new values are
         // saved.
-        _apiConfigurationPersistence.SaveConfiguration();
+        apiConfiguration.SaveConfiguration();
 
         // Global state takes the values from the converted params, not from Configuration
         // directly.
