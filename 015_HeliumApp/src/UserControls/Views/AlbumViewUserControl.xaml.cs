@@ -395,6 +395,7 @@ namespace Helium.App.UserControls.Views
                     setCardView();
                 else if (HeliumGlobal.Instance.ReleasesViewMode == ViewModes.Split)
                     setSplitView();
+                SetViewMode();
             }
             
 

@@ -33,5 +33,7 @@ namespace Helium.App.Models.Types
 
         /// <summary>Set by the picker that lists the playlist, to recheck its selection when a box is ticked.</summary>
         public Action CheckedChangedAction { get; set; }
+
+        public override string ToString() => Name;
     }
 }

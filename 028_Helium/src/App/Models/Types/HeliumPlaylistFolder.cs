@@ -12,5 +12,6 @@ namespace Helium.App.Models.Types
         /// <summary>"subfolders / playlists" directly in the folder, as a playlist picker shows it.</summary>
         public string Summary { get; set; }
         public string Tooltip { get; set; }
+        public override string ToString() => FolderName;
     }
 }
