@@ -700,6 +700,8 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
                 shouldClose = true;
                 return;
             }
+
+            _cancelWindowClose = true;
         });
         
         if (!shouldClose)
@@ -826,6 +828,8 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
         Log.Info("SaveButton_Click, SetFocusToListviewEvent");
         await EventAggregator.PublishAsync(new SetFocusToListviewEvent());
 
+        // A No to "Close the Tag editor?" vetoes the window's close box, not the close after a save.
+        _cancelWindowClose = false;
         CloseAction?.Invoke(true);
     }
     #region Download buttons and menus
