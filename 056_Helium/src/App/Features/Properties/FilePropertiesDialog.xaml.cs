@@ -121,7 +121,7 @@ namespace Helium.App.Features.Properties
                 BtnNext.IsEnabled = _iterator < _items.Count - 1;
             }
 
-            var filenamePath = _items[_iterator].Filename;
+            var filenamePath = _items[_iterator].FullFilename;
 
             // Set before loading, so the path still shows when the load fails.
             _activeFilename = filenamePath;
@@ -130,11 +130,10 @@ namespace Helium.App.Features.Properties
 
             try
             {
-                const int photoIndex = 0;
                 var mFIle = GeneralAppHelpers.AudioFileFactory.GetInstance();
                 mFIle.LoadFile(_activeFilename, false);
 
-                OverviewControl.SetProps(_activeFilename, mFIle, photoIndex);
+                OverviewControl.SetProps(_activeFilename, mFIle, _items[_iterator].DetailId);
                 DetailsControl.SetProps(mFIle);
                 APICControl.SetProps(mFIle, _activeFilename);
 
