@@ -99,7 +99,7 @@ internal static class HeliumThemeManager
     /// <summary>Loads a theme's palette+visualiser from its file name. Falls back to WarmDark.</summary>
     public static ColorThemeDefinition LoadTheme(string fileName)
     {
-        var path = Path.Combine(TalrofenHelpers.AppThemesFolder, fileName);
+        var path = Path.Combine(TalrofenHelpers.AppThemesFolder, fileName ?? DefaultThemeFileName);
         // A missing, unreadable or malformed file, or JSON that deserialises to null, yields
         // WarmDark rather than an error.
         return TryLoad(path)?.ToDefinition() ?? ColorThemePalettes.WarmDark;

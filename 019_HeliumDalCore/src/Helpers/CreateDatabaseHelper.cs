@@ -545,7 +545,7 @@ namespace Helium.Dal.Core.Helpers
 
         /// <summary>
         /// {3} is used twice, so AlbumPicturePath and AlbumPath both get FIELD_MAX_LENGTH.
-        /// AlbumName is the only required text column. Releasetype uses the 0..255 TINYINT range in
+        /// AlbumName is the only required text column. Releasetype and ItemType use the 0..255 TINYINT range in
         /// both dialects.
         /// </summary>
         public string GetCreateTblAlbums()
@@ -555,10 +555,10 @@ namespace Helium.Dal.Core.Helpers
                 case DatabaseTypes.SQLServer:
                 case DatabaseTypes.SQLite:
                 case DatabaseTypes.SQLServerCompact:
-                    return string.Format(@"CREATE TABLE tblAlbums ( Album_ID {0} PRIMARY KEY, AlbumName NVARCHAR(128)  NOT NULL, AlbumSortorder NVARCHAR(128)  NULL, AlbumSubtitle NVARCHAR(128)  NULL, AlbumArtist NVARCHAR(255)  NULL, AlbumPicturePath NVARCHAR({3})  NULL, AlbumLabel NVARCHAR(64)  NULL, TotalItems INT  NULL, TotalLength INT  NULL, TotalSize INT  NULL, Releasetype {1} NULL, ReleaseYear INT NULL, PartOfSeries NVARCHAR(64)  NULL, TotalCDs INT NULL, ArtistSortOrder NVARCHAR(255) NULL, AlbumPath NVARCHAR({3}) NULL, AddedDate {2} NULL, AlbumVersion NVARCHAR(255) NULL,RecYear INT NULL, IsVA INT NULL,IsNew INT NULL, PictureSettings {4} NULL )",
+                    return string.Format(@"CREATE TABLE tblAlbums ( Album_ID {0} PRIMARY KEY, AlbumName NVARCHAR(128)  NOT NULL, AlbumSortorder NVARCHAR(128)  NULL, AlbumSubtitle NVARCHAR(128)  NULL, AlbumArtist NVARCHAR(255)  NULL, AlbumPicturePath NVARCHAR({3})  NULL, AlbumLabel NVARCHAR(64)  NULL, TotalItems INT  NULL, TotalLength INT  NULL, TotalSize INT  NULL, Releasetype {1} NULL, ReleaseYear INT NULL, PartOfSeries NVARCHAR(64)  NULL, TotalCDs INT NULL, ArtistSortOrder NVARCHAR(255) NULL, AlbumPath NVARCHAR({3}) NULL, AddedDate {2} NULL, AlbumVersion NVARCHAR(255) NULL,RecYear INT NULL, IsVA INT NULL,IsNew INT NULL, PictureSettings {4} NULL, ItemType {1} NULL )",
                         IdentityColumn, "TINYINT", "DateTime", FIELD_MAX_LENGTH, "NTEXT");
                 case DatabaseTypes.MySQL:
-                    return string.Format(@"CREATE TABLE tblAlbums ( Album_ID {0} PRIMARY KEY, AlbumName NVARCHAR(128)  NOT NULL, AlbumSortorder NVARCHAR(128)  NULL, AlbumSubtitle NVARCHAR(128)  NULL, AlbumArtist NVARCHAR(255)  NULL, AlbumPicturePath NVARCHAR({3})  NULL, AlbumLabel NVARCHAR(64)  NULL, TotalItems INT  NULL, TotalLength INT  NULL, TotalSize INT  NULL, Releasetype {1} NULL, ReleaseYear INT NULL, PartOfSeries NVARCHAR(64)  NULL, TotalCDs INT NULL, ArtistSortOrder NVARCHAR(255) NULL, AlbumPath NVARCHAR({3}) NULL, AddedDate {2} NULL, AlbumVersion NVARCHAR(255) NULL,RecYear INT NULL, IsVA INT NULL,IsNew INT NULL, PictureSettings {4} NULL ) ENGINE=INNODB DEFAULT CHARSET = utf8",
+                    return string.Format(@"CREATE TABLE tblAlbums ( Album_ID {0} PRIMARY KEY, AlbumName NVARCHAR(128)  NOT NULL, AlbumSortorder NVARCHAR(128)  NULL, AlbumSubtitle NVARCHAR(128)  NULL, AlbumArtist NVARCHAR(255)  NULL, AlbumPicturePath NVARCHAR({3})  NULL, AlbumLabel NVARCHAR(64)  NULL, TotalItems INT  NULL, TotalLength INT  NULL, TotalSize INT  NULL, Releasetype {1} NULL, ReleaseYear INT NULL, PartOfSeries NVARCHAR(64)  NULL, TotalCDs INT NULL, ArtistSortOrder NVARCHAR(255) NULL, AlbumPath NVARCHAR({3}) NULL, AddedDate {2} NULL, AlbumVersion NVARCHAR(255) NULL,RecYear INT NULL, IsVA INT NULL,IsNew INT NULL, PictureSettings {4} NULL, ItemType {1} NULL ) ENGINE=INNODB DEFAULT CHARSET = utf8",
                         "INT AUTO_INCREMENT NOT NULL", "TINYINT UNSIGNED", "DateTime", FIELD_MAX_LENGTH, "TEXT");
                 default:
                     return "";
