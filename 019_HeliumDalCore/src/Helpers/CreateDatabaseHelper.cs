@@ -545,7 +545,7 @@ namespace Helium.Dal.Core.Helpers
 
         /// <summary>
         /// {3} is used twice, so AlbumPicturePath and AlbumPath both get FIELD_MAX_LENGTH.
-        /// AlbumName is the only required text column. Releasetype uses the 0..255 TINYINT range in
+        /// AlbumName is the only required text column. Releasetype and ItemType use the 0..255 TINYINT range in
         /// both dialects.
         /// </summary>
         public string GetCreateTblAlbums()
