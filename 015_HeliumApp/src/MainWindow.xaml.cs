@@ -225,7 +225,6 @@ public partial class MainWindow : RadWindow, IMainWindow, IViewModelAware<MainVm
             }
 
             MainNavBar.AdjustNavigationBarIconSize();
-            MainRsbControl.BindAndSetupEvents();
             MainViewHelpers.RestoreMainWindowSize(this);
 
             // Any failure here is discarded so that the rest of the window setup still runs.
