@@ -538,7 +538,7 @@ namespace Helium.App
         /// The application events the main window acts on: files added, status texts, audio-analysis progress,
         /// pending tag jobs to commit, a changed play queue and a changed or removed avatar (the user manager, a
         /// log-in as another user); a search from the search box, the cleared status, focus back to the list, the
-        /// play queue docked in the sidebar and a play count for the file's tags.
+        /// play queue docked in the sidebar, a play count for the file's tags and saved Options.
         /// </summary>
         public void SubscribeToEvents()
         {
@@ -560,6 +560,16 @@ namespace Helium.App
                 var track = TrackViewBusiness.FromCacheById(e.DetailId);
                 if (track != null && !HeliumGlobal.Instance.DoNotSavePcntToTags)
                     PendingJobQueue.EnqueueJobItem(PendingJobTypes.UpdatePlaycounter, track, e.PlaycounterValue, track.FullFilename, string.Empty, string.Empty);
+            });
+            // Options saved: the sidebar's tabs, the toolbar, the key map and the global hotkeys follow the new settings
+            // (the key bindings are cleared first, as the views do, so an old key does not stay bound).
+            EventAggregator.Subscribe<OptionsUpdatedEvent>(_ =>
+            {
+                MainRsbControl.UpdateFromOptions();
+                MainToolbar.BuildToolbar(ViewModel, ButtonStyle);
+                InputBindings.Clear();
+                MainViewHelpers.BindShortCuts(this, ViewModel);
+                MainViewHelpers.ReRegisterHotkeys(ViewModel);
             });
         }
 
