@@ -130,6 +130,7 @@ public partial class AlbumDetailsViewUserControl : UserControl
             Expandable = tracks.Count > CollapsedRows,
             AdInfoWidth = AlbumDetailsViewLayout.AlbumInfoWidth
         };
+        if (album != null) display.FromAlbum(album, 0);
         display.AlbumPicturePath = album?.AlbumPicturePath;
         display.IsFavourite = album?.IsFavourite ?? false;
         display.AlbumImageBitmap = LoadPicture(display.AlbumPicturePath);
