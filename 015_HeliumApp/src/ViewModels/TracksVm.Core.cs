@@ -729,7 +729,8 @@ namespace Helium.App.ViewModels
 
         private void ExecuteBrowseArtist(object o)
         {
-            var artistId = o is int id ? id : SelectedTrack()?.Artists?.FirstOrDefault()?.ArtistId ?? 0;
+            // The artist links hand the artist's name.
+            var artistId = o is int id ? id : o is string name ? ArtistViewBusiness.ArtistIdByNameFromCache(name) : SelectedTrack()?.Artists?.FirstOrDefault()?.ArtistId ?? 0;
             if (artistId > 0) GeneralAppHelpers.GetMainWindow.ShowArtistDetails(artistId, true);
         }
 
@@ -759,9 +760,9 @@ namespace Helium.App.ViewModels
 
         private void BrowseReleaseTypeCommandExecute(object o)
         {
-            var track = SelectedTrack();
+            var track = SelectedTrack(true);
             if (track == null) return;
-            GeneralAppHelpers.GetMainWindow.ShowAlbumsView(new NavFilterArguments { ReleaseType = track.ReleaseType }, true);
+            GeneralAppHelpers.GetMainWindow.ShowAlbumsView(new NavFilterArguments { FilterTypes = NavFilterTypes.AlbumReleaseType, ReleaseType = track.ReleaseType }, true);
         }
 
         private void ExecuteExploreFolder(object o)

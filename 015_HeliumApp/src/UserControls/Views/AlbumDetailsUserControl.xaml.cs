@@ -198,6 +198,11 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
         // The tracks page gets its own event subscriptions; this control's own ones are added
         // separately in SubscribeToEvents.
         _tracksPage.SubscribeToEvents();
+        // The header's links browse through the embedded track list's commands; the series link has none.
+        AlbumArtistLinkControl.BrowseArtistCommand = _tracksPage.InsightsVm.BrowseArtistCommand;
+        GenresLinkControl.BrowseGenreCommand = _tracksPage.InsightsVm.BrowseGenreCommand;
+        ReleaseTypeLink.Command = _tracksPage.InsightsVm.BrowseReleaseTypeCommand;
+        YearLink.Command = _tracksPage.InsightsVm.BrowseYearCommand;
 
         BindShortCuts();
     }
@@ -422,6 +427,9 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
     {
         AlbumArtistLinkControl.Artists = artdet;
         GenresLinkControl.Genres = _vm.GenresForAlbum;
+        ReleaseTypeTextBlock.Text = Helium.App.Models.Helpers.TalrofenHelpers.ReleaseTypeToString(
+            (ZalreLia.Abstractions.Types.ReleaseTypes)_vm.Album.ReleaseType);
+        RatingImage.Source = new BitmapImage(new Uri(_vm.Album.RatingFilename, UriKind.RelativeOrAbsolute));
         _tracksPage.UpdateItemSource(_vm.Tracks);
 
         switch (_activeTab)
@@ -841,6 +849,26 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
     private void ToggleEditMode_Click(object sender, RadRoutedEventArgs e)
     {
         _tracksPage.ToggleEditMode();
+    }
+
+    /// <summary>
+    /// The heart stores the album's favourite as the other album hearts do; the album is the cached one, so its
+    /// IsFavourite (and this button) follow.
+    /// </summary>
+    private void FavButton_OnClick(object sender, RoutedEventArgs e)
+    {
+        if (_vm.Album is null || !GeneralAppHelpers.UnlockPartymode())
+        {
+            return;
+        }
+
+        var isFavourite = FavButton.IsChecked == true;
+        AlbumViewBusiness.SetAlbumFavourite(_vm.Album.AlbumId, isFavourite);
+        EventAggregator.PublishAsync(new AlbumFavouriteChangedSoftEvent
+        {
+            AlbumId = _vm.Album.AlbumId,
+            IsFavourite = isFavourite
+        });
     }
 
     private void CogImageEx_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
