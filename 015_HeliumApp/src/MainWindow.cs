@@ -37,6 +37,7 @@ namespace Helium.App
                 try
                 {
                     await CurrentLyricsViewModel.UpdateLyricsForCurrentFile();
+                    MainRsbControl.SetLyrics(CurrentLyricsViewModel.Lyrics);
                 }
                 catch (Exception e)
                 {
