@@ -86,6 +86,8 @@ namespace Helium.App
                     _log.Warning($"InternalUpdateNowPlayingInformation(4) " + e.Message);
                 }
 
+                // The review pane and the review and lyrics tabs follow the data just read.
+                MainRsbControl.UpdateControlsOnSongChanged();
 
                 HeliumGlobal.Instance.CurrentOperationPhase = (int)InternalUpdatePhases.AfterReadData;
 
