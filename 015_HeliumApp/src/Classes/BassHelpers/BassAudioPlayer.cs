@@ -204,7 +204,8 @@ public class BassAudioPlayer : IBassPlayer, Helium.App.Models.Interfaces.ICurren
 
 	public double MixerPositionSoleAsDouble => _sole.PositionAsDouble;
 
-	public double GetCalculatedMixerPosition => Position;
+	/// <summary>How far the track has played, 0 to 1, as the waveform and spectrogram draw it.</summary>
+	public double GetCalculatedMixerPosition => SongLengthDouble > 0 ? Position / SongLengthDouble : 0;
 
 	public long GetPositionInBytes(double pos) => Bass.BASS_ChannelSeconds2Bytes(_streams.ActiveStream.Stream, pos + SongStartOffset);
 

@@ -17,6 +17,7 @@ using Telerik.Windows.Controls;
 using Helium.App.Models;
 using Helium.App.Models.Helpers;
 using Helium.App.Infrastructure.Bootstrapper;
+using Helium.App.Infrastructure.Events;
 
 namespace Helium.App.UserControls.WaveForm
 {
@@ -68,6 +69,12 @@ namespace Helium.App.UserControls.WaveForm
             WaveformVisibilityAction = waveformVisibilityAction;
             ViewModel = viewModel;
             DataContext = ViewModel;
+
+            // The waveform is computed for each new song, and drawn (on the UI thread) once rendered.
+            ServiceLocator.Instance.BassWaveform.AssignCallback(() => GeneralAppHelpers.InvokeOnUiThread(() => PerformDrawWaveForm(true, _player.GetCalculatedMixerPosition)));
+            UpdateWaveFormUi();
+            SetupWaveformAndVisMenu();
+            ServiceLocator.Instance.EventAggregator.Subscribe<SongChangedEvent>(_ => ServiceLocator.Instance.BassWaveform.CalculateWaveForm(_player.CurrentTrack));
         }
 
         /// <summary>

@@ -35,16 +35,17 @@ namespace Helium.App.Models
         Polar = 6,
         Hot = 7,
         Ice = 8,
-        // The spectrogram's colour ramps (FftColorHelper.CreateColors).
-        Warm = 9,
-        WarmGrey = 10,
-        Cool = 11,
-        ForestDream = 12,
-        RuddyRhubarb = 13,
-        MoonlightInvestor = 14,
-        AttackPlan = 15,
-        BurningMan = 16,
-        StarWarriors = 17,
+        // The spectrogram's colour ramps (FftColorHelper.CreateColors), one for each palette the waveform's menu
+        // offers (its tags 0-8), so the stored scheme always has a ramp.
+        Warm = 0,
+        WarmGrey = 1,
+        Cool = 2,
+        ForestDream = 3,
+        RuddyRhubarb = 4,
+        MoonlightInvestor = 5,
+        AttackPlan = 6,
+        BurningMan = 7,
+        StarWarriors = 8,
     }
 
     /// <summary>
