@@ -321,9 +321,10 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
 
     public VisModes ShaderVisMode { get; set; }
 
-    public float ShaderScale { get; set; }
+    // Full quality and the visualizer's first interval (3 s) until the shader settings are saved.
+    public float ShaderScale { get; set; } = 1;
 
-    public int ShaderCycleSpeed { get; set; }
+    public int ShaderCycleSpeed { get; set; } = 3;
 
     public string LastFn2TTemplate { get; set; }
 
