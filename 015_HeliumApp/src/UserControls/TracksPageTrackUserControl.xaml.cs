@@ -1246,9 +1246,8 @@ namespace Helium.App.UserControls
         {
             var button = (Button)sender;
             if (button == null) return;
-            // The button's Tag must be an int, or the unboxing cast throws.
-            var tag = (int)button.Tag;
-            Vm.EditMultipleArtists(tag);
+            // The button's Tag is the row's track, whose artists the editor opens.
+            Vm.EditMultipleArtists(button.Tag);
         }
 
         public void RestoreSorting()
