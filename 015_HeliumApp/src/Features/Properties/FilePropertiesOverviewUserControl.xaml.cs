@@ -115,8 +115,9 @@ namespace Helium.App.Features.Properties
             // service locator.
             var generalBusiness = GeneralBusiness.GeneralBusinessFactory(locator.Resolve<Helium.Abstractions.Interfaces.IConnectionProps>(), locator.Log, generator);
 
-            LblPlayCounter.Text = generalBusiness.GetPlayCounter(detailId).ToString();
-            var dateTime = generalBusiness.GetLastPlayedTime(detailId);
+            // A file outside the library (no detail id, as the Splitter's) has no plays stored, so the library is not asked.
+            LblPlayCounter.Text = detailId > 0 ? generalBusiness.GetPlayCounter(detailId).ToString() : "0";
+            var dateTime = detailId > 0 ? generalBusiness.GetLastPlayedTime(detailId) : null;
             // A null last-played time means the track was never played, shown with the translated
             // "NeverPlayed" text.
             LblLastPlayed.Text = dateTime == null ? TranslationHelper.GetString("NeverPlayed") : dateTime.ToString();

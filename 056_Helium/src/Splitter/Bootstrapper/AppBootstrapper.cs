@@ -58,6 +58,9 @@ namespace Helium.Splitter.Bootstrapper
             builder.Register(_ => HeliumGlobal.Instance).As<IGeneralSettings>();
             builder.Register(_ => new ImLicenseManager.ImLicenseManager(Helium.App.Helpers.GeneralAppHelpers.ActiveProgramVersion)).As<IImLicenseManager>().SingleInstance();
             builder.Register(_ => Helium.App.Dal.Helpers.ConnectionDataManager.Instance.ConnectionData).As<Helium.Dal.Core.Abstractions.Interfaces.IConnectionData>();
+            // What the file properties dialog's overview resolves for the play statistics, registered as the desktop does.
+            builder.RegisterType<Helium.Api.Dal.Core.ApiConnectionProps>().As<IConnectionProps>().SingleInstance();
+            builder.RegisterType<Helium.Core.Utils.FromGenerator>().As<Helium.Core.Utils.IFromGenerator>().SingleInstance();
             // Resolved per request through a lambda, so the current HeliumGlobal.Instance is
             // returned each time.
             builder.Register(_ => HeliumGlobal.Instance).As<IApplicationPaths>();
