@@ -206,7 +206,7 @@ namespace Helium.Dal.Repositories
             {
                 while (reader.Read())
                 {
-                    if (!HeliumGlobal.Instance.ExtendedDataLoading)
+                    if (!HeliumGlobal.Instance.ExtendedDataLoading && !isOptimized)
                         list.Add(ReaderHelpers.GetTrackFromReaderLight(reader, index++));
                     else
                         list.Add(ReaderHelpers.GetTrackFromReader(reader, index++));
