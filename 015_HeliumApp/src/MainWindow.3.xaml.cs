@@ -121,6 +121,7 @@ namespace Helium.App
                 initPhase = 7;
                 generalBusiness.LoadCustomReleaseTypes();
                 generalBusiness.LoadCustomFieldNames();
+                ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.IUserVariables>().SetVariables(HeliumGlobal.Instance.UserVariables);
                 ColumnNames.UpdateCustomNames();
                 StyleHelper.GenerateBrushes();
 

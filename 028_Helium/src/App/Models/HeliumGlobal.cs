@@ -3468,6 +3468,8 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
 
         _instance.DoNotShowAgainValues ??= new Dictionary<string, bool>();
 
+        _instance.UserVariables ??= new Dictionary<string, string>();
+
         // Keeps WmpRenderingTime within 1 to 50. Zero or negative becomes 25, and anything above
         // 50 is capped at 50.
         if (_instance.WmpRenderingTime <= 0)
@@ -3499,6 +3501,12 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
         if (_instance.DirectSoundBuffer <= 0)
         {
             _instance.DirectSoundBuffer = 500;
+        }
+
+        // The remote API's port (the older settings' constructor gave 3031).
+        if (_instance.WebservicePort <= 0)
+        {
+            _instance.WebservicePort = 3031;
         }
 
         if (string.IsNullOrEmpty(_instance.CustomAlbumPictureTemplate))
