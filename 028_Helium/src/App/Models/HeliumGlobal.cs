@@ -48,6 +48,7 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
         LogFilename = string.Format("{6}-{0:0000}-{1:00}-{2:00}-{3:00}-{4:00}-{5:00}.txt", dti.Year, dti.Month, dti.Day, dti.Hour, dti.Minute, dti.Second, HeliumSharedConstants.Application.Name.ToLower());
     }
 
+    [JsonInclude]
     public Dictionary<ViewTypes, List<ViewColumnSortHolder>> ViewColumnSorting;
 
     [JsonIgnore]

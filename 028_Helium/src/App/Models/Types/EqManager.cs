@@ -12,6 +12,7 @@ namespace Helium.App.Models.Types
         /// Eleven band values per preset. The file stores them with the opposite sign to the one
         /// used in memory.
         /// </summary>
+        [System.Text.Json.Serialization.JsonInclude]
         public int[] EqData = new int[11];
 
     }
