@@ -48,6 +48,7 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
         LogFilename = string.Format("{6}-{0:0000}-{1:00}-{2:00}-{3:00}-{4:00}-{5:00}.txt", dti.Year, dti.Month, dti.Day, dti.Hour, dti.Minute, dti.Second, HeliumSharedConstants.Application.Name.ToLower());
     }
 
+    [JsonInclude]
     public Dictionary<ViewTypes, List<ViewColumnSortHolder>> ViewColumnSorting;
 
     [JsonIgnore]
@@ -3469,6 +3470,8 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
 
         _instance.DoNotShowAgainValues ??= new Dictionary<string, bool>();
 
+        _instance.UserVariables ??= new Dictionary<string, string>();
+
         // Keeps WmpRenderingTime within 1 to 50. Zero or negative becomes 25, and anything above
         // 50 is capped at 50.
         if (_instance.WmpRenderingTime <= 0)
@@ -3500,6 +3503,12 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
         if (_instance.DirectSoundBuffer <= 0)
         {
             _instance.DirectSoundBuffer = 500;
+        }
+
+        // The remote API's port (the older settings' constructor gave 3031).
+        if (_instance.WebservicePort <= 0)
+        {
+            _instance.WebservicePort = 3031;
         }
 
         if (string.IsNullOrEmpty(_instance.CustomAlbumPictureTemplate))
