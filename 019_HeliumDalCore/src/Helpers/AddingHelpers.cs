@@ -1237,9 +1237,10 @@ public static class AddingHelpers
 
         var parameters = AddingHelpers.AllDetailInsertParameters();
 
-        // WV files skip the audio values, so file size, bitrate, gain and write date keep their
-        // defaults; only bits per sample is taken from the argument when it is positive.
-        if (af.ActiveFileType != AudioFileTypes.WavePack)
+        // WV files and ID3v2 caches (tags only) skip the audio values, so file size, bitrate, gain
+        // and write date keep their stored values; only bits per sample is taken from the argument
+        // when it is positive.
+        if (af.ActiveFileType != AudioFileTypes.WavePack && af.ActiveFileType != AudioFileTypes.Id3v2Cache)
         {
             parameters.SetIntByKey("@tags", af.PresentTagsAsByte, true);
             // Unlike the add path, the size is cast directly, with no cap at int.MaxValue.

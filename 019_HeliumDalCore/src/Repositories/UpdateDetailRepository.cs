@@ -13,6 +13,7 @@ using ZalreLia.Abstractions.Factories;
 using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Types;
 using MySqlConnector;
+using Microsoft.Data.Sqlite;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -1116,8 +1117,10 @@ namespace Helium.Dal.Core.Repositories
         /// <summary>
         /// The parameterised form of UpdateItemByFilename/UpdateRow: refreshes the top-level row of
         /// the file from its tags and queues the same artist, genre, label, picture and album work.
+        /// Given a cached copy (UpdateItemByCache), the tags come from it and the row is the one of
+        /// cachedDetailId.
         /// </summary>
-        private void UpdateItemByParameters(string fullFilename, bool updateArtists)
+        private void UpdateItemByParameters(string fullFilename, bool updateArtists, IIMAudioFile cachedFile = null, int cachedDetailId = -1)
         {
             var detailId = -1;
             var albumId = -1;
@@ -1125,11 +1128,15 @@ namespace Helium.Dal.Core.Repositories
             var bitsPerSample = 0;
             using (var con = GetConnection)
             {
-                using (var reader = ExecuteReader(Sql.UpdateDetailSqlRepository.GetBasicTrackInformation(), con, new List<DatabaseParameter>
-                       {
-                           new DatabaseParameter("@path", Path.GetDirectoryName(fullFilename)),
-                           new DatabaseParameter("@filename", Path.GetFileName(fullFilename))
-                       }))
+                var sql = cachedFile == null ? Sql.UpdateDetailSqlRepository.GetBasicTrackInformation() : Sql.UpdateDetailSqlRepository.GetBasicTrackInformationById();
+                var arguments = cachedFile == null
+                    ? new List<DatabaseParameter>
+                      {
+                          new DatabaseParameter("@path", Path.GetDirectoryName(fullFilename)),
+                          new DatabaseParameter("@filename", Path.GetFileName(fullFilename))
+                      }
+                    : new List<DatabaseParameter> { new DatabaseParameter("@detailid", cachedDetailId) };
+                using (var reader = ExecuteReader(sql, con, arguments))
                 {
                     if (reader.Read())
                     {
@@ -1144,8 +1151,8 @@ namespace Helium.Dal.Core.Repositories
             // No matching row: nothing to update.
             if (detailId == -1) return;
 
-            var af = _audioFileFactory.Create();
-            af.LoadFile(fullFilename, false);
+            var af = cachedFile ?? _audioFileFactory.Create();
+            if (cachedFile == null) af.LoadFile(fullFilename, false);
             // An unreadable file leaves the row untouched.
             if (!af.IsValid) return;
 
@@ -1254,6 +1261,12 @@ namespace Helium.Dal.Core.Repositories
                 case DatabaseTypes.MySQL:
                     cmd = new MySqlCommand(sql, (MySqlConnection)Connection.DatabaseConnection);
                     break;
+                case DatabaseTypes.SQLite:
+                    cmd = new SqliteCommand(sql, (SqliteConnection)Connection.DatabaseConnection);
+                    break;
+                case DatabaseTypes.PostgreSQL:
+                    cmd = new Npgsql.NpgsqlCommand(sql, (Npgsql.NpgsqlConnection)Connection.DatabaseConnection);
+                    break;
             }
 
             cmd.Parameters.Clear();
@@ -1271,6 +1284,14 @@ namespace Helium.Dal.Core.Repositories
                 case DatabaseTypes.MySQL:
                     ((MySqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
                     ((MySqlCommand)cmd).Parameters.AddWithValue("@lyrics", lyrics);
+                    break;
+                case DatabaseTypes.SQLite:
+                    ((SqliteCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
+                    ((SqliteCommand)cmd).Parameters.AddWithValue("@lyrics", lyrics);
+                    break;
+                case DatabaseTypes.PostgreSQL:
+                    ((Npgsql.NpgsqlCommand)cmd).Parameters.AddWithValue("@detailId", detailId);
+                    ((Npgsql.NpgsqlCommand)cmd).Parameters.AddWithValue("@lyrics", lyrics);
                     break;
             }
 
@@ -1342,9 +1363,12 @@ namespace Helium.Dal.Core.Repositories
 
             HandleAttachedPictures(audioFile, fullFilename);
 
-            // Two connections are used: the reader stays open on one while the adapter writes
-            // through the other.
-            using (var conSql = GetConnection)
+            // SQLite and PostgreSQL have no data adapter here: the row is written with a
+            // parameterised update instead. Elsewhere two connections are used: the reader stays
+            // open on one while the adapter writes through the other.
+            if (Connection.DatabaseType == DatabaseTypes.SQLite || Connection.DatabaseType == DatabaseTypes.PostgreSQL)
+                UpdateItemByParameters(fullFilename, updateArtists, audioFile, detailId);
+            else using (var conSql = GetConnection)
             {
                 using (var conLook = GetConnection)
                 {

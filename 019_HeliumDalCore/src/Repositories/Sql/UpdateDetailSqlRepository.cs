@@ -117,6 +117,11 @@ namespace Helium.Dal.Core.Repositories.Sql
             return "SELECT detail_id, album_id, mixmaster, bps FROM tbldetail WHERE path=@path AND filename=@filename AND parent_detail_id IS NULL";
         }
 
+        public static string GetBasicTrackInformationById()
+        {
+            return "SELECT detail_id, album_id, mixmaster, bps FROM tbldetail WHERE detail_id=@detailid";
+        }
+
         /// <summary>
         /// Updates only an existing rating row; when the user has no row for the track, no row is
         /// affected and nothing is inserted.

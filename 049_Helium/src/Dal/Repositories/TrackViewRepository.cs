@@ -931,6 +931,9 @@ namespace Helium.Dal.Repositories
             object result = ExecuteScalar(sql);
             if (result is DateTime)
                 return (DateTime)result;
+            // SQLite keeps dates as text.
+            if (result is string && DateTime.TryParse((string)result, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var played))
+                return played;
             
             return null;
         }

@@ -1,0 +1,56 @@
+using System.IO;
+using System.Threading.Tasks;
+using Helium.Dal.Core.Helpers;
+using Helium.Dal.Core.Repositories;
+using Helium.Library.Tests;
+using ZalreLia;
+
+namespace Helium.Dal.Core.Tests
+{
+    /// <summary>
+    /// Job: the tag editors' save (TrackViewRepository.UpdateTagsOnFiles) writes the edited tags,
+    /// held in an ID3v2 cache copy of the file, into the track's row of a SQLite library.
+    /// </summary>
+    public class UpdateItemByCacheTests
+    {
+        [Fact]
+        public async Task Sqlite_UpdateItemByCache_WritesTheCachedTagsToTheTrackRow()
+        {
+            using var library = new TestLibrary();
+            var path = library.Mp3("Album/01.mp3", new Tag { Title = "Old", Artist = "Artist A", AlbumArtist = "Artist A", Album = "Album", Genre = "Rock", Track = 1 });
+            var (files, pictures) = library.ScanFolder();
+            var (add, _) = library.Scanner();
+            await add.AddFilesToDatabase(new[] { library.MusicFolder }, files, pictures, -1);
+            var repository = library.Repository();
+            var songLength = repository.ExecuteScalar<int>("SELECT songlength FROM tblDetail");
+
+            // The tag editor's save: the file's tags, edited, in an ID3v2 cache copy.
+            var audioFile = (IMAudioFile)library.Factory.Load(path);
+            audioFile.CopyActiveTagTypeToId3V2();
+            audioFile.SetTitle("New");
+            audioFile.SetGenre("Jazz");
+            audioFile.SetLyrics("la la");
+            var cache = Path.Combine(library.Folder, "01.id32");
+            audioFile.SaveId3V2CacheAsFile(cache, true);
+
+            // Wired as TestLibrary.Scanner wires the scan's repositories.
+            var connection = library.NewConnection();
+            var logging = new TestLogging();
+            var databaseHelpers = new DatabaseHelpers(library.ConnectionData);
+            var currentUser = new TestCurrentUser { UserId = library.UserManager.GetDefaultUser().UserId };
+            var artistDatabaseHelpers = new ArtistDatabaseHelpers(databaseHelpers);
+            var updateDatabase = new UpdateDatabaseRepository(connection, library.Log, databaseHelpers, new GenreRepository(connection, library.Log, logging),
+                new LabelRepository(connection, library.Log, databaseHelpers, logging), logging);
+            var pictureCacheHelper = new PictureCacheHelper(library.Settings, null, library.Log);
+            var updateDetail = new UpdateDetailRepository(connection, library.Log, updateDatabase,
+                new AlbumSummaryUpdaterRepository(connection, databaseHelpers, currentUser, library.Settings, library.Log, logging), library.TagSettings, library.Settings, databaseHelpers,
+                new ArtistUpdaterRepository(connection, library.Log, pictureCacheHelper, artistDatabaseHelpers, library.UserManager, library.Settings, currentUser, databaseHelpers, logging),
+                library.UserManager, new PictureManager(library.Settings, null, library.Log), pictureCacheHelper, library.Factory, artistDatabaseHelpers, currentUser, updateDatabase, logging);
+
+            updateDetail.UpdateItemByCache(cache, path, updateDetail.GetDetailIdByFilename(path));
+
+            Assert.Equal("New|Jazz|1|" + songLength, repository.ExecuteScalar<string>("SELECT title || '|' || genre || '|' || haslyrics || '|' || songlength FROM tblDetail"));
+            Assert.Equal("la la", repository.ExecuteScalar<string>("SELECT lyrics FROM tblLyrics"));
+        }
+    }
+}
