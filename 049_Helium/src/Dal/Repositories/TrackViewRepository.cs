@@ -152,7 +152,7 @@ namespace Helium.Dal.Repositories
                                       "tblDetail.total_tracks, tblDetail.current_cd, tblDetail.total_cds, " +
                                       "tblDetail.publisher, tblDetail.relyear, tblDetail.mixmaster, " +
                                       "tblDetail.songoffset, tblDetail.ParentCurrentTrack, " +
-                                      "tblDetail.releasetype, tbldetail.quality, tbldetail.albumartist, " +
+                                      "tblDetail.releasetype, tbldetail.albumartist, " +
                                       "tbldetail.custom1, tbldetail.custom2," +
                                       "tbldetail.custom3, tbldetail.custom4, tbldetail.custom5, " +
                                       "tbldetail.custom6, tbldetail.custom7, tbldetail.custom8, " +
