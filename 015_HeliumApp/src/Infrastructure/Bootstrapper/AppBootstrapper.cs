@@ -177,8 +177,9 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<TagLogServiceProxy>().As<ZalreLia.Abstractions.Interfaces.IImTagLogger>();
             builder.RegisterType<ZalreLia.Factories.IMAudioFileFactory>().As<ZalreLia.Abstractions.Factories.IIMAudioFileFactory>();
             builder.RegisterType<Helium.Dal.Core.Helpers.PictureCacheHelper>().As<Helium.Abstractions.Interfaces.IPictureCacheHelper>();
+            // One for the program: the add, rescan and tag-save repositories queue new artists in it for the artist updater.
             builder.RegisterType<Helium.Dal.Core.Helpers.ArtistDatabaseHelpers>().As<Helium.Dal.Core.Abstractions.Interfaces.IArtistDatabaseHelpers>()
-                .As<Helium.Abstractions.Interfaces.Dal.IArtistDatabaseHelpers>();
+                .As<Helium.Abstractions.Interfaces.Dal.IArtistDatabaseHelpers>().SingleInstance();
             builder.RegisterType<Helium.Dal.Core.Repositories.Base.RepositoryBaseNew>().As<Helium.Abstractions.Interfaces.Dal.IRepositoryBase>();
             builder.RegisterType<Helium.Dal.Core.Helpers.AlbumHandlingHelpers>().As<Helium.Abstractions.Interfaces.IAlbumHandlingHelpers>();
             // PictureManager names pictures through 018's TagToString, with its template parsers.
