@@ -721,14 +721,18 @@ namespace Helium.App.UserControls.WaveForm
             // Passes the enum value as its tag string. This relies on the VisualizationType values
             // matching the menu tags "0" to "3".
             UpdateVisMenu(i.ToString());
+            // Each Update*Menu clears the guard as its last step, so it is raised again before the next one.
+            _blockVisUpdates = true;
             UpdateVisHeightMenu(HeliumGlobal.Instance.WaveformHeight.ToString());
             
             //Set active spectogram palette
             i = (int)HeliumGlobal.Instance.SpectogramColorScheme;
+            _blockVisUpdates = true;
             UpdateVisPaletteMenu(i.ToString());
 
             //Set active waveform palette      
             i = (int)HeliumGlobal.Instance.WaveFormColor;
+            _blockVisUpdates = true;
             UpdateWaveVisPaletteMenu(i.ToString());
         }
         #endregion
