@@ -1615,8 +1615,13 @@ namespace Helium.Dal.Core.Repositories
         /// </summary>
         public void AddAlbumsCrossArtists()
         {
+            AddAlbumsCrossArtists(_affectedAlbums.ToArray());
+        }
+
+        public void AddAlbumsCrossArtists(IEnumerable<int> albumIds)
+        {
             var (parameters, sql) = AddingHelpers.AddAlbumsCrossArtistsParameters();
-            foreach (var albumId in _affectedAlbums.ToList())
+            foreach (var albumId in albumIds)
             {
                 var albumArtist = ExecuteScalarAsString(Sql.UpdateDetailSqlRepository.GetAlbumArtist(), new List<DatabaseParameter> { new DatabaseParameter("@albumid", albumId) });
                 var artists = new MultipleArtists();

@@ -773,6 +773,11 @@ namespace Helium.Dal.Repositories
             await _updateDetailRepository.UpdateArtistInformation();
             _updateDetailRepository.UpdateAlbumNamesForAffectedAlbums();
             _updateDetailRepository.UpdateAffectedAlbums();
+            // The albums made by CreateNewAlbums get their summary and album artist links too, as
+            // the add gives them.
+            var newAlbumIds = _existingAlbums.Where(a => a.AlbumState == AlbumState.New).Select(a => a.AlbumId).ToList();
+            _updateDetailRepository.UpdateAffectedAlbums(newAlbumIds);
+            _updateDetailRepository.AddAlbumsCrossArtists(newAlbumIds);
             _updateDetailRepository.CreateGenreEntries();
             _updateDetailRepository.CreateLabelEntries();
 

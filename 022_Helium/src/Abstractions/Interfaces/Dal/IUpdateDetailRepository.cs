@@ -52,6 +52,7 @@ namespace Helium.Abstractions.Interfaces.Dal
         Task AddAllIdRefs();
         void EnsureAlbumArtists();
         void AddAlbumsCrossArtists();
+        void AddAlbumsCrossArtists(IEnumerable<int> albumIds);
         string GetAlbumArtistFromDetail(int albumId, IDbConnection con, DatabaseTypes databaseType);
         /// <summary>
         /// Removes genres and labels that no longer have tracks linked to them.
