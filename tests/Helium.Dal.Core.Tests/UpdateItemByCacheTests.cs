@@ -1,7 +1,5 @@
 using System.IO;
 using System.Threading.Tasks;
-using Helium.Dal.Core.Helpers;
-using Helium.Dal.Core.Repositories;
 using Helium.Library.Tests;
 using ZalreLia;
 
@@ -33,21 +31,7 @@ namespace Helium.Dal.Core.Tests
             var cache = Path.Combine(library.Folder, "01.id32");
             audioFile.SaveId3V2CacheAsFile(cache, true);
 
-            // Wired as TestLibrary.Scanner wires the scan's repositories.
-            var connection = library.NewConnection();
-            var logging = new TestLogging();
-            var databaseHelpers = new DatabaseHelpers(library.ConnectionData);
-            var currentUser = new TestCurrentUser { UserId = library.UserManager.GetDefaultUser().UserId };
-            var artistDatabaseHelpers = new ArtistDatabaseHelpers(databaseHelpers);
-            var updateDatabase = new UpdateDatabaseRepository(connection, library.Log, databaseHelpers, new GenreRepository(connection, library.Log, logging),
-                new LabelRepository(connection, library.Log, databaseHelpers, logging), logging);
-            var pictureCacheHelper = new PictureCacheHelper(library.Settings, null, library.Log);
-            var updateDetail = new UpdateDetailRepository(connection, library.Log, updateDatabase,
-                new AlbumSummaryUpdaterRepository(connection, databaseHelpers, currentUser, library.Settings, library.Log, logging), library.TagSettings, library.Settings, databaseHelpers,
-                new ArtistUpdaterRepository(connection, library.Log, pictureCacheHelper, artistDatabaseHelpers, library.UserManager, library.Settings, currentUser, databaseHelpers, logging),
-                library.UserManager, new PictureManager(library.Settings, null, library.Log), pictureCacheHelper, library.Factory, artistDatabaseHelpers, currentUser, updateDatabase, logging);
-
-            updateDetail.UpdateItemByCache(cache, path, updateDetail.GetDetailIdByFilename(path));
+            library.UpdateDetail.UpdateItemByCache(cache, path, library.UpdateDetail.GetDetailIdByFilename(path));
 
             Assert.Equal("New|Jazz|1|" + songLength, repository.ExecuteScalar<string>("SELECT title || '|' || genre || '|' || haslyrics || '|' || songlength FROM tblDetail"));
             Assert.Equal("la la", repository.ExecuteScalar<string>("SELECT lyrics FROM tblLyrics"));

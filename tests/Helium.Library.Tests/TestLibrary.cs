@@ -126,6 +126,11 @@ namespace Helium.Library.Tests
 
         public RepositoryBase Repository() => new RepositoryBase(NewConnection(), Log, new TestLogging(), Props, null);
 
+        /// <summary>
+        /// The track updater that the last Scanner() gave its update pass.
+        /// </summary>
+        public UpdateDetailRepository UpdateDetail { get; private set; }
+
         public (AddToDatabaseRepository Add, UpdateLibraryRepository Update) Scanner()
         {
             IConnection connection = NewConnection();
@@ -141,9 +146,9 @@ namespace Helium.Library.Tests
             var pictureManager = new PictureManager(Settings, null, Log);
             var add = new AddToDatabaseRepository(connection, Log, extendedLogging, databaseHelpers, artistDatabaseHelpers, updateDatabase,
                 artistUpdater, albumSummary, Factory, TagSettings, Settings, UserManager, pictureManager);
-            var updateDetail = new UpdateDetailRepository(connection, Log, updateDatabase, albumSummary, TagSettings, Settings, databaseHelpers,
+            UpdateDetail = new UpdateDetailRepository(connection, Log, updateDatabase, albumSummary, TagSettings, Settings, databaseHelpers,
                 artistUpdater, UserManager, pictureManager, pictureCacheHelper, Factory, artistDatabaseHelpers, currentUser, updateDatabase, extendedLogging);
-            var update = new UpdateLibraryRepository(connection, Log, updateDetail, updateDatabase, databaseHelpers, artistDatabaseHelpers,
+            var update = new UpdateLibraryRepository(connection, Log, UpdateDetail, updateDatabase, databaseHelpers, artistDatabaseHelpers,
                 Settings, albumSummary, extendedLogging);
             return (add, update);
         }
