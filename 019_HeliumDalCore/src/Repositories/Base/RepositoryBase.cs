@@ -63,9 +63,10 @@ namespace Helium.Dal.Core.Repositories.Base
         }
 
         /// <summary>
-        /// A property that builds a new Connection on every read; the caller must dispose each one.
+        /// A property that builds a new, opened Connection on every read; the caller must dispose
+        /// each one.
         /// </summary>
-        public Connection GetConnection => new Connection(this.Connection.ConnectionData, ConnectionProps, Log);
+        public Connection GetConnection => new Connection(this.Connection.ConnectionData, ConnectionProps, Log, true);
 
         /// <summary>
         /// Opens con if closed but never closes it; the caller owns both con and the reader.

@@ -169,7 +169,7 @@ namespace Helium.App.Dal.Repositories
                 DeactivateLog = true;
                 string sql = PlayQueueSqlRepository.GetInsertPlayQueueEntry(Connection.DatabaseType);
 
-                using (var con = new Connection(Connection.ConnectionData, ConnectionProps, Log, true))
+                using (var con = GetConnection)
                 using (IDbTransaction transaction = DbTransactionHelper.BeginTransactionCompat(con.DatabaseConnection))
                 {
                     foreach (var t in tracks)
