@@ -163,6 +163,9 @@ namespace Telerik.Windows.Controls
                 dataMemberBinding = value;
                 if (string.IsNullOrEmpty(SortMemberPath) && value?.Path != null)
                     SortMemberPath = value.Path.Path;
+                // As in the real control, a bound column with no UniqueName of its own takes its binding's path.
+                if (GetValue(UniqueNameProperty) == null && value?.Path != null)
+                    UniqueName = value.Path.Path;
             }
         }
 

@@ -78,7 +78,7 @@ namespace Helium.App.Helpers
             foreach (var item in gridView.Items)
             {
                 var type = item.GetType();
-                sb.AppendLine(string.Join(";", columns.Select(c => Quote(type.GetProperty(c.UniqueName)?.GetValue(item)?.ToString()))));
+                sb.AppendLine(string.Join(";", columns.Select(c => Quote(type.GetProperty((c as GridViewBoundColumnBase)?.GetDataMemberName() ?? c.UniqueName)?.GetValue(item)?.ToString()))));
             }
             File.WriteAllText(destFile, sb.ToString(), Encoding.UTF8);
         }
