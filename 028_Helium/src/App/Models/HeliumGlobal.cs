@@ -3505,6 +3505,12 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
             _instance.DirectSoundBuffer = 500;
         }
 
+        // The auto-size measure multiplies the font size by this; 0 (never set) would measure nothing.
+        if (_instance.AutoSizeScaling <= 0)
+        {
+            _instance.AutoSizeScaling = 1d;
+        }
+
         // The remote API's port (the older settings' constructor gave 3031).
         if (_instance.WebservicePort <= 0)
         {
