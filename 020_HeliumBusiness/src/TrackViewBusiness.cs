@@ -518,9 +518,9 @@ namespace Helium.Business
                 kvp = kvp.Where(x => filteredIds.Contains(x.Key));
             }
 
-            // Rating is a minimum; zero or below means no rating filter.
+            // Rating is a minimum in stars (0-5), compared upsized as the tracks hold it (0-255); zero or below means no rating filter.
             if (rating > 0)
-                kvp = kvp.Where(x => x.Value.Rating >= rating);
+                kvp = kvp.Where(x => x.Value.Rating >= TalrofenHelpers.UpsizeRating(rating * 2));
             // Relies on GlobalTrackFilter.ActiveTracks being current; UpdateGlobalFilter refreshes
             // it.
             if (!string.IsNullOrEmpty(HeliumGlobal.Instance.GlobalFilter))

@@ -272,6 +272,7 @@ namespace Helium.App.ViewModels
                 _favImage = value ? "/Images/isfavr.png" : "/Images/isnfav.png";
                 OnPropertyChanged(() => IsFavourite);
                 OnPropertyChanged(() => FavImage);
+                RefreshWithFilter();
             }
         }
 
@@ -284,6 +285,7 @@ namespace Helium.App.ViewModels
             {
                 _ratingFilter = value;
                 OnPropertyChanged(() => RatingFilter);
+                RefreshWithFilter();
             }
         }
 

@@ -93,7 +93,8 @@ namespace Helium.Dal.Repositories
         {
             get
             {
-                var list = new List<TrackGenre>();
+                // The first entry stands for all genres (the tracks page's filter treats Genres[0] so).
+                var list = new List<TrackGenre> { new TrackGenre { DisplayName = "All genres", Id = string.Empty } };
                 var query = "SELECT GenreName FROM tblGenres WHERE GenreName <> '' ORDER BY GenreName";
                 using (var reader = ExecuteReader(query))
                     while (reader.Read())
