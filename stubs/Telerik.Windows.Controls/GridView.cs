@@ -427,6 +427,9 @@ namespace Telerik.Windows.Controls.GridView
             var args = new GridViewSortingEventArgs(SortingRoutedEvent, column, old, next, this);
             RaiseEvent(args);
             eventArgs.Handled = true;
+            // A handler that orders the items itself cancels the sort; its NewSortingState stays on the column.
+            if (args.Cancel && column != null)
+                column.SortingState = args.NewSortingState;
             if (args.Cancel || args.Handled || column == null)
                 return;
 
