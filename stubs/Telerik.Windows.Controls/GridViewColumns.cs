@@ -187,7 +187,8 @@ namespace Telerik.Windows.Controls
 
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
         {
-            FrameworkElement element = base.GenerateEditingElement(cell, dataItem);
+            // As in the real control, a bound column without a CellEditTemplate edits in its default text box (a CellTemplate only shows).
+            FrameworkElement element = CellEditTemplate == null && DataMemberBinding != null ? new TextBox { TextAlignment = TextAlignment } : base.GenerateEditingElement(cell, dataItem);
             if (element is TextBox box && DataMemberBinding != null)
                 box.SetBinding(TextBox.TextProperty, DataMemberBinding);
             return element;
