@@ -175,6 +175,11 @@ namespace Helium.App.Dialogs
             {
                 PerformRemoveFromLibraryAndDisk(log, couldNotDelete);                
             }
+            else
+            {
+                // Removed from the library only: every track leaves the list.
+                Tracks.ForEach(x => x.MarkedForDelete = true);
+            }
             if (couldNotDelete != null && couldNotDelete.Count > 0)
             {
                 var fl = string.Join("\r\n", couldNotDelete);
