@@ -33,6 +33,7 @@ namespace Helium.App.ViewModels
         private readonly IPlayqueuePage _page;
         private ObservableCollection<HeliumTrack> _tracks;
         private bool _genreIsSingleLine = HeliumGlobal.Instance.GenreIsSingleLine;
+        private bool _columnsLoaded;
 
         private static IPlayQueueBusiness PlayQueueBusiness => ServiceLocator.Instance.PlayQueueBusiness;
 
@@ -168,18 +169,25 @@ namespace Helium.App.ViewModels
 
         /// <summary>
         /// A missing file, or any read or parse failure, leaves the layout declared in XAML unchanged.
+        /// The layout is saved only once it is loaded: the width changes raised while it is applied
+        /// would write a half-applied layout (columns still to be hidden as visible).
         /// </summary>
         public void LoadColumns()
         {
-            if (GridView == null || !File.Exists(ActiveColumnFile)) return;
+            _columnsLoaded = false;
             try
             {
+                if (GridView == null || !File.Exists(ActiveColumnFile)) return;
                 var cols = JsonSerializer.Deserialize<List<ColumnItem>>(File.ReadAllText(ActiveColumnFile));
                 ColumnHelpers.SetColumns(cols, GridView, true);
             }
             catch (Exception ex)
             {
                 ServiceLocator.Instance.Log.Warning($"PlayQueueVm.LoadColumns: {ex.Message}");
+            }
+            finally
+            {
+                _columnsLoaded = true;
             }
         }
 
@@ -189,7 +197,7 @@ namespace Helium.App.ViewModels
         /// </summary>
         public void SaveColumns()
         {
-            if (GridView == null) return;
+            if (GridView == null || !_columnsLoaded) return;
             var cols = ColumnHelpers.GetColumns(GridView, true);
             ColumnHelpers.ReindexColumns(cols);
             File.WriteAllText(ActiveColumnFile, JsonSerializer.Serialize(cols));
