@@ -28,7 +28,7 @@ namespace Helium.Business.Helpers
         {
             try
             {
-                return source.AsQueryable().OrderBy(ordering).ToList();
+                return DynamicQueryableExtensions.OrderBy(source.AsQueryable(), ordering).ToList();
             }
             catch (Exception ex)
             {
