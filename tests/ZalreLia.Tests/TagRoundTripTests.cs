@@ -140,6 +140,27 @@ public class TagRoundTripTests : IDisposable
         Assert.Equal(AudioFiles.Mp3(), File.ReadAllBytes(path)[..^128]);
     }
 
+    /// <summary>
+    /// The desktop's default saves ID3v2 as UTF-16; a TXXX frame must not take a byte of the frame after it.
+    /// </summary>
+    [Fact]
+    public void A_utf16_txxx_frame_keeps_the_text_frame_after_it()
+    {
+        var path = MakeFile(".mp3");
+        var audioFile = (IMAudioFile)_factory.CreateWithID3v2TagModes();
+        audioFile.LoadFile(path);
+        audioFile.CopyActiveTagTypeToId3V2();
+        audioFile.SetCustomTagField1("custom value");
+        audioFile.SetGenre("Rock");
+        var id32 = Path.Combine(_folder, "utf16.id32");
+        audioFile.SaveId3V2CacheAsFile(id32, true);
+        ((IMAudioFile)_factory.Load(path)).WriteTagsToFile(path, id32, string.Empty, string.Empty, false);
+
+        var read = _factory.Load(path);
+        Assert.Equal("custom value", read.CustomTagField1);
+        Assert.Equal("Rock", read.Genre);
+    }
+
     [Fact]
     public void Writing_an_mp3_replaces_the_id3v2_tag_and_keeps_the_audio_and_id3v1()
     {

@@ -136,7 +136,7 @@ namespace ZalreLia.TagFormats.ID3v2
                         stream.Position = stream.Position - 1;
                         if (start == 0xFF)
                         {
-                            this.Content = ImTagHelpers.GetFixedSizeUnicodeStringWithEndianCheck(stream, lengthOfString);
+                            this.Content = ImTagHelpers.GetFixedSizeUnicodeStringWithEndianCheck(stream, lengthOfString - 1);
                         } else
                         {
                             this.Content = ImTagHelpers.GetFixedSizeString(stream, lengthOfString - 1);
