@@ -975,7 +975,9 @@ namespace Helium.App.ViewModels
         {
             var files = SelectedFileList;
             if (files.FileList.Count == 0) return;
-            await GeneralToolHelpers.UpdateTagsInDatabase(files);
+            await UpdateLibraryBusiness.PerformUpdateFiles(files.FileList.Select(x => x.Filename).ToList(),
+                SupportedFileExtensions.AllAudioFilesFilterList, _ => false);
+            await GeneralToolHelpers.RecacheUpdatedFiles(UpdateLibraryBusiness);
             RefreshItemsFromCache();
             RebindSoftAction?.Invoke();
         }
