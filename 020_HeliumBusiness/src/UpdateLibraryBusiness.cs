@@ -19,15 +19,17 @@ namespace Helium.Business
     {
         private readonly IUpdateLibrary _dal = null;
         private readonly ILog _log = null;
+        private readonly Helium.App.Dal.Interfaces.IHeliumArtistCache _artistCache;
         public List<string> PathToUpdate { get; set; }
         public IProgressUpdater ProgressUpdater { get; set; }
         public ICancellation Cancellation { get; set; }
         public HashSet<int> AffectedAlbumIds { get;  private set; }
         public List<int> AffectedTrackIds { get; private set; }
-        public UpdateLibraryBusiness(ILog log, IUpdateLibrary dal)
+        public UpdateLibraryBusiness(ILog log, IUpdateLibrary dal, Helium.App.Dal.Interfaces.IHeliumArtistCache artistCache)
         {
             _log = log;
             _dal = dal;
+            _artistCache = artistCache;
         }
 
         public List<AddToDbFolder> GetSyncFolders()
@@ -68,9 +70,9 @@ namespace Helium.Business
                     foreach (var artist in _dal.DeletedArtists)
                     {
                         // The data layer reports deleted artists by name, but the cache is keyed
-                        // by artist id, so look up the id first.
-                        var itemToRemove = ArtistCache.Artists.FirstOrDefault(x => x.Value.ArtistName.Equals(artist));
-                        ArtistCache.Artists.Remove(itemToRemove.Value.ArtistId);
+                        // by artist id, so look up the id first; an artist not in the cache has nothing to remove.
+                        var itemToRemove = _artistCache.GetPairByExpression(x => x.Value.ArtistName.Equals(artist));
+                        if (itemToRemove.Value != null) _artistCache.Remove(itemToRemove.Key);
                     }
                 }
 
