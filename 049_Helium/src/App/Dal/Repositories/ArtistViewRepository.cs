@@ -1104,7 +1104,7 @@ namespace Helium.App.Dal.Repositories
             var sql = ArtistViewSqlRepository.GetArtistRelations(Connection.DatabaseType);
             var dbParams = new List<DatabaseParameter>
             {
-                new("@artistId", artistId, 0, false)
+                new("@artistid", artistId, 0, false)
             };
             var idl = new List<int>();
             using (var con = GetConnection)
@@ -1124,7 +1124,7 @@ namespace Helium.App.Dal.Repositories
             var sql = ArtistViewSqlRepository.GetArtistRelations(Connection.DatabaseType);
             var dbParams = new List<DatabaseParameter>
             {
-                new("@artistId", artistId, 0, false)
+                new("@artistid", artistId, 0, false)
             };
             var idl = new List<int>();
             using (var con = GetConnection)
