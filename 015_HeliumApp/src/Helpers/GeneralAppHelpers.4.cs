@@ -197,6 +197,9 @@ namespace Helium.App.Helpers
                 album.Rating = (byte)newRating;
             }
 
+            // The album's rating is written to the database, so the recache below reads it back.
+            await AlbumViewBusiness.UpdateAlbumRatings(Helium.App.Models.HeliumGlobal.Instance.ActiveUserId, null, new[] { albumId });
+
             await GeneralAppHelpers.EventAggregator.PublishAsync(new AlbumTracksRatedEvent
             {
                 AlbumId = albumId,
