@@ -113,6 +113,26 @@ public partial class NowPlayingUserControl
         _vm.PlayNowCommand.Execute(ht);
     }
 
+    private void HyperlinkTitle_OnClick(object sender, RoutedEventArgs e)
+    {
+        if (_vm.CurrentTrack?.DetailId > 0) GeneralAppHelpers.GetMainWindow.ShowTrackDetails(_vm.CurrentTrack.DetailId, true);
+    }
+
+    private void HyperlinkAlbum_OnClick(object sender, RoutedEventArgs e)
+    {
+        if (_vm.CurrentTrack?.AlbumId > 0) GeneralAppHelpers.GetMainWindow.ShowAlbumsDetails(_vm.CurrentTrack.AlbumId, true);
+    }
+
+    private void PrevButton_OnClick(object sender, RoutedEventArgs e)
+    {
+        GeneralAppHelpers.GetMainWindow.PlayPreviousTrack();
+    }
+
+    private void NextButton_OnClick(object sender, RoutedEventArgs e)
+    {
+        GeneralAppHelpers.GetMainWindow.PlayNextTrack();
+    }
+
     private void UIElement_OnPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
     {
         if (sender is not Button bt)
