@@ -48,6 +48,7 @@ public partial class TagDownloadDetailsUserControl : ITagDownloaderPage
     public TagDownloadDetailsUserControl()
     {
         InitializeComponent();
+        TracksMenuItem.OnSelected = ArtistsMenuItem.OnSelected = LabelsMenuItem.OnSelected = TabControlTabChanged;
         TagDownloaderEngine = ServiceLocator.Instance.Resolve<ITagDownloaderEngine>();
     }
 
