@@ -16,6 +16,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Helium.App.ViewModels;
+using Helium.App.Dialogs;
 using Models;
 using Classes;
 using Infrastructure.Bootstrapper;
@@ -125,6 +126,8 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
         {
             AlbumImageUserControl.Refresh(_vm.Album?.AlbumImage);
         };
+
+        _vm.UpdateAlbumReviewAction += () => ReviewMarkdown.Markdown = AlbumViewBusiness.GetAlbumReview(_vm.Album.AlbumId);
 
         AlbumImageUserControl.EnableContextMenu();
 
@@ -869,6 +872,13 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
             AlbumId = _vm.Album.AlbumId,
             IsFavourite = isFavourite
         });
+    }
+
+    private async void EditBioButton_OnClick(object sender, RoutedEventArgs e)
+    {
+        if (_vm.Album is null) return;
+        var (review, success) = await NewEditAlbumReviewWindow.EditAlbumReview(_vm.Album.AlbumId);
+        if (success) ReviewMarkdown.Markdown = review;
     }
 
     private void CogImageEx_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
