@@ -72,9 +72,22 @@ namespace Helium.App.UserControls.WaveForm
 
             // The waveform is computed for each new song, and drawn (on the UI thread) once rendered.
             ServiceLocator.Instance.BassWaveform.AssignCallback(() => GeneralAppHelpers.InvokeOnUiThread(() => PerformDrawWaveForm(true, _player.GetCalculatedMixerPosition)));
+            // The spectrogram is cleared when its computation starts and on Stop, and drawn as the FFT
+            // data arrives: the player's callback passes false with the expected length for a partial
+            // draw and true once every frame is read.
+            _player.ClearSpectogramCallback = () => GeneralAppHelpers.InvokeOnUiThread(ClearSpectogram);
+            _player.PerformDrawSpectogramCallback = (done, length) => GeneralAppHelpers.InvokeOnUiThread(() => PerformDrawSpectogram(true, _player.GetCalculatedMixerPosition, !done, length));
             UpdateWaveFormUi();
             SetupWaveformAndVisMenu();
-            ServiceLocator.Instance.EventAggregator.Subscribe<SongChangedEvent>(_ => ServiceLocator.Instance.BassWaveform.CalculateWaveForm(_player.CurrentTrack));
+            // Each new song computes what the chosen display type draws: the FFT in Spectrogram mode,
+            // the waveform otherwise.
+            ServiceLocator.Instance.EventAggregator.Subscribe<SongChangedEvent>(async _ =>
+            {
+                if (HeliumGlobal.Instance.VisualizationType == VisualizationType.Spectrogram)
+                    await BassFftHelper.CalculateFftForCurrentFile(_player.CurrentTrack, _player.ClearSpectogramCallback, _player.PerformDrawSpectogramCallback, _player.SongLengthDouble);
+                else
+                    ServiceLocator.Instance.BassWaveform.CalculateWaveForm(_player.CurrentTrack);
+            });
         }
 
         /// <summary>
