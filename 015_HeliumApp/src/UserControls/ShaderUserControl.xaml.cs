@@ -130,7 +130,9 @@ namespace Helium.App.UserControls
             {
                 case VisModes.Cycle:
                     ShaderCycler.Cycle();
-                    ShaderScene.LoadVisualization(AvailableShaders.Shaders[ShaderCycler.ActiveShaderIndex]);
+                    // With no shader installed the list is empty and nothing is loaded.
+                    if (ShaderCycler.ActiveShaderIndex < AvailableShaders.Shaders.Count)
+                        ShaderScene.LoadVisualization(AvailableShaders.Shaders[ShaderCycler.ActiveShaderIndex]);
                     break;
                 case VisModes.Slide:
                     ShaderCyclerSlide.Cycle();
