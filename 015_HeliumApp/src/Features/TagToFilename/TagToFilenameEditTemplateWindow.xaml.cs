@@ -45,6 +45,15 @@ public partial class TagToFilenameEditTemplateWindow : ImBaseWindow, Helium.App.
         ViewModel.CaretPos = as2.StoredCaretIndex;
     }
 
+    /// <summary>
+    /// A pick in the Variables menu inserts its placeholder (e.g. "{{artist}}") at the caret.
+    /// </summary>
+    private void VariablesMenuItem_OnClick(object sender, RoutedEventArgs e)
+    {
+        if (e.OriginalSource is System.Windows.Controls.MenuItem { DataContext: Models.MenuItem item })
+            ViewModel.AddVariableCommand.Execute(item.Value);
+    }
+
     #endregion Eventhandlers
 
     #region Properties *************************************************************************
