@@ -1343,6 +1343,9 @@ namespace Helium.App.ViewModels
                 case CustomContextMenuItemAction.TaggingTools:
                     if (args.Value is TaggingToolsActions tool) await ExecuteTaggingTool(tool);
                     break;
+                case CustomContextMenuItemAction.CustomizeContextMenu:
+                    ContextMenuBuilderUserControl.ShowContextMenuBuilderDialog(ContextMenuTypes.Tracklist);
+                    break;
             }
         }
 
