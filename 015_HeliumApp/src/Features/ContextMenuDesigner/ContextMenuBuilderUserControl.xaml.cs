@@ -76,6 +76,14 @@ namespace Helium.App.Features.ContextMenuDesigner
             _viewModel.LoadCommand.Execute(null);
         }
 
+        /// <summary>
+        /// The item picked in the tree becomes the one the caption box, action list and buttons work on.
+        /// </summary>
+        private void TreeView_OnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            _viewModel.SelectedNode = e.NewValue as MenuItemViewModel;
+        }
+
 
 
         /// <summary>
