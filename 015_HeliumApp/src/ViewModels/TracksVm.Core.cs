@@ -1347,6 +1347,9 @@ namespace Helium.App.ViewModels
                 case CustomContextMenuItemAction.TaggingTools:
                     if (args.Value is TaggingToolsActions tool) await ExecuteTaggingTool(tool);
                     break;
+                case CustomContextMenuItemAction.CustomizeContextMenu:
+                    ContextMenuBuilderUserControl.ShowContextMenuBuilderDialog(ContextMenuTypes.Tracklist);
+                    break;
             }
         }
 
