@@ -411,10 +411,11 @@ public static partial class GeneralAppHelpers
     }
 
     /// <summary>
-    /// Sets the rating chosen in the album menu on the album's tracks (GeneralAppHelpers.4's SetRating).
+    /// Sets the rating chosen in the album menu (half stars 0-10) on the album's tracks on the
+    /// 0-255 scale (GeneralAppHelpers.4's SetRating).
     /// </summary>
     private static Task HandleRateAlbumArgs(RateAlbumArgs args, int albumId) =>
-        SetRating(args.AlbumId > 0 ? args.AlbumId : albumId, args.NewRating);
+        SetRating(args.AlbumId > 0 ? args.AlbumId : albumId, TalrofenHelpers.UpsizeRating(args.NewRating));
 
     /// <summary>Sets the release type chosen in the album menu on the album's tracks (their tags and the library).</summary>
     private static Task HandleAteReltypeItem(AteReltypeItem item, int albumId) =>
