@@ -816,7 +816,10 @@ public partial class AlbumViewModel
         if (album == null || _selectFile == null) return;
         var file = _selectFile.SelectFile(string.IsNullOrEmpty(album.AlbumPath) ? string.Empty : album.AlbumPath);
         if (string.IsNullOrEmpty(file)) return;
-        SavePicture(album, file);
+        SelectPictureFileHelper.UpdateAlbumPicture(album, file, null, null);
+        RedrawItemAction?.Invoke(album.AlbumId, album.AlbumPicturePath);
+        UpdateBackgroundPicture?.Invoke();
+        _refresh?.RefreshData();
     }
 
     private void SavePicture(HeliumAlbum album, string path)
