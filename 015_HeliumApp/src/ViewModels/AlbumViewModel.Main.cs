@@ -859,12 +859,16 @@ public partial class AlbumViewModel
                 MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
         foreach (var album in albums)
         {
-            await AlbumViewBusiness.DeleteAlbumAsync(album.AlbumId, AlbumViewBusiness.GetTracksForAlbum(album.AlbumId));
+            if (await AlbumViewBusiness.DeleteAlbum(album.AlbumId, ServiceLocator.Instance.PlayQueueBusiness, ArtistViewBusiness,
+                    ServiceLocator.Instance.TrackViewBusiness, false, null, ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.IConnectionProps>()))
+                GeneralAppHelpers.GetMainWindow.ForceStopPlayback();
             _orgAlbums.Remove(album);
             _albums.Remove(album);
             EventAggregator.Publish(new AlbumDeletedEvent { AlbumId = album.AlbumId });
         }
         EventAggregator.Publish(new RedrawAlbumViewEvent());
+        EventAggregator.Publish(new RefreshPlayqueueEvent());
+        EventAggregator.Publish(new TracksRemovedEvent());
     }
 
     private async void ExecuteEditReview(object o)

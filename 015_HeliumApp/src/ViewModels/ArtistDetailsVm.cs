@@ -724,9 +724,13 @@ public class ArtistDetailsVm : ViewModelBase
         if (MessageBoxWindow.ShowMessageQuery(TranslationHelper.GetString("DeleteAlbumsQuery"), TranslationHelper.GetString("Delete"),
                 MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
         foreach (var album in albums)
-            await AlbumViewBusiness.DeleteAlbumAsync(album.AlbumId, AlbumViewBusiness.GetTracksForAlbum(album.AlbumId));
+            if (await AlbumViewBusiness.DeleteAlbum(album.AlbumId, ServiceLocator.Instance.PlayQueueBusiness, ArtistViewBusiness,
+                    TrackViewBusiness, false, null, ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.IConnectionProps>()))
+                GeneralAppHelpers.GetMainWindow.ForceStopPlayback();
         // The page reloads the artist on this event (and goes back when the artist is gone).
         await EventAggregator.PublishAsync(new AlbumsDeletedEvent());
+        EventAggregator.Publish(new RefreshPlayqueueEvent());
+        await EventAggregator.PublishAsync(new TracksRemovedEvent());
     }
 
     private async void ExecuteEditReview(object o)
