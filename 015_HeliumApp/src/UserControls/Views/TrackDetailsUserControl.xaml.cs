@@ -116,6 +116,7 @@ public partial class TrackDetailsUserControl : HelpBaseUserControl, ISelectFile,
     private void AlbumMenuOpeningAction(RadContextMenu menu)
     {
         _vm.SelectedAlbum = (HeliumAlbum)lb.SelectedItem;
+        _albumVm.SelectedAlbum = _vm.SelectedAlbum;
         if (_vm.SelectedAlbum is null)
         {
             return;
@@ -454,6 +455,7 @@ public partial class TrackDetailsUserControl : HelpBaseUserControl, ISelectFile,
     private void Lb_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
         _vm.SelectedAlbum = (HeliumAlbum)lb.SelectedItem;
+        _albumVm.SelectedAlbum = _vm.SelectedAlbum;
     }
 
     /// <summary>
