@@ -73,6 +73,7 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
     /// </summary>
     private Point _oldSize = new(0, 0);
     private readonly AlbumDetailsVm _vm;
+    private readonly AlbumViewModel _albumVm = new();
     private bool _isFirstStart = true;
 
     /// <summary>
@@ -126,6 +127,24 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
             AlbumImageUserControl.Refresh(_vm.Album?.AlbumImage);
         };
 
+        // The picture menu runs the album view's commands on the loaded album (AlbumId is set when an album loads).
+        _albumVm.BindInterfaces(null, this);
+        AlbumImageUserControl.EnqueueNextCommand = _albumVm.EnqueueNextCommand;
+        AlbumImageUserControl.EnqueueLastCommand = _albumVm.EnqueueLastCommand;
+        AlbumImageUserControl.AteCommand = _albumVm.AteCommand;
+        AlbumImageUserControl.ChangePictureCommand = _albumVm.ChangePictureCommand;
+        AlbumImageUserControl.ViewOriginalCommand = _albumVm.ViewOriginalCommand;
+        AlbumImageUserControl.DeleteCommand = _albumVm.DeleteCommand;
+        AlbumImageUserControl.AddToPlaylistCommand = _albumVm.AddToPlaylistCommand;
+        AlbumImageUserControl.DownloadPictureCommand = _albumVm.DownloadAlbumPictureCommand;
+        AlbumImageUserControl.BrowseFolderInMeCommand = _albumVm.BrowseFolderInMeCommand;
+        AlbumImageUserControl.ClearPictureCommand = _albumVm.ClearPictureCommand;
+        AlbumImageUserControl.RenameCommand = _albumVm.RenameAlbumCommand;
+        AlbumImageUserControl.SaveAlbumPictureToTagsCommand = _albumVm.SaveAlbumPictureToTagsCommand;
+        AlbumImageUserControl.NewCollectionCommand = _albumVm.NewCollectionCommand;
+        AlbumImageUserControl.EditReviewCommand = _albumVm.EditReviewCommand;
+        AlbumImageUserControl.LoadPictureFromTagsCommand = _albumVm.LoadAlbumPictureFromTagsCommand;
+        AlbumImageUserControl.ExecScriptCommand = _albumVm.ExecScriptCommand;
         AlbumImageUserControl.EnableContextMenu();
 
         TracksButton.OnSelected += (_, __) =>
@@ -572,6 +591,7 @@ public partial class AlbumDetailsUserControl : HelpBaseUserControl, ISelectFile,
         }
 
         _vm.Album = album;
+        AlbumImageUserControl.AlbumId = album.AlbumId;
 
         // The view model must be refreshed before the artist mapping and details below, since they
         // read _vm.Album, tracks and genres.
