@@ -574,9 +574,8 @@ public class ArtistViewVm : Telerik.Windows.Controls.ViewModelBase
 
     private void SavePicture(HeliumArtist artist, string path)
     {
-        artist.ArtistPicturePath = path;
+        path = string.IsNullOrEmpty(path) ? SelectPictureFileHelper.RemoveArtistPicture(artist) : SelectPictureFileHelper.UpdateArtistPicture(artist, path);
         artist.ArtistImage = path;
-        ServiceLocator.Instance.ArtistViewBusiness.UpdateArtistInformation(artist);
         UpdateBackgroundPictureAction?.Invoke();
         UpdateItemSourceAction?.Invoke(path);
         _refresh?.RefreshData();
