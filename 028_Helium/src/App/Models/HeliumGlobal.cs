@@ -2962,6 +2962,9 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
         // Rename tool
         Instance.SortOrderWords = "The,DJ,MC,El,La,Los,Las,Le,Les";
 
+        // Seconds a track plays before it counts as played (a later start keeps at least 30).
+        Instance.PlayCounterUpdateInterval = 30;
+
         // Reads Count on the list as the constructor leaves it. The list must exist for this check
         // to run.
         if (Instance.ActiveRsbTabOrder.Count == 0)
@@ -3472,6 +3475,22 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
 
         _instance.UserVariables ??= new Dictionary<string, string>();
 
+        // Null means none: no nav button disabled, no Discogs filter.
+        _instance.DisabledNavButtons ??= [];
+        _instance.DiscogsFilter ??= [];
+
+        // 0 means unset: alerts show for 5 seconds, and up to 10 pictures are downloaded (as the
+        // download windows default it).
+        if (_instance.DesktopAlertTime <= 0)
+        {
+            _instance.DesktopAlertTime = 5;
+        }
+
+        if (_instance.MaximumPicturesToDownload <= 0)
+        {
+            _instance.MaximumPicturesToDownload = 10;
+        }
+
         // Keeps WmpRenderingTime within 1 to 50. Zero or negative becomes 25, and anything above
         // 50 is capped at 50.
         if (_instance.WmpRenderingTime <= 0)
@@ -3490,12 +3509,12 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
             _instance.SmartPlayStartOffset = 0;
         }
 
-        if (_instance.SmartPlayBreakOffset < 0)
+        if (_instance.SmartPlayBreakOffset <= 0)
         {
             _instance.SmartPlayBreakOffset = 60;
         }
 
-        if (_instance.SmartPlayOuttroOffset < 0)
+        if (_instance.SmartPlayOuttroOffset <= 0)
         {
             _instance.SmartPlayOuttroOffset = 30;
         }
