@@ -147,7 +147,9 @@ namespace Helium.App.Features.Options
             var initialCustomTrackListColumn8 = HeliumGlobal.Instance.CustomTrackListColumns[7].Template;
             var initialCustomTrackListColumn9 = HeliumGlobal.Instance.CustomTrackListColumns[8].Template;
             var initialCustomTrackListColumn10 = HeliumGlobal.Instance.CustomTrackListColumns[9].Template;
-            var initialDirectSoundDevice = HeliumGlobal.Instance.DirectSoundDevice;
+            // While no device was ever chosen the player opens the default device (-1), which is
+            // what the Player page saves for it.
+            var initialDirectSoundDevice = HeliumGlobal.Instance.DirectSoundDeviceSet ? HeliumGlobal.Instance.DirectSoundDevice : -1;
             var initialDirectSoundBuffer = HeliumGlobal.Instance.DirectSoundBuffer;
             var initialPort = HeliumGlobal.Instance.WebservicePort;
             var initialTheme = HeliumGlobal.Instance.ColorThemeFileName;
