@@ -601,6 +601,14 @@ public partial class MainToolbarUserControl
             ToolbarCommand.AutoTagWithDiscogs => vm.CalculateDiscogsIdsForReleasesCommand,
             ToolbarCommand.FilenameToTag => vm.FilenameToTagCommand,
             ToolbarCommand.BrowseInWindowsExplorer => vm.BrowseInWindowsExplorerCommand,
+            // Shows the visualizations view, or goes back to the page it was opened from.
+            ToolbarCommand.ToggleVisualization => new RelayCommand(_ =>
+            {
+                var nav = ServiceLocator.Instance.NavigationService;
+                _ = nav.ActivePage == Helium.App.Models.Types.ViewTypes.Visualizations
+                    ? nav.NavigateAsync(Helium.Abstractions.Types.NavigationRequest.FromNavigationArguments(nav.NavigationStack.Peek ?? nav.NavigationStack.DefaultPage))
+                    : nav.NavigateAsync(new Helium.Abstractions.Types.NavigationRequest { Page = Helium.Abstractions.Types.NavPageType.Visualizations });
+            }),
             _ => null,
         };
     }

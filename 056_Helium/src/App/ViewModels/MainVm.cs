@@ -132,7 +132,12 @@ namespace Helium.App.ViewModels
                 if (!string.IsNullOrEmpty(HeliumGlobal.Instance.DefaultScript))
                     Helium.App.Features.Scripting.ScriptProgressWindow.ExecScript(HeliumGlobal.Instance.DefaultScript);
             });
-            RunDefaultScriptCommand = ExecuteDefaultScriptCommand;
+            // The toolbar's script button runs the script picked on the Options toolbar page.
+            RunDefaultScriptCommand = new RelayCommand(_ =>
+            {
+                if (!string.IsNullOrEmpty(HeliumGlobal.Instance.SelectedToolbarScript))
+                    Helium.App.Features.Scripting.ScriptProgressWindow.ExecScript(HeliumGlobal.Instance.SelectedToolbarScript);
+            });
             SubtrackCommand = new RelayCommand(async _ =>
             {
                 var file = ActiveView?.SelectedFile;
