@@ -164,7 +164,11 @@ public partial class MainWindow : Telerik.Windows.Controls.RadWindow, IMainWindo
 
         var retrainMenuItem = GetTemplateChild("RetrainTemperatureModelMenuItem") as Telerik.Windows.Controls.RadMenuItem;
         if (retrainMenuItem != null)
+        {
             retrainMenuItem.Visibility = Visibility.Visible;
+            // Retrains the temperature model on the tracks selected in the active view.
+            retrainMenuItem.Click += (_, _) => new Helium.App.Features.TemperatureModel.RetrainTemperatureModelWindow([.. SelectedNeonTracks]) { Owner = this }.ShowDialog();
+        }
 
         // The cast menu is shown and bound only when UPnP casting is enabled.
         if (Helium.App.Classes.ActiveFeatures.FeatureTogglerValues.UpnpCastEnabled)
