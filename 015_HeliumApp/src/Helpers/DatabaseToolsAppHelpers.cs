@@ -90,7 +90,16 @@ public static partial class GeneralAppHelpers
         window.ShowDialog();
     }
 
-    public static void GeneralAddToDbDirect(string path) => GeneralAddToDbDirect([path]);
+    /// <summary>
+    /// Adds a folder at once (the music explorer's folder menu): the folder is scanned for audio files as the
+    /// add-to-library window scans its folders, and those not yet in the library are added.
+    /// </summary>
+    public static void GeneralAddToDbDirect(string path)
+    {
+        var knownFiles = new Helium.Business.GeneralBusiness().GetAllFiles();
+        GeneralAddToDbDirect(new Helium.Core.Utils.RecursiveScan().RecursiveScanPath(path, Helium.Abstractions.Constants.FileFilterConstants.AllAudioFilesFilterList)
+            .Where(x => !knownFiles.Contains(x)).ToList());
+    }
 
     /// <summary>
     /// The avatar background of a user: one colour of a fixed set, chosen by the name so it stays the same.
