@@ -72,28 +72,18 @@ namespace Helium.App.ViewModels
                 descending ? ListSortDirection.Descending : ListSortDirection.Ascending));
         }
         /// <summary>
-        /// Switches the list box between the grouped CollectionView and the flat Albums collection.
-        /// IsGrouped is kept in step with whichever source is bound.
+        /// Binds the list box to the CollectionView of the albums, sorted by the sort fields and grouped when a
+        /// group mode is set. IsGrouped is kept in step with the group mode.
         /// </summary>
         public void UpdateGroupedMode(RadListBox listBox)
         {
             // ItemsSource belongs to a UI control, so the switch is marshalled to the UI thread.
             GeneralAppHelpers.InvokeOnUiThread(() =>
             {
-
-                if (HeliumGlobal.Instance.AlbumGroupMode != AlbumGroupModes.None)
-                {
-                    // Grouping is applied before the view is bound, so the list box never shows
-                    // the ungrouped view.
-                    ApplyGroupingToStandardListViews();
-                    listBox.ItemsSource = CollectionView;
-                    IsGrouped = true;
-                }
-                else
-                {
-                    listBox.ItemsSource = Albums;
-                    IsGrouped = false;
-                }
+                // The view is built before it is bound, so the list box never shows it unsorted.
+                ApplyGroupingToStandardListViews();
+                listBox.ItemsSource = CollectionView;
+                IsGrouped = HeliumGlobal.Instance.AlbumGroupMode != AlbumGroupModes.None;
             });
         }
 

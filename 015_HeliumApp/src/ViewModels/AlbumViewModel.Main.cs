@@ -599,8 +599,6 @@ public partial class AlbumViewModel
         GeneralAppHelpers.InvokeOnUiThread(() =>
         {
             Albums = new ObservableCollection<HeliumAlbum>(albums);
-            if (HeliumGlobal.Instance.AlbumGroupMode != AlbumGroupModes.None)
-                ApplyGroupingToStandardListViews();
             RedrawParentAction?.Invoke(-1);
             if (StoredAlbumId != -1)
                 SelectAlbumByIdAction?.Invoke(StoredAlbumId);

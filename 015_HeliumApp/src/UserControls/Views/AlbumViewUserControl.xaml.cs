@@ -65,7 +65,14 @@ namespace Helium.App.UserControls.Views
             _vm = Application.Current.Resources["AlbumViewModel"] as AlbumViewModel;
             _vm.SetAnimationState += b => { GeneralAppHelpers.SetAnimationState(b, _sb); };
             _vm.BindInterfaces(this, this);
-            _vm.RedrawParentAction += _ => { lb.Items.Refresh(); };
+            // A refresh (-1) binds the list to its new albums, sorted and grouped as the settings ask, and the
+            // status bar counts them; a change to one album only redraws.
+            _vm.RedrawParentAction += id =>
+            {
+                if (id != -1) { lb.Items.Refresh(); return; }
+                _vm.UpdateGroupedMode(lb);
+                if (GlobalViewStates.ActiveViewType == ViewTypes.Albums) GeneralAppHelpers.GetMainWindow?.UpdateStatusBar();
+            };
 
             // The details page is reused for the lifetime of this view and subscribed to the
             // application events, so it stays current while embedded in the split pane.
@@ -280,8 +287,8 @@ namespace Helium.App.UserControls.Views
         /// </summary>
         public void SoftViewChange()
         {
-            lb.ItemsSource = _vm.Albums;
-            GeneralAppHelpers.GetMainWindow?.UpdateStatusBar(StatusbarText);
+            _vm.UpdateGroupedMode(lb);
+            GeneralAppHelpers.GetMainWindow?.UpdateStatusBar();
             if (_vm.ViewMode == ViewModes.Split && _vm.SelectedAlbum != null)
             {
                 _ = _albumDetailsPage.AlbumSelected(_vm.SelectedAlbumId);
@@ -292,7 +299,7 @@ namespace Helium.App.UserControls.Views
         {
             ResetFilter();
             await _vm.RefreshWithFilterAsync();
-            lb.ItemsSource = _vm.Albums;
+            _vm.UpdateGroupedMode(lb);
         }
 
         /// <summary>
@@ -414,13 +421,13 @@ namespace Helium.App.UserControls.Views
                 ServiceLocator.Instance.Log.Info($"RefreshAlbVTook: {sw.ElapsedMilliseconds}");
                 // ItemsSource is reassigned after the refresh because Refresh may replace the
                 // Albums collection instance.
-                lb.ItemsSource = _vm.Albums;
+                _vm.UpdateGroupedMode(lb);
                 SetScrollMode();
                 RestoreQuickFilter();
             }
             else
             {
-                lb.ItemsSource = _vm.Albums;
+                _vm.UpdateGroupedMode(lb);
             }
         }
 
@@ -454,7 +461,7 @@ namespace Helium.App.UserControls.Views
         private void RefreshWithFilter()
         {
             _vm.RefreshWithFilter();
-            lb.ItemsSource = _vm.Albums;
+            _vm.UpdateGroupedMode(lb);
             SetScrollMode();
         }
 
@@ -526,7 +533,7 @@ namespace Helium.App.UserControls.Views
                 log.Info($"AlbRebind1: {sw.ElapsedMilliseconds}");sw.Restart();
             _vm.RefreshWithFilter();
                 log.Info($"AlbRebind2: {sw.ElapsedMilliseconds}");sw.Restart();
-            lb.ItemsSource = _vm.Albums;
+            _vm.UpdateGroupedMode(lb);
                 log.Info($"AlbRebind3: {sw.ElapsedMilliseconds}");sw.Restart();
             SetScrollMode();
                 log.Info($"AlbRebind4: {sw.ElapsedMilliseconds}");sw.Restart();
@@ -534,7 +541,7 @@ namespace Helium.App.UserControls.Views
 
         public void RefreshData()
         {
-            lb.ItemsSource = _vm.Albums;
+            _vm.UpdateGroupedMode(lb);
             SetScrollMode();
         }
 
@@ -602,7 +609,7 @@ namespace Helium.App.UserControls.Views
             var selIdx = lb.SelectedIndex;
             lb.ItemsSource = null;
             SetViewMode();
-            lb.ItemsSource = _vm.Albums;
+            _vm.UpdateGroupedMode(lb);
             lb.ScrollIntoView(selIdx);
         }
 
@@ -799,7 +806,7 @@ namespace Helium.App.UserControls.Views
         {
             _vm.SimilarAlbumId = albumId;
             await _vm.Refresh(true);
-            lb.ItemsSource = _vm.Albums;
+            _vm.UpdateGroupedMode(lb);
             SetScrollMode();
         }
 
