@@ -2853,6 +2853,23 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
         _instance.OverwriteAlbumImages = true;
         _instance.OverwriteArtistImages = true;
         _instance.OverwriteLabelImages = true;
+
+        // Each album-details slot shows its own field, in the order the Visual fields window lists them
+        // (AdField1 keeps 0, the album name).
+        _instance.AdField2 = 1;
+        _instance.AdField3 = 2;
+        _instance.AdField4 = 3;
+        _instance.AdField5 = 4;
+        _instance.AdField6 = 5;
+        _instance.AdField7 = 6;
+        _instance.AdField8 = 7;
+        _instance.AdField9 = 8;
+        _instance.AdField10 = 9;
+        _instance.AdField11 = 10;
+        _instance.AdField12 = 11;
+        _instance.AdField13 = 12;
+        _instance.AdField14 = 13;
+
         _instance.ForceRatingUserId = -1;
 
         _instance.WmaArtistSeparator = " & ";
