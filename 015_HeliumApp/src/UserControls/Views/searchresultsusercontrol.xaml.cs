@@ -106,10 +106,11 @@ public partial class SearchResultsUserControl : ISelectFile, IActiveView, IActiv
         AlbumsRoot.DataContext = _albumVm;
         _albumVm.BindInterfaces(null, this);
 
-        // The tracks page is embedded here without its own filter bar or apply button. It is
-        // marked as having a simple filter so results pushed in through UpdateItemSource are shown
-        // as they are.
+        // The tracks page is embedded here without its own filter bar or apply button. As a handed
+        // list (not the library's Tracks type) and marked as having a simple filter, it shows the
+        // results pushed in through UpdateItemSource as they are.
         _tracksPage.NoViewChangeEvent = true;
+        _tracksPage.TracklistType = TracklistType.MusicExplorer;
         _tracksPage.FilterControl.Visibility = Visibility.Collapsed;
         _tracksPage.ViewHasSimpleFilter = true;
         _tracksPage.ApplyButton.Visibility = Visibility.Collapsed;
