@@ -137,6 +137,8 @@ public partial class MyComputerUserControl : HelpBaseUserControl, IActiveView, I
 
     private void UpdateItemSourceAction()
     {
+        // A folder read puts a new Tracks in the view model, so the grid is given the current one.
+        if (_vm.GridView != null) _vm.GridView.ItemsSource = _vm.Tracks;
         _vm.GridView?.Items.Refresh();
     }
 
