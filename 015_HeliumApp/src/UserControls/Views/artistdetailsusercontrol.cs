@@ -33,6 +33,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
+using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Helium.App.UserControls.EmbeddedArtistEdit;
 using Helium.Downloading;
@@ -177,6 +178,15 @@ namespace Helium.App.UserControls.Views
       });
 
       ArtistImageControl.EnableContextMenu();
+
+      // The rating picture follows the shown artist, as the album details page sets its own.
+      _viewModel.PropertyChanged += (_, e) =>
+      {
+        if (e.PropertyName == nameof(ArtistDetailsVm.Artist) && _viewModel.Artist != null)
+        {
+          RatingImage.Source = new BitmapImage(new Uri(_viewModel.Artist.RatingFilename, UriKind.RelativeOrAbsolute));
+        }
+      };
 
       ArtistEditButton.Visibility = Visibility.Visible;
       ArtistDownloadButton.Visibility = Visibility.Visible;
@@ -1856,6 +1866,65 @@ namespace Helium.App.UserControls.Views
     private void CogImageEx_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
     {
       _viewModel.ConfigureBgCommand.Execute(null);
+    }
+
+    /// <summary>
+    /// Opens the artist editor the artists page opens; once saved, ArtistUpdatedEvent makes OnArtistUpdated
+    /// reload this page.
+    /// </summary>
+    private async void ArtistEditButton_OnClick(object sender, RoutedEventArgs e)
+    {
+      if (_viewModel.Artist == null || !GeneralAppHelpers.UnlockPartymode())
+      {
+        return;
+      }
+
+      var artistId = _viewModel.Artist.ArtistId;
+      var dlg = new Features.EditArtist.NewEditArtistWindow();
+      await dlg.Populate(artistId);
+      if (dlg.ShowDialog() != true)
+      {
+        return;
+      }
+
+      await EventAggregator.PublishAsync(new ArtistUpdatedEvent { ArtistId = artistId });
+    }
+
+    /// <summary>
+    /// The heart stores the artist's favourite in the library, as the script call SetArtistAsFavourite does; the
+    /// shown and the cached artist follow, so the artists page filters by it.
+    /// </summary>
+    private void FavButton_OnClick(object sender, RoutedEventArgs e)
+    {
+      if (_viewModel.Artist == null || !GeneralAppHelpers.UnlockPartymode())
+      {
+        return;
+      }
+
+      var isFavourite = FavButton.IsChecked == true;
+      ServiceLocator.Instance.Resolve<IArtistViewDal>().SetArtistFavourite(_viewModel.Artist.ArtistId, isFavourite);
+      _viewModel.Artist.IsFavourite = isFavourite;
+      var cached = ArtistViewBusiness.GetArtistByIdFromCache(_viewModel.Artist.ArtistId);
+      if (cached != null)
+      {
+        cached.IsFavourite = isFavourite;
+      }
+
+      EventAggregator.Publish(new ArtistFavouriteChangedSoftEvent { ArtistId = _viewModel.Artist.ArtistId, IsFavourite = isFavourite });
+    }
+
+    /// <summary>
+    /// Each relation button (its Tag names the relation) lists the artists so related on the similar-artists page.
+    /// </summary>
+    private void RelationButton_OnClick(object sender, RoutedEventArgs e)
+    {
+      if (_viewModel.Artist == null)
+      {
+        return;
+      }
+
+      var relationType = Enum.Parse<HeliumRelationTypes>((string)((FrameworkElement)sender).Tag);
+      GeneralAppHelpers.GetMainWindow.ShowSimilarArtists(_viewModel.Artist.ArtistId, _viewModel.Artist.ArtistName, relationType);
     }
     #endregion
 
