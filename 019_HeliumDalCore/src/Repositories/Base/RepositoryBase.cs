@@ -540,7 +540,7 @@ namespace Helium.Dal.Core.Repositories.Base
 
         /// <summary>
         /// Same conversion and floor as RepositoryBaseNew.GetDbInteger, e.g. a null cell with
-        /// defaults gives 0.
+        /// defaults gives 0; a double (what SQLite returns for an AVG) is read here as well.
         /// </summary>
         protected int GetDbInteger(DbDataReader reader, int ordinalIndex, int defaultValue = 0, int minValue = -1)
         {
@@ -557,6 +557,8 @@ namespace Helium.Dal.Core.Repositories.Base
                     res = reader.GetByte(ordinalIndex);
                 else if (reader[ordinalIndex] is decimal)
                     res = (int)reader.GetDecimal(ordinalIndex);
+                else if (reader[ordinalIndex] is double)
+                    res = (int)reader.GetDouble(ordinalIndex);
             }
 
             return res > minValue ? res : minValue;
