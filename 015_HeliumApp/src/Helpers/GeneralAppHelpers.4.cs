@@ -205,10 +205,6 @@ namespace Helium.App.Helpers
 
             // Update the database with the changed tags
             await GeneralToolHelpers.UpdateTagsInDatabase(imFileList, false, null, false);
-
-            // The album's rating is written to the database and the cache after the tag update, whose album summary
-            // rewrites it (as 0 on SQLite, where the tracks' average rating is read back as a real).
-            await AlbumViewBusiness.UpdateAlbumRatings(Helium.App.Models.HeliumGlobal.Instance.ActiveUserId, null, new[] { albumId });
         }
     }
 }
