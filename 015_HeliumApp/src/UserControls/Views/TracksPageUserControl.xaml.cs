@@ -903,12 +903,12 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
 
     public async Task ResetFilterAsync()
     {
+        // AvoidRefresh is held while the rating, favourite, genre and text are reset, so the view model
+        // is refreshed once at the end rather than once per property.
+        _vm.AvoidRefresh = true;
         Rating.Value = 0;
         _vm.IsFavourite = false;
         _vm.RatingFilter = 0;
-        // AvoidRefresh is held while the genre and text are reset, so the view model is refreshed
-        // once at the end rather than once per property.
-        _vm.AvoidRefresh = true;
         // Index 0 of Genres is used as the neutral selection when resetting.
         if (_vm.Genres != null) _vm.SelectedGenre = _vm.Genres[0];
         FilterTextBox.Text = string.Empty;
@@ -1645,6 +1645,8 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
 
         if (!success || filterHolder == null) return;
 
+        // Held while the filters are restored, so only the refresh at the end runs.
+        _vm.AvoidRefresh = true;
         Rating.Value = filterHolder.Rating;
         _vm.IsFavourite = filterHolder.IsFavourite;
         FilterTextBox.Text = filterHolder.Query;
@@ -1656,6 +1658,7 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
             var genre = _vm.Genres.FirstOrDefault(x => x.Id == filterHolder.Genre);
             if (genre is not null) _vm.SelectedGenre = genre;
         }
+        _vm.AvoidRefresh = false;
 
         _vm.RefreshWithFilter();
         // The stored quick filter query is cleared once it has been restored, so it is applied
