@@ -2004,7 +2004,13 @@ public partial class TracksPageUserControl : ITracksPage, IMusicExplorerTrackLis
 
     private void OnTracksRemoved(TracksRemovedEvent data)
     {
-        GeneralAppHelpers.InvokeOnUiThread(() => Rebind());
+        // After a sort the grid shows an ordered copy of the list, which the removal does not reach
+        // until the items are read again.
+        GeneralAppHelpers.InvokeOnUiThread(() =>
+        {
+            TracksControl.RefreshGridViewItems();
+            Rebind();
+        });
 
         if (_vm.TrackViewMode == TrackViewModes.AlbumDetails && _player.CurrentTrack is not null)
         {
