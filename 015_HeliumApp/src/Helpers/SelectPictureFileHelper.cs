@@ -47,7 +47,8 @@ public static class SelectPictureFileHelper
     }
 
     /// <summary>
-    /// Copies the picture to the artist image folder and stores its path. Returns the stored path.
+    /// Copies the picture to the artist image folder, stores its path and caches it as the artist's thumbnail
+    /// (art_id.jpg, which the artists read back on a later start show). Returns the stored path.
     /// </summary>
     public static string UpdateArtistPicture(Helium.App.Models.Types.HeliumArtist artist, string pictureFile)
     {
@@ -58,6 +59,7 @@ public static class SelectPictureFileHelper
 
         var newPath = ServiceLocator.Instance.Resolve<Helium.Abstractions.Interfaces.IPictureManager>().CopyArtistPicture(pictureFile, artist.ArtistName);
         ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.IArtistViewDal>().UpdateArtistPicturePath(artist.ArtistId, newPath);
+        ServiceLocator.Instance.Resolve<IPictureCache>().CreateImageCache(newPath, artist.ArtistId, ImageCacheType.Artist);
         artist.ArtistPicturePath = newPath;
         return newPath;
     }
