@@ -975,6 +975,8 @@ namespace Helium.App.UserControls.Views
       var artists = await ArtistViewBusiness.GetSpecificArtist(_viewModel.Artist.ArtistId);
       if (artists.Count == 0)
       {
+        // The gone artist is dropped, so a later event of the same removal does not go back again.
+        _viewModel.Artist = null;
         GeneralAppHelpers.GetMainWindow.GoBackOrDefault(true);
         return;
       }
