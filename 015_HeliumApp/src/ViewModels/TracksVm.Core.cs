@@ -987,6 +987,8 @@ namespace Helium.App.ViewModels
         private async void ExecuteSetRating(object o)
         {
             if (o is not int rating) return;
+            // The menu hands half stars (0-10); the library holds 0-255.
+            rating = TalrofenHelpers.UpsizeRating(rating);
             foreach (var track in SelectedTracks.ToList())
             {
                 await TrackViewBusiness.UpdateRatingForTrack(track, rating);
