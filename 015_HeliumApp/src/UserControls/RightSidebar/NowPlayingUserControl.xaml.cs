@@ -123,16 +123,6 @@ public partial class NowPlayingUserControl
         if (_vm.CurrentTrack?.AlbumId > 0) GeneralAppHelpers.GetMainWindow.ShowAlbumsDetails(_vm.CurrentTrack.AlbumId, true);
     }
 
-    private void PrevButton_OnClick(object sender, RoutedEventArgs e)
-    {
-        GeneralAppHelpers.GetMainWindow.PlayPreviousTrack();
-    }
-
-    private void NextButton_OnClick(object sender, RoutedEventArgs e)
-    {
-        GeneralAppHelpers.GetMainWindow.PlayNextTrack();
-    }
-
     private void UIElement_OnPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
     {
         if (sender is not Button bt)
