@@ -364,6 +364,8 @@ namespace Helium.App.ViewModels
 
         private async Task SetRatingAsync(int rating)
         {
+            // The menu hands half stars (0-10); the library holds 0-255.
+            rating = TalrofenHelpers.UpsizeRating(rating);
             foreach (var track in SelectedTracks)
             {
                 await ServiceLocator.Instance.TrackViewBusiness.UpdateRatingForTrack(track, rating);
