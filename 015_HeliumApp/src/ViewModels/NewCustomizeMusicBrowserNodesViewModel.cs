@@ -97,7 +97,7 @@ public class NewCustomizeMusicBrowserNodesViewModel : ViewModelBase
             NodeType.RecentlyPlayed,
         };
         AvailableNodes = tmpAvailableNodes.ToObservableCollection();
-        List<NodeType> selectedChilds = node.Childs;
+        List<NodeType> selectedChilds = [.. node.Childs];
         // The first child entry is the node's own root type, so Childs must hold at least one
         // entry or this throws; it is set aside here and put back at index 0 on apply.
         _rootType = selectedChilds[0];
@@ -256,6 +256,7 @@ public class NewCustomizeMusicBrowserNodesViewModel : ViewModelBase
         AvailableNodes = items
             .OrderBy(i => i)
             .ToObservableCollection();
+        OnPropertyChanged(() => AvailableNodes);
     }
 
     private bool CanRemoveChildNode()

@@ -1332,8 +1332,8 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
                 {
                     customizeDialog.Populate(rootItem);
                     customizeDialog.ShowDialog();
-                    // DialogResult is nullable. A closed dialog counts as cancelled.
-                    if (customizeDialog.DialogResult.GetValueOrDefault())
+                    // Only OK (the view model's apply) writes the new children; Cancel and the close button leave them.
+                    if (customizeDialog.IsDirty)
                     {
                         NewMusicExplorerSettings.SaveSettings();
                         await _vm.RefreshAsync(false);
