@@ -128,16 +128,11 @@ namespace Helium.App.ViewModels
             });
             ExecuteDefaultScriptCommand = new RelayCommand(_ =>
             {
-                // Options: the script the key runs without asking.
-                if (!string.IsNullOrEmpty(HeliumGlobal.Instance.DefaultScript))
-                    Helium.App.Features.Scripting.ScriptProgressWindow.ExecScript(HeliumGlobal.Instance.DefaultScript);
-            });
-            // The toolbar's script button runs the script picked on the Options toolbar page.
-            RunDefaultScriptCommand = new RelayCommand(_ =>
-            {
+                // The default script, picked on the Options toolbar page, runs without asking (key and toolbar button).
                 if (!string.IsNullOrEmpty(HeliumGlobal.Instance.SelectedToolbarScript))
                     Helium.App.Features.Scripting.ScriptProgressWindow.ExecScript(HeliumGlobal.Instance.SelectedToolbarScript);
             });
+            RunDefaultScriptCommand = ExecuteDefaultScriptCommand;
             SubtrackCommand = new RelayCommand(async _ =>
             {
                 var file = ActiveView?.SelectedFile;
