@@ -3,7 +3,9 @@ using ZalreLia.Abstractions.Interfaces;
 using ZalreLia.Abstractions.Structs;
 using ZalreLia.Abstractions.Types;
 using ZalreLia.Factories;
+using ZalreLia.Helpers;
 using ZalreLia.Mocks;
+using ZalreLia.TagFormats.Vorbis;
 
 namespace ZalreLia.Tests;
 
@@ -320,5 +322,31 @@ public class TagRoundTripTests : IDisposable
         Assert.Contains(read.M4ATag.Frames, f => f.Key == "stik");
         Assert.Contains(read.M4ATag.Frames, f => f.Key == "----" && f.Value == "smpb value");
         Assert.True(read.IsValid);
+    }
+
+    /// <summary>
+    /// The Vorbis field mapping as Options › Tags saves it on OK and the program's start loads it.
+    /// The mapping is shared, so the test sits with the tests that read Vorbis tags and restores it.
+    /// </summary>
+    [Fact]
+    public void The_saved_vorbis_field_mapping_is_loaded_at_the_next_start()
+    {
+        var file = Path.Combine(_folder, "vorbis_frames.json");
+        var manager = new VorbisFrameManager();
+        try
+        {
+            VorbisFrameMapper.FrameConverter.ArtistList = ["ARTIST", "PERFORMER", "MYARTIST"];
+            manager.Save(file);
+            VorbisFrameMapper.FrameConverter.InitDefaults();
+
+            manager.Init(file);
+
+            Assert.Equal(["ARTIST", "PERFORMER", "MYARTIST"], VorbisFrameMapper.FrameConverter.ArtistList);
+            Assert.Equal(["TITLE"], VorbisFrameMapper.FrameConverter.TitleList);
+        }
+        finally
+        {
+            VorbisFrameMapper.FrameConverter.InitDefaults();
+        }
     }
 }

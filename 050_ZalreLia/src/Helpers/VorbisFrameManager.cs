@@ -28,7 +28,7 @@ namespace ZalreLia.Helpers
                     {
                         VorbisFrameMapper.FrameConverter.Clear();
                         VorbisFrameMapper.FrameConverter =
-                            JsonSerializer.Deserialize<VorbisFrameConverter>(data);
+                            JsonSerializer.Deserialize<VorbisFrameConverter>(data, new JsonSerializerOptions { IncludeFields = true });
                     }
                 }
                 catch { VorbisFrameMapper.FrameConverter.InitDefaults(); }
@@ -43,7 +43,7 @@ namespace ZalreLia.Helpers
         {
             try
             {
-                string data = JsonSerializer.Serialize(VorbisFrameMapper.FrameConverter);
+                string data = JsonSerializer.Serialize(VorbisFrameMapper.FrameConverter, new JsonSerializerOptions { IncludeFields = true });
                 // Write failures are swallowed, so the caller cannot tell whether the mapping was
                 // stored.
                 File.WriteAllText(filename, data);
