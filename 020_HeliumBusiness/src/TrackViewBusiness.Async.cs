@@ -32,12 +32,16 @@ namespace Helium.Business
         private readonly List<int> _deletedArtistIds = new List<int>();
 
         public TrackViewBusiness(Helium.Dal.Interfaces.ITrackViewDal dal, AppTrackViewDal trackViewDal, ICollectionVolumeCache collectionVolumeCache,
+            IHeliumTracksCache tracksCache, IHeliumGenreCache genreCache, IHeliumGenreStyleCache genreStyleCache,
             IVolumeDetailCache volumeDetailCache, ILog log, ISmartPlaylist smartPlaylist, IGeneralSettings generalSettings)
             : this(dal, log, smartPlaylist, generalSettings)
         {
             _trackViewDal = trackViewDal;
             _collectionVolumeCache = collectionVolumeCache;
             _volumeDetailCache = volumeDetailCache;
+            Caches.TracksCache.Cache = tracksCache;
+            Caches.GenreCache.Cache = genreCache;
+            Caches.GenreStyleCache.Cache = genreStyleCache;
         }
 
         public List<int> DeletedArtistIds
