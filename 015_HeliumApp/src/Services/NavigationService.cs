@@ -360,9 +360,8 @@ public sealed class NavigationService : INavigationService
                 ViewHasSimpleFilter = false
             };
 
-            // The tracks page initialises itself through InitViewAsync rather than
-            // InternalViewCreated.
             await _tracksPage.InitViewAsync();
+            InternalViewCreated(_tracksPage);
         }
 
         return _tracksPage;

@@ -232,6 +232,7 @@ public partial class SearchResultsUserControl : ISelectFile, IActiveView, IActiv
 
         EventAggregator.Subscribe<AlbumViewContextMenuChangedEvent>(OnAlbumViewContextMenuChanged);
         EventAggregator.Subscribe<AlbumPictureChangedEvent>(OnAlbumPictureChanged);
+        _tracksPage.SubscribeToEvents();
     }
 
     private void OnAlbumViewContextMenuChanged(AlbumViewContextMenuChangedEvent @event)
