@@ -32,7 +32,7 @@ namespace Helium.Business
         private readonly List<int> _deletedArtistIds = new List<int>();
 
         public TrackViewBusiness(Helium.Dal.Interfaces.ITrackViewDal dal, AppTrackViewDal trackViewDal, ICollectionVolumeCache collectionVolumeCache,
-            IHeliumTracksCache tracksCache, IHeliumGenreCache genreCache, IHeliumGenreStyleCache genreStyleCache,
+            IHeliumTracksCache tracksCache, IHeliumGenreCache genreCache,
             IVolumeDetailCache volumeDetailCache, ILog log, ISmartPlaylist smartPlaylist, IGeneralSettings generalSettings)
             : this(dal, log, smartPlaylist, generalSettings)
         {
@@ -41,7 +41,6 @@ namespace Helium.Business
             _volumeDetailCache = volumeDetailCache;
             Caches.TracksCache.Cache = tracksCache;
             Caches.GenreCache.Cache = genreCache;
-            Caches.GenreStyleCache.Cache = genreStyleCache;
         }
 
         public List<int> DeletedArtistIds

@@ -6,7 +6,7 @@ using Helium.App.Models.Types;
 namespace Helium.Business.Caches
 {
     /// <summary>
-    /// The genre styles by id: the entries of the desktop's style cache (049), handed in through Cache.
+    /// The genre styles by id, in a style cache (049) of the business's own: the registered one is only refilled by the genre page, which drops the [Uncategorized] placeholder.
     /// </summary>
     public static class GenreStyleCache
     {
