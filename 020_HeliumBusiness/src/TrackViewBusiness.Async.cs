@@ -32,12 +32,15 @@ namespace Helium.Business
         private readonly List<int> _deletedArtistIds = new List<int>();
 
         public TrackViewBusiness(Helium.Dal.Interfaces.ITrackViewDal dal, AppTrackViewDal trackViewDal, ICollectionVolumeCache collectionVolumeCache,
+            IHeliumTracksCache tracksCache, IHeliumGenreCache genreCache,
             IVolumeDetailCache volumeDetailCache, ILog log, ISmartPlaylist smartPlaylist, IGeneralSettings generalSettings)
             : this(dal, log, smartPlaylist, generalSettings)
         {
             _trackViewDal = trackViewDal;
             _collectionVolumeCache = collectionVolumeCache;
             _volumeDetailCache = volumeDetailCache;
+            Caches.TracksCache.Cache = tracksCache;
+            Caches.GenreCache.Cache = genreCache;
         }
 
         public List<int> DeletedArtistIds
