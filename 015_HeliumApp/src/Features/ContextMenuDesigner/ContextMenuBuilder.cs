@@ -443,7 +443,7 @@ namespace Helium.App.Features.ContextMenuDesigner
                 new() { IsSeparator = true },
                 new() { Caption = t("Properties"), MenuAction = CustomContextMenuItemAction.Properties },
                 new() { IsSeparator = true },
-                new() { Caption = t("CustomizeContextMenu_ENDINGDOTS"), MenuAction = CustomContextMenuItemAction.CustomizeContextMenu }
+                new() { Caption = t("CustomizeContextMenu"), MenuAction = CustomContextMenuItemAction.CustomizeContextMenu }
             ];
         }
         
@@ -565,7 +565,7 @@ namespace Helium.App.Features.ContextMenuDesigner
                 new() { IsSeparator = true },
                 new() { Caption = t("Properties"), MenuAction = CustomContextMenuItemAction.Properties },
                 new() { IsSeparator = true },
-                new() { Caption = t("CustomizeContextMenu_ENDINGDOTS"), MenuAction = CustomContextMenuItemAction.CustomizeContextMenu }
+                new() { Caption = t("CustomizeContextMenu"), MenuAction = CustomContextMenuItemAction.CustomizeContextMenu }
             };
         }
         
