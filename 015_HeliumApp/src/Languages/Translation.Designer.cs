@@ -271,14 +271,7 @@ namespace Helium.App.Languages {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &lt;Button x:Name=&quot;ButtonAutoSizeColumns&quot; Style=&quot;{DynamicResource BottomButtonStyle}&quot; Focusable=&quot;False&quot; Click=&quot;AutoSizeColumns&quot;&gt;
-        ///                &lt;Button.LayoutTransform&gt;
-        ///                    &lt;ScaleTransform ScaleX=&quot;0.58&quot; ScaleY=&quot;0.58&quot; /&gt;
-        ///                &lt;/Button.LayoutTransform&gt;
-        ///                &lt;Button.Content&gt;
-        ///                    &lt;iconPacks:PackIconLucide x:Name=&quot;IconPackAutoSizeColumns&quot; Width=&quot;40&quot; Height=&quot;19&quot; Kind=&quot;Columns2&quot; /&gt;
-        ///                &lt;/Button.Content&gt;
-        ///            &lt;/Button&gt;.
+        ///   Looks up a localized string similar to Auto-size columns.
         /// </summary>
         public static string AutoSizeColumns {
             get {

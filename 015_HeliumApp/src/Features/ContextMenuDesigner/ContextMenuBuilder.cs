@@ -712,7 +712,7 @@ namespace Helium.App.Features.ContextMenuDesigner
                 new() { IsSeparator = true },
                 new() { Caption = t("Options"), MenuAction = CustomContextMenuItemAction.Options },
                 new() { IsSeparator = true },
-                new() { Caption = t("CustomizeContextMenu_ENDINGDOTS"), MenuAction = CustomContextMenuItemAction.CustomizeContextMenu }
+                new() { Caption = t("CustomizeContextMenu"), MenuAction = CustomContextMenuItemAction.CustomizeContextMenu }
             };
         }
         
@@ -812,7 +812,7 @@ namespace Helium.App.Features.ContextMenuDesigner
                 new() { IsSeparator = true },
                 new() { Caption = t("VisualFields"), MenuAction = CustomContextMenuItemAction.VisualFields },
                 new() { IsSeparator = true },
-                new() { Caption = t("CustomizeContextMenu_ENDINGDOTS"), MenuAction = CustomContextMenuItemAction.CustomizeContextMenu }
+                new() { Caption = t("CustomizeContextMenu"), MenuAction = CustomContextMenuItemAction.CustomizeContextMenu }
             };
         }
         
@@ -913,7 +913,7 @@ namespace Helium.App.Features.ContextMenuDesigner
                 new() { IsSeparator = true },
                 new() { Caption = t("Properties"), MenuAction = CustomContextMenuItemAction.Properties },
                 new() { IsSeparator = true },
-                new() { Caption = t("CustomizeContextMenu_ENDINGDOTS"), MenuAction = CustomContextMenuItemAction.CustomizeContextMenu }
+                new() { Caption = t("CustomizeContextMenu"), MenuAction = CustomContextMenuItemAction.CustomizeContextMenu }
             };
         }
         
