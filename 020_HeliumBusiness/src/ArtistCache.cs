@@ -1,17 +1,18 @@
+using Helium.App.Dal.Caches;
+using Helium.App.Dal.Interfaces;
 using Helium.App.Models.Types;
 using System.Collections.Generic;
 
 namespace Helium.Business
 {
-  /// <summary>
-  /// Static process-wide store; plain Dictionary offers no locking across threads.
-  /// </summary>
   public static class ArtistCache
   {
     /// <summary>
-    /// Readonly fixes the instance only; entries can still be added or removed.
+    /// The desktop's artist cache (049); the artist view business hands in the one it uses.
     /// </summary>
-    public static readonly Dictionary<int, HeliumArtist> Artists = new Dictionary<int, HeliumArtist>();
+    public static IHeliumArtistCache Cache { get; set; } = new HeliumArtistCache();
+
+    public static IDictionary<int, HeliumArtist> Artists => Cache.Data;
     public static Dictionary<int, List<HeliumArtistDetailItem>> ArtistDetailMappings = new Dictionary<int, List<HeliumArtistDetailItem>>();
   }
 }

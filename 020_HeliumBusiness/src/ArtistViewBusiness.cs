@@ -30,6 +30,7 @@ namespace Helium.Business
             _artistRepository = artistRepository;
             _artistCache = artistCache;
             _albumArtistMapperCache = albumArtistMapperCache;
+            ArtistCache.Cache = artistCache;
         }
 
         public Action<string> SplashUpdateAction { get; set; }
