@@ -13,6 +13,6 @@ namespace Helium.Business
     public static IHeliumArtistCache Cache { get; set; } = new HeliumArtistCache();
 
     public static IDictionary<int, HeliumArtist> Artists => Cache.Data;
-    public static Dictionary<int, List<HeliumArtistDetailItem>> ArtistDetailMappings = new Dictionary<int, List<HeliumArtistDetailItem>>();
+    public static IDictionary<int, List<HeliumArtistDetailItem>> ArtistDetailMappings => Cache.ArtistDetailMappings;
   }
 }

@@ -592,8 +592,8 @@ namespace Helium.Business
             Stopwatch st = new Stopwatch();
             st.Start();
             // The artist mappings are replaced from the database on every call.
-            ArtistCache.ArtistDetailMappings = _dal.GetArtistMappings();
-            var artistMap = ArtistCache.ArtistDetailMappings;
+            var artistMap = _dal.GetArtistMappings();
+            ArtistCache.Cache.AssignMapper(artistMap);
             // fill the mapping table too
             if (detailIds == null || !detailIds.Any())
             {
