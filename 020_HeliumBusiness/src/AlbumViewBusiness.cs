@@ -72,6 +72,7 @@ namespace Helium.Business
         {
             SplashUpdateAction?.Invoke("Albums");
             var albums = await _albumRepository.GetAlbumsAllAsync();
+            SetAlbumGenres(albums);
             _albumCache.Clear();
             foreach (var album in albums)
                 _albumCache.Add(album);
@@ -102,10 +103,23 @@ namespace Helium.Business
             var ids = albumIds.Distinct().ToList();
             var albums = await _albumRepository.GetAlbumsAsync(string.Join(",", ids),
                 "tblAlbumRating.User_ID = " + HeliumGlobal.Instance.ActiveUserId);
+            SetAlbumGenres(albums);
             foreach (var id in ids)
                 _albumCache.Remove(id);
             foreach (var album in albums)
                 _albumCache.Add(album);
+        }
+
+        /// <summary>
+        /// Sets each album's AlbumGenre to the genres of its cached tracks, as the album page lists them, joined by ';'.
+        /// </summary>
+        private static void SetAlbumGenres(List<HeliumAlbum> albums)
+        {
+            var genres = TracksCache.Tracks.Values.Where(t => !string.IsNullOrEmpty(t.Genre))
+                .OrderBy(t => t.CurrentCd).ThenBy(t => t.CurrentTrack).ToLookup(t => t.AlbumId, t => t.Genre);
+            foreach (var album in albums)
+                album.AlbumGenre = string.Join(";", genres[album.AlbumId].SelectMany(g => g.Split(';')).Select(g => g.Trim())
+                    .Where(g => g.Length > 0).Distinct(StringComparer.OrdinalIgnoreCase));
         }
 
         public HeliumAlbum AlbumFromCache(int albumId) => _albumCache.GetById(albumId);
