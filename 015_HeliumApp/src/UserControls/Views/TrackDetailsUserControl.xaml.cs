@@ -53,7 +53,7 @@ public partial class TrackDetailsUserControl : HelpBaseUserControl, ISelectFile,
         "SampleRateText", "UserColumn1", "UserColumn2", "UserColumn3", "UserColumn4", "UserColumn5", "UserColumn6",
         "UserColumn7", "UserColumn8", "UserColumn9", "UserColumn10", "FullCdString", "OrgYearString",
         "GetMultipleArtistString", "ObscureImage", "QualityImage", "ReleaseTypeAsInt", "AggregatedCdString",
-        "AggregatedTrackString", "BpmVis", "FavFilenameVis", "FavouriteOpacity", "IsActive", "RatingImageVis"
+        "AggregatedTrackString", "BpmVis", "FavFilenameVis", "FavouriteOpacity", "IsActive", "RatingImageVis", "GenreVis"
     };
 
     private IEventAggregator EventAggregator { get; set; }
