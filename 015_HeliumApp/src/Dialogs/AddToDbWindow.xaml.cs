@@ -169,9 +169,9 @@ namespace Helium.App.Dialogs
             artistBus.CacheAllArtists();
             artistBus.CacheAllAlbumArtistsMappings();
             artistBus.CacheAllAlbumArtists();
-            ServiceLocator.Instance.AlbumViewBusiness.CacheAllAlbums();
             var trackBus = ServiceLocator.Instance.TrackViewBusiness;
             trackBus.CacheAllTracks().Wait();
+            ServiceLocator.Instance.AlbumViewBusiness.CacheAllAlbums();
             trackBus.CalculateAllUserTrackFields(ServiceLocator.Instance.TagToString);
             trackBus.MapArtistsToTracksAsync(null).Wait();
 
