@@ -687,7 +687,8 @@ public class ArtistDetailsVm : ViewModelBase
         if (album == null || _selectFile == null) return;
         var file = _selectFile.SelectFile(album.AlbumPath ?? string.Empty);
         if (string.IsNullOrEmpty(file)) return;
-        SaveAlbumPicture(album, file);
+        SelectPictureFileHelper.UpdateAlbumPicture(album, file, null, null);
+        RedrawParentAction?.Invoke();
     }
 
     private void SaveAlbumPicture(HeliumAlbum album, string path)
