@@ -100,9 +100,10 @@ namespace Helium.Models
                 albumPicturePath = value;
 
                 // Any path without "no-album.jpg", matched case-insensitively anywhere in the
-                // string, swaps in the cached picture for this album id instead of the given path.
+                // string, swaps in the cached picture for this album id instead of the given path;
+                // an empty path (no picture) takes the placeholder, as the library read does.
                 // Writing _albumImage directly raises no AlbumImage notification.
-                if (albumPicturePath.IndexOf("no-album.jpg", StringComparison.InvariantCultureIgnoreCase) == -1)
+                if (albumPicturePath.Length > 0 && albumPicturePath.IndexOf("no-album.jpg", StringComparison.InvariantCultureIgnoreCase) == -1)
                     _albumImage = TalrofenHelpers.CacheAlbumPictureFilename(_albumId);
                 else
                 {
