@@ -838,7 +838,11 @@ public partial class AlbumViewModel
         {
             if (string.IsNullOrEmpty(album.AlbumPath) || !Directory.Exists(album.AlbumPath)) continue;
             var path = GeneralAppHelpers.SaveFirstTagPictureToAlbumFolder(album.AlbumId, album.AlbumPath);
-            if (!string.IsNullOrEmpty(path)) SavePicture(album, path);
+            if (string.IsNullOrEmpty(path)) continue;
+            SelectPictureFileHelper.UpdateAlbumPicture(album, path, null, null);
+            RedrawItemAction?.Invoke(album.AlbumId, album.AlbumPicturePath);
+            UpdateBackgroundPicture?.Invoke();
+            _refresh?.RefreshData();
         }
     }
 

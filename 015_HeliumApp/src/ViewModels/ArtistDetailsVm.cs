@@ -707,7 +707,9 @@ public class ArtistDetailsVm : ViewModelBase
         {
             if (string.IsNullOrEmpty(album.AlbumPath) || !Directory.Exists(album.AlbumPath)) continue;
             var path = GeneralAppHelpers.SaveFirstTagPictureToAlbumFolder(album.AlbumId, album.AlbumPath);
-            if (!string.IsNullOrEmpty(path)) SaveAlbumPicture(album, path);
+            if (string.IsNullOrEmpty(path)) continue;
+            SelectPictureFileHelper.UpdateAlbumPicture(album, path, null, null);
+            RedrawParentAction?.Invoke();
         }
     }
 
