@@ -102,6 +102,7 @@ public class ArtistDetailsVm : ViewModelBase
         SelectNoneCommand = new RelayCommand(_ => { foreach (var album in ActiveAlbums) album.IsSelected = false; });
         AssignAlbumToVolumeCommand = new RelayCommand(ExecuteAssignToVolume);
         ResetAlbumVolumeCommand = new RelayCommand(async o => await TrackViewBusiness.ClearVolumeForTracksAsync(TracksFromParameter(o)));
+        FileSyncCommand = new RelayCommand(o => Features.DeviceSync.DeviceSyncWindow.ShowFileSync(AlbumsFromParameter(o)));
         SetAlbumRatingCommand = new RelayCommand(async o =>
             await GeneralAppHelpers.HandleAlbumMenuByAction(CustomContextMenuItemAction.SetRating, o, SelectedAlbum?.AlbumId ?? 0));
         SetReleaseTypeCommand = new RelayCommand(ExecuteSetReleaseType);
@@ -344,6 +345,7 @@ public class ArtistDetailsVm : ViewModelBase
     public RelayCommand SelectNoneCommand { get; }
     public RelayCommand AssignAlbumToVolumeCommand { get; }
     public RelayCommand ResetAlbumVolumeCommand { get; }
+    public RelayCommand FileSyncCommand { get; }
     public RelayCommand SetAlbumRatingCommand { get; }
     public RelayCommand SetReleaseTypeCommand { get; }
     public RelayCommand ExecScriptCommand { get; }
@@ -639,6 +641,7 @@ public class ArtistDetailsVm : ViewModelBase
             { CustomContextMenuItemAction.BrowseFolderInMusicExplorer, BrowseFolderInMeCommand },
             { CustomContextMenuItemAction.BrowseFolderInWindowsExplorer, ExploreFolderCommand },
             { CustomContextMenuItemAction.Remove, DeleteCommand },
+            { CustomContextMenuItemAction.AddToSynchronization, FileSyncCommand },
             { CustomContextMenuItemAction.AssignToVolume, AssignAlbumToVolumeCommand },
             { CustomContextMenuItemAction.ClearAssignedVolumes, ResetAlbumVolumeCommand }
         };
