@@ -779,9 +779,8 @@ public class ArtistDetailsVm : ViewModelBase
         if (Artist == null || _selectFile == null || !GeneralAppHelpers.UnlockPartymode()) return;
         var file = _selectFile.SelectFile(string.IsNullOrEmpty(Artist.ArtistPicturePath) ? string.Empty : Path.GetDirectoryName(Artist.ArtistPicturePath));
         if (string.IsNullOrEmpty(file)) return;
-        Artist.ArtistPicturePath = file;
+        file = SelectPictureFileHelper.UpdateArtistPicture(Artist, file);
         Artist.ArtistImage = file;
-        ArtistViewBusiness.UpdateArtistInformation(Artist);
         UpdateImageSourceAction?.Invoke(file);
         EventAggregator.Publish(new ArtistUpdatedEvent { ArtistId = Artist.ArtistId });
     }
