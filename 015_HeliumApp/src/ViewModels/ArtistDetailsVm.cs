@@ -102,6 +102,7 @@ public class ArtistDetailsVm : ViewModelBase
         SelectNoneCommand = new RelayCommand(_ => { foreach (var album in ActiveAlbums) album.IsSelected = false; });
         AssignAlbumToVolumeCommand = new RelayCommand(ExecuteAssignToVolume);
         ResetAlbumVolumeCommand = new RelayCommand(async o => await TrackViewBusiness.ClearVolumeForTracksAsync(TracksFromParameter(o)));
+        FileSyncCommand = new RelayCommand(o => Features.DeviceSync.DeviceSyncWindow.ShowFileSync(AlbumsFromParameter(o)));
         SetAlbumRatingCommand = new RelayCommand(async o =>
             await GeneralAppHelpers.HandleAlbumMenuByAction(CustomContextMenuItemAction.SetRating, o, SelectedAlbum?.AlbumId ?? 0));
         SetReleaseTypeCommand = new RelayCommand(ExecuteSetReleaseType);
@@ -344,6 +345,7 @@ public class ArtistDetailsVm : ViewModelBase
     public RelayCommand SelectNoneCommand { get; }
     public RelayCommand AssignAlbumToVolumeCommand { get; }
     public RelayCommand ResetAlbumVolumeCommand { get; }
+    public RelayCommand FileSyncCommand { get; }
     public RelayCommand SetAlbumRatingCommand { get; }
     public RelayCommand SetReleaseTypeCommand { get; }
     public RelayCommand ExecScriptCommand { get; }
@@ -639,6 +641,7 @@ public class ArtistDetailsVm : ViewModelBase
             { CustomContextMenuItemAction.BrowseFolderInMusicExplorer, BrowseFolderInMeCommand },
             { CustomContextMenuItemAction.BrowseFolderInWindowsExplorer, ExploreFolderCommand },
             { CustomContextMenuItemAction.Remove, DeleteCommand },
+            { CustomContextMenuItemAction.AddToSynchronization, FileSyncCommand },
             { CustomContextMenuItemAction.AssignToVolume, AssignAlbumToVolumeCommand },
             { CustomContextMenuItemAction.ClearAssignedVolumes, ResetAlbumVolumeCommand }
         };
@@ -687,7 +690,8 @@ public class ArtistDetailsVm : ViewModelBase
         if (album == null || _selectFile == null) return;
         var file = _selectFile.SelectFile(album.AlbumPath ?? string.Empty);
         if (string.IsNullOrEmpty(file)) return;
-        SaveAlbumPicture(album, file);
+        SelectPictureFileHelper.UpdateAlbumPicture(album, file, null, null);
+        RedrawParentAction?.Invoke();
     }
 
     private void SaveAlbumPicture(HeliumAlbum album, string path)
@@ -706,7 +710,9 @@ public class ArtistDetailsVm : ViewModelBase
         {
             if (string.IsNullOrEmpty(album.AlbumPath) || !Directory.Exists(album.AlbumPath)) continue;
             var path = GeneralAppHelpers.SaveFirstTagPictureToAlbumFolder(album.AlbumId, album.AlbumPath);
-            if (!string.IsNullOrEmpty(path)) SaveAlbumPicture(album, path);
+            if (string.IsNullOrEmpty(path)) continue;
+            SelectPictureFileHelper.UpdateAlbumPicture(album, path, null, null);
+            RedrawParentAction?.Invoke();
         }
     }
 
@@ -773,9 +779,8 @@ public class ArtistDetailsVm : ViewModelBase
         if (Artist == null || _selectFile == null || !GeneralAppHelpers.UnlockPartymode()) return;
         var file = _selectFile.SelectFile(string.IsNullOrEmpty(Artist.ArtistPicturePath) ? string.Empty : Path.GetDirectoryName(Artist.ArtistPicturePath));
         if (string.IsNullOrEmpty(file)) return;
-        Artist.ArtistPicturePath = file;
+        file = SelectPictureFileHelper.UpdateArtistPicture(Artist, file);
         Artist.ArtistImage = file;
-        ArtistViewBusiness.UpdateArtistInformation(Artist);
         UpdateImageSourceAction?.Invoke(file);
         EventAggregator.Publish(new ArtistUpdatedEvent { ArtistId = Artist.ArtistId });
     }
