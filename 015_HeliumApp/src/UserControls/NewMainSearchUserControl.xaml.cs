@@ -529,7 +529,7 @@ public partial class NewMainSearchUserControl
             var filterText = EscapeForDynamicLink(this.SearchText);
                 
             var trackSearchResult =
-                TrackViewBusiness.GetTracksFromCache(filterText, _simpleSearchFields);
+                TrackViewBusiness.GetTracksFromCache(filterText, SimpleSearchSearchService.ActiveFields);
             if (trackSearchResult.Count > 0)
             {
                 result.Add(trackSearchResult);
@@ -547,7 +547,6 @@ public partial class NewMainSearchUserControl
 
     private void BuildSearchMenu()
     {
-        // The same field list is given to the menu builder and to the track search.
         _simpleSearchFields = SimpleSearchSearchService.ActiveFields;
         _groupFieldMenuItem = new RadMenuItem {
             Header = TranslationHelper.GetString("SimpleSearchTrackFields"),
