@@ -71,6 +71,7 @@ namespace Helium.App.Features.TagDownloader
       // The wizard always starts on the input page, which is the only page visible in XAML at
       // load.
       Step = Constants.SELECT_INPUT;
+      ShowStepUi();
       _source = source;
       DownloaderFile = downloaderFile;
       Files = files;
