@@ -425,6 +425,9 @@ public class OptionsToolbarVm : ViewModelBase
         // The available list is rebuilt on every Populate call, and captions come from
         // TranslationHelper at that moment.
         AvailableItems = new ObservableCollection<ToolbarItem>(availableItems);
+        // Items with no caption of the user's (the default toolbar's) show the command's caption, as on the toolbar.
+        foreach (var item in ToolbarItems.Where(x => string.IsNullOrEmpty(x.Caption)))
+            item.Caption = availableItems.FirstOrDefault(x => x.ToolbarCommand == item.ToolbarCommand)?.Caption;
 
         var colors = new List<ToolbarButtonColor>
         {
