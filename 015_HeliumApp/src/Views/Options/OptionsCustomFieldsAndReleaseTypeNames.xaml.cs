@@ -11,6 +11,7 @@ using Helium.Business;
 using Helium.App.ViewModels;
 using Helium.App.Helpers;
 using Helium.App.Features.Settings;
+using Helium.App.Features.Options;
 using Helium.App.Features.Options.Views;
 using Helium.App.Models;
 using Helium.App.Models.Types;
@@ -20,9 +21,11 @@ namespace Helium.App.Views.Options
     /// <summary>
     /// Interaction logic for OptionsCustomFieldsAndReleaseTypeNames.xaml
     /// </summary>
-    public partial class OptionsCustomFieldsAndReleaseTypeNames : Page
+    public partial class OptionsCustomFieldsAndReleaseTypeNames : Page, IOptionsPage
     {
         readonly OptionsCustomFieldsVm _vm = new OptionsCustomFieldsVm();
+
+        public string SearchContents { get; set; }
 
         public OptionsCustomFieldsAndReleaseTypeNames()
         {

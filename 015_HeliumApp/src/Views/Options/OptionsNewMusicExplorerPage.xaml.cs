@@ -1,11 +1,14 @@
 using System.Windows.Controls;
+using Helium.App.Features.Options;
 using Helium.App.ViewModels;
 
 namespace Helium.App.Views.Options
 {
-    public partial class OptionsNewMusicExplorerPage : Page
+    public partial class OptionsNewMusicExplorerPage : Page, IOptionsPage
     {
         private readonly NewMusicExplorerOptionsViewModel _viewModel = new NewMusicExplorerOptionsViewModel();
+
+        public string SearchContents { get; set; }
 
         public OptionsNewMusicExplorerPage()
         {
