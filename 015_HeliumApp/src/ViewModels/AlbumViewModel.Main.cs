@@ -631,7 +631,7 @@ public partial class AlbumViewModel
         if (groupProperty != null)
         {
             view.GroupDescriptions.Add(new PropertyGroupDescription(groupProperty,
-                HeliumGlobal.Instance.AlbumGroupMode == AlbumGroupModes.AlbumLetter ? new AlbumLetterConverter() : null));
+                HeliumGlobal.Instance.AlbumGroupMode == AlbumGroupModes.AlbumLetter ? new ArtistViewVm.FirstLetterConverter() : null));
             view.SortDescriptions.Add(new SortDescription(groupProperty,
                 HeliumGlobal.Instance.AlbumGroupingDescending ? ListSortDirection.Descending : ListSortDirection.Ascending));
         }
@@ -642,15 +642,6 @@ public partial class AlbumViewModel
         AddSortField(view.SortDescriptions, template.SortField3, template.DescendingSort3, useSortOrder);
         CollectionView = view;
         OnPropertyChanged(() => CollectionView);
-    }
-
-    /// <summary>The first letter of an album name, upper case, as the album-letter group.</summary>
-    private sealed class AlbumLetterConverter : IValueConverter
-    {
-        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
-            value is string name && name.Length > 0 ? name.Substring(0, 1).ToUpper() : string.Empty;
-
-        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => value;
     }
 
     /// <summary>Narrows the loaded albums to a release year (0: all years).</summary>

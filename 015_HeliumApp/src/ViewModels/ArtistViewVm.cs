@@ -446,8 +446,8 @@ public class ArtistViewVm : Telerik.Windows.Controls.ViewModelBase
         OnPropertyChanged(nameof(CollectionView));
     }
 
-    /// <summary>The first letter of an artist name, upper case, as the artist-letter group.</summary>
-    private sealed class FirstLetterConverter : IValueConverter
+    /// <summary>The first letter of a name, upper case, as the artist-letter and album-letter group.</summary>
+    internal sealed class FirstLetterConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
             value is string name && name.Length > 0 ? name.Substring(0, 1).ToUpperInvariant() : string.Empty;
