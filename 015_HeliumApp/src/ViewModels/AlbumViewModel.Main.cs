@@ -615,6 +615,7 @@ public partial class AlbumViewModel
         var groupProperty = HeliumGlobal.Instance.AlbumGroupMode switch
         {
             AlbumGroupModes.AddedDate => "AddedDate",
+            AlbumGroupModes.AlbumLetter => "AlbumName",
             AlbumGroupModes.AlbumArtist => "AlbumArtist",
             AlbumGroupModes.Genre => "AlbumGenre",
             AlbumGroupModes.Path => "AlbumPath",
@@ -629,9 +630,10 @@ public partial class AlbumViewModel
         };
         if (groupProperty != null)
         {
-            view.GroupDescriptions.Add(new PropertyGroupDescription(groupProperty));
+            view.GroupDescriptions.Add(new PropertyGroupDescription(groupProperty,
+                HeliumGlobal.Instance.AlbumGroupMode == AlbumGroupModes.AlbumLetter ? new ArtistViewVm.FirstLetterConverter() : null));
             view.SortDescriptions.Add(new SortDescription(groupProperty,
-                HeliumGlobal.Instance.AlbumViewTemplate.DescendingGrouping ? ListSortDirection.Descending : ListSortDirection.Ascending));
+                HeliumGlobal.Instance.AlbumGroupingDescending ? ListSortDirection.Descending : ListSortDirection.Ascending));
         }
         var template = HeliumGlobal.Instance.AlbumViewTemplate;
         var useSortOrder = HeliumGlobal.Instance.UseSortOrder;
