@@ -616,14 +616,19 @@ namespace Helium.App.Features.Options
 
             // Search text is pulled from each page's visual tree only after Populate, so text
             // filled in by Populate becomes searchable. The contents page gets the fixed word
-            // "Contents" instead of its tree text.
+            // "Contents" instead of its tree text, and the custom fields and music explorer pages,
+            // whose grids and lists hold no words of theirs until shown, get their list titles.
             foreach (var page in SettingsPages(""))
             {
                 if (page is IOptionsPage optionsPage)
                 {
-                    optionsPage.SearchContents = page is OptionsContentEditPage
-                        ? "Contents"
-                        : VisualTreeHelperExtensions.ExtractTextFromVisualTree(page);
+                    optionsPage.SearchContents = page switch
+                    {
+                        OptionsContentEditPage => "Contents",
+                        OptionsCustomFieldsAndReleaseTypeNames => TranslationHelper.GetString("CustomFieldsReleaseTypes"),
+                        OptionsNewMusicExplorerPage => TranslationHelper.GetString("MusicExplorer"),
+                        _ => VisualTreeHelperExtensions.ExtractTextFromVisualTree(page)
+                    };
                 }
             }
 
