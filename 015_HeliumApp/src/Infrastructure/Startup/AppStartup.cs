@@ -3,6 +3,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Media.Animation;
 using Helium.Abstractions.Interfaces;
+using Helium.App.Classes;
 using Helium.App.Dialogs;
 using Helium.App.Helpers;
 using Helium.App.Helpers.View;
@@ -96,6 +97,8 @@ namespace Helium.App.Infrastructure.Startup
 				// Must precede the database steps: EnsureDatabase reads IsPremiumVersion, which
 				// License.Init sets.
 				_license().Init();
+				// Before the database steps, whose messages are translated.
+				_translation().Init();
 				_ensureDatabase().Init();
 				_validateDatabase().Init();
 
@@ -103,7 +106,7 @@ namespace Helium.App.Infrastructure.Startup
 				
 				_imageCache().Init();
 				_vorbisFrameManager().Init(TalrofenHelpers.VorbisMapperFile);
-				_translation().Init();
+				FlagManager.Init();
 				_betaExpiration().CheckAppExpired();
 				_fileArguments().Init(arguments);
 
