@@ -773,11 +773,11 @@ public class ArtistDetailsVm : ViewModelBase
         RedrawParentAction?.Invoke();
     }
 
-    /// <summary>Asks for a picture file and makes it the artist's picture.</summary>
+    /// <summary>Asks for a picture file (or takes a dropped one) and makes it the artist's picture.</summary>
     private void ExecuteChangeArtistPicture(object o)
     {
         if (Artist == null || _selectFile == null || !GeneralAppHelpers.UnlockPartymode()) return;
-        var file = _selectFile.SelectFile(string.IsNullOrEmpty(Artist.ArtistPicturePath) ? string.Empty : Path.GetDirectoryName(Artist.ArtistPicturePath));
+        var file = o is DropHelper drop ? drop.Filename : _selectFile.SelectFile(string.IsNullOrEmpty(Artist.ArtistPicturePath) ? string.Empty : Path.GetDirectoryName(Artist.ArtistPicturePath));
         if (string.IsNullOrEmpty(file)) return;
         file = SelectPictureFileHelper.UpdateArtistPicture(Artist, file);
         Artist.ArtistImage = file;

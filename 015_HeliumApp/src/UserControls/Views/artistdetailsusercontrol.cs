@@ -87,6 +87,8 @@ namespace Helium.App.UserControls.Views
 
     // vm reference
     private readonly ArtistDetailsVm _viewModel;
+    // The artists page's commands for the artist picture's menu items that act on an artist id.
+    private readonly ArtistViewVm _artistVm = new ArtistViewVm();
 
     private IEventAggregator EventAggregator { get; }
 
@@ -177,6 +179,17 @@ namespace Helium.App.UserControls.Views
         _viewModel.DownloadArtistPictureCommand.Execute(null);
       });
 
+      // The picture's menu, hover buttons and drop act on the shown artist; a cleared or edited
+      // picture reloads it, as the picture key does.
+      _artistVm.BindInterfaces(null, this);
+      _artistVm.UpdateItemSourceAction += _ => EventAggregator.Publish(new ArtistUpdatedEvent { ArtistId = ArtistImageControl.ArtistId });
+      ArtistImageControl.ChangePictureCommand = _viewModel.ChangeArtistPictureCommand;
+      ArtistImageControl.DropArtistPictureCommand = _viewModel.ChangeArtistPictureCommand;
+      ArtistImageControl.DownloadArtistPictureCommand = _viewModel.DownloadArtistPictureCommand;
+      ArtistImageControl.ViewOriginalCommand = _artistVm.ViewOriginalCommand;
+      ArtistImageControl.EditArtistCommand = _artistVm.EditArtistCommand;
+      ArtistImageControl.ClearArtistPictureCommand = _artistVm.ClearArtistPictureCommand;
+      ArtistImageControl.RenameCommand = _artistVm.RenameArtistCommand;
       ArtistImageControl.EnableContextMenu();
 
       // The rating picture follows the shown artist, as the album details page sets its own.
@@ -1150,6 +1163,7 @@ namespace Helium.App.UserControls.Views
         ApplyTopBackground();
       }
 
+      ArtistImageControl.ArtistId = _viewModel.Artist.ArtistId;
       ArtistImageControl.Source = _viewModel.Artist.ArtistImage;
       AllTracksButton.Visibility = _viewModel.HasAllTracks ? Visibility.Visible : Visibility.Collapsed;
 
