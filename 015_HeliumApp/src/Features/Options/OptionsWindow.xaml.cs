@@ -728,6 +728,7 @@ namespace Helium.App.Features.Options
                 OptionsNewMusicExplorerPage => OptionTypes.MusicExplorer,
                 OptionsToolsPage => OptionTypes.ToolsGeneral,
                 OptionsTagsPage => OptionTypes.Tags,
+                OptionsFn2tPage => OptionTypes.FilenameToTag,
                 DatabaseOptionsPage => OptionTypes.Database,
                 OptionsExternalAppsPage => OptionTypes.ExternalApplications,
                 OptionsPluginsPage => OptionTypes.PluginsAndDownloading,

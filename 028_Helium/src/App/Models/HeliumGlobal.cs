@@ -3547,6 +3547,13 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
             _instance.AutoSizeScaling = 1d;
         }
 
+        // The theme the main window falls back to (HeliumThemeManager.DefaultThemeFileName), so
+        // Options › Visual shows it as chosen.
+        if (string.IsNullOrEmpty(_instance.ColorThemeFileName))
+        {
+            _instance.ColorThemeFileName = "WarmDark.json";
+        }
+
         // The remote API's port (the older settings' constructor gave 3031).
         if (_instance.WebservicePort <= 0)
         {
