@@ -48,7 +48,8 @@ public static class SelectPictureFileHelper
 
     /// <summary>
     /// Copies the picture to the artist image folder, stores its path and caches it as the artist's thumbnail
-    /// (art_id.jpg, which the artists read back on a later start show). Returns the stored path.
+    /// (art_id.jpg, which the artists read back on a later start show); the artist shows it at once. Returns the
+    /// stored path.
     /// </summary>
     public static string UpdateArtistPicture(Helium.App.Models.Types.HeliumArtist artist, string pictureFile)
     {
@@ -61,6 +62,7 @@ public static class SelectPictureFileHelper
         ServiceLocator.Instance.Resolve<Helium.App.Dal.Interfaces.IArtistViewDal>().UpdateArtistPicturePath(artist.ArtistId, newPath);
         ServiceLocator.Instance.Resolve<IPictureCache>().CreateImageCache(newPath, artist.ArtistId, ImageCacheType.Artist);
         artist.ArtistPicturePath = newPath;
+        artist.ArtistImage = newPath;
         return newPath;
     }
 

@@ -779,8 +779,10 @@ public class ArtistDetailsVm : ViewModelBase
         if (Artist == null || _selectFile == null || !GeneralAppHelpers.UnlockPartymode()) return;
         var file = o is DropHelper drop ? drop.Filename : _selectFile.SelectFile(string.IsNullOrEmpty(Artist.ArtistPicturePath) ? string.Empty : Path.GetDirectoryName(Artist.ArtistPicturePath));
         if (string.IsNullOrEmpty(file)) return;
-        file = SelectPictureFileHelper.UpdateArtistPicture(Artist, file);
-        Artist.ArtistImage = file;
+        // The cached artist, which the page reloads from; Artist is a library copy after a rating change or rename.
+        var artist = ArtistViewBusiness.GetArtistByIdFromCache(Artist.ArtistId) ?? Artist;
+        file = SelectPictureFileHelper.UpdateArtistPicture(artist, file);
+        artist.ArtistImage = file;
         UpdateImageSourceAction?.Invoke(file);
         EventAggregator.Publish(new ArtistUpdatedEvent { ArtistId = Artist.ArtistId });
     }
@@ -789,7 +791,7 @@ public class ArtistDetailsVm : ViewModelBase
     private void ExecuteDownloadArtistPicture(object o)
     {
         if (Artist == null || !GeneralAppHelpers.UnlockPartymode()) return;
-        Features.NewArtistPictureManager.NewArtistPictureManager.ShowArtistPictureManager(new[] { Artist });
+        Features.NewArtistPictureManager.NewArtistPictureManager.ShowArtistPictureManager(new[] { ArtistViewBusiness.GetArtistByIdFromCache(Artist.ArtistId) ?? Artist });
         EventAggregator.Publish(new ArtistUpdatedEvent { ArtistId = Artist.ArtistId });
     }
 
