@@ -53,6 +53,14 @@ namespace Telerik.Windows.Controls
 
 namespace Telerik.Windows.Controls.GridView
 {
+    /// <summary>What a click selects in the grid: whole rows, single cells, or both.</summary>
+    public enum GridViewSelectionUnit
+    {
+        FullRow,
+        Cell,
+        Mixed
+    }
+
     /// <summary>Says which commands a key press runs in the grid.</summary>
     public interface IKeyboardCommandProvider
     {
@@ -122,6 +130,16 @@ namespace Telerik.Windows.Controls.GridView
         public static readonly DependencyProperty RowIndicatorVisibilityProperty = DependencyProperty.Register(
             nameof(RowIndicatorVisibility), typeof(Visibility), typeof(GridViewDataControl),
             new PropertyMetadata(Visibility.Visible, (d, e) => ((DataGrid)d).HeadersVisibility = (Visibility)e.NewValue == Visibility.Visible ? DataGridHeadersVisibility.All : DataGridHeadersVisibility.Column));
+
+        /// <summary>Mixed (rows and cells) is the DataGrid's cell-or-row-header selection.</summary>
+        public static readonly new DependencyProperty SelectionUnitProperty = DependencyProperty.Register(
+            nameof(SelectionUnit), typeof(GridViewSelectionUnit), typeof(GridViewDataControl),
+            new PropertyMetadata(GridViewSelectionUnit.FullRow, (d, e) => ((DataGrid)d).SelectionUnit = (GridViewSelectionUnit)e.NewValue switch
+            {
+                GridViewSelectionUnit.Cell => DataGridSelectionUnit.Cell,
+                GridViewSelectionUnit.Mixed => DataGridSelectionUnit.CellOrRowHeader,
+                _ => DataGridSelectionUnit.FullRow
+            }));
 
         public static readonly RoutedEvent BeginningEditRoutedEvent = Register<EventHandler<GridViewBeginningEditRoutedEventArgs>>("BeginningEdit");
         public static readonly RoutedEvent CellEditEndedEvent = Register<EventHandler<GridViewCellEditEndedEventArgs>>("CellEditEnded");
@@ -198,6 +216,12 @@ namespace Telerik.Windows.Controls.GridView
         {
             get { return (Visibility)GetValue(RowIndicatorVisibilityProperty); }
             set { SetValue(RowIndicatorVisibilityProperty, value); }
+        }
+
+        public new GridViewSelectionUnit SelectionUnit
+        {
+            get { return (GridViewSelectionUnit)GetValue(SelectionUnitProperty); }
+            set { SetValue(SelectionUnitProperty, value); }
         }
 
         public bool ShowToolTipOnTrimmedText { get; set; }
