@@ -63,7 +63,7 @@ namespace Helium.Dal.Core.Helpers
                 _ => _generalSettings.ThumbnailCacheHeightAlbums
             };
             _imageResizer.ResizeImage(originalPath, localFilename, _generalSettings.ThumbnailCacheWidth, height,
-                Path.GetFileName(GetDefaultImagePath(imageCacheType)), _generalSettings.CropThumbnails);
+                GetDefaultImagePath(imageCacheType), _generalSettings.CropThumbnails);
         }
 
         public void UpdateCacheRoot(string path)
