@@ -66,6 +66,12 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
     public NewMusicExplorerUserControl()
     {
         InitializeComponent();
+        // The tree items' menu is their style's; its handlers are joined here, since the compiled XAML joins
+        // handlers on an object inside a style to the wrong element.
+        var nodeMenu = (RadContextMenu)MusicExplorer.ItemContainerStyle.Setters.OfType<Setter>()
+            .First(setter => setter.Property == RadContextMenu.ContextMenuProperty).Value;
+        nodeMenu.Opened += NodeContextMenu_Opened;
+        nodeMenu.Opening += RadContextMenu_OnOpening;
         // A stored width below 10 is treated as unset or collapsed and replaced with the default
         // of 224, which matches the XAML column width.
         var melsbWidth = HeliumGlobal.Instance.MusicExplorerLeftSidebarWidth;
