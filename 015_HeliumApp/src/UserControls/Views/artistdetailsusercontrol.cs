@@ -179,15 +179,15 @@ namespace Helium.App.UserControls.Views
         _viewModel.DownloadArtistPictureCommand.Execute(null);
       });
 
-      // The picture's menu, hover buttons and drop act on the shown artist; a cleared or edited
-      // picture reloads it, as the picture key does.
+      // The picture's menu, hover buttons and drop act on the shown artist (Edit as the page's Edit
+      // button); a cleared picture reloads it, as the picture key does.
       _artistVm.BindInterfaces(null, this);
       _artistVm.UpdateItemSourceAction += _ => EventAggregator.Publish(new ArtistUpdatedEvent { ArtistId = ArtistImageControl.ArtistId });
       ArtistImageControl.ChangePictureCommand = _viewModel.ChangeArtistPictureCommand;
       ArtistImageControl.DropArtistPictureCommand = _viewModel.ChangeArtistPictureCommand;
       ArtistImageControl.DownloadArtistPictureCommand = _viewModel.DownloadArtistPictureCommand;
       ArtistImageControl.ViewOriginalCommand = _artistVm.ViewOriginalCommand;
-      ArtistImageControl.EditArtistCommand = _artistVm.EditArtistCommand;
+      ArtistImageControl.EditArtistCommand = new RelayCommand(_ => ArtistEditButton_OnClick(null, null));
       ArtistImageControl.ClearArtistPictureCommand = _artistVm.ClearArtistPictureCommand;
       ArtistImageControl.RenameCommand = _artistVm.RenameArtistCommand;
       ArtistImageControl.EnableContextMenu();
