@@ -199,10 +199,11 @@ namespace Helium.Business
         public Task<List<HeliumCountry>> CountriesAsync() => _dal.CountriesAsync();
 
         /// <summary>
-        /// The country's id, the country being added when the library lacks it.
+        /// The country's id, the country being added when the library lacks it; -1 (no country) for an empty name.
         /// </summary>
         public int EnsureCountry(string country)
         {
+            if (string.IsNullOrWhiteSpace(country)) return -1;
             var id = _dal.GetCountryId(country);
             return id > 0 ? id : _dal.CreateCountry(country);
         }
