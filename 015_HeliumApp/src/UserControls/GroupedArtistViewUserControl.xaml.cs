@@ -29,6 +29,10 @@ public partial class GroupedArtistViewUserControl : UserControl
     public GroupedArtistViewUserControl()
     {
         InitializeComponent();
+        // The tree items' menu is their style's; its handler is joined here, since the compiled XAML joins
+        // handlers on an object inside a style to the wrong element.
+        ((RadContextMenu)((Style)Resources["ArtistNodeStyle"]).Setters.OfType<Setter>()
+            .First(setter => setter.Property == RadContextMenu.ContextMenuProperty).Value).Opened += NodeContextMenu_Opened;
 
         // Vm is still null here, so the real DataContext is only set once InitComponent runs.
         DataContext = Vm;
