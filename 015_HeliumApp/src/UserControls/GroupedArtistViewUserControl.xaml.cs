@@ -33,6 +33,8 @@ public partial class GroupedArtistViewUserControl : UserControl
         // handlers on an object inside a style to the wrong element.
         ((RadContextMenu)((Style)Resources["ArtistNodeStyle"]).Setters.OfType<Setter>()
             .First(setter => setter.Property == RadContextMenu.ContextMenuProperty).Value).Opened += NodeContextMenu_Opened;
+        // A picked node reaches the view model's selection command, which takes the event's arguments.
+        ArtistTreeView.SelectionChanged += (_, e) => Vm?.SelectionChangedCommand.Execute(e);
 
         // Vm is still null here, so the real DataContext is only set once InitComponent runs.
         DataContext = Vm;
