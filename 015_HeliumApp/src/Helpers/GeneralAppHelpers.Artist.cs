@@ -37,7 +37,6 @@ public static partial class GeneralAppHelpers
             return string.Empty;
 
         var path = SelectPictureFileHelper.UpdateArtistPicture(artist, file);
-        artist.ArtistImage = path;
         ServiceLocator.Instance.EventAggregator.Publish(new ArtistUpdatedEvent { ArtistId = artistId });
         ServiceLocator.Instance.EventAggregator.Publish(new ArtistImagePastedEvent { ArtistId = artistId });
         return path;

@@ -782,7 +782,6 @@ public class ArtistDetailsVm : ViewModelBase
         // The cached artist, which the page reloads from; Artist is a library copy after a rating change or rename.
         var artist = ArtistViewBusiness.GetArtistByIdFromCache(Artist.ArtistId) ?? Artist;
         file = SelectPictureFileHelper.UpdateArtistPicture(artist, file);
-        artist.ArtistImage = file;
         UpdateImageSourceAction?.Invoke(file);
         EventAggregator.Publish(new ArtistUpdatedEvent { ArtistId = Artist.ArtistId });
     }
