@@ -220,15 +220,15 @@ public static class MenuBuilder
             AddItem(menu.Items, "DownloadPicture", AlbumDownloadPicture, click);
             AddItem(menu.Items, "ClearPicture", AlbumClearPicture, click);
             AddItem(menu.Items, "SaveAlbumPictureToTags", AlbumSavePictureToTags, click);
-            AddItem(menu.Items, "LoadPictureFromTags", AlbumLoadPictureFromTags, click);
+            AddItem(menu.Items, "LoadAlbumPictureFromTags", AlbumLoadPictureFromTags, click);
         }
 
         menu.Items.Add(new RadMenuSeparatorItem());
         AddItem(menu.Items, "Explore", AlbumOpenInExplorer, click);
         AddItem(menu.Items, "BrowseFolderInMe", AlbumBrowseFolderInMe, click);
-        AddItem(menu.Items, "FileSync", AlbumFileSync, click);
+        AddItem(menu.Items, "FileSyncMenu", AlbumFileSync, click);
         AddItem(menu.Items, "AssignToVolume", AlbumAssignToVolume, click);
-        AddItem(menu.Items, "ResetVolume", AlbumResetVolume, click);
+        AddItem(menu.Items, "ClearAssignedVolumes", AlbumResetVolume, click);
         if (displayBrowseSelected)
         {
             AddItem(menu.Items, "BrowseSelectedAlbums", AlbumBrowseSelected, click);
@@ -331,7 +331,7 @@ public static class MenuBuilder
         menu.Items.Add(new RadMenuSeparatorItem());
         AddItem(menu.Items, "ImportPlaylists", (int)CogMenuItems.ImportPlaylists, click);
         AddItem(menu.Items, "ExportPlaylists", (int)CogMenuItems.ExportPlaylists, click);
-        AddItem(menu.Items, "PullPlaylistFromSpotify", (int)CogMenuItems.PullPlaylistFromSpotify, click);
+        AddItem(menu.Items, "ImportSpotify", (int)CogMenuItems.PullPlaylistFromSpotify, click);
     }
 
     /// <summary>
@@ -372,10 +372,10 @@ public static class MenuBuilder
         AddItem(menu.Items, "RenameFolder", MeRenameFolder, click);
         AddItem(menu.Items, "RemoveFolder", MeRemoveFolder, click);
         AddItem(menu.Items, "UpdateFolder", MeUpdateFolder, click);
-        AddItem(menu.Items, "FileSync", MeFileSync, click);
+        AddItem(menu.Items, "FileSyncMenu", MeFileSync, click);
         menu.Items.Add(new RadMenuSeparatorItem());
         AddItem(menu.Items, "Explore", MeExploreFolder, click);
-        AddItem(menu.Items, "ScanRecursive", MeScanRecursive, click);
+        AddItem(menu.Items, "RecurseScan", MeScanRecursive, click);
         AddItem(menu.Items, "Refresh", MeRefresh, click);
     }
 
@@ -386,7 +386,7 @@ public static class MenuBuilder
             return;
         }
 
-        AddItem(menu.Items, "ScanRecursive", MeScanRecursive, click);
+        AddItem(menu.Items, "RecurseScan", MeScanRecursive, click);
         AddItem(menu.Items, "Refresh", MeRefresh, click);
     }
 
