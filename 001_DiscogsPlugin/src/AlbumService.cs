@@ -85,9 +85,9 @@ namespace DiscogsPlugin
             {
                 if (ex is System.Net.WebException webEx)
                 {
-                    // The status code is read but not used; a WebException with no response throws
-                    // here, outside the try.
-                    System.Net.HttpStatusCode statusCode = ((System.Net.HttpWebResponse)webEx.Response).StatusCode;
+                    // The status code is read but not used; it is null when the WebException carries
+                    // no response.
+                    System.Net.HttpStatusCode? statusCode = (webEx.Response as System.Net.HttpWebResponse)?.StatusCode;
                     return searchInformationList; // return an empty list.
                 }
             }

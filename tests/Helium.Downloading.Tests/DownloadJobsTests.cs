@@ -76,6 +76,21 @@ public class DownloadJobsTests
     }
 
     [Fact]
+    public async Task DiscogsPluginSearchGivesNothingWhenTheServiceCannotBeReached()
+    {
+        string baseUrl = DiscogsWebRequest.BaseUrl;
+        DiscogsWebRequest.BaseUrl = "http://127.0.0.1:1";
+        try
+        {
+            Assert.Empty(await new AlbumService().Search("The Lanterns", "Night Harbour", 0));
+        }
+        finally
+        {
+            DiscogsWebRequest.BaseUrl = baseUrl;
+        }
+    }
+
+    [Fact]
     public async Task DiscogsIdSearchGivesTheReleaseAsAnExactHit()
     {
         DiscogsAlbumService service = new(null);
