@@ -34,12 +34,12 @@ namespace DiscogsPlugin
         public const string OAUTH_ACCESS_TOKEN = "YOUR_ACCESS_TOKEN";
         public const string OAUTH_ACCESS_TOKEN_SECRET = "YOUR_ACCESS_TOKEN_SECRET";
         /// <summary>
-        /// The OAuth endpoints use http while the search and resource templates use https.
+        /// The OAuth endpoints use https, as do the search and resource templates.
         /// </summary>
-        public const string OAUTH_REQUEST_TOKEN_URL = "http://api.discogs.com/oauth/request_token";
-        public const string OAUTH_AUTHORIZE_URL = "http://api.discogs.com/oauth/authorize";
-        public const string OAUTH_ACCESS_TOKEN_URL = "http://api.discogs.com/oauth/access_token";
-        public const string OAUTH_IDENTITY_URL = "http://api.discogs.com/oauth/identity";
+        public const string OAUTH_REQUEST_TOKEN_URL = "https://api.discogs.com/oauth/request_token";
+        public const string OAUTH_AUTHORIZE_URL = "https://api.discogs.com/oauth/authorize";
+        public const string OAUTH_ACCESS_TOKEN_URL = "https://api.discogs.com/oauth/access_token";
+        public const string OAUTH_IDENTITY_URL = "https://api.discogs.com/oauth/identity";
         public const string API_KEY = "YOUR_API_KEY";
         public const string DISCOGS_PRIMARY = "primary";
         public const string DISCOGS_SECONDARY = "secondary";

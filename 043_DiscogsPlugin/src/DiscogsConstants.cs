@@ -33,10 +33,10 @@ namespace DiscogsPlugin
         public const string OAUTH_CONSUMER_SECRET = "<OAUTH_CONSUMER_SECRET>";
         public const string OAUTH_ACCESS_TOKEN = "<OAUTH_ACCESS_TOKEN>";
         public const string OAUTH_ACCESS_TOKEN_SECRET = "<OAUTH_ACCESS_TOKEN_SECRET>";
-        public const string OAUTH_REQUEST_TOKEN_URL = "http://api.discogs.com/oauth/request_token";
-        public const string OAUTH_AUTHORIZE_URL = "http://api.discogs.com/oauth/authorize";
-        public const string OAUTH_ACCESS_TOKEN_URL = "http://api.discogs.com/oauth/access_token";
-        public const string OAUTH_IDENTITY_URL = "http://api.discogs.com/oauth/identity";
+        public const string OAUTH_REQUEST_TOKEN_URL = "https://api.discogs.com/oauth/request_token";
+        public const string OAUTH_AUTHORIZE_URL = "https://api.discogs.com/oauth/authorize";
+        public const string OAUTH_ACCESS_TOKEN_URL = "https://api.discogs.com/oauth/access_token";
+        public const string OAUTH_IDENTITY_URL = "https://api.discogs.com/oauth/identity";
         public const string API_KEY = "<API_KEY>";
         public const string DISCOGS_PRIMARY = "primary";
         public const string DISCOGS_SECONDARY = "secondary";
