@@ -537,6 +537,7 @@ namespace Helium.App.Classes
                     }
 
                     encoder.Stop();
+                    Bass.BASS_StreamFree(srcStream);
                     return;
                 }
                 
@@ -594,6 +595,8 @@ namespace Helium.App.Classes
                     {
                         Bass.BASS_ChannelGetData(mixer, buffer, buffer.Length);
                     }
+
+                    encoder.Stop();
                 }
                 else
                 {

@@ -676,6 +676,7 @@ namespace Helium.Core.Utils.Win.Convert
                     case ConversionModes.WMA:
                         phase = 5;
                         InternalPerformConvertGeneric(encoder, mixer, stream);
+                        encoder.Stop();
                         break;
                     case ConversionModes.Opus:
                         phase = 5;
