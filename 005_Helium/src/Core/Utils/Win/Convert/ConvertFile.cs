@@ -733,6 +733,7 @@ namespace Helium.Core.Utils.Win.Convert
             while (Bass.BASS_ChannelIsActive(stream) == BASSActive.BASS_ACTIVE_PLAYING)
                    Bass.BASS_ChannelGetData(stream, buffer, buffer.Length);
             wav.Stop();
+            Bass.BASS_StreamFree(stream);
         }
 
         /// <summary>
