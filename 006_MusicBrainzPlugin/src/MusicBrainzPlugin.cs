@@ -109,10 +109,10 @@ namespace MusicBrainzPlugin
         public async Task<PluginAlbumInformation> GetAlbumInformation(string id, PluginExternalIds idType,
             CancellationToken ct)
         {
-            // We only support barcode
+            // We only support disc ids
             try
             {
-                if (idType != PluginExternalIds.Barcode)
+                if (idType != PluginExternalIds.MusicBrainzDiscId)
                     throw new Exception("ID not supported");
 
                 var releaseInfo = new Query("helium");
