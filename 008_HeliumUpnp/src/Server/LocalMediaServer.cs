@@ -400,6 +400,7 @@ internal sealed class SingleStreamGate : IDisposable
     private readonly SemaphoreSlim _slot = new(1, 1);
     private readonly object _ctsLock = new();
     private CancellationTokenSource? _incumbent;
+    private int _waiting;
     private bool _disposed;
 
     /// <summary>
@@ -409,17 +410,38 @@ internal sealed class SingleStreamGate : IDisposable
     internal async Task<Lease> AcquireAsync(CancellationToken outer)
     {
         CancellationTokenSource? previous;
-        lock (_ctsLock) previous = _incumbent;
+        lock (_ctsLock)
+        {
+            previous = _incumbent;
+            _waiting++;
+        }
         // Cancel before waiting, otherwise a newcomer would sit behind a live stream that never
         // ends on its own and wait indefinitely.
         previous?.Cancel();
 
         // If the outer token fires here, no lease exists, so nothing needs releasing and the
         // incumbent field is left as it was.
-        await _slot.WaitAsync(outer).ConfigureAwait(false);
+        try
+        {
+            await _slot.WaitAsync(outer).ConfigureAwait(false);
+        }
+        catch
+        {
+            lock (_ctsLock) _waiting--;
+            throw;
+        }
 
         var mine = CancellationTokenSource.CreateLinkedTokenSource(outer);
-        lock (_ctsLock) _incumbent = mine;
+        bool othersWaiting;
+        lock (_ctsLock)
+        {
+            _waiting--;
+            _incumbent = mine;
+            othersWaiting = _waiting > 0;
+        }
+        // Another request is already queued and may have cancelled only the older holder, so
+        // this lease yields at once rather than leave it waiting indefinitely.
+        if (othersWaiting) mine.Cancel();
         return new Lease(this, mine);
     }
 
