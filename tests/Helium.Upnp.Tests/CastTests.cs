@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Helium.Abstractions.Interfaces.Upnp;
@@ -150,6 +151,35 @@ namespace Helium.Upnp.Tests
             Assert.Equal(CastToSetupState.ReadyCastingInProgress, CastToSetupChecker.Probe(port, server));
             // Access denied (no URL reservation, on Windows) reads as cast-to not set up.
             Assert.Equal(CastToSetupState.NotConfigured, CastToSetupChecker.ClassifyBindFailure(new HttpListenerException(5)));
+        }
+
+        [Fact]
+        public async Task Of_two_requests_that_preempt_the_same_stream_the_later_one_gets_the_stream()
+        {
+            using var gate = new SingleStreamGate();
+            var live = await gate.AcquireAsync(CancellationToken.None);
+            var first = gate.AcquireAsync(CancellationToken.None);
+            var second = gate.AcquireAsync(CancellationToken.None);
+
+            live.Dispose();
+            using (var firstLease = await first)
+                Assert.True(firstLease.Token.IsCancellationRequested);
+            using var secondLease = await second.WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.False(secondLease.Token.IsCancellationRequested);
+        }
+
+        [Fact]
+        public async Task Disposing_the_command_queue_while_a_command_runs_lets_the_run_finish()
+        {
+            var running = new TaskCompletionSource();
+            var release = new TaskCompletionSource();
+            var queue = new CoalescingCommandQueue<int>(TimeSpan.Zero, async (_, _) => { running.SetResult(); await release.Task; }, _ => { });
+            queue.Enqueue(1);
+            await running.Task;
+
+            queue.Dispose();
+            release.SetResult();
+            await queue.DrainAsync();
         }
     }
 }

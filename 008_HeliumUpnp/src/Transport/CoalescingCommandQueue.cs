@@ -19,6 +19,7 @@ namespace Helium.Upnp.Transport
         private Task _tail = Task.CompletedTask;
         private bool _isPending;
         private bool _disposed;
+        private int _activeRuns;
 
         public CoalescingCommandQueue(
             TimeSpan window,
@@ -53,7 +54,8 @@ namespace Helium.Upnp.Transport
                 _debounce = cts;
                 // _tail always holds only the latest run, so DrainAsync awaits that run and not
                 // earlier ones that were superseded.
-                _tail = RunAsync(item, cts.Token);
+                _activeRuns++;
+                _tail = RunTrackedAsync(item, cts.Token);
             }
             // Raised outside the lock so PendingChanged handlers cannot deadlock against _gate.
             SetPending(true);
@@ -105,6 +107,17 @@ namespace Helium.Upnp.Transport
             }
         }
 
+        private async Task RunTrackedAsync(T item, CancellationToken debounceToken)
+        {
+            try { await RunAsync(item, debounceToken).ConfigureAwait(false); }
+            finally
+            {
+                bool disposeSlot;
+                lock (_gate) disposeSlot = --_activeRuns == 0 && _disposed;
+                if (disposeSlot) _executionSlot.Dispose();
+            }
+        }
+
         private void SetPending(bool pending)
         {
             lock (_gate)
@@ -117,6 +130,7 @@ namespace Helium.Upnp.Transport
 
         public void Dispose()
         {
+            bool disposeSlot;
             lock (_gate)
             {
                 if (_disposed) return;
@@ -124,9 +138,10 @@ namespace Helium.Upnp.Transport
                 _debounce?.Cancel();
                 _debounce?.Dispose();
                 _debounce = null;
+                disposeSlot = _activeRuns == 0;
             }
-            // Runs still awaiting the slot may then fail on a disposed semaphore.
-            _executionSlot.Dispose();
+            // Otherwise the last run still in flight disposes the semaphore when it finishes.
+            if (disposeSlot) _executionSlot.Dispose();
         }
     }
 }
