@@ -228,6 +228,13 @@ namespace BrateRix.Tests
             File.Delete(image.Filename);
         }
 
+        [Fact]
+        public void JsonHelper_EmptyArrayOrNullFirstItem_GivesTheDefault()
+        {
+            Assert.Equal("none", BrateRix.Helpers.JsonHelper.GetStringOrDefault(Newtonsoft.Json.Linq.JArray.Parse("[]"), "none"));
+            Assert.Equal("none", BrateRix.Helpers.JsonHelper.GetStringOrDefault(Newtonsoft.Json.Linq.JArray.Parse("[null]"), "none"));
+        }
+
         /// <summary>
         /// The CD lookup by id is not one of the engine's requests: the plug-in is created from its
         /// file by the engine's loader, as the engine does for every request.

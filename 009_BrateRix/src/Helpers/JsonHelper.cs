@@ -28,7 +28,7 @@ namespace BrateRix.Helpers
                 else if(token.Type == JTokenType.Array)
                 {
                     // Do not use Values<string> or FirstOrDefault<string> and others
-                    newValue = (string)token.First;
+                    newValue = (string)token.First ?? string.Empty;
                 }
             }
             catch
