@@ -72,12 +72,6 @@ namespace BrateRix
             LoadAvailablePlugins();
         }
 
-        /// <summary>
-        /// Shared across calls to DownloadAlbumPicture, so overlapping calls on one engine can
-        /// overwrite each other's result.
-        /// </summary>
-        private string _foundPicture = string.Empty;
-
 
         /// <summary>
         /// Only ReflectionTypeLoadException and InvalidCastException skip a file quietly. Any other
@@ -167,16 +161,16 @@ namespace BrateRix
                 {
                     // Reset before each plug-in so that a path left by an earlier one is not
                     // mistaken for this plug-in's result.
-                    _foundPicture = string.Empty;
+                    var foundPicture = string.Empty;
                     // If the plug-in reports several images, only the last reported filename is
                     // kept.
                     await plugin.DownloadAlbumPicture(album, new CancellationToken(), image =>
                     {
-                        _foundPicture = image.Filename;
+                        foundPicture = image.Filename;
                     });
                     // A plug-in whose reported file does not exist falls through to the next
                     // selected name, unlike the information lookups.
-                    if (File.Exists(_foundPicture)) return _foundPicture;
+                    if (File.Exists(foundPicture)) return foundPicture;
                 }
             }
             return string.Empty;
