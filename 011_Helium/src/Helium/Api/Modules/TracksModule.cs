@@ -107,10 +107,9 @@ namespace Helium.Api.Modules
                 // string "".
                 lyrics = lyrics.Trim();
 
-                // The lyrics go into a JSON string by hand with no escaping, so the body is valid
-                // JSON only when the text has no quote, backslash or control character; a line
-                // break inside the lyrics already breaks it.
-                var json = $"\"{lyrics}\"";
+                // The lyrics go into a JSON string by hand, with quotes, backslashes and control
+                // characters escaped so the body stays valid JSON.
+                var json = $"\"{EscapeJsonString(lyrics)}\"";
                 byte[] jsonBytes = Encoding.UTF8.GetBytes(json);
 
                 var response = new Response
@@ -200,6 +199,29 @@ namespace Helium.Api.Modules
 
                 return HttpStatusCode.OK;
             };
+        }
+
+        private static string EscapeJsonString(string value)
+        {
+            var sb = new StringBuilder(value.Length + 16);
+            foreach (char ch in value)
+            {
+                switch (ch)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (ch < 0x20)
+                            sb.Append("\\u").Append(((int)ch).ToString("x4"));
+                        else
+                            sb.Append(ch);
+                        break;
+                }
+            }
+            return sb.ToString();
         }
     }
 }
