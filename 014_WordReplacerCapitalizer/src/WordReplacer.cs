@@ -31,9 +31,8 @@ namespace WordReplacerCapitalizer
                 input = Regex.Replace(input, pattern, m =>
                 {
                     var builder = new StringBuilder();
-                    // Substring assumes the replacement is at least one character long; an empty
-                    // replacement throws here.
-                    var firstWordLetter = wordReplacement.Replacement.Substring(0, 1);
+                    // First letter of the replacement, or empty when the replacement is empty.
+                    var firstWordLetter = wordReplacement.Replacement.Substring(0, Math.Min(1, wordReplacement.Replacement.Length));
 
                     //If there is a space before the word
                     if (m.Groups[1].Index > 0 && firstWordLetter != m.Groups[1].Value)
@@ -42,7 +41,7 @@ namespace WordReplacerCapitalizer
                     }
 
                     builder.Append(wordReplacement.Replacement);
-                    var lastWordLetter = wordReplacement.Replacement.Substring((wordReplacement.Replacement.Length - 1), 1); //Whatever the last replacement letter is
+                    var lastWordLetter = wordReplacement.Replacement.Substring(Math.Max(0, wordReplacement.Replacement.Length - 1)); //Whatever the last replacement letter is
 
                     //If there is a space after the word
                     if (m.Groups[3].Index < input.Length &&  lastWordLetter != m.Groups[3].Value)

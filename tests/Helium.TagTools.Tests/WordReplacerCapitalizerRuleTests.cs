@@ -44,6 +44,14 @@ public class WordReplacerCapitalizerRuleTests
     }
 
     [Fact]
+    public void AnEmptyReplacementDeletesTheWordAndKeepsItsDelimiters()
+    {
+        var settings = Settings();
+        settings.WordReplacements = [new WordReplacement { Original = "remastered", Replacement = "" }];
+        Assert.Equal("Night Harbour-", Tools.Capitalizer(settings).Process("Night Harbour-remastered", CapitalizationType.None));
+    }
+
+    [Fact]
     public void CustomSpellingsWinOverTheStyleAtWordBoundaries()
     {
         var capitalizer = Tools.Capitalizer(Settings("DJ", "McCartney"));

@@ -40,9 +40,8 @@ public class WordReplacer : IWordReplacer
                 {
                     var sb = new StringBuilder();
 
-                    // Throws if a Replacement is empty, because Substring(0, 1) needs at least one
-                    // character.
-                    var newValue = wordReplacement.Replacement.Substring(0, 1);
+                    // First letter of the replacement, or empty when the replacement is empty.
+                    var newValue = wordReplacement.Replacement.Substring(0, Math.Min(1, wordReplacement.Replacement.Length));
 
                     // Remove second delimiter if delimiter being replaced is the same as the value being replaced
                     if (match.Groups[1].Index > 0 && newValue != match.Groups[1].Value)
@@ -53,8 +52,7 @@ public class WordReplacer : IWordReplacer
                     sb.Append(wordReplacement.Replacement);
 
                     var postValue = wordReplacement.Replacement.Substring(
-                        wordReplacement.Replacement.Length - 1,
-                        1
+                        Math.Max(0, wordReplacement.Replacement.Length - 1)
                     );
                     // Index equal to input.Length means group 3 matched the string end. The
                     // trailing delimiter is dropped when the replacement already ends with it.
