@@ -47,10 +47,12 @@ namespace Helium.App
             var bornNameText = new FrameworkElementFactory(typeof(TextBlock));
             // Visibility follows BornName through the supplied string converter.
             bornNameText.SetBinding(UIElement.VisibilityProperty, new Binding(nameof(HeliumArtist.BornName)) { Mode = BindingMode.OneWay, Converter = stringToVisibilityConverter });
+            bornNameText.SetBinding(TextBlock.TextProperty, new Binding(nameof(HeliumArtist.BornName)) { Mode = BindingMode.OneWay });
             root.AppendChild(bornNameText);
 
             var countryText = new FrameworkElementFactory(typeof(TextBlock));
             countryText.SetBinding(UIElement.VisibilityProperty, new Binding(nameof(HeliumArtist.CountryStringWithArtistGroup)) { Mode = BindingMode.OneWay, Converter = stringToVisibilityConverter });
+            countryText.SetBinding(TextBlock.TextProperty, new Binding(nameof(HeliumArtist.CountryStringWithArtistGroup)) { Mode = BindingMode.OneWay });
             root.AppendChild(countryText);
 
             return new DataTemplate(typeof(HeliumArtist)) { VisualTree = root };
