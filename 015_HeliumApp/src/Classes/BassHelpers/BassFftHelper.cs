@@ -35,6 +35,7 @@ public static class BassFftHelper
     public static List<float[]> FftData => _fftData;
     public static double FftPeakValue => _fftPeakValue;
     private static CancellationTokenSource _cancellationTokenSource;
+    private static Task? _fftTask;
 
     public static async Task CalculateFftForCurrentFile(HeliumTrack? currentTrack, Action? clearSpectogramCallback,
         Action<bool, double>? performDrawSpectogramCallback, double songLengthDouble)
@@ -60,10 +61,15 @@ public static class BassFftHelper
 
         _fftSize = options.FftSize;
 
-        // The old loop sees this at its next ThrowIfCancellationRequested. Its exception ends up
-        // in the empty catch of its own call.
+        // The old loop sees this at its next ThrowIfCancellationRequested, and it is awaited before
+        // the shared state is reused. Its exception ends up in the catch of its own call, which
+        // frees its stream.
         if (_fftRunning)
+        {
             await _cancellationTokenSource.CancelAsync();
+            if (_fftTask != null)
+                try { await _fftTask; } catch (Exception) { }
+        }
 
         _cancellationTokenSource = new CancellationTokenSource();
 
@@ -72,15 +78,21 @@ public static class BassFftHelper
         // This is a decode-only float stream. It is read through BASS_ChannelGetData and never
         // played.
         _fftStream = Bass.BASS_StreamCreateFile(filename, 0, 0, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_SAMPLE_FLOAT);
+        var stream = _fftStream;
 
         try
         {
             // A cancelled run throws out of this await, so the final draw below is skipped for it.
-            await Task.Run(() => InternalCalcFft(options, performDrawSpectogramCallback, _cancellationTokenSource.Token), _cancellationTokenSource.Token);
+            _fftTask = Task.Run(() => InternalCalcFft(options, performDrawSpectogramCallback, _cancellationTokenSource.Token), _cancellationTokenSource.Token);
+            await _fftTask;
 
             _fftRunning = false;
 
             performDrawSpectogramCallback?.Invoke(true, songLengthDouble);
+        }
+        catch (OperationCanceledException)
+        {
+            Bass.BASS_StreamFree(stream);
         }
         catch (Exception)
         {
