@@ -177,7 +177,7 @@ public static class SpectrogramRenderer
                     var colPos = startBytes + (long)(x * ((double)segmentBytes / pixelWidth));
 
                     Bass.BASS_ChannelSetPosition(ch, colPos);
-                    Bass.BASS_ChannelGetData(ch, fft, (int)BASSData.BASS_DATA_FFT2048);
+                    Bass.BASS_ChannelGetData(ch, fft, NewWaveformHelpers.FftEnum(fftSize));
 
                     // Make a copy to store & track column peak
                     var bins = new float[halfBins];
