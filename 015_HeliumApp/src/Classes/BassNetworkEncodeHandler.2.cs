@@ -167,9 +167,12 @@ namespace Helium.App.Classes
         {
             if (_encodeHandle != 0)
             {
-                _ = BassEnc.BASS_Encode_Stop(_encodeHandle);
-
+                // Cleared first, so the encoder callback no longer waits on a flush while the
+                // encoder stops; the cancel releases one that is already waiting.
+                var encodeHandle = _encodeHandle;
                 _encodeHandle = 0;
+                _pipe?.Writer.CancelPendingFlush();
+                _ = BassEnc.BASS_Encode_Stop(encodeHandle);
             }
 
             if (!keepSession)
@@ -221,6 +224,13 @@ namespace Helium.App.Classes
 
             try
             {
+                if (_encodeHandle != 0 && _pendingFlush != null && !_pendingFlush.IsCompleted)
+                {
+                    // Holds the encoder thread until the reader has drained the pipe below the
+                    // resume threshold, so buffered data stays bounded.
+                    _pendingFlush.Wait();
+                }
+
                 var span = localPipe.Writer.GetSpan(length);
 
                 // The native buffer is only valid during the callback, so its bytes are copied
