@@ -193,9 +193,9 @@ public static class FftColorHelper
         {
             ColorBend.Add((int)(start_color));
             start_color += color_rate;
-            // Once the index passes NUM_COLORS + 64 it is pulled back to 5120, keeping the value
+            // Once the index reaches NUM_COLORS + 64 it is pulled back to 5120, keeping the value
             // within the NUM_COLORS + 64 palette entries.
-            if (start_color > 5120 + 64)
+            if (start_color >= 5120 + 64)
             {
                 start_color = 5120;
             }
