@@ -63,7 +63,7 @@ namespace Helium.App.Classes
         /// </summary>
         private static async Task<string> ExecuteCommand(string url, string command)
         {
-            var content = new StringContent(command, Encoding.UTF8, "application/json");
+            var content = new StringContent(command, Encoding.UTF8, "application/x-www-form-urlencoded");
             string result = string.Empty;
             using (HttpClient client = new HttpClient())
             {
