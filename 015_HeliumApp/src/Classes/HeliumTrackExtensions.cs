@@ -36,7 +36,7 @@ namespace Helium.App.Classes
                     if (string.IsNullOrEmpty(data))
                         return source;
                     else
-                        return data;
+                        return source;
                 }
                 else
                 {
