@@ -141,7 +141,7 @@ namespace Helium.App.Classes
                 calcduration = (position * 8) / maybebrate / 1000;
             }
             int fixedSeconds = (int)Math.Truncate(calcduration); //so we round down
-            if (fixedSeconds > af.GetAudioProperties.Duration)
+            if (af.GetAudioProperties != null && fixedSeconds > af.GetAudioProperties.Duration)
             {
                 fixedSeconds = (int)af.GetAudioProperties.Duration;
             }
