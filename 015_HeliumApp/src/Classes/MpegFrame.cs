@@ -6,8 +6,8 @@ using ZalreLia.AudioFormats.Mpeg;
 namespace Helium.App.Classes
 {
     /// <summary>
-    /// Parses one frame header at the stream's position. ReadXing depends on h_id, h_mode and
-    /// padding, so it must run after ReadFromStream and from the same position.
+    /// Parses one frame header at the stream's position. ReadXing depends on h_id and h_mode, so
+    /// it must run after ReadFromStream and from the same position.
     /// </summary>
     public class MpegFrame
     {
@@ -40,7 +40,7 @@ namespace Helium.App.Classes
         public int XingBytes { get; set; }
 
         /// <summary>
-        /// These tables are indexed by 3 minus the two layer bits, so index 1 is Layer I, 2 is
+        /// These tables are indexed by 4 minus the two layer bits, so index 1 is Layer I, 2 is
         /// Layer II and 3 is Layer III. MPEG-2 and 2.5 Layer III frames hold half as many samples.
         /// </summary>
         readonly static ushort[] _mpegSamplesPerFrameMpeg1 = { 0, 384, 1152, 1152 };
@@ -97,7 +97,7 @@ namespace Helium.App.Classes
                 int numSamples = 0;
                 // Turns the layer bits (3 = Layer I, 1 = Layer III) into the index for the samples
                 // tables.
-                MpegLayerInt = 3 - MpegLayerInt;
+                MpegLayerInt = (4 - MpegLayerInt) % 4;
 
                 switch (MpegVersion)
                 {
@@ -243,14 +243,8 @@ namespace Helium.App.Classes
                     seekForwardBy = 9;
                 }
             }
-            // This is recorded before the padding adjustment.
+            // The padding slot sits at the end of the frame, so it does not move the tag.
             ExpectedXingOffset = seekForwardBy;
-
-            // Padded frames are searched one byte further on.
-            if (padding)
-            {
-                seekForwardBy++;
-            }
 
             fs.Position += seekForwardBy;
 
@@ -266,10 +260,6 @@ namespace Helium.App.Classes
                 // seemingly some Xing headers are offset by two bytes...
                 fs.Position = seekBackPos;
                 seekForwardBy = 9;
-                if (padding)
-                {
-                    seekForwardBy += 1;
-                }
                 fs.Position += seekForwardBy;
                 tag = new byte[4];
                 fs.ReadExactly(tag, 0, tag.Length);
@@ -285,10 +275,6 @@ namespace Helium.App.Classes
                 // seemingly some Xing headers are offset by two bytes...
                 fs.Position = seekBackPos;
                 seekForwardBy = 17;
-                if (padding)
-                {
-                    seekForwardBy += 1;
-                }
                 fs.Position += seekForwardBy;
                 tag = new byte[4];
                 fs.ReadExactly(tag, 0, tag.Length);
@@ -303,10 +289,6 @@ namespace Helium.App.Classes
             {
                 fs.Position = seekBackPos;
                 seekForwardBy = 32;
-                if (padding)
-                {
-                    seekForwardBy += 1;
-                }
                 fs.Position += seekForwardBy;
                 tag = new byte[4];
                 fs.ReadExactly(tag, 0, tag.Length);
