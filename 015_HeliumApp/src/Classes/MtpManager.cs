@@ -54,9 +54,9 @@ namespace Helium.App.Classes
 
       for (int i = 0; i < _devices.Count; i++)
       {
-        // Each device is disposed at the end of this block, so the MediaDevice objects kept in
-        // _devices are already disposed afterwards.
-        using(MediaDevice device = _devices[i])
+        // Each device is disconnected at the end of this block but kept undisposed in _devices,
+        // so callers can still use it afterwards.
+        MediaDevice device = _devices[i];
         {
           device.Connect(MediaDeviceAccess.Default, MediaDeviceShare.Default, true);
           log.Info("Found mtp device: " + device.FriendlyName + ", desc:" + device.Description);
