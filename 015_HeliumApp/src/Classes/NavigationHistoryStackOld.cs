@@ -73,7 +73,7 @@ namespace Helium.App.Classes
             }
             else
             {
-                _history.Insert(_iterator, item);
+                _history.Insert(_iterator + 1, item);
             }
 
             _iterator++;
