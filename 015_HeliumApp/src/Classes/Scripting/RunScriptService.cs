@@ -77,8 +77,24 @@ namespace Helium.App.Classes.Scripting
             }
 
             string json = await File.ReadAllTextAsync(scriptFile);
-            // A file that is not valid JSON throws here; nothing in this method catches it.
-            var scriptMetadata = JsonSerializer.Deserialize<NeonScriptMetadata>(json);
+            // A file that is not valid JSON throws here; it is reported and no script is returned.
+            NeonScriptMetadata? scriptMetadata;
+            try
+            {
+                scriptMetadata = JsonSerializer.Deserialize<NeonScriptMetadata>(json);
+            }
+            catch (JsonException)
+            {
+                MessageBoxWindow.ShowMessage("Invalid script file: " + scriptFile);
+                return string.Empty;
+            }
+
+            if (scriptMetadata == null || string.IsNullOrEmpty(scriptMetadata.EntryPoint))
+            {
+                MessageBoxWindow.ShowMessage("Invalid script file: " + scriptFile);
+                return string.Empty;
+            }
+
             string? path = Path.GetDirectoryName(scriptFile);
 
             if (string.IsNullOrEmpty(path))
