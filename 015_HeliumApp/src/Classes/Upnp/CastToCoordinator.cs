@@ -280,7 +280,15 @@ public sealed class CastToCoordinator : ICastToCoordinator
 
         if (_activeEngine is not null)
         {
-            await _activeEngine.StopAsync().ConfigureAwait(false);
+            try
+            {
+                await _activeEngine.StopAsync().ConfigureAwait(false);
+            }
+            catch (Exception failure)
+            {
+                _log.Warning($"CastToCoordinator: remote stop failed: {failure.GetType().Name}: {failure.Message}");
+            }
+
             _activeEngine = null;
         }
 
