@@ -121,18 +121,18 @@ namespace Helium.App.Dialogs
 
 		public void Save()
 		{
-			// Casts the current selection; a box left at index -1 has a null SelectedItem, so
-			// reading SortField from it throws here.
-			HeliumGlobal.Instance.AlbumViewTemplate.SortField1 = ((AlbumSortItemContainer)AlbumSort1.SelectedItem).SortField;
-			HeliumGlobal.Instance.AlbumViewTemplate.SortField2 = ((AlbumSortItemContainer)AlbumSort2.SelectedItem).SortField;
-			HeliumGlobal.Instance.AlbumViewTemplate.SortField3 = ((AlbumSortItemContainer)AlbumSort3.SelectedItem).SortField;
+			// Reads the current selection; a box left at index -1 has a null SelectedItem, so
+			// that sort field keeps its stored value.
+			HeliumGlobal.Instance.AlbumViewTemplate.SortField1 = (AlbumSort1.SelectedItem as AlbumSortItemContainer)?.SortField ?? HeliumGlobal.Instance.AlbumViewTemplate.SortField1;
+			HeliumGlobal.Instance.AlbumViewTemplate.SortField2 = (AlbumSort2.SelectedItem as AlbumSortItemContainer)?.SortField ?? HeliumGlobal.Instance.AlbumViewTemplate.SortField2;
+			HeliumGlobal.Instance.AlbumViewTemplate.SortField3 = (AlbumSort3.SelectedItem as AlbumSortItemContainer)?.SortField ?? HeliumGlobal.Instance.AlbumViewTemplate.SortField3;
 
 			// IsChecked is nullable; comparing to true stores false for both unchecked and null.
 			HeliumGlobal.Instance.AlbumViewTemplate.DescendingSort1 = AlbSortDesc1.IsChecked == true;
 			HeliumGlobal.Instance.AlbumViewTemplate.DescendingSort2 = AlbSortDesc2.IsChecked == true;
 			HeliumGlobal.Instance.AlbumViewTemplate.DescendingSort3 = AlbSortDesc3.IsChecked == true;
 
-			HeliumGlobal.Instance.AlbumGroupMode = ((AlbumGroupContainer)GroupingField.SelectedItem).GroupField;
+			HeliumGlobal.Instance.AlbumGroupMode = (GroupingField.SelectedItem as AlbumGroupContainer)?.GroupField ?? HeliumGlobal.Instance.AlbumGroupMode;
 			HeliumGlobal.Instance.AlbumGroupingDescending = GroupDesc.IsChecked == true;
 		}
 
