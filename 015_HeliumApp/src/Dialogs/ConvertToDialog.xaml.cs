@@ -350,6 +350,7 @@ namespace Helium.App.Dialogs
 
             // Fetch all paths to check for dups.
             var allPaths = new GeneralBusiness().GetAllFiles();
+            var failedCopies = new HashSet<string>();
 
             // The conflict mode is read back from the global settings, which the OK handler saved
             // before conversion started.
@@ -417,8 +418,10 @@ namespace Helium.App.Dialogs
                                 NewFiles.Add(newFilename);
                             }
                         }
-                    } catch
+                    } catch (Exception ex)
                     {
+                        log.Error("Could not copy: " + item.TempFilename + " to " + newFilename + ": " + ex.Message);
+                        failedCopies.Add(item.Sourcefile);
                         Dictionary<string, string> parameters = new Dictionary<string, string>();
                         parameters.Add("Filename", newFilename);
                         ServiceLocator.Instance.ImTelemetryClient.TrackEvent("CdRipper_IllegalPath", parameters);
@@ -432,6 +435,10 @@ namespace Helium.App.Dialogs
             {
                 foreach (var item in _convertedItems)
                 {
+                    if (failedCopies.Contains(item.Sourcefile))
+                    {
+                        continue;
+                    }
                     try
                     {
                         File.Delete(item.Sourcefile);
