@@ -89,6 +89,7 @@ public partial class DownloadFileProgressWindow : RadWindow
             // An empty filename tells the caller the download failed.
             LocalFilename = string.Empty;
             MessageBoxWindow.ShowMessage("Could not download update, try again later.", "");
+            Close();
         }
     }
 }
