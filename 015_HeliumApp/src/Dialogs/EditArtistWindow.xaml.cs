@@ -124,7 +124,7 @@ namespace Helium.App.Dialogs
 
             var globals = HeliumGlobal.Instance;
 
-            if (globals.UseLightTheme)
+            if (!globals.UseLightTheme)
             {
                 RadRichTextBox.Background = new SolidColorBrush(Color.FromRgb(35, 35, 36));
             }
