@@ -15,6 +15,7 @@ namespace Helium.App.Dialogs
   public partial class EditLabelWindow : ImBaseWindow
   {
     readonly EditLabelVm _vm = new EditLabelVm();
+    bool _loadFailed;
 
     public EditLabelWindow()
     {
@@ -29,8 +30,8 @@ namespace Helium.App.Dialogs
       {
         _vm.Label.Profile = BiographyTextBox.Text;
         _vm.ContactInfo = ContactInfoTb.Text;
-        _vm.Label.Formed = (int)NumericUpDownBorn.Value.Value;
-        _vm.Label.Disbanded = (int)NumericUpDownDied.Value.Value;
+        if (NumericUpDownBorn.Value.HasValue) _vm.Label.Formed = (int)NumericUpDownBorn.Value.Value;
+        if (NumericUpDownDied.Value.HasValue) _vm.Label.Disbanded = (int)NumericUpDownDied.Value.Value;
       };
 
       // Set datacontext
@@ -52,8 +53,10 @@ namespace Helium.App.Dialogs
 
         Header = TranslationHelper.GetString("EditLabelWindow") + ": " + _vm.Label.LabelName;
       }
-      catch
+      catch (Exception ex)
       {
+        _loadFailed = true;
+        MessageBox.Show("Could not load label data: " + ex.Message);
       }
     }
 
@@ -93,6 +96,12 @@ namespace Helium.App.Dialogs
 
     private void OKButtonBase_OnClick(object sender, RoutedEventArgs e)
     {
+      if (_loadFailed)
+      {
+        Close();
+        return;
+      }
+
       BusyIndicator.IsBusy = true;
       DialogResult = true;
       StoreChanges();
