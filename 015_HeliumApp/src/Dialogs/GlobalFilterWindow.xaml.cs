@@ -186,8 +186,6 @@ namespace Helium.App.Dialogs
 
             var queryEngine = ServiceLocator.Instance.QueryEngine;
             queryEngine.QueryData = queryCriteria;
-            string jsonResult = JsonConvert.SerializeObject(queryCriteria);
-            File.WriteAllText(@"d:\filter.json", jsonResult);
         }
 
         private void CancelButtonBase_OnClick(object sender, RoutedEventArgs e)
