@@ -218,10 +218,11 @@ public partial class NormalizationDialog
     }
 
     /// <summary>
-    /// Normalization starts as soon as the dialog loads, using the default gain mode.
+    /// In direct mode, normalization starts as soon as the dialog loads, using the default gain mode.
     /// </summary>
     private async void NormalizationDialog_OnLoaded(object sender, RoutedEventArgs e)
     {
-        await StartNormalization();
+        if (DirectMode)
+            await StartNormalization();
     }
 }
