@@ -66,7 +66,7 @@ public partial class SaveArtistPicturesToTagsWindow : ImBaseWindow
         {
             var i = 0;
             // Suppresses pending job starts for the batch; the flag is cleared and jobs committed
-            // only after the last artist succeeds.
+            // however the loop ends.
             HeliumGlobal.Instance.IgnoreStartPendingJobs = true;
             foreach (var artist in artists.ToArray())
             {
@@ -79,9 +79,6 @@ public partial class SaveArtistPicturesToTagsWindow : ImBaseWindow
                 await GeneralAppHelpers.SaveArtistPicturesToTags(artist, overwrite);
                 i++;
             }
-
-            HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
-            await ServiceLocator.Instance.EventAggregator.PublishAsync(new CommitPendingJobsEvent());
         }
         catch (OperationCanceledException)
         {
@@ -89,6 +86,11 @@ public partial class SaveArtistPicturesToTagsWindow : ImBaseWindow
         catch (Exception e)
         {
             ServiceLocator.Instance.Log.Warning("Error in InternaSaveArtistPicturesToTags: " + e.Message);
+        }
+        finally
+        {
+            HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
+            await ServiceLocator.Instance.EventAggregator.PublishAsync(new CommitPendingJobsEvent());
         }
     }
 
@@ -141,22 +143,26 @@ public partial class SaveArtistPicturesToTagsWindow : ImBaseWindow
             {
                 var i = 0;
                 HeliumGlobal.Instance.IgnoreStartPendingJobs = true;
-                foreach (var artist in artists.ToArray())
+                try
                 {
-                    // Checked before each artist, so an artist already started is always finished.
-                    if (cts.IsCancellationRequested)
+                    foreach (var artist in artists.ToArray())
                     {
-                        cts.ThrowIfCancellationRequested();
+                        // Checked before each artist, so an artist already started is always finished.
+                        if (cts.IsCancellationRequested)
+                        {
+                            cts.ThrowIfCancellationRequested();
+                        }
+
+                        GeneralAppHelpers.InvokeOnUiThread(() => { progress.Report(i); });
+                        await GeneralAppHelpers.SaveArtistPicturesToTags((HeliumArtist)artist, overwrite);
+                        i++;
                     }
-
-                    GeneralAppHelpers.InvokeOnUiThread(() => { progress.Report(i); });
-                    await GeneralAppHelpers.SaveArtistPicturesToTags((HeliumArtist)artist, overwrite);
-                    i++;
                 }
-
-                // Skipped if the loop throws, leaving the flag set and the jobs uncommitted.
-                HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
-                await ServiceLocator.Instance.EventAggregator.PublishAsync(new CommitPendingJobsEvent());
+                finally
+                {
+                    HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
+                    await ServiceLocator.Instance.EventAggregator.PublishAsync(new CommitPendingJobsEvent());
+                }
             };
 
 

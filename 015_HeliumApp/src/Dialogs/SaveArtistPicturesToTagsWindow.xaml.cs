@@ -90,11 +90,6 @@ public partial class SaveArtistPicturesToTagsWindow : ImBaseWindow
                 i++;
             }
 
-            // Runs only after every artist is saved, releasing the held-back jobs and committing
-            // them in one batch.
-            HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
-            await ServiceLocator.Instance.EventAggregator
-                .PublishAsync(new CommitPendingJobsEvent());
         }
         catch (OperationCanceledException)
         {
@@ -104,6 +99,14 @@ public partial class SaveArtistPicturesToTagsWindow : ImBaseWindow
         {
             // Only the message is logged; the stack trace is not kept.
             ServiceLocator.Instance.Log.Warning("Error in InternaSaveArtistPicturesToTags: " + ex.Message);
+        }
+        finally
+        {
+            // Runs however the loop ends, releasing the held-back jobs and committing
+            // them in one batch.
+            HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
+            await ServiceLocator.Instance.EventAggregator
+                .PublishAsync(new CommitPendingJobsEvent());
         }
     }
 
@@ -161,21 +164,26 @@ public partial class SaveArtistPicturesToTagsWindow : ImBaseWindow
                 // artist, then release the flag and publish the commit.
                 HeliumGlobal.Instance.IgnoreStartPendingJobs = true;
 
-                foreach (var artist in artists.ToArray())
+                try
                 {
-                    if (cts.IsCancellationRequested)
+                    foreach (var artist in artists.ToArray())
                     {
-                        cts.ThrowIfCancellationRequested();
+                        if (cts.IsCancellationRequested)
+                        {
+                            cts.ThrowIfCancellationRequested();
+                        }
+                        GeneralAppHelpers.InvokeOnUiThread(() => progress.Report(i));
+                        await GeneralAppHelpers.SaveArtistPicturesToTags((HeliumArtist)artist, overwrite);
+
+                        i++;
                     }
-                    GeneralAppHelpers.InvokeOnUiThread(() => progress.Report(i));
-                    await GeneralAppHelpers.SaveArtistPicturesToTags((HeliumArtist)artist, overwrite);
-
-                    i++;
                 }
-
-                HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
-                await ServiceLocator.Instance.EventAggregator
-                    .PublishAsync(new CommitPendingJobsEvent());
+                finally
+                {
+                    HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
+                    await ServiceLocator.Instance.EventAggregator
+                        .PublishAsync(new CommitPendingJobsEvent());
+                }
             };
 
             win.ShowDialog();
