@@ -63,7 +63,8 @@ namespace Helium.App.Dialogs
         public static (string Item, bool Ok) SelectMatch(List<string> items)
         {
             var d = new SelectFreeDbResultWindow();
-            d.MatchLb.ItemsSource = ParseMatches(items);
+            var matches = ParseMatches(items);
+            d.MatchLb.ItemsSource = matches;
             
             d.ShowDialog();
             if (d.DialogResult == true)
@@ -71,7 +72,12 @@ namespace Helium.App.Dialogs
                 var idx = d.MatchLb.SelectedIndex;
                 if (idx < 0) return (string.Empty, false);
 
-                var item = items[idx];
+                var selId = matches[idx].ID;
+                var item = items.Find(s =>
+                {
+                    var rest = s.Substring(s.IndexOf(" ") + 1);
+                    return rest.Substring(0, rest.IndexOf(" ")) == selId;
+                });
 
                 return (item, true);
             }
