@@ -230,6 +230,7 @@ namespace Helium.App.Dialogs {
                     }
 
                     BassPlayer.Instance.ReinitBass(useWASAPI);
+                    HeliumGlobal.Instance.UseWASAPI = useWASAPI;
                 }
             }
 
