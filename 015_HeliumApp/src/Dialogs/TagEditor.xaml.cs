@@ -136,6 +136,13 @@ namespace Helium.App.Dialogs
                 EventBroadcaster.Instance.BroadcastEvent(EventTypes.FilesTagged, -1);
                 this.Close();
             }
+            else
+            {
+                TrackListControl.ViewModel.IsBusy = false;
+                this.Playbar.IsEnabled = true;
+                this.ContentGrid.IsEnabled = true;
+                DockPanelFunctions.IsEnabled = true;
+            }
         }
 
         bool CanClose
@@ -483,7 +490,7 @@ namespace Helium.App.Dialogs
             // is asked for input, and nothing is downloaded unless a result is given.
             if (string.IsNullOrEmpty(artist))
             {
-                if(TrackListControl.ViewModel != null && TrackListControl.ViewModel.Tags != null)
+                if(TrackListControl.ViewModel != null && TrackListControl.ViewModel.Tags != null && TrackListControl.ViewModel.Tags.Count > 0)
                     artist = TrackListControl.ViewModel.Tags[0].Artist;
             }
 
@@ -658,9 +665,17 @@ namespace Helium.App.Dialogs
             
             if (item.AlbumInformation == null)
             {
-                plugin = pluginEngine.AllTrackInfoPlugins.First();
-                resp = await plugin.DownloadTrackResult(item.Result.Id, String.Empty, CancellationToken.None);
-                resp.Id = item.Id;
+                try
+                {
+                    plugin = pluginEngine.AllTrackInfoPlugins.First();
+                    resp = await plugin.DownloadTrackResult(item.Result.Id, String.Empty, CancellationToken.None);
+                    resp.Id = item.Id;
+                }
+                catch (Exception ex)
+                {
+                    MessageBoxWindow.ShowErrorMessage(this.GetType().FullName, ex);
+                    return;
+                }
                 vm.PopulateFromItem(resp);
                 vm.AlbumInfo = resp;
             }
