@@ -90,7 +90,7 @@ namespace Helium.App.Dialogs
                 // A playlist without titles clears any title already typed in.
                 tbTitle.Text =  pls.Titles.Count > 0 ? pls.Titles[0] : string.Empty;
             }
-            else if (ext == ".m3u")
+            else if (ext == ".m3u" || ext == ".m3u8")
             {
                 var m3U = new M3UPlaylistReader();
                 m3U.LoadPlaylist(filename);
@@ -107,8 +107,8 @@ namespace Helium.App.Dialogs
         }
 
         /// <summary>
-        /// This is async void because it is an event handler. Any exception from loading is not
-        /// caught here.
+        /// This is async void because it is an event handler. Any exception from loading is
+        /// caught here and shown as a message.
         /// </summary>
         private async void LoadPls_OnClick(object sender, RoutedEventArgs e)
         {
@@ -119,7 +119,14 @@ namespace Helium.App.Dialogs
                     defaultExt: ".pls")
                )
             {
-               await InternalLoadPlaylistAsync(fileName);
+               try
+               {
+                   await InternalLoadPlaylistAsync(fileName);
+               }
+               catch (Exception ex)
+               {
+                   MessageBoxWindow.ShowMessage(ex.Message);
+               }
             }
         }
 
