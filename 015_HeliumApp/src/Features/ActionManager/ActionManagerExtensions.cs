@@ -188,11 +188,12 @@ public static class ActionManagerExtensions
     {
         var value = string.Empty;
 
-        // String fields go through TagToString with the holder's content spliced unescaped into a
-        // quoted literal, so a quote in the content changes the generated script.
+        // String fields go through TagToString with the holder's content escaped into a quoted
+        // literal.
         if (IsStringField(holder.FieldType))
         {
-            value = $"host.RemoteCalls.TagToString(track, \"{holder.Content}\")";
+            var content = holder.Content?.Replace("\\", "\\\\").Replace("\"", "\\\"");
+            value = $"host.RemoteCalls.TagToString(track, \"{content}\")";
         }
         else if (holder.FieldType == ActionManagerFieldType.ReleaseType)
         {
