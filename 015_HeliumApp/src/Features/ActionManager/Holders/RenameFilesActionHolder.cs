@@ -26,13 +26,16 @@ namespace Helium.App.Features.ActionManager.Holders
                 // the tags read for later tracks. The list order matches host.Tracks.
                 input.AppendLine("var newNames = new List<string>();");
                 input.AppendLine("foreach(var track in host.Tracks) {");
-                // Content is placed as-is inside a string literal of the generated script.
-                input.AppendLine($"newNames.Add(host.RemoteCalls.TagToFilename(track, \"{Content}\"));");
+                // Content is escaped and placed inside a string literal of the generated script.
+                input.AppendLine($"newNames.Add(host.RemoteCalls.TagToFilename(track, \"{EscapeLiteral(Content)}\"));");
                 input.AppendLine("}");
                 input.AppendLine("host.RemoteCalls.RenameFiles(host.Tracks, newNames);");
                 return input.ToString();
             }
         }
+
+        private static string EscapeLiteral(string text) =>
+            text?.Replace("\\", "\\\\").Replace("\"", "\\\"");
 
         public string DisplayName => "Rename files, template: " + Content;
         public bool CaseSensitive { get; set; }
