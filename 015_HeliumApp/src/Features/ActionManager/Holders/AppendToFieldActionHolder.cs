@@ -23,16 +23,16 @@ namespace Helium.App.Features.ActionManager.Holders
                 var builder = new StringBuilder();
                 builder.Append("var prefix = host.RemoteCalls.TagToString(track,");
                 builder.Append("\"");
-                // Prefix goes inside the quoted literal unchanged; a null Prefix appends nothing
+                // Prefix goes inside the quoted literal escaped; a null Prefix appends nothing
                 // and leaves an empty literal.
-                builder.Append(Prefix);
+                builder.Append(EscapeLiteral(Prefix));
                 builder.Append("\");");
                 var prefix = builder.ToString();
 
                 builder.Clear();
                 builder.Append("var suffix = host.RemoteCalls.TagToString(track,");
                 builder.Append("\"");
-                builder.Append(Suffix);
+                builder.Append(EscapeLiteral(Suffix));
                 builder.Append("\");");
                 var suffix = builder.ToString();
 
@@ -46,6 +46,9 @@ namespace Helium.App.Features.ActionManager.Holders
                 return builder.ToString();
             }
         }
+
+        private static string EscapeLiteral(string text) =>
+            text?.Replace("\\", "\\\\").Replace("\"", "\\\"");
 
         public string DisplayName => $"Append prefix: {Prefix} and suffix: {Suffix} to {FieldType.ToDisplayName()}";
         public bool CaseSensitive { get; set; }

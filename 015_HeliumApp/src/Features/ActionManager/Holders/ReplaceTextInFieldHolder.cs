@@ -27,14 +27,14 @@ namespace Helium.App.Features.ActionManager.Holders
                 // placeholders that resolve to that track's values before the replace runs.
                 sb.Append("var prefix = host.RemoteCalls.TagToString(track,");
                 sb.Append("\"");
-                sb.Append(Prefix);
+                sb.Append(EscapeLiteral(Prefix));
                 sb.Append("\");");
                 var prefixLine = sb.ToString();
 
                 sb.Clear();
                 sb.Append("var suffix = host.RemoteCalls.TagToString(track,");
                 sb.Append("\"");
-                sb.Append(Suffix);
+                sb.Append(EscapeLiteral(Suffix));
                 sb.Append("\");");
                 var suffixLine = sb.ToString();
 
@@ -43,13 +43,17 @@ namespace Helium.App.Features.ActionManager.Holders
                 // uses them.
                 sb.AppendLine(prefixLine);
                 sb.AppendLine(suffixLine);
-                if (CaseSensitive)
+                if (!CaseSensitive)
                     sb.AppendLine($"{FieldType.ToScriptName()}=host.RemoteCalls.StringReplaceCaseInsensitive({FieldType.ToScriptName()}, prefix, suffix);");
                 else
-                    sb.AppendLine($"{FieldType.ToScriptName()}=System.Text.RegularExpressions.Regex.Replace({FieldType.ToScriptName()}, prefix, suffix, System.Text.RegularExpressions.RegexOptions.IgnoreCase);");
+                    sb.AppendLine($"{FieldType.ToScriptName()}={FieldType.ToScriptName()}.Replace(prefix, suffix);");
                 return sb.ToString();
             }
         }
+
+        private static string EscapeLiteral(string text) =>
+            text?.Replace("\\", "\\\\").Replace("\"", "\\\"");
+
         /// <summary>
         /// Shows the raw templates, not their per-track expansion.
         /// </summary>
