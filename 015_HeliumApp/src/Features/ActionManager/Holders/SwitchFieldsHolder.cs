@@ -42,7 +42,7 @@ namespace Helium.App.Features.ActionManager.Holders
                 {
                     returnString.AppendLine($"var orgFrom={FieldType.ToScriptName()};");
                     returnString.AppendLine("var v = 0;");
-                    returnString.AppendLine("if(int.TryParse(to, out v))");
+                    returnString.AppendLine($"if(int.TryParse({FieldTypeTo.ToScriptName()}, out v))");
                     returnString.AppendLine("{");
                     returnString.AppendLine($"{FieldType.ToScriptName()}=v;");
                     returnString.AppendLine("}");
