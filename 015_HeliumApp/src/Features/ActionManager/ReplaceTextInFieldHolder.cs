@@ -25,11 +25,10 @@ namespace Helium.App.Features.ActionManager
 			get
 			{
 				StringBuilder sb = new StringBuilder();
-				// Prefix is pasted between quotes with no escaping. A quote or backslash in it
-				// changes the generated script.
+				// Prefix is pasted between quotes with quotes and backslashes escaped.
 				sb.Append("var prefix = host.RemoteCalls.TagToString(track,");
 				sb.Append("\"");
-				sb.Append(Prefix);
+				sb.Append(EscapeLiteral(Prefix));
 				sb.Append("\");");
 				// Both lines are built in the same builder, which is cleared in between, so the
 				// final text holds them in order: prefix line, then suffix line.
@@ -37,7 +36,7 @@ namespace Helium.App.Features.ActionManager
 				sb.Clear();
 				sb.Append("var suffix = host.RemoteCalls.TagToString(track,");
 				sb.Append("\"");
-				sb.Append(Suffix);
+				sb.Append(EscapeLiteral(Suffix));
 				sb.Append("\");");
 				var suffixLine = sb.ToString();
 				sb.Clear();
@@ -47,19 +46,20 @@ namespace Helium.App.Features.ActionManager
 				if (CaseSensitive)
 				{
 					sb.AppendLine(
-						$"{FieldType.ToScriptName()}=host.RemoteCalls.StringReplaceCaseInsensitive({FieldType.ToScriptName()}, prefix, suffix);");
+						$"{FieldType.ToScriptName()}=System.Text.RegularExpressions.Regex.Replace({FieldType.ToScriptName()}, System.Text.RegularExpressions.Regex.Escape(prefix), suffix.Replace(\"$\", \"$$\"));");
 				}
 				else
 				{
-					// This branch passes prefix to Regex.Replace as a pattern, so regex
-					// metacharacters in it are interpreted. Example: "." matches any character.
+					// This branch passes prefix to Regex.Replace escaped, so it is matched as plain text.
 					sb.AppendLine(
-						$"{FieldType.ToScriptName()}=System.Text.RegularExpressions.Regex.Replace({FieldType.ToScriptName()}, prefix, suffix, System.Text.RegularExpressions.RegexOptions.IgnoreCase);");
+						$"{FieldType.ToScriptName()}=System.Text.RegularExpressions.Regex.Replace({FieldType.ToScriptName()}, System.Text.RegularExpressions.Regex.Escape(prefix), suffix.Replace(\"$\", \"$$\"), System.Text.RegularExpressions.RegexOptions.IgnoreCase);");
 				}
 
 				return sb.ToString();
 			}
 		}
+
+		private static string EscapeLiteral(string s) => s?.Replace("\\", "\\\\").Replace("\"", "\\\"");
 
 		public string DisplayName => $"Replace {Prefix} with {Suffix} in {FieldType.ToDisplayName()}";
 		public bool CaseSensitive { get; set; }
