@@ -28,7 +28,8 @@ public static class BackupService
 
     /// <summary>
     /// Each step runs in its own try block, so one failed part is only logged and the rest still go
-    /// into the archive; the method returns false only when the PostgreSQL path is missing.
+    /// into the archive; the method returns false when the PostgreSQL path is missing or the
+    /// archive cannot be created.
     /// </summary>
     public static async Task<bool> PerformBackupAsync(string destFile, bool userSettings, bool database,
         bool pictures, bool scripts, string postgrePath, bool cliMode = false, string? mysqlPath = null)
@@ -131,6 +132,7 @@ public static class BackupService
         catch (Exception ex)
         {
             _log.Error("Exception: " + ex.Message);
+            return false;
         }
 
         return true;
