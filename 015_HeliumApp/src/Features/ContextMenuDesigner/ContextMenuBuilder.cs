@@ -24,6 +24,7 @@ namespace Helium.App.Features.ContextMenuDesigner
         public static RadContextMenu Build(string jsonFilePath, System.Windows.Input.ICommand? genericHandler, ContextMenuTypes contextMenuType, Action<RadContextMenu> openingAction, Action<RadContextMenu>? closingAction = null, int albumId = -1)
         {
             List<CustomContextMenuItem>? model = null;
+            bool readFailed = false;
 
             if (File.Exists(jsonFilePath))
             {
@@ -34,6 +35,8 @@ namespace Helium.App.Features.ContextMenuDesigner
                 }
                 catch
                 {
+                    readFailed = true;
+                    ServiceLocator.Instance.Log.Warning("Failed to read context menu JSON file: " + jsonFilePath);
                 }
             }
 
@@ -43,13 +46,14 @@ namespace Helium.App.Features.ContextMenuDesigner
             if (model == null || model.Count == 0)
             {
                 model = GetDefaultModel(contextMenuType);
-                // The defaults are written back right away so the file exists for the customise
-                // dialog to edit next time. A failed write is only logged; the menu is still built
-                // from the in-memory defaults.
+                // Unless an existing file could not be read, the defaults are written back right
+                // away so the file exists for the customise dialog to edit next time. A failed
+                // write is only logged; the menu is still built from the in-memory defaults.
                 var newJson = JsonSerializer.Serialize(model, _jsonSerializerOptions);
                 try
                 {
-                    File.WriteAllText(jsonFilePath, newJson);
+                    if (!readFailed)
+                        File.WriteAllText(jsonFilePath, newJson);
                 }
                 catch
                 {
