@@ -645,6 +645,7 @@ public class MenuDesignerViewModel : ViewModelBase
         }
 
         // The tree is cleared even when the file holds JSON null, which leaves an empty menu.
+        SelectedNode = null;
         RootItems.Clear();
         if (menuItemList != null)
         {
