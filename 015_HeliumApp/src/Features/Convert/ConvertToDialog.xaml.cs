@@ -305,6 +305,7 @@ public partial class ConvertToDialog : ImBaseWindow, IProgressUpdater, ICancella
 
         var sourceDirectories = await GeneralBusiness.GeneralBusinessFactory(_connectionProps, _log, _fromGenerator).GetAllFilesAsync();
         var conflictMode = (ConvertConflictMode)HeliumGlobal.Instance.ConvertToConvertConflictMode;
+        var copiedItems = new List<ConvertItem>();
         foreach (var item in _convertedItems)
         {
             if (File.Exists(item.TempFilename))
@@ -354,6 +355,7 @@ public partial class ConvertToDialog : ImBaseWindow, IProgressUpdater, ICancella
                         // Overwriting is allowed only in Overwrite mode. If the name exists
                         // anyway, File.Copy throws, and the catch below records the event.
                         File.Copy(item.TempFilename, dstFileItem, conflictMode == ConvertConflictMode.Overwrite);
+                        copiedItems.Add(item);
                         // Only paths not already returned by GetAllFilesAsync are reported as new.
                         // An overwritten file that the library already knows is not added again.
                         if (File.Exists(dstFileItem) && !sourceDirectories.Contains(dstFileItem))
@@ -362,8 +364,9 @@ public partial class ConvertToDialog : ImBaseWindow, IProgressUpdater, ICancella
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    _log.Warning("Could not copy: " + item.TempFilename + " to " + dstFileItem + ": " + ex.Message);
                     var pars = new Dictionary<string, string>
                     {
                         ["Filename"] = dstFileItem
@@ -376,7 +379,7 @@ public partial class ConvertToDialog : ImBaseWindow, IProgressUpdater, ICancella
         // the stored values are read here, not the checkboxes.
         if (HeliumGlobal.Instance.ConvertToRemoveFromLibrary && HeliumGlobal.Instance.ConvertToDeleteSourceFiles)
         {
-            foreach (var item in _convertedItems)
+            foreach (var item in copiedItems)
             {
                 try
                 {
