@@ -122,9 +122,9 @@ public partial class ConnectionDialog : ImBaseWindow, IConnectionManagement
             return;
         var cd = ConnectionDataManager.Instance.ConnectionData;
 
-        // Matched by Filename like SQLite, not by server and database like the SQL Server and
-        // MySQL handlers.
-        if (ad.Filename.Equals(cd.Filename, StringComparison.InvariantCultureIgnoreCase))
+        // Matched by server and database like the SQL Server and MySQL handlers.
+        if (ad.Database.Equals(cd.Database, StringComparison.InvariantCultureIgnoreCase) &&
+            ad.Server.Equals(cd.Server, StringComparison.InvariantCultureIgnoreCase))
         {
             MessageBoxWindow.ShowMessage(TranslationHelper.GetString("Library_DatabaseAlreadyActive", StringCasing.Normal), "");
             return;
