@@ -36,10 +36,11 @@ public partial class DeviceSyncWindow : ImBaseWindow
         ConversionModeComboBox.ItemsSource = _vm.ConversionItems;
 
         // Restores the last used conversion mode. If the stored number matches no item, the
-        // selection stays null and OK would fail when reading Mode.
+        // first item is selected instead.
         var selectedItem = _vm.ConversionItems.FirstOrDefault(x =>
                                                                   (int)x.Mode ==
-                                                                  HeliumGlobal.Instance.SyncEncodingMode);
+                                                                  HeliumGlobal.Instance.SyncEncodingMode)
+                           ?? _vm.ConversionItems.FirstOrDefault();
         _vm.SelectedConversionComboItem = selectedItem;
 
         // The view model holds a direct reference to the list box control.

@@ -60,9 +60,9 @@ namespace Helium.App.Features.Splitter
 
             ConversionModeComboBox.ItemsSource = _vm.ConversionItems;
             ServiceLocator.Instance.EncoderSettings.LoadSettings(Helium.App.Models.Helpers.TalrofenHelpers.EncoderSettingsFile);
-            // This is null when the saved mode number matches none of the items, and the combo
-            // then starts with no selection.
-            ConversionComboItem convMode = _vm.ConversionItems.FirstOrDefault(x => (int)x.Mode == HeliumGlobal.Instance.SplitterEncodingMode);
+            // When the saved mode number matches none of the items, the first item is used.
+            ConversionComboItem convMode = _vm.ConversionItems.FirstOrDefault(x => (int)x.Mode == HeliumGlobal.Instance.SplitterEncodingMode)
+                                           ?? _vm.ConversionItems[0];
             _vm.CloseMenuAction = () =>
                   {
                       TracksButton.IsOpen = false;
