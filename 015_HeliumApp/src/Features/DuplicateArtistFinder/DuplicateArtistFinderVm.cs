@@ -202,13 +202,14 @@ public class DuplicateArtistFinderVm : ViewModelBase
             return;
         }
 
-        var confirmed = false;
+        var confirmation = new TaskCompletionSource<bool>();
         // The count shown in the message is always 1, since only one pair is merged at a time.
         RadWindow.Confirm(string.Format(TranslationHelper.GetString("MergeArtistsConfirm"), 1), (_, args) =>
         {
-            // The callback sets confirmed before the check below reads it.
-            confirmed = args.DialogResult ?? false;
+            // The callback completes the wait below once the dialog closes.
+            confirmation.TrySetResult(args.DialogResult ?? false);
         });
+        var confirmed = await confirmation.Task;
 
         if (!confirmed)
         {
