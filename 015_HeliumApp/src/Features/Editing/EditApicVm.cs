@@ -121,6 +121,7 @@ namespace Helium.App.Features.Editing
         private string _artist;
         private AudioFileTypes _fileType;
         private EditApicItem _selectedItem;
+        private readonly HashSet<string> _userFiles = new(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// When set and it returns a value, its album and artist take precedence over the values
@@ -181,7 +182,7 @@ namespace Helium.App.Features.Editing
         }
 
         /// <summary>
-        /// Deletes the picture files from disk but does not empty the list. A file that is locked
+        /// Deletes the picture files from disk, except files the user picked, but does not empty the list. A file that is locked
         /// is skipped without notice.
         /// </summary>
         public void ClearPictures()
@@ -190,7 +191,7 @@ namespace Helium.App.Features.Editing
             {
                 foreach (var ecai in _pictures)
                 {
-                    if (File.Exists(ecai.Filename))
+                    if (File.Exists(ecai.Filename) && !_userFiles.Contains(ecai.Filename))
                     {
                         try
                         {
@@ -283,6 +284,7 @@ namespace Helium.App.Features.Editing
         /// </summary>
         public void AddPictureFromFile(string filename)
         {
+            _userFiles.Add(filename);
             var ei = new EditApicItem
             {
                 Description = "No description",
@@ -327,6 +329,7 @@ namespace Helium.App.Features.Editing
                         Filename = win.FileName.Text,
                         PictureType = (ImPictureTypes)win.ComboBox.SelectedIndex
                     };
+                    _userFiles.Add(ei.Filename);
 
                     var frm = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri(ei.Filename), System.Windows.Media.Imaging.BitmapCreateOptions.DelayCreation, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
                     ei.Width = frm.PixelWidth;
@@ -374,6 +377,10 @@ namespace Helium.App.Features.Editing
                 if (win.DialogResult.GetValueOrDefault())
                 {
                     ei.Description = win.Description.Text;
+                    if (!string.Equals(ei.Filename, win.FileName.Text, StringComparison.OrdinalIgnoreCase))
+                    {
+                        _userFiles.Add(win.FileName.Text);
+                    }
                     ei.Filename = win.FileName.Text;
 
                     var frm = System.Windows.Media.Imaging.BitmapFrame.Create(new Uri(ei.Filename), System.Windows.Media.Imaging.BitmapCreateOptions.DelayCreation, System.Windows.Media.Imaging.BitmapCacheOption.OnLoad);
