@@ -240,7 +240,7 @@ public class EditLabelVm : ViewModelBase
         
     /// <summary>
     /// Saves the edited fields, picture and sublabel links, then refreshes the label cache; an
-    /// exception ends the save silently.
+    /// exception ends the save and is passed on to the caller.
     /// </summary>
     public async Task StoreChanges(string? country, string? parentLabel)
     {
@@ -308,6 +308,8 @@ public class EditLabelVm : ViewModelBase
         }
         catch
         {
+            IsDownloading = false;
+            throw;
         }
             
     }
