@@ -22,10 +22,10 @@ namespace Helium.App.Features.Editing
             {
                 _vm.Label.Profile = BiographyTextBox.Text;
                 _vm.ContactInfo = ContactInfoTb.Text;
-                // Value is a nullable double, so an empty year box throws here; IsInteger keeps
+                // Value is a nullable double, so an empty year box is skipped here; IsInteger keeps
                 // the cast from dropping a fraction.
-                _vm.Label.Formed = (int)NumericUpDownBorn.Value.Value;
-                _vm.Label.Disbanded = (int)NumericUpDownDied.Value.Value;
+                if (NumericUpDownBorn.Value.HasValue) _vm.Label.Formed = (int)NumericUpDownBorn.Value.Value;
+                if (NumericUpDownDied.Value.HasValue) _vm.Label.Disbanded = (int)NumericUpDownDied.Value.Value;
             };
 
             DataContext = _vm;
