@@ -102,7 +102,7 @@ public class JsEngine : IJsEngine
 
             // The script must define a global function generalScript; its return value is coerced
             // to a boolean, so a missing return yields false and means no change-worthy result.
-            var hasChangeWorthyResult = engine.Invoke("generalScript", Array.Empty<object>()).AsBoolean();
+            var hasChangeWorthyResult = TypeConverter.ToBoolean(engine.Invoke("generalScript", Array.Empty<object>()));
             
             return hasChangeWorthyResult;
 
