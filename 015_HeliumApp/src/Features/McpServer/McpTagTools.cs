@@ -42,6 +42,8 @@ public sealed partial class McpTagTools
             return new McpTagUpdateResult
             {
                 DryRun = dryRun,
+                Applied = false,
+                TracksUpdated = 0,
                 Message = "All values already match; nothing to change.",
             };
         }
@@ -53,6 +55,8 @@ public sealed partial class McpTagTools
             return new McpTagUpdateResult
             {
                 DryRun = true,
+                Applied = false,
+                TracksUpdated = 0,
                 Changes = previews,
                 Message = "Preview only, nothing was written. Call update_tags again with dryRun=false to apply.",
             };
@@ -65,6 +69,9 @@ public sealed partial class McpTagTools
         {
             return new McpTagUpdateResult
             {
+                DryRun = false,
+                Applied = false,
+                TracksUpdated = 0,
                 Changes = previews,
                 Message = "The user rejected the changes in Helium. Nothing was written.",
             };
@@ -77,6 +84,7 @@ public sealed partial class McpTagTools
 
         return new McpTagUpdateResult
         {
+            DryRun = false,
             Applied = updated > 0,
             TracksUpdated = updated,
             Changes = previews,
