@@ -383,31 +383,38 @@ public class NewArtistPictureManagerViewModel : ViewModelBase
     {
         var tb = ServiceLocator.Instance.TrackViewBusiness;
         var af = AudioFileFactory.GetInstance();
-        // Artists are processed one after another, awaiting each track query before the next.
-        foreach (var artist in _displayArtists.Where(x => x.IsSelected))
+        try
         {
-            var foundFile = string.Empty;
-
-            var tracksForArtist = await tb.GetTracksFromArtistAsync(artist.Artist.ArtistId);
-            foreach (var track in tracksForArtist)
+            // Artists are processed one after another, awaiting each track query before the next.
+            foreach (var artist in _displayArtists.Where(x => x.IsSelected))
             {
-                var filename = track.FullFilename;
-                if (!File.Exists(filename))
-                    continue;
+                var foundFile = string.Empty;
 
-                // The same audio file instance is reused for every track, loaded afresh each time.
-                af.LoadFile(filename);
-                var artistPicture = af.ExtractOptimalArtistPicture;
-                // The first readable track that holds a picture wins; later tracks are not read.
-                if (!string.IsNullOrEmpty(artistPicture))
+                var tracksForArtist = await tb.GetTracksFromArtistAsync(artist.Artist.ArtistId);
+                foreach (var track in tracksForArtist)
                 {
-                    foundFile = artistPicture;
-                    break;
-                }
-            }
+                    var filename = track.FullFilename;
+                    if (!File.Exists(filename))
+                        continue;
 
-            if (!string.IsNullOrEmpty(foundFile))
-                artist.AssignResult(foundFile);
+                    // The same audio file instance is reused for every track, loaded afresh each time.
+                    af.LoadFile(filename);
+                    var artistPicture = af.ExtractOptimalArtistPicture;
+                    // The first readable track that holds a picture wins; later tracks are not read.
+                    if (!string.IsNullOrEmpty(artistPicture))
+                    {
+                        foundFile = artistPicture;
+                        break;
+                    }
+                }
+
+                if (!string.IsNullOrEmpty(foundFile))
+                    artist.AssignResult(foundFile);
+            }
+        }
+        catch (Exception ex)
+        {
+            ServiceLocator.Instance.Log.Warning("Unable to load artist pictures from tags: " + ex.Message);
         }
     }
 
