@@ -196,8 +196,8 @@ namespace Helium.App.Features.NewFilenameToTag
         /// </summary>
         private async void SaveButton_Click(object sender, RoutedEventArgs e)
         {
-            // Busy state is set here, but the failure path returns without clearing it. Controls
-            // then stay disabled until EnableState(false) is called.
+            // Busy state is set here, and the failure path clears it before returning so the
+            // controls are enabled again.
             InternalEnableState(true);
             StatusTextBlock.Text = string.Empty;
             StatusTextBlock.Visibility = Visibility.Visible;
@@ -247,6 +247,7 @@ namespace Helium.App.Features.NewFilenameToTag
 
             if (!success)
             {
+                InternalEnableState(false);
                 return;
             }
 
