@@ -230,6 +230,10 @@ public class OptionsCountriesViewModel : ViewModelBase
 
     private void ExecuteAddCommand(object param)
     {
+        if (Countries == null)
+        {
+            return;
+        }
         var res = ScriptInputDialog.InputDialog(TranslationHelper.GetString("AddCountry", StringCasing.Normal), string.Empty);
         if (res.Trim() == String.Empty)
         {
