@@ -63,12 +63,15 @@ public partial class OptionsFn2tPage : IOptionsPage
     private void GridView_OnCellEditEnded(object sender, GridViewCellEditEndedEventArgs e)
     {
         // Only the Original column is lower-cased before storing. The record is replaced with a
-        // 'with' copy, but the new copy is not put back into ReplaceItems.
+        // 'with' copy, and the new copy is put back into ReplaceItems.
         if(GridView.CurrentColumn.UniqueName == "Original")
         {
             // A cleared cell can give null here, and ToLowerInvariant would then throw.
             var value = (string)e.NewData;
-            _viewModel.SelectedItem = _viewModel.SelectedItem with { OriginalString = value.ToLowerInvariant() };
+            var index = _viewModel.ReplaceItems.IndexOf(_viewModel.SelectedItem);
+            var updated = _viewModel.SelectedItem with { OriginalString = value.ToLowerInvariant() };
+            if (index >= 0) _viewModel.ReplaceItems[index] = updated;
+            _viewModel.SelectedItem = updated;
             e.Handled = true;
         }
     }
