@@ -49,7 +49,7 @@ namespace Helium.App.Features.Options.Player
                         IsDefault = true
                     });
 
-                    defaultDevice = i;
+                    defaultDevice = this._dSoundDevices.Count - 1;
                     continue;
 
                 }
