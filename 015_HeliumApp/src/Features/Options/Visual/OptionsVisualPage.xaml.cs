@@ -633,7 +633,7 @@ namespace Helium.App.Features.Options.Visual
                 return;
 
             var themeDef = HeliumThemeManager.LoadTheme(fileName);
-            var displayName = (selectedItem.Content?.ToString()) ?? fileName;
+            var displayName = (selectedItem.Content is StackPanel panel && panel.Children.Count > 0 && panel.Children[panel.Children.Count - 1] is TextBlock titleBlock ? titleBlock.Text : selectedItem.Content?.ToString()) ?? fileName;
 
             var previewWindow = new ThemePreviewWindow(themeDef, displayName)
             {
