@@ -60,10 +60,10 @@ public class RsbTabsViewModel : ViewModelBase
     /// </summary>
     public void SaveChanges()
     {
-        // Availability is read again here, so a tab whose availability changed since Populate is
-        // appended after the edited order.
+        // The hidden tabs are those Populate left out of Items, so each tab is saved exactly once
+        // even if its availability changed since Populate.
         var hiddenTabs = HeliumGlobal.Instance.ActiveRsbTabOrder
-            .Where(x => !IsTabAvailable(x))
+            .Where(x => !Items.Contains(x))
             .ToList();
         // The edited order comes first, then the hidden tabs in their previous relative order.
         var newOrder = new List<RsbCheckableItem>(Items);
