@@ -419,6 +419,7 @@ public class ReRipperViewModel : HeliumViewModelBase, IProgressUpdater, ICancell
         _convertFile.Cancellation = this;
 
         var filesToUpdateInDatabase = new List<global::Helium.Abstractions.Types.RenamedFile>();
+        string? ripError = null;
 
         await Task.Run(() =>
         {
@@ -488,12 +489,14 @@ public class ReRipperViewModel : HeliumViewModelBase, IProgressUpdater, ICancell
             catch (Exception ex)
             {
                 ServiceLocator.Instance.Log.Warning("Unable to perform re-rip: " + ex.Message);
+                ripError = ex.Message;
             }
         }, _cancelTokenSource.Token);
 
-        // Reports cancel vs. completion without regard to errors; exceptions above are only
-        // logged.
-        if (_cancelTokenSource.IsCancellationRequested)
+        // Reports an error, a cancel or completion; exceptions above are logged and reported.
+        if (ripError != null)
+            MessageBoxWindow.ShowMessage("Re-Ripping failed: " + ripError, "");
+        else if (_cancelTokenSource.IsCancellationRequested)
             MessageBoxWindow.ShowMessage("Re-Ripping was cancelled!", "");
         else
             MessageBoxWindow.ShowMessage("Re-Ripping has completed!", "");
