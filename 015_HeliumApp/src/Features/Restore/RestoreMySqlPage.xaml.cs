@@ -113,7 +113,7 @@ namespace Helium.App.Features.Restore
             {
                 noValueFilledIn = TranslationHelper.GetString("NoDatabaseEntered");
             }
-            else if (PortNumericUpDown.Value == 0)
+            else if ((PortNumericUpDown.Value ?? 0) == 0)
             {
                 noValueFilledIn = TranslationHelper.GetString("NoPortEntered");
             }
@@ -260,7 +260,7 @@ namespace Helium.App.Features.Restore
             var cd = ConnectionDataManager.Instance.ConnectionData;
             if (cd.DatabaseType == DatabaseTypes.MySQL)
             {
-                if (cd.Database.Equals(DatabaseTb.Text, StringComparison.InvariantCultureIgnoreCase) &&
+                if (cd.Database.Equals(FixDatabaseName(DatabaseTb.Text), StringComparison.InvariantCultureIgnoreCase) &&
                     cd.Port == PortNumericUpDown.Value &&
                     cd.Server.Equals(ServerNameTb.Text, StringComparison.InvariantCultureIgnoreCase))
                 {
