@@ -114,7 +114,7 @@ namespace Helium.App.Features.Restore
             {
                 errorMessage = TranslationHelper.GetString("NoDatabaseEntered");
             }
-            else if (PortNumericUpDown.Value == 0)
+            else if (PortNumericUpDown.Value == null || PortNumericUpDown.Value == 0)
             {
                 errorMessage = TranslationHelper.GetString("NoPortEntered");
             }
@@ -224,6 +224,11 @@ namespace Helium.App.Features.Restore
                     // task.
                     GeneralAppHelpers.InvokeOnUiThread(() => { MessageBoxWindow.ShowMessage(errorMessage); });
 
+                    return;
+                }
+
+                if (!res)
+                {
                     return;
                 }
 
