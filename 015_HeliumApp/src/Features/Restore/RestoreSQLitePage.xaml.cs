@@ -98,7 +98,7 @@ namespace Helium.App.Features.Restore
 
         /// <summary>
         /// Returns false when the backup holds no database file. The existing target is deleted
-        /// before that check, so a missing backup file still removes the old target.
+        /// only when the backup file exists, so a missing backup file leaves the old target.
         /// </summary>
         public bool RestoreSqliteDatabase()
         {
@@ -107,7 +107,7 @@ namespace Helium.App.Features.Restore
 
             // File.Copy without overwrite throws if the target exists, so the old file is deleted
             // first.
-            if (File.Exists(DatabaseTb.Text))
+            if (File.Exists(backupFile) && File.Exists(DatabaseTb.Text))
             {
                 File.Delete(DatabaseTb.Text);
             }
