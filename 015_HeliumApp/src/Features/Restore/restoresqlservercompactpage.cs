@@ -67,8 +67,8 @@ namespace Helium.App.Features.Restore
             string originalDatabasePath = Path.Combine(_restoreWizard.RootPath, dbFilename);
 
             // File.Copy without overwrite throws if the target exists, so any existing file is
-            // deleted first.
-            if (File.Exists(DatabaseTb.Text)) File.Delete(DatabaseTb.Text);
+            // deleted first, once the backed-up file is known to exist.
+            if (File.Exists(originalDatabasePath) && File.Exists(DatabaseTb.Text)) File.Delete(DatabaseTb.Text);
             File.Copy(originalDatabasePath, DatabaseTb.Text);
 
             // A new ConnectionData holds only the file name and type; other fields keep their
