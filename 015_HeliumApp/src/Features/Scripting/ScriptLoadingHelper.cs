@@ -42,7 +42,17 @@ namespace Helium.App.Features.Scripting
             {
                 // Each *.json file is read as script metadata. Filename records where it came
                 // from.
-                var metadata = JsonSerializer.Deserialize<NeonScriptMetadata>(File.ReadAllText(file));
+                NeonScriptMetadata metadata;
+                try
+                {
+                    metadata = JsonSerializer.Deserialize<NeonScriptMetadata>(File.ReadAllText(file));
+                }
+                catch (JsonException)
+                {
+                    continue;
+                }
+                if (metadata == null)
+                    continue;
                 metadata.Filename = file;
                 returnList.Add(new ScriptContainer() { DisplayName = metadata.ScriptName, NeonScriptMetadata = metadata });
             }
