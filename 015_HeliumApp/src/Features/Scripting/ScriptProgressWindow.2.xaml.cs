@@ -28,8 +28,6 @@ public partial class ScriptProgressWindow
 {
     private readonly ObservableCollection<string> _scripts = 
     [ 
-        @"d:\switch.cs", 
-        @"d:\neonlist.cs" 
     ];
 
     /// <summary>
@@ -103,12 +101,16 @@ public partial class ScriptProgressWindow
         var artists = GetScriptArtists(sfl);
 
         nsh.SetArtists(artists);
-        // A null selection passes the cast and is skipped; an album that is not a HeliumAlbum
-        // throws.
+        // A null selection passes the cast and clears the host's album; an album that is not a
+        // HeliumAlbum throws.
         var album = (HeliumAlbum)sfl.SelectedAlbum;
         if (album != null)
         {
             nsh.SelectedAlbum = album.ToScriptAlbum();
+        }
+        else
+        {
+            nsh.SelectedAlbum = null;
         }
 
         // Progress can be raised off the UI thread, so the text update is marshalled.
