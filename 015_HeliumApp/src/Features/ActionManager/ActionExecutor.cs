@@ -199,10 +199,7 @@ public static class ActionExecutor
         scriptHost.SetAlbums(albums);
         scriptHost.SetArtists(artists);
 
-        if (selectedAlbum is not null)
-        {
-            scriptHost.SelectedAlbum = selectedAlbum.ToScriptAlbum();
-        }
+        scriptHost.SelectedAlbum = selectedAlbum?.ToScriptAlbum();
 
         return scriptHost;
     }

@@ -32,8 +32,6 @@ namespace Helium.App.Features.Scripting
             InitializeComponent ();
             Owner = System.Windows.Application.Current.MainWindow;
 
-            _scripts.Add("d:\\switch.cs");
-            _scripts.Add("d:\\neonlist.cs");
             ScriptsLb.ItemsSource = _scripts;
         }
 
@@ -87,11 +85,15 @@ namespace Helium.App.Features.Scripting
             nsh.SetArtists(artists);
 
 
-            // Only assigned when an album is selected.
+            // Cleared when no album is selected.
             var hAlbum = (HeliumAlbum) sfl.SelectedAlbum;
             if (hAlbum != null)
             {
                 nsh.SelectedAlbum = hAlbum.ToScriptAlbum();
+            }
+            else
+            {
+                nsh.SelectedAlbum = null;
             }
 
 
