@@ -143,6 +143,7 @@ public partial class ImportFromSpotifyDialog
         }
         else
         {
+            _timer.Stop();
             if (_viewModel.FilterString != string.Empty)
             {
                 _viewModel.FilterString = string.Empty;
