@@ -39,7 +39,7 @@ namespace Helium.App.Features.TagDownloader
             string agent = "",
             string authorization = "")
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             // A call that does not finish within 30 seconds fails and ends in the catch block
             // below.
             client.Timeout = TimeSpan.FromSeconds(30);
