@@ -27,6 +27,7 @@ namespace Helium.App.Features.TagDownloader
     /// </summary>
     private int _selectedCd = -1;
     private TagDownloaderSource _source;
+    private bool _resultsSkipped;
     #endregion
 
     #region Properties
@@ -192,6 +193,7 @@ namespace Helium.App.Features.TagDownloader
           // If the album spans several CDs for the given file count, the user picks one and the
           // results page is skipped.
           var (select, cds) = ResultsPage.ShouldSelectCd(Files.Files.Count);
+          _resultsSkipped = select || ResultsPage.ShouldSkipPage;
           if (select)
           {
             _selectedCd = SelectCd(cds);
@@ -257,7 +259,7 @@ namespace Helium.App.Features.TagDownloader
       Step--;
       if (Step == Constants.SELECT_RESULT)
       {
-        if (InputSelectPage.Payload.Mode is TrackDownloadMode.CurrentSelection or TrackDownloadMode.SingleTrack)
+        if (_resultsSkipped || InputSelectPage.Payload.Mode is TrackDownloadMode.CurrentSelection or TrackDownloadMode.SingleTrack)
           Step = Constants.SELECT_INPUT;
       }
 
