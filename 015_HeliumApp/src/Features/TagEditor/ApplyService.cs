@@ -26,8 +26,8 @@ public static class ApplyService
     /// </summary>
     public static void ApplyDown(int startRow, object value, string field, TagItem originalItem, List<int> selectedRows, ObservableCollection<TagItem> tags, bool autoSetSortOrder)
     {
-        // Captured once so every target row receives the same MultipleArtists instance as the
-        // source row, not a copy of it.
+        // Captured once; every target row receives its own clone of the source row's
+        // MultipleArtists.
         var origMultipleArtists = originalItem.MultipleArtists;
         if (selectedRows.Count > 1)
         {
@@ -46,7 +46,7 @@ public static class ApplyService
                         // Populate and notify steps below run only when the source has none.
                         if (origMultipleArtists != null)
                         {
-                            currentTrackTag.MultipleArtists = origMultipleArtists;
+                            currentTrackTag.MultipleArtists = origMultipleArtists.Clone();
                             break;
                         }
                         var artistForReplacement = currentTrackTag.MultipleArtists.GetContentStringForSave;
@@ -56,13 +56,13 @@ public static class ApplyService
                     case "ReleaseYear":
                         // Only the year comes from the value; month and day are always taken from
                         // the source row, so a target keeps no month or day of its own.
-                        TagEditorUtils.ApplyReleaseYear(currentTrackTag, (int)value, originalItem.RelDateMonth, originalItem.RelDateDay);
+                        TagEditorUtils.ApplyReleaseYear(currentTrackTag, value as int? ?? 0, originalItem.RelDateMonth, originalItem.RelDateDay);
                         break;
                     case "RecordingYear":
-                        TagEditorUtils.ApplyRecordingYear(currentTrackTag, (int)value, originalItem.RecDateMonth, originalItem.RecDateDay);
+                        TagEditorUtils.ApplyRecordingYear(currentTrackTag, value as int? ?? 0, originalItem.RecDateMonth, originalItem.RecDateDay);
                         break;
                     case "OrgYear":
-                        TagEditorUtils.ApplyOriginalYear(currentTrackTag, (int)value, originalItem.OrgDateMonth, originalItem.OrgDateDay);
+                        TagEditorUtils.ApplyOriginalYear(currentTrackTag, value as int? ?? 0, originalItem.OrgDateMonth, originalItem.OrgDateDay);
                         break;
                     default:
                         currentTrackTag.SetPropValue(field, value);
@@ -91,7 +91,7 @@ public static class ApplyService
                         currentTrackTag.Artist = (string) value;
                         if (origMultipleArtists != null)
                         {
-                            currentTrackTag.MultipleArtists = origMultipleArtists;
+                            currentTrackTag.MultipleArtists = origMultipleArtists.Clone();
                             break;
                         }
                         var artistForReplacement = currentTrackTag.MultipleArtists.GetContentStringForSave;
@@ -133,8 +133,7 @@ public static class ApplyService
                     track.Artist = (string) value;
                     if (origMultipleArtists != null)
                     {
-                        // Each row gets its own clone here, unlike ApplyDown, where all target
-                        // rows share the source instance.
+                        // Each row gets its own clone here, as in ApplyDown.
                         track.MultipleArtists = origMultipleArtists.Clone();
                         break;
                     }
@@ -197,8 +196,8 @@ public static class ApplyService
         // not hold the typed text until the edit is committed.
         if (activeCell is {IsInEditMode: true})
         {
-            // The undo snapshot is taken before any row changes, but only in edit mode; the
-            // non-edit branch below takes none.
+            // The undo snapshot is taken before any row changes; the non-edit branch below
+            // takes its own.
             createUndoDataAction?.Invoke();
             var tag = activeCell.Column?.Tag as string;
 
@@ -273,6 +272,7 @@ public static class ApplyService
                 return;
             }
             var value = currentTag.GetPropValue(cell);
+            createUndoDataAction?.Invoke();
             ApplyToColumn(value, cell, currentTag, tags, autoSetSortOrder);
         }
     }
