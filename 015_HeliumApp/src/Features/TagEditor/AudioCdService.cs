@@ -198,7 +198,7 @@ public static class AudioCdService
                     MultipleArtists = new ABS.MultipleArtists(),
                     TrackLength = TimeSpan.FromSeconds(tempDur),
                     CurrentTrack = track,
-                    TotalTracks = toc.tracks.Count,
+                    TotalTracks = toc.tracks.Count(t => t.track != 170),
                     Filename = $"{track}.mp3",
                     IsSelected = true,
                     Row = track - 1,
