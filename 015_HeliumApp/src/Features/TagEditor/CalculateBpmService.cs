@@ -57,7 +57,7 @@ public static class CalculateBpmService
     
     private static void MyBpmProc(int channel, float percent, nint user)
     {
-        _token.ThrowIfCancellationRequested();
+        // Cancellation is checked once detection returns, so nothing is thrown back into native code.
     }
     
     /* get the file BPM */
@@ -74,10 +74,11 @@ public static class CalculateBpmService
         // detect the BPM
         try
         {
-            // The detection callback throws on cancellation; the catch below then releases the
+            // Cancellation is checked after detection returns; the catch below then releases the
             // stream.
-            bpm = BassFx.BASS_FX_BPM_DecodeGet(_bpmStream, 0, seconds, HeliumGlobal.GetBpmRange(), BASSFXBpm.BASS_FX_BPM_BKGRND | BASSFXBpm.BASS_FX_BPM_MULT2 | BASSFXBpm.BASS_FX_FREESOURCE, _bpmProc, nint.Zero); // decode and detect
-            bpm = HeliumGlobal.Instance.CorrectBpm(bpm);
+            var detected = BassFx.BASS_FX_BPM_DecodeGet(_bpmStream, 0, seconds, HeliumGlobal.GetBpmRange(), BASSFXBpm.BASS_FX_BPM_BKGRND | BASSFXBpm.BASS_FX_BPM_MULT2 | BASSFXBpm.BASS_FX_FREESOURCE, _bpmProc, nint.Zero); // decode and detect
+            _token.ThrowIfCancellationRequested();
+            bpm = HeliumGlobal.Instance.CorrectBpm(detected);
             BassFx.BASS_FX_BPM_Free(_bpmStream); // free resources
             Bass.BASS_StreamFree(_bpmStream);
             _bpmStream = 0;
