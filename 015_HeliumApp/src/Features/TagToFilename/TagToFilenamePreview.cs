@@ -284,8 +284,9 @@ public class TagToFilenamePreview : ViewModelBase
 
             var currPath = GetPathByLevel (item.DestinationFilename, pathLevel + 1);
 
-            // This is a plain prefix check, so "D:\M" also matches "D:\Music\...".
-            if (currPath.StartsWith (path, StringComparison.CurrentCultureIgnoreCase))
+            // The prefix must end at a folder boundary, so "D:\M" does not match "D:\Music\...".
+            if (currPath.StartsWith (path, StringComparison.CurrentCultureIgnoreCase)
+                && (path.EndsWith ('\\') || currPath.Length == path.Length || currPath [path.Length] == '\\'))
             {
                 if (entries.FirstOrDefault (x => x.Equals (currPath, StringComparison.InvariantCultureIgnoreCase)) == null)
                 {
