@@ -160,11 +160,10 @@ public class TagToFilenameUnitOfWork(IImLog logger, IRenameFilesBusiness renameF
                 _logger.Warning("Unable to remap volumes: " + ex.Message);
             }
 
-            // affectedAlbums is still the empty list here, because it is only filled on the next
-            // line. This call therefore gets an empty list.
-            await _albumViewBusinessService.RecacheAlbumsAsync(affectedAlbums);
-
             affectedAlbums = _renameFilesBusiness.UpdateAlbumPictures(renameList);
+
+            // affectedAlbums is filled on the previous line, so this call recaches those albums.
+            await _albumViewBusinessService.RecacheAlbumsAsync(affectedAlbums);
 
             // Re-calculate the heliumfieldsuser field for all the edited tracks.
             var tracks = new List<HeliumTrack>();
@@ -290,9 +289,9 @@ public class TagToFilenameUnitOfWork(IImLog logger, IRenameFilesBusiness renameF
                     {
                         foreach (var audioFormat in _supportedFileExtensions.AllAudioFilesFilterList)
                         {
-                            // The check is a case-sensitive suffix match against the filter list,
-                            // so an extension in different case does not count as audio.
-                            if (entry.EndsWith(audioFormat)) isAudioFile = true;
+                            // The check is a case-insensitive suffix match against the filter list,
+                            // so an extension in different case still counts as audio.
+                            if (entry.EndsWith(audioFormat, StringComparison.OrdinalIgnoreCase)) isAudioFile = true;
                         }
                     }
                     if (!isAudioFile)
