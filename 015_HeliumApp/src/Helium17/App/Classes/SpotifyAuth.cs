@@ -26,7 +26,17 @@ public static class SpotifyAuth
 		// Read credentials if exists
 		if (await IsTokenValid())
 		{
-			if (!await Start())
+			bool started;
+			try
+			{
+				started = await Start();
+			}
+			catch
+			{
+				started = false;
+			}
+
+			if (!started)
 			{
 				await StartAuthentication(completeCallback);
 				result = true;
@@ -117,11 +127,11 @@ public static class SpotifyAuth
 		{
 			// Stopping after the first code means later redirects are not handled twice.
 			await _server.Stop();
-			PKCETokenResponse? token = await new OAuthClient().RequestToken(new PKCETokenRequest(clientId, response.Code, _server.BaseUri, verifier));
-
 			// Save to File
 			try
 			{
+				PKCETokenResponse? token = await new OAuthClient().RequestToken(new PKCETokenRequest(clientId, response.Code, _server.BaseUri, verifier));
+
 				await File.WriteAllTextAsync(CredentialsFilename(), JsonSerializer.Serialize(token));
 				// Start reloads the file just written, sets FetchedToken and logs the user.
 				await Start();
