@@ -95,9 +95,10 @@ public class Shader : IDisposable // https://opentk.net/learn/chapter1/3-hello-s
 
     ~Shader()
     {
-        if (Handle > 0)
+        // The finalizer thread has no current GL context, so the program cannot be deleted here.
+        if (Handle > 0 && !disposedValue)
         {
-            GL.DeleteProgram(Handle);
+            Console.WriteLine("Shader program was not disposed before finalization.");
         }
     }
 
