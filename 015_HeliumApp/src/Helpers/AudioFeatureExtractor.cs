@@ -164,9 +164,9 @@ internal static class AudioFeatureExtractor
       long len = Bass.BASS_ChannelGetLength(chan);
       double duration = Bass.BASS_ChannelBytes2Seconds(chan, len);
 
-      // The progress callback is the only point where cancellation can interrupt the BPM scan. The
-      // throw unwinds to the OperationCanceledException handler below, which reports 0.
-      BPMPROGRESSPROC proc = (idx, pct, user) => { token.ThrowIfCancellationRequested(); };
+      // The progress callback is the only point where cancellation can interrupt the BPM scan. It
+      // ends the decoding source so the scan returns early, and the result is then reported as 0.
+      BPMPROGRESSPROC proc = (idx, pct, user) => { if (token.IsCancellationRequested) { Bass.BASS_ChannelStop(chan); } };
 
       // BASS_FX_FREESOURCE ties the source stream's lifetime to the BPM handle, so
       // BASS_FX_BPM_Free releases both.
@@ -177,6 +177,8 @@ internal static class AudioFeatureExtractor
       // The handle is cleared once freed so the finally block does not reset or free it a second
       // time.
       chan = 0;
+
+      if (token.IsCancellationRequested) { return 0f; }
 
       return HeliumGlobal.Instance.CorrectBpm(bpm);
     }
