@@ -24,19 +24,20 @@ public static class BpmCalcHelper
         bool skipTemperature = false,
         bool skipKey = true)
     {
-        // The previous run is only signalled here, not awaited. Its finally can still set
-        // IsCalculatingBpm to false while this newer run is in progress.
+        // The previous run is only signalled here, not awaited. Its finally only clears
+        // IsCalculatingBpm when no newer run has replaced its token source.
         if (IsCalculatingBpm)
         {
             await _tokenSource.CancelAsync();
         }
 
         IsCalculatingBpm = true;
-        // The old source is replaced without being disposed. _token is a shared static, and the
-        // previous background task reads the field, so it may observe the new token instead of its
-        // own.
+        // The old source is replaced without being disposed. Each run captures its own source and
+        // token locally, so a previous background task keeps observing its own token.
         _tokenSource = new CancellationTokenSource();
         _token = _tokenSource.Token;
+        var tokenSource = _tokenSource;
+        var token = _token;
 
         try
         {
@@ -50,10 +51,10 @@ public static class BpmCalcHelper
                     // cached value.
                     var bpmHint = track is { Bpm: > 0 } ? track.Bpm : 0f;
 
-                    var result = AudioAnalysisService.Analyze(filename, _token, bpmHint, !skipTemperature, !skipKey);
+                    var result = AudioAnalysisService.Analyze(filename, token, bpmHint, !skipTemperature, !skipKey);
                     // A cancelled analysis returns without saving or publishing anything, so a
                     // stale track never overwrites the newer one's state.
-                    if (result == null || _token.IsCancellationRequested)
+                    if (result == null || token.IsCancellationRequested)
                     {
                         return;
                     }
@@ -71,9 +72,8 @@ public static class BpmCalcHelper
 
                     // Update the live player's track reference so visualisers see the new values
                     var player = ServiceLocator.Instance.BassPlayer;
-                    // These values go onto whatever track is current now, which may not be the
-                    // analysed file if playback moved on without cancelling this run.
-                    if (player.CurrentTrack != null)
+                    // The values go onto the current track only while it is still the analysed one.
+                    if (player.CurrentTrack != null && player.CurrentTrackId == persisted.DetailId)
                     {
                         if (!skipBpm)
                         {
@@ -109,16 +109,23 @@ public static class BpmCalcHelper
                 }
                 finally
                 {
-                    IsCalculatingBpm = false;
+                    if (ReferenceEquals(_tokenSource, tokenSource))
+                    {
+                        IsCalculatingBpm = false;
+                    }
                 }
-            }, _token);
+            }, token);
         }
         catch (OperationCanceledException)
         {
-            // Only cancellation is caught here. Any other exception escapes this async void method
-            // and is rethrown on the caller's synchronization context.
+            // Cancellation is logged here; other exceptions are logged by the handler below.
             ServiceLocator.Instance.Log.Warning(
                 $"[AudioAnalysis] BPM/Temperature calculation cancelled for \"{filename}\"");
+        }
+        catch (Exception ex)
+        {
+            ServiceLocator.Instance.Log.Warning(
+                $"[AudioAnalysis] BPM/Temperature calculation failed for \"{filename}\": {ex.Message}");
         }
     }
 }
