@@ -206,7 +206,7 @@ public static class ColumnHelpers
 
         // Collects the indexes applied in grid order, so a second pass can reapply them once every
         // column has moved.
-        var columsDisplayIndexes = new List<int>();
+        var columsDisplayIndexes = new List<int?>();
         try
         {
             foreach (var column in grid.Columns)
@@ -240,6 +240,10 @@ public static class ColumnHelpers
 
                     columsDisplayIndexes.Add(col.DisplayIndex);
                 }
+                else
+                {
+                    columsDisplayIndexes.Add(null);
+                }
             }
         }
         catch
@@ -252,13 +256,13 @@ public static class ColumnHelpers
         var c = 0;
         foreach (var column in grid.Columns)
         {
-            // The collected list only has entries for matched columns, so its position c lines up
-            // with grid columns only when every earlier column matched.
-            if (c < columsDisplayIndexes.Count && c >= 0)
+            // The collected list has one entry per grid column, null for unmatched ones, so its
+            // position c lines up with the grid columns.
+            if (c < columsDisplayIndexes.Count && c >= 0 && columsDisplayIndexes[c].HasValue)
             {
                 try
                 {
-                    column.DisplayIndex = Math.Max(0, Math.Min(columsDisplayIndexes[c], grid.Columns.Count - 1));
+                    column.DisplayIndex = Math.Max(0, Math.Min(columsDisplayIndexes[c].Value, grid.Columns.Count - 1));
                 }
                 catch
                 {
