@@ -612,7 +612,7 @@ public static class Extenstions
     }
 
     track.Situation = af.Situation;
-    track.SoftwareSettings = af.Situation;
+    track.SoftwareSettings = af.SoftwareSettings;
     track.Subtitle = af.Subtitle;
     track.Tags = (int)af.PresentTagsAsByte;
     track.Tempo = af.Tempo;
