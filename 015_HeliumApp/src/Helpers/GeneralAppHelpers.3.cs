@@ -95,16 +95,14 @@ namespace Helium.App.Helpers
                 waitForExit = true;
             }
 
-            // With no parameters left, the only argument is the quoted file. The method returns
-            // here, before the reload block.
+            // With no parameters left, the only argument is the quoted file.
             if (string.IsNullOrEmpty(param))
             {
                 InternalStartProcess(app.Target, $"\"{selfile}\"", waitForExit);
-                return;
             }
             else if (param.Contains(APP_CMD_FILES, StringComparison.CurrentCultureIgnoreCase))
             {
-                var files = fileList.FileList.Select(x => x.Filename);
+                var files = fileList?.FileList.Select(x => x.Filename) ?? Enumerable.Empty<string>();
                 StringBuilder listOfFiles = new StringBuilder();
                 foreach (string file in files)
                 {
@@ -127,7 +125,7 @@ namespace Helium.App.Helpers
             }
 
             // To ensure everything is ok we must read the tag from files again in case something has changed.
-            if (refresh)
+            if (refresh && fileList != null)
             {
                 // Tags are read back from disk into the per-file cache files, so the database
                 // update below uses what the external program left.
