@@ -68,6 +68,8 @@ namespace Helium.App.Helpers
 
                 fileList = customFiles;
             }
+
+            fileList ??= new IMFileList();
                                 
             // Batch files always run with updateTags set, even without a wait or refresh marker.
             if (Path.GetExtension(app.Target).Equals(".bat", StringComparison.CurrentCultureIgnoreCase) && updateTags == false)
@@ -79,12 +81,9 @@ namespace Helium.App.Helpers
             {
                 // With no arguments left, only the quoted single selected file is passed.
                 InternalStartProcess(app.Target, "\"" + selectedFile + "\"", updateTags);
-
-                return;
             }
-
             // [FILES] media stuff
-            if (args.Contains(APP_CMD_FILES, StringComparison.CurrentCultureIgnoreCase))
+            else if (args.Contains(APP_CMD_FILES, StringComparison.CurrentCultureIgnoreCase))
             {
                 var files = fileList.FileList.Select(x => x.Filename);
                 var sb = new StringBuilder();
