@@ -60,8 +60,8 @@ public static class GeneralPluginHelper
         var generalPluginEngine = ServiceLocator.Instance.Resolve<IImGeneralPluginEngine>();
             
         // Names are not removed here. Closing relies on each plugin's close callback, which
-        // removes its entry while this loop iterates the list.
-        foreach (var plugin in _activePlugins)
+        // removes its entry while this loop iterates a copy of the list.
+        foreach (var plugin in _activePlugins.ToList())
         {
             // A failure in one plugin is logged so the remaining plugins are still closed.
             try

@@ -51,7 +51,7 @@ namespace Helium.App.Helpers
         {
             var pluginEngine = ServiceLocator.Instance.Resolve<IImGeneralPluginEngine>();
 
-            foreach (var plugin in _activePlugins)
+            foreach (var plugin in _activePlugins.ToList())
             {
                 try
                 {
