@@ -45,9 +45,9 @@ namespace Helium.App.Helpers
             int numChannels = info.chans;
             int sampleRate = info.freq;
             long streamLength = Bass.BASS_ChannelGetLength(decoder);
-            // When BASS reports no original resolution, the width is taken from the sample flags,
+            // The width is taken from the sample flags of the decoded stream,
             // with 16 bits as the fallback.
-            int resolution = info.origres == 0 ? (info.Is32bit ? 32 : (info.Is8bit ? 8 : 16)) : info.origres;
+            int resolution = info.Is32bit ? 32 : (info.Is8bit ? 8 : 16);
             // Bytes to frames, e.g. 1,764,000 bytes * 8 / 16 bits / 2 channels = 441,000 frames.
             long fileLengthSamples = streamLength * 8 / resolution / numChannels;
 
@@ -75,6 +75,8 @@ namespace Helium.App.Helpers
                         // with 2 channels at 32 bits that is 16384 * 32 * 2 / 8 = 131,072 bytes.
                         int numSamplesToRead = (int)(16384L * resolution * numChannels / 8L);
 
+                        try
+                        {
                         for (var outerLoopIndex = 0; outerLoopIndex < numOuterLoops; outerLoopIndex++)
                         {
                             // Cancellation is checked once per block, so it takes effect within
@@ -107,9 +109,15 @@ namespace Helium.App.Helpers
                                 progress.Report((int)perc);
                             }
                         }
+                        }
+                        catch
+                        {
+                            Bass.BASS_StreamFree(decoder);
+                            throw;
+                        }
 
-                        // The stream is freed only on this path; a throw inside the loop returns
-                        // before reaching it.
+                        // The stream is freed here on success; a throw inside the loop frees it
+                        // before leaving.
                         Bass.BASS_StreamFree(decoder);
 
                         // process any remainder
