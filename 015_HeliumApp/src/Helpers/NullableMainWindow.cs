@@ -28,7 +28,7 @@ public class NullableMainWindow : IMainWindow
 
     public Task RateTrack(int newRating, bool updateUi = false)
     {
-        return null;
+        return Task.CompletedTask;
     }
 
     /// <summary>
