@@ -59,7 +59,7 @@ namespace Helium.App.Infrastructure.Translation {
             get {
                 // Builds a new list on every call.
                 return new List<CultureInfo> {
-                    new CultureInfo("se-se"),
+                    new CultureInfo("sv-se"),
                     new CultureInfo("en-en")
                 };
             }

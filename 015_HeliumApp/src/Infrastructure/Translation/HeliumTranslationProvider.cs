@@ -54,7 +54,7 @@ public class HeliumTranslationProvider : ITranslationProvider
     /// Fixed list, independent of which files have been loaded.
     /// </summary>
     public IEnumerable<System.Globalization.CultureInfo> Languages
-        => [new("se-se"), new("en-en")];
+        => [new("sv-se"), new("en-en")];
 
     public string Translate(string key)
     {

@@ -75,7 +75,7 @@ namespace Helium.App.Infrastructure.Translation
             }
         }
 
-        public IEnumerable<CultureInfo> Languages => new List<CultureInfo> { new("se-se"), new("en-en") };
+        public IEnumerable<CultureInfo> Languages => new List<CultureInfo> { new("sv-se"), new("en-en") };
 
 
         /// <summary>
