@@ -195,8 +195,7 @@ public partial class MainWindow : Telerik.Windows.Controls.RadWindow, IMainWindo
 
     private void SyncVisualEffectsAsync()
     {
-        // The view model flag is the inverse of the global setting.
-        ViewModel.HideNavigationMenu = !HeliumGlobal.Instance.HideNavigationMenu;
+        ViewModel.HideNavigationMenu = HeliumGlobal.Instance.HideNavigationMenu;
         ViewModel.RsbVisible = HeliumGlobal.Instance.RsbVisible;
     }
 

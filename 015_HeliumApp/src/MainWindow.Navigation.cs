@@ -290,7 +290,7 @@ namespace Helium.App
                 HeliumGlobal.Instance.HideNavigationMenu = !HeliumGlobal.Instance.HideNavigationMenu;
             }
 
-            ViewModel.HideNavigationMenu = !HeliumGlobal.Instance.HideNavigationMenu;
+            ViewModel.HideNavigationMenu = HeliumGlobal.Instance.HideNavigationMenu;
             MainNavBar.UpdateNavigationBarLayout();
         }
 

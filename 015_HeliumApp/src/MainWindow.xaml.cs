@@ -72,7 +72,7 @@ public partial class MainWindow : RadWindow, IMainWindow, IViewModelAware<MainVm
             ViewModel.IsBusy = true;
             ViewModel.SyncButtonsAction += () =>
             {
-                ViewModel.HideNavigationMenu = !HeliumGlobal.Instance.HideNavigationMenu;
+                ViewModel.HideNavigationMenu = HeliumGlobal.Instance.HideNavigationMenu;
                 ViewModel.RsbVisible = HeliumGlobal.Instance.RsbVisible;
             };
             ViewModel.StartMiniPlayerAction += GeneralPluginHelper.StartMiniplayer;
