@@ -45,7 +45,7 @@ public class Raymarcher
     public static void LoadFragmentShader(string filename)
     {
         _shader?.Stop();
-        _shader = new Shader(@"c:\temp\HeliumShaders\shader.vert", filename);
+        _shader = new Shader(ShaderHelper.DefaultVertShader, filename);
     }
 
     public static void LoadVisItem(VisItem item)
@@ -76,6 +76,10 @@ public class Raymarcher
         // Only existing files are kept, so the array has no gaps and entry i is bound to unit
         // Texture3 + i in Render.
         var attachedTextures = item.AttachedTextures.Where(x => File.Exists(x)).ToArray();
+        foreach (var oldTexture in _textures ?? [])
+        {
+            GL.DeleteTexture(oldTexture.ID);
+        }
         _textures = new Texture[attachedTextures.Length];
         for (var i = 0; i < attachedTextures.Length; i++)
         {
@@ -133,7 +137,7 @@ public class Raymarcher
         _soundTexture.BindTexture(TextureUnit.Texture0);
         _waveformTexture.BindTexture(TextureUnit.Texture1);
         _albumTexture.BindTexture(TextureUnit.Texture2);
-        for (var i = 0; i < _textures.Length; i++)
+        for (var i = 0; i < (_textures?.Length ?? 0); i++)
         {
             _textures[i].BindTexture(TextureUnit.Texture3 + i);
         }
