@@ -136,6 +136,8 @@ namespace OpenTK.Graphics.OpenGL4
     {
         public static void GenTextures(int n, out int textures) => textures = GLNames.Next();
 
+        public static void DeleteTexture(int texture) { }
+
         public static void GenFramebuffers(int n, out int framebuffers) => framebuffers = GLNames.Next();
 
         public static void BindFramebuffer(FramebufferTarget target, int framebuffer) { }

@@ -204,18 +204,24 @@ public static class ShaderScene
       return;
     }
 
-    // IsLoading is not reset if shader creation throws, and from then on Render draws nothing.
+    // IsLoading is reset even if shader creation throws, so Render keeps drawing afterwards.
     IsLoading = true;
-    _finalShader?.Stop();
-    _finalShader = new Shader(ShaderHelper.DefaultVertShader, finalShader);
+    try
+    {
+      _finalShader?.Stop();
+      _finalShader = new Shader(ShaderHelper.DefaultVertShader, finalShader);
 
-    Raymarcher.LoadVisItem(item);
-    // Items with SkipPostProcessor go straight from the precalc buffer to the final pass.
-    UsePostProcessor = !item.SkipPostProcessor;
+      Raymarcher.LoadVisItem(item);
+      // Items with SkipPostProcessor go straight from the precalc buffer to the final pass.
+      UsePostProcessor = !item.SkipPostProcessor;
 
-    // Restarting the clock makes iTime begin at zero for each newly loaded visualization.
-    _stopwatch.Restart();
-    IsLoading = false;
+      // Restarting the clock makes iTime begin at zero for each newly loaded visualization.
+      _stopwatch.Restart();
+    }
+    finally
+    {
+      IsLoading = false;
+    }
   }
 }
 
@@ -315,7 +321,11 @@ public class Texture
     Height = image.Height;
 
     // Load always generates a new texture name and overwrites ID, so a texture created before is
-    // no longer referenced by this object.
+    // deleted first.
+    if (ID != 0)
+    {
+      GL4.GL.DeleteTexture(ID);
+    }
     GL4.GL.GenTextures(1, out ID);
     GL4.GL.BindTexture(GL4.TextureTarget.Texture2D, ID);
 
