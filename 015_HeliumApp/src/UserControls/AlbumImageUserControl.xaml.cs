@@ -419,8 +419,19 @@ namespace Helium.App.UserControls
 
 
             // The Opening handler is detached when the dispatcher shuts down.
-            Dispatcher.ShutdownStarted += (sender, args) => { contextMenu.Opening -= ContextMenu_Opening; };
+            Loaded += (sender, args) =>
+            {
+                Dispatcher.ShutdownStarted -= Dispatcher_ShutdownStarted;
+                Dispatcher.ShutdownStarted += Dispatcher_ShutdownStarted;
+            };
+            Unloaded += (sender, args) => { Dispatcher.ShutdownStarted -= Dispatcher_ShutdownStarted; };
 
+        }
+
+        private void Dispatcher_ShutdownStarted(object sender, EventArgs e)
+        {
+            var contextMenu = RadContextMenu.GetContextMenu(this.MoreButton);
+            if (contextMenu != null) contextMenu.Opening -= ContextMenu_Opening;
         }
 
         private void ContextMenu_Opening(object sender, RadRoutedEventArgs e)
