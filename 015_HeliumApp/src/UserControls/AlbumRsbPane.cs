@@ -347,7 +347,7 @@ public partial class AlbumRsbPane : UserControl
 
                 if (albumInfo.ReleaseType > 0)
                 {
-                    SetIntValue("TE_RELEASETYPE", (int)albumInfo.ReleaseType);
+                    SetReleaseTypeValue("TE_RELEASETYPE", albumInfo.ReleaseType);
                 }
 
                 if (!string.IsNullOrEmpty(albumInfo.Series))
