@@ -278,9 +278,9 @@ public partial class AlbumThumbsUserControl : UserControl
             return;
         }
 
-        // Any other key except Enter and system keys extends the search text. Enter is left to
+        // Only letters, digits and Space extend the search text. Enter is left to
         // Lb_OnKeyDown, which opens the album.
-        if (e.Key is not Key.System and not Key.Enter)
+        if (e.Key is >= Key.A and <= Key.Z or >= Key.D0 and <= Key.D9 or Key.Space)
         {
             IsKeyboardSearch = true;
             // Stop then Start restarts the 650 ms window, so the search text keeps growing while
@@ -288,8 +288,7 @@ public partial class AlbumThumbsUserControl : UserControl
             _keyboardTimer.Stop();
             _keyboardTimer.Start();
 
-            // Digit keys map to their character; other keys use the Key enum name, so letters give
-            // "A".."Z" and keys like Tab add their full name.
+            // Digit keys map to their character; letters use the Key enum name, "A".."Z".
             var key = e.Key switch
             {
                 Key.D0 => "0",
@@ -429,6 +428,9 @@ public partial class AlbumThumbsUserControl : UserControl
     private void UserContolLoaded(object sender, RoutedEventArgs e)
     {
         AlbumsListBox.AddHandler(Control.MouseDoubleClickEvent, new RoutedEventHandler(AlbumListboxOnMouseDoubleClick));
+
+        _keyboardTimer.Tick -= OnKeyboardTimerOnTick;
+        _keyboardTimer.Tick += OnKeyboardTimerOnTick;
     }
 
     /// <summary>
