@@ -57,18 +57,20 @@ public partial class ApEditTemplateWindow : ImBaseWindow
     }
 
     /// <summary>
-    /// Uses SelectedIndex directly, so a checkbox change with nothing selected (index -1) would
-    /// throw.
+    /// Uses SelectedIndex directly, so a checkbox change with nothing selected (index -1) is
+    /// ignored.
     /// </summary>
     private void SpanCheckbox_OnChecked(object sender, RoutedEventArgs e)
     {
         int index = SelectedFieldsLb.SelectedIndex;
+        if (index < 0) return;
         _vm.ActiveFields[index].Span = true;
     }
 
     private void SpanCheckbox_OnUnchecked(object sender, RoutedEventArgs e)
     {
         int index = SelectedFieldsLb.SelectedIndex;
+        if (index < 0) return;
         _vm.ActiveFields[index].Span = false;
     }
 
