@@ -527,9 +527,9 @@ namespace Helium.App.UserControls
 
             try
             {
-                if(_vm.Artist != null)
+                if(artist != null)
                 {
-                    _options = artistBiz.GetBackgroundPictureOptions(_vm.Artist.ArtistId);
+                    _options = artistBiz.GetBackgroundPictureOptions(artist.ArtistId);
                 }
             }
             catch(Exception ex)
