@@ -120,15 +120,21 @@ namespace Helium.App.UserControls
             {
                 return;
             }
-            // In plain-text mode, each name is followed directly by its own Function, with no
-            // spacing added.
+            // In plain-text mode, each name after the first is preceded by its own Function,
+            // spaced as in the linked layout; the first artist's Function is never shown.
             if (HeliumGlobal.Instance.DisableHyperlinksInTracklists)
             {
                 var stringBuilder = new StringBuilder();
+                var isFirstArtist = true;
                 foreach (var artist in Artists)
                 {
+                    if (!isFirstArtist)
+                    {
+                        var function = artist.Function ?? "";
+                        stringBuilder.Append(function != "," ? " " : "").Append(function).Append(' ');
+                    }
                     stringBuilder.Append(HeliumGlobal.Instance.ShowSortOrderValues ? artist.SortName : artist.Name);
-                    stringBuilder.Append(artist.Function);
+                    isFirstArtist = false;
                 }
                 hostPanel.Children.Add(new TextBlock
                 {

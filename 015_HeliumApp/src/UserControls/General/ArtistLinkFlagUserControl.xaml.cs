@@ -97,12 +97,17 @@ namespace Helium.App.UserControls.General
             // resources.
             var style = Application.Current.FindResource("TextStyle") as Style;
             var artistsNames = new System.Text.StringBuilder();
-            // Each name is followed directly by its Function text, with no spacing added, so the
-            // Function values carry any separators themselves.
+            // Each name after the first is preceded by its own Function, spaced as in the linked
+            // layout; the first artist's Function is never shown.
+            var isFirstArtist = true;
             foreach (var artist in Artists)
             {
+                if (!isFirstArtist)
+                {
+                    artistsNames.Append(artist.Function != "," ? " " : "").Append(artist.Function).Append(' ');
+                }
                 artistsNames.Append(HeliumGlobal.Instance.ShowSortOrderValues ? artist.SortName : artist.Name);
-                artistsNames.Append(artist.Function);
+                isFirstArtist = false;
             }
             var text = new TextBlock
             {
