@@ -161,9 +161,9 @@ public partial class ArtistThumbsUserControl : UserControl
             return;
         }
 
-        // Enter is left to Lb_OnKeyDown. Other keys add their enum name, so Key.A adds "A" but
-        // Key.Down adds "Down".
-        if (e.Key != Key.System && e.Key != Key.Enter)
+        // Enter is left to Lb_OnKeyDown. Only letters, digits and Space are typed; a letter adds
+        // its enum name, so Key.A adds "A".
+        if (e.Key is >= Key.A and <= Key.Z or >= Key.D0 and <= Key.D9 or Key.Space)
         {
             IsKeyboardSearch = true;
             // Stop then Start restarts the 650 ms pause window.

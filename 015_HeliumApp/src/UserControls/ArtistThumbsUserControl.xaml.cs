@@ -222,11 +222,6 @@ public partial class ArtistThumbsUserControl
         }
         else if (e.Key != Key.System && e.Key != Key.Enter)
         {
-            IsKeyboardSearch = true;
-            // Stop then Start restarts the full 650 ms interval.
-            _keyboardTimer.Stop();
-            _keyboardTimer.Start();
-
             var key = e.Key switch
             {
                 Key.D0 => "0",
@@ -240,8 +235,19 @@ public partial class ArtistThumbsUserControl
                 Key.D8 => "8",
                 Key.D9 => "9",
                 Key.Space => " ",
-                _ => e.Key.ToString()
+                >= Key.A and <= Key.Z => e.Key.ToString(),
+                _ => null
             };
+
+            if (key == null)
+            {
+                return;
+            }
+
+            IsKeyboardSearch = true;
+            // Stop then Start restarts the full 650 ms interval.
+            _keyboardTimer.Stop();
+            _keyboardTimer.Start();
 
             _keyboardSearchExpr += key;
             LookupArtistByKeyboardSearch();

@@ -589,7 +589,7 @@ public partial class TracksAlbumUserControl : UserControl
             return;
         }
 
-        if (e.Key == Key.System) // ignore system keys
+        if (e.Key is not (>= Key.A and <= Key.Z or >= Key.D0 and <= Key.D9 or Key.Space)) // only letters, digits and space
         {
             return;
         }

@@ -256,7 +256,7 @@ public partial class TracksArtistUserControl
             return;
 
         // handle number keys
-        if (e.Key != Key.System)
+        if (e.Key is >= Key.A and <= Key.Z or >= Key.D0 and <= Key.D9 or Key.Space)
         {
             // Digit keys report names such as "D1", so they are mapped to the digit itself; other
             // keys use their enum name, so a letter key adds its upper-case letter and the

@@ -201,9 +201,9 @@ public partial class SelectItemWindow : ImBaseWindow
 
     private void RadListBox_PreviewKeyDown(object sender, KeyEventArgs e)
     {
-        // Alt-modified keys arrive as Key.System and are ignored, so they neither restart the
-        // timer nor extend the prefix.
-        if (e.Key == Key.System)
+        // Only letters, digits and Space are typed; other keys, such as arrows or Alt-modified
+        // keys (Key.System), neither restart the timer nor extend the prefix.
+        if (e.Key is not (>= Key.A and <= Key.Z or >= Key.D0 and <= Key.D9 or Key.Space))
         {
             return;
         }
@@ -252,8 +252,7 @@ public partial class SelectItemWindow : ImBaseWindow
                 s = " ";
                 break;
             default:
-                // Other keys add their enum name, so letters add "A"…"Z", and keys such as Back or
-                // Enter add their full name to the prefix.
+                // Letters add their enum name, "A"…"Z".
                 s = e.Key.ToString();
                 break;
         }
