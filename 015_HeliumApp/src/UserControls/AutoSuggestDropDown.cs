@@ -180,7 +180,7 @@ namespace Helium.App.UserControls
                 index = match.IndexOf(' ');
                 if (index > 0)
                 {
-                    match = match.Substring(0, index - 1);
+                    match = match.Substring(0, index);
                 }
             }
             else
@@ -240,7 +240,7 @@ namespace Helium.App.UserControls
             // re-running matching and restarting the popup timer on the inserted text.
             _blockEvents = true;
             AutoSuggestBox.Text = final;
-            AutoSuggestBox.CaretIndex = _storedCaretIndex + suggestion.Length;
+            AutoSuggestBox.CaretIndex = _storedCaretIndex - _storedMatch.Length + suggestion.Length;
             AutoSuggestBox.Focus();
             _blockEvents = false;
 

@@ -144,7 +144,7 @@ namespace Helium.App.UserControls
 
                 lastPos = match.IndexOf(' ');
                 if (lastPos > 0)
-                    match = match.Substring(0, lastPos - 1);
+                    match = match.Substring(0, lastPos);
             }
             else
             {
