@@ -34,9 +34,9 @@ public partial class EmbeddedArtistEditUserControl : UserControl
 
     public void Init(IMFileList files)
     {
-        if (HeliumGlobal.Instance.UseLightTheme)
+        if (!HeliumGlobal.Instance.UseLightTheme)
         {
-            // Applied only when UseLightTheme is set.
+            // Applied only when UseLightTheme is not set.
             RadRichTextBox.Background = new SolidColorBrush(Color.FromRgb(35, 35, 36));
         }
 
