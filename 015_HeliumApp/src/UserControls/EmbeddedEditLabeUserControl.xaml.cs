@@ -35,9 +35,9 @@ namespace Helium.App.UserControls
                 _vm.Label.Profile = BiographyTextBox.Text;
                 _vm.ContactInfo = ContactInfoTb.Text;
                 // Both year controls are limited to 0–9999 with no decimals, so casting their
-                // values to int keeps the whole year as entered.
-                _vm.Label.Formed = (int)NumericUpDownBorn.Value!.Value;
-                _vm.Label.Disbanded = (int)NumericUpDownDied.Value!.Value;
+                // values to int keeps the whole year as entered; an empty year box is skipped.
+                if (NumericUpDownBorn.Value.HasValue) _vm.Label.Formed = (int)NumericUpDownBorn.Value.Value;
+                if (NumericUpDownDied.Value.HasValue) _vm.Label.Disbanded = (int)NumericUpDownDied.Value.Value;
             };
 
             _vm.UpdateDownloadAction += (HeliumLabel lbl) =>
@@ -92,8 +92,9 @@ namespace Helium.App.UserControls
                     ComboBoxCountry.SelectedItem = _vm.SelectedCountry;
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                MessageBox.Show("Could not load label: " + ex.Message);
             }
         }
 
