@@ -414,7 +414,7 @@ public class GroupedArtistNodeItem : INotifyPropertyChanged
         // placeholders. Tracks are grouped per album, and each album's name is taken from its
         // first track.
         var grouped = tracks.Data.AsQueryable()
-            .Where(config, "@1.Contains(Value.AlbumId) && Value." + propName + ".Equals(@0)", Title, albumIds)
+            .Where(config, "@1.Contains(Value.AlbumId) && Value." + propName + " == @0", Title, albumIds)
             .GroupBy(config, "Value.AlbumId", "it")
             .Select<AlbumInfoPayload>(config, "new AlbumInfoPayload(it.First().Value.Album, Key)")
             .OrderBy(config, "AlbumName");
