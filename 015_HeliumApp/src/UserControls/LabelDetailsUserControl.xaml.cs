@@ -269,12 +269,12 @@ namespace Helium.App.UserControls
                     case EventTypes.FilesTagged:
                         {
                             ITrackViewBusiness tvb = ServiceLocator.Instance.TrackViewBusiness;
-                            // Tracks are reloaded for _vm.SelectedLabel, which is set from the
-                            // sublabel list. When no sublabel is selected, nothing is reloaded.
-                            if (_vm.SelectedLabel != null)
+                            // Tracks are reloaded for the label currently shown. When no label is
+                            // loaded, nothing is reloaded.
+                            if (_vm.Label != null)
                             {
                                 List<HeliumTrack> allTracks =
-                                    await tvb.AllTracksForLabelAsync(_vm.SelectedLabel.LabelId);
+                                    await tvb.AllTracksForLabelAsync(_vm.Label.LabelId);
                                 _vm.AllTracks = allTracks.ToObservableCollection();
 
                                 _tracksPage.UpdateItemSource(_vm.AllTracks);

@@ -43,7 +43,7 @@ public class LabelDetailsVm : ViewModelBase
         set { _label = value; OnPropertyChanged(() => Label); }
     }
 
-    /// <summary>The sub-label chosen in the page's label list; its tracks replace AllTracks.</summary>
+    /// <summary>The sub-label chosen in the page's label list.</summary>
     public HeliumLabel SelectedLabel { get; set; }
 
     public HeliumAlbum SelectedAlbum

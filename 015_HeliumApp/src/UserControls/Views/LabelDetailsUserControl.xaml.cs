@@ -835,12 +835,11 @@ public partial class LabelDetailsUserControl : HelpBaseUserControl, ISelectionPr
 
     private async Task OnFilesTagged(FilesTaggedEvent data)
     {
-        // Only runs when a sub-label has been selected in lbLabels, and reloads the tracks for
-        // that sub-label's id rather than for _vm.Label. With no selection, tagging leaves the All
-        // Tracks tab unchanged.
-        if (_vm.SelectedLabel != null)
+        // Tracks are reloaded for the label currently shown. When no label is loaded, nothing is
+        // reloaded.
+        if (_vm.Label != null)
         {
-            var tracks = await _trackViewBusiness.AllTracksForLabelAsync(_vm.SelectedLabel.LabelId);
+            var tracks = await _trackViewBusiness.AllTracksForLabelAsync(_vm.Label.LabelId);
             _vm.AllTracks = tracks.ToObservableCollection();
             _tracksPage.UpdateItemSource(_vm.AllTracks);
             _tracksPage.Rebind(true, true);
