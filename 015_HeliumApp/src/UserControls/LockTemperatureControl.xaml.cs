@@ -65,7 +65,7 @@ public partial class LockTemperatureControl : BaseLockControl
         }
     }
 
-    public override bool IsDataChanged => (ComboBox.SelectedIndex == (int)Math.Round(_orgData));
+    public override bool IsDataChanged => (ComboBox.SelectedIndex != (int)Math.Round(_orgData));
 
     public override void UpdateControlColors(Brush newColor)
     {
