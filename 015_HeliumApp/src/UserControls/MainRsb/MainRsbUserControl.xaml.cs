@@ -219,10 +219,10 @@ namespace Helium.App.UserControls.MainRsb
             this.AlbumReviewControl.SetData(string.Empty);
 
             // When visuals are showing at stop, the sidebar falls back to Now Playing, which
-            // deactivates the shader. The checked tab button itself is left unchanged.
+            // deactivates the shader. The selected tab is updated to match.
             if (this.RsbTabControl.VisualsButton.IsChecked == true)
             {
-                this.InternalChangeRsbEmbeddedView(RsbViews.NowPlaying);
+                this.InternalChangeRsbView(RsbViews.NowPlaying);
             }
         }
 
