@@ -71,9 +71,13 @@ namespace Helium.App.UserControls
                 _simpleSearchTimer.Stop();
                 _simpleSearchTimer.Start();
             }
-            else if (ResultsPopup.IsOpen)
+            else
             {
-                ResultsPopup.IsOpen = false;
+                _simpleSearchTimer.Stop();
+                if (ResultsPopup.IsOpen)
+                {
+                    ResultsPopup.IsOpen = false;
+                }
             }
         }
 
