@@ -197,13 +197,13 @@ public partial class NewMainSearchUserControl
                 e.Handled = true;
                 break;
             case Key.Down:
-                // Selecting index 0 raises SelectionChanged, which acts on the first entry at
-                // once, opening it or playing it.
+                // Focus moves to the first entry without selecting it, because a selection acts on
+                // the entry at once, opening it or playing it.
                 if (ResultsPopup.IsOpen && ResultsListBox.Items.Count > 0)
                 {
                     ResultsListBox.Focus();
                     // Element navigation
-                    ResultsListBox.SelectedIndex = 0;
+                    (ResultsListBox.ItemContainerGenerator.ContainerFromItem(ResultsListBox.Items[0]) as UIElement)?.Focus();
                     e.Handled = true;
                 }
 
