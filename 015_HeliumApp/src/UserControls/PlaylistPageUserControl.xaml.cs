@@ -144,7 +144,10 @@ namespace Helium.App.UserControls
                     var data = (result).DataContext;
                     // The item under the cursor is recorded here so the drop handler knows the
                     // target.
-                    ddd.CurrentDraggedOverItem = data;
+                    if (ddd != null)
+                    {
+                        ddd.CurrentDraggedOverItem = data;
+                    }
                     if (!isInternalDrop)
                     {
                         // A dragged playlist may only land on a folder. For track drags the effect
@@ -296,7 +299,7 @@ namespace Helium.App.UserControls
             var isPlaylist = SelectedItem is HeliumPlaylist;
             OpenInWindowMenuItem.Visibility = isPlaylist ? Visibility.Visible : Visibility.Collapsed;
 
-            var row = RadContextMenuLb.GetClickedElement<GridViewRow>();
+            var row = RadContextMenuLb.GetClickedElement<RadListBoxItem>();
             if (row == null)
             {
                 return;
@@ -305,21 +308,21 @@ namespace Helium.App.UserControls
             // Shift-right-click adds the clicked row to the selection instead of replacing it.
             if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
             {
-                Playlists.SelectedItems.Add(row.Item);
+                Playlists.SelectedItems.Add(row.DataContext);
                 return;
             }
 
             // Right-clicking a row that is already selected keeps a multi-selection intact, so the
             // menu acts on all of it.
-            if (!Playlists.SelectedItems.Contains(row.Item))
+            if (!Playlists.SelectedItems.Contains(row.DataContext))
             {
-                Playlists.SelectedItem = row.Item;
+                Playlists.SelectedItem = row.DataContext;
             }
         }
 
         private void SmpRadContextMenu_OnOpened(object sender, RoutedEventArgs e)
         {
-            var row = RadContextMenuLbSmp.GetClickedElement<GridViewRow>();
+            var row = RadContextMenuLbSmp.GetClickedElement<RadListBoxItem>();
             if (row == null)
             {
                 return;
@@ -327,13 +330,13 @@ namespace Helium.App.UserControls
 
             if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
             {
-                SmartPlaylists.SelectedItems.Add(row.Item);
+                SmartPlaylists.SelectedItems.Add(row.DataContext);
                 return;
             }
 
-            if (!SmartPlaylists.SelectedItems.Contains(row.Item))
+            if (!SmartPlaylists.SelectedItems.Contains(row.DataContext))
             {
-                SmartPlaylists.SelectedItem = row.Item;
+                SmartPlaylists.SelectedItem = row.DataContext;
             }
         }
 

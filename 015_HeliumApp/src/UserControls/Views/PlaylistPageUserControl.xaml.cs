@@ -348,31 +348,31 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
         // With Shift held, a right-click adds the row to the selection. Otherwise the row replaces
         // the selection, but only if it is not already selected, so a multi-selection survives the
         // menu.
-        if (RadContextMenuLb.GetClickedElement<GridViewRow>() is { } row)
+        if (RadContextMenuLb.GetClickedElement<RadListBoxItem>() is { } row)
         {
             if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
             {
-                Playlists.SelectedItems.Add(row.Item);
+                Playlists.SelectedItems.Add(row.DataContext);
                 return;
             }
 
-            if (!Playlists.SelectedItems.Contains(row.Item))
-                Playlists.SelectedItem = row.Item;
+            if (!Playlists.SelectedItems.Contains(row.DataContext))
+                Playlists.SelectedItem = row.DataContext;
         }
     }
 
     private void SmpRadContextMenu_OnOpened(object sender, RoutedEventArgs e)
     {
-        if (RadContextMenuLbSmp.GetClickedElement<GridViewRow>() is { } row)
+        if (RadContextMenuLbSmp.GetClickedElement<RadListBoxItem>() is { } row)
         {
             if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
             {
-                SmartPlaylists.SelectedItems.Add(row.Item);
+                SmartPlaylists.SelectedItems.Add(row.DataContext);
                 return;
             }
 
-            if (!SmartPlaylists.SelectedItems.Contains(row.Item))
-                SmartPlaylists.SelectedItem = row.Item;
+            if (!SmartPlaylists.SelectedItems.Contains(row.DataContext))
+                SmartPlaylists.SelectedItem = row.DataContext;
         }
     }
 
