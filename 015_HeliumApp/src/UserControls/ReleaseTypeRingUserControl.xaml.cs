@@ -9,8 +9,8 @@ namespace Helium.App.UserControls
     public partial class ReleaseTypeRingUserControl : UserControl
     {
         /// <summary>
-        /// The changed callback fires only when the value changes, so a control left at the default
-        /// 0 is never styled until ReleaseType is set to a different value.
+        /// The changed callback fires only when the value changes, so the constructor styles the
+        /// control once for the default 0.
         /// </summary>
         public static readonly DependencyProperty ReleaseTypeProperty =
             DependencyProperty.Register(
@@ -30,6 +30,7 @@ namespace Helium.App.UserControls
             // The named Ellipse and TextBlock exist only after this call, and StyleComponent
             // writes to both.
             InitializeComponent();
+            StyleComponent();
         }
 
         /// <summary>
