@@ -271,7 +271,15 @@ namespace Helium.App.UserControls
                 return null;
             }
 
-            return JsonSerializer.Deserialize<VisItem>(File.ReadAllText(filename));
+            try
+            {
+                return JsonSerializer.Deserialize<VisItem>(File.ReadAllText(filename));
+            }
+            catch (JsonException ex)
+            {
+                ServiceLocator.Instance.Log.Warning(ex.ToString());
+                return null;
+            }
         }
 
         /// <summary>
@@ -409,6 +417,11 @@ namespace Helium.App.UserControls
                     break;
                 case 1:
                     {
+                        if (!IsInitiated)
+                        {
+                            break;
+                        }
+
                         ShaderState.SetCycle();
                         timer.Interval = TimeSpan.FromSeconds(HeliumGlobal.Instance.ShaderCycleSpeed);
                         timer.Start();
@@ -420,6 +433,11 @@ namespace Helium.App.UserControls
                     break;
                 case 2:
                     {
+                        if (!IsInitiated)
+                        {
+                            break;
+                        }
+
                         var (res, filename) = LoadSlideShader(); ;
                         if (res)
                         {
@@ -438,7 +456,7 @@ namespace Helium.App.UserControls
                     (float)OpenTkControl.ActualHeight));
                 // Only Cycle mode picks up a changed cycle speed here; a running slide show keeps
                 // its per-slide timing.
-                if (ShaderState.VisMode == VisModes.Cycle)
+                if (IsInitiated && ShaderState.VisMode == VisModes.Cycle)
                 {
                     timer.Interval = TimeSpan.FromSeconds(HeliumGlobal.Instance.ShaderCycleSpeed);
                     timer.Start();
