@@ -625,7 +625,8 @@ namespace Helium.App.UserControls
                 }
 
                 // Let Enter / Alt pass through, otherwise normal keyboard navigation is blocked
-                case var _ when e.Key != Key.Enter && e.Key != Key.System:
+                case var _ when e.Key != Key.Enter && e.Key != Key.System &&
+                                e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Back:
                 {
                     IsKeyboardSearch = true;
                     _keyboardTimer.Stop();
@@ -645,6 +646,16 @@ namespace Helium.App.UserControls
                         Key.D7 => "7",
                         Key.D8 => "8",
                         Key.D9 => "9",
+                        Key.NumPad0 => "0",
+                        Key.NumPad1 => "1",
+                        Key.NumPad2 => "2",
+                        Key.NumPad3 => "3",
+                        Key.NumPad4 => "4",
+                        Key.NumPad5 => "5",
+                        Key.NumPad6 => "6",
+                        Key.NumPad7 => "7",
+                        Key.NumPad8 => "8",
+                        Key.NumPad9 => "9",
                         Key.Space => " ",
                         _ => e.Key.ToString()
                     };
