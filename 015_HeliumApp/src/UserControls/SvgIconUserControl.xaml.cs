@@ -12,7 +12,7 @@ namespace Helium.App.UserControls
     {
         /// <summary>
         /// The metadata sets no default, so the default is default(SvgIconTypes). Assigning that
-        /// same value raises no change, so no image loads until the value differs from it.
+        /// same value raises no change, so the constructor loads the image for the default value.
         /// </summary>
         public static readonly DependencyProperty SvgIconTypeProperty = DependencyProperty.Register(
             nameof(SvgIconType), typeof(SvgIconTypes), typeof(SvgIconUserControl), new FrameworkPropertyMetadata(SvgIconTypePropertyChangedCallback));
@@ -46,8 +46,8 @@ namespace Helium.App.UserControls
         }
 
         /// <summary>
-        /// WPF calls this only when the value really changes, so it is the only path that sets
-        /// Source.
+        /// WPF calls this only when the value really changes; the constructor sets Source for the
+        /// default value.
         /// </summary>
         private static void SvgIconTypePropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -80,6 +80,7 @@ namespace Helium.App.UserControls
         public SvgIconUserControl()
         {
             InitializeComponent();
+            AdjustImage(SvgIconType);
 
             // Near-black (30,30,30) suits the light theme and near-white (241,241,241) suits the
             // dark one. Tint can replace either.
