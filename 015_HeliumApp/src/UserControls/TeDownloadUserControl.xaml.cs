@@ -159,7 +159,15 @@ public partial class TeDownloadUserControl : ITrackCallback {
                 _downloadPlugin = _heliumDownloadPluginEngine.AllTrackInfoPlugins[i];
 
                 // Plugins are searched one after another, never in parallel.
-                await _downloadPlugin.DownloadTrackinfo(input.Artist, input.Album, extraDataJson, _cts.Token, this);
+                try {
+                    await _downloadPlugin.DownloadTrackinfo(input.Artist, input.Album, extraDataJson, _cts.Token, this);
+                }
+                catch (Exception) {
+                    // A failed last plugin sends no completion signal, so the detail pass starts here.
+                    if (_isLastPlugin) {
+                        await DownloadResults();
+                    }
+                }
             }
         }
         catch (Exception) {
@@ -233,6 +241,10 @@ public partial class TeDownloadUserControl : ITrackCallback {
 
             var item = await finished;
 
+            if (item == null) {
+                continue;
+            }
+
             _vm.PopulateFromItem(item, maxItems);
 
             // The album pane is refreshed only when the match that just finished is the one
@@ -283,7 +295,7 @@ public partial class TeDownloadUserControl : ITrackCallback {
                 payload.Add(new PluginTrackPayload {
                     Title = trackItem.Title,
                     Artist = trackItem.Artist,
-                    Duration = trackItem.TrackLength.Seconds,
+                    Duration = (int)trackItem.TrackLength.TotalSeconds,
                     TrackNumber = trackItem.CurrentTrack,
                     CatalogNumber = trackItem.CatalogNumber,
                     ReleaseType = (int)trackItem.ReleaseType,
@@ -352,7 +364,12 @@ public partial class TeDownloadUserControl : ITrackCallback {
                 return;
             }
 
-            _resp = await _downloadPlugin.DownloadTrackResult(item.Result.Id, string.Empty, CancellationToken.None);
+            try {
+                _resp = await _downloadPlugin.DownloadTrackResult(item.Result.Id, string.Empty, CancellationToken.None);
+            }
+            catch (Exception) {
+                return;
+            }
 
             if (_resp == null) {
                 return;
