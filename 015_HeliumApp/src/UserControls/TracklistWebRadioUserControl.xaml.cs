@@ -37,6 +37,7 @@ public partial class TracklistWebRadioUserControl : UserControl
 
     public void FilterWebRadioChannels(string filterString)
     {
+        if (NodeBuilder.WebRadioChannels == null) return;
         if (string.IsNullOrEmpty(filterString))
         {
             // An empty filter restores the full list rather than showing nothing.
