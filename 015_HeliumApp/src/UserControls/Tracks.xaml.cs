@@ -323,10 +323,12 @@ public partial class TracksPageUserControl : HelpBaseUserControl, IEventListener
             DeleteCommand = _vm.DeleteCommand
         };
 
-        // A class handler applies to every GridViewRow in the application, not only rows of this
-        // grid, and each call adds one more handler for the type.
-        EventManager.RegisterClassHandler(typeof(GridViewRow),
-            MouseDoubleClickEvent, new RoutedEventHandler(OnMouseDoubleClick));
+        // The double-click handler is attached to the rows of this grid only, as they are loaded
+        // and unloaded.
+        RadGridView.RowLoaded -= OnGridRowLoaded;
+        RadGridView.RowLoaded += OnGridRowLoaded;
+        RadGridView.RowUnloaded -= OnGridRowUnloaded;
+        RadGridView.RowUnloaded += OnGridRowUnloaded;
         _albumVm.RedrawParentAction += (id) =>
         {
             AlbumsListBox.Items.Refresh();
@@ -408,5 +410,22 @@ public partial class TracksPageUserControl : HelpBaseUserControl, IEventListener
         ShowColumnFilters(HeliumGlobal.Instance.ShowColumnFilters);
 
         TouchManager.SetTouchMode(RadGridView, TouchMode.Hybrid);
+    }
+
+    private void OnGridRowLoaded(object? sender, RowLoadedEventArgs e)
+    {
+        if (e.Row is GridViewRow row)
+        {
+            row.RemoveHandler(MouseDoubleClickEvent, new RoutedEventHandler(OnMouseDoubleClick));
+            row.AddHandler(MouseDoubleClickEvent, new RoutedEventHandler(OnMouseDoubleClick));
+        }
+    }
+
+    private void OnGridRowUnloaded(object? sender, RowUnloadedEventArgs e)
+    {
+        if (e.Row is GridViewRow row)
+        {
+            row.RemoveHandler(MouseDoubleClickEvent, new RoutedEventHandler(OnMouseDoubleClick));
+        }
     }
 }
