@@ -224,9 +224,13 @@ namespace Helium.App.UserControls
             SetFontSize();
             ShowColumnFilters(HeliumGlobal.Instance.ShowColumnFilters);
             // A class handler receives double-clicks from every GridViewRow in the application.
-            // OnMouseDoubleClick therefore ignores rows that do not belong to this grid. Each
-            // InitControl call registers one more handler.
-            EventManager.RegisterClassHandler(typeof(GridViewRow), MouseDoubleClickEvent, new RoutedEventHandler(OnMouseDoubleClick));
+            // It is registered once and forwards each double-click to the control that hosts the
+            // row's grid. OnMouseDoubleClick also ignores rows that do not belong to this grid.
+            if (!_rowDoubleClickHandlerRegistered)
+            {
+                _rowDoubleClickHandlerRegistered = true;
+                EventManager.RegisterClassHandler(typeof(GridViewRow), MouseDoubleClickEvent, new RoutedEventHandler(OnRowMouseDoubleClick));
+            }
 
             RadGridView.DataContext = Vm;
             TouchManager.SetTouchMode(RadGridView, TouchMode.Hybrid);
@@ -248,6 +252,15 @@ namespace Helium.App.UserControls
                 ContextMenuTypes.Tracklist,
                 TrackMenuOpeningAction);
             RadContextMenu.SetContextMenu(RadGridView, rootMenu);
+        }
+
+        private static bool _rowDoubleClickHandlerRegistered;
+
+        private static void OnRowMouseDoubleClick(object sender, RoutedEventArgs e)
+        {
+            if (sender is GridViewRow { GridViewDataControl: RadGridView grid } &&
+                grid.ParentOfType<TracksPageTrackUserControl>() is { Vm: not null } owner)
+                owner.OnMouseDoubleClick(sender, e);
         }
 
         private void TrackMenuOpeningAction(RadContextMenu menu)
@@ -812,10 +825,17 @@ namespace Helium.App.UserControls
                 {
                     if (Vm.IsEditing && (modifier & ModifierKeys.Control) == ModifierKeys.Control)
                     {
-                        // The handler is async void, so e.Handled is set only after the await. By
-                        // then the key event may already have finished routing.
-                        await Vm.AutoTrackCommand.ExecuteAsync();
+                        // The handler is async void, so e.Handled is set before the await while
+                        // the key event is still routing.
                         e.Handled = true;
+                        try
+                        {
+                            await Vm.AutoTrackCommand.ExecuteAsync();
+                        }
+                        catch (Exception ex)
+                        {
+                            ServiceLocator.Instance.Log.Error("RadGridView_PreviewKeyDown: " + ex.Message + ", st:" + ex.StackTrace);
+                        }
                     }
 
                     break;
@@ -927,6 +947,7 @@ namespace Helium.App.UserControls
                 // The selection is pushed once to Quick Tag and the remembered path list, instead
                 // of once per added row.
                 ForceNoSelectionUpdates = false;
+                AvoidSelectionUpdates = false;
                 UpdateWholeSelection();
 
                 if (sw.ElapsedMilliseconds >= SelectionLogThresholdMs)
@@ -1143,8 +1164,10 @@ namespace Helium.App.UserControls
                 _selectedItems = RadGridView.SelectedItems.Select(x => ((HeliumTrack)x).FullFilename).ToList();
             }
 
-            QuickTagUserControl.SelectedTracks = Vm.SelectedTracks;
-            QuickTagUserControl.EnableControl(Vm.SelectedTracks.Count != 0);
+            var items = RadGridView.SelectedItems.Cast<HeliumTrack>().ToList();
+            Vm.SelectedTracks = items;
+            QuickTagUserControl.SelectedTracks = items;
+            QuickTagUserControl.EnableControl(items.Count != 0);
         }
 
         public void GroupingMenuItem_OnClick(object sender, RadRoutedEventArgs e)
