@@ -27,6 +27,7 @@ public partial class ViewAlbumUserControl
         // they are cleared before the tracks are replaced.
         GridView.FilterDescriptors.Clear();
         _viewModel.Populate(album);
+        RenderBackground();
     }
 
     private void RenderBackground()
