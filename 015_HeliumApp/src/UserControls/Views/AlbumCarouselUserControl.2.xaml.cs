@@ -432,6 +432,7 @@ namespace Helium.App.UserControls.Views
 
             // Each keystroke restarts the 850 ms wait, so the search runs 850 ms after the last
             // key.
+            _carouselFilterTimer.Stop();
             _carouselFilterTimer.Start();
         }
         private void CarouselScrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs eventArgs)
@@ -441,10 +442,10 @@ namespace Helium.App.UserControls.Views
                 // When the offset is within 4 of the start and the first item is in front, it is
                 // brought into view again. The next check does the same for the last item at the
                 // end.
-                if (eventArgs.HorizontalOffset < 4 && ((CarouselItem)CarouselPanel.TopContainer).Item == sampleRadCarousel.Items[0])
+                if (eventArgs.HorizontalOffset < 4 && ((CarouselItem)CarouselPanel.TopContainer)?.Item == sampleRadCarousel.Items[0])
                     CarouselPanel.BringDataItemIntoView(sampleRadCarousel.Items[0]);
 
-                if (eventArgs.HorizontalOffset > (_carouselScrollViewer.ScrollableWidth - 4) && ((CarouselItem)CarouselPanel.TopContainer).Item == sampleRadCarousel.Items[^1])
+                if (eventArgs.HorizontalOffset > (_carouselScrollViewer.ScrollableWidth - 4) && ((CarouselItem)CarouselPanel.TopContainer)?.Item == sampleRadCarousel.Items[^1])
                     CarouselPanel.BringDataItemIntoView(sampleRadCarousel.Items[^1]);
 
                 // This is a debounce. Every scroll change drops the pending timer and starts a new
