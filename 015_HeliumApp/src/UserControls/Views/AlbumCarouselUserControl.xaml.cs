@@ -400,6 +400,7 @@ namespace Helium.App.UserControls.Views
                     _carouselSearchExpr = string.Empty;
                 };
             }
+            _carouselFilterTimer.Stop();
             _carouselFilterTimer.Start();
         }
 
@@ -495,11 +496,11 @@ namespace Helium.App.UserControls.Views
             {
                 // Setting the carousel panel to the first or last item in the collection 
                 // prevents from hitting the limits when using the mouse wheel 
-                if (eventArgs.HorizontalOffset < 4 && (CarouselPanel.TopContainer as RadRowItem).Item == sampleRadCarousel.Items[0])
+                if (eventArgs.HorizontalOffset < 4 && (CarouselPanel.TopContainer as RadRowItem)?.Item == sampleRadCarousel.Items[0])
                     CarouselPanel.BringDataItemIntoView(sampleRadCarousel.Items[0]);
                 // This mirrors the check above for the right end, with the same 4 pixel tolerance
                 // measured against ScrollableWidth.
-                if (eventArgs.HorizontalOffset > _carouselScrollViewer.ScrollableWidth - 4 && (CarouselPanel.TopContainer as RadRowItem).Item == sampleRadCarousel.Items[sampleRadCarousel.Items.Count - 1])
+                if (eventArgs.HorizontalOffset > _carouselScrollViewer.ScrollableWidth - 4 && (CarouselPanel.TopContainer as RadRowItem)?.Item == sampleRadCarousel.Items[sampleRadCarousel.Items.Count - 1])
                     CarouselPanel.BringDataItemIntoView(sampleRadCarousel.Items[sampleRadCarousel.Items.Count - 1]);
 
                 // Each scroll change stops and replaces the timer, so CarouselChangedAction runs
