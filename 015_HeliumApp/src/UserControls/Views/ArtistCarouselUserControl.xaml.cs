@@ -574,14 +574,14 @@ public partial class ArtistCarouselUserControl : UserControl
 			// Items within 4 pixels of the left end count as the start; if the top container is
 			// already the first item, it is pulled fully into view so the strip settles there
 			// instead of stopping part-way.
-			if (eventArgs.HorizontalOffset < 4 && (CarouselPanel.TopContainer as CarouselItem).Item == sampleRadCarousel.Items[0])
+			if (eventArgs.HorizontalOffset < 4 && (CarouselPanel.TopContainer as CarouselItem)?.Item == sampleRadCarousel.Items[0])
 			{
 				CarouselPanel.BringDataItemIntoView(sampleRadCarousel.Items[0]);
 			}
 
 			// Same rule at the right end: within 4 pixels of ScrollableWidth with the last item on
 			// top re-centres the last item.
-			if (eventArgs.HorizontalOffset > (_carouselScrollViewer.ScrollableWidth - 4) && (CarouselPanel.TopContainer as CarouselItem).Item == sampleRadCarousel.Items[sampleRadCarousel.Items.Count - 1])
+			if (eventArgs.HorizontalOffset > (_carouselScrollViewer.ScrollableWidth - 4) && (CarouselPanel.TopContainer as CarouselItem)?.Item == sampleRadCarousel.Items[sampleRadCarousel.Items.Count - 1])
 			{
 				CarouselPanel.BringDataItemIntoView(sampleRadCarousel.Items[sampleRadCarousel.Items.Count - 1]);
 			}
