@@ -897,10 +897,10 @@ public partial class ArtistDetailsUserControl : HelpBaseUserControl, ISelectFile
             return;
         try
         {
-            // Reads background options for the artist still in the view model, before it is
-            // replaced below.
-            if (null != _viewModel.Artist)
-                _options = ArtistViewBusiness.GetBackgroundPictureOptions(_viewModel.Artist.ArtistId);
+            // Reads background options for the newly selected artist, before it is assigned to
+            // the view model below.
+            if (null != artist)
+                _options = ArtistViewBusiness.GetBackgroundPictureOptions(artist.ArtistId);
         }
         catch (Exception e)
         {
