@@ -224,7 +224,7 @@ public partial class GenreViewUserControl : HelpBaseUserControl, ISelectFile, IA
     private void GenreViewUserControl_Unloaded(object sender, RoutedEventArgs e)
     {
         // Stop the debounce timer and detach the drag handlers when unloaded; Loaded attaches the
-        // timer again.
+        // timer and the drag handlers again.
         _timer.Stop();
         _timer.Tick -= OnTimerTick;
 
@@ -408,6 +408,11 @@ public partial class GenreViewUserControl : HelpBaseUserControl, ISelectFile, IA
         // load.
         _timer.Tick -= OnTimerTick;
         _timer.Tick += OnTimerTick;
+
+        DragDropManager.RemoveDragInitializeHandler(AlbumsListBox, OnDragInit);
+        DragDropManager.RemoveGiveFeedbackHandler(AlbumsListBox, OnGiveFeedback);
+        DragDropManager.AddDragInitializeHandler(AlbumsListBox, OnDragInit);
+        DragDropManager.AddGiveFeedbackHandler(AlbumsListBox, OnGiveFeedback);
 
         await _tracksPage.AdjustFilterForTrackViewsAsync(false);
         var sw = new Stopwatch();
