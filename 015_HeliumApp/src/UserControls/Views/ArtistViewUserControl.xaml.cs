@@ -1891,14 +1891,15 @@ namespace Helium.App.UserControls.Views
                 _navigationTimer.Stop();
                 _navigationTimer.Start();
             }
-            else if (e.Key != Key.System && e.Key != Key.Enter)
+            else if (e.Key is >= Key.A and <= Key.Z or >= Key.D0 and <= Key.D9 or Key.Space)
             {
                 IsKeyboardSearch = true;
                 _keyboardTimer.Stop();
                 _keyboardTimer.Start();
 
-                // Digit keys map to their characters and Space to a blank. Any other key adds its
-                // Key name, for example "A", so letters match case-insensitively.
+                // Only letters, digits and Space are typed. Digit keys map to their characters and
+                // Space to a blank; a letter adds its Key name, for example "A", so letters match
+                // case-insensitively.
                 var s = e.Key switch
                 {
                     Key.D0 => "0",

@@ -487,10 +487,12 @@ public partial class LabelPageUserControl : HelpBaseUserControl,
         var label = (HeliumLabel)LabelsListBox.SelectedItem;
         if (label != null)
         {
-            // Tracks load asynchronously; if the selection changes quickly, a slower earlier
-            // result can arrive last and be shown.
+            // Tracks load asynchronously; a result is shown only if its label is still selected.
             var tracksForLabel = await ServiceLocator.Instance.TrackViewBusiness.AllTracksForLabelAsync(labelId: label.LabelId);
-            _tracksPage.UpdateItemSource(tracksForLabel);
+            if (ReferenceEquals(LabelsListBox.SelectedItem, label))
+            {
+                _tracksPage.UpdateItemSource(tracksForLabel);
+            }
         }
         else
         {
@@ -701,9 +703,9 @@ public partial class LabelPageUserControl : HelpBaseUserControl,
             return;
         }
 
-        // Key.System (Alt combinations) and Enter are not typed into the search; Enter opens
-        // details in Lb_OnKeyDown.
-        if (e.Key != Key.System && e.Key != Key.Enter)
+        // Only letters, digits and space are typed into the search; Key.System (Alt combinations)
+        // and Enter are not, and Enter opens details in Lb_OnKeyDown.
+        if (e.Key is >= Key.A and <= Key.Z or >= Key.D0 and <= Key.D9 or Key.Space)
         {
             // keyboard search, assemble expression
             IsKeyboardSearch = true;
