@@ -36,6 +36,9 @@ public class NewChartsViewModel : ViewModelBase
     private string _totalLine3 = string.Empty;
     private bool _hasTotals;
     private bool _hasLoaded;
+    private bool _reloadPending;
+    private ChartEntityType _loadingEntityType;
+    private ChartRangeType _loadingRange;
 
     private ObservableCollection<HeliumAlbum> _albumThumbnails = new();
     private ObservableCollection<AlbumChartItem> _albums = new();
@@ -245,18 +248,23 @@ public class NewChartsViewModel : ViewModelBase
 
     private async Task LoadCurrentChartAsync()
     {
-        // Selection changes during a load are dropped, not queued, so the chart can lag behind the
-        // selected tab or date until the next change.
-        if (IsLoading) return;
+        // Selection changes during a load are queued as one reload that starts when the load ends.
+        if (IsLoading)
+        {
+            _reloadPending = true;
+            return;
+        }
 
         IsLoading = true;
+        _reloadPending = false;
         // Cleared before loading so a load that throws is retried by EnsureLoadedAsync.
         _hasLoaded = false;
 
         try
         {
-            // Entity, range and date are read from fields now and again inside the loaders, so
-            // each load uses the values current when it reaches them.
+            // Entity and range are captured here so the title matches the loaded chart type.
+            _loadingEntityType = _selectedEntityType;
+            _loadingRange = _selectedRange;
             var chartType = BuildChartType(_selectedEntityType, _selectedRange);
             switch (_selectedEntityType)
             {
@@ -276,6 +284,11 @@ public class NewChartsViewModel : ViewModelBase
         finally
         {
             IsLoading = false;
+            if (_reloadPending)
+            {
+                _reloadPending = false;
+                _ = LoadCurrentChartAsync();
+            }
         }
     }
 
@@ -310,7 +323,7 @@ public class NewChartsViewModel : ViewModelBase
         UpdateTotals(totals, chartType);
 
         // The collections are replaced last, so the title and totals change just before the rows.
-        Title = ComposeTitle(_selectedEntityType, _selectedRange, date);
+        Title = ComposeTitle(_loadingEntityType, _loadingRange, date);
 
         Albums = new ObservableCollection<AlbumChartItem>(res);
         AlbumThumbnails = new ObservableCollection<HeliumAlbum>(thumbnails);
@@ -346,7 +359,7 @@ public class NewChartsViewModel : ViewModelBase
         var totals = await sb.GetArtistTotals(chartType, date);
         UpdateTotals(totals, chartType);
 
-        Title = ComposeTitle(_selectedEntityType, _selectedRange, date);
+        Title = ComposeTitle(_loadingEntityType, _loadingRange, date);
 
         Artists = new ObservableCollection<ArtistChartItem>(res);
         ArtistThumbnails = new ObservableCollection<HeliumArtist>(thumbnails);
@@ -381,7 +394,7 @@ public class NewChartsViewModel : ViewModelBase
         var totals = await sb.GetArtistTotals(chartType, date);
         UpdateTotals(totals, chartType);
 
-        Title = ComposeTitle(_selectedEntityType, _selectedRange, date);
+        Title = ComposeTitle(_loadingEntityType, _loadingRange, date);
 
         Tracks = new ObservableCollection<TrackChartItem>(res);
         TrackThumbnails = new ObservableCollection<HeliumArtist>(thumbnails);
