@@ -466,7 +466,7 @@ public partial class NewMusicExplorerUserControl : HelpBaseUserControl, IActiveV
             await NavigateToNode(_loadArgs, _loadLabel);
             _loadArgs = MusicExplorerArgs.Undefined;
         }
-        else if (_loadArgs != MusicExplorerArgs.Series && _loadAlbum != null)
+        else if (_loadArgs == MusicExplorerArgs.Series && _loadAlbum != null)
         {
             await NavigateToNode(_loadArgs, _loadAlbum);
             _loadArgs = MusicExplorerArgs.Undefined;
