@@ -913,7 +913,7 @@ public partial class PlaylistPageUserControl : HelpBaseUserControl, IPlaylistPag
             // lambda's task is awaited, so the handler finishes only after the tracks reload.
             await GeneralAppHelpers.CurrentDispatcher.Invoke(async () =>
             {
-                var pls = (HeliumPlaylist)Playlists.SelectedItem;
+                var pls = Playlists.SelectedItem as HeliumPlaylist;
 
                 if(pls != null)
                 {
