@@ -188,7 +188,7 @@ namespace Helium.App.UserControls.Views
             _vm.RatingFilter = 0;
             FilterTextBox.Text = string.Empty;
             _vm.BlockRefresh = false;
-            _vm.RefreshWithFilter();
+            RefreshWithFilter();
         }
 
         public string? SelectFile(string? defaultPath)
