@@ -77,6 +77,7 @@ namespace Helium.App.UserControls.Views
 
             var bg = HeliumGlobal.Instance.TheatreModeBg;
             if (File.Exists(bg)) {
+                try {
                 var uri = new BitmapImage();
                 uri.BeginInit();
                 // IgnoreImageCache plus OnLoad reads the file completely during EndInit. A
@@ -87,6 +88,9 @@ namespace Helium.App.UserControls.Views
                 uri.UriSource = new Uri(bg);
                 uri.EndInit();
                 BgImage.Source = uri;
+                } catch (Exception x) {
+                    Log.Warning("Unable to load theatre mode background: " + x.Message);
+                }
             }
 
             try {
