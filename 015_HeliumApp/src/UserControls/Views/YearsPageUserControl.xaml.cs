@@ -45,6 +45,7 @@ public partial class YearsPageUserControl : HelpBaseUserControl, ISelectFile, IA
     private static IHeliumArtistCache HeliumArtistCache => ServiceLocator.Instance.ArtistCache;
     private readonly DispatcherTimer _timer;
     private bool _needsRefresh;
+    private bool _resultsPending;
     private bool _isLoaded;
     private readonly TracksPageUserControl _tracksPage = new("YearPage");
     public int LoadYear = -1;
@@ -358,6 +359,8 @@ public partial class YearsPageUserControl : HelpBaseUserControl, ISelectFile, IA
 
     private async void YearPage_OnLoaded(object sender, RoutedEventArgs e)
     {
+        _timer.Tick -= OnTimerTick;
+        _timer.Tick += OnTimerTick;
         // Loading happens on the first Loaded event, or again when SetNeedsRefresh flagged the
         // data while the page was away. Switching back to the page otherwise reuses the current
         // list.
@@ -514,7 +517,7 @@ public partial class YearsPageUserControl : HelpBaseUserControl, ISelectFile, IA
     {
         // IsBusy stops overlapping runs when selection changes arrive while albums are still
         // loading. Every return after it is set resets it.
-        if (_vm.IsBusy) return;
+        if (_vm.IsBusy) { _resultsPending = true; return; }
 
         // The tab is captured before loading, because the show methods called below overwrite
         // ActiveView.
@@ -528,8 +531,11 @@ public partial class YearsPageUserControl : HelpBaseUserControl, ISelectFile, IA
         }
 
         _vm.IsBusy = true;
+        var selectedYear = _vm.SelectedItem.Year;
+        try
+        {
         await _vm.SelectItem();
-        await _albumVm.GetAlbumsFromYear(_vm.SelectedItem.Year);
+        await _albumVm.GetAlbumsFromYear(selectedYear);
 
         var hasAlbums = _albumVm.Albums.Count > 0;
         var hasTracks = _vm.Tracks.Count > 0;
@@ -584,6 +590,16 @@ public partial class YearsPageUserControl : HelpBaseUserControl, ISelectFile, IA
 
         EnsureResultsPage();
         _vm.IsBusy = false;
+        }
+        finally
+        {
+            _vm.IsBusy = false;
+            if (_resultsPending)
+            {
+                _resultsPending = false;
+                await UpdateResults();
+            }
+        }
     }
 
     private async void YearListbox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
