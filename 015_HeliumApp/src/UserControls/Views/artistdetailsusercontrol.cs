@@ -1092,9 +1092,9 @@ namespace Helium.App.UserControls.Views
 
       try
       {
-        if (_viewModel.Artist != null)
+        if (artist != null)
         {
-          _options = ArtistViewBusiness.GetBackgroundPictureOptions(_viewModel.Artist.ArtistId);
+          _options = ArtistViewBusiness.GetBackgroundPictureOptions(artist.ArtistId);
         }
       }
       catch (Exception ex)
