@@ -402,8 +402,8 @@ public partial class SearchResultsUserControl : ISelectFile, IActiveView, IActiv
     /// </summary>
     private void RestoreTabs(bool hasArtists, bool hasAlbums)
     {
-        // RestoreMode is set only by OnFilesTagged, and nothing shown here clears it. Once a
-        // tagging has happened, every later advanced search tries the stored tab.
+        // RestoreMode is set by OnFilesTagged and cleared when a new advanced search is requested,
+        // so only re-runs after tagging try the stored tab.
         if (_searchViewState.RestoreMode)
             RestoreTabStored(hasArtists, hasAlbums);
         else
@@ -661,9 +661,9 @@ public partial class SearchResultsUserControl : ISelectFile, IActiveView, IActiv
 
     public async Task<IEnumerable<HeliumArtist>> SelectedArtistsAsync()
     {
-        // On any tab but Artists, every found artist is returned, sorted by name. On the Artists
-        // tab the call goes to the tracks page.
-        if (_vm.ActiveView != SearchResultView.Artists)
+        // On the Artists tab, every found artist is returned, sorted by name. On any other tab
+        // the call goes to the tracks page.
+        if (_vm.ActiveView == SearchResultView.Artists)
         {
             var artists = new List<HeliumArtist>();
             foreach (var artist in _artistVm.Artists) artists.Add(artist);
@@ -974,6 +974,7 @@ public partial class SearchResultsUserControl : ISelectFile, IActiveView, IActiv
 
     private async Task OnShowSearchResultsAdvanced(ShowSearchResultsAdvancedEvent data)
     {
+        _searchViewState.RestoreMode = false;
         await InternalPerformAdvancedSearch(data.SearchArg);
     }
 
