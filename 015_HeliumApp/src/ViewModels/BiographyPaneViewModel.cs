@@ -656,6 +656,10 @@ public class BiographyPaneViewModel : ViewModelBase, IEventAwareControl
 			foreach (var memberName in memberNames)
 			{
 				var memberArtist = _artistViewBusiness.GetArtistByNameFromCache(memberName);
+				if (memberArtist == null)
+				{
+					continue;
+				}
 				members.Add(new HeliumArtistDetailItem
 				{
 					ArtistId = memberArtist.ArtistId,
