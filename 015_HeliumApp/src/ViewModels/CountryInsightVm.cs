@@ -338,8 +338,10 @@ public class CountryInsightVm : ViewModelBase
 
         // --- Shared pre-computation for Top Artists and Top Genres ---
         var artistAlbumCounts = mapperCache
-            .Where(m => artistIds.Contains(m.Key))
-            .ToDictionary(m => m.Key, m => m.Value.Count);
+            .SelectMany(m => m.Value.Distinct())
+            .Where(id => artistIds.Contains(id))
+            .GroupBy(id => id)
+            .ToDictionary(g => g.Key, g => g.Count());
 
         var trackBusiness = ServiceLocator.Instance.TrackViewBusiness;
         bool mergeEnabled = HeliumGlobal.Instance.IncludeRemixesInAllTracks;
