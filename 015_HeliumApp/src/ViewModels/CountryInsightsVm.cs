@@ -276,8 +276,8 @@ namespace Helium.App.ViewModels
             TotalCountryCount = artistCountries.Union(labelCountries).Distinct().Count();
 
             // Albums per country (based on primary artist's country)
-            _albumsPerCountry.Clear();
-            _countryByAlbum.Clear();
+            var albumsPerCountry = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+            var countryByAlbum = new Dictionary<int, string>();
             foreach (var album in _insightsAlbums)
             {
                 // An album's country is taken from its first mapped artist only. If the album has
@@ -291,12 +291,14 @@ namespace Helium.App.ViewModels
                 // "France" and "france" fall into one bucket, and the first spelling seen becomes
                 // the shown name.
                 var country = artist.Country.Trim();
-                _countryByAlbum[album.AlbumId] = country;
-                if (_albumsPerCountry.ContainsKey(country))
-                    _albumsPerCountry[country]++;
+                countryByAlbum[album.AlbumId] = country;
+                if (albumsPerCountry.ContainsKey(country))
+                    albumsPerCountry[country]++;
                 else
-                    _albumsPerCountry[country] = 1;
+                    albumsPerCountry[country] = 1;
             }
+            _countryByAlbum = countryByAlbum;
+            _albumsPerCountry = albumsPerCountry;
 
             // Top country
             var topCountry = _albumsPerCountry.OrderByDescending(kv => kv.Value).FirstOrDefault();
