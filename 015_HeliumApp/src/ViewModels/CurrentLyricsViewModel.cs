@@ -132,6 +132,7 @@ public class CurrentLyricsViewModel : ICurrentLyricsViewModel
     private async Task OnFetchLyrics(FetchLyricsEvent data)
     {
         var track = BassPlayer.CurrentTrack;
+        string playingFilename = BassPlayer.PlayingFilename;
         if (track == null)
         {
             return;
@@ -161,13 +162,13 @@ public class CurrentLyricsViewModel : ICurrentLyricsViewModel
             await TrackViewBusiness.UpdateLyricsAsync(track.DetailId, lyrics);
 
             // Update tags with downloaded lyrics when enabled and when existing file doesn't already have lyrics
-            if (HeliumGlobal.Instance.ApplyDownloadedLyricsToTags && !FileHasLyrics(BassPlayer.PlayingFilename))
+            if (HeliumGlobal.Instance.ApplyDownloadedLyricsToTags && !FileHasLyrics(playingFilename))
             {
                 PendingJobQueue.EnqueueJobItemString(
                     Helium.App.Models.Interfaces.PendingJobTypes.JobUpdateLyrics,
                     track,
                     lyrics,
-                    BassPlayer.PlayingFilename);
+                    playingFilename);
             }
         }
 
