@@ -110,18 +110,18 @@ namespace Helium.App.ViewModels
 
         /// <summary>
         /// Marks the first level that differs. Old [A,B,C] and new [A,C] differ at index 1, which
-        /// gives ExpandLevel 2. If the new list matches but is shorter, the index throws and the
-        /// catch leaves nothing marked. An empty list also marks nothing.
+        /// gives ExpandLevel 2. If one list matches the start of the other, the first index past
+        /// the shorter one is marked. Two empty lists mark nothing.
         /// </summary>
         private void updateSelectedNodeDetails()
         {
-            if (!SelectedChildNodes.Any()) return;
+            if (!SelectedChildNodes.Any() && !_selectedNode.Structure.Any()) return;
 
-            for (int i = 0; i < _selectedNode.Structure.Count; i++)
+            for (int i = 0; i < Math.Max(_selectedNode.Structure.Count, SelectedChildNodes.Count); i++)
             {
                 try
                 {
-                    if (_selectedNode.Structure[i] == SelectedChildNodes[i]) continue;
+                    if (i < _selectedNode.Structure.Count && i < SelectedChildNodes.Count && _selectedNode.Structure[i] == SelectedChildNodes[i]) continue;
                     _selectedNode.ExpandLevel = i + 1;
                     _selectedNode.NeedsRefresh = true;
                 }
