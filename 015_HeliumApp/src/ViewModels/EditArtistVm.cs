@@ -587,6 +587,7 @@ namespace Helium.App.ViewModels
 		{
 			try
 			{
+				_relationsLoadFailed = false;
 				var ab = ServiceLocator.Instance.ArtistViewBusiness;
 				Artist = await ab.GetSpecificArtistNoDetailAsync(artistId);
 				if (Artist == null)
@@ -635,6 +636,7 @@ namespace Helium.App.ViewModels
 			catch
 			{
 				// ignore for now
+				_relationsLoadFailed = true;
 			}
 		}
 
@@ -730,6 +732,7 @@ namespace Helium.App.ViewModels
 		}
 
 		private string _originalPicture;
+		private bool _relationsLoadFailed;
 
 		/// <summary>
 		/// An ArtistId of -1 marks an artist that exists only in memory; SetDownloadedData builds
@@ -765,6 +768,8 @@ namespace Helium.App.ViewModels
 			catch (Exception ex)
 			{
 				ServiceLocator.Instance.Log.Warning($"EditArtistVm: ExecuteStoreChanges: {ex.Message}");
+				IsDownloading = false;
+				GeneralAppHelpers.CurrentDispatcher.Invoke(() => { MessageBoxWindow.ShowErrorMessage(GetType().FullName, ex); });
 			}
 		}
 
@@ -775,7 +780,7 @@ namespace Helium.App.ViewModels
 
 		/// <summary>
 		/// The steps run in a fixed order. Artist fields are updated first, then the picture, then
-		/// relations are wiped and rebuilt from the text fields, and finally the cache is
+		/// relations are wiped and rebuilt from the text fields (unless loading them failed), and finally the cache is
 		/// refreshed. Relations are replaced wholesale rather than diffed, so a name removed from a
 		/// text box disappears only because DeleteRelationsAsync ran first.
 		/// </summary>
@@ -828,8 +833,12 @@ namespace Helium.App.ViewModels
 				}
 			}
 
-			await DeleteRelationsAsync();
-			var newArtists = await CreateRelationsAsync();
+			var newArtists = new List<string>();
+			if (!_relationsLoadFailed)
+			{
+				await DeleteRelationsAsync();
+				newArtists = await CreateRelationsAsync();
+			}
 			var sw2 = new Stopwatch();
 
 			// The artist's own name is recached along with every name returned while creating

@@ -63,6 +63,7 @@ public class EditArtistVm : ViewModelBase
     public bool NeedToBindTracks {get; set;}
     public Action? BindAction {get; set;}
     private string? _originalPicture;
+    private bool _relationsLoadFailed;
     public string? ResultingImage {get; private set;}
     
     #endregion
@@ -807,6 +808,7 @@ public class EditArtistVm : ViewModelBase
         try
         {
             IsPopulating = true;
+            _relationsLoadFailed = false;
 
             Artist = await _artistViewBusiness.GetSpecificArtistNoDetailAsync(artistId);
 
@@ -859,6 +861,7 @@ public class EditArtistVm : ViewModelBase
         catch (Exception ex)
         {
             _log.Warning($"Error in Populate: {ex.Message}");
+            _relationsLoadFailed = true;
         }
         IsPopulating = false;
     }
@@ -914,6 +917,7 @@ public class EditArtistVm : ViewModelBase
         {
             var artistName = Artist != null ? Artist.ArtistName : "Null artist";
             _log.Warning($"EditArtistVm: ExecuteStoreChanges: {ex.Message}: null: {Artist == null}, artist: {artistName}");
+            IsDownloading = false;
         }
     }
 
@@ -971,7 +975,9 @@ public class EditArtistVm : ViewModelBase
             ResultingImage = string.IsNullOrEmpty(_selectedPicture) ? SelectPictureFileHelper.RemoveArtistPicture(_artist) : SelectPictureFileHelper.UpdateArtistPicture(_artist, _selectedPicture);
         }
         HeliumGlobal.Instance.CurrentOperationPhase = 7;
-        await UpdateRelationsForArtist(_artistViewBusiness);
+        // Relations that failed to load are left as stored, so a save does not wipe them.
+        if (!_relationsLoadFailed)
+            await UpdateRelationsForArtist(_artistViewBusiness);
         HeliumGlobal.Instance.CurrentOperationPhase = 8;
         await SaveDiscogsId();
         HeliumGlobal.Instance.CurrentOperationPhase = 9;
