@@ -180,6 +180,12 @@ public static class ActionManagerExtensions
     }
 
     /// <summary>
+    /// Escapes backslashes and quotes so the text can sit inside a quoted literal of a generated script.
+    /// </summary>
+    public static string EscapeLiteral(this string text) =>
+        text?.Replace("\\", "\\\\").Replace("\"", "\\\"");
+
+    /// <summary>
     /// Builds the script expression for one field; a field type that matches no branch, or an empty
     /// release type or temperature, leaves the value empty, yet prefix and suffix are still added
     /// when requested.
@@ -192,8 +198,7 @@ public static class ActionManagerExtensions
         // literal.
         if (IsStringField(holder.FieldType))
         {
-            var content = holder.Content?.Replace("\\", "\\\\").Replace("\"", "\\\"");
-            value = $"host.RemoteCalls.TagToString(track, \"{content}\")";
+            value = $"host.RemoteCalls.TagToString(track, \"{holder.Content.EscapeLiteral()}\")";
         }
         else if (holder.FieldType == ActionManagerFieldType.ReleaseType)
         {

@@ -25,14 +25,14 @@ namespace Helium.App.Features.ActionManager.Holders
                 builder.Append("\"");
                 // Prefix goes inside the quoted literal escaped; a null Prefix appends nothing
                 // and leaves an empty literal.
-                builder.Append(EscapeLiteral(Prefix));
+                builder.Append(Prefix.EscapeLiteral());
                 builder.Append("\");");
                 var prefix = builder.ToString();
 
                 builder.Clear();
                 builder.Append("var suffix = host.RemoteCalls.TagToString(track,");
                 builder.Append("\"");
-                builder.Append(EscapeLiteral(Suffix));
+                builder.Append(Suffix.EscapeLiteral());
                 builder.Append("\");");
                 var suffix = builder.ToString();
 
@@ -46,9 +46,6 @@ namespace Helium.App.Features.ActionManager.Holders
                 return builder.ToString();
             }
         }
-
-        private static string EscapeLiteral(string text) =>
-            text?.Replace("\\", "\\\\").Replace("\"", "\\\"");
 
         public string DisplayName => $"Append prefix: {Prefix} and suffix: {Suffix} to {FieldType.ToDisplayName()}";
         public bool CaseSensitive { get; set; }

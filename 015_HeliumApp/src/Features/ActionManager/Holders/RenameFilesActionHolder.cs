@@ -27,15 +27,12 @@ namespace Helium.App.Features.ActionManager.Holders
                 input.AppendLine("var newNames = new List<string>();");
                 input.AppendLine("foreach(var track in host.Tracks) {");
                 // Content is escaped and placed inside a string literal of the generated script.
-                input.AppendLine($"newNames.Add(host.RemoteCalls.TagToFilename(track, \"{EscapeLiteral(Content)}\"));");
+                input.AppendLine($"newNames.Add(host.RemoteCalls.TagToFilename(track, \"{Content.EscapeLiteral()}\"));");
                 input.AppendLine("}");
                 input.AppendLine("host.RemoteCalls.RenameFiles(host.Tracks, newNames);");
                 return input.ToString();
             }
         }
-
-        private static string EscapeLiteral(string text) =>
-            text?.Replace("\\", "\\\\").Replace("\"", "\\\"");
 
         public string DisplayName => "Rename files, template: " + Content;
         public bool CaseSensitive { get; set; }

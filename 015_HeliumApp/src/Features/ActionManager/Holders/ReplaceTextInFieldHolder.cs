@@ -27,14 +27,14 @@ namespace Helium.App.Features.ActionManager.Holders
                 // placeholders that resolve to that track's values before the replace runs.
                 sb.Append("var prefix = host.RemoteCalls.TagToString(track,");
                 sb.Append("\"");
-                sb.Append(EscapeLiteral(Prefix));
+                sb.Append(Prefix.EscapeLiteral());
                 sb.Append("\");");
                 var prefixLine = sb.ToString();
 
                 sb.Clear();
                 sb.Append("var suffix = host.RemoteCalls.TagToString(track,");
                 sb.Append("\"");
-                sb.Append(EscapeLiteral(Suffix));
+                sb.Append(Suffix.EscapeLiteral());
                 sb.Append("\");");
                 var suffixLine = sb.ToString();
 
@@ -50,9 +50,6 @@ namespace Helium.App.Features.ActionManager.Holders
                 return sb.ToString();
             }
         }
-
-        private static string EscapeLiteral(string text) =>
-            text?.Replace("\\", "\\\\").Replace("\"", "\\\"");
 
         /// <summary>
         /// Shows the raw templates, not their per-track expansion.
