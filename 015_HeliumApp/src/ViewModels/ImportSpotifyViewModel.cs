@@ -253,11 +253,10 @@ namespace Helium.App.ViewModels
 
             foreach (PlaylistTrack<IPlayableItem> item in playlistItems)
             {
-                // The loop stops, rather than skips, at the first item that is not a full track,
-                // so every later item in the playlist is dropped from matching and display.
+                // Items that are not full tracks are skipped, and later items are still matched.
                 if (item.Track is not FullTrack track)
                 {
-                    break;
+                    continue;
                 }
 
                 List<string> artists = track.Artists.Select(artist => artist.Name).ToList();
