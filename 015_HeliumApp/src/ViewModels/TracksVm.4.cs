@@ -268,14 +268,13 @@ public partial class TracksVm : ViewModelBase, IPlaylistTrackView
         var hours = totalSeconds / 3600.0;
         TotalTrackDuration = FormatHours(hours);
 
-        // This text passes the total plays across all tracks played in the last 90 days as the
-        // first argument, while RefreshSpotlightDescription passes a per-track count there, so the
-        // shown text depends on which of the two ran last.
+        // This text passes the count of tracks sharing the spotlight's DetailId played in the last
+        // 90 days as the first argument, the same as RefreshSpotlightDescription.
         if (SpotlightTrack != null)
         {
             var totalPlays = _insightsTracks
-                .Where(t => t.LastPlayed.HasValue && t.LastPlayed.Value > cutoff90)
-                .Sum(t => t.PlayCounter);
+                .Where(t => t.DetailId == SpotlightTrack.DetailId && t.LastPlayed.HasValue && t.LastPlayed.Value > cutoff90)
+                .Count();
             SpotlightDescriptionText = string.Format(TranslationHelper.GetString("TrackInsights_PlayedText", StringCasing.Normal), totalPlays, SpotlightTrack.PlayCounter);
         }
     }
