@@ -276,12 +276,13 @@ namespace Helium.App.ViewModels
             if (SpotlightTrack != null)
             {
                 {
-                    // This sums PlayCounter over every track last played in the last 90 days, not
-                    // only the spotlight track.
+                    // This counts entries that share the spotlight's DetailId and were last played
+                    // within 90 days, the same figure as RefreshSpotlightDescription.
                     int playsInPeriod = _insightsTracks
-                        .Where(t => t.LastPlayed.HasValue &&
+                        .Where(t => t.DetailId == SpotlightTrack.DetailId &&
+                                    t.LastPlayed.HasValue &&
                                     t.LastPlayed.Value > cutoff90)
-                        .Sum(t => t.PlayCounter);
+                        .Count();
                     SpotlightDescriptionText = string.Format(
                         TranslationHelper.GetString(
                             "TrackInsights_PlayedText", StringCasing.Normal),
