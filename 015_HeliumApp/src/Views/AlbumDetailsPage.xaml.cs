@@ -982,8 +982,8 @@ namespace Helium.App.Views
         private void CopyToFolderRadMenuItem_OnClick(object sender, RadRoutedEventArgs e)
         {
             var list = _vm.SelectedFileList;
-            // Files are copied only into a chosen folder. File.Copy without overwrite throws if a
-            // file of that name already exists there.
+            // Files are copied only into a chosen folder. A file that cannot be copied, such as
+            // one whose name already exists there, is skipped.
             if (list.FileList.Count == 0) return;
 
             var fd = new WPFFolderBrowser.WPFFolderBrowserDialog(TranslationHelper.GetString("SelectFolder"));
@@ -994,7 +994,13 @@ namespace Helium.App.Views
                 {
                     var filename = System.IO.Path.GetFileName(item.Filename);
                     var newfilename = System.IO.Path.Combine(fd.FileName, filename);
-                    System.IO.File.Copy(item.Filename, newfilename);
+                    try
+                    {
+                        System.IO.File.Copy(item.Filename, newfilename);
+                    }
+                    catch (System.IO.IOException)
+                    {
+                    }
                 }
             }
         }

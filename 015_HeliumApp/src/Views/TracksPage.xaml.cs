@@ -1283,9 +1283,8 @@ namespace Helium.App.Views
                 {
                     var name = Path.GetFileName(file.Filename);
                     var target = Path.Combine(folderBrowser.FileName, name);
-                    // File.Copy is called without overwrite, so it throws if the target folder
-                    // already has a file with the same name.
-                    File.Copy(file.Filename, target);
+                    // A file whose name already exists in the target folder is skipped.
+                    if (!File.Exists(target)) File.Copy(file.Filename, target);
                 }
             }
         }
