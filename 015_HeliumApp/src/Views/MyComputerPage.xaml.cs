@@ -318,7 +318,7 @@ namespace Helium.App.Views
                 {
                     string basename = Path.GetFileName(file.Filename);
                     string newFile = Path.Combine(folderBrowserDialog.FileName, basename);
-                    File.Copy(file.Filename, newFile);
+                    if (!File.Exists(newFile)) File.Copy(file.Filename, newFile);
                 }
         }
 
@@ -657,6 +657,7 @@ namespace Helium.App.Views
                     var track = _vm.Tracks.FirstOrDefault(x => x.FullFilename == item);
                     if (track != null) RadGridView.SelectedItems.Add(track);
                 }
+                _selectedItems.Clear();
 
                 RadGridView.Focus();
                 if (RadGridView.SelectedItems.Any())
