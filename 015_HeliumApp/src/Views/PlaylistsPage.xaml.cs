@@ -228,7 +228,7 @@ namespace Helium.App.Views
                         // Captured before Populate, which replaces the items; the playlist is
                         // found again by PlaylistId because the old instance is no longer in the
                         // list.
-                        var previousSelection = SelectedItem;
+                        var previousSelection = Playlists.SelectedItem;
                         _vm.Populate();
                         _vm.FolderId = _vm.FolderId;
                         if (previousSelection is HeliumPlaylist)
