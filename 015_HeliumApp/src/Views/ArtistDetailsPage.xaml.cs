@@ -144,11 +144,15 @@ namespace Helium.App.Views
 
         /// <summary>
         /// Drags the tracks of the album the view model holds as selected, not necessarily the item
-        /// under the pointer. If no album is selected yet, _vm.SelectedAlbum is null and this
-        /// throws.
+        /// under the pointer. If no album is selected yet, the drag is cancelled.
         /// </summary>
         private void OnDragInit(object sender, DragInitializeEventArgs e)
         {
+            if (_vm.SelectedAlbum == null)
+            {
+                e.Cancel = true;
+                return;
+            }
             var serv = ServiceLocator.Instance.AlbumViewBusiness;
             var tracks = serv.GetTracksForAlbum(_vm.SelectedAlbum.AlbumId);
 

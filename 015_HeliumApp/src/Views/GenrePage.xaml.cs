@@ -90,11 +90,16 @@ namespace Helium.App.Views
         }
 
         /// <summary>
-        /// This relies on an album being selected. _vm.SelectedAlbum is set from the list's
-        /// SelectionChanged.
+        /// This relies on an album being selected; without one the drag is cancelled.
+        /// _vm.SelectedAlbum is set from the list's SelectionChanged.
         /// </summary>
         private void OnDragInit(object sender, DragInitializeEventArgs e)
         {
+            if (_vm.SelectedAlbum == null)
+            {
+                e.Cancel = true;
+                return;
+            }
             var av = Infrastructure.Bootstrapper.ServiceLocator.Instance.AlbumViewBusiness;
             var a = av.GetTracksForAlbum(_vm.SelectedAlbum.AlbumId);
             GeneralAppHelpers.OnDragInit(e, a.ToList(), _vm.SelectedAlbum.AlbumNameWithArtist);

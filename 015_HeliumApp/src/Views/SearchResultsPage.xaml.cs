@@ -103,6 +103,11 @@ namespace Helium.App.Views
         /// </summary>
         private void OnDragInit(object sender, DragInitializeEventArgs e)
         {
+            if (_vm.SelectedAlbum == null)
+            {
+                e.Cancel = true;
+                return;
+            }
             var pageBiz = ServiceLocator.Instance.AlbumViewBusiness;
             var tracks = pageBiz.GetTracksForAlbum(_vm.SelectedAlbum.AlbumId);
             GeneralAppHelpers.OnDragInit(e, tracks.ToList(), _vm.SelectedAlbum.AlbumNameWithArtist);

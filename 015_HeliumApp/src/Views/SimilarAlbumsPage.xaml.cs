@@ -71,11 +71,16 @@ namespace Helium.App.Views
         }
 
         /// <summary>
-        /// This relies on _vm.SelectedAlbum being set already, which Lb_OnSelectionChanged does. It
-        /// dereferences the album without a null check.
+        /// This relies on _vm.SelectedAlbum being set already, which Lb_OnSelectionChanged does.
+        /// With no album selected the drag is cancelled.
         /// </summary>
         private void OnDragInit(object sender, DragInitializeEventArgs e)
         {
+            if (_vm.SelectedAlbum == null)
+            {
+                e.Cancel = true;
+                return;
+            }
             var biz = ServiceLocator.Instance.AlbumViewBusiness;
             var tracks = biz.GetTracksForAlbum(_vm.SelectedAlbum.AlbumId);
             GeneralAppHelpers.OnDragInit(e, tracks.ToList(), _vm.SelectedAlbum.AlbumNameWithArtist);

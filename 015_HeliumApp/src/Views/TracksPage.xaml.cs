@@ -193,6 +193,11 @@ namespace Helium.App.Views
 
         void OnDragInit(object sender, Telerik.Windows.DragDrop.DragInitializeEventArgs e)
         {
+            if (_albumVm.SelectedAlbum == null)
+            {
+                e.Cancel = true;
+                return;
+            }
             var bus = ServiceLocator.Instance.AlbumViewBusiness;
             // Dragging from the album view always drags every track of the selected album.
             var tracks = bus.GetTracksForAlbum(_albumVm.SelectedAlbum.AlbumId);
