@@ -84,6 +84,17 @@ namespace Helium.App.Views
         }
 
         #endregion
+        static TracksPage()
+        {
+            EventManager.RegisterClassHandler(typeof (GridViewRow), MouseDoubleClickEvent, new RoutedEventHandler(OnRowMouseDoubleClick));
+        }
+
+        private static void OnRowMouseDoubleClick(object sender, RoutedEventArgs e)
+        {
+            var page = (sender as GridViewRow)?.ParentOfType<TracksPage>();
+            page?.OnMouseDoubleClick(sender, e);
+        }
+
         public TracksPage(string ownerKey)
         {
             InitializeComponent();
@@ -146,9 +157,8 @@ namespace Helium.App.Views
             keyboardCommandProvider.MoveUpCommand = _vm.MoveUpCommand;
             keyboardCommandProvider.MoveDownCommand = _vm.MoveDownCommand;
             #endregion
-            // The handler is registered for every GridViewRow in the application, not just this
-            // grid. The checks in OnMouseDoubleClick ignore rows that belong to other grids.
-            EventManager.RegisterClassHandler(typeof (GridViewRow), MouseDoubleClickEvent, new RoutedEventHandler(OnMouseDoubleClick));
+            // The row double click handler is registered once for every GridViewRow, in the static
+            // constructor. The checks in OnMouseDoubleClick ignore rows that belong to other grids.
             #region albums
             _albumVm = Application.Current.Resources["AlbumViewModel"] as AlbumViewModel;
 
@@ -708,7 +718,7 @@ namespace Helium.App.Views
                     MenuBuilder.BuildScriptsMenu(itm, _vm.ExecScriptCommand);
                 }
                 
-                if (itm.Name.Equals("SetRatingMenu", StringComparison.CurrentCultureIgnoreCase))
+                if (itm.Name.Equals("SetReleaseTypeMenu", StringComparison.CurrentCultureIgnoreCase))
                 {
                     MenuBuilder.BuildReleaseTypeMenu(itm, _vm.SetReleaseTypeCommand);
                 }
