@@ -170,11 +170,13 @@ namespace Helium.App.Views
                 GeneralAppHelpers.GetMainWindow.SetVisualizationActive(false);
             }
 
-            // This assumes the host exists, which means the page must have been loaded since the
-            // last stop.
-            _wfho.Hide();
-            _wfho.Close();
-            _wfho = null;
+            // The host exists only if the page has been loaded since the last stop.
+            if (_wfho != null)
+            {
+                _wfho.Hide();
+                _wfho.Close();
+                _wfho = null;
+            }
         }
 
         public string StatusbarText
