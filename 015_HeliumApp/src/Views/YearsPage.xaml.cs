@@ -255,7 +255,7 @@ namespace Helium.App.Views
 			if (!_isLoaded || _needsRefresh)
 			{
 				_isLoaded = true;
-				_vm.Refresh();
+				Refresh();
 			}
 
 			GeneralAppHelpers.ActiveViewType = ViewTypes.Years;

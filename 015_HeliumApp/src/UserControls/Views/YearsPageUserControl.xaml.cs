@@ -370,8 +370,7 @@ public partial class YearsPageUserControl : HelpBaseUserControl, ISelectFile, IA
             // another load.
             _isLoaded = true;
             await _tracksPage.AdjustFilterForTrackViewsAsync();
-            await _vm.RefreshAsync();
-            _needsRefresh = false;
+            await RefreshAsync();
         }
 
         GlobalViewStates.ActiveViewType = ViewTypes.Years;
