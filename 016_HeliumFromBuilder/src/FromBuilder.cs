@@ -58,7 +58,7 @@ public class FromBuilder : IFromGenerator
 
         // If we find "tblhistory.playeddate", we’ll use a LEFT JOIN for that table:
         bool needsLeftJoinOnHistory =
-            foundReferences.Contains("tblhistory.playeddate");
+            foundReferences.Contains("tblhistory.playeddate", StringComparer.OrdinalIgnoreCase);
 
         // Distinct table names
         List<string> distinctTables = foundReferences
