@@ -74,9 +74,9 @@ namespace BrateRix
 
 
         /// <summary>
-        /// Only ReflectionTypeLoadException and InvalidCastException skip a file quietly. Any other
-        /// load failure, such as a file that is not a .NET assembly, ends the whole scan, and the
-        /// plug-ins found before it stay listed.
+        /// ReflectionTypeLoadException, InvalidCastException and BadImageFormatException, the last
+        /// for a file that is not a .NET assembly, skip a file quietly. Any other load failure ends
+        /// the whole scan, and the plug-ins found before it stay listed.
         /// </summary>
         private void LoadAvailablePlugins()
         {
@@ -126,6 +126,10 @@ namespace BrateRix
 
                 }
                 catch (InvalidCastException)
+                {
+
+                }
+                catch (BadImageFormatException)
                 {
 
                 }

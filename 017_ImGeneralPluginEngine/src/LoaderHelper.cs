@@ -18,19 +18,30 @@ namespace ImGeneralPluginEngine
         {
             // Loading happens by assembly name, so the file must be resolvable through the normal
             // load context.
-            var assembly = Assembly.Load(AssemblyName.GetAssemblyName(fileName));
-            if (assembly != null)
+            try
             {
-                var pluginTypes = assembly.GetTypes();
-
-                foreach (var type in pluginTypes)
+                var assembly = Assembly.Load(AssemblyName.GetAssemblyName(fileName));
+                if (assembly != null)
                 {
-                    if (type.IsInterface || type.IsAbstract)
-                        continue;
+                    var pluginTypes = assembly.GetTypes();
 
-                    if (type.GetInterface(typeToLoad) != null)
-                        return true;
+                    foreach (var type in pluginTypes)
+                    {
+                        if (type.IsInterface || type.IsAbstract)
+                            continue;
+
+                        if (type.GetInterface(typeToLoad) != null)
+                            return true;
+                    }
                 }
+            }
+            catch (BadImageFormatException)
+            {
+                return false;
+            }
+            catch (ReflectionTypeLoadException)
+            {
+                return false;
             }
             return false;
         }
