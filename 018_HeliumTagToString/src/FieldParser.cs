@@ -21,25 +21,30 @@ public class FieldParser
     /// </summary>
     public string ParseField(IField field, INeonTrack track, bool replaceFilenameChars = true)
     {
+        string originalName = field.Name;
         if (field.Name.Contains(","))
         {
             var strOptionals = field.Name.Split(',');
             foreach (var strOptional in strOptionals)
             {
-                // field.Name is overwritten with each candidate, so after this call the field no
-                // longer holds the comma list.
+                // field.Name is set to each candidate in turn and restored to the comma list
+                // before returning.
                 field.Name = strOptional;
                 // Candidates are upper-cased with the invariant culture to match the keys in
                 // HasValue; surrounding spaces are kept, so "ALBUM, ARTIST" never matches ARTIST.
                 if (HasValue(strOptional.ToUpper(CultureInfo.InvariantCulture), track))
                 {
-                    return GetFieldValue(field, track, replaceFilenameChars);
+                    string found = GetFieldValue(field, track, replaceFilenameChars);
+                    field.Name = originalName;
+                    return found;
                 }
             }
         } 
-        // When no candidate has a value, field.Name is left as the last candidate, so its empty
-        // value is rendered and may still get the placeholder text.
-        return GetFieldValue(field, track, replaceFilenameChars);
+        // When no candidate has a value, the last candidate is rendered, so its empty value may
+        // still get the placeholder text.
+        string result = GetFieldValue(field, track, replaceFilenameChars);
+        field.Name = originalName;
+        return result;
     }
 
     /// <summary>
