@@ -533,12 +533,13 @@ public static class AddingHelpers
     }
 
     /// <summary>
-    /// Values shorter than the limit are returned as they are; anything else is cut to the limit.
+    /// Values shorter than the limit, or for a field with no known limit, are returned as they are;
+    /// anything else is cut to the limit.
     /// </summary>
     public static string FixedAlbumString(string data, string field)
     {
         var size = MaxLengthAlbum(field);
-        if (data.Length < size)
+        if (size <= 0 || data.Length < size)
         {
             return data;
         }
