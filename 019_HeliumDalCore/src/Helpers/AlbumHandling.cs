@@ -398,7 +398,7 @@ namespace Helium.Dal.Core.Helpers
                 if (
                     FileSystemHelper.IsSameAlbumByPath(previousItem.AlbumPath, currentItem.AlbumPath)
                     &&
-                    previousItem.AlbumName.Equals(currentItem.AlbumName, StringComparison.InvariantCultureIgnoreCase)
+                    string.Equals(previousItem.AlbumName, currentItem.AlbumName, StringComparison.InvariantCultureIgnoreCase)
                     )
                 {
                     // The surviving item takes the common parent path of the disc folders, and
