@@ -368,7 +368,7 @@ namespace Helium.Dal.Core.Helpers
                     // as a separate statement.
                     return string.Format(@"ALTER TABLE tblGenreStyleMap ADD {0} GenreStyleMapPK {1} ","", IdentityColumn);
                 case DatabaseTypes.MySQL:
-                    return string.Format(@"ALTER TABLE tblGenreStyleMap ADD {0} GenreStyleMapPK {1} ", "", "INT AUTO_INCREMENT NOT NULL");
+                    return string.Format(@"ALTER TABLE tblGenreStyleMap ADD {0} GenreStyleMapPK {1} ", "", "INT AUTO_INCREMENT NOT NULL UNIQUE");
                 default:
                     return "";
             }
