@@ -351,7 +351,7 @@ namespace Helium.Dal.Core.Helpers
                             query.AppendFormat(" >= '{0}'", date1.ToString("yyyy-MM-dd"));
                             break;
                         case DateOperators.IsInTheRange:
-                            query.AppendFormat(" >= '{0}' AND {1} <= '{2}'", date1.ToString("yyyy-MM-dd"), field.AdvancedSearchField.DbField, date2.ToString("yyyy-MM-dd"));
+                            query.AppendFormat(" >= '{0}' AND {1} < '{2}'", date1.ToString("yyyy-MM-dd"), field.AdvancedSearchField.DbField, date2.AddDays(1).ToString("yyyy-MM-dd"));
                             break;
                         case DateOperators.IsEmpty:
                             if (!ahtf)
@@ -678,8 +678,8 @@ namespace Helium.Dal.Core.Helpers
                     break;
                 case AdvancedSearchType.Date:
 
-                    DateTime date1 = field.DateParam1.Value;
-                    DateTime date2 = field.DateParam2.Value;
+                    DateTime date1 = field.DateParam1.HasValue ? field.DateParam1.Value : DateTime.MinValue;
+                    DateTime date2 = field.DateParam2.HasValue ? field.DateParam2.Value : DateTime.MinValue;
 
                     switch (field.DateOperator.Operator)
                     {
