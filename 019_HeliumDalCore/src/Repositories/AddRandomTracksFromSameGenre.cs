@@ -77,9 +77,9 @@ namespace Helium.Dal.Core.Repositories
 		            qBuilderDetailIds.AppendFormat("tblGenre_x_detail.genre_id IN ({0}))", genreArg);
 		            sql = qBuilderDetailIds.ToString();
                 } else {
-                    // Without a filter there is no DISTINCT, so a track linked to several of these
-                    // genres is listed once per genre and is more likely to be drawn.
-                    sql = String.Format("SELECT tblGenre_x_detail.detail_id FROM tblGenre_x_detail WHERE tblGenre_x_detail.genre_id IN ({0})", genreArg);
+                    // Without a filter DISTINCT still applies, so a track linked to several of these
+                    // genres is listed only once.
+                    sql = String.Format("SELECT DISTINCT tblGenre_x_detail.detail_id FROM tblGenre_x_detail WHERE tblGenre_x_detail.genre_id IN ({0})", genreArg);
                 }
 
                 var potentialTracks = new List<int>();

@@ -16,7 +16,7 @@ namespace Helium.Dal.Core.Repositories.Sql
         /// </summary>
         public static string GetTracksForGenre(string inStatement)
         {
-            return "SELECT tblGenre_x_Detail.Detail_ID FROM tblGenre_x_Detail WHERE tblGenre_x_Detail.Genre_ID IN (" + inStatement + ")";
+            return "SELECT DISTINCT tblGenre_x_Detail.Detail_ID FROM tblGenre_x_Detail WHERE tblGenre_x_Detail.Genre_ID IN (" + inStatement + ")";
         }
 
         /// <summary>
