@@ -293,8 +293,8 @@ namespace Helium.Dal.Core.Repositories.Base
 
         /// <summary>
         /// Parses the scalar's string form, so an integer-valued result parses, while DBNull or
-        /// text falls back to defaultValue. A failed query gives 0 from ExecuteScalar, which parses
-        /// as 0, not defaultValue.
+        /// text falls back to defaultValue. A failed query throws; when no command can be built,
+        /// ExecuteScalar gives 0, which parses as 0, not defaultValue.
         /// </summary>
         public int ExecuteScalarAsInt(string query, int defaultValue = -1)
         {
@@ -319,8 +319,8 @@ namespace Helium.Dal.Core.Repositories.Base
         }
 
         /// <summary>
-        /// Any execution error is swallowed and 0 is returned, which callers cannot tell apart from
-        /// a real 0 result.
+        /// Execution errors propagate; 0 is returned only when no command could be built for the
+        /// connection's type.
         /// </summary>
         public object ExecuteScalar(string query, IConnection con)
         {
@@ -336,6 +336,7 @@ namespace Helium.Dal.Core.Repositories.Base
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
 
@@ -343,8 +344,8 @@ namespace Helium.Dal.Core.Repositories.Base
         }
 
         /// <summary>
-        /// Only string results come through; numbers, including the 0 returned on failure, give an
-        /// empty string.
+        /// Only string results come through; numbers, including the 0 returned when no command
+        /// could be built, give an empty string.
         /// </summary>
         public string ExecuteScalarAsString(string query)
         {
@@ -360,8 +361,7 @@ namespace Helium.Dal.Core.Repositories.Base
         }
 
         /// <summary>
-        /// Errors during execution are swallowed and 0 is returned, so a failed statement looks
-        /// like one that touched no rows.
+        /// Errors during execution propagate; 0 is returned only when no command could be built.
         /// </summary>
         public int ExecuteNonQuery(string query)
         {
@@ -393,6 +393,7 @@ namespace Helium.Dal.Core.Repositories.Base
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                 }
 
@@ -401,8 +402,8 @@ namespace Helium.Dal.Core.Repositories.Base
         }
 
         /// <summary>
-        /// Validation runs before a connection is opened, so an empty query never opens one. Unlike
-        /// the single-argument overload, execution errors propagate.
+        /// Validation runs before a connection is opened, so an empty query never opens one.
+        /// Like the single-argument overload, execution errors propagate.
         /// </summary>
         public int ExecuteNonQuery(string query, IEnumerable<DatabaseParameter> dbParameters)
         {
