@@ -562,9 +562,9 @@ namespace Helium.Dal.Core.Repositories {
    rep = NewRepository(connection);
    cd.Database = dbName;
 
-   // The name is lower-cased and any backtick is doubled so it stays inside the quoted identifier.
+   // Any backtick in the name is doubled so it stays inside the quoted identifier.
    // For example, a`b becomes `a``b`.
-   string sql = String.Format("CREATE DATABASE `{0}`;", cd.Database.ToLower().Replace("`", "``"));
+   string sql = String.Format("CREATE DATABASE `{0}`;", cd.Database.Replace("`", "``"));
    rep.ExecuteNonQueryUsingSameCon(sql);
    // The server-level connection is disposed before tables are created, so none of the following
    // statements run against it.
