@@ -159,9 +159,10 @@ namespace Helium.Dal.Core.Repositories
 
             foreach (var item in removedLabelsId)
             {
-                // Removed ids are not taken out of the in-memory cache.
+                // Removed ids are also taken out of the in-memory cache.
                 executeSql = string.Format(SQL_DELETE_LABEL, item);
                 ExecuteNonQuery(executeSql);
+                labelCacheItems.RemoveAll(c => c.LabelId == item);
             }
 
             return removedLabelsId;
