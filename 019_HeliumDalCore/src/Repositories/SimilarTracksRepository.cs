@@ -76,7 +76,7 @@ namespace Helium.Dal.Core.Repositories
                     while (reader.Read())
                     {
                         var dId = databaseHelpers.GetDbInt(reader, 0);
-                        if (dId != detailId)
+                        if ((dId != detailId) && (!ret.Contains(dId)))
                         {
                             if (filteredTracks.Count > 0)
                             {
