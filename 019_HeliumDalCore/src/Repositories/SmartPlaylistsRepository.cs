@@ -162,7 +162,6 @@ namespace Helium.Dal.Core.Repositories
                     if (indexesAlreadyChecked.Count > 0)
                     {
                         trackToBeAdded = indexesAlreadyChecked[randomIndex];
-                        indexesAlreadyChecked.Remove(randomIndex);
                     }
 
                     var shouldAdd = tracksSelected.IndexOf(trackToBeAdded) == -1;
@@ -191,7 +190,7 @@ namespace Helium.Dal.Core.Repositories
                                         switch (theLimitor.LimitToType)
                                         {
                                             case LimitToType.MB:
-                                                tmp = ggg/MEGABYTE;
+                                                tmp = (double) ggg/MEGABYTE;
                                                 break;
                                             case LimitToType.GB:
                                                 tmp = ggg;
@@ -234,7 +233,7 @@ namespace Helium.Dal.Core.Repositories
                         }
                     }
 
-                    if (shouldAdd)
+                    if (shouldAdd && !maxTriedWithShuffle)
                     {
                         SmartPlaylistDataHelper smpDataHelper = sourceTracks[randomIndex];
                         tracksSelected.Add(trackToBeAdded);
@@ -246,7 +245,7 @@ namespace Helium.Dal.Core.Repositories
                     else
                     {
                         if (theLimitor.LimitToSelectedByType == LimitToSelectedByType.Random)
-                            gotAllTracks = indexesAlreadyChecked.Count > 0;
+                            gotAllTracks = shuffledList.Count < indexesAlreadyChecked.Count;
                         else
                         {
                             index += 1;
