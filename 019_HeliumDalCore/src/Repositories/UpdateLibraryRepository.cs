@@ -503,6 +503,7 @@ namespace Helium.Dal.Core.Repositories
                     if (_generalSettings.UpdateLibraryRemoveUnavailableRoots)
                     {
                         var wPath = FileSystemHelper.ExcludeTrailingBackslash(path);
+                        var rootDir = FileSystemHelper.IncludeTrailingBackslash(path).ToUpperInvariant();
 
                         wPath += "%";
 
@@ -521,6 +522,10 @@ namespace Helium.Dal.Core.Repositories
                             {
                                 while (reader.Read())
                                 {
+                                    var rowDir = FileSystemHelper.IncludeTrailingBackslash(GetDbString(reader, FLD_PATH, "")).ToUpperInvariant();
+                                    if (!rowDir.StartsWith(rootDir, StringComparison.Ordinal))
+                                        continue;
+
                                     var item = new SynchronizeItem
                                     {
                                         Filename = FileSystemHelper.IncludeTrailingBackslash(path) + GetDbString(reader, FLD_FILENAME, ""),
