@@ -104,6 +104,10 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
 
         await Task.WhenAll(_workerTasks).ConfigureAwait(false);
 
+        _workerTasks.Clear();
+        _cts.Dispose();
+        _cts = new CancellationTokenSource();
+
         await SaveSessionStateAsync().ConfigureAwait(true);
 
         _started = false;
@@ -166,7 +170,15 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
             // While paused, each worker checks again every 500 ms instead of blocking.
             if (_isPaused)
             {
-                await Task.Delay(500, token).ConfigureAwait(false);
+                try
+                {
+                    await Task.Delay(500, token).ConfigureAwait(false);
+                }
+                catch (OperationCanceledException)
+                {
+                    break;
+                }
+
                 continue;
             }
 
