@@ -336,19 +336,22 @@ namespace Helium.Business
     }
 
     /// <summary>
-    /// The backup is copied into destFolder first, replacing any file of the same name, and the
+    /// The backup is copied into destFolder first unless it is already there, replacing any file of the same name, and the
     /// restore reads that copy. Copy errors are not caught and will throw.
     /// </summary>
     public bool RestoreSqlServerDatabaseX(string destFolder, IConnectionData cd, string backupFile, string restoreRoot, out string errorMessage)
     {
       var bakName = Path.GetFileName(backupFile);
       var newName = Path.Combine(destFolder, bakName);
-      if (File.Exists(newName))
+      if (!string.Equals(Path.GetFullPath(backupFile), Path.GetFullPath(newName), StringComparison.OrdinalIgnoreCase))
       {
-        File.Delete(newName);
-      }
+        if (File.Exists(newName))
+        {
+          File.Delete(newName);
+        }
 
-      File.Copy(backupFile, newName);
+        File.Copy(backupFile, newName);
+      }
 
       try
       {
