@@ -16,10 +16,9 @@ namespace Helium.Business
     public class DuplicateFinderBusiness : IDuplicateFinderBusiness
     {
         /// <summary>
-        /// The field is static but is assigned in the constructor. Every instance shares the
-        /// repository that was passed in last.
+        /// The repository passed to the constructor. Each instance keeps its own.
         /// </summary>
-        private static IDuplicateFinderDal _dupRepository;
+        private IDuplicateFinderDal _dupRepository;
         private DuplicateFileTypes _duplicateFileTypes;
 
         public DuplicateFinderBusiness(IDuplicateFinderDal dupRepository)
@@ -271,29 +270,24 @@ namespace Helium.Business
                 {
                     // The first item sets first = false and so never reaches this check. After it,
                     // lastTitle is only empty when a previous title string was empty. In that case
-                    // a dissimilar item is neither added nor starts a new group, so it is dropped
-                    // from the results.
-                    if (lastTitle != string.Empty)
+                    // the run before a dissimilar item is not processed, but the item still starts
+                    // a new group.
+                    if (lastTitle != string.Empty && group.Items.Count > 1)
                     {
-                        if (group.Items.Count > 1)
-                        {
-                            DuplicateFinderUtils.ProcessGroup(matchGroups, group, thresholdValue, folderToSearch, mode, sourceLibraryId, SoundexBlackList);
-                        }
-
-                        group = new MatchGroup();
-                        addItem = true;
+                        DuplicateFinderUtils.ProcessGroup(matchGroups, group, thresholdValue, folderToSearch, mode, sourceLibraryId, SoundexBlackList);
                     }
+
+                    group = new MatchGroup();
+                    addItem = true;
                 }
                 else
                 {
                     addItem = true;
                 }
 
-                // lastTitle is set to the combined title string, not the raw Title, yet the next
-                // comparison at IsEqualString uses the raw t.Title. Title-only grouping therefore
-                // compares each title against the previous title with subtitle and remix folded
-                // in.
-                lastTitle = combinedName;
+                // lastTitle is set to the raw Title, matching the raw t.Title used by the next
+                // comparison at IsEqualString.
+                lastTitle = t.Title;
 
                 var id = t.Id;
 
@@ -487,18 +481,15 @@ namespace Helium.Business
 
                 if (!similar)
                 {
-                    // A dissimilar album that follows one with an empty title is neither added nor
-                    // starts a group, so it is lost.
-                    if (lastTitle != string.Empty)
+                    // A dissimilar album that follows one with an empty title does not process the
+                    // run before it, but still starts a group.
+                    if (lastTitle != string.Empty && group.Items.Count > 1)
                     {
-                        if (group.Items.Count > 1)
-                        {
-                            DuplicateFinderUtils.ProcessAlbumGroup(lastTitle, matchGroups, group, thresholdValue, folder, mode, sourceLibraryId);
-                        }
-
-                        group = new MatchGroup();
-                        addItem = true;
+                        DuplicateFinderUtils.ProcessAlbumGroup(lastTitle, matchGroups, group, thresholdValue, folder, mode, sourceLibraryId);
                     }
+
+                    group = new MatchGroup();
+                    addItem = true;
                 }
                 else
                 {
