@@ -243,7 +243,7 @@ namespace Helium.Business
             int sortOrder = 0;
             foreach (var item in data)
             {
-                MusicExplorerNode node = CreateGenericNode(NodeType.UserCategory, item.Name, 0, sortOrder, parentNode,
+                MusicExplorerNode node = CreateGenericNode(NodeType.UserCategory, item.Name, item.Id, sortOrder, parentNode,
                        string.Format(MusicExplorerHelper.ImageFormat, "xxx.png"));
                 node.Structure.Add(NodeType.UserCategory);
                 childList.Add(node);
