@@ -138,14 +138,15 @@ namespace Helium.Business
         /// </summary>
         public void AddTracksFromDetailIds(int playlistId, List<int> detailIds, bool newConnection = false)
         {
-            // Any exception from the data layer is swallowed, so a failed add leaves the playlist
-            // unchanged or partly filled with no signal to the caller.
+            // Any exception from the data layer is passed on to the caller, so a failed add is
+            // reported rather than silently ignored.
             try
             {
                 _dal.AddTracksFromDetailIds(playlistId, detailIds, newConnection);
             }
             catch
             {
+                throw;
             }
         }
 
