@@ -175,8 +175,8 @@ public class StringToTagHelpers
     {
         if (string.IsNullOrEmpty(fn2TTemplate)) return string.Empty;
 
-        // Upper-casing lets the field keys match whatever case the user typed, but it also
-        // upper-cases literal text in the pattern.
+        // Upper-casing lets the field keys match whatever case the user typed. It also
+        // upper-cases literal text in the pattern, so the pattern is matched ignoring case.
         string returnStr = fn2TTemplate.ToUpperInvariant();
 
         // Escaping must run before the field substitution, otherwise the regex brackets inserted
@@ -241,9 +241,9 @@ public class StringToTagHelpers
         try
         {
             // The literal "EOL" is added to both pattern and input as an end marker, so a match
-            // has to reach the end of the string. A pattern that will not compile yields false
-            // instead of throwing.
-            Regex match = new(regexpStr + REGEX_EOL);
+            // has to reach the end of the string; it alone is matched case-sensitively. A pattern
+            // that will not compile yields false instead of throwing.
+            Regex match = new(regexpStr + "(?-i:" + REGEX_EOL + ")", RegexOptions.IgnoreCase);
             return match.IsMatch(str + REGEX_EOL);
         }
         catch (Exception)

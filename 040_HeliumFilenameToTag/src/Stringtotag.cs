@@ -137,7 +137,7 @@ namespace Helium.FilenameToTag
                 // The "EOL" marker appended to both pattern and input forces the last field to run
                 // to the end of the name. Otherwise a lazy last group could match as little as it
                 // is allowed to.
-                Regex regex = new Regex(StringToTagHelpers.TemplateToRegExp(template, _stringToTagSettings.GreedyMode) + "EOL");
+                Regex regex = new Regex(StringToTagHelpers.TemplateToRegExp(template, _stringToTagSettings.GreedyMode) + "(?-i:EOL)", RegexOptions.IgnoreCase);
 
                 if (regex.IsMatch(filename + "EOL"))
                 {

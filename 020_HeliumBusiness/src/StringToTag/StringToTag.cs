@@ -28,7 +28,7 @@ namespace Helium.Business.StringToTag
         private const string REGEX_INT_LAZY = @"(?<{0}>[\d]+?)";
         /// <summary>
         /// A literal marker appended to both pattern and input to force a match to the very end of
-        /// the input.
+        /// the input. It is matched case-sensitively, so an "eol" inside a name does not end a field.
         /// </summary>
         private const string REGEX_EOL = @"EOL";
 
@@ -161,7 +161,7 @@ namespace Helium.Business.StringToTag
 
                 // The marker is appended to both sides instead of using an end anchor, so the
                 // match still has to reach the end of the input.
-                var regex = new Regex(TemplateToRegExp(template) + REGEX_EOL); // require filename to (exactly) match template - adding $ to end of regex seems to prevent greedy matching in .NET :(
+                var regex = new Regex(TemplateToRegExp(template) + "(?-i:" + REGEX_EOL + ")", RegexOptions.IgnoreCase); // require filename to (exactly) match template - adding $ to end of regex seems to prevent greedy matching in .NET :(
                 
                 if (regex.IsMatch(filename + REGEX_EOL))
                 {
@@ -186,8 +186,8 @@ namespace Helium.Business.StringToTag
         #region Private methods
 
         /// <summary>
-        /// Upper-casing first makes placeholders match regardless of case, but literal template
-        /// text is upper-cased too.
+        /// Upper-casing first makes placeholders match regardless of case. Literal template text is
+        /// upper-cased too, so the regex is matched ignoring case.
         /// </summary>
         private string TemplateToRegExp(string fn2TTemplate)
         {
@@ -217,7 +217,7 @@ namespace Helium.Business.StringToTag
         {
             try
             {
-                var regex = new Regex(regexpStr + REGEX_EOL); // require string to (exactly) match regexp - adding $ to end of regex seems to prevent greedy matching in .NET :(
+                var regex = new Regex(regexpStr + "(?-i:" + REGEX_EOL + ")", RegexOptions.IgnoreCase); // require string to (exactly) match regexp - adding $ to end of regex seems to prevent greedy matching in .NET :(
                 return regex.IsMatch(str + REGEX_EOL); 
             }
             catch (Exception)
