@@ -753,8 +753,8 @@ namespace Helium.Business
             {
                 // Deleted artists are matched by name, ignoring case.
                 var artistPairs = ArtistCache.Artists.Where(x => x.Value.ArtistName.Equals(artist, StringComparison.InvariantCultureIgnoreCase));
-                var artistKvp = artistPairs.First();
-                ArtistCache.Artists.Remove(artistKvp.Key);
+                var artistKvp = artistPairs.FirstOrDefault();
+                if (artistKvp.Value != null) ArtistCache.Artists.Remove(artistKvp.Key);
             }
             _log.Info("RemoveTracks(4)");
             albumBusiness.RecacheAlbums(_dal.AffectedAlbumIds.ToList());
