@@ -32,7 +32,7 @@ namespace Helium.Utils.Extensions
                 multipleArtists.AddItem("feat.", datacols[0], "");
                 return;
             }
-            else if (datacols.Count == 2)
+            else if (datacols.Count == 2 && GeneralHelper.OccurancesOfChar(data, '|') != 1)
             {
                 multipleArtists.AddItem(string.Empty, artist, artistSortOrder);
                 return;

@@ -247,10 +247,10 @@ namespace Helium.Abstractions.Models
                     AddItem(string.Empty, artist, artistSortOrder);
                     AddItem("feat.", list[0], "");
                 }
-                else if (list.Count == 2)
+                else if (list.Count == 2 && GeneralHelper.OccurancesOfChar(data, '|') != 1)
                 {
                     // A single pair such as "|A|" keeps only the passed main artist, and the name
-                    // in data is dropped.
+                    // in data is dropped. Two entries joined by one bar go on to the else below.
                     AddItem(string.Empty, artist, artistSortOrder);
                 }
                 else
