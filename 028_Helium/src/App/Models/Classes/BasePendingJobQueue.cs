@@ -264,8 +264,23 @@ namespace Helium.App.Models.Classes
             _activeFile = filename;
 
             var retVal = GetAudioFile;
-            retVal.LoadFile(filename, false);
-            retVal.CopyActiveTagTypeToId3V2();
+            try
+            {
+                retVal.LoadFile(filename, false);
+                retVal.CopyActiveTagTypeToId3V2();
+            }
+            catch (System.IO.IOException)
+            {
+                _pendingJobItems.Add(jobItem);
+                _activeFile = string.Empty;
+                return;
+            }
+            catch (System.Exception ex)
+            {
+                _log.Error("Error saving tags: " + jobItem.Filename + " error: " + ex.Message, false);
+                _activeFile = string.Empty;
+                return;
+            }
 
             if(jobItem.PendingJobType == PendingJobTypes.UpdatePlaycounter)
             {
@@ -321,13 +336,12 @@ namespace Helium.App.Models.Classes
                 tempFilenameL32 = string.Empty;
             }
 
-            // Reloads the file fresh, so the write starts from its on-disk state instead of the
-            // object that was just edited.
-            retVal = GetAudioFile;
-            retVal.LoadFile(jobItem.Filename, false);
-
             try
             {
+                // Reloads the file fresh, so the write starts from its on-disk state instead of the
+                // object that was just edited.
+                retVal = GetAudioFile;
+                retVal.LoadFile(jobItem.Filename, false);
                 retVal.WriteTagsToFile(jobItem.Filename, tempFilenameId32, tempFilenameId31, tempFilenameL32);
 
                 System.IO.File.Delete(tempFilenameId32);
