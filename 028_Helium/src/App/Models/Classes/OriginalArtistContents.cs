@@ -196,6 +196,7 @@ namespace Helium.App.Models.Classes
                 Country = src.Country,
                 Formed = src.Formed,
                 Disbanded = src.Disbanded,
+                IsGroup = src.IsGroup,
                 DiscogsArtistId = src.DiscogsArtistId,
                 Akas = [.. src.Aka.Split("\r\n", StringSplitOptions.RemoveEmptyEntries)],
                 GroupMembers = [.. src.GroupMembers.Split("\r\n", StringSplitOptions.RemoveEmptyEntries)],
