@@ -11,12 +11,13 @@ namespace Helium.App.Models.Classes
             List<string> flatPaths = new List<string>();
             // Sorting places a parent directly before its children. The trailing backslash stops
             // "C:\Music" from absorbing "C:\Music2".
-            List<string> orderedList = [.. paths.OrderBy(x => x)];
+            List<string> orderedList = [.. paths];
 
             for (int i = 0; i < orderedList.Count; i++)
             {
                 orderedList[i] = orderedList[i] + "\\";
             }
+            orderedList.Sort(StringComparer.OrdinalIgnoreCase);
 
             string currentPath = string.Empty;
             foreach (var path in orderedList)
