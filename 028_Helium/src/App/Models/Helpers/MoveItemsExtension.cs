@@ -28,14 +28,19 @@ namespace Helium.App.Models.Helpers
         /// </summary>
         public static List<T> MoveUp<T>(this List<T> source, List<int> indexes)
         {
+            int limit = 0;
             foreach (var ix in indexes)
             {
-                if (ix > 0)
+                if (ix > limit)
                 {
                     var newIx = ix - 1;
                     var item = source[ix];
                     source.RemoveAt(ix);
                     source.Insert(newIx, item);
+                }
+                else
+                {
+                    limit = ix + 1;
                 }
             }
 
@@ -48,15 +53,20 @@ namespace Helium.App.Models.Helpers
         /// </summary>
         public static List<T> MoveDown<T>(this List<T> source, List<int> indexes)
         {
+            int limit = source.Count - 1;
             for (int i = indexes.Count - 1; i >= 0; i--)
             {
                 var ix = indexes[i];
-                if (ix < source.Count - 1)
+                if (ix < limit)
                 {
                     var newIx = ix + 1;
                     var item = source[ix];
                     source.RemoveAt(ix);
                     source.Insert(newIx, item);
+                }
+                else
+                {
+                    limit = ix - 1;
                 }
             }
 
@@ -70,14 +80,19 @@ namespace Helium.App.Models.Helpers
         {
             try
             {
+                int limit = 0;
                 foreach (var ix in indexes)
                 {
-                    if (ix > 0)
+                    if (ix > limit)
                     {
                         var newIx = ix - 1;
                         var item = source[ix];
                         source.RemoveAt(ix);
                         source.Insert(newIx, item);
+                    }
+                    else
+                    {
+                        limit = ix + 1;
                     }
                 }
 
@@ -151,15 +166,20 @@ namespace Helium.App.Models.Helpers
         {
             try
             {
+                int limit = source.Count - 1;
                 for (int j = indexes.Count - 1; j >= 0; j--)
                 {
                     var ix = indexes[j];
-                    if (ix < source.Count - 1)
+                    if (ix < limit)
                     {
                         var newIx = ix + 1;
                         var item = source[ix];
                         source.RemoveAt(ix);
                         source.Insert(newIx, item);
+                    }
+                    else
+                    {
+                        limit = ix - 1;
                     }
                 }
 
