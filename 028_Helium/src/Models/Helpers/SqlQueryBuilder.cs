@@ -70,7 +70,7 @@ namespace Helium.Models.Helpers
         }
 
         /// <summary>
-        /// With no conditions, a bare "WHERE " line is emitted. ORDER BY is emitted only when
+        /// With no conditions the WHERE clause is left out. ORDER BY is emitted only when
         /// something was added after its 9-character prefix.
         /// </summary>
         public string GetSql()
@@ -79,7 +79,7 @@ namespace Helium.Models.Helpers
             sb.AppendLine(_select.ToString());
             sb.AppendLine(_from.ToString());
             // Applying the global filter changes _where, so it stays in later calls as well.
-            sb.AppendLine(string.IsNullOrEmpty(HeliumGlobal.Instance.GlobalFilter) ? _where.ToString() : ApplyGlobalFilter());
+            sb.AppendLine(string.IsNullOrEmpty(HeliumGlobal.Instance.GlobalFilter) ? (_where.Length > 6 ? _where.ToString() : "") : ApplyGlobalFilter());
             sb.AppendLine(_orderBy.Length > 9 ? _orderBy.ToString() : "");
             return sb.ToString();
         }

@@ -86,8 +86,8 @@ namespace Helium.App.Models.Helpers
 
             sql.AppendLine(_select.ToString());
             sql.AppendLine(_from.ToString());
-            // The WHERE line is always emitted, even with no conditions added.
-            sql.AppendLine(_where.ToString());
+            // "WHERE " is six characters; with no conditions added the clause is left out.
+            sql.AppendLine(_where.Length > 6 ? _where.ToString() : "");
             // "ORDER BY " is nine characters; with nothing appended the clause is left out
             // entirely.
             sql.AppendLine(_orderBy.Length > 9 ? _orderBy.ToString() : "");
