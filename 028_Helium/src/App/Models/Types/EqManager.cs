@@ -26,8 +26,8 @@ namespace Helium.App.Models.Types
         }
 
         /// <summary>
-        /// Negates each value on load. When the file is missing, Presets stays null and AddPreset
-        /// fails silently.
+        /// Negates each value on load. When the file is missing, Presets stays null until AddPreset
+        /// creates the list.
         /// </summary>
         private void LoadPresets()
         {
@@ -59,9 +59,11 @@ namespace Helium.App.Models.Types
 
             try
             {
+                if (Presets == null)
+                    Presets = new List<EqItem>();
                 Presets.Add(item);
-                // Negates every preset back to file sign before saving. The reload that follows
-                // restores the in-memory sign.
+                // Negates every preset back to file sign before saving. The in-memory sign is
+                // restored after the write, whether or not it succeeds.
                 foreach(EqItem _item in Presets)
                 {
                     for (int i = 0; i < _item.EqData.Length; i++)
@@ -70,7 +72,20 @@ namespace Helium.App.Models.Types
                     }
                 }
                 string json = JsonConvert.SerializeObject(Presets, Formatting.Indented);
-                File.WriteAllText(TalrofenHelpers.EqPresetsFile, json);
+                try
+                {
+                    File.WriteAllText(TalrofenHelpers.EqPresetsFile, json);
+                }
+                finally
+                {
+                    foreach (EqItem _item in Presets)
+                    {
+                        for (int i = 0; i < _item.EqData.Length; i++)
+                        {
+                            _item.EqData[i] = -_item.EqData[i];
+                        }
+                    }
+                }
                
                 LoadPresets();
             }
