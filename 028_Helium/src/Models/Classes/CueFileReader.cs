@@ -146,7 +146,7 @@ namespace Helium.Models.Classes
                 }
 
                 // TRACK lines have no quote, so only FILE lines set finishedMain. MainFilename is
-                // the directory joined directly to the name, with no separator between them.
+                // the directory combined with the name.
                 if ((line.IndexOf("FILE \"", comp) == 0) || (line.IndexOf("TRACK ", comp) == 0))
                 {
                     string file = line.Trim();
@@ -158,7 +158,7 @@ namespace Helium.Models.Classes
                         file = file.Substring(0, x);
                         file = file.Replace("\"", string.Empty);
                         if (string.IsNullOrEmpty(MainFilename))
-                            MainFilename = System.IO.Path.GetDirectoryName(sourceFile) + file;
+                            MainFilename = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(sourceFile) ?? string.Empty, file);
                         fakeString = "FILE";
                         finishedMain = true;
                     }
@@ -178,7 +178,8 @@ namespace Helium.Models.Classes
                 else if (line.IndexOf("TITLE", comp) == 0)
                 {
                     string title = line.Trim();
-                    title = title.Substring(title.IndexOf("\"", comp));
+                    int tq = title.IndexOf("\"", comp);
+                    title = tq != -1 ? title.Substring(tq) : title.Substring(5).Trim();
                     title = title.Replace("\"", string.Empty);
                     if (finishedMain)
                         titles.Add(title);
@@ -189,7 +190,8 @@ namespace Helium.Models.Classes
                 else if (line.IndexOf("PERFORMER", comp) == 0)
                 {
                     string performer = line.Trim();
-                    performer = performer.Substring(performer.IndexOf("\"", comp));
+                    int pq = performer.IndexOf("\"", comp);
+                    performer = pq != -1 ? performer.Substring(pq) : performer.Substring(9).Trim();
                     performer = performer.Replace("\"", string.Empty);
                     if (finishedMain)
                         performers.Add(performer);
@@ -278,8 +280,10 @@ namespace Helium.Models.Classes
                         }
                         else if (word.Equals("title", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            string title = line.Substring(line.IndexOf('\"') + 1);
-                            title = title.Substring(0, title.LastIndexOf('\"'));
+                            int tq = line.IndexOf('\"');
+                            string title = tq != -1 ? line.Substring(tq + 1) : line.Substring(5).Trim();
+                            if (tq != -1)
+                                title = title.Substring(0, title.LastIndexOf('\"'));
 
                             if (!fileFound)
                             {

@@ -236,9 +236,13 @@ public class CueFileReader
 				else if (lineCmd.Equals("title", StringComparison.InvariantCultureIgnoreCase))
 				{
 					// Takes the text between the first and last double quotes; a TITLE without
-					// quotes throws here.
-					var currentLine = cleanLine[(cleanLine.IndexOf('"') + 1)..];
-					currentLine = currentLine[..currentLine.LastIndexOf('"')];
+					// quotes takes the rest of the line.
+					var quote = cleanLine.IndexOf('"');
+					var currentLine = quote != -1 ? cleanLine[(quote + 1)..] : cleanLine[5..].Trim();
+					if (quote != -1)
+					{
+						currentLine = currentLine[..currentLine.LastIndexOf('"')];
+					}
 					if (!foundFirstFileTag)
 					{
 						MainTitle = currentLine;
@@ -339,7 +343,8 @@ public class CueFileReader
 			else if (line.StartsWith("TITLE", StringComparison.InvariantCultureIgnoreCase)) // only TITLE, since some cue sheets have 'TITLE2' that is the unpadded title)
 			{
 				var currentLine = line.Trim();
-				currentLine = currentLine[currentLine.IndexOf('"', StringComparison.InvariantCultureIgnoreCase)..];
+				var quote = currentLine.IndexOf('"', StringComparison.InvariantCultureIgnoreCase);
+				currentLine = quote != -1 ? currentLine[quote..] : currentLine[5..].Trim();
 				currentLine = currentLine.Replace("\"", string.Empty);
 				if (isFileBlock)
 				{
@@ -355,7 +360,8 @@ public class CueFileReader
 			else if (line.StartsWith("PERFORMER", StringComparison.InvariantCultureIgnoreCase))
 			{
 				var currentLine = line.Trim();
-				currentLine = currentLine[currentLine.IndexOf('"', StringComparison.InvariantCultureIgnoreCase)..];
+				var quote = currentLine.IndexOf('"', StringComparison.InvariantCultureIgnoreCase);
+				currentLine = quote != -1 ? currentLine[quote..] : currentLine[9..].Trim();
 				currentLine = currentLine.Replace("\"", string.Empty);
 				if (isFileBlock)
 				{
