@@ -17,7 +17,7 @@ namespace Helium.Models.Classes
         {
             List<string> output = new List<string>();
 
-            List<string> sortedPaths = paths.OrderBy(x => x).ToList();
+            List<string> sortedPaths = paths.OrderBy(x => x.Replace('\\', '\u0001'), StringComparer.OrdinalIgnoreCase).ToList();
             //Dit is nodig!
             for (int i = 0; i < sortedPaths.Count; i++)
                 sortedPaths[i] = sortedPaths[i] + @"\";
