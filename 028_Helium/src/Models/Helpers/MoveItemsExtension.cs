@@ -22,15 +22,20 @@ namespace Helium.Models.Helpers
         {
             // Ascending order makes a contiguous selection move as a block. Index 0 stays put, and
             // an item moved above it is not passed over a second time.
+            var limit = 0;
             foreach (var idx in indexes)
             {
-                if (idx > 0)
+                if (idx > limit)
                 {
                     var toIdx = idx - 1;
                     var item = source[idx];
 
                     source.RemoveAt(idx);
                     source.Insert(toIdx, item);
+                }
+                else
+                {
+                    limit = idx + 1;
                 }
             }
 
@@ -41,16 +46,21 @@ namespace Helium.Models.Helpers
         {
             // Descending order so each move does not disturb the positions of lower indexes still
             // to be processed.
+            var limit = source.Count - 1;
             for (var i = indexes.Count - 1; i >= 0; i--)
             {
                 var idx = indexes[i];
-                if (idx < source.Count - 1)
+                if (idx < limit)
                 {
                     var toIdx = idx + 1;
                     var item = source[idx];
 
                     source.RemoveAt(idx);
                     source.Insert(toIdx, item);
+                }
+                else
+                {
+                    limit = idx - 1;
                 }
             }
 
@@ -59,15 +69,20 @@ namespace Helium.Models.Helpers
 
         public static ObservableCollection<T> MoveUp<T>(this ObservableCollection<T> source, List<int> indexes)
         {
+            var limit = 0;
             foreach (var idx in indexes)
             {
-                if (idx > 0)
+                if (idx > limit)
                 {
                     var toIdx = idx - 1;
                     var item = source[idx];
 
                     source.RemoveAt(idx);
                     source.Insert(toIdx, item);
+                }
+                else
+                {
+                    limit = idx + 1;
                 }
             }
 
@@ -122,16 +137,21 @@ namespace Helium.Models.Helpers
 
         public static ObservableCollection<T> MoveDown<T>(this ObservableCollection<T> source, List<int> indexes)
         {
+            var limit = source.Count - 1;
             for (var i = indexes.Count - 1; i >= 0; i--)
             {
                 var idx = indexes[i];
-                if (idx < source.Count - 1)
+                if (idx < limit)
                 {
                     var toIdx = idx + 1;
                     var item = source[idx];
 
                     source.RemoveAt(idx);
                     source.Insert(toIdx, item);
+                }
+                else
+                {
+                    limit = idx - 1;
                 }
             }
 
