@@ -83,6 +83,7 @@ namespace Helium.Models
         public void Error(string message, Exception exception)
         {
             var l = new LogEventInfo(LogLevel.Error, LOG_NAME, className + ":" + message);
+            l.Exception = exception;
             _logger.Log(typeof(LogService), l);
         }
 
