@@ -462,6 +462,8 @@ namespace Helium.App.Classes
             encoder.Start(null, IntPtr.Zero, false);
             var buffer = new byte[20000];
             var prPercent = -1;
+            try
+            {
             do
             {
                 if (Cancellation != null)
@@ -477,7 +479,11 @@ namespace Helium.App.Classes
                     ProgressUpdater?.UpdateUiMultipleSteps(prPercent, totalSteps, currentStep);
                 }
             } while (Bass.BASS_ChannelGetData(stream, buffer, buffer.Length) >= 0);
-            encoder.Stop();
+            }
+            finally
+            {
+                encoder.Stop();
+            }
         }
         
         /// <summary>
@@ -518,6 +524,8 @@ namespace Helium.App.Classes
         /// </summary>
         public void PerformConvertFile(string source, ConversionParameters parameters, string overrideTempName = "")
         {
+            var chan = 0;
+            var mixer = 0;
             try
             {
                 TempFilename = overrideTempName;
@@ -543,7 +551,7 @@ namespace Helium.App.Classes
                 
                 _logger.Debug("Init conversion with file: " + source + " tempname: " + overrideTempName);
                 
-                var chan = Bass.BASS_StreamCreateFile(source, 0, 0, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_SAMPLE_FLOAT);
+                chan = Bass.BASS_StreamCreateFile(source, 0, 0, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_SAMPLE_FLOAT);
                 var bassCode = Bass.BASS_ErrorGetCode();
                 _logger.Debug($"BassCode(1): {bassCode}");
 
@@ -557,7 +565,7 @@ namespace Helium.App.Classes
 
                 // The mixer runs at the source rate with two channels and ends with its source, so
                 // the pull loops finish when the file does.
-                var mixer = BassMix.BASS_Mixer_StreamCreate(filePropInf.freq, 2, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_MIXER_END); // create decoding mixer that ends with its source
+                mixer = BassMix.BASS_Mixer_StreamCreate(filePropInf.freq, 2, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_MIXER_END); // create decoding mixer that ends with its source
                 bassCode = Bass.BASS_ErrorGetCode();
                 _logger.Debug($"BassCode(4): {bassCode}");
                 
@@ -607,13 +615,15 @@ namespace Helium.App.Classes
 
                     performEncodingX(mixer, fileLength, parameters.TotalSteps, parameters.CurrentStep);
                 }
-
-                Bass.BASS_StreamFree(mixer);
-                Bass.BASS_StreamFree(chan);
             }
             catch (Exception ex)
             {
                 _logger.Error("Error while converting file.", ex);
+            }
+            finally
+            {
+                Bass.BASS_StreamFree(mixer);
+                Bass.BASS_StreamFree(chan);
             }
         }
 
@@ -634,8 +644,14 @@ namespace Helium.App.Classes
             var fileLength = Bass.BASS_ChannelGetLength(cdTrackToRip);   // getting length (in bytes)
             var encoder = InitEncoder(cdTrackToRip, source, parameters);
 
-            PerformEncoding(encoder, cdTrackToRip, fileLength, parameters.TotalSteps, parameters.CurrentStep);
-            Bass.BASS_StreamFree(cdTrackToRip);
+            try
+            {
+                PerformEncoding(encoder, cdTrackToRip, fileLength, parameters.TotalSteps, parameters.CurrentStep);
+            }
+            finally
+            {
+                Bass.BASS_StreamFree(cdTrackToRip);
+            }
         }
 
         /// <summary>
@@ -679,6 +695,8 @@ namespace Helium.App.Classes
                 var selPos = Bass.BASS_ChannelSeconds2Bytes(chan, splitList[0].StartOffset);
                 Bass.BASS_ChannelSetPosition(chan, selPos);
             }
+            try
+            {
             while (Bass.BASS_ChannelIsActive(chan) == BASSActive.BASS_ACTIVE_PLAYING)
             {
                 if (Cancellation != null)
@@ -729,8 +747,12 @@ namespace Helium.App.Classes
 
                 Bass.BASS_ChannelGetData(chan, buffer, buffer.Length);
             }
-            encoder.Stop();
-            Bass.BASS_StreamFree(chan);
+            }
+            finally
+            {
+                encoder.Stop();
+                Bass.BASS_StreamFree(chan);
+            }
         }
         
         /// <summary>
@@ -758,6 +780,8 @@ namespace Helium.App.Classes
             
             ProgressUpdater?.UpdateUiMultipleSteps(prPercent, splitList.Count, currentSplitIndex);
             
+            try
+            {
             while (Bass.BASS_ChannelIsActive(chan) == BASSActive.BASS_ACTIVE_PLAYING)
             {
                 if (Cancellation != null)
@@ -779,8 +803,12 @@ namespace Helium.App.Classes
 
                 Bass.BASS_ChannelGetData(chan, buffer, buffer.Length);
             }
-            encoder.Stop();
-            Bass.BASS_StreamFree(chan);
+            }
+            finally
+            {
+                encoder.Stop();
+                Bass.BASS_StreamFree(chan);
+            }
         }
     }
 }

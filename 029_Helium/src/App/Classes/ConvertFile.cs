@@ -412,6 +412,8 @@ namespace Helium.App.Classes
             var buffer = new byte[20000];
             var prev = -1;
 
+            try
+            {
             while (true)
             {
                 Cancellation?.GetCancellationToken.ThrowIfCancellationRequested();
@@ -433,7 +435,11 @@ namespace Helium.App.Classes
                     break;
                 }
             }
-            encoder.Stop();
+            }
+            finally
+            {
+                encoder.Stop();
+            }
 
         }
 
@@ -474,9 +480,11 @@ namespace Helium.App.Classes
         /// </summary>
         public void PerformConvertFile(string source, ConversionParameters parameters)
         {
+            int stream = 0;
+            int opStream = 0;
             try
             {
-                int stream = Bass.BASS_StreamCreateFile(source, 0, 0,
+                stream = Bass.BASS_StreamCreateFile(source, 0, 0,
                    BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_SAMPLE_FLOAT);
 
                 var bassErr = Bass.BASS_ErrorGetCode();
@@ -492,7 +500,7 @@ namespace Helium.App.Classes
 
                 // BASS_MIXER_END lets the mixer stream end when its source does, so the read loop
                 // stops.
-                var opStream = BassMix.BASS_Mixer_StreamCreate(inputInfo.freq, 2,
+                opStream = BassMix.BASS_Mixer_StreamCreate(inputInfo.freq, 2,
                     BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_MIXER_END);
                 bassErr = Bass.BASS_ErrorGetCode();
                 _logger.Info("Err(4): " + bassErr);
@@ -528,13 +536,15 @@ namespace Helium.App.Classes
                 _logger.Info("Err(6): " + bassErr);
 
                 performEncodingX(opStream, length, parameters.TotalSteps, parameters.CurrentStep);
-
-                Bass.BASS_StreamFree(opStream);
-                Bass.BASS_StreamFree(stream);
             }
             catch (Exception ex)
             {
                 _logger.Error($"PerformConvertFile:{ex.Message} st:{ex.StackTrace}", true);
+            }
+            finally
+            {
+                Bass.BASS_StreamFree(opStream);
+                Bass.BASS_StreamFree(stream);
             }
         }
 
@@ -559,9 +569,14 @@ namespace Helium.App.Classes
 
             var encoder = initEncoder(stream, source, parameters);
 
-            PerformEncoding(encoder, stream, length, parameters.TotalSteps, parameters.CurrentStep);
-
-            Bass.BASS_StreamFree(stream);
+            try
+            {
+                PerformEncoding(encoder, stream, length, parameters.TotalSteps, parameters.CurrentStep);
+            }
+            finally
+            {
+                Bass.BASS_StreamFree(stream);
+            }
         }
 
         /// <summary>
@@ -613,6 +628,8 @@ namespace Helium.App.Classes
                 Bass.BASS_ChannelSetPosition(stream, newPos);
             }
 
+            try
+            {
             while (Bass.BASS_ChannelIsActive(stream) == BASSActive.BASS_ACTIVE_PLAYING)
             {
                 Cancellation?.GetCancellationToken.ThrowIfCancellationRequested();
@@ -661,9 +678,13 @@ namespace Helium.App.Classes
 
                 var data = Bass.BASS_ChannelGetData(stream, buffer, (int) buffer.Length);
             }
-            encoder.Stop();
+            }
+            finally
+            {
+                encoder.Stop();
 
-            Bass.BASS_StreamFree(stream);
+                Bass.BASS_StreamFree(stream);
+            }
         }
 
         /// <summary>
@@ -699,6 +720,8 @@ namespace Helium.App.Classes
             // Progress counts cues done, not percent; prev stays at -1 here.
             ProgressUpdater?.UpdateUiMultipleSteps(prev, splitList.Count, currentSplitIndex);
 
+            try
+            {
             while (Bass.BASS_ChannelIsActive(stream) == BASSActive.BASS_ACTIVE_PLAYING)
             {
                 Cancellation?.GetCancellationToken.ThrowIfCancellationRequested();
@@ -716,9 +739,13 @@ namespace Helium.App.Classes
 
                 var data = Bass.BASS_ChannelGetData(stream, buffer, (int) buffer.Length);
             }
-            encoder.Stop();
+            }
+            finally
+            {
+                encoder.Stop();
 
-            Bass.BASS_StreamFree(stream);
+                Bass.BASS_StreamFree(stream);
+            }
         }
 
     }

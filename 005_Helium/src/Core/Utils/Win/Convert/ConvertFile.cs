@@ -714,6 +714,8 @@ namespace Helium.Core.Utils.Win.Convert
                         ? $"Error while converting file(1). Msg:{ex.Message}. Phase: {phase}\nInner:{ex.InnerException.Message}\nSt: {ex.InnerException.StackTrace}"
                         : $"Error while converting file(2). Msg:{ex.Message}. Phase: {phase}",
                     ex, false);
+                Bass.BASS_StreamFree(stream);
+                Bass.BASS_StreamFree(mixer);
             }
         }
 
@@ -850,6 +852,8 @@ namespace Helium.Core.Utils.Win.Convert
 
             // Reading stops when the position reaches the cue end; because data comes in 64 KB
             // chunks, up to one chunk past the end can be encoded.
+            try
+            {
             while (Bass.BASS_ChannelIsActive(stream) == BASSActive.BASS_ACTIVE_PLAYING)
             {
                 Cancellation?.GetCancellationToken.ThrowIfCancellationRequested();
@@ -858,8 +862,12 @@ namespace Helium.Core.Utils.Win.Convert
                     break;
                 Bass.BASS_ChannelGetData(stream, buf, buf.Length);
             }
-            encoder.Stop();
-            Bass.BASS_StreamFree(stream);
+            }
+            finally
+            {
+                encoder.Stop();
+                Bass.BASS_StreamFree(stream);
+            }
         }
 
         private bool CdSpeedError { get; set; }
@@ -933,8 +941,14 @@ namespace Helium.Core.Utils.Win.Convert
             // A smaller buffer is used when the drive speed could not be read and the drive runs
             // at its optimal speed with more retries.
             var chunkSize = CdSpeedError ? 65535 : 655359;
-            PerformEncoding(encoder, stream, durationBytes, parameters.TotalSteps, parameters.CurrentStep, chunkSize);
-            Bass.BASS_StreamFree(stream);
+            try
+            {
+                PerformEncoding(encoder, stream, durationBytes, parameters.TotalSteps, parameters.CurrentStep, chunkSize);
+            }
+            finally
+            {
+                Bass.BASS_StreamFree(stream);
+            }
             return (false, string.Empty);
         }
         
