@@ -101,6 +101,8 @@ public class ExtractArtistsHelperNew : IExtractArtistHelper
         // Longest commands come first, so the regex alternation prefers a longer command over a
         // shorter one it begins with.
         var allCommands = _extractArtistListHandler.CommandList.OrderByDescending( cmd => cmd.Original.Length ).ToList();
+        if( allCommands.Count == 0 )
+            return new List<SplitResultItem> { new SplitResultItem( input.Trim(), "" ) };
         var separatorPatterns = allCommands.Select( sr => BuildSeparatorPattern( sr.Original ) );
         var masterPattern = string.Join( "|", separatorPatterns );
         // Use case-insensitive matching
