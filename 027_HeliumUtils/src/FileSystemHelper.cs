@@ -300,7 +300,8 @@ namespace Helium.Utils
 				bool isCdPath2 = IsCDPath(path2LastFolder);
 
 				// Two identical non-disc folders give false here, since both must be disc folders.
-				isSameFolder = isCdPath && isCdPath2;
+				// The names must also match up to the disc marker, so "A CD1" and "B CD2" differ.
+				isSameFolder = isCdPath && isCdPath2 && HasSameAlbumPart(path1LastFolder, path2LastFolder);
 			}
 			catch (InvalidOperationException)
 			{
@@ -308,6 +309,18 @@ namespace Helium.Utils
 			}
 
 			return isSameFolder;
+		}
+
+		private static bool HasSameAlbumPart(string name1, string name2)
+		{
+			if (name1.Equals(name2, StringComparison.OrdinalIgnoreCase))
+				return true;
+			int len = 0;
+			while (len < name1.Length && len < name2.Length && char.ToLowerInvariant(name1[len]) == char.ToLowerInvariant(name2[len]))
+				len++;
+			string common = name1.Substring(0, len).TrimEnd("0123456789 ([".ToCharArray());
+			return common.EndsWith("cd", StringComparison.OrdinalIgnoreCase) || common.EndsWith("disc", StringComparison.OrdinalIgnoreCase) ||
+				common.EndsWith("disk", StringComparison.OrdinalIgnoreCase);
 		}
 
 		/// <summary>

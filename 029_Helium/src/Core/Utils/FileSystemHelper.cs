@@ -221,12 +221,24 @@ namespace Helium.Core.Utils
             {
                 var isCDPathA = IsCDPath(pLast1);
                 var isCDPathB = IsCDPath(pLast2);
-                return isCDPathA && isCDPathB;
+                return isCDPathA && isCDPathB && HasSameAlbumPart(pLast1, pLast2);
             }
             catch (System.InvalidOperationException)
             {
                 return false;
             }
+        }
+
+        private static bool HasSameAlbumPart(string name1, string name2)
+        {
+            var comp = System.StringComparison.OrdinalIgnoreCase;
+            if (name1.Equals(name2, comp))
+                return true;
+            var len = 0;
+            while (len < name1.Length && len < name2.Length && char.ToLowerInvariant(name1[len]) == char.ToLowerInvariant(name2[len]))
+                len++;
+            var common = name1.Substring(0, len).TrimEnd("0123456789 ([".ToCharArray());
+            return common.EndsWith("cd", comp) || common.EndsWith("disc", comp) || common.EndsWith("disk", comp);
         }
 
         public static string GetCommonPath(string path1)
