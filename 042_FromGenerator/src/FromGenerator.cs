@@ -186,15 +186,14 @@ namespace FromGenerator {
           allTables.Add("tblalbums");
           allTables.Add("tblalbumreview");
         } else if (allTables.Contains("tblalbums") && allTables.Contains("tbldetail") && allTables.Contains("tblrating")) {
-          // Reordered only when tblalbums appears in the where clause but not in the user's own
-          // expression, so the join reaches tblalbums through tbldetail.
-          if (!string.IsNullOrEmpty(@where)) {
-            if (@where.Contains("tblalbums.") && !userExpr.Contains("tblalbums")) {
-              allTables.Clear();
-              allTables.Add("tbldetail");
-              allTables.Add("tblrating");
-              allTables.Add("tblalbums");
-            }
+          // Reordered when tblalbums appears in the where clause or in the user's own expression,
+          // so the join reaches tblalbums through tbldetail.
+          if ((!string.IsNullOrEmpty(@where) && @where.Contains("tblalbums.") && !userExpr.Contains("tblalbums")) ||
+            userExpr.ToLowerInvariant().Contains("tblalbums")) {
+            allTables.Clear();
+            allTables.Add("tbldetail");
+            allTables.Add("tblrating");
+            allTables.Add("tblalbums");
           }
         }
       }
@@ -399,6 +398,9 @@ namespace FromGenerator {
           } else if (sourceTable == "tbllabels_x_detail" && targetTable == "tbldetail") {
             sourceField = "detail_id";
           } else if (sourceTable == "tblalbums" && targetTable == "tbllabels") {
+            targetTable = "tbldetail";
+            targetField = "album_id";
+          } else if (sourceTable == "tblalbums" && targetTable == "tblhistory") {
             targetTable = "tbldetail";
             targetField = "album_id";
           }

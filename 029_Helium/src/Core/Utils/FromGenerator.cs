@@ -35,6 +35,7 @@ namespace Helium.Core.Utils
             "tblcountries",
             "tblvolumes",
             "tblentries",
+            "tblplaylists",
         };
 
         public int CompareTableEntries(string t1, string t2)
@@ -106,6 +107,7 @@ namespace Helium.Core.Utils
             {"tbllyrics", 7},
             {"tblgenrestyles", 8},
             {"tblentries",2 },
+            {"tblplaylists",2 },
         };
 
         private bool IsInitiated { get; set; }
@@ -178,6 +180,11 @@ namespace Helium.Core.Utils
                 "tbldetail"
             });
             _mandatoryTables.Add("tblentries", new List<string>
+            {
+                "tblentries",
+                "tbldetail"
+            });
+            _mandatoryTables.Add("tblplaylists", new List<string>
             {
                 "tblentries",
                 "tbldetail"
@@ -266,8 +273,8 @@ namespace Helium.Core.Utils
                     }
                     else if (tableList.Contains("tblalbums") && tableList.Contains("tbldetail") && tableList.Contains("tblrating"))
                     {
-                        if (!string.IsNullOrEmpty(where) && where.ToLowerInvariant().Contains("tblalbums.") &&
-                            !source.Contains("tblalbums"))
+                        if ((!string.IsNullOrEmpty(where) && where.ToLowerInvariant().Contains("tblalbums.") &&
+                            !source.Contains("tblalbums")) || source.ToLowerInvariant().Contains("tblalbums"))
                         {
                             tableList.Clear();
                             tableList.Add("tbldetail");
@@ -569,6 +576,11 @@ namespace Helium.Core.Utils
                         referenceTableName = "tbldetail";
                         field1 = "album_id";
                     }
+                    else if (dependentTableName == "tblalbums" && referenceTableName == "tblhistory")
+                    {
+                        referenceTableName = "tbldetail";
+                        field1 = "album_id";
+                    }
 
                     var def1 = referenceTableName + "." + field1;
                     var def2 = dependentTableName + "." + field2;
@@ -595,6 +607,10 @@ namespace Helium.Core.Utils
                     {
                         def2 = "tbldetail.detail_id";
                         def1 = "tblentries.detail_id";
+                    }
+                    else if (dependentTableName == "tblplaylists" && referenceTableName == "tblentries")
+                    {
+                        def1 = "tblentries.playlist_id";
                     }
 
                     if (
