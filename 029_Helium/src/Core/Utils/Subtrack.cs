@@ -118,11 +118,11 @@ namespace Helium.Core.Utils
         {
             get
             {
-                // Element names here must match the names ParseXml reads back. FeaturedArtist is
-                // declared for SecondaryArtist, but SecondaryArtist is never written, so it does
-                // not survive a write and read.
+                // Element names here must match the names ParseXml reads back. SecondaryArtist is
+                // written as the FeaturedArtist element.
                 var sb = new System.Text.StringBuilder();
                 if (!string.IsNullOrEmpty(Artist)) sb.AppendLine(xmlConvert(MID_ARTIST, Artist));
+                if (!string.IsNullOrEmpty(SecondaryArtist)) sb.AppendLine(xmlConvert(MID_FEATUREDARTIST, SecondaryArtist));
                 if (!string.IsNullOrEmpty(MultipleArtists)) sb.AppendLine(xmlConvert(MID_MULTIPLE_ARTISTS, MultipleArtists));
                 // Integer fields are written only when positive. ParseXml turns a missing element
                 // into -1, so a value of 0 or -1 also comes back as -1.
