@@ -37,10 +37,10 @@ namespace Helium.Core.Utils
             if (isInRange(offset, 0, Subtracks[0].SongLength)) return 0;
             // Anything past the start of the last track belongs to that track.
             if (offset > Subtracks[Subtracks.Count - 1].SongOffset) return Subtracks.Count - 1;
-            // The loop starts at 2 and checks the range between track i-1 and track i. An offset
+            // The loop starts at 1 and checks the range between track i-1 and track i. An offset
             // equal to a boundary returns the earlier track. With offsets 0, 200 and 400, a
             // position of 300 returns 1.
-            for (Int32 i = 2; i < Subtracks.Count; i++)
+            for (Int32 i = 1; i < Subtracks.Count; i++)
             {
                 Int32 os = Subtracks[i - 1].SongOffset;
                 Int32 oe = Subtracks[i].SongOffset;
