@@ -34,10 +34,10 @@ namespace Helium.Utils.Extensions
             }
 
             // 1 artist assumed, pairs.Count = 2
-            else if (pairs.Count == 2)
+            else if (pairs.Count == 2 && GeneralHelper.OccurancesOfChar(data, '|') != 1)
             {
-                // With exactly two entries, only the main artist is added and the tag entries are
-                // not used.
+                // A single saved pair such as "|A|" keeps only the passed main artist; two
+                // entries joined by one bar go on to the branch below.
                 multipleArtists.AddItem(string.Empty, artist, artistSortOrder);
             }
 
