@@ -96,9 +96,9 @@ namespace Helium.Api.Dal.Repositories
             var months = new List<int>();
             var listOfMonths = new List<string>();
 
-            // The range covers the whole calendar year, for example 2021-01-01 to 2021-12-31.
+            // The range covers the whole calendar year, for example 2021-01-01 to 2022-01-01.
             var fromDate = year + "-01-01";
-            var toDate = year + "-12-31";
+            var toDate = (year + 1) + "-01-01";
             var sql = string.Format(SqlConstants.SQL_ADDED_MONTHLETTER, fromDate, toDate);
 
             using (var data = ExecuteReader(sql))
@@ -131,19 +131,20 @@ namespace Helium.Api.Dal.Repositories
             var listOfDates = new List<string>();
 
             // The upper bound is the first day of the next month, for example month 5 of 2021
-            // gives 2021-05-01 to 2021-06-01. December instead ends on 12-31 of the same year.
+            // gives 2021-05-01 to 2021-06-01. December instead ends on 01-01 of the next year.
             var month2 = month + 1;
 
             var day = 1;
+            var year2 = year;
             if (month2 > 12)
             {
-                month2 = 12;
-                day = 31;
+                month2 = 1;
+                year2 = year + 1;
             }
 
             // D4 and D2 zero-pad the parts, so year 2021 and month 3 give 2021-03-01.
             var fromDate = string.Format("{0:D4}-{1:D2}-{2:D2}", year, month, 1);
-            var toDate = string.Format("{0:D4}-{1:D2}-{2:D2}", year, month2, day);
+            var toDate = string.Format("{0:D4}-{1:D2}-{2:D2}", year2, month2, day);
 
             var sql = string.Format(SqlConstants.SQL_ADDED_MONTHLETTER, fromDate, toDate);
 
@@ -207,7 +208,7 @@ namespace Helium.Api.Dal.Repositories
             var listOfMonths = new List<string>();
 
             var fromDate = year + "-01-01";
-            var toDate = year + "-12-31";
+            var toDate = (year + 1) + "-01-01";
             // The current user's id fills the third placeholder after the two range bounds.
             var sql = string.Format(SqlConstants.SQL_PLAYED_MONTHLETTER, fromDate, toDate, heliumApiUser.Id);
 
@@ -238,18 +239,19 @@ namespace Helium.Api.Dal.Repositories
             var dates = new List<DateTime>();
             var listOfDates = new List<string>();
 
-            // The range is built the same way as for added dates, with December ending on 12-31.
+            // The range is built the same way as for added dates, with December ending on 01-01 of the next year.
             var month2 = month + 1;
 
             var day = 1;
+            var year2 = year;
             if (month2 > 12)
             {
-                month2 = 12;
-                day = 31;
+                month2 = 1;
+                year2 = year + 1;
             }
 
             var fromDate = string.Format("{0:D4}-{1:D2}-{2:D2}", year, month, 1);
-            var toDate = string.Format("{0:D4}-{1:D2}-{2:D2}", year, month2, day);
+            var toDate = string.Format("{0:D4}-{1:D2}-{2:D2}", year2, month2, day);
 
             var sql = string.Format(SqlConstants.SQL_PLAYED_MONTHLETTER, fromDate, toDate, heliumApiUser.Id);
 
