@@ -25,7 +25,7 @@ namespace Helium.Api.Logic.Helpers
             {
                 // When this entry would reach the limit, the open range closes before it and this
                 // entry starts the next range with its own amount.
-                if (currentSum + amountList[i].Amount >= limit || i == amountList.Count - 1)
+                if (i > 0 && currentSum + amountList[i].Amount >= limit)
                 {
                     resultList.Add(new ValueRange
                     {
@@ -40,6 +40,12 @@ namespace Helium.Api.Logic.Helpers
                     currentSum += amountList[i].Amount;
                 }
             }
+
+            resultList.Add(new ValueRange
+            {
+                From = currentFrom.Key,
+                To = amountList[amountList.Count - 1].Key
+            });
 
             return resultList;
         }
