@@ -59,7 +59,10 @@ namespace Helium.Api.Logic.V4.Cache
                 _cache.Set(key, value, absoluteExpiry);
                 // Keys are tracked so that a full invalidate can remove them; IMemoryCache cannot
                 // enumerate its own entries.
-                _cacheKeys.Add(key);
+                lock (_cacheKeys)
+                {
+                    _cacheKeys.Add(key);
+                }
 
                 return value;
             }
@@ -81,7 +84,10 @@ namespace Helium.Api.Logic.V4.Cache
             {
                 value = await retrieveData();
                 _cache.Set(key, value, absoluteExpiry);
-                _cacheKeys.Add(key);
+                lock (_cacheKeys)
+                {
+                    _cacheKeys.Add(key);
+                }
 
                 return value;
             }
@@ -99,7 +105,10 @@ namespace Helium.Api.Logic.V4.Cache
         public void Set<T>(string key, T data, DateTimeOffset absoluteExpiry)
         {
             _cache.Set(key, data, absoluteExpiry);
-            _cacheKeys.Add(key);
+            lock (_cacheKeys)
+            {
+                _cacheKeys.Add(key);
+            }
         }
 
         /// <summary>
@@ -114,9 +123,12 @@ namespace Helium.Api.Logic.V4.Cache
             {
                 // Tracked keys are never removed from the set, including after a single-key
                 // invalidate or expiry; removing an absent key is harmless.
-                foreach (var cacheKey in _cacheKeys)
+                lock (_cacheKeys)
                 {
-                    _cache.Remove(cacheKey);
+                    foreach (var cacheKey in _cacheKeys)
+                    {
+                        _cache.Remove(cacheKey);
+                    }
                 }
 
                 CleanImageCache();
