@@ -25,8 +25,8 @@ public class ValueRangeHelper
             {
                 if (i > 0)
                 {
-                    // The final entry always starts a new range that is never added, so the last
-                    // key is not covered by any returned range.
+                    // The final entry always starts a new range, which is added after the loop so
+                    // the last key is covered.
                     valueRangeList.Add(new ValueRange { From = firstAmount.Key, To = amountList[i - 1].Key });
                 }
 
@@ -38,6 +38,8 @@ public class ValueRangeHelper
                 accumulated += amountList[i].Amount;
             }
         }
+
+        valueRangeList.Add(new ValueRange { From = firstAmount.Key, To = amountList[amountList.Count - 1].Key });
 
         return valueRangeList;
     }
