@@ -22,7 +22,7 @@ namespace Helium.Api.Logic.V4.Helpers
                 // A range closes before the item that would fill it. From is the key that opened
                 // the range, To is the key just before item i, and item i opens the next range
                 // with its own amount as the new count.
-                if (chunkCounter + amountList[i].Amount >= chunkSize || i == amountList.Count - 1)
+                if (i > 0 && (chunkCounter + amountList[i].Amount >= chunkSize || i == amountList.Count - 1))
                 {
                     valueRanges.Add(new ValueRange
                     {
@@ -37,6 +37,11 @@ namespace Helium.Api.Logic.V4.Helpers
                     chunkCounter = chunkCounter + amountList[i].Amount;
                 }
             }
+            valueRanges.Add(new ValueRange
+            {
+                From = currentValueRange.Key,
+                To = amountList[amountList.Count - 1].Key
+            });
             return valueRanges;
         }
     }
