@@ -94,10 +94,15 @@ public class DatabaseService(
 
 			foreach (var otherPath in otherPaths)
 			{
-				// A path is redundant when it starts with another path, ignoring case. For
-				// example, "C:\Music\Rock" under "C:\Music" is returned. The test is on raw text,
-				// so "C:\Music2" also counts as under "C:\Music".
-				if (!rootPath.Path.StartsWith(otherPath.Path, StringComparison.InvariantCultureIgnoreCase))
+				// A path is redundant when it lies inside another path, ignoring case. For
+				// example, "C:\Music\Rock" under "C:\Music" is returned, but "C:\Music2" is not.
+				// Of paths with the same text, the one with the lowest id is kept.
+				var parentPath = otherPath.Path.TrimEnd('\\', '/');
+				var isSamePath = string.Equals(rootPath.Path.TrimEnd('\\', '/'), parentPath, StringComparison.InvariantCultureIgnoreCase);
+				var isNested = rootPath.Path.StartsWith(parentPath + "\\", StringComparison.InvariantCultureIgnoreCase)
+					|| rootPath.Path.StartsWith(parentPath + "/", StringComparison.InvariantCultureIgnoreCase);
+
+				if (!isNested && !(isSamePath && rootPath.Id > otherPath.Id))
 					continue;
 
 				// A path covered by several others is added once per match, so the result can hold
