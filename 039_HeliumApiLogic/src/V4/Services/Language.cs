@@ -65,13 +65,13 @@ namespace Helium.Api.Logic.V4.Services
                 }
             }
 
-            // Stored texts are added, not set, so a key already present in the translations makes
-            // the dictionary throw.
+            // Stored texts are set, not added, so a key already present in the translations is
+            // replaced by the stored text.
             IDictionary<string, string> extraTexts = _generalDataAccess.GetTexts();
 
             foreach (KeyValuePair<string, string> text in extraTexts)
             {
-                ((ICollection<KeyValuePair<string, string>>)targetLanguageFileData.Keys).Add(text);
+                targetLanguageFileData.Keys[text.Key] = text.Value;
             }
 
             return targetLanguageFileData;
