@@ -154,10 +154,11 @@ public static class StringToTagFilenameResolver
         foreach (char openingChar in brackets.Keys)
         {
             char closingChar = brackets[openingChar];
-            // Only the last character is checked, not whether the brackets are balanced. "(a) b"
-            // gets a second ")". Brackets are appended in the order ( [ {, so "(a [b" becomes "(a
+            // Only the last opening bracket of each kind is checked for a closing one after it,
+            // not whether the brackets are balanced. Brackets are appended in the order ( [ {, so
+            // "(a [b" becomes "(a
             // [b)]".
-            if (returnStr.LastIndexOf(openingChar) != -1 && !returnStr.EndsWith(closingChar))
+            if (returnStr.LastIndexOf(openingChar) > returnStr.LastIndexOf(closingChar))
                 returnStr += $"{closingChar}";
         }
 
