@@ -118,8 +118,8 @@ namespace DiscogsPlugin
             res.MemberOf = GetMemberOf(response);
             if (response.urls != null)
             {
-                // First throws if urls is present but empty.
-                res.ArtistUrl = response.urls.First();
+                // An empty urls list leaves the URL empty.
+                res.ArtistUrl = response.urls.FirstOrDefault() ?? string.Empty;
             }
             else
             {

@@ -205,7 +205,7 @@ namespace Helium.Downloading.Discogs
                 res.GroupMembers = GetMembers(artistResponse);
                 res.MemberOf = GetMemberOf(artistResponse);
                 // Only the first listed URL is kept.
-                res.ArtistUrl = artistResponse.urls == null ? string.Empty : artistResponse.urls.First();
+                res.ArtistUrl = artistResponse.urls == null ? string.Empty : artistResponse.urls.FirstOrDefault() ?? string.Empty;
                 res.ImageName = await GetArtistPicture(artistResponse);
             }
 
