@@ -364,26 +364,26 @@ namespace DiscogsPlugin
                     {
                         singleString = true;
 
-                        // newRole is already empty, so presenter and featuring credits never
-                        // produce output.
-                        if (trk.Artist.ToLowerInvariant().IndexOf("presents") != 0 ||
-                            trk.Artist.ToLowerInvariant().IndexOf("pres") != 0 ||
-                            trk.Artist.ToLowerInvariant().IndexOf("pres.") != 0 ||
-                            trk.Artist.ToLowerInvariant().IndexOf("present") != 0 ||
-                            trk.Artist.ToLowerInvariant().IndexOf("present.") != 0)
+                        // The presenter is added with a "pres." prefix only when the artist
+                        // text does not already contain a presents marker.
+                        if (trk.Artist.ToLowerInvariant().IndexOf("presents") < 0 &&
+                            trk.Artist.ToLowerInvariant().IndexOf("pres") < 0 &&
+                            trk.Artist.ToLowerInvariant().IndexOf("pres.") < 0 &&
+                            trk.Artist.ToLowerInvariant().IndexOf("present") < 0 &&
+                            trk.Artist.ToLowerInvariant().IndexOf("present.") < 0)
                         {
-                            newRole = string.Empty;
+                            newRole = "pres.";
                         }
                     }
                     else if (role.ToLowerInvariant() == "featuring")
                     {
                         singleString = true;
-                        if (trk.Artist.ToLowerInvariant().IndexOf("featuring") != 0 ||
-                            trk.Artist.ToLowerInvariant().IndexOf("feat") != 0 ||
-                            trk.Artist.ToLowerInvariant().IndexOf("feat.") != 0 ||
-                            trk.Artist.ToLowerInvariant().IndexOf("feature") != 0)
+                        if (trk.Artist.ToLowerInvariant().IndexOf("featuring") < 0 &&
+                            trk.Artist.ToLowerInvariant().IndexOf("feat") < 0 &&
+                            trk.Artist.ToLowerInvariant().IndexOf("feat.") < 0 &&
+                            trk.Artist.ToLowerInvariant().IndexOf("feature") < 0)
                         {
-                            newRole = string.Empty;
+                            newRole = "feat.";
                         }
                     }
                     else if (role.ToLowerInvariant() == "vocals")

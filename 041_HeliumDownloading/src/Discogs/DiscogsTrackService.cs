@@ -907,24 +907,24 @@ public class DiscogsTrackService
             if (role.Equals("presenter", StringComparison.InvariantCultureIgnoreCase))
             {
                 isArtistRole = true;
-                if (!resolvedArtist.StartsWith("presents", StringComparison.InvariantCultureIgnoreCase) ||
-                    !resolvedArtist.StartsWith("pres", StringComparison.InvariantCultureIgnoreCase) ||
-                    !resolvedArtist.StartsWith("pres.", StringComparison.InvariantCultureIgnoreCase) ||
-                    !resolvedArtist.StartsWith("present", StringComparison.InvariantCultureIgnoreCase) ||
+                if (!resolvedArtist.StartsWith("presents", StringComparison.InvariantCultureIgnoreCase) &&
+                    !resolvedArtist.StartsWith("pres", StringComparison.InvariantCultureIgnoreCase) &&
+                    !resolvedArtist.StartsWith("pres.", StringComparison.InvariantCultureIgnoreCase) &&
+                    !resolvedArtist.StartsWith("present", StringComparison.InvariantCultureIgnoreCase) &&
                     !resolvedArtist.StartsWith("present.", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    actualRole = string.Empty;
+                    actualRole = "pres.";
                 }
             }
             else if (role.Equals("featuring", StringComparison.InvariantCultureIgnoreCase))
             {
                 isArtistRole = true;
-                if (!resolvedArtist.StartsWith("featuring", StringComparison.InvariantCultureIgnoreCase) ||
-                    !resolvedArtist.StartsWith("feat", StringComparison.InvariantCultureIgnoreCase) ||
-                    !resolvedArtist.StartsWith("feat.", StringComparison.InvariantCultureIgnoreCase) ||
+                if (!resolvedArtist.StartsWith("featuring", StringComparison.InvariantCultureIgnoreCase) &&
+                    !resolvedArtist.StartsWith("feat", StringComparison.InvariantCultureIgnoreCase) &&
+                    !resolvedArtist.StartsWith("feat.", StringComparison.InvariantCultureIgnoreCase) &&
                     !resolvedArtist.StartsWith("feature", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    actualRole = string.Empty;
+                    actualRole = "feat.";
                 }
             }
             else if (role.Equals("vocals", StringComparison.InvariantCultureIgnoreCase))
