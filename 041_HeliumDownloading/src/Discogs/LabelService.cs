@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using BrateRix.Abstractions.Entities;
@@ -113,7 +114,7 @@ namespace Helium.Downloading.Discogs
             res.ContactInfo = DiscogsHelper.FixArtist(labelResponse.contact_info);
             res.Sublabels = GetSublabels(labelResponse);
             // Only the first URL becomes the web page.
-            res.WebPage = labelResponse.urls == null ? string.Empty : labelResponse.urls[0];
+            res.WebPage = labelResponse.urls?.FirstOrDefault() ?? string.Empty;
             res.ParentLabel = labelResponse.parent_label == null ? string.Empty : labelResponse.parent_label.name;
             res.ImageName = await GetImages(labelResponse);
 
