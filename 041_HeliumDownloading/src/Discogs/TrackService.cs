@@ -431,29 +431,28 @@ public class TrackService
                 if (role.ToLowerInvariant() == "presenter")
                 {
                     addToArtist = true;
-                    // Each IndexOf test is compared with zero and joined by OR, so the whole
-                    // condition holds for any artist text; the only effect is that tmpRole stays
-                    // empty and the presenter is not added to the artist.
-                    if (trk.Artist.ToLowerInvariant().IndexOf("presents") != 0 || trk.Artist.ToLowerInvariant().IndexOf("pres") != 0 || trk.Artist.ToLowerInvariant().IndexOf("pres.") != 0 || trk.Artist.ToLowerInvariant().IndexOf("present") != 0 || trk.Artist.ToLowerInvariant().IndexOf("present.") != 0)
+                    // The presenter is added with a "pres." prefix only when the artist text does
+                    // not already contain a presents marker.
+                    if (trk.Artist.ToLowerInvariant().IndexOf("presents") < 0 && trk.Artist.ToLowerInvariant().IndexOf("pres") < 0 && trk.Artist.ToLowerInvariant().IndexOf("pres.") < 0 && trk.Artist.ToLowerInvariant().IndexOf("present") < 0 && trk.Artist.ToLowerInvariant().IndexOf("present.") < 0)
                     {
-                        tmpRole = string.Empty;
+                        tmpRole = "pres.";
                     }
                 }
                 else if (role.ToLowerInvariant() == "featuring")
                 {
                     addToArtist = true;
-                    // As with presenter, this condition holds for any artist text, tmpRole stays
-                    // empty and a featuring credit is never appended.
-                    if (trk.Artist.ToLowerInvariant().IndexOf("featuring") != 0 || trk.Artist.ToLowerInvariant().IndexOf("feat") != 0 || trk.Artist.ToLowerInvariant().IndexOf("feat.") != 0 || trk.Artist.ToLowerInvariant().IndexOf("feature") != 0)
+                    // As with presenter, a featuring credit is appended with a "feat." prefix only
+                    // when the artist text does not already contain a featuring marker.
+                    if (trk.Artist.ToLowerInvariant().IndexOf("featuring") < 0 && trk.Artist.ToLowerInvariant().IndexOf("feat") < 0 && trk.Artist.ToLowerInvariant().IndexOf("feat.") < 0 && trk.Artist.ToLowerInvariant().IndexOf("feature") < 0)
                     {
-                        tmpRole = string.Empty;
+                        tmpRole = "feat.";
                     }
                 }
                 else if (role.ToLowerInvariant() == "vocals")
                 {
                     addToArtist = true;
-                    // Vocals is the only role that adds a name to the track artist, prefixed with
-                    // "feat.", and only when that name differs from the whole current artist text.
+                    // Vocals always adds a name to the track artist, prefixed with "feat.", and
+                    // only when that name differs from the whole current artist text.
                     tmpRole = "feat.";
                 }
                 else
