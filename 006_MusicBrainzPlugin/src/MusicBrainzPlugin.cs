@@ -64,13 +64,13 @@ namespace MusicBrainzPlugin
 
                 var pluginResult = new PluginTrackSearchResult
                 {
-                    CatalogNumber = foundRelease.LabelInfo?.First()?.CatalogNumber,
+                    CatalogNumber = foundRelease.LabelInfo?.FirstOrDefault()?.CatalogNumber,
                     Title = artistName + " - " + foundRelease.Title
                 };
                 if (foundRelease.Date?.Year != null)
                     pluginResult.Year = foundRelease.Date.Year.ToString();
-                pluginResult.Format = foundRelease.Media?.First()?.Format;
-                pluginResult.Label = foundRelease.LabelInfo?.First()?.Label?.Name;
+                pluginResult.Format = foundRelease.Media?.FirstOrDefault()?.Format;
+                pluginResult.Label = foundRelease.LabelInfo?.FirstOrDefault()?.Label?.Name;
                 pluginResult.Id = foundRelease.MbId.ToString();
 
                 callback.TrackUpdateCallback(pluginResult);

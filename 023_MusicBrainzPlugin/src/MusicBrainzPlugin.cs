@@ -66,7 +66,7 @@ namespace MusicBrainzPlugin
 
                 var trackResult = new PluginTrackSearchResult()
                 {
-                    CatalogNumber = release?.LabelInfo?.First()?.CatalogNumber
+                    CatalogNumber = release?.LabelInfo?.FirstOrDefault()?.CatalogNumber
                 };
 
                 var resultArtist = item.Item.ArtistCredit?.First()?.Artist?.Name;
@@ -80,8 +80,8 @@ namespace MusicBrainzPlugin
                 if (release.Date?.Year != null)
                     trackResult.Year = release.Date.Year.ToString();
 
-                trackResult.Format = release.Media?.First()?.Format;
-                trackResult.Label = release.LabelInfo?.First()?.Label?.Name;
+                trackResult.Format = release.Media?.FirstOrDefault()?.Format;
+                trackResult.Label = release.LabelInfo?.FirstOrDefault()?.Label?.Name;
                 // The release GUID as a string. GetTrackInformationResult parses it back with
                 // Guid.Parse.
                 trackResult.Id = release.Id.ToString();

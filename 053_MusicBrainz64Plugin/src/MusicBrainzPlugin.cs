@@ -89,7 +89,7 @@ namespace MusicBrainz64Plugin
                     tri.Year = release.Date.Year.ToString();
                 }
 
-                tri.Format = (release.Media?.First())?.Format;
+                tri.Format = (release.Media?.FirstOrDefault())?.Format;
                 tri.Label = release.LabelInfo?.FirstOrDefault()?.Label?.Name;
                 tri.Id = release.Id.ToString();
 

@@ -70,16 +70,15 @@ public class AlbumService
             };
 
             // The result is freshly built, so these fields start empty and each is filled from the
-            // first entry of the release data. First() throws on an empty list, while a null list
-            // just leaves the field null.
+            // first entry of the release data. An empty or null list just leaves the field null.
             if (String.IsNullOrEmpty(searchResult.CatalogNumber))
             {
-                searchResult.CatalogNumber = result.Item.LabelInfo?.First()?.CatalogNumber;
+                searchResult.CatalogNumber = result.Item.LabelInfo?.FirstOrDefault()?.CatalogNumber;
             }
 
             if (String.IsNullOrEmpty(searchResult.Label))
             {
-                searchResult.Label = result.Item.LabelInfo?.First()?.Label?.Name;
+                searchResult.Label = result.Item.LabelInfo?.FirstOrDefault()?.Label?.Name;
             }
 
             if (String.IsNullOrEmpty(searchResult.Barcode))
@@ -89,7 +88,7 @@ public class AlbumService
 
             if (String.IsNullOrEmpty(searchResult.Genre))
             {
-                searchResult.Genre = result.Item.Genres?.First()?.Name;
+                searchResult.Genre = result.Item.Genres?.FirstOrDefault()?.Name;
             }
 
             if (String.IsNullOrEmpty(searchResult.Country))
@@ -99,7 +98,7 @@ public class AlbumService
 
             if (String.IsNullOrEmpty(searchResult.Format))
             {
-                searchResult.Format = result.Item.Media?.First()?.Format;
+                searchResult.Format = result.Item.Media?.FirstOrDefault()?.Format;
             }
 
             if (String.IsNullOrEmpty(searchResult.Year))
@@ -192,7 +191,7 @@ public class AlbumService
                 builder.Append(album);
                 if (!string.IsNullOrEmpty(artist))
                 {
-                    builder.Append($" AND artist:{artist}");
+                    builder.Append($" AND artist:\"{artist}\"");
                     // The artist is already part of the query, so a second client-side artist
                     // check is skipped.
                     checkArtist = false;
