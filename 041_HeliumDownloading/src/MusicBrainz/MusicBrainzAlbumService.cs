@@ -30,7 +30,7 @@ public class MusicBrainzAlbumService
                 // Keeps only releases whose first credited artist matches the requested artist,
                 // ignoring case. A release with no credit or a null name is dropped rather than
                 // throwing.
-                var releases = results.Results.Where(x => x.Item?.ArtistCredit?[0].Artist?.Name?.ToLowerInvariant().Equals(payload.Artist, StringComparison.InvariantCultureIgnoreCase) ?? false).ToArray();
+                var releases = results.Results.Where(x => x.Item?.ArtistCredit?.FirstOrDefault()?.Artist?.Name?.ToLowerInvariant().Equals(payload.Artist, StringComparison.InvariantCultureIgnoreCase) ?? false).ToArray();
 
                 // ToArray never returns null, so the fallback is never taken here; an empty
                 // filtered set is handled by the length check below.
@@ -59,7 +59,7 @@ public class MusicBrainzAlbumService
             var ret = new List<PluginTrackSearchResult>();
             foreach (var item in items)
             {
-                var artist = item.Item.ArtistCredit?[0].Artist?.Name ?? "";
+                var artist = item.Item.ArtistCredit?.FirstOrDefault()?.Artist?.Name ?? "";
                 if (string.IsNullOrEmpty(artist))
                 {
                     artist = "Unknown artist";
@@ -99,9 +99,9 @@ public class MusicBrainzAlbumService
                 }
                 if (string.IsNullOrEmpty(result.Format))
                 {
-                    // This indexes the first medium directly, so a release with an empty Media
-                    // list throws and the whole search returns an empty list.
-                    result.Format = item.Item.Media?[0].Format;
+                    // Takes the format of the first medium, or null when the Media list is
+                    // empty.
+                    result.Format = item.Item.Media?.FirstOrDefault()?.Format;
                 }
                 if (string.IsNullOrEmpty(result.Year))
                 {
@@ -138,7 +138,7 @@ public class MusicBrainzAlbumService
         if (needs_filtering)
         {
             var releases = results.Results.Where(
-                x => x.Item?.ArtistCredit?[0].Artist?.Name?.ToLowerInvariant().Equals(payload.Artist,
+                x => x.Item?.ArtistCredit?.FirstOrDefault()?.Artist?.Name?.ToLowerInvariant().Equals(payload.Artist,
                     StringComparison.InvariantCultureIgnoreCase) ?? false).ToArray();
 
             array_search_result = releases ?? results.Results.ToArray();
@@ -276,7 +276,7 @@ public class MusicBrainzAlbumService
                 // afterwards.
                 if (!string.IsNullOrEmpty(artist))
                 {
-                    sb.Append($" AND artist:{artist}");
+                    sb.Append($" AND artist:\"{artist}\"");
                     needs_filtering = false;
                 }
                 search_string = sb.ToString();
