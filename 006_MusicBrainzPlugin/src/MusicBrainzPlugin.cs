@@ -149,8 +149,8 @@ namespace MusicBrainzPlugin
             var ids = new Dictionary<PluginExternalIds, string> {[PluginExternalIds.MusicBrainzAlbum] = release.MbId.ToString()};
 
             info.AlbumArtist = release.ArtistCredit?.First()?.Name;
-            info.CatalogNumber = release.LabelInfo?.First()?.CatalogNumber;
-            info.Publisher = release.LabelInfo?.First()?.Label?.Name;
+            info.CatalogNumber = release.LabelInfo?.FirstOrDefault()?.CatalogNumber;
+            info.Publisher = release.LabelInfo?.FirstOrDefault()?.Label?.Name;
             info.IsEmpty = false;
             info.ExternalIds = ids;
 
@@ -174,7 +174,7 @@ namespace MusicBrainzPlugin
 
                     var pluginTrackInformation = new PluginTrackInformation
                     {
-                        Label = release.LabelInfo?.First()?.Label?.Name,
+                        Label = release.LabelInfo?.FirstOrDefault()?.Label?.Name,
                         Artist = track.ArtistCredit?.First()?.Name,
                         Title = track.Title,
                         Isrc = track.Recording?.Isrcs?.First(),

@@ -171,8 +171,8 @@ namespace MusicBrainzPlugin
                 ExternalIds = new Dictionary<PluginExternalIds, string>(),
                 Title = release.Title,
                 AlbumArtist = release.ArtistCredit?.First()?.Name,
-                CatalogNumber = release.LabelInfo?.First()?.CatalogNumber,
-                Publisher = release.LabelInfo?.First()?.Label?.Name
+                CatalogNumber = release.LabelInfo?.FirstOrDefault()?.CatalogNumber,
+                Publisher = release.LabelInfo?.FirstOrDefault()?.Label?.Name
             };
 
             if (release.Date?.Year != null)
@@ -360,7 +360,7 @@ namespace MusicBrainzPlugin
 
                 var pluginTrackInformation = new PluginTrackInformation
                 {
-                    Label = release.LabelInfo?.First()?.Label?.Name,
+                    Label = release.LabelInfo?.FirstOrDefault()?.Label?.Name,
                     Artist = track.ArtistCredit?.First()?.Name,
                     MultipleArtists = GetMultipleArtists(track.ArtistCredit),
                     Title = track.Title,

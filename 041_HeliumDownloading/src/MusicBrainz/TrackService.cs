@@ -38,9 +38,9 @@ public class TrackService
             ExtractRemix(albumInfo, pluginHelpers);
             if (release.LabelInfo != null)
             {
-                // Only the first label entry is used; a release with an empty label list throws
-                // and ends in the empty result below.
-                var label = release.LabelInfo.First();
+                // Only the first label entry is used; a release with an empty label list gets no
+                // label information.
+                var label = release.LabelInfo.FirstOrDefault();
                 if (label != null && label.Label != null)
                 {
                     albumInfo.LabelInformation = await GetLabelInfo(label.Label.Id);
@@ -109,8 +109,8 @@ public class TrackService
             },
             Title = release.Title,
             AlbumArtist = release.ArtistCredit?.First()?.Name,
-            CatalogNumber = release.LabelInfo?.First()?.CatalogNumber,
-            Publisher = release.LabelInfo?.First()?.Label?.Name,
+            CatalogNumber = release.LabelInfo?.FirstOrDefault()?.CatalogNumber,
+            Publisher = release.LabelInfo?.FirstOrDefault()?.Label?.Name,
             Barcode = release.Barcode,
         };
         Console.WriteLine($"country: {release.Country}");
@@ -254,7 +254,7 @@ public class TrackService
 
             var track = new PluginTrackInformation
             {
-                Label = release.LabelInfo?.First()?.Label?.Name,
+                Label = release.LabelInfo?.FirstOrDefault()?.Label?.Name,
                 Artist = entry.ArtistCredit?.First()?.Name,
                 MultipleArtists = GetMultipleArtists(entry.ArtistCredit),
                 Title = entry.Title,
@@ -297,9 +297,8 @@ public class TrackService
     {
         if (track.Recording != null && track.Recording.Genres != null)
         {
-            // Takes the first genre only; an empty genre list throws and makes the whole lookup
-            // return an empty album.
-            return track.Recording.Genres.First().Name;
+            // Takes the first genre only; an empty genre list gives no genre.
+            return track.Recording.Genres.FirstOrDefault()?.Name ?? string.Empty;
         }
         return string.Empty;
     }
