@@ -108,9 +108,9 @@ public sealed class AiUsageTracker : IAiUsageTracker
                 ? (this._today(), new Dictionary<int, int>())
                 : (stored.Day, stored.Counts ?? new Dictionary<int, int>());
         }
-        catch (JsonException)
+        catch (Exception ex) when (ex is JsonException or IOException or UnauthorizedAccessException)
         {
-            // A corrupt file only costs the day's count, never a request.
+            // A corrupt or unreadable file only costs the day's count, never a request.
             return (this._today(), new Dictionary<int, int>());
         }
     }
@@ -135,7 +135,7 @@ public sealed class AiUsageTracker : IAiUsageTracker
             // Counts is set here, because CountsForToday always runs before Save in TryConsume.
             File.WriteAllText(this._filePath, JsonSerializer.Serialize(new StoredUsage(this._day, this._counts!)));
         }
-        catch (IOException)
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
         {
         }
     }
