@@ -26,9 +26,11 @@ namespace Streamer.Api.Hubs {
 
         public override Task OnConnectedAsync() {
             AddToLog("OnConnectedAsync");
-            UserHandler.ConnectedIds.Add(Context.ConnectionId);
-            foreach (var id in UserHandler.ConnectedIds) {
-                AddToLog("user: " + id);
+            lock (UserHandler.ConnectedIds) {
+                UserHandler.ConnectedIds.Add(Context.ConnectionId);
+                foreach (var id in UserHandler.ConnectedIds) {
+                    AddToLog("user: " + id);
+                }
             }
             return base.OnConnectedAsync();
         }
@@ -39,7 +41,9 @@ namespace Streamer.Api.Hubs {
             } else {
                 AddToLog($"OnDisconnectedAsync: {exception.Message}\nST:{exception.StackTrace}");
             }
-            UserHandler.ConnectedIds.Remove(Context.ConnectionId);
+            lock (UserHandler.ConnectedIds) {
+                UserHandler.ConnectedIds.Remove(Context.ConnectionId);
+            }
             return base.OnDisconnectedAsync(exception);
         }
 

@@ -42,9 +42,12 @@ public class PlayerHub : Hub<IRemoteHub>
     public override Task OnConnectedAsync()
     {
         AddToLog("OnConnectedAsync");
-        UserHandler.ConnectedIds.Add(Context.ConnectionId);
-        foreach (var connectionId in UserHandler.ConnectedIds)
-            AddToLog($"user: {connectionId}");
+        lock (UserHandler.ConnectedIds)
+        {
+            UserHandler.ConnectedIds.Add(Context.ConnectionId);
+            foreach (var connectionId in UserHandler.ConnectedIds)
+                AddToLog($"user: {connectionId}");
+        }
         return base.OnConnectedAsync();
     }
 
@@ -59,7 +62,8 @@ public class PlayerHub : Hub<IRemoteHub>
             AddToLog($"OnDisconnectedAsync: {exception.Message}\nST:{exception.StackTrace}");
         }
 
-        UserHandler.ConnectedIds.Remove(Context.ConnectionId);
+        lock (UserHandler.ConnectedIds)
+            UserHandler.ConnectedIds.Remove(Context.ConnectionId);
         
         return base.OnDisconnectedAsync(exception);
     }
