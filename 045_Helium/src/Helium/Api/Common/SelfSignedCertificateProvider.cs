@@ -50,10 +50,11 @@ public static class SelfSignedCertificateProvider
 
 		if (!File.Exists(certificatePath))
 		{
-			var certificate = Create(availableIpAddresses);
-			File.WriteAllBytes(certificatePath, certificate.Export(X509ContentType.Pfx));
+			using var certificate = Create(availableIpAddresses);
+			var pfxBytes = certificate.Export(X509ContentType.Pfx);
+			File.WriteAllBytes(certificatePath, pfxBytes);
 			File.WriteAllLines(coveredIpAddressesPath, availableIpAddresses);
-			return certificate;
+			return new X509Certificate2(pfxBytes);
 		}
 
 		return new X509Certificate2(File.ReadAllBytes(certificatePath));
@@ -68,7 +69,8 @@ public static class SelfSignedCertificateProvider
 				Timeout = TimeSpan.FromSeconds(5)
 			};
 
-			return await client.GetStringAsync("http://ip-lookup.example/ip");
+			var text = (await client.GetStringAsync("http://ip-lookup.example/ip")).Trim();
+			return IPAddress.TryParse(text, out _) ? text : null;
 		}
 		catch (Exception)
 		{
