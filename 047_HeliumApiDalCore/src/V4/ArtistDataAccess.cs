@@ -93,7 +93,7 @@ public class ArtistDataAccess : IArtistDataAccess
             tblArtists.Artist_ID,      tblArtists.ArtistName,  tblArtists.ArtistSortorder,     tblArtists.Formed,          tblArtists.Disbanded,           tblArtists.FormedDate, 
             tblArtists.DisbandedDate,  tblArtists.ArtistURL,   tblArtists.BornName,            tblArtists.IsArtist,        tblArtists.HasBiography, 
             tblArtists.TotalItems,     tblArtistRating.Rating, tblArtistRating.isfavourite,    tblCountries.CountryName,   tblArtists.ArtistPicturePath FROM 
-            tblArtists LEFT JOIN tblArtistRating ON tblArtists.Artist_ID = tblArtistRating.Artist_ID 
+            tblArtists LEFT JOIN tblArtistRating ON tblArtists.Artist_ID = tblArtistRating.Artist_ID AND tblArtistRating.User_ID={0} 
             LEFT JOIN tblCountries ON tblArtists.Country_ID = tblCountries.Country_ID  WHERE 
             tblArtists.ArtistName <> '' AND
             (tblArtistRating.User_ID={0} OR tblArtistRating.User_ID IS NULL) " +
@@ -143,8 +143,8 @@ public class ArtistDataAccess : IArtistDataAccess
             tblArtists.DisbandedDate,  tblArtists.ArtistURL,   tblArtists.BornName,            tblArtists.IsArtist,        tblArtists.HasBiography, 
             tblArtists.TotalItems,     tblArtistRating.Rating, tblArtistRating.isfavourite,    tblCountries.CountryName,   tblArtists.ArtistPicturePath 
         FROM tblArtists
-            LEFT JOIN tblArtistRating ON tblArtists.Artist_ID = tblArtistRating.Artist_ID 
-            LEFT JOIN tblAlbums ON tblAlbums.AlbumArtist = tblArtists.ArtistName 
+            LEFT JOIN tblArtistRating ON tblArtists.Artist_ID = tblArtistRating.Artist_ID AND tblArtistRating.User_ID={0} 
+            INNER JOIN tblAlbums ON tblAlbums.AlbumArtist = tblArtists.ArtistName 
             LEFT JOIN tblCountries ON tblArtists.Country_ID = tblCountries.Country_ID  
         WHERE
             
