@@ -27,7 +27,7 @@ namespace Helium.Api.Dal.Core.V4
         /// concatenation and escaping.
         /// </summary>
         public const string SQL_GET_ALL_FILES_CE = "select tblDetail.Path + '\\' + tblDetail.Filename FROM tblDetail";
-        public const string SQL_GET_ALL_FILES_SQLITE = "select tblDetail.Path + '\\' + tblDetail.Filename FROM tblDetail";
+        public const string SQL_GET_ALL_FILES_SQLITE = "select tblDetail.Path || '\\' || tblDetail.Filename FROM tblDetail";
         public const string SQL_GET_ALL_FILES_SQLITE_PARTS = "SELECT tblDetail.Path, tblDetail.Filename FROM tblDetail";
         public const string SQL_GET_ALL_FILES_SQLSERVER = "select CONCAT(tblDetail.Path, '\\', tblDetail.Filename) FROM tblDetail";
         /// <summary>
@@ -386,8 +386,7 @@ namespace Helium.Api.Dal.Core.V4
                     sqlQuery = SQL_GET_ALL_FILES_MYSQL;
                     break;
                 case DatabaseTypes.SQLite:
-                    // SQLite's + adds numbers (SQL_GET_ALL_FILES_SQLITE gives 0 for every row), so
-                    // path and file name are read apart and joined with the platform's separator.
+                    // Path and file name are read apart and joined with the platform's separator.
                     sqlQuery = SQL_GET_ALL_FILES_SQLITE_PARTS;
                     break;
                 default:
