@@ -4,7 +4,7 @@ namespace Helium.Api.Dal.Core.sql
     {
         public static string GetRootVolumes()
         {
-            return "SELECT collection_id, name FROM tblVolumes WHERE parent_id IS NOT NULL ORDER BY name";
+            return "SELECT collection_id, name FROM tblVolumes WHERE parent_id IS NULL ORDER BY name";
         }
 
         public static string GetVolumesInVolume()
