@@ -51,6 +51,10 @@ public class BassNetBpmCalculator : IBpmCalculator
 
                     const BASSFlag flags = BASSFlag.BASS_STREAM_DECODE;
                     int stream = Un4seen.Bass.Bass.BASS_StreamCreateFile(filename, 0L, 0L, flags);
+                    if (stream == 0)
+                    {
+                        throw new Exception($"Unable to create stream. Error: {Un4seen.Bass.Bass.BASS_ErrorGetCode()}");
+                    }
                     var length = Un4seen.Bass.Bass.BASS_ChannelGetLength(stream, BASSMode.BASS_POS_BYTES);
                     var totallen = Un4seen.Bass.Bass.BASS_ChannelBytes2Seconds(stream, length); // the total time length
 
