@@ -274,7 +274,7 @@ public class BassNetTranscoder : IAudioTranscoder
 
             EnsureFolder(destinationFolder);
 
-            FileStream fsDest = File.OpenWrite(destinationFileName);
+            FileStream fsDest = File.Create(destinationFileName);
 
             try
             {
