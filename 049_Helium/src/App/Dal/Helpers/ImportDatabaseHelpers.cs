@@ -64,6 +64,16 @@ namespace Helium.App.Dal.Helpers
                         val = (int)(long)res;
                     else if (res is short)
                         val = (short)res;
+                    else if (res is sbyte)
+                        val = (sbyte)res;
+                    else if (res is ushort)
+                        val = (ushort)res;
+                    else if (res is uint)
+                        return ((uint)res).ToString();
+                    else if (res is ulong)
+                        return ((ulong)res).ToString();
+                    else if (res is decimal)
+                        return System.Decimal.Truncate((decimal)res).ToString(System.Globalization.CultureInfo.InvariantCulture);
                     return val.ToString();
                 }
                 catch (System.Exception ex) 
