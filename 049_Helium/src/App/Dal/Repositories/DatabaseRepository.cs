@@ -1133,9 +1133,11 @@ public class DatabaseRepository : RepositoryBase
             // checked.
             using (var process = Process.Start(psi))
             {
+                var errorTask = process.StandardError.ReadToEndAsync();
                 var output = process.StandardOutput.ReadToEnd();
                 Log.Info("Postgre restore:\n" + output);
                 process.WaitForExit();
+                Log.Info("Postgre restore errors:\n" + errorTask.Result);
             }
         }
         catch (Exception exception)
