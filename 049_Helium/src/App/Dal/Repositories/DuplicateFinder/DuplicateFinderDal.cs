@@ -36,7 +36,8 @@ public class DuplicateFinderDal : RepositoryBase, Interfaces.IDuplicateFinderDal
         var query = QueryFormatter.FormatQuery((mode == DuplicateFinderMode.Advanced
             ? DuplicateFinderSqlRepository.GetTracksDupeArtTitCntNou()
             : DuplicateFinderSqlRepository.GetTracksDupeCntNou()), library.ConnectionData.DatabaseType);
-        return await ExecuteScalarAsync<int>(query);
+        await using var dbReader = await ExecuteReaderAsync(query, connection);
+        return await dbReader.ReadAsync() ? Convert.ToInt32(dbReader.GetValue(0)) : 0;
     }
 
     public async Task<int> GetCountAsync(int userId, DuplicateFinderMode mode, LibraryConnection library)
@@ -48,7 +49,8 @@ public class DuplicateFinderDal : RepositoryBase, Interfaces.IDuplicateFinderDal
         // The counting query is expected to reference @userid; the name must match the SQL text
         // exactly.
         var parameters = new List<DatabaseParameter> { new("@userid", userId) };
-        return await ExecuteScalarAsIntAsync(query, parameters);
+        await using var dbReader = await ExecuteReaderAsync(query, connection, parameters);
+        return await dbReader.ReadAsync() ? Convert.ToInt32(dbReader.GetValue(0)) : 0;
     }
 
     public async Task<List<Detail>> GetDetailsAsync(DuplicateFinderMode mode, LibraryConnection library, Dictionary<string, string> replacementDictionary)
@@ -66,7 +68,7 @@ public class DuplicateFinderDal : RepositoryBase, Interfaces.IDuplicateFinderDal
             {
                 // Rows are mapped one at a time while the reader is open; the reader is disposed
                 // before the list is returned.
-                await using var dbReader = await ExecuteReaderAsync(sql, connection2);
+                await using var dbReader = await ExecuteReaderAsync(sql, connection);
                 while (await dbReader.ReadAsync())
                 {
                     GetValues(dbReader, dups, library, replacementDictionary);
@@ -90,7 +92,7 @@ public class DuplicateFinderDal : RepositoryBase, Interfaces.IDuplicateFinderDal
             var parameters = new List<DatabaseParameter> { new("@userid", userId) };
             using (var connection2 = GetConnection)
             {
-                await using var dbReader = await ExecuteReaderAsync(sql, connection2, parameters);
+                await using var dbReader = await ExecuteReaderAsync(sql, connection, parameters);
                 while (await dbReader.ReadAsync())
                 {
                     GetValues(dbReader, dups, library, replacementDictionary);
@@ -163,7 +165,8 @@ public class DuplicateFinderDal : RepositoryBase, Interfaces.IDuplicateFinderDal
         // Unlike the track counts, the album SQL is not passed through the formatter and the mode
         // is not used.
         var sql = DuplicateFinderSqlRepository.GetTracksDupeAlbCnt();
-        return await ExecuteScalarAsync<int>(sql);
+        await using var dbReader = await ExecuteReaderAsync(sql, connection);
+        return await dbReader.ReadAsync() ? Convert.ToInt32(dbReader.GetValue(0)) : 0;
     }
 
     private const string SUBTITLE_FORMAT_ALBUMS = " ( {0} )";
@@ -177,7 +180,7 @@ public class DuplicateFinderDal : RepositoryBase, Interfaces.IDuplicateFinderDal
 
             using (var connection2 = GetConnection)
             {
-                await using var dbReader = await ExecuteReaderAsync(sql, connection2);
+                await using var dbReader = await ExecuteReaderAsync(sql, connection);
                 while (await dbReader.ReadAsync())
                 {
                     GetValues(dbReader, dupes, library);
