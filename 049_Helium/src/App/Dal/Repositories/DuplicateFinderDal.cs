@@ -28,12 +28,12 @@ namespace Helium.App.Dal.Repositories
               "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, tblDetail.songlength, " +
               "tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, tblDetail.Album, "+
               "tblDetail.RelYear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = "+
-              "tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) ORDER BY tblDetail.title, tblDetail.songlength ";
+              "tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) ORDER BY tblDetail.title, tblDetail.songlength ";
 
         private const string SqlDupe = "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, tblDetail.songlength, " +
             "tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, tblDetail.Album, "+
             "tblDetail.RelYear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = "+
-            "tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userId) ORDER BY tblDetail.title, tblDetail.songlength ";
+            "tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userId) ORDER BY tblDetail.title, tblDetail.songlength ";
 
         /// <summary>
         /// Sorting by artist first keeps equal artist and title pairs adjacent, with length as the
@@ -42,12 +42,12 @@ namespace Helium.App.Dal.Repositories
         private const string SqlDupeArtTitNou = "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, "+
               "tblDetail.songlength, tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, "+
               "tblDetail.Album, tblDetail.RelYear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating "+
-              "ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) ORDER BY tblDetail.Artist, tblDetail.title, tblDetail.songlength ";
+              "ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) ORDER BY tblDetail.Artist, tblDetail.title, tblDetail.songlength ";
 
         private const string SqlDupeArtTit = "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, "+
               "tblDetail.songlength, tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, "+
               "tblDetail.Album, tblDetail.RelYear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating "+
-              "ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userId) ORDER BY tblDetail.Artist, tblDetail.title, tblDetail.songlength ";
+              "ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userId) ORDER BY tblDetail.Artist, tblDetail.title, tblDetail.songlength ";
 
         /// <summary>
         /// The WHERE clause must stay in step with SqlDupe so the count matches the number of rows
@@ -55,27 +55,26 @@ namespace Helium.App.Dal.Repositories
         /// </summary>
         private const string SqlDupeCnt = "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail INNER JOIN " +
                                           "tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  " +
-                                          "(tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userId) ";
+                                          "(tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userId) ";
 
         private const string SqlDupeArtTitCnt = "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail INNER JOIN " +
                                                 "tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  " +
-                                                "(tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userId) ";
+                                                "(tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userId) ";
 
         /// <summary>
         /// The WHERE clause must stay in step with SqlDupeNou so the count matches GetDetails.
         /// </summary>
         private const string SqlDupeCntNou = "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail " +
                                           "INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  " +
-                                          "(tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) ";
+                                          "(tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) ";
 
         private const string SqlDupeArtTitCntNou = "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail INNER JOIN " +
                                                 "tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  " +
-                                                "(tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL)";
+                                                "(tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL)";
 
 
         /// <summary>
-        /// This returns only three columns. The reference reader also asks for a fourth, so each
-        /// row fails at that point.
+        /// This returns only three columns. The reference reader then leaves the album id at -1.
         /// </summary>
         public const string SqlGetTracksIds =
                      @"SELECT tblID.IDType, tblID.ID, tblID.ReferenceID FROM tblID 
@@ -480,19 +479,19 @@ namespace Helium.App.Dal.Repositories
         /// <returns></returns>
         public HeliumReferenceCollection GetIdsForDuplicateAlbums(IDataReader reader, int libraryId)
         {
-            // Columns are taken in the order type, id, refId, which is the order the SELECT
-            // supplies them. A row that cannot be converted ends the loop, and earlier rows are
-            // kept.
+            // Columns are taken in the order the SELECT supplies them: detail id, album id, id
+            // value. The type is the IDType 5 the query filters on. A row that cannot be converted
+            // ends the loop, and earlier rows are kept.
             var collection = new HeliumReferenceCollection(libraryId);
             while (reader.Read())
             {
                 try
                 {
-                    var type = DalUtils.GetInt(reader[0], -1);
-                    var id = DalUtils.GetString(reader[1]);
-                    var refId = DalUtils.GetInt(reader[2], -1);
+                    var refId = DalUtils.GetInt(reader[0], -1);
+                    var albumId = DalUtils.GetInt(reader[1], -1);
+                    var id = DalUtils.GetString(reader[2]);
 
-                    var refData = new ReferenceData { Id = id, RefId = refId, TypeId = type };
+                    var refData = new ReferenceData { Id = id, RefId = refId, TypeId = 5, AlbumId = albumId };
                     collection.ReferenceData.Add(refData);
                 }
                 catch
@@ -515,8 +514,8 @@ namespace Helium.App.Dal.Repositories
                     var id = DalUtils.GetString(reader[1]);
                     var refId = DalUtils.GetInt(reader[2], -1);
                     // The fourth column is the track's Album_ID and is stored in AlbumId. It
-                    // defaults to -1 when the column is null.
-                    var rank = DalUtils.GetInt(reader[3], -1);
+                    // defaults to -1 when the column is null or absent.
+                    var rank = reader.FieldCount > 3 ? DalUtils.GetInt(reader[3], -1) : -1;
 
                     var refData = new ReferenceData { Id = id, RefId = refId, TypeId = type, AlbumId = rank};
 
