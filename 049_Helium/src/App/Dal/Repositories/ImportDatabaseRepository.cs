@@ -707,9 +707,8 @@ namespace Helium.App.Dal.Repositories
                         metadata.AlbumVersion = DbHelpers.GetDbString(reader, 14);
                         metadata.EncodedBy = DbHelpers.GetDbString(reader, 15);
                         metadata.SoftwareSettings = DbHelpers.GetDbString(reader, 16);
-                        // A direct cast, so a NULL AddedDate on the parent throws and stops the
-                        // import.
-                        metadata.AddedDate = (DateTime)reader[17];
+                        // A NULL AddedDate on the parent gives the current time.
+                        metadata.AddedDate = DbHelpers.GetDbDateTime(reader, 17);
                         metadata.Albumid = DbHelpers.GetDbInt(reader, 18);
                         metadata.Album = DbHelpers.GetDbString(reader, 19);
                     }
