@@ -475,12 +475,16 @@ public class LabelViewRepository : RepositoryBase, ILabelViewDal
 
     /// <summary>
     /// Inserts without first checking whether the label exists, then looks the id up by the name as
-    /// passed in. For a name of 64 or more characters the row was stored cut to 63, so the lookup
-    /// uses the uncut name. If the fallback ran, the lookup also uses the original name, not
+    /// passed in. For a name of 64 or more characters the row is stored cut to 63, and the lookup
+    /// uses the same cut name. If the fallback ran, the lookup also uses the original name, not
     /// "Unknown".
     /// </summary>
     public int CreateLabel(string label)
     {
+        if (label.Length >= 64)
+        {
+            label = label.Substring(0, 63);
+        }
         InternalCreateLabelWithFallback(label);
         return InternalGetLabelId(label);
     }
