@@ -123,8 +123,8 @@ public class PlaylistRepository : RepositoryBase, IPlaylistDal
                     Name = DbHelpers.GetDbStringSafe(r, 2),
                     FolderId = DbHelpers.GetDbIntSafe(r, 3),
                     IsLocked = DbHelpers.GetDbIntSafe(r, 4) == 1,
-                    Shared = DbHelpers.GetDbIntSafe(r, 5) == 1,
-                    UserId = HeliumGlobal.Instance.ActiveUserId,
+                    Shared = true,
+                    UserId = DbHelpers.GetDbIntSafe(r, 5),
                     Created = created
                 };
                 res.Add(item);
