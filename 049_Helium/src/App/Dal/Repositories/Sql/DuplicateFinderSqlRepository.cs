@@ -14,7 +14,7 @@ public static class DuplicateFinderSqlRepository
 	/// </summary>
 	public static string GetTracksDupeNou()
 	{
-		return "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, tblDetail.songlength, tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, tblDetail.Album, tblDetail.relyear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) ORDER BY tblDetail.title, tblDetail.songlength ";
+		return "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, tblDetail.songlength, tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, tblDetail.Album, tblDetail.relyear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) ORDER BY tblDetail.title, tblDetail.songlength ";
 	}
 
 	/// <summary>
@@ -23,17 +23,17 @@ public static class DuplicateFinderSqlRepository
 	/// </summary>
 	public static string GetTracksDupeArtTit()
 	{
-		return "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, tblDetail.songlength, tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, tblDetail.Album, tblDetail.relyear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) ORDER BY tblDetail.Artist, tblDetail.title, tblDetail.songlength ";
+		return "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, tblDetail.songlength, tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, tblDetail.Album, tblDetail.relyear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) ORDER BY tblDetail.Artist, tblDetail.title, tblDetail.songlength ";
 	}
 
 	public static string GetTracksDupe()
 	{
-		return "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, tblDetail.songlength, tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, tblDetail.Album, tblDetail.relyear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userid) ORDER BY tblDetail.title, tblDetail.songlength ";
+		return "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, tblDetail.songlength, tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, tblDetail.Album, tblDetail.relyear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userid) ORDER BY tblDetail.title, tblDetail.songlength ";
 	}
 
 	public static string GetTrackslDupeArtTit()
 	{
-		return "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, tblDetail.songlength, tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, tblDetail.Album, tblDetail.relyear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userid) ORDER BY tblDetail.Artist, tblDetail.title, tblDetail.songlength ";
+		return "SELECT DISTINCT tblDetail.Detail_ID, tblDetail.title, tblDetail.artist, tblDetail.songlength, tblDetail.Bitrate, tblDetail.Path, tblDetail.Remix, tblDetail.Subtitle, tblDetail.FileName, tblDetail.Album, tblDetail.relyear, tblDetail.Genre, tblRating.Rating FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userid) ORDER BY tblDetail.Artist, tblDetail.title, tblDetail.songlength ";
 	}
 
 	/// <summary>
@@ -60,21 +60,21 @@ public static class DuplicateFinderSqlRepository
 	/// </summary>
 	public static string GetTracksDupeArtTitCntNou()
 	{
-		return "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL)";
+		return "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL)";
 	}
 
 	public static string GetTracksDupeCntNou()
 	{
-		return "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) ";
+		return "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) ";
 	}
 
 	public static string GetTracksDupeArtTitCnt()
 	{
-		return "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userid) ";
+		return "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userid) ";
 	}
 
 	public static string GetTracksDupeCnt()
 	{
-		return "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '''') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userid) ";
+		return "SELECT DISTINCT count(tblDetail.Detail_ID) FROM tblDetail INNER JOIN tblRating ON tblDetail.Detail_ID = tblRating.Detail_ID WHERE  (tblDetail.title <> '') and (tblDetail.Parent_Detail_ID IS NULL) and (tblRating.User_ID = @userid) ";
 	}
 }
