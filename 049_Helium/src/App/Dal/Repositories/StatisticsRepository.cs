@@ -1849,8 +1849,8 @@ namespace Helium.App.Dal.Repositories
         // All three totals use the artist chart's date mapping, so the caller must pass an Artist*
         // chart type for a non-empty window.
         res.UniqueArtists = await InternalGetUniqueArtistsForChart(chartTypes, dateTime);
-        res.TotalTracks = await InternalGetTotalPlaysForChart(chartTypes, dateTime);
-        res.TotalPlays = await InternalGetTotalTracksForChart(chartTypes, dateTime);
+        res.TotalTracks = await InternalGetTotalTracksForChart(chartTypes, dateTime);
+        res.TotalPlays = await InternalGetTotalPlaysForChart(chartTypes, dateTime);
       }
       catch (Exception e)
       {
