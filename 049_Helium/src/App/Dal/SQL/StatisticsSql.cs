@@ -38,7 +38,7 @@ public static class StatisticsSql
     public const string SQL_TOP_ARTISTS = "SELECT {0} Count(tblArtist_x_Detail.Detail_ID) as cnt, tblArtists.ArtistName FROM tblArtists INNER JOIN tblArtist_x_Detail ON tblArtists.Artist_ID = tblArtist_x_Detail.Artist_ID WHERE tblArtists.ArtistName <> '' GROUP BY tblArtists.ArtistName ORDER BY cnt desc {1}";
     public const string SQL_TOP_YEARS = "SELECT {0} Count(tblDetail.Detail_ID) as cnt, tblDetail.relyear FROM tblDetail WHERE tblDetail.relyear > 0 GROUP BY tblDetail.relyear ORDER BY cnt DESC {1}";
     public const string SQL_TOP_FILETYPES = "SELECT {0} COUNT(tblDetail.Detail_ID) as cnt, tblDetail.ItemType FROM tblDetail GROUP BY tblDetail.ItemType ORDER BY cnt DESC {1}";
-    public const string SQL_TOP_LABELS = "SELECT {0} COUNT(tblAlbums.Album_ID) as cnt, tblLabels.LabelName FROM tblDetail INNER JOIN FROM tblAlbums INNER JOIN tblDetail ON tbldetail.Album_ID = tblalbums.Album_ID INNER JOIN tblLabels_x_Detail ON tblDetail.Detail_ID = tblLabels_x_Detail.Detail_ID INNER JOIN tblLabels ON tblLabels_x_Detail.Label_ID = tblLabels.Label_ID WHERE tblLabels.LabelName <> '' GROUP BY tblLabels.LabelName ORDER BY cnt DESC {1}";
+    public const string SQL_TOP_LABELS = "SELECT {0} COUNT(tblAlbums.Album_ID) as cnt, tblLabels.LabelName FROM tblAlbums INNER JOIN tblDetail ON tbldetail.Album_ID = tblalbums.Album_ID INNER JOIN tblLabels_x_Detail ON tblDetail.Detail_ID = tblLabels_x_Detail.Detail_ID INNER JOIN tblLabels ON tblLabels_x_Detail.Label_ID = tblLabels.Label_ID WHERE tblLabels.LabelName <> '' GROUP BY tblLabels.LabelName ORDER BY cnt DESC {1}";
     /// <summary>
     /// TOP 8 is fixed in the text, so this form fits only servers that accept TOP. label_id 1 is
     /// excluded.
@@ -134,7 +134,7 @@ public static class StatisticsSql
     /// </summary>
     public const string SQL_TOP_ARTISTS_LIST = "select {0} count(tblArtists.Artist_id) as cnt, tblArtists.ArtistName, tblartists.artist_id from tblArtists inner join tblArtist_x_Detail on tblArtist_x_Detail.artist_id = tblArtists.artist_id inner join tblDetail on tblDetail.detail_id = tblArtist_x_Detail.detail_id where tblartists.artistname<> '' and tblartists.artistname<> 'various artists' group by tblArtists.artistName, tblartists.artist_id order by cnt desc, tblartists.artistname {1}";
     public const string SQL_TOP_YEARS_LIST = "select {0} count(tblDetail.Relyear) as cnt, tblDetail.Relyear from tblDetail where tblDetail.Relyear > 0 group by(tblDetail.Relyear) order by cnt desc, tblDetail.Relyear {1}";
-    public const string SQL_TOP_LABELS_LIST = "select {0} count(tbllabels.label_id) as cnt, tbllabels.labelname from tbllabels where tbllabels.labelname <> '' group by(tbllabels.labelname) order by cnt desc, tbllabels.labelname {1}";
+    public const string SQL_TOP_LABELS_LIST = "select {0} count(tbllabels_x_detail.detail_id) as cnt, tbllabels.labelname from tbllabels inner join tbllabels_x_detail on tbllabels_x_detail.label_id = tbllabels.label_id where tbllabels.labelname <> '' group by(tbllabels.labelname) order by cnt desc, tbllabels.labelname {1}";
 
     /// <summary>
     /// Counts albums per release year from tblAlbums. The next query counts tracks per recording
