@@ -30,11 +30,11 @@ namespace Helium.Dal.Helpers
 
             using (var fs = new FileStream(imagetoOpen, FileMode.Open, FileAccess.Read))
             {
-                Image image = Image.FromStream(fs);
+                using (Image image = Image.FromStream(fs))
                 
                 // cropPictures is inverted: crop means not keeping the aspect ratio. The thumbnail
                 // is always 256 by 256.
-                Image output = ResizeImage(image, new Size(256, 256),!cropPictures);
+                using (Image output = ResizeImage(image, new Size(256, 256),!cropPictures))
                 output.Save(newFile, ImageFormat.Jpeg);
             }
 
@@ -52,9 +52,9 @@ namespace Helium.Dal.Helpers
             
             using (var fs = new FileStream(imagetoOpen, FileMode.Open, FileAccess.Read))
             {
-                Image image = Image.FromStream(fs);
+                using (Image image = Image.FromStream(fs))
                 
-                Image output = ResizeImage(image, new Size(width, height),!cropPictures);
+                using (Image output = ResizeImage(image, new Size(width, height),!cropPictures))
                 output.Save(ms, ImageFormat.Jpeg);
             }
 
