@@ -118,7 +118,7 @@ namespace Helium.Dal.Repositories
             var sql =
                 $"INSERT INTO tblAlbumCollections (CollectionName) VALUES ({DbHelpers.QuotedArg(name)})";
             ExecuteNonQuery(sql);
-            sql = $"SELECT AlbumCollection_ID FROM tblAlbumCollections WHERE CollectionName={DbHelpers.QuotedArg(name)}";
+            sql = $"SELECT MAX(AlbumCollection_ID) FROM tblAlbumCollections WHERE CollectionName={DbHelpers.QuotedArg(name)}";
             return ExecuteScalarAsInt(sql, -1);
         }
 

@@ -915,8 +915,8 @@ namespace Helium.App.Dal.Repositories
         }
 
         /// <summary>
-        /// The collection is created first and its id is then looked up by name, so two collections
-        /// with the same name can return the other one's id.
+        /// The collection is created first and its id is then looked up by name; the highest id
+        /// with that name is the new one.
         /// </summary>
         public async Task<int> CreateNewAlbumCollectionAsync(string name)
         {

@@ -600,8 +600,8 @@ namespace Helium.App.Dal.Repositories.Sql
 				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
 				case DatabaseTypes.PostgreSQL:
-					// The new id is not returned; GetCollectionIdByName reads it back by name. If
-					// two collections share a name, that lookup returns more than one row.
+					// The new id is not returned; GetCollectionIdByName reads it back by name and
+					// takes the highest id, which is the new row's.
 					sql = "INSERT INTO tblAlbumCollections (CollectionName) VALUES (@name)";
 					break;
 				default:
@@ -619,7 +619,7 @@ namespace Helium.App.Dal.Repositories.Sql
 				case DatabaseTypes.MySQL:
 				case DatabaseTypes.SQLite:
 				case DatabaseTypes.PostgreSQL:
-					sql = "SELECT AlbumCollection_ID FROM tblAlbumCollections WHERE CollectionName=@name";
+					sql = "SELECT MAX(AlbumCollection_ID) FROM tblAlbumCollections WHERE CollectionName=@name";
 					break;
 				default:
 					sql = string.Empty;
