@@ -787,6 +787,7 @@ namespace Helium.Dal.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
