@@ -2550,8 +2550,8 @@ namespace Helium.Dal.Repositories
 
         /// <summary>
         /// This adds a NULL rating row for each track that has no row for the active user. Then,
-        /// for albums and artists with more than one row for this user, it deletes every row for
-        /// that album or artist and inserts a single row with rating 0.
+        /// for albums and artists with more than one row for this user, it deletes this user's rows
+        /// for that album or artist and inserts a single row with rating 0 for this user.
         /// </summary>
         public void RepairRatings()
         {
@@ -2610,9 +2610,9 @@ namespace Helium.Dal.Repositories
 
                 foreach (int i in albumIds)
                 {
-                    sql = string.Format($"delete from tblalbumrating where album_id={i}");
+                    sql = string.Format($"delete from tblalbumrating where album_id={i} and user_id={HeliumGlobal.Instance.ActiveUserId}");
                     ExecuteNonQuery(sql);
-                    sql = string.Format($"insert into tblalbumrating (album_id, rating) VALUES ({i}, 0)");
+                    sql = string.Format($"insert into tblalbumrating (album_id, rating, user_id) VALUES ({i}, 0, {HeliumGlobal.Instance.ActiveUserId})");
                     ExecuteNonQuery(sql);
                 }
 
@@ -2628,9 +2628,9 @@ namespace Helium.Dal.Repositories
 
                 foreach (int i in albumIds)
                 {
-                    sql = string.Format($"delete from tblartistrating where artist_id={i}");
+                    sql = string.Format($"delete from tblartistrating where artist_id={i} and user_id={HeliumGlobal.Instance.ActiveUserId}");
                     ExecuteNonQuery(sql);
-                    sql = string.Format($"insert into tblartistrating (artist_id, rating) VALUES ({i}, 0)");
+                    sql = string.Format($"insert into tblartistrating (artist_id, rating, user_id) VALUES ({i}, 0, {HeliumGlobal.Instance.ActiveUserId})");
                     ExecuteNonQuery(sql);
                 }
         }
