@@ -123,7 +123,7 @@ namespace Helium.Dal.Repositories
             ExecuteNonQuery(sql);
 
             // select new playlist so we can return the id to the caller.
-            sql = string.Format("SELECT Playlist_Id FROM tblPlaylists WHERE Name={0}", DbHelpers.QuotedArg(name));
+            sql = string.Format("SELECT Max(Playlist_Id) FROM tblPlaylists WHERE Name={0} AND User_Id={1}", DbHelpers.QuotedArg(name), HeliumGlobal.Instance.ActiveUserId);
 
             var obj = ExecuteScalar(sql);
 
@@ -622,9 +622,12 @@ namespace Helium.Dal.Repositories
 
         public int GetPlaylistIdByAttributes(string name, int folderId)
         {              
-            var sql = string.Format("SELECT playlist_id FROM tblPlaylists WHERE Name={0} AND folder_id={1}", DbHelpers.QuotedArg(name), folderId);
-            // Returns -1 when nothing matches. Because of folder_id = value, a top-level playlist
-            // with a NULL folder is never found.
+            var folderExpr = "=" + folderId;
+            if (folderId <= 0)
+                folderExpr = "IS NULL";
+            var sql = string.Format("SELECT playlist_id FROM tblPlaylists WHERE Name={0} AND folder_id {1}", DbHelpers.QuotedArg(name), folderExpr);
+            // Returns -1 when nothing matches. A folderId of zero or less matches a top-level
+            // playlist with a NULL folder.
             return ExecuteScalarAsInt(sql, -1);
         }
 

@@ -836,12 +836,12 @@ public static class PlaylistSqlRepository
     /// </summary>
     public static string GetPlaylistIdByName(DatabaseTypes database)
     {
-        // This is not limited by user or folder, so a name shared by several playlists returns
-        // every matching id.
+        // This is not limited by user or folder; of a name shared by several playlists the
+        // highest id, the newest playlist, is returned.
         return database switch
         {
             DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
-                @"SELECT Playlist_Id FROM tblPlaylists WHERE Name=@name",
+                @"SELECT Max(Playlist_Id) FROM tblPlaylists WHERE Name=@name",
             _ => string.Empty
         };
 
