@@ -102,7 +102,7 @@ namespace Helium.Dal.SQL
         public static string SELECT_REMIX = "distinct tblDetail.Remix";
         public static string WHERE_REMIX = "tblDetail.Remix IS NOT NULL AND tblDetail.Remix <> ''";
         public static string SELECT_SONGLENGTH = "distinct CONVERT(NVARCHAR,DATEADD(ss,tblDetail.songlength,0),108), tblDetail.songlength";
-        public static string SELECT_SONGLENGTH_MYSQL = "distinct CAST(TIME(tblDetail.songlength) AS CHAR), tblDetail.songlength";
+        public static string SELECT_SONGLENGTH_MYSQL = "distinct CAST(SEC_TO_TIME(tblDetail.songlength) AS CHAR), tblDetail.songlength";
         public static string WHERE_SONGLENGTH = "tblDetail.songlength >= 0";
         public static string SELECT_LIBRARY = "distinct CASE \r\n" +
 "      WHEN CHARINDEX('\\', replace(lower(tblDetail.path), lower('{0}'),''))  <= 0 THEN  \r\n" +
