@@ -60,9 +60,9 @@ namespace ZalreLia.AudioFormats.WavPack
 
                 byte[] magic = reader.ReadBytes(4);
 
-                // ReadBytes returns fewer than 4 bytes near the end, and indexing then throws
-                // IndexOutOfRangeException, which the IOException catch does not handle.
-                if (magic[0] != Magic[0] || magic[1] != Magic[1] || magic[2] != Magic[2] || magic[3] != Magic[3])
+                // ReadBytes returns fewer than 4 bytes near the end, so the length is checked
+                // before indexing.
+                if (magic.Length < 4 || magic[0] != Magic[0] || magic[1] != Magic[1] || magic[2] != Magic[2] || magic[3] != Magic[3])
                 {
                     IsValid = false;
                     Exists = false;
