@@ -198,7 +198,7 @@ public sealed class AsfFile
         var objects=_objects.Where(o=>o.Id!=PaddingId).ToList();
         Replace(objects,ContentDescriptionId,RenderContentDescription());
         Replace(objects,ExtendedContentDescriptionId,RenderExtendedContentDescription());
-        if(HasExtension||LibraryRecords.Count>0)Replace(objects,HeaderExtensionId,RenderExtension());
+        if(HasExtension||LibraryRecords.Count>0||Descriptors.Exists(IsOversized))Replace(objects,HeaderExtensionId,RenderExtension());
         var rendered=30L+objects.Sum(o=>(long)o.Data.Length);
         var padding=OriginalHeaderSize-rendered;
         // A gap of 24 or more becomes one padding object of exactly that size, so the media data
@@ -253,12 +253,13 @@ public sealed class AsfFile
     byte[] RenderExtendedContentDescription()
     {
         using var payload=new MemoryStream();
-        payload.Write(Word(Descriptors.Count));
-        foreach(var descriptor in Descriptors)
+        var descriptors=Descriptors.Where(d=>!IsOversized(d)).ToList();
+        payload.Write(Word(descriptors.Count));
+        foreach(var descriptor in descriptors)
         {
             var name=AsfDescriptor.RenderUnicode(descriptor.Name);
             // Only Unicode values over 65535 bytes are cut down to fit the 16-bit length; other
-            // types are written as stored.
+            // types over that size go to the metadata library instead.
             var value=descriptor.Type==AsfDataType.Unicode&&descriptor.Value.Length>MAX_VALUE_LENGTH?FitUnicode(descriptor.ToString()):descriptor.Value;
             payload.Write(Word(name.Length));
             payload.Write(name);
@@ -268,6 +269,7 @@ public sealed class AsfFile
         }
         return RenderObject(ExtendedContentDescriptionId,payload.ToArray());
     }
+    static bool IsOversized(AsfDescriptor descriptor)=>descriptor.Type!=AsfDataType.Unicode&&descriptor.Value.Length>MAX_VALUE_LENGTH;
     static byte[] FitUnicode(string text)
     {
         var rendered=AsfDescriptor.RenderUnicode(text);
@@ -278,8 +280,9 @@ public sealed class AsfFile
     byte[] RenderMetadataLibrary()
     {
         using var payload=new MemoryStream();
-        payload.Write(Word(LibraryRecords.Count));
-        foreach(var record in LibraryRecords)
+        var records=LibraryRecords.Concat(Descriptors.Where(IsOversized).Select(d=>new AsfRecord(0,0,d.Name,d.Type,d.Value))).ToList();
+        payload.Write(Word(records.Count));
+        foreach(var record in records)
         {
             var name=AsfDescriptor.RenderUnicode(record.Name);
             payload.Write(Word(record.Language));
