@@ -21,7 +21,14 @@ namespace ZalreLia.Helpers
 
             // A return of 0 means the call failed, for example when the path doesn't exist. In
             // that case the long path is returned unchanged.
-            if (GetShortPathName(longPath, shortPath, shortPath.Capacity) == 0)
+            int length = GetShortPathName(longPath, shortPath, shortPath.Capacity);
+            if (length > shortPath.Capacity)
+            {
+                shortPath = new StringBuilder(length);
+                length = GetShortPathName(longPath, shortPath, shortPath.Capacity);
+            }
+
+            if (length == 0 || length >= shortPath.Capacity)
             {
                 return longPath;
             }
