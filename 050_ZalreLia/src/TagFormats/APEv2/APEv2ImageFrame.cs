@@ -27,7 +27,7 @@ namespace ZalreLia.TagFormats.APEv2
 
         protected override bool getExists()
         {
-            return PictureData.Length > 0;
+            return PictureData != null && PictureData.Length > 0;
         }
 
         public override void LoadFromStream(Stream stream, bool unsynchroization = false)
@@ -62,7 +62,7 @@ namespace ZalreLia.TagFormats.APEv2
 
             using (var writer = new BinaryWriter(stream, Encoding.UTF8, true))
             {
-                var size = Description.Length + 1; // Description string, plus terminating zero
+                var size = Encoding.UTF8.GetByteCount(Description) + 1; // Description string, plus terminating zero
                 size += PictureData.Length; // any data.
                 writer.Write(size);
                 size = 2;

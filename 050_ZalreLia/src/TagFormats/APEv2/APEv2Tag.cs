@@ -404,12 +404,12 @@ namespace ZalreLia.TagFormats.APEv2
 				{
 					if (item.Exists)
 					{
-						// Example: key Artist with content Abba gives 8 + 6 + 1 + 4 = 19. Lengths
-						// are string lengths in characters.
+						// Example: key Artist with content Abba gives 8 + 6 + 1 + 4 = 19. The
+						// content counts its UTF-8 bytes, as written: "é" counts 2.
 						var itemText = (APEv2TextFrame)item;
 						//  written size is, 8 bytes for the item size and item flags,
 						//  as well as one null byte at the end
-						size += 8 + itemText.Key.Length + 1 + itemText.Content.Length;
+						size += 8 + itemText.Key.Length + 1 + Encoding.UTF8.GetByteCount(itemText.Content);
 						numItems++;
 					}
 				}
@@ -423,7 +423,7 @@ namespace ZalreLia.TagFormats.APEv2
 						var pictureTypeName = TagHelpers.PictureTypeDisplayName(itemImg.PictureType);
 						//  written size is, 8 bytes for the item size and item flags,
 						//  as well as one null byte at the end
-						size += 8 + pictureTypeName.Length + 1 + itemImg.Description.Length + 1 + itemImg.PictureData.Length;
+						size += 8 + pictureTypeName.Length + 1 + Encoding.UTF8.GetByteCount(itemImg.Description) + 1 + itemImg.PictureData.Length;
 						numItems++;
 					}
 				}
