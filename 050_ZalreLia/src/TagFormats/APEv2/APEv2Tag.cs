@@ -221,7 +221,7 @@ namespace ZalreLia.TagFormats.APEv2
 					_offsetInStream = stream.Position;
 				}
 
-				if (_validHeader)
+				if (!_hasHeader || _validHeader)
 				{
 					ReadIndividualFields();
 					_tagExists = true;
