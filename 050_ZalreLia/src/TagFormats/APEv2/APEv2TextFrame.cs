@@ -38,9 +38,15 @@ namespace ZalreLia.TagFormats.APEv2
             using (var reader = new BinaryReader(stream, Encoding.UTF8, true))
             {
                 this._tagLength = reader.ReadInt32();
-                // Above 1 MiB the item is blanked, and flags, key and value are not read.
+                // Above 1 MiB the item is blanked, and its flags, key and value are read past.
                 if (this._tagLength > 1048576)
                 {
+                    this._tagFlags = (UInt32)reader.ReadInt32();
+                    ImTagHelpers.GetNullTerminatedString(reader.BaseStream);
+                    if (stream.CanSeek)
+                        stream.Seek(this._tagLength, SeekOrigin.Current);
+                    else
+                        reader.ReadBytes(this._tagLength);
                     this.Content = String.Empty;
                     this.Key = String.Empty;
                     return;
