@@ -115,10 +115,11 @@ namespace ZalreLia.TagFormats
             // backup image position if we need defaulting...
             if (needDefaultHandling)
             {
-                // Clear() also drops _textEncoding to Undefined, so neither switch branch runs and
-                // overflow stays zero, so no image data is read.
+                // The frame is emptied and parsing of it stops here, so no byte after the frame
+                // end is read.
                 stream.Position = imagePosition + frameSize;
                 Clear();
+                return;
             }
 
             data = stream.ReadByte();

@@ -133,11 +133,12 @@ public class Id3V2APICFrame : Id3V2BaseTagFrame
             }
 
             // A MIME type of "-->" marks an unreadable embedding: the stream is moved to the frame
-            // end and all fields are reset, so what follows reads past this frame.
+            // end, all fields are reset and parsing of this frame stops.
             if (incorrectEmbedded)
             {
                 stream.Position = beginPos + frameSize;
                 Clear();
+                return;
             }
 
             encoding = stream.ReadByte();
@@ -443,6 +444,10 @@ public class Id3V2APICFrame : Id3V2BaseTagFrame
             {
                 frameSize += ImTagHelpers.GetZeroStringLength(Description);
             }
+        }
+        else if (ImTagHelpers.ContainsUnicodeCharacter(Description))
+        {
+            frameSize += ImTagHelpers.GetLengthOfUnicodeBOMString(Description, true);
         }
         else
         {
