@@ -235,7 +235,7 @@ namespace ZalreLia.TagFormats.ID3v2
 
             stream.WriteByte((byte) textEncoding);
 
-            if (Language == null) Language = "ENG";
+            if (string.IsNullOrEmpty(Language)) Language = "ENG";
 
             var langBytes = Encoding.ASCII.GetBytes(Language);
             stream.Write(langBytes, 0, langBytes.Length);
