@@ -43,9 +43,9 @@ namespace ZalreLia.TagFormats
                     }
                     else
                     {
-                        // Treated as already carrying a BOM if the first byte is FF or the second
-                        // is EF; no second BOM is written then.
-                        var dataDidHeBOM = g[0] == 255 || g[1] == 239;
+                        // Treated as already carrying a BOM only if it starts with FF FE; no
+                        // second BOM is written then.
+                        var dataDidHeBOM = g[0] == 255 && g[1] == 254;
                         if (!dataDidHeBOM)
                         {
                             byte[] preBom = Encoding.Unicode.GetPreamble();

@@ -58,7 +58,7 @@ public static class Id3V2Helpers
                 }
                 else
                 {
-                    if (bytes[0] != 255 && bytes[1] != 239)
+                    if (bytes[0] != 255 || bytes[1] != 254)
                     {
                         var he = Encoding.Unicode.GetPreamble();
                         stream.Write(he, 0, he.Length);
