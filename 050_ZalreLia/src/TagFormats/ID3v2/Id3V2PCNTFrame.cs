@@ -20,7 +20,7 @@ namespace ZalreLia.TagFormats.ID3v2
 
             using (var reader = new BinaryReader(stream, Encoding.ASCII, true))
             {
-                Counter = reader.ReadUInt32();
+                Counter = (uint)(reader.ReadByte() << 24 | reader.ReadByte() << 16 | reader.ReadByte() << 8 | reader.ReadByte());
             }
         }
 
@@ -30,7 +30,7 @@ namespace ZalreLia.TagFormats.ID3v2
             
 			using (var writer = new BinaryWriter(stream, Encoding.ASCII, true))
             {
-                writer.Write(Counter);
+                writer.Write(new[] { (byte)(Counter >> 24), (byte)(Counter >> 16), (byte)(Counter >> 8), (byte)Counter });
             }
         }
 
