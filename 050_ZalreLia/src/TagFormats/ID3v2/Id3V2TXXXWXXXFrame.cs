@@ -128,7 +128,7 @@ namespace ZalreLia.TagFormats.ID3v2
                         else
                         {
                             this.Description = ImTagHelpers.GetNullTerminatedString(stream);
-                            lengthOfString = (int)this.frameSize - Description.Length + 1;
+                            lengthOfString = (int)this.frameSize - Description.Length - 1;
                         }
 
                         // check for BOM string
@@ -148,8 +148,8 @@ namespace ZalreLia.TagFormats.ID3v2
                 default:
                    break;
             }
-            this.Description = this.Description.Trim(new[] { ' ', '\0' });
-            this.Content = Content.Trim(new[] { ' ', '\0' });
+            this.Description = (this.Description ?? string.Empty).Trim(new[] { ' ', '\0' });
+            this.Content = (Content ?? string.Empty).Trim(new[] { ' ', '\0' });
 
         }
 
