@@ -209,15 +209,15 @@ namespace ZalreLia.TagFormats
         /// </summary>
         public void SaveToStream(Stream stream)
         {
-            // Text is encoded as ASCII, so characters outside ASCII are written as '?' even though
-            // reading uses ISO-8859-1. The writer leaves the stream open.
+            // Text fields are encoded as ISO-8859-1, matching how they are read. The writer leaves
+            // the stream open.
             using (var writer = new BinaryWriter(stream, Encoding.ASCII, true))
             {
                 writer.Write(Encoding.ASCII.GetBytes(TAG_ID)); // Header.
 
                 // Title.
                 if (titleFrame.Exists)
-                    writer.Write(Encoding.ASCII.GetBytes(TrimToLength(titleFrame.Content, 30)));
+                    writer.Write(Encoding.GetEncoding("iso-8859-1").GetBytes(TrimToLength(titleFrame.Content, 30)));
                 else
                 {
                     writeEmptyData(writer, 30);
@@ -225,7 +225,7 @@ namespace ZalreLia.TagFormats
 
                 // Artist.
                 if (artistFrame.Exists)
-                    writer.Write(Encoding.ASCII.GetBytes(TrimToLength(artistFrame.Content, 30)));
+                    writer.Write(Encoding.GetEncoding("iso-8859-1").GetBytes(TrimToLength(artistFrame.Content, 30)));
                 else
                 {
                     writeEmptyData(writer, 30);
@@ -235,7 +235,7 @@ namespace ZalreLia.TagFormats
 
                 // Album.
                 if (albumFrame.Exists)
-                    writer.Write(Encoding.ASCII.GetBytes(TrimToLength(albumFrame.Content, 30)));
+                    writer.Write(Encoding.GetEncoding("iso-8859-1").GetBytes(TrimToLength(albumFrame.Content, 30)));
                 else
                 {
                     writeEmptyData(writer, 30);
@@ -254,7 +254,7 @@ namespace ZalreLia.TagFormats
                 if (trackFrame.Exists)
                 {
                     if (commentFrame.Exists)
-                        writer.Write(Encoding.ASCII.GetBytes(TrimToLength(commentFrame.Content, 28)));
+                        writer.Write(Encoding.GetEncoding("iso-8859-1").GetBytes(TrimToLength(commentFrame.Content, 28)));
                     else
                     {
                         writeEmptyData(writer, 28);
@@ -268,7 +268,7 @@ namespace ZalreLia.TagFormats
                 else
                 {
                     if (commentFrame.Exists)
-                        writer.Write(Encoding.ASCII.GetBytes(TrimToLength(commentFrame.Content, 30)));
+                        writer.Write(Encoding.GetEncoding("iso-8859-1").GetBytes(TrimToLength(commentFrame.Content, 30)));
                     else
                     {
                         writeEmptyData(writer, 30);
