@@ -338,6 +338,8 @@ namespace ZalreLia.TagFormats
                     frameSize += Description.GetZeroStringLength();
                 }
             }
+            else if (IMTagHelpers.ContainsUnicodeCharacter(Description))
+                frameSize += Description.GetLengthOfUnicodeBOMString(true);
             else
                 frameSize += Description.GetZeroStringLength();
 
