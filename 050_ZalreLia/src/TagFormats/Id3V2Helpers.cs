@@ -181,7 +181,7 @@ namespace ZalreLia.TagFormats
             {
                 var reBalGenre = retvalue.Replace(",", "");
                 reBalGenre = reBalGenre.Trim();
-                if (reBalGenre != bal) retvalue += reBalGenre + ", ";
+                if (reBalGenre != bal) retvalue += bal + ", ";
                 else retvalue = bal;
             }
 
