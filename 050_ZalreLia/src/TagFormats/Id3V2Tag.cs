@@ -137,7 +137,7 @@ namespace ZalreLia.TagFormats
                 {
                     if (stream.Position < PaddingSize)
                     {
-                        long paddingSize = PaddingSize - stream.Position - 10;
+                        long paddingSize = PaddingSize - (stream.Position - 10);
                         id3V2InternalHeader.Update(PaddingSize, TagModes);
                         byte[] buffer = new byte[paddingSize];
 
@@ -281,7 +281,6 @@ namespace ZalreLia.TagFormats
 
                 switch (releaseType)
                 {
-                    case ReleaseTypes.Album:
                     case ReleaseTypes.Sampler:
                     case ReleaseTypes.Compilation:
                         //TFlag
@@ -585,7 +584,7 @@ namespace ZalreLia.TagFormats
                     }
                 }
 
-                return Count > 0;
+                return Count > 1;
             }
         }
 
