@@ -21,7 +21,7 @@ namespace ZalreLia.TagFormats
         /// <summary>
         /// This option is not recommended
         /// </summary>
-        UnicodeNoBOM = 0x01,
+        UnicodeNoBOM = 0x02,
         /// <summary>
         /// Text is encoded using a UTF-8 encoding. UTF-8 is recommended.
         /// </summary>
