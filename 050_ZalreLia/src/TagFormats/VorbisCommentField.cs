@@ -43,7 +43,7 @@ namespace ZalreLia.TagFormats
                 if (pos3 > -1)
                 {
                     var key = text.Substring(0, pos3);
-                    Key = key.Trim().ToUpper();
+                    Key = key.Trim().ToUpperInvariant();
                     var val = text.Substring(pos3 + 1);
                     SetContent(val);
                 }

@@ -128,7 +128,7 @@ public class VorbisCommentField : BaseTextFrame
         {
             var temp = tagString[..equalPos];
             // Keys are normalised to upper case so that they match the ordinal field sets.
-            Key = temp.Trim().ToUpper();
+            Key = temp.Trim().ToUpperInvariant();
             var content = tagString[(equalPos + 1)..];
             SetContent(content);
         }
