@@ -109,7 +109,7 @@ public class VorbisPicture
     /// </summary>
     public void LoadPictureFromFile(string filename, ImPictureFrame source)
     {
-        using var fs = new FileStream(filename, FileMode.Open);
+        using var fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
 
         // Init block
         _pictureSize = (int)fs.Length;
