@@ -44,7 +44,7 @@ namespace ZalreLia.TagFormats
         public static List<string> EncodedByList = new List<string> { "ENCODED-BY", "ENCODED BY", "ENCODED BY" };
         public static List<string> LyricistList = new List<string> { "LYRICIST" };
         public static List<string> MoodList = new List<string> { "MOOD" };
-        public static List<string> OriginalFilenameList = new List<string> { "ORIGINALFILENAME", "H2_ORIGINAL_LYRICIST" };
+        public static List<string> OriginalFilenameList = new List<string> { "ORIGINALFILENAME", "H2_ORIGINAL_FILENAME" };
         public static List<string> PreferenceList = new List<string> { "PREFERENCE", "H2_PREFERENCE" };
         public static List<string> PublisherList = new List<string> { "PUBLISHER", "ORGANIZATION" };
         public static List<string> SituationList = new List<string> { "SITUATION", "H2_SITUATION" };
