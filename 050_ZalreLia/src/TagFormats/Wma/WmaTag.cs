@@ -887,7 +887,11 @@ namespace ZalreLia.TagFormats.Wma
         void SetString(string key, string content)
         {
             var match = _attributeList.FirstOrDefault(k => k.AttributeName == key);
-            if (match != null) match.StringContent = content;
+            if (match != null)
+            {
+                match.StringContent = content;
+                match.AttributeType = WMT_ATTR_DATATYPE.WMT_TYPE_STRING;
+            }
             else
             {
                 match = new WmaAttribute
