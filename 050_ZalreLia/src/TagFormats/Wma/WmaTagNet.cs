@@ -83,7 +83,7 @@ public class WmaTagNet : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         var properties = file.Properties;
         // Several codecs are joined with commas; with no codec entries, the fixed text "Unknown
         // codec" is used.
-        Version = properties.Codecs.Any() ? String.Join(",", properties.Codecs) : "Unknown codec";
+        Version = properties.Codecs.Any() ? String.Join(",", properties.Codecs.Select(c => c?.Description)) : "Unknown codec";
         // Reads IsVBR from the loaded descriptors with a case-sensitive match, unlike the
         // case-insensitive lookups in GetTextFrame.
         var isVariableBitrate = Descriptors.FirstOrDefault(x => x.Name.Equals("IsVBR"));
