@@ -195,13 +195,13 @@ public sealed class AzureTableReportingService : IExceptionReportingService
             entity.ClosedBy = null;
         }
 
-        // Merge mode leaves properties not set on this entity untouched, while the ETag makes the
-        // write conditional.
+        // Replace mode writes the whole entity, so properties set to null are removed, while the
+        // ETag makes the write conditional.
         await _tableClient
             .UpdateEntityAsync(
                 entity,
                 entity.ETag,
-                TableUpdateMode.Merge,
+                TableUpdateMode.Replace,
                 cancellationToken)
             .ConfigureAwait(false);
     }

@@ -109,7 +109,7 @@ public sealed class ExceptionReportStore
 
         // Passing the ETag makes the update fail with 412 if the row changed after it was read, so
         // no concurrent increment is lost.
-        await _tableClient.UpdateEntityAsync(entity, entity.ETag, cancellationToken: cancellationToken).ConfigureAwait(false);
+        await _tableClient.UpdateEntityAsync(entity, entity.ETag, TableUpdateMode.Replace, cancellationToken).ConfigureAwait(false);
     }
 
     /// <summary>
