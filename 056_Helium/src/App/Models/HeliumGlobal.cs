@@ -207,14 +207,17 @@ namespace Helium.App.Models
 
         private string _tempPath;
         /// <summary>
-        /// Every read creates the folder if it is missing, including the read made when the
+        /// Every read with a path set creates the folder if it is missing, including the read made when the
         /// settings are serialized.
         /// </summary>
         public string TempPath
         {
             get
             {
-                Directory.CreateDirectory(_tempPath);
+                if (!string.IsNullOrEmpty(_tempPath))
+                {
+                    Directory.CreateDirectory(_tempPath);
+                }
                 return _tempPath;
             }
             set => _tempPath = value;
