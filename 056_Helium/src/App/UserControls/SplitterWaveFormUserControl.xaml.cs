@@ -321,10 +321,13 @@ public partial class SplitterWaveFormUserControl : UserControl
                         return;
                     }
     
+                    double scale = (double)newBitmap.PixelWidth / width;
+                    int zoomedStart = (int)(startX * scale);
+                    int zoomedEnd = Math.Min(newBitmap.PixelWidth, (int)Math.Ceiling((startX + count) * scale));
                     WaveformRenderer.DrawSegmentColumns(
                         newBitmap,
                         data,
-                        startX, count,
+                        zoomedStart, zoomedEnd - zoomedStart,
                         0, data.TotalDurationSeconds,
                         NewWaveFormColors.FrequencyColored
                     );
