@@ -218,11 +218,14 @@ namespace Streamer.Configuration.Encryption
             byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
             // Start decrypting.
-            int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+            int decryptedByteCount = 0;
+            int bytesRead;
+            while ((bytesRead = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0)
+                decryptedByteCount += bytesRead;
 
             // Close both streams.
             memoryStream.Close();
-            // Only one Read is made, so decryptedByteCount must cover the whole plaintext; the
+            // Reads repeat until the stream ends, so decryptedByteCount covers the whole plaintext; the
             // buffer is as long as the ciphertext, which is never shorter.
             cryptoStream.Close();
 
