@@ -20,7 +20,8 @@ namespace Streamer.Launcher.Extensions
         /// <returns>ConfigurationParams ready for API configuration</returns>
         public static ConfigurationParams ToConfigurationParams(this ConfigurationModel configurationModel, bool encryptPassword = true)
         {
-            // Both passwords go through SimpleEncryptDecrypt.Encrypt here. A null certificate
+            // The database password goes through SimpleEncryptDecrypt.Encrypt only when encryptPassword
+            // is true; the certificate password always does. A null certificate
             // password is replaced with an empty string before encryption.
             return new ConfigurationParams(
                 new DataSource
@@ -28,7 +29,7 @@ namespace Streamer.Launcher.Extensions
                     Filename = configurationModel.DatabaseFileName,
                     Port = configurationModel.DatabasePort,
                     DatabaseType = configurationModel.DatabaseType,
-                    Password = SimpleEncryptDecrypt.Encrypt(configurationModel.DatabasePassword),
+                    Password = encryptPassword ? SimpleEncryptDecrypt.Encrypt(configurationModel.DatabasePassword) : configurationModel.DatabasePassword,
                     PasswordFormat = encryptPassword ? PasswordFormat.Encrypted : PasswordFormat.Plain,
                     DatabaseName = configurationModel.DatabaseName,
                     ServerName = configurationModel.DatabaseServerName,
