@@ -84,11 +84,22 @@ namespace Streamer.Launcher.Infrastructure.Wpf
         }
 
         /// <summary>
-        /// Attaches or detaches the change handler only for RadPasswordBox. Other element types are
-        /// ignored here.
+        /// Attaches or detaches the change handler for PasswordBox and RadPasswordBox. Other element
+        /// types are ignored here.
         /// </summary>
         private static void OnBindPasswordChanged(DependencyObject dp, DependencyPropertyChangedEventArgs e)
         {
+            if (dp is PasswordBox plainBox)
+            {
+                if ((bool)e.OldValue)
+                    plainBox.PasswordChanged -= HandlePasswordChanged;
+
+                if ((bool)e.NewValue)
+                    plainBox.PasswordChanged += HandlePasswordChanged;
+
+                return;
+            }
+
             if (!(dp is RadPasswordBox passwordBox))
                 return;
 
