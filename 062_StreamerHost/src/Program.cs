@@ -4,6 +4,7 @@ using Topshelf;
 using NLog;
 using Streamer.AppBootstrapper;
 using Streamer.Configuration;
+using Streamer.Utils;
 using Streamer.Utils.Helpers;
 using Path = System.IO.Path;
 using FileSystemHelper = Streamer.Utils.Helpers.FileSystemHelper;
