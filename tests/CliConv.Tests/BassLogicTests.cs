@@ -115,6 +115,23 @@ namespace CliConv.Tests
             Assert.StartsWith("Unable to load plugin: ", error.InnerException.Message);
         }
 
+        [Fact]
+        public void Bpm_UndecodableFile_FailsInsteadOfReturningATempo()
+        {
+            var plugins = Path.Combine(_bass, Environment.Is64BitProcess ? "x64" : "x86");
+            Directory.CreateDirectory(plugins);
+            foreach (var plugin in new[] { "bass_aac.dll", "bass_fx.dll", "bass_alac.dll", "bassape.dll", "bass_mpc.dll", "bass_wma.dll", "bass_wv.dll", "bass_flac.dll" })
+            {
+                File.WriteAllText(Path.Combine(plugins, plugin), string.Empty);
+            }
+            var calculator = new BassNetBpmCalculator(new PathFileSystem(), new Paths(_bass));
+
+            var error = Assert.Throws<Exception>(() => calculator.Calculate(_song));
+
+            Assert.Equal("Unable to calculate bpm.", error.Message);
+            Assert.StartsWith("Unable to create stream.", error.InnerException.Message);
+        }
+
         private sealed class ListLog : IImLog
         {
             public List<string> Lines { get; } = new List<string>();

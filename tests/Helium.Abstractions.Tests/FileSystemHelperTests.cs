@@ -15,6 +15,7 @@ public class FileSystemHelperTests
     [InlineData(@"C:\Music\Album\CD1", @"C:\Music\Other\CD2", false)]
     [InlineData(@"C:\Music\Album", @"C:\Music\Album", false)]
     [InlineData(@"C:\Music\Album\CD1", @"C:\Music\Album\Extra\CD2", false)]
+    [InlineData(@"C:\Music\Alpha CD1", @"C:\Music\Beta CD2", false)]
     public void Disc_folders_of_one_album_are_the_same_album(string path1, string path2, bool same)
     {
         Assert.Equal(same, Helium.Core.Utils.FileSystemHelper.IsSameAlbumByPath(path1, path2));

@@ -228,6 +228,30 @@ namespace Helium.Api.Tests
         }
 
         [Fact]
+        public async Task AnArtistRatedOnlyByAnotherUserIsStillListedForThisUser()
+        {
+            using var library = new Library();
+            library.Sql("INSERT INTO tblArtists (Artist_ID, ArtistName, IsArtist, TotalItems) VALUES (1, 'Band', 1, 1)");
+            library.Sql("INSERT INTO tblArtistRating (Artist_ID, User_ID, Rating, isfavourite) VALUES (1, @user, 80, 1)", ("@user", library.OtherUser()));
+            var artists = library.Artists();
+
+            Assert.Equal(new[] { "Band" }, (await artists.GetAll()).Select(a => a.Name));
+            Assert.Equal("Band", (await artists.GetDetailsAsync(1)).ArtistName);
+        }
+
+        [Fact]
+        public void RootVolumesAreTheTopLevelRowsAndHoldTheirVolumes()
+        {
+            using var library = new Library();
+            library.Sql("INSERT INTO tblVolumes (collection_id, name) VALUES (1, 'Collection')");
+            library.Sql("INSERT INTO tblVolumes (collection_id, name, parent_id) VALUES (2, 'Disk 1', 1)");
+            var volumes = new VolumeDataAccess(library.Base);
+
+            Assert.Equal(new[] { "Collection" }, volumes.GetRootVolumes().Select(v => v.Name));
+            Assert.Equal(new[] { "Disk 1" }, volumes.GetVolumesInVolume(1).Select(v => v.Name));
+        }
+
+        [Fact]
         public async Task DiscogsRelationsAddUnknownArtistsOnceAndUpdatesReplaceOneKind()
         {
             using var library = new Library();

@@ -45,6 +45,14 @@ namespace Helium.Dal.Core.Tests
             AssertRuns(builder.GenerateFromExpression("tbldetail.detail_id", where), where);
         }
 
+        [Fact]
+        public void FromBuilder_PlayedDateInOtherCase_LeftJoinsHistory()
+        {
+            IFromGenerator builder = new Helium.FromBuilder.FromBuilder();
+            builder.Init();
+            Assert.Contains("LEFT JOIN tblhistory", builder.GenerateFromExpression("tbldetail.detail_id", "TblHistory.PlayedDate IS NULL"));
+        }
+
         private void AssertRuns(string from, string where)
         {
             Assert.Equal(0, _db.Repository().ExecuteScalar<int>("SELECT COUNT(*) FROM " + from + " WHERE " + where));

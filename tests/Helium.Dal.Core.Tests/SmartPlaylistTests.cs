@@ -50,6 +50,37 @@ namespace Helium.Dal.Core.Tests
             Assert.Equal(new[] { ids["Song A"], ids["Song B"] }, tracks.OrderBy(i => i));
         }
 
+        /// <summary>
+        /// A megabyte limit counts files smaller than a megabyte by their fraction: four files of
+        /// 400,000 bytes fill a 1 MB playlist with two of them, taken in title order.
+        /// </summary>
+        [Fact]
+        public void SmartPlaylist_LimitedByMegabytes_CountsSmallFilesByTheirSize()
+        {
+            using var db = TestDatabase.Sqlite();
+            db.Create();
+            var repository = db.Repository();
+            var ids = new List<int>();
+            foreach (var title in new[] { "Song 1", "Song 2", "Song 3", "Song 4" })
+            {
+                var p = new List<DatabaseParameter> { new DatabaseParameter("@title", title) };
+                repository.ExecNonQueryUsingNewConnection("INSERT INTO tblDetail (title, filesize, songlength) VALUES (@title, 400000, 180)", p);
+                ids.Add(repository.ExecuteScalar<int>("SELECT Detail_ID FROM tblDetail WHERE title = @title", p));
+            }
+
+            var definition = new SmartPlaylistContainer
+            {
+                Limiter = new SmartPlaylistLimiter { UseLimitor = true, LimitToType = LimitToType.MB, Number = 1, LimitToSelectedByType = LimitToSelectedByType.Title },
+                Items = new List<AdvancedSearchFieldHolder> { Text("tbldetail.title", TextOperators.StartsWith, "Song", ExpressionCombineType.And) },
+            };
+
+            var helpers = new DatabaseHelpers(db.ConnectionData);
+            var smartPlaylists = new SmartPlaylistsRepository(new Connection(db.ConnectionData, db.Props), helpers, new TestLogging());
+            var tracks = smartPlaylists.GetTracksForSmartPlaylist(definition, new QueryEngine(helpers, db.ConnectionData, null)).Result;
+
+            Assert.Equal(new[] { ids[0], ids[1] }, tracks.OrderBy(i => i));
+        }
+
         private static AdvancedSearchFieldHolder Bracket(AdvancedSearchType type, ExpressionCombineType combine) => new AdvancedSearchFieldHolder
         {
             AdvancedSearchField = new AdvancedSearchField { Name = type.ToString(), DbField = string.Empty, FieldType = type },

@@ -174,5 +174,23 @@ namespace Helium.Library.Tests
 
             Assert.Equal(new[] { free }, newFiles);
         }
+
+        /// <summary>
+        /// With unavailable roots removed, a missing root whose name is the start of a synced
+        /// sibling folder (Mus beside Music) takes none of the sibling's tracks with it.
+        /// </summary>
+        [Fact]
+        public async Task Rescan_with_a_missing_root_keeps_the_tracks_of_a_sibling_folder_that_shares_its_prefix()
+        {
+            using var library = new TestLibrary();
+            library.Mp3("Album/01.mp3", new Tag { Title = "One", Artist = "A", Album = "Album", Track = 1 });
+            await AddAll(library);
+            library.Settings.UpdateLibraryRemoveUnavailableRoots = true;
+
+            var (_, update) = library.Scanner();
+            await update.PerformUpdate(new List<string> { library.MusicFolder, Path.Combine(library.Folder, "Mus") }, FileFilterConstants.AllAudioFilesFilterList, null);
+
+            Assert.Equal(new[] { "One" }, Column(library.Repository(), "SELECT title FROM tblDetail"));
+        }
     }
 }

@@ -25,6 +25,7 @@ public class FilenameToTagRuleTests : IDisposable
     [InlineData("/music/a1-Artist - Title-usf.mp3", "Artist - Title")]
     [InlineData("Artist_-_Title-bootleg.mp3", "Artist - Title")]
     [InlineData("Artist – Title (Club Mix.mp3", "Artist - Title (Club Mix)")]
+    [InlineData("Artist (Live) - Title.mp3", "Artist (Live) - Title")]
     public void NamesAreCleanedBeforeMatching(string filename, string expected)
     {
         Assert.Equal(expected, StringToTag().GetStrippedFilename(filename));
@@ -56,6 +57,14 @@ public class FilenameToTagRuleTests : IDisposable
         var lazy = stringToTag.GetResultSet("{{track(L)}}{{title}}", "12Title.mp3");
         Assert.Equal(("12", "Title"), (greedy.CurrentTrack, greedy.Title));
         Assert.Equal(("1", "2Title"), (lazy.CurrentTrack, lazy.Title));
+    }
+
+    [Fact]
+    public void LiteralTextInATemplateMatchesWhateverItsCase()
+    {
+        var result = StringToTag().GetResultSet("{{artist}} presents {{title}}", "Artist presents Title.mp3");
+        Assert.True(result.Match);
+        Assert.Equal(("Artist", "Title"), (result.Artist, result.Title));
     }
 
     [Theory]

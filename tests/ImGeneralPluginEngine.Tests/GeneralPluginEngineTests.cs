@@ -69,6 +69,15 @@ namespace ImGeneralPluginEngine.Tests
             PluginsPath = Path.Combine(_folder, "missing");
             Assert.Empty(new ImGeneralPluginEngine(this).AvailablePlugins);
         }
+
+        [Fact]
+        public void FileThatIsNotAnAssembly_IsSkipped_AndThePluginIsStillListed()
+        {
+            File.WriteAllText(Path.Combine(_folder, "native.dll"), "not a .NET library");
+            PluginsPath = _folder;
+
+            Assert.Equal("Test plug-in", Assert.Single(new ImGeneralPluginEngine(this).AvailablePlugins).PluginName);
+        }
     }
 
     public sealed class TestPlugin : IImGeneralPlugin

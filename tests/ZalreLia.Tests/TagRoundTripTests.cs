@@ -163,6 +163,47 @@ public class TagRoundTripTests : IDisposable
         Assert.Equal("Rock", read.Genre);
     }
 
+    /// <summary>
+    /// A picture description that ISO-8859-1 cannot hold is written as UTF-16 also when the tag is
+    /// not saved in Unicode; the frame size must count it so, or the frames after it are lost.
+    /// </summary>
+    [Fact]
+    public void A_picture_description_beyond_latin1_keeps_the_frames_after_it()
+    {
+        var path = MakeFile(".mp3");
+
+        WriteTags(path, a =>
+        {
+            a.SetPictures([new ImPictureFrame { Data = AudioFiles.Png(), MIMEType = "image/png", Description = "cover \u2605", PictureType = ImPictureTypes.CoverArtFront }]);
+            a.SetTitle("Title");
+        });
+
+        var read = _factory.Load(path);
+        Assert.Equal("Title", read.Title);
+        Assert.Equal(AudioFiles.Png(), Assert.Single(read.Pictures).Data);
+    }
+
+    /// <summary>
+    /// An APEv2 tag counts the UTF-8 bytes of its text in its size, so accented text does not
+    /// make the tag unreadable.
+    /// </summary>
+    [Fact]
+    public void An_ape_tag_with_accented_text_reads_back()
+    {
+        var path = Path.Combine(_folder, "track.ape");
+        File.WriteAllBytes(path, [.. "MAC "u8, .. new byte[4096]]);
+
+        WriteTags(path, a =>
+        {
+            a.SetTitle("Title \u00e9");
+            a.SetAlbum("The Album");
+        });
+
+        var read = _factory.Load(path);
+        Assert.Equal("Title \u00e9", read.Title);
+        Assert.Equal("The Album", read.Album);
+    }
+
     [Fact]
     public void Writing_an_mp3_replaces_the_id3v2_tag_and_keeps_the_audio_and_id3v1()
     {
