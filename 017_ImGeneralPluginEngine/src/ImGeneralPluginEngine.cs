@@ -69,6 +69,9 @@ namespace ImGeneralPluginEngine
                 catch (InvalidCastException)
                 {
                 }
+                catch (BadImageFormatException)
+                {
+                }
             }
         }
     }

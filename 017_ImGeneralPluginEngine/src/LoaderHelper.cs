@@ -18,30 +18,19 @@ namespace ImGeneralPluginEngine
         {
             // Loading happens by assembly name, so the file must be resolvable through the normal
             // load context.
-            try
+            var assembly = Assembly.Load(AssemblyName.GetAssemblyName(fileName));
+            if (assembly != null)
             {
-                var assembly = Assembly.Load(AssemblyName.GetAssemblyName(fileName));
-                if (assembly != null)
+                var pluginTypes = assembly.GetTypes();
+
+                foreach (var type in pluginTypes)
                 {
-                    var pluginTypes = assembly.GetTypes();
+                    if (type.IsInterface || type.IsAbstract)
+                        continue;
 
-                    foreach (var type in pluginTypes)
-                    {
-                        if (type.IsInterface || type.IsAbstract)
-                            continue;
-
-                        if (type.GetInterface(typeToLoad) != null)
-                            return true;
-                    }
+                    if (type.GetInterface(typeToLoad) != null)
+                        return true;
                 }
-            }
-            catch (BadImageFormatException)
-            {
-                return false;
-            }
-            catch (ReflectionTypeLoadException)
-            {
-                return false;
             }
             return false;
         }
