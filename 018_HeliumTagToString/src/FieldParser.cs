@@ -122,8 +122,7 @@ public class FieldParser
                     string trackText = BuildField(field, track.CurrentTrack, true);
                     // Prefix and suffix are applied to each part, so with prefix "#" the result is
                     // "#02-#05".
-                    string trackFull = trackParent + "-" + trackText;
-                    return trackFull;
+                    return trackParent + "-" + trackText;
                 }
                 return BuildField(field, track.CurrentTrack, true);
 

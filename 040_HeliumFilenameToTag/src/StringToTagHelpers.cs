@@ -155,8 +155,7 @@ public class StringToTagHelpers
         string termMin = term.Replace("{{", "").Replace("}}", "");
         // "{{TRACK}}" or "TRACK" both become "{{TRACK\(L\)}}". The brackets are escaped because
         // this is matched against a template that EscapeString has already run on.
-        string returnStr = @"{{" + termMin + @"\(L\)}}";
-        return returnStr;
+        return @"{{" + termMin + @"\(L\)}}";
     }
 
     private static bool ContainsLazyTerm(string template, string term)

@@ -23,9 +23,7 @@ namespace Helium.SharedResources.Streamer
 
 			// The folder name follows Application.Name, so renaming the product moves the data
 			// folder.
-			var productDataPath = Path.Combine(appDataRootPath, KeyMaster.Application.Name);
-
-			return productDataPath;
+			return Path.Combine(appDataRootPath, KeyMaster.Application.Name);
 		}
 
     }

@@ -32,9 +32,7 @@ namespace WordReplacerCapitalizer.Helpers
             // when it touches the string edge or a delimiter.
             string delimiterList = GetDelimiterList();
             //Zero width character to start checking at the beginning or before another space
-            string pattern = $"(^|[{delimiterList}]{"{1}"})({Regex.Escape(input)})($|[{delimiterList}]{"{1}"})";
-
-            return pattern;
+            return $"(^|[{delimiterList}]{"{1}"})({Regex.Escape(input)})($|[{delimiterList}]{"{1}"})";
         }
 
         /// <summary>

@@ -21,8 +21,7 @@ namespace Helium.TagToString.TemplateStringParsers
                 if (match.Groups.Count > 1)
                 {
                     Models.Field field = GetField(match);
-                    string fieldValue = fieldParser.ParseField(field, track, replaceFilenameChars);
-                    return fieldValue;
+                    return fieldParser.ParseField(field, track, replaceFilenameChars);
                 }
 
                 return string.Empty;

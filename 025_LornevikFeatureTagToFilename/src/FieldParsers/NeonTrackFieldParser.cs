@@ -112,8 +112,7 @@ public class NeonTrackFieldParser : FieldParserBase
                     string parentTrackNum =
                         BuildField(field, track.ParentCurrentTrack, true);
                     string trackNum = BuildField(field, track.CurrentTrack, true);
-                    string trackValue = $"{parentTrackNum}-{trackNum}";
-                    return trackValue;
+                    return $"{parentTrackNum}-{trackNum}";
                 }
 
                 return BuildField(field, track.CurrentTrack, true);

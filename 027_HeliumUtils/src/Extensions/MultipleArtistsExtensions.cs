@@ -17,8 +17,7 @@ namespace Helium.Utils.Extensions
                 return;
             }
 
-            List<string> datacols = new List<string>();
-            datacols = data.Split('|').ToList();
+            List<string> datacols = data.Split('|').ToList();
             // A trailing pipe leaves an empty last entry, which is dropped so "a|b|" counts as two
             // entries, not three.
             if (datacols[datacols.Count - 1] == string.Empty)

@@ -481,13 +481,9 @@ namespace ZalreLia.Helpers
                     }
                 case AudioFileTypes.MPEGPlus:
                     // MPC and WMA have a single source and return it unchanged, including null.
-                    var res2 = ape;
-
-                    return res2;
+                    return ape;
                 case AudioFileTypes.WMA:
-                    var res3 = wma;
-
-                    return res3;
+                    return wma;
                 default:
                     // Unlisted file types return null rather than an empty list.
                     return null;

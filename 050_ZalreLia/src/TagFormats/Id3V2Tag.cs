@@ -1384,8 +1384,7 @@ namespace ZalreLia.TagFormats
         {
             get
             {
-                string content = getTextFrameContent("TPE2");
-                return content;
+                return getTextFrameContent("TPE2");
             }
         }
 

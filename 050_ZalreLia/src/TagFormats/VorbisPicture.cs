@@ -92,8 +92,7 @@ namespace ZalreLia.TagFormats
                 var bytes = Encoding.UTF8.GetBytes(Description);
                 // The 8 covers the type and MIME length. The next 4 is the description length, and
                 // the five 4s are width, height, depth, colours used and data length.
-                var res = 8 + mime.Length + 4 + bytes.Length + 4 + 4 + 4 + 4 + 4 + pictureSize;
-                return res;
+                return 8 + mime.Length + 4 + bytes.Length + 4 + 4 + 4 + 4 + 4 + pictureSize;
             }
         }
 

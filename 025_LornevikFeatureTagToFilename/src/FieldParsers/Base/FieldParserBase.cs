@@ -144,8 +144,7 @@ public abstract class FieldParserBase
         // The characters removed are * < > : / | ? and the double quote. Backslash is not in the
         // set, and neither is any other character.
         Regex rgx = new Regex(@"([\*\<\>\:\/\|\?\*""])");
-        string ret = rgx.Replace(input, "");
-        return ret;
+        return rgx.Replace(input, "");
     }
 
     protected string ZeroPadInteger(int value, int len)

@@ -247,8 +247,7 @@ namespace Helium.Core.Utils
             if (_p1.Length <= 1)
                 return path1;
 
-            var result = string.Join('\\', _p1, 0, _p1.Length - 1) + "\\";
-            return result;
+            return string.Join('\\', _p1, 0, _p1.Length - 1) + "\\";
         }
 
         public static string ReplaceIllegalChars(string filename)

@@ -18,8 +18,7 @@ namespace Helium.Utils.Extensions
                 return;
             }
 
-            List<string> pairs = new List<string>();
-            pairs = data.Split('|').ToList();
+            List<string> pairs = data.Split('|').ToList();
 
             // A trailing bar leaves an empty last element, so "Producer|X|" counts as two entries
             // rather than three.

@@ -452,10 +452,8 @@ namespace ZalreLia.AudioFormats.Wma
         public static bool ValidWriteFrame(string key)
         {
             // These names are refused for writing; SetWmaAttribute silently skips them.
-            bool resultado = key != "Signature_Name" && key != "DeviceConformanceTemplate" && key != "WMFSDKVersion" &&
-                             key != "WMFSDKNeeded";
-
-            return resultado;
+            return key != "Signature_Name" && key != "DeviceConformanceTemplate" && key != "WMFSDKVersion" &&
+                   key != "WMFSDKNeeded";
         }
 
         /// <summary>

@@ -1443,9 +1443,7 @@ namespace ZalreLia.TagFormats.APEv2
 			get
 			{
 				var name = GetStringOrDefault("Quality");
-				var quality = ImTagHelpers.GetTrackQuality(name);
-
-				return quality;
+				return ImTagHelpers.GetTrackQuality(name);
 			}
 		}
 
@@ -1475,8 +1473,7 @@ namespace ZalreLia.TagFormats.APEv2
 		{
 			get
 			{
-				ImDate ret = new ImDate { Year = GetIntOrDefault("OriginalRecordingDate") };
-				return ret;
+				return new ImDate { Year = GetIntOrDefault("OriginalRecordingDate") };
 			}
 		}
 
@@ -1484,8 +1481,7 @@ namespace ZalreLia.TagFormats.APEv2
 		{
 			get
 			{
-				ImDate ret = new ImDate { Year = GetIntOrDefault("Record Date") };
-				return ret;
+				return new ImDate { Year = GetIntOrDefault("Record Date") };
 			}
 		}
 
@@ -1497,8 +1493,7 @@ namespace ZalreLia.TagFormats.APEv2
 		{
 			get
 			{
-				ImDate ret = new ImDate { Year = GetIntOrDefault("H2_TaggingTime") };
-				return ret;
+				return new ImDate { Year = GetIntOrDefault("H2_TaggingTime") };
 			}
 		}
 
@@ -1509,8 +1504,7 @@ namespace ZalreLia.TagFormats.APEv2
 		{
 			get
 			{
-				var ret = GetIMDateOrDefault("ReleaseYear");
-				return ret;
+				return GetIMDateOrDefault("ReleaseYear");
 			}
 		}
 

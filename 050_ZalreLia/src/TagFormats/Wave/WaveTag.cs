@@ -510,8 +510,7 @@ namespace ZalreLia.TagFormats.Wave
 		{
 			get
 			{
-				int val = this.getTrack("DISC").Current;
-				return val;
+				return this.getTrack("DISC").Current;
 			}
 		}
 
@@ -519,8 +518,7 @@ namespace ZalreLia.TagFormats.Wave
 		{
 			get
 			{
-				int val = this.getTrack("DISC").Total;
-				return val;
+				return this.getTrack("DISC").Total;
 			}
 		}
 

@@ -769,8 +769,7 @@ namespace ZalreLia.TagFormats.Wma
         {
             get
             {
-                var returner = WmaHelpers.StringValue(_attributeList, "H2/MultipleArtists");
-                return returner;
+                return WmaHelpers.StringValue(_attributeList, "H2/MultipleArtists");
             }
         }
 
