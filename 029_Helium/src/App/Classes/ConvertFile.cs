@@ -429,7 +429,7 @@ namespace Helium.App.Classes
                     ProgressUpdater?.UpdateUiMultipleSteps(prev, totalSteps, currentStep);
                 }
 
-                var data = Bass.BASS_ChannelGetData(stream, buffer, (int) buffer.Length);
+                var data = Bass.BASS_ChannelGetData(stream, buffer, buffer.Length);
                 if (data < 0)
                 {
                     break;
@@ -676,7 +676,7 @@ namespace Helium.App.Classes
                     }
                 }
 
-                var data = Bass.BASS_ChannelGetData(stream, buffer, (int) buffer.Length);
+                var data = Bass.BASS_ChannelGetData(stream, buffer, buffer.Length);
             }
             }
             finally
@@ -737,7 +737,7 @@ namespace Helium.App.Classes
                     break;
                 }
 
-                var data = Bass.BASS_ChannelGetData(stream, buffer, (int) buffer.Length);
+                var data = Bass.BASS_ChannelGetData(stream, buffer, buffer.Length);
             }
             }
             finally
