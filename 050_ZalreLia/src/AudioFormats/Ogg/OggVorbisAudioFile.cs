@@ -654,7 +654,7 @@ namespace ZalreLia.AudioFormats.Ogg
             source.Position = offset;
             // Largest possible Ogg page: 27-byte fixed header, up to 255 lacing bytes and up to
             // 255 segments of 255 bytes each.
-            var header = new byte[27 + 255 + 255 * 255];
+            var header = new byte[OggPageHeader.FIXED_SIZE + OggPageHeader.MAX_SEGMENTS + OggPageHeader.MAX_SEGMENTS * 255];
             // With no shift the remaining bytes are copied unchanged in one block.
             var shiftPages = sequenceShift != 0;
             while (source.Position < source.Length)

@@ -68,11 +68,11 @@ public sealed class AsfFile
         var size=BinaryPrimitives.ReadUInt64LittleEndian(header[16..]);
         // The size counts the 30-byte preamble too, so it can be no smaller than 30, and it must
         // fit both the stream and one byte array.
-        if(size<30||size>(ulong)stream.Length||size>int.MaxValue)throw new InvalidDataException("Invalid ASF header size");
+        if(size<HEADER_OBJECT_SIZE||size>(ulong)stream.Length||size>int.MaxValue)throw new InvalidDataException("Invalid ASF header size");
         file.OriginalHeaderSize=(long)size;
         file._reserved=header.Slice(28,2).ToArray();
         var count=BinaryPrimitives.ReadUInt32LittleEndian(header[24..]);
-        var data=new byte[size - 30];
+        var data=new byte[size - HEADER_OBJECT_SIZE];
         stream.ReadExactly(data);
         var offset=0;
         // The loop stops on whichever runs out first, the declared count or the bytes, so a count
@@ -82,7 +82,7 @@ public sealed class AsfFile
             var objectSize=BinaryPrimitives.ReadUInt64LittleEndian(data.AsSpan(offset+16));
             // A child smaller than its own 24-byte header, or one that runs past the header,
             // rejects the whole file rather than being skipped.
-            if(objectSize<24||(ulong)(offset+(long)objectSize)>(ulong)data.Length)throw new InvalidDataException("Invalid ASF object size");
+            if(objectSize<OBJECT_HEADER_SIZE||(ulong)(offset+(long)objectSize)>(ulong)data.Length)throw new InvalidDataException("Invalid ASF object size");
             var obj=new AsfObject(new Guid(data.AsSpan(offset,16)),data[offset..(offset+(int)objectSize)]);
             file._objects.Add(obj);
             file.Parse(obj);
@@ -115,14 +115,14 @@ public sealed class AsfFile
             HasExtension=true;
             // Keeps bytes 24 to 45 (22 bytes) so RenderExtension can copy the first 18 of them
             // back unchanged.
-            _extensionReserved=data[24..EXTENSION_HEADER_SIZE];
+            _extensionReserved=data[OBJECT_HEADER_SIZE..EXTENSION_HEADER_SIZE];
             var offset=EXTENSION_HEADER_SIZE;
             while(offset+OBJECT_HEADER_SIZE<=data.Length)
             {
                 var size=BinaryPrimitives.ReadUInt64LittleEndian(data.AsSpan(offset+16));
                 // Unlike the top level, a bad child here only stops the scan; the children read
                 // before it stay.
-                if(size<24||(ulong)(offset+(long)size)>(ulong)data.Length)break;
+                if(size<OBJECT_HEADER_SIZE||(ulong)(offset+(long)size)>(ulong)data.Length)break;
                 var child=new AsfObject(new Guid(data.AsSpan(offset,16)),data[offset..(offset+(int)size)]);
                 _extensionObjects.Add(child);
                 if(child.Id==MetadataLibraryId)ParseMetadataLibrary(child.Data);
@@ -137,7 +137,7 @@ public sealed class AsfFile
         var values=new string[5];
         for(var i=0;i<values.Length;i++)
         {
-            var length=BinaryPrimitives.ReadUInt16LittleEndian(data.AsSpan(24+(i * 2)));
+            var length=BinaryPrimitives.ReadUInt16LittleEndian(data.AsSpan(OBJECT_HEADER_SIZE+(i * 2)));
             // Each length is clamped to what remains, so a short object gives truncated or empty
             // strings instead of throwing.
             length=(ushort)Math.Min(length,Math.Max(0,data.Length-offset));
@@ -149,7 +149,7 @@ public sealed class AsfFile
     void ParseExtendedContentDescription(byte[] data)
     {
         if(data.Length<26)return;
-        var count=BinaryPrimitives.ReadUInt16LittleEndian(data.AsSpan(24));
+        var count=BinaryPrimitives.ReadUInt16LittleEndian(data.AsSpan(OBJECT_HEADER_SIZE));
         var offset=26;
         for(var i=0;i<count&&offset+2<=data.Length;i++)
         {
@@ -170,7 +170,7 @@ public sealed class AsfFile
     void ParseMetadataLibrary(byte[] data)
     {
         if(data.Length<26)return;
-        var count=BinaryPrimitives.ReadUInt16LittleEndian(data.AsSpan(24));
+        var count=BinaryPrimitives.ReadUInt16LittleEndian(data.AsSpan(OBJECT_HEADER_SIZE));
         var offset=26;
         // Each record starts with 12 bytes: language, stream, name length, type (all 16-bit) and a
         // 32-bit value length, so the name comes before the value.
@@ -199,12 +199,12 @@ public sealed class AsfFile
         Replace(objects,ContentDescriptionId,RenderContentDescription());
         Replace(objects,ExtendedContentDescriptionId,RenderExtendedContentDescription());
         if(HasExtension||LibraryRecords.Count>0||Descriptors.Exists(IsOversized))Replace(objects,HeaderExtensionId,RenderExtension());
-        var rendered=30L+objects.Sum(o=>(long)o.Data.Length);
+        var rendered=HEADER_OBJECT_SIZE+objects.Sum(o=>(long)o.Data.Length);
         var padding=OriginalHeaderSize-rendered;
         // A gap of 24 or more becomes one padding object of exactly that size, so the media data
         // stays at its old offset.
-        if(padding>=24)objects.Add(new(PaddingId,RenderObject(PaddingId,new byte[padding-24])));
-        else if(padding!=0)objects.Add(new(PaddingId,RenderObject(PaddingId,new byte[GROWTH_PADDING-24])));
+        if(padding>=OBJECT_HEADER_SIZE)objects.Add(new(PaddingId,RenderObject(PaddingId,new byte[padding-OBJECT_HEADER_SIZE])));
+        else if(padding!=0)objects.Add(new(PaddingId,RenderObject(PaddingId,new byte[GROWTH_PADDING-OBJECT_HEADER_SIZE])));
         using var stream=new MemoryStream();
         stream.Write(HeaderId.ToByteArray());
         // Size placeholder, filled in once the total length is known.
@@ -232,10 +232,10 @@ public sealed class AsfFile
     }
     static byte[] RenderObject(Guid id,ReadOnlySpan<byte>payload)
     {
-        var data=new byte[24+payload.Length];
+        var data=new byte[OBJECT_HEADER_SIZE+payload.Length];
         id.ToByteArray().CopyTo(data,0);
         BinaryPrimitives.WriteUInt64LittleEndian(data.AsSpan(16),(ulong)data.Length);
-        payload.CopyTo(data.AsSpan(24));
+        payload.CopyTo(data.AsSpan(OBJECT_HEADER_SIZE));
         return data;
     }
     /// <summary>

@@ -17,7 +17,7 @@ namespace ZalreLia.TagFormats.Lyrics3
             stream.Write(keyBytes, 0, keyBytes.Length);
 
             string dataToUse = Content;
-            if (Content.Length > 99999) dataToUse = Content.Substring(0, 99999);
+            if (Content.Length > Lyrics3Constants.LYRICS3_FRAME_MAX_LENGTH) dataToUse = Content.Substring(0, Lyrics3Constants.LYRICS3_FRAME_MAX_LENGTH);
 
             int character = 0;
             var dataBytes = Encoding.ASCII.GetBytes(dataToUse);

@@ -53,7 +53,7 @@ namespace ZalreLia.TagFormats.Lyrics3
             frames.Clear();
             stream.Seek("LYRICSBEGIN".Length, SeekOrigin.Current);
 
-            while (stream.Position < (stream.Length - 15))
+            while (stream.Position < (stream.Length - Lyrics3Constants.LYRICS3_FOOTER_SIZE))
             {
                 var key = getFrameName(stream);
 
@@ -84,8 +84,8 @@ namespace ZalreLia.TagFormats.Lyrics3
             int offset = 0)
         {
             stream.Seek(offset, seekOrigin);
-            stream.Seek(-15, SeekOrigin.Current);
-            byte[] buffer = new byte[15];
+            stream.Seek(-Lyrics3Constants.LYRICS3_FOOTER_SIZE, SeekOrigin.Current);
+            byte[] buffer = new byte[Lyrics3Constants.LYRICS3_FOOTER_SIZE];
 
             stream.Read(buffer, 0, buffer.Length);
 
@@ -98,7 +98,7 @@ namespace ZalreLia.TagFormats.Lyrics3
 
                 if (int.TryParse(tagSizeStr, out tagSize))
                 {
-                    tagSize += 15;
+                    tagSize += Lyrics3Constants.LYRICS3_FOOTER_SIZE;
                 }
 
                 stream.Seek(-tagSize, SeekOrigin.Current);
