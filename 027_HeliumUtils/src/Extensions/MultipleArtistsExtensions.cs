@@ -43,24 +43,23 @@ namespace Helium.Utils.Extensions
                 return;
             }
 
-            // Entries are read as role and name pairs; AddItem gets the role first, then the name,
-            // so the variable names here hold role and name.
+            // Entries are read as role and name pairs; AddItem gets the role first, then the name.
             for (int i = 0; i < datacols.Count; i += 2)
             {
-                string newArtistSortOrder = string.Empty;
-                string newArtist = datacols[i];
+                string name = string.Empty;
+                string role = datacols[i];
 
                 if (i + 1 < datacols.Count)
                 {
-                    newArtistSortOrder = datacols[i + 1];
+                    name = datacols[i + 1];
                 }
                 else
                 {
-                    newArtist = "feat.";
-                    newArtistSortOrder = datacols[i];
+                    role = "feat.";
+                    name = datacols[i];
                 }
 
-                multipleArtists.AddItem(newArtist, newArtistSortOrder, "");
+                multipleArtists.AddItem(role, name, "");
             }
         }
     }

@@ -140,44 +140,44 @@ namespace ZalreLia.Helpers
                     return m4A;
                 case AudioFileTypes.OGG:
                 case AudioFileTypes.Oga:
-                    int res = vorbis;
+                    int oggValue = vorbis;
                     // A zero Vorbis value also falls back to ID3v1.
-                    if (res <= 0)
-                        res = id3V1;
+                    if (oggValue <= 0)
+                        oggValue = id3V1;
 
-                    return res;
+                    return oggValue;
                 case AudioFileTypes.Lyrics3Cache:
                     return lyrics3;
                 case AudioFileTypes.FLAC:
-                    int res0;
+                    int flacValue;
                     if (giveApePriority)
                     {
-                        res0 = ape;
-                        if (res0 <= 0)
-                            res0 = id3v2;
+                        flacValue = ape;
+                        if (flacValue <= 0)
+                            flacValue = id3v2;
                     }
                     else
                     {
-                        res0 = id3v2;
-                        if (res0 <= 0)
-                            res0 = ape;
+                        flacValue = id3v2;
+                        if (flacValue <= 0)
+                            flacValue = ape;
                     }
 
                     // FLAC continues past the preferred pair with Lyrics3, ID3v1, Vorbis and M4A,
                     // in that order.
-                    if (res0 <= 0)
-                        res0 = lyrics3;
+                    if (flacValue <= 0)
+                        flacValue = lyrics3;
 
-                    if (res0 <= 0)
-                        res0 = id3V1;
+                    if (flacValue <= 0)
+                        flacValue = id3V1;
 
-                    if (res0 <= 0)
-                        res0 = vorbis;
+                    if (flacValue <= 0)
+                        flacValue = vorbis;
 
-                    if (res0 <= 0)
-                        res0 = m4A;
+                    if (flacValue <= 0)
+                        flacValue = m4A;
 
-                    return res0;
+                    return flacValue;
                 case AudioFileTypes.MPEG:
                 case AudioFileTypes.Ac3:
                 case AudioFileTypes.DSF:
@@ -185,44 +185,44 @@ namespace ZalreLia.Helpers
                     // Unlike FLAC, these types never fall back to Vorbis or M4A.
                     if (giveApePriority)
                     {
-                        int res1 = ape;
-                        if (res1 <= 0)
-                            res1 = id3v2;
+                        int mpegValue = ape;
+                        if (mpegValue <= 0)
+                            mpegValue = id3v2;
 
-                        if (res1 <= 0)
-                            res1 = lyrics3;
+                        if (mpegValue <= 0)
+                            mpegValue = lyrics3;
 
-                        if (res1 <= 0)
-                            res1 = id3V1;
+                        if (mpegValue <= 0)
+                            mpegValue = id3V1;
 
-                        return res1;
+                        return mpegValue;
                     }
                     else
                     {
-                        int res1 = id3v2;
-                        if (res1 <= 0)
-                            res1 = ape;
+                        int mpegValue = id3v2;
+                        if (mpegValue <= 0)
+                            mpegValue = ape;
 
-                        if (res1 <= 0)
-                            res1 = lyrics3;
+                        if (mpegValue <= 0)
+                            mpegValue = lyrics3;
 
-                        if (res1 <= 0)
-                            res1 = id3V1;
+                        if (mpegValue <= 0)
+                            mpegValue = id3V1;
 
-                        return res1;
+                        return mpegValue;
                     }
                 case AudioFileTypes.MPEGPlus:
-                    int res2 = ape;
-                    if (res2 <= 0)
-                        res2 = id3V1;
+                    int mpcValue = ape;
+                    if (mpcValue <= 0)
+                        mpcValue = id3V1;
 
-                    return res2;
+                    return mpcValue;
                 case AudioFileTypes.WMA:
-                    int res3 = wma;
-                    if (res3 <= 0)
-                        res3 = id3V1;
+                    int wmaValue = wma;
+                    if (wmaValue <= 0)
+                        wmaValue = id3V1;
 
-                    return res3;
+                    return wmaValue;
                 default:
                     return -1;
             }
@@ -244,85 +244,85 @@ namespace ZalreLia.Helpers
                     return m4A;
                 case AudioFileTypes.OGG:
                 case AudioFileTypes.Oga:
-                    int res = vorbis;
-                    if (res < 0)
-                        res = id3V1;
+                    int oggValue = vorbis;
+                    if (oggValue < 0)
+                        oggValue = id3V1;
 
-                    return res;
+                    return oggValue;
                 case AudioFileTypes.Lyrics3Cache:
                     return lyrics3;
                 case AudioFileTypes.FLAC:
-                    int res0;
+                    int flacValue;
                     if (giveApePriority)
                     {
-                        res0 = ape;
-                        if (res0 < 0)
-                            res0 = id3v2;
+                        flacValue = ape;
+                        if (flacValue < 0)
+                            flacValue = id3v2;
                     }
                     else
                     {
-                        res0 = id3v2;
-                        if (res0 < 0)
-                            res0 = ape;
+                        flacValue = id3v2;
+                        if (flacValue < 0)
+                            flacValue = ape;
                     }
 
-                    if (res0 < 0)
-                        res0 = lyrics3;
+                    if (flacValue < 0)
+                        flacValue = lyrics3;
 
-                    if (res0 < 0)
-                        res0 = id3V1;
+                    if (flacValue < 0)
+                        flacValue = id3V1;
 
-                    if (res0 < 0)
-                        res0 = vorbis;
+                    if (flacValue < 0)
+                        flacValue = vorbis;
 
-                    if (res0 < 0)
-                        res0 = m4A;
+                    if (flacValue < 0)
+                        flacValue = m4A;
 
-                    return res0;
+                    return flacValue;
                 case AudioFileTypes.MPEG:
                 case AudioFileTypes.Ac3:
                 case AudioFileTypes.DSF:
                 case AudioFileTypes.MkA:
                     if (giveApePriority)
                     {
-                        int res1 = ape;
-                        if (res1 < 0)
-                            res1 = id3v2;
+                        int mpegValue = ape;
+                        if (mpegValue < 0)
+                            mpegValue = id3v2;
 
-                        if (res1 < 0)
-                            res1 = lyrics3;
+                        if (mpegValue < 0)
+                            mpegValue = lyrics3;
 
-                        if (res1 < 0)
-                            res1 = id3V1;
+                        if (mpegValue < 0)
+                            mpegValue = id3V1;
 
-                        return res1;
+                        return mpegValue;
                     }
                     else
                     {
-                        int res1 = id3v2;
-                        if (res1 < 0)
-                            res1 = ape;
+                        int mpegValue = id3v2;
+                        if (mpegValue < 0)
+                            mpegValue = ape;
 
-                        if (res1 < 0)
-                            res1 = lyrics3;
+                        if (mpegValue < 0)
+                            mpegValue = lyrics3;
 
-                        if (res1 < 0)
-                            res1 = id3V1;
+                        if (mpegValue < 0)
+                            mpegValue = id3V1;
 
-                        return res1;
+                        return mpegValue;
                     }
                 case AudioFileTypes.MPEGPlus:
-                    int res2 = ape;
-                    if (res2 < 0)
-                        res2 = id3V1;
+                    int mpcValue = ape;
+                    if (mpcValue < 0)
+                        mpcValue = id3V1;
 
-                    return res2;
+                    return mpcValue;
                 case AudioFileTypes.WMA:
-                    int res3 = wma;
-                    if (res3 < 0)
-                        res3 = id3V1;
+                    int wmaValue = wma;
+                    if (wmaValue < 0)
+                        wmaValue = id3V1;
 
-                    return res3;
+                    return wmaValue;
                 default:
                     return -1;
             }
@@ -343,85 +343,85 @@ namespace ZalreLia.Helpers
                     return m4A;
                 case AudioFileTypes.OGG:
                 case AudioFileTypes.Oga:
-                    ImDate res = vorbis;
-                    if (res.IsEmpty)
-                        res = id3V1;
+                    ImDate oggValue = vorbis;
+                    if (oggValue.IsEmpty)
+                        oggValue = id3V1;
 
-                    return res;
+                    return oggValue;
                 case AudioFileTypes.Lyrics3Cache:
                     return lyrics3;
                 case AudioFileTypes.FLAC:
-                    ImDate res0;
+                    ImDate flacValue;
                     if (giveApePriority)
                     {
-                        res0 = ape;
-                        if (res0.IsEmpty)
-                            res0 = id3v2;
+                        flacValue = ape;
+                        if (flacValue.IsEmpty)
+                            flacValue = id3v2;
                     }
                     else
                     {
-                        res0 = id3v2;
-                        if (res0.IsEmpty)
-                            res0 = ape;
+                        flacValue = id3v2;
+                        if (flacValue.IsEmpty)
+                            flacValue = ape;
                     }
 
-                    if (res0.IsEmpty)
-                        res0 = lyrics3;
+                    if (flacValue.IsEmpty)
+                        flacValue = lyrics3;
 
-                    if (res0.IsEmpty)
-                        res0 = id3V1;
+                    if (flacValue.IsEmpty)
+                        flacValue = id3V1;
 
-                    if (res0.IsEmpty)
-                        res0 = vorbis;
+                    if (flacValue.IsEmpty)
+                        flacValue = vorbis;
 
-                    if (res0.IsEmpty)
-                        res0 = m4A;
+                    if (flacValue.IsEmpty)
+                        flacValue = m4A;
 
-                    return res0;
+                    return flacValue;
                 case AudioFileTypes.MPEG:
                 case AudioFileTypes.Ac3:
                 case AudioFileTypes.DSF:
                 case AudioFileTypes.MkA:
                     if (giveApePriority)
                     {
-                        ImDate res1 = ape;
-                        if (res1.IsEmpty)
-                            res1 = id3v2;
+                        ImDate mpegValue = ape;
+                        if (mpegValue.IsEmpty)
+                            mpegValue = id3v2;
 
-                        if (res1.IsEmpty)
-                            res1 = lyrics3;
+                        if (mpegValue.IsEmpty)
+                            mpegValue = lyrics3;
 
-                        if (res1.IsEmpty)
-                            res1 = id3V1;
+                        if (mpegValue.IsEmpty)
+                            mpegValue = id3V1;
 
-                        return res1;
+                        return mpegValue;
                     }
                     else
                     {
-                        ImDate res1 = id3v2;
-                        if (res1.IsEmpty)
-                            res1 = ape;
+                        ImDate mpegValue = id3v2;
+                        if (mpegValue.IsEmpty)
+                            mpegValue = ape;
 
-                        if (res1.IsEmpty)
-                            res1 = lyrics3;
+                        if (mpegValue.IsEmpty)
+                            mpegValue = lyrics3;
 
-                        if (res1.IsEmpty)
-                            res1 = id3V1;
+                        if (mpegValue.IsEmpty)
+                            mpegValue = id3V1;
 
-                        return res1;
+                        return mpegValue;
                     }
                 case AudioFileTypes.MPEGPlus:
-                    ImDate res2 = ape;
-                    if (res2.IsEmpty)
-                        res2 = id3V1;
+                    ImDate mpcValue = ape;
+                    if (mpcValue.IsEmpty)
+                        mpcValue = id3V1;
 
-                    return res2;
+                    return mpcValue;
                 case AudioFileTypes.WMA:
-                    ImDate res3 = wma;
-                    if (res3.IsEmpty)
-                        res3 = id3V1;
+                    ImDate wmaValue = wma;
+                    if (wmaValue.IsEmpty)
+                        wmaValue = id3V1;
 
-                    return res3;
+                    return wmaValue;
                 default:
                     return new ImDate();
             }
@@ -448,15 +448,15 @@ namespace ZalreLia.Helpers
                     {
                         // For FLAC, the format that is not preferred is skipped; an empty first
                         // choice falls back to Vorbis, then M4A.
-                        var res1 = giveApePriority ? ape : id3v2;
+                        var pictures = giveApePriority ? ape : id3v2;
 
-                        if (res1 == null || res1.Count == 0)
-                            res1 = vorbis;
+                        if (pictures == null || pictures.Count == 0)
+                            pictures = vorbis;
 
-                        if (res1 == null || res1.Count == 0)
-                            res1 = m4A;
+                        if (pictures == null || pictures.Count == 0)
+                            pictures = m4A;
 
-                        return res1;
+                        return pictures;
                     }
 
                 case AudioFileTypes.MPEG:
@@ -465,19 +465,19 @@ namespace ZalreLia.Helpers
                 case AudioFileTypes.MkA:
                     if (giveApePriority)
                     {
-                        var res1 = ape;
-                        if (res1 == null || res1.Count == 0)
-                            res1 = id3v2;
+                        var pictures = ape;
+                        if (pictures == null || pictures.Count == 0)
+                            pictures = id3v2;
 
-                        return res1;
+                        return pictures;
                     }
                     else
                     {
-                        var res1 = id3v2;
-                        if (res1 == null || res1.Count == 0)
-                            res1 = ape;
+                        var pictures = id3v2;
+                        if (pictures == null || pictures.Count == 0)
+                            pictures = ape;
 
-                        return res1;
+                        return pictures;
                     }
                 case AudioFileTypes.MPEGPlus:
                     // MPC and WMA have a single source and return it unchanged, including null.

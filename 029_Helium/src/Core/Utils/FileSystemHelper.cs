@@ -243,11 +243,11 @@ namespace Helium.Core.Utils
 
         public static string GetCommonPath(string path1)
         {
-            var _p1 = path1.Split('\\');
-            if (_p1.Length <= 1)
+            var folders = path1.Split('\\');
+            if (folders.Length <= 1)
                 return path1;
 
-            return string.Join('\\', _p1, 0, _p1.Length - 1) + "\\";
+            return string.Join('\\', folders, 0, folders.Length - 1) + "\\";
         }
 
         public static string ReplaceIllegalChars(string filename)

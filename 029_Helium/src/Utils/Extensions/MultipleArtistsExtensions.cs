@@ -55,17 +55,17 @@ namespace Helium.Utils.Extensions
                 // (Producer, X) and (feat., Y).
                 for (int i = 0; i < pairs.Count; i += 2)
                 {
-                    string role = string.Empty;
-                    string name = pairs[i];
+                    string name = string.Empty;
+                    string role = pairs[i];
                     if (i + 1 < pairs.Count)
-                        role = pairs[i + 1];
+                        name = pairs[i + 1];
                     else
                     {
-                        name = "feat.";
-                        role = pairs[i];
+                        role = "feat.";
+                        name = pairs[i];
                     }
 
-                    multipleArtists.AddItem(name, role, "");
+                    multipleArtists.AddItem(role, name, "");
                 }
             }
         }

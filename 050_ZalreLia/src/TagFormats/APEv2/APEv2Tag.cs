@@ -459,9 +459,9 @@ namespace ZalreLia.TagFormats.APEv2
 				batch.Write(flag);
 
 				//  Reserved
-				var res = 0;
-				batch.Write(res);
-				batch.Write(res);
+				var reserved = 0;
+				batch.Write(reserved);
+				batch.Write(reserved);
 			}
 		}
 
@@ -508,9 +508,9 @@ namespace ZalreLia.TagFormats.APEv2
 				batch.Write(flag);
 
 				//  Reserved
-				var res = 0;
-				batch.Write(res);
-				batch.Write(res);
+				var reserved = 0;
+				batch.Write(reserved);
+				batch.Write(reserved);
 			}
 		}
 
@@ -1455,14 +1455,14 @@ namespace ZalreLia.TagFormats.APEv2
 		{
 			get
 			{
-				var res = _frameList.Where(k => k.Key == "IMAGE");
-				List<ImPictureFrame> rlist = new List<ImPictureFrame>();
-				foreach (var tag in res)
+				var imageFrames = _frameList.Where(k => k.Key == "IMAGE");
+				List<ImPictureFrame> pictures = new List<ImPictureFrame>();
+				foreach (var tag in imageFrames)
 				{
 					var newpic = ((APEv2ImageFrame)tag).MapToImPictureFrame();
-					rlist.Add(newpic);
+					pictures.Add(newpic);
 				}
-				return rlist;
+				return pictures;
 			}
 		}
 
@@ -1518,10 +1518,10 @@ namespace ZalreLia.TagFormats.APEv2
 		/// </summary>
 		private void setString(string key, string content)
 		{
-			var res = _frameList.FirstOrDefault(k => k.Key == key);
-			if (res != null)
+			var existingFrame = _frameList.FirstOrDefault(k => k.Key == key);
+			if (existingFrame != null)
 			{
-				((APEv2TextFrame)res).Content = content;
+				((APEv2TextFrame)existingFrame).Content = content;
 			}
 			else
 			{

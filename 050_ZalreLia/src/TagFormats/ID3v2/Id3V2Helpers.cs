@@ -26,8 +26,8 @@ public static class Id3V2Helpers
                 // out of the written text.
                 if (bytes[0] == Encoding.GetEncoding("ISO-8859-1").GetBytes("?")[0])
                 {
-                    var he = bytes.Skip(1).Take(bytes.Length - 1).ToArray();
-                    stream.Write(he, 0, he.Length);
+                    var withoutMark = bytes.Skip(1).Take(bytes.Length - 1).ToArray();
+                    stream.Write(withoutMark, 0, withoutMark.Length);
                 }
                 else
                 {
@@ -53,15 +53,15 @@ public static class Id3V2Helpers
                 // with a BOM.
                 if (bytes.Length == 0)
                 {
-                    var he = Encoding.Unicode.GetPreamble();
-                    stream.Write(he, 0, he.Length);
+                    var preamble = Encoding.Unicode.GetPreamble();
+                    stream.Write(preamble, 0, preamble.Length);
                 }
                 else
                 {
                     if (bytes[0] != 255 || bytes[1] != 254)
                     {
-                        var he = Encoding.Unicode.GetPreamble();
-                        stream.Write(he, 0, he.Length);
+                        var preamble = Encoding.Unicode.GetPreamble();
+                        stream.Write(preamble, 0, preamble.Length);
                     }
 
                     stream.Write(bytes, 0, bytes.Length);
@@ -355,10 +355,10 @@ public static class Id3V2Helpers
         ms.Position = 0;
         newSize = ms.Length;
 
-        var rtnXX = new byte[newSize];
-        ms.ReadExactly(rtnXX, 0, (int)newSize);
+        var result = new byte[newSize];
+        ms.ReadExactly(result, 0, (int)newSize);
         
-        return rtnXX;
+        return result;
     }
 
     /// <summary>
