@@ -513,23 +513,23 @@ namespace Helium.App.Classes
                 var encoder = initEncoder(opStream, source, parameters);
                 // The wrapper encoder is used only to produce its command line and is stopped at
                 // once; the real encoder is started directly on the mixer below.
-                var tt = encoder.EncoderCommandLine;
+                var commandLine = encoder.EncoderCommandLine;
                 encoder.Stop();
 
-                _logger.Info(tt);
+                _logger.Info(commandLine);
 
                 if (parameters.ConversionMode == ConversionModes.Wav)
                 {
                     // WAV output needs PCM mode so raw samples go to the command instead of an
                     // encoded stream.
-                    BassEnc.BASS_Encode_Start(opStream, tt,
+                    BassEnc.BASS_Encode_Start(opStream, commandLine,
                         BASSEncode.BASS_ENCODE_AUTOFREE | BASSEncode.BASS_ENCODE_PCM, null, IntPtr.Zero, 0);
                 }
                 else
                 {
                     // AUTOFREE frees the encoder with the mixer stream, so no separate Stop is
                     // made.
-                    BassEnc.BASS_Encode_Start(opStream, tt, BASSEncode.BASS_ENCODE_AUTOFREE, null, IntPtr.Zero,
+                    BassEnc.BASS_Encode_Start(opStream, commandLine, BASSEncode.BASS_ENCODE_AUTOFREE, null, IntPtr.Zero,
                         0);
                 }
                 bassErr = Bass.BASS_ErrorGetCode();
