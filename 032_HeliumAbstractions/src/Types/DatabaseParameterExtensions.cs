@@ -103,17 +103,17 @@ namespace Helium.Abstractions.Types
                 sb.AppendLine($"  {cleanedKey} = {v.Key}, ");
             }
 
-            var sb1 = new StringBuilder();
+            var statement = new StringBuilder();
             
             // TrimEnd strips the final line break so the Substring below drops exactly the
             // trailing comma of the last SET clause.
             string the_sql = sb.ToString().TrimEnd();
-            sb1.AppendLine(the_sql.Substring(0, the_sql.Length - 1));
+            statement.AppendLine(the_sql.Substring(0, the_sql.Length - 1));
             // detailId is written into the text as a number; every other value stays a named
             // placeholder to be bound separately.
-            sb1.AppendLine($" WHERE detail_id= {detailId};");
+            statement.AppendLine($" WHERE detail_id= {detailId};");
 
-            return sb1.ToString();
+            return statement.ToString();
         }
 
         /// <summary>
