@@ -166,8 +166,7 @@ namespace DiscogsPlugin
         public static string GetSettingsFilePath()
         {
             string userSettingsFolder = PluginPathHelper.SettingsPath;
-            string userSettingsPath = Path.Combine(userSettingsFolder, "discogs.json");
-            return userSettingsPath;
+            return Path.Combine(userSettingsFolder, "discogs.json");
         }
 
         public static DiscogsSettings GetSettings()
@@ -177,8 +176,7 @@ namespace DiscogsPlugin
             if (File.Exists(filePath))
             {
                 string jsonRead = File.ReadAllText(filePath);
-                DiscogsSettings settings = JsonSerializer.Deserialize<DiscogsSettings>(jsonRead);
-                return settings;
+                return JsonSerializer.Deserialize<DiscogsSettings>(jsonRead);
             }
             return new DiscogsSettings();
         }

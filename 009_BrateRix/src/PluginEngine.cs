@@ -149,8 +149,7 @@ namespace BrateRix
                 {
                     // A new CancellationToken is never cancelled, so this call cannot be cancelled
                     // from here.
-                    var res = await plugin.DownloadArtistInformation(artist, new CancellationToken());
-                    return res;
+                    return await plugin.DownloadArtistInformation(artist, new CancellationToken());
                 }
             }
             return null;
@@ -255,8 +254,7 @@ namespace BrateRix
                 var plugin = AvailablePlugins.FirstOrDefault(x => x.PluginName.Equals(name));
                 if (plugin != null)
                 {
-                    var res = await plugin.DownloadLabelInformation(label, new CancellationToken());
-                    return res;
+                    return await plugin.DownloadLabelInformation(label, new CancellationToken());
                 }
             }
             return null;

@@ -125,8 +125,7 @@ namespace BrateRix.Helpers
                         // The type needs a public parameterless constructor. The first matching
                         // type in GetTypes order is used. A cast failure throws
                         // InvalidCastException.
-                        var plugin = (T) Activator.CreateInstance(type);
-                        return plugin;
+                        return (T) Activator.CreateInstance(type);
                     }
                 }
             }

@@ -26,8 +26,7 @@ namespace BrateRix.Types
             {
                 try
                 {
-                    var res = await plugin.GetArtistData(artist, ct);
-                    return res;
+                    return await plugin.GetArtistData(artist, ct);
                 }
                 catch
                 {
@@ -97,8 +96,7 @@ namespace BrateRix.Types
             var plugin = LoaderHelper.GetPluginInstance<ITrackInformationPlugin>(Filename);
             if (plugin != null)
             {
-                var res = await plugin.GetTrackInformationResult(id, data, ct);
-                return res;
+                return await plugin.GetTrackInformationResult(id, data, ct);
             }
             return null;
         }
@@ -117,8 +115,7 @@ namespace BrateRix.Types
             var plugin = LoaderHelper.GetPluginInstance<ILabelPlugin>(Filename);
             if (plugin != null)
             {
-                var res = await plugin.GetLabelData(label, ct);
-                return res;
+                return await plugin.GetLabelData(label, ct);
             }
             return null;
         }

@@ -160,14 +160,12 @@ namespace Helium.Downloading.Discogs
 
         private PluginTrackSearchResult DiscogsSearchResultToSearchInformation(DiscogsSearchResult item)
         {
-            PluginTrackSearchResult searchInformation = new PluginTrackSearchResult()
+            return new PluginTrackSearchResult()
             {
                 Title = item.Title,
                 Id = item.URI,
                 Details = item.Summary
             };
-
-            return searchInformation;
         }
 
         public async Task<PluginArtist> GetArtist(string artist, int page)

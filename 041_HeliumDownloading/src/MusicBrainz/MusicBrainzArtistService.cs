@@ -58,8 +58,7 @@ public class MusicBrainzArtistService
     private static async Task<PluginArtist> DownloadFromDiscogs(string url)
     {
         var artistService = new Discogs.DiscogsArtistService(null);
-        var artist = await artistService.GetArtistInformationFromURL(url);
-        return artist;
+        return await artistService.GetArtistInformationFromURL(url);
     }
 
     /// <summary>

@@ -127,7 +127,6 @@ public class MusicBrainzLabelService
     private static async Task<PluginLabelInformation> DownloadFromDiscogs(string url)
     {
         var discogLabelService = new Discogs.DiscogsLabelService();
-        var discogsLabel = await discogLabelService.GetLabelInformationFromURL(url);
-        return discogsLabel;
+        return await discogLabelService.GetLabelInformationFromURL(url);
     }
 }

@@ -94,14 +94,12 @@ public class MusicBrainzTrackService
 
     private static async Task<PluginArtist> GetArtistInfo(Guid artistId)
     {
-        var musicBrainzArtist = await MusicBrainzArtistService.GetArtist(artistId.ToString());
-        return musicBrainzArtist;
+        return await MusicBrainzArtistService.GetArtist(artistId.ToString());
     }
 
     private static async Task<PluginLabelInformation> GetLabelInfo(Guid labelId)
     {
-        var musicBrainzLabel = await MusicBrainzLabelService.GetLabelInformationFromUrl(labelId.ToString());
-        return musicBrainzLabel;
+        return await MusicBrainzLabelService.GetLabelInformationFromUrl(labelId.ToString());
     }
 
     /// <summary>

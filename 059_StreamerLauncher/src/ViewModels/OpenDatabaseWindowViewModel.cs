@@ -482,8 +482,7 @@ public class OpenDatabaseWindowViewModel : IViewModel, INotifyPropertyChanged
         // A new connection object is built on every call; none is cached between tests or
         // listings.
         var dataAccess = new DataAccessBase(connectionData, _connectionProps);
-        var repository = new GeneralDataAccess(dataAccess);
-        return repository;
+        return new GeneralDataAccess(dataAccess);
     }
 
     #endregion Save

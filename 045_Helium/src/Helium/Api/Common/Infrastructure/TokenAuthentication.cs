@@ -51,7 +51,6 @@ public class TokenAuthentication : ITokenAuthentication
 		string issuer = TokenValidationParameters.ValidIssuer;
 		string audience = TokenValidationParameters.ValidAudience;
 		var jwt = new JwtSecurityToken(issuer, audience, claims, null, null, new SigningCredentials(TokenValidationParameters.IssuerSigningKey, "HS256"));
-		var encodedJwt = new JwtSecurityTokenHandler().WriteToken(jwt);
-		return encodedJwt;
+		return new JwtSecurityTokenHandler().WriteToken(jwt);
 	}
 }
