@@ -57,7 +57,7 @@ namespace ImGeneralPluginEngine
                     // Returns the first concrete match; that type needs a public parameterless
                     // constructor.
                     if (type.GetInterface(baseType) != null)
-                        return (T)(Activator.CreateInstance(type) as object);
+                        return (T)Activator.CreateInstance(type);
                 }
             }
             return default(T);

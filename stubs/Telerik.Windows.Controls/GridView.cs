@@ -526,7 +526,7 @@ namespace Telerik.Windows.Controls.GridView
             }
             else
             {
-                ChangeBaseSelection((IList)e.NewItems ?? new object[0], (IList)e.OldItems ?? new object[0]);
+                ChangeBaseSelection(e.NewItems ?? new object[0], e.OldItems ?? new object[0]);
             }
 
             syncingSelection = false;

@@ -69,7 +69,7 @@ public class MusicBrainzAlbumService
                 {
                     Id = item.Item.Id.ToString(),
                     Title = artist + " - " + item.Item.Title,
-                    Score = (int)item.Score,
+                    Score = item.Score,
                 };
 
                 // The result object is new, so these IsNullOrEmpty checks always pass; each field
