@@ -176,11 +176,9 @@ namespace Helium.Downloading.Discogs
                     });
                 }
 
-                DiscogsImgHelper item3;
                 if (primaryImageIndx >= 0)
                 {
-                    item3 = imageUris[primaryImageIndx];
-                    return await DownloadImage(item3.SourceURL);
+                    return await DownloadImage(imageUris[primaryImageIndx].SourceURL);
                 }
 
                 int largesSize = -1;
@@ -200,8 +198,7 @@ namespace Helium.Downloading.Discogs
 
                 if (primaryImageIndx >= 0)
                 {
-                    item3 = imageUris[primaryImageIndx];
-                    return await DownloadImage(item3.SourceURL);
+                    return await DownloadImage(imageUris[primaryImageIndx].SourceURL);
                 }
             }
 
