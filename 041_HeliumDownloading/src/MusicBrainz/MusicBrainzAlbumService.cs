@@ -225,8 +225,8 @@ public class MusicBrainzAlbumService
 
         try
         {
-            var release2 = await new CoverArt().FetchReleaseAsync(release.Id);
-            var image = release2.Images.FirstOrDefault(x => x.Types == CoverArtType.Front);
+            var coverArtRelease = await new CoverArt().FetchReleaseAsync(release.Id);
+            var image = coverArtRelease.Images.FirstOrDefault(x => x.Types == CoverArtType.Front);
             if (image != null && image.Location != null)
             {
                 url = image.Location.ToString();
@@ -234,7 +234,7 @@ public class MusicBrainzAlbumService
 
             if (string.IsNullOrEmpty(url))
             {
-                image = release2.Images.FirstOrDefault(x => x.Types == CoverArtType.Back);
+                image = coverArtRelease.Images.FirstOrDefault(x => x.Types == CoverArtType.Back);
                 if (image != null && image.Location != null)
                 {
                     url = image.Location.ToString();

@@ -44,10 +44,10 @@ public class MusicBrainzLabelService
 
         if (theLabel.Relationships != null)
         {
-            var url1 = theLabel.Relationships.FirstOrDefault(x => x.Type.Equals("discogs", StringComparison.CurrentCultureIgnoreCase));
-            if (url1 != null)
+            var discogsRelation = theLabel.Relationships.FirstOrDefault(x => x.Type.Equals("discogs", StringComparison.CurrentCultureIgnoreCase));
+            if (discogsRelation != null)
             {
-                label.DiscogsUrl = url1.Url.ToString().Replace("https://www.discogs.com/label/", "https://api.discogs.com/labels/");
+                label.DiscogsUrl = discogsRelation.Url.ToString().Replace("https://www.discogs.com/label/", "https://api.discogs.com/labels/");
                 var secondarylabel = await DownloadFromDiscogs(label.DiscogsUrl);
                 MergeData(label, secondarylabel);
             }
