@@ -905,9 +905,9 @@ public sealed class BassNetAudioAnalyzer (
         {
             double rms = Math.Sqrt(totalAWeightedSumSq / totalWeightGain);
             // Clamp away log10(0).
-            const double logLowCap2 = 1e-9;
+            const double logLowCap = 1e-9;
             // For example, an rms of 0.1 gives -20 dB. The 1e-9 floor caps the minimum at -180 dB.
-            loudness = (float)(20 * Math.Log10(Math.Max(rms, logLowCap2)));
+            loudness = (float)(20 * Math.Log10(Math.Max(rms, logLowCap)));
         }
         else
         {
