@@ -16,14 +16,12 @@ namespace Helium.Downloading.Discogs
     {
         private PluginTrackSearchResult DiscogsSearchResultToSearchInformation(DiscogsSearchResult item)
         {
-            PluginTrackSearchResult searchInformation = new PluginTrackSearchResult()
+            return new PluginTrackSearchResult()
             {
                 Title = item.Title,
                 Id = item.URI,
                 Details = item.Summary
             };
-
-            return searchInformation;
         }
 
         public async Task<List<PluginTrackSearchResult>> Search(string label, int page)
@@ -178,11 +176,9 @@ namespace Helium.Downloading.Discogs
                     });
                 }
 
-                DiscogsImgHelper item3;
                 if (primaryImageIndx >= 0)
                 {
-                    item3 = imageUris[primaryImageIndx];
-                    return await DownloadImage(item3.SourceURL);
+                    return await DownloadImage(imageUris[primaryImageIndx].SourceURL);
                 }
 
                 int largesSize = -1;
@@ -202,8 +198,7 @@ namespace Helium.Downloading.Discogs
 
                 if (primaryImageIndx >= 0)
                 {
-                    item3 = imageUris[primaryImageIndx];
-                    return await DownloadImage(item3.SourceURL);
+                    return await DownloadImage(imageUris[primaryImageIndx].SourceURL);
                 }
             }
 

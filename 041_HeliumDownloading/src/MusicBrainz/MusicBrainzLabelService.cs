@@ -44,10 +44,10 @@ public class MusicBrainzLabelService
 
         if (theLabel.Relationships != null)
         {
-            var url1 = theLabel.Relationships.FirstOrDefault(x => x.Type.Equals("discogs", StringComparison.CurrentCultureIgnoreCase));
-            if (url1 != null)
+            var discogsRelation = theLabel.Relationships.FirstOrDefault(x => x.Type.Equals("discogs", StringComparison.CurrentCultureIgnoreCase));
+            if (discogsRelation != null)
             {
-                label.DiscogsUrl = url1.Url.ToString().Replace("https://www.discogs.com/label/", "https://api.discogs.com/labels/");
+                label.DiscogsUrl = discogsRelation.Url.ToString().Replace("https://www.discogs.com/label/", "https://api.discogs.com/labels/");
                 var secondarylabel = await DownloadFromDiscogs(label.DiscogsUrl);
                 MergeData(label, secondarylabel);
             }
@@ -127,7 +127,6 @@ public class MusicBrainzLabelService
     private static async Task<PluginLabelInformation> DownloadFromDiscogs(string url)
     {
         var discogLabelService = new Discogs.DiscogsLabelService();
-        var discogsLabel = await discogLabelService.GetLabelInformationFromURL(url);
-        return discogsLabel;
+        return await discogLabelService.GetLabelInformationFromURL(url);
     }
 }
