@@ -1524,8 +1524,7 @@ namespace Helium.Models
         {
             get
             {
-                var toRet = new List<string> { "Discogs plug-in" };
-                return toRet;
+                return new List<string> { "Discogs plug-in" };
             }
         }
 
@@ -1533,8 +1532,7 @@ namespace Helium.Models
         {
             get
             {
-                var toRet = new List<string> { "Last.fm", };
-                return toRet;
+                return new List<string> { "Last.fm", };
             }
         }
 

@@ -193,8 +193,7 @@ public class ArtistDataAccess : IArtistDataAccess
         var sql = string.Format(BASE_SQL, _heliumUser.Id, string.Format(" AND tblArtists.ArtistName = {0}",
                 _databaseHelpers.QuotedArg(name)));
 
-        var list = GetArtistsByQuery(sql).FirstOrDefault();
-        return list;
+        return GetArtistsByQuery(sql).FirstOrDefault();
     }
 
     /// <summary>

@@ -26,50 +26,43 @@ namespace Helium.Api.Dal.Core.V4
 		public IEnumerable<Tuple<string, int>> GetReleasesByReleaseYear()
 		{
 			var query = StatisticsDataAccessSql.GetReleasesByReleaseYear();
-			var results = GetGeneralStatisticsByQuery(query);
-			return results;
+			return GetGeneralStatisticsByQuery(query);
 		}
 
 		public IEnumerable<Tuple<string, int>> GetTracksByRecordingYear()
 		{
 			var query = StatisticsDataAccessSql.GetTracksByRecordingYear();
-			var results = GetGeneralStatisticsByQuery(query);
-			return results;
+			return GetGeneralStatisticsByQuery(query);
 		}
 
 		public IEnumerable<Tuple<string, int>> GetTopArtists()
 		{
 			var query = StatisticsDataAccessSql.GetTopArtists();
-			var results = GetGeneralStatisticsByQuery(query);
-			return results;
+			return GetGeneralStatisticsByQuery(query);
 		}
 
 		public IEnumerable<Tuple<string, int>> GetTopGenres()
 		{
 			var query = StatisticsDataAccessSql.GetTopGenres();
-			var results = GetGeneralStatisticsByQuery(query);
-			return results;
+			return GetGeneralStatisticsByQuery(query);
 		}
 
 		public IEnumerable<Tuple<string, int>> GetTopLabels()
 		{
 			var query = StatisticsDataAccessSql.GetTopLabels();
-			var results = GetGeneralStatisticsByQuery(query);
-			return results;
+			return GetGeneralStatisticsByQuery(query);
 		}
 
 		public IEnumerable<Tuple<string, int>> GetReleaseTypes()
 		{
 			var query = StatisticsDataAccessSql.GetReleaseTypes();
-			var results = GetGeneralStatisticsByQuery(query);
-			return results;
+			return GetGeneralStatisticsByQuery(query);
 		}
 
 		public IEnumerable<Tuple<string, int>> GetFileTypes()
 		{
 			var query = StatisticsDataAccessSql.GetFileTypes();
-			var results = GetGeneralStatisticsByQuery(query);
-			return results;
+			return GetGeneralStatisticsByQuery(query);
 		}
 
 		public IEnumerable<Tuple<int, int>> GetTrackRatings()
@@ -78,22 +71,19 @@ namespace Helium.Api.Dal.Core.V4
 			// occurrence, which is why an empty parameter list is passed. Any other text
 			// containing "@userid" would be replaced too.
 			var query = StatisticsDataAccessSql.GetTrackRatings().Replace("@userid", _heliumUser.Id.ToString());
-			var results = GetRatingStatisticsByQuery(query, new List<DatabaseParameter>());
-			return results;
+			return GetRatingStatisticsByQuery(query, new List<DatabaseParameter>());
 		}
 
 		public IEnumerable<Tuple<int, int>> GetAlbumRatings()
 		{
 			var query = StatisticsDataAccessSql.GetAlbumRatings().Replace("@userid", _heliumUser.Id.ToString());
-			var results = GetRatingStatisticsByQuery(query, new List<DatabaseParameter>());
-			return results;
+			return GetRatingStatisticsByQuery(query, new List<DatabaseParameter>());
 		}
 
 		public IEnumerable<Tuple<int, int>> GetArtistRatings()
 		{
 			var query = StatisticsDataAccessSql.GetArtistRatings().Replace("@userid", _heliumUser.Id.ToString());
-			var results = GetRatingStatisticsByQuery(query, new List<DatabaseParameter>());
-			return results;
+			return GetRatingStatisticsByQuery(query, new List<DatabaseParameter>());
 		}
 
 

@@ -229,8 +229,7 @@ namespace Helium.Api.Dal.Core.V4
                 string orAnd = (searchQuery.Length > 0) ? " " + "AND" + " " : string.Empty;
                 searchQuery.Append(orAnd + string.Format(fields, query));
             }
-            string sql = TrackDataAccessSql.ComplexSearch(searchQuery.ToString());
-            return sql;
+            return TrackDataAccessSql.ComplexSearch(searchQuery.ToString());
         }
 
         private static string BuildWhereClausePart(string field, bool hasContent)

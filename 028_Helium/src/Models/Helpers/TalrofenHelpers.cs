@@ -511,8 +511,7 @@ namespace Helium.Models.Helpers
         {
             try
             {
-                bool result = Directory.GetDirectories(path).Any();
-                return result;
+                return Directory.GetDirectories(path).Any();
             }
             catch (UnauthorizedAccessException)
             {

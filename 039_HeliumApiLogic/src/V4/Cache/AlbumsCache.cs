@@ -121,8 +121,7 @@ namespace Helium.Api.Logic.V4.Cache
         {
             // On a miss the whole album set is rebuilt from the data layer and cached for two
             // hours from now.
-            var albums = await _cacheProvider.GetAsync(CacheKey, CacheProvider.CacheExpiry, CacheAlbums);
-            return albums;
+            return await _cacheProvider.GetAsync(CacheKey, CacheProvider.CacheExpiry, CacheAlbums);
         }
 
         private async Task<IDictionary<int, AlbumViewModel>> CacheAlbums()

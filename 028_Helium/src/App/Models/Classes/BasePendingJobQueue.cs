@@ -125,8 +125,7 @@ namespace Helium.App.Models.Classes
 
             if (arry.Any())
             {
-                var result = arry.FirstOrDefault(x => x.Filename.Equals(filename, System.StringComparison.InvariantCultureIgnoreCase) && x.PendingJobType == jobType);
-                return result;
+                return arry.FirstOrDefault(x => x.Filename.Equals(filename, System.StringComparison.InvariantCultureIgnoreCase) && x.PendingJobType == jobType);
             }
 
             return null;

@@ -477,9 +477,7 @@ namespace Helium.App.Models.Helpers
 
                 var minutes = contentLength / 60;
                 contentLength -= minutes * 60;
-                var sf = $"{days} {dayTerm} {hours:00}:{minutes:00}:{contentLength:00}";
-
-                return sf;
+                return $"{days} {dayTerm} {hours:00}:{minutes:00}:{contentLength:00}";
             }
 
             var fHours = time / 3600;
@@ -488,9 +486,7 @@ namespace Helium.App.Models.Helpers
             var fMinutes = time / 60;
             time -= fMinutes * 60;
 
-            var sFinal = $"{fHours:00}:{fMinutes:00}:{time:00}";
-
-            return sFinal;
+            return $"{fHours:00}:{fMinutes:00}:{time:00}";
         }
 
         public static string FormatTime(long duration, bool includeHour = false)
