@@ -19,24 +19,24 @@ namespace Helium.Api.Configuration.Encryption;
           string initVector,
           int keySize)
     {
-      var bytes1 = Encoding.ASCII.GetBytes(initVector);
-      var bytes2 = Encoding.ASCII.GetBytes(saltValue);
-      var bytes3 = Encoding.UTF8.GetBytes(plainText);
+      var initVectorBytes = Encoding.ASCII.GetBytes(initVector);
+      var saltValueBytes = Encoding.ASCII.GetBytes(saltValue);
+      var plainTextBytes = Encoding.UTF8.GetBytes(plainText);
       // keySize is in bits, so 128 gives 16 key bytes; the IV must be ASCII of the AES block size,
       // 16 bytes.
-      var rgbKey = new PasswordDeriveBytes(passPhrase, bytes2, hashAlgorithm, passwordIterations).GetBytes(keySize / 8);
+      var rgbKey = new PasswordDeriveBytes(passPhrase, saltValueBytes, hashAlgorithm, passwordIterations).GetBytes(keySize / 8);
       var aes = Aes.Create();
       aes.Mode = CipherMode.CBC;
-      var transform = aes.CreateEncryptor(rgbKey, bytes1);
+      var transform = aes.CreateEncryptor(rgbKey, initVectorBytes);
       var memoryStream = new MemoryStream();
       var cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write);
-      cryptoStream.Write(bytes3, 0, bytes3.Length);
+      cryptoStream.Write(plainTextBytes, 0, plainTextBytes.Length);
       // Flushing the final block writes the padding; without it the last block is lost.
       cryptoStream.FlushFinalBlock();
-      var array = memoryStream.ToArray();
+      var cipherTextBytes = memoryStream.ToArray();
       memoryStream.Close();
       cryptoStream.Close();
-      return Convert.ToBase64String(array);
+      return Convert.ToBase64String(cipherTextBytes);
     }
 
     public static string Decrypt(
@@ -48,14 +48,14 @@ namespace Helium.Api.Configuration.Encryption;
       string initVector,
       int keySize)
     {
-      var bytes1 = Encoding.ASCII.GetBytes(initVector);
-      var bytes2 = Encoding.ASCII.GetBytes(saltValue);
+      var initVectorBytes = Encoding.ASCII.GetBytes(initVector);
+      var saltValueBytes = Encoding.ASCII.GetBytes(saltValue);
       // Throws FormatException on text that is not Base64.
       var buffer = Convert.FromBase64String(cipherText);
-      var rgbKey = new PasswordDeriveBytes(passPhrase, bytes2, hashAlgorithm, passwordIterations).GetBytes(keySize / 8);
+      var rgbKey = new PasswordDeriveBytes(passPhrase, saltValueBytes, hashAlgorithm, passwordIterations).GetBytes(keySize / 8);
       var aes = Aes.Create();
       aes.Mode = CipherMode.CBC;
-      var transform = aes.CreateDecryptor(rgbKey, bytes1);
+      var transform = aes.CreateDecryptor(rgbKey, initVectorBytes);
       var memoryStream = new MemoryStream(buffer);
       var cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Read);
       // The plaintext is never longer than the ciphertext, so this buffer is big enough.

@@ -325,24 +325,24 @@ namespace Helium.Api.Dal.Core.V4
                 new DatabaseParameter("@artist", $"%{searchText}%"),
                 new DatabaseParameter("@album", $"%{searchText}%")
             };
-            var list1 = _db.GetIdListByQuery(sql, dbParams);
+            var titleMatches = _db.GetIdListByQuery(sql, dbParams);
 
             sql = TrackDataAccessSql.GetIdListSearchArtist();
             dbParams =
             [
                 new DatabaseParameter("@artist", $"%{searchText}%")
             ];
-            var list2 = _db.GetIdListByQuery(sql, dbParams);
+            var artistMatches = _db.GetIdListByQuery(sql, dbParams);
 
             sql = TrackDataAccessSql.GetIdListSearchAlbum();
             dbParams =
             [
                 new DatabaseParameter("@album", $"%{searchText}%")
             ];
-            var list3 = _db.GetIdListByQuery(sql, dbParams);
-            return list1
-                .Concat(list2)
-                .Concat(list3)
+            var albumMatches = _db.GetIdListByQuery(sql, dbParams);
+            return titleMatches
+                .Concat(artistMatches)
+                .Concat(albumMatches)
                 .Distinct().ToList();
             #endregion
         }

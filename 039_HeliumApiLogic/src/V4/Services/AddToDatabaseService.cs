@@ -105,8 +105,8 @@ public class AddToDatabaseService : IAddToDatabaseService
         {
             // The adder writes ratings for each library user, so the users are read first.
             _userManager.Populate(_databaseService.GetUsers());
-            List<string> list = new List<string>();
-            List<string> list2 = new List<string>();
+            List<string> filesToAdd = new List<string>();
+            List<string> picturesToAdd = new List<string>();
             // Paths already stored are loaded once up front. A folder's tracks are only checked
             // against this set, so a path found under two listed folders is queued twice.
             HashSet<string> existingTracks = _databaseService.GetAllFiles();
@@ -142,18 +142,18 @@ public class AddToDatabaseService : IAddToDatabaseService
                     }
                 }
 
-                list.AddRange(newTrackPaths);
+                filesToAdd.AddRange(newTrackPaths);
 
-                list2.AddRange(pictureFilePaths);
+                picturesToAdd.AddRange(pictureFilePaths);
                 _log.Info("Scanned " + folderList[j] + ".");
                 _log.Info($"Found {trackPaths.Count} tracks and {pictureFilePaths.Count} pictures.");
                 // This count is the running total over all folders scanned so far, not just the
                 // current one.
-                _log.Info($"{list.Count} files will be added.");
+                _log.Info($"{filesToAdd.Count} files will be added.");
             }
 
             // Only bind progress and cancellation when adding files (takes longest)
-            if (list.Count > 0)
+            if (filesToAdd.Count > 0)
             {
                 // Binding happens only when there is work, so a scan that finds nothing new leaves
                 // the adder's progress and cancellation untouched.
@@ -163,7 +163,7 @@ public class AddToDatabaseService : IAddToDatabaseService
                 // Add the files to the database
                 // IMPORTANT: await, or tracks will be processed while cache rebuilds!
                 // This means tracks processed after cache rebuild won't show until cache build again
-                await _addToDb.AddFilesToDatabase(folderList, list, list2, NO_VOLUME);
+                await _addToDb.AddFilesToDatabase(folderList, filesToAdd, picturesToAdd, NO_VOLUME);
 
                 // Invalidate the cache.
                 _cacheProvider.Invalidate();

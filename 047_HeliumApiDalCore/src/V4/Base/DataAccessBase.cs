@@ -480,8 +480,8 @@ namespace Helium.Api.Dal.Core.V4.Base
                 using (var connection = GetConnection())
                 {
                     GetDbCommand(query, connection, dbParams).ExecuteNonQuery();
-                    var cmd2 = GetDbCommand("SELECT lastval()", connection);
-                    return IntValueOrDefault(cmd2.ExecuteScalar());
+                    var lastValCommand = GetDbCommand("SELECT lastval()", connection);
+                    return IntValueOrDefault(lastValCommand.ExecuteScalar());
                 }
             }
 

@@ -493,24 +493,24 @@ namespace Helium.App.Models.Classes
             {
                 // Pending rating and play count values are folded into the new cache before the
                 // job is replaced, so they are not lost when RemoveAllJobs discards them.
-                var item = JobItemByFilenameAndType(file.Filename, PendingJobTypes.UpdateRating);
-                var item2 = JobItemByFilenameAndType(file.Filename, PendingJobTypes.UpdatePlaycounter);
+                var ratingJob = JobItemByFilenameAndType(file.Filename, PendingJobTypes.UpdateRating);
+                var playCounterJob = JobItemByFilenameAndType(file.Filename, PendingJobTypes.UpdatePlaycounter);
 
-                if (item != null || item2 != null)
+                if (ratingJob != null || playCounterJob != null)
                 {
                     if (System.IO.File.Exists(file.TempFilename))
                     {
                         audioFile.LoadFile(file.TempFilename, false);
                         audioFile.CopyActiveTagTypeToId3V2();
 
-                        if (item != null)
+                        if (ratingJob != null)
                         {
-                            audioFile.SetRating(item.NewValue);
+                            audioFile.SetRating(ratingJob.NewValue);
                         }
 
-                        if (item2 != null)
+                        if (playCounterJob != null)
                         {
-                            audioFile.SetPlayCounter(item2.NewValue);
+                            audioFile.SetPlayCounter(playCounterJob.NewValue);
                         }
 
                         audioFile.SaveId3V2CacheAsFile(file.TempFilename, true);

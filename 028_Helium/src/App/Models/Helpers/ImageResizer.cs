@@ -116,15 +116,15 @@ namespace Helium.App.Models.Helpers
                 var sourceHeight = measure.PixelHeight;
 
                 int newHeight, newWidth;
-                var ms2 = new Size(width, height);
+                var targetSize = new Size(width, height);
 
                 if (!crop)
                 {
-                    (newWidth, newHeight) = CalculateNewSizeNotCropped(sourceWidth, sourceHeight, ms2);
+                    (newWidth, newHeight) = CalculateNewSizeNotCropped(sourceWidth, sourceHeight, targetSize);
                 }
                 else
                 {
-                    (newWidth, newHeight, var _) = CalculateNewSizeCropped(sourceWidth, sourceHeight, ms2, height, width);
+                    (newWidth, newHeight, var _) = CalculateNewSizeCropped(sourceWidth, sourceHeight, targetSize, height, width);
                 }
 
                 // The measuring decode left the stream at its end, so it is rewound before the

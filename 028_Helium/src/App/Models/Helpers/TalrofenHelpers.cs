@@ -269,17 +269,17 @@ namespace Helium.App.Models.Helpers
             var ixRating = (byte)Math.Truncate(ratingD);
             double rD = ratingD - (int)ratingD;
 
-            double rating2;
+            double roundedRating;
             // Fractions below 0.25 round down, fractions from 0.25 up to just under 0.75 become a
             // half star, and the rest round up to the next whole star.
             if (rD < 0.25)
-                rating2 = ixRating;
+                roundedRating = ixRating;
             else if (rD < 0.75)
-                rating2 = ixRating + 0.5;
+                roundedRating = ixRating + 0.5;
             else
-                rating2 = ixRating + 1;
+                roundedRating = ixRating + 1;
 
-            ratingD = rating2;
+            ratingD = roundedRating;
 
             // Ratings above 255 would give more than five stars, so the result is capped at 5 * 51
             // = 255. Negative input is not clamped.
