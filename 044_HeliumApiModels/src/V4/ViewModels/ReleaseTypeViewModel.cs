@@ -33,7 +33,7 @@ namespace Helium.Api.Models.V4.ViewModels
             foreach (ReleaseType releaseType in releaseTypes)
             {
                 // Value 0 is skipped, so it never appears in the list.
-                if ((int)releaseType == 0)
+                if (releaseType == ReleaseType.Unknown)
                 {
                     continue;
                 }

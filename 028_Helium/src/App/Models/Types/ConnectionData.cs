@@ -51,7 +51,7 @@ namespace Helium.App.Models.Types
 
             // 0 is also what a missing key deserializes to. Both 0 and 255 fall back to MySql
             // before the type is published.
-            if (DatabaseType == 0 || (int)DatabaseType == 255)
+            if (DatabaseType == 0 || DatabaseType == DatabaseTypes.Undefined)
             {
                 DatabaseType = DatabaseTypes.MySQL;
             }
