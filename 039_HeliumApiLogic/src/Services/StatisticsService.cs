@@ -301,7 +301,7 @@ namespace Helium.Api.Logic.Services
                 // Add rest
                 for (var i = entriesInCategroy; i < releases.Count; i++)
                 {
-                    entries.Add(new Tuple<string, int>(releases[i].Item1, (int)releases[i].Item2));
+                    entries.Add(new Tuple<string, int>(releases[i].Item1, releases[i].Item2));
                 }
             }
             else
