@@ -41,7 +41,7 @@ namespace Helium.App.Models.Classes
 
             // The double is truncated to int in the next step, so an average of 3.5 doubled is 7,
             // while 3.4 doubled becomes 6 after truncating 6.8.
-            averageRating *= (double)2; // return to five star system
+            averageRating *= 2; // return to five star system
 
             album.Rating = (byte)TalrofenHelpers.UpsizeRating((int)averageRating);
 
