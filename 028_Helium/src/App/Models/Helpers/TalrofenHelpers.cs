@@ -269,17 +269,17 @@ namespace Helium.App.Models.Helpers
             var ixRating = (byte)Math.Truncate(ratingD);
             double rD = ratingD - (int)ratingD;
 
-            double rating2;
+            double roundedRating;
             // Fractions below 0.25 round down, fractions from 0.25 up to just under 0.75 become a
             // half star, and the rest round up to the next whole star.
             if (rD < 0.25)
-                rating2 = ixRating;
+                roundedRating = ixRating;
             else if (rD < 0.75)
-                rating2 = ixRating + 0.5;
+                roundedRating = ixRating + 0.5;
             else
-                rating2 = ixRating + 1;
+                roundedRating = ixRating + 1;
 
-            ratingD = rating2;
+            ratingD = roundedRating;
 
             // Ratings above 255 would give more than five stars, so the result is capped at 5 * 51
             // = 255. Negative input is not clamped.
@@ -477,9 +477,7 @@ namespace Helium.App.Models.Helpers
 
                 var minutes = contentLength / 60;
                 contentLength -= minutes * 60;
-                var sf = $"{days} {dayTerm} {hours:00}:{minutes:00}:{contentLength:00}";
-
-                return sf;
+                return $"{days} {dayTerm} {hours:00}:{minutes:00}:{contentLength:00}";
             }
 
             var fHours = time / 3600;
@@ -488,9 +486,7 @@ namespace Helium.App.Models.Helpers
             var fMinutes = time / 60;
             time -= fMinutes * 60;
 
-            var sFinal = $"{fHours:00}:{fMinutes:00}:{time:00}";
-
-            return sFinal;
+            return $"{fHours:00}:{fMinutes:00}:{time:00}";
         }
 
         public static string FormatTime(long duration, bool includeHour = false)
