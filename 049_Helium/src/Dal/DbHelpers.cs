@@ -106,7 +106,7 @@ namespace Helium.Dal
             else if (reader.GetFieldType(index) == typeof(byte))
                 return reader.GetByte(index);
             else if (reader.GetFieldType(index) == typeof(int))
-                return (int)(reader.GetInt32(index));
+                return reader.GetInt32(index);
             else if (reader.GetFieldType(index) == typeof(long))
                 return (int)(reader.GetInt64(index));
             else if (reader.GetFieldType(index) == typeof(short))

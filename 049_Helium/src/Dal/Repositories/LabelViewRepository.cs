@@ -31,7 +31,7 @@ namespace Helium.Dal.Repositories
 
         public int GetLabelId(string label, bool createIfNotExists = false)
         {
-            string sql = string.Format("SELECT {0}.{1} FROM {0} WHERE {0}.{2}={3}", (object)"tblLabels", (object)"Label_ID", (object)"LabelName", (object)DbHelpers.QuotedArg(label));
+            string sql = string.Format("SELECT {0}.{1} FROM {0} WHERE {0}.{2}={3}", "tblLabels", "Label_ID", "LabelName", DbHelpers.QuotedArg(label));
             int num = -1;
             using (DbDataReader dbDataReader = this.ExecuteReader(sql))
             {
@@ -43,9 +43,9 @@ namespace Helium.Dal.Repositories
             }
             if (num == -1 && createIfNotExists)
             {
-                sql = string.Format("INSERT INTO {0} ({1}) VALUES({2})", (object)"tblLabels", (object)"LabelName", (object)DbHelpers.QuotedArg(label));
+                sql = string.Format("INSERT INTO {0} ({1}) VALUES({2})", "tblLabels", "LabelName", DbHelpers.QuotedArg(label));
                 this.ExecuteNonQuery(sql);
-                sql = string.Format("SELECT {0}.{1} FROM {0} WHERE {0}.{2}={3}", (object)"tblLabels", (object)"Label_ID", (object)"LabelName", (object)DbHelpers.QuotedArg(label));
+                sql = string.Format("SELECT {0}.{1} FROM {0} WHERE {0}.{2}={3}", "tblLabels", "Label_ID", "LabelName", DbHelpers.QuotedArg(label));
                 num = this.ExecuteScalarAsInt(sql, -1);
             }
             return num;
@@ -67,18 +67,18 @@ namespace Helium.Dal.Repositories
                     this.allLabelsDictionary[dbInt] = dbString;
                 }
             }
-            this.Log.Info("GetLabels(1): " + (object)stopwatch.ElapsedMilliseconds);
+            this.Log.Info("GetLabels(1): " + stopwatch.ElapsedMilliseconds);
             stopwatch.Restart();
             Dictionary<int, string> countries = this.GetCountries();
-            string sql2 = string.Format("SELECT tblLabels.Label_ID, tblLabels.country_id, tblLabels.LabelName, tblLabels.LabelURL, tblLabels.LabelPicturePath, tblLabels.contactinfo, tblLabels.parentlabel, tblLabels.formed, tblLabels.disbanded, tblLabels.Profile FROM tblLabels WHERE (tblLabels.Label_ID IN ({0}))", (object)inStatement);
+            string sql2 = string.Format("SELECT tblLabels.Label_ID, tblLabels.country_id, tblLabels.LabelName, tblLabels.LabelURL, tblLabels.LabelPicturePath, tblLabels.contactinfo, tblLabels.parentlabel, tblLabels.formed, tblLabels.disbanded, tblLabels.Profile FROM tblLabels WHERE (tblLabels.Label_ID IN ({0}))", inStatement);
             using (DbDataReader dbDataReader = this.ExecuteReader(sql2))
             {
                 while (dbDataReader.Read())
                 {
-                    labelList.Add(this.GetLabelFromReader((DbDataReader)dbDataReader, countries));
+                    labelList.Add(this.GetLabelFromReader(dbDataReader, countries));
                 }
             }
-            this.Log.Info("GetLabels(2): " + (object)stopwatch.ElapsedMilliseconds);
+            this.Log.Info("GetLabels(2): " + stopwatch.ElapsedMilliseconds);
             stopwatch.Restart();
             return labelList;
         }
@@ -102,7 +102,7 @@ namespace Helium.Dal.Repositories
                     }
                 }
             }
-            this.Log.Info("GetLabelsAll(1): " + (object)stopwatch.ElapsedMilliseconds);
+            this.Log.Info("GetLabelsAll(1): " + stopwatch.ElapsedMilliseconds);
             stopwatch.Restart();
             Dictionary<int, string> countries = this.GetCountries();
             string sql2 = string.Format("SELECT tblLabels.Label_ID, tblLabels.Country_ID, tblLabels.LabelName, tblLabels.LabelURL, tblLabels.LabelPicturePath, tblLabels.contactinfo, tblLabels.parentlabel, tblLabels.formed, tblLabels.disbanded, tblLabels.Profile FROM tblLabels");
@@ -112,12 +112,12 @@ namespace Helium.Dal.Repositories
                 {
                     while (dbDataReader.Read())
                     {
-                        HeliumLabel labelFromReader = this.GetLabelFromReader((DbDataReader)dbDataReader, countries);
+                        HeliumLabel labelFromReader = this.GetLabelFromReader(dbDataReader, countries);
                         labelList.Add(labelFromReader);
                     }
                 }
             }
-            this.Log.Info("GetLabelsAll(2): " + (object)stopwatch.ElapsedMilliseconds);
+            this.Log.Info("GetLabelsAll(2): " + stopwatch.ElapsedMilliseconds);
             stopwatch.Restart();
             return labelList;
         }
@@ -167,7 +167,7 @@ namespace Helium.Dal.Repositories
 
         public List<int> GetLabelIds(string sqlArg)
         {
-            string sql = string.Format("SELECT DISTINCT {0} FROM {1} {2}", (object)"Label_ID", (object)"tblLabels_x_Detail", (object)sqlArg);
+            string sql = string.Format("SELECT DISTINCT {0} FROM {1} {2}", "Label_ID", "tblLabels_x_Detail", sqlArg);
             List<int> intList = new List<int>();
             using (Connection getConnection = this.GetConnection)
             {
@@ -182,7 +182,7 @@ namespace Helium.Dal.Repositories
 
         public void UpdateLabelPicturePath(int labelId, string newFilename)
         {
-            string sql = string.Format("UPDATE {0} SET {0}.{1}={2} WHERE {0}.{3}={4}", (object)"tblLabels", (object)"LabelPicturePath", (object)DbHelpers.QuotedArg(newFilename), (object)"Label_id", (object)labelId);
+            string sql = string.Format("UPDATE {0} SET {0}.{1}={2} WHERE {0}.{3}={4}", "tblLabels", "LabelPicturePath", DbHelpers.QuotedArg(newFilename), "Label_id", labelId);
             this.ExecuteNonQuery(sql);
         }
 
@@ -197,7 +197,7 @@ namespace Helium.Dal.Repositories
                 sql = select + " FROM " + from + " WHERE " + DbHelpers.FixBackslashForMySql(filter, false);
             }
             else
-                sql = string.Format("SELECT DISTINCT {0}.{1} FROM {0}", (object)"tblLabels_x_Detail", (object)"label_id");
+                sql = string.Format("SELECT DISTINCT {0}.{1} FROM {0}", "tblLabels_x_Detail", "label_id");
             HashSet<int> intSet = new HashSet<int>();
             using (DbDataReader dbDataReader = this.ExecuteReader(sql))
             {
@@ -209,9 +209,9 @@ namespace Helium.Dal.Repositories
 
         public int CreateCountry(string country)
         {
-            string sql = string.Format("INSERT INTO tblCountries (CountryName) VALUES ({0})", (object)DbHelpers.QuotedArg(country));
+            string sql = string.Format("INSERT INTO tblCountries (CountryName) VALUES ({0})", DbHelpers.QuotedArg(country));
             this.ExecuteNonQuery(sql);
-            sql = string.Format("SELECT Country_id FROM tblCountries WHERE CountryName={0}", (object)DbHelpers.QuotedArg(country));
+            sql = string.Format("SELECT Country_id FROM tblCountries WHERE CountryName={0}", DbHelpers.QuotedArg(country));
             return (int)this.ExecuteScalar(sql);
         }
 
@@ -221,72 +221,72 @@ namespace Helium.Dal.Repositories
             if (!string.IsNullOrEmpty(label.ParentLabel))
                 num = this.GetLabelId(label.ParentLabel, true);
             string cmdText = "UPDATE tblLabels SET Country_id = @countryId, Profile = @profile, Formed = @formed, Disbanded = @disbanded, LabelUrl = @labelUrl, ContactInfo = @contactInfo, ParentLabel = @parentLabel WHERE label_id=@labelId";
-            DbCommand dbCommand = (DbCommand)null;
+            DbCommand dbCommand = null;
             switch (Connection.DatabaseType)
             {
                 case Helium.Abstractions.Types.DatabaseTypes.SQLServerCompact:
-                    dbCommand = (DbCommand)new SqlCeCommand(cmdText, (SqlCeConnection)Connection.DatabaseConnection);
+                    dbCommand = new SqlCeCommand(cmdText, (SqlCeConnection)Connection.DatabaseConnection);
                     break;
                 case Helium.Abstractions.Types.DatabaseTypes.SQLServer:
-                    dbCommand = (DbCommand)new SqlCommand(cmdText, (SqlConnection)Connection.DatabaseConnection)
+                    dbCommand = new SqlCommand(cmdText, (SqlConnection)Connection.DatabaseConnection)
                     {
                         CommandTimeout = 9999
                     };
                     break;
                 case Helium.Abstractions.Types.DatabaseTypes.MySQL:
-                    dbCommand = (DbCommand)new MySqlCommand(cmdText, (MySqlConnection)Connection.DatabaseConnection);
+                    dbCommand = new MySqlCommand(cmdText, (MySqlConnection)Connection.DatabaseConnection);
                     break;
             }
             dbCommand.Parameters.Clear();
             switch (Connection.DatabaseType)
             {
                 case Helium.Abstractions.Types.DatabaseTypes.SQLServerCompact:
-                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@labelId", (object)label.LabelId);
+                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@labelId", label.LabelId);
                     if (label.CountryId == -1)
-                        ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@countryId", (object)DBNull.Value);
+                        ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@countryId", DBNull.Value);
                     else
-                        ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@countryId", (object)label.CountryId);
-                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@profile", (object)DbHelpers.EmptyStr(label.Profile));
-                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@formed", (object)label.Formed);
-                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@disbanded", (object)label.Disbanded);
-                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@labelUrl", (object)DbHelpers.EmptyStr(label.LabelUrl));
-                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@contactInfo", (object)DbHelpers.EmptyStr(label.ContactInfo));
+                        ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@countryId", label.CountryId);
+                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@profile", DbHelpers.EmptyStr(label.Profile));
+                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@formed", label.Formed);
+                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@disbanded", label.Disbanded);
+                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@labelUrl", DbHelpers.EmptyStr(label.LabelUrl));
+                    ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@contactInfo", DbHelpers.EmptyStr(label.ContactInfo));
                     if (num == -1)
-                        ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@parentLabel", (object)DBNull.Value);
+                        ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@parentLabel", DBNull.Value);
                     else
-                        ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@parentLabel", (object)num);
+                        ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@parentLabel", num);
                     break;
                 case Helium.Abstractions.Types.DatabaseTypes.SQLServer:
-                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@labelId", (object)label.LabelId);
+                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@labelId", label.LabelId);
                     if (label.CountryId == -1)
-                        ((SqlCommand)dbCommand).Parameters.AddWithValue("@countryId", (object)DBNull.Value);
+                        ((SqlCommand)dbCommand).Parameters.AddWithValue("@countryId", DBNull.Value);
                     else
-                        ((SqlCommand)dbCommand).Parameters.AddWithValue("@countryId", (object)label.CountryId);
-                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@profile", (object)DbHelpers.EmptyStr(label.Profile));
-                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@formed", (object)label.Formed);
-                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@disbanded", (object)label.Disbanded);
-                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@labelUrl", (object)DbHelpers.EmptyStr(label.LabelUrl));
-                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@contactInfo", (object)DbHelpers.EmptyStr(label.ContactInfo));
+                        ((SqlCommand)dbCommand).Parameters.AddWithValue("@countryId", label.CountryId);
+                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@profile", DbHelpers.EmptyStr(label.Profile));
+                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@formed", label.Formed);
+                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@disbanded", label.Disbanded);
+                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@labelUrl", DbHelpers.EmptyStr(label.LabelUrl));
+                    ((SqlCommand)dbCommand).Parameters.AddWithValue("@contactInfo", DbHelpers.EmptyStr(label.ContactInfo));
                     if (num == -1)
-                        ((SqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", (object)DBNull.Value);
+                        ((SqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", DBNull.Value);
                     else
-                        ((SqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", (object)num);
+                        ((SqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", num);
                     break;
                 case Helium.Abstractions.Types.DatabaseTypes.MySQL:
-                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@labelId", (object)label.LabelId);
+                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@labelId", label.LabelId);
                     if (label.CountryId == -1)
-                        ((MySqlCommand)dbCommand).Parameters.AddWithValue("@countryId", (object)DBNull.Value);
+                        ((MySqlCommand)dbCommand).Parameters.AddWithValue("@countryId", DBNull.Value);
                     else
-                        ((MySqlCommand)dbCommand).Parameters.AddWithValue("@countryId", (object)label.CountryId);
-                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@profile", (object)DbHelpers.EmptyStr(label.Profile));
-                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@formed", (object)label.Formed);
-                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@disbanded", (object)label.Disbanded);
-                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@labelUrl", (object)DbHelpers.EmptyStr(label.LabelUrl));
-                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@contactInfo", (object)DbHelpers.EmptyStr(label.ContactInfo));
+                        ((MySqlCommand)dbCommand).Parameters.AddWithValue("@countryId", label.CountryId);
+                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@profile", DbHelpers.EmptyStr(label.Profile));
+                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@formed", label.Formed);
+                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@disbanded", label.Disbanded);
+                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@labelUrl", DbHelpers.EmptyStr(label.LabelUrl));
+                    ((MySqlCommand)dbCommand).Parameters.AddWithValue("@contactInfo", DbHelpers.EmptyStr(label.ContactInfo));
                     if (num == -1)
-                        ((MySqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", (object)DBNull.Value);
+                        ((MySqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", DBNull.Value);
                     else
-                        ((MySqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", (object)num);
+                        ((MySqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", num);
                     break;
             }
             dbCommand.ExecuteNonQuery();
@@ -297,7 +297,7 @@ namespace Helium.Dal.Repositories
             get
             {
                 List<HeliumLabelContainer> parentLabelContainerList = new List<HeliumLabelContainer>();
-                string sql = string.Format("SELECT Label_ID, LabelName FROM {0} ORDER BY LabelName", (object)"tblLabels");
+                string sql = string.Format("SELECT Label_ID, LabelName FROM {0} ORDER BY LabelName", "tblLabels");
                 using (DbDataReader reader = this.ExecuteReader(sql))
                 {
                     while (reader.Read())
@@ -317,7 +317,7 @@ namespace Helium.Dal.Repositories
         public List<string> GetSublabels(int parentId)
         {
             List<string> stringList = new List<string>();
-            string sql = string.Format("SELECT labelname FROM tblLabels WHERE parentlabel = {0}", (object)parentId);
+            string sql = string.Format("SELECT labelname FROM tblLabels WHERE parentlabel = {0}", parentId);
             using (DbDataReader reader = this.ExecuteReader(sql))
             {
                 while (reader.Read())
@@ -328,23 +328,23 @@ namespace Helium.Dal.Repositories
 
         public void SetParentLabelForLabel(string label, int parentId)
         {
-            string sql = string.Format("SELECT label_id FROM tblLabels WHERE labelname={0}", (object)DbHelpers.QuotedArg(label));
+            string sql = string.Format("SELECT label_id FROM tblLabels WHERE labelname={0}", DbHelpers.QuotedArg(label));
             int num = this.ExecuteScalarAsInt(sql, -1);
             if (num == -1)
             {
-                sql = string.Format("INSERT INTO tblLabels (LabelName) VALUES ({0})", (object)DbHelpers.QuotedArg(label));
+                sql = string.Format("INSERT INTO tblLabels (LabelName) VALUES ({0})", DbHelpers.QuotedArg(label));
                 this.ExecuteNonQuery(sql);
-                sql = string.Format("SELECT label_id FROM tblLabels WHERE labelname={0}", (object)DbHelpers.QuotedArg(label));
+                sql = string.Format("SELECT label_id FROM tblLabels WHERE labelname={0}", DbHelpers.QuotedArg(label));
                 num = this.ExecuteScalarAsInt(sql, -1);
             }
-            sql = string.Format("UPDATE tblLabels SET ParentLabel = {0} WHERE label_id={1}", (object)parentId, (object)num);
+            sql = string.Format("UPDATE tblLabels SET ParentLabel = {0} WHERE label_id={1}", parentId, num);
             this.ExecuteNonQuery(sql);
         }
 
         public List<int> GetSublabelsForLabel(int parentId)
         {
             List<int> intList = new List<int>();
-            string sql = string.Format("SELECT label_id FROM tbllabels WHERE parentlabel={0} ORDER BY labelname", (object)parentId);
+            string sql = string.Format("SELECT label_id FROM tbllabels WHERE parentlabel={0} ORDER BY labelname", parentId);
             using (DbDataReader reader = this.ExecuteReader(sql))
             {
                 while (reader.Read())
@@ -355,14 +355,14 @@ namespace Helium.Dal.Repositories
 
         public HeliumLabel GetLabelOnly(int id)
         {
-            HeliumLabel heliumLabel = (HeliumLabel)null;
+            HeliumLabel heliumLabel = null;
             Dictionary<int, string> countries = this.GetCountries();
-            string sql = string.Format("SELECT tblLabels.Label_ID, tblLabels.Country_ID, tblLabels.LabelName, tblLabels.LabelURL, tblLabels.LabelPicturePath, tblLabels.contactinfo, tblLabels.parentlabel, tblLabels.formed, tblLabels.disbanded, tblLabels.Profile FROM tblLabels WHERE (tblLabels.Label_ID IN ({0}))", (object)id);
+            string sql = string.Format("SELECT tblLabels.Label_ID, tblLabels.Country_ID, tblLabels.LabelName, tblLabels.LabelURL, tblLabels.LabelPicturePath, tblLabels.contactinfo, tblLabels.parentlabel, tblLabels.formed, tblLabels.disbanded, tblLabels.Profile FROM tblLabels WHERE (tblLabels.Label_ID IN ({0}))", id);
             using (DbDataReader dbDataReader = this.ExecuteReader(sql))
             {
                 while (dbDataReader.Read())
                 {
-                    heliumLabel = this.GetLabelFromReader((DbDataReader)dbDataReader, countries);
+                    heliumLabel = this.GetLabelFromReader(dbDataReader, countries);
                     break;
                 }
             }

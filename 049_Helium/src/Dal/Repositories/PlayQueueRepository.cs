@@ -24,7 +24,7 @@ namespace Helium.Dal.Repositories
         public List<PlayQueueItem> GetPlayQueue()
         {
             List<PlayQueueItem> playQueueItemList = new List<PlayQueueItem>();
-            string sql = string.Format("SELECT {0}.{1}, {2}.{3} FROM {0} INNER JOIN {2} ON {0}.{1} = {2}.{1} WHERE ({2}.{4} = {5}) ORDER BY {2}.Order_ID", (object)"tblDetail", (object)"Detail_ID", (object)"tblEntries", (object)"Manual", (object)"Playlist_ID", (object)HeliumGlobal.Instance.PlayQueueId);
+            string sql = string.Format("SELECT {0}.{1}, {2}.{3} FROM {0} INNER JOIN {2} ON {0}.{1} = {2}.{1} WHERE ({2}.{4} = {5}) ORDER BY {2}.Order_ID", "tblDetail", "Detail_ID", "tblEntries", "Manual", "Playlist_ID", HeliumGlobal.Instance.PlayQueueId);
             using (DbDataReader dbDataReader = this.ExecuteReader(sql))
             {
                 while (dbDataReader.Read())
@@ -43,7 +43,7 @@ namespace Helium.Dal.Repositories
         public int GetPlayQueueId()
         {
             int num = -1;
-            string sql = string.Format("SELECT {0} FROM {1} WHERE {2}=1 AND {3}={4}", (object)"Playlist_ID", (object)"tblPlaylists", (object)"System", (object)"User_ID", (object)HeliumGlobal.Instance.ActiveUserId);
+            string sql = string.Format("SELECT {0} FROM {1} WHERE {2}=1 AND {3}={4}", "Playlist_ID", "tblPlaylists", "System", "User_ID", HeliumGlobal.Instance.ActiveUserId);
             using (DbDataReader reader = this.ExecuteReader(sql))
             {
                 while (reader.Read())
@@ -57,13 +57,13 @@ namespace Helium.Dal.Repositories
 
         public void CreatePlayQueue()
         {
-            string sql = string.Format("INSERT INTO {0} ({1}, {2}, {3}, {4}) VALUES ({5}, {6}, 1, {7})", (object)"tblPlaylists", (object)"Name", (object)"Comment", (object)"System", (object)"User_Id", (object)DbHelpers.QuotedArg("Now playing"), (object)DbHelpers.QuotedArg("Default PlayQueue"), (object)HeliumGlobal.Instance.ActiveUserId);
+            string sql = string.Format("INSERT INTO {0} ({1}, {2}, {3}, {4}) VALUES ({5}, {6}, 1, {7})", "tblPlaylists", "Name", "Comment", "System", "User_Id", DbHelpers.QuotedArg("Now playing"), DbHelpers.QuotedArg("Default PlayQueue"), HeliumGlobal.Instance.ActiveUserId);
             this.ExecuteNonQuery(sql);
         }
 
         public void SavePlayQueue(List<Helium.App.Models.Types.HeliumTrack> tracks)
         {
-            string sql = string.Format("DELETE FROM {0} WHERE {1}={2}", (object)"tblEntries", (object)"Playlist_ID", (object)HeliumGlobal.Instance.PlayQueueId);
+            string sql = string.Format("DELETE FROM {0} WHERE {1}={2}", "tblEntries", "Playlist_ID", HeliumGlobal.Instance.PlayQueueId);
             this.ExecuteNonQuery(sql);
             int num1 = 0;
             foreach (Helium.App.Models.Types.HeliumTrack track in tracks)
@@ -71,7 +71,7 @@ namespace Helium.Dal.Repositories
                 int num2 = 0;
                 if (track.ManuallyEnqueued)
                     num2 = 1;
-                sql = string.Format("INSERT INTO {0} ({1}, {2}, {3}, {4}) VALUES ({5}, {6}, {7}, {8})", (object)"tblEntries", (object)"Playlist_ID", (object)"Detail_ID", (object)"Order_ID", (object)"Manual", (object)HeliumGlobal.Instance.PlayQueueId, (object)track.DetailId, (object)num1, (object)num2);
+                sql = string.Format("INSERT INTO {0} ({1}, {2}, {3}, {4}) VALUES ({5}, {6}, {7}, {8})", "tblEntries", "Playlist_ID", "Detail_ID", "Order_ID", "Manual", HeliumGlobal.Instance.PlayQueueId, track.DetailId, num1, num2);
                 try
                 {
                     this.ExecuteNonQuery(sql);
