@@ -184,17 +184,17 @@ namespace Helium.Dal.Core.Helpers
         {
             foreach (var item in pictures.ToArray())
             {
-                var t1 = FileSystemHelper.IncludeTrailingBackslash(item.AlbumPath);
-                var m1 = FileSystemHelper.IncludeTrailingBackslash(albumPath);
-                var x = string.Equals(t1, m1, StringComparison.InvariantCultureIgnoreCase)
+                var itemAlbumPath = FileSystemHelper.IncludeTrailingBackslash(item.AlbumPath);
+                var wantedAlbumPath = FileSystemHelper.IncludeTrailingBackslash(albumPath);
+                var sameAlbum = string.Equals(itemAlbumPath, wantedAlbumPath, StringComparison.InvariantCultureIgnoreCase)
                         && string.Equals(album, item.AlbumName, StringComparison.InvariantCultureIgnoreCase);
 
-                if (x) return item.LocatedPicture;
+                if (sameAlbum) return item.LocatedPicture;
                 // An entry stored under a disc folder also matches when its shortened parent path
                 // equals albumPath and the album name is the same.
-                if (FileSystemHelper.IsCDPath(t1))
+                if (FileSystemHelper.IsCDPath(itemAlbumPath))
                 {
-                    var tempPath = FileSystemHelper.GetShortenedCdPath(FileSystemHelper.ExcludeTrailingBackslash(t1));
+                    var tempPath = FileSystemHelper.GetShortenedCdPath(FileSystemHelper.ExcludeTrailingBackslash(itemAlbumPath));
                     tempPath = FileSystemHelper.IncludeTrailingBackslash(tempPath);
                     // albumPath is compared as given, so it must already end with a backslash, as
                     // the shortened path here does.

@@ -349,14 +349,14 @@ namespace Helium.Dal.Repositories
                 {
                     while (reader.Read())
                     {
-                        var dbInt = DbHelpers.GetDbInt(reader, 0);
-                        if (dbInt != 255)
+                        var releaseType = DbHelpers.GetDbInt(reader, 0);
+                        if (releaseType != 255)
                         {
-                            var rt = (ZalreLia.Abstractions.Types.ReleaseTypes)((byte)dbInt);
+                            var rt = (ZalreLia.Abstractions.Types.ReleaseTypes)((byte)releaseType);
                             retval.Add(new AlbumReleaseType()
                             {
                                 DisplayName = rt.ToString(),
-                                Id = dbInt
+                                Id = releaseType
                             });
                         }
                     }
@@ -376,12 +376,12 @@ namespace Helium.Dal.Repositories
                 {
                     while (reader.Read())
                     {
-                        var dbInt = DbHelpers.GetDbInt(reader, 0);
-                        if (dbInt > 0)
+                        var releaseYear = DbHelpers.GetDbInt(reader, 0);
+                        if (releaseYear > 0)
                             retval.Add(new AlbumReleaseYear()
                             {
-                                DisplayName = dbInt.ToString(),
-                                Id = dbInt
+                                DisplayName = releaseYear.ToString(),
+                                Id = releaseYear
                             });
                     }
                 }

@@ -32,23 +32,23 @@ namespace Helium.Dal.Repositories
         public int GetLabelId(string label, bool createIfNotExists = false)
         {
             string sql = string.Format("SELECT {0}.{1} FROM {0} WHERE {0}.{2}={3}", "tblLabels", "Label_ID", "LabelName", DbHelpers.QuotedArg(label));
-            int num = -1;
-            using (DbDataReader dbDataReader = this.ExecuteReader(sql))
+            int labelId = -1;
+            using (DbDataReader reader = this.ExecuteReader(sql))
             {
-                while (dbDataReader.Read())
+                while (reader.Read())
                 {
-                    num = DbHelpers.GetDbInt(dbDataReader, 0);
+                    labelId = DbHelpers.GetDbInt(reader, 0);
                     break;
                 }
             }
-            if (num == -1 && createIfNotExists)
+            if (labelId == -1 && createIfNotExists)
             {
                 sql = string.Format("INSERT INTO {0} ({1}) VALUES({2})", "tblLabels", "LabelName", DbHelpers.QuotedArg(label));
                 this.ExecuteNonQuery(sql);
                 sql = string.Format("SELECT {0}.{1} FROM {0} WHERE {0}.{2}={3}", "tblLabels", "Label_ID", "LabelName", DbHelpers.QuotedArg(label));
-                num = this.ExecuteScalarAsInt(sql, -1);
+                labelId = this.ExecuteScalarAsInt(sql, -1);
             }
-            return num;
+            return labelId;
         }
 
         public List<HeliumLabel> GetLabels(string inStatement, string arg)
@@ -62,20 +62,20 @@ namespace Helium.Dal.Repositories
             {
                 while (reader.Read())
                 {
-                    int dbInt = DbHelpers.GetDbInt(reader, 0);
-                    string dbString = DbHelpers.GetDbString(reader, 1);
-                    this.allLabelsDictionary[dbInt] = dbString;
+                    int labelId = DbHelpers.GetDbInt(reader, 0);
+                    string labelName = DbHelpers.GetDbString(reader, 1);
+                    this.allLabelsDictionary[labelId] = labelName;
                 }
             }
             this.Log.Info("GetLabels(1): " + stopwatch.ElapsedMilliseconds);
             stopwatch.Restart();
             Dictionary<int, string> countries = this.GetCountries();
             string sql2 = string.Format("SELECT tblLabels.Label_ID, tblLabels.country_id, tblLabels.LabelName, tblLabels.LabelURL, tblLabels.LabelPicturePath, tblLabels.contactinfo, tblLabels.parentlabel, tblLabels.formed, tblLabels.disbanded, tblLabels.Profile FROM tblLabels WHERE (tblLabels.Label_ID IN ({0}))", inStatement);
-            using (DbDataReader dbDataReader = this.ExecuteReader(sql2))
+            using (DbDataReader reader = this.ExecuteReader(sql2))
             {
-                while (dbDataReader.Read())
+                while (reader.Read())
                 {
-                    labelList.Add(this.GetLabelFromReader(dbDataReader, countries));
+                    labelList.Add(this.GetLabelFromReader(reader, countries));
                 }
             }
             this.Log.Info("GetLabels(2): " + stopwatch.ElapsedMilliseconds);
@@ -90,15 +90,15 @@ namespace Helium.Dal.Repositories
             stopwatch.Start();
             string sql1 = string.Format("SELECT tblLabels.Label_ID, tblLabels.LabelName FROM tblLabels");
             List<HeliumLabel> labelList = new List<HeliumLabel>();
-            using (Connection getConnection = this.GetConnection)
+            using (Connection localConnection = this.GetConnection)
             {
-                using (DbDataReader reader = this.ExecuteReader(sql1, getConnection))
+                using (DbDataReader reader = this.ExecuteReader(sql1, localConnection))
                 {
                     while (reader.Read())
                     {
-                        int dbInt = DbHelpers.GetDbInt(reader, 0);
-                        string dbString = DbHelpers.GetDbString(reader, 1);
-                        this.allLabelsDictionary[dbInt] = dbString;
+                        int labelId = DbHelpers.GetDbInt(reader, 0);
+                        string labelName = DbHelpers.GetDbString(reader, 1);
+                        this.allLabelsDictionary[labelId] = labelName;
                     }
                 }
             }
@@ -106,13 +106,13 @@ namespace Helium.Dal.Repositories
             stopwatch.Restart();
             Dictionary<int, string> countries = this.GetCountries();
             string sql2 = string.Format("SELECT tblLabels.Label_ID, tblLabels.Country_ID, tblLabels.LabelName, tblLabels.LabelURL, tblLabels.LabelPicturePath, tblLabels.contactinfo, tblLabels.parentlabel, tblLabels.formed, tblLabels.disbanded, tblLabels.Profile FROM tblLabels");
-            using (Connection getConnection = this.GetConnection)
+            using (Connection localConnection = this.GetConnection)
             {
-                using (DbDataReader dbDataReader = this.ExecuteReader(sql2, getConnection))
+                using (DbDataReader reader = this.ExecuteReader(sql2, localConnection))
                 {
-                    while (dbDataReader.Read())
+                    while (reader.Read())
                     {
-                        HeliumLabel labelFromReader = this.GetLabelFromReader(dbDataReader, countries);
+                        HeliumLabel labelFromReader = this.GetLabelFromReader(reader, countries);
                         labelList.Add(labelFromReader);
                     }
                 }
@@ -124,25 +124,25 @@ namespace Helium.Dal.Repositories
 
         private Dictionary<int, string> GetCountries()
         {
-            Dictionary<int, string> dictionary = new Dictionary<int, string>();
-            using (Connection getConnection = this.GetConnection)
+            Dictionary<int, string> countries = new Dictionary<int, string>();
+            using (Connection localConnection = this.GetConnection)
             {
-                using (DbDataReader reader = this.ExecuteReader("SELECT country_id, countryname FROM tblCountries", getConnection))
+                using (DbDataReader reader = this.ExecuteReader("SELECT country_id, countryname FROM tblCountries", localConnection))
                 {
                     while (reader.Read())
-                        dictionary[DbHelpers.GetDbInt(reader, 0)] = DbHelpers.GetDbString(reader, 1);
+                        countries[DbHelpers.GetDbInt(reader, 0)] = DbHelpers.GetDbString(reader, 1);
                 }
             }
-            return dictionary;
+            return countries;
         }
 
         public HeliumLabel GetLabelFromReader(DbDataReader reader, Dictionary<int, string> countries)
         {
             HeliumLabel heliumLabel = new HeliumLabel();
             heliumLabel.LabelId = DbHelpers.GetDbInt(reader, 0);
-            int dbInt = DbHelpers.GetDbInt(reader, 1);
-            if (dbInt > 0)
-                heliumLabel.Country = countries[dbInt];
+            int countryId = DbHelpers.GetDbInt(reader, 1);
+            if (countryId > 0)
+                heliumLabel.Country = countries[countryId];
             heliumLabel.LabelName = DbHelpers.GetDbString(reader, 2);
             heliumLabel.LabelUrl = DbHelpers.GetDbString(reader, 3);
             heliumLabel.LabelPicturePath = DbHelpers.GetDbString(reader, 4);
@@ -155,12 +155,12 @@ namespace Helium.Dal.Repositories
             heliumLabel.Profile = DbHelpers.GetDbString(reader, 9);
             if (string.IsNullOrEmpty(heliumLabel.LabelPicturePath))
             {
-                string str = "Images";
+                string imagesFolder = "Images";
                 if (HeliumGlobal.Instance.UseLightTheme)
-                    str = "ImagesDark";
-                string path2 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, str);
-                string path1 = Path.Combine(path2, "no-label.jpg");
-                heliumLabel.LabelPicturePath = string.Intern(path1);
+                    imagesFolder = "ImagesDark";
+                string imagesPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, imagesFolder);
+                string noLabelPicture = Path.Combine(imagesPath, "no-label.jpg");
+                heliumLabel.LabelPicturePath = string.Intern(noLabelPicture);
             }
             return heliumLabel;
         }
@@ -168,16 +168,16 @@ namespace Helium.Dal.Repositories
         public List<int> GetLabelIds(string sqlArg)
         {
             string sql = string.Format("SELECT DISTINCT {0} FROM {1} {2}", "Label_ID", "tblLabels_x_Detail", sqlArg);
-            List<int> intList = new List<int>();
-            using (Connection getConnection = this.GetConnection)
+            List<int> labelIds = new List<int>();
+            using (Connection localConnection = this.GetConnection)
             {
-                using (DbDataReader reader = this.ExecuteReader(sql, getConnection))
+                using (DbDataReader reader = this.ExecuteReader(sql, localConnection))
                 {
                     while (reader.Read())
-                        intList.Add(DbHelpers.GetDbInt(reader, 0));
+                        labelIds.Add(DbHelpers.GetDbInt(reader, 0));
                 }
             }
-            return intList;
+            return labelIds;
         }
 
         public void UpdateLabelPicturePath(int labelId, string newFilename)
@@ -198,13 +198,13 @@ namespace Helium.Dal.Repositories
             }
             else
                 sql = string.Format("SELECT DISTINCT {0}.{1} FROM {0}", "tblLabels_x_Detail", "label_id");
-            HashSet<int> intSet = new HashSet<int>();
-            using (DbDataReader dbDataReader = this.ExecuteReader(sql))
+            HashSet<int> labelIds = new HashSet<int>();
+            using (DbDataReader reader = this.ExecuteReader(sql))
             {
-                while (dbDataReader.Read())
-                    intSet.Add(DbHelpers.GetDbInt(dbDataReader, 0));
+                while (reader.Read())
+                    labelIds.Add(DbHelpers.GetDbInt(reader, 0));
             }
-            return intSet;
+            return labelIds;
         }
 
         public int CreateCountry(string country)
@@ -217,9 +217,9 @@ namespace Helium.Dal.Repositories
 
         public void UpdateLabelInformation(HeliumLabel label)
         {
-            int num = -1;
+            int parentLabelId = -1;
             if (!string.IsNullOrEmpty(label.ParentLabel))
-                num = this.GetLabelId(label.ParentLabel, true);
+                parentLabelId = this.GetLabelId(label.ParentLabel, true);
             string cmdText = "UPDATE tblLabels SET Country_id = @countryId, Profile = @profile, Formed = @formed, Disbanded = @disbanded, LabelUrl = @labelUrl, ContactInfo = @contactInfo, ParentLabel = @parentLabel WHERE label_id=@labelId";
             DbCommand dbCommand = null;
             switch (Connection.DatabaseType)
@@ -251,10 +251,10 @@ namespace Helium.Dal.Repositories
                     ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@disbanded", label.Disbanded);
                     ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@labelUrl", DbHelpers.EmptyStr(label.LabelUrl));
                     ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@contactInfo", DbHelpers.EmptyStr(label.ContactInfo));
-                    if (num == -1)
+                    if (parentLabelId == -1)
                         ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@parentLabel", DBNull.Value);
                     else
-                        ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@parentLabel", num);
+                        ((SqlCeCommand)dbCommand).Parameters.AddWithValue("@parentLabel", parentLabelId);
                     break;
                 case Helium.Abstractions.Types.DatabaseTypes.SQLServer:
                     ((SqlCommand)dbCommand).Parameters.AddWithValue("@labelId", label.LabelId);
@@ -267,10 +267,10 @@ namespace Helium.Dal.Repositories
                     ((SqlCommand)dbCommand).Parameters.AddWithValue("@disbanded", label.Disbanded);
                     ((SqlCommand)dbCommand).Parameters.AddWithValue("@labelUrl", DbHelpers.EmptyStr(label.LabelUrl));
                     ((SqlCommand)dbCommand).Parameters.AddWithValue("@contactInfo", DbHelpers.EmptyStr(label.ContactInfo));
-                    if (num == -1)
+                    if (parentLabelId == -1)
                         ((SqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", DBNull.Value);
                     else
-                        ((SqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", num);
+                        ((SqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", parentLabelId);
                     break;
                 case Helium.Abstractions.Types.DatabaseTypes.MySQL:
                     ((MySqlCommand)dbCommand).Parameters.AddWithValue("@labelId", label.LabelId);
@@ -283,10 +283,10 @@ namespace Helium.Dal.Repositories
                     ((MySqlCommand)dbCommand).Parameters.AddWithValue("@disbanded", label.Disbanded);
                     ((MySqlCommand)dbCommand).Parameters.AddWithValue("@labelUrl", DbHelpers.EmptyStr(label.LabelUrl));
                     ((MySqlCommand)dbCommand).Parameters.AddWithValue("@contactInfo", DbHelpers.EmptyStr(label.ContactInfo));
-                    if (num == -1)
+                    if (parentLabelId == -1)
                         ((MySqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", DBNull.Value);
                     else
-                        ((MySqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", num);
+                        ((MySqlCommand)dbCommand).Parameters.AddWithValue("@parentLabel", parentLabelId);
                     break;
             }
             dbCommand.ExecuteNonQuery();
@@ -316,41 +316,41 @@ namespace Helium.Dal.Repositories
 
         public List<string> GetSublabels(int parentId)
         {
-            List<string> stringList = new List<string>();
+            List<string> sublabels = new List<string>();
             string sql = string.Format("SELECT labelname FROM tblLabels WHERE parentlabel = {0}", parentId);
             using (DbDataReader reader = this.ExecuteReader(sql))
             {
                 while (reader.Read())
-                    stringList.Add(DbHelpers.GetDbString(reader, 0));
+                    sublabels.Add(DbHelpers.GetDbString(reader, 0));
             }
-            return stringList;
+            return sublabels;
         }
 
         public void SetParentLabelForLabel(string label, int parentId)
         {
             string sql = string.Format("SELECT label_id FROM tblLabels WHERE labelname={0}", DbHelpers.QuotedArg(label));
-            int num = this.ExecuteScalarAsInt(sql, -1);
-            if (num == -1)
+            int labelId = this.ExecuteScalarAsInt(sql, -1);
+            if (labelId == -1)
             {
                 sql = string.Format("INSERT INTO tblLabels (LabelName) VALUES ({0})", DbHelpers.QuotedArg(label));
                 this.ExecuteNonQuery(sql);
                 sql = string.Format("SELECT label_id FROM tblLabels WHERE labelname={0}", DbHelpers.QuotedArg(label));
-                num = this.ExecuteScalarAsInt(sql, -1);
+                labelId = this.ExecuteScalarAsInt(sql, -1);
             }
-            sql = string.Format("UPDATE tblLabels SET ParentLabel = {0} WHERE label_id={1}", parentId, num);
+            sql = string.Format("UPDATE tblLabels SET ParentLabel = {0} WHERE label_id={1}", parentId, labelId);
             this.ExecuteNonQuery(sql);
         }
 
         public List<int> GetSublabelsForLabel(int parentId)
         {
-            List<int> intList = new List<int>();
+            List<int> sublabelIds = new List<int>();
             string sql = string.Format("SELECT label_id FROM tbllabels WHERE parentlabel={0} ORDER BY labelname", parentId);
             using (DbDataReader reader = this.ExecuteReader(sql))
             {
                 while (reader.Read())
-                    intList.Add(DbHelpers.GetDbInt(reader, 0));
+                    sublabelIds.Add(DbHelpers.GetDbInt(reader, 0));
             }
-            return intList;
+            return sublabelIds;
         }
 
         public HeliumLabel GetLabelOnly(int id)
@@ -358,11 +358,11 @@ namespace Helium.Dal.Repositories
             HeliumLabel heliumLabel = null;
             Dictionary<int, string> countries = this.GetCountries();
             string sql = string.Format("SELECT tblLabels.Label_ID, tblLabels.Country_ID, tblLabels.LabelName, tblLabels.LabelURL, tblLabels.LabelPicturePath, tblLabels.contactinfo, tblLabels.parentlabel, tblLabels.formed, tblLabels.disbanded, tblLabels.Profile FROM tblLabels WHERE (tblLabels.Label_ID IN ({0}))", id);
-            using (DbDataReader dbDataReader = this.ExecuteReader(sql))
+            using (DbDataReader reader = this.ExecuteReader(sql))
             {
-                while (dbDataReader.Read())
+                while (reader.Read())
                 {
-                    heliumLabel = this.GetLabelFromReader(dbDataReader, countries);
+                    heliumLabel = this.GetLabelFromReader(reader, countries);
                     break;
                 }
             }

@@ -25,15 +25,15 @@ namespace Helium.Dal.Repositories
         {
             List<PlayQueueItem> playQueueItemList = new List<PlayQueueItem>();
             string sql = string.Format("SELECT {0}.{1}, {2}.{3} FROM {0} INNER JOIN {2} ON {0}.{1} = {2}.{1} WHERE ({2}.{4} = {5}) ORDER BY {2}.Order_ID", "tblDetail", "Detail_ID", "tblEntries", "Manual", "Playlist_ID", HeliumGlobal.Instance.PlayQueueId);
-            using (DbDataReader dbDataReader = this.ExecuteReader(sql))
+            using (DbDataReader reader = this.ExecuteReader(sql))
             {
-                while (dbDataReader.Read())
+                while (reader.Read())
                 {
                     PlayQueueItem playQueueItem = new PlayQueueItem();
-                    int dbInt = DbHelpers.GetDbInt(dbDataReader, 0);
-                    bool flag = DbHelpers.GetDbInt(dbDataReader, 1) == 1;
-                    playQueueItem.Id = dbInt;
-                    playQueueItem.Manual = flag;
+                    int detailId = DbHelpers.GetDbInt(reader, 0);
+                    bool manual = DbHelpers.GetDbInt(reader, 1) == 1;
+                    playQueueItem.Id = detailId;
+                    playQueueItem.Manual = manual;
                     playQueueItemList.Add(playQueueItem);
                 }
             }
@@ -42,17 +42,17 @@ namespace Helium.Dal.Repositories
 
         public int GetPlayQueueId()
         {
-            int num = -1;
+            int playQueueId = -1;
             string sql = string.Format("SELECT {0} FROM {1} WHERE {2}=1 AND {3}={4}", "Playlist_ID", "tblPlaylists", "System", "User_ID", HeliumGlobal.Instance.ActiveUserId);
             using (DbDataReader reader = this.ExecuteReader(sql))
             {
                 while (reader.Read())
                 {
                     if (!reader.IsDBNull(0))
-                        num = DbHelpers.GetDbInt(reader, 0);
+                        playQueueId = DbHelpers.GetDbInt(reader, 0);
                 }
             }
-            return num;
+            return playQueueId;
         }
 
         public void CreatePlayQueue()
@@ -65,13 +65,13 @@ namespace Helium.Dal.Repositories
         {
             string sql = string.Format("DELETE FROM {0} WHERE {1}={2}", "tblEntries", "Playlist_ID", HeliumGlobal.Instance.PlayQueueId);
             this.ExecuteNonQuery(sql);
-            int num1 = 0;
+            int orderId = 0;
             foreach (Helium.App.Models.Types.HeliumTrack track in tracks)
             {
-                int num2 = 0;
+                int manual = 0;
                 if (track.ManuallyEnqueued)
-                    num2 = 1;
-                sql = string.Format("INSERT INTO {0} ({1}, {2}, {3}, {4}) VALUES ({5}, {6}, {7}, {8})", "tblEntries", "Playlist_ID", "Detail_ID", "Order_ID", "Manual", HeliumGlobal.Instance.PlayQueueId, track.DetailId, num1, num2);
+                    manual = 1;
+                sql = string.Format("INSERT INTO {0} ({1}, {2}, {3}, {4}) VALUES ({5}, {6}, {7}, {8})", "tblEntries", "Playlist_ID", "Detail_ID", "Order_ID", "Manual", HeliumGlobal.Instance.PlayQueueId, track.DetailId, orderId, manual);
                 try
                 {
                     this.ExecuteNonQuery(sql);
@@ -79,7 +79,7 @@ namespace Helium.Dal.Repositories
                 catch (SqlCeException)
                 {
                 }
-                checked { ++num1; }
+                checked { ++orderId; }
             }
         }
     }

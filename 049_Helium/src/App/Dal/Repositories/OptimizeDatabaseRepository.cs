@@ -65,23 +65,23 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
 
         // Counts how many rows carry each genre name. Only names with a count above one need
         // merging.
-        var dictionary = new Dictionary<string, int>();
+        var genreCounts = new Dictionary<string, int>();
         foreach (var item in currentGenres)
         {
-            if (dictionary.TryGetValue(item.Genre, out var val))
+            if (genreCounts.TryGetValue(item.Genre, out var val))
             {
-                dictionary[item.Genre] = val + 1;
+                genreCounts[item.Genre] = val + 1;
             }
             else
             {
-                dictionary[item.Genre] = 1;
+                genreCounts[item.Genre] = 1;
             }
         }
 
         var listToDupeCheck = new List<string>();
-        foreach (var key in dictionary.Keys)
+        foreach (var key in genreCounts.Keys)
         {
-            if (dictionary[key] > 1)
+            if (genreCounts[key] > 1)
             {
                 listToDupeCheck.Add(key);
             }
