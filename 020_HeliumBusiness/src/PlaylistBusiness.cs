@@ -178,8 +178,7 @@ namespace Helium.Business
             var results = _dal.GetSmartPlaylistById(id);
             // The stored rules are JSON; a null or empty result deserializes to null, so callers
             // must handle a null container.
-            var cont = JsonConvert.DeserializeObject<SmartPlaylistContainer>(results);
-            return cont;
+            return JsonConvert.DeserializeObject<SmartPlaylistContainer>(results);
         }
 
         public List<string> GetSmpFoldersInFolder(int folderId)

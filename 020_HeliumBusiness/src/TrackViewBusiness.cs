@@ -824,8 +824,7 @@ namespace Helium.Business
         public List<HeliumTrack> GetTrackVersions(string title, string artist, string remix)
         {
             // Same artist and title, compared exactly, with a different remix.
-            var res = TracksCache.Tracks.Values.Where(x => x.Artist.Equals(artist) && x.Title.Equals(title) && !x.Remix.Equals(remix)).ToList();
-            return res;
+            return TracksCache.Tracks.Values.Where(x => x.Artist.Equals(artist) && x.Title.Equals(title) && !x.Remix.Equals(remix)).ToList();
         }
 
         public List<HeliumTrack> GetSimilarTracks(HeliumTrack track, int limit = 0)

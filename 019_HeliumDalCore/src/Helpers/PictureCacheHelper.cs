@@ -26,24 +26,21 @@ namespace Helium.Dal.Core.Helpers
         {
             var imageCachePath = _generalSettings.ImageCacheFolder;
             var folder = FileSystemHelper.IndexFolderName(albumId);
-            var localFilename = Path.Combine(imageCachePath, folder, $"alb_{albumId}.jpg");
-            return localFilename;
+            return Path.Combine(imageCachePath, folder, $"alb_{albumId}.jpg");
         }
 
         public string CacheArtistPictureFilename(int artistId)
         {
             var imageCachePath = _generalSettings.ImageCacheFolder;
             var folder = FileSystemHelper.IndexFolderName(artistId);
-            var localFilename = Path.Combine(imageCachePath, folder, $"art_{artistId}.jpg");
-            return localFilename;
+            return Path.Combine(imageCachePath, folder, $"art_{artistId}.jpg");
         }
 
         public string CacheLabelPictureFilename(int labelId)
         {
             var imageCachePath = _generalSettings.ImageCacheFolder;
             var folder = FileSystemHelper.IndexFolderName(labelId);
-            var localFilename = Path.Combine(imageCachePath, folder, $"lbl_{labelId}.jpg");
-            return localFilename;
+            return Path.Combine(imageCachePath, folder, $"lbl_{labelId}.jpg");
         }
 
         public void CreateImageCache(string originalPath, string localFilename, string fallbackImage, ImageCacheTypes imageCacheType)

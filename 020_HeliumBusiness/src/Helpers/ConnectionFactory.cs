@@ -13,8 +13,7 @@ namespace Helium.Business.Helpers
         public static IConnection CreateConnection()
         {
             var connectionData = ConnectionDataManager.Instance.ConnectionData;
-            var connection = new Connection(connectionData);
-            return connection;
+            return new Connection(connectionData);
         }
 
         /// <summary>

@@ -608,8 +608,7 @@ namespace Helium.Dal.Repositories
             if (string.IsNullOrEmpty(data))
                 return new BackgroundPictureOptions() { Blur = HeliumGlobal.Instance.BackgroundBlurArtists, Opacity = HeliumGlobal.Instance.BackgroundOpacityArtists.Value, PictureOptions = HeliumGlobal.Instance.BackgroundPictureModeArtists }; ;
 
-            BackgroundPictureOptions retVal = JsonConvert.DeserializeObject<BackgroundPictureOptions>(data);
-            return retVal;
+            return JsonConvert.DeserializeObject<BackgroundPictureOptions>(data);
         }
 
         public void SaveBackgroundPictureOptions(BackgroundPictureOptions options, int id)

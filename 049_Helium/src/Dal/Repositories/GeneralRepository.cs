@@ -406,8 +406,7 @@ namespace Helium.Dal.Repositories
         {
             string sql = string.Format($"select count(PlayedDate) from tblHistory where detail_id={detailId} and user_id={userId}");
 
-            int value = ExecuteScalarAsInt(sql, -1);
-            return value;
+            return ExecuteScalarAsInt(sql, -1);
         }
 
         /// <summary>
@@ -2027,8 +2026,7 @@ namespace Helium.Dal.Repositories
 
             try
             {
-                var permissions = JsonConvert.DeserializeObject<UserPermissions>(s);
-                return permissions;
+                return JsonConvert.DeserializeObject<UserPermissions>(s);
             }
             catch
             {

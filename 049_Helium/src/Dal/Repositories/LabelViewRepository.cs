@@ -112,8 +112,7 @@ namespace Helium.Dal.Repositories
                 {
                     while (reader.Read())
                     {
-                        HeliumLabel labelFromReader = this.GetLabelFromReader(reader, countries);
-                        labelList.Add(labelFromReader);
+                        labelList.Add(this.GetLabelFromReader(reader, countries));
                     }
                 }
             }

@@ -1006,8 +1006,7 @@ namespace Helium.Dal.Repositories
             var sql = getGenericSql("SELECT COUNT(tblDetail.detail_id) ", string.Empty);
             try
             {
-                var tt = rep.ExecuteScalarInt(sql);
-                return tt;
+                return rep.ExecuteScalarInt(sql);
             }
             catch
             {

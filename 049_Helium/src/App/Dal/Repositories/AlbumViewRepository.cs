@@ -684,8 +684,7 @@ namespace Helium.App.Dal.Repositories
             }
 
             // Stored settings are the JSON written by SaveBackgroundPictureOptions.
-            var cfg = JsonSerializer.Deserialize<BackgroundPictureOptions>(dta);
-            return cfg;
+            return JsonSerializer.Deserialize<BackgroundPictureOptions>(dta);
         }
 
         public void SaveBackgroundPictureOptions(BackgroundPictureOptions options, int id)
