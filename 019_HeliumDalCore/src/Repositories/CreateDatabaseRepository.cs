@@ -434,8 +434,8 @@ namespace Helium.Dal.Core.Repositories {
     setImageCachePath(imageCachePath);
 
 
-   // Genre style categories and mappings are skipped for the database type whose enum value is 0.
-   if ((int)connection.DatabaseType != 0)
+   // Genre style categories and mappings are skipped for SQL Server Compact.
+   if (connection.DatabaseType != DatabaseTypes.SQLServerCompact)
     createGenreStyleMappings();
    createDefaultSmps(adminUserId);
 
