@@ -917,7 +917,7 @@ public static class AddingHelpers
         // Bpm
         parameters.SetFloatByKey("@bpm", audioFile.Bpm.ParseFloat());
 
-        // #329: Genre entries between 40 and 60 characters are not stored
+        // Genre entries between 40 and 60 characters are not stored
         // To fix this sou issue, the maximum length of the genre column needs to be changed
         // but when the genre column is too long for the given field the system needs to 
         // report that it has too many characters for the database
