@@ -32,7 +32,7 @@ namespace Helium.Dal.Core.Helpers
 
         private string FieldToSql(AdvancedSearchFieldHolder field)
         {
-            var ahtf = false;
+            var alreadyHandled = false;
 
             if (field?.AdvancedSearchField == null)
                 return string.Empty;
@@ -306,13 +306,13 @@ namespace Helium.Dal.Core.Helpers
                     {
                         if (field.DateOperator.Operator == DateOperators.IsEmpty)
                         {
-                            ahtf = true;
+                            alreadyHandled = true;
 
                             query.AppendFormat(" (tbldetail.lastplayed is null) ");
                         }
                         else if (field.DateOperator.Operator == DateOperators.IsNotEmpty)
                         {
-                            ahtf = true;
+                            alreadyHandled = true;
 
                             query.AppendFormat(" (tbldetail.lastplayed is not null) ");
                         }
@@ -320,7 +320,7 @@ namespace Helium.Dal.Core.Helpers
                             query.AppendFormat("({0}.user_id={1}) AND ", "tblhistory", _currentUser.UserId);
                     }
 
-                    if (!ahtf)
+                    if (!alreadyHandled)
                     {
                         if ((field.DateOperator.Operator != DateOperators.IsEmpty) && (field.DateOperator.Operator != DateOperators.IsNotEmpty))
                         {
@@ -354,11 +354,11 @@ namespace Helium.Dal.Core.Helpers
                             query.AppendFormat(" >= '{0}' AND {1} < '{2}'", date1.ToString("yyyy-MM-dd"), field.AdvancedSearchField.DbField, date2.AddDays(1).ToString("yyyy-MM-dd"));
                             break;
                         case DateOperators.IsEmpty:
-                            if (!ahtf)
+                            if (!alreadyHandled)
                                 query.AppendFormat(" {0} IS NULL ", field.AdvancedSearchField.DbField);
                             break;
                         case DateOperators.IsNotEmpty:
-                            if (!ahtf)
+                            if (!alreadyHandled)
                                 query.AppendFormat(" {0} IS NOT NULL ", field.AdvancedSearchField.DbField);
                             break;
                         case DateOperators.InTheLast:

@@ -182,27 +182,27 @@ namespace Helium.Dal.Core.Repositories
                                     case LimitToType.Hours:
                                     case LimitToType.MB:
                                     case LimitToType.GB:
-                                        var ggg = smpDataHelper.Filesize;
+                                        var trackAmount = smpDataHelper.Filesize;
                                         if (theLimitor.LimitToType == LimitToType.Hours || theLimitor.LimitToType == LimitToType.Minutes)
-                                            ggg = smpDataHelper.Songlength;
+                                            trackAmount = smpDataHelper.Songlength;
 
-                                        double tmp = 0;
+                                        double amount = 0;
                                         switch (theLimitor.LimitToType)
                                         {
                                             case LimitToType.MB:
-                                                tmp = (double) ggg/MEGABYTE;
+                                                amount = (double) trackAmount/MEGABYTE;
                                                 break;
                                             case LimitToType.GB:
-                                                tmp = ggg;
+                                                amount = trackAmount;
                                                 break;
                                             default:
-                                                tmp = ggg;
+                                                amount = trackAmount;
                                                 break;
                                         }
 
-                                        if (runningTotal + tmp < maxValueToUse)
+                                        if (runningTotal + amount < maxValueToUse)
                                         {
-                                            runningTotal = runningTotal + tmp;
+                                            runningTotal = runningTotal + amount;
                                             shouldAdd = true;
                                         }
                                         else

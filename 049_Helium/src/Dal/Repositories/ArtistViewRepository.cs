@@ -84,8 +84,8 @@ namespace Helium.Dal.Repositories
                     {
                         while (reader.Read())
                         {
-                            int bb = DbHelpers.GetDbInt(reader, 0);
-                            if (!_countries.ContainsKey(bb)) _countries.Add(bb, DbHelpers.GetDbString(reader, 1));
+                            int countryId = DbHelpers.GetDbInt(reader, 0);
+                            if (!_countries.ContainsKey(countryId)) _countries.Add(countryId, DbHelpers.GetDbString(reader, 1));
                         }
                     }
                 }

@@ -139,11 +139,11 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
                 await using var reader = await ExecuteReaderAsync(sql, con);
                 while (await reader.ReadAsync())
                 {
-                    var led = await DbHelpers.GetDbIntAsync(reader, 0, -1);
-                    var ad = DbHelpers.GetDbDateTime(reader, 1);
+                    var albumId = await DbHelpers.GetDbIntAsync(reader, 0, -1);
+                    var addedDate = DbHelpers.GetDbDateTime(reader, 1);
                     // TryAdd keeps the first track date seen per album. The query orders by album
                     // id only, so which track's date wins among several is not fixed.
-                    albums.TryAdd(led, ad);
+                    albums.TryAdd(albumId, addedDate);
                 }
             }
 

@@ -319,10 +319,10 @@ namespace Helium.App.Dal.Repositories
           // play for its day.
           await DbHelpers.GetDbIntAsync(reader, 0);
           var dt = DbHelpers.GetDbDateTime(reader, 1);
-          var xx = new DateTime(dt.Year, dt.Month, dt.Day);
+          var day = new DateTime(dt.Year, dt.Month, dt.Day);
           // A play dated outside the seeded days throws KeyNotFoundException. The catch below logs
           // it and skips that row only.
-          res[xx] = res[xx] + 1;
+          res[day] = res[day] + 1;
         }
         catch (Exception e)
         {
