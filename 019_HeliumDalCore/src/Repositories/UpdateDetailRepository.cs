@@ -5,6 +5,7 @@ using Helium.Abstractions.Models;
 using Helium.Abstractions.Types;
 using Helium.Core.Utils;
 using static Helium.Dal.Core.Constants;
+using static Helium.Dal.Core.Sql.AddUpdateDatabaseSql;
 using Helium.Dal.Core.Helpers;
 using Helium.Dal.Core.Repositories.Base;
 using Helium.Dal.Core.Types;
@@ -564,17 +565,17 @@ namespace Helium.Dal.Core.Repositories
             var detailId = -1;
             // Detail_ID can arrive as int or byte depending on the provider. Any other type leaves
             // detailId at -1.
-            if (row[0] is int) detailId = (int)row[0];
-            else if (row[0] is byte)
+            if (row[IDX_DETAIL_ID] is int) detailId = (int)row[IDX_DETAIL_ID];
+            else if (row[IDX_DETAIL_ID] is byte)
             {
-                byte b = (byte)row[0];
+                byte b = (byte)row[IDX_DETAIL_ID];
                 detailId = b;
             }
 
             var albumId = -1;
             // Album_ID is cast directly, so a row with a null Album_ID throws here, before any
             // column is written.
-            albumId = (int)row[1];
+            albumId = (int)row[IDX_ALBUM_ID];
 
             if (!_affectedAlbums.Contains(albumId))
                 _affectedAlbums.Add(albumId);
@@ -587,38 +588,38 @@ namespace Helium.Dal.Core.Repositories
             // On MySQL the id is written back as an int. A byte read from the reader then goes
             // into the row with the type the update command expects.
             if (_connection.DatabaseType == DatabaseTypes.MySQL)
-                row[0] = detailId;
+                row[IDX_DETAIL_ID] = detailId;
 
-            row[1] = albumId;
+            row[IDX_ALBUM_ID] = albumId;
             // CDA tracks have no file on disk. Their size, bitrate, gain and last-write-time
             // columns keep their stored values.
             if (af.ActiveFileType != AudioFileTypes.CDA)
             {
                 // tags present
-                row[16] = af.PresentTagsAsByte;
+                row[IDX_TAGS] = af.PresentTagsAsByte;
 
                 // file size
-                row[13] = af.GetAudioProperties.FileSize;
+                row[IDX_FILESIZE] = af.GetAudioProperties.FileSize;
 
                 // vbr/cbr
-                if (af.GetAudioProperties.IsVbr) row[21] = 1;
-                else row[21] = 0;
-                row[22] = af.GetAudioProperties.Bitrate;
-                row[23] = af.GetAudioProperties.SampleRate;
-                row[12] = af.GetAudioProperties.Duration;
+                if (af.GetAudioProperties.IsVbr) row[IDX_VBR_CBR] = 1;
+                else row[IDX_VBR_CBR] = 0;
+                row[IDX_BITRATE] = af.GetAudioProperties.Bitrate;
+                row[IDX_FREQUENCY] = af.GetAudioProperties.SampleRate;
+                row[IDX_SONGLENGTH] = af.GetAudioProperties.Duration;
 
-                row[67] = af.TrackGain;
-                row[68] = af.AlbumGain;
+                row[IDX_TRACK_GAIN] = af.TrackGain;
+                row[IDX_ALBUM_GAIN] = af.AlbumGain;
 
-                row[84] = File.GetLastWriteTime(af.ActiveFileName);
+                row[IDX_LASTMODIFIED] = File.GetLastWriteTime(af.ActiveFileName);
             }
 
             // added date
-            row[82] = DateTime.Now;
+            row[IDX_MODIFIEDDATE] = DateTime.Now;
             // The picture count is cast to a byte, so it only holds values from 0 to 255.
-            row[48] = (byte)af.Pictures.Count;
+            row[IDX_PICS] = (byte)af.Pictures.Count;
 
-            row[6] = _databaseHelpers.FixedString(artist, dt.Columns[6].MaxLength); // Prevent overflows        
+            row[IDX_ARTIST] = _databaseHelpers.FixedString(artist, dt.Columns[IDX_ARTIST].MaxLength); // Prevent overflows        
 
             // add biography to the artist table if provided in the audio file.
             if (!string.IsNullOrEmpty(af.Biography))
@@ -628,27 +629,27 @@ namespace Helium.Dal.Core.Repositories
                     _artistDatabaseHelpers.Biographies.Add(artist, af.Biography);
             }
 
-            row[7] = _databaseHelpers.FixedString(title, dt.Columns[7].MaxLength); // Prevent Overflows
-            row[8] = _databaseHelpers.FixedString(af.Subtitle, dt.Columns[8].MaxLength);
+            row[IDX_TITLE] = _databaseHelpers.FixedString(title, dt.Columns[IDX_TITLE].MaxLength); // Prevent Overflows
+            row[IDX_SUBTITLE] = _databaseHelpers.FixedString(af.Subtitle, dt.Columns[IDX_SUBTITLE].MaxLength);
 
-            var album = _databaseHelpers.FixedString(af.Album, dt.Columns[9].MaxLength);
-            row[9] = album;
-            row[10] = _databaseHelpers.FixedString(af.Remix, dt.Columns[10].MaxLength);
-            row[11] = af.RecordingDate.Year;
+            var album = _databaseHelpers.FixedString(af.Album, dt.Columns[IDX_ALBUM].MaxLength);
+            row[IDX_ALBUM] = album;
+            row[IDX_REMIX] = _databaseHelpers.FixedString(af.Remix, dt.Columns[IDX_REMIX].MaxLength);
+            row[IDX_RECYEAR] = af.RecordingDate.Year;
 
             // A missing or non-numeric BPM such as "120.5" or "fast" is stored as 0.
             int.TryParse(af.Bpm, out int result);
-            row[14] = result;
-            var genre = _databaseHelpers.FixedString(af.Genre, dt.Columns[15].MaxLength);
-            row[15] = genre;
-            row[17] = af.CurrentTrack;
-            row[18] = af.TotalTracks;
-            row[19] = af.CurrentCd;
-            row[20] = af.TotalCds;
-            row[24] = _databaseHelpers.FixedString(af.Tempo, dt.Columns[24].MaxLength); // kept for larger tempo strings
-            row[25] = _databaseHelpers.FixedString(af.Mood, dt.Columns[25].MaxLength);
-            row[26] = _databaseHelpers.FixedString(af.Preference, dt.Columns[26].MaxLength);
-            row[27] = _databaseHelpers.FixedString(af.Situation, dt.Columns[27].MaxLength);
+            row[IDX_BPM] = result;
+            var genre = _databaseHelpers.FixedString(af.Genre, dt.Columns[IDX_GENRE].MaxLength);
+            row[IDX_GENRE] = genre;
+            row[IDX_CURRENT_TRACK] = af.CurrentTrack;
+            row[IDX_TOTAL_TRACKS] = af.TotalTracks;
+            row[IDX_CURRENT_CD] = af.CurrentCd;
+            row[IDX_TOTAL_CD] = af.TotalCds;
+            row[IDX_TEMPO] = _databaseHelpers.FixedString(af.Tempo, dt.Columns[IDX_TEMPO].MaxLength); // kept for larger tempo strings
+            row[IDX_MOOD] = _databaseHelpers.FixedString(af.Mood, dt.Columns[IDX_MOOD].MaxLength);
+            row[IDX_PREFERENCE] = _databaseHelpers.FixedString(af.Preference, dt.Columns[IDX_PREFERENCE].MaxLength);
+            row[IDX_SITUATION] = _databaseHelpers.FixedString(af.Situation, dt.Columns[IDX_SITUATION].MaxLength);
 
             var artistSortOrder = af.ArtistSortOrder;
             // If the tag has no artist sort order, the trimmed artist name is used instead.
@@ -662,42 +663,42 @@ namespace Helium.Dal.Core.Repositories
                 if (string.IsNullOrEmpty(artistSortOrder)) artistSortOrder = artist;
             }
 
-            row[28] = _databaseHelpers.FixedString(artistSortOrder, dt.Columns[28].MaxLength);
+            row[IDX_ARTISTSORTORDER] = _databaseHelpers.FixedString(artistSortOrder, dt.Columns[IDX_ARTISTSORTORDER].MaxLength);
 
             // Title and album sort orders also fall back to the title and album when they are
             // empty.
             var titleSortOrder = af.TitleSortOrder;
             if (string.IsNullOrEmpty(titleSortOrder)) titleSortOrder = title;
-            row[29] = _databaseHelpers.FixedString(titleSortOrder, dt.Columns[29].MaxLength);
+            row[IDX_TITLESORTORDER] = _databaseHelpers.FixedString(titleSortOrder, dt.Columns[IDX_TITLESORTORDER].MaxLength);
 
 
             var albumSortOrder = af.AlbumSortOrder;
             if (string.IsNullOrEmpty(albumSortOrder)) albumSortOrder = album;
-            row[30] = _databaseHelpers.FixedString(albumSortOrder, dt.Columns[30].MaxLength);
+            row[IDX_ALBUMSORTORDER] = _databaseHelpers.FixedString(albumSortOrder, dt.Columns[IDX_ALBUMSORTORDER].MaxLength);
 
-            row[32] = _databaseHelpers.FixedString(af.Comment, dt.Columns[32].MaxLength);
-            row[33] = _databaseHelpers.FixedString(af.Composer, dt.Columns[33].MaxLength);
-            row[34] = _databaseHelpers.FixedString(af.Copyright, dt.Columns[34].MaxLength);
-            row[35] = _databaseHelpers.FixedString(af.EncodedBy, dt.Columns[35].MaxLength);
-            row[36] = _databaseHelpers.FixedString(af.Media, dt.Columns[36].MaxLength);
-            row[37] = _databaseHelpers.FixedString(af.ProducedNotice, dt.Columns[37].MaxLength);
-            var label = _databaseHelpers.FixedString(af.Publisher, dt.Columns[38].MaxLength);
-            row[38] = label;
-            row[39] = af.ReleaseDate.Year;
+            row[IDX_COMMENT] = _databaseHelpers.FixedString(af.Comment, dt.Columns[IDX_COMMENT].MaxLength);
+            row[IDX_COMPOSER] = _databaseHelpers.FixedString(af.Composer, dt.Columns[IDX_COMPOSER].MaxLength);
+            row[IDX_COPYRIGHT] = _databaseHelpers.FixedString(af.Copyright, dt.Columns[IDX_COPYRIGHT].MaxLength);
+            row[IDX_ENCODED_BY] = _databaseHelpers.FixedString(af.EncodedBy, dt.Columns[IDX_ENCODED_BY].MaxLength);
+            row[IDX_MEDIA] = _databaseHelpers.FixedString(af.Media, dt.Columns[IDX_MEDIA].MaxLength);
+            row[IDX_PRODUCED] = _databaseHelpers.FixedString(af.ProducedNotice, dt.Columns[IDX_PRODUCED].MaxLength);
+            var label = _databaseHelpers.FixedString(af.Publisher, dt.Columns[IDX_PUBLISHER].MaxLength);
+            row[IDX_PUBLISHER] = label;
+            row[IDX_RELYEAR] = af.ReleaseDate.Year;
 
             // software settings
-            row[40] = _databaseHelpers.FixedString(af.SoftwareSettings, dt.Columns[40].MaxLength);
-            row[41] = _databaseHelpers.FixedString(af.Lyricist, dt.Columns[41].MaxLength);
+            row[IDX_SOFTWARESETTINGS] = _databaseHelpers.FixedString(af.SoftwareSettings, dt.Columns[IDX_SOFTWARESETTINGS].MaxLength);
+            row[IDX_LYRICIST] = _databaseHelpers.FixedString(af.Lyricist, dt.Columns[IDX_LYRICIST].MaxLength);
 
             // album subtitle
-            var albumSubTitle = _databaseHelpers.FixedString(af.AlbumSubtitle, dt.Columns[42].MaxLength);
-            row[42] = albumSubTitle;
+            var albumSubTitle = _databaseHelpers.FixedString(af.AlbumSubtitle, dt.Columns[IDX_ALBUMSUBTITLE].MaxLength);
+            row[IDX_ALBUMSUBTITLE] = albumSubTitle;
 
-            row[43] = _databaseHelpers.FixedString(af.Language, dt.Columns[43].MaxLength);
-            row[44] = _databaseHelpers.FixedString(af.OriginalArtist, dt.Columns[44].MaxLength);
-            row[45] = _databaseHelpers.FixedString(af.OriginalTitle, dt.Columns[45].MaxLength);
-            row[46] = _databaseHelpers.FixedString(af.OriginalLyricist, dt.Columns[46].MaxLength);
-            row[47] = af.OriginalRecordingDate.Year;
+            row[IDX_LANG] = _databaseHelpers.FixedString(af.Language, dt.Columns[IDX_LANG].MaxLength);
+            row[IDX_ORG_ARTIST] = _databaseHelpers.FixedString(af.OriginalArtist, dt.Columns[IDX_ORG_ARTIST].MaxLength);
+            row[IDX_ORG_TITLE] = _databaseHelpers.FixedString(af.OriginalTitle, dt.Columns[IDX_ORG_TITLE].MaxLength);
+            row[IDX_ORG_LYRICIST] = _databaseHelpers.FixedString(af.OriginalLyricist, dt.Columns[IDX_ORG_LYRICIST].MaxLength);
+            row[IDX_ORG_YEAR] = af.OriginalRecordingDate.Year;
 
             // Trim is called without a null check, so this relies on AlbumArtistSortOrder never
             // being null.
@@ -712,9 +713,9 @@ namespace Helium.Dal.Core.Repositories
                 if (string.IsNullOrEmpty(af.BandOrchestra))
                 {
                     // bo: then use itunes album artist
-                    bo = _databaseHelpers.FixedString(af.AlbumArtist, dt.Columns[56].MaxLength);
-                    row[49] = _databaseHelpers.FixedString(af.AlbumArtist, dt.Columns[49].MaxLength);
-                    row[56] = bo;
+                    bo = _databaseHelpers.FixedString(af.AlbumArtist, dt.Columns[IDX_ALBUMARTIST].MaxLength);
+                    row[IDX_BANDORCH] = _databaseHelpers.FixedString(af.AlbumArtist, dt.Columns[IDX_BANDORCH].MaxLength);
+                    row[IDX_ALBUMARTIST] = bo;
 
                     // applies the itunes sort order album artist version
                     if (string.IsNullOrEmpty(af.AlbumArtistSortOrder))
@@ -722,63 +723,63 @@ namespace Helium.Dal.Core.Repositories
                         if (string.IsNullOrEmpty(af.ITunesTSO2))
                         {
                             // applies the itunes album artist sort string if our album artist sort order is empty
-                            albumartistSortOrder = _databaseHelpers.FixedString(albumartistSortOrder, dt.Columns[66].MaxLength);
-                            row[66] = albumartistSortOrder; // Prevents overflows
+                            albumartistSortOrder = _databaseHelpers.FixedString(albumartistSortOrder, dt.Columns[IDX_ALBUMARTISTSORTORDER].MaxLength);
+                            row[IDX_ALBUMARTISTSORTORDER] = albumartistSortOrder; // Prevents overflows
                         }
                         else
                         {
                             // overrides albumartist sort string with ITunes TS02 comment tag then
-                            albumartistSortOrder = _databaseHelpers.FixedString(af.ITunesTSO2, dt.Columns[66].MaxLength);
-                            row[66] = albumartistSortOrder; // Prevents overflows
+                            albumartistSortOrder = _databaseHelpers.FixedString(af.ITunesTSO2, dt.Columns[IDX_ALBUMARTISTSORTORDER].MaxLength);
+                            row[IDX_ALBUMARTISTSORTORDER] = albumartistSortOrder; // Prevents overflows
                         }
                     }
                     else
                     {
-                        albumartistSortOrder = _databaseHelpers.FixedString(albumartistSortOrder, dt.Columns[66].MaxLength);
-                        row[66] = albumartistSortOrder; // Prevents overflows
+                        albumartistSortOrder = _databaseHelpers.FixedString(albumartistSortOrder, dt.Columns[IDX_ALBUMARTISTSORTORDER].MaxLength);
+                        row[IDX_ALBUMARTISTSORTORDER] = albumartistSortOrder; // Prevents overflows
                     }
                 }
                 else
                 {
-                    bo = _databaseHelpers.FixedString(af.BandOrchestra, dt.Columns[49].MaxLength);
-                    row[49] = bo;
-                    albumartistSortOrder = _databaseHelpers.FixedString(af.BandOrchestra, dt.Columns[66].MaxLength);
-                    row[66] = albumartistSortOrder;
+                    bo = _databaseHelpers.FixedString(af.BandOrchestra, dt.Columns[IDX_BANDORCH].MaxLength);
+                    row[IDX_BANDORCH] = bo;
+                    albumartistSortOrder = _databaseHelpers.FixedString(af.BandOrchestra, dt.Columns[IDX_ALBUMARTISTSORTORDER].MaxLength);
+                    row[IDX_ALBUMARTISTSORTORDER] = albumartistSortOrder;
                 }
             }
             else
             {
                 // bo: set to albumartist
-                bo = _databaseHelpers.FixedString(af.AlbumArtist, dt.Columns[56].MaxLength);
-                row[49] = _databaseHelpers.FixedString(af.BandOrchestra, dt.Columns[49].MaxLength);
-                row[56] = bo;
-                albumartistSortOrder = _databaseHelpers.FixedString(albumartistSortOrder, dt.Columns[66].MaxLength);
-                row[66] = albumartistSortOrder; // Prevents overflows
+                bo = _databaseHelpers.FixedString(af.AlbumArtist, dt.Columns[IDX_ALBUMARTIST].MaxLength);
+                row[IDX_BANDORCH] = _databaseHelpers.FixedString(af.BandOrchestra, dt.Columns[IDX_BANDORCH].MaxLength);
+                row[IDX_ALBUMARTIST] = bo;
+                albumartistSortOrder = _databaseHelpers.FixedString(albumartistSortOrder, dt.Columns[IDX_ALBUMARTISTSORTORDER].MaxLength);
+                row[IDX_ALBUMARTISTSORTORDER] = albumartistSortOrder; // Prevents overflows
             }
 
-            row[50] = _databaseHelpers.FixedString(af.Conductor, dt.Columns[50].MaxLength);
+            row[IDX_CONDUCTOR] = _databaseHelpers.FixedString(af.Conductor, dt.Columns[IDX_CONDUCTOR].MaxLength);
             var rt = (int)af.ReleaseType;
             // Negative release types and the value 255 are stored as 0, so the value always fits
             // the byte column.
             if (rt < 0 || rt == 255) rt = 0; // 255 came back on a w.germany vinyle rip?
-            row[53] = (byte)rt;
+            row[IDX_RELEASETYPE] = (byte)rt;
             var qual = (int)af.Quality;
             // Quality outside the range 0 to 5 is stored as 0.
             if (qual < 0 || qual > 5) qual = 0;
-            row[54] = (byte)qual;
-            row[55] = _databaseHelpers.FixedString(af.PartOfSeries, dt.Columns[55].MaxLength);
-            row[57] = _databaseHelpers.FixedString(af.ContentGroupDescription, dt.Columns[57].MaxLength);
-            row[58] = _databaseHelpers.FixedString(af.CatalogNumber, dt.Columns[58].MaxLength);
-            row[60] = _databaseHelpers.FixedString(af.ISRC, dt.Columns[60].MaxLength);
+            row[IDX_QUALITY] = (byte)qual;
+            row[IDX_PARTOFSERIES] = _databaseHelpers.FixedString(af.PartOfSeries, dt.Columns[IDX_PARTOFSERIES].MaxLength);
+            row[IDX_GROUPING] = _databaseHelpers.FixedString(af.ContentGroupDescription, dt.Columns[IDX_GROUPING].MaxLength);
+            row[IDX_CATALOGID] = _databaseHelpers.FixedString(af.CatalogNumber, dt.Columns[IDX_CATALOGID].MaxLength);
+            row[IDX_ISRC] = _databaseHelpers.FixedString(af.ISRC, dt.Columns[IDX_ISRC].MaxLength);
 
             var ext = (Path.GetExtension(originalFile) ?? string.Empty).ToLowerInvariant();
             // The play counter is only taken from .mp3 files. For other types the stored counter
             // stays as it is. The extension comes from originalFile, so when that is null the
             // counter is never updated.
-            if (ext == ".mp3") row[61] = af.PlayCounter;
+            if (ext == ".mp3") row[IDX_PLAYCOUNTER] = af.PlayCounter;
 
             // row 62 is last played and should not be updated
-            row[63] = _multipleArtists.Count;
+            row[IDX_TOTALARTISTS] = _multipleArtists.Count;
 
             // The old artist links are removed before the new ones are added, so a track never
             // holds links to both the old and the new artist list. The removed artists are kept in
@@ -791,36 +792,36 @@ namespace Helium.Dal.Core.Repositories
                 AddMultipleArtistsToDatabase(detailId);
             }
 
-            row[64] = _databaseHelpers.FixedString(af.Owner, dt.Columns[64].MaxLength);
-            row[65] = af.Obscure;
+            row[IDX_FILEOWNER] = _databaseHelpers.FixedString(af.Owner, dt.Columns[IDX_FILEOWNER].MaxLength);
+            row[IDX_OBSCURE] = af.Obscure;
             var customTagField1 = af.CustomTagField1;
             // spotify id for example
-            row[69] = _databaseHelpers.FixedString(af.CustomTagField1, dt.Columns[69].MaxLength);
-            row[70] = _databaseHelpers.FixedString(af.CustomTagField2, dt.Columns[70].MaxLength);
-            row[71] = _databaseHelpers.FixedString(af.CustomTagField3, dt.Columns[71].MaxLength);
-            row[72] = _databaseHelpers.FixedString(af.CustomTagField4, dt.Columns[72].MaxLength);
-            row[73] = _databaseHelpers.FixedString(af.CustomTagField5, dt.Columns[73].MaxLength);
-            row[74] = _databaseHelpers.FixedString(af.CustomTagField6, dt.Columns[74].MaxLength);
-            row[75] = _databaseHelpers.FixedString(af.CustomTagField7, dt.Columns[75].MaxLength);
-            row[76] = _databaseHelpers.FixedString(af.CustomTagField8, dt.Columns[76].MaxLength);
-            row[77] = _databaseHelpers.FixedString(af.CustomTagField9, dt.Columns[77].MaxLength);
-            row[78] = _databaseHelpers.FixedString(af.CustomTagField10, dt.Columns[78].MaxLength);
+            row[IDX_CUSTOM1] = _databaseHelpers.FixedString(af.CustomTagField1, dt.Columns[IDX_CUSTOM1].MaxLength);
+            row[IDX_CUSTOM2] = _databaseHelpers.FixedString(af.CustomTagField2, dt.Columns[IDX_CUSTOM2].MaxLength);
+            row[IDX_CUSTOM3] = _databaseHelpers.FixedString(af.CustomTagField3, dt.Columns[IDX_CUSTOM3].MaxLength);
+            row[IDX_CUSTOM4] = _databaseHelpers.FixedString(af.CustomTagField4, dt.Columns[IDX_CUSTOM4].MaxLength);
+            row[IDX_CUSTOM5] = _databaseHelpers.FixedString(af.CustomTagField5, dt.Columns[IDX_CUSTOM5].MaxLength);
+            row[IDX_CUSTOM6] = _databaseHelpers.FixedString(af.CustomTagField6, dt.Columns[IDX_CUSTOM6].MaxLength);
+            row[IDX_CUSTOM7] = _databaseHelpers.FixedString(af.CustomTagField7, dt.Columns[IDX_CUSTOM7].MaxLength);
+            row[IDX_CUSTOM8] = _databaseHelpers.FixedString(af.CustomTagField8, dt.Columns[IDX_CUSTOM8].MaxLength);
+            row[IDX_CUSTOM9] = _databaseHelpers.FixedString(af.CustomTagField9, dt.Columns[IDX_CUSTOM9].MaxLength);
+            row[IDX_CUSTOM10] = _databaseHelpers.FixedString(af.CustomTagField10, dt.Columns[IDX_CUSTOM10].MaxLength);
 
-            if (!string.IsNullOrEmpty(af.Lyrics)) row[79] = 1;
-            else row[79] = 0;
+            if (!string.IsNullOrEmpty(af.Lyrics)) row[IDX_HASLYRICS] = 1;
+            else row[IDX_HASLYRICS] = 0;
 
-            row[80] = _databaseHelpers.FixedString(af.InitialKey, dt.Columns[80].MaxLength);
+            row[IDX_TKEY] = _databaseHelpers.FixedString(af.InitialKey, dt.Columns[IDX_TKEY].MaxLength);
 
             // 81 is unused
 
             // 82 added date set above
 
             // 83 albumversion
-            row[83] = _databaseHelpers.FixedString(af.Albumversion, dt.Columns[83].MaxLength);
+            row[IDX_ALBUMVERSION] = _databaseHelpers.FixedString(af.Albumversion, dt.Columns[IDX_ALBUMVERSION].MaxLength);
             var hasSubTracks = 0;
             // Column 51 (mixmaster) serves as the has-subtracks flag. Depending on the provider it
             // can arrive as byte or int.
-            var obj = row[51];
+            var obj = row[IDX_MIXMASTER];
             if (obj is byte) hasSubTracks = (byte)obj;
             else if (obj is int) hasSubTracks = (int)obj;
 
@@ -829,7 +830,7 @@ namespace Helium.Dal.Core.Repositories
             if (hasSubTracks == 1)
             {
                 // just delete them for now - we could compare them I guess like if it's a cda file
-                row[51] = 0;
+                row[IDX_MIXMASTER] = 0;
                 DeleteSubtracksForTrack(detailId);
             }
 
@@ -842,7 +843,7 @@ namespace Helium.Dal.Core.Repositories
                 var containsLength = sm.Subtracks.Count > 0 && sm.SubtracksHaveLength;
                 if (containsLength)
                 {
-                    row[51] = 1;
+                    row[IDX_MIXMASTER] = 1;
                     // sometimes we lose the cue track artist and other info - this corrects that
                     IIMAudioFile parentFile = null;
                     // The parent file is loaded separately from the original path. It supplies the
@@ -858,8 +859,8 @@ namespace Helium.Dal.Core.Repositories
             }
 
             var hasMultipleComments = af.HasMultipleComments;
-            if (hasMultipleComments) row[52] = 1;
-            else row[52] = 0;
+            if (hasMultipleComments) row[IDX_HASMULTIPLECOMMENTS] = 1;
+            else row[IDX_HASMULTIPLECOMMENTS] = 0;
 
             // Labels and genres are only queued here. They are written later by CreateLabelEntries
             // and CreateGenreEntries, after DeleteBoundGenresAndLabels has removed the old links.
@@ -883,11 +884,11 @@ namespace Helium.Dal.Core.Repositories
             {
                 DetailId = detailId,
                 AlbumId = -1,
-                Album = row[9].ToString(),
+                Album = row[IDX_ALBUM].ToString(),
                 Filename = originalFile,
-                Artist = row[6].ToString(),
-                AlbumVersion = row[83].ToString(),
-                AlbumLabel = row[38].ToString(),
+                Artist = row[IDX_ARTIST].ToString(),
+                AlbumVersion = row[IDX_ALBUMVERSION].ToString(),
+                AlbumLabel = row[IDX_PUBLISHER].ToString(),
                 AlbumArtist = bo,
                 ArtistSortOrder = artistSortOrder,
                 AlbumArtistSortOrder = albumartistSortOrder,
