@@ -84,8 +84,8 @@ namespace Helium.Dal.Repositories
                     {
                         while (reader.Read())
                         {
-                            int bb = DbHelpers.GetDbInt(reader, 0);
-                            if (!_countries.ContainsKey(bb)) _countries.Add(bb, DbHelpers.GetDbString(reader, 1));
+                            int countryId = DbHelpers.GetDbInt(reader, 0);
+                            if (!_countries.ContainsKey(countryId)) _countries.Add(countryId, DbHelpers.GetDbString(reader, 1));
                         }
                     }
                 }
@@ -608,8 +608,7 @@ namespace Helium.Dal.Repositories
             if (string.IsNullOrEmpty(data))
                 return new BackgroundPictureOptions() { Blur = HeliumGlobal.Instance.BackgroundBlurArtists, Opacity = HeliumGlobal.Instance.BackgroundOpacityArtists.Value, PictureOptions = HeliumGlobal.Instance.BackgroundPictureModeArtists }; ;
 
-            BackgroundPictureOptions retVal = JsonConvert.DeserializeObject<BackgroundPictureOptions>(data);
-            return retVal;
+            return JsonConvert.DeserializeObject<BackgroundPictureOptions>(data);
         }
 
         public void SaveBackgroundPictureOptions(BackgroundPictureOptions options, int id)

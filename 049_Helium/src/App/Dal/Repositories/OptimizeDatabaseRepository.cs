@@ -65,23 +65,23 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
 
         // Counts how many rows carry each genre name. Only names with a count above one need
         // merging.
-        var dictionary = new Dictionary<string, int>();
+        var genreCounts = new Dictionary<string, int>();
         foreach (var item in currentGenres)
         {
-            if (dictionary.TryGetValue(item.Genre, out var val))
+            if (genreCounts.TryGetValue(item.Genre, out var val))
             {
-                dictionary[item.Genre] = val + 1;
+                genreCounts[item.Genre] = val + 1;
             }
             else
             {
-                dictionary[item.Genre] = 1;
+                genreCounts[item.Genre] = 1;
             }
         }
 
         var listToDupeCheck = new List<string>();
-        foreach (var key in dictionary.Keys)
+        foreach (var key in genreCounts.Keys)
         {
-            if (dictionary[key] > 1)
+            if (genreCounts[key] > 1)
             {
                 listToDupeCheck.Add(key);
             }
@@ -139,11 +139,11 @@ public class OptimizeDatabaseRepository : RepositoryBase, IOptimizeDatabaseRepos
                 await using var reader = await ExecuteReaderAsync(sql, con);
                 while (await reader.ReadAsync())
                 {
-                    var led = await DbHelpers.GetDbIntAsync(reader, 0, -1);
-                    var ad = DbHelpers.GetDbDateTime(reader, 1);
+                    var albumId = await DbHelpers.GetDbIntAsync(reader, 0, -1);
+                    var addedDate = DbHelpers.GetDbDateTime(reader, 1);
                     // TryAdd keeps the first track date seen per album. The query orders by album
                     // id only, so which track's date wins among several is not fixed.
-                    albums.TryAdd(led, ad);
+                    albums.TryAdd(albumId, addedDate);
                 }
             }
 
