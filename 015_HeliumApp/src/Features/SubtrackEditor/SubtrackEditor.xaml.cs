@@ -109,7 +109,7 @@ namespace Helium.App.Features.SubtrackEditor
 
                 GeneralBusiness genb = GeneralBusiness.GeneralBusinessFactory(ServiceLocator.Instance.Resolve<IConnectionProps>(), ServiceLocator.Instance.Log, gen);
 
-                // issue #175: psearch result history needs to be capable of modified subtracks
+                // psearch result history needs to be capable of modified subtracks
                 List<HistoryHolderHelper> existingHistory = null;
                 // History is only carried over when the list of subtrack ids is unchanged in count
                 // and order, because each old id is later mapped by position to a new one.
@@ -122,7 +122,7 @@ namespace Helium.App.Features.SubtrackEditor
 
                 await GeneralToolHelpers.UpdateTagsInDatabase(fileList, true, oldids, false);
 
-                // issue #175: psearch result history needs to be capable of modified subtracks
+                // psearch result history needs to be capable of modified subtracks
                 if (!_vm.TracksModified && existingHistory != null)
                 {
                     // Re-read after the update; this list must line up index by index with oldids

@@ -100,7 +100,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Infrastructure.Startup.Telemetry>().As<ITelemetry>();
             builder.RegisterType<UpdateCheckListener>().As<IUpdateCheckListener>().SingleInstance();
 
-            // Playback (issue 20): the player (IBassPlayer) and its handlers. A finished play goes from the play ticker to
+            // Playback: the player (IBassPlayer) and its handlers. A finished play goes from the play ticker to
             // history and to the scrobble handlers (Last.fm and ListenBrainz, one composite).
             builder.RegisterType<Helium.App.Classes.BassHelpers.BassAudioPlayer>().As<Helium.App.Classes.BassHelpers.IBassPlayer>()
                 .As<Helium.App.Models.Interfaces.ICurrentlyPlayingFile>().SingleInstance();
@@ -128,13 +128,13 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Classes.BassPlaybackSuspendHandler>().As<Helium.App.Classes.IBassPlaybackSuspendHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassSubtrackHandler>().As<Helium.App.Classes.IBassSubtrackHandler>().SingleInstance();
             builder.RegisterType<Helium.App.Classes.BassNetworkEncodeHandler>().As<Helium.App.Classes.IBassNetworkEncodeHandler>().SingleInstance();
-            // Cast to a UPnP renderer (issue 20): the coordinator serves the player's track from 008's local media server and
+            // Cast to a UPnP renderer: the coordinator serves the player's track from 008's local media server and
             // drives the renderer's transport; the locator finds renderers for the Cast-to menu.
             builder.RegisterType<Helium.App.Classes.Upnp.CastToCoordinator>().As<Helium.Abstractions.Interfaces.Upnp.ICastToCoordinator>().SingleInstance();
             builder.RegisterType<Helium.Upnp.Server.LocalMediaServer>().As<Helium.Abstractions.Interfaces.Upnp.ILocalMediaServer>().SingleInstance();
             builder.RegisterType<Helium.Upnp.Transport.UpnpTransportController>().As<Helium.Abstractions.Interfaces.Upnp.IUpnpTransportController>().SingleInstance();
             builder.RegisterType<Helium.Upnp.Discovery.UpnpDeviceLocator>().As<Helium.Abstractions.Interfaces.Upnp.IUpnpDeviceLocator>().SingleInstance();
-            // External applications and MTP devices (issue 20).
+            // External applications and MTP devices.
             builder.RegisterType<Helium.App.Classes.ExternalApplicationsService>().As<Helium.App.Classes.IExternalApplicationsService>().SingleInstance();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.LibraryManagementVm>();
             builder.RegisterType<Helium.App.Features.DatabaseManagement.LibraryManagement>();
@@ -143,12 +143,12 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.Features.Options.OptionsWindowViewModel>();
             builder.RegisterType<Helium.App.Features.Options.OptionsWindow>();
             builder.RegisterType<Helium.App.Classes.MtpManager>().As<Helium.App.Classes.IMtpManager>().SingleInstance();
-            // Audio analysis (issue 20): BPM, key and temperature for 020's AudioAnalysisBusiness; the model files are
+            // Audio analysis: BPM, key and temperature for 020's AudioAnalysisBusiness; the model files are
             // looked for beside the library database.
             builder.RegisterType<Helium.App.Helpers.AudioAnalysisServiceRunner>().As<Helium.App.Models.Interfaces.IAudioAnalysisRunner>();
             builder.RegisterType<Helium.App.Features.MusicKeyEngine>().As<Helium.App.Features.IMusicKeyEngine>().SingleInstance();
             Helium.App.Helpers.AudioAnalysisModelLoaderBootstrap.Initialize();
-            // Download plug-ins (issue 20): the loader reads the plug-ins folder, the engine lists and asks them.
+            // Download plug-ins: the loader reads the plug-ins folder, the engine lists and asks them.
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginLoader>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginLoader>();
             builder.RegisterType<Helium.App.PluginEngines.DownloadPlugins.HeliumDownloadPluginEngine>().As<Helium.App.PluginEngines.DownloadPlugins.Interfaces.IHeliumDownloadPluginEngine>().SingleInstance();
             // ...in the user's order, with the choices of the options' plug-ins page (downloadplugins.json).
@@ -158,7 +158,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
             builder.RegisterType<Helium.App.DataSources.HeliumDownloadPluginHelper>().As<BrateRix.Abstractions.Interfaces.IPluginHelpers>();
             builder.RegisterType<BrateRix.PluginEngine>().As<BrateRix.Abstractions.Interfaces.IPluginEngine>().SingleInstance();
 
-            // Library data and business (issue 19): the 020 businesses that ServiceLocator and Resolve<T> ask for, with the
+            // Library data and business: the 020 businesses that ServiceLocator and Resolve<T> ask for, with the
             // 049 (Helium.App.Dal, Helium.Dal) and 019 (Helium.Dal.Core) repositories and the caches their constructors name.
             // LogService is registered above as IImLog; the older ILog resolves to that same instance.
             builder.Register(c => (Helium.Abstractions.Interfaces.ILog)c.Resolve<IImLog>()).As<Helium.Abstractions.Interfaces.ILog>();

@@ -109,7 +109,7 @@ namespace Helium.App.Infrastructure.Bootstrapper
 
         public Helium.App.Dal.Interfaces.IHeliumLabelCache LabelCache => Resolve<Helium.App.Dal.Interfaces.IHeliumLabelCache>();
 
-        // Issue 21: the businesses the desktop's pages and dialogs call.
+        // The businesses the desktop's pages and dialogs call.
         public Helium.Business.Interfaces.IArtistViewBusiness ArtistViewBusiness => Resolve<Helium.Business.Interfaces.IArtistViewBusiness>();
 
         public Helium.Business.Interfaces.ILabelViewBusiness LabelViewBusiness => Resolve<Helium.Business.Interfaces.ILabelViewBusiness>();
