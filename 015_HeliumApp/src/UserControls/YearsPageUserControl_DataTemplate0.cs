@@ -89,7 +89,7 @@ internal class YearsPageUserControl_DataTemplate0 : CompiledBindings.WPF.IGenera
     {
       int count = value.Count;
       this._targetRoot.textBlock2.Text = count.ToString();
-      this._targetRoot.textBlock2.ToolTip = (object) ConverterHelpers.TracksToText(count);
+      this._targetRoot.textBlock2.ToolTip = ConverterHelpers.TracksToText(count);
     }
 
     [GeneratedCode("CompiledBindings.WPF", "7.0.4.0")]
@@ -100,7 +100,7 @@ internal class YearsPageUserControl_DataTemplate0 : CompiledBindings.WPF.IGenera
 
       public YearsPageUserControl_DataTemplate0_BindingsTrackings_rootElement(YearsPageUserControl_DataTemplate0.YearsPageUserControl_DataTemplate0_Bindings_rootElement bindings)
       {
-        this._bindingsWeakRef = new WeakReference((object) bindings);
+        this._bindingsWeakRef = new WeakReference(bindings);
       }
 
       public void Cleanup()

@@ -315,7 +315,7 @@ public static class AlbumViewHelpers
                         var item = new RadMenuItem
                         {
                             Header = GetHeaderName(collectionViewGroup),
-                            Tag = ObjectHelpers.GetPropValue((object)collectionViewGroup, "Name").ToString()
+                            Tag = ObjectHelpers.GetPropValue(collectionViewGroup, "Name").ToString()
                         };
                         item.Click += scrollToGroupClick;
                         groupMenuItem.Items.Add(item);
