@@ -381,11 +381,11 @@ namespace Helium.App.ViewModels
                                 if (control4 != null)
                                 {
                                     var ctr2 = control4;
-                                    int num = 0;
+                                    int bpm = 0;
                                     // A BPM that does not parse, or parses to 0 or below, leaves
                                     // the BPM control unchanged.
-                                    Int32.TryParse(results.BPM, out num);
-                                    if (num > 0) ctr2.ValueContent = num;
+                                    Int32.TryParse(results.BPM, out bpm);
+                                    if (bpm > 0) ctr2.ValueContent = bpm;
                                 }
                                 else
                                 {

@@ -248,8 +248,8 @@ public class NewAlbumPictureManagerViewModel : ViewModelBase
     public void UpdateStatusbarText()
     {
         // Counts cover only the displayed albums, not the full list.
-        int num = _displayAlbums.Where(x => x.IsSelected).Count();
-        StatusbarText = string.Format(TranslationHelper.GetString("DlAlbumsStatusBar"), _displayAlbums.Count, num);
+        int selectedCount = _displayAlbums.Where(x => x.IsSelected).Count();
+        StatusbarText = string.Format(TranslationHelper.GetString("DlAlbumsStatusBar"), _displayAlbums.Count, selectedCount);
     }
 
     public void UpdateDisplayAlbums()

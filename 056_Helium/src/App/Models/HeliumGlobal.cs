@@ -273,17 +273,17 @@ namespace Helium.App.Models
         private static HeliumGlobal Load()
         {
             // Default values
-            HeliumGlobal obj2 = new();
+            HeliumGlobal settings = new();
 
             try
             {
                 if (File.Exists(SettingsFile))
                 {
                     string json = File.ReadAllText(SettingsFile);
-                    HeliumGlobal obj = JsonSerializer.Deserialize<HeliumGlobal>(json);
-                    if (obj != null)
+                    HeliumGlobal loaded = JsonSerializer.Deserialize<HeliumGlobal>(json);
+                    if (loaded != null)
                     {
-                        obj2 = obj;
+                        settings = loaded;
                     }
                 }
             }
@@ -291,7 +291,7 @@ namespace Helium.App.Models
             {
                 // Ignore and use defaults
             }
-            return obj2;
+            return settings;
         }
 
         public static void SaveSettings()
