@@ -34,8 +34,7 @@ namespace Helium.App.Classes
 
         private static async Task<string> GetAcoustIdAsync(string duration, string fingerprint, bool briefInformation)
         {
-            string res = await AcoustidHttpClientCallAsync(duration, fingerprint, briefInformation);
-            return res;
+            return await AcoustidHttpClientCallAsync(duration, fingerprint, briefInformation);
         }
 
         /// <summary>

@@ -157,8 +157,7 @@ public static class FlagManager
     {
         // Returns the first key whose name list contains the input ignoring case; no match yields
         // null.
-        var result = lookup.FirstOrDefault(kv => kv.Value.Any(v => string.Equals(v, input, StringComparison.OrdinalIgnoreCase))).Key;
-        return result;
+        return lookup.FirstOrDefault(kv => kv.Value.Any(v => string.Equals(v, input, StringComparison.OrdinalIgnoreCase))).Key;
     }
 
     private static string GetFilename(string flag)

@@ -190,9 +190,8 @@ public class ContentDataSources
             if (string.IsNullOrEmpty(value)) return;
             if (Data == null) return;
             if (string.IsNullOrEmpty(key)) return;
-            if (!Data.TryGetValue(key, out var value1)) return;
+            if (!Data.TryGetValue(key, out var coll)) return;
             
-            var coll = value1;
             var val = value.Trim();
             // The duplicate check is an exact match on the trimmed text, so "Foo" and "foo" are
             // both kept.

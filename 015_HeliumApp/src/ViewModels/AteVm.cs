@@ -380,12 +380,11 @@ namespace Helium.App.ViewModels
                                 var control4 = grid.Children[j] as LockBpmControl;
                                 if (control4 != null)
                                 {
-                                    var ctr2 = control4;
                                     int bpm = 0;
                                     // A BPM that does not parse, or parses to 0 or below, leaves
                                     // the BPM control unchanged.
                                     Int32.TryParse(results.BPM, out bpm);
-                                    if (bpm > 0) ctr2.ValueContent = bpm;
+                                    if (bpm > 0) control4.ValueContent = bpm;
                                 }
                                 else
                                 {

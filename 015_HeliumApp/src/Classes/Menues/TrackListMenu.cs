@@ -9,7 +9,6 @@ public static class TrackListMenu
     /// </summary>
     public static RadContextMenu GetTrackListMenu()
     {
-        RadContextMenu menu = new RadContextMenu();
-        return menu;
+        return new RadContextMenu();
     }
 }

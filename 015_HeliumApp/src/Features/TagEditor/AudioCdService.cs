@@ -55,8 +55,7 @@ public static class AudioCdService
             retryCount++;
         }
 
-        var res = FreeDbParser.ParseData(cdInfo);
-        return res;
+        return FreeDbParser.ParseData(cdInfo);
     }
 
     private static async Task<PluginAlbumInformation> GetByMusicBrainz(int drive)
@@ -79,8 +78,7 @@ public static class AudioCdService
         // PopulateFromAudioCd, which then returns an empty list.
         var plugin = pluginEngine.AllTrackInfoPlugins.First(plugin => plugin.PluginName == "MusicBrainz plugin");
         log.Info("MusicDiscId: " + cdInfo);
-        var res = await plugin.DownloadAlbumInformation(cdInfo, PluginExternalIds.MusicBrainzDiscId,default);
-        return res;
+        return await plugin.DownloadAlbumInformation(cdInfo, PluginExternalIds.MusicBrainzDiscId,default);
     }
 
     /// <summary>

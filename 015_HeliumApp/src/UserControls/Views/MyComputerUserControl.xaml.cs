@@ -311,8 +311,7 @@ public partial class MyComputerUserControl : HelpBaseUserControl, IActiveView, I
         {
             if (_vm.GridView == null)
                 return new List<HeliumTrack>();
-            var returnValue = GeneralAppHelpers.GetSelectedList(_vm.GridView);
-            return returnValue;
+            return GeneralAppHelpers.GetSelectedList(_vm.GridView);
         }
     }
 

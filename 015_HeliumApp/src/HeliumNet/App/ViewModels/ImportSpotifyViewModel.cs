@@ -424,8 +424,7 @@ namespace HeliumNet.App.ViewModels
             {
                 // The smallest duration gap wins. OrderBy is stable, so ties keep the earlier
                 // candidate.
-                var result = source.OrderBy(x => x.diff).First();
-                return result;
+                return source.OrderBy(x => x.diff).First();
             }
             return null;
         }

@@ -52,8 +52,7 @@ namespace Helium.App.Infrastructure.Commands
             }
             try
             {
-                bool result = this.canExecuteEvaluator.Invoke();
-                return result;
+                return this.canExecuteEvaluator.Invoke();
             }
             catch
             {

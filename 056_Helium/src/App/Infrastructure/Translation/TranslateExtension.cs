@@ -30,8 +30,7 @@ namespace Helium.App.Infrastructure.Translation
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
             Binding binding = new("Value") { Source = new TranslationData(_key) };
-            object value = binding.ProvideValue(serviceProvider);
-            return value;
+            return binding.ProvideValue(serviceProvider);
         }
     }
 }
