@@ -189,15 +189,15 @@ public static class FftColorHelper
         double color_rate = 20.5; //values for color - calculation
         double start_color = 0;
 
-        for (var i = 0; i < (NUM_COLORS + 64); i++)
+        for (var i = 0; i < (NUM_COLORS + INITIAL_GRAD); i++)
         {
             ColorBend.Add((int)(start_color));
             start_color += color_rate;
             // Once the index reaches NUM_COLORS + 64 it is pulled back to 5120, keeping the value
             // within the NUM_COLORS + 64 palette entries.
-            if (start_color >= 5120 + 64)
+            if (start_color >= NUM_COLORS + INITIAL_GRAD)
             {
-                start_color = 5120;
+                start_color = NUM_COLORS;
             }
 
             color_rate -= 0.07;

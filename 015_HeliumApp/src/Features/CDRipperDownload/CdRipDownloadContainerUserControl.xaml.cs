@@ -20,8 +20,7 @@ public partial class CdRipDownloadContainerUserControl
     public Func<bool>? DownloadTrackLengthFunc { get; set; }
 
     /// <summary>
-    /// Step numbers for the wizard pages; they match the cases in TagDownloaderPage, ShowStepUi and
-    /// ChangeStep, which use literal numbers, so changing a value here alone moves nothing.
+    /// Step numbers for the wizard pages.
     /// </summary>
     internal class Constants {
 		public const int SELECT_SOURCE = 0;
@@ -73,7 +72,7 @@ public partial class CdRipDownloadContainerUserControl
 	/// one instance would fire each handler twice.
 	/// </summary>
 	public void Init(TagEditorVm originalSource, TagDownloaderSource source, string downloaderFile, int sourceOffset, bool fromCdRipper, int selectedRowCount, int rowOffset, RadWindow owner, Func<bool>? downloadTrackLengthFunc) {
-		Step = 0;
+		Step = Constants.SELECT_SOURCE;
 		OriginalSource = originalSource;
 		SourceOffset = sourceOffset;
 		_source = source;
@@ -196,10 +195,10 @@ public partial class CdRipDownloadContainerUserControl
         {
             return Step switch
             {
-                0 => SelectSourcePage,
-                1 => InputSelectPage,
-                2 => ResultsPage,
-                3 => DetailsPage,
+                Constants.SELECT_SOURCE => SelectSourcePage,
+                Constants.SELECT_INPUT => InputSelectPage,
+                Constants.SELECT_RESULT => ResultsPage,
+                Constants.DETAILS => DetailsPage,
                 _ => null
             };
         }
@@ -209,17 +208,17 @@ public partial class CdRipDownloadContainerUserControl
     {
         // From details, back returns to the result list only when there is more than one result;
         // otherwise the list was skipped on the way forward, so it goes to input.
-        if (Step == 3) {
-            Step = ResultsPage.HasMoreThanOneResult() ? 2 : 1;
+        if (Step == Constants.DETAILS) {
+            Step = ResultsPage.HasMoreThanOneResult() ? Constants.SELECT_RESULT : Constants.SELECT_INPUT;
         }
         else {
             // Stepping back from details is handled above, so reaching 2 here cannot happen from
             // step 3; the check only guards the file-based modes.
             Step--;
-            if (Step == 2) {
+            if (Step == Constants.SELECT_RESULT) {
                 // If using file mode or metadata mode, we must regen results, so skip the choose result page
                 if (InputSelectPage.Payload.Mode is Downloading.TrackDownloadMode.File or Downloading.TrackDownloadMode.FileMetadata) {
-                    Step = 1;
+                    Step = Constants.SELECT_INPUT;
                 }
             }
         }
@@ -232,7 +231,7 @@ public partial class CdRipDownloadContainerUserControl
         // Step 4 is the finish: results are written into the original tag editor and the window
         // closes with success without calling ChangeStep.
         Step++;
-        if (Step == 4)
+        if (Step == Constants.DONE)
         {
 			// Update tag editor with result and download track lengths if required
 			CdRipperDownloadHelpers.MapResultToOriginalSource(DetailsPage.EmbeddedTrackEditorUserControl.TrackListControl.TracksViewModel, OriginalSource!, SourceOffset, DownloadedAlbumImage, DownloadTrackLengthFunc?.Invoke() ?? false);
@@ -263,11 +262,11 @@ public partial class CdRipDownloadContainerUserControl
 
     private void ShowStepUi()
     {
-        SelectSourcePage.Visibility = Step == 0 ? Visibility.Visible : Visibility.Collapsed;
-        InputSelectPage.Visibility = Step == 1 ? Visibility.Visible : Visibility.Collapsed;
-        ResultsPage.Visibility = Step == 2 ? Visibility.Visible : Visibility.Collapsed;
-        DetailsPage.Visibility = Step == 3 ? Visibility.Visible : Visibility.Collapsed;
-        var translation = Step == 3 ? "Finish" : "NextArrow";
+        SelectSourcePage.Visibility = Step == Constants.SELECT_SOURCE ? Visibility.Visible : Visibility.Collapsed;
+        InputSelectPage.Visibility = Step == Constants.SELECT_INPUT ? Visibility.Visible : Visibility.Collapsed;
+        ResultsPage.Visibility = Step == Constants.SELECT_RESULT ? Visibility.Visible : Visibility.Collapsed;
+        DetailsPage.Visibility = Step == Constants.DETAILS ? Visibility.Visible : Visibility.Collapsed;
+        var translation = Step == Constants.DETAILS ? "Finish" : "NextArrow";
         NextButton.Content = TranslationHelper.GetString(translation);
     }
 
@@ -275,7 +274,7 @@ public partial class CdRipDownloadContainerUserControl
 	{
 		ShowStepUi();
 		switch (Step) {
-			case 1: // Select input (radio) page
+			case Constants.SELECT_INPUT: // Select input (radio) page
 				// Resets any disc chosen earlier so a new search does not reuse it.
 				_selectedCd = -1;
 				var selectedSource = SelectSourcePage.SelectedSource;
@@ -284,7 +283,7 @@ public partial class CdRipDownloadContainerUserControl
 				InputSelectPage.UpdateSource(_source, DownloaderFile);
 				break;
 
-			case 2: // Result select
+			case Constants.SELECT_RESULT: // Result select
 				_selectedCd = -1;
 				BusyIndicator.IsBusy = true;
 				ResultsPage.PreviewShown = false; // Online preview is not displayed for this page
@@ -306,7 +305,7 @@ public partial class CdRipDownloadContainerUserControl
 				}
 				break;
 
-			case 3: // Details
+			case Constants.DETAILS: // Details
 				BusyIndicator.IsBusy = true;
 				// -1 means no disc was picked in step 2, so the selected album is fetched first to
 				// learn whether it spans several discs.

@@ -353,16 +353,16 @@ namespace Helium.App.Features.DatabaseManagement
             switch (ConnectionDataManager.Instance.ConnectionData.DatabaseType)
             {
                 case DatabaseTypes.SQLite:
-                    tabIndex = 0;
+                    tabIndex = LibraryManagementConstants.DB_SQLITE_TAB_INDEX;
                     break;
                 case DatabaseTypes.SQLServer:
-                    tabIndex = 1;
+                    tabIndex = LibraryManagementConstants.DB_SQL_SERVER_TAB_INDEX;
                     break;
                 case DatabaseTypes.MySQL:
-                    tabIndex = 2;
+                    tabIndex = LibraryManagementConstants.DB_MYSQL_TAB_INDEX;
                     break;
                 case DatabaseTypes.PostgreSQL:
-                    tabIndex = 3;
+                    tabIndex = LibraryManagementConstants.DB_POSTGRE_TAB_INDEX;
                     break;
             }
 
