@@ -22,20 +22,20 @@ namespace Helium.App.Converters
             var node = value as MusicExplorerNode;
             if (node == null) return string.Empty;
 
-            // Root names are translation keys, except for Playlists and the numbered types listed,
+            // Root names are translation keys, except for Playlists and the user-defined roots listed,
             // whose names are shown as they are.
             if (node.IsRoot)
             {
                 if (node.NodeType != NodeType.PLSRoot &&
-                    (int)node.NodeType != 137 &&
-                    (int)node.NodeType != 138 &&
-                    (int)node.NodeType != 139 &&
-                    (int)node.NodeType != 140 &&
-                    (int)node.NodeType != 175 &&
-                    (int)node.NodeType != 176 &&
-                    (int)node.NodeType != 177 &&
-                    (int)node.NodeType != 178 &&
-                    (int)node.NodeType != 179)
+                    node.NodeType != NodeType.UserDefinedRoot2 &&
+                    node.NodeType != NodeType.UserDefinedRoot3 &&
+                    node.NodeType != NodeType.UserDefinedRoot4 &&
+                    node.NodeType != NodeType.UserDefinedRoot5 &&
+                    node.NodeType != NodeType.UserDefinedRoot6 &&
+                    node.NodeType != NodeType.UserDefinedRoot7 &&
+                    node.NodeType != NodeType.UserDefinedRoot8 &&
+                    node.NodeType != NodeType.UserDefinedRoot9 &&
+                    node.NodeType != NodeType.UserDefinedRoot10)
                     return TranslationHelper.GetString(node.Name, StringCasing.Normal);
                 else
                     return node.Name;

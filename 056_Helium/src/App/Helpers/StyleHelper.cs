@@ -58,7 +58,7 @@ public static class StyleHelper
             var size = 14;
             // Thumbnail size 0 gives 15; every other size gives 14. The offset is added in both
             // cases.
-            if ((int)HeliumGlobal.Instance.ThumbnailSize == 0) size = 15;
+            if (HeliumGlobal.Instance.ThumbnailSize == ThumbnailSize.Large) size = 15;
 
             if (HeliumGlobal.Instance.ThumbnailSize == ThumbnailSize.Medium) size = 14;
 
