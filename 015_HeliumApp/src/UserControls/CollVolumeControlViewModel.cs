@@ -96,27 +96,27 @@ namespace Helium.App.UserControls
             // collection's Id become its volumes. Only these two levels are built.
             foreach (var pcol in cache.CollectionVolume.Where(x=>x.Value.ParentId==-1))
             {          
-                var p1 = new CollectionViewModel(null);
-                p1.Name = pcol.Value.Name;
-                p1.Id = pcol.Value.Id;
-                p1.IsChecked = false;
-                p1.ItemType = CollectionItemType.Collection;
+                var collectionVm = new CollectionViewModel(null);
+                collectionVm.Name = pcol.Value.Name;
+                collectionVm.Id = pcol.Value.Id;
+                collectionVm.IsChecked = false;
+                collectionVm.ItemType = CollectionItemType.Collection;
 
                 foreach (var vol1 in cache.CollectionVolume.Where(x=>x.Value.ParentId==pcol.Value.Id))
                 {
                     // The collection is passed in so that checking this volume updates the
                     // collection's state.
-                    var p1a = new CollectionViewModel(p1);
-                    p1a.Name = vol1.Value.Name;
-                    p1a.IsChecked = false;
-                    p1a.ItemType = CollectionItemType.Volume;
-                    p1a.Id = vol1.Value.Id;
+                    var volumeVm = new CollectionViewModel(collectionVm);
+                    volumeVm.Name = vol1.Value.Name;
+                    volumeVm.IsChecked = false;
+                    volumeVm.ItemType = CollectionItemType.Volume;
+                    volumeVm.Id = vol1.Value.Id;
 
                     // add sub-sub category to sub category
-                    p1.SubCategories.Add(p1a);
+                    collectionVm.SubCategories.Add(volumeVm);
                 }
 
-                Collections.Add(p1);
+                Collections.Add(collectionVm);
             }
 
             // Everything is unchecked first, then only the listed ids are checked. Each check

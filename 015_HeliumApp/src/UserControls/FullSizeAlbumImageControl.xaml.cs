@@ -274,11 +274,11 @@ namespace Helium.App.UserControls {
 		private async void RadMenuItem_OnClick(object sender, RadRoutedEventArgs e) {
 			var o = ((FrameworkElement) sender).Tag;
 			if (o is ScriptExecArgs) {
-				var o1 = (ScriptExecArgs)o;
+				var scriptArgs = (ScriptExecArgs)o;
 				// The album id is written into the item's own args object before it is passed on.
 				// The object therefore carries the id of the last album it ran for.
-				o1.Id = AlbumId;
-				ExecScriptCommand.Execute(o1);
+				scriptArgs.Id = AlbumId;
+				ExecScriptCommand.Execute(scriptArgs);
 			}
 			else
 				switch ((int) o) {

@@ -44,12 +44,12 @@ namespace Helium.App.Features.Joiner
                 double tempo = activeItem.NewBpm / activeItem.Bpm;
                 double samplerate;
                 samplerate = 44100 * tempo;
-                var str = BassFx.BASS_FX_TempoCreate(mfhandle, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_FX_FREESOURCE);
-                Bass.BASS_ChannelSetAttribute(str, BASSAttribute.BASS_ATTRIB_TEMPO_FREQ, (float)samplerate);
-                activeItem.Stream = str;
+                var tempoStream = BassFx.BASS_FX_TempoCreate(mfhandle, BASSFlag.BASS_STREAM_DECODE | BASSFlag.BASS_FX_FREESOURCE);
+                Bass.BASS_ChannelSetAttribute(tempoStream, BASSAttribute.BASS_ATTRIB_TEMPO_FREQ, (float)samplerate);
+                activeItem.Stream = tempoStream;
 
                 float originalTempo = 0;
-                Un4seen.Bass.Bass.BASS_ChannelGetAttribute(str, Un4seen.Bass.BASSAttribute.BASS_ATTRIB_TEMPO_FREQ, ref originalTempo);
+                Un4seen.Bass.Bass.BASS_ChannelGetAttribute(tempoStream, Un4seen.Bass.BASSAttribute.BASS_ATTRIB_TEMPO_FREQ, ref originalTempo);
             }
 
 
