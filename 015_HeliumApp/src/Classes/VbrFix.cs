@@ -35,7 +35,7 @@ namespace Helium.App.Classes {
                 XingTagWriter.SaveXingStreamToFile(newXingStm, filename, oldLength, (int)startpos);
             } finally {
                 if (newXingStm != null)
-                    ((IDisposable)newXingStm).Dispose();
+                    newXingStm.Dispose();
             }
         }
 

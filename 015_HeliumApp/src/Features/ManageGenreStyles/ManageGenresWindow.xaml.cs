@@ -21,7 +21,7 @@ public partial class ManageGenresWindow : ImBaseWindow
     public ManageGenresWindow()
     {
         InitializeComponent();
-        Owner = (System.Windows.Controls.ContentControl?)System.Windows.Application.Current.MainWindow;
+        Owner = System.Windows.Application.Current.MainWindow;
 
         // Populate replaces the Styles and Genres collections, and the list boxes take ItemsSource
         // directly rather than through a binding. So both must be reassigned after every edit, or

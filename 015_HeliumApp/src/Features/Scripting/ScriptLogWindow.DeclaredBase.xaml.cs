@@ -14,7 +14,7 @@ public partial class ScriptLogWindow : ImBaseWindow
         InitializeComponent();
 
         // Set the owner of the window
-        Owner = (ContentControl)Application.Current.MainWindow;
+        Owner = Application.Current.MainWindow;
 
         // Lines added by the runner appear here only if the locator returns the same view model
         // instance to both.

@@ -47,7 +47,7 @@ public partial class ScriptProgressWindow
         InitializeComponent();
 
         // Set the owner of the window
-        Owner = (ContentControl)Application.Current.MainWindow;
+        Owner = Application.Current.MainWindow;
 
         ScriptsLb.ItemsSource = _scripts;
     }

@@ -19,7 +19,7 @@ public partial class SelectScriptWindow : ImBaseWindow
         InitializeComponent();
 
         // Set the owner of the window
-        Owner = (ContentControl)Application.Current.MainWindow;
+        Owner = Application.Current.MainWindow;
 
         DataContext = _viewModel;
 
