@@ -152,8 +152,7 @@ public partial class ScriptProgressWindow
             scriptErrorMessage = RunScriptService.ErrorMessage;
             if (!scriptOk) 
             {
-                var xx = ServiceLocator.Instance.Resolve<IScriptLogViewModel>();
-                xx.AddToLog(scriptErrorMessage, true);
+                ServiceLocator.Instance.Resolve<IScriptLogViewModel>().AddToLog(scriptErrorMessage, true);
                 break;
             }
             
