@@ -47,7 +47,7 @@ public partial class ScriptProgressWindow
         InitializeComponent();
 
         // Set the owner of the window
-        Owner = (ContentControl)Application.Current.MainWindow;
+        Owner = Application.Current.MainWindow;
 
         ScriptsLb.ItemsSource = _scripts;
     }
@@ -152,8 +152,7 @@ public partial class ScriptProgressWindow
             scriptErrorMessage = RunScriptService.ErrorMessage;
             if (!scriptOk) 
             {
-                var xx = ServiceLocator.Instance.Resolve<IScriptLogViewModel>();
-                xx.AddToLog(scriptErrorMessage, true);
+                ServiceLocator.Instance.Resolve<IScriptLogViewModel>().AddToLog(scriptErrorMessage, true);
                 break;
             }
             
