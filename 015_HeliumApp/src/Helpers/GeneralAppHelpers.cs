@@ -412,7 +412,7 @@ public static partial class GeneralAppHelpers
 
     /// <summary>
     /// Sets the rating chosen in the album menu (half stars 0-10) on the album's tracks on the
-    /// 0-255 scale (GeneralAppHelpers.4's SetRating).
+    /// 0-255 scale (GeneralAppHelpers.ApplicationHookAndRating's SetRating).
     /// </summary>
     private static Task HandleRateAlbumArgs(RateAlbumArgs args, int albumId) =>
         SetRating(args.AlbumId > 0 ? args.AlbumId : albumId, TalrofenHelpers.UpsizeRating(args.NewRating));

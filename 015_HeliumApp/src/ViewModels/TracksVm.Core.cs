@@ -35,7 +35,7 @@ namespace Helium.App.ViewModels
     /// <summary>
     /// The track list's state and jobs: the shown tracks (library cache, playlist, smart playlist or a list handed
     /// in), the quick filter, the selection, edit mode with its tagging tools, and the commands the grid and its
-    /// context menu run (TracksVm.3.cs builds them).
+    /// context menu run (TracksVm.Constructor.cs builds them).
     /// </summary>
     public partial class TracksVm
     {
