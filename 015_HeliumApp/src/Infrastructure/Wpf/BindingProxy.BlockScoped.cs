@@ -10,7 +10,7 @@ namespace Helium.App.Infrastructure.Wpf {
 
 
         public object Data {
-            get { return (object)GetValue(DataProperty); }
+            get { return GetValue(DataProperty); }
             set { SetValue(DataProperty, value); }
         }
 
