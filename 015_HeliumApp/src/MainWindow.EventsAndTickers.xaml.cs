@@ -341,8 +341,7 @@ public partial class MainWindow : Telerik.Windows.Controls.RadWindow, IMainWindo
     private HeliumTrack GetNextActiveTrack()
     {
         // With RepeatTrack on, the active track is returned again instead of advancing the queue.
-        var val = !HeliumGlobal.Instance.RepeatTrack ? PlayQueueBusiness.GetNextTrack : PlayQueueBusiness.ActiveTrack;
-        return val;
+        return !HeliumGlobal.Instance.RepeatTrack ? PlayQueueBusiness.GetNextTrack : PlayQueueBusiness.ActiveTrack;
     }
 
     private void UpdatePositionSliderForCast(ICastToCoordinator castToCoordinator)

@@ -141,8 +141,7 @@ public static partial class GeneralAppHelpers
         try
         {
             // A null property value becomes an empty string, keeping one entry per track.
-            var value = tracks.Select(x => ObjectHelpers.GetPropValue(x, propertyName)?.ToString() ?? "");
-            return value;
+            return tracks.Select(x => ObjectHelpers.GetPropValue(x, propertyName)?.ToString() ?? "");
         }
         catch
         {
@@ -236,8 +235,7 @@ public static partial class GeneralAppHelpers
         // The try only guards building the lazy query, not its later enumeration.
         try
         {
-            var value = tags.Select(x => ObjectHelpers.GetPropValue(x, propertyName)?.ToString() ?? "");
-            return value;
+            return tags.Select(x => ObjectHelpers.GetPropValue(x, propertyName)?.ToString() ?? "");
         }
         catch
         {

@@ -121,8 +121,6 @@ public partial class AvatarUserControl
         var generator = ServiceLocator.Instance.Resolve<IFromGenerator>();
         var busUser = GeneralBusiness.GeneralBusinessFactory(ServiceLocator.Instance.Resolve<IConnectionProps>(), ServiceLocator.Instance.Log, generator);
 
-        var image = busUser.GetUserAvatar(user.UserId);
-
-        return image;
+        return busUser.GetUserAvatar(user.UserId);
     }
 }

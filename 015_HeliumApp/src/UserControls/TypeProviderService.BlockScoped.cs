@@ -26,8 +26,7 @@ namespace Helium.App.UserControls
             };
             // Registering AlbumInfoPayload lets dynamic expressions name it. The true argument
             // caches the custom types.
-            var dynamicTypeProvider = new DefaultDynamicLinqCustomTypeProvider(_config, customTypes, true);
-            _config.CustomTypeProvider = dynamicTypeProvider;
+            _config.CustomTypeProvider = new DefaultDynamicLinqCustomTypeProvider(_config, customTypes, true);
             Initiated = true;
             return _config;
         }

@@ -26,12 +26,10 @@ public static class TypeProviderService
         IList<Type> coreTypes = new List<Type> { typeof(AlbumInfoPayload) };
 
         // Passing true caches the discovered types.
-        var typeProvider = new DefaultDynamicLinqCustomTypeProvider(
+        _config.CustomTypeProvider = new DefaultDynamicLinqCustomTypeProvider(
             _config, 
             coreTypes,
             true);
-
-        _config.CustomTypeProvider = typeProvider;
 
         Initiated = true;
 
