@@ -51,7 +51,7 @@ namespace Helium.App.Helpers
                         CommandFromDict(commandIndex, commands)?.Execute(albumId);
                     }
                     break;
-                case 6:
+                case AlbumMenuOpenInExplorer:
                     // The folder path comes from AlbumViewBusiness rather than the cache. Opening
                     // the folder needs no unlock.
                     var album = (await AlbumViewBusiness.GetSpecificAlbum(albumId)).FirstOrDefault();

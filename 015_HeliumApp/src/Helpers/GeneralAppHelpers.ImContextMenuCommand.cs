@@ -44,7 +44,7 @@ namespace Helium.App.Helpers
                     if (UnlockPartymode() == false) return;
                     CommandFromDict(commandIndex, commands)?.Execute(albumId); break;
 
-                case 6:
+                case AlbumMenuOpenInExplorer:
                     // The album is fetched asynchronously here rather than taken from
                     // HeliumAlbumCache; if nothing is found, the folder is not opened.
                     var album = await AlbumViewBusiness.GetSpecificAlbum(albumId);
