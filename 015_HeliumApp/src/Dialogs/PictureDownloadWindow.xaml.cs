@@ -59,14 +59,14 @@ namespace Helium.App.Dialogs
             this.DiscogsReleaseId = await GeneralAppHelpers.GetDiscogsReleaseId(album.AlbumId, true);
             _vm.DiscogsReleaseId = this.DiscogsReleaseId;
             _vm.OriginalArtist = album.AlbumArtist;
-            string picx = album.AlbumArtist;
+            string searchArtist = album.AlbumArtist;
             if (HeliumGlobal.Instance.DefaultToDiscogsIds)
             {
                 // When no release id is known, the search falls back to the album artist even with
                 // the setting on.
-                picx = string.IsNullOrEmpty(DiscogsReleaseId) ? album.AlbumArtist : $"id:{this.DiscogsReleaseId}";
+                searchArtist = string.IsNullOrEmpty(DiscogsReleaseId) ? album.AlbumArtist : $"id:{this.DiscogsReleaseId}";
             }
-            _vm.Artist = picx;
+            _vm.Artist = searchArtist;
             _vm.Album = album.AlbumName;
             _vm.Barcode = barcode;
             _vm.CatalogNumber = catno;
@@ -81,34 +81,30 @@ namespace Helium.App.Dialogs
             // Cleared first so repeated calls do not stack duplicate entries. Each item's Tag
             // becomes the search term when clicked.
             TrackDetailsMenu.Items.Clear();
-            var deets = new RadMenuItem {Header = album.AlbumArtist ?? "", Tag = album.AlbumArtist};
-            var deetsClick = deets;
-            deetsClick.Click += PictureInput_Click;
+            var menuItem = new RadMenuItem {Header = album.AlbumArtist ?? "", Tag = album.AlbumArtist};
+            menuItem.Click += PictureInput_Click;
 
-            TrackDetailsMenu.Items.Add(deetsClick);
+            TrackDetailsMenu.Items.Add(menuItem);
 
             if (!string.IsNullOrEmpty(barcode))
             {
-                deets = new RadMenuItem {Header = $"Barcode: {barcode}", Tag = $"bc:{barcode}"};
-                deetsClick = deets;
-                deetsClick.Click += PictureInput_Click;
-                TrackDetailsMenu.Items.Add(deetsClick);
+                menuItem = new RadMenuItem {Header = $"Barcode: {barcode}", Tag = $"bc:{barcode}"};
+                menuItem.Click += PictureInput_Click;
+                TrackDetailsMenu.Items.Add(menuItem);
             }
 
             if (!string.IsNullOrEmpty(catno))
             {
-                deets = new RadMenuItem {Header = $"Catalog no: {catno}", Tag = $"cat:{catno}"};
-                deetsClick = deets;
-                deetsClick.Click += PictureInput_Click;
-                TrackDetailsMenu.Items.Add(deetsClick);
+                menuItem = new RadMenuItem {Header = $"Catalog no: {catno}", Tag = $"cat:{catno}"};
+                menuItem.Click += PictureInput_Click;
+                TrackDetailsMenu.Items.Add(menuItem);
             }
 
             if (!string.IsNullOrEmpty(discogsReleaseId))
             {
-                deets = new RadMenuItem {Header = $"DiscogsId: {discogsReleaseId}", Tag = $"id:{discogsReleaseId}"};
-                deetsClick = deets;
-                deetsClick.Click += PictureInput_Click;
-                TrackDetailsMenu.Items.Add(deetsClick);
+                menuItem = new RadMenuItem {Header = $"DiscogsId: {discogsReleaseId}", Tag = $"id:{discogsReleaseId}"};
+                menuItem.Click += PictureInput_Click;
+                TrackDetailsMenu.Items.Add(menuItem);
             }
         }
 
@@ -124,21 +120,21 @@ namespace Helium.App.Dialogs
         public async Task SetArtistParametersAsync(HeliumArtist artist)
         {
             _vm.DownloadMode = PictureDownloadMode.Artist;
-            string picx = artist.ArtistName;
+            string searchArtist = artist.ArtistName;
             if (HeliumGlobal.Instance.DefaultToDiscogsIds)
             {
                 // A Discogs artist id found below overrides ArtistIdSearch. For example,
                 // ArtistIdSearch "123" with no Discogs id gives "id:123".
-                picx = string.IsNullOrEmpty(artist.ArtistIdSearch) ? artist.ArtistName : $"id:{artist.ArtistIdSearch}";
+                searchArtist = string.IsNullOrEmpty(artist.ArtistIdSearch) ? artist.ArtistName : $"id:{artist.ArtistIdSearch}";
             }
             this.DiscogsArtistId = await GeneralAppHelpers.GetDiscogsArtistId(artist.ArtistId);
             if (HeliumGlobal.Instance.DefaultToDiscogsIds)
             {
-                _vm.Artist = string.IsNullOrEmpty(DiscogsArtistId) ? picx : $"id:{this.DiscogsArtistId}";
+                _vm.Artist = string.IsNullOrEmpty(DiscogsArtistId) ? searchArtist : $"id:{this.DiscogsArtistId}";
             }
             else
             {
-                _vm.Artist = picx;
+                _vm.Artist = searchArtist;
             }
 
             _vm.DiscogsArtistId = this.DiscogsArtistId;
@@ -153,20 +149,18 @@ namespace Helium.App.Dialogs
         private void BuildArtistsContextMenu(HeliumArtist artist, string discogsArtistId)
         {
             ArtistMenu.Items.Clear();
-            var deets = new RadMenuItem { Header = artist.ArtistName ?? "", Tag = artist.ArtistName };
-            var deetsClick = deets;
-            deetsClick.Click += PictureInput_Click;
+            var menuItem = new RadMenuItem { Header = artist.ArtistName ?? "", Tag = artist.ArtistName };
+            menuItem.Click += PictureInput_Click;
 
-            ArtistMenu.Items.Add(deetsClick);
+            ArtistMenu.Items.Add(menuItem);
 
             if (string.IsNullOrEmpty(discogsArtistId))
             {
                 return;
             }
-            deets = new RadMenuItem { Header = $"DiscogsId: {discogsArtistId}", Tag = $"id:{discogsArtistId}" };
-            deetsClick = deets;
-            deetsClick.Click += PictureInput_Click;
-            ArtistMenu.Items.Add(deetsClick);
+            menuItem = new RadMenuItem { Header = $"DiscogsId: {discogsArtistId}", Tag = $"id:{discogsArtistId}" };
+            menuItem.Click += PictureInput_Click;
+            ArtistMenu.Items.Add(menuItem);
         }
 
         /// <summary>

@@ -61,8 +61,7 @@ namespace Helium.App.Features.Properties
             if (af.GetTags().Id3V1)
             {
                 frames.Add(new PlainTagFrame("ID3 v" + af.Id3V1Tag.Version, string.Empty, true));
-                var i1 = af.Id3V1Tag;
-                frames.AddRange(i1.Frames);
+                frames.AddRange(af.Id3V1Tag.Frames);
             }
 
             if (af.GetTags().Vorbis)
@@ -77,39 +76,34 @@ namespace Helium.App.Features.Properties
             if (af.GetTags().ApeV2)
             {
                 frames.Add(new PlainTagFrame("Ape v2", string.Empty, true));
-                var a2 = af.APEv2Tag;
-                frames.AddRange(a2.Frames);
+                frames.AddRange(af.APEv2Tag.Frames);
             }
 
             if (af.GetTags().Lyrics3V2)
             {
                 frames.Add(new PlainTagFrame("Lyrics 3v2", string.Empty, true));
-                var l3 = af.Lyrics3Tag;
-                frames.AddRange(l3.Frames);
+                frames.AddRange(af.Lyrics3Tag.Frames);
             }
 
             if (af.GetTags().WMA)
             {
                 frames.Add(new PlainTagFrame("WMA", string.Empty, true));
-                var wm = af.WmaTag;
-                frames.AddRange(wm.Frames);
+                frames.AddRange(af.WmaTag.Frames);
             }
 
             if (af.GetTags().Wave)
             {
                 frames.Add(new PlainTagFrame("WAVE", string.Empty, true));
-                var wt = af.WaveTag;
                 // Header frames and the "data" frame (matched case-insensitively) are left out of
                 // the WAVE section.
-                var list = wt.Frames.Where(x => !x.IsHeader && !x.Key.Equals("data", StringComparison.CurrentCultureIgnoreCase)).ToList();
+                var list = af.WaveTag.Frames.Where(x => !x.IsHeader && !x.Key.Equals("data", StringComparison.CurrentCultureIgnoreCase)).ToList();
                 frames.AddRange(list);
             }
 
             if (af.GetTags().M4A)
             {
                 frames.Add(new PlainTagFrame("M4A", string.Empty, true));
-                var m4 = af.M4ATag;
-                frames.AddRange(m4.Frames);
+                frames.AddRange(af.M4ATag.Frames);
             }
 
             AttributesListBox.ItemsSource = frames;
