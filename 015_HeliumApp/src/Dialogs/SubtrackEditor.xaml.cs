@@ -73,27 +73,27 @@ namespace Helium.App.Dialogs
         file.CopyToId3V1();
         file.SaveId3V1CacheAsFile(tempFile2, true);
 
-        var rhb = new Helium.Business.GeneralBusiness();
+        var generalBusiness = new Helium.Business.GeneralBusiness();
         List<Helium.Models.HistoryHolderHelper> existingHistory = null;
         // History is read before the database update because that update replaces the records in
         // oldids. It is read only when just details changed, since the carry-over below pairs old
         // and new records by position.
         if (!_vm.TracksModified) {
-          existingHistory = rhb.GetHistoryForSubtracks(oldids);
+          existingHistory = generalBusiness.GetHistoryForSubtracks(oldids);
         }
         await GeneralAppHelpers.UpdateTagsInDatabase(list, true, oldids, false);
         
         if (!_vm.TracksModified) {
           var newids = svc.SubtracksForFile(_activeFile);
-          foreach (var hep in existingHistory) {
-            var oldid1 = hep.DetailId;
+          foreach (var historyEntry in existingHistory) {
+            var oldid1 = historyEntry.DetailId;
             // Each entry moves to the new record at the same index, so oldids and newids must list
             // the same subtracks in the same order.
             var i = oldids.IndexOf(oldid1);
             var newid = newids[i];
-            hep.DetailId = newid;
+            historyEntry.DetailId = newid;
           }
-          rhb.AddToHistory(existingHistory);
+          generalBusiness.AddToHistory(existingHistory);
         }
 
         Close();

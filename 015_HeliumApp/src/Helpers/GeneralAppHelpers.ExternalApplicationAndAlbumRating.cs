@@ -129,13 +129,13 @@ namespace Helium.App.Helpers
             {
                 // Tags are read back from disk into the per-file cache files, so the database
                 // update below uses what the external program left.
-                IMAudioFile bfi = AudioFileFactory.GetInstance();
+                IMAudioFile audioFile = AudioFileFactory.GetInstance();
                 foreach (IMFileItem file in fileList.FileList)
                 {
-                    bfi.LoadFile(file.Filename);
-                    bfi.SaveId3V2CacheAsFile(file.TempFilename, false);
-                    if (bfi.Id3V1Tag.Exists)
-                        bfi.SaveId3V1CacheAsFile(file.TempFilenameId3v1, true);
+                    audioFile.LoadFile(file.Filename);
+                    audioFile.SaveId3V2CacheAsFile(file.TempFilename, false);
+                    if (audioFile.Id3V1Tag.Exists)
+                        audioFile.SaveId3V1CacheAsFile(file.TempFilenameId3v1, true);
                 }
 
                 await GeneralToolHelpers.UpdateTagsInDatabase(fileList, true, null, false);

@@ -214,10 +214,10 @@ namespace Helium.App.UserControls
         /// </summary>
         private void OnDragInit(object sender, DragInitializeEventArgs e)
         {
-            var abiz = ServiceLocator.Instance.AlbumViewBusiness;
+            var albumViewBusiness = ServiceLocator.Instance.AlbumViewBusiness;
             if(_vm.SelectedAlbum != null)
             {
-                var tab = abiz.GetTracksForAlbum(_vm.SelectedAlbum.AlbumId);
+                var tab = albumViewBusiness.GetTracksForAlbum(_vm.SelectedAlbum.AlbumId);
                 if(tab != null)
                 {
                     GeneralAppHelpers.OnDragInit(e, tab.ToList(), _vm.SelectedAlbum.AlbumNameWithArtist);
@@ -827,7 +827,7 @@ namespace Helium.App.UserControls
                         break;
                     case EventTypes.FilesTagged:
                         {
-                            var trbiz = ServiceLocator.Instance.TrackViewBusiness;
+                            var trackViewBusiness = ServiceLocator.Instance.TrackViewBusiness;
                             if(_vm.Artist == null) break;
                             var q = await UpdateAllTracksFromArtist();
                             _vm.AllTracksFromArtist = q.ToObservableCollection();
@@ -1078,24 +1078,24 @@ namespace Helium.App.UserControls
         {
             get
             {
-                var lll = new List<HeliumAlbum>();
+                var albums = new List<HeliumAlbum>();
                 if(HeliumGlobal.Instance.MultiSelectAlbums)
                 {
                     //Address selected
-                    lll.AddRange(_vm.Albums.Where(x => x.IsSelected));
-                    lll.AddRange(_vm.Apperances.Where(x => x.IsSelected));
-                    return lll;
+                    albums.AddRange(_vm.Albums.Where(x => x.IsSelected));
+                    albums.AddRange(_vm.Apperances.Where(x => x.IsSelected));
+                    return albums;
                 }
 
                 foreach(var album in _vm.Albums)
                 {
-                    lll.Add(album);
+                    albums.Add(album);
                 }
                 foreach(var album in _vm.Apperances)
                 {
-                    lll.Add(album);
+                    albums.Add(album);
                 }
-                return lll;
+                return albums;
             }
         }
 
@@ -1124,16 +1124,16 @@ namespace Helium.App.UserControls
         {
             PageRoot.Background = new SolidColorBrush(Colors.Transparent);
             AlbumsRoot.Background = new SolidColorBrush(Colors.Transparent);
-            var wtf = Telerik.Windows.Controls.VisualStudio2013Palette.Palette.MainColor;
-            var cc = Color.FromArgb(51,wtf.R,wtf.G,wtf.B);
-            DiscographyLb.Background = new SolidColorBrush(cc);
-            ApperancesLb.Background = new SolidColorBrush(cc);
-            BiographyGrid.Background = new SolidColorBrush(cc);
-            StatisticsGrid.Background = new SolidColorBrush(cc);
-            cc = Color.FromArgb(2,wtf.R,wtf.G,wtf.B);
-            OverallListbox.Background = new SolidColorBrush(cc);
-            AlbumStatisticsListbox.Background = new SolidColorBrush(cc);
-            ArtistStatisticsListbox.Background = new SolidColorBrush(cc);
+            var mainColor = Telerik.Windows.Controls.VisualStudio2013Palette.Palette.MainColor;
+            var backgroundColor = Color.FromArgb(51,mainColor.R,mainColor.G,mainColor.B);
+            DiscographyLb.Background = new SolidColorBrush(backgroundColor);
+            ApperancesLb.Background = new SolidColorBrush(backgroundColor);
+            BiographyGrid.Background = new SolidColorBrush(backgroundColor);
+            StatisticsGrid.Background = new SolidColorBrush(backgroundColor);
+            backgroundColor = Color.FromArgb(2,mainColor.R,mainColor.G,mainColor.B);
+            OverallListbox.Background = new SolidColorBrush(backgroundColor);
+            AlbumStatisticsListbox.Background = new SolidColorBrush(backgroundColor);
+            ArtistStatisticsListbox.Background = new SolidColorBrush(backgroundColor);
 
             var dropEffectTextual = BackgroundVisualHelper.GetDropEffectTextualElements;
             var dropEffectImage = BackgroundVisualHelper.GetDropEffectImageElements;
@@ -1176,14 +1176,14 @@ namespace Helium.App.UserControls
             InnerBorder.Background = null;
             PageRoot.Background = new SolidColorBrush(Telerik.Windows.Controls.VisualStudio2013Palette.Palette.MainColor);
             AlbumsRoot.Background = new SolidColorBrush(Telerik.Windows.Controls.VisualStudio2013Palette.Palette.MainColor);
-            var wtf = Telerik.Windows.Controls.VisualStudio2013Palette.Palette.MainColor;
-            DiscographyLb.Background = new SolidColorBrush(wtf);
-            ApperancesLb.Background = new SolidColorBrush(wtf);
-            BiographyGrid.Background = new SolidColorBrush(wtf);
-            StatisticsGrid.Background = new SolidColorBrush(wtf);
-            OverallListbox.Background = new SolidColorBrush(wtf);
-            AlbumStatisticsListbox.Background = new SolidColorBrush(wtf);
-            ArtistStatisticsListbox.Background = new SolidColorBrush(wtf);
+            var mainColor = Telerik.Windows.Controls.VisualStudio2013Palette.Palette.MainColor;
+            DiscographyLb.Background = new SolidColorBrush(mainColor);
+            ApperancesLb.Background = new SolidColorBrush(mainColor);
+            BiographyGrid.Background = new SolidColorBrush(mainColor);
+            StatisticsGrid.Background = new SolidColorBrush(mainColor);
+            OverallListbox.Background = new SolidColorBrush(mainColor);
+            AlbumStatisticsListbox.Background = new SolidColorBrush(mainColor);
+            ArtistStatisticsListbox.Background = new SolidColorBrush(mainColor);
 
             //Header
             RatingImage.Effect = null;

@@ -136,17 +136,17 @@ namespace Helium.App.UserControls
             {
                 // A DropHolderHelper payload carries tracks. Any other payload comes from
                 // OnDragInit and carries a playlist.
-                var ddd = DragDropPayloadManager.GetDataFromObject(args.Data, "DropDetails") as DropIndicationDetails;
-                var isInternalDrop = ddd?.CurrentDraggedItem is DropHolderHelper;
+                var dropDetails = DragDropPayloadManager.GetDataFromObject(args.Data, "DropDetails") as DropIndicationDetails;
+                var isInternalDrop = dropDetails?.CurrentDraggedItem is DropHolderHelper;
                 var result = GTVisualTreeHelper.FindVisualParent<RadListBoxItem>((FrameworkElement) args.OriginalSource);
                 if (result != null)
                 {
                     var data = (result).DataContext;
                     // The item under the cursor is recorded here so the drop handler knows the
                     // target.
-                    if (ddd != null)
+                    if (dropDetails != null)
                     {
-                        ddd.CurrentDraggedOverItem = data;
+                        dropDetails.CurrentDraggedOverItem = data;
                     }
                     if (!isInternalDrop)
                     {
@@ -167,18 +167,18 @@ namespace Helium.App.UserControls
             });
             DragDropManager.AddDropHandler(Playlists, async (sender, args) =>
             {
-                var ddd = DragDropPayloadManager.GetDataFromObject(args.Data, "DropDetails") as DropIndicationDetails;
+                var dropDetails = DragDropPayloadManager.GetDataFromObject(args.Data, "DropDetails") as DropIndicationDetails;
                 // Track drops add to the hovered playlist. Playlist drops move the playlist into
                 // the hovered folder, and anything else is ignored.
-                if (ddd?.CurrentDraggedItem is DropHolderHelper)
+                if (dropDetails?.CurrentDraggedItem is DropHolderHelper)
                 {
-                    var playlist = ddd.CurrentDraggedOverItem as HeliumPlaylist;
-                    await AddTracksFromDrag(playlist, ddd.CurrentDraggedItem as DropHolderHelper);
+                    var playlist = dropDetails.CurrentDraggedOverItem as HeliumPlaylist;
+                    await AddTracksFromDrag(playlist, dropDetails.CurrentDraggedItem as DropHolderHelper);
                 }
                 else
                 {
-                    var folder = ddd?.CurrentDraggedOverItem as HeliumPlaylistFolder;
-                    var pl = ddd?.CurrentDraggedItem as HeliumPlaylist;
+                    var folder = dropDetails?.CurrentDraggedOverItem as HeliumPlaylistFolder;
+                    var pl = dropDetails?.CurrentDraggedItem as HeliumPlaylist;
                     if (folder == null || pl == null)
                     {
                         return;
@@ -211,16 +211,16 @@ namespace Helium.App.UserControls
             }
 
             var bus = ServiceLocator.Instance.PlaylistBusiness;
-            var tko = new List<HeliumTrack>();
+            var tracksToAdd = new List<HeliumTrack>();
             foreach (var item in tracks.Items)
             {
                 if (item is HeliumTrack track)
                 {
-                    tko.Add(track);
+                    tracksToAdd.Add(track);
                 }
             }
 
-            if (await bus.AddTracksToPlaylistAsync(playlist.PlaylistId, tko))
+            if (await bus.AddTracksToPlaylistAsync(playlist.PlaylistId, tracksToAdd))
             {
                 EventBroadcaster.Instance.BroadcastEvent(EventTypes.ItemsAddedToPlaylist);
             }
@@ -784,20 +784,20 @@ namespace Helium.App.UserControls
                 return;
             }
 
-            var ddd = DragDropPayloadManager.GetDataFromObject(e.Data, "DropDetails") as DropIndicationDetails;
-            if (ddd == null)
+            var dropDetails = DragDropPayloadManager.GetDataFromObject(e.Data, "DropDetails") as DropIndicationDetails;
+            if (dropDetails == null)
             {
                 return;
             }
 
             // The hovered item is replaced by a DropHelperClass holding the playlist's name and
             // id. Playlists_OnDrop accepts only that type.
-            var hch = new MainWindow.DropHelperClass
+            var dropTarget = new MainWindow.DropHelperClass
             {
                 Title = target.Name, Id = target.PlaylistId
             };
-            ddd.CurrentDraggedOverItem = hch;
-            ddd.DragVerb = addstring;
+            dropDetails.CurrentDraggedOverItem = dropTarget;
+            dropDetails.DragVerb = addstring;
             e.Handled = true;
 
         }
@@ -806,8 +806,8 @@ namespace Helium.App.UserControls
         {
             var draggedItem = DragDropPayloadManager.GetDataFromObject(e.Data, "DraggedItem");
 
-            var ddd = DragDropPayloadManager.GetDataFromObject(e.Data, "DropDetails") as DropIndicationDetails;
-            object x = ddd?.CurrentDraggedOverItem;
+            var dropDetails = DragDropPayloadManager.GetDataFromObject(e.Data, "DropDetails") as DropIndicationDetails;
+            object x = dropDetails?.CurrentDraggedOverItem;
             if (!(x is MainWindow.DropHelperClass target))
             {
                 return;
@@ -827,9 +827,9 @@ namespace Helium.App.UserControls
                 return;
             }
 
-            var tko = GeneralAppHelpers.GetTracksFromDropObject(draggedItem);
+            var tracksToAdd = GeneralAppHelpers.GetTracksFromDropObject(draggedItem);
 
-            if (await pb.AddTracksToPlaylistAsync(target.Id, tko))
+            if (await pb.AddTracksToPlaylistAsync(target.Id, tracksToAdd))
             {
                 // On success only the count of that playlist is updated, not the whole list.
                 _vm.UpdateCountForPlaylist(target.Id);
@@ -870,10 +870,10 @@ namespace Helium.App.UserControls
                 IDragPayload payload = DragDropPayloadManager.GeneratePayload(null);
                 object dragData = ((FrameworkElement) args.OriginalSource).DataContext;
                 payload.SetData("DragData", dragData);
-                DropIndicationDetails dd = new DropIndicationDetails();
-                dd.CurrentDraggedItem = _vm.SelectedItem;
+                DropIndicationDetails dropDetails = new DropIndicationDetails();
+                dropDetails.CurrentDraggedItem = _vm.SelectedItem;
                 payload.SetData("DraggedItem", _vm.SelectedItem);
-                payload.SetData("DropDetails", dd);
+                payload.SetData("DropDetails", dropDetails);
                 args.Data = payload;
                 return;
             }

@@ -337,16 +337,16 @@ namespace Helium.App.ViewModels
 
             var p = new List<AccessRights>();
 
-            UserPermissions ur;
+            UserPermissions userPermissions;
             // A new user is offered every right granted.
             if (_editMode)
             {
-                ur = new GeneralBusiness().PopulateUserRights(user.UserId);
+                userPermissions = new GeneralBusiness().PopulateUserRights(user.UserId);
 
             }
             else
             {
-                ur = new UserPermissions
+                userPermissions = new UserPermissions
                 {
                     CanAddUpdateLibrary = true,
                     CanMoveRenameAndDelete = true,
@@ -372,25 +372,25 @@ namespace Helium.App.ViewModels
 
             // Ids 0 to 18 are the keys GetPermissions reads back. Each one must appear exactly
             // once, or GetPermissions throws on a missing Id or reads the first duplicate.
-            p.Add(new AccessRights { HasAccess = ur.CanAddUpdateLibrary, Permission = "Add/Update Library", Id = 0 });
-            p.Add(new AccessRights { HasAccess = ur.CanBackupRestore, Permission = "Backup/Restore", Id = 1 });
-            p.Add(new AccessRights { HasAccess = ur.CanEditPictures, Permission = "Modify pictures", Id = 2 });
-            p.Add(new AccessRights { HasAccess = ur.CanEditTags, Permission = "Edit tags/album collections", Id = 3 });
-            p.Add(new AccessRights { HasAccess = ur.CanManageUsers, Permission = "Manage users", Id = 4 });
-            p.Add(new AccessRights { HasAccess = ur.CanMoveRenameAndDelete, Permission = "Move, rename and delete items", Id = 5 });
-            p.Add(new AccessRights { HasAccess = ur.CanRunScripts, Permission = "Run scripts", Id = 6 });
-            p.Add(new AccessRights { HasAccess = ur.CanAnalyseConvert, Permission = "Analyse and convert files", Id = 7 });
-            p.Add(new AccessRights { HasAccess = ur.CanUseMusicExplorerView, Permission = "Music Explorer view", Id = 8 });
-            p.Add(new AccessRights { HasAccess = ur.CanUseReleasesView, Permission = "Releases view", Id = 9 });
-            p.Add(new AccessRights { HasAccess = ur.CanUseArtistsView, Permission = "Artists view", Id = 10 });
-            p.Add(new AccessRights { HasAccess = ur.CanUseLabelsView, Permission = "Labels view", Id = 11 });
-            p.Add(new AccessRights { HasAccess = ur.CanUseMyComputerView, Permission = "My Computer view", Id = 12 });
-            p.Add(new AccessRights { HasAccess = ur.CanUseTracksView, Permission = "Tracks view", Id = 13 });
-            p.Add(new AccessRights { HasAccess = ur.CanUsePlaylistsView, Permission = "Playlists view", Id = 14 });
-            p.Add(new AccessRights { HasAccess = ur.CanUseGenresView, Permission = "Genres view", Id = 15 });
-            p.Add(new AccessRights { HasAccess = ur.CanUseYearsView, Permission = "Years view", Id = 16 });
-            p.Add(new AccessRights { HasAccess = ur.CanUseStatisticsView, Permission = "Statistics view", Id = 17 });
-            p.Add(new AccessRights { HasAccess = ur.CanUseSearchView, Permission = "Search view", Id = 18 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanAddUpdateLibrary, Permission = "Add/Update Library", Id = 0 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanBackupRestore, Permission = "Backup/Restore", Id = 1 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanEditPictures, Permission = "Modify pictures", Id = 2 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanEditTags, Permission = "Edit tags/album collections", Id = 3 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanManageUsers, Permission = "Manage users", Id = 4 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanMoveRenameAndDelete, Permission = "Move, rename and delete items", Id = 5 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanRunScripts, Permission = "Run scripts", Id = 6 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanAnalyseConvert, Permission = "Analyse and convert files", Id = 7 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanUseMusicExplorerView, Permission = "Music Explorer view", Id = 8 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanUseReleasesView, Permission = "Releases view", Id = 9 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanUseArtistsView, Permission = "Artists view", Id = 10 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanUseLabelsView, Permission = "Labels view", Id = 11 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanUseMyComputerView, Permission = "My Computer view", Id = 12 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanUseTracksView, Permission = "Tracks view", Id = 13 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanUsePlaylistsView, Permission = "Playlists view", Id = 14 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanUseGenresView, Permission = "Genres view", Id = 15 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanUseYearsView, Permission = "Years view", Id = 16 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanUseStatisticsView, Permission = "Statistics view", Id = 17 });
+            p.Add(new AccessRights { HasAccess = userPermissions.CanUseSearchView, Permission = "Search view", Id = 18 });
 
             Permissions = new ObservableCollection<AccessRights>(p);
         }

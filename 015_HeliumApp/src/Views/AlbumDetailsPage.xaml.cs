@@ -649,16 +649,16 @@ namespace Helium.App.Views
             // Right-clicking an unselected row selects it alone, Shift adds it, and a right-click
             // inside the current selection keeps it, so context actions apply to what the user
             // expects.
-            var grr = RadContextMenu.GetClickedElement<GridViewRow>();
-            if (grr != null)
+            var clickedRow = RadContextMenu.GetClickedElement<GridViewRow>();
+            if (clickedRow != null)
             {
                 if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
                 {
-                    RadGridView.SelectedItems.Add(grr.Item);
+                    RadGridView.SelectedItems.Add(clickedRow.Item);
                 }
                 else
                 {
-                    if (!RadGridView.SelectedItems.Contains(grr.Item)) RadGridView.SelectedItem = grr.Item;
+                    if (!RadGridView.SelectedItems.Contains(clickedRow.Item)) RadGridView.SelectedItem = clickedRow.Item;
                 }
             }
         }
@@ -771,10 +771,10 @@ namespace Helium.App.Views
 
         private void RadContextMenu_OnOpening(object sender, RadRoutedEventArgs e)
         {
-            var grr = RadContextMenu.GetClickedElement<GridViewRow>();
+            var clickedRow = RadContextMenu.GetClickedElement<GridViewRow>();
             // Marking it handled suppresses the menu when the click was not on a row, such as a
             // header or empty space.
-            if (grr == null) e.Handled = true;
+            if (clickedRow == null) e.Handled = true;
         }
 
         private void RadGridView_OnRowActivated(object sender, RowEventArgs e)
@@ -810,18 +810,18 @@ namespace Helium.App.Views
             {
                 if (htrack.Artists.Count > 1)
                 {
-                    var eda = new EditMultipleArtists();
+                    var editWindow = new EditMultipleArtists();
                     var items = new MultipleArtists();
                     foreach (var item in htrack.Artists)
                     {
                         items.AddItem(item.Function, item.Name, "");
                     }
-                    eda.MultipleArtists = items;
-                    eda.ShowDialog();
-                    if (eda.DialogResult == true)
+                    editWindow.MultipleArtists = items;
+                    editWindow.ShowDialog();
+                    if (editWindow.DialogResult == true)
                     {
                         var ab = ServiceLocator.Instance.ArtistViewBusiness;
-                        items = eda.GetResult;
+                        items = editWindow.GetResult;
                         htrack.Artists.Clear();
                         for (var i = 0; i < items.Count; i++)
                         {
@@ -907,8 +907,8 @@ namespace Helium.App.Views
                         if (propName == "Artist")
                         {
                             tr.Artist = text;
-                            var aby = ServiceLocator.Instance.ArtistViewBusiness;
-                            var artist = aby.GetArtistByNameFromCache(text);
+                            var artistViewBusiness = ServiceLocator.Instance.ArtistViewBusiness;
+                            var artist = artistViewBusiness.GetArtistByNameFromCache(text);
                             if (artist != null)
                             {
                                 tr.Artists.Clear();

@@ -970,29 +970,29 @@ namespace Helium.App.Views
 
             // Drop effects keep the text buttons and the artist image readable on top of an
             // arbitrary picture.
-            var eff1 = BackgroundVisualHelper.GetDropEffectTextualElements;
-            var eff2 = BackgroundVisualHelper.GetDropEffectImageElements;
+            var textEffect = BackgroundVisualHelper.GetDropEffectTextualElements;
+            var imageEffect = BackgroundVisualHelper.GetDropEffectImageElements;
 
-            RatingImage.Effect = eff1;
-            FavButton.Effect = eff1;
-            SimilarButton.Effect = eff1;
-            AkaButton.Effect = eff1;
-            InfluencedByButton.Effect = eff1;
-            FollowersButton.Effect = eff1;
-            SeeAlsoButton.Effect = eff1;
-            PerformedSongsByButton.Effect = eff1;
-            GroupMembersButton.Effect = eff1;
-            MemberOfButton.Effect = eff1;
-            DiscographyButton.Effect = eff1;
-            ApperancesButton.Effect = eff1;
-            OtherTracksButton.Effect = eff1;
-            BiographyButton.Effect = eff1;
-            StatisticsButton.Effect = eff1;
-            ArtistImageControl.Effect = eff2;
-            OptButton.Effect = eff1;
-            ToggleHeaderButton.Effect = eff1;
-            OptButtonExp.Effect = eff1;
-            ToggleHeaderButtonExp.Effect = eff1;
+            RatingImage.Effect = textEffect;
+            FavButton.Effect = textEffect;
+            SimilarButton.Effect = textEffect;
+            AkaButton.Effect = textEffect;
+            InfluencedByButton.Effect = textEffect;
+            FollowersButton.Effect = textEffect;
+            SeeAlsoButton.Effect = textEffect;
+            PerformedSongsByButton.Effect = textEffect;
+            GroupMembersButton.Effect = textEffect;
+            MemberOfButton.Effect = textEffect;
+            DiscographyButton.Effect = textEffect;
+            ApperancesButton.Effect = textEffect;
+            OtherTracksButton.Effect = textEffect;
+            BiographyButton.Effect = textEffect;
+            StatisticsButton.Effect = textEffect;
+            ArtistImageControl.Effect = imageEffect;
+            OptButton.Effect = textEffect;
+            ToggleHeaderButton.Effect = textEffect;
+            OptButtonExp.Effect = textEffect;
+            ToggleHeaderButtonExp.Effect = textEffect;
 
             // Alpha 1 lets the picture show through the track frame while the frame still takes
             // mouse hits.

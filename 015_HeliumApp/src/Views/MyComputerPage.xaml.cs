@@ -490,8 +490,8 @@ namespace Helium.App.Views
             {
                 if (RadGridView.SelectedItem != null)
                 {
-                    HeliumTrack rb = (HeliumTrack)RadGridView.SelectedItem;
-                    return rb.FullFilename;
+                    HeliumTrack track = (HeliumTrack)RadGridView.SelectedItem;
+                    return track.FullFilename;
                 }
                 return string.Empty;
             }

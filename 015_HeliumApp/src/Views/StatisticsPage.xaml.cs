@@ -138,9 +138,9 @@ namespace Helium.App.Views
                 // overall added trend and the GeneralFileType value for each format, so the values
                 // must stay distinct. Every series in FileTypeChart comes from addSeries, which is
                 // why the (int) cast on Tag holds.
-                var xx = FileTypeChart.Series.FirstOrDefault(x => (int)x.Tag == t);
-                if (xx != null)
-                    ((LineSeries)xx).Visibility = i.Unselected ? Visibility.Collapsed : Visibility.Visible;
+                var series = FileTypeChart.Series.FirstOrDefault(x => (int)x.Tag == t);
+                if (series != null)
+                    ((LineSeries)series).Visibility = i.Unselected ? Visibility.Collapsed : Visibility.Visible;
             };
             DockPanelLegend.Children.Add(legend);
         }

@@ -287,19 +287,19 @@ namespace Helium.App.Views
                 {
                     if (propItem.Name == "Rating")
                     {
-                        PropertyRatingUserControl isr = new PropertyRatingUserControl();
-                        isr.PropertyName.Text = TranslationHelper.GetString(propItem.Name);
+                        PropertyRatingUserControl ratingControl = new PropertyRatingUserControl();
+                        ratingControl.PropertyName.Text = TranslationHelper.GetString(propItem.Name);
                         // For Rating the value is the RatingImageString substituted above. It is
                         // loaded as an image URI, relative or absolute.
-                        isr.RatingImage.Source = new BitmapImage(new Uri(propItem.Value, UriKind.RelativeOrAbsolute));
-                        OverviewPanel.Children.Add(isr);
+                        ratingControl.RatingImage.Source = new BitmapImage(new Uri(propItem.Value, UriKind.RelativeOrAbsolute));
+                        OverviewPanel.Children.Add(ratingControl);
                     }
                     else
                     {
-                        PropertyUserControl tpuc = new PropertyUserControl();
-                        tpuc.PropertyName.Text = TranslationHelper.GetString(propItem.Name);
-                        tpuc.PropertyValue.Text = propItem.Value;
-                        OverviewPanel.Children.Add(tpuc);
+                        PropertyUserControl propertyControl = new PropertyUserControl();
+                        propertyControl.PropertyName.Text = TranslationHelper.GetString(propItem.Name);
+                        propertyControl.PropertyValue.Text = propItem.Value;
+                        OverviewPanel.Children.Add(propertyControl);
                     }
                 }
             }

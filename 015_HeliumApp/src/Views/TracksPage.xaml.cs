@@ -480,9 +480,9 @@ namespace Helium.App.Views
                     var idx = RadGridView.Items.IndexOf(track);
                     // Counts the rows from the clicked track to the end of the grid's current
                     // order, so the play queue follows what is on screen.
-                    var lapse = RadGridView.Items.Count - idx;
+                    var remaining = RadGridView.Items.Count - idx;
                     // max number of tracks enqued
-                    if (lapse > 100)
+                    if (remaining > 100)
                     {
                         queue.Add((HeliumTrack)RadGridView.Items[idx]);
                     }
@@ -666,11 +666,11 @@ namespace Helium.App.Views
                         Rebind();
                     break;
                 case EventTypes.PlaycounterUpdated:
-                    var np = 0;
+                    var playCount = 0;
                     // If the data string is not a number, TryParse leaves the play count at 0.
-                    Int32.TryParse(data, out np);
+                    Int32.TryParse(data, out playCount);
                     // PlaycounterUpdated events must carry a date, or date.Value throws.
-                    _vm.PlayCounterUpdated(value, date.Value, np);
+                    _vm.PlayCounterUpdated(value, date.Value, playCount);
                     this.Dispatcher.Invoke(() =>
                     {
                         Rebind();
@@ -1021,12 +1021,12 @@ namespace Helium.App.Views
                         // order. Each artist's id is looked up by name in the cache.
                         for (var i = 0; i < ma.Count; i++)
                         {
-                            var hartist = ma.GetItem(i);
+                            var artistItem = ma.GetItem(i);
                             var ai = new HeliumArtistDetailItem
                             {
-                                Function = hartist.Command,
-                                Name = hartist.Artist,
-                                ArtistId = bus.ArtistIdByNameFromCache(hartist.Artist)
+                                Function = artistItem.Command,
+                                Name = artistItem.Artist,
+                                ArtistId = bus.ArtistIdByNameFromCache(artistItem.Artist)
                             };
                             track.Artists.Add(ai);
                         }

@@ -92,12 +92,12 @@ namespace Helium.App.Views
 
 		private void OnDragInit(object sender, Telerik.Windows.DragDrop.DragInitializeEventArgs e)
 		{
-			var abvm = ServiceLocator.Instance.AlbumViewBusiness;
+			var albumViewBusiness = ServiceLocator.Instance.AlbumViewBusiness;
 			// A drag without a selected album, or whose album has no track list, starts no
 			// payload.
 			if (_albumVm.SelectedAlbum != null)
 			{
-				var tracks = abvm.GetTracksForAlbum(_albumVm.SelectedAlbum.AlbumId);
+				var tracks = albumViewBusiness.GetTracksForAlbum(_albumVm.SelectedAlbum.AlbumId);
 				if (tracks != null)
 				GeneralAppHelpers.OnDragInit(e, tracks.ToList(), _albumVm.SelectedAlbum.AlbumNameWithArtist);
 			}
@@ -198,10 +198,10 @@ namespace Helium.App.Views
 
 			if (eventType == EventTypes.QtResized)
 			{
-				var av = GeneralAppHelpers.ActiveViewType;
+				var viewType = GeneralAppHelpers.ActiveViewType;
 				// Resizing the quick tag column here is skipped while the years view is the active
 				// view.
-				if (av == ViewTypes.Years)
+				if (viewType == ViewTypes.Years)
 					return;
 
 				var aw = HeliumGlobal.Instance.MyComputerQtWidth;
