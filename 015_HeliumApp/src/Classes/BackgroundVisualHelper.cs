@@ -62,20 +62,20 @@ namespace Helium.App.Classes
                     visualWidth = customWidth;
                 }
 
-                var imgg = new BitmapImage();
-                imgg.BeginInit();
+                var bitmap = new BitmapImage();
+                bitmap.BeginInit();
                 // IgnoreImageCache rereads a file that was replaced at the same path. OnLoad reads
                 // the whole file at EndInit, so the file is not held open afterwards. Freeze makes
                 // the bitmap immutable and usable from other threads.
-                imgg.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
-                imgg.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
                 // The image is decoded only at the panel width to limit memory. Math.Max keeps the
                 // value at least 1 when the derived width is zero or negative.
-                imgg.DecodePixelWidth = (int)Math.Max(visualWidth, 1);
-                imgg.UriSource = new Uri(imageCorrect);
-                imgg.EndInit();
-                imgg.Freeze();
-                image.Source = imgg;
+                bitmap.DecodePixelWidth = (int)Math.Max(visualWidth, 1);
+                bitmap.UriSource = new Uri(imageCorrect);
+                bitmap.EndInit();
+                bitmap.Freeze();
+                image.Source = bitmap;
 
 
                 var visualBrush = new VisualBrush();
@@ -208,15 +208,15 @@ namespace Helium.App.Classes
             if (HeliumGlobal.Instance.ThumbnailSize == ThumbnailSize.Small)
                 width += 48;
 
-            var imgg = new BitmapImage();
-            imgg.BeginInit();
-            imgg.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
-            imgg.CacheOption = BitmapCacheOption.OnLoad;
-            imgg.DecodePixelWidth = (int)Math.Max(width, 1);
-            imgg.UriSource = new Uri(sourceImage);
-            imgg.EndInit();
-            imgg.Freeze();
-            image.Source = imgg;
+            var bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
+            bitmap.DecodePixelWidth = (int)Math.Max(width, 1);
+            bitmap.UriSource = new Uri(sourceImage);
+            bitmap.EndInit();
+            bitmap.Freeze();
+            image.Source = bitmap;
 
             image.Stretch = Stretch.UniformToFill;
             image.Width = width;
@@ -265,15 +265,15 @@ namespace Helium.App.Classes
             // viewbox starts at the top.
             double width = target.ActualWidth <= 0 ? 1400 : target.ActualWidth + 192;
 
-            var imgg = new BitmapImage();
-            imgg.BeginInit();
-            imgg.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
-            imgg.CacheOption = BitmapCacheOption.OnLoad;
-            imgg.DecodePixelWidth = (int)Math.Max(width, 1);
-            imgg.UriSource = new Uri(sourceImage);
-            imgg.EndInit();
-            imgg.Freeze();
-            image.Source = imgg;
+            var bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
+            bitmap.DecodePixelWidth = (int)Math.Max(width, 1);
+            bitmap.UriSource = new Uri(sourceImage);
+            bitmap.EndInit();
+            bitmap.Freeze();
+            image.Source = bitmap;
 
             image.Stretch = Stretch.UniformToFill;
             image.Width = width;

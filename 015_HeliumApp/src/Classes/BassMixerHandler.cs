@@ -122,8 +122,8 @@ public class BassMixerHandler : IBassMixerHandler
         // create a new one.
         if (_mixerHandle > 0)
         {
-            bool frhCh = Bass.BASS_StreamFree(_mixerHandle);
-            Log.Debug($"FreeMixer: {frhCh}");
+            bool freed = Bass.BASS_StreamFree(_mixerHandle);
+            Log.Debug($"FreeMixer: {freed}");
             _mixerHandle = 0;
         }
     }

@@ -427,13 +427,13 @@ public static class TrackListHelpers
 
     public static List<HeliumArtistDetailItem> FromMultipleArtists(MultipleArtists ma)
     {
-        List<HeliumArtistDetailItem> mai = [];
+        List<HeliumArtistDetailItem> artistItems = [];
         foreach (var item in ma.Items)
         {
-            mai.Add(new HeliumArtistDetailItem { Name = item.Artist, Function = item.Command });
+            artistItems.Add(new HeliumArtistDetailItem { Name = item.Artist, Function = item.Command });
         }
 
-        return mai;
+        return artistItems;
     }
 
     /// <summary>

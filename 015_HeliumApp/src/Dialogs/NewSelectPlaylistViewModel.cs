@@ -136,8 +136,8 @@ public class NewSelectPlaylistViewModel : ViewModelBase
 
     public async Task Populate()
     {
-        var sl = ServiceLocator.Instance.PlaylistBusiness;
-        var playlists = await sl.GetPlaylistsAsync();
+        var playlistBusiness = ServiceLocator.Instance.PlaylistBusiness;
+        var playlists = await playlistBusiness.GetPlaylistsAsync();
         Playlists = new ObservableCollection<HeliumPlaylist>(playlists);
         foreach (var playlist in Playlists)
         {
@@ -146,7 +146,7 @@ public class NewSelectPlaylistViewModel : ViewModelBase
             playlist.CheckedChangedAction = CheckedChange;
         }
 
-        var folders = await sl.GetPlaylistFoldersAsync();
+        var folders = await playlistBusiness.GetPlaylistFoldersAsync();
         Folders = new ObservableCollection<HeliumPlaylistFolder>(folders);
     }
 

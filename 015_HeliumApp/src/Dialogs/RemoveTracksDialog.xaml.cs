@@ -182,10 +182,10 @@ namespace Helium.App.Dialogs
             }
             if (couldNotDelete != null && couldNotDelete.Count > 0)
             {
-                var fl = string.Join("\r\n", couldNotDelete);
+                var failedFiles = string.Join("\r\n", couldNotDelete);
                 GeneralAppHelpers.InvokeOnUiThread(() =>
                 {
-                    MessageBoxWindow.ShowMessage("The following files could not be deleted:" + fl);
+                    MessageBoxWindow.ShowMessage("The following files could not be deleted:" + failedFiles);
                 });
             }
 

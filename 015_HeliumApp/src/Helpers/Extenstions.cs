@@ -714,12 +714,12 @@ public static class Extenstions
 
     af.SetTrack(trackz);
 
-    var cdz = new ZalreLia.Abstractions.Structs.ImTrackNumber
+    var cdNumber = new ZalreLia.Abstractions.Structs.ImTrackNumber
     {
       Current = track.CurrentCd, Total = track.TotalCds
     };
 
-    af.SetCD(cdz);
+    af.SetCD(cdNumber);
     af.SetCopyright(track.Copyright);
 
     af.SetRecordingDate(new ZalreLia.Abstractions.Structs.ImDate(

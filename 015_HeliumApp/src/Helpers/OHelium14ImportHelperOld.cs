@@ -25,12 +25,12 @@ namespace Helium.App.Helpers
                     var file = Path.Combine((string)val, "Helium.App.Exe");
                     if (File.Exists(file))
                     {
-                        var blup = FileVersionInfo.GetVersionInfo(file);
-                        ServiceLocator.Instance.Log.Warning("File version: " + blup.FileMajorPart);
+                        var versionInfo = FileVersionInfo.GetVersionInfo(file);
+                        ServiceLocator.Instance.Log.Warning("File version: " + versionInfo.FileMajorPart);
                         key.Close();
 
                         // The key is named for 14, but the check accepts major version 13.
-                        return blup.FileMajorPart == 13;
+                        return versionInfo.FileMajorPart == 13;
                     }
 
                     key.Close();

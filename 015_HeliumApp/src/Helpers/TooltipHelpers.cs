@@ -43,11 +43,11 @@ public class TooltipHelpers
 
         // Lines are split on Environment.NewLine only, so a template using a different line ending
         // stays a single line.
-        var sp = HeliumGlobal.Instance.AlbumTooltipTemplate.Split(Environment.NewLine).ToList();
+        var templateLines = HeliumGlobal.Instance.AlbumTooltipTemplate.Split(Environment.NewLine).ToList();
 
         int i = 0;
 
-        foreach (var t in sp)
+        foreach (var t in templateLines)
         {
             if (!string.IsNullOrEmpty(t))
             {

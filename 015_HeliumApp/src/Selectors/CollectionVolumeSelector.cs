@@ -15,13 +15,13 @@ public class CollectionVolumeSelector : DataTemplateSelector
     public DataTemplate VolumeTemplate { get; set; }
     public override DataTemplate SelectTemplate(object item, DependencyObject container)
     {
-        if (item is not CollectionVolumeItem ddi)
+        if (item is not CollectionVolumeItem collectionVolume)
             return null;
 
-        if (ddi.CollectionItemType == CollectionItemType.Collection)
+        if (collectionVolume.CollectionItemType == CollectionItemType.Collection)
             return CollectionTemplate;
 
-        if (ddi.CollectionItemType == CollectionItemType.Volume)
+        if (collectionVolume.CollectionItemType == CollectionItemType.Volume)
             return VolumeTemplate;
 
         return null;

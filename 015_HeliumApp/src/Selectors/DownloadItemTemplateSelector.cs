@@ -13,9 +13,9 @@ public class DownloadItemTemplateSelector : DataTemplateSelector
     {
         // Direct cast: any item that is not a PluginTrackSearchResultUi throws
         // InvalidCastException, and a null item throws on the property access.
-        var ddi = (PluginTrackSearchResultUi)item;
+        var result = (PluginTrackSearchResultUi)item;
 
-        if (ddi.IsDefault)
+        if (result.IsDefault)
             return DefaultTemplate;
         
         return MatchTemplate;

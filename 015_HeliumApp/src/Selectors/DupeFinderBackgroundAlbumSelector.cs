@@ -11,11 +11,11 @@ public class DupeFinderBackgroundAlbumSelector : StyleSelector
     
     public override Style? SelectStyle(object item, DependencyObject container)
     {
-        var ddi = (DupeFinderMatchAlbumItem)item;
+        var match = (DupeFinderMatchAlbumItem)item;
 
         // Same parity rule as the track selector: even indexes such as 0 and 2 get
         // DefaultTemplate, odd ones get AlternationTemplate.
-        var isEven = (ddi.Index & 1) == 0;
+        var isEven = (match.Index & 1) == 0;
 
         if (!isEven)
             return AlternationTemplate;

@@ -11,11 +11,11 @@ public class DupeFinderBackgroundSelector : StyleSelector
     
     public override Style? SelectStyle(object item, DependencyObject container)
     {
-        var ddi = (DupeFinderMatchItem)item;
+        var match = (DupeFinderMatchItem)item;
 
         // Zero-based parity: index 0 gets DefaultTemplate, index 1 AlternationTemplate, so rows
         // alternate starting with the default style.
-        var isEven = (ddi.Index & 1) == 0;
+        var isEven = (match.Index & 1) == 0;
 
         if (!isEven)
             return AlternationTemplate;

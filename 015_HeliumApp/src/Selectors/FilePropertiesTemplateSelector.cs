@@ -13,9 +13,9 @@ public class FilePropertiesTemplateSelector : DataTemplateSelector
     {
         // Every item must be a PlainTagFrame; header frames get HeaderTemplate, all other frames
         // AttributeTemplate.
-        var ddi = (PlainTagFrame)item;
+        var frame = (PlainTagFrame)item;
 
-        if (ddi.IsHeader)
+        if (frame.IsHeader)
             return HeaderTemplate;
 
         return AttributeTemplate;

@@ -8,9 +8,9 @@ public class MultipleArtistsStyleSelector : StyleSelector
 {
     public override Style? SelectStyle(object item, DependencyObject? container)
     {
-        var ddi = (EditMultipleArtistItem)item;
+        var artistItem = (EditMultipleArtistItem)item;
 
-        if (ddi.Locked)
+        if (artistItem.Locked)
             return System.Windows.Application.Current.FindResource("DisabledCellStyle") as Style;
         
         return System.Windows.Application.Current.FindResource("NormalCellStyle") as Style;

@@ -11,11 +11,11 @@ public class PqContainerSelector : StyleSelector
     
     public override Style? SelectStyle(object item, DependencyObject container)
     {
-        var ddi = (HeliumTrack)item;
+        var track = (HeliumTrack)item;
 
         // Compared on each call only, so the highlight moves only when the container's style is
         // selected again.
-        var isActive = ddi.PlayQueueIndex == HeliumGlobal.Instance.ActivePlayQueueIndex;
+        var isActive = track.PlayQueueIndex == HeliumGlobal.Instance.ActivePlayQueueIndex;
         
         if (isActive)
             return PlayingTemplate;

@@ -12,9 +12,9 @@ public class SelectScriptSelector : DataTemplateSelector
     {
         // Directories get FolderTemplate and everything else ScriptTemplate; items must be
         // ScriptContainer or the cast throws.
-        var ddi = (ScriptContainer)item;
+        var script = (ScriptContainer)item;
 
-        if (ddi.IsDirectory)
+        if (script.IsDirectory)
             return FolderTemplate;
         
         return ScriptTemplate;

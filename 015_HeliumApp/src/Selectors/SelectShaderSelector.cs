@@ -12,9 +12,9 @@ public class SelectShaderSelector : DataTemplateSelector
     {
         // Directories get FolderTemplate and everything else ShaderTemplate; items must be
         // ShaderContainer or the cast throws.
-        var ddi = (ShaderContainer)item;
+        var shader = (ShaderContainer)item;
 
-        if (ddi.IsDirectory)
+        if (shader.IsDirectory)
             return FolderTemplate;
         
         return ShaderTemplate;

@@ -891,20 +891,20 @@ public partial class AlbumRsbPane : UserControl
 
     private void EditGenreLabel(string tag)
     {
-        var emgl = new EditMultipleGenreLabelWindow();
+        var editWindow = new EditMultipleGenreLabelWindow();
         var control = FindObjectByTag(tag);
 
         if (control is ApButtonTextControl cnt)
         {
-            emgl.EditMode = tag == "TE_GENRE" ? MultipleEditMode.Genre : MultipleEditMode.Label;
-            emgl.Indata = cnt.ComboBox.Text;
-            emgl.ShowDialog();
+            editWindow.EditMode = tag == "TE_GENRE" ? MultipleEditMode.Genre : MultipleEditMode.Label;
+            editWindow.Indata = cnt.ComboBox.Text;
+            editWindow.ShowDialog();
 
             // Only a confirmed dialog changes the field; cancelling or closing leaves the text
             // unchanged.
-            if (emgl.DialogResult.GetValueOrDefault())
+            if (editWindow.DialogResult.GetValueOrDefault())
             {
-                cnt.ComboBox.Text = emgl.ResultContent;
+                cnt.ComboBox.Text = editWindow.ResultContent;
             }
         }
     }

@@ -94,23 +94,23 @@ namespace Helium.App.UserControls
 
             // Entries with ParentId -1 become collections, and entries whose ParentId equals a
             // collection's Id become its volumes. Only these two levels are built.
-            foreach (var pcol in cache.CollectionVolume.Where(x=>x.Value.ParentId==-1))
+            foreach (var collection in cache.CollectionVolume.Where(x=>x.Value.ParentId==-1))
             {          
                 var collectionVm = new CollectionViewModel(null);
-                collectionVm.Name = pcol.Value.Name;
-                collectionVm.Id = pcol.Value.Id;
+                collectionVm.Name = collection.Value.Name;
+                collectionVm.Id = collection.Value.Id;
                 collectionVm.IsChecked = false;
                 collectionVm.ItemType = CollectionItemType.Collection;
 
-                foreach (var vol1 in cache.CollectionVolume.Where(x=>x.Value.ParentId==pcol.Value.Id))
+                foreach (var volume in cache.CollectionVolume.Where(x=>x.Value.ParentId==collection.Value.Id))
                 {
                     // The collection is passed in so that checking this volume updates the
                     // collection's state.
                     var volumeVm = new CollectionViewModel(collectionVm);
-                    volumeVm.Name = vol1.Value.Name;
+                    volumeVm.Name = volume.Value.Name;
                     volumeVm.IsChecked = false;
                     volumeVm.ItemType = CollectionItemType.Volume;
-                    volumeVm.Id = vol1.Value.Id;
+                    volumeVm.Id = volume.Value.Id;
 
                     // add sub-sub category to sub category
                     collectionVm.SubCategories.Add(volumeVm);

@@ -633,7 +633,7 @@ public partial class TracksAlbumUserControl : UserControl
             return;
         }
 
-        var si = HeliumGlobal.Instance.AlbumViewTemplate;
+        var albumViewTemplate = HeliumGlobal.Instance.AlbumViewTemplate;
 
 
         HeliumAlbum res;
@@ -641,13 +641,13 @@ public partial class TracksAlbumUserControl : UserControl
         // type-ahead matches the order the albums are shown in.
         if (HeliumGlobal.Instance.UseSortOrder)
         {
-            res = si.SortField1 == AlbumViewSortFields.Artist
+            res = albumViewTemplate.SortField1 == AlbumViewSortFields.Artist
                       ? _albumVm.Albums.FirstOrDefault(x => x.ArtistSortOrder.StartsWith(_keyboardSearchExpr, true, CultureInfo.CurrentCulture))
                       : _albumVm.Albums.FirstOrDefault(x => x.AlbumSortOrder.StartsWith(_keyboardSearchExpr, true, CultureInfo.CurrentCulture));
         }
         else
         {
-            res = si.SortField1 == AlbumViewSortFields.Artist
+            res = albumViewTemplate.SortField1 == AlbumViewSortFields.Artist
                       ? _albumVm.Albums.FirstOrDefault(x => x.AlbumArtist.StartsWith(_keyboardSearchExpr, true, CultureInfo.CurrentCulture))
                       : _albumVm.Albums.FirstOrDefault(x => x.AlbumName.StartsWith(_keyboardSearchExpr, true, CultureInfo.CurrentCulture));
         }

@@ -54,8 +54,8 @@ public partial class TracksArtistUserControl
                 var listBoxItem = ArtistsListBox.ItemContainerGenerator.ContainerFromItem(artist) as RadListBoxItem;
                 if (listBoxItem is not null)
                 {
-                    var viz = listBoxItem.FindVisualChilds<ArtistImageUserControl>();
-                    viz.FirstOrDefault()?.Refresh(newImagePath);
+                    var imageControls = listBoxItem.FindVisualChilds<ArtistImageUserControl>();
+                    imageControls.FirstOrDefault()?.Refresh(newImagePath);
                 }
             }
             ArtistsListBox.Items.Refresh();

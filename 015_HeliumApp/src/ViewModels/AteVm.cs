@@ -921,8 +921,8 @@ namespace Helium.App.ViewModels
             var tf = new IMAudioFile(HeliumGlobal.Instance.Id3V2TagModes, HeliumGlobal.Instance, HeliumGlobal.Instance);
             if (_cacheList[Iterator] == null)
             {
-                var ll = ServiceLocator.Instance.Resolve<ILoadAudioFileHandler>();
-                ll.LoadTagsFromFileAndPendingJobs(tf, filename);
+                var loadHandler = ServiceLocator.Instance.Resolve<ILoadAudioFileHandler>();
+                loadHandler.LoadTagsFromFileAndPendingJobs(tf, filename);
                 // The play counter is not kept in the ID3v2 image's source on first load. A
                 // counter of 0 is filled from the library database so that saving does not wipe
                 // it.
@@ -1448,8 +1448,8 @@ namespace Helium.App.ViewModels
 
             if (_cacheList[Iterator] == null)
             {
-                var ll = ServiceLocator.Instance.Resolve<ILoadAudioFileHandler>();
-                ll.LoadTagsFromFileAndPendingJobs(tf, filename);
+                var loadHandler = ServiceLocator.Instance.Resolve<ILoadAudioFileHandler>();
+                loadHandler.LoadTagsFromFileAndPendingJobs(tf, filename);
                 // Copies the active tag type, such as a non-ID3v2 format, into ID3v2 so the editor
                 // and the cache work on a single representation.
                 tf.CopyActiveTagTypeToId3V2();
@@ -2049,15 +2049,15 @@ namespace Helium.App.ViewModels
             object ctrl = FindObjectByTag("TE_ARTIST");
             if (ctrl != null)
             {
-                var ao = (LockButtonControl)ctrl;
-                artist = ao.TextContent;
+                var lockButton = (LockButtonControl)ctrl;
+                artist = lockButton.TextContent;
             }
             string title = string.Empty;
             ctrl = FindObjectByTag("TE_TITLE");
             if (ctrl != null)
             {
-                var ao = (LockTextControl)ctrl;
-                title = ao.TextContent;
+                var lockText = (LockTextControl)ctrl;
+                title = lockText.TextContent;
             }
             return new PluginLyricsInput {Artist = artist, Title = title};
         }
@@ -2075,8 +2075,8 @@ namespace Helium.App.ViewModels
                 object ctrl = FindObjectByTag("TE_ARTIST");
                 if (ctrl != null)
                 {
-                    var ao = (LockButtonControl)ctrl;
-                    sb.Append(ao.TextContent);
+                    var lockButton = (LockButtonControl)ctrl;
+                    sb.Append(lockButton.TextContent);
                 }
                 else
                 {
@@ -2086,8 +2086,8 @@ namespace Helium.App.ViewModels
                 ctrl = FindObjectByTag("TE_TITLE");
                 if (ctrl != null)
                 {
-                    var ao = (LockTextControl)ctrl;
-                    sb.Append(ao.TextContent);
+                    var lockText = (LockTextControl)ctrl;
+                    sb.Append(lockText.TextContent);
                 }
                 else
                 {

@@ -805,10 +805,10 @@ namespace Helium.App.ViewModels
 			var ab = ServiceLocator.Instance.ArtistViewBusiness;
 			// The match is case-insensitive on DisplayName; an unknown name is handed to
 			// EnsureCountry to get an id.
-			var cntr = _countries?.FirstOrDefault(x => x.DisplayName.Equals(country, StringComparison.InvariantCultureIgnoreCase));
-			if (cntr != null)
+			var matchingCountry = _countries?.FirstOrDefault(x => x.DisplayName.Equals(country, StringComparison.InvariantCultureIgnoreCase));
+			if (matchingCountry != null)
 			{
-				Artist.CountryId = cntr.Id;
+				Artist.CountryId = matchingCountry.Id;
 			}
 			else
 			{

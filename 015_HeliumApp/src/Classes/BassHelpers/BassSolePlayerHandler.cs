@@ -260,13 +260,13 @@ public class BassSolePlayerHandler : IBassSolePlayerHandler
 	private void LoadFile(string filename)
 	{
 		_stream = Bass.BASS_StreamCreateFile(filename, 0L, 0L, BassConstants.LoadStreamDsoundFlags);
-		var eft = Bass.BASS_ErrorGetCode();
+		var errorCode = Bass.BASS_ErrorGetCode();
 	}
 
 	private void LoadUrl(string url)
 	{
 		_stream = Bass.BASS_StreamCreateURL(url, 0, BassConstants.LoadStreamDsoundFlags, null, IntPtr.Zero);
-		var eft = Bass.BASS_ErrorGetCode();
+		var errorCode = Bass.BASS_ErrorGetCode();
 	}
 
 	private void CreateMixerIfNeeded()

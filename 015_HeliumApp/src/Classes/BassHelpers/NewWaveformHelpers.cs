@@ -167,13 +167,13 @@ public static class NewWaveformHelpers
         var f = h / 60 - Math.Floor(h / 60);
         var p = v * (1 - s);
         var q = v * (1 - f * s);
-        var tt = v * (1 - (1 - f) * s);
+        var t = v * (1 - (1 - f) * s);
         double r = 0, g = 0, b = 0;
         switch (i)
         {
             case 0:
                 r = v;
-                g = tt;
+                g = t;
                 b = p;
                 break;
             case 1:
@@ -184,7 +184,7 @@ public static class NewWaveformHelpers
             case 2:
                 r = p;
                 g = v;
-                b = tt;
+                b = t;
                 break;
             case 3:
                 r = p;
@@ -192,7 +192,7 @@ public static class NewWaveformHelpers
                 b = v;
                 break;
             case 4:
-                r = tt;
+                r = t;
                 g = p;
                 b = v;
                 break;

@@ -292,12 +292,12 @@ public static class BackupService
         // The cast relies on IDatabaseBusiness being implemented by DatabaseBusiness; any other
         // implementation gives null and the next line throws.
         var dbBiz = _databaseBusiness as DatabaseBusiness;
-        var derp = await dbBiz!.GetMsSqlBackupPathAsync();
+        var serverBackupPath = await dbBiz!.GetMsSqlBackupPathAsync();
         // The server's backup folder gets a trailing backslash before it is passed on, since
         // BackupSqlServerDatabaseEx receives it as a folder prefix.
-        var test = FileSystemHelper.IncludeTrailingBackslash(derp);
-        log.Info("NativeBackupPath: " + test);
-        var SQLbackupRes = dbBiz.BackupSqlServerDatabaseEx(test, rootPath,
+        var serverBackupFolder = FileSystemHelper.IncludeTrailingBackslash(serverBackupPath);
+        log.Info("NativeBackupPath: " + serverBackupFolder);
+        var SQLbackupRes = dbBiz.BackupSqlServerDatabaseEx(serverBackupFolder, rootPath,
             SQLServerBakName, log, out result);
         log.Info($"SQLbackupRes: {SQLbackupRes}");
         if (!SQLbackupRes)

@@ -136,15 +136,15 @@ public static class CdRipperDownloadHelpers
     /// </summary>
     private static void MapMultipleArtists(TagItem trk, TagItem osi)
     {
-        var hms = trk.MultipleArtists;
-        if (hms == null)
+        var multipleArtists = trk.MultipleArtists;
+        if (multipleArtists == null)
         {
             osi.MultipleArtists = null;
             return;
         }
 
         var ms = new MultipleArtists();
-        foreach (var art in hms.Items)
+        foreach (var art in multipleArtists.Items)
         {
             // An empty or whitespace sort order falls back to the artist name.
             var sortArtist = string.IsNullOrWhiteSpace(art.ArtistSortOrder) ? art.Artist : art.ArtistSortOrder;

@@ -258,12 +258,12 @@ namespace Helium.App.Features.DownloadAlbumPictures
 
         private void RadListBox_OnSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            var aa = (AlbumDownloadContainer)RadListBox.SelectedItem;
-            if (aa != null)
+            var selectedAlbum = (AlbumDownloadContainer)RadListBox.SelectedItem;
+            if (selectedAlbum != null)
             {
                 // Selecting a row toggles its checked state instead of tracking list selection, so
                 // clicking again on the same row changes nothing until another row is picked.
-                aa.IsSelected = !aa.IsSelected;
+                selectedAlbum.IsSelected = !selectedAlbum.IsSelected;
             }
         }
     }

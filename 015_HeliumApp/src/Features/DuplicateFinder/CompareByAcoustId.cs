@@ -116,12 +116,12 @@ public partial class CompareByAcoustId : ImBaseWindow
 
                             // The last item is the entry just added, which holds the temp file
                             // names for the ID3v2 and ID3v1 caches.
-                            var witem = tagList.FileList[tagList.FileList.Count-1];
-                            af.SaveId3V2CacheAsFile(witem.TempFilename);
+                            var lastFile = tagList.FileList[tagList.FileList.Count-1];
+                            af.SaveId3V2CacheAsFile(lastFile.TempFilename);
                             // The ID3v1 cache is filled from the ID3v2 data after it is saved, so
                             // both temp files carry the new fingerprint.
                             af.CopyToId3V1();
-                            af.SaveId3V1CacheAsFile(witem.TempFilenameId3v1, true);
+                            af.SaveId3V1CacheAsFile(lastFile.TempFilenameId3v1, true);
                         }
                     });
                 }
@@ -135,7 +135,7 @@ public partial class CompareByAcoustId : ImBaseWindow
             }
 
             //Go to the internet
-             var wb = new AcoustIdWeb();            
+             var acoustIdWeb = new AcoustIdWeb();            
             foreach (var item in tmp)
             {
                 if (!string.IsNullOrEmpty(item.AcoustId))

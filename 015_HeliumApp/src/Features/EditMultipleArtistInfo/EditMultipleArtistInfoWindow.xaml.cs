@@ -326,31 +326,31 @@ namespace Helium.App.Features.EditMultipleArtistInfo
                         currentImgFile = curc.ImageSource;
                     }
 
-                    var newc = EditArtistControl.GetContentData(save, currentImgFile);
-                    if (!EditArtistControl.ViewModel.InitialData.Equals(newc))
+                    var newContent = EditArtistControl.GetContentData(save, currentImgFile);
+                    if (!EditArtistControl.ViewModel.InitialData.Equals(newContent))
                     {
                         if (_vm.DownloadedResults.ContainsKey(prevItm.ArtistId))
                         {
-                            _vm.DownloadedResults[prevItm.ArtistId] = newc;
-                            _vm.DownloadedResults[prevItm.ArtistId].Country = newc.Country;
+                            _vm.DownloadedResults[prevItm.ArtistId] = newContent;
+                            _vm.DownloadedResults[prevItm.ArtistId].Country = newContent.Country;
 
                             var arc = _vm.DisplayArtists.FirstOrDefault(x => x.ArtistId == prevItm.ArtistId);
                             if (arc != null)
                             {
-                                arc.Country = newc.Country;
+                                arc.Country = newContent.Country;
                             }
                             
                             prevItm.IsChanged = true;
                         }
                         else
                         {
-                            _vm.DownloadedResults[prevItm.ArtistId] = newc;
-                            _vm.DownloadedResults[prevItm.ArtistId].Country = newc.Country;
+                            _vm.DownloadedResults[prevItm.ArtistId] = newContent;
+                            _vm.DownloadedResults[prevItm.ArtistId].Country = newContent.Country;
 
                             var arc = _vm.DisplayArtists.FirstOrDefault(x => x.ArtistId == prevItm.ArtistId);
                             if (arc != null)
                             {
-                                arc.Country = newc.Country;
+                                arc.Country = newContent.Country;
                             }
 
                             prevItm.IsChanged = true;

@@ -189,13 +189,13 @@ namespace Helium.App.Features.Editing
         {
             if (_pictures != null)
             {
-                foreach (var ecai in _pictures)
+                foreach (var picture in _pictures)
                 {
-                    if (File.Exists(ecai.Filename) && !_userFiles.Contains(ecai.Filename))
+                    if (File.Exists(picture.Filename) && !_userFiles.Contains(picture.Filename))
                     {
                         try
                         {
-                            File.Delete(ecai.Filename);
+                            File.Delete(picture.Filename);
                         }
                         catch (IOException)
                         {

@@ -191,8 +191,8 @@ public sealed class McpSmartPlaylistTools
 
         // The container is stored as JSON; holders are first mapped onto the canonical field
         // instances so the editor can load them.
-        var dto = JsonSerializer.Serialize(container);
-        _playlistBusiness.CreateSmartPlaylist(playlistName, dto, RootFolderId);
+        var json = JsonSerializer.Serialize(container);
+        _playlistBusiness.CreateSmartPlaylist(playlistName, json, RootFolderId);
 
         // Creation returns no id, so it is found again by folder and name; MaxBy picks the newest
         // if several match. Reports -1 when none is found.

@@ -305,12 +305,12 @@ public class NewAlbumPictureManagerViewModel : ViewModelBase
             return;
         }
 
-        foreach (AlbumDownloadContainer amsvm in _albums)
+        foreach (AlbumDownloadContainer album in _albums)
         {
             // Only albums stuck in Downloading go back to Pending. Other states are kept.
-            if (amsvm.DownloadState == PictureDownloadStates.Downloading)
+            if (album.DownloadState == PictureDownloadStates.Downloading)
             {
-                amsvm.DownloadState = PictureDownloadStates.Pending;
+                album.DownloadState = PictureDownloadStates.Pending;
             }
         }
     }
@@ -325,9 +325,9 @@ public class NewAlbumPictureManagerViewModel : ViewModelBase
             return;
         }
 
-        foreach (AlbumDownloadContainer amsvm in _albums)
+        foreach (AlbumDownloadContainer album in _albums)
         {
-            amsvm.IsSelected = true;
+            album.IsSelected = true;
         }
 
         UpdateStatusbarText();
@@ -340,9 +340,9 @@ public class NewAlbumPictureManagerViewModel : ViewModelBase
             return;
         }
 
-        foreach (AlbumDownloadContainer amsvm in _albums)
+        foreach (AlbumDownloadContainer album in _albums)
         {
-            amsvm.IsSelected = false;
+            album.IsSelected = false;
         }
 
         UpdateStatusbarText();
@@ -355,13 +355,13 @@ public class NewAlbumPictureManagerViewModel : ViewModelBase
             return;
         }
 
-        foreach (AlbumDownloadContainer amsvm in _albums)
+        foreach (AlbumDownloadContainer album in _albums)
         {
-            if (amsvm.Album != null)
+            if (album.Album != null)
             {
                 // Selection is overwritten both ways: albums with a cover are deselected. Albums
                 // with no Album are left as they are.
-                amsvm.IsSelected = string.IsNullOrEmpty(amsvm.Album.AlbumPicturePath);
+                album.IsSelected = string.IsNullOrEmpty(album.Album.AlbumPicturePath);
             }
         }
 
@@ -381,40 +381,40 @@ public class NewAlbumPictureManagerViewModel : ViewModelBase
         {
             if (_albums != null)
             {
-                foreach (AlbumDownloadContainer amsvm in _albums)
+                foreach (AlbumDownloadContainer album in _albums)
                 {
-                    if (amsvm == null || !amsvm.IsChanged)
+                    if (album == null || !album.IsChanged)
                     {
                         continue;
                     }
 
                     //No results -> existing picture
-                    if (!amsvm.HasNoResults && !amsvm.HasResults)
+                    if (!album.HasNoResults && !album.HasResults)
                     {
-                        var imgFile = PluginHelper.DownloadImageIfNeeded(amsvm.ActivePictureFile);
+                        var imgFile = PluginHelper.DownloadImageIfNeeded(album.ActivePictureFile);
 
-                        SelectPictureFileHelper.UpdateAlbumPicture(amsvm.Album, imgFile, null, null);
-                        amsvm.IsChanged = false;
-                        amsvm.DownloadState = PictureDownloadStates.Pending;
+                        SelectPictureFileHelper.UpdateAlbumPicture(album.Album, imgFile, null, null);
+                        album.IsChanged = false;
+                        album.DownloadState = PictureDownloadStates.Pending;
                     }
                     else
                     {
                         // The index is checked against the result count so an out-of-range
                         // selection is skipped and stays marked as changed.
-                        if (amsvm.SelectedIndex < amsvm.Results.Count)
+                        if (album.SelectedIndex < album.Results.Count)
                         {
-                            var imgFile = PluginHelper.DownloadImageIfNeeded(amsvm.Results[amsvm.SelectedIndex]);
-                            SelectPictureFileHelper.UpdateAlbumPicture(amsvm.Album, imgFile, null, null);
-                            amsvm.IsChanged = false;
-                            amsvm.DownloadState = PictureDownloadStates.Pending;
+                            var imgFile = PluginHelper.DownloadImageIfNeeded(album.Results[album.SelectedIndex]);
+                            SelectPictureFileHelper.UpdateAlbumPicture(album.Album, imgFile, null, null);
+                            album.IsChanged = false;
+                            album.DownloadState = PictureDownloadStates.Pending;
 
                             // The result file is deleted after the album picture has been updated
                             // from it, so it is not left behind. A failed delete is only logged,
                             // and the save still counts.
                             try
                             {
-                                if (File.Exists(amsvm.Results[amsvm.SelectedIndex]))
-                                    File.Delete(amsvm.Results[amsvm.SelectedIndex]);
+                                if (File.Exists(album.Results[album.SelectedIndex]))
+                                    File.Delete(album.Results[album.SelectedIndex]);
                             }
                             catch (Exception ex)
                             {

@@ -315,8 +315,8 @@ public partial class NewUpdateLibraryWindow : ImBaseWindow, ICancellation, IProg
                 await tb.RecacheTracksAsync(_worker.AffectedTrackIds);
             }
 
-            var ht = tb.GetTracksFromIdList(_worker.AffectedTrackIds);
-            tb.CalculateUserTrackFields(ServiceLocator.Instance.TagToString, ht);
+            var affectedTracks = tb.GetTracksFromIdList(_worker.AffectedTrackIds);
+            tb.CalculateUserTrackFields(ServiceLocator.Instance.TagToString, affectedTracks);
 
             // NewFiles is set only after the caches are refreshed, so it stays empty on failure.
             NewFiles = res;

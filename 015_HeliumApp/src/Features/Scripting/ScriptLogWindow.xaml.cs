@@ -11,8 +11,8 @@ namespace Helium.App.Features.Scripting
         /// </summary>
         public static void ShowScriptLog()
         {
-            var sl = new ScriptLogWindow();
-            sl.Show();
+            var window = new ScriptLogWindow();
+            window.Show();
         }
 
         public ScriptLogWindow()

@@ -54,11 +54,11 @@ namespace Helium.App.Features.Scripting
         public static void ExecScript (string filename, bool noAbortMessage = false)
         {
             // ShowDialog returns only when ExecScripts closes the window.
-            var fp = new ScriptProgressWindow { _noAbortMessage = noAbortMessage };
-            fp.PushScript(filename);
-            fp.SelectStackPanel.Visibility = System.Windows.Visibility.Hidden;
-            fp.ImmidiateMode = true;
-            fp.ShowDialog();
+            var window = new ScriptProgressWindow { _noAbortMessage = noAbortMessage };
+            window.PushScript(filename);
+            window.SelectStackPanel.Visibility = System.Windows.Visibility.Hidden;
+            window.ImmidiateMode = true;
+            window.ShowDialog();
         }
 
         /// <summary>

@@ -77,13 +77,13 @@ namespace Helium.App.Features.Scripting
         /// <returns>The file name of the selected script.</returns>
         public static string RunScript (out string description)
         {
-            var fp = new SelectScriptWindow ();
-            fp.ShowDialog ();
+            var window = new SelectScriptWindow ();
+            window.ShowDialog ();
             // A null DialogResult, from closing the window any other way, counts as cancelled.
-            if (fp.DialogResult.GetValueOrDefault ())
+            if (window.DialogResult.GetValueOrDefault ())
             {
-                description = fp.SelectedDescription;
-                return fp.SelectedScript;
+                description = window.SelectedDescription;
+                return window.SelectedScript;
             }
 
             description = string.Empty;

@@ -31,7 +31,7 @@ namespace Helium.App.Features.Splitter
         private void BrowseCueButton_Click(object sender, RoutedEventArgs e)
         {
             string path = String.Empty;
-            string whyte;
+            string cueFile;
 
             try
             {
@@ -45,9 +45,9 @@ namespace Helium.App.Features.Splitter
             catch (ArgumentException)
             {
             }
-            if (GeneralToolHelpers.OpenFileDialogNew(out whyte, path, String.Empty, @"CUE files (*.cue)|*.cue", ".cue"))
+            if (GeneralToolHelpers.OpenFileDialogNew(out cueFile, path, String.Empty, @"CUE files (*.cue)|*.cue", ".cue"))
             {
-                CueTextBox.Text = whyte;
+                CueTextBox.Text = cueFile;
             }
         }
 

@@ -41,8 +41,8 @@ public partial class TagToFilenameEditTemplateWindow : ImBaseWindow, Helium.App.
     /// </summary>
     private void AutoSuggestTextBox_TextChanged(object sender, RoutedEventArgs e)
     {
-        var as2 = (AutoSuggestTextBox)sender;
-        ViewModel.CaretPos = as2.StoredCaretIndex;
+        var textBox = (AutoSuggestTextBox)sender;
+        ViewModel.CaretPos = textBox.StoredCaretIndex;
     }
 
     /// <summary>

@@ -961,10 +961,10 @@ public class EditArtistVm : ViewModelBase
         MapViewModelToArtist();
         
         HeliumGlobal.Instance.CurrentOperationPhase = 4;
-        var ctr = _countries?.FirstOrDefault(x => x.DisplayName.Equals(Artist.Country, StringComparison.InvariantCultureIgnoreCase));
+        var matchingCountry = _countries?.FirstOrDefault(x => x.DisplayName.Equals(Artist.Country, StringComparison.InvariantCultureIgnoreCase));
         // A name not in the loaded list is created through EnsureCountry. The comparison ignores
         // case.
-        Artist.CountryId = ctr?.Id ?? _artistViewBusiness.EnsureCountry(Artist.Country);
+        Artist.CountryId = matchingCountry?.Id ?? _artistViewBusiness.EnsureCountry(Artist.Country);
         HeliumGlobal.Instance.CurrentOperationPhase = 5;
         _artistViewBusiness.UpdateArtistInformation(Artist); 
         HeliumGlobal.Instance.CurrentOperationPhase = 6;

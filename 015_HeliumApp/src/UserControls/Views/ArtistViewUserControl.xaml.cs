@@ -959,11 +959,11 @@ namespace Helium.App.UserControls.Views
                 var dot = TryFindResource(s) as DataTemplate;
 
                 //choose specific panel
-                var ot = TryFindResource("ArtistCardViewItemsPanelTemplate") as ItemsPanelTemplate;
+                var itemsPanelTemplate = TryFindResource("ArtistCardViewItemsPanelTemplate") as ItemsPanelTemplate;
 
                 //sets the content display type
                 ArtistsListBox.ItemContainerStyle = TryFindResource("RadListBoxItemStyle") as Style;//style needs to be simple listboxitem style
-                ArtistsListBox.ItemsPanel = ot;
+                ArtistsListBox.ItemsPanel = itemsPanelTemplate;
                 ArtistsListBox.ItemTemplate = dot;
             }
             else
@@ -971,12 +971,12 @@ namespace Helium.App.UserControls.Views
                 var dot = TryFindResource(s) as DataTemplate;
 
                 //choose specific panel
-                var ot = TryFindResource("ArtistThumbnailsItemsPanelTemplate") as ItemsPanelTemplate;
+                var itemsPanelTemplate = TryFindResource("ArtistThumbnailsItemsPanelTemplate") as ItemsPanelTemplate;
 
                 //sets the content display type
                 ArtistsListBox.ItemContainerStyle = TryFindResource("RadListBoxItemStyle") as Style;//style needs to be simple listboxitem style
 
-                ArtistsListBox.ItemsPanel = ot;
+                ArtistsListBox.ItemsPanel = itemsPanelTemplate;
 
                 ArtistsListBox.ItemTemplate = dot;
             }

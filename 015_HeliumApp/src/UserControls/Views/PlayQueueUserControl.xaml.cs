@@ -235,11 +235,11 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage,
         // Selection is recorded both as indexes, which the move needs, and as unique ids, because
         // the indexes are stale once the items have moved.
         var selectedIndexes = new List<int>();
-        var nums = new List<Guid>();
+        var uniqueIds = new List<Guid>();
         foreach (HeliumTrack track in RadGridView.SelectedItems)
         {
             selectedIndexes.Add(_vm.Tracks.IndexOf(track));
-            nums.Add(track.UniqueId);
+            uniqueIds.Add(track.UniqueId);
         }
 
         _vm.MoveItemsUp(selectedIndexes);
@@ -247,7 +247,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage,
 
         // Reselects by UniqueId after the move; a track that is no longer found adds a null entry
         // to the selection.
-        foreach (var n in nums)
+        foreach (var n in uniqueIds)
         {
             var track = _vm.Tracks.FirstOrDefault(x => x.UniqueId.Equals(n));
             RadGridView.SelectedItems.Add(track);
@@ -260,17 +260,17 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IPlayqueuePage,
     {
         if (!GeneralAppHelpers.UnlockPartymode()) return;
         var selectedIndexes = new List<int>();
-        var nums = new List<Guid>();
+        var uniqueIds = new List<Guid>();
         foreach (HeliumTrack track in RadGridView.SelectedItems)
         {
             selectedIndexes.Add(_vm.Tracks.IndexOf(track));
-            nums.Add(track.UniqueId);
+            uniqueIds.Add(track.UniqueId);
         }
 
         _vm.MoveItemsDown(selectedIndexes);
         Rebind();
 
-        foreach (var n in nums)
+        foreach (var n in uniqueIds)
         {
             var track = _vm.Tracks.FirstOrDefault(x => x.UniqueId.Equals(n));
             RadGridView.SelectedItems.Add(track);
