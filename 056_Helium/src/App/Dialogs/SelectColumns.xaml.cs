@@ -124,10 +124,10 @@ namespace Helium.App.Dialogs
                 // Visible columns go first, then hidden ones, and each group keeps its
                 // DisplayIndex order. E.g. A(0, shown), B(1, hidden), C(2, shown) becomes A0, C1,
                 // B2.
-                var trues = ordered.Where(x => x.Visible).ToList();
-                var falses = ordered.Where(x => !x.Visible).ToList();
-                newItems.AddRange(trues);
-                newItems.AddRange(falses);
+                var visibleColumns = ordered.Where(x => x.Visible).ToList();
+                var hiddenColumns = ordered.Where(x => !x.Visible).ToList();
+                newItems.AddRange(visibleColumns);
+                newItems.AddRange(hiddenColumns);
                 for (var i = 0; i < newItems.Count; i++) newItems[i].DisplayIndex = i;
             }
 
