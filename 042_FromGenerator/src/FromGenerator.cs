@@ -32,12 +32,12 @@ namespace FromGenerator {
         return 0;
       }
 
-      int pos1 = _tableWeight[t1];
-      int pos2 = _tableWeight[t2];
+      int weight1 = _tableWeight[t1];
+      int weight2 = _tableWeight[t2];
 
-      if (pos2 < pos1) {
+      if (weight2 < weight1) {
         return 1;
-      } else if (pos1 == pos2) {
+      } else if (weight1 == weight2) {
         return 0;
       } else {
         return -1;

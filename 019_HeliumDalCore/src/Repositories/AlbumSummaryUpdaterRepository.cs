@@ -110,7 +110,7 @@ namespace Helium.Dal.Core.Repositories
         /// </summary>
         private int getTotalTracksForSubtrackedAlbum(int albumId)
         {
-            var vals = 0;
+            var subtrackCount = 0;
             var sql = string.Format("SELECT COUNT(detail_id) FROM tblDetail WHERE album_id={0} and Parent_Detail_ID IS NOT NULL", albumId);
             // MySQL returns COUNT as a 64-bit value, so it has to be unboxed as long before
             // narrowing. A direct (int) cast on the boxed value would throw.
@@ -118,23 +118,23 @@ namespace Helium.Dal.Core.Repositories
             {
                 var testObj = ExecuteScalar(sql);
                 var l = (long) testObj;
-                vals = (int) l;
+                subtrackCount = (int) l;
             }
             else
-                vals = Convert.ToInt32(ExecuteScalar(sql));
+                subtrackCount = Convert.ToInt32(ExecuteScalar(sql));
 
-            var vals2 = 0;
+            var nonMixMasterCount = 0;
             sql = string.Format("SELECT COUNT(detail_id) FROM tblDetail WHERE album_id={0} and MixMaster<>1", albumId);
             if (_connection.DatabaseType == DatabaseTypes.MySQL)
             {
                 var testObj = ExecuteScalar(sql);
                 var l = (long) testObj;
-                vals2 = (int) l;
+                nonMixMasterCount = (int) l;
             }
             else
-                vals2 = Convert.ToInt32(ExecuteScalar(sql));
+                nonMixMasterCount = Convert.ToInt32(ExecuteScalar(sql));
 
-            return vals + vals2;
+            return subtrackCount + nonMixMasterCount;
         }
 
         /// <summary>

@@ -282,8 +282,6 @@ namespace Helium.Dal.Core.Repositories {
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateDefaultGroupRole(renameGroup, 3));
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateDefaultUserGroup(adminUserId, renameGroup));
 
-   string val2 = string.Empty;
-
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblCountries());
 
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateGenreStyle());
@@ -308,7 +306,6 @@ namespace Helium.Dal.Core.Repositories {
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblArtists_x_album());
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblVolumes());
 
-   val2 = _createDatabaseHelper.GetCreateTblDetail();
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblDetail());
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblComments());
    rep.ExecuteNonQuery(_createDatabaseHelper.GetCreateTblAddPaths());

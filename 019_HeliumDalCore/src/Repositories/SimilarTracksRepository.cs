@@ -47,8 +47,8 @@ namespace Helium.Dal.Core.Repositories
             var ret = new List<int>();
             if (artists.Count > 0)
             {
-                var lids = string.Join(",", artists);
-                sql = string.Format(SqlConstants.SQL_GET_RELATED_TRACKS, lids);
+                var artistIds = string.Join(",", artists);
+                sql = string.Format(SqlConstants.SQL_GET_RELATED_TRACKS, artistIds);
                 using (var reader = ExecuteReader(sql))
                 {
                     while (reader.Read())

@@ -482,11 +482,11 @@ namespace Helium.Dal.Core.Repositories
 
             // An unparsable or non-positive subtrack BPM falls back to the file's BPM. If that
             // also fails to parse, TryParse leaves 0, so 0 is stored.
-            int micN;
-            int.TryParse(track.Bpm, out micN);
-            if (!(micN > 0))
-                int.TryParse(currentFile.Bpm, out micN);
-            row[7] = micN; // Bpm
+            int bpm;
+            int.TryParse(track.Bpm, out bpm);
+            if (!(bpm > 0))
+                int.TryParse(currentFile.Bpm, out bpm);
+            row[7] = bpm; // Bpm
 
             row[8] = track.SongLength; // Playlength
             row[9] = _databaseHelpers.FixedString(track.Genre, dataTable.Columns[9].MaxLength);  // Genre

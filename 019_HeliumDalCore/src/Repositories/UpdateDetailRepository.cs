@@ -191,19 +191,19 @@ namespace Helium.Dal.Core.Repositories
         {
             var sql = string.Empty;
             var albumNames = new Dictionary<int, string>();
-            foreach (var aa in _affectedAlbums.ToList())
+            foreach (var albumId in _affectedAlbums.ToList())
             {
                 // Max() picks one name per album when its tracks disagree. For example, tracks
                 // tagged "Live" and "Live (Remastered)" give "Live (Remastered)", because it sorts
                 // higher.
-                sql = string.Format(@"SELECT Max(tblDetail.Album) FROM tblDetail WHERE album_id={0}", aa);
+                sql = string.Format(@"SELECT Max(tblDetail.Album) FROM tblDetail WHERE album_id={0}", albumId);
                 var albumName = ExecuteScalarAsString(sql);
-                if (!albumNames.ContainsKey(aa)) albumNames[aa] = albumName;
+                if (!albumNames.ContainsKey(albumId)) albumNames[albumId] = albumName;
             }
 
-            foreach (var aa in albumNames.Keys)
+            foreach (var albumId in albumNames.Keys)
             {
-                sql = string.Format("UPDATE tblAlbums SET AlbumName={0} WHERE Album_id={1}", _databaseHelpers.QuotedArg(albumNames[aa]), aa);
+                sql = string.Format("UPDATE tblAlbums SET AlbumName={0} WHERE Album_id={1}", _databaseHelpers.QuotedArg(albumNames[albumId]), albumId);
                 ExecuteNonQuery(sql);
             }
 
@@ -286,9 +286,9 @@ namespace Helium.Dal.Core.Repositories
 
         public void UpdateAffectedAlbums(IEnumerable<int> albumIds)
         {
-            foreach (var aa in albumIds)
+            foreach (var albumId in albumIds)
             {
-                _albumSummaryUpdater.UpdateAlbumSummaryByIdAsync(aa, null, false, 0, Connection, string.Empty, string.Empty, false, string.Empty).GetAwaiter().GetResult();
+                _albumSummaryUpdater.UpdateAlbumSummaryByIdAsync(albumId, null, false, 0, Connection, string.Empty, string.Empty, false, string.Empty).GetAwaiter().GetResult();
             }
         }
 
@@ -916,29 +916,29 @@ namespace Helium.Dal.Core.Repositories
         public void AddFoundPictures()
         {
             var imageCache = _generalSettings.ImageCacheFolder;
-            foreach (var np in _newAlbumPictures)
+            foreach (var newPicture in _newAlbumPictures)
             {
-                if (np.IsNew && !string.IsNullOrEmpty(np.Filename))
+                if (newPicture.IsNew && !string.IsNullOrEmpty(newPicture.Filename))
                 {
-                    var newPathFilename = np.Filename;
+                    var newPathFilename = newPicture.Filename;
 
                     if (!string.IsNullOrEmpty(newPathFilename))
                     {
                         var album = new HelperAlbum()
                         {
-                            AlbumArtist = np.AlbumArtist,
-                            AlbumName = np.Album,
-                            AlbumVersion = np.AlbumVersion,
-                            AlbumLabel = np.AlbumLabel
+                            AlbumArtist = newPicture.AlbumArtist,
+                            AlbumName = newPicture.Album,
+                            AlbumVersion = newPicture.AlbumVersion,
+                            AlbumLabel = newPicture.AlbumLabel
                         };
                         // this will copy the picture to the new path based on the base artists folder and deal if overwrite settings
-                        newPathFilename = _pictureManager.CopyAlbumPicture(newPathFilename, np.AlbumPath, album, _generalSettings.ForceCopyAlbumPicturesDuringAdd);
+                        newPathFilename = _pictureManager.CopyAlbumPicture(newPathFilename, newPicture.AlbumPath, album, _generalSettings.ForceCopyAlbumPicturesDuringAdd);
                         var sql = string.Format(
                             "UPDATE tblAlbums SET AlbumPicturePath = {0} WHERE Album_ID = {1}",
-                            _databaseHelpers.QuotedArg(newPathFilename), np.AlbumId);
+                            _databaseHelpers.QuotedArg(newPathFilename), newPicture.AlbumId);
                         ExecuteNonQuery(sql);
 
-                        var imagename = _pictureCacheHelper.CacheAlbumPictureFilename(np.AlbumId);
+                        var imagename = _pictureCacheHelper.CacheAlbumPictureFilename(newPicture.AlbumId);
                         // Path.Combine builds the full cache path, and string.Format leaves it
                         // unchanged unless it contains braces.
                         imagename = string.Format(Path.Combine(imageCache, imagename));
@@ -1333,13 +1333,13 @@ namespace Helium.Dal.Core.Repositories
                 }
                 else
                 {
-                    var aa = new AddAlbumItem()
+                    var albumItem = new AddAlbumItem()
                     {
                         AlbumPath = albumPath,
                         AlbumName = albumName,
                         LocatedPicture = pic
                     };
-                    _foundPicturesFromTags.Add(aa);
+                    _foundPicturesFromTags.Add(albumItem);
                 }
 
             }

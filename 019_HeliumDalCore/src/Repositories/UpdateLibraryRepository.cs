@@ -479,16 +479,16 @@ namespace Helium.Dal.Core.Repositories
                         if (_isInQueue != null && _isInQueue(file)) continue;
                         try
                         {
-                            var fls = new FileInfo(file).Length;
+                            var fileSize = new FileInfo(file).Length;
                             // Zero-byte files are never treated as new tracks. Files that cannot
                             // be read are skipped silently.
-                            if (fls > 0)
+                            if (fileSize > 0)
                             {
                                 var item = new SynchronizeItem
                                 {
                                     Filename = file,
                                     LastModified = File.GetLastWriteTime(file),
-                                    FileSize = fls,
+                                    FileSize = fileSize,
                                     DetailId = -1
                                 };
                                 _newFilesList.Add(item);

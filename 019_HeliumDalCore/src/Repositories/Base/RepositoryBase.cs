@@ -161,14 +161,14 @@ namespace Helium.Dal.Core.Repositories.Base
 
                 EnsureValidQuery(query);
 
-                DbCommand sqlq = GetDbCommand(query, con);
+                DbCommand command = GetDbCommand(query, con);
 
-                if (sqlq != null)
+                if (command != null)
                 {
                     try
                     {
                         // On failure the error is logged, not rethrown, and 0 is returned.
-                        return sqlq.ExecuteScalar();
+                        return command.ExecuteScalar();
                     }
                     catch (Exception e)
                     {
@@ -197,13 +197,13 @@ namespace Helium.Dal.Core.Repositories.Base
 
             EnsureValidQuery(query);
 
-            DbCommand sqlq = GetDbCommand(query);
+            DbCommand command = GetDbCommand(query);
 
-            if (sqlq != null)
+            if (command != null)
             {
                 try
                 {
-                    return sqlq.ExecuteScalar();
+                    return command.ExecuteScalar();
                 }
                 catch (Exception e)
                 {
@@ -498,17 +498,17 @@ namespace Helium.Dal.Core.Repositories.Base
         /// </summary>
         public DbCommand GetCommandByConnection(IConnection con, string sql)
         {
-            DbCommand sql2 = null;
+            DbCommand command = null;
 
             // Every provider's connection makes its own command, so no engine needs its own branch.
             if (con.DatabaseConnection is DbConnection dbConnection)
             {
-                sql2 = dbConnection.CreateCommand();
-                sql2.CommandText = sql;
-                sql2.CommandTimeout = con.DatabaseType == DatabaseTypes.MySQL ? TIMEOUT_VALUE_MYSQL : TIMEOUT_VALUE;
+                command = dbConnection.CreateCommand();
+                command.CommandText = sql;
+                command.CommandTimeout = con.DatabaseType == DatabaseTypes.MySQL ? TIMEOUT_VALUE_MYSQL : TIMEOUT_VALUE;
             }
 
-            return sql2;
+            return command;
         }
 
         /// <summary>

@@ -52,11 +52,11 @@ namespace Helium.Core.Utils
                 return 0;
             }
 
-            var p1 = _tableWeight[t1];
-            var p2 = _tableWeight[t2];
+            var weight1 = _tableWeight[t1];
+            var weight2 = _tableWeight[t2];
 
-            if (p2 < p1) return 1;
-            if (p1 == p2) return 0;
+            if (weight2 < weight1) return 1;
+            if (weight1 == weight2) return 0;
             return -1;
         }
 

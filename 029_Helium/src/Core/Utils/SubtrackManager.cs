@@ -42,9 +42,9 @@ namespace Helium.Core.Utils
             // position of 300 returns 1.
             for (Int32 i = 1; i < Subtracks.Count; i++)
             {
-                Int32 os = Subtracks[i - 1].SongOffset;
-                Int32 oe = Subtracks[i].SongOffset;
-                if (isInRange(offset, os, oe)) return i - 1;
+                Int32 offsetStart = Subtracks[i - 1].SongOffset;
+                Int32 offsetEnd = Subtracks[i].SongOffset;
+                if (isInRange(offset, offsetStart, offsetEnd)) return i - 1;
             }
             return -1;
         }
