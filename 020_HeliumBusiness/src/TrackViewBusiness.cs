@@ -207,17 +207,17 @@ namespace Helium.Business
                 {
                     foreach (HeliumTrack track in tracks)
                     {
-                        HeliumTrack tr2;
+                        HeliumTrack cachedTrack;
                         // Only the cached instance is updated; tracks not in the cache are
                         // skipped.
-                        TracksCache.Tracks.TryGetValue(track.DetailId, out tr2);
-                        if (tr2 != null)
+                        TracksCache.Tracks.TryGetValue(track.DetailId, out cachedTrack);
+                        if (cachedTrack != null)
                         {
                             // One failing template evaluation is logged and the loop goes on with
                             // the remaining tracks.
                             try
                             {
-                                InternalCalcUserFields(userTemplate1, userTemplate2, userTemplate3, userTemplate4, userTemplate5, tr2, tagToFilename);
+                                InternalCalcUserFields(userTemplate1, userTemplate2, userTemplate3, userTemplate4, userTemplate5, cachedTrack, tagToFilename);
                             }
                             catch (Exception exx)
                             {
@@ -717,11 +717,11 @@ namespace Helium.Business
             if (TracksCache.Tracks.TryGetValue(id, out track))
             {
                 // Refreshes only rating and favourite, and only for a track already cached.
-                List<HeliumTrack> trx = _dal.GetTracks(string.Format("tblDetail.Detail_id={0} AND tblRating.User_id={1}", id, HeliumGlobal.Instance.ActiveUserId), false);
-                if (trx != null && trx.Count > 0)
+                List<HeliumTrack> refreshedTracks = _dal.GetTracks(string.Format("tblDetail.Detail_id={0} AND tblRating.User_id={1}", id, HeliumGlobal.Instance.ActiveUserId), false);
+                if (refreshedTracks != null && refreshedTracks.Count > 0)
                 {
-                    track.Rating = trx[0].Rating;
-                    track.IsFavourite = trx[0].IsFavourite;
+                    track.Rating = refreshedTracks[0].Rating;
+                    track.IsFavourite = refreshedTracks[0].IsFavourite;
                 }
             }
         }
@@ -763,8 +763,8 @@ namespace Helium.Business
             // remove orphaned stuff
             _log.Info("RemoveTracks(5)");
             _dal.RemoveOrphanedGenres();
-            List<int> lbls = _dal.RemoveOrphanedLabels();
-            foreach (int id in lbls.AsReadOnly())
+            List<int> orphanedLabelIds = _dal.RemoveOrphanedLabels();
+            foreach (int id in orphanedLabelIds.AsReadOnly())
             {
                 LabelCache.Labels.Remove(id);
             }
@@ -1309,9 +1309,9 @@ namespace Helium.Business
             _log.Info("RemoveTracksEx(4)");
             _dal.RemoveOrphanedGenres();
             _log.Info("RemoveTracksEx(5)");
-            List<int> lbls = _dal.RemoveOrphanedLabels();
+            List<int> orphanedLabelIds = _dal.RemoveOrphanedLabels();
             _log.Info("RemoveTracksEx(6)");
-            foreach (int id in lbls)
+            foreach (int id in orphanedLabelIds)
             {
                 LabelCache.Labels.Remove(id);
             }
@@ -1321,8 +1321,8 @@ namespace Helium.Business
 
         public ObservableCollection<HeliumTrack> GetFavouriteTracksFromArtist(string artist, int limit = 0)
         {
-            IEnumerable<KeyValuePair<int, HeliumTrack>> collI = TracksCache.Tracks.Where(x=> x.Value.IsFavourite && x.Value.Artist.Equals(artist, StringComparison.InvariantCultureIgnoreCase)).Select(x => x);
-            return collI.Select(x => x.Value).ToObservableCollection();
+            IEnumerable<KeyValuePair<int, HeliumTrack>> favouriteEntries = TracksCache.Tracks.Where(x=> x.Value.IsFavourite && x.Value.Artist.Equals(artist, StringComparison.InvariantCultureIgnoreCase)).Select(x => x);
+            return favouriteEntries.Select(x => x.Value).ToObservableCollection();
         }
 
         public HeliumTrack FromCacheById(int id)

@@ -44,8 +44,8 @@ public partial class HeliumGlobal : IIMTagSettings, IPluginEngineSettings, IGene
         ViewColumnSorting = new Dictionary<ViewTypes, List<ViewColumnSortHolder>>();
         StatusBarHelper = new StatusBarHelper();
         ActiveRsbTabOrder = new List<RsbCheckableItem>();
-        DateTime dti = DateTime.Now;
-        LogFilename = string.Format("{6}-{0:0000}-{1:00}-{2:00}-{3:00}-{4:00}-{5:00}.txt", dti.Year, dti.Month, dti.Day, dti.Hour, dti.Minute, dti.Second, HeliumSharedConstants.Application.Name.ToLower());
+        DateTime now = DateTime.Now;
+        LogFilename = string.Format("{6}-{0:0000}-{1:00}-{2:00}-{3:00}-{4:00}-{5:00}.txt", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, HeliumSharedConstants.Application.Name.ToLower());
     }
 
     [JsonInclude]

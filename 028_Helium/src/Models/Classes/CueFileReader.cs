@@ -39,9 +39,9 @@ namespace Helium.Models.Classes
                         s = n;
                     if (a.Count > 2)
                     {
-                        double d2;
-                        if (double.TryParse(a[2], out d2))
-                            d = d2;
+                        double parsedFrames;
+                        if (double.TryParse(a[2], out parsedFrames))
+                            d = parsedFrames;
                     }
                 }
             }
@@ -69,9 +69,9 @@ namespace Helium.Models.Classes
                         s = n;
                     if (a.Count > 2)
                     {
-                        double d2;
-                        if (double.TryParse(a[2], out d2))
-                            d = d2;
+                        double parsedFrames;
+                        if (double.TryParse(a[2], out parsedFrames))
+                            d = parsedFrames;
                     }
                 }
             }
@@ -178,8 +178,8 @@ namespace Helium.Models.Classes
                 else if (line.IndexOf("TITLE", comp) == 0)
                 {
                     string title = line.Trim();
-                    int tq = title.IndexOf("\"", comp);
-                    title = tq != -1 ? title.Substring(tq) : title.Substring(5).Trim();
+                    int quotePos = title.IndexOf("\"", comp);
+                    title = quotePos != -1 ? title.Substring(quotePos) : title.Substring(5).Trim();
                     title = title.Replace("\"", string.Empty);
                     if (finishedMain)
                         titles.Add(title);
@@ -280,9 +280,9 @@ namespace Helium.Models.Classes
                         }
                         else if (word.Equals("title", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            int tq = line.IndexOf('\"');
-                            string title = tq != -1 ? line.Substring(tq + 1) : line.Substring(5).Trim();
-                            if (tq != -1)
+                            int quotePos = line.IndexOf('\"');
+                            string title = quotePos != -1 ? line.Substring(quotePos + 1) : line.Substring(5).Trim();
+                            if (quotePos != -1)
                                 title = title.Substring(0, title.LastIndexOf('\"'));
 
                             if (!fileFound)

@@ -121,11 +121,11 @@ namespace Helium.App.Models.Classes
             }
 
             // Works on a snapshot copy of the list.
-            var arry = _pendingJobItems.ToArray();
+            var snapshot = _pendingJobItems.ToArray();
 
-            if (arry.Any())
+            if (snapshot.Any())
             {
-                return arry.FirstOrDefault(x => x.Filename.Equals(filename, System.StringComparison.InvariantCultureIgnoreCase) && x.PendingJobType == jobType);
+                return snapshot.FirstOrDefault(x => x.Filename.Equals(filename, System.StringComparison.InvariantCultureIgnoreCase) && x.PendingJobType == jobType);
             }
 
             return null;
@@ -233,8 +233,8 @@ namespace Helium.App.Models.Classes
 
             if (add)
             {
-                var pj = new PendingJobItem { Track = track, PendingJobType = jobType, NewValue = newValue, Filename = filename, Cache = cache, CacheId3V1 = cacheId3V1 };
-                _pendingJobItems.Add(pj);
+                var pendingJob = new PendingJobItem { Track = track, PendingJobType = jobType, NewValue = newValue, Filename = filename, Cache = cache, CacheId3V1 = cacheId3V1 };
+                _pendingJobItems.Add(pendingJob);
             }
         }
 

@@ -182,14 +182,14 @@ namespace Helium.App.Models.Helpers
         {
             get
             {
-                var ls = new List<string?>();
+                var filenames = new List<string?>();
 
                 foreach (IMFileItem it in _fileList)
                 {
-                    ls.Add(it.Filename);
+                    filenames.Add(it.Filename);
                 }
 
-                return ls;
+                return filenames;
             }
         }
 

@@ -33,9 +33,9 @@ namespace Helium.App.Models.Types
             get
             {
                 if (Artists == null || Artists.Count == 0) return Artist;
-                var ma = new Helium.Abstractions.Models.MultipleArtists();
-                foreach (var item in Artists) ma.AddItem(item.Function, item.Name);
-                return ma.ContentString(false);
+                var multipleArtists = new Helium.Abstractions.Models.MultipleArtists();
+                foreach (var item in Artists) multipleArtists.AddItem(item.Function, item.Name);
+                return multipleArtists.ContentString(false);
             }
         }
 
