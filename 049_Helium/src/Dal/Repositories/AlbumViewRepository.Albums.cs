@@ -291,14 +291,14 @@ namespace Helium.Dal.Repositories
             {
                 while (reader.Read())
                 {
-                    string fl = FileSystemHelper.IncludeTrailingBackslash(DbHelpers.GetDbString(reader, 1)) + DbHelpers.GetDbString(reader, 2);
+                    string fullPath = FileSystemHelper.IncludeTrailingBackslash(DbHelpers.GetDbString(reader, 1)) + DbHelpers.GetDbString(reader, 2);
                     if (existCheck)
                     {
-                        if (File.Exists(fl))
-                            tempList.AddItem(fl, DbHelpers.GetDbInt(reader, 0), true);
+                        if (File.Exists(fullPath))
+                            tempList.AddItem(fullPath, DbHelpers.GetDbInt(reader, 0), true);
                     }
                     else
-                        tempList.AddItem(fl, DbHelpers.GetDbInt(reader, 0), true);
+                        tempList.AddItem(fullPath, DbHelpers.GetDbInt(reader, 0), true);
                 }
             }
             return tempList;

@@ -624,9 +624,9 @@ namespace Helium.Dal.Repositories
             if (ids.Count == 0) return retVal;
             string s = string.Join(",", ids);
             string sql = string.Format("SELECT artist_id FROM tblartist_x_detail WHERE detail_id IN ({0})", s);
-            using (Connection cc = GetConnection)
+            using (Connection con = GetConnection)
             {
-                using (DbDataReader reader = ExecuteReader(sql, cc))
+                using (DbDataReader reader = ExecuteReader(sql, con))
                 {
                     while (reader.Read())
                     {

@@ -620,17 +620,17 @@ namespace Helium.Dal.Repositories
             IConnection conn = new Connection(cd);
             var rp = new RepositoryBase(conn, HeliumGlobal.Instance);
 
-            double dv = 0;
+            double version = 0;
             try
             {
                 var vr = (string)rp.ExecuteScalar("SELECT version FROM tblVersion");
-                dv = double.Parse(vr, CultureInfo.InvariantCulture);
+                version = double.Parse(vr, CultureInfo.InvariantCulture);
             }
             catch
             {
             }
 
-            return dv <= 11.08;
+            return version <= 11.08;
         }
 
         public void GetMySqlInstances()
@@ -2475,9 +2475,9 @@ namespace Helium.Dal.Repositories
                 {
                     var nrow = new NeonDataRow();
                     var fields = new List<dynamic>();
-                    for (int xx = 0; xx < dr.FieldCount; xx++)
+                    for (int i = 0; i < dr.FieldCount; i++)
                     {
-                        fields.Add(dr[xx]);
+                        fields.Add(dr[i]);
                     }
                     nrow.Fields = fields;
                     nr.Rows.Add(nrow);

@@ -121,9 +121,7 @@ namespace Helium.Dal.Repositories
         {
             var from = new FromGenerator.FromGenerator( Log, false );
 
-            var froms = from.GenerateFrom( sql, "" );
-
-            return froms;
+            return from.GenerateFrom( sql, "" );
         }
     }
 }

@@ -662,12 +662,12 @@ namespace Helium.Dal.Repositories
             {
                 // Next(n) returns a value from 0 to n-1, which is always a valid index into the
                 // shrinking list.
-                var si = random.Next(ids.Count);
+                var index = random.Next(ids.Count);
 
-                var detailId = ids[si];
+                var detailId = ids[index];
 
                 if (ids.Count > 0)
-                    ids.RemoveAt(si);
+                    ids.RemoveAt(index);
                 else
                     looping = false;
 

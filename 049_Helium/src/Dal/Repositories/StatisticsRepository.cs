@@ -361,9 +361,9 @@ namespace Helium.Dal.Repositories
                     try
                     {
                         var cnt = DbHelpers.GetDbInt(reader, 0);
-                        var ddt = DbHelpers.GetDbDateTime(reader, 1);
+                        var playedDate = DbHelpers.GetDbDateTime(reader, 1);
                         // Strips the time so the key matches the midnight keys created above.
-                        var datesDt = new DateTime(ddt.Year, ddt.Month, ddt.Day);
+                        var datesDt = new DateTime(playedDate.Year, playedDate.Month, playedDate.Day);
                         dates[datesDt] = dates[datesDt] + 1;
                     }
                     catch
@@ -1387,7 +1387,7 @@ namespace Helium.Dal.Repositories
                          + "from tblHistory where user_id = "+userId+" group by "
                          + @"( ltrim(str(DATEPART(year, PlayedDate))) + '-' + REPLACE(str(DATEPART(month, PlayedDate), 2), space(1), '0') + '-' + REPLACE(str(DATEPART(day, PlayedDate), 2), space(1), '0') ) ";
                 // Keyed by day so that the gap filling below can look up each date.
-                var bs = new Dictionary<DateTime, FileTypeTrendItem>();
+                var itemsByDate = new Dictionary<DateTime, FileTypeTrendItem>();
                 using (var reader = rep.ExecuteReader(sql))
                 {
                     while (reader.Read())
@@ -1407,20 +1407,20 @@ namespace Helium.Dal.Repositories
                         }
                         // Dictionary.Add throws on a repeated date. The catch then logs the error
                         // and returns whatever dts holds, which is empty at that point.
-                        bs.Add(dt, new FileTypeTrendItem {AddedDate = dt, Count = i});
+                        itemsByDate.Add(dt, new FileTypeTrendItem {AddedDate = dt, Count = i});
                     }
                 }
-                if (bs.Count == 0) return dts;
+                if (itemsByDate.Count == 0) return dts;
                 // The walk starts at the first key the dictionary yields.
-                var last = bs.Keys.First();
+                var last = itemsByDate.Keys.First();
                 var now = DateTime.Now.Date;
                 var cur = last.Date;
                 // Today itself is never included, because the loop stops before now.
                 while (cur < now.Date)
                 {
-                    if (bs.ContainsKey(cur))
+                    if (itemsByDate.ContainsKey(cur))
                     {
-                        var item = bs[cur];
+                        var item = itemsByDate[cur];
                         dts.Add(new FileTypeTrendItem { AddedDate = cur, Count = item.Count });
                     }
                     else
@@ -1490,49 +1490,49 @@ namespace Helium.Dal.Repositories
             // datetime.
             var sql = "select count(history_id) from tblHistory where playeddate >= '{0}' and playeddate <= '{1}' and user_id = {2}";
             var dts = new List<PlayedTimeAgoItem>();
-            var nw = DateTime.Now.AddDays(-7);
-            var ag = nw.AddDays(1);
-            var fsql = string.Format(sql, nw.ToString("yyyy-MM-dd"), ag.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
+            var startDay = DateTime.Now.AddDays(-7);
+            var endDay = startDay.AddDays(1);
+            var fsql = string.Format(sql, startDay.ToString("yyyy-MM-dd"), endDay.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
             var cnt = rep.ExecuteScalarAsInt(fsql, -1);
-            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = getTranslationString("Stat_OneWeekAgo"), Date = nw });
-            nw = DateTime.Now.AddDays(-14);
-            ag = nw.AddDays(1);
-            fsql = string.Format(sql, nw.ToString("yyyy-MM-dd"), ag.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
+            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = getTranslationString("Stat_OneWeekAgo"), Date = startDay });
+            startDay = DateTime.Now.AddDays(-14);
+            endDay = startDay.AddDays(1);
+            fsql = string.Format(sql, startDay.ToString("yyyy-MM-dd"), endDay.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
             cnt = rep.ExecuteScalarAsInt(fsql, -1);
-            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = string.Format(getTranslationString("Stat_XWeeksAgo"),2), Date=nw});
+            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = string.Format(getTranslationString("Stat_XWeeksAgo"),2), Date=startDay});
 
             // AddMonths clamps to the month's last day, so on March 31 "one month ago" falls on
             // February 28 or 29.
-            nw = DateTime.Now.AddMonths(-1);
-            ag = nw.AddDays(1);
-            fsql = string.Format(sql, nw.ToString("yyyy-MM-dd"), ag.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
+            startDay = DateTime.Now.AddMonths(-1);
+            endDay = startDay.AddDays(1);
+            fsql = string.Format(sql, startDay.ToString("yyyy-MM-dd"), endDay.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
             cnt = rep.ExecuteScalarAsInt(fsql, -1);
-            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = getTranslationString("Stat_OneMonthAgo"), Date = nw });
-            nw = DateTime.Now.AddMonths(-3);
-            ag = nw.AddDays(1);
-            fsql = string.Format(sql, nw.ToString("yyyy-MM-dd"), ag.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
+            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = getTranslationString("Stat_OneMonthAgo"), Date = startDay });
+            startDay = DateTime.Now.AddMonths(-3);
+            endDay = startDay.AddDays(1);
+            fsql = string.Format(sql, startDay.ToString("yyyy-MM-dd"), endDay.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
             cnt = rep.ExecuteScalarAsInt(fsql, -1);
-            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = string.Format(getTranslationString("Stat_XMonthsAgo"), 3), Date = nw });
-            nw = DateTime.Now.AddMonths(-6);
-            ag = nw.AddDays(1);
-            fsql = string.Format(sql, nw.ToString("yyyy-MM-dd"), ag.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
+            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = string.Format(getTranslationString("Stat_XMonthsAgo"), 3), Date = startDay });
+            startDay = DateTime.Now.AddMonths(-6);
+            endDay = startDay.AddDays(1);
+            fsql = string.Format(sql, startDay.ToString("yyyy-MM-dd"), endDay.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
             cnt = rep.ExecuteScalarAsInt(fsql, -1);
-            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = string.Format(getTranslationString("Stat_XMonthsAgo"), 6), Date = nw });
-            nw = DateTime.Now.AddMonths(-9);
-            ag = nw.AddDays(1);
-            fsql = string.Format(sql, nw.ToString("yyyy-MM-dd"), ag.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
+            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = string.Format(getTranslationString("Stat_XMonthsAgo"), 6), Date = startDay });
+            startDay = DateTime.Now.AddMonths(-9);
+            endDay = startDay.AddDays(1);
+            fsql = string.Format(sql, startDay.ToString("yyyy-MM-dd"), endDay.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
             cnt = rep.ExecuteScalarAsInt(fsql, -1);
-            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = string.Format(getTranslationString("Stat_XMonthsAgo"), 9), Date = nw });
+            dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = string.Format(getTranslationString("Stat_XMonthsAgo"), 9), Date = startDay });
 
             // Adds one entry for each of 1 to 5 years back. Year 1 uses the singular text key and
             // the rest use the format key with the number filled in.
             for (var i = 1; i <= 5; i++)
             {
-                nw = DateTime.Now.AddYears(-i);
-                ag = nw.AddDays(1);
-                fsql = string.Format(sql, nw.ToString("yyyy-MM-dd"), ag.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
+                startDay = DateTime.Now.AddYears(-i);
+                endDay = startDay.AddDays(1);
+                fsql = string.Format(sql, startDay.ToString("yyyy-MM-dd"), endDay.ToString("yyyy-MM-dd"), HeliumGlobal.Instance.ActiveUserId);
                 cnt = rep.ExecuteScalarAsInt(fsql, -1);
-                dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = i == 1 ? getTranslationString("Stat_OneYearAgo") : string.Format(getTranslationString("Stat_XYearsAgo"), i), Date = nw });
+                dts.Add(new PlayedTimeAgoItem { Count = cnt, Title = i == 1 ? getTranslationString("Stat_OneYearAgo") : string.Format(getTranslationString("Stat_XYearsAgo"), i), Date = startDay });
             }
             return dts;
         }

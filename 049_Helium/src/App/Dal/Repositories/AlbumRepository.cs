@@ -119,7 +119,7 @@ namespace Helium.App.Dal.Repositories
         {
             // These ordinals mirror GetAlbumFromReaderAsync. Unlike that method, no -1 fallback is
             // passed for the int columns here.
-            HeliumAlbum ha = new HeliumAlbum
+            HeliumAlbum album = new HeliumAlbum
             {
                 AlbumId = DbHelpers.GetDbInt(reader, 0),
                 AlbumName = string.Intern(DbHelpers.GetDbString(reader, 1)),
@@ -146,26 +146,26 @@ namespace Helium.App.Dal.Repositories
 
             // Only a value of 1 counts as a favourite. The same rule applies to the VA flag.
             int isFav = DbHelpers.GetDbInt(reader, 20);
-            ha.IsFavourite = isFav == 1;
+            album.IsFavourite = isFav == 1;
             int flag = DbHelpers.GetDbInt(reader, 21);
-            ha.IsVA = flag == 1;
+            album.IsVA = flag == 1;
             flag = DbHelpers.GetDbInt(reader, 22);
-            ha.ItemType = flag;
+            album.ItemType = flag;
 
-            ha.AlbumImage = !string.IsNullOrEmpty(ha.AlbumPicturePath) ? _pictureCache.GetPictureCacheFilename(ha.AlbumId, ImageCacheType.Album) : _pictureCache.GetDefaultImagePath(ImageCacheType.Album);
+            album.AlbumImage = !string.IsNullOrEmpty(album.AlbumPicturePath) ? _pictureCache.GetPictureCacheFilename(album.AlbumId, ImageCacheType.Album) : _pictureCache.GetDefaultImagePath(ImageCacheType.Album);
 
-            if (string.IsNullOrEmpty(ha.AlbumSortOrder))
+            if (string.IsNullOrEmpty(album.AlbumSortOrder))
             {
-                ha.AlbumSortOrder = ha.AlbumName;
+                album.AlbumSortOrder = album.AlbumName;
             }
 
-            return ha;
+            return album;
 
         }
 
         private async Task<HeliumAlbum> GetAlbumFromReaderAsync(DbDataReader reader)
         {
-            HeliumAlbum ha = new HeliumAlbum
+            HeliumAlbum album = new HeliumAlbum
             {
                 AlbumId = await DbHelpers.GetDbIntAsync(reader, 0, -1),
                 AlbumName = string.Intern(await DbHelpers.GetDbStringAsync(reader, 1)),
@@ -193,26 +193,26 @@ namespace Helium.App.Dal.Repositories
             // A null favourite column falls back to -1, so only a stored 1 marks an album as
             // favourite. Any other value, including 0 or 2, means not favourite.
             int isFav = await DbHelpers.GetDbIntAsync(reader, 20, -1);
-            ha.IsFavourite = isFav == 1;
+            album.IsFavourite = isFav == 1;
             int flag = await DbHelpers.GetDbIntAsync(reader, 21, -1);
-            ha.IsVA = flag == 1;
+            album.IsVA = flag == 1;
             // ItemType takes the raw column value, so a null column leaves it at -1 rather than a
             // valid type.
             flag = await DbHelpers.GetDbIntAsync(reader, 22, -1);
-            ha.ItemType = flag;
+            album.ItemType = flag;
 
             // The picture path is only tested for being non-empty. The cached file is looked up by
             // AlbumId, not by that path. Albums without a path all share the default album image.
-            ha.AlbumImage = !string.IsNullOrEmpty(ha.AlbumPicturePath) ? _pictureCache.GetPictureCacheFilename(ha.AlbumId, ImageCacheType.Album) : _pictureCache.GetDefaultImagePath(ImageCacheType.Album);
+            album.AlbumImage = !string.IsNullOrEmpty(album.AlbumPicturePath) ? _pictureCache.GetPictureCacheFilename(album.AlbumId, ImageCacheType.Album) : _pictureCache.GetDefaultImagePath(ImageCacheType.Album);
 
             // This must run after AlbumName is set, so that albums with an empty sort order still
             // sort by their name.
-            if (string.IsNullOrEmpty(ha.AlbumSortOrder))
+            if (string.IsNullOrEmpty(album.AlbumSortOrder))
             {
-                ha.AlbumSortOrder = ha.AlbumName;
+                album.AlbumSortOrder = album.AlbumName;
             }
 
-            return ha;
+            return album;
         }
         #endregion
 

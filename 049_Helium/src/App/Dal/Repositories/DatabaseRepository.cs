@@ -767,7 +767,7 @@ public class DatabaseRepository : RepositoryBase
         // The file name is appended directly, so backupPath must end with a separator; "C:\\b\\"
         // gives "C:\\b\\mssqlbackup.bak".
         backupPath = backupPath + $"{BACKUP_NAME}.bak";
-        string ss = $"Server={base.Connection.ConnectionData.Server};Database=master;Integrated Security=True;TrustServerCertificate=True";
+        string masterConnectionString = $"Server={base.Connection.ConnectionData.Server};Database=master;Integrated Security=True;TrustServerCertificate=True";
 
         // The name sits inside [ ], so each "]" is doubled to keep it one identifier; the path and
         // backup name go through QuotedArg as literals.
@@ -776,7 +776,7 @@ public class DatabaseRepository : RepositoryBase
             DbHelpers.QuotedArg(backupPath),
             DbHelpers.QuotedArg(BACKUP_NAME));
 
-        using var con = new SqlConnection(ss);
+        using var con = new SqlConnection(masterConnectionString);
         using var cmd = new SqlCommand(q, con);
         con.Open();
         cmd.ExecuteNonQuery();
@@ -802,11 +802,11 @@ public class DatabaseRepository : RepositoryBase
     public bool RestoreSqlServerDatabaseX(string destPath, IConnectionData cd, string backupFile, out string errorMessage)
     {
         errorMessage = string.Empty;
-        string ss = $"Server={cd.Server};Database=master;Integrated Security=True;TrustServerCertificate=True";
+        string masterConnectionString = $"Server={cd.Server};Database=master;Integrated Security=True;TrustServerCertificate=True";
 
         // The logical names in the backup come first; the restore moves those files to new paths
         // named after the target database.
-        var t = InternalGetLdfMdfFiles(ss, backupFile);
+        var t = InternalGetLdfMdfFiles(masterConnectionString, backupFile);
         var oldlog = t.Item1;
         var old = t.Item2;
 
@@ -816,7 +816,7 @@ public class DatabaseRepository : RepositoryBase
         var ldf = Path.Combine(destPath, cd.Database + "_log.ldf");
         string sql = DatabaseSqlRepository.MsSqlRestore();
 
-        using var con = new SqlConnection(ss);
+        using var con = new SqlConnection(masterConnectionString);
         using var cmd = new SqlCommand(sql, con);
         cmd.Parameters.AddWithValue("@database", cd.Database);
         cmd.Parameters.AddWithValue("@backupfile", backupFile);

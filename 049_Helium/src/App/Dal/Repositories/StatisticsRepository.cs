@@ -675,22 +675,22 @@ namespace Helium.App.Dal.Repositories
             }
             else
             {
-              DateTime dt2;
+              DateTime addedDate;
               if (Connection.DatabaseType != DatabaseTypes.PostgreSQL)
               {
                 // DateTime.Parse uses the current culture, so the text format from the engine must
                 // be readable under it. A parse failure ends in the catch below and yields an
                 // empty list.
-                dt2 = DateTime.Parse(await DbHelpers.GetDbStringAsync(reader, 1));
+                addedDate = DateTime.Parse(await DbHelpers.GetDbStringAsync(reader, 1));
               }
               else
               {
-                dt2 = DbHelpers.GetDbDateTime(reader, 1);
+                addedDate = DbHelpers.GetDbDateTime(reader, 1);
               }
 
               res.Add(new FileTypeTrendItem
               {
-                AddedDate = dt2.Date,
+                AddedDate = addedDate.Date,
                 Count = await DbHelpers.GetDbIntAsync(reader, 0)
               });
             }
@@ -750,8 +750,7 @@ namespace Helium.App.Dal.Repositories
             }
             else
             {
-              var dt2 = DateTime.Parse(await DbHelpers.GetDbStringAsync(reader, 1));
-              time = dt2.Date;
+              time = DateTime.Parse(await DbHelpers.GetDbStringAsync(reader, 1)).Date;
             }
             count = await DbHelpers.GetDbIntAsync(reader, 0);
             // Add throws on a duplicate date, and the outer catch then returns whatever res holds,

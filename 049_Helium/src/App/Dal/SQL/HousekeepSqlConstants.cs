@@ -31,9 +31,8 @@ public static class HousekeepSqlConstants
     {
         // The table and field are fixed now, while {0} is left for a later string.Format to fill
         // with the comma-separated ID list. An empty list would give IN (), which is invalid SQL.
-        string stmt = $"DELETE FROM {table} " +
+        return $"DELETE FROM {table} " +
             $"WHERE {field} IN " +
             "({0}) ";
-        return stmt;
     }
 }
