@@ -89,12 +89,12 @@ namespace ZalreLia.TagFormats.Lyrics3
 
             stream.Read(buffer, 0, buffer.Length);
 
-            var v2 = Encoding.ASCII.GetString(buffer);
-            exists = !(v2.IndexOf("LYRICS200") == -1);
+            var footer = Encoding.ASCII.GetString(buffer);
+            exists = !(footer.IndexOf("LYRICS200") == -1);
 
             if (exists)
             {
-                var tagSizeStr = v2.Substring(0, 6);
+                var tagSizeStr = footer.Substring(0, 6);
 
                 if (int.TryParse(tagSizeStr, out tagSize))
                 {

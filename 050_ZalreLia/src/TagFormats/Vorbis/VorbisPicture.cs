@@ -128,16 +128,16 @@ public class VorbisPicture
     {
         var size = FrameSize;
         // Only the low 24 bits are kept. For example, 70000 gives the bytes 0x01, 0x11, 0x70.
-        var b3 = size % 0x1000000;
-        var b2 = b3 / 0x10000;
-        var b1 = b3 % 0x10000;
-        var b0 = b1 / 0x100;
-        var b4 = (byte)(b1 % 0x100);
-        var buff = new byte[] { 0x06, (byte)b2, (byte)b0, b4 };
+        var size24 = size % 0x1000000;
+        var highByte = size24 / 0x10000;
+        var low16 = size24 % 0x10000;
+        var middleByte = low16 / 0x100;
+        var lowByte = (byte)(low16 % 0x100);
+        var header = new byte[] { 0x06, (byte)highByte, (byte)middleByte, lowByte };
 
         if (writeMarker)
         {
-            stream.Write(buff, 0, buff.Length);
+            stream.Write(header, 0, header.Length);
         }
 
         // Write type
