@@ -290,9 +290,9 @@ namespace MusicBrainzPlugin
                         {
                             // Width and height are read inside the using block because the frame,
                             // created without caching, reads from the open stream.
-                            var bf = BitmapFrame.Create(fs, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
-                            result.Width = bf.PixelWidth;
-                            result.Height = bf.PixelHeight;
+                            var bitmap = BitmapFrame.Create(fs, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
+                            result.Width = bitmap.PixelWidth;
+                            result.Height = bitmap.PixelHeight;
                         }
 
                         return result;

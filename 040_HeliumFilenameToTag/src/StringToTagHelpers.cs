@@ -122,9 +122,9 @@ public class StringToTagHelpers
 
         returnCache.Clear();
         // Get the Display names of the fields that matched
-        foreach (SortItem sh in sortedCache)
+        foreach (SortItem sortItem in sortedCache)
         {
-            TemplateField? tf = TemplateFields.FirstOrDefault(x => x.Value.Equals(sh.Name));
+            TemplateField? tf = TemplateFields.FirstOrDefault(x => x.Value.Equals(sortItem.Name));
             if (tf != null) returnCache.Add(tf.Name);
         }
 

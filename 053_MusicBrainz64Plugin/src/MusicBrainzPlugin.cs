@@ -299,10 +299,10 @@ namespace MusicBrainz64Plugin
 
                         string pFile = Path.Combine(PluginPathHelper.TempPath, randFilename);
 
-                        HttpClient hc = new HttpClient();
+                        HttpClient client = new HttpClient();
 
-                        var arr = await hc.GetByteArrayAsync(fileName);
-                        System.IO.File.WriteAllBytes(pFile, arr);
+                        var data = await client.GetByteArrayAsync(fileName);
+                        System.IO.File.WriteAllBytes(pFile, data);
 
                         img.Filename = pFile;
                         img.FoundByPlugin = Name;
@@ -326,9 +326,9 @@ namespace MusicBrainz64Plugin
         private async Task<string> GetPictureUrl(IRelease release)
         {
             string url = string.Empty;
-            CoverArt opd = new CoverArt();
+            CoverArt artClient = new CoverArt();
 
-            MetaBrainz.MusicBrainz.CoverArt.Interfaces.IRelease r = await opd.FetchReleaseAsync(release.Id);
+            MetaBrainz.MusicBrainz.CoverArt.Interfaces.IRelease r = await artClient.FetchReleaseAsync(release.Id);
 
             // Only an image whose type is exactly Front matches. An image tagged both Front and
             // Back is not picked by either lookup.
@@ -415,7 +415,7 @@ namespace MusicBrainz64Plugin
                 }
 
                 //New trackelement
-                PluginTrackInformation tr = new PluginTrackInformation
+                PluginTrackInformation pluginTrackInformation = new PluginTrackInformation
                 {
                     ExternalIds = new Dictionary<PluginExternalIds, string>
                     {
@@ -434,30 +434,30 @@ namespace MusicBrainz64Plugin
                 // The release artist fills an empty track artist, except when that artist is the
                 // various-artists entry. In that case the track artist stays empty and is later
                 // set to the album artist.
-                if (string.IsNullOrEmpty(tr.Artist))
+                if (string.IsNullOrEmpty(pluginTrackInformation.Artist))
                 {
                     IArtist artist = release.ArtistCredit?.First()?.Artist;
 
                     if (artist != null && artist.Id != _musicBrainzDefaultVariousArtistsEntry)
                     {
-                        tr.Artist = artist.Name;
+                        pluginTrackInformation.Artist = artist.Name;
                     }
                 }
 
                 if (release.Date?.Year != null)
                 {
-                    tr.ReleaseYear = release.Date.Year.Value;
+                    pluginTrackInformation.ReleaseYear = release.Date.Year.Value;
                 }
 
                 trackinfo += 1;
 
                 if (release.Media.Count > 1)
                 {
-                    tr.CurrentCd = media.Position;
-                    tr.TotalCds = release.Media.Count;
+                    pluginTrackInformation.CurrentCd = media.Position;
+                    pluginTrackInformation.TotalCds = release.Media.Count;
                 }
 
-                rt.Add(tr);
+                rt.Add(pluginTrackInformation);
             }
 
             return rt;

@@ -162,15 +162,15 @@ public class DiscogsTrackService
         {
             // With no image typed "primary", the last image whose Size is not negative is taken.
             // Size is width times height, so any image with non-negative dimensions qualifies.
-            var fnd = 0;
+            var index = 0;
             foreach (var item in imgList)
             {
                 if (item.Size > -1)
                 {
-                    primaryIndex = fnd;
+                    primaryIndex = index;
                 }
 
-                fnd++;
+                index++;
             }
 
             if (primaryIndex >= 0)
