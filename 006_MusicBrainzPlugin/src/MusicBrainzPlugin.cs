@@ -283,8 +283,8 @@ namespace MusicBrainzPlugin
                                 var file = Guid.NewGuid().ToString();
                                 file += ".jpg";
                                 var pFile = Path.Combine(PluginPathHelper.TempPath, file);
-                                var cl = new WebClient();
-                                var data = await cl.DownloadDataTaskAsync(url);
+                                var client = new WebClient();
+                                var data = await client.DownloadDataTaskAsync(url);
                                 File.WriteAllBytes(pFile, data);
                                 singleUpdate.Filename = pFile;
                                 singleUpdate.FoundByPlugin = Name;

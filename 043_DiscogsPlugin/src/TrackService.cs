@@ -31,11 +31,11 @@ namespace DiscogsPlugin
             string url = itemID;
             DiscogsWebRequest dwr = new DiscogsWebRequest();
             //current time in milliseconds
-            int c1 = Environment.TickCount;
+            int startTime = Environment.TickCount;
             string content = await dwr.GetContent(url);
             JObject o = JObject.Parse(content);
             //all time in milliseconds
-            int c2 = Environment.TickCount - c1;
+            int elapsedTime = Environment.TickCount - startTime;
             // Cancellation is checked only once, after the download and parse; later downloads and
             // parsing run to the end.
             ct.ThrowIfCancellationRequested();
@@ -65,12 +65,12 @@ namespace DiscogsPlugin
                     // If several images are marked primary, the last one wins. A missing "type"
                     // throws here.
                     if (tmp.ToLower() == "primary") primaryIndex = imgList.Count;
-                    string iurl = (string)jt["uri"];
+                    string imageUrl = (string)jt["uri"];
                     DiscogsImgHelper img = new DiscogsImgHelper();
                     // Size is only used for comparison, e.g. 600x600 gives 360000, which beats
                     // 500x700 at 350000.
                     img.Size = w * h;
-                    img.SourceURL = iurl;
+                    img.SourceURL = imageUrl;
                     imgList.Add(img);
                     jt = jt.Next;
                 }
@@ -149,10 +149,10 @@ namespace DiscogsPlugin
                 {
                     PluginTrackInformation trk = new PluginTrackInformation();
                     trk.Title = JsonHelper.GetStringOrDefault(jt["title"]);
-                    string tp = JsonHelper.GetStringOrDefault(jt["position"]);
+                    string trackPosition = JsonHelper.GetStringOrDefault(jt["position"]);
                     int currentCd;
                     int currentTrack;
-                    DiscogsHelper.ParseTrackAndCd(tp, out currentCd, out currentTrack);
+                    DiscogsHelper.ParseTrackAndCd(trackPosition, out currentCd, out currentTrack);
                     trk.CurrentCd = currentCd;
                     trk.CurrentTrack = currentTrack;
                     trk.Duration = DateTimeParser.DurationToSeconds(duration);
@@ -181,9 +181,9 @@ namespace DiscogsPlugin
                                 artistRole = ",";
                             }
 
-                            string ares = DiscogsHelper.FixArtist(artistName) + " " + artistRole;
-                            ares = ares.Trim();
-                            artists.Add(ares);
+                            string combo = DiscogsHelper.FixArtist(artistName) + " " + artistRole;
+                            combo = combo.Trim();
+                            artists.Add(combo);
                             jt2 = jt2.Next;
                         }
                         if (artists.Count > 0)

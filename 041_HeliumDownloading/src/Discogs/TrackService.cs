@@ -250,7 +250,7 @@ public class TrackService
         {
             return (images, -1);
         }
-        int c1 = 0;
+        int imageIndex = 0;
         foreach (Image image in item.images)
         {
             int width = image.width;
@@ -259,7 +259,7 @@ public class TrackService
             if (image.type.Equals("primary", StringComparison.CurrentCultureIgnoreCase))
             {
                 // A later primary image replaces an earlier one, so the last primary wins.
-                primaryIndex = c1;
+                primaryIndex = imageIndex;
             }
             DiscogsImgHelper tmp = new DiscogsImgHelper
             {
@@ -267,7 +267,7 @@ public class TrackService
                 SourceURL = image.uri
             };
             images.Add(tmp);
-            c1++;
+            imageIndex++;
         }
         return (images, primaryIndex);
     }
@@ -379,9 +379,9 @@ public class TrackService
                 }
                 // The join text follows the name after a space, so "A" with join "&" becomes "A
                 // &".
-                string tmp2 = DiscogsHelper.FixArtist(artistName) + " " + join;
-                tmp2 = tmp2.Trim();
-                results.Add(tmp2);
+                string combo = DiscogsHelper.FixArtist(artistName) + " " + join;
+                combo = combo.Trim();
+                results.Add(combo);
             }
         }
 
@@ -405,9 +405,9 @@ public class TrackService
                 {
                     join = ",";
                 }
-                string tmp2 = DiscogsHelper.FixArtist(artistName) + " " + join;
-                tmp2 = tmp2.Trim();
-                results.Add(tmp2);
+                string combo = DiscogsHelper.FixArtist(artistName) + " " + join;
+                combo = combo.Trim();
+                results.Add(combo);
             }
         }
         return results;
@@ -539,9 +539,9 @@ public class TrackService
         {
             // Runs only when at least one track has a disc number above 0; otherwise disc totals
             // are left unset.
-            foreach (PluginTrackInformation trk2 in albumInformation.TrackList)
+            foreach (PluginTrackInformation trk in albumInformation.TrackList)
             {
-                trk2.TotalCds = maxCD;
+                trk.TotalCds = maxCD;
             }
             albumInformation.TotalCDs = maxCD;
             // The album's current disc is the first track's disc, which after a disc filter is
