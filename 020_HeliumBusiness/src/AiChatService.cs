@@ -23,11 +23,11 @@ public sealed class AiChatService : IAiChatService
         "about the user's own library using the Helium tools, and keep replies short. " +
         "Use Markdown for lists and tables.";
 
-    private readonly IMcpServerHost pp;
-    private readonly IAiChatSessionFactory pq;
-    private readonly HeliumGlobal pr;
-    private readonly string ps;
-    private readonly AiConversationStore pt;
+    private readonly IMcpServerHost _mcpServerHost;
+    private readonly IAiChatSessionFactory _sessionFactory;
+    private readonly HeliumGlobal _settings;
+    private readonly string _cliWorkingDirectory;
+    private readonly AiConversationStore _conversationStore;
 
     public AiChatService(
         IMcpServerHost mcpServerHost,
@@ -36,17 +36,17 @@ public sealed class AiChatService : IAiChatService
         string cliWorkingDirectory,
         AiConversationStore conversationStore)
     {
-        pp = mcpServerHost;
-        pq = sessionFactory;
-        pr = settings;
-        ps = cliWorkingDirectory;
-        pt = conversationStore;
+        _mcpServerHost = mcpServerHost;
+        _sessionFactory = sessionFactory;
+        _settings = settings;
+        _cliWorkingDirectory = cliWorkingDirectory;
+        _conversationStore = conversationStore;
     }
 
     /// <inheritdoc />
     public bool HasApiKey(AiProvider provider)
     {
-        return pr.AiProtectedApiKeys.ContainsKey(provider);
+        return _settings.AiProtectedApiKeys.ContainsKey(provider);
     }
 
     /// <inheritdoc />
@@ -56,18 +56,18 @@ public sealed class AiChatService : IAiChatService
         // storing it, so HasApiKey turns false afterwards.
         if (string.IsNullOrWhiteSpace(apiKey))
         {
-            pr.AiProtectedApiKeys.Remove(provider);
+            _settings.AiProtectedApiKeys.Remove(provider);
             return;
         }
 
         // Only the protected form is kept in the settings; GetSavedApiKey reverses it on each use.
-        pr.AiProtectedApiKeys[provider] = SecretProtector.Protect(apiKey.Trim());
+        _settings.AiProtectedApiKeys[provider] = SecretProtector.Protect(apiKey.Trim());
     }
 
     /// <inheritdoc />
     public string? LocateCli(AiProvider provider)
     {
-        return pq.LocateCli(provider);
+        return _sessionFactory.LocateCli(provider);
     }
 
     /// <inheritdoc />
@@ -82,7 +82,7 @@ public sealed class AiChatService : IAiChatService
         if (mode == AiConnectionMode.LocalCli)
         {
             string? cliModel = ResolveModel(provider, mode, model);
-            return pq.TestLocalCliAsync(provider, cliModel, ps, cancellationToken);
+            return _sessionFactory.TestLocalCliAsync(provider, cliModel, _cliWorkingDirectory, cancellationToken);
         }
 
         // A blank or whitespace key argument falls back to the stored key, so an already saved key
@@ -95,14 +95,14 @@ public sealed class AiChatService : IAiChatService
             throw new AiAssistantNotReadyException(AiNotReadyReason.MissingApiKey);
         }
 
-        return pq.TestApiKeyAsync(provider, key, ResolveModel(provider, mode, model), cancellationToken);
+        return _sessionFactory.TestApiKeyAsync(provider, key, ResolveModel(provider, mode, model), cancellationToken);
     }
 
     /// <inheritdoc />
     public async Task<AiSessionStart> StartSessionAsync(AiConversationRecord? resumeFrom, CancellationToken cancellationToken = default)
     {
-        AiProvider provider = pr.AiProvider;
-        AiConnectionMode mode = pr.AiConnectionMode;
+        AiProvider provider = _settings.AiProvider;
+        AiConnectionMode mode = _settings.AiConnectionMode;
 
         // A saved conversation is only resumable against the same provider and mode
         // it was started with.
@@ -121,7 +121,7 @@ public sealed class AiChatService : IAiChatService
 
         // The MCP server must be running and expose an endpoint before a session is built, because
         // the session is handed that endpoint and token as its tool source.
-        if (!await pp.StartAsync().ConfigureAwait(true) || pp.Endpoint is not Uri endpoint)
+        if (!await _mcpServerHost.StartAsync().ConfigureAwait(true) || _mcpServerHost.Endpoint is not Uri endpoint)
         {
             throw new AiAssistantNotReadyException(AiNotReadyReason.McpServerUnavailable);
         }
@@ -130,16 +130,16 @@ public sealed class AiChatService : IAiChatService
         {
             Provider = provider,
             ConnectionMode = mode,
-            Model = ResolveModel(provider, mode, pr.AiModel),
+            Model = ResolveModel(provider, mode, _settings.AiModel),
             ApiKey = apiKey,
             McpEndpoint = endpoint,
-            McpToken = pr.McpServerToken,
+            McpToken = _settings.McpServerToken,
             SystemPrompt = SystemPrompt,
-            CliWorkingDirectory = ps,
+            CliWorkingDirectory = _cliWorkingDirectory,
             ResumeState = resumeState
         };
 
-        IAiChatSession session = await pq.CreateAsync(options, cancellationToken).ConfigureAwait(true);
+        IAiChatSession session = await _sessionFactory.CreateAsync(options, cancellationToken).ConfigureAwait(true);
 
         // The last flag reports whether the saved state was actually reused, which is false when
         // the provider or mode differ from the saved conversation.
@@ -149,25 +149,25 @@ public sealed class AiChatService : IAiChatService
     /// <inheritdoc />
     public IReadOnlyList<AiConversationSummary> ListConversations()
     {
-        return pt.List();
+        return _conversationStore.List();
     }
 
     /// <inheritdoc />
     public AiConversationRecord? LoadConversation(Guid id)
     {
-        return pt.Load(id);
+        return _conversationStore.Load(id);
     }
 
     /// <inheritdoc />
     public void SaveConversation(AiConversationRecord conversation)
     {
-        pt.Save(conversation);
+        _conversationStore.Save(conversation);
     }
 
     /// <inheritdoc />
     public void DeleteConversation(Guid id)
     {
-        pt.Delete(id);
+        _conversationStore.Delete(id);
     }
 
     /// <summary>
@@ -176,7 +176,7 @@ public sealed class AiChatService : IAiChatService
     /// </summary>
     private string? GetSavedApiKey(AiProvider provider)
     {
-        if (!pr.AiProtectedApiKeys.TryGetValue(provider, out string? protectedKey))
+        if (!_settings.AiProtectedApiKeys.TryGetValue(provider, out string? protectedKey))
         {
             return null;
         }

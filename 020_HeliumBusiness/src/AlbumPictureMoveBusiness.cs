@@ -19,11 +19,11 @@ namespace Helium.Business;
 /// </summary>
 public class AlbumPictureMoveBusiness : IAlbumPictureMoveBusiness
 {
-    private readonly IAlbumViewDal pu;
-    private readonly IHeliumAlbumCache pv;
-    private readonly IPictureManager pw;
-    private readonly IGeneralSettings px;
-    private readonly IImLog py;
+    private readonly IAlbumViewDal _dal;
+    private readonly IHeliumAlbumCache _albumCache;
+    private readonly IPictureManager _pictureManager;
+    private readonly IGeneralSettings _settings;
+    private readonly IImLog _log;
 
     /// <summary>
     /// A new picture path longer than this counts as a failed move, and the album keeps its old
@@ -33,11 +33,11 @@ public class AlbumPictureMoveBusiness : IAlbumPictureMoveBusiness
 
     public AlbumPictureMoveBusiness(IAlbumViewDal dal, IHeliumAlbumCache albumCache, IPictureManager pictureManager, IGeneralSettings settings, IImLog log)
     {
-        pu = dal;
-        pv = albumCache;
-        pw = pictureManager;
-        px = settings;
-        py = log;
+        _dal = dal;
+        _albumCache = albumCache;
+        _pictureManager = pictureManager;
+        _settings = settings;
+        _log = log;
     }
 
     public int CountPicturesInPictureFolder()
@@ -54,7 +54,7 @@ public class AlbumPictureMoveBusiness : IAlbumPictureMoveBusiness
     {
         // With copying to album folders turned off nothing is touched, and all three counts come
         // back as zero.
-        if (!px.CopyPicturesToAlbumFolder)
+        if (!_settings.CopyPicturesToAlbumFolder)
         {
             return new AlbumPictureMoveResult(0, 0, 0);
         }
@@ -89,11 +89,11 @@ public class AlbumPictureMoveBusiness : IAlbumPictureMoveBusiness
                     continue;
                 }
 
-                string newPath = pw.CopyAlbumPicture(sourceFile, album.AlbumPath, album, false, false);
+                string newPath = _pictureManager.CopyAlbumPicture(sourceFile, album.AlbumPath, album, false, false);
 
                 if (string.IsNullOrEmpty(newPath) || newPath.Length > MaxPicturePathLength || !File.Exists(newPath))
                 {
-                    py.Warning($"MovePicturesToAlbumFolders: could not move '{sourceFile}' to album folder '{album.AlbumPath}' (album id {album.AlbumId})");
+                    _log.Warning($"MovePicturesToAlbumFolders: could not move '{sourceFile}' to album folder '{album.AlbumPath}' (album id {album.AlbumId})");
                     failed++;
                     sourceStillUsed = false;
                     continue;
@@ -101,7 +101,7 @@ public class AlbumPictureMoveBusiness : IAlbumPictureMoveBusiness
 
                 // The database row and the cached album are both updated, so the album drops out
                 // of the next scan of the picture folder.
-                pu.UpdateAlbumPicturePath(album.AlbumId, newPath);
+                _dal.UpdateAlbumPicturePath(album.AlbumId, newPath);
                 album.AlbumPicturePath = newPath;
                 moved++;
             }
@@ -112,23 +112,23 @@ public class AlbumPictureMoveBusiness : IAlbumPictureMoveBusiness
             }
         }
 
-        py.Info($"MovePicturesToAlbumFolders: moved {moved}, missing folder {skippedMissingFolder}, failed {failed}");
+        _log.Info($"MovePicturesToAlbumFolders: moved {moved}, missing folder {skippedMissingFolder}, failed {failed}");
         return new AlbumPictureMoveResult(moved, skippedMissingFolder, failed);
     }
 
     private List<HeliumAlbum> GetAlbumsWithPictureInPictureFolder()
     {
-        if (string.IsNullOrEmpty(px.AlbumImageFolder))
+        if (string.IsNullOrEmpty(_settings.AlbumImageFolder))
         {
             return [];
         }
 
         // The trailing backslash stops a sibling folder whose name only starts with the same text
         // from matching the prefix.
-        string pictureFolder = FileSystemHelper.IncludeTrailingBackslash(px.AlbumImageFolder);
+        string pictureFolder = FileSystemHelper.IncludeTrailingBackslash(_settings.AlbumImageFolder);
 
         // Only pictures whose file still exists.
-        return pv.Data.Values
+        return _albumCache.Data.Values
             .Where(a => !string.IsNullOrEmpty(a.AlbumPicturePath)
                         && a.AlbumPicturePath.StartsWith(pictureFolder, StringComparison.OrdinalIgnoreCase)
                         && File.Exists(a.AlbumPicturePath))
@@ -147,11 +147,11 @@ public class AlbumPictureMoveBusiness : IAlbumPictureMoveBusiness
         }
         catch (IOException ex)
         {
-            py.Warning("MovePicturesToAlbumFolders: could not delete '" + sourceFile + "': " + ex.Message);
+            _log.Warning("MovePicturesToAlbumFolders: could not delete '" + sourceFile + "': " + ex.Message);
         }
         catch (UnauthorizedAccessException ex)
         {
-            py.Warning("MovePicturesToAlbumFolders: could not delete '" + sourceFile + "': " + ex.Message);
+            _log.Warning("MovePicturesToAlbumFolders: could not delete '" + sourceFile + "': " + ex.Message);
         }
     }
 }

@@ -11,15 +11,15 @@ namespace Helium.Business;
 
 public class AudioAnalysisBusiness : IAudioAnalysisBusiness
 {
-    private ITrackViewBusiness qz;
-    private IPendingJobQueue ra;
-    private IAudioAnalysisRunner rb;
+    private ITrackViewBusiness _trackViewBusiness;
+    private IPendingJobQueue _pendingJobQueue;
+    private IAudioAnalysisRunner _analysisRunner;
 
     public AudioAnalysisBusiness(ITrackViewBusiness trackViewBusiness, IPendingJobQueue pendingJobQueue, IAudioAnalysisRunner analysisRunner)
     {
-        qz = trackViewBusiness;
-        ra = pendingJobQueue;
-        rb = analysisRunner;
+        _trackViewBusiness = trackViewBusiness;
+        _pendingJobQueue = pendingJobQueue;
+        _analysisRunner = analysisRunner;
     }
 
     public async Task<AudioAnalysisResult?> AnalyzeAsync(HeliumTrack track, CancellationToken token)
@@ -38,7 +38,7 @@ public class AudioAnalysisBusiness : IAudioAnalysisBusiness
         // A non-positive tempo is passed on as 0 so the runner does not treat it as a known value.
         float existingBpm = track.Bpm > 0 ? track.Bpm : 0f;
 
-        return await Task.Run(() => rb.Analyze(track.FullFilename, token, existingBpm, needsTemperature, needsKey), token).ConfigureAwait(true);
+        return await Task.Run(() => _analysisRunner.Analyze(track.FullFilename, token, existingBpm, needsTemperature, needsKey), token).ConfigureAwait(true);
     }
 
     public async Task SaveResultAsync(HeliumTrack track, AudioAnalysisResult result, bool skipBpm = false, bool skipTemperature = false, bool skipKey = true)
@@ -47,25 +47,25 @@ public class AudioAnalysisBusiness : IAudioAnalysisBusiness
         // track and the tag job keep the exact value.
         if (!skipBpm && result.Bpm > 0)
         {
-            await qz.UpdateBpmForTrack(track, (int)Math.Round(result.Bpm)).ConfigureAwait(true);
+            await _trackViewBusiness.UpdateBpmForTrack(track, (int)Math.Round(result.Bpm)).ConfigureAwait(true);
             track.Bpm = result.Bpm;
             // When play counts are not to be written to tags, 0 is queued in place of the counter.
-            ra.EnqueueJobItem(PendingJobTypes.BpmUpdateInTags, track, result.Bpm, track.FullFilename, string.Empty, string.Empty, HeliumGlobal.Instance.DoNotSavePcntToTags ? 0 : track.PlayCounter);
+            _pendingJobQueue.EnqueueJobItem(PendingJobTypes.BpmUpdateInTags, track, result.Bpm, track.FullFilename, string.Empty, string.Empty, HeliumGlobal.Instance.DoNotSavePcntToTags ? 0 : track.PlayCounter);
         }
 
         if (!skipTemperature)
         {
-            await qz.UpdateTemperatureForTrack(track, result.Temperature).ConfigureAwait(true);
-            ra.EnqueueJobItem(PendingJobTypes.TemperatureUpdateInDatabase, track, result.Temperature, track.FullFilename, string.Empty, string.Empty, 0);
+            await _trackViewBusiness.UpdateTemperatureForTrack(track, result.Temperature).ConfigureAwait(true);
+            _pendingJobQueue.EnqueueJobItem(PendingJobTypes.TemperatureUpdateInDatabase, track, result.Temperature, track.FullFilename, string.Empty, string.Empty, 0);
         }
 
         // Key is skipped by default and also when the analysis found none, so an existing key is
         // never overwritten with an empty one.
         if (!skipKey && !string.IsNullOrEmpty(result.Key))
         {
-            await qz.UpdateInitialKeyForTrack(track, result.Key).ConfigureAwait(true);
+            await _trackViewBusiness.UpdateInitialKeyForTrack(track, result.Key).ConfigureAwait(true);
             track.InitialKey = result.Key;
-            ra.EnqueueJobItemString(PendingJobTypes.KeyUpdateInDatabase, track, result.Key, track.FullFilename, string.Empty, string.Empty);
+            _pendingJobQueue.EnqueueJobItemString(PendingJobTypes.KeyUpdateInDatabase, track, result.Key, track.FullFilename, string.Empty, string.Empty);
         }
     }
 }

@@ -18,9 +18,9 @@ namespace Helium.Business;
 
 public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDisposable
 {
-    private readonly IAudioAnalysisBusiness rc;
-    private readonly IConnectionData rd;
-    private readonly IImLog re;
+    private readonly IAudioAnalysisBusiness _analysisBusiness;
+    private readonly IConnectionData _connectionData;
+    private readonly IImLog _log;
 
     private readonly Channel<AudioAnalysisRequest> _priorityChannel;
     private readonly Channel<AudioAnalysisRequest> _normalChannel;
@@ -33,9 +33,9 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
 
     public AudioAnalysisOrchestrator(IAudioAnalysisBusiness analysisBusiness, IConnectionData connectionData, IImLog log)
     {
-        rc = analysisBusiness;
-        rd = connectionData;
-        re = log;
+        _analysisBusiness = analysisBusiness;
+        _connectionData = connectionData;
+        _log = log;
 
         // When full, a bounded channel drops its oldest request instead of blocking the caller; a
         // dropped track stays Pending in the session state until it is queued again.
@@ -81,7 +81,7 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
         // 16.
         int workerCount = Math.Clamp(Environment.ProcessorCount / 2, 1, 4);
 
-        re.Debug($"AudioAnalysisOrchestrator: starting {workerCount} workers");
+        _log.Debug($"AudioAnalysisOrchestrator: starting {workerCount} workers");
 
         var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(_cts.Token, token);
 
@@ -112,7 +112,7 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
 
         _started = false;
 
-        re.Debug("AudioAnalysisOrchestrator: stopped");
+        _log.Debug("AudioAnalysisOrchestrator: stopped");
     }
 
     public void EnqueueTrack(HeliumTrack track, bool highPriority = false)
@@ -240,7 +240,7 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
                 InitialKey = request.ExistingKey
             };
 
-            var result = await rc.AnalyzeAsync(fakeTrack, token, needsTemperature: true, needsKey: needsKey).ConfigureAwait(false);
+            var result = await _analysisBusiness.AnalyzeAsync(fakeTrack, token, needsTemperature: true, needsKey: needsKey).ConfigureAwait(false);
 
             if (result is null)
             {
@@ -248,7 +248,7 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
                 return;
             }
 
-            await rc.SaveResultAsync(fakeTrack, result, skipBpm: false, skipKey: !needsKey).ConfigureAwait(false);
+            await _analysisBusiness.SaveResultAsync(fakeTrack, result, skipBpm: false, skipKey: !needsKey).ConfigureAwait(false);
 
             _sessionState[key] = AnalysisStatus.Completed;
 
@@ -262,7 +262,7 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
         }
         catch (Exception ex)
         {
-            re.Warning($"AudioAnalysisOrchestrator: error processing {request.FilePath}: {ex.Message}");
+            _log.Warning($"AudioAnalysisOrchestrator: error processing {request.FilePath}: {ex.Message}");
             _sessionState[key] = AnalysisStatus.Failed;
         }
     }
@@ -286,7 +286,7 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
         }
         catch (Exception ex)
         {
-            re.Warning($"AudioAnalysisOrchestrator: error notifying progress: {ex.Message}");
+            _log.Warning($"AudioAnalysisOrchestrator: error notifying progress: {ex.Message}");
         }
     }
 
@@ -294,7 +294,7 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
     {
         get
         {
-            var filename = rd.Filename;
+            var filename = _connectionData.Filename;
 
             if (string.IsNullOrEmpty(filename))
             {
@@ -335,11 +335,11 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
                 _sessionState[kv.Key] = status;
             }
 
-            re.Debug($"AudioAnalysisOrchestrator: loaded {_sessionState.Count} session entries");
+            _log.Debug($"AudioAnalysisOrchestrator: loaded {_sessionState.Count} session entries");
         }
         catch (Exception ex)
         {
-            re.Warning($"AudioAnalysisOrchestrator: could not load session state: {ex.Message}");
+            _log.Warning($"AudioAnalysisOrchestrator: could not load session state: {ex.Message}");
         }
     }
 
@@ -353,11 +353,11 @@ public sealed class AudioAnalysisOrchestrator : IAudioAnalysisOrchestrator, IDis
 
             await System.IO.File.WriteAllTextAsync(SessionFilePath, json).ConfigureAwait(false);
 
-            re.Debug($"AudioAnalysisOrchestrator: saved {dict.Count} session entries");
+            _log.Debug($"AudioAnalysisOrchestrator: saved {dict.Count} session entries");
         }
         catch (Exception ex)
         {
-            re.Warning($"AudioAnalysisOrchestrator: could not save session state: {ex.Message}");
+            _log.Warning($"AudioAnalysisOrchestrator: could not save session state: {ex.Message}");
         }
     }
 

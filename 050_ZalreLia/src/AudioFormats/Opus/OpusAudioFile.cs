@@ -12,7 +12,7 @@ namespace ZalreLia.AudioFormats.Opus
 {
 	public class OpusAudioFile : IAudioFile
 	{
-		private IIMTagSettings dv;
+		private IIMTagSettings _iimTagSettings;
 
 		private static readonly byte[] HeadMagic = "OpusHead"u8.ToArray();
 		private static readonly byte[] TagsMagic = "OpusTags"u8.ToArray();
@@ -42,7 +42,7 @@ namespace ZalreLia.AudioFormats.Opus
 
 		public OpusAudioFile(IIMTagSettings iimTagSettings)
 		{
-			dv = iimTagSettings;
+			_iimTagSettings = iimTagSettings;
 			_preservedTrailingData = System.Array.Empty<byte>();
 			Filename = string.Empty;
 			CommentPayload = System.Array.Empty<byte>();
@@ -368,7 +368,7 @@ namespace ZalreLia.AudioFormats.Opus
 		/// </summary>
 		public void ClearTags(string filename, VorbisTag currentTag, bool updateFileTime, bool changedReadOnlyAttribute)
 		{
-			VorbisTag clearedTag = new(dv, null) { VendorName = currentTag.VendorName };
+			VorbisTag clearedTag = new(_iimTagSettings, null) { VendorName = currentTag.VendorName };
 			SaveTag(filename, clearedTag, updateFileTime, changedReadOnlyAttribute, null);
 		}
 

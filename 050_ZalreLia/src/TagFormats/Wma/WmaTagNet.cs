@@ -17,13 +17,13 @@ namespace ZalreLia.TagFormats.Wma;
 public class WmaTagNet : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagDictionary, IAudioFile
 {
     #region Private Fields
-    private IIMTagSettings bt;
+    private IIMTagSettings _iimTagSettings;
     #endregion
 
     #region Constructor
     public WmaTagNet(IIMTagSettings iimTagSettings)
     {
-        bt = iimTagSettings;
+        _iimTagSettings = iimTagSettings;
         InternalPictures = new List<ImPictureFrame>();
         Descriptors = new List<ContentDescriptor>();
     }
@@ -121,7 +121,7 @@ public class WmaTagNet : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
         {
             // The read-only attribute is removed only when the settings allow it. With null
             // settings, or when removal fails, the save stops before the file is opened.
-            if (bt is not null && bt.OverrideReadOnlyAttributeOnSave)
+            if (_iimTagSettings is not null && _iimTagSettings.OverrideReadOnlyAttributeOnSave)
                 removedReadOnly = ImTagHelpers.RemoveReadOnlyAttribute(filename);
 
             if (!removedReadOnly)
@@ -1171,12 +1171,12 @@ public class WmaTagNet : IBaseTag, ITagPropertyGetter, ITagPropertySetter, ITagD
     {
         // The text format comes from ImTrackNumber using the settings in bt, and GetTrackField
         // must be able to parse it back.
-        AddTextField("WM/TrackNumber", track.ContentAsString(bt));
+        AddTextField("WM/TrackNumber", track.ContentAsString(_iimTagSettings));
     }
 
     public void SetCD(ImTrackNumber cd)
     {
-        AddTextField("WM/PartOfSet", cd.ContentAsString(bt));
+        AddTextField("WM/PartOfSet", cd.ContentAsString(_iimTagSettings));
     }
 
     public void SetRating(IEnumerable<IId3V2POPMFrame> ratings)

@@ -13,7 +13,7 @@ namespace Helium.App.Models.Helpers
     /// </summary>
     public class ImageResizer : IImageResizer
     {
-        private IImLog cx;
+        private IImLog _log;
         private const int QUALITY = 70;
 
         internal enum ResizeValues
@@ -25,7 +25,7 @@ namespace Helium.App.Models.Helpers
 
         public ImageResizer(IImLog log)
         {
-            cx = log;
+            _log = log;
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace Helium.App.Models.Helpers
                 }
                 else
                 {
-                    cx.Warning($"Could not resize image: '{inputPath}'. Falling back to: '{fallbackImage}'. {ex.Message}");
+                    _log.Warning($"Could not resize image: '{inputPath}'. Falling back to: '{fallbackImage}'. {ex.Message}");
 
                     File.Copy(fallbackImage, outputPath, overwrite: true);
                     mustReturn = true;
@@ -175,15 +175,15 @@ namespace Helium.App.Models.Helpers
             }
             catch (UnauthorizedAccessException exLocal2)
             {
-                cx.Warning($"An unknown error occurred while caching image: '{inputPath}'. Destination: '{outputPath}'." + exLocal2.Message);
+                _log.Warning($"An unknown error occurred while caching image: '{inputPath}'. Destination: '{outputPath}'." + exLocal2.Message);
             }
             catch (IOException exLocal1)
             {
-                cx.Warning($"An unknown error occurred while caching image: '{inputPath}'. Destination: '{outputPath}'." + exLocal1.Message);
+                _log.Warning($"An unknown error occurred while caching image: '{inputPath}'. Destination: '{outputPath}'." + exLocal1.Message);
             }
             catch (Exception exLocal)
             {
-                cx.Warning($"An unknown error occurred while caching image: '{inputPath}'. Destination: '{outputPath}'." + exLocal.Message);
+                _log.Warning($"An unknown error occurred while caching image: '{inputPath}'. Destination: '{outputPath}'." + exLocal.Message);
             }
         }
     }

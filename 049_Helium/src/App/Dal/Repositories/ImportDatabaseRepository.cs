@@ -31,9 +31,9 @@ namespace Helium.App.Dal.Repositories
         public ImportDatabaseRepository(IConnection connection, IExtendedLogging extendedLogging, IImLog log, IWordReplacerCapitalizerSettings wordReplacerCapitalizerSettings, 
                 IConnectionProps connectionProps, IFromGenerator fromGenerator)
             : base(connection, log, extendedLogging, connectionProps, fromGenerator)
-            => sh = wordReplacerCapitalizerSettings;
+            => _wordReplacerCapitalizerSettings = wordReplacerCapitalizerSettings;
 
-        private IWordReplacerCapitalizerSettings sh;
+        private IWordReplacerCapitalizerSettings _wordReplacerCapitalizerSettings;
 
         private Connection _importConnection;
         private RepositoryBase _importRepository;
@@ -883,13 +883,13 @@ namespace Helium.App.Dal.Repositories
                 // Each list is cleared before it is refilled, so the old template replaces the
                 // lists rather than merging into them. A parse failure after a Clear still leaves
                 // that list empty, because the catch below restores nothing.
-                sh.CustomCapitalizationList.Clear();
+                _wordReplacerCapitalizerSettings.CustomCapitalizationList.Clear();
 
                 foreach (var el in doc.Root?.Elements("words-capitalization").Elements("word")
                                             ?? Enumerable.Empty<XElement>())
-                    sh.CustomCapitalizationList.Add(el.Value);
+                    _wordReplacerCapitalizerSettings.CustomCapitalizationList.Add(el.Value);
 
-                sh.WordReplacements.Clear();
+                _wordReplacerCapitalizerSettings.WordReplacements.Clear();
                 var replaceEls = doc.Root?.Element("replace-words")?.Elements("word");
                 if (replaceEls is not null)
                 {
@@ -899,7 +899,7 @@ namespace Helium.App.Dal.Repositories
                         // child element and the replacement as its second.
                         var original = ((XElement)el.FirstNode).Value;
                         var replacement = ((XElement)el.FirstNode?.NextNode).Value;
-                        sh.WordReplacements.Add(new Helium.Abstractions.Models.WordReplacement
+                        _wordReplacerCapitalizerSettings.WordReplacements.Add(new Helium.Abstractions.Models.WordReplacement
                         {
                             Original = original,
                             Replacement = replacement,
@@ -913,11 +913,11 @@ namespace Helium.App.Dal.Repositories
                 // Only the first "custom-capitalization" field is used, and each character of its
                 // text becomes one delimiter.
                 if (delimEls is { Count: > 0 })
-                    sh.Delimiters = delimEls.First().Value.ToCharArray();
+                    _wordReplacerCapitalizerSettings.Delimiters = delimEls.First().Value.ToCharArray();
 
                 // Saving happens only after every section has parsed. Any exception skips the
                 // save, but the lists already cleared stay cleared in memory.
-                sh.SaveData();
+                _wordReplacerCapitalizerSettings.SaveData();
             }
             catch
             {
@@ -1020,7 +1020,7 @@ namespace Helium.App.Dal.Repositories
                     ConnectionProps, FromGenerator);
                 _importConnection.ConnectToDatabase();
 
-                if (sh is not null)
+                if (_wordReplacerCapitalizerSettings is not null)
                     MigrateSettings();
 
                 if (HeliumGlobal.Instance.ActiveDatabaseType == DatabaseTypes.MySQL)
