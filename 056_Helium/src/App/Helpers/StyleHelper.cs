@@ -54,9 +54,8 @@ public static class StyleHelper
     {
         get
         {
-            // 0 = thumbnailsmall, 1=medium, 2=big
             var size = 14;
-            // Thumbnail size 0 gives 15; every other size gives 14. The offset is added in both
+            // Large thumbnails give 15; every other size gives 14. The offset is added in both
             // cases.
             if (HeliumGlobal.Instance.ThumbnailSize == ThumbnailSize.Large) size = 15;
 
