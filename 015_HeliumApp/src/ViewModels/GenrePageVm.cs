@@ -254,7 +254,7 @@ public class GenrePageVm : Telerik.Windows.Controls.ViewModelBase
         var labels = ServiceLocator.Instance.LabelCache.Data.Values
             .GroupBy(l => l.LabelName ?? string.Empty, StringComparer.OrdinalIgnoreCase)
             .ToDictionary(g => g.Key, g => g.First(), StringComparer.OrdinalIgnoreCase);
-        var albums = ServiceLocator.Instance.AlbumViewBusiness;
+        var albumViewBusiness = ServiceLocator.Instance.AlbumViewBusiness;
 
         var groups = new List<GenreConnectionGroup>
         {
@@ -267,7 +267,7 @@ public class GenrePageVm : Telerik.Windows.Controls.ViewModelBase
                     ArtistId = artist?.ArtistId ?? -1, ArtistPicturePath = artist?.ArtistPicturePath
                 };
             }),
-            Group(GenreConnectionType.Label, "Labels", tracks.Select(t => albums.AlbumFromCache(t.AlbumId)?.AlbumLabel), (name, count) =>
+            Group(GenreConnectionType.Label, "Labels", tracks.Select(t => albumViewBusiness.AlbumFromCache(t.AlbumId)?.AlbumLabel), (name, count) =>
             {
                 labels.TryGetValue(name, out var label);
                 return new GenreConnectionItem
@@ -277,7 +277,7 @@ public class GenrePageVm : Telerik.Windows.Controls.ViewModelBase
                 };
             }),
             Group(GenreConnectionType.Year, "Years",
-                tracks.Select(t => albums.AlbumFromCache(t.AlbumId)?.ReleaseYear ?? 0).Where(y => y > 0).Select(y => y.ToString()),
+                tracks.Select(t => albumViewBusiness.AlbumFromCache(t.AlbumId)?.ReleaseYear ?? 0).Where(y => y > 0).Select(y => y.ToString()),
                 (name, count) => new GenreConnectionItem
                 {
                     ConnectionType = GenreConnectionType.Year, DisplayName = name, TrackCount = count, Year = int.Parse(name)

@@ -214,7 +214,7 @@ public class YearPageVm : Telerik.Windows.Controls.ViewModelBase
         var genres = ServiceLocator.Instance.GenreViewBusiness.GetGenres()
             .GroupBy(g => g.Genre ?? string.Empty, StringComparer.OrdinalIgnoreCase)
             .ToDictionary(g => g.Key, g => g.First(), StringComparer.OrdinalIgnoreCase);
-        var albums = ServiceLocator.Instance.AlbumViewBusiness;
+        var albumViewBusiness = ServiceLocator.Instance.AlbumViewBusiness;
 
         var groups = new List<YearConnectionGroup>
         {
@@ -235,7 +235,7 @@ public class YearPageVm : Telerik.Windows.Controls.ViewModelBase
                     ConnectionType = YearConnectionType.Genre, DisplayName = name, TrackCount = count, GenreId = genre?.Id ?? -1
                 };
             }),
-            Group(YearConnectionType.Label, "Labels", tracks.Select(t => albums.AlbumFromCache(t.AlbumId)?.AlbumLabel), (name, count) =>
+            Group(YearConnectionType.Label, "Labels", tracks.Select(t => albumViewBusiness.AlbumFromCache(t.AlbumId)?.AlbumLabel), (name, count) =>
             {
                 labels.TryGetValue(name, out var label);
                 return new YearConnectionItem
