@@ -145,8 +145,9 @@ namespace Helium.App.Dialogs
         /// <summary>
         /// Escapes double quotes so they survive Windows command-line parsing as literal
         /// characters. A run of n backslashes before a quote becomes 2n backslashes followed by \".
-        /// For example, a"b becomes a\"b, and a\"b (one backslash) becomes a\\\"b. Backslashes not
-        /// followed by a quote are left as they are, because the parser keeps them literally. Null
+        /// For example, a"b becomes a\"b, and a\"b (one backslash) becomes a\\\"b. A run of
+        /// backslashes at the end is doubled too, so it cannot escape a closing quote around the
+        /// placeholder. Other backslashes are left as they are, because the parser keeps them literally. Null
         /// and empty input are returned unchanged. A null passed to string.Replace removes the
         /// placeholder.
         /// </summary>
@@ -156,7 +157,7 @@ namespace Helium.App.Dialogs
                 return value;
 
             // Double quotes in a tag value are kept as literal characters of the argument
-            return Regex.Replace(value, "(\\\\*)\"", m => m.Groups[1].Value + m.Groups[1].Value + "\\\"");
+            return Regex.Replace(value, "(\\\\*)(\"|\\z)", m => m.Groups[1].Value + m.Groups[1].Value + (m.Groups[2].Value.Length > 0 ? "\\\"" : ""));
         }
     }
 }
