@@ -106,8 +106,8 @@ namespace Helium.App.Classes.WSConfig {
             config.DataSource.Filename = connection.ConnectionData.Filename;
             config.DataSource.DatabaseName = connection.ConnectionData.Database;
             config.DataSource.DatabaseType = connection.DatabaseType;
-            config.DataSource.Password = connection.ConnectionData.Password;
-            config.DataSource.PasswordFormat = PasswordFormat.Plain;
+            config.DataSource.Password = Helium.Api.Configuration.Encryption.SimpleEncryptDecrypt.Encrypt(connection.ConnectionData.Password ?? string.Empty);
+            config.DataSource.PasswordFormat = PasswordFormat.Encrypted;
             config.DataSource.Port = connection.ConnectionData.Port;
             config.DataSource.ServerName = connection.ConnectionData.Server;
             config.DataSource.UserName = connection.ConnectionData.Username;
