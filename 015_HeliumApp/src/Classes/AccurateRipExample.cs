@@ -29,6 +29,8 @@ public static class AccurateRipExample
             crcs[i] = AccurateRipHelper.GetTrackChecksum(
                 driveNumber: driveNumber,
                 trackNumber: idx,
+                isFirstTrack: idx == 1,
+                isLastTrack: idx == trackCount,
                 onPercent: p => perTrackProgress?.Invoke(idx, p, trackCount),
                 cancellationToken: cancellationToken);
         }

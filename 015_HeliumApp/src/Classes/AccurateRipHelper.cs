@@ -50,25 +50,26 @@ public static class AccurateRipHelper
         return sum;
     }
     
-    public static uint ComputeAccurateRipV1(short[] samples)
+    public static uint ComputeAccurateRipV1(short[] samples, bool isFirstTrack, bool isLastTrack)
     {
         if (samples == null) throw new ArgumentNullException(nameof(samples));
-        // Tracks of 30000 samples or fewer give 0, since the 15000 skipped at each end would leave
-        // nothing to sum.
-        if (samples.Length <= 30000) return 0;
 
+        // Two interleaved 16-bit samples (left, right) make one stereo frame. The disc's first
+        // track skips its first 5 sectors less one frame, its last track its final 5 sectors
+        // (588 frames a sector); a track too short for that leaves nothing to sum and gives 0.
         ulong sum = 0;
-        int startSkip = 15000;
-        int endSkip   = 15000;
+        int frames = samples.Length / 2;
+        int startSkip = isFirstTrack ? 5 * 588 - 1 : 0;
+        int endSkip   = isLastTrack ? 5 * 588 : 0;
         int i0 = startSkip;
-        int i1 = samples.Length - endSkip;
+        int i1 = frames - endSkip;
 
         for (int i = i0; i < i1; i++)
         {
-            // The sample is read as unsigned 16 bits and weighted by its index in the array, so
-            // the result depends on the array starting at the track's first sample.
-            uint baseVal = (ushort)samples[i];
-            sum += baseVal * (uint)i;
+            // The frame is read as 32 bits, left sample low and right high, and weighted by its
+            // 1-based position in the track, so the array must start at the track's first sample.
+            uint baseVal = (ushort)samples[2 * i] | ((uint)(ushort)samples[2 * i + 1] << 16);
+            sum += baseVal * (uint)(i + 1);
         }
 
         // Only the low 32 bits of the 64-bit sum are kept.
@@ -89,6 +90,8 @@ public static class AccurateRipHelper
     public static uint GetTrackChecksum(
         int driveNumber,
         int trackNumber,
+        bool isFirstTrack,
+        bool isLastTrack,
         Action<int>? onPercent = null,
         CancellationToken cancellationToken = default)
     {
@@ -143,7 +146,7 @@ public static class AccurateRipHelper
                 }
             }
 
-            return ComputeAccurateRipV1(middleSamples.ToArray());
+            return ComputeAccurateRipV1(middleSamples.ToArray(), isFirstTrack, isLastTrack);
         }
         finally
         {
