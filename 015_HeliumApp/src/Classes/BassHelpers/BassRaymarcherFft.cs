@@ -66,7 +66,8 @@ public static class BassRaymarcherFft
     {
         var player = ServiceLocator.Instance.BassPlayer;
 
-        var fftData = new float[fftSize];
+        // Sized for the 4096 values the native call always writes, however few are asked for.
+        var fftData = new float[Math.Max(fftSize, 4096)];
         var linearDb = new float[fftSize];
         var normalizedData = new float[fftSize];
 
