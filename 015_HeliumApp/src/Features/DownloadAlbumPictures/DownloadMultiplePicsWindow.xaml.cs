@@ -252,8 +252,11 @@ namespace Helium.App.Features.DownloadAlbumPictures
             }
 
             GeneralAppHelpers.SaveWindowState(this, GetType().Name);
-            // Persists the limit for the next window; throws if the box was left empty.
-            HeliumGlobal.Instance.MaximumPicturesToDownload = (int)PicsUpDown.Value.Value;
+            // Persists the limit for the next window; an empty box keeps the stored one.
+            if (PicsUpDown.Value.HasValue)
+            {
+                HeliumGlobal.Instance.MaximumPicturesToDownload = (int)PicsUpDown.Value.Value;
+            }
         }
 
         private void RadListBox_OnSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)

@@ -250,8 +250,10 @@ namespace Helium.App.Features.DownloadMultiplePics
                 displayAlbum.DeleteTempFiles();
             }
             GeneralAppHelpers.SaveWindowState(this, GetType().Name);
-            // The chosen limit is saved so the next window opens with it.
-            HeliumGlobal.Instance.MaximumPicturesToDownload = (int)PicsUpDown.Value;
+            // The chosen limit is saved so the next window opens with it; an empty box keeps the
+            // stored one.
+            if (PicsUpDown.Value.HasValue)
+                HeliumGlobal.Instance.MaximumPicturesToDownload = (int)PicsUpDown.Value;
         }
 
         private void RadListBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
