@@ -51,9 +51,9 @@ namespace Helium.App.Features.Options.WebService
 
         public void SaveSettings()
         {
-            // Throws if the port box is empty; the Open port button checks HasValue, but this does
-            // not.
-            HeliumGlobal.Instance.WebservicePort = (int) PortUpDown.Value.Value;
+            // An empty port box keeps the stored port, as the Open port button also checks HasValue.
+            if (PortUpDown.Value.HasValue)
+                HeliumGlobal.Instance.WebservicePort = (int) PortUpDown.Value.Value;
         }
 
         private void ButtonBase_OnClick(object sender, RoutedEventArgs ea)
