@@ -163,7 +163,7 @@ public partial class RestoreSqlServerPage : Page, IRestorePage
 		{
 			//Save connection data
 			var manager = ConnectionDataManager.Instance;
-			// Saved as SqlServerExpress, which the in-use check does not match.
+			// Saved as SQLServer, the type the in-use check in UpdateCanProceed matches.
 			connectionData.DatabaseType = DatabaseTypes.SQLServer;
 			manager.ConnectionData = connectionData;
 			var databaseSettingsFile = TalrofenHelpers.DatabaseSettingsFile;
