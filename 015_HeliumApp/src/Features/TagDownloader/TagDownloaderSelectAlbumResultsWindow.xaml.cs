@@ -12,9 +12,10 @@ namespace Helium.App.Features.TagDownloader;
 
 public partial class TagDownloaderSelectAlbumResultsWindow
 {
-    public TagDownloaderSelectAlbumResultsWindow(TrackDownloadPayload payload)
+    public TagDownloaderSelectAlbumResultsWindow(TrackDownloadPayload payload, int sourceAlbumId)
     {
         Payload = payload;
+        SourceAlbumId = sourceAlbumId;
 
         InitializeComponent();
 
@@ -101,7 +102,6 @@ public partial class TagDownloaderSelectAlbumResultsWindow
 
     private void ViewHeliumAlbum_Click(object sender, RoutedEventArgs e)
     {
-        // SourceAlbumId is never assigned here, so it holds the int default of 0.
         ViewHeliumAlbumWindow.ViewAlbum(SourceAlbumId);
     }
 }
