@@ -141,11 +141,11 @@ namespace Helium.App.Features.TagDownloader
                 NewValue = newItem.Album,
                 TrackNumber = trackNr + 1
               });
-
-            // The track number only advances for compared tracks, so out-of-range tracks do not
-            // shift the numbering.
-            trackNr++;
           }
+
+          // The track number advances for every downloaded track, so a skipped out-of-range track
+          // still moves the next one on to its own library index.
+          trackNr++;
         }
 
         // Sorting by track number keeps the Track groups in album order.
