@@ -80,7 +80,8 @@ public static class PluginService
 
                         // The plugin value replaces the file value whenever it is non-empty or
                         // positive. This assumes the plugin property has the same type as the tag
-                        // property, or the cast throws.
+                        // property, or the cast throws. Float (Bpm) arrives from plugins as text, so
+                        // only a float plugin value is taken there.
                         case PluginMergeMode.Merge:
                             switch (tagItemPropValue)
                             {
@@ -107,7 +108,7 @@ public static class PluginService
 
                                     break;
                                 case float:
-                                    if ((float?)pluginPropValue > 0)
+                                    if (pluginPropValue is float and > 0)
                                     {
                                         ObjectHelpers.SetPropValue(track, propName, pluginPropValue);
                                     }
