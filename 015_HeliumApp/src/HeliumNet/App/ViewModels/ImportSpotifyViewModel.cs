@@ -79,10 +79,8 @@ namespace HeliumNet.App.ViewModels
                     // Only the first selected track is used, even if several are returned.
                     var newTrack = result.FirstOrDefault();
 
-                    // The command parameter is the Id of the row to correct. Once the row is
-                    // corrected, its Id becomes the chosen library DetailId, so that new value is
-                    // what is passed on any later correction of the same row.
-                    var original = DisplayMatches.FirstOrDefault(x => x.Id == (int)o);
+                    // The command parameter is the row's Index (unmatched rows all carry Id -1).
+                    var original = DisplayMatches.FirstOrDefault(x => x.Index == (int)o);
 
                     original.Artist = newTrack.Artist;
                     original.Title = newTrack.Title;
