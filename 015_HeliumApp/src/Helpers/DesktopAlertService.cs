@@ -32,16 +32,16 @@ public static class DesktopAlertService
 
     try
     {
-      var alert = new RadDesktopAlert
-      {
-        Header = title,
-        Content = message,
-        ShowDuration = HeliumGlobal.Instance.DesktopAlertTime * 1000
-      };
-
       // Failures raised on the calling thread are logged as warnings and not rethrown.
       GeneralAppHelpers.InvokeOnUiThread(() =>
       {
+        var alert = new RadDesktopAlert
+        {
+          Header = title,
+          Content = message,
+          ShowDuration = HeliumGlobal.Instance.DesktopAlertTime * 1000
+        };
+
         var manager = new RadDesktopAlertManager();
         manager.ShowAlert(alert, true);
       });
