@@ -46,21 +46,21 @@ public partial class DatabaseOptionsPage : Page, IOptionsPage
     public void SaveSettings()
     {
         HeliumGlobal.Instance.SqLiteDisablePooling = DisablePoolingSQLiteCb.IsChecked.GetValueOrDefault();
-        // The up-downs are integer-only with a minimum of 0, so the cast keeps the shown number.
-        // Value.Value needs the control to hold a value, so an emptied box throws here.
-        HeliumGlobal.Instance.SqLitePoolSize = (int)SQLiteMaxPoolsUpDown.Value.Value;
-        HeliumGlobal.Instance.SqLiteConnectionTimeout = (int)SQLiteTimeoutUpDown.Value.Value;
+        // The up-downs are integer-only with a minimum of 0, so the cast keeps the shown number;
+        // an emptied box keeps the stored value.
+        HeliumGlobal.Instance.SqLitePoolSize = (int)(SQLiteMaxPoolsUpDown.Value ?? HeliumGlobal.Instance.SqLitePoolSize);
+        HeliumGlobal.Instance.SqLiteConnectionTimeout = (int)(SQLiteTimeoutUpDown.Value ?? HeliumGlobal.Instance.SqLiteConnectionTimeout);
 
         HeliumGlobal.Instance.MySqlDisablePooling = DisablePoolingMySQLCb.IsChecked.GetValueOrDefault();
-        HeliumGlobal.Instance.MySqlPoolSize = (int)MySqlMaxPoolsUpDown.Value.Value;
+        HeliumGlobal.Instance.MySqlPoolSize = (int)(MySqlMaxPoolsUpDown.Value ?? HeliumGlobal.Instance.MySqlPoolSize);
         HeliumGlobal.Instance.MySqlUseCompression = UseCompressionMySQLCb.IsChecked.GetValueOrDefault();
         HeliumGlobal.Instance.ValidateConnections = ValidateConnectionsMySQLCb.IsChecked.GetValueOrDefault();
-        HeliumGlobal.Instance.MySqlConnectionTimeout = (int)MySqlTimeoutUpDown.Value.Value;
+        HeliumGlobal.Instance.MySqlConnectionTimeout = (int)(MySqlTimeoutUpDown.Value ?? HeliumGlobal.Instance.MySqlConnectionTimeout);
         HeliumGlobal.Instance.MySqlToolsPath = MySqlToolsPathTb.Text;
         
         HeliumGlobal.Instance.PostgreDisablePooling = DisablePoolingPostgreCb.IsChecked.GetValueOrDefault();
-        HeliumGlobal.Instance.PostgrePoolSize = (int)PostgreMaxPoolsUpDown.Value.Value;
-        HeliumGlobal.Instance.PostgreConnectionTimeout = (int)PostgreTimeoutUpDown.Value.Value;
+        HeliumGlobal.Instance.PostgrePoolSize = (int)(PostgreMaxPoolsUpDown.Value ?? HeliumGlobal.Instance.PostgrePoolSize);
+        HeliumGlobal.Instance.PostgreConnectionTimeout = (int)(PostgreTimeoutUpDown.Value ?? HeliumGlobal.Instance.PostgreConnectionTimeout);
     }
     
     private void MySqlToolsBrowseButtonBase_OnClick(object sender, RoutedEventArgs e)

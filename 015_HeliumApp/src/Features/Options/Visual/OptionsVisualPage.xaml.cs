@@ -426,7 +426,7 @@ namespace Helium.App.Features.Options.Visual
             // General tab
             HeliumGlobal.Instance.ShowAlerts = ShowAlertsCheckbox.IsChecked ?? false;
 			HeliumGlobal.Instance.ShowAlertsOnlyWhenHeliumIsNotActive = ShowAlertsNotActiveCheckbox.IsChecked ?? false;
-			HeliumGlobal.Instance.DesktopAlertTime = (int)DesktopAlertDisplayTimeUpDown.Value.Value;
+			HeliumGlobal.Instance.DesktopAlertTime = (int)(DesktopAlertDisplayTimeUpDown.Value ?? HeliumGlobal.Instance.DesktopAlertTime);
 
             // The theme is only written when an item with a string Tag is selected. Otherwise the
             // previously stored theme file name is kept.
