@@ -39,10 +39,9 @@ namespace Helium.App.ViewModels
             {
                 List<HeliumTrack> res = SelectItemWindow.SelectTracks();
 
-                if (res != null)
+                // OK with nothing selected returns an empty list, which changes nothing.
+                if (res != null && res.Count > 0)
                 {
-                    // When the window returns an empty list, this is null and the property reads
-                    // below will throw.
                     HeliumTrack heliumTrack = res.FirstOrDefault();
                     // The command parameter is the row's Index (unmatched rows all carry Id -1).
                     SpotifyDisplayTrack? selectedSourceTrack = DisplayMatches.FirstOrDefault(x => x.Index == (int)o);

@@ -74,7 +74,7 @@ namespace HeliumNet.App.ViewModels
             {
                 var result = SelectItemWindow.SelectTracks();
 
-                if (result != null)
+                if (result != null && result.Count > 0)
                 {
                     // Only the first selected track is used, even if several are returned.
                     var newTrack = result.FirstOrDefault();
