@@ -506,25 +506,25 @@ public partial class MyComputerTracklistControl
         // Natural ordering compares digit runs as numbers, so file names ending 2, 10, 100 keep
         // that order instead of 10, 100, 2. Each click moves the column's sort state one step
         // along a three-state cycle.
-        if (e.OldSortingState == SortingState.Descending)
+        if (e.OldSortingState == SortingState.None)
         {
-            e.NewSortingState = SortingState.None;
+            e.NewSortingState = SortingState.Ascending;
             tracks = e.Column.UniqueName == "Path"
                 ? tracks.OrderBy(x => x.Path, comparer)
                 : tracks.OrderBy(x => x.Filename, comparer);
         }
-        else if (e.OldSortingState == SortingState.None)
+        else if (e.OldSortingState == SortingState.Ascending)
         {
-            e.NewSortingState = SortingState.Ascending;
+            e.NewSortingState = SortingState.Descending;
             tracks = e.Column.UniqueName == "Path"
                 ? tracks.OrderByDescending(x => x.Path, comparer)
                 : tracks.OrderByDescending(x => x.Filename, comparer);
         }
         else
         {
-            // Leaving Ascending only advances the state and keeps the current order, so no re-sort
+            // Leaving Descending only clears the state and keeps the current order, so no re-sort
             // happens on this click.
-            e.NewSortingState = SortingState.Descending;
+            e.NewSortingState = SortingState.None;
             e.Cancel = true;
             return;
         }

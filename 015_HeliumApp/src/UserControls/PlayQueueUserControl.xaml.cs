@@ -393,7 +393,7 @@ public partial class PlayQueueUserControl : HelpBaseUserControl, IEventListener,
             {
                 return TalrofenHelpers.PlayqueueColumnsDockedFile;
             }
-            return TalrofenHelpers.PlaylistColumnsFile;
+            return TalrofenHelpers.PlayqueueColumnsFile;
         }
     }
 

@@ -351,7 +351,7 @@ namespace Helium.App.Views
                 // in its own file.
                 if (HeliumGlobal.Instance.PlayQueueIsDocked)
                     return TalrofenHelpers.PlayqueueColumnsDockedFile;
-                return TalrofenHelpers.PlaylistColumnsFile;
+                return TalrofenHelpers.PlayqueueColumnsFile;
             }
         }
 
