@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Helium.Abstractions.Interfaces;
 using Helium.Abstractions.Types;
 using Helium.Core.Utils.Win.Convert;
@@ -98,6 +99,16 @@ namespace Helium.Core.Utils.Win.Tests
             Assert.Equal(fresh.OutputFile, converter.TempFilename);
         }
 
+        [Fact]
+        public void InitEncoder_Wma_FollowsTheWmaBitrateModeNotTheMp3One()
+        {
+            var settings = DispatchProxy.Create<IEncoderSettings, Mp3CbrWmaVbrSettings>();
+
+            var wma = new ConvertFile(this, settings, _log).InitEncoder(0, _song, new ConversionParameters { ConversionMode = ConversionModes.WMA });
+
+            Assert.True(Assert.IsType<EncoderWMA>(wma).WMA_UseVBR);
+        }
+
         [Theory]
         [InlineData(ConversionModes.WavPack, ".wv", ".wv")]
         [InlineData(ConversionModes.M4A, ".m4a", ".m4a")]
@@ -154,6 +165,14 @@ namespace Helium.Core.Utils.Win.Tests
             public void UpdateUi(int value) { }
 
             public void UpdateUiMultipleSteps(int value, int totalSteps, int currentStep, int subValue = 0, int subTotal = 0) => Steps.Add((value, totalSteps, currentStep));
+        }
+
+        // MP3 at a constant bitrate, WMA at a variable one (WmaUseConstantBitrate false); every other setting its default.
+        public class Mp3CbrWmaVbrSettings : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args) =>
+                targetMethod.Name == "get_Mp3UseConstantBitrate" ? true
+                : targetMethod.ReturnType.IsValueType ? Activator.CreateInstance(targetMethod.ReturnType) : null;
         }
 
         private sealed class GainSettings : ICustomGainSettings

@@ -940,20 +940,20 @@ namespace Helium.App.UserControls
         }
 
         /// <summary>
-        /// The menu item's Tag is the key into this table. Codes 0 and 1 both create a folder. A
-        /// Tag outside 0 to 6 throws KeyNotFoundException.
+        /// The menu item's Tag (a CogMenuItems value) is the key into this table. A Tag outside 0
+        /// to 6 throws KeyNotFoundException.
         /// </summary>
         private void RadMenuItem_OnClick(object sender, RadRoutedEventArgs e)
         {
             Dictionary<int, RelayCommand> actions = new Dictionary<int, RelayCommand>
             {
-                {0, _vm.NewFolderCommand},
+                {0, _vm.NewPlaylistCommand},
                 {1, _vm.NewFolderCommand},
                 {2, _vm.ImportPlaylistsCommand},
                 {3, _vm.ExportPlaylistsCommand},
-                {4, _smpVm.NewFolderCommand},
+                {4, _vm.ImportPlaylistsSpotifyCommand},
                 {5, _smpVm.NewSmartPlaylistCommand},
-                {6, _vm.ImportPlaylistsSpotifyCommand},
+                {6, _smpVm.NewFolderCommand},
             };
             int buttonCode = (int)((RadMenuItem) sender).Tag;
             actions[buttonCode]?.Execute(null);

@@ -429,9 +429,9 @@ public partial class AlbumViewModel : Telerik.Windows.Controls.ViewModelBase
         var topTen = genres.Take(10).ToList();
 
         var topTenTotal = topTen.Sum(g => g.Count);
-        // "Other" is whatever TotalAlbumCount leaves after the top ten. It is added only when that
+        // "Other" is whatever the album count leaves after the top ten. It is added only when that
         // remainder is positive.
-        var otherCount = TotalAlbumCount - topTenTotal;
+        var otherCount = _insightsAlbums.Count - topTenTotal;
         var all = new List<GenreAlbumCount>(topTen);
         if (otherCount > 0)
         {

@@ -365,7 +365,7 @@ namespace Helium.App.Classes
                 {
                     var encoder = new EncoderWMA(stream)
                     {
-                        WMA_UseVBR = !_encoderSettings.Mp3UseConstantBitrate,
+                        WMA_UseVBR = !_encoderSettings.WmaUseConstantBitrate,
                         WMA_Bitrate = _encoderSettings.WmaConstantBitrateActual,
                         WMA_VBRQuality = _encoderSettings.WmaVbrActual
                     };

@@ -324,7 +324,7 @@ namespace Helium.App.Classes
                     return encMp3;
                 case ConversionModes.Wma:
                     var encWma = new EncoderWMA(stream);
-                    encWma.WMA_UseVBR = !_encoderSettings.Mp3UseConstantBitrate;
+                    encWma.WMA_UseVBR = !_encoderSettings.WmaUseConstantBitrate;
                     encWma.WMA_Bitrate = _encoderSettings.WmaConstantBitrateActual;
                     encWma.WMA_VBRQuality = _encoderSettings.WmaVbrActual;
                     encWma.InputFile = null;
@@ -385,7 +385,7 @@ namespace Helium.App.Classes
                     }
                     else if (parameters.ConversionMode == ConversionModes.Mp4)
                     {
-                        encAac.FAAC_Quality = _encoderSettings.RemappedAacQuality(_encoderSettings.AACQuality);
+                        encAac.FAAC_Quality = _encoderSettings.RemappedAacQuality(_encoderSettings.Mp4Quality);
                         newExt = ".mp4";
                     }
                     NewFilename = Path.ChangeExtension(source, newExt);

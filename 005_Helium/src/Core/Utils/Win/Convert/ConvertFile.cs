@@ -439,7 +439,7 @@ namespace Helium.Core.Utils.Win.Convert
         {
             var wma = new EncoderWMA(stream)
             {
-                WMA_UseVBR = !_encoderSettings.Mp3UseConstantBitrate,
+                WMA_UseVBR = !_encoderSettings.WmaUseConstantBitrate,
                 WMA_Bitrate = _encoderSettings.WmaConstantBitrateActual,
                 WMA_VBRQuality = _encoderSettings.WmaVbrActual,
                 InputFile = null
