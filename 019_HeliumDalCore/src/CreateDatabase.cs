@@ -18,7 +18,7 @@ namespace Helium.Dal.Core
     {
         private const string CS_SQLSERVER = "Data Source={0};Initial Catalog={1};Integrated Security=True;Connection Timeout=10";
         private const string CS_SQLSERVER_SQL_AUTH = "Data Source={0};Initial Catalog={1};User ID=\"{2}\";Password=\"{3}\";Connection Timeout=10";
-        private const string CS_MYSQL = "SERVER={0}{1};USER ID={2};PASSWORD={3};PORT={4}";
+        private const string CS_MYSQL = "SERVER={0};USER ID={1};PASSWORD={2};PORT={3}";
         private const string CS_SQLSERVER_CE = "Data Source={0};Persist Security Info=False;Max Database Size=2048;Max Buffer Size=4096";
 
         public const string SQL_GET_SQLSERVER_DATABASES = "SELECT name FROM sys.databases";
@@ -40,16 +40,16 @@ namespace Helium.Dal.Core
                 switch (connectionData.DatabaseType)
                 {
                     case DatabaseTypes.SqlServerCe:                        
-                        // The format placeholders in these strings are never filled in, so the
-                        // connections receive the raw templates.
-                        return new SqlCeConnection(CS_SQLSERVER_CE);                        
+                        return new SqlCeConnection(string.Format(CS_SQLSERVER_CE, connectionData.Filename));                        
                     case DatabaseTypes.SqlServer2008:
+                        // The server connections name no library database (master on SQL Server),
+                        // since the one looked for may not exist yet.
                         if(!string.IsNullOrEmpty(connectionData.Username))
-                            return new SqlConnection(CS_SQLSERVER_SQL_AUTH);
+                            return new SqlConnection(string.Format(CS_SQLSERVER_SQL_AUTH, connectionData.Server, "master", connectionData.Username, connectionData.Password));
 
-                        return new SqlConnection(CS_SQLSERVER);
+                        return new SqlConnection(string.Format(CS_SQLSERVER, connectionData.Server, "master"));
                     case DatabaseTypes.MySql:
-                        return new MySqlConnection(CS_MYSQL);
+                        return new MySqlConnection(string.Format(CS_MYSQL, connectionData.Server, connectionData.Username, connectionData.Password, connectionData.Port));
                     default:
                         return null;
                 }

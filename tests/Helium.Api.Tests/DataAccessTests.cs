@@ -423,6 +423,25 @@ namespace Helium.Api.Tests
             Assert.Equal(new[] { "Rock" }, smartPlaylists.GetByFolder().Select(p => p.Name));
         }
 
+        [Fact]
+        public async Task AiSmartPlaylistWithAMinimumRatingKeepsTheHigherRatedTracks()
+        {
+            using var library = new Library();
+            library.Album(1, "Album", "Artist", new DateTime(2020, 1, 1));
+            foreach (var (id, rating) in new[] { (10, 102), (11, 204), (12, 255) })
+            {
+                library.Track(id, 1, "Track " + id, "Artist");
+                library.Sql("UPDATE tblRating SET Rating = @rating WHERE Detail_ID = @id", ("@rating", rating), ("@id", id));
+            }
+            var definition = Helium.Api.Common.Ai.Tools.AiSmartPlaylistBuilder.Build(new Helium.Api.Common.Ai.Tools.AiSmartPlaylistCriteria { MinRating = 4 });
+
+            var smartPlaylists = new Helium.Dal.Core.Repositories.SmartPlaylistsRepository(
+                new Helium.Dal.Core.Connection(library.Db.ConnectionData, library.Db.Props), library.Helpers, null);
+            var tracks = await smartPlaylists.GetTracksForSmartPlaylist(definition, new QueryEngine(library.Helpers, library.Db.ConnectionData, null));
+
+            Assert.Equal(new[] { 11, 12 }, tracks.OrderBy(i => i));
+        }
+
         [Theory]
         [InlineData("/home/Music/Rock/A", "/home/Music/Rock/B", "/home/Music/Jazz")]
         [InlineData("C:\\Music\\Rock\\A\\", "C:\\Music\\Rock\\B\\", "C:\\Music\\Jazz\\")]

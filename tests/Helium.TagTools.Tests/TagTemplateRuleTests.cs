@@ -88,6 +88,14 @@ public class TagTemplateRuleTests
     }
 
     [Fact]
+    public void TheArtistOfAnAlbumTemplateIsTheAlbumArtistsName()
+    {
+        var album = new HelperAlbum { AlbumArtist = "The Beatles", ArtistSortOrder = "Beatles, The", AlbumName = "Abbey Road" };
+        Assert.Equal("The Beatles - Abbey Road", Tools.TagToString().ApplyStringTemplate(album, "{{ARTIST}} - {{ALBUM}}", new TagToStringExtraData()));
+        Assert.Equal("The Beatles - Abbey Road", Tools.TagToFilename().ApplyStringTemplate(album, "{{ARTIST}} - {{ALBUM}}"));
+    }
+
+    [Fact]
     public void AFileWithoutTagSettersIsRefusedBeforeAnyChange()
     {
         IIMAudioFile readOnly = DispatchProxy.Create<IIMAudioFile, ReadOnlyAudioFile>();

@@ -61,8 +61,7 @@ namespace Helium.TagToString.FieldParsers
                 case "ALBUMVERSION":
                     return BuildField(field, neonAlbum.AlbumVersion);
                 case "ARTIST":
-                    // The ARTIST field returns the artist sort order, not the album artist.
-                    return BuildField(field, neonAlbum.ArtistSortOrder);
+                    return BuildField(field, neonAlbum.AlbumArtist);
                 case "LABEL":
                     return BuildField(field, neonAlbum.AlbumLabel);
                 case "RATING_TEXT":

@@ -33,9 +33,7 @@ namespace Helium.Dal.Core.Repositories
 
         public AutoEnqueueModes Key
         {
-            // Registered below under the year mode, not this key, so this value is never read by
-            // that lookup.
-            get { return AutoEnqueueModes.AddRandomTracksSameGenre; }
+            get { return AutoEnqueueModes.AddRandomTracksSameYear; }
         }
 
         public async Task<IEnumerable<int>> AquireTracks(IAutoEnqueueSettings settings,int currentId,int userId, AdvancedSearchFieldHolder filter, HashSet<int> filteredTracks)

@@ -54,8 +54,7 @@ namespace Lornevik.Feature.TagToFilename.FieldParsers
                 case "ALBUM-SO": return BuildField(field, neonAlbum.AlbumSortOrder);
                 case "ALBUMSUBTITLE": return BuildField(field, neonAlbum.AlbumSubtitle);
                 case "ALBUMVERSION": return BuildField(field, neonAlbum.AlbumVersion);
-                // ARTIST gives the artist sort order, not a display name.
-                case "ARTIST": return BuildField(field, neonAlbum.ArtistSortOrder);
+                case "ARTIST": return BuildField(field, neonAlbum.AlbumArtist);
                 case "LABEL": return BuildField(field, neonAlbum.AlbumLabel);
                 case "RATING_TEXT": return BuildField(field, neonAlbum.RatingText);
                 case "RATING": return BuildField(field, (int)neonAlbum.Rating, false);

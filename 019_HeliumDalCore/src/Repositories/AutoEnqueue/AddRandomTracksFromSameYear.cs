@@ -35,7 +35,6 @@ namespace Helium.Dal.Core.Repositories.AutoEnqueue
 
         public AutoEnqueueModes Key
         {
-            // This returns the same key as the genre provider.
             get { return AutoEnqueueModes.AddRandomTracksFromSameReleaseYear; }
         }
 

@@ -138,8 +138,7 @@ namespace Helium.Dal.Core.Repositories.Base
         }
 
         /// <summary>
-        /// Runs on a new connection, so the date format set first on another connection does not
-        /// apply to this query.
+        /// Runs on a new connection; on SQL Server the date format is set in the same batch.
         /// </summary>
         public object ExecuteScalar(string query)
         {
@@ -147,7 +146,7 @@ namespace Helium.Dal.Core.Repositories.Base
             if (Connection.DatabaseType == DatabaseTypes.SQLServer)
             {
                 string sql = "SET DATEFORMAT mdy;";
-                ExecuteNonQuery(sql);
+                query = sql + " " + query;
             }
 
             if (ExtendedLogging != null) ExtendedLogging.ActiveSql = query;

@@ -307,10 +307,10 @@ namespace Helium.Dal.Core.Repositories.Base
             // Hack. This is really ugly hack. And it should not be here.
             if (_connectionData.DatabaseType == DatabaseTypes.SQLServer)
             {
-                // Runs on its own connection through ExecuteNonQuery, so the setting does not
-                // carry over to the connection that runs the query.
+                // Sent in the same batch, so the setting applies on the connection that runs the
+                // query.
                 string sql = "SET DATEFORMAT mdy;";
-                ExecuteNonQuery(sql);
+                query = sql + " " + query;
             }
             using (var connection = GetConnection())
             {

@@ -382,13 +382,12 @@ namespace Helium.Api.Dal.Core.V4.Base
 
         public object ExecuteScalar(string query)
         {
-            // On SQL Server, SET DATEFORMAT is sent through ExecuteNonQuery, which opens its own
-            // connection. ExecuteScalarEx then runs the query on another connection from
-            // GetConnection.
+            // On SQL Server, SET DATEFORMAT goes in the same batch as the query, so the query
+            // runs on the connection that has the date format set.
             if (_connectionData.DatabaseType == DatabaseTypes.SQLServer)
             {
                 var formatLocaleQuery = "SET DATEFORMAT mdy;";
-                ExecuteNonQuery(formatLocaleQuery);
+                query = formatLocaleQuery + " " + query;
             }
             return ExecuteScalarEx(query);
         }

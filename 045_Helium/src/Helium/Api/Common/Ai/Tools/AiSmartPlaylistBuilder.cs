@@ -39,7 +39,7 @@ public sealed record AiSmartPlaylistCriteria
 /// Converts simple, AI-friendly playlist criteria into the engine's smart-playlist
 /// criteria tree (<see cref="SmartPlaylistContainer"/>). Each criterion becomes one
 /// field holder, all combined with AND. The rating maps onto the engine's
-/// "Between" rating operator with equal bounds, so a tier matches precisely.
+/// "is at least" rating operator, so the tier and every higher one match.
 /// </summary>
 public static class AiSmartPlaylistBuilder
 {
@@ -94,16 +94,16 @@ public static class AiSmartPlaylistBuilder
         if (criteria.MinRating is > 0)
         {
             // Clamps to 0..5, then doubles and rounds to half-star steps, e.g. 3.7 gives 7.4,
-            // stored as 7; 5.5 clamps to 5 and gives 10. Both bounds get the same value, so only
-            // that one step matches.
-            var exact = (int)Math.Round(Math.Clamp(criteria.MinRating.Value, 0.0, 5.0) * 2);
+            // stored as 7; 5.5 clamps to 5 and gives 10. Both params get the same value because
+            // only the at-least operator is used.
+            var minimum = (int)Math.Round(Math.Clamp(criteria.MinRating.Value, 0.0, 5.0) * 2);
             holders.Add(new AdvancedSearchFieldHolder
             {
                 AdvancedSearchField = RatingField,
                 ExpressionCombineField = And(),
-                RatingOperator = new RatingArgumentField { Operator = RatingOperators.IsInTheRange },
-                RatingParam1 = exact,
-                RatingParam2 = exact,
+                RatingOperator = new RatingArgumentField { Operator = RatingOperators.IsAtLeast },
+                RatingParam1 = minimum,
+                RatingParam2 = minimum,
             });
         }
 
