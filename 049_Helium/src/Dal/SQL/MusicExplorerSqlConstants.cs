@@ -232,7 +232,7 @@ namespace Helium.Dal.SQL
         public static string WHERE_UNTAGGED_ARTIST = "tblDetail.artist is null OR tblDetail.artist = ''";
         public static string WHERE_UNTAGGED_ALBUM = "tblDetail.album is null OR tblDetail.album = ''";
         public static string WHERE_UNTAGGED_GENRE = "tblDetail.genre is null OR tblDetail.genre = ''";
-        public static string WHERE_UNTAGGED_RATING = "tblRating.Rating IS NOT NULL AND tblRating.User_Id = {0}";
+        public static string WHERE_UNTAGGED_RATING = "tblRating.Rating IS NULL AND tblRating.User_Id = {0}";
         public static string WHERE_UNTAGGED_MOOD = "tblDetail.mood is null OR tblDetail.mood = ''";
         public static string WHERE_UNTAGGED_SITUATION = "tblDetail.situation is null OR tblDetail.situation = ''";
         public static string WHERE_UNTAGGED_TEMPO = "tblDetail.tempo is null OR tblDetail.tempo = ''";

@@ -426,9 +426,9 @@ public static class GeneralSqlRepository
 		return "UPDATE tblVolumes SET path=@path WHERE collection_id=@id";
 	}
 
-	public static string GetUniqueTable()
+	public static string GetUniqueTable(string fieldName, string tableName)
 	{
-		return "SELECT DISTINCT @fieldname FROM @tablename";
+		return "SELECT DISTINCT " + fieldName + " FROM " + tableName;
 	}
 
 	public static string UpdateAlbumPicture()

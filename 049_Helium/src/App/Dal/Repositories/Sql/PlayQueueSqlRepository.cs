@@ -47,7 +47,9 @@ public static class PlayQueueSqlRepository
         // System is fixed at 1, so the queue is left out of every System=0 playlist list.
         return database switch
         {
-            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
+            DatabaseTypes.MySQL =>
+                @"INSERT INTO tblPlaylists (Name, Comment, `System`, User_Id) VALUES (@name, @comment, 1, @userid)",
+            DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.SQLite =>
                 @"INSERT INTO tblPlaylists (Name, Comment, System, User_Id) VALUES (@name, @comment, 1, @userid)",
             _ => string.Empty
         };

@@ -453,7 +453,7 @@ public static class PlaylistSqlRepository
         return database switch
         {
             DatabaseTypes.PostgreSQL or DatabaseTypes.SQLServer or DatabaseTypes.MySQL or DatabaseTypes.SQLite =>
-                @"DELETE FROM tblSmps WHERE smp_id=@plsid",
+                @"DELETE FROM tblSmpFolders WHERE folder_id=@plsid",
             _ => string.Empty
         };
 

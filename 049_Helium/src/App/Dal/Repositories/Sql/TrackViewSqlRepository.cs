@@ -305,17 +305,14 @@ public static class TrackViewSqlRepository
         return $"UPDATE tblDetail SET Album_ID=@albumid WHERE detail_id IN ({inStatement})";
     }
 
-    public static string UpdateAlbumNameForDetailIds()
+    public static string UpdateAlbumNameForDetailIds(string inStatement)
     {
-        // @inlist binds as one value, so IN matches a single id; a comma-separated string here is
-        // compared as one text value, not expanded into a list.
-        return $"UPDATE tblDetail SET album=@name WHERE detail_id IN (@inlist)";
+        return $"UPDATE tblDetail SET album=@name WHERE detail_id IN ({inStatement})";
     }
 
-    public static string UpdateAlbumArtistForDetailIds()
+    public static string UpdateAlbumArtistForDetailIds(string inStatement)
     {
-        // Same single-value binding of @inlist as in UpdateAlbumNameForDetailIds.
-        return $"UPDATE tblDetail SET albumartist=@name WHERE detail_id IN (@inlist)";
+        return $"UPDATE tblDetail SET albumartist=@name WHERE detail_id IN ({inStatement})";
     }
     public static string GetLabelTracks()
     {
