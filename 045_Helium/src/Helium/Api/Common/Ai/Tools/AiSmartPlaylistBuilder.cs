@@ -94,8 +94,8 @@ public static class AiSmartPlaylistBuilder
         if (criteria.MinRating is > 0)
         {
             // Clamps to 0..5, then doubles and rounds to half-star steps, e.g. 3.7 gives 7.4,
-            // stored as 7; 5.5 clamps to 5 and gives 10. Both params get the same value because
-            // only the at-least operator is used.
+            // stored as 7; 5.5 clamps to 5 and gives 10. The at-least operator reads the first
+            // param only.
             var minimum = (int)Math.Round(Math.Clamp(criteria.MinRating.Value, 0.0, 5.0) * 2);
             holders.Add(new AdvancedSearchFieldHolder
             {
