@@ -366,6 +366,55 @@ public class TagRoundTripTests : IDisposable
     }
 
     /// <summary>
+    /// An ID3v2.4 tag may end in a 10-byte footer (flag bit 4); the footer belongs to the tag, so a
+    /// write replaces it with the tag and keeps the audio as it was.
+    /// </summary>
+    [Fact]
+    public void An_id3v24_footer_is_replaced_with_the_tag_and_not_kept_before_the_audio()
+    {
+        var path = Path.Combine(_folder, "footer.mp3");
+        byte[] frame = [.. "TIT2"u8, 0, 0, 0, 6, 0, 0, 0, .. "Title"u8];
+        File.WriteAllBytes(path, [.. "ID3"u8, 4, 0, 0x10, 0, 0, 0, 16, .. frame, .. "3DI"u8, 4, 0, 0x10, 0, 0, 0, 16, .. AudioFiles.Mp3()]);
+        Assert.Equal("Title", _factory.Load(path).Title);
+
+        WriteTags(path, a => a.SetTitle("New title"));
+
+        var read = (IMAudioFile)_factory.Load(path);
+        Assert.Equal("New title", read.Title);
+        Assert.Equal(AudioFiles.Mp3(), File.ReadAllBytes(path)[(int)read.AudioStartPosition..(int)read.AudioEndPosition]);
+    }
+
+    /// <summary>
+    /// A "----" item is written in UTF-8 and its sizes count the UTF-8 bytes.
+    /// </summary>
+    [Fact]
+    public void An_m4a_custom_item_with_accented_text_reads_back()
+    {
+        var path = MakeFile(".m4a");
+
+        WriteTags(path, a =>
+        {
+            a.SetMusicBrainzArtistId("Bj\u00f6rk");
+            a.SetTitle("A title");
+        });
+
+        var read = _factory.Load(path);
+        Assert.Equal("Bj\u00f6rk", read.MusicBrainzArtistId);
+        Assert.Equal("A title", read.Title);
+        Assert.True(read.IsValid);
+    }
+
+    [Fact]
+    public void An_m4a_audio_file_url_reads_back()
+    {
+        var path = MakeFile(".m4a");
+
+        WriteTags(path, a => a.SetAudioFileUrl("https://example.com/track.m4a"));
+
+        Assert.Equal("https://example.com/track.m4a", _factory.Load(path).AudioFileUrl);
+    }
+
+    /// <summary>
     /// The Vorbis field mapping as Options › Tags saves it on OK and the program's start loads it.
     /// The mapping is shared, so the test sits with the tests that read Vorbis tags and restores it.
     /// </summary>

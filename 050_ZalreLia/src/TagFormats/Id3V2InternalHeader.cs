@@ -78,8 +78,7 @@ namespace ZalreLia.TagFormats
                     this.unsynchronization = ImTagHelpers.GetBit(flags, 7);
                     this.extendedHeader = ImTagHelpers.GetBit(flags, 6);
                     this.experimental = ImTagHelpers.GetBit(flags, 5);
-                    // footerPresent is set only when bits 4, 3, 2 and 0 are all set.
-                    this.footerPresent = ImTagHelpers.GetBit(flags, 4) && ImTagHelpers.GetBit(flags, 3) && ImTagHelpers.GetBit(flags, 2) && ImTagHelpers.GetBit(flags, 0);
+                    this.footerPresent = ImTagHelpers.GetBit(flags, 4);
 
                     byte[] tagSizeAsBytes = new byte[4];
                     tagSizeAsBytes = reader.ReadBytes(4);
@@ -128,8 +127,8 @@ namespace ZalreLia.TagFormats
                 if (this.exists == false)
                     return 0;
 
-                // Adds the 10 header bytes, e.g. a size of 4096 takes 4106 bytes on disk.
-                return this.tagSize + 10;
+                // Adds the 10 header bytes and the 10 footer bytes if present, e.g. a size of 4096 takes 4106 bytes on disk.
+                return this.tagSize + (this.footerPresent ? 20 : 10);
                
             }
         }

@@ -12,7 +12,7 @@ namespace ZalreLia.AudioFormats.Wma
         public string StringContent { get; set; }
         public bool BoolContent { get; set; }
         public int IntContent { get; set; }
-        public uint QWordContent { get; set; }
+        public ulong QWordContent { get; set; }
         public WmaPicture Picture { get; set; }
 
         /// <summary>

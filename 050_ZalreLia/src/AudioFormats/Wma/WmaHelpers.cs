@@ -263,8 +263,7 @@ namespace ZalreLia.AudioFormats.Wma
                         {
                             UInt64 longValue = BitConverter.ToUInt64(value, 0);
 
-                            // Only the low 32 bits of the 64-bit value are kept.
-                            wmaAttrib.QWordContent = (uint) longValue;
+                            wmaAttrib.QWordContent = longValue;
                             break;
                         }
 
@@ -395,7 +394,7 @@ namespace ZalreLia.AudioFormats.Wma
             return wmaAttribute != null ? wmaAttribute.IntContent : -1;
         }
 
-        public static uint QWordValue(List<WmaAttribute> list, string name)
+        public static ulong QWordValue(List<WmaAttribute> list, string name)
         {
             var wmaAttribute = list.FirstOrDefault(k => k.AttributeName == name);
             return wmaAttribute != null ? wmaAttribute.QWordContent : 0;

@@ -397,7 +397,7 @@ namespace ZalreLia.TagFormats.M4A
 
         protected override long getFrameSize()
         {
-            frameSize = 4 + 4 + 4 + 4 + 4 + Namespace.Length + 4 + 4 + 4 + Description.Length + 4 + 4 + 8 + Content.Length;
+            frameSize = 4 + 4 + 4 + 4 + 4 + System.Text.Encoding.UTF8.GetByteCount(Namespace) + 4 + 4 + 4 + System.Text.Encoding.UTF8.GetByteCount(Description) + 4 + 4 + 8 + System.Text.Encoding.UTF8.GetByteCount(Content);
             return frameSize;
         }
 
@@ -406,17 +406,17 @@ namespace ZalreLia.TagFormats.M4A
             int frameLength = M4AHelpers.GetBytes(stream, 4);
             string type = M4AHelpers.GetString(stream, 4);
             stream.Position += 4;
-            Namespace = M4AHelpers.GetString(stream, frameLength - 8 - 4);
+            Namespace = M4AHelpers.GetStringUtf8(stream, frameLength - 8 - 4);
 
             frameLength = M4AHelpers.GetBytes(stream, 4);
             type = M4AHelpers.GetString(stream, 4);
             stream.Position += 4;
-            Description = M4AHelpers.GetString(stream, frameLength - 8 - 4);
+            Description = M4AHelpers.GetStringUtf8(stream, frameLength - 8 - 4);
 
             frameLength = M4AHelpers.GetBytes(stream, 4);
             type = M4AHelpers.GetString(stream, 4);
             stream.Position += 8;
-            Content = M4AHelpers.GetString(stream, frameLength - 8 - 8);
+            Content = M4AHelpers.GetStringUtf8(stream, frameLength - 8 - 8);
         }
 
         public override void SaveToStream(Stream stream, IIMTagSettings session)
@@ -424,7 +424,7 @@ namespace ZalreLia.TagFormats.M4A
             M4AHelpers.WriteAtomHeader(stream, Key, (int)FrameSize);
             
             int zero = 0;
-            int length = Namespace.Length + 8 + 4;
+            int length = System.Text.Encoding.UTF8.GetByteCount(Namespace) + 8 + 4;
             string content = "mean";
             M4AHelpers.WriteBigEndian(stream, length);
             Byte[] data = System.Text.Encoding.UTF8.GetBytes(content);
@@ -433,7 +433,7 @@ namespace ZalreLia.TagFormats.M4A
             data = System.Text.Encoding.UTF8.GetBytes(Namespace);
             stream.Write(data, 0, data.Length);
 
-            length = Description.Length + 8 + 4;
+            length = System.Text.Encoding.UTF8.GetByteCount(Description) + 8 + 4;
             content = "name";
             M4AHelpers.WriteBigEndian(stream, length);
             data = System.Text.Encoding.UTF8.GetBytes(content);
@@ -442,7 +442,7 @@ namespace ZalreLia.TagFormats.M4A
             data = System.Text.Encoding.UTF8.GetBytes(Description);
             stream.Write(data, 0, data.Length);
 
-            length = Content.Length + 8 + 8;
+            length = System.Text.Encoding.UTF8.GetByteCount(Content) + 8 + 8;
             content = "data";
             M4AHelpers.WriteBigEndian(stream, length);
             data = System.Text.Encoding.UTF8.GetBytes(content);

@@ -928,7 +928,7 @@ namespace ZalreLia.TagFormats.M4A
         {
             get
             {
-                return getString("surl");
+                return getString("furl");
             }
         }
 
