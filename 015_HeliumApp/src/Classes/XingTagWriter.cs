@@ -155,7 +155,6 @@ namespace Helium.App.Classes
 
             // Write original file as backup just in case
             var backupFileName = "(backup)" + Path.GetFileName(filename);
-            backupFileName = FileSystemHelper.GenerateUniqueFilenameWithNumber(backupFileName);
             var folderPath = Path.GetDirectoryName(filename);
             // With no folder, this returns before anything is moved or written, so the file stays
             // unchanged.
@@ -164,6 +163,7 @@ namespace Helium.App.Classes
                 return;
             }
             backupFileName = Path.Combine(folderPath, backupFileName);
+            backupFileName = FileSystemHelper.GenerateUniqueFilenameWithNumber(backupFileName);
 
             // Move it (not delete in case of potential holdups)
             File.Move(filename, backupFileName);

@@ -51,26 +51,31 @@ public partial class SaveAlbumPictureToTagsWindow : ImBaseWindow
                 // Pending jobs are held back for the whole batch and committed together afterwards
                 // by the event published below.
                 HeliumGlobal.Instance.IgnoreStartPendingJobs = true;
-                foreach (var album in albums.ToArray())
+                try
                 {
-                    // Cancellation is checked only between albums, so the album being written
-                    // always finishes first.
-                    if (cts.IsCancellationRequested)
+                    foreach (var album in albums.ToArray())
                     {
-                        cts.ThrowIfCancellationRequested();
+                        // Cancellation is checked only between albums, so the album being written
+                        // always finishes first.
+                        if (cts.IsCancellationRequested)
+                        {
+                            cts.ThrowIfCancellationRequested();
+                        }
+
+                        // Reports the count of albums already finished, so the bar shows 0 before the
+                        // first album and Steps - 1 before the last.
+                        GeneralAppHelpers.InvokeOnUiThread(() => { progress.Report(i); });
+                        await GeneralAppHelpers.SaveAlbumPicturesToTags(album, overwrite);
+                        i++;
                     }
-
-                    // Reports the count of albums already finished, so the bar shows 0 before the
-                    // first album and Steps - 1 before the last.
-                    GeneralAppHelpers.InvokeOnUiThread(() => { progress.Report(i); });
-                    await GeneralAppHelpers.SaveAlbumPicturesToTags(album, overwrite);
-                    i++;
                 }
-
-                // Only reached when the loop completes; a cancellation or exception skips both
-                // resetting the flag and committing the pending jobs.
-                HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
-                await ServiceLocator.Instance.EventAggregator.PublishAsync(new CommitPendingJobsEvent());
+                finally
+                {
+                    // Also reached on a cancellation or exception, so the flag is reset and the
+                    // pending jobs are committed however the loop ends.
+                    HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
+                    await ServiceLocator.Instance.EventAggregator.PublishAsync(new CommitPendingJobsEvent());
+                }
             };
 
 
@@ -144,13 +149,15 @@ public partial class SaveAlbumPictureToTagsWindow : ImBaseWindow
                         await GeneralAppHelpers.SaveAlbumPicturesToTags((HeliumAlbum)album, overwrite);
                         i++;
                     }
-
-                    HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
-                    await ServiceLocator.Instance.EventAggregator.PublishAsync(new CommitPendingJobsEvent());
                 }
                 catch (OperationCanceledException)
                 {
 
+                }
+                finally
+                {
+                    HeliumGlobal.Instance.IgnoreStartPendingJobs = false;
+                    await ServiceLocator.Instance.EventAggregator.PublishAsync(new CommitPendingJobsEvent());
                 }
             };
 

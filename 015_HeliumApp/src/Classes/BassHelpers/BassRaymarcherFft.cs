@@ -77,8 +77,9 @@ public static class BassRaymarcherFft
 
         for (var i = 0; i < fftSize; i++)
         {
-            // Example: a magnitude of 0.001 is -60 dB, which gives (-60 + 90) / 90 ≈ 0.33.
-            var dB = (20.0 * Math.Log10(fftData[i]) - MIN_DB_VALUE) / DB_SCALE * 1.0;
+            // Example: a magnitude of 0.001 is -60 dB, which gives (-60 + 90) / 90 ≈ 0.33. Anything
+            // below -90 dB, such as a zero magnitude, counts as -90 dB and gives 0.
+            var dB = (Math.Max(20.0 * Math.Log10(fftData[i]), MIN_DB_VALUE) - MIN_DB_VALUE) / DB_SCALE * 1.0;
             linearDb[i] = (float)dB;
         }
 
@@ -87,9 +88,9 @@ public static class BassRaymarcherFft
 
         for (var i = 0; i < fftSize; i++)
         {
-            // Rescales the values to 0..1 within this frame. If all values are equal, 0/0 makes
-            // every result NaN.
-            normalizedData[i] = (linearDb[i] - amplitude_min) / (amplitude_max - amplitude_min);
+            // Rescales the values to 0..1 within this frame. If all values are equal, as in
+            // silence, every result is 0.
+            normalizedData[i] = amplitude_max > amplitude_min ? (linearDb[i] - amplitude_min) / (amplitude_max - amplitude_min) : 0;
         }
 
 

@@ -489,7 +489,7 @@ namespace Helium.App.Features.TagDownloader
                 af.SetAlbum(trackListItem.Album);
                 af.SetPartOfSeries(trackListItem.PartOfSeries);
                 af.SetTrack(ZalreLia.Abstractions.Structs.ImTrackNumber.Create(trackListItem.CurrentTrack, trackListItem.TotalTracks));
-                af.SetCD(ZalreLia.Abstractions.Structs.ImTrackNumber.Create(trackListItem.CurrentCd, trackListItem.TotalTracks));
+                af.SetCD(ZalreLia.Abstractions.Structs.ImTrackNumber.Create(trackListItem.CurrentCd, trackListItem.TotalCds));
             }
             else
             {
@@ -553,7 +553,7 @@ namespace Helium.App.Features.TagDownloader
                 }
                 if (Settings.SaveCds)
                 {
-                    af.SetCD(ZalreLia.Abstractions.Structs.ImTrackNumber.Create(trackListItem.CurrentCd, trackListItem.TotalTracks));
+                    af.SetCD(ZalreLia.Abstractions.Structs.ImTrackNumber.Create(trackListItem.CurrentCd, trackListItem.TotalCds));
                 }
             }
         }

@@ -60,7 +60,7 @@ public static class SubtrackService
                 Studio = sub.Studio,
                 BandOrch = sub.BandOrchestra,
                 Conductor = sub.Conductor,
-                Popularity = sub.Obscure,
+                Popularity = TalrofenHelpers.DownsizeObscure(sub.Obscure),
                 TitleSortOrder = sub.TitleSortOrder,
                 ArtistSortOrder = sub.ArtistSortOrder,
                 AlbumArtistSortOrder = sub.AlbumArtistSortOrder,
