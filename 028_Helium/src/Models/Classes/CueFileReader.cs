@@ -245,13 +245,18 @@ namespace Helium.Models.Classes
             }
             else
             {
-                // Without per-track performers the sheet is parsed again by keyword, and only
-                // INDEX 01 offsets are kept.
-                if (performers.Count == 0)
+                // Without per-track performers, or without the audio file, the sheet is parsed again
+                // by keyword, and only INDEX 01 offsets are kept. Without the audio file the last
+                // track's length is left at zero.
+                if (performers.Count == 0 || failure)
                 {
-                    IMAudioFile tl = new IMAudioFile((IIMTagSettings)null, (ICustomFieldMapper)null);
-                    tl.LoadFile(fileName);
-                    long duration = tl.GetAudioProperties.Duration;
+                    long duration = 0;
+                    if (!failure)
+                    {
+                        IMAudioFile tl = new IMAudioFile((IIMTagSettings)null, (ICustomFieldMapper)null);
+                        tl.LoadFile(fileName);
+                        duration = tl.GetAudioProperties.Duration;
+                    }
 
                     indexes.Clear();
 
@@ -321,7 +326,7 @@ namespace Helium.Models.Classes
                         if (i < (indexes.Count - 1))
                             next = CueLengthToDateTime(indexes[i + 1]);
                         else
-                            next = ConvertDurationToCueTime(duration);
+                            next = duration > 0 ? ConvertDurationToCueTime(duration) : offset;
                         TimeSpan trackLength = next - offset;
                         Tracks[i].TrackLength = trackLength;
                     }

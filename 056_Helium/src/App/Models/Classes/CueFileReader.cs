@@ -189,16 +189,21 @@ public class CueFileReader
 	}
 
 	/// <summary>
-	/// Used when no per-track PERFORMER was found. Tracks are built from the TRACK lines and their
-	/// start times from the INDEX 01 lines.
+	/// Used when no per-track PERFORMER was found or the audio file is missing. Tracks are built
+	/// from the TRACK lines and their start times from the INDEX 01 lines; without the audio file
+	/// the last track's length is left at zero.
 	/// </summary>
 	private void ParseWhenNoArtistsAreIdentified(List<string> lengthList, List<string> artistList, List<string> content, string sourceFile)
 	{
-		if (artistList.Count == 0)
+		if (artistList.Count == 0 || !File.Exists(sourceFile))
 		{
-			ZalreLia.IMAudioFile file = new(HeliumGlobal.Instance.Id3V2TagModes, HeliumGlobal.Instance, HeliumGlobal.Instance); // gets the duration of the audio file in seconds
-			file.LoadFile(sourceFile, false);
-			var duration = file.GetAudioProperties.Duration;
+			long duration = 0;
+			if (File.Exists(sourceFile))
+			{
+				ZalreLia.IMAudioFile file = new(HeliumGlobal.Instance.Id3V2TagModes, HeliumGlobal.Instance, HeliumGlobal.Instance); // gets the duration of the audio file in seconds
+				file.LoadFile(sourceFile, false);
+				duration = file.GetAudioProperties.Duration;
+			}
 
 			lengthList.Clear();
 			var foundFirstFileTag = false;
@@ -275,7 +280,7 @@ public class CueFileReader
 				// otherwise the indexer throws.
 				Tracks[i].Offset = startTime;
 
-				var endTime = (i < lengthList.Count - 1 ? CueLengthToDateTime(lengthList[i + 1]) : ConvertDurationToCueTime(duration));
+				var endTime = (i < lengthList.Count - 1 ? CueLengthToDateTime(lengthList[i + 1]) : duration > 0 ? ConvertDurationToCueTime(duration) : startTime);
 				var stopTime = endTime - startTime;
 				Tracks[i].TrackLength = stopTime;
 			}
