@@ -73,9 +73,9 @@ namespace Helium.App.ViewModels
                 if (GeneralToolHelpers.OpenFileDialogNew(out var path, TalrofenHelpers.AppRootFolder,
                         "", "Columns|*.col", ".col"))
                 {
-                    var json = File.ReadAllText(path);
                     try
                     {
+                        var json = File.ReadAllText(path);
                         // If the file holds JSON null, columns is null and the collection
                         // constructor throws, which is handled by the catch below.
                         var columns = JsonSerializer.Deserialize<List<ColumnItem>>(json);
