@@ -508,7 +508,9 @@ namespace Helium.App.UserControls.Views
         private async void Page_Loaded(object sender, RoutedEventArgs e)
         {
             GroupedArtists.InitComponent(_vm);        
-            GroupedArtists.ArtistSelectedAction += async (artistId) =>
+            // Loaded runs each time the view is shown again, so the two actions are assigned, not
+            // added, and a selection runs its handler once.
+            GroupedArtists.ArtistSelectedAction = async (artistId) =>
             {
                 var artist = ArtistCache.GetById(artistId);
                 _vm.SelectedArtist = artist;
@@ -518,7 +520,7 @@ namespace Helium.App.UserControls.Views
                     ContentPresenter.Content = _artistDetailsPage;
                 }
             };
-            GroupedArtists.AlbumSelectedAction += async (albumId) =>
+            GroupedArtists.AlbumSelectedAction = async (albumId) =>
             {
                 ContentPresenter.Content = _albumDetailsPage;
                 await _albumDetailsPage.AlbumSelected(albumId);
