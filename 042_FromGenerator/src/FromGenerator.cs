@@ -188,7 +188,7 @@ namespace FromGenerator {
         } else if (allTables.Contains("tblalbums") && allTables.Contains("tbldetail") && allTables.Contains("tblrating")) {
           // Reordered when tblalbums appears in the where clause or in the user's own expression,
           // so the join reaches tblalbums through tbldetail.
-          if ((!string.IsNullOrEmpty(@where) && @where.Contains("tblalbums.") && !userExpr.Contains("tblalbums")) ||
+          if ((!string.IsNullOrEmpty(@where) && @where.ToLowerInvariant().Contains("tblalbums.") && !userExpr.Contains("tblalbums")) ||
             userExpr.ToLowerInvariant().Contains("tblalbums")) {
             allTables.Clear();
             allTables.Add("tbldetail");

@@ -53,6 +53,14 @@ namespace Helium.Dal.Core.Tests
             Assert.Contains("LEFT JOIN tblhistory", builder.GenerateFromExpression("tbldetail.detail_id", "TblHistory.PlayedDate IS NULL"));
         }
 
+        [Fact]
+        public void FromGeneratorPart042_AlbumsInMixedCaseWhere_JoinsAlbumsThroughDetail()
+        {
+            var generator = new global::FromGenerator.FromGenerator(null);
+            Assert.Contains("tblalbums.album_id=tbldetail.album_id",
+                generator.GenerateFrom("SELECT tbldetail.detail_id", "tblAlbums.AlbumName = 'Homogenic' AND tblRating.rating > 5"));
+        }
+
         private void AssertRuns(string from, string where)
         {
             Assert.Equal(0, _db.Repository().ExecuteScalar<int>("SELECT COUNT(*) FROM " + from + " WHERE " + where));
