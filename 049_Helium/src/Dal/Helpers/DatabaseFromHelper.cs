@@ -138,13 +138,13 @@ namespace Helium.Dal.Helpers
                 }
             }
 
-            // With album rating, the whole clause is replaced by a fixed chain, so any history,
-            // lyrics, entries or id joins added before are dropped.
+            // With album rating, the clause starts with a fixed chain that ends with tblDetail, so
+            // any history, lyrics, entries or id joins added before follow it.
             if (tmpQuery.Contains("tblalbums"))
             {
                 if (tmpQuery.Contains("tblalbumrating"))
                 {
-                    fromClause = JOIN_ALBUMS_ALBUMRATING;
+                    fromClause = JOIN_ALBUMS_ALBUMRATING + fromClause.Substring("tblDetail".Length);
                 }
                 else
                     fromClause = string.Format(JOIN_ALBUMS, fromClause);
@@ -164,11 +164,12 @@ namespace Helium.Dal.Helpers
                 else
                 {
                     // With albums already joined, the artist link and artist joins are added after
-                    // the album chain. Without albums, the clause becomes the raw artist chain.
+                    // the album chain. Without albums, the clause starts with the raw artist chain,
+                    // which ends with tblDetail, and the joins built so far follow it.
                     if (tmpQuery.Contains("tblalbums"))
                         fromClause += JOIN_ALBUM_ARTIST_DETAIL;
                     else
-                        fromClause = JOIN_ARTISTS_RAW;
+                        fromClause = JOIN_ARTISTS_RAW + fromClause.Substring("tblDetail".Length);
                 }
             }
 

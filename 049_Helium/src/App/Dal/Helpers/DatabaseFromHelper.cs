@@ -12,7 +12,7 @@ namespace Helium.App.Dal.Helpers
     {
         /// <summary>
         /// Templates that contain {0} wrap the join built so far. Templates without it replace that
-        /// join entirely.
+        /// join entirely, or, where they end with tblDetail, take the place of its first tblDetail.
         /// </summary>
         private const string JOIN_HISTORY = "{0} LEFT JOIN tblHistory ON tblDetail.Detail_ID = tblHistory.Detail_ID";
         private const string JOIN_LYRICS = "{0} LEFT JOIN tblLyrics ON tblDetail.Detail_ID = tblLyrics.Detail_ID";
@@ -111,9 +111,9 @@ namespace Helium.App.Dal.Helpers
             {
                 if (queryLower.Contains("tblalbumrating"))
                 {
-                    // Replaces the whole join, which drops any history, lyrics, entries or id
-                    // joins added above.
-                    value = JOIN_ALBUMS_ALBUMRATING;
+                    // The fixed chain ends with tblDetail, so the history, lyrics, entries or id
+                    // joins added above follow it.
+                    value = JOIN_ALBUMS_ALBUMRATING + value.Substring("tblDetail".Length);
                 }
                 else
                 {
@@ -141,8 +141,9 @@ namespace Helium.App.Dal.Helpers
                 }
                 else
                 {
-                    // Discards the joins built so far and starts again from tblArtists.
-                    value = JOIN_ARTISTS_RAW;
+                    // Starts again from tblArtists; the raw chain ends with tblDetail, so the joins
+                    // built so far follow it.
+                    value = JOIN_ARTISTS_RAW + value.Substring("tblDetail".Length);
                 }
 
             }
