@@ -459,8 +459,8 @@ namespace Lornevik.Feature.TagToFilename
 		private string BuildField(IField field, System.String value)
 		{
 			// MaxLength cuts the raw value before prefix and suffix are added, so the result can
-			// be longer than MaxLength. A null value throws here when MaxLength is positive.
-			if (field.MaxLength > 0 && value.Length > field.MaxLength)
+			// be longer than MaxLength. A null value is left to BuildFieldInternal, as an empty one.
+			if (field.MaxLength > 0 && value != null && value.Length > field.MaxLength)
 			{
 				value = value.Substring(0, field.MaxLength);
 			}

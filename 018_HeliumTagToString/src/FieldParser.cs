@@ -674,8 +674,8 @@ public class FieldParser
     /// </summary>
     private string BuildField(IField fieldProperties, string value)
     {
-        // A null value is not allowed here and would throw on .Length.
-        if (fieldProperties.MaxLength > 0 && value.Length > fieldProperties.MaxLength)
+        // A null value is left to BuildFieldInternal, as an empty one.
+        if (fieldProperties.MaxLength > 0 && value != null && value.Length > fieldProperties.MaxLength)
         {
             value = value.Substring(0, fieldProperties.MaxLength);
         }

@@ -45,6 +45,14 @@ public class TagTemplateRuleTests
     }
 
     [Fact]
+    public void AnUntaggedFieldWithAMaximumLengthGivesItsPlaceholder()
+    {
+        Assert.Equal("(Original Mix)", Tools.TagToString().ApplyStringTemplate(Track(), "{({REMIX(5)|Original Mix})}"));
+        var field = new Lornevik.Feature.TagToFilename.Models.Field { Name = "REMIX", MaxLength = 5, PlaceHolderText = "Original Mix" };
+        Assert.Equal("Original Mix", new Lornevik.Feature.TagToFilename.FieldParser().ParseField(field, Track()));
+    }
+
+    [Fact]
     public void CharactersIllegalInFileNamesAreKeptForPlainText()
     {
         Assert.Equal("live: at/the \"Roxy\"?", Tools.TagToString().ApplyStringTemplate(Track(), "{{COMMENT}}", false));

@@ -179,8 +179,8 @@ public abstract class FieldParserBase
     protected string BuildField(IField field, string value)
     {
         // The length limit is applied before the prefix and suffix are added, so the result can be
-        // longer than MaxLength. A null value throws here.
-        if (field.MaxLength > 0 && value.Length > field.MaxLength)
+        // longer than MaxLength. A null value is left to BuildFieldInternal, as an empty one.
+        if (field.MaxLength > 0 && value != null && value.Length > field.MaxLength)
         {
             value = value.Substring(0, field.MaxLength);
         }
