@@ -354,12 +354,12 @@ public class TagRoundTripTests : IDisposable
         WriteTags(path, a =>
         {
             a.SetTitle("New title");
-            a.SetMusicBrainzArtistId("artist-id");
+            a.SetMusicBrainzArtistId("Bj\u00f6rk");
         });
 
         var read = (IMAudioFile)_factory.Load(path);
         Assert.Equal("New title", read.Title);
-        Assert.Equal("artist-id", read.MusicBrainzArtistId);
+        Assert.Equal("Bj\u00f6rk", read.MusicBrainzArtistId);
         Assert.Contains(read.M4ATag.Frames, f => f.Key == "stik");
         Assert.Contains(read.M4ATag.Frames, f => f.Key == "----" && f.Value == "smpb value");
         Assert.True(read.IsValid);
@@ -382,26 +382,6 @@ public class TagRoundTripTests : IDisposable
         var read = (IMAudioFile)_factory.Load(path);
         Assert.Equal("New title", read.Title);
         Assert.Equal(AudioFiles.Mp3(), File.ReadAllBytes(path)[(int)read.AudioStartPosition..(int)read.AudioEndPosition]);
-    }
-
-    /// <summary>
-    /// A "----" item is written in UTF-8 and its sizes count the UTF-8 bytes.
-    /// </summary>
-    [Fact]
-    public void An_m4a_custom_item_with_accented_text_reads_back()
-    {
-        var path = MakeFile(".m4a");
-
-        WriteTags(path, a =>
-        {
-            a.SetMusicBrainzArtistId("Bj\u00f6rk");
-            a.SetTitle("A title");
-        });
-
-        var read = _factory.Load(path);
-        Assert.Equal("Bj\u00f6rk", read.MusicBrainzArtistId);
-        Assert.Equal("A title", read.Title);
-        Assert.True(read.IsValid);
     }
 
     [Fact]
