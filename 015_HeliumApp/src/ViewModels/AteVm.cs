@@ -526,20 +526,19 @@ namespace Helium.App.ViewModels
                         _token);
                     _advancedTagEditor.UpdateInitialKey(MusicKeyHandler.KeyChordToCamelotWheel(result));
                 });
-                // Only reached on success. On an exception IsBusy stays true and the combo box
-                // stays disabled.
-                IsBusy = false;
-                if (ctrl != null)
-                {
-                    var control = (LockButtonControl)ctrl;
-                    control.ComboBox.IsEnabled = savedState;
-                }
             }
-            catch (Exception )
+            catch (Exception ex)
             {
-
+                Dialogs.MessageBoxWindow.ShowErrorMessage(GetType().FullName, ex);
             }
-            // Either way the command is offered again, for this file or the next.
+            // Either way the busy state and the combo box are restored, and the command is offered
+            // again, for this file or the next.
+            IsBusy = false;
+            if (ctrl != null)
+            {
+                var control = (LockButtonControl)ctrl;
+                control.ComboBox.IsEnabled = savedState;
+            }
             IsCalculatingKey = false;
 
            

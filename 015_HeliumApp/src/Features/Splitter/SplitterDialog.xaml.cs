@@ -236,7 +236,13 @@ namespace Helium.App.Features.Splitter
             // button both read this field, so it has to be set before PerformTask starts.
             _cancelTokenSource = new CancellationTokenSource();
 
-            await PerformTask();
+            // A cancelled or failed run closes the dialog with DialogResult false, so the caller neither adds
+            // files nor removes the source.
+            if (!await PerformTask())
+            {
+                this.DialogResult = false;
+                return;
+            }
 
             // The caller reads NewFiles, AddToLibrary and FileToDelete once the dialog has closed; setting the
             // result closes it, so the files are listed first.
@@ -247,7 +253,7 @@ namespace Helium.App.Features.Splitter
             this.DialogResult = true;
         }
 
-        private async Task PerformTask()
+        private async Task<bool> PerformTask()
         {
             try
             {
@@ -453,16 +459,19 @@ namespace Helium.App.Features.Splitter
                                                                                                           }
                                                                                                       });
                                }, _cancelTokenSource.Token);
+                return true;
             }
             catch (OperationCanceledException)
             {
                 // User cancelled
+                return false;
             }
             catch (Exception ex)
             {
                 GeneralAppHelpers.InvokeOnUiThread(() => {
                     MessageBoxWindow.ShowErrorMessage(this.GetType().FullName, ex);
                 });
+                return false;
             }
         }
 
