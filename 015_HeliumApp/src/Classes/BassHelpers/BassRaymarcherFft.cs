@@ -43,16 +43,17 @@ public static class BassRaymarcherFft
     {
         var player = ServiceLocator.Instance.BassPlayer;
 
-        var fftData = new byte[fftSize];
+        var fftData = new float[fftSize];
         var lstData = new float[fftSize];
 
-        // Reads fftSize raw bytes of the mixer's current sample data. Each byte becomes (byte +
-        // 16384) / 32768, so 0 gives 0.5.
-        Bass.BASS_ChannelGetData(player.ActiveMixerHandle, fftData, fftSize);
+        // Reads fftSize float samples (-1 to 1, as the mixer is a float stream) of the mixer's
+        // current sample data. Each becomes sample + 0.5, the scale of (16-bit sample + 16384) /
+        // 32768, so silence gives 0.5.
+        Bass.BASS_ChannelGetData(player.ActiveMixerHandle, fftData, fftSize * sizeof(float));
 
         for (var a = 0; a <= fftSize - 1; a += 1)
         {
-            lstData[a] = (fftData[a] + 16384f) / 32768f;
+            lstData[a] = fftData[a] + 0.5f;
         }
 
         return lstData;

@@ -812,11 +812,13 @@ public partial class EmbeddedTrackEditorUserControl : UserControl
         
         StatusTextBlock.Visibility = Visibility.Collapsed;
 
-        // On failure the error has already been shown, and the editor stays open with the controls
-        // still disabled by InternalEnableState(true).
+        // On failure the error has already been shown, and the editor stays open with its controls
+        // enabled again, so the user can retry the save or cancel.
         if (!ok)
         {
             Log.Info("SaveButton_Click(1)");
+            InternalEnableState(false);
+            SaveButton.IsEnabled = CancelButton.IsEnabled = true;
             return;
         }
 
