@@ -111,6 +111,19 @@ namespace Helium.Api.Tests
         }
 
         [Fact]
+        public async Task TracksByYearAndByArtistAreFilteredAndPaged()
+        {
+            var client = await _host.LoggedIn();
+
+            var page = await Get(client, "/api/v4/tracks/byyear/2001?PageSize=1");
+            Assert.Single(page.GetProperty("tracks").EnumerateArray());
+            Assert.Equal(2, page.GetProperty("pagination").GetProperty("totalItems").GetInt32());
+            Assert.Equal(new[] { "Second" }, Names((await Get(client, "/api/v4/tracks/byyear/2001?FreeText=Secon")).GetProperty("tracks")));
+            var artist = await ArtistId(client, "Artist A");
+            Assert.Single((await Get(client, "/api/v4/tracks/byartist/" + artist + "?StartIndex=1")).GetProperty("tracks").EnumerateArray());
+        }
+
+        [Fact]
         public async Task ArtistsTracksLabelsAndPlaylistsAreListed()
         {
             var client = await _host.LoggedIn();

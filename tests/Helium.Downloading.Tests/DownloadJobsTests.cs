@@ -7,6 +7,7 @@ using Helium.Downloading.Discogs;
 using Helium.Downloading.ListenBrainz;
 using Helium.Downloading.LrcLib;
 using Helium.Downloading.MusicBrainz;
+using MetaBrainz.MusicBrainz;
 
 namespace Helium.Downloading.Tests;
 
@@ -102,6 +103,17 @@ public class DownloadJobsTests
         Assert.Equal(2, service.ExactMatches.Count);
     }
 
+    /// <summary>Discs found only by the track numbers restarting at 1 are all numbered, the first one too.</summary>
+    [Fact]
+    public async Task DiscogsNumbersEveryDiscFoundByTracksRestartingAtOne()
+    {
+        PluginAlbumInformation album = await new DiscogsTrackService().GetAlbumWithTrackInformation(
+            StandInServices.BaseUrl + "/releases/1004", CancellationToken.None, new DiscogsPluginHelpers(), new ExtendedLogging(), false);
+
+        Assert.Equal(new[] { "1/1 Front Room", "1/2 Hallway", "2/1 Back Room", "2/2 Stairs" }, album.TrackList.Select(t => $"{t.CurrentCd}/{t.CurrentTrack} {t.Title}"));
+        Assert.Equal(2, album.TotalCDs);
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -141,6 +153,32 @@ public class DownloadJobsTests
         Assert.Equal(new[] { "Ann Wick", "Tom Flint" }, album.ArtistInformation.GroupMembers);
         Assert.Equal((1994, 2012, "https://harbour-records.example"), (album.LabelInformation.Formed, album.LabelInformation.Disbanded, album.LabelInformation.WebPage));
         Assert.Equal(new[] { "Harbour Jazz", "Low Tide Tapes" }, album.LabelInformation.Sublabels);
+    }
+
+    /// <summary>MusicBrainz puts each join phrase after the name it follows, so an artist's function is the phrase before it.</summary>
+    [Fact]
+    public async Task MusicBrainzGivesEachCreditedArtistThePhraseBeforeIt()
+    {
+        PluginAlbumInformation album = await MusicBrainzTrackService.GetAlbumWithTrackInformation("6c5e0f4b-8d7a-4f1e-8b94-3d4e5f607182", 0, new DiscogsPluginHelpers(), CancellationToken.None);
+
+        Assert.Equal(new[] { "Quiet Engines:", "The Lanterns: & ", "Mara Quill: feat. " }, album.TrackList[0].MultipleArtists.Select(a => $"{a.Artist}:{a.ArtistFunction}"));
+    }
+
+    /// <summary>A search the service does not answer fails, and is not shown as a search that found nothing.</summary>
+    [Fact]
+    public async Task MusicBrainzSearchFailsWhenTheServiceCannotBeReached()
+    {
+        int port = Query.DefaultPort;
+        Query.DefaultPort = 1;
+        try
+        {
+            await Assert.ThrowsAsync<HttpRequestException>(() => MusicBrainzAlbumService.GetTrackInformationSearch(
+                new TrackDownloadPayload(TrackDownloadMode.ArtistAlbum, "The Lanterns", "Night Harbour")));
+        }
+        finally
+        {
+            Query.DefaultPort = port;
+        }
     }
 
     [Theory]

@@ -536,7 +536,7 @@ public class DiscogsTrackService
 
         // Each time the numeric position is 1, a new disc starts. For example, positions 1,2,3,1,2
         // give discs 1,1,1,2,2, and 1,1 gives discs 1,2. Positions that are not plain numbers keep
-        // their current_cd.
+        // their current_cd. More than one disc counted this way becomes the total.
         if (totalCds <= 0) //still no total cds... so we just look for A1 start and increase... evey time A1 is seen, add a 1.. B1 starts with 2 up to F for example
         {
             var curCd = 0;
@@ -567,6 +567,11 @@ public class DiscogsTrackService
                     track.current_cd = curCd;
                 }
             }
+
+            if (curCd > 1)
+            {
+                totalCds = curCd;
+            }
         }
 
         //artifical cd bulk set to zero when only a single cd is needed
@@ -577,9 +582,7 @@ public class DiscogsTrackService
                 continue;
             }
 
-            // A release with at most one disc gets disc 0, which means no disc number. When
-            // totalCds is still 0 after the fallbacks, only disc-1 tracks are reset, and tracks
-            // counted onto disc 2 or higher keep their number.
+            // A release with at most one disc gets disc 0, which means no disc number.
             if (track.current_cd == 1 && totalCds <= 1)
             {
                 track.current_cd = 0;

@@ -120,8 +120,9 @@ public class MusicBrainzAlbumService
         }
         catch
         {
-            // Any failure, including a network error, is swallowed and reported as no results.
-            return new List<PluginTrackSearchResult>();
+            // Any failure, including a network error, goes to the caller, which reports it, rather
+            // than being shown as no results.
+            throw;
         }
     }
 

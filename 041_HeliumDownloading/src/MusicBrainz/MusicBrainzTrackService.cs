@@ -326,10 +326,10 @@ public class MusicBrainzTrackService
         var prefix = string.Empty;
         foreach (var credit in trackArtistCredit)
         {
-            var joinPhrase = credit.JoinPhrase;
+            var joinPhrase = prefix;
             if (string.IsNullOrEmpty(joinPhrase))
             {
-                joinPhrase = prefix;
+                joinPhrase = credit.JoinPhrase;
             }
 
             var multipleArtist = new PluginMultipleArtist()

@@ -92,7 +92,7 @@ namespace Streamer.Api.Controllers.Api.v4
             try
             {
                 AddToLog($"GetByArtist: {artistId}");
-                var result = await _trackService.GetByArtist(artistId, null);
+                var result = await _trackService.GetByArtist(artistId, trackFilter);
                 return Ok(result);
             }
             catch (Exception ex)
@@ -124,7 +124,7 @@ namespace Streamer.Api.Controllers.Api.v4
             try
             {
                 AddToLog($"GetBySmartPlaylist: {id}");
-                var result = await _trackService.GetBySmartPlaylist(id, null);
+                var result = await _trackService.GetBySmartPlaylist(id, trackFilter);
                 return Ok(result);
             }
             catch (Exception ex)
@@ -140,7 +140,7 @@ namespace Streamer.Api.Controllers.Api.v4
             try
             {
                 AddToLog($"GetByGenre: {id}");
-                var result = _trackService.GetByGenre(id, null);
+                var result = _trackService.GetByGenre(id, trackFilter);
                 return Ok(result);
             }
             catch (Exception e)
@@ -156,7 +156,7 @@ namespace Streamer.Api.Controllers.Api.v4
             try
             {
                 AddToLog($"GetByYear: {year}");
-                var result = _trackService.GetByYear(year, null);
+                var result = _trackService.GetByYear(year, trackFilter);
                 return Ok(result);
             }
             catch (Exception e)
