@@ -150,17 +150,19 @@ namespace Helium.Dal.Helpers
                     fromClause = string.Format(JOIN_ALBUMS, fromClause);
             }
 
-            // Artist rating with artists also replaces the whole clause with a fixed chain.
-            if (tmpQuery.Contains("tblartistrating") && tmpQuery.Contains("tblartists"))
+            // Artist rating with artists and without albums starts the clause with a fixed chain
+            // that ends with tblDetail, so the joins built so far follow it. With albums, artists
+            // are appended below and the artist rating join is added further down.
+            if (tmpQuery.Contains("tblartistrating") && tmpQuery.Contains("tblartists") && !tmpQuery.Contains("tblalbums"))
             {
-                fromClause = JOIN_ARTISTS_ARTISTRATING;
+                fromClause = JOIN_ARTISTS_ARTISTRATING + fromClause.Substring("tblDetail".Length);
             }
             else if (tmpQuery.Contains("tblartists"))
             {
-                // JOIN_ARTISTS refers to tblArtist_x_Detail, which is joined later, only when the
-                // query names that table.
+                // When the query names tblArtist_x_Detail, the link table is appended before
+                // tblArtists, whose join condition refers to it.
                 if (tmpQuery.Contains("tblartist_x_detail"))
-                    fromClause = string.Format(JOIN_ARTISTS, fromClause);
+                    fromClause += JOIN_ALBUM_ARTIST_DETAIL;
                 else
                 {
                     // With albums already joined, the artist link and artist joins are added after
@@ -238,7 +240,8 @@ namespace Helium.Dal.Helpers
                 fromClause = string.Format(JOIN_LABELS, fromClause);
             }
                 
-            if (tmpQuery.Contains("tblartist_x_detail"))
+            // Skipped when an artist chain above has already joined the link table.
+            if (tmpQuery.Contains("tblartist_x_detail") && !fromClause.ToLowerInvariant().Contains("join tblartist_x_detail"))
                 fromClause = string.Format(JOIN_ARTIST_X_DETAIL, fromClause);
 
             // Checks the built clause so album rating is not joined twice when the fixed album

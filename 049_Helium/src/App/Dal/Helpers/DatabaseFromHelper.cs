@@ -121,17 +121,20 @@ namespace Helium.App.Dal.Helpers
                 }
             }
 
-            // This also replaces the value built so far.
-            if (queryLower.Contains("tblartistrating") && queryLower.Contains("tblartists"))
+            // Without albums the artist rating chain starts the value; it ends with tblDetail, so the
+            // joins built so far follow it. With albums, artists are appended below and the artist
+            // rating join is added further down.
+            if (queryLower.Contains("tblartistrating") && queryLower.Contains("tblartists") && !queryLower.Contains("tblalbums"))
             {
-                value = JOIN_ARTISTS_ARTISTRATING;
+                value = JOIN_ARTISTS_ARTISTRATING + value.Substring("tblDetail".Length);
             }
             else
             if (queryLower.Contains("tblartists"))
             {
                 if (queryLower.Contains("tblartist_x_detail"))
                 {
-                    value = string.Format(JOIN_ARTISTS, value);
+                    // Appends the link table before tblArtists, whose join condition refers to it.
+                    value += JOIN_ALBUM_ARTIST_DETAIL;
                 }
                 else if (queryLower.Contains("tblalbums"))
                 {
@@ -227,7 +230,8 @@ namespace Helium.App.Dal.Helpers
             }
 
 
-            if (queryLower.Contains("tblartist_x_detail"))
+            // Skipped when an artist chain above has already joined the link table.
+            if (queryLower.Contains("tblartist_x_detail") && !value.ToLowerInvariant().Contains("join tblartist_x_detail"))
             {
                 value = string.Format(JOIN_ARTIST_X_DETAIL, value);
             }

@@ -21,7 +21,7 @@ public static class PlaylistSqlRepository
         return database switch
         {
             DatabaseTypes.PostgreSQL => 
-                @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared, tblPlaylists.created FROM tblPlaylists LEFT JOIN tblEntries ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE `System`=0 AND User_Id = @userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared",
+                @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared, tblPlaylists.created FROM tblPlaylists LEFT JOIN tblEntries ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE System=0 AND User_Id = @userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared",
 
             DatabaseTypes.SQLServer => 
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared, tblPlaylists.created FROM tblEntries RIGHT JOIN tblPlaylists ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE System=0 AND User_Id = @userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared, tblPlaylists.created",
@@ -47,7 +47,7 @@ public static class PlaylistSqlRepository
         return database switch
         {
             DatabaseTypes.PostgreSQL => 
-                @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id, tblPlaylists.created FROM tblPlaylists LEFT JOIN tblEntries ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE `System`=0 AND Shared=1 AND User_id<>@userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id",
+                @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id, tblPlaylists.created FROM tblPlaylists LEFT JOIN tblEntries ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE System=0 AND Shared=1 AND User_id<>@userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id",
 
             DatabaseTypes.SQLServer => 
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id, tblPlaylists.created FROM tblEntries RIGHT JOIN tblPlaylists ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE System=0 AND Shared=1 AND User_id<>@userid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.User_Id, tblPlaylists.created",
@@ -743,7 +743,7 @@ public static class PlaylistSqlRepository
         return database switch
         {
             DatabaseTypes.PostgreSQL =>
-                @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared FROM tblPlaylists LEFT JOIN tblEntries ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE `System`=0 AND User_Id = @userid AND tblplaylists.playlist_id = @plsid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared",
+                @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared FROM tblPlaylists LEFT JOIN tblEntries ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE System=0 AND User_Id = @userid AND tblplaylists.playlist_id = @plsid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared",
             DatabaseTypes.MySQL =>
                 @"SELECT count(tblEntries.Playlist_id) as cnt, tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared FROM tblEntries RIGHT JOIN tblPlaylists ON tblPlaylists.Playlist_id = tblEntries.Playlist_id WHERE `System`=0 AND User_Id = @userid AND tblplaylists.playlist_id = @plsid GROUP BY tblPlaylists.Playlist_Id, tblPlaylists.Name, tblPlaylists.Folder_Id, tblPlaylists.locked, tblPlaylists.Shared",
             DatabaseTypes.SQLServer or DatabaseTypes.SQLite =>
