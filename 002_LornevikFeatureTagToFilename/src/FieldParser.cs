@@ -14,23 +14,28 @@ namespace Lornevik.Feature.TagToFilename
 		{
 			// A comma-separated name is a fallback list: the first name whose value is present
 			// wins. For "ALBUMARTIST,ARTIST" with an empty album artist, the artist is used.
+			string originalName = field.Name;
 			if (field.Name.Contains(","))
 			{
 				foreach (string s in field.Name.Split(','))
 				{
-					// This overwrites the caller's field name, so after the call the field keeps
-					// the last name tried. If no candidate has a value, the last name in the list
-					// is the one built below.
+					// The caller's field name is set to each name in turn and restored to the
+					// comma list before returning. If no candidate has a value, the last name in
+					// the list is the one built below.
 					field.Name = s;
 					// HasValue only matches upper-case names, so the candidate is upper-cased
 					// first. Spaces around a comma are kept and make that candidate never match.
 					if (HasValue(s.ToUpper(CultureInfo.InvariantCulture), track))
 					{
-						return GetFieldValue(field, track, replaceFilenameChars);
+						string found = GetFieldValue(field, track, replaceFilenameChars);
+						field.Name = originalName;
+						return found;
 					}
 				}
 			}
-			return GetFieldValue(field, track, replaceFilenameChars);
+			string result = GetFieldValue(field, track, replaceFilenameChars);
+			field.Name = originalName;
+			return result;
 		}
 
 		private string GetFieldValue(IField field, INeonTrack track, bool replaceFilenameChars = true)

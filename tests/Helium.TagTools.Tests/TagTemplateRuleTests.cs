@@ -52,6 +52,22 @@ public class TagTemplateRuleTests
         Assert.Equal("Original Mix", new Lornevik.Feature.TagToFilename.FieldParser().ParseField(field, Track()));
     }
 
+    /// <summary>A fallback list parsed for one track stays a fallback list for the next.</summary>
+    [Fact]
+    public void AFallbackListFieldKeepsItsListForTheNextTrack()
+    {
+        var compilation = Track();
+        compilation.AlbumArtist = "Various Artists";
+        var field = new Lornevik.Feature.TagToFilename.Models.Field { Name = "ALBUMARTIST,ARTIST" };
+        var parser = new Lornevik.Feature.TagToFilename.FieldParser();
+        Assert.Equal("Moby", parser.ParseField(field, Track()));
+        Assert.Equal("Various Artists", parser.ParseField(field, compilation));
+        var trackParser = new Lornevik.Feature.TagToFilename.FieldParsers.NeonTrackFieldParser();
+        Assert.Equal("Moby", trackParser.ParseField(field, Track()));
+        Assert.Equal("Various Artists", trackParser.ParseField(field, compilation));
+        Assert.Equal("ALBUMARTIST,ARTIST", field.Name);
+    }
+
     [Fact]
     public void CharactersIllegalInFileNamesAreKeptForPlainText()
     {

@@ -130,9 +130,10 @@ public static class AudioFiles
     /// <summary>
     /// An AAC track of one second; the audio data (mdat) follows the moov atom, whose stco points
     /// at the first audio byte, which is AudioMarker. With items, moov/udta/meta/ilst holds a
-    /// title, an item the tag library does not know ("stik") and an iTunes "----" item.
+    /// title, an item the tag library does not know ("stik") and an iTunes "----" item; with
+    /// secondTitle, a second title item follows the first.
     /// </summary>
-    public static byte[] M4A(bool withItems = false)
+    public static byte[] M4A(bool withItems = false, bool secondTitle = false)
     {
         byte[] mdatPayload = new byte[4000];
         mdatPayload[0] = AudioMarker;
@@ -172,6 +173,7 @@ public static class AudioFiles
                 return Atom("moov", [.. mvhd, .. trak]);
             byte[] ilst = Atom("ilst", [
                 .. Atom("©nam", Atom("data", [.. Be32(1), .. Be32(0), .. "Old title"u8])),
+                .. (secondTitle ? Atom("©nam", Atom("data", [.. Be32(1), .. Be32(0), .. "Second title"u8])) : []),
                 .. Atom("stik", Atom("data", [.. Be32(21), .. Be32(0), 1])),
                 .. Atom("----", [
                     .. Atom("mean", [.. Be32(0), .. "com.apple.iTunes"u8]),

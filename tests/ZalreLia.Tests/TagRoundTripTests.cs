@@ -48,9 +48,10 @@ public class TagRoundTripTests : IDisposable
     /// <summary>
     /// The steps of the web API's tag write (TagFileWriteService) and the desktop's saves.
     /// </summary>
-    private void WriteTags(string path, Action<IMAudioFile> edit, bool writeId3V1 = false)
+    private void WriteTags(string path, Action<IMAudioFile> edit, bool writeId3V1 = false, IIMAudioFileFactory factory = null)
     {
-        var audioFile = (IMAudioFile)_factory.Load(path);
+        factory ??= _factory;
+        var audioFile = (IMAudioFile)factory.Load(path);
         audioFile.CopyActiveTagTypeToId3V2();
         edit(audioFile);
         var id32 = Path.Combine(_folder, "cache.id32");
@@ -62,7 +63,7 @@ public class TagRoundTripTests : IDisposable
             audioFile.CopyToId3V1();
             audioFile.SaveId3V1CacheAsFile(id31, true);
         }
-        var fresh = (IMAudioFile)_factory.Load(path);
+        var fresh = (IMAudioFile)factory.Load(path);
         fresh.WriteTagsToFile(path, id32, id31, string.Empty, false);
     }
 
@@ -363,6 +364,59 @@ public class TagRoundTripTests : IDisposable
         Assert.Contains(read.M4ATag.Frames, f => f.Key == "stik");
         Assert.Contains(read.M4ATag.Frames, f => f.Key == "----" && f.Value == "smpb value");
         Assert.True(read.IsValid);
+    }
+
+    /// <summary>
+    /// Only the first of two title items is kept; the second one's body is passed over, so it
+    /// is not read as an item of its own and the items after it still load.
+    /// </summary>
+    [Fact]
+    public void An_m4a_second_title_item_is_passed_over_and_the_items_after_it_load()
+    {
+        var path = Path.Combine(_folder, "two-titles.m4a");
+        File.WriteAllBytes(path, AudioFiles.M4A(withItems: true, secondTitle: true));
+
+        var read = (IMAudioFile)_factory.Load(path);
+
+        Assert.Equal("Old title", read.Title);
+        Assert.Equal(["©nam", "stik", "----"], read.M4ATag.Frames.Select(f => f.Key));
+    }
+
+    /// <summary>
+    /// With custom field 1 mapped to another item, the value written goes to that item and is
+    /// the one read back, also when the file still holds an earlier value under "hcf1".
+    /// </summary>
+    [Fact]
+    public void An_m4a_mapped_custom_field_reads_back_the_value_written_after_the_mapping()
+    {
+        var path = MakeFile(".m4a");
+        WriteTags(path, a => a.SetCustomTagField1("before the mapping"));
+        var mapped = new IMAudioFileFactory(new TestTagSettings(), new CustomFieldMapper { CustomFieldMap1 = "surl" }, null);
+
+        WriteTags(path, a => a.SetCustomTagField1("after the mapping"), factory: mapped);
+
+        Assert.Equal("after the mapping", mapped.Load(path).CustomTagField1);
+    }
+
+    /// <summary>
+    /// ID3v2.3 marks a compressed frame with bit 7 of its second flag byte (v2.4 uses bit 3);
+    /// compressed frames are passed over, and the frame after it still reads.
+    /// </summary>
+    [Fact]
+    public void An_id3v23_compressed_frame_is_passed_over()
+    {
+        var path = Path.Combine(_folder, "compressed.mp3");
+        var zlib = new MemoryStream();
+        using (var z = new System.IO.Compression.ZLibStream(zlib, System.IO.Compression.CompressionLevel.Optimal, true))
+            z.Write([0, .. "Compressed title"u8]);
+        byte[] body = [0, 0, 0, 17, .. zlib.ToArray()];
+        byte[] frames = [.. "TIT2"u8, 0, 0, 0, (byte)body.Length, 0, 0x80, .. body, .. "TPE1"u8, 0, 0, 0, 7, 0, 0, 0, .. "Artist"u8];
+        File.WriteAllBytes(path, [.. "ID3"u8, 3, 0, 0, 0, 0, 0, (byte)frames.Length, .. frames, .. AudioFiles.Mp3()]);
+
+        var read = _factory.Load(path);
+
+        Assert.Equal(string.Empty, read.Title);
+        Assert.Equal("Artist", read.Artist);
     }
 
     /// <summary>

@@ -17,25 +17,30 @@ public class NeonTrackFieldParser : FieldParserBase
         // For a name such as "ALBUMARTIST,ARTIST", each part is tried in order and the first one
         // HasValue accepts is used. Parts are not trimmed, so a space after a comma makes that
         // part match no tag.
+        var originalName = field.Name;
         if (field.Name.Contains(","))
         {
             var fieldNames = field.Name.Split(',');
             foreach (var fieldName in fieldNames)
             {
-                // This changes the caller's IField. After the call its Name holds the chosen part,
-                // or the last part if none had a value.
+                // The caller's IField Name is set to each part in turn and restored to the comma
+                // list before returning.
                 field.Name = fieldName;
                 if (HasValue(fieldName.ToUpper(CultureInfo.InvariantCulture), track))
                 {
                     // If no part has a value, the loop ends with field.Name set to the last part,
                     // and the call below formats that last tag. Its placeholder text can then
                     // stand in for it.
-                    return GetFieldValue(field, track, replaceFilenameChars);
+                    var found = GetFieldValue(field, track, replaceFilenameChars);
+                    field.Name = originalName;
+                    return found;
                 }
             }
         }
 
-        return GetFieldValue(field, track, replaceFilenameChars);
+        var result = GetFieldValue(field, track, replaceFilenameChars);
+        field.Name = originalName;
+        return result;
     }
 
     /// <summary>

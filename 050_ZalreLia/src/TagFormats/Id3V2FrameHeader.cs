@@ -65,12 +65,22 @@ namespace ZalreLia.TagFormats
 
 
             byte formatFlags = reader.ReadByte();
-            this.groupingIdentity = ImTagHelpers.GetBit(formatFlags, 6);
-            this.compression = ImTagHelpers.GetBit(formatFlags, 3);
-            this.encryption = ImTagHelpers.GetBit(formatFlags, 2);
+            if (tagModes.TrueId3V24)
+            {
+                this.groupingIdentity = ImTagHelpers.GetBit(formatFlags, 6);
+                this.compression = ImTagHelpers.GetBit(formatFlags, 3);
+                this.encryption = ImTagHelpers.GetBit(formatFlags, 2);
 
-            this.unsynchronization = ImTagHelpers.GetBit(formatFlags, 1);
-            this.dataLengthIndicator = ImTagHelpers.GetBit(formatFlags, 0);
+                this.unsynchronization = ImTagHelpers.GetBit(formatFlags, 1);
+                this.dataLengthIndicator = ImTagHelpers.GetBit(formatFlags, 0);
+            }
+            else
+            {
+                // v2.3 holds %ijk00000 here, and no frame unsynchronisation or data length indicator.
+                this.compression = ImTagHelpers.GetBit(formatFlags, 7);
+                this.encryption = ImTagHelpers.GetBit(formatFlags, 6);
+                this.groupingIdentity = ImTagHelpers.GetBit(formatFlags, 5);
+            }
         }
 
         public bool IsPadding

@@ -146,7 +146,7 @@ namespace Helium.Models.Classes
                 }
 
                 // TRACK lines have no quote, so only FILE lines set finishedMain. MainFilename is
-                // the directory combined with the name.
+                // the cue sheet's directory combined with the name.
                 if ((line.IndexOf("FILE \"", comp) == 0) || (line.IndexOf("TRACK ", comp) == 0))
                 {
                     string file = line.Trim();
@@ -158,7 +158,7 @@ namespace Helium.Models.Classes
                         file = file.Substring(0, x);
                         file = file.Replace("\"", string.Empty);
                         if (string.IsNullOrEmpty(MainFilename))
-                            MainFilename = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(sourceFile) ?? string.Empty, file);
+                            MainFilename = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(filename) ?? string.Empty, file);
                         fakeString = "FILE";
                         finishedMain = true;
                     }

@@ -262,7 +262,7 @@ namespace ZalreLia.TagFormats.M4A
                 if (m4AAtom.Name.IsTextAtom())
                 {
                     // Only the first text atom for a given key is added to the list, because the
-                    // getters look up keys by first match.
+                    // getters look up keys by first match. The body of a later one is skipped.
                     int index = findAtomIndex(m4AAtom.Name);
                     if (index == -1)
                     {
@@ -272,6 +272,8 @@ namespace ZalreLia.TagFormats.M4A
 
                         atomList.Add(m4ATextTagAtom);
                     }
+                    else
+                        stream.Position = atomEndPos;
                 }
                 else if (m4AAtom.Name.IsInt16Atom())
                 {
@@ -530,15 +532,15 @@ namespace ZalreLia.TagFormats.M4A
         }
 
         /// <summary>
-        /// Reads the fixed key first. If it is empty, reads the key mapped by the user. An empty or
-        /// missing mapping means only the fixed key is read.
+        /// Reads the key mapped by the user first, as the setters write there. If it is empty,
+        /// reads the fixed key. An empty or missing mapping means only the fixed key is read.
         /// </summary>
         private string getCustomField(string key, string key2)
         {
-            string userActualField = getString(key);
+            string userActualField = string.IsNullOrEmpty(key2) ? string.Empty : getString(key2); // User actual field
             
-            if (string.IsNullOrEmpty(userActualField) && !string.IsNullOrEmpty(key2)) // User actual field
-                userActualField = getString(key2);
+            if (string.IsNullOrEmpty(userActualField))
+                userActualField = getString(key);
 
             return userActualField;
         }
@@ -1092,7 +1094,7 @@ namespace ZalreLia.TagFormats.M4A
         {
             get
             {
-                // The mapped key is used only as a fallback when "hcf1" is empty. The other custom
+                // The mapped key is read first, and "hcf1" when it is empty. The other custom
                 // fields follow this pattern, with "hcfx" as the fixed key for the tenth.
                 string key = string.Empty;
                 if (customFieldMapper != null)
@@ -1709,7 +1711,7 @@ namespace ZalreLia.TagFormats.M4A
         {
             string key = "hcf1";
             // The mapped key replaces "hcf1" when it is set, so the value goes to the key that the
-            // getter reads only as a fallback. The other custom field setters work the same way.
+            // getter reads first. The other custom field setters work the same way.
             if (customFieldMapper != null && !string.IsNullOrEmpty(customFieldMapper.CustomFieldMap1))
                 key = customFieldMapper.CustomFieldMap1;
             setString(key, customTagField1);

@@ -68,9 +68,9 @@ public class CueFileReader
 		var hours = minutes / 60;
 		var newMinutes = minutes - (hours * 60);
 		var newSeconds = seconds;
-		// The third field is multiplied by 10 to get milliseconds, so "04:10:50" gives 500 ms; the
+		// The third field counts cue frames, 75 to the second, so "04:10:50" gives 666 ms; the
 		// result must stay below 1000 or the DateTime constructor throws.
-		var newMilliseconds = frames * 10;
+		var newMilliseconds = frames * 1000 / 75;
 
 		// Hours of 24 or more, meaning minutes of 1440 or more, make this constructor throw.
 		return new DateTime(date.Year, date.Month, date.Day, hours, newMinutes, newSeconds, (int)newMilliseconds);
@@ -109,10 +109,8 @@ public class CueFileReader
 		var milliseconds = (duration - Math.Floor(duration)) * 1000;
 
 		var date = DateTime.Now;
-		// Hours are divided by 60 again here, so this is zero for any duration under 3600 hours.
-		var forHours = hours / 60;
 
-		return new DateTime(date.Year, date.Month, date.Day, forHours, minutes, seconds, (int)milliseconds);
+		return new DateTime(date.Year, date.Month, date.Day, hours, minutes, seconds, (int)milliseconds);
 	}
 
 	/// <summary>
@@ -138,7 +136,7 @@ public class CueFileReader
 
 		Tracks.Clear();
 		var contentList = new List<string>(content);
-		var (lenList, titleList, artistList) = InternalParseFile(contentList, sourceFile);
+		var (lenList, titleList, artistList) = InternalParseFile(contentList, filename);
 
 		var parseProperly = false;
 		var theSourceFile = sourceFile;
@@ -287,7 +285,7 @@ public class CueFileReader
 		}
 	}
 
-	private (List<string> lengthList, List<string> titleList, List<string> artistList) InternalParseFile(List<string> content, string sourceFile)
+	private (List<string> lengthList, List<string> titleList, List<string> artistList) InternalParseFile(List<string> content, string cueFile)
 	{
 		var isFileBlock = false;
 		var lastInfo = string.Empty;
@@ -320,7 +318,7 @@ public class CueFileReader
 					currentLine = currentLine.Replace("\"", string.Empty);
 					if (string.IsNullOrEmpty(MainFilename))
 					{
-						MainFilename = Path.Combine(Path.GetDirectoryName(sourceFile) ?? string.Empty, currentLine);
+						MainFilename = Path.Combine(Path.GetDirectoryName(cueFile) ?? string.Empty, currentLine);
 					}
 
 					lastInfo = "FILE";
