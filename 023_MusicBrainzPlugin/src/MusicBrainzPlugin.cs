@@ -402,8 +402,9 @@ namespace MusicBrainzPlugin
         }
 
         /// <summary>
-        /// Never returns null. The join phrase is stored as ArtistFunction and order is zero-based,
-        /// so two credits get OrderNumber 0 and 1.
+        /// Never returns null. Each credit after the first takes the join phrase before it (a
+        /// MusicBrainz join phrase follows its artist) as ArtistFunction, and order is zero-based,
+        /// so "A feat. B" gives A order 0 and B order 1 with " feat. ".
         /// </summary>
         private List<PluginMultipleArtist> GetMultipleArtists(IReadOnlyList<INameCredit> trackArtistCredit)
         {
@@ -413,9 +414,11 @@ namespace MusicBrainzPlugin
             var result = new List<PluginMultipleArtist>();
 
             var index = 0;
+            var joinPhrase = string.Empty;
             foreach (var artist in trackArtistCredit)
             {
-                result.Add(new PluginMultipleArtist { Artist = artist.Name, ArtistFunction = artist.JoinPhrase, OrderNumber = index });
+                result.Add(new PluginMultipleArtist { Artist = artist.Name, ArtistFunction = joinPhrase, OrderNumber = index });
+                joinPhrase = artist.JoinPhrase;
                 index++;
             }
 

@@ -464,8 +464,9 @@ namespace MusicBrainz64Plugin
         }
 
         /// <summary>
-        /// Each credit is kept in its listed order, with its join phrase stored as the function.
-        /// For "A feat. B", A gets order 0 with " feat. " and B gets order 1.
+        /// Each credit is kept in its listed order, with the join phrase before it (a MusicBrainz join
+        /// phrase follows its artist) stored as the function. For "A feat. B", A gets order 0 and B
+        /// gets order 1 with " feat. ".
         /// </summary>
         private List<PluginMultipleArtist> GetMultipleArtists(IReadOnlyList<INameCredit> trackArtistCredit)
         {
@@ -477,15 +478,17 @@ namespace MusicBrainz64Plugin
 
             List<PluginMultipleArtist> rt = new List<PluginMultipleArtist>();
             int count = 0;
+            string joinPhrase = string.Empty;
 
             foreach (INameCredit x in trackArtistCredit)
             {
                 rt.Add(new PluginMultipleArtist
                 {
                     Artist = x.Name,
-                    ArtistFunction = x.JoinPhrase,
+                    ArtistFunction = joinPhrase,
                     OrderNumber = count
                 });
+                joinPhrase = x.JoinPhrase;
 
                 count++;
             }

@@ -128,7 +128,7 @@ namespace BrateRix.Tests
             Assert.Equal(("Lantern Sessions", 2, 2), (info.Title, info.CurrentCD, info.TotalCDs));
             Assert.Equal(new[] { "Evening Set", "Last Call" }, info.TrackList.Select(x => x.Title));
             Assert.All(info.TrackList, x => Assert.Equal(2, x.CurrentCd));
-            Assert.Equal(new[] { ("Mira Vale", " feat. ", 0), ("Tomas Reed", "", 1) }, info.TrackList[1].MultipleArtists.Select(x => (x.Artist, x.ArtistFunction, x.OrderNumber)));
+            Assert.Equal(new[] { ("Mira Vale", "", 0), ("Tomas Reed", " feat. ", 1) }, info.TrackList[1].MultipleArtists.Select(x => (x.Artist, x.ArtistFunction, x.OrderNumber)));
             Assert.Equal("5d0c1f2e-7a3b-4e5f-8a9b-0c1d2e3f4a02", info.ExternalIds[PluginExternalIds.MusicBrainzAlbumId]);
         }
 

@@ -386,12 +386,14 @@ public class TagRoundTripTests : IDisposable
     /// With custom field 1 mapped to another item, the value written goes to that item and is
     /// the one read back, also when the file still holds an earlier value under "hcf1".
     /// </summary>
-    [Fact]
-    public void An_m4a_mapped_custom_field_reads_back_the_value_written_after_the_mapping()
+    [Theory]
+    [InlineData(".m4a", "surl")]
+    [InlineData(".wav", "ISRL")]
+    public void A_mapped_custom_field_reads_back_the_value_written_after_the_mapping(string extension, string mappedKey)
     {
-        var path = MakeFile(".m4a");
+        var path = MakeFile(extension);
         WriteTags(path, a => a.SetCustomTagField1("before the mapping"));
-        var mapped = new IMAudioFileFactory(new TestTagSettings(), new CustomFieldMapper { CustomFieldMap1 = "surl" }, null);
+        var mapped = new IMAudioFileFactory(new TestTagSettings(), new CustomFieldMapper { CustomFieldMap1 = mappedKey }, null);
 
         WriteTags(path, a => a.SetCustomTagField1("after the mapping"), factory: mapped);
 

@@ -2,7 +2,8 @@
 
 // Spectrum: the playing track's spectrum as 64 bars over its dimmed album cover, with the
 // waveform as a line across the middle. fft_texture holds 4096 magnitudes (0 to 1, low
-// frequencies first), wave_texture 4096 samples around 0.5, album_texture the cover.
+// frequencies first), wave_texture 4096 samples around 0.5
+// (sample + 0.5, so full scale spans -0.5 to 1.5 and is halved to fit), album_texture the cover.
 
 uniform float iTime;
 uniform vec2 iResolution;
@@ -26,7 +27,7 @@ void main()
         colour = barColour * (0.85 + 0.15 * sin(iTime));
     }
 
-    float wave = 0.5 + (texture(wave_texture, vec2(uv.x, 0.5)).r - 0.5) * 20.0;
+    float wave = 0.5 + (texture(wave_texture, vec2(uv.x, 0.5)).r - 0.5) * 0.5;
     if (abs(uv.y - wave) < 1.5 / iResolution.y)
     {
         colour = vec3(0.95);

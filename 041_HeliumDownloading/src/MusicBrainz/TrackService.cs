@@ -311,17 +311,19 @@ public class TrackService
         }
 
         var returnValue = new List<PluginMultipleArtist>();
-        // Order numbers start at 0 and follow the credit order; the join phrase is stored as the
-        // artist function.
+        // Order numbers start at 0 and follow the credit order; the join phrase before an artist
+        // (a MusicBrainz join phrase follows its artist) is stored as its artist function.
         int orderNumber = 0;
+        string joinPhrase = string.Empty;
         foreach (var artist in trackArtistCredit)
         {
             returnValue.Add(new PluginMultipleArtist
             {
                 Artist = artist.Name,
-                ArtistFunction = artist.JoinPhrase,
+                ArtistFunction = joinPhrase,
                 OrderNumber = orderNumber
             });
+            joinPhrase = artist.JoinPhrase;
             orderNumber++;
         }
 

@@ -256,18 +256,18 @@ namespace ZalreLia.TagFormats.Wave
 		}
 
 		/// <summary>
-		/// The second key lets a custom field fall back to a user-mapped key when the default key
-		/// is missing or empty.
+		/// The second key, a user-mapped key, is read first, as the setters write there; the
+		/// default key is read when it is missing or empty.
 		/// </summary>
 		string getCustom(string key, string key2 = "")
 		{
-			WaveCommentField waveCommentField = this.fields.FirstOrDefault(k => k.Key == key);
+			WaveCommentField waveCommentField = string.IsNullOrEmpty(key2) ? null : this.fields.FirstOrDefault(k => k.Key == key2);
 			string val = string.Empty;
 			if (waveCommentField != null)
 				val = waveCommentField.Content;
-			if (string.IsNullOrEmpty(val) && !string.IsNullOrEmpty(key2))
+			if (string.IsNullOrEmpty(val))
 			{
-				waveCommentField = this.fields.FirstOrDefault(k => k.Key == key2);
+				waveCommentField = this.fields.FirstOrDefault(k => k.Key == key);
 				val = waveCommentField == null ? string.Empty : waveCommentField.Content;
 			}
 			return val;
@@ -1070,7 +1070,7 @@ namespace ZalreLia.TagFormats.Wave
 
 		/// <summary>
 		/// When a mapped key is set, the value is written only under that key, not under HCF1. The
-		/// getter reads HCF1 first and only then the mapped key.
+		/// getter reads the mapped key first and only then HCF1.
 		/// </summary>
 		public void SetCustomTagField1(string customTagField1)
 		{

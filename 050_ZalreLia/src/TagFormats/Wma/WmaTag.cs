@@ -208,15 +208,15 @@ namespace ZalreLia.TagFormats.Wma
 
         #region Get Specials
         /// <summary>
-        /// Reads the fixed custom key first. The mapped key is used only when that is empty and a
-        /// mapper is bound. For example, if H2/Custom1 is empty and the map names another field,
-        /// that field's value is returned.
+        /// Reads the mapped key first when a mapper is bound, as the setters write there. The fixed
+        /// custom key is used when that is empty. For example, if the map names another field and
+        /// that field is empty, H2/Custom1's value is returned.
         /// </summary>
         string GetCustomField(string key, string key2)
         {
-            var returner = WmaHelpers.StringValue(_attributeList, key);
-            if (string.IsNullOrEmpty(returner) && _customFieldMapper != null)
-                returner = WmaHelpers.StringValue(_attributeList, key2);
+            var returner = _customFieldMapper != null && !string.IsNullOrEmpty(key2) ? WmaHelpers.StringValue(_attributeList, key2) : string.Empty;
+            if (string.IsNullOrEmpty(returner))
+                returner = WmaHelpers.StringValue(_attributeList, key);
             return returner;
         }
 
